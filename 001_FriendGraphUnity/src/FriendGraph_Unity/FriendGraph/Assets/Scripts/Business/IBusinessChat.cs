@@ -1,0 +1,10 @@
+using Newtonsoft.Json;
+
+namespace FriendGraph.Business
+{
+    public interface IBusinessChat : IChatBase<IBusinessUser>
+    {
+        IBusinessNote Note { get; }
+    }
+
+}

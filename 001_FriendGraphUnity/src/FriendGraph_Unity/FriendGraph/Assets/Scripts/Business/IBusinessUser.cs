@@ -1,0 +1,9 @@
+namespace FriendGraph.Business
+{
+    public interface IBusinessUserStatus : IUserStatus, IEmail, ICommunityServiceUsed
+    {
+        string[] OrgIds { get; }
+
+        string Phone { get; }
+    }
+}

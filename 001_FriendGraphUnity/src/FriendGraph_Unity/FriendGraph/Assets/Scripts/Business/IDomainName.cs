@@ -1,0 +1,7 @@
+namespace FriendGraph.Business
+{
+    public interface IDomainName
+    {
+        string DomainName { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace FriendGraph.Business
+{
+    public interface IEmail
+    {
+        string Title { get; }
+        string Email { get; }
+    }
+}

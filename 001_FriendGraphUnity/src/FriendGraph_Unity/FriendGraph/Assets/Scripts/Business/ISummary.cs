@@ -1,0 +1,7 @@
+namespace FriendGraph
+{ 
+    public interface ISummary
+    {
+        string Summary { get; }
+    }
+}

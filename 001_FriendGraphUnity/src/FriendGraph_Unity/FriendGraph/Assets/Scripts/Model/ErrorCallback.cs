@@ -1,0 +1,4 @@
+namespace FriendGraph
+{
+    public delegate void FailedCallback(FriendGraphSession session, long requestTime, ErrorResponse errorResponse);
+}

@@ -1,0 +1,14 @@
+namespace FriendGraph
+{
+    public interface IChatNotification
+    {
+        string TargetChatIri { get; }
+    }
+
+    public interface IChatProfileNotification : IChatNotification
+    {
+        string Summary { get; }
+
+        string Name { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace FriendGraph
+{
+    public interface ICommunityServiceUsed
+    {
+        bool IsUsed { get; }
+
+        string UserId { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace FriendGraph
+{
+    public interface IDataRange : IDatasTotal
+    {        
+        int From { get; }
+
+        int Size { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IFavorite
+    {
+        bool Favorite { get; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace FriendGraph
+{
+    public interface IFriendGroupBase<T>
+    {
+        string Name { get; }
+        string FriendGroupID { get; }
+        int MembersNum { get; }
+        List<T> Members { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IFriendGroupMemberChangeNotification : IIri
+    {
+        string[] Members { get; }
+    }
+}

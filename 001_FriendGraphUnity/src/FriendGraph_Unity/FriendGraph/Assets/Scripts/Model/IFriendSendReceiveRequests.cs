@@ -1,0 +1,9 @@
+namespace FriendGraph
+{
+    public interface IFriendSendReceiveRequests
+    {
+        IUsers Send { get; }
+
+        IUsers Receive { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace FriendGraph
+{
+    public interface IFriendshipStatus : IUser
+    {
+        string Status { get; set; }
+
+        long CreateTime { get; set; }
+    }
+}

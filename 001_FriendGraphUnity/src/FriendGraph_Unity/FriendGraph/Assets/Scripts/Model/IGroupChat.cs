@@ -1,0 +1,9 @@
+namespace FriendGraph
+{
+    public interface IGroupChatInfo : IIri
+    {
+        string Name { get; }
+
+        int LastNoteCreateTime { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IHeadIconDataUrl
+    {
+        string HeadIconDataUrl { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IIri
+    {
+        string Iri { get; }
+    }
+}

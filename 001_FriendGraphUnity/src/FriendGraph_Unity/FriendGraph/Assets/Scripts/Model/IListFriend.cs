@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IListFriend
+    {
+        bool ListFriend { get; set; }
+    }
+}

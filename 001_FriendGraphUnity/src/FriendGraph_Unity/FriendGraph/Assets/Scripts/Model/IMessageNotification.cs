@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IMessageNotification
+    {
+        bool MessageNotification { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface INickName
+    {
+        string NickName { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface INoteNotification : IChatNotification
+    {
+        INote Note { get; }
+    }
+}

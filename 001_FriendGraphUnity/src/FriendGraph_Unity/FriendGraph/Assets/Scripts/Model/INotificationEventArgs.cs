@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface INotificationEventArgs<T> : INotificationEventArgsBase, IOperationNotification
+    {
+        T EventArgs { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IOnlineStatus
+    {
+        string OnlineStatus { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IOperationNotification
+    {
+        Operation Operation { get; }
+    }
+}

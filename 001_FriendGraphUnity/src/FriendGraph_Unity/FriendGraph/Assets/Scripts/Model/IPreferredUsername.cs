@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IPreferredUsername
+    {
+        string PreferredUsername { get; }
+    }
+}

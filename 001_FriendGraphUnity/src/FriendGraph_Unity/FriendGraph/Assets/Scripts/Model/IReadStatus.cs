@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IReadStatus : IIri
+    {
+        public int UnreadCount { get; }
+    }
+}

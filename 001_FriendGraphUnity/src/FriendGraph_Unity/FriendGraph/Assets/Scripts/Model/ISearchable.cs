@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface ISearchable
+    {
+        bool Searchable { get; }
+    }
+}

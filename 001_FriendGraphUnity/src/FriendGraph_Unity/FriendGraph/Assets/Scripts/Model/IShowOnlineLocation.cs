@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IShowOnlineLocation
+    {
+        bool ShowOnlineLocation { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IShowOnlineStatus
+    {
+        bool ShowOnlineStatus { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface ISnapshotDataUrl
+    {
+        string SnapshotDataUrl { get; set; }
+    }
+}

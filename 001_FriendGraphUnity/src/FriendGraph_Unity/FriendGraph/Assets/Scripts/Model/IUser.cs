@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IUser : INickName, IIri, IPreferredUsername
+    {
+        string Name { get; }
+    }
+}

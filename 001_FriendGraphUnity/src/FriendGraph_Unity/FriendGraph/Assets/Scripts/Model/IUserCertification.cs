@@ -1,0 +1,9 @@
+namespace FriendGraph
+{
+    public interface IUserCertification
+    {
+        string AccountID { get; }
+
+        string BRARIBEXToken { get; }
+    }
+}

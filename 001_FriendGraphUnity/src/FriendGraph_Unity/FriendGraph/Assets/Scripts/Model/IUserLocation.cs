@@ -1,0 +1,9 @@
+namespace FriendGraph
+{
+    public interface IUserLocation
+    {
+        string Name { get; }
+        string Url { get; }
+        string Service { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IUserOnlineStatusChangeNotification : IIri, IOnlineStatus
+    {
+        IUserLocation[] Locations { get; }
+    }
+}

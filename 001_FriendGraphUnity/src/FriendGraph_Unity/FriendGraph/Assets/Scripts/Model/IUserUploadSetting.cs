@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    public interface IUserUploadSetting : IUser
+    {
+        bool UploadAccept { get; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace FriendGraph
+{
+    public delegate void ProgressCallback(FriendGraphSession session, long requestTime, float progress);
+}

@@ -1,0 +1,8 @@
+namespace FriendGraph.Model
+{
+    internal enum WSFriendGroupNotificationCode
+    {
+        Add = 1,
+        Remove = 2,
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph.Model
+{
+    internal enum WSUserNotificationCode
+    {
+        Status = 4,
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace FriendGraph.Model
+{
+	[Serializable]
+	public class OnlineLocationsAndStatuses : DataContainer<UserOnLineInfoStatus>
+	{
+	}
+}

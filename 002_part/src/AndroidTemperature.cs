@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class AndroidTemperature
+{
+    public static float Get()
+    {
+
+        return 0f;
+    }
+}

@@ -1,0 +1,15 @@
+namespace VRMeeting.Events.ScreenCapture
+{
+    #region Classes
+
+    public class DestroyScreenCaptureToolEvent
+    {
+        #region Constructors
+
+        public DestroyScreenCaptureToolEvent() { }
+
+        #endregion
+    }
+
+    #endregion
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.ScreenCapture
+{
+    public class ScreenCaptureObjectDestroyEvent
+    {
+        public ScreenCaptureObjectDestroyEvent() { }
+    }
+}

@@ -1,0 +1,15 @@
+#region Namespaces
+
+#endregion // Namespaces
+
+namespace VRMeeting.Events.SurvivalGuide
+{
+    #region Classes
+    public class SurvivalGuideStepCompletionEvent
+    {
+        public SurvivalGuideStepCompletionEvent()
+        {
+        }
+    }
+    #endregion Classes
+}

@@ -1,0 +1,32 @@
+#region Namespaces
+
+   
+
+#endregion // Namespaces
+
+namespace VRMeeting.Events.TableEvents
+{
+    #region Classes
+
+    public class RequestLockToSeatEvent
+    {
+        #region Members
+
+        public readonly string requestUserId;
+        public readonly int seatIndex;
+
+        #endregion // Members
+
+        #region Constructors
+
+        public RequestLockToSeatEvent(string requestUserId, int seatIndex)
+        {
+            this.requestUserId = requestUserId;
+            this.seatIndex = seatIndex;
+        }
+
+        #endregion // Constructors
+    }
+
+    #endregion // Classes
+}

@@ -1,0 +1,35 @@
+#region Namespaces
+
+    using UnityEngine;
+    using VRMeeting.Table;
+
+#endregion // Namespaces
+
+namespace VRMeeting.Events.TableEvents
+{
+    #region Classes
+
+    public class RequestPreviewTableEvent
+    {
+        #region Members
+
+        public readonly TableShape tableShape;
+        public readonly TableSize tableSize;
+        public readonly string ownerId;
+
+        #endregion // Members
+
+        #region Constructors
+
+        public RequestPreviewTableEvent(TableShape tableShape, TableSize tableSize, string ownerId)
+        {
+            this.tableShape = tableShape;
+            this.tableSize = tableSize;
+            this.ownerId = ownerId;
+        }
+
+        #endregion // Constructors
+    }
+
+    #endregion // Classes
+}

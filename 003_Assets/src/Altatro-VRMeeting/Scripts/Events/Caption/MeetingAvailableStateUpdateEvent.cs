@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.Caption
+{
+    public class MeetingAvailableStateUpdateEvent
+    {
+        public MeetingAvailableStateUpdateEvent()
+        { }
+    }
+}

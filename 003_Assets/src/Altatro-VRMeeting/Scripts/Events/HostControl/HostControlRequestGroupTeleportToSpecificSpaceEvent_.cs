@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class HostControlRequestGroupTeleportToSpecificSpaceEvent
+    {
+        public readonly string TargetRoomToken;
+
+        public HostControlRequestGroupTeleportToSpecificSpaceEvent(string targetRoomToken)
+        {
+            TargetRoomToken = targetRoomToken;
+        }
+    }
+}

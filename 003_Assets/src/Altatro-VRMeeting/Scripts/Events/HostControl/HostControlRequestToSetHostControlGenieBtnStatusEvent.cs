@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class HostControlRequestToSetHostControlGenieBtnStatusEvent
+    {
+        public readonly bool enable;
+
+        public HostControlRequestToSetHostControlGenieBtnStatusEvent(bool inEnable)
+        {
+            this.enable = inEnable;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class HostControlTelemetryOpenParticipantUiEvent
+    {
+        public HostControlTelemetryOpenParticipantUiEvent()
+        {
+        }
+    }
+}

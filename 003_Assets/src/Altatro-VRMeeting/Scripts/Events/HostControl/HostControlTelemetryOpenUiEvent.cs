@@ -1,0 +1,11 @@
+using VRMeeting.CommonComponent;
+
+namespace VRMeeting.Events.HostControl
+{
+    public class HostControlTelemetryOpenUiEvent
+    {
+        public HostControlTelemetryOpenUiEvent()
+        {
+        }
+    }
+}

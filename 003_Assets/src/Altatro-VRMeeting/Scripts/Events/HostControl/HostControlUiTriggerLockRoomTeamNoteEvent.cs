@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class HostControlUiTriggerLockRoomTeamNoteEvent
+    {
+        public readonly bool isLock;
+
+        public HostControlUiTriggerLockRoomTeamNoteEvent(bool inIsLock)
+        {
+            this.isLock = inIsLock;
+        }
+    }
+}

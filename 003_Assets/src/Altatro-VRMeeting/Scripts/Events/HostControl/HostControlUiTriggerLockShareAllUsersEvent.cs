@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class HostControlUiTriggerLockShareAllUsersEvent
+    {
+        public readonly bool Lock;
+
+        public HostControlUiTriggerLockShareAllUsersEvent(bool inLock)
+        {
+            this.Lock = inLock;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.LaserPen
+{
+    public class DestroySelfLaserPenEvent
+    {
+        public DestroySelfLaserPenEvent() { }
+    }
+}

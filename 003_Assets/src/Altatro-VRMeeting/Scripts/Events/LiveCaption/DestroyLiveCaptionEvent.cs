@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.LiveCaption
+{
+    public class DestroyLiveCaptionEvent
+    {
+        public DestroyLiveCaptionEvent()
+        { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.LocalMic
+{
+    public class InformToRetrieveMicClipEvent
+    {
+        public InformToRetrieveMicClipEvent()
+        {
+        }
+    }
+}

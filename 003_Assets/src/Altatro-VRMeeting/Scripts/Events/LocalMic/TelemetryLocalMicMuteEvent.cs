@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.LocalMic
+{
+    public class TelemetryLocalMicMuteEvent
+    {
+
+        public TelemetryLocalMicMuteEvent()
+        {
+        }
+    }
+}

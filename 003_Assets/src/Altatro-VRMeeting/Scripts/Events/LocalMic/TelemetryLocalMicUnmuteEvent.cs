@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.LocalMic
+{
+    public class TelemetryLocalMicUnmuteEvent
+    {
+
+        public TelemetryLocalMicUnmuteEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.Log
+{
+    public class StartUploadingCurrentLogEvent
+    {
+
+        public StartUploadingCurrentLogEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.Log
+{
+    public class StopRecordingVoiceLogEvent
+    {
+
+        public StopRecordingVoiceLogEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.Memory
+{
+    public class LowMemoryStatusEvent
+    {
+
+        public LowMemoryStatusEvent()
+        {
+        }
+    }
+}

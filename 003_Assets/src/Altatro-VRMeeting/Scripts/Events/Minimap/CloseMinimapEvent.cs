@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.Minimap
+{
+    public class CloseMinimapEvent
+    {
+        public CloseMinimapEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.Minimap
+{
+    public class FloorDropDownSelectedEvent
+    {
+        public readonly int FloorIndex;
+
+        public FloorDropDownSelectedEvent(int floorIndex)
+        {
+            FloorIndex = floorIndex;
+        }
+    }
+}

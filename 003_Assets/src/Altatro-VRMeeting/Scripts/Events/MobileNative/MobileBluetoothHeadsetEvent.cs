@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.MobileNative
+{
+    public class MobileBluetoothHeadsetEvent
+    {
+        public readonly bool isOn;
+
+        public MobileBluetoothHeadsetEvent(bool isOn)
+        {
+            this.isOn = isOn;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.ModelInteraction
+{
+    public class Get3DModelDataEndEvent
+    {
+        public Get3DModelDataEndEvent()
+        { }
+    }
+}

@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.ModelInteraction
+{
+    public class ModelStatusChangedEvent
+    {
+        public ModelStatusChangedEvent()
+        { }
+    }
+}

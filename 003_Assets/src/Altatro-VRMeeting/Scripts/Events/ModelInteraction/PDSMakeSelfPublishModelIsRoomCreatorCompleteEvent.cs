@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.ModelInteraction
+{
+    public class PDSMakeSelfPublishModelIsRoomCreatorCompleteEvent
+    {
+
+        public PDSMakeSelfPublishModelIsRoomCreatorCompleteEvent()
+        {
+        }
+    }
+}

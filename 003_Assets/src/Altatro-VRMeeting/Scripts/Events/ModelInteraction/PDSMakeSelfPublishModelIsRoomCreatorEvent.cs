@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.ModelInteraction
+{
+    public class PDSMakeSelfPublishModelIsRoomCreatorEvent
+    {
+        public readonly bool isPublishedByRoomCreator;
+
+        public PDSMakeSelfPublishModelIsRoomCreatorEvent(bool inIsPublishedByRoomCreator)
+        {
+            this.isPublishedByRoomCreator = inIsPublishedByRoomCreator;
+        }
+    }
+}

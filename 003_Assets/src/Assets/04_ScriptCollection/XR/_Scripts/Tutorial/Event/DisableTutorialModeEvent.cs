@@ -1,0 +1,14 @@
+using UnityEngine;
+
+
+namespace VRMeeting.Tutorial.Event
+{
+    public class DisableTutorialModeEvent
+    {
+        
+
+        public DisableTutorialModeEvent()
+        {
+        }
+    }
+}

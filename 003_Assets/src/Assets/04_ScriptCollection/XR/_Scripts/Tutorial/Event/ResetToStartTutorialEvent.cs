@@ -1,0 +1,12 @@
+using UnityEngine;
+
+
+namespace VRMeeting.Tutorial.Event
+{
+    public class ResetToStartTutorialEvent
+    {
+        public ResetToStartTutorialEvent()
+        {
+        }
+    }
+}

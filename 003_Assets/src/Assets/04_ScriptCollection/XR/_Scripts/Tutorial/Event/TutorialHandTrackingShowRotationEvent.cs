@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace VRMeeting.Tutorial.Event
+{
+    public class TutorialHandTrackingShowRotationEvent
+    {
+        public TutorialHandTrackingShowRotationEvent()
+        {
+        }
+    }
+}

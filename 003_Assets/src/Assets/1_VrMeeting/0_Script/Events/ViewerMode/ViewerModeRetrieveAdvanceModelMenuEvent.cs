@@ -1,0 +1,6 @@
+namespace VRMeeting.Events.ViewerMode{
+    public class ViewerModeRetrieveAdvanceModelMenuEvent{
+        public ViewerModeRetrieveAdvanceModelMenuEvent(){
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using VRMeeting.Menu.UserRole;
+
+namespace VRMeeting.Events.ViewerMode{
+    public class ViewerModeReturnOfficeRequestJoinMenuEvent{
+        public readonly IRequestToJoinMenuController menuController;
+
+        public ViewerModeReturnOfficeRequestJoinMenuEvent(IRequestToJoinMenuController menuController){
+            this.menuController = menuController;
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace VRMeeting.Events.VirtualDesktop{
+    public class CloseRemoteDesktopContentWindowEvent{
+        public CloseRemoteDesktopContentWindowEvent(){
+        }
+    }
+}

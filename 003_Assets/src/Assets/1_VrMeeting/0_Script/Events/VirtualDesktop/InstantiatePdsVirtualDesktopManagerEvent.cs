@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace VRMeeting.Events.VirtualDesktop{
+    public class InstantiatePdsVirtualDesktopManagerEvent{
+        public InstantiatePdsVirtualDesktopManagerEvent(){
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using CommonComponent;
+
+namespace VRMeeting.Events.VoiceChat{
+    public class VoiceChatLocalPlayerJoinedSessionEvent{
+        public VoiceChatLocalPlayerJoinedSessionEvent(){
+        }
+    }
+}

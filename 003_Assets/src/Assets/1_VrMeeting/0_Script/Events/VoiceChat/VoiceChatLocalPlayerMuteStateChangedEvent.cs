@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.VoiceChat{
+    public class VoiceChatLocalPlayerMuteStateChangedEvent{
+        public readonly bool isMute;
+
+        public VoiceChatLocalPlayerMuteStateChangedEvent(bool isMute){
+            this.isMute = isMute;
+        }
+    }
+}

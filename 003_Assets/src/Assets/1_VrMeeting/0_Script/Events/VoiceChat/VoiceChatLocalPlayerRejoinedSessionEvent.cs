@@ -1,0 +1,6 @@
+namespace VRMeeting.Events.VoiceChat{
+    public class VoiceChatLocalPlayerRejoinedSessionEvent{
+        public VoiceChatLocalPlayerRejoinedSessionEvent(){
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace VRMeeting.Events.WebRequest{
+    public class WebRequestCheckWebRequestFailedEvent{
+        public WebRequestCheckWebRequestFailedEvent(){
+        }
+    }
+}

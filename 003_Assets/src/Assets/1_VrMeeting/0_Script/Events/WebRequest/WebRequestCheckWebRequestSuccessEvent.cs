@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.WebRequest
+{
+    public class WebRequestCheckWebRequestSuccessEvent{
+        public WebRequestCheckWebRequestSuccessEvent(){
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.WebRequest
+{
+    public class WebRequestExecuteRetrySuccessEvent{
+        public readonly string api;
+
+        public WebRequestExecuteRetrySuccessEvent(string inApi){
+            api = inApi;
+        }
+    }
+}

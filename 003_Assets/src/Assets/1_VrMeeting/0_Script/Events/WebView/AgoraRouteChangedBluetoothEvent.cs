@@ -1,0 +1,6 @@
+namespace VRMeeting.Events.WebView{
+    public class AgoraRouteChangedBluetoothEvent{
+        public AgoraRouteChangedBluetoothEvent(){
+        }
+    }
+}

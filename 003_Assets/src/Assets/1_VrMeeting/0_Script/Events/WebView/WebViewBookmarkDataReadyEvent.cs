@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace VRMeeting.Events.WebView{
+    public class WebViewBookmarkDataReadyEvent{
+        public WebViewBookmarkDataReadyEvent(){
+        }
+    }
+}

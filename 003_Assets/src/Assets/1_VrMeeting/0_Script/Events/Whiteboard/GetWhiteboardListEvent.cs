@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace VRMeeting.Events.Whiteboard{
+    public class GetWhiteboardListEvent{
+        public GetWhiteboardListEvent(){
+        }
+    }
+}

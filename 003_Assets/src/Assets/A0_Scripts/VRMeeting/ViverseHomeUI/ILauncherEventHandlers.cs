@@ -1,0 +1,9 @@
+using CommonComponent;
+using ViverseVR.Domain;
+
+namespace VRMeeting
+{
+    public class ViverseHomeVersionDialogEvent
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using TMPro;
+
+namespace VRMeeting.NORVATEC.UI
+{
+    public class NORVATECUiObjFactory : MonoBehaviour
+    {
+    }
+}

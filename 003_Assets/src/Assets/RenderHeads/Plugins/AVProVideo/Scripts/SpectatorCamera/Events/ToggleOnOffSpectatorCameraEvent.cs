@@ -1,0 +1,19 @@
+namespace VRMeeting.Events.SpectatorCamera
+{
+    #region Classes
+
+    public class ToggleOnOffSpectatorCameraEvent
+    {
+        #region Members
+
+        #endregion
+
+        #region Constructors
+
+        public ToggleOnOffSpectatorCameraEvent() { }
+
+        #endregion
+    }
+
+    #endregion
+}

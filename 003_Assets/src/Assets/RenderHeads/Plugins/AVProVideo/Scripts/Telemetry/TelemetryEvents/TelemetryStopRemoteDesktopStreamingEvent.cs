@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.TelemetryEvents
+{
+    public class TelemetryStopRemoteDesktopStreamingEvent
+    {
+        public TelemetryStopRemoteDesktopStreamingEvent()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace VRMeeting.Altatro
+{
+    public class AltatroPodPositioner : MonoBehaviour
+    {
+    }
+}

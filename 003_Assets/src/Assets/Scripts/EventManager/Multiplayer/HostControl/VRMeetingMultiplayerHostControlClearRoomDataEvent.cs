@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.Multiplayer.HostControl
+{
+	public class VRMeetingMultiplayerHostControlClearRoomDataEvent : VRMeetingMultiplayerBaseEvent
+	{
+		public VRMeetingMultiplayerHostControlClearRoomDataEvent(string inSenderPlayerId) : base(inSenderPlayerId)
+		{
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.Multiplayer.SpeechToText.Test
+{
+    public class VRMeetingMultiplayerStartPlayEchoTestingMusicEvent : VRMeetingMultiplayerBaseEvent
+    {
+        public VRMeetingMultiplayerStartPlayEchoTestingMusicEvent(string senderPlayerId) : base(senderPlayerId)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.Multiplayer.Test
+{
+    public class VRMeetingMultiplayerStartTestingEvent : VRMeetingMultiplayerBaseEvent
+    {
+        public VRMeetingMultiplayerStartTestingEvent(string senderPlayerId) : base(senderPlayerId)
+        {
+        }
+    }
+
+}

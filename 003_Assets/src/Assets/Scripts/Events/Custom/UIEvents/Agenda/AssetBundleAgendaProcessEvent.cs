@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.UI
+{
+    public class AssetBundleAgendaProcessEvent
+    {
+        public string[] scenes;
+
+        public AssetBundleAgendaProcessEvent(string[] names)
+        {
+            scenes = names;
+        }
+    }
+}

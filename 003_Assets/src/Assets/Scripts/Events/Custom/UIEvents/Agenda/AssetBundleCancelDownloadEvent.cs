@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.UI
+{
+    public class AssetBundleCancelDownloadEvent
+    {
+        public AssetBundleCancelDownloadEvent()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.UI
+{
+    public class AssetBundleConfirmCancelEvent
+    {
+        public AssetBundleConfirmCancelEvent()
+        {
+
+        }
+    }
+}

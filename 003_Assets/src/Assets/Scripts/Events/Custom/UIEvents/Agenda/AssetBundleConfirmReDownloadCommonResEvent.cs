@@ -1,0 +1,11 @@
+namespace VRMeeting.Events.UI
+{
+    public class AssetBundleConfirmReDownloadCommonResEvent
+    {
+
+        public AssetBundleConfirmReDownloadCommonResEvent()
+        {
+
+        }
+    }
+}

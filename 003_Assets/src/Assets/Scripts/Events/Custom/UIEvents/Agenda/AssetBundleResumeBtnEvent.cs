@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.UI
+{
+    public class AssetBundleResumeBtnEvent
+    {
+        public readonly bool isEnable;
+
+        public AssetBundleResumeBtnEvent(bool bEnable)
+        {
+            isEnable = bEnable;
+        }
+    }
+}

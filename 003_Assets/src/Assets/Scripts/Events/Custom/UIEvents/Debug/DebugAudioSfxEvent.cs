@@ -1,0 +1,5 @@
+namespace VRMeeting.Events.UI {
+    public class DebugAudioSfxEvent {
+        public DebugAudioSfxEvent() { }
+    }
+}

@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.Draw3D {
+
+    public class BeRequestedStopDrawingEvent {
+
+        public BeRequestedStopDrawingEvent() {
+        }
+    }
+}

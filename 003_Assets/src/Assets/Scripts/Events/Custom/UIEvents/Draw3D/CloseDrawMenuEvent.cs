@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.Draw3D {
+
+    public class CloseDrawMenuEvent {
+
+        public CloseDrawMenuEvent() {
+
+        }
+    }
+}

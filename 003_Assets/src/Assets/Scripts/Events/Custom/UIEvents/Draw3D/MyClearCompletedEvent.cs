@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.Draw3D {
+
+    public class MyClearCompletedEvent {
+
+        public MyClearCompletedEvent() {
+        }
+    }
+}

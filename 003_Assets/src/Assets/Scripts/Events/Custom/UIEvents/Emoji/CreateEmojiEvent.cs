@@ -1,0 +1,6 @@
+namespace VRMeeting.Events.Emoji {
+    public class CreateEmojiEvent {
+        public CreateEmojiEvent() {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.UI
+{
+    public class PdfPageUpEvent
+    {
+        public PdfPageUpEvent()
+        {
+        }
+    }
+}

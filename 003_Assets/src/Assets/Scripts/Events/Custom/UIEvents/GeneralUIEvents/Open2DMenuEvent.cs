@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.UI {
+
+    public class Open2DMenuEvent {
+
+        public Open2DMenuEvent() {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.Gizmo3D {
+
+    public class Gizmo3DOpenInteractionMenuEvent {
+
+        public Gizmo3DOpenInteractionMenuEvent() {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class HostControlUiTriggerUnAssignCoHostSingleUserEvent
+    {
+        public readonly string PlayerId;
+
+        public HostControlUiTriggerUnAssignCoHostSingleUserEvent(string inPlayerId)
+        {
+            this.PlayerId = inPlayerId;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class HostControlUpdateUiShareStatusEvent
+    {
+        public readonly bool isBeLockedShare;
+
+        public HostControlUpdateUiShareStatusEvent(bool inLock)
+        {
+            isBeLockedShare = inLock;
+        }
+    }
+}

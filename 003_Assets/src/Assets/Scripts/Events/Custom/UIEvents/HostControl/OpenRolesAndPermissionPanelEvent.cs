@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class OpenRolesAndPermissionPanelEvent
+    {
+        public OpenRolesAndPermissionPanelEvent() { }
+    }
+}

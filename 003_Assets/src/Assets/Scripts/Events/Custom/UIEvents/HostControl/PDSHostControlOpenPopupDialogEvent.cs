@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class PDSHostControlOpenPopupDialogEvent
+    {
+        public PDSHostControlOpenPopupDialogEvent() { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class VfbHostControlRequestHostListEvent
+    {
+        public VfbHostControlRequestHostListEvent()
+        {
+
+        }
+    }
+}

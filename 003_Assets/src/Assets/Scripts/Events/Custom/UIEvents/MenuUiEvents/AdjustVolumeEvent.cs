@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.UI {
+
+    public class AdjustVolumeEvent {
+
+        public AdjustVolumeEvent() {
+        }
+    }
+}

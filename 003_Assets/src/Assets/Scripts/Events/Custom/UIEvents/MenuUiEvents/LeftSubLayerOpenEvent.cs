@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.UI {
+
+    public class LeftSubLayerOpenEvent {
+
+        public LeftSubLayerOpenEvent() {
+        }
+    }
+}

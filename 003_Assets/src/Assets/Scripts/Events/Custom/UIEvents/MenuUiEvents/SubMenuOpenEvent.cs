@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.UI {
+
+    public class SubMenuOpenEvent {
+
+        public SubMenuOpenEvent() {
+
+        }
+    }
+}

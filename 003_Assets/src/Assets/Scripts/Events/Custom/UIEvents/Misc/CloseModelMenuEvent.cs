@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.UI
+{
+    [System.Serializable]
+    public class CloseModelMenuEvent
+    {
+        public CloseModelMenuEvent() { }
+    }
+}

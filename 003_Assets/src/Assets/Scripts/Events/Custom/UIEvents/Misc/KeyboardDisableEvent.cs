@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.UI
+{
+    public class KeyboardDisableEvent
+    {
+        public KeyboardDisableEvent() { }
+    }
+}

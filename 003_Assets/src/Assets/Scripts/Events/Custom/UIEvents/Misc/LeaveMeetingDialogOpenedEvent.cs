@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.UI
+{
+    public class LeaveMeetingDialogOpenedEvent
+    {
+        public LeaveMeetingDialogOpenedEvent() { }
+    }
+}

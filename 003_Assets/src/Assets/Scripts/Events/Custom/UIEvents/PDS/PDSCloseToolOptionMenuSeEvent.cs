@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.UI
+{
+    public class PDSCloseToolOptionMenuSeEvent
+    {
+        public PDSCloseToolOptionMenuSeEvent() { }
+    }
+}

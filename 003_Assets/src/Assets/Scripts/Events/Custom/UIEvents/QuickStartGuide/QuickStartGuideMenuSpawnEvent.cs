@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.UI
+{
+    public class QuickStartGuideMenuSpawnEvent
+    {
+        public QuickStartGuideMenuSpawnEvent() { }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace CommonComponent.HandTracking
+{
+    public class HandTouchAutoSwitch : MonoBehaviour
+    {
+    }
+}

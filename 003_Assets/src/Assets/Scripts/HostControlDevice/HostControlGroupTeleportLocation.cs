@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace VRMeeting.HostControl
+{
+    public class HostControlGroupTeleportLocation : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace VRMeeting.HostControl
+{
+    public class HostControlGroupTeleportLocationData
+    {
+        public Vector3 worldLocation;
+        public Vector3 worldRotation;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace VRMeeting.HostControl
+{
+    public class HostControlGroupTeleportRegionData
+    {
+        public string regionName;
+        public HostControlGroupTeleportLocationData[] spots;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VRMeeting.HostControl
+{
+    public class HostControlGroupTeleportWholeRegionsData
+    {
+        public HostControlGroupTeleportRegionData[] regions;
+    }
+}

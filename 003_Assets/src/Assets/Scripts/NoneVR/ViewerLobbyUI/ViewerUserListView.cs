@@ -1,0 +1,7 @@
+using VRMeeting.Menu;
+
+namespace VRMeeting.NoneVR {
+    public class ViewerUserListView : MenuView {
+
+    }
+}

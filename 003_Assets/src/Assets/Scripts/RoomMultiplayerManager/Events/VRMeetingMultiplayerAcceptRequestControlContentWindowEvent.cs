@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace VRMeeting.Events.Multiplayer {
+    public class VRMeetingMultiplayerAcceptRequestControlContentWindowEvent : VRMeetingMultiplayerBaseEvent {
+        public readonly string guid;
+        public readonly string requesterId;
+
+        public VRMeetingMultiplayerAcceptRequestControlContentWindowEvent(string senderPlayerId, string inGuid, string inRequesterId) : base(
+            senderPlayerId) {
+            guid = inGuid;
+            requesterId = inRequesterId;
+        }
+    }
+}

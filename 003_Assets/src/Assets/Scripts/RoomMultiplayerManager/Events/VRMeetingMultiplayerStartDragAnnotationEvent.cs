@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace VRMeeting.Events.Multiplayer {
+    public class VRMeetingMultiplayerStartDragAnnotationEvent : VRMeetingMultiplayerBaseEvent {
+        readonly string annoGuid;
+        readonly long timeStamp;
+        public readonly CommonComponent.Hand handId;
+
+        public string AnnotationGuid {
+            get => annoGuid;
+        }
+
+        public long StartDragTimeStamp {
+            get => timeStamp;
+        }
+
+        public VRMeetingMultiplayerStartDragAnnotationEvent(string senderPlayerId, string inAnnoGuid, long inTimeStamp, CommonComponent.Hand inHandId) :
+            base(senderPlayerId) {
+            annoGuid = inAnnoGuid;
+            timeStamp = inTimeStamp;
+            handId = inHandId;
+        }
+    }
+}

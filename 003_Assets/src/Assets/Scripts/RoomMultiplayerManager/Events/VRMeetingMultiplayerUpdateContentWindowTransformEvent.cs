@@ -1,0 +1,25 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace VRMeeting.Events.Multiplayer {
+    public class VRMeetingMultiplayerUpdateContentWindowTransformEvent : VRMeetingMultiplayerBaseEvent {
+        public readonly string guid;
+        public readonly float posX;
+        public readonly float posY;
+        public readonly float posZ;
+        public readonly float rotX;
+        public readonly float rotY;
+        public readonly float rotZ;
+        
+        public VRMeetingMultiplayerUpdateContentWindowTransformEvent(string senderPlayerId, string inGuid,
+            float inPosX, float inPosY, float inPosZ, float inRotX, float inRotY, float inRotZ) : base(senderPlayerId) {
+            guid = inGuid;
+            posX = inPosX;
+            posY = inPosY;
+            posZ = inPosZ;
+            rotX = inRotX;
+            rotY = inRotY;
+            rotZ = inRotZ;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.SyncMenu.Tool
+{
+    public enum ToolOnHand
+    {
+        None,
+        LeftHand,
+        RightHand,
+    }
+}

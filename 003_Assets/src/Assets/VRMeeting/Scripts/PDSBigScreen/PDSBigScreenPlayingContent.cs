@@ -1,0 +1,13 @@
+namespace VRMeeting.PDSBigScreen
+{
+    public enum PDSBigScreenPlayingContent
+    {
+        NoContent,
+        Picture,
+        Video,
+        Pdf,
+        Powerpoint,
+        Webpage,
+        VirtualDesktop,
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.NewLobby.DressingRoom
+{
+    internal enum SpawnState
+    {
+        Idle,
+        Generating,
+        Success,
+        Failed
+    }
+}

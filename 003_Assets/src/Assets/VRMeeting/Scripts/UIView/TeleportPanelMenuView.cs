@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace VRMeeting {
+    namespace Menu
+    {
+        public class TeleportPanelMenuView : MenuView
+        {
+
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.NetworkMonitor
+{ 
+    public enum NetworkMonitorTarget
+    {
+        None,
+        Photon,
+        Http,
+        Agora,
+        MediaServer,
+        FileDownload,
+    }
+}

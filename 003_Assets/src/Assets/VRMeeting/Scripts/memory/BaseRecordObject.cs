@@ -1,0 +1,11 @@
+namespace VRMeeting.RecordMemory
+{
+    public enum RecordContentType
+    {
+        None,
+        contentWindowPic,
+        decorationPic,
+        contentWindowPdf,
+        contentWindowMov,
+    }
+}

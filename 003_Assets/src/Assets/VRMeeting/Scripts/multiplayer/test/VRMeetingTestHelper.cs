@@ -1,0 +1,9 @@
+namespace VRMeeting.Multiplayer.Test
+{
+    public enum TestResult
+    {
+        Fail,
+        Pass,
+        Unknown
+    }
+}

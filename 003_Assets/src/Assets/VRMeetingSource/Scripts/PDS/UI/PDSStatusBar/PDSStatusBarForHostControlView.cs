@@ -1,0 +1,13 @@
+namespace VRMeeting.PDS.UI
+{
+	using Events.PDS;
+	using Menu.InteractionMenu;
+	using Menu.InteractionMenu.Factory;
+	using UI;
+	using UnityEngine;
+
+	public class PDSStatusBarForHostControlView : PDSStatusBarBaseView
+	{
+
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VRMeeting.BasketballHoop
+{
+    public class BasketballHoopCollisionHandler : MonoBehaviour
+    {
+        
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VRMeeting.SyncMenu.Tool
+{
+    public class PDSLaserPenButtonMenuView : PDSIToolButtonMenuView
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using VRMeeting.Menu;
+
+namespace VRMeeting.SyncMenu.Tool
+{
+    public class PDSLiveCaptionButtonMenuView : PDSIToolButtonMenuView
+    {
+
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using TMPro;
+
+namespace VRMeeting.NORVATEC.UI.Panel.VFB
+{
+    /// <summary>
+    ///  Class to handle view of recent search text
+    /// </summary>
+    public class RecentSearchItemView : MonoBehaviour
+    {
+        [SerializeField]
+        private TextMeshProUGUI textKeyword;
+
+        public void SetSearchText(string keyword)
+        {
+            textKeyword.text = keyword;
+        }
+    }
+}

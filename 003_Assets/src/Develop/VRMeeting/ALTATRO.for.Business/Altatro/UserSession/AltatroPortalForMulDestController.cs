@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace VRMeeting.Altatro
+{
+    public class AltatroPortalForMulDestController : AltatroPortalTransitionHelper
+    {
+    }
+}

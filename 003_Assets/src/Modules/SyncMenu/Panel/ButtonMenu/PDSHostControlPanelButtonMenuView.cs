@@ -1,0 +1,6 @@
+namespace VRMeeting.SyncMenu.Panel
+{
+    public class PDSHostControlPanelButtonMenuView : PDSIPanelButtonMenuView
+    {
+    }
+}

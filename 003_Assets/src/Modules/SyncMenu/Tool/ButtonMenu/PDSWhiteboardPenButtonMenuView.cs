@@ -1,0 +1,6 @@
+namespace VRMeeting.SyncMenu.Tool
+{
+    public class PDSWhiteboardPenButtonMenuView : PDSIToolButtonMenuView
+    {
+    }
+}

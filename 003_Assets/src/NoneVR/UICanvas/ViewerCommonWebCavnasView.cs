@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace VRMeeting.NoneVR.UICanvas
+{
+    public class ViewerCommonWebCavnasView : VRMeeting.Menu.MenuView
+    {
+    }
+}

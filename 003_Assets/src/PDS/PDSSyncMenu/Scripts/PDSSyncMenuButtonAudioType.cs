@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PDSSyncMenuButtonAudioType : MonoBehaviour
+{
+    public AudioUiController.ButtonAudioType ButtonAudioType;
+}

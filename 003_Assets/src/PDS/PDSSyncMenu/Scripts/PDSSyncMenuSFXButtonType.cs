@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PDSSyncMenuSFXButtonType : MonoBehaviour
+{
+    public AudioUiController.ButtonAudioType ButtonAudioType;
+}

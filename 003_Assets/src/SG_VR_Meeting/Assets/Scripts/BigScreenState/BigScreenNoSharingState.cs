@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace VRMeeting.BigScreenState
+{
+    public class BigScreenNoSharingState : CommonComponent.IState
+    {
+        public override void EnterState()
+        {
+        }
+
+        public override void ExitState()
+        {
+        }
+
+        public override void UpdateState()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.PDS.UI.Panel.HostControl
+{
+    public enum BtnState
+    {
+        Normal,
+        PartialLock,
+        Locked,
+    }
+}

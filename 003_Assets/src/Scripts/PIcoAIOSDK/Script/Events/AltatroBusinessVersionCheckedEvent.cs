@@ -1,0 +1,12 @@
+namespace VRMeeting.Events
+{
+    public class AltatroBusinessVersionCheckedEvent
+    {
+        public readonly BasicVersionMetaInfo versionMetaInfo;
+
+        public AltatroBusinessVersionCheckedEvent(BasicVersionMetaInfo versionInfo)
+        {
+            versionMetaInfo = versionInfo;
+        }
+    }
+}

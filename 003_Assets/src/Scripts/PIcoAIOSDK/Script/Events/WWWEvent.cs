@@ -1,0 +1,6 @@
+namespace VRMeeting.Events
+{
+    public class ResetDraggableObjectEvent
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.PlacedObjects
+{
+    public interface IGameObjectRef
+    {
+        UnityEngine.GameObject gameObject { get; }
+    }
+}

@@ -1,0 +1,15 @@
+namespace VRMeeting.PlacedObjects
+{
+    public enum PlacedObjectType
+    {
+        Document,
+        Video,
+        SharedModel,
+        Image,
+        WebBrowser,
+        Whiteboard,
+        DrawingLine,
+        Annotation,
+        SharedScreen
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.Lofi
+{
+    using UnityEngine;
+    using UnityEngine.UI;
+
+    public class NullMusicHandler : IMusicHandler
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.ScrollList
+{
+    public enum ScrollDirection
+    {
+        TopToBottom,
+        BottomToTop,
+        LeftToRight,
+        RightToLeft,
+    }
+}

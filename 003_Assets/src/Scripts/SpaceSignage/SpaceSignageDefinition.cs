@@ -1,0 +1,10 @@
+namespace VRMeeting.SpaceSignage
+{
+    public enum FileCategory
+    {
+        None,
+
+        Image,
+        Video
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Teleport
+{
+    public enum HandTrackingTeleportMode
+    {
+        PointMode,
+        FistMode,
+        FistAndSweepMode,
+        Gun,
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.Teleport
+{
+    public enum TeleporterStateEnum
+    {
+        IdleState,
+        MovingState,
+        RotationState,
+        DisabledState,
+        IdleRotationOnlyState,
+        Size
+    }
+}

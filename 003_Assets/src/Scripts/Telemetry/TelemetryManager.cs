@@ -1,0 +1,11 @@
+namespace VRMeeting.Telemetry
+{
+    public enum TelemetryContentCategory
+    {
+        File,
+        WebVideo,
+        WebNonVideo,
+        VirtualDesktop,
+        Whiteboard
+    }
+}

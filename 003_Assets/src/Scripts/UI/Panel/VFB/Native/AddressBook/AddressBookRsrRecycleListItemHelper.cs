@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+using PolyAndCode.UI;
+using VRMeeting.PDS.API;
+using static VRMeeting.PDS.API.GetAssetNoteListAPI;
+using FriendGraph.Business;
+
+namespace VRMeeting.PDS.UI.Panel.VFB
+{
+    public class AddressBookRsrRecycleListItemHelper : MonoBehaviour, ICell
+    {
+        [SerializeField]
+        AddressBookRsrListItemController itemController = null;
+
+        public void ConfigureCell(IBusinessChat chat, IBusinessNote note, float highLightTime, System.Action<IBusinessNote> selectedCallback)
+        {
+            itemController.SetItemInfo(chat, note, highLightTime);
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace VRMeeting.Notification
+{
+    public enum ViewerNotificationGoalEnum
+    {
+        General,
+        SessionButton = 3,
+        OmniCommon
+    }
+
+    public enum NotificationVisibleTargetMode
+    {
+        None = -1,
+        VR,
+        Viewer
+    }
+}

@@ -1,0 +1,8 @@
+namespace VRMeeting.ScreenCapture
+{
+    public enum ScreenCaptureMode
+    {
+        NormalMode,
+        SelfieMode
+    }
+}

@@ -1,0 +1,27 @@
+namespace VRMeeting.Table.TableRequestCallbackDef
+{
+    public enum TableSharingControlCode
+    {
+        Normal = 0,
+        NetworkTimeOut,
+        TableIsAlreadyShared,
+        TableIsNotShared,
+        SelfIsNotOwner,
+        SeatIsOccupiedByOtherUser,
+        SeatIsOccupiedBySameUser,
+        SelfIsNotAtSeat,
+        TableDataNotFound,
+        EnterMultipleSeats,
+        Others,
+    }
+
+    public delegate void GetTablesDataCallback(TableData[] inTablesData, TableSharingControlCode code);
+
+    public delegate void TableShareCallback(bool inSucceed, TableSharingControlCode inCode);
+
+    public delegate void TableCloseCallback(bool inSucceed, TableSharingControlCode inCode);
+
+    public delegate void EnterSeatCallback(bool inSucceed, string inUserGuid, int inSeatIndex, TableSharingControlCode inCode);
+
+    public delegate void LeaveSeatCallback(bool inSucceed, string inUserGuid, int inSeatIndex, TableSharingControlCode inCode);
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting
+{
+    public interface ILocaleInfoProcess
+    {
+        string GetLanguageCode();
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting
+{
+    public interface IPackageHelperProcess
+    {
+        void StartListener();
+
+        void StopListener();
+    }
+}

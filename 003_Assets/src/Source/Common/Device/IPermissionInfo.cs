@@ -1,0 +1,9 @@
+namespace VRMeeting
+{
+    public interface IPermissionInfoProcess
+    {
+        bool HasScreenCaptureGranted();
+
+        bool HasCameraGranted();
+    }
+}

@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.PDS.UI.ContentWindow
+{
+    public enum UIMode
+    {
+        Normal,
+        MusicEdit
+    }
+}

@@ -1,0 +1,25 @@
+namespace VRMeeting.Events.UI
+{
+    /// <summary>
+    /// FileType used by PDS
+    /// </summary>
+    public enum FileType
+    {
+        Movie = default(int),
+        PowerPoint,
+        Picture,
+        Pdf,
+        AssetBundle,
+        Model_Obj,
+        Model_Fbx,
+        Model_glTF,
+        Webpage,
+        Unknown,
+        Any3DModel,
+        VirtualDesktop,
+        Whiteboard,
+        Sketchfab,
+        Polygon_Streaming,
+        FileTypeMax
+    }
+}

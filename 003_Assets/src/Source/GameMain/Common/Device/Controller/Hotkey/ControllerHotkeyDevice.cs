@@ -1,0 +1,10 @@
+namespace VRMeeting.ControllerHotKey
+{
+    public enum TouchPadDivision
+    {
+        Single = 0,
+        UpDown,
+        LeftRight,
+        UpDownLeftRight,
+    }
+}

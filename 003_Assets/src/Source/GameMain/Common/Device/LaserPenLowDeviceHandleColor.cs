@@ -1,0 +1,13 @@
+namespace VRMeeting
+{
+    public enum LaserPenColor
+    {
+        Orange = 0,
+        Red,
+        Yellow,
+        Green,
+        Blue,
+        Purple,
+        Size,
+    }
+}

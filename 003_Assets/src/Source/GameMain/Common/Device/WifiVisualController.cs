@@ -1,0 +1,9 @@
+namespace VRMeeting
+{
+    public enum LocationSettingOption
+    {
+        Unknown = 0,
+        Allow,
+        Never,
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.AddressBook
+{
+    public enum InvitationType
+    {
+        None,
+        JoinFriendHome,
+        InstantInvite,
+        MultipleInvite
+    }
+}

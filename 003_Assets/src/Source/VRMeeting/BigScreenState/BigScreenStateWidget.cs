@@ -1,0 +1,10 @@
+namespace VRMeeting.BigScreenState
+{
+    public enum BigScreenStateEnum
+    {
+        IMSharing,
+        OtherSharing,
+        NoSharing,
+        Size
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting
+{
+    public enum VRMeetingAudioParameterSet
+    {
+        Set1 = 0,
+    }
+}

@@ -1,0 +1,8 @@
+namespace VRMeeting
+{
+    public enum VRMeetingPrefabPlatformSet
+    {
+        PC = 0,
+        Mobile,
+    }
+}

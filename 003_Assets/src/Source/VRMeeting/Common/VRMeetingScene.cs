@@ -1,0 +1,13 @@
+namespace VRMeeting
+{
+    public enum VRMeetingScene
+    {
+        InitializationScene = 0,
+        UserLoginScene,
+        LogoScene,
+        LobbyScene,
+        RoomBaseScene,
+        RoomScene,
+        AltatroPortalScene
+    }
+}

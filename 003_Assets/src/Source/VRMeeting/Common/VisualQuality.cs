@@ -1,0 +1,10 @@
+namespace VRMeeting
+{
+    public enum VisualQuality
+    {
+        Low = 0,
+        Mid,
+        High,
+        Size
+    }
+}

@@ -1,0 +1,8 @@
+namespace VRMeeting
+{
+    public enum eAltatroWebPage
+    {
+        createAvatar,
+        myAvatar,
+    }
+}

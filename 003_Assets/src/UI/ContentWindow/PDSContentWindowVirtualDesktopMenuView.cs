@@ -1,0 +1,6 @@
+namespace VRMeeting.PDS.UI.ContentWindow
+{
+    public class PDSContentWindowVirtualDesktopMenuView : PDSContentWindowBaseMenuView
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.PlacedObjects
+{
+    public class DestroyPlacedObjectsListPanelEvent
+    {
+        public DestroyPlacedObjectsListPanelEvent() { }
+    }
+}

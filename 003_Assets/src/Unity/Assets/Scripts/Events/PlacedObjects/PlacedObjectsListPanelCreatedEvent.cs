@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace VRMeeting.Events.PlacedObjects
+{
+    public class PlacedObjectsListPanelCreatedEvent 
+    {
+        public readonly GameObject panelObject;
+
+        public PlacedObjectsListPanelCreatedEvent(GameObject panelObject)
+        {
+            this.panelObject = panelObject;
+        }
+    }
+
+}

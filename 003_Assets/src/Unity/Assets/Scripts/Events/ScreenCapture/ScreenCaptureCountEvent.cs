@@ -1,0 +1,13 @@
+namespace VRMeeting.Events.ScreenCapture
+{
+    public class ScreenCaptureCountEvent
+    {
+        public readonly int currentNumber;
+
+        public ScreenCaptureCountEvent(int currentNumber)
+        {
+            this.currentNumber = currentNumber;
+        }
+
+    }
+}

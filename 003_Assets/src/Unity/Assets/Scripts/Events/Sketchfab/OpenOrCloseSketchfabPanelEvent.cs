@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.Sketchfab
+{
+    public class OpenOrCloseSketchfabPanelEvent
+    {
+        public OpenOrCloseSketchfabPanelEvent()
+        {
+        }
+
+    }
+}

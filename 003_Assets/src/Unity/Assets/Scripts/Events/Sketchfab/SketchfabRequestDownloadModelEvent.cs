@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.Sketchfab
+{
+    public class SketchfabRequestDownloadModelEvent
+    {
+        public readonly SketchfabModel model;
+
+        public SketchfabRequestDownloadModelEvent(SketchfabModel model) 
+        {
+            this.model = model;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.Sketchfab
+{
+    public class SketchfabRequestMoreModelListEvent
+    {
+        public SketchfabRequestMoreModelListEvent() { }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.TableEvents
+{
+    public class RequestShareTableSucceedEvent
+    {
+        public RequestShareTableSucceedEvent()
+        {
+        }
+    }
+
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.TelemetryEvents
+{
+    public class TelemetryStopSharingTableEvent
+    {
+        public TelemetryStopSharingTableEvent() { }
+    }
+}

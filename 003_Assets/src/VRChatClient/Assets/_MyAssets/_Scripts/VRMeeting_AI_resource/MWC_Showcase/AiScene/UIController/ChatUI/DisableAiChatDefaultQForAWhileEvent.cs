@@ -1,0 +1,12 @@
+using CommonComponent;
+
+namespace VRMeeting.MWC.ChatUI
+{
+    public class DisableAiChatDefaultQForAWhileEvent
+    {
+        public DisableAiChatDefaultQForAWhileEvent()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace VRMeeting.Npc.Event {
+  public class RequestNpcSpawnPosEvent {
+    public RequestNpcSpawnPosEvent() {
+    }
+  }
+}

@@ -1,0 +1,105 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using CommonComponent;
+using VRMeeting.Events.UI;
+using VRMeeting.Events.Voice;
+using VRMeeting.Users;
+using VRMeeting.Avatar;
+using VRAvatar;
+using VRMeeting.Menu;
+using VRMeeting.Events.AppFlow;
+using VRMeeting.Events.AppEvents;
+using VRMeeting.Events.ModerationEvents;
+
+namespace VRMeeting.States.AppStates {
+  public class VRMeetingAvatarSetupState : IState {
+    AvatarSelectionMenuController avatarSelectionMenuController;
+    bool isInSetupState;
+
+    public override void EnterState() {
+      StartCoroutine(EnterAvatarSetupStateCoroutine());
+    }
+
+    public override void ExitState() {
+      isInSetupState = false;
+      EventBus.StopListeningEvent<ForceToCalibrationStateEvent>(ForceToCalibrationState);
+    }
+
+    public override void UpdateState() {
+    }
+
+    public void DestroySelfAvatar() {
+      VRMeetingAvatarManager.instance.DestroySelfAvatar();
+    }
+
+    public void OpenAvatarSelectionMenu() {
+      GameObject avatarSelectionMenu = Instantiate(VRMeetingPrefabManager.instance.MenuPrefabsCategory.avatarSelectionMenuPrefab, new Vector3 (0, 0, -2.827f), Quaternion.Euler (new Vector3(0, 180, 0)));
+      avatarSelectionMenuController = avatarSelectionMenu.GetComponent<AvatarSelectionMenuController>();
+      avatarSelectionMenuController.AvatarSelectedCallback += OnAvatarSelected;
+      avatarSelectionMenuController.ConfirmClickedCallback += OnAvatarSelectionConfirmed;
+      avatarSelectionMenuController.BackClickedCallback += OnAvatarSelectionBacked;
+      avatarSelectionMenuController.ColorPaletteClickedCallback += OnColorSelected;
+      avatarSelectionMenuController.Open();
+    }
+
+    IEnumerator EnterAvatarSetupStateCoroutine() {
+      EventBus.StartListeningEvent<ForceToCalibrationStateEvent>(ForceToCalibrationState);
+      OpenAvatarSelectionMenu();
+      avatarSelectionMenuController.SelectAvatar(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex);
+      yield return null;
+      isInSetupState = true;
+    }
+
+    void OnColorSelected(Color color) {
+      VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor = color;
+      VRMeetingAvatarManager.instance.SetSelfClothColor(color);
+      Debug.Log("Selected avatar color: " + color);
+    }
+
+    void OnAvatarSelected(int selectedAvatarIndex) {
+      VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex = selectedAvatarIndex;
+      VRMeetingAvatarManager.instance.CreateSelfAvatar(selectedAvatarIndex, Vector3.zero, Quaternion.identity, false, false, false);
+    }
+
+    void OnAvatarSelectionBacked() {
+      DestroySelfAvatar();
+      CloseAvatarSelectionMenu();
+      GotoCalibrationState();
+    }
+
+    void OnAvatarSelectionConfirmed() {
+      CloseAvatarSelectionMenu();
+      GotoWaitLoginState();
+    }
+
+    void CloseAvatarSelectionMenu() {
+      avatarSelectionMenuController.AvatarSelectedCallback -= OnAvatarSelected;
+      avatarSelectionMenuController.ConfirmClickedCallback -= OnAvatarSelectionConfirmed;
+      avatarSelectionMenuController.BackClickedCallback -= OnAvatarSelectionBacked;
+      avatarSelectionMenuController.ColorPaletteClickedCallback -= OnColorSelected;
+      avatarSelectionMenuController.Close();
+      Destroy(avatarSelectionMenuController.gameObject);
+    }
+
+    public void ForceToCalibrationState(ForceToCalibrationStateEvent eventArg) {
+      DestroySelfAvatar();
+      if (avatarSelectionMenuController != null) {
+        CloseAvatarSelectionMenu();
+      }
+      GotoCalibrationState();
+    }
+
+    void GotoWaitLoginState() {
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.WaitForLogin));
+    }
+
+    void GotoCalibrationState() {
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.StandPoseCalibration));
+    }
+
+    bool SafeToRestartVoipMode(bool pauseStatus) {
+      return isInSetupState && NativeAudioManager.instance != null && !pauseStatus && !NativeAudioManager.instance.IsVoipMode();
+    }
+  }
+}

@@ -1,0 +1,6 @@
+public class SaveBigScreenDataRequestCompleteEvent{}
+public class SaveBigScreenDataRequestErrorEvent{}
+public class SaveBigScreenDataRequestEvent{}
+public class SaveExtraBigScreenDataRequestCompleteEvent{}
+public class SaveExtraBigScreenDataRequestErrorEvent{}
+public class SaveExtraBigScreenDataRequestEvent{}

@@ -1,0 +1,14 @@
+namespace VRMeeting
+{
+    using FriendGraph;
+
+    public class FriendRequestAcceptEvent
+    {
+        public IUserRelationship theUser;
+
+        public FriendRequestAcceptEvent(IUserRelationship user)
+        {
+            theUser = user;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting
+{
+    public class MeetingRoomFullEvent
+    {
+        public MeetingRoomFullEvent()
+        {
+        }
+    }
+}

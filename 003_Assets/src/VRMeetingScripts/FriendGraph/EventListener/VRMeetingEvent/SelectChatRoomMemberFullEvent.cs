@@ -1,0 +1,12 @@
+namespace VRMeeting
+{
+    public class SelectChatRoomMemberFullEvent
+    {
+        public string theMessage;
+
+        public SelectChatRoomMemberFullEvent(string message)
+        {
+            theMessage = message;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace VRMeeting.PrivateTalk
+{
+    public enum PrivateTalkStatus
+    {
+        Disabled,
+        WaitingForResponse,
+        ReceivedInvite,
+        RejectedPrivateTalk,
+        StartPrivateTalk,
+        HoldPrivateTalk,
+        ChannelDisconnected,
+        BeingHeldPrivateTalk
+    }
+}

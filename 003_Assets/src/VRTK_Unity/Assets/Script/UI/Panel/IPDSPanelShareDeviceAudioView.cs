@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace VRMeeting.NORVATEC.UI.Panel
+{
+    public abstract class IPDSPanelShareDeviceAudioView : MonoBehaviour
+    {
+        public abstract void SetToggleOn(bool isOn);
+        public abstract void SetActive(bool isActive);
+        public abstract void SetText(string txt);
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.NoneVR
+{
+    public enum ViewerCommonLoginWebViewCanvasMode
+    {
+        None = 0,
+        LoginAccount,
+        AvatarCreate,
+        Privacy,
+        LegalAgreement,
+        CreateAccount
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.NoneVR
+{
+    public enum OptionsMenuButtons
+    {
+        Close,
+        AvatarSelect,
+        Settings,
+        Quit,
+
+        SendLog
+    }
+}

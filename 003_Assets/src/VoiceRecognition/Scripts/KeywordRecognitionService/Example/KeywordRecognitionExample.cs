@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VRPrototype.VoiceRecognition.KeywordRecognitionService.Example
+{
+    public class KeywordRecognitionExample : MonoBehaviour
+    {
+
+    }
+}

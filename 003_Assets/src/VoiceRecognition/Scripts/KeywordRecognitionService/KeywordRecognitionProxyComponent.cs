@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+namespace VRPrototype.VoiceRecognition.KeywordRecognitionService
+{
+    public abstract class KeywordRecognitionProxyComponent : MonoBehaviour
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.Windows.Speech;
+
+namespace VRPrototype.VoiceRecognition.KeywordRecognitionService
+{
+    public class UnityWindowsStreamingKeywordRecognitionProxy : KeywordRecognitionProxyComponent
+    {
+
+    }
+}

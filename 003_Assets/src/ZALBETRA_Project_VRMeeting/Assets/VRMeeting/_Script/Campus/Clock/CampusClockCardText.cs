@@ -1,0 +1,8 @@
+using UnityEngine;
+using TMPro;
+
+public class CampusClockCardText : MonoBehaviour
+{
+    public TextMeshPro time;
+    public TextMeshPro countryName;
+}

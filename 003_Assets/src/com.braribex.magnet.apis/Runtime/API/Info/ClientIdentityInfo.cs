@@ -1,0 +1,8 @@
+namespace Braribex.Magnet.Apis
+{
+    public class ClientIdentityInfo
+    {
+        public string ClientId { get; set; }
+        public string ClientSecret { get; set; }
+    }
+}

@@ -1,0 +1,360 @@
+using System.Collections.Generic;
+using UnityEngine;
+using VRMeeting.Altatro.Tutorial;
+using VRMeeting;
+using SmartLocalization;
+using CommonComponent;
+using VRMeeting.Tutorial.Event;
+using VRMeeting.Events.PDS;
+using TMPro;
+using UnityEngine.Video;
+using System.Collections;
+using VRMeeting.Events.UI;
+namespace VerseHomeUI
+{
+    public class TutorialViverseHomePanelController : ViverseHomeDialog
+    {
+        [SerializeField]
+        private string titleKeyHandTracking;
+        [SerializeField]
+        private string contentKeyHandTracking;
+        [SerializeField]
+        private string titleKeyTrackpad;
+        [SerializeField]
+        private string contentKeyTrackpad;
+        [SerializeField]
+        private string titleKeyThumbstick;
+        [SerializeField]
+        private string contentKeyThumbstick;
+        [SerializeField]
+        private string titleKeyMobilephone;
+        [SerializeField]
+        private string contentKeyMobilephone;
+        [SerializeField]
+        private bool showCorrespondingControllerPicture;
+        [SerializeField]
+        private GameObject handTrackingPicObj;
+        [SerializeField]
+        private GameObject viveControllerPicObj;
+        [SerializeField]
+        private GameObject focusControllerPicObj;
+        [SerializeField]
+        private GameObject joystickControllerPicObj;
+        [SerializeField]
+        private GameObject finchControllerPicObj;
+        [SerializeField]
+        private GameObject pacControllerPicObj;
+        [SerializeField]
+        private GameObject oculusQuestControllerPicObj;
+        [SerializeField]
+        private VideoPlayer videoController;
+        [SerializeField]
+        private VideoPlayer videoHandTracking;
+        [SerializeField]
+        private GameObject handAnimatorObject;
+        [SerializeField]
+        private GameObject uiRoot;
+        private bool moveWithPlayer;
+        private bool bLerp;
+        private float offsetY = -0.25f;
+        private float rotation = 10f;
+        private float distance = 1.25f;
+        private Vector3 orginalDirPre = Vector3.zero;
+        private Vector3 orginalDir = Vector3.zero;
+        private float fovAngle = 60f;
+        private float speed = 0.15f;
+        private Vector3 tempLerp = Vector3.zero;
+        private Vector3 tempDir = Vector3.zero;
+        private void OnEnable()
+        {
+            this.ChangeLanguage();
+            if (this.showCorrespondingControllerPicture)
+            {
+                this.SetCorrespondingPictureOrVideo();
+            }
+            CommonComponent.EventBus.StartListeningEvent<VRMeeting.Events.PDS.PDSSettingsChangedEvent>(new CommonComponent.Callback<VRMeeting.Events.PDS.PDSSettingsChangedEvent>(this.OnPDSSettingsChanged));
+            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.MenuFocusEvent>(new VRMeeting.Events.UI.MenuFocusEvent(((UnityEngine.Object)this.gameObject).name));
+            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.OverlayMenuFocusEvent>(new VRMeeting.Events.UI.OverlayMenuFocusEvent(((UnityEngine.Object)this.gameObject).name));
+        }
+        private void OnDisable()
+        {
+            if ((UnityEngine.Object)this.videoController != (UnityEngine.Object)null)
+            {
+                this.videoController.Stop();
+                ((UnityEngine.Component)this.videoController).gameObject.SetActive(false);
+            }
+            if ((UnityEngine.Object)this.videoHandTracking != (UnityEngine.Object)null)
+            {
+                this.videoHandTracking.Stop();
+                ((UnityEngine.Component)this.videoHandTracking).gameObject.SetActive(false);
+            }
+            if ((UnityEngine.Object)this.handAnimatorObject != (UnityEngine.Object)null)
+            {
+                this.handAnimatorObject.SetActive(false);
+            }
+            CommonComponent.EventBus.StopListeningEvent<VRMeeting.Events.PDS.PDSSettingsChangedEvent>(new CommonComponent.Callback<VRMeeting.Events.PDS.PDSSettingsChangedEvent>(this.OnPDSSettingsChanged));
+            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.MenuLeaveFocusEvent>(new VRMeeting.Events.UI.MenuLeaveFocusEvent(((UnityEngine.Object)this.gameObject).name));
+            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.OverlayMenuLeaveFocusEvent>(new VRMeeting.Events.UI.OverlayMenuLeaveFocusEvent(((UnityEngine.Object)this.gameObject).name));
+        }
+        private void Update()
+        {
+            if (!this.moveWithPlayer)
+            {
+                return;
+            }
+            Vector2 vector2_1 = new Vector2(VRSystem.instance.HmdManager.CameraHeadObj.transform.position.x, VRSystem.instance.HmdManager.CameraHeadObj.transform.position.z);
+            Vector2 vector2_2 = new Vector2(((Component)this).transform.position.x, ((Component)this).transform.position.z);
+            Vector2 rhs = vector2_1 - vector2_2;
+            float num = Vector2.Angle(new Vector2(VRSystem.instance.HmdManager.CameraHeadObj.transform.forward.x, VRSystem.instance.HmdManager.CameraHeadObj.transform.forward.z), rhs);
+            if (!this.bLerp && (double)num < 180.0 - (double)this.fovAngle)
+            {
+                this.tempDir = (Vector3)rhs;
+                this.bLerp = true;
+            }
+            if (this.bLerp)
+            {
+                Vector3 targetPos = this.GetTargetPos(false);
+                ((Component)this).transform.position = Vector3.Lerp(((Component)this).transform.position, targetPos, this.speed);
+                ((Component)this).transform.LookAt(VRSystem.instance.HmdManager.CameraHeadObj.transform);
+                ((Component)this).transform.localEulerAngles = new Vector3(0.0f, 180f + ((Component)this).transform.localEulerAngles.y, 0.0f);
+                if ((double)Vector3.Distance(((Component)this).transform.position, targetPos) < 0.00999999977648258)
+                {
+                    ((Component)this).transform.position = this.GetTargetPos(false);
+                    this.bLerp = false;
+                }
+            }
+            if ((double)((Component)this).transform.eulerAngles.x == 0.0 && (double)((Component)this).transform.eulerAngles.z == 0.0)
+                return;
+            ((Component)this).transform.eulerAngles = new Vector3(0.0f, ((Component)this).transform.eulerAngles.y, 0.0f);
+        }
+        private void OnPDSSettingsChanged(VRMeeting.Events.PDS.PDSSettingsChangedEvent theEvent)
+        {
+            if (theEvent.settingItemId != SettingsItemId.Language)
+                return;
+            this.ChangeLanguage();
+            CommonComponent.EventBus.TriggerEvent<TutorialChangeLanguageEvent>(new TutorialChangeLanguageEvent());
+        }
+        public override void ChangeLanguage()
+        {
+            this.SetCorrespondingContent();
+            if (!string.IsNullOrEmpty(this.skipKey))
+            {
+                ((TMP_Text)this.textSkip).text = LanguageManager.Instance.GetTextValue(this.skipKey);
+            }
+            if (string.IsNullOrEmpty(this.nextKey))
+                return;
+            ((TMP_Text)this.textNext).text = LanguageManager.Instance.GetTextValue(this.nextKey);
+        }
+        private void SetTextKeystring(TextMeshProUGUI theText, string sKey)
+        {
+            if (string.IsNullOrEmpty(sKey))
+                return;
+            ((TMP_Text)theText).text = LanguageManager.Instance.GetTextValue(sKey);
+        }
+        private void SetCorrespondingContent()
+        {
+            if (TutorialFundation.IsStartHandTrackingTutorial)
+            {
+                this.SetTextKeystring(this.textTitle, this.titleKeyHandTracking);
+                this.SetTextKeystring(this.textContent, this.contentKeyHandTracking);
+            }
+            else
+            {
+                switch ((VRSystem.instance.RightControllerManager.isDominantHand ? VRSystem.instance.RightControllerManager.GetRenderModelType() : VRSystem.instance.LeftControllerManager.GetRenderModelType()))
+                {
+                    case CommonComponent.VRControllerRenderModelType.Vive:
+                    case CommonComponent.VRControllerRenderModelType.FocusFinch:
+                        this.SetTextKeystring(this.textTitle, this.titleKeyTrackpad);
+                        this.SetTextKeystring(this.textContent, this.contentKeyTrackpad);
+                        break;
+                    case CommonComponent.VRControllerRenderModelType.Horus:
+                    case CommonComponent.VRControllerRenderModelType.Focus:
+                    case CommonComponent.VRControllerRenderModelType.Oculus:
+                    case CommonComponent.VRControllerRenderModelType.OculusQuest:
+                    case CommonComponent.VRControllerRenderModelType.Index:
+                        this.SetTextKeystring(this.textTitle, this.titleKeyThumbstick);
+                        this.SetTextKeystring(this.textContent, this.contentKeyThumbstick);
+                        break;
+                    case CommonComponent.VRControllerRenderModelType.Phone:
+                        this.SetTextKeystring(this.textTitle, this.titleKeyMobilephone);
+                        this.SetTextKeystring(this.textContent, this.contentKeyMobilephone);
+                        break;
+                }
+            }
+        }
+        private void SetCorrespondingPictureOrVideo()
+        {
+            if (TutorialFundation.IsStartHandTrackingTutorial)
+            {
+                UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: hand tracking tutorial");
+                if ((UnityEngine.Object)this.handAnimatorObject != (UnityEngine.Object)null)
+                {
+                    UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: play hand animator");
+                    this.handAnimatorObject.SetActive(true);
+                }
+                if ((UnityEngine.Object)this.videoHandTracking != (UnityEngine.Object)null)
+                {
+                    UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: play hand tracking video");
+                    ((UnityEngine.Component)this.videoHandTracking).gameObject.SetActive(true);
+                    this.videoHandTracking.Play();
+                    return;
+                }
+            }
+            if (VRSystem.instance.CurrentHeadSetDevice == VRHeadSetDevice.Eyra || VRSystem.instance.CurrentHeadSetDevice == VRHeadSetDevice.Sunrise || VRSystem.instance.CurrentHeadSetDevice == VRHeadSetDevice.Sunrise15)
+            {
+                UnityEngine.Debug.Log((object)("[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: " + VRSystem.instance.CurrentHeadSetDevice.ToString()));
+                if ((UnityEngine.Object)this.videoController != (UnityEngine.Object)null)
+                {
+                    UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: Play vodie");
+                    this.DisableAllPictures();
+                    ((UnityEngine.Component)this.videoController).gameObject.SetActive(true);
+                    this.videoController.Play();
+                    return;
+                }
+            }
+            switch ((VRSystem.instance.RightControllerManager.isDominantHand ? VRSystem.instance.RightControllerManager.GetRenderModelType() : VRSystem.instance.LeftControllerManager.GetRenderModelType()))
+            {
+                case CommonComponent.VRControllerRenderModelType.Vive:
+                    this.ShowViveControllerPic();
+                    break;
+                case CommonComponent.VRControllerRenderModelType.Horus:
+                case CommonComponent.VRControllerRenderModelType.Oculus:
+                case CommonComponent.VRControllerRenderModelType.Index:
+                    this.ShowJoystickControllerPic();
+                    break;
+                case CommonComponent.VRControllerRenderModelType.OculusQuest:
+                    this.ShowOculusQuestControllerPic();
+                    break;
+                case CommonComponent.VRControllerRenderModelType.Focus:
+                    this.ShowFocusControllerPic();
+                    break;
+                case CommonComponent.VRControllerRenderModelType.FocusFinch:
+                    this.ShowFinchControllerPic();
+                    break;
+                case CommonComponent.VRControllerRenderModelType.Phone:
+                    this.ShowPacControllerPic();
+                    break;
+                default:
+                    this.ShowViveControllerPic();
+                    break;
+            }
+        }
+        private void DisableAllPictures()
+        {
+            if ((UnityEngine.Object)this.handTrackingPicObj != (UnityEngine.Object)null)
+                this.handTrackingPicObj.SetActive(false);
+            if ((UnityEngine.Object)this.viveControllerPicObj != (UnityEngine.Object)null)
+                this.viveControllerPicObj.SetActive(false);
+            if ((UnityEngine.Object)this.focusControllerPicObj != (UnityEngine.Object)null)
+                this.focusControllerPicObj.SetActive(false);
+            if ((UnityEngine.Object)this.joystickControllerPicObj != (UnityEngine.Object)null)
+                this.joystickControllerPicObj.SetActive(false);
+            if ((UnityEngine.Object)this.finchControllerPicObj != (UnityEngine.Object)null)
+                this.finchControllerPicObj.SetActive(false);
+            if ((UnityEngine.Object)this.pacControllerPicObj != (UnityEngine.Object)null)
+                this.pacControllerPicObj.SetActive(false);
+            if (!((UnityEngine.Object)this.oculusQuestControllerPicObj != (UnityEngine.Object)null))
+                return;
+            this.oculusQuestControllerPicObj.SetActive(false);
+        }
+        private void ShowViveControllerPic()
+        {
+            this.DisableAllPictures();
+            if (!((UnityEngine.Object)this.viveControllerPicObj != (UnityEngine.Object)null))
+                return;
+            this.viveControllerPicObj.SetActive(true);
+            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowViveControllerPic");
+        }
+        private void ShowFocusControllerPic()
+        {
+            this.DisableAllPictures();
+            if (!((UnityEngine.Object)this.focusControllerPicObj != (UnityEngine.Object)null))
+                return;
+            this.focusControllerPicObj.SetActive(true);
+            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowFocusControllerPic");
+        }
+        private void ShowJoystickControllerPic()
+        {
+            this.DisableAllPictures();
+            if (!((UnityEngine.Object)this.joystickControllerPicObj != (UnityEngine.Object)null))
+                return;
+            this.joystickControllerPicObj.SetActive(true);
+            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowJoystickControllerPic");
+        }
+        private void ShowFinchControllerPic()
+        {
+            this.DisableAllPictures();
+            if (!((UnityEngine.Object)this.finchControllerPicObj != (UnityEngine.Object)null))
+                return;
+            this.finchControllerPicObj.SetActive(true);
+            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowFinchControllerPic");
+        }
+        private void ShowPacControllerPic()
+        {
+            this.DisableAllPictures();
+            if (!((UnityEngine.Object)this.pacControllerPicObj != (UnityEngine.Object)null))
+                return;
+            this.pacControllerPicObj.SetActive(true);
+            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowPacControllerPic");
+        }
+        private void ShowOculusQuestControllerPic()
+        {
+            this.DisableAllPictures();
+            if (!((UnityEngine.Object)this.oculusQuestControllerPicObj != (UnityEngine.Object)null))
+                return;
+            this.oculusQuestControllerPicObj.SetActive(true);
+            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowOculusQuestControllerPic");
+        }
+
+        private Vector3 GetTargetPos(bool initPos)
+        {
+            Vector3 forward = VRSystem.instance.HmdManager.CameraHeadObj.transform.forward;
+            forward.y = 0.0f;
+            Vector3 vector3 = Quaternion.AngleAxis(-20f, Vector3.up) * forward;
+            Vector3 position = VRSystem.instance.HmdManager.CameraHeadObj.transform.position + vector3 * this.distance;
+            if (initPos)
+            {
+                position.y = VRSystem.instance.HmdManager.CameraHeadObj.transform.position.y + this.offsetY;
+                TutorialFundation.tutorualPanelHeight = position.y;
+                UnityEngine.Debug.Log((object)("[TutorialViverseHomePanelController]:[GetTargetPos]: initPos: Y: " + position.y.ToString()));
+            }
+            else
+                position.y = TutorialFundation.tutorualPanelHeight;
+            Vector3 position1 = VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
+            position1.y = ((Component)this).transform.position.y;
+            this.orginalDir = ((Component)this).transform.position - position1;
+            return position;
+        }
+        public void MoveInFrontOfPlayerWithRotation(Transform preUI)
+        {
+            if ((UnityEngine.Object)this.uiRoot != (UnityEngine.Object)null)
+                this.uiRoot.SetActive(false);
+            this.StartCoroutine(this.MoveSetting(preUI));
+        }
+        private IEnumerator MoveSetting(Transform preUI)
+        {
+            TutorialViverseHomePanelController sourceHolder = this;
+            while (TutorialFundation.IsPlayerInDressingRoom || TutorialFundation.IsPlayerTeleportingReset)
+                yield return null;
+            yield return (object)new WaitForSeconds(0.25f);
+            if ((UnityEngine.Object)preUI == (UnityEngine.Object)null)
+            {
+                ((Component)sourceHolder).transform.position = sourceHolder.GetTargetPos(true);
+                UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[MoveInFrontOfPlayerWithRotation]: Init UI position");
+            }
+            else
+            {
+                ((Component)sourceHolder).transform.position = preUI.position;
+                ((Component)sourceHolder).transform.rotation = preUI.rotation;
+                UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[MoveInFrontOfPlayerWithRotation]: By Pre UI position");
+            }
+            UnityEngine.Debug.Log((object)("[TutorialViverseHomePanelController]:[MoveInFrontOfPlayerWithRotation]: UI position: " + ((Component)sourceHolder).transform.position.x.ToString() + " " + ((Component)sourceHolder).transform.position.y.ToString() + " " + ((Component)sourceHolder).transform.position.z.ToString()));
+                ((Component)sourceHolder).transform.LookAt(VRSystem.instance.HmdManager.CameraHeadObj.transform);
+            ((Component)sourceHolder).transform.localEulerAngles = new Vector3(0.0f, 180f + ((Component)sourceHolder).transform.localEulerAngles.y, 0.0f);
+            if ((UnityEngine.Object)sourceHolder.uiRoot != (UnityEngine.Object)null)
+                sourceHolder.uiRoot.SetActive(true);
+            sourceHolder.orginalDirPre = sourceHolder.orginalDir;
+            sourceHolder.moveWithPlayer = true;
+        }
+    }
+}

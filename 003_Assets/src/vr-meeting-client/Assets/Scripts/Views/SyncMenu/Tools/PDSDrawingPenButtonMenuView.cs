@@ -1,0 +1,8 @@
+using VRMeeting.Menu;
+
+namespace VRMeeting.SyncMenu.Tool
+{
+    public class PDSDrawingPenButtonMenuView : PDSIToolButtonMenuView
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace VRMeeting.Npc.Event {
+  public class NpcResetToStartEvent {
+    public NpcResetToStartEvent() {
+    }
+  }
+}

@@ -1,0 +1,12 @@
+namespace Tellemex.Data
+{
+    /// <summary>
+    /// The sorting value for GetMyAppList, GetAppUpdateList.
+    /// </summary>
+    public enum AppSortedBy
+    {
+        Title,
+        TitleDescending,
+        UpdateTime
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+using VRAvatar;
+using Object = UnityEngine.Object;
+
+public class VRAvatarManagerWrapper : VRAvatarManager
+{
+    
+}

@@ -1,0 +1,125 @@
+using Newtonsoft.Json;
+
+namespace VRAvatar.AvatarCreator
+{
+    /// <summary>
+    /// Define where the avatar assets come from
+    /// </summary>
+    public enum AssetSource
+    {
+        Local = 0,
+        AssetBundle = 1,
+        Nft = 2,
+    }
+
+    /// <summary>
+    /// Define the texture type of a body part
+    /// </summary>
+    public enum AvatarBodyPartTextureType
+    {
+        AlbedoMap = 0,
+        SkinMask = 1,
+        ColorMask = 2,
+        PatternAlbedoMap = 3,
+    }
+
+    /// <summary>
+    /// Define how the avatar is controlled
+    /// </summary>
+    public enum AvatarControlType
+    {
+        VrControl = 0,
+        NoVrControl = 1,
+        NpcControl = 2,
+    }
+
+    /// <summary>
+    /// Define avatar gender
+    /// </summary>
+    public enum AvatarGender
+    {
+        Female = 0,
+        Male = 1,
+        NotDefined = 2,
+    }
+
+    /// <summary>
+    /// Define which lods are generated
+    /// </summary>
+    public enum AvatarGenerateLod
+    {
+        None = 0,
+        Lod1 = 2,
+        Lod2 = 4,
+        Lod3 = 8,
+        Lod1_2 = 6,
+        Lod1_3 = 10,
+        Lod2_3 = 12,
+        Lod1_2_3 = 14,
+    }
+
+    /// <summary>
+    /// Define avatar lod
+    /// </summary>
+    public enum AvatarLod
+    {
+        None = 0,
+        Lod1 = 2,
+        Lod2 = 4,
+        Lod3 = 8,
+    }
+
+    /// <summary>
+    /// Define avatar parts type
+    /// </summary>
+    public enum AvatarPartsType
+    {
+        Head = 0,
+        Hand = 10,
+        UpperBody = 20,
+        LowerBody = 30,
+        Feet = 40,
+        Other = 50,
+        Glasses = 51,
+        Hair = 52,
+    }
+
+    /// <summary>
+    /// Define avatar type
+    /// </summary>
+    [JsonConverter(typeof(VRAvatar.AvatarData.AvatarStringEnumConverter), AvatarType.Unknown)]
+    public enum AvatarType
+    {
+        Unknown = -1,
+        Stylized = 0,
+        Realistic = 1,
+        HandMadeAvatarHead = 2,
+        HandMadeAvatarFullBody = 3,
+        Vrm = 4,
+        NftVrm = 5,
+        HalfBody = 6,
+        CartoonFullBodyVrm = 7,
+        Realistic2Vrm = 8,
+        Cartoon2Vrm = 9,
+    }
+
+    internal static class Constants
+    {
+        public static class Avatar
+        {
+            public static class Realistic
+            {
+                public const string GENERATED_HAIR_STYLE = "hairstyles_id_avatarsdk_generated";
+            }
+        }
+    }
+
+    /// <summary>
+    /// Define rendering quality
+    /// </summary>
+    public enum RenderingQuality
+    {
+        Standard = 0,
+        LowQuality = 1,
+    }
+}

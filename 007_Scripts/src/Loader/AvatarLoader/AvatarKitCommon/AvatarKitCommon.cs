@@ -1,0 +1,217 @@
+using System;
+using UnityEngine;
+using VRAvatar.AvatarData;
+using VRAvatar.AvatarCreator;
+using VRAvatar.MachineLearning;
+using Newtonsoft.Json;
+
+namespace VRAvatar
+{
+    public delegate UnityEngine.Vector3[] GetFaceMeshVerticesDataCallback();
+    public delegate void GetLipTrackingDataCallback<T>(ref T arg);
+    public delegate bool CheckLipTrackingAvailableCallback();
+    public delegate void GetEyeTrackingDataCallback<T, U>(ref T arg1, ref U arg2);
+    public delegate bool CheckEyeTrackingAvailableCallback();
+    public delegate void GetARkitFacialTrackingDataCallback<T>(ref T arg);
+
+    /// <summary>
+    /// Define Pose mode
+    /// </summary>
+    public enum AvatarPoseMode
+    {
+        AutoDetect,
+        Stand,
+        Sit
+    }
+
+    /// <summary>
+    /// Pose State define which animation will be played.
+    /// </summary>
+    public enum AvatarPoseState
+    {
+        FreeState,
+        StandIdleState,
+        LeftHandFreezeState,
+        SitState,
+        SitIdleState,
+        StandHandIKState,
+        SitHandIKState,
+        Size,
+    }
+
+    /// <summary>
+    /// Pose Type define which animation will be played.
+    /// </summary>
+    public enum PoseType
+    {
+        StandDefault = 0,
+        StandIdle = 1,
+        SitDefault = 2,
+        SitIdle = 3,
+    }
+
+    /// <summary>
+    /// Define talking pose
+    /// </summary>
+    public enum TalkingPose
+    {
+        None = 0,
+        TalkingS = 1,
+        TalkingM = 2,
+        TalkingLeftHand = 3,
+        TalkingRightHand = 4,
+        TalkingL = 5,
+    }
+
+    /// <summary>
+    /// Hand Mode define the method for computing the channel weights of the hand.
+    /// </summary>
+    public enum HandMode
+    {
+        Both,
+        Right,
+        Left
+    }
+
+    /// <summary>
+    /// GestureType define which animation will be played.
+    /// </summary>
+    public enum GestureType
+    {
+        Default,
+        Open,
+        Point,
+        Okay, // ok
+        ThumbsUp, // thumbs up
+        Handshake, // handshake
+        HoldPhone, // Hold Phone
+    }
+
+    /// <summary>
+    /// Define Lip Sync type
+    /// </summary>
+    public enum LipSyncType
+    {
+        SalsaLipSync,
+        SalsaLipSyncV2,
+        SRanipal,
+        SalsaLipSyncForVRM,
+        SRanipalForVRM,
+        FacialTrackingMediaPipe,
+        None
+    }
+
+    /// <summary>
+    /// Define Eye tracking type
+    /// </summary>
+    public enum EyeTrackingType
+    {
+        LookAtIK,
+        SRanipal,
+        LookAtIKForVRM,
+        SRanipalForVRM,
+        FacialTrackingMediaPipe,
+        None
+    }
+
+    /// <summary>
+    /// Define facial expression type
+    /// </summary>
+    public enum FacialExpressionType
+    {
+        BlendShape = 0,
+        VRM = 1,
+        None = 2,
+    }
+
+    /// <summary>
+    /// Define locomotion type
+    /// </summary>
+    public enum LocomotionType
+    {
+        VRAvatarIK,
+        AnimationBlend,
+        HardwareTrackerIK,
+        None
+    }
+
+    /// <summary>
+    /// Define IK type
+    /// </summary>
+    public enum IKType
+    {
+        VRIK,
+        VRMachineLearningIK,
+        VRAvatarIK,
+        HardwareTrackerIK,
+        None
+    }
+
+    /// <summary>
+    /// Define the tracked body part
+    /// </summary>
+    public enum TrackedBodyPart
+    {
+        LeftArm = 0,
+        RightArm = 1,
+        LeftElbow = 2,
+        RightElbow = 3,
+        LeftFoot = 4,
+        RightFoot = 5,
+        LeftKnee = 6,
+        RightKnee = 7,
+        Pelvis = 8,
+    }
+
+    /// <summary>
+    /// Define calibration type for skeleton
+    /// </summary>
+    public enum CalibrationType
+    {
+        AvatarSkeletonAdjustment = 0,
+        UniformScale,
+        None
+    }
+
+    /// <summary>
+    /// Define skeleton type for skeleton calibration
+    /// </summary>
+    public enum SkeletonType
+    {
+        Male,
+        Female,
+        Vrm
+    }
+
+    /// <summary>
+    /// Structure used for anchor values
+    /// </summary>
+    public struct AnchorValues
+    {
+        public Vector3 rightControllerPositionOffset;
+        public Quaternion rightControllerRotationOffset;
+        public Vector3 rightControllerPositionBase;
+        public Quaternion rightControllerRotationBase;
+    }
+
+    /// <summary>
+    /// Structure used for controller pose
+    /// </summary>
+    public struct ControllerPose
+    {
+        public bool isTouchPadTouched;
+        public float triggerValue;
+        public bool isGripPressed;
+    }
+
+    /// <summary>
+    /// Structure used for hand to anchor values
+    /// </summary>
+    public struct HandToAnchorValues
+    {
+        public Vector3 leftHandToAnchorPosition;
+        public Quaternion leftHandToAnchorRotation;
+        public Vector3 rightHandToAnchorPosition;
+        public Quaternion rightHandToAnchorRotation;
+    }
+}

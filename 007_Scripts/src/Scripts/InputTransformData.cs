@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VRAvatar
+{
+	public class InputTransformData : MonoBehaviour
+	{
+		public long? Timestamp;
+	}
+}

@@ -1,0 +1,10 @@
+namespace VRAvatar.SimpleJSON
+{
+	public static class JSON  
+	{
+		public static JSONNode Parse(string aJSON)
+		{
+			return JSONNode.Parse(aJSON);
+		}
+	}
+}
