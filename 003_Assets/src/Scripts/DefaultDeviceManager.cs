@@ -1,5 +1,5 @@
 using System;
-using Braribex.Magnet.Apis.Console.LocalControl;
+using static Braribex.Magnet.Apis.Console.LocalControl;
 using Braribex.Magnet.Apis.Log;
 using Convert = Braribex.Magnet.Apis.Util.Convert;
 

@@ -3,7 +3,7 @@ using System.Globalization;
 using Braribex.Magnet.Apis.Interop;
 using Braribex.Magnet.Apis.Log;
 using Braribex.Magnet.Apis.Util;
-using Braribex.Magnet.Apis.Console.LocalControl;
+using static Braribex.Magnet.Apis.Console.LocalControl;
 using Convert = Braribex.Magnet.Apis.Util.Convert;
 
 namespace Braribex.Magnet.Apis
@@ -82,7 +82,7 @@ namespace Braribex.Magnet.Apis
 			{
 				return new GetPlatformVersionResult
 				{
-					Status = Convert.ToTypeByName<ClientGenericStatus, EnvironmentManager.GenericStatus>(status),
+					Status = Convert.ToTypeByName<ClientGenericStatus, GenericStatus>(status),
 				};
 			}
 

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Braribex.Magnet.Apis.Log;
-using Braribex.Magnet.Apis.Console.LocalControl;
+using static Braribex.Magnet.Apis.Console.LocalControl;
 
 namespace Braribex.Magnet.Apis
 {

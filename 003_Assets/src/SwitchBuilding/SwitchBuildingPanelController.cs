@@ -18,6 +18,7 @@ using VRMeeting.UsersProfile.UI;
 using VRMeeting.Altatro.VFB;
 using VRMeeting.Altatro.VFB.Events;
 using VRMeeting.Altatro.VFB.OMC;
+using VRMeeting.HostControl.UI;
 
 namespace VRMeeting.UsersProfile
 {
@@ -234,7 +235,7 @@ namespace VRMeeting.UsersProfile
                     VRMeetingRoomToRoomManager.Instance.IsRoomToRoom = false;
                     EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                     EventBus.TriggerEvent(new MenuItemSelectEvent());
-                    EventBus.TriggerEvent(new AppEvents.StateToChangeEvent(AppEvents.StateToChangeEvent.ToChangeState.PS_PERSONAL_OFFICE));
+                    EventBus.TriggerEvent(new AppEvents.StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                     return;
                 }
                 

@@ -22,7 +22,7 @@ using VRMeeting.Events.UI;
 using VRMeeting.Events.ViewerMode;
 using VRMeeting.Events.Viverse;
 using VRMeeting.Events.Video360;
-using VRMeeting.LaserPen;
+using static VRMeeting.LaserPen;
 using VRMeeting.ModelPlacing;
 using VRMeeting.ScreenCapture;
 using VRMeeting.Altatro.Events;

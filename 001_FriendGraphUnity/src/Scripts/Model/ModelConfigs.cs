@@ -14,7 +14,13 @@ namespace FriendGraph.Model
 
 			Stage,
 
-			Production
+			Production,
+
+			/// <summary>Host names set by the app (Utility.SetHost).</summary>
+			CUSTOM,
+
+			DEV = Development,
+			PROD = Production
 		}
 
 		/// <summary>Require to differential-commnunity REST CAll</summary>

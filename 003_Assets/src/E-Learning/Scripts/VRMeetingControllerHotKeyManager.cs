@@ -1380,7 +1380,7 @@ namespace VRMeeting
             }
         }
 
-        public void RegisterHandGestureCommand(Command command, HandTracking.GestureType gestureType, Command.TriggerHand registeredHand = Command.TriggerHand.Either)
+        public void RegisterHandGestureCommand(Command command, CommonComponent.HandTracking.GestureType gestureType, Command.TriggerHand registeredHand = Command.TriggerHand.Either)
         {
             Debug.Log("[VRMeetingControllerHotKeyManager::RegisterHandGestureCommand] " + command.GetType());
 
@@ -1397,7 +1397,7 @@ namespace VRMeeting
             }
         }
 
-        public void UnregisterHandGestureCommand(Command command, HandTracking.GestureType gestureType, Command.TriggerHand unregisteredHand = Command.TriggerHand.Either)
+        public void UnregisterHandGestureCommand(Command command, CommonComponent.HandTracking.GestureType gestureType, Command.TriggerHand unregisteredHand = Command.TriggerHand.Either)
         {
             Debug.Log("[VRMeetingControllerHotKeyManager::UnregisterHandGestureCommand] " + command.GetType());
 

@@ -794,7 +794,7 @@ namespace VRMeeting.States.AppStates {
 			VRMeetingVersionControlManager.instance.GetViverseVersion();
 
             EventBus.TriggerEvent(new UserLoadPersonalDataCompleteEvent());
-			EventBus.TriggerEvent(new StateToChangeEvent(AppStateType.AppStateType_CheckAndWaitTellemex));
+			EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.CheckAndWaitTellemexState));
 		}
 	}
 }

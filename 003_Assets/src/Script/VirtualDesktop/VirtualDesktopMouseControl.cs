@@ -9,7 +9,7 @@ using VRMeeting.PDS.UI.ContentWindow;
 using VRMeeting.PDS.UI.Common;
 using ColliderExtension;
 using VRMeeting.Util.Math;
-using CommonComponent.LaserPointer;
+using static CommonComponent.LaserPointer;
 
 public class VirtualDesktopMouseControl : MonoBehaviour
 {

@@ -775,7 +775,7 @@ namespace VRMeeting
                 UnityEngine.Debug.Log($"[{TAG}::OnCheckVFBUserName]: Has user name, go to next state");
                 VRMeetingUserLoginManager.instance.CloseLoginMenu();
                 EventBus.TriggerEvent(new StateToChangeEvent(
-                    (int)VRMeetingLoader.eStateType.ST_ROOT_WORLD_VIEWER_ALREADY_FINISH_LOG_IN));
+                    (int)VRMeetingStateEnum.LoadPersonalResourceState));
             }
             else
             {

@@ -1812,15 +1812,15 @@ namespace VRMeeting
             VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
             EventBus.TriggerEvent(new VRMeeting.Events.TelemetryEvents.LeaveRoomCauseEvent(VRMeeting.Events.TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.SignOut));
             EventBus.TriggerEvent(new VRMeeting.Events.UI.MenuItemSelectEvent());
-            if (VRMeetingStateManager.instance.GetCurStateId() == (int)VRMeetingStateManager.State.RoomConnectedState)
+            if (VRMeetingStateManager.instance.GetCurStateId() == (int)VRMeetingStateEnum.OnlineRoomState)
             {
                 Debug.Log("[VRMeetingUserLoginManager:GoToReturnTellemexLoginState]: Go RoomDisconnectionState");
-                EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateManager.State.RoomDisconnectionState));
+                EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.RoomDisconnectionState));
             }
             else
             {
                 Debug.Log("[VRMeetingUserLoginManager:GoToReturnTellemexLoginState]: Go DetermineNextRoomState");
-                EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateManager.State.DetermineNextRoomState));
+                EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.DetermineNextRoomState));
             }
             VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo = null;
             CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ClearMeetingsData();
@@ -2168,7 +2168,7 @@ namespace VRMeeting
                     Debug.Log("[VRMeetingUserLoginManager]:: CheckUserDisplayNameIdCoroutine : time out");
                     tempRequestDisplayNameTime = 0;
                     CloseLoginMenu();
-                    EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateManager.State.NewLobbyAvatarSelectionState));
+                    EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyAvatarSelectionState));
                     EventBus.TriggerEvent(new VRMeeting.VerseHome.LoadingProgress.StartLoadingProgressEvent());
                     yield break;
                 }
@@ -2183,7 +2183,7 @@ namespace VRMeeting
             {
                 Debug.Log("[VRMeetingUserLoginManager]:: CheckUserDisplayNameIdCoroutine : NewLobbyAvatarSelectionState");
                 CloseLoginMenu();
-                EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateManager.State.NewLobbyAvatarSelectionState));
+                EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyAvatarSelectionState));
                 EventBus.TriggerEvent(new VRMeeting.VerseHome.LoadingProgress.StartLoadingProgressEvent());
             }
         }

@@ -415,7 +415,7 @@ namespace VRMeeting
                                 //Log telemetry event for the room leave
                                 EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                                 EventBus.TriggerEvent(new MenuItemSelectEvent());
-                                EventBus.TriggerEvent(new StateToChangeEvent(AppState.APP_4_VFB_VIVERSE_PERSONAL_OFFICE));
+                                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                             }
                             else
                             {
@@ -450,7 +450,7 @@ namespace VRMeeting
                                         //Log telemetry event for the room leave
                                         EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                                         EventBus.TriggerEvent(new MenuItemSelectEvent());
-                                        EventBus.TriggerEvent(new StateToChangeEvent(AppState.APP_4_VFB_VIVERSE_PERSONAL_OFFICE));
+                                        EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                                     });
                             }
                         }
@@ -480,7 +480,7 @@ namespace VRMeeting
                                 //Log telemetry event for the room leave
                                 EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                                 EventBus.TriggerEvent(new MenuItemSelectEvent());
-                                EventBus.TriggerEvent(new StateToChangeEvent(AppState.APP_4_VFB_VIVERSE_PERSONAL_OFFICE));
+                                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                             }
                             else
                             {
@@ -507,7 +507,7 @@ namespace VRMeeting
                                     //Log telemetry event for the room leave
                                     EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                                     EventBus.TriggerEvent(new MenuItemSelectEvent());
-                                    EventBus.TriggerEvent(new StateToChangeEvent(AppState.APP_4_VFB_VIVERSE_PERSONAL_OFFICE));
+                                    EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                                 }
                             }
                         },
@@ -520,7 +520,7 @@ namespace VRMeeting
                             //Log telemetry event for the room leave
                             EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                             EventBus.TriggerEvent(new MenuItemSelectEvent());
-                            EventBus.TriggerEvent(new StateToChangeEvent(AppState.APP_4_VFB_VIVERSE_PERSONAL_OFFICE));
+                            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                         });
                     }
                 }
@@ -543,7 +543,7 @@ namespace VRMeeting
                     //Log telemetry event for the room leave
                     EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                     EventBus.TriggerEvent(new MenuItemSelectEvent());
-                    EventBus.TriggerEvent(new StateToChangeEvent(AppState.APP_4_VFB_VIVERSE_PERSONAL_OFFICE));
+                    EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                 }
                 isLeaving = true;
             }
@@ -613,7 +613,7 @@ namespace VRMeeting
 
                 //Log telemetry event for the room leave
                 EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
-                EventBus.TriggerEvent(new StateToChangeEvent(AppState.APP_4_VFB_VIVERSE_PERSONAL_OFFICE));
+                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                 isLeaving = true;
             }
             catch (SystemException e)

@@ -413,7 +413,7 @@ namespace VRMeeting.States.AppStates
 
         private void GotoEnterAvatarCodeState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarCodeEnterState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitForEnterAvatarCodeState));
         }
 
         private void GotoAvatarHeadSelectionState()

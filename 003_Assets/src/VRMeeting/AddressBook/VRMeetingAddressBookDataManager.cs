@@ -6,7 +6,7 @@ namespace VRMeeting.AddressBook
     using UnityEngine;
     using FriendGraph;
     using FriendGraph.Model;
-    using FriendGraph.Model.Configs;
+    using static FriendGraph.Model.Configs;
     using VRPrototype.VoiceRecognition.Utilities;
     using VRMeeting.Events;
     using VRMeeting.Events.FriendGraph;

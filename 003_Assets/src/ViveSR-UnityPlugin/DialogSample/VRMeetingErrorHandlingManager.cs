@@ -1030,7 +1030,7 @@ namespace VRMeeting
                     VRMeetingUserLoginManager.instance.SignOutFromSelfPersonalOffice = true;
                     ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                     VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
-                    EventBus.TriggerEvent(new StateToChangeEvent((int)AppStateEnum.JoinPersonalOfficeState));
+                    EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.RoomDisconnectionState));
                 }
                 else
                 {
@@ -1286,7 +1286,7 @@ namespace VRMeeting
         private void GotoRoomDisconnectionState()
         {
             VRMeetingAppFlowSupportingData.IsErrorBackToLobby = true;
-            EventBus.TriggerEvent(new StateToChangeEvent((int)AppStateEnum.RoomDisconnectionState));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.RoomDisconnectionState));
         }
 
         /// <summary>
@@ -1313,7 +1313,7 @@ namespace VRMeeting
             ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
             VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
             VRMeetingAppFlowSupportingData.IsBackToOfflineHome = true;
-            EventBus.TriggerEvent(new StateToChangeEvent((int)AppStateEnum.JoinPersonalOfficeState));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.RoomDisconnectionState));
 
             // Goto self Personal Office.
             VRMeetingMultiplayerManager.instance.DisconnectToServer(true);
@@ -1329,7 +1329,7 @@ namespace VRMeeting
             VRMeetingUserLoginManager.instance.SignOutFromSelfPersonalOffice = false;
             ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
             VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
-            EventBus.TriggerEvent(new StateToChangeEvent((int)AppStateEnum.JoinPersonalOfficeState));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.RoomDisconnectionState));
 
             Debug.Log("[VRMeetingErrorHandlingManager][GoSelfPersonalOffice][Leave]");
         }

@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using VRAvatar.AvatarCreator;
 using System.Threading.Tasks;
 using VRAvatar.Networking;
+using VRMeeting.Data;
 
 namespace VRAvatar.AvatarData
 {

@@ -17,6 +17,18 @@ namespace FriendGraph
         protected ILogger _logger = Debug.unityLogger;
         protected string _tag => GetType().UnderlyingSystemType.Name;
 
+        /// <summary>Base url of the community service, from the manager's host setting.</summary>
+        public string HostNameCommunity => Constants.HTTPS_PROTOCAL + Utility.GetHost(Configs.BE_ServiceType.Community, CurrentCommunityHostType());
+
+        /// <summary>Base url of the community business service, from the manager's host setting.</summary>
+        public string HostNameCommunityBusiness => Constants.HTTPS_PROTOCAL + Utility.GetHost(Configs.BE_ServiceType.CommunityBusiness, CurrentCommunityHostType());
+
+        private static Configs.BE_HostType CurrentCommunityHostType()
+        {
+            FriendGraphManager manager = Singleton<FriendGraphManager>.Instance;
+            return manager != null && manager.Configs != null ? manager.Configs.CommunityHost : Configs.BE_HostType.CUSTOM;
+        }
+
         async protected UniTask<IGroupChatMemberResponse> RemoveFriendGroupMembersImp(IUserCertification session, string groupID, string[] memberIris,
             string apiUrl)
         {
@@ -172,20 +184,25 @@ namespace FriendGraph
             return result;
         }
 
-        protected async UniTask<string> DeleteJsonRequest(IUserCertification? session, string apiUrl, string jsonPost, bool jsonRes = false)
+        protected async UniTask<string> DeleteJsonRequest(IUserCertification? session, string apiUrl, string jsonPost, bool response = false)
         {
             var result = await DoJsonRequest(UnityWebRequest.kHttpVerbDELETE, session,
                 apiUrl: apiUrl,
                 jsonPost: jsonPost,
-                jsonRes: jsonRes);
+                jsonRes: response);
             return result;
         }
-        protected async UniTask<string> PatchJsonRequest(IUserCertification? session, string apiUrl, string jsonPost, bool jsonRes = false)
+
+        protected async UniTask<string> DeleteJsonRequest(IUserCertification? session, string apiUrl)
+        {
+            return await DoJsonRequest(UnityWebRequest.kHttpVerbDELETE, session, apiUrl, string.Empty);
+        }
+        protected async UniTask<string> PatchJsonRequest(IUserCertification? session, string apiUrl, string jsonPost, bool response = false)
         {
             var result = await DoJsonRequest("PATCH", session,
                 apiUrl,
                 jsonPost,
-                jsonRes);
+                response);
 
             return result;
         }

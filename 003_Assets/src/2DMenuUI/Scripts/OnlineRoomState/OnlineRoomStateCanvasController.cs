@@ -24,7 +24,7 @@ using VRMeeting.PDS.UI.ExternalSpawnObjManager;
 using VRMeeting2DMenu;
 using VRMeeting.PDS.UI;
 using VRMeeting.PDBV;
-using CommonComponent.Hand;
+using static CommonComponent.Hand;
 using VRMeeting.Menu;
 using VRMeeting.Events.PDS.UI;
 using VRMeeting.Events.Spawn;

@@ -13,6 +13,7 @@ using VRMeeting.Events.SyncMenu;
 using VRMeeting.Menu;
 using VRPrototype.VoiceRecognition.Utilities;
 using VRAvatar.Npc;
+using VRAvatar.SimpleJSON;
 
 public class AIChatPanelController : MonoBehaviour
 {

@@ -7,7 +7,7 @@ using Photon.Pun;
 using Photon.Realtime;
 using ExitGames.Client.Photon;
 using ExitGames.Client.Photon.StructWrapping;
-using static GameDataStructure;
+using GameDataStructure = CommonComponent;
 using Newtonsoft.Json;
 
 namespace CommonComponent

@@ -24,6 +24,7 @@ using VRMeeting.Users;
 using VRMeeting.Altatro.VFB.Events;
 using Newtonsoft.Json.Linq;
 using FriendGraph.Model;
+using UserStatus = VRMeeting.Users.UserStatus;
 
 namespace VRMeeting.UserRole
 {
@@ -231,7 +232,7 @@ namespace VRMeeting.UserRole
                             ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                             EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.SuspendTimeOut));
                             VRMeetingMultiplayerManager.instance.LastForceLeaveRoomReason = ForceLeaveRoomReason.SuspendTimeout;
-                            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingSceneName.UniversalLobby));
+                            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                         }
                     }
                 }
@@ -1004,7 +1005,7 @@ namespace VRMeeting.UserRole
                 }
 
                 EventBus.TriggerEvent(new LeaveRoomCauseEvent(leaveRoomCause));
-                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingSceneName.UniversalLobby));
+                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
             }
         }
 
@@ -1173,12 +1174,12 @@ namespace VRMeeting.UserRole
                         ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                         EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.OwnerDisconnect));
                         VRMeetingMultiplayerManager.instance.LastForceLeaveRoomReason = ForceLeaveRoomReason.OwnerDisconnectTimeout;
-                        EventBus.TriggerEvent(new StateToChangeEvent(eStateName.BackToLobby));
+                        EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                     }
                     else
                     {
                         Debug.Log("[UserRoleDevice][UserLeftTimeoutHandler] Guest left timeout.");
-                        if (VRMeetingMultiplayerManager.instance.CurrentRoomUserRole == IMultiplayerManager.eRoomUserRole.Owner)
+                        if (VRMeetingMultiplayerManager.instance.CurrentRoomUserRole == RoomUserRole.Owner)
                         {
                             Debug.Log("[UserRoleDevice][UserLeftTimeoutHandler] Remove user from accepted list.");
                             VRMeetingMultiplayerManager.instance.RemoveAcceptedUser(kvp.Key);
@@ -1290,7 +1291,7 @@ namespace VRMeeting.UserRole
             ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
             EventBus.TriggerEvent(new LeaveRoomCauseEvent(leaveRoomCause));
             VRMeetingMultiplayerManager.instance.LastForceLeaveRoomReason = forceLeaveRoomReason;
-            EventBus.TriggerEvent(new StateToChangeEvent(eStateName.BackToLobby));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
         }
 
         private void OnOwnerSuspendTimeoutDialogConfirmed()
@@ -1298,7 +1299,7 @@ namespace VRMeeting.UserRole
             Debug.Log("[UserRoleDevice][OnOwnerSuspendTimeoutDialogConfirmed] Leave room due to long pause time.");
             EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.SuspendTimeOut));
             VRMeetingMultiplayerManager.instance.LastForceLeaveRoomReason = ForceLeaveRoomReason.SuspendTimeout;
-            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingSceneName.UniversalLobby));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
         }
         
         #region ===================================================================================== Friend graph / personal office - Invitation ==========

@@ -95,7 +95,7 @@ namespace CommonComponent
                 ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
 
                 // Trigger the appropiate state
-                EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingAppFlowManager.PromptType.InitPersonalOffice));
+                EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeeting.VRMeetingStateEnum.RoomDisconnectionState));
                 yield break;
             }
 
@@ -154,7 +154,7 @@ namespace CommonComponent
                 ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
 
                 // Trigger the appropiate state
-                EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingAppFlowManager.PromptType.InitPersonalOffice));
+                EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeeting.VRMeetingStateEnum.RoomDisconnectionState));
                 yield break;
             }
 

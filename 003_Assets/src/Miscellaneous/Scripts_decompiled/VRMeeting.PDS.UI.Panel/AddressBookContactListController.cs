@@ -9,6 +9,7 @@ using VRMeeting.AddressBook;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.Events.PDS;
 using VRMeeting.SyncUiObj;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -12,6 +12,8 @@ using VRMeeting.Events.FriendGraph;
 using VRMeeting.Events.Multiplayer;
 using VRMeeting.NewLobby.Events;
 using VRMeeting.Users;
+using UserRelationship = FriendGraph.Model.UserRelationship;
+using UserStatus = VRMeeting.Users.UserStatus;
 
 namespace VRMeeting.AddressBook
 {

@@ -5,6 +5,7 @@ using CommonComponent;
 using UnityEngine;
 using VRMeeting.AddressBook;
 using FriendshipStatus = FriendGraph.FriendshipStatus;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

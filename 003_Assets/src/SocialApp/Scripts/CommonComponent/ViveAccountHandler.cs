@@ -8,6 +8,7 @@ using Utilities.Tasks;
 using System.Threading.Tasks;
 using VRMeeting;
 using AudioSpectrum_SampleExample;
+using VRAvatar.Networking;
 
 namespace CommonComponent
 {

@@ -5,6 +5,8 @@ namespace VRMeeting
         Low = 0,
         Mid,
         High,
-        Size
+        Size,
+        // Old quality system only; saved settings may still hold it.
+        Auto
     }
 }

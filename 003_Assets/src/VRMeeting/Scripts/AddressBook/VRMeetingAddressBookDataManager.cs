@@ -237,6 +237,9 @@ namespace VRMeeting.AddressBook
 
         public void GetGroupChatAllMembers(IChat chat, Action<IChat, List<IUserRelationship>> onComplete)
         {
+            if (AddressBookUtils.isSupportChatFuncs == false)
+                return;
+
             List<IUserRelationship> tempGroupMembers = new List<IUserRelationship>();
             if (chat == null)
             {
@@ -279,6 +282,7 @@ namespace VRMeeting.AddressBook
 
         public void SearchFriends(string keyword, Action<List<IUserRelationship>> completedCallback)
         {
+            searchFriendList.Clear();
             long currentRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
             CompletedCallback<IUsers> onSearchCompleted = null;
             FailedCallback onSearchFailed = (session, requestTime, errorResponse) =>
@@ -367,6 +371,7 @@ namespace VRMeeting.AddressBook
 
         public void SearchReceivedFriendRequests(string keyword, Action<List<IUserRelationship>> completedCallback)
         {
+            searchReceivedFriendRequestList.Clear();
             long currentRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
             CompletedCallback<IUsers> onSearchCompleted = null;
             FailedCallback onSearchFailed = (session, requestTime, errorResponse) =>

@@ -6,7 +6,7 @@ using CommonComponent;
 using Draw3D;
 using UnityEngine;
 using VRMeeting;
-using VRMeeting.Commands.Command;
+using static VRMeeting.Commands.Command;
 using VRMeeting.Data;
 using VRMeeting.Dialog;
 using VRMeeting.Events.PDS;

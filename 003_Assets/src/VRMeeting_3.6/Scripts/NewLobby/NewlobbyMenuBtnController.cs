@@ -147,7 +147,7 @@ namespace VRMeeting.NewLobby
 
         public void OnReCalibrationBtnClicked()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.ToCalibration_PDSWelcomeUI));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RedoCalibrationState));
         }
 
         public void OnSettingBtnClicked()

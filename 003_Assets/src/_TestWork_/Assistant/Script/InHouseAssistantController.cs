@@ -17,6 +17,7 @@ using VRMeeting.Events.Photon;
 using VRMeeting.Events.VoiceChat;
 using VRMeeting.Events.VRMeeting;
 using VRPrototype.VoiceRecognition.Utilities;
+using VRAvatar.SimpleJSON;
 
 public class InHouseAssistantController : IAssistantController
 {

@@ -3,7 +3,7 @@ using Braribex.Magnet.Apis.Log;
 
 namespace Braribex.Magnet.Apis
 {
-    public abstract class EnvironmentManager : IIdentifiable
+    public abstract partial class EnvironmentManager : IIdentifiable
     {
         public class GetPlatformVersionResult
         {

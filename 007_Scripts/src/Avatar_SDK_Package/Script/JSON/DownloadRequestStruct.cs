@@ -1,4 +1,5 @@
 using System;
+using VRMeeting;
 
 namespace VRAvatar.Networking
 {

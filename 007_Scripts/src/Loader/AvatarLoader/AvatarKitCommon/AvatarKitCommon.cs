@@ -29,6 +29,8 @@ namespace VRAvatar
     /// </summary>
     public enum AvatarPoseState
     {
+        // Not known yet (a user whose avatar data hasn't arrived).
+        Unknown = -1,
         FreeState,
         StandIdleState,
         LeftHandFreezeState,
@@ -85,6 +87,11 @@ namespace VRAvatar
         ThumbsUp, // thumbs up
         Handshake, // handshake
         HoldPhone, // Hold Phone
+
+        // Names used by the meeting app's avatar code.
+        POINT = Point,
+        HANDSHAKE = Handshake,
+        HOLD_PHONE = HoldPhone,
     }
 
     /// <summary>
@@ -92,6 +99,8 @@ namespace VRAvatar
     /// </summary>
     public enum LipSyncType
     {
+        // Not known yet (a user whose avatar data hasn't arrived).
+        Unknown = -1,
         SalsaLipSync,
         SalsaLipSyncV2,
         SRanipal,
@@ -106,6 +115,8 @@ namespace VRAvatar
     /// </summary>
     public enum EyeTrackingType
     {
+        // Not known yet (a user whose avatar data hasn't arrived).
+        Unknown = -1,
         LookAtIK,
         SRanipal,
         LookAtIKForVRM,
@@ -140,6 +151,8 @@ namespace VRAvatar
     /// </summary>
     public enum IKType
     {
+        // Not known yet (a user whose avatar data hasn't arrived).
+        Unknown = -1,
         VRIK,
         VRMachineLearningIK,
         VRAvatarIK,

@@ -2,6 +2,7 @@ using agora_rtm;
 using System;
 using System.Threading.Tasks;
 using UnityEngine;
+using SendMessageOptions = agora_rtm.SendMessageOptions;
 
 namespace VRMeeting.AgoraRtm
 {

@@ -2641,7 +2641,7 @@ namespace VRMeeting.sceneAssetBundle
                         VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = false;
                         EventBus.TriggerEvent<LeaveRoomCauseEvent>(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.Portal));
                         EventBus.TriggerEvent<MenuItemSelectEvent>(new MenuItemSelectEvent());
-                        EventBus.TriggerEvent<StateToChangeEvent>(new StateToChangeEvent(VRMeetingParameters.ApplicationState.PreJoinRoomSuccess));
+                        EventBus.TriggerEvent<StateToChangeEvent>(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                     }
                     else
                     {
@@ -2702,7 +2702,7 @@ namespace VRMeeting.sceneAssetBundle
                         VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = false;
                         EventBus.TriggerEvent<LeaveRoomCauseEvent>(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.Portal));
                         EventBus.TriggerEvent<MenuItemSelectEvent>(new MenuItemSelectEvent());
-                        EventBus.TriggerEvent<StateToChangeEvent>(new StateToChangeEvent(VRMeetingParameters.ApplicationState.PreJoinRoomSuccess));
+                        EventBus.TriggerEvent<StateToChangeEvent>(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                     }
                     else
                     {

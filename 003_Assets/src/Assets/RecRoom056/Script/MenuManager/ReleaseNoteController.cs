@@ -1,4 +1,5 @@
 using UnityEngine;
+using VRMeeting.Menu;
 
 namespace VRMeeting
 {

@@ -74,7 +74,7 @@ namespace VRMeeting.States.AppStates
                     ManagerComponent<VRMeetingScenesAssetBundleManager>.Instance.ReDownloadErrorScene(ManagerComponent<VRMeetingScenesAssetBundleManager>.Instance.LoadSceneFailSceneName);
                     VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
                     ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
-                    EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.PersonalOffice));
+                    EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.RoomDisconnectionState));
                     yield break;
                 }
                 yield return null;

@@ -185,22 +185,22 @@ namespace VRMeeting.States.AppStates
 
         private void GotoAvatarHeadSelectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarHeadSelection));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarHeadSelectionState));
         }
 
         private void GotoAvatarOutfitSelectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarOutfitColorSelection));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarOutfitSelectionState));
         }
 
         private void GotoAvatarConfirmState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarConfirm));            
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarConfirmState));            
         }
 
         private void GotoWaitLoginState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.WaitLogin));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.WaitLoginState));
         }
     }
 }

@@ -86,27 +86,27 @@ namespace VRMeeting.States.AppStates
 
         private void GotoWaitLoginState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.WaitLogin));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.WaitLoginState));
         }
 
         private void GotoRedoCalibrationState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarCalibration));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.CalibrationState));
         }
 
         private void GotoAvatarHeadSelectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarHeadSelection));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarHeadSelectionState));
         }
 
         private void GotoEnterAvatarCodeState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.EnterAvatarCode));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.WaitForEnterAvatarCodeState));
         }
 
         private void GotoRedoHeightInformationState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.HeightInformation));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.HeightInformationState));
         }
 
         private Camera OpenMirror()

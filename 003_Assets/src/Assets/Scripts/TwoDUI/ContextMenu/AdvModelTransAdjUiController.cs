@@ -825,18 +825,4 @@ namespace VRMeeting.Menu.ContextMenu
             }
         }
     }
-    
-    public enum DraggingAdjType
-    {
-        Position,
-        Rotation,
-        Scale
-    };
-    
-    public enum AxisType
-    {
-        X,
-        Y,
-        Z
-    };
 }

@@ -558,7 +558,7 @@ namespace VRMeeting.Menu
             userDisplayNameID.SetActive(false);
             VRMeetingUserLoginManager.instance.StopVoice();
             VRMeetingUserLoginManager.instance.CloseLoginMenu();
-            EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent(vrMeetingState.Vrmeeting_Downloading_Prefab));
+            EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent(VRMeetingStateEnum.LoadPersonalResourceState));
         }
 
         private void ConfirmUserDisplayNameIdFailCallback(int type, string code, string message)

@@ -29,9 +29,4 @@ namespace VRMeeting.ObjectInteraction
     public class LeaveFocusEvent : UnityEvent
     {
     }
-
-    [Serializable]
-    public class HoverEvent : UnityEvent<Hand, InputInfo>
-    {
-    }
 }

@@ -423,64 +423,6 @@ namespace VRMeeting.AddressBook
             session.GetChat(targetIri, requestTime, onCompleted, onFailed);
         }
 
-        /// <summary>
-        /// Get all members of a specific group chat.
-        /// </summary>
-        public void GetGroupChatAllMembers(IChat chat, Action<IChat, List<IUserRelationship>> onComplete)
-        {
-            if (AddressBookUtils.isSupportChatFuncs == false)
-                return;
-
-            var tempGroupMembers = new List<IUserRelationship>();
-            Debug.LogError($"[VRMeetingAddressBookDataManager][GetGroupChatAllMembers] Get group chat members of {chat.TargetIri}.");
-
-            GetGroupChatMembers(chat, 0, retrieveDataNumberPerRequest, DateTimeOffset.Now.ToUnixTimeMilliseconds(),
-                (FriendGraphSession session, long requestTime, IUsers usersResponse) =>
-                {
-                    for (int i = 0; i < usersResponse.Size; i++)
-                    {
-                        tempGroupMembers.Add(usersResponse.Data[i]);
-                    }
-
-                    if (tempGroupMembers.Count < usersResponse.Total)
-                    {
-                        Debug.LogError($"[QuickMatchDataManager][GetChatMemberList] From {tempGroupMembers.Count} size {usersResponse.Total - tempGroupMembers.Count} total {usersResponse.Total}");
-
-                        GetGroupChatMembers(chat, tempGroupMembers.Count, usersResponse.Total - tempGroupMembers.Count, DateTimeOffset.Now.ToUnixTimeMilliseconds(),
-                            (FriendGraphSession session, long requestTime, IUsers usersResponse) =>
-                            {
-                                for (int i = 0; i < usersResponse.Size; i++)
-                                {
-                                    tempGroupMembers.Add(usersResponse.Data[i]);
-                                }
-                                onComplete?.Invoke(chat, tempGroupMembers);
-                            },
-                            (FriendGraphSession session, long requestTime, ErrorResponse errorResponse) =>
-                            {
-                                Debug.LogError(MakeErrorMessage(session, requestTime, errorResponse));
-
-                                if (TryNotifyUnauthorized(errorResponse))
-                                {
-                                    return;
-                                }
-                            });
-                    }
-                    else
-                    {
-                        onComplete?.Invoke(chat, tempGroupMembers);
-                    }
-                },
-                (FriendGraphSession session, long requestTime, ErrorResponse errorResponse) =>
-                {
-                    Debug.LogError(MakeErrorMessage(session, requestTime, errorResponse));
-
-                    if (TryNotifyUnauthorized(errorResponse))
-                    {
-                        return;
-                    }
-                });
-        }
-
         public void GetGroupChatMembers(IChat chat, int from, int size, long requestTime, CompletedCallback<IUsers> onCompleted, FailedCallback onFailed)
         {
             if (AddressBookUtils.isSupportChatFuncs == false)

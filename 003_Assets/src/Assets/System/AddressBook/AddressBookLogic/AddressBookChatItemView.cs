@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 using static AddressBookChatV2Panel;
 
 
-namespace VRMeeting.NORVATEC.UI.Panel.VFB
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
     /// <summary>
     /// This class controls the display and behavior of individual chat items in the address book. It handles UI elements such as chat name, last message, notifications, avatars, and status icons.

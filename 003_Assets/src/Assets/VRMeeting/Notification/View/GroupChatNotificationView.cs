@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine.UI;
 using VRMeeting.PDS.UI.Panel;
 using VRMeeting.PDS.UI;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.Notification
 {

@@ -458,7 +458,7 @@ namespace VRMeeting.NoneVR
         private void HandleMeetingDataExist()
         {
             if (VRMeetingDataManager.instance != null && VRMeetingDataManager.instance.SessionData != null && VRMeetingDataManager.instance.SessionData.CurrentMeetingRoomData != null) {
-                if (VRMeetingStateManager.instance.GetCurStateId() != (int)VRMeetingStateEnum.ViverseConnectToAnotherStreamIngState) {
+                if (VRMeetingStateManager.instance.GetCurStateId() != (int)VRMeetingStateEnum.FromPersonalOfficeToNormalMeetingRoomState) {
                     SetLoginButtonInteractable(false);
                     SetLoadingIconVisible(true);
                     roomIdInputField.text = VRMeetingDataManager.instance.SessionData.CurrentMeetingRoomData.RoomId;

@@ -3,22 +3,9 @@ using FriendGraph;
 using FriendGraph.Model;
 using ReadyPlayerMe.Core;
 
-namespace VRMeeting.NORVATEC.UI.Panel
+namespace VRMeeting.PDS.UI.Panel
 {
-    public enum AddressBookChatMessageItemType
-    {
-        OpponentText,
-        OpponentPhoto,
-        OpponentGroupText,
-        OpponentGroupPhoto,
-
-        MeText,
-        MePhoto,
-        HoverImage,
-
-        System,
-        None
-    }
+    using Note = FriendGraph.Model.Note;
 
     public abstract class AddressBookChatMessageItemController : MonoBehaviour
     {

@@ -4,7 +4,7 @@ using FriendGraph;
 using FriendGraph.Model;
 using ReadyPlayerMe.Core;
 
-namespace VRMeeting.NORVATEC.UI.Panel
+namespace VRMeeting.PDS.UI.Panel
 {
     public class AddressBookChatMessageItemView : MonoBehaviour
     {

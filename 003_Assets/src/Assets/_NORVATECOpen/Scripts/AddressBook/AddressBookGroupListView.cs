@@ -10,7 +10,7 @@ using VRMeeting.AddressBook;
 using SmartLocalization;
 using TMPro;
 
-namespace VRMeeting.NORVATEC.UI.Panel
+namespace VRMeeting.PDS.UI.Panel
 {
     public class AddressBookGroupListView : MonoBehaviour
     {

@@ -5,8 +5,9 @@ using ReadyPlayerMe.Core;
 using System;
 using Unity.VisualScripting;
 using VRMeeting.AddressBook;
+using VRMeeting.PDS.UI.Panel.VFB;
 
-namespace VRMeeting.NORVATEC.UI.Panel
+namespace VRMeeting.PDS.UI.Panel
 {
     public class AddressBookUserChatItemMemberLController : AddressBookUserItemController
     {

@@ -6,7 +6,7 @@ using FriendGraph.Model;
 using Assets.Scripts.LocalService.MongoService.API.Dtos;
 using CommonComponent;
 
-namespace VRMeeting.NORVATEC.UI.Panel
+namespace VRMeeting.PDS.UI.Panel
 {
     public class AddressBookUserChatItemMemberLView : AddressBookUserItemView
     {

@@ -190,7 +190,7 @@ namespace VRMeeting.States.AppStates
 
         private void GotoNextState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)AppState.VRMeetingNewLobbyNewbieTutorial));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyLandingState));
         }
     }
 }

@@ -28,12 +28,12 @@ namespace VRMeeting.States.AppStates
 
         private void GotoNewLobbyCheckCalibrationDataState()
         {
-            CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)AppState.VRMeetingNewLobbyCheckCalibrationData));
+            CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyCheckCalibrationDataState));
         }
 
         private void GotoNewLobbyLandingState()
         {
-            CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)AppState.VRMeetingNewLobbyLanding));
+            CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyLandingState));
         }
     }
 }

@@ -69,7 +69,7 @@ namespace VRMeeting.States.AppStates
                 Debug.LogError("[VRMeetingOnlineLobbyState][GotoLoadRoomResourceState] State is exiting, skip this action.");
                 return;
             }
-            EventBus.TriggerEvent(new StateToChangeEvent((int)AppState.VRMeetingLoadRoomResource));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.LoadRoomResourceState));
             Debug.Log("[VRMeetingOnlineLobbyState][GotoLoadRoomResourceState][Leave]");
         }
 
@@ -210,7 +210,7 @@ namespace VRMeeting.States.AppStates
             }
             VRMeetingDataManager.instance.SessionData.ClearSessionData();
             VRMeetingAppFlowSupportingData.IsErrorBackToLobby = true;
-            EventBus.TriggerEvent(new StateToChangeEvent((int)AppState.VRMeetingNewLobbyLanding));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyLandingState));
         }
 
         private string UpdateText(string key, string defaultText)

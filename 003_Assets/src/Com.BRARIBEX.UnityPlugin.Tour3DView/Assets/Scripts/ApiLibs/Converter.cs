@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Braribex.Magnet.Apis.Console.LocalControl;
+using static Braribex.Magnet.Apis.Console.LocalControl;
 using Braribex.Magnet.Apis.Embedded;
 using Braribex.Magnet.Apis.Event;
 using Braribex.Magnet.Apis.Util;

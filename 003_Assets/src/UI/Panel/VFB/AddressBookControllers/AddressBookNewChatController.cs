@@ -12,6 +12,7 @@ using VRMeeting.Model.PDS;
 using VRMeeting.Events.PDS;
 using Event = VRMeeting.Events.PDS.Event;
 using UnityEngine.Events;
+using FriendGraph;
 
 namespace VRMeeting.PDS.UI.Panel.VFB {
     public class AddressBookNewChatController : MonoBehaviour {

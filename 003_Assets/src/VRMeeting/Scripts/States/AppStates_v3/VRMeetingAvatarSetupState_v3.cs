@@ -91,11 +91,11 @@ namespace VRMeeting.States.AppStates {
     }
 
     void GotoWaitLoginState() {
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.WaitForLogin));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitLoginState));
     }
 
     void GotoCalibrationState() {
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.StandPoseCalibration));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.CalibrationState));
     }
 
     bool SafeToRestartVoipMode(bool pauseStatus) {

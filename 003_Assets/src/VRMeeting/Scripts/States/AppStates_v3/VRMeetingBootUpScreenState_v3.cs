@@ -69,9 +69,9 @@ namespace VRMeeting.States.AppStates {
 
     void GotoNextState() {
       if (NoneVRPlayerUtils.IsNonVrMobileMode()) {
-        EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.NoneVRPlayerLogin));
+        EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ViewerAvatarSelectionState));
       } else {
-        EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.AvatarSetup));
+        EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarSetupState));
       }
     }
   }

@@ -89,11 +89,11 @@ namespace VRMeeting.States.AppStates {
     }
 
     public void GotoAvatarConfirmState() {
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.AvatarConfirm));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarConfirmState));
     }
 
     public void GotoAvatarHeadSelectionState() {
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.AvatarHeadSelection));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarHeadSelectionState));
     }
   }
 }

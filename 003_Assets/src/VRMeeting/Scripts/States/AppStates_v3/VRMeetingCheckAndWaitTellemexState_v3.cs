@@ -57,7 +57,7 @@ namespace VRMeeting.States.AppStates {
 
     void GotoNextState() {
       Debug.Log("[VRMeetingCheckAndWaitTellemexState::GotoNextState]");
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.BootUpScreen));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.BootUpScreenState));
     }
 
     void CreateSelfUserData() {

@@ -49,23 +49,23 @@ namespace VRMeeting.States.AppStates {
     }
 
     void GotoCalibrationState() {
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.StandPoseCalibration));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.CalibrationState));
     }
 
     public void GotoAvatarConfirmState() {
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.AvatarConfirm));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarConfirmState));
     }
 
     public void GotoAvatarHeadSelectionState() {
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.AvatarHeadSelection));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarHeadSelectionState));
     }
 
     public void GoToHeightInformationState() {
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.HeightInformation));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.HeightInformationState));
     }
 
     public void GoToPoseSelectionState() {
-      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingAppState.PoseSelection));
+      EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.PoseSelectionState));
     }
 
     bool IsFocus() {

@@ -12,7 +12,7 @@ using VRMeeting.PDS.UI;
 using VRMeeting.PDS.UI.ContentWindow;
 using VRMeeting.PDS.UI.Panel;
 using VRMeeting.PlacedObjects;
-using VRMeeting.Version;
+using static VRMeeting.Version;
 
 namespace VRMeeting.PDS
 {

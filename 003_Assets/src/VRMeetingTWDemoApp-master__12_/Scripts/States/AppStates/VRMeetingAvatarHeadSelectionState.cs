@@ -153,32 +153,32 @@ namespace VRMeeting.States.AppStates
 
         private void GotoAvatarColorSelectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.AvatarColorSelection));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarColorSelectionState));
         }
 
         private void GotoWaitForEnterAvatarCodeState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.WaitForEnterAvatarCode));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitForEnterAvatarCodeState));
         }
 
         private void GotoAvatarOutfitSelectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.AvatarOutfitSelection));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarOutfitSelectionState));
         }
 
         private void GotoAvatarConfirmState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.AvatarConfirm));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarConfirmState));
         }
 
         private void GotoCalibrationState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.Setup));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarSetupState));
         }
 
         private void GotoWaitLoginState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.WaitLogin));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitLoginState));
         }
 
         private bool SafeToRestartVoipMode(bool pauseStatus)

@@ -226,17 +226,17 @@ namespace VRMeeting.States.AppStates
 
         private void GotoAvatarHeadSelectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.AvatarHeadSelection));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarHeadSelectionState));
         }
 
         private void GotoAvatarColorSelectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.AvatarColorSelection));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarColorSelectionState));
         }
 
         private void GotoWaitLoginState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.WaitLogin));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitLoginState));
         }
 
         private bool SafeToRestartVoipMode(bool pauseStatus)

@@ -6,6 +6,7 @@ using VRMeeting.Events.QuitRoomOrMeeting;
 using VRMeeting.Events.SafeZone;
 using VRMeeting.Menu;
 using VRMeeting.SavedData;
+using KeyboardLanguageType = VRMeeting.SavedData.KeyboardLanguageType;
 using UnityEngine;
 
 namespace VRMeeting

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 using static UnityEngine.Application;
+using Debug = UnityEngine.Debug;
 
 namespace Tellemex.Utility
 {

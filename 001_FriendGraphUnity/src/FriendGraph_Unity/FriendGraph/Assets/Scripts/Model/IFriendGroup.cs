@@ -9,4 +9,9 @@ namespace FriendGraph
         int MembersNum { get; }
         List<T> Members { get; }
     }
+
+    // A friend group whose members are user iris.
+    public interface IFriendGroup : IFriendGroupBase<string>
+    {
+    }
 }

@@ -130,7 +130,7 @@ namespace VRMeeting.Altatro
             VRMeetingDataManager.instance.SessionData.ClearSessionData();
             // Back to landing mode
             VRMeetingAppFlowSupportingData.IsErrorBackToLobby = true;
-            CommonComponent.EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingEvents.AppFlowState.Logout));
+            CommonComponent.EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.LoadUserLoginSceneState));
         }
     }
 }

@@ -533,7 +533,7 @@ namespace VRMeeting.Altatro
             VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
             CommonComponent.ManagerComponent<VRMeeting.VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
             CommonComponent.EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
-            CommonComponent.EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingEvents.AppFlowState.JoinForRoomToRoom));
+            CommonComponent.EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
 
             Debug.Log("[VfbPublicSpacePeriodicChecker][BackToPersonalOffice][Leave]");
         }

@@ -1,4 +1,4 @@
-namespace VRMeeting.NORVATEC.UI.Panel
+namespace VRMeeting.PDS.UI.Panel
 {
     using FriendGraph;
     using System;

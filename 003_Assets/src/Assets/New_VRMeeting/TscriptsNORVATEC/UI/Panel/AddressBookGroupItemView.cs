@@ -1,4 +1,5 @@
-namespace VRMeeting.NORVATEC.UI.Panel
+using VRMeeting.PDS.UI.Panel.VFB;
+namespace VRMeeting.PDS.UI.Panel
 {
     using FriendGraph;
     using SmartLocalization;

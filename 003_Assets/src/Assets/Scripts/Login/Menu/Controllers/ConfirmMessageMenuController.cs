@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using VRMeeting.Events.UI;
+using CommonComponent;
 
 namespace VRMeeting.Menu
 {

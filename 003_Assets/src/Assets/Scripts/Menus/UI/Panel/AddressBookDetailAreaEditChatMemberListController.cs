@@ -8,6 +8,7 @@ using UnityEngine;
 using VRMeeting.AddressBook;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.Events.UI;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -7,6 +7,7 @@ using SmartLocalization;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.Events.UI;
 using VRMeeting.Menu;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -6,6 +6,7 @@ using VRMeeting.AddressBook;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -42,7 +42,7 @@ namespace VRMeeting.NoneVR.UICanvas
 
         public void OnAnotherAccountClicked()
         {
-            EventBus.TriggerEvent<StateToChangeEvent>(new StateToChangeEvent((int)VRMeetingRoomStateId.Initialize));
+            EventBus.TriggerEvent<StateToChangeEvent>(new StateToChangeEvent((int)VRMeetingStateEnum.ReturnTellemexLoginState));
         }
 
         private bool CheckNeedToShowSelectAccountUI()

@@ -8,6 +8,7 @@ using VRMeeting;
 using VRMeeting.AddressBook;
 using VRMeeting.Events.UI;using VRMeeting.Security;
 using VRMeeting.Data;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel {
 	public class AddressBookChatUserMessageItemController : AddressBookChatMessageItemController

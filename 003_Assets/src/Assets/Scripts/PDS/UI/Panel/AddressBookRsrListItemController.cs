@@ -10,6 +10,7 @@ using FriendGraph.Model;
 using FriendGraph.Model.RichNote;
 using CommonComponent;
 using VRMeeting;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel {
 	class AddressBookRsrListItemController : AddressBookChatMessageItemController {

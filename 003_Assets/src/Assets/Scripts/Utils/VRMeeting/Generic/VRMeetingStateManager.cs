@@ -33,81 +33,81 @@ namespace VRMeeting
             //---------------------------------------------------------
 
             states = new IState[65];
-		    states[(int)VRMeetingStateEnum.InitApp] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingInitAppState>();
-		    states[(int)VRMeetingStateEnum.LoadCommonResource] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadCommonResourceState>();
-		    states[(int)VRMeetingStateEnum.SelectVRNonVRMode] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSelectVRNonVRModeState>();
-		    states[(int)VRMeetingStateEnum.LoadUserLoginScene] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadUserLoginSceneState>();
-		    states[(int)VRMeetingStateEnum.WaitTellemex] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingCheckAndWaitTellemexState>();
-		    states[(int)VRMeetingStateEnum.LoadPersonalResource] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadPersonalResourceState>();
-            states[(int)VRMeetingStateEnum.LoadLogoScene] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadLogoSceneState>();
-			states[(int)VRMeetingStateEnum.ShowLogo] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLogoState>();
-            states[(int)VRMeetingStateEnum.LoadLobbyScene] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadLobbySceneState>();
-            states[(int)VRMeetingStateEnum.WaitVR] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWaitVRState>();
-            states[(int)VRMeetingStateEnum.ReleaseNote] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingReleaseNoteState>();
-		    states[(int)VRMeetingStateEnum.Setting] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSettingState>();
-		    states[(int)VRMeetingStateEnum.SelectLanguage] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLanguageSelectionState>();
-		    states[(int)VRMeetingStateEnum.Welcome] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWelcomeState>();
-            states[(int)VRMeetingStateEnum.SetupInstruction] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSetupInstructionState>();
-            states[(int)VRMeetingStateEnum.AvatarSetupWay] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSelectAvatarSetupWayState>();
-            states[(int)VRMeetingStateEnum.EnterAvatarCode] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWaitForEnterAvatarCodeState>();
-			states[(int)VRMeetingStateEnum.AvatarSetupLogin] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWaitLoginState>();
-			states[(int)VRMeetingStateEnum.AvatarSetupWait] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWaitState>();
-			states[(int)VRMeetingStateEnum.Portal] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingPortalState>();
-            states[(int)VRMeetingStateEnum.CheckCalibrationData] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingCheckCalibrationDataState>();
-		    states[(int)VRMeetingStateEnum.HeightInformation] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingHeightInformationState>();
-		    states[(int)VRMeetingStateEnum.RedoHeightInformation] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRedoHeightInformationState>();
-			states[(int)VRMeetingStateEnum.PoseSelection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingPoseSelectionState>();
-			states[(int)VRMeetingStateEnum.Calibration] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingCalibrationState>();
-		    states[(int)VRMeetingStateEnum.RedoCalibration] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRedoCalibrationState>();
-            states[(int)VRMeetingStateEnum.AvatarConfirm] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarConfirmState>();
-            states[(int)VRMeetingStateEnum.AvatarSetup] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarSetupState>();
-            states[(int)VRMeetingStateEnum.AvatarHeadSelection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarHeadSelectionState>();
-            states[(int)VRMeetingStateEnum.AvatarOutfitSelection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarOutfitSelectionState>();
-            states[(int)VRMeetingStateEnum.AvatarColorSelection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarColorSelectionState>();
-		    states[(int)VRMeetingStateEnum.ServerConnection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingServerConnectionState>();
-		    states[(int)VRMeetingStateEnum.OnlineLobby] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingOnlineLobbyState>();
-		    states[(int)VRMeetingStateEnum.LoadRoomScene] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadRoomSceneState>();
-		    states[(int)VRMeetingStateEnum.PostLoadRoomScene] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingPostLoadRoomSceneState>();
-            states[(int)VRMeetingStateEnum.LoadRoomResource] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadRoomResourceState>();
-		    states[(int)VRMeetingStateEnum.UnloadRoomResource] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingUnloadRoomResourceState>();
-		    states[(int)VRMeetingStateEnum.RoomConnection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRoomConnectionState>();
-		    states[(int)VRMeetingStateEnum.RoomDisconnection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRoomDisconnectionState>();
-		    states[(int)VRMeetingStateEnum.OnlineRoom] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingOnlineRoomState>();
-		    states[(int)VRMeetingStateEnum.ReloadLobbyScene] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingReloadLobbySceneState>();
-            states[(int)VRMeetingStateEnum.ReturnTellemexLogin] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingReturnTellemexLoginState>();
-            states[(int)VRMeetingStateEnum.SSOCheck] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSSOCheckState>();
-            states[(int)VRMeetingStateEnum.SelectAccount] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSelectAccountState>();
+		    states[(int)VRMeetingStateEnum.InitAppState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingInitAppState>();
+		    states[(int)VRMeetingStateEnum.LoadCommonResourceState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadCommonResourceState>();
+		    states[(int)VRMeetingStateEnum.SelectVRNonVRModeState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSelectVRNonVRModeState>();
+		    states[(int)VRMeetingStateEnum.LoadUserLoginSceneState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadUserLoginSceneState>();
+		    states[(int)VRMeetingStateEnum.CheckAndWaitTellemexState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingCheckAndWaitTellemexState>();
+		    states[(int)VRMeetingStateEnum.LoadPersonalResourceState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadPersonalResourceState>();
+            states[(int)VRMeetingStateEnum.LoadLogoSceneState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadLogoSceneState>();
+			states[(int)VRMeetingStateEnum.LogoState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLogoState>();
+            states[(int)VRMeetingStateEnum.LoadLobbySceneState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadLobbySceneState>();
+            states[(int)VRMeetingStateEnum.WaitVrState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWaitVRState>();
+            states[(int)VRMeetingStateEnum.ReleaseNoteState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingReleaseNoteState>();
+		    states[(int)VRMeetingStateEnum.SettingState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSettingState>();
+		    states[(int)VRMeetingStateEnum.LanguageSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLanguageSelectionState>();
+		    states[(int)VRMeetingStateEnum.WelcomeState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWelcomeState>();
+            states[(int)VRMeetingStateEnum.SetupInstructionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSetupInstructionState>();
+            states[(int)VRMeetingStateEnum.SelectAvatarSetupWayState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSelectAvatarSetupWayState>();
+            states[(int)VRMeetingStateEnum.WaitForEnterAvatarCodeState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWaitForEnterAvatarCodeState>();
+			states[(int)VRMeetingStateEnum.WaitLoginState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWaitLoginState>();
+			states[(int)VRMeetingStateEnum.WaitState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingWaitState>();
+			states[(int)VRMeetingStateEnum.PortalState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingPortalState>();
+            states[(int)VRMeetingStateEnum.CheckCalibrationDataState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingCheckCalibrationDataState>();
+		    states[(int)VRMeetingStateEnum.HeightInformationState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingHeightInformationState>();
+		    states[(int)VRMeetingStateEnum.RedoHeightInformationState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRedoHeightInformationState>();
+			states[(int)VRMeetingStateEnum.PoseSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingPoseSelectionState>();
+			states[(int)VRMeetingStateEnum.CalibrationState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingCalibrationState>();
+		    states[(int)VRMeetingStateEnum.RedoCalibrationState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRedoCalibrationState>();
+            states[(int)VRMeetingStateEnum.AvatarConfirmState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarConfirmState>();
+            states[(int)VRMeetingStateEnum.AvatarSetupState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarSetupState>();
+            states[(int)VRMeetingStateEnum.AvatarHeadSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarHeadSelectionState>();
+            states[(int)VRMeetingStateEnum.AvatarOutfitSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarOutfitSelectionState>();
+            states[(int)VRMeetingStateEnum.AvatarColorSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingAvatarColorSelectionState>();
+		    states[(int)VRMeetingStateEnum.ServerConnectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingServerConnectionState>();
+		    states[(int)VRMeetingStateEnum.OnlineLobbyState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingOnlineLobbyState>();
+		    states[(int)VRMeetingStateEnum.LoadRoomSceneState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadRoomSceneState>();
+		    states[(int)VRMeetingStateEnum.PostLoadRoomSceneState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingPostLoadRoomSceneState>();
+            states[(int)VRMeetingStateEnum.LoadRoomResourceState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingLoadRoomResourceState>();
+		    states[(int)VRMeetingStateEnum.UnloadRoomResourceState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingUnloadRoomResourceState>();
+		    states[(int)VRMeetingStateEnum.RoomConnectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRoomConnectionState>();
+		    states[(int)VRMeetingStateEnum.RoomDisconnectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRoomDisconnectionState>();
+		    states[(int)VRMeetingStateEnum.OnlineRoomState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingOnlineRoomState>();
+		    states[(int)VRMeetingStateEnum.ReloadLobbySceneState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingReloadLobbySceneState>();
+            states[(int)VRMeetingStateEnum.ReturnTellemexLoginState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingReturnTellemexLoginState>();
+            states[(int)VRMeetingStateEnum.CheckSSOState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSSOCheckState>();
+            states[(int)VRMeetingStateEnum.SelectAccountState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingSelectAccountState>();
             #region NewLobby
-            states[(int)VRMeetingStateEnum.NewLobbyWelcome] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyWelcomeState>();
-            states[(int)VRMeetingStateEnum.NewLobbyCheckCalibrationData] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyCheckCalibrationDataState>();
-            states[(int)VRMeetingStateEnum.NewLobbyAvatarHeadSelection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyAvatarHeadSelectionState>();
-            states[(int)VRMeetingStateEnum.NewLobbyAvatarOutfitSelection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyAvatarOutfitSelectionState>();
-            states[(int)VRMeetingStateEnum.NewLobbyAvatarColorSelection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyAvatarColorSelectionState>();
-            states[(int)VRMeetingStateEnum.NewLobbyCheckAvatarAvailable] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyCheckAvatarAvailableState>();
-            states[(int)VRMeetingStateEnum.NewLobbyCalibration] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyCalibrationState>();
-            states[(int)VRMeetingStateEnum.NewLobbyLanding] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyLandingState>();
-            states[(int)VRMeetingStateEnum.NewLobbyWaitForEnterAvatarCode] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyWaitForEnterAvatarCodeState>();
-            states[(int)VRMeetingStateEnum.BootUpScreen] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingBootUpScreenState>();
-            states[(int)VRMeetingStateEnum.NewLobbyAvatarSelection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyAvatarSelectionState>();
-            states[(int)VRMeetingStateEnum.CheckFacialTracking] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingCheckFacialTrackingState>();
-            states[(int)VRMeetingStateEnum.NewLobbyForceUpdateAvatar] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyForceUpdateAvatarState>();
+            states[(int)VRMeetingStateEnum.NewLobbyWelcomeState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyWelcomeState>();
+            states[(int)VRMeetingStateEnum.NewLobbyCheckCalibrationDataState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyCheckCalibrationDataState>();
+            states[(int)VRMeetingStateEnum.NewLobbyAvatarHeadSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyAvatarHeadSelectionState>();
+            states[(int)VRMeetingStateEnum.NewLobbyAvatarOutfitSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyAvatarOutfitSelectionState>();
+            states[(int)VRMeetingStateEnum.NewLobbyAvatarColorSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyAvatarColorSelectionState>();
+            states[(int)VRMeetingStateEnum.NewLobbyCheckAvatarAvailableState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyCheckAvatarAvailableState>();
+            states[(int)VRMeetingStateEnum.NewLobbyCalibrationState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyCalibrationState>();
+            states[(int)VRMeetingStateEnum.NewLobbyLandingState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyLandingState>();
+            states[(int)VRMeetingStateEnum.NewLobbyWaitForEnterAvatarCodeState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyWaitForEnterAvatarCodeState>();
+            states[(int)VRMeetingStateEnum.BootUpScreenState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingBootUpScreenState>();
+            states[(int)VRMeetingStateEnum.NewLobbyAvatarSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyAvatarSelectionState>();
+            states[(int)VRMeetingStateEnum.CheckFacialTrackingState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingCheckFacialTrackingState>();
+            states[(int)VRMeetingStateEnum.NewLobbyForceUpdateAvatarState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingNewLobbyForceUpdateAvatarState>();
 			#endregion NewLobby
 
 			#region PersonalOffice
-			states[(int)VRMeetingStateEnum.ViverseRoomDisconnectionGoToPortal] = this.gameObject.AddComponent<VRMeeting.States.AppStates.ViverseRoomDisconnectionGoToPortalState>();
-			states[(int)VRMeetingStateEnum.ViverseStartToLoadLofiScene] = this.gameObject.AddComponent<VRMeeting.States.AppStates.ViverseStartToLoadLofiSceneState>();
-			states[(int)VRMeetingStateEnum.ViverseUnloadRoomResourceGoToPortal] = this.gameObject.AddComponent<VRMeeting.States.AppStates.ViverseUnloadRoomResourceGoToPortalState>();
+			states[(int)VRMeetingStateEnum.AltatroRoomDisconnectionGoToPortalState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.ViverseRoomDisconnectionGoToPortalState>();
+			states[(int)VRMeetingStateEnum.AltatroStartToLoadLofiSceneState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.ViverseStartToLoadLofiSceneState>();
+			states[(int)VRMeetingStateEnum.AltatroUnloadRoomResourceGoToPortalState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.ViverseUnloadRoomResourceGoToPortalState>();
 			#endregion PersonalOffice
 
 			#region RTM
-			states[(int)VRMeetingStateEnum.RTMPersonalOffice] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRTMPersonalOfficeState>();
-			states[(int)VRMeetingStateEnum.DetermineNextMeetingRoom] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingDetermineNextRoomState>();
-			states[(int)VRMeetingStateEnum.FromPersonalOfficeToNormalMeetingRoom] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingFromPersonalOfficeToNormalMeetingRoomState>();
-			states[(int)VRMeetingStateEnum.FromPersonalOfficeToPersonalOffice] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingFromPersonalOfficeToPersonalOfficeState>();
+			states[(int)VRMeetingStateEnum.RTMPersonalOfficeState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingRTMPersonalOfficeState>();
+			states[(int)VRMeetingStateEnum.DetermineNextRoomState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingDetermineNextRoomState>();
+			states[(int)VRMeetingStateEnum.FromPersonalOfficeToNormalMeetingRoomState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingFromPersonalOfficeToNormalMeetingRoomState>();
+			states[(int)VRMeetingStateEnum.FromPersonalOfficeToPersonalOfficeState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingFromPersonalOfficeToPersonalOfficeState>();
 			#endregion RTM
 
 			#region Viewer
-			states[(int)VRMeetingStateEnum.AvatarViewerSelection] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingViewerAvatarSelectionState>();
+			states[(int)VRMeetingStateEnum.ViewerAvatarSelectionState] = this.gameObject.AddComponent<VRMeeting.States.AppStates.VRMeetingViewerAvatarSelectionState>();
 			#endregion Viewer
 
 			for (int i = 0; i < states.Length; i++)
@@ -137,7 +137,7 @@ namespace VRMeeting
             EventBus.StartListeningEvent<StateToChangeEvent>(TriggerStateChange);
 
             InitStates();
-            SetState((int)VRMeetingStateEnum.InitApp);
+            SetState((int)VRMeetingStateEnum.InitAppState);
         }
 
         #region Handle Trigger State Change.

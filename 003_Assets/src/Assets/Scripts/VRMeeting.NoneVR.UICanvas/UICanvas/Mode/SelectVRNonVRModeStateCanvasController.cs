@@ -5,6 +5,7 @@ using VRMeeting.Audio;
 using VRMeeting.Events.RoomState;
 using VRMeeting.Events.UI;
 using VRMeeting.Menu;
+using CommonComponent;
 
 namespace VRMeeting.NoneVR.UICanvas
 {

@@ -79,7 +79,7 @@ namespace VRMeeting.States.AppStates
         private void GotoNextState()
         {
             Debug.Log("[VRMeetingCheckFacialTrackingState::GotoNextState]");
-            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)AppStateName.CheckPrefs));
+            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyLandingState));
         }
 
         private IEnumerator ShowSRanipalResultDialog()

@@ -107,22 +107,22 @@ namespace VRMeeting.States.AppStates
         private void GotoLoadUserLoginSceneState()
         {
             UnityEngine.Debug.Log("[VRMeetingDetermineNextRoomState][GotoLoadUserLoginSceneState]");
-            EventBus.TriggerEvent(new StateToChangeEvent((int)AppStateName.LoadUserLogin));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.LoadUserLoginSceneState));
         }
 
         private void GotoReloadLobbySceneState()
         {
-            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)AppStateName.ReloadLobbyScene));
+            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.ReloadLobbySceneState));
         }
 
         private void GotoFromPersonalOfficeToNormalMeetingRoomState()
         {
-            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)AppStateName.FromPersonalOfficeToNormalMeetingRoom));
+            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.FromPersonalOfficeToNormalMeetingRoomState));
         }
 
         private void GotoFromPersonalOfficeToPersonalOfficeState()
         {
-            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)AppStateName.FromPersonalOfficeToPersonalOffice));
+            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.FromPersonalOfficeToPersonalOfficeState));
         }
     }
 }

@@ -63,7 +63,7 @@ namespace VRMeeting.States.AppStates
                     }
                 }
 
-                EventBus.TriggerEvent(new StateToChangeEvent((int)AppStateName.JoinMultiplexingMeeting));
+                EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.ReloadLobbySceneState));
             }
             else
             {
@@ -76,7 +76,7 @@ namespace VRMeeting.States.AppStates
 
         private void GotoReloadLobbySceneState()
         {
-            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)AppStateName.ReloadLobbyScene));
+            EventBus.TriggerEvent(new Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.ReloadLobbySceneState));
         }
     }
 }

@@ -230,7 +230,7 @@ namespace VRMeeting
         private void OnGoingToEnterAppStateEvent(VRMeeting.Events.AppEvents.GoingToEnterAppStateEvent eventArg)
         {
             // 進入虛擬實境之前視窗紀錄狀態
-            if (!VRSystem.instance.IsNonVRMode && eventArg.stateToEnter == (int)VRMeetingStateEnum.InWorldState)
+            if (!VRSystem.instance.IsNonVRMode && eventArg.stateToEnter == (int)VRMeetingStateEnum.OnlineRoomState)
                 Keep2DMenuState = desktopViewer2DMenuController.gameObject.activeSelf;
 
             VRMeetingStateEnum nowStateInVR = (VRMeetingStateEnum)eventArg.stateToEnter;

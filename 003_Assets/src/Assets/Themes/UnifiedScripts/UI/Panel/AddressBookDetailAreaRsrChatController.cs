@@ -14,6 +14,7 @@ using AddressBookModel = VRMeeting.AddressBook.Model;
 using AddressBook = VRMeeting.AddressBook;
 using Menu = VRMeeting.Menu;
 using Assets.Themes.VRMeeting.Scripts.Menus;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -4,12 +4,13 @@ using System.Linq;
 using CommonComponent;
 using FriendGraph;
 using FriendGraph.Model;
-using FriendGraph.Model.Configs;
+using static FriendGraph.Model.Configs;
 using Newtonsoft.Json;
 using UnityEngine;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.Users;
 using static FriendGraph.FriendGraphSession;
+using UserRelationship = FriendGraph.Model.UserRelationship;
 
 namespace VRMeeting.AddressBook
 {
@@ -258,53 +259,6 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
         }
     }
 
-    public void SearchFriends(string keyword, Action<List<IUserRelationship>> completedCallback)
-    {
-        long currentRequestTime = 0;
-
-        Debug.Log(string.Format("[VRMeetingAddressBookDataManager][SearchFriends] From 0, size {0}",
-            retrieveDataNumberPerRequest));
-
-        searchFriendList.Clear();
-        currentRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
-
-        SearchFriends(keyword, 0, retrieveDataNumberPerRequest, currentRequestTime, OnSearchFriendsCompleted,
-            OnSearchFriendsFailed, serviceName);
-
-        void OnSearchFriendsCompleted(FriendGraphSession session, long requestTime, IUsers response)
-        {
-            Debug.Log(string.Format(
-                "[VRMeetingAddressBookDataManager][SearchFriends][OnSearchFriendsCompleted] From {0} size {1} total {2}",
-                response.From, response.Size, response.Total));
-
-            foreach (var userRelationship in response.Data)
-            {
-                searchFriendList.Add(userRelationship);
-            }
-
-            if (response.From + response.Size <= response.Total)
-            {
-                Debug.Log(string.Format(
-                    "[VRMeetingAddressBookDataManager][SearchFriends][OnSearchFriendsCompleted] Get more data. From {0} size {1}",
-                    response.From + response.Size, response.Size));
-                SearchFriends(keyword, response.From + response.Size, response.Size, currentRequestTime,
-                    OnSearchFriendsCompleted,
-                    OnSearchFriendsFailed, serviceName);
-            }
-            else
-            {
-                Debug.Log(
-                    "[VRMeetingAddressBookDataManager][SearchFriends][OnSearchFriendsCompleted] No more data.");
-                completedCallback?.Invoke(searchFriendList);
-            }
-        }
-
-        void OnSearchFriendsFailed(FriendGraphSession session, long requestTime, ErrorResponse errorResponse)
-        {
-            Debug.Log("[VRMeetingAddressBookDataManager][SearchFriends][OnSearchFriendsFailed] " + errorResponse.Msg);
-        }
-    }
-
     public void SearchFriends(Action<List<IUserRelationship>> completedCallback)
     {
         isRetrievedFriendList = false;
@@ -354,54 +308,6 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
             Debug.Log("[VRMeetingAddressBookDataManager][SearchFriends][OnSearchFriendsFailed] " + errorResponse.Msg);
             
             isRetrievedFriendList = true;
-        }
-    }
-    public void SearchReceivedFriendRequests(string keyword, Action<List<IUserRelationship>> completedCallback)
-    {
-        long currentRequestTime = 0;
-
-        Debug.Log(string.Format("[VRMeetingAddressBookDataManager][SearchReceivedFriendRequest] From 0, size {0}",
-            retrieveDataNumberPerRequest));
-
-        searchReceivedFriendRequestList.Clear();
-        currentRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
-
-        SearchReceivedFriendRequests(keyword, 0, retrieveDataNumberPerRequest, currentRequestTime,
-            OnSearchReceivedFriendRequestsCompleted,
-            OnSearchReceivedFriendRequestsFailed);
-
-        void OnSearchReceivedFriendRequestsCompleted(FriendGraphSession session, long requestTime, IUsers response)
-        {
-            Debug.Log(string.Format(
-                "[VRMeetingAddressBookDataManager][SearchReceivedFriendRequest][OnSearchFriendsCompleted] From {0} size {1} total {2}",
-                response.From, response.Size, response.Total));
-
-            foreach (var userRelationship in response.Data)
-            {
-                searchReceivedFriendRequestList.Add(userRelationship);
-            }
-
-            if (response.From + response.Size <= response.Total)
-            {
-                Debug.Log(string.Format(
-                    "[VRMeetingAddressBookDataManager][SearchReceivedFriendRequest][OnSearchFriendsCompleted] Get more data. From {0} size {1}",
-                    response.From + response.Size, response.Size));
-                SearchReceivedFriendRequests(keyword, response.From + response.Size, response.Size, currentRequestTime,
-                    OnSearchReceivedFriendRequestsCompleted,
-                    OnSearchReceivedFriendRequestsFailed);
-            }
-            else
-            {
-                Debug.Log(
-                    "[VRMeetingAddressBookDataManager][SearchReceivedFriendRequest][OnSearchFriendsCompleted] No more data.");
-                completedCallback?.Invoke(searchReceivedFriendRequestList);
-            }
-        }
-
-        void OnSearchReceivedFriendRequestsFailed(FriendGraphSession session, long requestTime,
-            ErrorResponse errorResponse)
-        {
-            Debug.Log("[VRMeetingAddressBookDataManager][SearchReceivedFriendRequest][OnSearchReceivedFriendRequestsFailed] " + errorResponse.Msg);
         }
     }
     public void SearchSentFriendRequests(string keyword, Action<List<IUserRelationship>> completedCallback)

@@ -24,6 +24,9 @@ using VRMeeting.Users;
 using VRMeeting.PrivateTalk;
 using VRMeeting.Altatro.VFB.Events;
 using VRMeeting.TimeUtils;
+using VRMeeting.PDS.UI.Panel.VFB;
+using UserRelationship = FriendGraph.Model.UserRelationship;
+using UserStatus = VRMeeting.Users.UserStatus;
 
 namespace VRMeeting.PDS.UI.Panel
 {
@@ -2364,7 +2367,7 @@ namespace VRMeeting.PDS.UI.Panel
                     }
 
                     CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.TelemetryEvents.LeaveRoomCauseEvent(leaveRoomCause));
-                    CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent(State.LOGOUT_ROOM));
+                    CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                 }
             }
         }

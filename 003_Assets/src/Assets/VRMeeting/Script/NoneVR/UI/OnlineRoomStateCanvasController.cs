@@ -536,7 +536,7 @@ namespace VRMeeting.NoneVR.UICanvas
             EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
             EventBus.TriggerEvent(new MenuItemSelectEvent());
             EventBus.TriggerEvent(new StateToChangeEvent(
-                VRMeetingAppStateToChangeFlag.AppStateToChange_Online_InRoom_ToPersonalOfficeScene));
+                VRMeetingStateEnum.RoomDisconnectionState));
         }
 
 

@@ -149,7 +149,7 @@ namespace VRMeeting.States.AppStates
 
         private void GotoUnloadRoomResourceState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateFlow.State.VRMeetingRoomResourceUnloadState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.UnloadRoomResourceState));
         }
 
         private void InformStorageServerLeaveRoom()

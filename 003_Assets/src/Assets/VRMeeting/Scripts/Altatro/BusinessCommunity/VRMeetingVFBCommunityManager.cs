@@ -2,7 +2,7 @@ using CommonComponent;
 using FriendGraph;
 using FriendGraph.Business;
 using FriendGraph.Model;
-using FriendGraph.Model.Configs;
+using static FriendGraph.Model.Configs;
 using SEC.Utility;
 using System;
 using System.Collections;
@@ -26,6 +26,9 @@ using VRPrototype.VoiceRecognition.Utilities;
 
 namespace VRMeeting.Altatro.BusinessCommunity
 {
+    using FriendGraph.Business;
+    using UserRelationship = FriendGraph.Model.UserRelationship;
+
     /// <summary>
     /// A MonoBehaviour singleton for VRMeeting application.
     /// </summary>

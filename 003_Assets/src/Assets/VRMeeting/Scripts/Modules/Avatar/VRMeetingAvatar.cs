@@ -22,6 +22,7 @@ using VRAvatar;
 using VRAvatar.AvatarData;
 using VRAvatar.AvatarCreator;
 using VRAvatar.State;
+using GestureType = VRAvatar.GestureType;
 
 namespace VRMeeting
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using VRMeeting.Events.RoomDataEvents;
-using CallbackDefs = VRMeeting.CallbackDefs;
 using VRMeeting.Events.UI;
 using VRMeeting.Multiplayer;
 using CommonComponent;

@@ -189,7 +189,7 @@ namespace VRMeeting.States.AppStates
 
         void GotoNextState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppStateName.Lobby));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitLoginState));
         }
     }
 }

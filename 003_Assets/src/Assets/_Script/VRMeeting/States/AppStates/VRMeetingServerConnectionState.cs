@@ -157,7 +157,7 @@ namespace VRMeeting.States.AppStates
                 return;
             }
 
-            EventBus.TriggerEvent(new StateToChangeEvent(NewWorldState.OnlineLobbyState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.OnlineLobbyState));
             EventBus.TriggerEvent(new UIPageOutEvent("FTUE_ServerConnection"));
         }
 
@@ -175,7 +175,7 @@ namespace VRMeeting.States.AppStates
             }
             VRMeetingDataManager.instance.SessionData.ClearSessionData();
             VRMeetingAppFlowSupportingData.IsErrorBackToLobby = true;
-            EventBus.TriggerEvent(new StateToChangeEvent(NewWorldState.NewLobbyState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.NewLobbyLandingState));
         }
 
         private void OnDisconnectedToServer(DisconnectedToServerEvent eventArg)

@@ -1,4 +1,4 @@
-using PDSVirtualDesktopManager;
+using static PDSVirtualDesktopManager;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

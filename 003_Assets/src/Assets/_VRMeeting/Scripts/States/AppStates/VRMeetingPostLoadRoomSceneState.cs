@@ -149,7 +149,7 @@ namespace VRMeeting.States.AppStates
 
         private void GoToRoomConnectionState()
         {
-            CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeeting.Defines.AppState.RoomConnection));
+            CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent((int)VRMeetingStateEnum.RoomConnectionState));
         }
 
         // Mark: Not sure if can be used

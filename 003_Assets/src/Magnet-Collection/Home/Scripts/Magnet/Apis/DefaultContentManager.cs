@@ -1,7 +1,7 @@
 namespace Braribex.Magnet.Apis
 {
     using Braribex.Magnet.Apis.Util;
-    using Braribex.Magnet.Apis.Console.LocalControl;
+    using static Braribex.Magnet.Apis.Console.LocalControl;
     using Braribex.Magnet.Apis.Log;
     using LocalControlApiClient = Braribex.Magnet.Apis.Console.LocalControl.Client;
     using ClientContentSourceType = Braribex.Magnet.Apis.Console.LocalControl.ContentSourceType;

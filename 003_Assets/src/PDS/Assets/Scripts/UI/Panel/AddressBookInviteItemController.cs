@@ -11,6 +11,7 @@ using FriendGraph;
 using VRMeeting.Users;
 using VRMeeting.AgoraRtm;
 using VRMeeting.TimeUtils;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -10,6 +10,7 @@ using VRMeeting.UI;
 using CommonComponent.Message;
 using CommonComponent;
 using System.Collections.Generic;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -75,7 +75,7 @@ namespace VRMeeting.States.AppStates
 
         private void GotoServerConnectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(StateType.ServerConnection));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ServerConnectionState));
         }
     }
 }

@@ -82,17 +82,17 @@ namespace VRMeeting.States.AppStates
 
         private void GotoNewLobbyLandingState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(StateType.NewLobbyLanding));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.NewLobbyLandingState));
         }
 
         private void GotoAvatarConfirmState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(StateType.AvatarConfirm));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarConfirmState));
         }
 
         private void GotoAvatarHeadSelectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(StateType.AvatarHeadSelection));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.AvatarHeadSelectionState));
         }
     }
 }

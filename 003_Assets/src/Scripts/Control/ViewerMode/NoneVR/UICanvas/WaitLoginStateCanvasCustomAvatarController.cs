@@ -149,7 +149,7 @@ namespace VRMeeting.NoneVR.UICanvas
 
             SetMirrorCameraActive(false);
             HideAvatarHighlightLoadingVisible(false);
-            if (VRMeetingStateManager.instance.GetCurStateId() != (int)ViewerMainButtons.StateID.WAIT_LOGIN_CUSTOM_AVATAR)
+            if (VRMeetingStateManager.instance.GetCurStateId() != (int)VRMeetingStateEnum.WaitLoginState)
             {
                 VRMeetingAvatarManager.instance.DestroySelfAvatar();
             }

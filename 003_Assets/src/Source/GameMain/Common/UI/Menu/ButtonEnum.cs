@@ -12,5 +12,7 @@ namespace VRMeeting.Menu
         Normal = 0,
         Clicked,
         Disabled,
+        Enter,
+        Forbidden,
     }
 }

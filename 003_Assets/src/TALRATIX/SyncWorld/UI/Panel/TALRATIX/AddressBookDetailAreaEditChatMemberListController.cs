@@ -7,7 +7,7 @@ using SmartLocalization;
 using VRMeeting.Altatro.BusinessCommunity;
 using FriendGraph.Business;
 
-namespace VRMeeting.NORVATEC.UI.Panel.TALRATIX
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
     public class AddressBookDetailAreaEditChatMemberListController : MonoBehaviour
 	{

@@ -75,12 +75,12 @@ namespace VRMeeting.States.AppStates
 
         private void GotoWaitForEnterAvatarCodeState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateManager.AppState.WaitForEnterAvatarCode));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitForEnterAvatarCodeState));
         }
 
         private void GotoCheckCalibrationDataState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateManager.AppState.CheckLocalCalibrationData));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.CheckCalibrationDataState));
         }
     }
 }

@@ -137,7 +137,7 @@ namespace VRMeeting.States.AppStates
                 }
             }
             Debug.Log($"[VRMeetingSelectVRNonVRModeState][GotoNextState] Support business community: {AddressBookUtils.IsSupportBusinessCommunity}");
-            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateManager.AppState.WaitForJobReady));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.LoadUserLoginSceneState));
         }
     }
 }

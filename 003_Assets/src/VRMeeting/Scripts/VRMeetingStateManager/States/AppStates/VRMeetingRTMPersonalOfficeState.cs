@@ -409,14 +409,14 @@ namespace VRMeeting.States.AppStates
         private void GotoNewLobbyLandingState()
         {
             EventBus.TriggerEvent<StateToChangeEvent>(
-                new StateToChangeEvent((int)EnumAppState.newLobbyLanding)
+                new StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyLandingState)
             );
         }
 
         private void GotoWaitState()
         {
             EventBus.TriggerEvent<StateToChangeEvent>(
-                new StateToChangeEvent((int)EnumAppState.waitState)
+                new StateToChangeEvent((int)VRMeetingStateEnum.WaitState)
             );
         }
 

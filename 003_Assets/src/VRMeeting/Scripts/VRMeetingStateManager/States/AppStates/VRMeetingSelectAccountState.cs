@@ -40,7 +40,7 @@ namespace VRMeeting.States.AppStates
         private void GotoTellemexLoginState()
         {
             EventBus.TriggerEvent<StateToChangeEvent>(
-                new StateToChangeEvent((int)EnumAppState.tellemexLogin)
+                new StateToChangeEvent((int)VRMeetingStateEnum.ReturnTellemexLoginState)
             );
         }
 
@@ -53,7 +53,7 @@ namespace VRMeeting.States.AppStates
         private void GotoLoadPersonalResourceState()
         {
             EventBus.TriggerEvent<StateToChangeEvent>(
-                new StateToChangeEvent((int)EnumAppState.loadUserResource)
+                new StateToChangeEvent((int)VRMeetingStateEnum.LoadPersonalResourceState)
             );
         }
     }

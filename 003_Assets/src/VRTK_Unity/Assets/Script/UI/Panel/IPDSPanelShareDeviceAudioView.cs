@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace VRMeeting.NORVATEC.UI.Panel
+namespace VRMeeting.PDS.UI.Panel
 {
     public abstract class IPDSPanelShareDeviceAudioView : MonoBehaviour
     {

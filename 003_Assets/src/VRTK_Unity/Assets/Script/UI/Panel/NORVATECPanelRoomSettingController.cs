@@ -11,6 +11,7 @@ using VRMeeting.Session;
 using VRMeeting.SessionData;
 using VRMeeting.Table;
 using VRMeeting.Events.TableEvents;
+using VRMeeting.PDS.UI.Panel;
 
 namespace VRMeeting.NORVATEC.UI.Panel
 {

@@ -356,7 +356,6 @@ namespace VRMeeting
             ManagerComponent<WebRequestManager>.Instance.ExecuteWebRequest(reqData);
         }
 
-        private CallbackDefs.StringDelegate onUpdateAvatarBinaryDataComplete;
         public void UpdateAvatarBinaryDataRequest(NewGenBinaryDataWithId inData, CallbackDefs.StringDelegate inCb, CallbackDefs.StringDelegate inErrorCb)
         {
             onUpdateAvatarBinaryDataComplete = inCb;

@@ -17,7 +17,7 @@ using VRMeeting.Events.Minimap;
 using VRMeeting.NoneVR.Tutorial;
 using VRMeeting.Users;
 using AvatarSDK.MetaPerson.Loader;
-using JsonObject = JSONObject.JSONObject;
+using JsonObject = global::JSONObject;
 using VRMeeting.Events.RoomAction;
 using VRMeeting.Network;
 using VRMeeting.Enum;

@@ -175,7 +175,7 @@ namespace VRMeeting.States.AppStates
             {
                 // deep link join normal room success, go to wait state directly.
                 Debug.Log("[VRMeetingNewLobbyLandingState]:[DeepLinkToMeetingRoomCallback] Success, go to WaitState");
-                EventBus.TriggerEvent(new StateToChangeEvent(AppState.WaitState));
+                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitState));
             }
         }
 
@@ -239,7 +239,7 @@ namespace VRMeeting.States.AppStates
                     Debug.LogError("[VRMeetingNewLobbyLandingState][DirectlyJoinPersonalOfficeCallback] Need to back to offline home, directly go to online room state");	
                     // Offline meeting handling would skip all following procedures when it's set to true after finish the offline meeting.
                     // So we directly go to online room state to prevent any state accident.
-                    EventBus.TriggerEvent(new StateToChangeEvent(AppState.GOnlineRoomState));
+                    EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.OnlineRoomState));
                 }
                 else
                 {
@@ -328,7 +328,7 @@ namespace VRMeeting.States.AppStates
                 VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
                 ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
 
-                EventBus.TriggerEvent(new StateToChangeEvent(AppState.VRMeetingExitPersonalSpaceState));
+                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
             }
         }
 
@@ -425,48 +425,48 @@ namespace VRMeeting.States.AppStates
 
         void GotoWaitState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.WaitState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitState));
         }
 
         void GotoRTMPersonalOfficeState()
         {
             Debug.Log("[VRMeetingNewLobbyLandingState] GotoRTMPersonalOfficeState");
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.VRMeetingRTMPersonalOfficeState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RTMPersonalOfficeState));
         }
 
         void GotoCheckSSOState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.ObdavanCheckSSOState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.CheckSSOState));
         }
 
         void GotoNewLobbyCheckAvatarAvailableState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.NewLobbyCheckAvatarAvailableState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.NewLobbyCheckAvatarAvailableState));
         }
 
         void GotoNewLobbyAvatarSelectionState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.NewLobbyAvatarSelectionState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.NewLobbyAvatarSelectionState));
         }
 
         void GotoRedoCalibrationState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.NewLobbyRedoCalibration));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RedoCalibrationState));
         }
 
         void GotoWaitLoginState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.AccountLoginState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitLoginState));
         }
 
         void GotoNewLobbyForceUpdateAvatarState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.NewLobbyForceUpdateAvatarState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.NewLobbyForceUpdateAvatarState));
         }
 
         void GoToHeightInformationState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.InputHeightState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.HeightInformationState));
         }
 
         private void OnJoinFileRoomToGetInfoComplete(FileRoomData inData)
@@ -492,7 +492,7 @@ namespace VRMeeting.States.AppStates
 
             VRMeetingDataManager.instance.SessionData.ClearSessionData();
             Debug.LogError("[VRMeetingNewLobbyLandingState][OnJoinFileRoomToGetInfoError] Got file room info failed, back to lobby");
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.ForceRestartAppState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ReloadLobbySceneState));
         }
 
         void StartListenViewerModeEvent()
@@ -539,7 +539,7 @@ namespace VRMeeting.States.AppStates
                     VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
                     ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                     VRMeetingAvatarManager.instance.DestroySelfAvatar();
-                    EventBus.TriggerEvent(new StateToChangeEvent(AppState.VRMeetingExitPersonalSpaceState));
+                    EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                 }
                 Debug.Log("[VRMeetingNewLobbyLandingState][GoToAccountLoginPage][Leave]");
             }
@@ -604,7 +604,7 @@ namespace VRMeeting.States.AppStates
 
                 // Sound trigger only when clicking the button
                 EventBus.TriggerEvent(new MenuItemSelectEvent());
-                EventBus.TriggerEvent(new StateToChangeEvent(AppState.VRMeetingExitPersonalSpaceState));
+                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                 VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo = null;
                 ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ClearMeetingsData();
             }
@@ -630,7 +630,7 @@ namespace VRMeeting.States.AppStates
             ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
             VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
 
-            EventBus.TriggerEvent(new StateToChangeEvent(AppState.VRMeetingBackToPersonalOfficeState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
         }
 
         void FadeFromTextureToScreen()

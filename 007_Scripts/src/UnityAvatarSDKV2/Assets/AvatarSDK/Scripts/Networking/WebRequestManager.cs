@@ -1,3 +1,4 @@
+using VRMeeting;
 namespace VRAvatar.Networking
 {
     using System.Collections;

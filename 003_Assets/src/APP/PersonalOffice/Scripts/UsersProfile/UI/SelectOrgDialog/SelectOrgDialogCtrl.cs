@@ -6,6 +6,7 @@ using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.SyncUiObj;
 using VRMeeting.Users;
 using VRMeeting.Altatro.VFB.OMC;
+using VRMeeting.HostControl.UI;
 
 namespace VRMeeting.UsersProfile.UI
 {

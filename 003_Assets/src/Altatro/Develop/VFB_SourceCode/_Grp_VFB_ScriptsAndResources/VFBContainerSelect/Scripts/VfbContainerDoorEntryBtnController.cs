@@ -454,7 +454,7 @@ namespace VRMeeting.Altatro.VFB
                     }
 
                     // In meeting room, so we need to leave current room first
-                    if ((int)VRMeetingState.InMeetingRoom == VRMeetingStateManager.instance.GetCurStateId())
+                    if ((int)VRMeetingStateEnum.OnlineRoomState == VRMeetingStateManager.instance.GetCurStateId())
                     {
                         StartCoroutine(FadeOutToLogoCoroutine());
 
@@ -533,7 +533,7 @@ namespace VRMeeting.Altatro.VFB
                 CommonComponent.EventBus.TriggerEvent(new MenuItemSelectEvent());
 
                 // call the logic to leave meeting room
-                CommonComponent.EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingState.ExitedFromMeetingRoom));
+                CommonComponent.EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.RoomDisconnectionState));
 
             }
             Debug.Log("[VfbContainerDoorEntryBtnController][LeaveMeetingRoom][Leave]");

@@ -12,6 +12,7 @@ using VRMeeting.Users;
 using VRMeeting.Events;
 using VRMeeting.Altatro.BusinessCommunity;
 using FriendGraph;
+using UserStatus = VRMeeting.Users.UserStatus;
 
 namespace VRMeeting.PDS.UI.Panel.VFB {
     public class AddressBookContactItemController : AddressBookUserItemController {

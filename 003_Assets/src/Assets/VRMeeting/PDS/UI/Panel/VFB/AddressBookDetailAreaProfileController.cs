@@ -22,6 +22,7 @@ using VRMeeting.Rooms;
 using VRMeeting.Tutorial.Event;
 using VRMeeting.Users;
 using VRMeeting.Altatro.BusinessCommunity;
+using UserStatus = VRMeeting.Users.UserStatus;
 
 namespace VRMeeting.PDS.UI.Panel.VFB
 {

@@ -88,7 +88,7 @@ namespace VRMeeting.SyncMenu
             syncMenuView.FaceHmd();
 
             bool isInLocalPO = false;
-            if (VRMeetingStateManager.instance.GetCurStateId() == (int)EStateID.PDS_Play_Session)
+            if (VRMeetingStateManager.instance.GetCurStateId() == (int)VRMeetingStateEnum.OnlineRoomState)
             {
                 if (null != VRMeetingDataManager.instance.SessionData 
                     && VRMeetingDataManager.instance.SessionData.CurrentFileRoomData != null 

@@ -13,6 +13,7 @@ using VRMeeting.PDS;
 using VRMeeting.SyncUiObj;
 using VRMeeting.Users;
 using VRMeeting.Events.Multiplayer;
+using UserRelationship = FriendGraph.Model.UserRelationship;
 
 namespace VRMeeting.PDS.UI.Panel
 {

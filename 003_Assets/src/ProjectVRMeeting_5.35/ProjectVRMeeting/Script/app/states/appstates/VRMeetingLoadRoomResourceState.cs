@@ -38,7 +38,7 @@ namespace VRMeeting.States.AppStates
 
         void GotoLoadRoomSceneState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.PreLoadRoomSceneState));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.LoadRoomSceneState));
         }
 
         System.Collections.IEnumerator EnterCoroutine()

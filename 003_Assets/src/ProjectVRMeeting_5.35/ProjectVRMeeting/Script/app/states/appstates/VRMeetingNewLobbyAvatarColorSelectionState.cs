@@ -265,7 +265,7 @@ namespace VRMeeting.States.AppStates
         
         void GotoAvatarConfirmState()
         {
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.ConfirmAvatarState));
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.AvatarConfirmState));
         }
 
         void GotoWaitLoginState()

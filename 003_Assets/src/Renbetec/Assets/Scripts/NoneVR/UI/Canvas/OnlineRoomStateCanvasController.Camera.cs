@@ -669,26 +669,6 @@ namespace VRMeeting.NoneVR.UICanvas
             }
         }
 
-        private class ViewerRoomInfo
-        {
-            public string roomId;
-            public string name;
-            public string hostCode;
-            public string partCode;
-            public string token;
-            public string customScene;
-
-            public ViewerRoomInfo(string roomId, string name, string hostCode, string partCode, string token, string customScene)
-            {
-                this.roomId = roomId;
-                this.name = name;
-                this.hostCode = hostCode;
-                this.partCode = partCode;
-                this.token = token;
-                this.customScene = customScene;
-            }
-        }
-
         private ViewerRoomInfo GenerateViewerRoomInfo(OrgMeetingAndTypeModel vfbRoomData)
         {
             if (vfbRoomData == null)

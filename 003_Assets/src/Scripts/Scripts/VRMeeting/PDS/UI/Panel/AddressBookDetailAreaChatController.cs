@@ -17,6 +17,7 @@ using VRMeeting.Events.UI;
 using VRMeeting.Menu;
 using VRMeeting.SyncUiObj;
 using VRMeeting.Tutorial.Event;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -1,4 +1,3 @@
-using JSONObject;
 using UnityEngine;
 
 namespace VRMeeting.PDS.UI.Panel.VFB

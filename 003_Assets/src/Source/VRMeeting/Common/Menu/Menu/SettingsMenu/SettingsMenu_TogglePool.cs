@@ -65,6 +65,7 @@ namespace VRMeeting
         AutoClosePortals, // portal
         AutoLockRemoveVisitors, // remove visitor and lock meeting
         ResumeBackToAltatro, // add to lobby remember last meeting
+        ResumeBackToViverse = ResumeBackToAltatro, // same setting, Viverse build
 
         Notification = 140,
         FriendRequestReceivedNotification,

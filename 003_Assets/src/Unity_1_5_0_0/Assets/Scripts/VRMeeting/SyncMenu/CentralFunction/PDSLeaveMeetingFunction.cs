@@ -100,7 +100,7 @@ namespace VRMeeting.SyncMenu.CentralFunction
     {
       Debug.Log("$[PDSLeaveMeetingFunction::LeaveCurrentMeeting]");
       EventBus.TriggerEvent(new TelemetryClickSyncMenuButtonEvent("Leave space"));
-      if (VRMeetingStateManager.instance.GetCurStateId() == (int)VRMeetingGlobalData.State.NewLobbyLandingState)
+      if (VRMeetingStateManager.instance.GetCurStateId() == (int)VRMeetingStateEnum.NewLobbyLandingState)
       {
         Debug.Log("[PDSLeaveMeetingFunction]:[LeaveCurrentMeeting]: In NewLobbyLandingState, StopApplication");
         VRMeetingErrorHandlingManager.instance.StopApplication();
@@ -161,7 +161,7 @@ namespace VRMeeting.SyncMenu.CentralFunction
         ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
         EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
         EventBus.TriggerEvent(new MenuItemSelectEvent());
-        EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingGlobalData.State.TransferToChallengeLobbyState));
+        EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.RoomDisconnectionState));
       }
       isLeaving = false;
     }

@@ -1179,7 +1179,7 @@ namespace VRMeeting.Altatro
                         ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
 
                         EventBus.TriggerEvent<LeaveRoomCauseEvent>(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
-                        EventBus.TriggerEvent<StateToChangeEvent>(new StateToChangeEvent(EnumGeneratedType.VRMeetingMainState.JoinRoom));
+                        EventBus.TriggerEvent<StateToChangeEvent>(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                     }
                     else
                     {

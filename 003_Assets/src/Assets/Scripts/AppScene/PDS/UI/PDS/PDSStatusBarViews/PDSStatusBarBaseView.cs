@@ -7,6 +7,7 @@ using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.PDS.UI.ContentWindow;
 using VRMeeting.PDS.UI.Helper;
 using VRMeeting.PDSBigScreen;
+using CommonComponent;
 
 namespace VRMeeting.PDS.UI
 {

@@ -12,6 +12,7 @@ using VRMeeting.Tutorial.Event;
 using VRMeeting.VerseHomeUI;
 using VRMeeting.Altatro.Tutorial;
 using VRMeeting.ViverseHome.Tutorial;
+using VerseHomeUI;
 
 namespace VRMeeting.ViverseHome.Tutorial
 {

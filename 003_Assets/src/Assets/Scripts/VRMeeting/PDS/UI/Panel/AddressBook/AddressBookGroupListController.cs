@@ -7,6 +7,7 @@ using VRMeeting.AddressBook;
 using VRMeeting.AgoraRtm;
 using VRMeeting.Events.PDS;
 using VRMeeting.SyncUiObj;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

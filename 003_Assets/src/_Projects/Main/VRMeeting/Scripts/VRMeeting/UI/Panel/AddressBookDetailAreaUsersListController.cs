@@ -14,6 +14,7 @@ using SmartLocalization;
 using Newtonsoft.Json;
 using System.Linq;
 using VRMeeting.Menu;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -11,6 +11,8 @@ using UnityEngine.UI;
 using VRMeeting.AddressBook;
 using VRMeeting.AgoraRtm;
 using VRMeeting.Users;
+using VRMeeting.PDS.UI.Panel.VFB;
+using UserRelationship = FriendGraph.Model.UserRelationship;
 
 namespace VRMeeting.PDS.UI.Panel
 {

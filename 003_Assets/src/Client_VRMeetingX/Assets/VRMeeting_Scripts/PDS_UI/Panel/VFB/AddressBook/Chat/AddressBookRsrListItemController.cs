@@ -6,7 +6,7 @@ using FriendGraph;
 using FriendGraph.Business;
 using FriendGraph.Infrastructure.RSRClient;
 using FriendGraph.Model;
-using FriendGraph.Model.Note;
+using static FriendGraph.Model.Note;
 using Logger;
 using Logger.Module;
 using Newtonsoft.Json;

@@ -1,20 +1,11 @@
 using FriendGraph;
 using FriendGraph.Business;
 using FriendGraph.Model;
-using FriendGraph.Model.Note;
+using static FriendGraph.Model.Note;
 using UnityEngine;
 
-namespace VRMeeting.PDS.UI.Panel.VFBChat
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
-    public enum AddressBookChatMessageItemType
-    {
-        NONE,
-        SINGLE_CHAT_LEFT,
-        SINGLE_CHAT_RIGHT,
-        SINGLE_CHAT_SYSTEM_MESSAGE,
-        SINGLE_CHAT_UNKNOWN_SYSTEM_MESSAGE,
-    }
-
     public abstract class AddressBookChatMessageItemController : MonoBehaviour
     {
         [SerializeField] private AddressBookChatMessageItemType itemType;

@@ -2,7 +2,7 @@ using UnityEngine;
 using TMPro;
 using FriendGraph.Business;
 
-namespace VRMeeting.PDS.UI.Panel.VFBChat
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
     public class AddressBookChatMessageItemView : MonoBehaviour
     {

@@ -1,14 +1,14 @@
 using CommonComponent;
 using Common;
 using FriendGraph.Model;
-using FriendGraph.Model.Note;
+using static FriendGraph.Model.Note;
 using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
 using VRMeeting.Altatro.App.Helper;
 
 
-namespace VRMeeting.PDS.UI.Panel.VFBChat
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
     public class AddressBookChatSystemMessageItemController : AddressBookChatMessageItemController
     {

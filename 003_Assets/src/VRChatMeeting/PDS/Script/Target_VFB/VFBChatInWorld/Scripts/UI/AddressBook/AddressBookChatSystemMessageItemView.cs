@@ -2,11 +2,11 @@ using CommonComponent;
 using FriendGraph;
 using FriendGraph.Business;
 using FriendGraph.Model;
-using FriendGraph.Model.Note;
+using static FriendGraph.Model.Note;
 using TMPro;
 using UnityEngine;
 
-namespace VRMeeting.PDS.UI.Panel.VFBChat
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
     public class AddressBookChatSystemMessageItemView : MonoBehaviour
     {

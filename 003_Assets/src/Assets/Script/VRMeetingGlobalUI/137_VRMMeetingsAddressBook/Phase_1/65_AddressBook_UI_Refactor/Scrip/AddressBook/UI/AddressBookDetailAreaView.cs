@@ -10,6 +10,7 @@ using WebSocketSharp;
 using VRMeeting.AddressBook;
 using VRMeeting.Menu;
 using VRMeeting.Menu.InteractionMenu;
+using VRMeeting.PDS.UI.Panel.VFB;
 
 namespace VRMeeting.PDS.UI.Panel
 {

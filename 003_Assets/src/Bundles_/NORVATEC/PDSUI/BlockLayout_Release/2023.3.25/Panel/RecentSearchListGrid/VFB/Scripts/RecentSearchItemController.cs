@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-namespace VRMeeting.NORVATEC.UI.Panel.VFB
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
 
     public class RecentSearchItemController : MonoBehaviour

@@ -1,7 +1,7 @@
 using UnityEngine;
 using TMPro;
 
-namespace VRMeeting.NORVATEC.UI.Panel.VFB
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
     /// <summary>
     ///  Class to handle view of recent search text

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace VRMeeting.NORVATEC.UI.Panel.VFB
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
 
     public class RecentSearchView : MonoBehaviour

@@ -4,7 +4,7 @@ using UnityEngine;
 using VRMeeting.SyncUiObj;
 
 
-namespace VRMeeting.NORVATEC.UI.Panel.VFB
+namespace VRMeeting.PDS.UI.Panel.VFB
 {
     /// <summary>
     ///  Class to handle recent search

@@ -3,7 +3,7 @@ using System.IO;
 using CommonComponent;
 using FriendGraph;
 using FriendGraph.Business;
-using FriendGraph.Model.Note;
+using static FriendGraph.Model.Note;
 using UnityEngine;
 using VRMeeting;
 using VRMeeting.Data;

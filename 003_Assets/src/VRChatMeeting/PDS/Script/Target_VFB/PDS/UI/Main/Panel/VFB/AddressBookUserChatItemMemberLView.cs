@@ -1,26 +1,12 @@
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using VRMeeting.PDS.UI.Panel.VFBChat;
 using VRMeeting.PDS.UI.Panel.VFB;
 using System.Collections;
 using VRMeeting.Altatro.App.Helper;
 
 namespace VRMeeting.PDS.UI.Panel.VFB
 {
-    public enum ProfileStatus
-    {
-        None,
-        Online,
-        Idle,
-        Away,
-        BRB,
-        Busy,
-        DND,
-        Offline,
-        Unknown
-    }
-
     public class AddressBookUserChatItemMemberLView : AddressBookUserItemView
     {
         [SerializeField] private TextMeshProUGUI displayNameTextMeshPro;

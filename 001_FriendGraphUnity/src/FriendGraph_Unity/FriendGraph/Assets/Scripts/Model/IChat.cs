@@ -1,0 +1,6 @@
+namespace FriendGraph
+{
+    public interface IChat : IChatBase<IUserRelationship>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    // The IFriendGroupMemberUpdateDelegate listener of the community session.
+    public interface IFriendGroupMemberUpdateDelegate : DelegateListeners.IFriendGroupMemberUpdateDelegate<FriendGraphSession>
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    // The IFriendListDelegate listener of the community session.
+    public interface IFriendListDelegate : DelegateListeners.IFriendListDelegate<FriendGraphSession>
+    {
+    }
+}

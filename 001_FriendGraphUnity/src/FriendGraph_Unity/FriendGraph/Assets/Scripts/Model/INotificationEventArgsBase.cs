@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    // Base of the websocket notification arguments.
+    public interface INotificationEventArgsBase
+    {
+    }
+}

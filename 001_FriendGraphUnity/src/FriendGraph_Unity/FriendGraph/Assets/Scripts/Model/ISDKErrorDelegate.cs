@@ -1,0 +1,7 @@
+namespace FriendGraph
+{
+    // The ISDKErrorDelegate listener of the community session.
+    public interface ISDKErrorDelegate : DelegateListeners.ISDKErrorDelegate<FriendGraphSession>
+    {
+    }
+}

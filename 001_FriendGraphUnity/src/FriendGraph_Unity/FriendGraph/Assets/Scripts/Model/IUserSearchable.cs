@@ -1,0 +1,6 @@
+namespace FriendGraph
+{
+    public interface IUserSearchable : IUser, ISearchable
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Altatro.Events
+{
+    // Raised when the room scene has finished loading.
+    public class AltatroSceneLoadCompleteEvent
+    {
+    }
+}

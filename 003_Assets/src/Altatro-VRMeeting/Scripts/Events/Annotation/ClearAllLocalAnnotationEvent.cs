@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.Annotation
+{
+    public class ClearAllLocalAnnotationEvent
+    {
+        public ClearAllLocalAnnotationEvent()
+        {
+        }
+    }
+}

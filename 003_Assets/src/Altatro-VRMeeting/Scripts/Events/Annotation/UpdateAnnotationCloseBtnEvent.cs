@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.Annotation
+{
+    public class UpdateAnnotationCloseBtnEvent
+    {
+        public readonly bool isShow;
+
+        public UpdateAnnotationCloseBtnEvent(bool inIsShow)
+        {
+            isShow = inIsShow;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.Annotation
+{
+    public class ViverseInformArSampleAnnotationGoIdEvent
+    {
+        public readonly int goId;
+
+        public ViverseInformArSampleAnnotationGoIdEvent(int inGoId)
+        {
+            goId = inGoId;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.AssembleGroup
+{
+    public class AssembleGroupRequestUserInfoEvent
+    {
+        public AssembleGroupRequestUserInfoEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.Assistant
+{
+    public class CreateNewMessageEvent
+    {
+        public CreateNewMessageEvent()
+        {
+        }
+    }
+}

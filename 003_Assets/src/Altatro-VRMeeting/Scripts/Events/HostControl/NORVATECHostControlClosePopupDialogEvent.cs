@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.HostControl
+{
+    public class NORVATECHostControlClosePopupDialogEvent
+    {
+        public NORVATECHostControlClosePopupDialogEvent()
+        {
+        }
+    }
+}

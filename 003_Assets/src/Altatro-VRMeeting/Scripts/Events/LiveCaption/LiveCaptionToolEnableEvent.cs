@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.LiveCaption
+{
+    public class LiveCaptionToolEnableEvent
+    {
+        public LiveCaptionToolEnableEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.MeetingMinutes
+{
+    public class MeetingMinutesUiRequestStopRecordingEvent
+    {
+        public MeetingMinutesUiRequestStopRecordingEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Altatro.VFB.Events
+{
+    // Asks to close the public space list ui.
+    public class VfbClosePublicSpaceListUiEvent
+    {
+    }
+}

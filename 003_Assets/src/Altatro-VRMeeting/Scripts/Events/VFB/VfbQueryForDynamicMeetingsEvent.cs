@@ -1,0 +1,7 @@
+namespace VRMeeting.Altatro.VFB.Events
+{
+    // Asks for the dynamic meetings of the org.
+    public class VfbQueryForDynamicMeetingsEvent
+    {
+    }
+}

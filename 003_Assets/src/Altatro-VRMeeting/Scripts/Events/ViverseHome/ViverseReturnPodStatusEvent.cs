@@ -1,0 +1,13 @@
+namespace VRMeeting.ViverseHomeUI.Events
+{
+    // Answer of ViverseQueryPodStatusEvent.
+    public class ViverseReturnPodStatusEvent
+    {
+        public readonly bool isPodExist;
+
+        public ViverseReturnPodStatusEvent(bool inIsPodExist)
+        {
+            isPodExist = inIsPodExist;
+        }
+    }
+}

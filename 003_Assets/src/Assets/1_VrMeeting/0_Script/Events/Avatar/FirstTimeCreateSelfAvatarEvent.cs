@@ -1,0 +1,6 @@
+namespace VRMeeting.Events.AvatarEvents
+{
+    public class FirstTimeCreateSelfAvatarEvent
+    {
+    }
+}

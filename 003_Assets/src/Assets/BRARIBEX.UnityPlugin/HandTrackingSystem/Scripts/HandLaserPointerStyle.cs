@@ -1,0 +1,7 @@
+namespace CommonComponent.HandTracking
+{
+    public enum HandLaserPointerStyle
+    {
+        CustomizedStyle_Omni3 = 0,
+    }
+}

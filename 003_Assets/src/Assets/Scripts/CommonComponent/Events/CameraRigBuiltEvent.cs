@@ -1,0 +1,7 @@
+namespace CommonComponent
+{
+    /// <summary> The camera rig of the platform was built. </summary>
+    public class CameraRigBuiltEvent
+    {
+    }
+}

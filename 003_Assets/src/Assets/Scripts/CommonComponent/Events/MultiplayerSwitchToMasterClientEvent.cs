@@ -1,0 +1,7 @@
+namespace CommonComponent.Events.Multiplayer
+{
+    /// <summary> The local player became the master client of the room. </summary>
+    public class MultiplayerSwitchToMasterClientEvent
+    {
+    }
+}

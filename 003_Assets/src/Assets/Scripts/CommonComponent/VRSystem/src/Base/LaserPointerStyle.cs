@@ -1,0 +1,8 @@
+namespace CommonComponent
+{
+    public enum LaserPointerStyle
+    {
+        BentLaserPointer = 0,
+        NonVRLaserPointer,
+    }
+}

@@ -1,0 +1,11 @@
+namespace CommonComponent
+{
+    public enum TouchPadDirection
+    {
+        NONE = 0,
+        UP,
+        DOWN,
+        LEFT,
+        RIGHT,
+    }
+}

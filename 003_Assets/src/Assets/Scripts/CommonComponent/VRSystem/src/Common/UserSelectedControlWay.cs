@@ -1,0 +1,10 @@
+namespace CommonComponent
+{
+    public enum UserSelectedControlWay
+    {
+        Raycast = 0,
+        ColliderTrigger,
+        Touch,
+        Both,
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.AppFlow
+{
+    /// <summary>
+    /// Asks the avatar setup to go to the calibration.
+    /// </summary>
+    public class ForceToCalibrationStateEvent
+    {
+    }
+}

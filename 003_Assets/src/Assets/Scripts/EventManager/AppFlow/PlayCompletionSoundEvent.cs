@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.AppFlow
+{
+    /// <summary>
+    /// Asks to play the sound of a finished step.
+    /// </summary>
+    public class PlayCompletionSoundEvent
+    {
+    }
+}

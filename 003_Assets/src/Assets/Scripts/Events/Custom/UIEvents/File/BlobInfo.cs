@@ -1,0 +1,12 @@
+using System;
+
+namespace VRMeeting.Events.UI.FileOpUiEvents
+{
+    // One storage location of a file: the area key and the url of the blob in that area.
+    [Serializable]
+    public class BlobInfo
+    {
+        public string location;
+        public string url;
+    }
+}

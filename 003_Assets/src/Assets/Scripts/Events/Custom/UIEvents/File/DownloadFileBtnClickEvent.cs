@@ -1,0 +1,13 @@
+using System;
+
+namespace VRMeeting.Events.UI.FileOpUiEvents
+{
+    // Which file to download and where to write it (empty landingPath: keep it in memory).
+    [Serializable]
+    public class DownloadFileBtnClickEvent
+    {
+        public string filename;
+        public string underFolder;
+        public string landingPath;
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace VRMeeting.Events.UI.FileOpUiEvents
+{
+    // The polygon streaming copy of an uploaded model.
+    [Serializable]
+    public class PologonService
+    {
+        public string fileId;
+        public string fileUrl;
+    }
+}

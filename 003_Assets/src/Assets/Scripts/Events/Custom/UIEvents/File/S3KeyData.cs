@@ -1,0 +1,11 @@
+using System;
+
+namespace VRMeeting.Events.UI.FileOpUiEvents
+{
+    // The storage key of one converted page of a file (a pdf page).
+    [Serializable]
+    public class S3KeyData
+    {
+        public string s3Key;
+    }
+}

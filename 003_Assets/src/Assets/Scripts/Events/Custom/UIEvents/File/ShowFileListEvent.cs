@@ -1,0 +1,11 @@
+using System;
+
+namespace VRMeeting.Events.UI.FileOpUiEvents
+{
+    // The answer of the file list api; also sent to the menus that show the files.
+    [Serializable]
+    public class ShowFileListEvent
+    {
+        public SingleFileData[] files;
+    }
+}

@@ -1,0 +1,16 @@
+namespace VRMeeting.HostControl
+{
+    // Host control locks of one user, kept locally by user id.
+    public class HostControlIndividualUserData
+    {
+        public bool IsMute { get; set; }
+        public bool IsLockTeleport { get; set; }
+        public bool IsLockShare { get; set; }
+        public bool IsLockToSeat { get; set; }
+        public bool IsLockSnapshot { get; set; }
+        public bool IsLockDrawingPen { get; set; }
+        public bool IsLockEmoji { get; set; }
+        public bool IsLockLaserPen { get; set; }
+        public bool IsLockAnnotation { get; set; }
+    }
+}

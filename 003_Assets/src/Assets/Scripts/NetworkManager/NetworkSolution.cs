@@ -1,0 +1,9 @@
+namespace CommonComponent
+{
+    public enum NetworkSolution
+    {
+        NONE = 0,
+        PHOTON,
+        UNET,
+    }
+}

@@ -1,0 +1,9 @@
+namespace CommonComponent
+{
+    public enum NetworkType
+    {
+        None = 0,
+        Internet,
+        Lan,
+    }
+}

@@ -1,0 +1,11 @@
+namespace CommonComponent
+{
+    public enum VoiceChatDisconnectedCause
+    {
+        None = 0,
+        DisconnectByClientLogic,
+        ApplicationQuit,
+        MaxCcuReached,
+        Exception,
+    }
+}

@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.Multiplayer
+{
+    /// <summary>
+    /// Sent when the local player left the lobby.
+    /// </summary>
+    public class PlayerLeftLobbyEvent
+    {
+        public PlayerLeftLobbyEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using CommonComponent;
+using VRMeeting.Events.AppEvents;
+
+namespace VRMeeting.States.AppStates
+{
+    public class VRMeetingInitAppState : IState
+    {
+        public override void EnterState()
+        {
+            Debug.Log("[VRMeetingInitAppState][EnterState]");
+            // Keep the app running and the screen on while a meeting goes on.
+            Application.runInBackground = true;
+            Screen.sleepTimeout = SleepTimeout.NeverSleep;
+            GotoLoadCommonResourceState();
+        }
+
+        public override void ExitState()
+        {
+        }
+
+        public override void UpdateState()
+        {
+        }
+
+        private void GotoLoadCommonResourceState()
+        {
+            Debug.Log("[VRMeetingInitAppState][GotoLoadCommonResourceState]");
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.LoadCommonResourceState));
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using UnityEngine;
+using CommonComponent;
+using VRMeeting.Events.AppEvents;
+using VRMeeting.Events.ViewerMode;
+
+namespace VRMeeting.States.AppStates
+{
+    public class VRMeetingNewLobbyAvatarSelectionState : IState
+    {
+        private bool isStateExiting;
+
+        public override void EnterState()
+        {
+            Debug.Log("[VRMeetingNewLobbyAvatarSelectionState][EnterState]");
+            isStateExiting = false;
+            EventBus.StartListeningEvent<ViewerModeAvatarSelectionUiCloseEvent>(OnAvatarSelectionUiClose);
+            EventBus.TriggerEvent(new ViewerModeAvatarSelectionUiOpenEvent());
+        }
+
+        public override void ExitState()
+        {
+            isStateExiting = true;
+            EventBus.StopListeningEvent<ViewerModeAvatarSelectionUiCloseEvent>(OnAvatarSelectionUiClose);
+        }
+
+        public override void UpdateState()
+        {
+        }
+
+        private void OnAvatarSelectionUiClose(ViewerModeAvatarSelectionUiCloseEvent theEvent)
+        {
+            if (isStateExiting) return;
+            GotoNextState();
+        }
+
+        private void GotoNextState()
+        {
+            Debug.Log("[VRMeetingNewLobbyAvatarSelectionState][GotoNextState]");
+            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyLandingState));
+        }
+    }
+}

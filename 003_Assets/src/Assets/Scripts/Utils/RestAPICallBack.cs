@@ -1,0 +1,5 @@
+namespace CommonComponent
+{
+    /// <summary> Called with the parsed reply of a REST request. </summary>
+    public delegate void RestAPICallBack(JSONObject result);
+}

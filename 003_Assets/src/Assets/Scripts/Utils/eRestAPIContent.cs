@@ -1,0 +1,10 @@
+namespace CommonComponent
+{
+    /// <summary> The content type of a REST request body. </summary>
+    public enum eRestAPIContent
+    {
+        Jason = 0,
+        FormUrlEnocded,
+        FormData,
+    }
+}

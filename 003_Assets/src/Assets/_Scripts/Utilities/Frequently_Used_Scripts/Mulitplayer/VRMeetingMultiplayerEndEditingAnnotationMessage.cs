@@ -1,0 +1,22 @@
+using System;
+
+namespace VRMeeting.Multiplayer
+{
+    [Serializable]
+    public class VRMeetingMultiplayerEndEditingAnnotationMessage : VRMeetingMultiplayerBaseMessage
+    {
+        public string annoGuid;
+        public long timeStamp;
+
+        public VRMeetingMultiplayerEndEditingAnnotationMessage(string senderPlayerId, int serialNum, string inAnnoGuid, long inTimeStamp) : base(senderPlayerId, serialNum)
+        {
+            this.annoGuid = inAnnoGuid;
+            this.timeStamp = inTimeStamp;
+        }
+
+        public override string ToString()
+        {
+            return base.ToString() + String.Format("annoGuid: {0}, timeStamp: {1}", annoGuid, timeStamp);
+        }
+    }
+}

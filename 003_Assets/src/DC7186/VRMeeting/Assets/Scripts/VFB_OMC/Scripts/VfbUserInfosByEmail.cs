@@ -1,0 +1,11 @@
+using System;
+
+namespace VRMeeting.Altatro.VFB.OMC
+{
+    // Answer of the user query by email.
+    [Serializable]
+    public class VfbUserInfosByEmail
+    {
+        public VfbOrgMember userinfos;
+    }
+}

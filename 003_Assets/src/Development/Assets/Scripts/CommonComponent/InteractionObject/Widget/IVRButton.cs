@@ -1,0 +1,102 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace CommonComponent
+{
+    /// <summary>
+    /// The base of the 3D UI buttons: normal, hovered, pressed and disabled looks, the text color of each,
+    /// and the pressed and pressed-up events.
+    /// </summary>
+    public abstract class IVRButton : IVRWidget
+    {
+        public enum ButtonState
+        {
+            Normal = 0,
+            Hovered,
+            Pressed,
+            Disabled,
+        }
+
+        [SerializeField] protected bool isEnable = true;
+        [SerializeField] protected bool isBackButton = false;
+        /// <summary> Localization key of the hint shown at the button (empty: none). </summary>
+        [SerializeField] protected string hintStringKey = string.Empty;
+
+        [SerializeField] protected TextMeshProUGUI buttonText;
+        [SerializeField] protected Color normalTextColor = Color.white;
+        [SerializeField] protected Color hoveredTextColor = Color.white;
+        [SerializeField] protected Color pressedTextColor = Color.white;
+        [SerializeField] protected Color disabledTextColor = Color.gray;
+
+        /// <summary> Raised when the button is pressed down. </summary>
+        public UnityEvent pressedEvent = new UnityEvent();
+
+        /// <summary> Raised when the button is let go (a click). </summary>
+        public UnityEvent OnPressedUpEvent = new UnityEvent();
+
+        protected Hand pressHand = Hand.RIGHT;
+
+        protected abstract void ChangeButtonAppearance(ButtonState buttonState);
+
+        protected override void Start()
+        {
+            base.Start();
+            ChangeTextColor(isEnable ? normalTextColor : disabledTextColor);
+        }
+
+        protected virtual void ChangeTextColor(Color newColor)
+        {
+            if (buttonText != null)
+            {
+                buttonText.color = newColor;
+            }
+        }
+
+        public override void OnFirstHandHoverEnter(Hand hand, InputInfo info)
+        {
+            if (!isEnable)
+            {
+                return;
+            }
+            ChangeTextColor(hoveredTextColor);
+            ChangeButtonAppearance(ButtonState.Hovered);
+            base.OnFirstHandHoverEnter(hand, info);
+        }
+
+        public override void OnLastHandHoverExit(Hand hand, InputInfo info)
+        {
+            if (!isEnable)
+            {
+                return;
+            }
+            ChangeTextColor(normalTextColor);
+            ChangeButtonAppearance(ButtonState.Normal);
+            base.OnLastHandHoverExit(hand, info);
+        }
+
+        public virtual void OnPressDown(Hand hand, InputInfo info)
+        {
+            if (!isEnable)
+            {
+                return;
+            }
+            pressHand = hand;
+            ChangeTextColor(pressedTextColor);
+            ChangeButtonAppearance(ButtonState.Pressed);
+            pressedEvent.Invoke();
+        }
+
+        public virtual void OnPressUp(Hand hand, InputInfo info)
+        {
+            if (!isEnable || hand != pressHand)
+            {
+                return;
+            }
+            bool stillHovered = hoveringHandCount > 0;
+            ChangeTextColor(stillHovered ? hoveredTextColor : normalTextColor);
+            ChangeButtonAppearance(stillHovered ? ButtonState.Hovered : ButtonState.Normal);
+            OnPressedUpEvent.Invoke();
+        }
+    }
+}

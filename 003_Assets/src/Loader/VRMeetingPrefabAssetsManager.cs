@@ -1,0 +1,311 @@
+using UnityEngine;
+
+namespace VRMeeting
+{
+    // The prefabs of one loading set (init, common, lobby, in-meeting), by category.
+    // There are no prefab assets here: each prefab is a plain template object built on first use,
+    // carrying the components that the code gets from its instances (see PrefabTemplates).
+    public class VRMeetingPrefabAssetsManager
+    {
+        public static class PrefabsCategory
+        {
+            public abstract class PrefabsBase
+            {
+                protected GameObject Get(string prefabName, params string[] componentTypeNames)
+                {
+                    return PrefabTemplates.Get(GetType().Name + "." + prefabName, componentTypeNames);
+                }
+            }
+
+            [System.Serializable]
+            public class ChairInRegionPrefabSetting
+            {
+                public GameObject chairPrefab;
+                public GameObject chairAppearVFXPrefab;
+                public GameObject chairDisappearVFXPrefab;
+            }
+
+            public class NewLobbyMenuPrefabs : PrefabsBase
+            {
+                public GameObject landingPrefab => Get(nameof(landingPrefab), "NewLobbyLandingController");
+                public GameObject meetingPrefab => Get(nameof(meetingPrefab), "MeetingsController");
+                public GameObject officeItemPrefab => Get(nameof(officeItemPrefab));
+                public GameObject versionCheckBoard => Get(nameof(versionCheckBoard), "NewLobbyVersionCheckDialogController");
+            }
+
+            public class VFXPrefabs : PrefabsBase
+            {
+                public GameObject avatarAppearVFXPrefab => Get(nameof(avatarAppearVFXPrefab));
+                public GameObject avatarShadowVFXPrefab => Get(nameof(avatarShadowVFXPrefab));
+                public GameObject chairAppearVFXPrefab => Get(nameof(chairAppearVFXPrefab));
+                public GameObject chairDisappearVFXPrefab => Get(nameof(chairDisappearVFXPrefab));
+                public GameObject tableAppearVFXPrefab => Get(nameof(tableAppearVFXPrefab));
+            }
+
+            public class MenuPrefabs : PrefabsBase
+            {
+                public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "NORVATECNewAnnotationMenuController");
+                public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab));
+                public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab));
+                public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController");
+                public GameObject bigScreenWebBrowserPrefab => Get(nameof(bigScreenWebBrowserPrefab), "BigScreenWebBrowserController");
+                public GameObject brbMenuPrefab => Get(nameof(brbMenuPrefab));
+                public GameObject calibrationMenuPrefab => Get(nameof(calibrationMenuPrefab), "CalibrationMenuController");
+                public GameObject confirmMessageMenuPrefab => Get(nameof(confirmMessageMenuPrefab), "CommonConfirmMessageMenuController");
+                public GameObject confirmMessageMenuWithCheckBoxPrefab => Get(nameof(confirmMessageMenuWithCheckBoxPrefab));
+                public GameObject confirmOrCancelMessageMenuPrefab => Get(nameof(confirmOrCancelMessageMenuPrefab), "CommonConfirmMessageMenuController");
+                public GameObject confirmOrCancelMessageMenuWithCheckBoxPrefab => Get(nameof(confirmOrCancelMessageMenuWithCheckBoxPrefab), "CommonConfirmMessageMenuController");
+                public GameObject confirmOrCancelWithCheckBoxViverseDialogPrefab => Get(nameof(confirmOrCancelWithCheckBoxViverseDialogPrefab));
+                public GameObject confirmViverseDialogPrefab => Get(nameof(confirmViverseDialogPrefab));
+                public GameObject confirmWithCheckBoxViverseDialogPrefab => Get(nameof(confirmWithCheckBoxViverseDialogPrefab));
+                public GameObject debugMenuPrefab => Get(nameof(debugMenuPrefab));
+                public GameObject desktopViewer2DMenu => Get(nameof(desktopViewer2DMenu), "DesktopViewer2DMenuController");
+                public GameObject docSelectMenu => Get(nameof(docSelectMenu), "DocSelectMenuController");
+                public GameObject emojiOptionMenuPrefab => Get(nameof(emojiOptionMenuPrefab), "EmojiOptionMenuController");
+                public GameObject extraScreenControlMenuPrefab => Get(nameof(extraScreenControlMenuPrefab), "ExtraScreenControlMenuController");
+                public GameObject ftueMessageMenuPrefab => Get(nameof(ftueMessageMenuPrefab), "FtueMessageMenuController");
+                public GameObject hotSpotMovieMenuPrefab => Get(nameof(hotSpotMovieMenuPrefab), "HotspotMovieMenuController");
+                public GameObject hotSpotPdfViewerPrefab => Get(nameof(hotSpotPdfViewerPrefab), "PdfMenuController");
+                public GameObject hotSpotPicMenuPrefab => Get(nameof(hotSpotPicMenuPrefab), "PicMenuController");
+                public GameObject hotSpotPptViewerPrefab => Get(nameof(hotSpotPptViewerPrefab), "PptMenuController");
+                public GameObject laserPenOptionMenuPrefab => Get(nameof(laserPenOptionMenuPrefab));
+                public GameObject lobbySettingMenuPrefab => Get(nameof(lobbySettingMenuPrefab), "LobbySettingMenuController");
+                public GameObject loginMenuPrefab => Get(nameof(loginMenuPrefab), "LoginMenuController");
+                public GameObject modelLoadingMenuPrefab => Get(nameof(modelLoadingMenuPrefab), "ModelLoadingBoardMenuController");
+                public GameObject nameCardPrefab => Get(nameof(nameCardPrefab), "NameCardController");
+                public GameObject pdsAnnotationOptionMenuPrefab => Get(nameof(pdsAnnotationOptionMenuPrefab), "AnnotationPdsOptionMenuController");
+                public GameObject pdsNewAnnotationEditorUiPrefab => Get(nameof(pdsNewAnnotationEditorUiPrefab), "PDSNewAnnotationEditorUiController");
+                public GameObject portalMenuPrefab => Get(nameof(portalMenuPrefab));
+                public GameObject poseSelectionMenuPrefab => Get(nameof(poseSelectionMenuPrefab), "PoseSelectionMenuController");
+                public GameObject postureMenuPrefab => Get(nameof(postureMenuPrefab), "PostureMenuController");
+                public GameObject request3DModelControlUiPrefab => Get(nameof(request3DModelControlUiPrefab), "Request3DModelControlUiController");
+                public GameObject requestWindowControlUiPrefab => Get(nameof(requestWindowControlUiPrefab), "PDSRequestWindowControlUiController");
+                public GameObject screenControlMenuPrefab => Get(nameof(screenControlMenuPrefab), "ScreenControlMenuController");
+                public GameObject sranipalConfirmMessageMenuPrefab => Get(nameof(sranipalConfirmMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
+                public GameObject sranipalConfirmOrCancelMessageMenuPrefab => Get(nameof(sranipalConfirmOrCancelMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
+                public GameObject teleportHubPrefab => Get(nameof(teleportHubPrefab));
+                public GameObject tellemexLoginMenuPrefab => Get(nameof(tellemexLoginMenuPrefab), "TellemexUserLoginWebViewMenuController", "TellemexUserLoginMenuController");
+                public GameObject thirdPartyLegalConfirmMenuPrefab => Get(nameof(thirdPartyLegalConfirmMenuPrefab), "ThirdPartyLegalConfirmMenuController");
+                public GameObject thirdPartyLegalInfoMenuPrefab => Get(nameof(thirdPartyLegalInfoMenuPrefab), "ThirdPartyLegalInfoMenuController");
+                public GameObject uploadLogMenuPrefab => Get(nameof(uploadLogMenuPrefab), "UploadLogMenuController");
+                public GameObject waitForEneterAvatarCodePrefab => Get(nameof(waitForEneterAvatarCodePrefab));
+                public GameObject waitingRequest3DModelControlUiPrefab => Get(nameof(waitingRequest3DModelControlUiPrefab), "WaitingRequest3DModelControlUiController");
+                public GameObject waitingRequestWindowControlUiPrefab => Get(nameof(waitingRequestWindowControlUiPrefab), "PDSWaitingRequestWindowControlUiController");
+                public GameObject webpageLegalInfoMenuPrefab => Get(nameof(webpageLegalInfoMenuPrefab), "WebpageLegalInfoMenuController");
+            }
+
+            public class ToolPrefabs : PrefabsBase
+            {
+                public GameObject curvedScreenInteractionPrefabs => Get(nameof(curvedScreenInteractionPrefabs));
+                public GameObject curvedScreenLaserPenInteractionPrefab => Get(nameof(curvedScreenLaserPenInteractionPrefab));
+                public GameObject emojiSpawnerPrefab => Get(nameof(emojiSpawnerPrefab), "EmojiSpawner");
+                public GameObject screenCaptureNameTagPrefab => Get(nameof(screenCaptureNameTagPrefab), "ScreenCaptureNameTagController");
+                public GameObject screenCaptureNetworkPrefab => Get(nameof(screenCaptureNetworkPrefab));
+                public GameObject screenCapturerPrefab => Get(nameof(screenCapturerPrefab), "ScreenCaptureController");
+            }
+
+            public class PropPrefabs : PrefabsBase
+            {
+                // no region has its own chair here
+                public ChairInRegionPrefabSetting[] chairInRegionPrefabSettings = new ChairInRegionPrefabSetting[0];
+                public GameObject chairPrefab => Get(nameof(chairPrefab));
+            }
+
+            public class AltatrorelatedPrefabs : PrefabsBase
+            {
+                public GameObject altatroBulletinAgendaTemplate => Get(nameof(altatroBulletinAgendaTemplate), "AltatroBulletinAgendaController");
+                public GameObject altatroSuperAppPortalTemplate => Get(nameof(altatroSuperAppPortalTemplate), "AltatroSuperAppPortalController");
+                public GameObject altatroVfbContainerEntryBtnDoorTemplate => Get(nameof(altatroVfbContainerEntryBtnDoorTemplate), "VfbContainerDoorEntryBtnController");
+            }
+
+            public class PDSStackUiPrefabs : PrefabsBase
+            {
+                public GameObject gizmoForNonVrWindow => Get(nameof(gizmoForNonVrWindow), "GizmoManager", "GizmoManagerForNonVrWindow");
+                public GameObject pdsAddressBook => Get(nameof(pdsAddressBook));
+                public GameObject pdsFlatPicUiTemplate => Get(nameof(pdsFlatPicUiTemplate), "PdsFlatUiContentWindowPicController");
+                public GameObject pdsGenericOperationTutorialCard => Get(nameof(pdsGenericOperationTutorialCard));
+                public GameObject pdsInnerContentTutorialCard => Get(nameof(pdsInnerContentTutorialCard));
+                public GameObject pdsStackUiCntWinModelTemplate => Get(nameof(pdsStackUiCntWinModelTemplate));
+                public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate));
+                public GameObject pdsStackUiCntWinPdfTemplate => Get(nameof(pdsStackUiCntWinPdfTemplate));
+                public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate));
+                public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate));
+                public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate));
+                public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate));
+                public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate));
+                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate));
+                public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate));
+                public GameObject pdsStackUiPanelSettingsTemplate => Get(nameof(pdsStackUiPanelSettingsTemplate));
+                public GameObject pdsStackUiPanelTeamsTemplate => Get(nameof(pdsStackUiPanelTeamsTemplate));
+                public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate));
+                public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate));
+                public GameObject pdsStackUiPanelWhiteboardTemplate => Get(nameof(pdsStackUiPanelWhiteboardTemplate));
+                public GameObject pdsStackUiRotateBarTemplate => Get(nameof(pdsStackUiRotateBarTemplate), "PDSStackUiHandTrackingController");
+                public GameObject pdsTransformManipulater => Get(nameof(pdsTransformManipulater), "PDSTransformManipulater");
+                public GameObject pdsWebBrowserPanelTutorialCard => Get(nameof(pdsWebBrowserPanelTutorialCard));
+                public GameObject pdsWhiteboardWindowTutorialCard => Get(nameof(pdsWhiteboardWindowTutorialCard));
+            }
+
+            public class ViverserelatedPrefabs : PrefabsBase
+            {
+                public GameObject vfbDashboardTemplate => Get(nameof(vfbDashboardTemplate), "ViverseDashboardController");
+                public GameObject vfbPublicSpaceBulletinTemplate => Get(nameof(vfbPublicSpaceBulletinTemplate));
+                public GameObject vfbPublicSpaceDetailInfoUiTemplate => Get(nameof(vfbPublicSpaceDetailInfoUiTemplate), "SinglePublicSpaceDetailInfoController");
+                public GameObject vfbPublicSpaceListUiTemplate => Get(nameof(vfbPublicSpaceListUiTemplate), "PublicSpaceUiController");
+                public GameObject vfbSharePublicSpaceUiTemplate => Get(nameof(vfbSharePublicSpaceUiTemplate), "VfbPublicSpaceSharePanelController");
+                public GameObject viverseBulletinAgendaTemplate => Get(nameof(viverseBulletinAgendaTemplate), "ViverseBulletinAgendaController");
+                public GameObject viverseBulletinTemplate => Get(nameof(viverseBulletinTemplate), "ViverseBulletinUIHelper");
+                public GameObject viverseDecoWallTemplate => Get(nameof(viverseDecoWallTemplate));
+                public GameObject viversePodTemplate => Get(nameof(viversePodTemplate), "ViversePodController");
+                public GameObject viverseVfbContainerEntryBtnDoorTemplate => Get(nameof(viverseVfbContainerEntryBtnDoorTemplate), "VfbContainerDoorEntryBtnController");
+            }
+
+            public class DevicePrefabs : PrefabsBase
+            {
+                public GameObject annotationDevicePrefab => Get(nameof(annotationDevicePrefab), "AnnotationDevice");
+                public GameObject controllerStatusPrefab => Get(nameof(controllerStatusPrefab), "ControllerStatusDevice");
+                public GameObject determineOnlineStatusDevicePrefab => Get(nameof(determineOnlineStatusDevicePrefab), "DetermineOnlineStatusDevice", "AltatroDetermineOnlineStatusDevice");
+                public GameObject displayGroupDevicePrefab => Get(nameof(displayGroupDevicePrefab), "DisplayGroupDevice", "SharedItemDisplayGroupDevice");
+                public GameObject draw3DDevicePrefab => Get(nameof(draw3DDevicePrefab), "Draw3DDevice", "PDSDraw3DDevice");
+                public GameObject dynamicSessionReminderDevicePrefab => Get(nameof(dynamicSessionReminderDevicePrefab), "DynamicSessionReminderDevice");
+                public GameObject emojiDevicePrefab => Get(nameof(emojiDevicePrefab), "EmojiDevice");
+                public GameObject freeUserUsageDevicePrefab => Get(nameof(freeUserUsageDevicePrefab), "FreeUserUsageDevice");
+                public GameObject gameObjectCreateTimeRecordDevicePrefab => Get(nameof(gameObjectCreateTimeRecordDevicePrefab), "GameObjectCreateTimeRecordDevice");
+                public GameObject hostControlDevicePrefab => Get(nameof(hostControlDevicePrefab), "HostControlDevice");
+                public GameObject laserPenPrefab => Get(nameof(laserPenPrefab), "LaserPenDevice");
+                public GameObject localMicDevicePrefab => Get(nameof(localMicDevicePrefab), "LocalMicDevice");
+                public GameObject localSpeechToTextDevicePrefab => Get(nameof(localSpeechToTextDevicePrefab), "LocalSpeechToTextDevice");
+                public GameObject mainMenuDevicePrefab => Get(nameof(mainMenuDevicePrefab), "MainMenuDevice");
+                public GameObject meetingMinutesDevicePrefab => Get(nameof(meetingMinutesDevicePrefab), "MeetingMinutesDevice");
+                public GameObject minimapDevicePrefab => Get(nameof(minimapDevicePrefab), "MinimapDevice");
+                public GameObject modelViewingDevicePrefab => Get(nameof(modelViewingDevicePrefab), "ModelViewingDevice");
+                public GameObject networkMonitorDevice => Get(nameof(networkMonitorDevice), "NetworkMonitorDevice");
+                public GameObject noteDevicePrefab => Get(nameof(noteDevicePrefab), "NoteDevice");
+                public GameObject participantInfoDevicePrefab => Get(nameof(participantInfoDevicePrefab), "ParticipantInfoDevice");
+                public GameObject pdsStackUiDevicePrefab => Get(nameof(pdsStackUiDevicePrefab), "PDSStackUiDevice");
+                public GameObject placedObjectsPanelDevicePrefab => Get(nameof(placedObjectsPanelDevicePrefab), "PlacedObjectsPanelDevice", "PlacedObjectsPanelModel", "PlacedObjectsPanelView", "PlacedObjectsPanelPresenter");
+                public GameObject resourceCapacityDevicePrefab => Get(nameof(resourceCapacityDevicePrefab), "ResourceCapacityDevice");
+                public GameObject safeZoneDevicePrefab => Get(nameof(safeZoneDevicePrefab), "SafeZoneDevice");
+                public GameObject screenCaptureNetworkDevice => Get(nameof(screenCaptureNetworkDevice), "ScreenCaptureNetworkDevice", "ScreenCaptureNetworkViewingDevice");
+                public GameObject spaceSignageDevice => Get(nameof(spaceSignageDevice), "SpaceSignageDevice", "SpaceSignageController");
+                public GameObject speakerCamDevicePrefab => Get(nameof(speakerCamDevicePrefab), "SpeakerCamDevice");
+                public GameObject syncMenuDevicePrefab => Get(nameof(syncMenuDevicePrefab), "SyncMenuDevice");
+                public GameObject tableDevice => Get(nameof(tableDevice), "TableDevice");
+                public GameObject trackerObjectDevicePrefab => Get(nameof(trackerObjectDevicePrefab), "TrackerObjectDevice");
+                public GameObject tutorialDeviceSurvivalGuideForMRPrefab => Get(nameof(tutorialDeviceSurvivalGuideForMRPrefab), "TutorialDevice");
+                public GameObject tutorialDeviceSurvivalGuideVFBPrefab => Get(nameof(tutorialDeviceSurvivalGuideVFBPrefab), "TutorialDevice");
+                public GameObject userInVideo360ModeDevicePrefab => Get(nameof(userInVideo360ModeDevicePrefab), "UserInVideo360ModeDevice");
+                public GameObject userProfileDevicePrefab => Get(nameof(userProfileDevicePrefab), "UserProfileDevice");
+                public GameObject userRoleDevicePrefab => Get(nameof(userRoleDevicePrefab), "UserRoleDevice");
+                public GameObject viverseCalendarDevicePrefab => Get(nameof(viverseCalendarDevicePrefab), "ViverseCalendarDevice", "AltatroCalendarDevice");
+                public GameObject viverseForBusinessDevicePrefab => Get(nameof(viverseForBusinessDevicePrefab), "ViverseForBusinessDevice");
+                public GameObject viversePortalEnterVersionDevicePrefab => Get(nameof(viversePortalEnterVersionDevicePrefab), "ViversePortalEnterVersionDevice", "AltatroPortalEnterVersionDevice");
+                public GameObject viversePublicSpaceDashboardDevicePrefab => Get(nameof(viversePublicSpaceDashboardDevicePrefab), "ViversePublicSpaceDashboardDevice", "AltatroPublicSpaceDashboardDevice");
+                public GameObject viverseSuperAppPortalDevicePrefab => Get(nameof(viverseSuperAppPortalDevicePrefab), "ViverseSuperAppPortalDevice", "AltatroSuperAppPortalDevice");
+                public GameObject webAndVirtualDestopDevicePrefab => Get(nameof(webAndVirtualDestopDevicePrefab), "WebAndVirtualDestopDevice", "WebAndVirtualDesktopDevice");
+                public GameObject whiteboardDevicePrefab => Get(nameof(whiteboardDevicePrefab), "WhiteboardDevice");
+            }
+
+            public class MovingToolPrefabs : PrefabsBase
+            {
+                public GameObject teleporterPrefab => Get(nameof(teleporterPrefab));
+            }
+
+            public class DynamicBoard : PrefabsBase
+            {
+                public GameObject commonMsgBoard => Get(nameof(commonMsgBoard), "NewLobbyCommonDailogController");
+                public GameObject ftuNewSelectBuildingUiPrefab => Get(nameof(ftuNewSelectBuildingUiPrefab), "VfbNewSelectContainerUiController");
+                public GameObject ftuSelectBuildingUiPrefab => Get(nameof(ftuSelectBuildingUiPrefab), "VfbSelectContainerUiController");
+                public GameObject ftuSelectOrgUiPrefab => Get(nameof(ftuSelectOrgUiPrefab), "VfbSelectOrgUiController");
+            }
+
+            public class TBDPrefabs : PrefabsBase
+            {
+                public GameObject avatarLoadingMenuPrefab => Get(nameof(avatarLoadingMenuPrefab), "AvatarLoadingBoardMenuController");
+                public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab));
+                public GameObject avatarSetupWayMenuPrefab => Get(nameof(avatarSetupWayMenuPrefab), "AvatarSetupWayMenuController");
+                public GameObject modelLoadingMenuPrefab => Get(nameof(modelLoadingMenuPrefab), "ModelLoadingBoardMenuController", "MaintainSize");
+                public GameObject streamControllerPrefab => Get(nameof(streamControllerPrefab), "StreamController");
+                public GameObject streamModelPrefab => Get(nameof(streamModelPrefab), "StreamingModel");
+                public GameObject waitMenuPrefab => Get(nameof(waitMenuPrefab));
+            }
+
+            public class KeyboardPrefabs : PrefabsBase
+            {
+                public GameObject uiKeyboardV3Prefab => Get(nameof(uiKeyboardV3Prefab), "MultiLanguageKeyboardController");
+            }
+
+            public class IndicatorPrefabs : PrefabsBase
+            {
+                public GameObject annotationIntersectArPlaneHintPrefab => Get(nameof(annotationIntersectArPlaneHintPrefab), "PDSNewAnnotationIntersectArPlaneHintView");
+                public GameObject annotationPdsRecordingHintPrefab => Get(nameof(annotationPdsRecordingHintPrefab), "AnnotationPdsRecordingHintView");
+                public GameObject fileBrowserIntersectArPlaneHintPrefab => Get(nameof(fileBrowserIntersectArPlaneHintPrefab));
+                public GameObject modelPlacingMenuPrefab => Get(nameof(modelPlacingMenuPrefab));
+                public GameObject operateAnnotationIndicatorPrefab => Get(nameof(operateAnnotationIndicatorPrefab), "AnnotationOperateIndicatorPair");
+            }
+
+            public class OfficePrefabs : PrefabsBase
+            {
+                public GameObject officePreparePrefab => Get(nameof(officePreparePrefab));
+            }
+
+            public class PanelPrefabs : PrefabsBase
+            {
+                public GameObject panelHologramXLPrefab => Get(nameof(panelHologramXLPrefab));
+                public GameObject panelXLPrefab => Get(nameof(panelXLPrefab));
+            }
+
+            public class BtnPrefabs : PrefabsBase
+            {
+                public GameObject btnHintPrefab => Get(nameof(btnHintPrefab), "TextMeshPro");
+                public GameObject contentBtn2TemplatePrefab => Get(nameof(contentBtn2TemplatePrefab));
+                public GameObject contentBtnTemplatePrefab => Get(nameof(contentBtnTemplatePrefab));
+            }
+
+            public class PDSFloatingUiPrefabs : PrefabsBase
+            {
+                public GameObject pds360ImgSphereTemplate => Get(nameof(pds360ImgSphereTemplate), "PDS360ImageSphereObjController");
+            }
+
+            public class WebviewPrefabs : PrefabsBase
+            {
+                public GameObject legalWebview => Get(nameof(legalWebview), "IWebViewController");
+            }
+
+            public class HandTrackingPrefabs : PrefabsBase
+            {
+                public GameObject handMenuPrefab => Get(nameof(handMenuPrefab), "HandTrackingHandMenuController");
+                public GameObject pinchTeleportRotateUIPrefab => Get(nameof(pinchTeleportRotateUIPrefab), "HandTrackingPinchRotateUIView");
+                public GameObject teleportCircularProgressBarPrefab => Get(nameof(teleportCircularProgressBarPrefab), "CircleFillHandler");
+                public GameObject teleportRotateUIPrefab => Get(nameof(teleportRotateUIPrefab), "HandTrackingRotateUIView");
+            }
+
+            public class NotificationPrefabs : PrefabsBase
+            {
+                public GameObject performanceInfoHudPrefabTemplate => Get(nameof(performanceInfoHudPrefabTemplate));
+            }
+        }
+
+        public readonly PrefabsCategory.NewLobbyMenuPrefabs NewLobbyMenuPrefabsCategory = new PrefabsCategory.NewLobbyMenuPrefabs();
+        public readonly PrefabsCategory.VFXPrefabs VFXPrefabsCategory = new PrefabsCategory.VFXPrefabs();
+        public readonly PrefabsCategory.MenuPrefabs MenuPrefabsCategory = new PrefabsCategory.MenuPrefabs();
+        public readonly PrefabsCategory.ToolPrefabs ToolPrefabsCategory = new PrefabsCategory.ToolPrefabs();
+        public readonly PrefabsCategory.PropPrefabs PropPrefabsCategory = new PrefabsCategory.PropPrefabs();
+        public readonly PrefabsCategory.AltatrorelatedPrefabs AltatrorelatedPrefabsCategory = new PrefabsCategory.AltatrorelatedPrefabs();
+        public readonly PrefabsCategory.PDSStackUiPrefabs PDSStackUiPrefabsCategory = new PrefabsCategory.PDSStackUiPrefabs();
+        public readonly PrefabsCategory.ViverserelatedPrefabs ViverserelatedPrefabsCategory = new PrefabsCategory.ViverserelatedPrefabs();
+        public readonly PrefabsCategory.DevicePrefabs DevicePrefabsCategory = new PrefabsCategory.DevicePrefabs();
+        public readonly PrefabsCategory.MovingToolPrefabs MovingToolPrefabsCategory = new PrefabsCategory.MovingToolPrefabs();
+        public readonly PrefabsCategory.DynamicBoard DynamicBoardCategory = new PrefabsCategory.DynamicBoard();
+        public readonly PrefabsCategory.TBDPrefabs TBDPrefabsCategory = new PrefabsCategory.TBDPrefabs();
+        public readonly PrefabsCategory.KeyboardPrefabs KeyboardPrefabsCategory = new PrefabsCategory.KeyboardPrefabs();
+        public readonly PrefabsCategory.IndicatorPrefabs IndicatorPrefabsCategory = new PrefabsCategory.IndicatorPrefabs();
+        public readonly PrefabsCategory.OfficePrefabs OfficePrefabsCategory = new PrefabsCategory.OfficePrefabs();
+        public readonly PrefabsCategory.PanelPrefabs PanelPrefabsCategory = new PrefabsCategory.PanelPrefabs();
+        public readonly PrefabsCategory.BtnPrefabs BtnPrefabsCategory = new PrefabsCategory.BtnPrefabs();
+        public readonly PrefabsCategory.PDSFloatingUiPrefabs PDSFloatingUiPrefabsCategory = new PrefabsCategory.PDSFloatingUiPrefabs();
+        public readonly PrefabsCategory.WebviewPrefabs WebviewPrefabsCategory = new PrefabsCategory.WebviewPrefabs();
+        public readonly PrefabsCategory.HandTrackingPrefabs HandTrackingPrefabsCategory = new PrefabsCategory.HandTrackingPrefabs();
+        public readonly PrefabsCategory.NotificationPrefabs NotificationPrefabsCategory = new PrefabsCategory.NotificationPrefabs();
+    }
+}

@@ -1,0 +1,13 @@
+namespace VRListSpace
+{
+    // The install state of an app in the headset's store.
+    public enum eAppState
+    {
+        UNKNOWN = 0,
+        NOT_INSTALLED,
+        DOWNLOADING,
+        DOWNLOADED,
+        INSTALLING,
+        INSTALLED
+    }
+}

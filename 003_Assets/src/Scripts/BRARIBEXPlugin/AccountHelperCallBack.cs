@@ -1,0 +1,5 @@
+namespace CommonComponent
+{
+    /// <summary> Called with the result of an account request. </summary>
+    public delegate void AccountHelperCallBack(AccountBaseResult result);
+}

@@ -1,0 +1,16 @@
+using CommonComponent;
+using UnityEngine.Events;
+
+namespace VRMeeting.Commands
+{
+    /// <summary> Moves the dragged object closer while the button is held. </summary>
+    public class ObjDragDecreaseDepthCommand : Command
+    {
+        public UnityAction PressCallback;
+
+        public override void ExecutePress(Hand handId)
+        {
+            PressCallback?.Invoke();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Users
+{
+    public enum UserRelationship
+    {
+        None = 0,
+        Unknown,
+        Friend,
+        Myself
+    }
+}

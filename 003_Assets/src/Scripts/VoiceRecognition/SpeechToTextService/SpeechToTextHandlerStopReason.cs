@@ -1,0 +1,8 @@
+namespace VRPrototype.VoiceRecognition.SpeechToTextService
+{
+    public enum SpeechToTextHandlerStopReason
+    {
+        Stop,
+        Timeout,
+    }
+}

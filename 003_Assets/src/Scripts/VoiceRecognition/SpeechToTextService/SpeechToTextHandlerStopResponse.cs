@@ -1,0 +1,8 @@
+namespace VRPrototype.VoiceRecognition.SpeechToTextService
+{
+    public struct SpeechToTextHandlerStopResponse
+    {
+        public SpeechToTextHandlerStopReason reason;
+        public string message;
+    }
+}

@@ -1,0 +1,8 @@
+namespace VRPrototype.VoiceRecognition.SpeechToTextService
+{
+    public struct SpeechToTextRecognitionAlternatives
+    {
+        public string text;
+        public float confidence;
+    }
+}

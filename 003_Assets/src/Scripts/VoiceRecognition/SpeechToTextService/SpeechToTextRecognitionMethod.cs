@@ -1,0 +1,9 @@
+namespace VRPrototype.VoiceRecognition.SpeechToTextService
+{
+    public enum SpeechToTextRecognitionMethod
+    {
+        GoogleNonStreaming,
+        IBMWatsonStreaming,
+        IBMWatsonNonStreaming,
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // Refresh the chat list.
+    public class FriendGraphChatListRefresh
+    {
+    }
+}

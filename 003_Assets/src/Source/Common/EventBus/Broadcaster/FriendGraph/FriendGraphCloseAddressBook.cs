@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // Close the address book panel.
+    public class FriendGraphCloseAddressBook
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // The current user's community data (status, location) changed.
+    public class FriendGraphCurrentUserDataChanged
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // Refresh the friend list.
+    public class FriendGraphFriendListRefresh
+    {
+    }
+}

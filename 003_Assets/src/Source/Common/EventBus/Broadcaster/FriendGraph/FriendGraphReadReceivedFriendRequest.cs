@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // The received friend requests were seen.
+    public class FriendGraphReadReceivedFriendRequest
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // Refresh the received friend requests.
+    public class FriendGraphReceivedFriendRequestRefresh
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // Friend requests sent earlier changed.
+    public class FriendGraphSentFriendBeforeRequestChanged
+    {
+    }
+}

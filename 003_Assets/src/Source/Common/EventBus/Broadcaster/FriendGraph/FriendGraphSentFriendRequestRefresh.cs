@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // Refresh the sent friend requests.
+    public class FriendGraphSentFriendRequestRefresh
+    {
+    }
+}

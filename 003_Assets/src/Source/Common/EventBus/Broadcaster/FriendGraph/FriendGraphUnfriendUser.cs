@@ -1,0 +1,13 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // The current user removed a friend (account id).
+    public class FriendGraphUnfriendUser
+    {
+        public string userAccount;
+
+        public FriendGraphUnfriendUser(string userAccount)
+        {
+            this.userAccount = userAccount;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.FriendGraph
+{
+    // The current user's profile changed.
+    public class FriendGraphUserProfileChanged
+    {
+    }
+}

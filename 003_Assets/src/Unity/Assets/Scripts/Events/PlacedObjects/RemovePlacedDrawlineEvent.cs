@@ -1,0 +1,12 @@
+namespace VRMeeting.Events.PlacedObjects
+{
+    public class RemovePlacedDrawlineEvent
+    {
+        public readonly string userId;
+
+        public RemovePlacedDrawlineEvent(string inUserId)
+        {
+            userId = inUserId;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace VRMeeting.Session
+{
+    /// <summary>
+    /// Request body to update (with data) or remove a 3D model of a meeting room.
+    /// </summary>
+    [Serializable]
+    public class UpdateOrRemoveContentRoomModelInput
+    {
+        public string roomId;
+        public string token;
+        public long id;
+        public string data;
+    }
+}

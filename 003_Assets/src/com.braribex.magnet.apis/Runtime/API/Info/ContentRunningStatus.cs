@@ -1,0 +1,12 @@
+namespace Braribex.Magnet.Apis
+{
+    // Running state of a content.
+    public enum ContentRunningStatus
+    {
+        Unknown,
+        NotSupported,
+        NotInstalled,
+        NotRunning,
+        Running
+    }
+}

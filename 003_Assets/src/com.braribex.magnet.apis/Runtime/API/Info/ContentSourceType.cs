@@ -1,0 +1,10 @@
+namespace Braribex.Magnet.Apis
+{
+    // Where a content comes from.
+    public enum ContentSourceType
+    {
+        Unknown,
+        Tellemex,
+        Steam
+    }
+}

@@ -1,0 +1,8 @@
+namespace Braribex.Magnet.Apis
+{
+    // Kind of a head mounted display.
+    public enum HeadMountedDisplayType
+    {
+        Unknown
+    }
+}

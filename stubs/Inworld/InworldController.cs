@@ -1,0 +1,161 @@
+// Stand-in for the Inworld AI Unity SDK (Inworld, Inworld.Packets, Inworld.Util): the cloud service can't be reached, so the controller never finishes its init and no packets arrive.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Inworld.Packets;
+using UnityEngine;
+
+namespace Inworld
+{
+    public enum ControllerStates { Idle, Initializing, Initialized, Connecting, Connected, Disconnected, Error, Err_LostConnection }
+
+    [Serializable]
+    public class InworldCharacterData
+    {
+        public string brainName = "";
+        public string characterName = "";
+        public List<string> triggers = new List<string>();
+    }
+
+    public class InworldCharacter : MonoBehaviour
+    {
+        public InworldCharacterData Data = new InworldCharacterData();
+        public string ID { get; internal set; } = "";
+        public string BrainName => Data.brainName;
+        public bool IsLiveSessionRegistered { get; private set; }
+
+        public void RegisterLiveSession() { IsLiveSessionRegistered = true; }
+
+        /// <summary>Sends a trigger to the character; without a session it goes nowhere.</summary>
+        public bool SendTrigger(string trigger, Dictionary<string, string> parameters = null)
+        {
+            return IsLiveSessionRegistered && InworldController.Instance != null && InworldController.Instance.State == ControllerStates.Connected;
+        }
+    }
+
+    public class InworldController : MonoBehaviour
+    {
+        private static InworldController instance;
+
+        public static InworldController Instance => instance;
+        public static bool IsInworldInited { get; private set; }
+        public static GameObject Player { get; set; }
+
+        public event Action<InworldPacket> OnPacketReceived;
+        public event Action<ControllerStates> OnStateChanged;
+        public event Action<bool> OnControllerDestroying;
+
+        public InworldCharacter CurrentCharacter { get; set; }
+        public ControllerStates State { get; private set; } = ControllerStates.Idle;
+
+        private void Awake()
+        {
+            if (instance == null) instance = this;
+            SetState(ControllerStates.Initializing);
+            SetState(ControllerStates.Error);
+        }
+
+        private void OnDestroy()
+        {
+            OnControllerDestroying?.Invoke(true);
+            if (instance == this) instance = null;
+        }
+
+        private void SetState(ControllerStates state)
+        {
+            if (State == state) return;
+            State = state;
+            OnStateChanged?.Invoke(state);
+        }
+
+        /// <summary>Audio for the current character (the SDK's protobuf byte string); dropped when not connected.</summary>
+        public void SendAudioData<TChunk>(TChunk audioData)
+        {
+        }
+
+        public void SendText(string text) { }
+
+        public void Reconnect()
+        {
+            SetState(ControllerStates.Connecting);
+            SetState(ControllerStates.Err_LostConnection);
+        }
+
+        public Task Disconnect()
+        {
+            SetState(ControllerStates.Disconnected);
+            return Task.CompletedTask;
+        }
+
+        internal void Receive(InworldPacket packet) { OnPacketReceived?.Invoke(packet); }
+    }
+
+    public static class WavUtility
+    {
+        /// <summary>Writes the samples (-1..1) as 16-bit little-endian PCM into the byte buffer.</summary>
+        public static void ConvertAudioClipDataToInt16ByteArray(float[] data, int size, byte[] dataBytes)
+        {
+            int n = Math.Min(size, Math.Min(data.Length, dataBytes.Length / 2));
+            for (int i = 0; i < n; i++)
+            {
+                float f = data[i] < -1f ? -1f : data[i] > 1f ? 1f : data[i];
+                short s = (short)(f * short.MaxValue);
+                dataBytes[2 * i] = (byte)(s & 0xFF);
+                dataBytes[2 * i + 1] = (byte)((s >> 8) & 0xFF);
+            }
+        }
+    }
+}
+
+namespace Inworld.Packets
+{
+    public class Actor
+    {
+        public string Id = "";
+        public string Type = "";
+        public bool IsPlayer() { return Type == "PLAYER"; }
+        public bool IsAgent() { return Type == "AGENT"; }
+    }
+
+    public class Routing
+    {
+        public Actor Source = new Actor();
+        public Actor Target = new Actor();
+    }
+
+    public class PacketId
+    {
+        public string UtteranceId = "";
+        public string InteractionId = "";
+    }
+
+    public class InworldPacket
+    {
+        public Routing Routing = new Routing();
+        public PacketId PacketId = new PacketId();
+        public DateTime Timestamp = DateTime.UtcNow;
+    }
+
+    public class TextEvent : InworldPacket
+    {
+        public string Text = "";
+    }
+
+    /// <summary>Audio bytes of a chunk.</summary>
+    public class AudioBytes
+    {
+        private readonly byte[] bytes;
+        public AudioBytes(byte[] bytes) { this.bytes = bytes ?? new byte[0]; }
+        public byte[] ToByteArray() { return (byte[])bytes.Clone(); }
+    }
+
+    public class AudioChunk : InworldPacket
+    {
+        public AudioBytes Chunk = new AudioBytes(new byte[0]);
+    }
+}
+
+namespace Inworld.Util
+{
+    internal static class InworldUtilPlaceholder { }
+}
