@@ -12,9 +12,12 @@ namespace VRMeeting.Data
     {
         public long id;
         public string data;
-        public AvatarCreator.AvatarType dataType;
+        public VRAvatar.AvatarCreator.AvatarType dataType;
         public string binaryDataUrl;
+        public string vrmBinaryDataUrl;
         public long updateTime;
+        public string metadata;
+        public bool isEncrypted;
     }
 
     public class ServerAvatarListData

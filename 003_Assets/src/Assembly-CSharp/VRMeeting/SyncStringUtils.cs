@@ -11,7 +11,7 @@ namespace VRMeeting
         public static bool AllowDebug = false;
 
         // Keeps the first showLength characters and hides the rest.
-        public static string GetHideString(string inStr, int showLength)
+        public static string GetHideString(string inStr, int showLength = 3)
         {
             if (string.IsNullOrEmpty(inStr) || AllowDebug)
             {

@@ -6,6 +6,7 @@ namespace VRMeeting.Telemetry
         WebVideo,
         WebNonVideo,
         VirtualDesktop,
-        Whiteboard
+        Whiteboard,
+        VideoStream
     }
 }

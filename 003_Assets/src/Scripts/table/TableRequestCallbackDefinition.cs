@@ -13,6 +13,9 @@ namespace VRMeeting.Table.TableRequestCallbackDef
         TableDataNotFound,
         EnterMultipleSeats,
         Others,
+
+        // older name of Normal for a table info request
+        tableInfo_succ = Normal,
     }
 
     public delegate void GetTablesDataCallback(TableData[] inTablesData, TableSharingControlCode code);

@@ -90,6 +90,7 @@ namespace VRAvatar.AvatarCreator
     [JsonConverter(typeof(VRAvatar.AvatarData.AvatarStringEnumConverter), AvatarType.Unknown)]
     public enum AvatarType
     {
+        Null = -2,
         Unknown = -1,
         Stylized = 0,
         Realistic = 1,

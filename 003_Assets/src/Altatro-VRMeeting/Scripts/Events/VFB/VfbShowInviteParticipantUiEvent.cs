@@ -9,13 +9,13 @@ namespace VRMeeting.Altatro.VFB.Events
         public readonly string orgId;
         public readonly string spaceId;
         public readonly string spaceName;
-        public readonly AddDynamicSessionInputData addDynamicSessionInputData;
+        public readonly DynamicSessionDataWithMultiDay addDynamicSessionInputData;
         public readonly long editingSessionId;
         public readonly bool needToSendReminderEmail;
         public readonly Vector3 pos;
         public readonly Vector3 rot;
 
-        public VfbShowInviteParticipantUiEvent(string inOrgId, string inSpaceId, string inSpaceName, AddDynamicSessionInputData inAddDynamicSessionInputData, long inEditingSessionId, bool inNeedToSendReminderEmail, Vector3 inPos, Vector3 inRot)
+        public VfbShowInviteParticipantUiEvent(string inOrgId, string inSpaceId, string inSpaceName, DynamicSessionDataWithMultiDay inAddDynamicSessionInputData, long inEditingSessionId, bool inNeedToSendReminderEmail, Vector3 inPos, Vector3 inRot)
         {
             orgId = inOrgId;
             spaceId = inSpaceId;

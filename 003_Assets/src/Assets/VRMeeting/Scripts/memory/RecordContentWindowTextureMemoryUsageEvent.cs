@@ -1,5 +1,3 @@
-using VRMeeting.Events.PDS.UI.ContentWindow;
-
 namespace VRMeeting.RecordMemory
 {
     public class RecordContentWindowTextureMemoryUsageEvent

@@ -65,25 +65,6 @@ namespace SelteRen
                 return id;
             }
 
-            /// <summary>
-            /// Find the content provider of the url from the action handlers of the web view
-            /// </summary>
-            public void DoParse(IWebViewActionHandler[] handlers)
-            {
-                if (handlers == null || string.IsNullOrEmpty(Url))
-                {
-                    return;
-                }
-                foreach (IWebViewActionHandler handler in handlers)
-                {
-                    if (handler != null && handler.IsFitContentProvider(Url))
-                    {
-                        ContentProvider = handler.GetContentType();
-                        return;
-                    }
-                }
-            }
-
             public SerialWebPageData ToSerialWebPageData()
             {
                 return new SerialWebPageData

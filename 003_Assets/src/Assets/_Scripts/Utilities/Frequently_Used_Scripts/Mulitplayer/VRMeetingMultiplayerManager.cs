@@ -14,7 +14,7 @@ namespace VRMeeting.Multiplayer
     /// The meeting's multiplayer manager: connects to the multiplayer server, joins the lobby and the
     /// meeting room, turns the room callbacks into app events and sends/receives the meeting messages.
     /// </summary>
-    public class VRMeetingMultiplayerManager : MultiplayerManager
+    public partial class VRMeetingMultiplayerManager : MultiplayerManager
     {
         private static VRMeetingMultiplayerManager multiplayerMgr;
         public static VRMeetingMultiplayerManager instance

@@ -20,6 +20,8 @@ namespace VRMeeting.Events.UI
         Whiteboard,
         Sketchfab,
         Polygon_Streaming,
-        FileTypeMax
+        FileTypeMax,
+        // Name that the usage reports use for a movie file.
+        Video = Movie
     }
 }

@@ -5,12 +5,12 @@ namespace VRMeeting.Events.PlacedObjects
     public class RecordGameObjectCreateTimeEvent
     {
         public readonly GameObject gameObject;
-        public readonly long createTime;
+        public readonly long utcCreateTime;
 
-        public RecordGameObjectCreateTimeEvent(GameObject inGameObject, long inCreateTime)
+        public RecordGameObjectCreateTimeEvent(GameObject inGameObject, long inUtcCreateTime)
         {
             gameObject = inGameObject;
-            createTime = inCreateTime;
+            utcCreateTime = inUtcCreateTime;
         }
     }
 }

@@ -1,0 +1,7 @@
+namespace VRMeeting.Events.Bulletin
+{
+    // Raised when the user confirmed the bulletin board.
+    public class BulletinBoardConfirmEvent
+    {
+    }
+}

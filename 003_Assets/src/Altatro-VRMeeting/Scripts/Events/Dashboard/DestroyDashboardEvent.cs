@@ -1,0 +1,7 @@
+namespace VRMeeting.Altatro.Dashboard
+{
+    // Asks to destroy the dashboard.
+    public class DestroyDashboardEvent
+    {
+    }
+}

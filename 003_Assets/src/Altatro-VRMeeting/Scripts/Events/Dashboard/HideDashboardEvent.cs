@@ -1,0 +1,7 @@
+namespace VRMeeting.Altatro.Dashboard
+{
+    // Asks to hide the dashboard.
+    public class HideDashboardEvent
+    {
+    }
+}

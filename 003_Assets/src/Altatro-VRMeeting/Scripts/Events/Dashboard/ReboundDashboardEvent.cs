@@ -1,0 +1,7 @@
+namespace VRMeeting.Altatro.Dashboard
+{
+    // Asks the dashboard to place itself in front of the user again.
+    public class ReboundDashboardEvent
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VRMeeting.Altatro.Portal
+{
+    // The open portal button switcher under its Viverse name.
+    public class ViverseOpenSuperAppPortalBtnSwitcher : AltatroOpenSuperAppPortalBtnSwitcher
+    {
+    }
+}

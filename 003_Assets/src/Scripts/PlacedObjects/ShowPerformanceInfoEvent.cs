@@ -1,0 +1,9 @@
+namespace VRMeeting.PlacedObjects
+{
+    public class ShowPerformanceInfoEvent
+    {
+        public ShowPerformanceInfoEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.PDS.UI
+{
+    /// <summary> Asks how many private web page windows are open. </summary>
+    public class PDSQueryPrivateWebPageWindowNumEvent
+    {
+        public PDSQueryPrivateWebPageWindowNumEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRMeeting.Events.PDS.UI
+{
+    /// <summary> Asks how many published whiteboard windows are open. </summary>
+    public class PDSQueryPublishedWhiteboardWindowNumEvent
+    {
+        public PDSQueryPublishedWhiteboardWindowNumEvent()
+        {
+        }
+    }
+}

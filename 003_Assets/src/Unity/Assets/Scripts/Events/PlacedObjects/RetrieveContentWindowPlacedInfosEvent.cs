@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.PlacedObjects
+{
+    public class RetrieveContentWindowPlacedInfosEvent
+    {
+        public RetrieveContentWindowPlacedInfosEvent()
+        {
+        }
+    }
+}

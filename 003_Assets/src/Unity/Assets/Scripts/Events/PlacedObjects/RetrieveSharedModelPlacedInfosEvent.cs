@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.PlacedObjects
+{
+    public class RetrieveSharedModelPlacedInfosEvent
+    {
+        public RetrieveSharedModelPlacedInfosEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,34 @@
+namespace VRMeeting.Menu
+{
+    /// <summary>
+    /// A menu that lives inside another menu (a tab or layer of it): the owner calls Init when the sub menu becomes
+    /// the shown one and UnInit when it is left.
+    /// </summary>
+    public class SubMenuController : MenuController
+    {
+        private bool isInitialized = false;
+
+        public bool IsInitialized
+        {
+            get { return isInitialized; }
+        }
+
+        public virtual void Init()
+        {
+            isInitialized = true;
+        }
+
+        public virtual void UnInit()
+        {
+            isInitialized = false;
+        }
+
+        protected virtual void OnDestroy()
+        {
+            if (isInitialized)
+            {
+                UnInit();
+            }
+        }
+    }
+}

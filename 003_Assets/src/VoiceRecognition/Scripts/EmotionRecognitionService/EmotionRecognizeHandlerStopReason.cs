@@ -1,0 +1,9 @@
+namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
+{
+    public enum EmotionRecognizeHandlerStopReason
+    {
+        Stop,
+        Timeout,
+        Error,
+    }
+}

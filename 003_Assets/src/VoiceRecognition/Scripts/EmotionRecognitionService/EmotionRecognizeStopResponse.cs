@@ -1,0 +1,8 @@
+namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
+{
+    public struct EmotionRecognizeStopResponse
+    {
+        public EmotionRecognizeHandlerStopReason reason;
+        public string message;
+    }
+}

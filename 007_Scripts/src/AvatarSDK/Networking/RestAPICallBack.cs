@@ -1,0 +1,7 @@
+namespace VRAvatar.Networking
+{
+    /// <summary>
+    /// Called with the parsed reply of a REST request.
+    /// </summary>
+    public delegate void RestAPICallBack(JSONObject result);
+}

@@ -1,0 +1,7 @@
+namespace VRAvatar.State
+{
+    public class VRAvatarSitHandIKState : VRAvatarHandIKPoseState
+    {
+        protected override PoseType Pose { get { return PoseType.SitIdle; } }
+    }
+}

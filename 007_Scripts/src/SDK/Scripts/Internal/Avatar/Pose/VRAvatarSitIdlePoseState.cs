@@ -1,0 +1,29 @@
+using UnityEngine;
+
+namespace VRAvatar.State
+{
+    /// <summary>
+    /// Sitting without input: the sitting idle animation moves the arms
+    /// </summary>
+    public class VRAvatarSitIdlePoseState : VRAvatarBasePoseState
+    {
+        private float startLeftWeight;
+        private float startRightWeight;
+
+        public override bool IsApplyLeftArmConstraint { get { return false; } }
+        public override bool IsApplyRightArmConstraint { get { return false; } }
+
+        protected override void OnEnterState()
+        {
+            PoseModifier.RestoreOriginTransforms();
+            SetPose(PoseType.SitIdle);
+            startLeftWeight = IK != null ? IK.solver.leftArm.positionWeight : 0f;
+            startRightWeight = IK != null ? IK.solver.rightArm.positionWeight : 0f;
+        }
+
+        protected override void OnUpdateState()
+        {
+            SetArmWeights(Mathf.Lerp(startLeftWeight, 0f, LerpProgress), Mathf.Lerp(startRightWeight, 0f, LerpProgress));
+        }
+    }
+}

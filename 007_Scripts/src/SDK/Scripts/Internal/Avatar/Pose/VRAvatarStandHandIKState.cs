@@ -1,0 +1,7 @@
+namespace VRAvatar.State
+{
+    public class VRAvatarStandHandIKState : VRAvatarHandIKPoseState
+    {
+        protected override PoseType Pose { get { return PoseType.StandIdle; } }
+    }
+}
