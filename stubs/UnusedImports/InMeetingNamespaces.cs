@@ -1,7 +1,6 @@
 // Stand-in for namespaces of the project's in-meeting features (group teleport, player events, model interaction,
-// captions, 3D drawing) that some files import and use none of the types of; one internal type each.
+// captions) that some files import and use none of the types of; one internal type each.
 namespace VRMeeting.Events.GroupTeleport { internal static class VRMeetingEventsGroupTeleportPlaceholder { } }
 namespace VRMeeting.Events.Player { internal static class VRMeetingEventsPlayerPlaceholder { } }
 namespace VRMeeting.Interaction { internal static class VRMeetingInteractionPlaceholder { } }
 namespace VRMeeting.Caption { internal static class VRMeetingCaptionPlaceholder { } }
-namespace VRMeeting.Draw3D { internal static class VRMeetingDraw3DPlaceholder { } }

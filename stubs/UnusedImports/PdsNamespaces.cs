@@ -38,3 +38,7 @@ namespace VRMeeting.PDS.VirtualDesktop { internal static class VRMeetingPDSVirtu
 namespace VRMeeting.PDSKit { internal static class VRMeetingPDSKitUnusedImport { } }
 namespace VRMeeting.PDSKit.Coturn { internal static class VRMeetingPDSKitCoturnUnusedImport { } }
 namespace VRMeeting.SyncMenuDevice { internal static class VRMeetingSyncMenuDeviceUnusedImport { } }
+namespace VRMeeting.ModeMgr { internal static class VRMeetingModeMgrUnusedImport { } }
+namespace CommonComponent.DebugTools { internal static class CommonComponentDebugToolsUnusedImport { } }
+namespace VRMeeting.Annotation.NetworkView { internal static class VRMeetingAnnotationNetworkViewUnusedImport { } }
+namespace VRMeeting.UI.PDS.PDSOverview { internal static class VRMeetingUIPDSPDSOverviewUnusedImport { } }

@@ -16,6 +16,8 @@ namespace VRMeeting.Table
         [SerializeField] private Transform genieTransform;
         [SerializeField] private MeshRenderer seatRenderer;
         [SerializeField] private bool forceFaceDirection = true;
+        // a seat the host cannot lock users to (e.g. the presenter's seat)
+        [SerializeField] private bool canNotBeHostControlLocked = false;
 
         private string occupiedUserId = string.Empty;
         private Collider thisCollider;
@@ -37,6 +39,16 @@ namespace VRMeeting.Table
         public string OccupiedUserId
         {
             get { return occupiedUserId; }
+        }
+
+        public bool CanNotBeHostControlLocked
+        {
+            get { return canNotBeHostControlLocked; }
+        }
+
+        public bool IsOccupiedByOthers
+        {
+            get { return !string.IsNullOrEmpty(occupiedUserId) && occupiedUserId != GetSelfUserId(); }
         }
 
         public Vector3 SeatDirection

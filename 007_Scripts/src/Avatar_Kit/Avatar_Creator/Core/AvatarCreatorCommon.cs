@@ -31,6 +31,9 @@ namespace VRAvatar.AvatarCreator
         VrControl = 0,
         NoVrControl = 1,
         NpcControl = 2,
+        // no input, the avatar keeps its pose
+        Static = 3,
+        ViveTracker6Points = 4,
     }
 
     /// <summary>
@@ -56,6 +59,8 @@ namespace VRAvatar.AvatarCreator
         Lod1_3 = 10,
         Lod2_3 = 12,
         Lod1_2_3 = 14,
+        // the most detailed LOD only
+        High = Lod1,
     }
 
     /// <summary>
@@ -102,6 +107,8 @@ namespace VRAvatar.AvatarCreator
         CartoonFullBodyVrm = 7,
         Realistic2Vrm = 8,
         Cartoon2Vrm = 9,
+        CartoonVrm = 10,
+        UMA = 11,
     }
 
     internal static class Constants

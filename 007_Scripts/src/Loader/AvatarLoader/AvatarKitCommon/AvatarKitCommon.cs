@@ -58,6 +58,8 @@ namespace VRAvatar
     public enum TalkingPose
     {
         None = 0,
+        // no talking gesture
+        Idle = None,
         TalkingS = 1,
         TalkingM = 2,
         TalkingLeftHand = 3,
@@ -72,7 +74,8 @@ namespace VRAvatar
     {
         Both,
         Right,
-        Left
+        Left,
+        None
     }
 
     /// <summary>
@@ -107,7 +110,9 @@ namespace VRAvatar
         SalsaLipSyncForVRM,
         SRanipalForVRM,
         FacialTrackingMediaPipe,
-        None
+        None,
+        // driven by OSC messages of an outside tracker
+        OSC
     }
 
     /// <summary>
@@ -122,7 +127,9 @@ namespace VRAvatar
         LookAtIKForVRM,
         SRanipalForVRM,
         FacialTrackingMediaPipe,
-        None
+        None,
+        // driven by OSC messages of an outside tracker
+        OSC
     }
 
     /// <summary>
@@ -133,6 +140,9 @@ namespace VRAvatar
         BlendShape = 0,
         VRM = 1,
         None = 2,
+        // expressions played by the animator
+        Animation = 4,
+        Personalized = 3,
     }
 
     /// <summary>
@@ -183,7 +193,8 @@ namespace VRAvatar
     {
         AvatarSkeletonAdjustment = 0,
         UniformScale,
-        None
+        None,
+        Personalized
     }
 
     /// <summary>

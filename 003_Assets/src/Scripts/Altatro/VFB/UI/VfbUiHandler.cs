@@ -88,7 +88,7 @@ namespace VRMeeting.Altatro.VFB.UI
             DestroyUi(ref dynamicSessionInfoUi);
         }
 
-        private T GetOrCreate<T>(ref T ioUi, GameObject inPrefab, Vector3 inPos, Vector3 inRot) where T : Component
+        private T GetOrCreate<T>(ref T ioUi, GameObject inPrefab, Vector3 inPos, Vector3 inRot) where T : UnityEngine.Component
         {
             if (null == ioUi)
             {
@@ -112,7 +112,7 @@ namespace VRMeeting.Altatro.VFB.UI
             return ioUi;
         }
 
-        private void DestroyUi<T>(ref T ioUi) where T : Component
+        private void DestroyUi<T>(ref T ioUi) where T : UnityEngine.Component
         {
             if (null != ioUi)
             {

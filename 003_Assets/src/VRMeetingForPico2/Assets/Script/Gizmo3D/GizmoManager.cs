@@ -10,7 +10,7 @@ namespace VRMeeting.Gizmo3D
         public Transform GizmoRoot
         { get { return this.transform; } }
 
-        [NonSerializedAttribute]
+        [System.NonSerialized]
         [HideInInspector]
         public float objectScale = 1.0f;
         public Vector3 ObjectPosition
@@ -64,9 +64,9 @@ namespace VRMeeting.Gizmo3D
         [SerializeField] Transform currValueTransform;
         [SerializeField] TextMesh currValueText;
 
-        [NonSerializedAttribute]
+        [System.NonSerialized]
         [HideInInspector] public bool isSpanToGrid;
-        [NonSerializedAttribute]
+        [System.NonSerialized]
         [HideInInspector] public bool isUseWorldSpace;
         bool isDragging;
         public bool IsDragging { get { return isDragging; } }
@@ -101,7 +101,7 @@ namespace VRMeeting.Gizmo3D
 
         bool touchpadPressed = false;
 
-        [NonSerializedAttribute]
+        [System.NonSerialized]
         [HideInInspector]
         public Transform objectTransformForWorldSpace;
 

@@ -272,7 +272,7 @@ namespace VRAvatar
             salsa.UpdateExpressionControllers();
         }
 
-        private LipsyncExpression AddVisemes(string blendShapeName, string expressionName, float triggerValue,
+        private Expression AddVisemes(string blendShapeName, string expressionName, float triggerValue,
             string comName, float maxShapeValue)
         {
             int blendShapeIndex = head.sharedMesh.GetBlendShapeIndex(blendShapeName);

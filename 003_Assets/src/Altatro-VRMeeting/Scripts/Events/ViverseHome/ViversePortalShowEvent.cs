@@ -1,0 +1,27 @@
+using UnityEngine;
+
+namespace VRMeeting.ViverseHomeUI.Events
+{
+    // Asks the portal device to show or hide a portal.
+    public class ViversePortalShowEvent
+    {
+        public readonly GameObject portalPerfab;
+        public readonly bool show;
+        public readonly Vector3 showPos;
+        public readonly Vector3 showRot;
+        public readonly Vector3 showScale;
+        public readonly ViversePodPositioner parentPodPositioner;
+        public readonly int goId;
+
+        public ViversePortalShowEvent(GameObject inPortalPerfab, bool inShow, Vector3 inShowPos, Vector3 inShowRot, Vector3 inShowScale, ViversePodPositioner inParentPodPositioner, int inGoId)
+        {
+            portalPerfab = inPortalPerfab;
+            show = inShow;
+            showPos = inShowPos;
+            showRot = inShowRot;
+            showScale = inShowScale;
+            parentPodPositioner = inParentPodPositioner;
+            goId = inGoId;
+        }
+    }
+}

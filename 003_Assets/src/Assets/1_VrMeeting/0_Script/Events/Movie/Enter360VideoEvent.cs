@@ -1,0 +1,6 @@
+namespace VRMeeting.Events.Movie
+{
+    public class Enter360VideoEvent
+    {
+    }
+}
