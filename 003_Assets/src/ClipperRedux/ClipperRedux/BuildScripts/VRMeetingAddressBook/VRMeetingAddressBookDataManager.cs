@@ -6,7 +6,6 @@ using FriendGraph;
 using FriendGraph.Model;
 using VRMeeting.AgoraRtm;
 using VRMeeting.Events.FriendGraph;
-using static FriendGraph.IFriendsFriendsDelegate;
 using static FriendGraph.Model.Configs;
 using UnityEngine;
 

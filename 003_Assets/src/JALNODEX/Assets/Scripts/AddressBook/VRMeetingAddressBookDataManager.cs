@@ -19,7 +19,6 @@ using VRMeeting.Events;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.Users;
 using static VRMeeting.AddressBook.VRMeetingAddressBookDataManager;
-using static VRPrototype.Utilities.PathManager;
 
 namespace VRMeeting.AddressBook
 {

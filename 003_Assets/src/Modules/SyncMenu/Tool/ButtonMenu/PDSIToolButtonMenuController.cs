@@ -45,6 +45,7 @@ namespace VRMeeting.SyncMenu.Tool
 
         protected abstract void CloseOptionMenu(Hand menuSelectedHand);
 
+        // The sync menu starts and stops listening to the host control locks of its tools.
         public abstract void StartListeningHostControlLockEvent();
 
         public abstract void StopListeningHostControlLockEvent();
@@ -52,14 +53,12 @@ namespace VRMeeting.SyncMenu.Tool
         protected override void Awake()
         {
             base.Awake();
-            StartListeningHostControlLockEvent();
             EventBus.StartListeningEvent<PDSOpenLeftWedgeEvent>(OnLeftWedgeOpened);
             EventBus.StartListeningEvent<PDSCloseLeftWedgeEvent>(OnLeftWedgeClosed);
         }
 
         protected virtual void OnDestroy()
         {
-            StopListeningHostControlLockEvent();
             EventBus.StopListeningEvent<PDSOpenLeftWedgeEvent>(OnLeftWedgeOpened);
             EventBus.StopListeningEvent<PDSCloseLeftWedgeEvent>(OnLeftWedgeClosed);
 

@@ -10,6 +10,8 @@ using UnityEngine;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.Users;
 using static FriendGraph.FriendGraphSession;
+using FriendGraph.DelegateListeners;
+using DelegateListeners = FriendGraph.DelegateListeners;
 using UserRelationship = FriendGraph.Model.UserRelationship;
 
 namespace VRMeeting.AddressBook
