@@ -110,6 +110,7 @@ public class BackendServer : IDisposable
             ["omcUrl"] = BaseUrl + "omc/",
             ["photonServer"] = "",
             ["omcEnterPublicSpaceUrlPrefix"] = BaseUrl + "omc/",
+            ["logShipperUrl"] = LogShipperUrl,
         };
         var config = new JObject { ["active"] = "local", ["serverSets"] = new JArray(set) };
         string path = Path.Combine(folder, "ServerLocationConfig.txt");

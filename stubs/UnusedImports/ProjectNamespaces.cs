@@ -7,6 +7,7 @@ namespace CommonComponent.EventBusInternal { internal static class CommonCompone
 namespace CommonComponent.ExecutionFlow { internal static class CommonComponentExecutionFlowPlaceholder { } }
 namespace CommonComponent.Extension { internal static class CommonComponentExtensionPlaceholder { } }
 namespace CommonComponent.FeatureTransaction { internal static class CommonComponentFeatureTransactionPlaceholder { } }
+namespace CommonComponent.Helper { internal static class CommonComponentHelperPlaceholder { } }
 namespace CommonComponent.HostControl { internal static class CommonComponentHostControlPlaceholder { } }
 namespace CommonComponent.Logging { internal static class CommonComponentLoggingPlaceholder { } }
 namespace CommonComponent.Popup { internal static class CommonComponentPopupPlaceholder { } }
@@ -59,6 +60,7 @@ namespace VRMeeting.ColorScheme { internal static class VRMeetingColorSchemePlac
 namespace VRMeeting.Common.Infrastructure { internal static class VRMeetingCommonInfrastructurePlaceholder { } }
 namespace VRMeeting.Common.NativeLib { internal static class VRMeetingCommonNativeLibPlaceholder { } }
 namespace VRMeeting.Common.Tutorial { internal static class VRMeetingCommonTutorialPlaceholder { } }
+namespace VRMeeting.CommonComponents.AppLauncher { internal static class VRMeetingCommonComponentsAppLauncherPlaceholder { } }
 namespace VRMeeting.Communication { internal static class VRMeetingCommunicationPlaceholder { } }
 namespace VRMeeting.Communications { internal static class VRMeetingCommunicationsPlaceholder { } }
 namespace VRMeeting.Configurable.ApiConfigurable { internal static class VRMeetingConfigurableApiConfigurablePlaceholder { } }
@@ -158,6 +160,7 @@ namespace VRMeeting.Events.Spawn { internal static class VRMeetingEventsSpawnPla
 namespace VRMeeting.Events.Sticky { internal static class VRMeetingEventsStickyPlaceholder { } }
 namespace VRMeeting.Events.SystemNotification { internal static class VRMeetingEventsSystemNotificationPlaceholder { } }
 namespace VRMeeting.Events.TableSurfaceContainingAndPlayerSetting { internal static class VRMeetingEventsTableSurfaceContainingAndPlayerSettingPlaceholder { } }
+namespace VRMeeting.Events.TabletOverlay { internal static class VRMeetingEventsTabletOverlayPlaceholder { } }
 namespace VRMeeting.Events.TeleportationObjectCore { internal static class VRMeetingEventsTeleportationObjectCorePlaceholder { } }
 namespace VRMeeting.Events.TellemexPlusManager { internal static class VRMeetingEventsTellemexPlusManagerPlaceholder { } }
 namespace VRMeeting.Events.TranslateUtility { internal static class VRMeetingEventsTranslateUtilityPlaceholder { } }
@@ -188,6 +191,7 @@ namespace VRMeeting.Events.VrPlayer { internal static class VRMeetingEventsVrPla
 namespace VRMeeting.Events.VreMeetings { internal static class VRMeetingEventsVreMeetingsPlaceholder { } }
 namespace VRMeeting.Events.WhiteBoard { internal static class VRMeetingEventsWhiteBoardPlaceholder { } }
 namespace VRMeeting.Events.YoutubeControl { internal static class VRMeetingEventsYoutubeControlPlaceholder { } }
+namespace VRMeeting.Experimental.QrCodeScan { internal static class VRMeetingExperimentalQrCodeScanPlaceholder { } }
 namespace VRMeeting.ExpressiveAvatar { internal static class VRMeetingExpressiveAvatarPlaceholder { } }
 namespace VRMeeting.ExtentionUi { internal static class VRMeetingExtentionUiPlaceholder { } }
 namespace VRMeeting.ExtentionUi.AIAudience { internal static class VRMeetingExtentionUiAIAudiencePlaceholder { } }
@@ -246,7 +250,6 @@ namespace VRMeeting.MWC2025 { internal static class VRMeetingMWC2025Placeholder 
 namespace VRMeeting.Macabre2D { internal static class VRMeetingMacabre2DPlaceholder { } }
 namespace VRMeeting.Managers { internal static class VRMeetingManagersPlaceholder { } }
 namespace VRMeeting.Managers.TellemexVerse { internal static class VRMeetingManagersTellemexVersePlaceholder { } }
-namespace VRMeeting.Meeting { internal static class VRMeetingMeetingPlaceholder { } }
 namespace VRMeeting.MeetingUsdObject { internal static class VRMeetingMeetingUsdObjectPlaceholder { } }
 namespace VRMeeting.Menu.AgendaMenu { internal static class VRMeetingMenuAgendaMenuPlaceholder { } }
 namespace VRMeeting.Menu.AvatarWebGLMenu { internal static class VRMeetingMenuAvatarWebGLMenuPlaceholder { } }
@@ -265,6 +268,7 @@ namespace VRMeeting.Menu.SelectOrgUI { internal static class VRMeetingMenuSelect
 namespace VRMeeting.Menu.Tool { internal static class VRMeetingMenuToolPlaceholder { } }
 namespace VRMeeting.MenuCategoryUI { internal static class VRMeetingMenuCategoryUIPlaceholder { } }
 namespace VRMeeting.MessageSystem { internal static class VRMeetingMessageSystemPlaceholder { } }
+namespace VRMeeting.Messages.Session { internal static class VRMeetingMessagesSessionPlaceholder { } }
 namespace VRMeeting.Mic.NativeFeature.NoiseSuppression { internal static class VRMeetingMicNativeFeatureNoiseSuppressionPlaceholder { } }
 namespace VRMeeting.Mission { internal static class VRMeetingMissionPlaceholder { } }
 namespace VRMeeting.Model.PDS { internal static class VRMeetingModelPDSPlaceholder { } }
@@ -280,6 +284,7 @@ namespace VRMeeting.Models.PDS.UI.ContentWindow { internal static class VRMeetin
 namespace VRMeeting.Models.WebsocketClient { internal static class VRMeetingModelsWebsocketClientPlaceholder { } }
 namespace VRMeeting.MotionGesture { internal static class VRMeetingMotionGesturePlaceholder { } }
 namespace VRMeeting.Multiview { internal static class VRMeetingMultiviewPlaceholder { } }
+namespace VRMeeting.NORVATEC.UI.Model { internal static class VRMeetingNORVATECUIModelPlaceholder { } }
 namespace VRMeeting.Network.Manager { internal static class VRMeetingNetworkManagerPlaceholder { } }
 namespace VRMeeting.Network.RoomState { internal static class VRMeetingNetworkRoomStatePlaceholder { } }
 namespace VRMeeting.Network.UI { internal static class VRMeetingNetworkUIPlaceholder { } }

@@ -3,7 +3,6 @@ using CommonComponent.HandTracking;
 using System;
 using UnityEngine;
 using VRMeeting.AvatarCollider;
-using VRMeeting.Draw3D;
 using VRMeeting.Emoji;
 using VRMeeting.Events;
 using VRMeeting.Events.Annotation;

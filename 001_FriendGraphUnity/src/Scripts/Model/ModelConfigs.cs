@@ -19,6 +19,8 @@ namespace FriendGraph.Model
 			/// <summary>Host names set by the app (Utility.SetHost).</summary>
 			CUSTOM,
 
+			BetaDevelopment,
+
 			DEV = Development,
 			PROD = Production
 		}

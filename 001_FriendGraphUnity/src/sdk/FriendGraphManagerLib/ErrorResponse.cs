@@ -26,6 +26,34 @@ namespace FriendGraph
         [NonSerialized]
         public UnityWebRequest.Result Result;
 
+        // The code as one of the SDK's error codes (an SDK error keeps its code there).
+        public SDKErrorCodes SDKErrorCode
+        {
+            get
+            {
+                SDKErrorCodes code;
+                if (!string.IsNullOrEmpty(Code) && Enum.TryParse(Code, out code))
+                {
+                    return code;
+                }
+                return SDKErrorCodes.InternalError;
+            }
+        }
+
+        // The code as one of the community service's error codes.
+        public CSErrorCodes CSErrorCodes
+        {
+            get
+            {
+                CSErrorCodes code;
+                if (!string.IsNullOrEmpty(Code) && Enum.TryParse(Code, out code))
+                {
+                    return code;
+                }
+                return CSErrorCodes.UnknowError;
+            }
+        }
+
         public override string ToString()
         {
             return $"[{errorType}] {Code}: {Msg}";

@@ -82,10 +82,9 @@ namespace FriendGraph
             newSession.Open(Singleton<FriendGraphManager>.Instance);
 
             string h = Utility.GetHost(FriendGraph.Model.Configs.BE_ServiceType.Community, Configs.CommunityHost);
-            string u = new UriBuilder
+            // the host may carry a port ("host:port"), which UriBuilder.Host would take for an IPv6 address
+            string u = new UriBuilder(Constants.WS_PROTOCAL + "://" + h)
                 {
-                    Scheme = Constants.WS_PROTOCAL,
-                    Host = h,
                     Path = "api/community-service/v1/ws",
                     Query = $"X-BRARIBEX-Account-Id={accountID}",
                 }
@@ -159,10 +158,8 @@ namespace FriendGraph
 
 
             string h = Utility.GetHost(FriendGraph.Model.Configs.BE_ServiceType.CommunityBusiness, Configs.CommunityHost);
-            string u = new UriBuilder
+            string u = new UriBuilder(Constants.WS_PROTOCAL + "://" + h)
                 {
-                    Scheme = Constants.WS_PROTOCAL,
-                    Host = h,
                     Path = "api/community-business/v2/ws",
                     Query = $"authkey={braribexToken}",
                 }

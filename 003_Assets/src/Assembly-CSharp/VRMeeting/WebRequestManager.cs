@@ -1684,6 +1684,7 @@ namespace VRMeeting
                                     meetingareaselectorUrl = tempSets.serverSets[i].meetingareaselectorUrl;
                                     customSceneUrl = tempSets.serverSets[i].customSceneUrl;
                                     proxyUrl = tempSets.serverSets[i].proxyUrl;
+                                    CommonComponent.LogManager.UnityLogShipperManager.ServerUrl = tempSets.serverSets[i].logShipperUrl;
                                     Debug.Log("[WebRequestManager][LoadServerLocationConfigFile] Overwrited server locations");
                                     return;
                                 }

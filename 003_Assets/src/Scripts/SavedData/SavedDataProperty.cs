@@ -44,6 +44,8 @@ namespace VRMeeting.SavedData
     {
         Default = -1,
         Off,
-        On
+        On,
+        None = Off,
+        AGC = On
     }
 }

@@ -6,7 +6,7 @@ using VRMeeting.Events.AppEvents;
 using VRMeeting.Events.Multiplayer;
 using VRMeeting.Multiplayer;
 
-namespace VRMeeting.LogManager
+namespace VRMeeting.LogUpload
 {
     public class VRMeetingLogParameter : ILogParameter
     {

@@ -5,7 +5,7 @@ using VRMeeting.Events.Log;
 using VRMeeting.Events.UI;
 using VRMeeting.Data;
 
-namespace VRMeeting.LogManager
+namespace VRMeeting.LogUpload
 {
     public class VRMeetingLogTicketUploadHelper : UnityEngine.MonoBehaviour
     {

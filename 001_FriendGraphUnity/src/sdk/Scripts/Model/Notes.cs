@@ -38,6 +38,7 @@ namespace FriendGraph.Model
 
         public String Content => content;
         public long CreateTime => createTime;
+        public long Timestamp => createTime;
         public IUser Receiver => receiver;
         public IUser Sender => sender;
         public string Iri => noteIri;

@@ -43,6 +43,7 @@ namespace VRMeeting.SavedData.Data
         public bool meetingStartedNotification = true;
         public bool participantActivityNotification = true;
         public bool friendRequestReceivedNotification = true;
+        public bool friendRequestAcceptedNotification = true;
         public bool chatSendMessageByEnter = true;
 
         public bool controllerHint = true;
@@ -131,6 +132,7 @@ namespace VRMeeting.SavedData.Data
             meetingStartedNotification = other.meetingStartedNotification;
             participantActivityNotification = other.participantActivityNotification;
             friendRequestReceivedNotification = other.friendRequestReceivedNotification;
+            friendRequestAcceptedNotification = other.friendRequestAcceptedNotification;
             chatSendMessageByEnter = other.chatSendMessageByEnter;
             controllerHint = other.controllerHint;
             handTracking = other.handTracking;

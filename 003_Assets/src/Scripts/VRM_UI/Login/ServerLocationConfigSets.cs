@@ -29,6 +29,7 @@ namespace VRMeeting
         public string omcUrl;
         public string photonServer;
         public string omcEnterPublicSpaceUrlPrefix;
+        public string logShipperUrl;
 
         public ServerLocationConfig()
         {

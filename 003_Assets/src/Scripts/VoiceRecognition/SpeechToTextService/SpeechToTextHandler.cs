@@ -90,6 +90,11 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             });
         }
 
+        protected static SpeechToTextHandlerProcessingResponse PackResponse(SpeechToTextHandlerProcessingStatus status)
+        {
+            return new SpeechToTextHandlerProcessingResponse { reason = status };
+        }
+
         protected void NotifyProcessing(SpeechToTextHandlerProcessingStatus status)
         {
             NotifyProcessing(onProcessingNotifyCallback, status);

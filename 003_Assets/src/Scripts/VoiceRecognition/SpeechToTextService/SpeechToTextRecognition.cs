@@ -136,12 +136,12 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             onRecognizeCallback -= callback;
         }
 
-        public void RegisterProcessingNotifyCallback(Action<SpeechToTextHandlerProcessingResponse> callback)
+        public void RegisterHandlerProcessingNotifyCallback(Action<SpeechToTextHandlerProcessingResponse> callback)
         {
             onProcessingNotifyCallback += callback;
         }
 
-        public void UnregisterProcessingNotifyCallback(Action<SpeechToTextHandlerProcessingResponse> callback)
+        public void UntegisterHandlerProcessingNotifyCallback(Action<SpeechToTextHandlerProcessingResponse> callback)
         {
             onProcessingNotifyCallback -= callback;
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using VRPrototype.VoiceRecognition.Utilities;
@@ -112,16 +113,24 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             return true;
         }
 
+        // handler class of each method
+        private static readonly Dictionary<SpeechToTextRecognitionMethod, string> HandlerTypeNames = new Dictionary<SpeechToTextRecognitionMethod, string>
+        {
+            { SpeechToTextRecognitionMethod.GoogleNonStreaming, "VRPrototype.VoiceRecognition.SpeechToTextService.GoogleNonStreamingSpeechToTextHandler" },
+            { SpeechToTextRecognitionMethod.IBMWatsonStreaming, "VRPrototype.VoiceRecognition.SpeechToTextService.WatsonStreamingSpeechToTextHandler" },
+            { SpeechToTextRecognitionMethod.IBMWatsonNonStreaming, "VRPrototype.VoiceRecognition.SpeechToTextService.WatsonNonStreamingSpeechToTextHandler" },
+        };
+
         private static SpeechToTextHandler AddHandler(GameObject target, SpeechToTextRecognitionMethod method)
         {
-            switch (method)
+            string typeName;
+            Type handlerType = HandlerTypeNames.TryGetValue(method, out typeName) ? Type.GetType(typeName) : null;
+            if (handlerType == null || !typeof(SpeechToTextHandler).IsAssignableFrom(handlerType))
             {
-                case SpeechToTextRecognitionMethod.GoogleNonStreaming:
-                    return target.AddComponent<GoogleNonStreamingSpeechToTextHandler>();
-                default:
-                    Debug.LogErrorFormat("[SpeechToTextRecognitionManager::AddHandler] method {0} is not available in this build", method);
-                    return null;
+                Debug.LogErrorFormat("[SpeechToTextRecognitionManager::AddHandler] method {0} is not available in this build", method);
+                return null;
             }
+            return target.AddComponent(handlerType) as SpeechToTextHandler;
         }
     }
 }

@@ -200,7 +200,7 @@ namespace VRMeeting.AddressBook
                     {
                         Debug.Log(string.Format("[VRMeetingAddressBookDataManager][RetrieveMutedChats][Completed] Should retrieve more data from {0}, size {1}, total {2}.",
                             response.From + response.Size, size, response.Total));
-                        _ = GetMutedChats(response.From + response.Size, size, appRequestTime, onRetrieveCompleted, onRetrieveFailed);
+                        GetMutedChats(response.From + response.Size, size, appRequestTime, onRetrieveCompleted, onRetrieveFailed);
                     }
                     else
                     {
@@ -216,7 +216,7 @@ namespace VRMeeting.AddressBook
                     onCompleted?.Invoke(muteChats);
                 }
             };
-            await GetMutedChats(from, size, appRequestTime, onRetrieveCompleted, onRetrieveFailed);
+            GetMutedChats(from, size, appRequestTime, onRetrieveCompleted, onRetrieveFailed);
             return muteChats;
         }
 

@@ -61,6 +61,11 @@ namespace VRAvatar.AvatarCreator
         Lod1_2_3 = 14,
         // the most detailed LOD only
         High = Lod1,
+        Lod4 = 16,
+        // all LODs
+        Default = Lod1_2_3,
+        // the small preview size: the least detailed LOD
+        SIZE_S = Lod3,
     }
 
     /// <summary>
@@ -109,6 +114,8 @@ namespace VRAvatar.AvatarCreator
         Cartoon2Vrm = 9,
         CartoonVrm = 10,
         UMA = 11,
+        // a preset avatar of the app
+        DEFAULT = 12,
     }
 
     internal static class Constants

@@ -1,4 +1,3 @@
-using VRMeeting.CommonComponent;
 
 namespace VRMeeting.Events.HostControl
 {

@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using CommonComponent.Events.Multiplayer;
 using UnityEngine;
+using VRMeeting;
 
 namespace CommonComponent.Multiplayer
 {

@@ -22,6 +22,14 @@ namespace CommonComponent.LogManager
         #region Windows Log Shipper
         public const string serverUrl = "https://logshipper.example:8080/";
 
+        // The address in use; the server config may set another one (empty keeps serverUrl).
+        private static string configuredServerUrl;
+        public static string ServerUrl
+        {
+            get { return string.IsNullOrEmpty(configuredServerUrl) ? serverUrl : configuredServerUrl; }
+            set { configuredServerUrl = value; }
+        }
+
         /// <summary>
         /// Accepts the server certificate only when it was validated without errors.
         /// Logs the validation error otherwise.
@@ -58,7 +66,7 @@ namespace CommonComponent.LogManager
             List<string> zippedFilePathList = new List<string>();
 
             // Check the service endpoint and protocol.
-            var client = new RestSharp.RestClient(serverUrl);
+            var client = new RestSharp.RestClient(ServerUrl);
             var request = new RestRequest("upload", Method.POST);
 
             // Create post request for the api end point.
@@ -209,7 +217,7 @@ namespace CommonComponent.LogManager
             List<string> zippedFilePathList = new List<string>();
 
             // Check the service endpoint and protocol.
-            var client = new RestClient(serverUrl);
+            var client = new RestClient(ServerUrl);
             var request = new RestRequest("upload", Method.POST);
 
             // Create post request for the api end point.

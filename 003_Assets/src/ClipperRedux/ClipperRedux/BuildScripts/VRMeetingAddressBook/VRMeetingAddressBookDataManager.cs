@@ -316,7 +316,7 @@ namespace VRMeeting.AddressBook
 
             List<UserRelationship> tmpSentFriendRequestList = new List<UserRelationship>();
 
-            GetSentFriendRequests(0, size, requestTime, OnGetSentRequestCompleted, OnGetSentRequestFailed);
+            GetSentFriendRequests(0, retrieveDataNumberPerRequest, requestTime, OnGetSentRequestCompleted, OnGetSentRequestFailed);
 
             void OnGetSentRequestCompleted(FriendGraphSession session, long requestTime, IUsers response)
             {
@@ -404,7 +404,7 @@ namespace VRMeeting.AddressBook
 
             List<UserRelationship> tmpReceivedFriendRequestList = new List<UserRelationship>();
 
-            GetReceivedFriendRequests(0, size, requestTime, OnGetReceivedRequestCompleted, OnGetReceivedRequestFailed);
+            GetReceivedFriendRequests(0, retrieveDataNumberPerRequest, requestTime, OnGetReceivedRequestCompleted, OnGetReceivedRequestFailed);
 
             void OnGetReceivedRequestCompleted(FriendGraphSession session, long requestTime, IUsers response)
             {

@@ -4,6 +4,7 @@ namespace FriendGraph
     {
         string Content { get; }
         long CreateTime { get; }
+        long Timestamp { get; }
         IUser Receiver { get; }
         IUser Sender { get; }
         int ReadNum { get; set; }

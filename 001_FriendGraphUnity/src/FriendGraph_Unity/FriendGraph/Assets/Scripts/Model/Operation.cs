@@ -7,5 +7,10 @@ namespace FriendGraph
         PATCH = 2,
         JOIN = 3,  // for ActionTypeJoinOrLeave
         LEAVE = 4, // for ActionTypeJoinOrLeave
+
+        Add = ADD,
+        Remove = REMOVE,
+        Join = JOIN,
+        Leave = LEAVE,
     }
 }

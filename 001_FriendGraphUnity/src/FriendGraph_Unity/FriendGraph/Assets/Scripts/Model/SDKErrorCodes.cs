@@ -17,5 +17,6 @@ namespace FriendGraph
         InvaidAccountID = -12,
         InvaidBRARIBEXToken = -13,
         InternalError = -14,
+        SessionNotExist = -15,
     }
 }

@@ -17,7 +17,14 @@ namespace FriendGraph
             _logger.Log(_tag, "OpenConnection: AccountID: " + accountID + ", url: " + url);
             WebSocketConnection connection = new WebSocketConnection(session, url, notificationManager, this);
             _connections.Add(accountID, connection);
-            connection.WebSocket.ConnectAsync();
+            Connect(connection.WebSocket);
+        }
+
+        /// <summary>Connect on a worker thread; the socket's events report the outcome.</summary>
+        private static void Connect(WebSocketSharp.WebSocket webSocket)
+        {
+            // WebSocket.ConnectAsync starts its work with a delegate BeginInvoke, which .NET (unlike Mono) does not support.
+            System.Threading.Tasks.Task.Run(() => webSocket.Connect());
         }
 
         /// <summary>Throws unless the session is there and open.</summary>

@@ -225,7 +225,7 @@ namespace FriendGraph
 
             wss.WebSocket.OnOpen += onOpen;
             wss.WebSocket.OnClose += onClose;
-            wss.WebSocket.ConnectAsync();
+            Connect(wss.WebSocket);
             wss.ReconnectCount += 1;
         }
 

@@ -176,7 +176,7 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
                 List<string> addedIriList = tmpIriList.Except(oldIriList).ToList();
                 List<string> removedIriList = oldIriList.Except(tmpIriList).ToList();
 
-                sentFriendRequestList = new List<UserRelationship>(tmpSentFriendRequestList);
+                sentFriendRequestList = new List<IUserRelationship>(tmpSentFriendRequestList);
 
                 CommonComponent.EventBus.TriggerEvent<FriendGraphSentFriendRequestsChanged>(new FriendGraphSentFriendRequestsChanged(addedIriList, removedIriList));
             }
@@ -248,7 +248,7 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
                 List<string> addedIriList = tmpIriList.Except(oldIriList).ToList();
                 List<string> removedIriList = oldIriList.Except(tmpIriList).ToList();
 
-                receivedFriendRequestList = new List<UserRelationship>(tmpReceivedFriendRequestList);
+                receivedFriendRequestList = new List<IUserRelationship>(tmpReceivedFriendRequestList);
 
                 CommonComponent.EventBus.TriggerEvent<FriendGraphReceivedFriendRequestsChanged>(
                     new FriendGraphReceivedFriendRequestsChanged(addedIriList, removedIriList));
@@ -462,7 +462,7 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
 
             foreach (var data in response.Data)
             {
-                var tmpData = JsonUtility.ToJson(data.Data, true);
+                var tmpData = JsonUtility.ToJson(data, true);
                 var tmpChat = new Chat();
                 JsonUtility.FromJsonOverwrite(tmpData, tmpChat);
                 muteChats.Add(tmpChat);

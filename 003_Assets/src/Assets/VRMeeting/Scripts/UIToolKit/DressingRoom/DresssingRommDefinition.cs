@@ -5,6 +5,10 @@ namespace VRMeeting.NewLobby.DressingRoom
         Idle,
         Generating,
         Success,
-        Failed
+        Failed,
+
+        // names used by the preview of the dressing room
+        LoadSucceed = Success,
+        GenerateFailed = Failed,
     }
 }

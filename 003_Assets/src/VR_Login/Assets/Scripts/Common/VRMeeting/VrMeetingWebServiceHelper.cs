@@ -4,6 +4,7 @@ using VRMeeting.Session;
 using VRMeeting.Data;
 using VRMeeting.Login;
 using CommonComponent;
+using VRMeetingApiDef = VRMeeting.VrMeetingWebServiceHelper;
 
 namespace VRMeeting
 {

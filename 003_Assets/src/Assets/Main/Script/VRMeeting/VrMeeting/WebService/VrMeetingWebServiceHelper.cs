@@ -4,6 +4,7 @@ using CommonComponent;
 using VRMeeting.Data;
 using VRMeeting.Session;
 using VRMeeting.Events.UI;
+using FileOpUiEvents = VRMeeting.Events.UI.FileOpUiEvents;
 
 namespace VRMeeting
 {

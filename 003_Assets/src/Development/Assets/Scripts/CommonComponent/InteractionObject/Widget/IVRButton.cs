@@ -18,6 +18,15 @@ namespace CommonComponent
             Disabled,
         }
 
+        /// <summary> Which kind of text component carries the button's label. </summary>
+        public enum TextMeshType
+        {
+            None = 0,
+            TextMesh,
+            TextMeshPro,
+            TextMeshProUGUI,
+        }
+
         [SerializeField] protected bool isEnable = true;
         [SerializeField] protected bool isBackButton = false;
         /// <summary> Localization key of the hint shown at the button (empty: none). </summary>
@@ -37,6 +46,12 @@ namespace CommonComponent
 
         protected Hand pressHand = Hand.RIGHT;
 
+        // The label found under the button (see GetTextMeshComponent).
+        protected TextMeshType textMeshType = TextMeshType.None;
+        protected TextMeshPro buttonTextMeshPro;
+        protected TextMeshProUGUI buttonTextMeshProUGUI;
+        protected TextMesh buttonTextMesh;
+
         protected abstract void ChangeButtonAppearance(ButtonState buttonState);
 
         protected override void Start()
@@ -50,6 +65,60 @@ namespace CommonComponent
             if (buttonText != null)
             {
                 buttonText.color = newColor;
+            }
+
+            if (textMeshType == TextMeshType.None)
+            {
+                GetTextMeshComponent();
+            }
+            switch (textMeshType)
+            {
+                case TextMeshType.TextMeshPro:
+                    buttonTextMeshPro.color = newColor;
+                    break;
+                case TextMeshType.TextMeshProUGUI:
+                    if (buttonTextMeshProUGUI != buttonText)
+                    {
+                        buttonTextMeshProUGUI.color = newColor;
+                    }
+                    break;
+                case TextMeshType.TextMesh:
+                    buttonTextMesh.color = newColor;
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Finds the button's label: the assigned text first, else the first TextMeshPro, TextMeshProUGUI
+        /// or TextMesh under the button.
+        /// </summary>
+        protected void GetTextMeshComponent()
+        {
+            if (buttonText != null)
+            {
+                buttonTextMeshProUGUI = buttonText;
+                textMeshType = TextMeshType.TextMeshProUGUI;
+                return;
+            }
+
+            buttonTextMeshPro = GetComponentInChildren<TextMeshPro>(true);
+            if (buttonTextMeshPro != null)
+            {
+                textMeshType = TextMeshType.TextMeshPro;
+                return;
+            }
+
+            buttonTextMeshProUGUI = GetComponentInChildren<TextMeshProUGUI>(true);
+            if (buttonTextMeshProUGUI != null)
+            {
+                textMeshType = TextMeshType.TextMeshProUGUI;
+                return;
+            }
+
+            buttonTextMesh = GetComponentInChildren<TextMesh>(true);
+            if (buttonTextMesh != null)
+            {
+                textMeshType = TextMeshType.TextMesh;
             }
         }
 

@@ -1,4 +1,3 @@
-using VRMeeting.CommonComponent;
 using TMPro;
 using UnityEngine;
 using VRMeeting.Events.Multiplayer;

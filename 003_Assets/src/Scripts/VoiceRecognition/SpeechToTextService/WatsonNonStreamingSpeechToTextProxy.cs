@@ -1,0 +1,10 @@
+namespace VRPrototype.VoiceRecognition.SpeechToTextService
+{
+    public class WatsonNonStreamingSpeechToTextProxy : SpeechToTextRecognitionProxyComponent
+    {
+        protected override SpeechToTextRecognitionMethod Method
+        {
+            get { return SpeechToTextRecognitionMethod.IBMWatsonNonStreaming; }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace VRPrototype.VoiceRecognition.SpeechToTextService
+{
+    public class WatsonStreamingSpeechToTextRecognitionProxy : SpeechToTextRecognitionProxyComponent
+    {
+        protected override SpeechToTextRecognitionMethod Method
+        {
+            get { return SpeechToTextRecognitionMethod.IBMWatsonStreaming; }
+        }
+    }
+}
