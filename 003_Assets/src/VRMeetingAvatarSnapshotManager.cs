@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using VRAvatar;
+using AvatarCreator = VRAvatar.AvatarCreator;
 using VRAvatar.AvatarData;
 using CommonComponent;
 using VRMeeting.Users;

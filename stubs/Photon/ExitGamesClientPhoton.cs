@@ -15,6 +15,15 @@ namespace ExitGames.Client.Photon
             set { base[key] = value; }
         }
 
+        /// <summary>Like Photon's, a foreach over the table gives DictionaryEntry items.</summary>
+        public new IEnumerator<System.Collections.DictionaryEntry> GetEnumerator()
+        {
+            foreach (KeyValuePair<object, object> kv in (Dictionary<object, object>)this)
+            {
+                yield return new System.Collections.DictionaryEntry(kv.Key, kv.Value);
+            }
+        }
+
         public object Clone() { var h = new Hashtable(); foreach (var kv in this) h[kv.Key] = kv.Value; return h; }
 
         public override string ToString()

@@ -5,5 +5,6 @@ namespace VRMeeting.API { internal static class VRMeetingAPIPlaceholder { } }
 namespace VRMeeting.Log { internal static class VRMeetingLogPlaceholder { } }
 namespace VRMeeting.Login { internal static class VRMeetingLoginPlaceholder { } }
 namespace VRMeeting.Member { internal static class VRMeetingMemberPlaceholder { } }
+namespace VRMeeting.Network.ModelControl { internal static class VRMeetingNetworkModelControlPlaceholder { } }
 namespace VRMeeting.Settings.Cache { internal static class VRMeetingSettingsCachePlaceholder { } }
 namespace VRMeeting.VRPP.Utility { internal static class VRMeetingVRPPUtilityPlaceholder { } }

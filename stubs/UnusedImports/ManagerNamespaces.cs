@@ -4,6 +4,5 @@ namespace VRMeeting.Account { internal static class VRMeetingAccountUnusedImport
 namespace VRMeeting.DND { internal static class VRMeetingDNDUnusedImport { } }
 namespace VRMeeting.NewLobby.Events.AssetBundle { internal static class VRMeetingNewLobbyEventsAssetBundleUnusedImport { } }
 namespace VRMeeting.Profile { internal static class VRMeetingProfileUnusedImport { } }
-namespace VRMeeting.WebViewManager { internal static class VRMeetingWebViewManagerUnusedImport { } }
 namespace ViverseVR.Domain { internal static class ViverseVRDomainUnusedImport { } }
 namespace CommonComponent.Util { internal static class CommonComponentUtilUnusedImport { } }

@@ -409,3 +409,6 @@ namespace VRMeetingProto { internal static class VRMeetingProtoPlaceholder { } }
 namespace VRMeetingSceneUtility { internal static class VRMeetingSceneUtilityPlaceholder { } }
 namespace ViLib { internal static class ViLibPlaceholder { } }
 namespace VrMeeting.WebService { internal static class VrMeetingWebServicePlaceholder { } }
+namespace VRMeeting.ToolObject { internal static class VRMeetingToolObjectPlaceholder { } }
+namespace SocialOnVR { internal static class SocialOnVRPlaceholder { } }
+namespace VRSAccount { internal static class VRSAccountPlaceholder { } }

@@ -70,6 +70,15 @@ namespace Vuplex.WebView
         Task<bool> DeleteCookies(string url, string cookieName = null);
         Task<bool> SetCookie(string url, string name, string value);
         Task<string> GetCookie(string url, string name);
+        Task<Cookie[]> GetCookies(string url, string cookieName = null);
+    }
+
+    public class Cookie
+    {
+        public string Name;
+        public string Value;
+        public string Domain;
+        public string Path = "/";
     }
 
     public interface IWebView
@@ -300,6 +309,17 @@ namespace Vuplex.WebView
         public Task<string> GetCookie(string url, string name)
         {
             return Task.FromResult(cookies.TryGetValue(Host(url), out var c) && c.TryGetValue(name, out var v) ? v : null);
+        }
+
+        public Task<Cookie[]> GetCookies(string url, string cookieName = null)
+        {
+            var host = Host(url);
+            var result = new List<Cookie>();
+            if (cookies.TryGetValue(host, out var c))
+                foreach (var kv in c)
+                    if (cookieName == null || kv.Key == cookieName)
+                        result.Add(new Cookie { Name = kv.Key, Value = kv.Value, Domain = host });
+            return Task.FromResult(result.ToArray());
         }
     }
 

@@ -46,6 +46,9 @@ namespace VRMeeting.Menu {
             ESC,
             UPARROW,
             DOWNARROW,
+
+            // Other spelling used by some modules.
+            CHARACTER = CHAR,
         }
         /// <summary>
         /// 兩大小寫切換按鍵

@@ -101,9 +101,10 @@ namespace FriendGraph
             var session = GetSession(accountID);
             if (session != null)
             {
-                session.Close();
-
+                // close the socket while the session is open: its close handler checks the session
                 WebSocketManager.CloseConnection(session);
+
+                session.Close();
 
                 _sessionsMap.Remove(accountID);
             }
@@ -177,9 +178,10 @@ namespace FriendGraph
             var session = GetBusinessSession(accountID);
             if (session != null)
             {
-                session.Close();
-
+                // close the socket while the session is open: its close handler checks the session
                 WebSocketManager.CloseConnection(session);
+
+                session.Close();
 
                 _businessSessionsMap.Remove(accountID);
             }

@@ -408,7 +408,7 @@ namespace CommonComponent.Multiplayer
         }
 
         #region multiplayer message register callback
-        private void ReceivedMultiplayerMessageCallback(VRMeeting.Multiplayer.MessageInfo message)
+        private void ReceivedMultiplayerMessageCallback(MessageInfo message)
         {
             if (message.messageId == (uint)VRMeeting.Events.Multiplayer.SyncMessageID.ObjectTransformAndVelocity)
             {
@@ -433,7 +433,7 @@ namespace CommonComponent.Multiplayer
 
                         if (buffer != null)
                         {
-                            VRMeeting.Multiplayer.MessageInfo message = new VRMeeting.Multiplayer.MessageInfo(VRMeeting.Multiplayer.NetworkTargets.OTHERS, (uint)VRMeeting.Events.Multiplayer.SyncMessageID.ObjectTransformAndVelocity, buffer);
+                            MessageInfo message = new MessageInfo(NetworkTargets.OTHERS, (int)VRMeeting.Events.Multiplayer.SyncMessageID.ObjectTransformAndVelocity, buffer, "", -1);
                             VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendMessageUnreliable(message);
                         }
                     }
@@ -461,7 +461,7 @@ namespace CommonComponent.Multiplayer
 
                 if (buffer != null)
                 {
-                    VRMeeting.Multiplayer.MessageInfo message = new VRMeeting.Multiplayer.MessageInfo(VRMeeting.Multiplayer.NetworkTargets.OTHERS, (uint)VRMeeting.Events.Multiplayer.SyncMessageID.ObjectTransformAndVelocity, buffer);
+                    MessageInfo message = new MessageInfo(NetworkTargets.OTHERS, (int)VRMeeting.Events.Multiplayer.SyncMessageID.ObjectTransformAndVelocity, buffer, "", -1);
                     VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendMessageUnreliable(message);
                 }
             }
@@ -475,33 +475,6 @@ namespace CommonComponent.Multiplayer
         /// Tell Data Packer if include timestamp while PackData
         /// </summary>
         public bool bAddTimestamp { get; set; }
-    }
-
-    [System.Serializable]
-    /// <summary>
-    /// Pack object base class
-    /// </summary>
-    public class PackObjectBase : IPackObject
-    {
-        private string szId = "123";
-
-        public virtual void UnPack(byte[] btArray)
-        {
-            try
-            {
-                this.szId = System.Text.Encoding.ASCII.GetString(btArray);
-            }
-            catch (Exception ex)
-            {
-                Debug.Log("PackObjectBase:UnPack(), failed.");
-                Debug.Log("ex: " + ex.StackTrace.ToString());
-            }
-        }
-
-        public virtual byte[] PackData()
-        {
-            return System.Text.Encoding.ASCII.GetBytes(this.szId);
-        }
     }
 
 }

@@ -10,7 +10,7 @@ using VRMeeting.Events.HostControl;
 using VRMeeting.Events.PDS;
 using VRMeeting.Events.PDS.UI;
 using VRMeeting.Events.UI;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.Multiplayer;
 using VRMeeting.PDS.UI.Panel;

@@ -1,4 +1,4 @@
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 
 namespace VRMeeting.PDS.UI.ContentWindow
 {

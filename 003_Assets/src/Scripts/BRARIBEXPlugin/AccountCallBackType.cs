@@ -5,6 +5,8 @@ namespace CommonComponent
 
     {
 
+        public static string _DefaultCredentialError = "Please check your account and password.";
+
         public static string _DefaultLoginError = "Unknow SignIn error, please try later.";
 
         public static string _DefaultProfileError = "Could not get your profile, please try later.";

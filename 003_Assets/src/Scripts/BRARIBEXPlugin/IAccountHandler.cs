@@ -37,6 +37,27 @@ namespace CommonComponent
 
         protected eLoginType m_currentLoginType;
 
+        protected const string CONST_EMPTY = "";
+
+        // result codes given to the callers (AccountBaseResult.nResultCode)
+        protected const int NET_SUCESS = (int)AccountHelperRetCode.TASK_SUCCESS;
+        protected const int NET_ERROR_GENERAL = (int)AccountHelperRetCode.TASK_FAIL;
+        protected const int NET_ERROR_NETWORK = (int)AccountHelperRetCode.NETWORK_ERROR;
+        protected const int NET_ERROR_REQUEST_TIMEOUT = (int)AccountHelperRetCode.REQUEST_TIMEOUT;
+        protected const int NET_ERROR_CREDENTIAL = (int)AccountHelperRetCode.LOGIN_WRONG_USERNAME_OR_PASSWORD;
+        protected const int NET_ERROR_INVALID_CREDENTIAL = (int)AccountHelperRetCode.INVALID_CREDENTIAL;
+        protected const int NET_ERROR_USER_NOT_EXIST = (int)AccountHelperRetCode.USER_NOT_EXIST;
+        protected const int NET_ERROR_NO_PROFILE_INFO = (int)AccountHelperRetCode.NO_PROFILE_INFO;
+        protected const int NET_ERROR_NO_SSO_USER = (int)AccountHelperRetCode.NO_SSO_USER;
+        protected const int NET_ERROR_INVALID_FORMAT = (int)AccountHelperRetCode.INVALID_ACCOUNT_FORMAT;
+        protected const int NET_ERROR_INVALID_LOCATION = (int)AccountHelperRetCode.INVALID_LOCATION;
+        protected const int NET_ERROR_INVALID_LOGIN_AREA = (int)AccountHelperRetCode.INVALID_LOGIN_AREA;
+
+        // "sruCode" that SimpleRestAPIUtil puts in every answer
+        protected const int SruCode_OK = (int)eSimpleRestAPIResCode.Success;
+        protected const int SruCode_ERROR_NETWORK = (int)eSimpleRestAPIResCode.FailedConnection;
+        protected const int SruCode_ERROR_TIMEOUT = (int)eSimpleRestAPIResCode.TimeOut;
+
         // login
         public abstract void SigninByMailAsync(string mail, string pwd, AccountHelperCallBack ahCallBack, bool bKeepAccount = false);
 

@@ -157,6 +157,27 @@ namespace VRMeeting.Users
             return true;
         }
 
+        // Registers a user who joined the room (not me) when it isn't registered yet.
+        public bool AddUser(User user)
+        {
+            if (user == null || user.Profile == null || string.IsNullOrEmpty(user.Profile.Id))
+            {
+                Debug.LogError("[UsersDataHandler::AddUser] The user or its id is null");
+                return false;
+            }
+
+            string id = user.Profile.Id;
+            if (this.onlineUsers.ContainsKey(id))
+            {
+                Debug.LogError("[UsersDataHandler] The user with the id is already registered: Id(" + id + ")");
+                return false;
+            }
+
+            this.onlineUsers.Add(id, user);
+            Debug.Log("[UsersDataHandler::AddUser] Add user (others)= Id: " + id);
+            return true;
+        }
+
         public bool RemoveUser(string id)
         {
             if (this.onlineUsers.ContainsKey(id))
@@ -253,6 +274,11 @@ namespace VRMeeting.Users
                 Debug.LogError("[UsersDataHandler::SetOnlineUserRelationship] The user with the id is null, set relationship failed: Id(" + userId + ")");
                 return false;
             }
+        }
+
+        public bool ContainsKey(string userId)
+        {
+            return userId != null && this.onlineUsers.ContainsKey(userId);
         }
 
         public User GetOnlineUser(string userId)

@@ -40,6 +40,31 @@ public class AccountAuthUtility
         return jsonObj;
     }
 
+	// The same sign-in objects with the OAuth scopes that the token is asked for.
+	public static VRAvatar.JsonObject.JSONObject CreateEmailObject(string clientID, string email, string password, string[] scopes)
+	{
+		VRAvatar.JsonObject.JSONObject jsonObj = CreateEmailObject(clientID, email, password);
+		AddScopes(jsonObj, scopes);
+		return jsonObj;
+	}
+
+	public static VRAvatar.JsonObject.JSONObject CreatePhoneObject(string clientID, string phoneNumber, string password, string[] scopes)
+	{
+		VRAvatar.JsonObject.JSONObject jsonObj = CreatePhoneObject(clientID, phoneNumber, password);
+		AddScopes(jsonObj, scopes);
+		return jsonObj;
+	}
+
+	private static void AddScopes(VRAvatar.JsonObject.JSONObject jsonObj, string[] scopes)
+	{
+		if (scopes == null || scopes.Length == 0)
+			return;
+		VRAvatar.JsonObject.JSONObject scopeArray = new VRAvatar.JsonObject.JSONObject(VRAvatar.JsonObject.JSONObject.Type.ARRAY);
+		foreach (string scope in scopes)
+			scopeArray.Add(scope);
+		jsonObj.AddField("scopes", scopeArray);
+	}
+
 	// utility *********************************************************************************
 	private static byte[] CreateHexOutputFromDigest(byte[] digestBytes)
 	{

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using VRM;
 using RootMotion.FinalIK;
-using AvatarSDK.MachineLearning;
 using vIK;
 using VRAvatar.AvatarCreator;
 

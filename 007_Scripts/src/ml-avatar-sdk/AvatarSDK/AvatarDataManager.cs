@@ -26,7 +26,10 @@ namespace VRAvatar.AvatarData
             Success = 0,
             NoData = 1,
             Timeout = 2,
-            GeneralError = 3
+            GeneralError = 3,
+
+            SUCCESS = Success,
+            Empty = NoData,
         }
 
         private class DownloadData
@@ -1083,7 +1086,7 @@ namespace VRAvatar.AvatarData
         /// <param name="avatarData">Avatar data.</param>
         /// <param name="onSucceededCallback">Callback to catch the result of delete avatar data is succeed.</param>
         /// <param name="onFailedCallback">Callback to catch the result of delete avatar data is failed.</param>
-        public void DeleteAvatar(string accessToken, VRAvatarData avatarData, Action<String> onSucceededCallback, Action<String> onFailedCallback)
+        public void DeleteAvatar(string accessToken, VRAvatarData avatarData, Action<String> onSucceededCallback = null, Action<String> onFailedCallback = null)
         {
             if (avatarData == null || avatarData.Id == null)
             {

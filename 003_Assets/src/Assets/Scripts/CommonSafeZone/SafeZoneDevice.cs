@@ -11,7 +11,6 @@ using VRMeeting.Events.Movie;
 using VRMeeting.Events.TelemetryEvents;
 using VRMeeting.Menu;
 using VRMeeting.Multiplayer;
-using VRMeeting.Movie;
 using VRMeeting.SavedData;
 using VRMeeting.Table;
 using VRMeeting.Telemetry;

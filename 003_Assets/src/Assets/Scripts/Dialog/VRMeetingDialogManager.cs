@@ -541,7 +541,7 @@ namespace VRMeeting.Dialog
         /// <param name="msgParms">msg parameters in string</param>
         public void OpenDialog(string dialogId, DialogPriority priority, DialogType dialogType,
             string messageBoxTitleLocalizationKey, string messageBoxContentLocalizationKey,
-            System.Action confirmButtonCallback, System.Action cancelButtonCallback = null,
+            System.Action confirmButtonCallback = null, System.Action cancelButtonCallback = null,
             bool alwaysMoveInFrontOfPlayer = true, bool useStringFormatInMsg = false, string[] msgParms = null,
             CommonMessageAdditionString[] additionStrings = null)
         {
@@ -553,6 +553,25 @@ namespace VRMeeting.Dialog
                 confirmButtonCallback, cancelButtonCallback,
                 alwaysMoveInFrontOfPlayer, useStringFormatInMsg, msgParms,
                 DialogIconType.None, null, additionStrings);
+        }
+
+        /// <summary>
+        /// Open dialog, lower-left / lower-right button form (lower left: cancel, lower right: confirm).
+        /// </summary>
+        public void OpenDialog(string inDialogId, DialogPriority inPriority, DialogType inType,
+            string inTitle, string inTitleLanKey, string inMessageLanKey, string inLowerLeftButtonLanKey,
+            System.Action inLowerLeftCallback, System.Action inLowerRightCallback,
+            bool isAnchoredRoomDialog, bool isDisplayInViverse, string[] inMsgParams = null,
+            DialogIconType inIconType = DialogIconType.None)
+        {
+            var titleKey = string.IsNullOrEmpty(inTitleLanKey) ? inTitle : inTitleLanKey;
+            var confirmBtnKey = (inLowerRightCallback != null) ? "STRING_MessageMenu_Btn_OK" : "";
+
+            OpenDialog(inDialogId, inPriority, inType, titleKey, inMessageLanKey,
+                confirmBtnKey, inLowerLeftButtonLanKey,
+                inLowerRightCallback, inLowerLeftCallback,
+                !isAnchoredRoomDialog, inMsgParams != null, inMsgParams,
+                inIconType, null, null);
         }
 
         public void OpenDialog(string dialogId, DialogPriority priority, DialogType dialogType,

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CommonComponent;
-using PDS;
 using UnityEngine;
 using UnityEngine.Networking;
 using VRMeeting;

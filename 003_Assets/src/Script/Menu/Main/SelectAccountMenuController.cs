@@ -3,6 +3,7 @@ using System;
 using UnityEngine;
 using VRMeeting.Events;
 using VRMeeting.Events.UI;
+using UerLoginEvent = VRMeeting.Events.UerLoginEvent;
 
 namespace VRMeeting.Menu
 {

@@ -23,6 +23,8 @@ namespace VRMeeting.Commands
             LeftHand = LeftOnly,
             RIGHT = RightOnly,
             RightHand = RightOnly,
+            HAND_LEFT = LeftOnly,
+            HAND_RIGHT = RightOnly,
         }
 
         public TriggerHand CurrentTriggerHand { get; set; } = TriggerHand.Either;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using VRMeeting.Events.PDS;
 using VRMeeting.Events.PDS.UI;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.PDS.UI;
 using VRMeeting.PDS.UI.ContentWindow;
 using CommonComponent;

@@ -32,7 +32,7 @@ namespace VRMeeting.SyncMenu.Sharing360VideoShortCut
         {
             if (null != inEvent)
             {
-                if (PDS.SettingsItemId.Language == inEvent.settingItemId)
+                if (SettingsItemId.Language == inEvent.settingItemId)
                 {
                     this.SetupL10nHintTexts();
                 }

@@ -5,6 +5,7 @@ using VRMeeting.Events.Dynamic;
 namespace VRMeeting {
     public class AvatarDynamicUtils {
         public enum OtherAvatarSettings {
+            Invalid = -1,
             Origin,
             All_FullBodyImageDummy,
             All_SilhouetteDummy,
@@ -130,7 +131,7 @@ namespace VRMeeting {
 
         public static void RefreshUserNumberInLayer() {
             if (VRSystem.instance != null) {
-                if (QualityUtils.GetCurrentVisualQuality() == Quality.VisualQualityTypes.MacOSLow) {
+                if (QualityUtils.GetCurrentVisualQuality() == VisualQuality.Low) {
                     if (debugDynamicUsersFirstThreshold > 0) {
                         userNumberInLayer.layer1 = debugDynamicUsersFirstThreshold;
                         userNumberInLayer.layer2 = 10;

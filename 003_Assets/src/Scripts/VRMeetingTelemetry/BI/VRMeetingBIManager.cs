@@ -22,7 +22,6 @@ using VRMeeting.Table;
 using VRMeeting.Telemetry;
 using VRMeeting.Users;
 using VRMeeting.Altatro.VFB.OMC;
-using VRMeeting.WebViewManager;
 using static VRMeeting.Events.TelemetryEvents.TelemetryOpenToolFromSyncMenuEvent;
 
 namespace VRMeeting.BI {

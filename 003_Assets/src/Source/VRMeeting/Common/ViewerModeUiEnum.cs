@@ -42,6 +42,11 @@ namespace VRMeeting
         PC,
         MobilePhone,
         Ipad,
-        Size
+        Headset,
+        Size,
+
+        // Other spellings used by some modules.
+        WindowsPC = PC,
+        VR = Headset,
     }
 }

@@ -272,6 +272,9 @@ namespace VRMeeting.Multiplayer
         VRMeetingMultiplayerMessageRequestReloadWhiteboard = 1203,
         VRMeetingMultiplayerMessageRequestReloadAnnotation = 1204,
 
+        // Host control: remove one guest from the room
+        VRMeetingMultiplayerMessageHostControlKickSingleGuest = 1205,
+
         VRMeetingMultiplayerMessageEnd, // this is not-used-type, this type must put to end.
     };
 }

@@ -3,7 +3,6 @@ using SimpleJSON;
 using UnityEngine;
 using VRMeeting.PDS.UI;
 using VRMeeting.PDS.UI.Panel;
-using VRTrainingContent;
 
 namespace VRMeeting.PDS
 {

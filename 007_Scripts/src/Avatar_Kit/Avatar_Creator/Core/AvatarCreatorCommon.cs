@@ -10,6 +10,8 @@ namespace VRAvatar.AvatarCreator
         Local = 0,
         AssetBundle = 1,
         Nft = 2,
+        // assets under development, loaded as local ones
+        Developer = 3,
     }
 
     /// <summary>
@@ -34,6 +36,10 @@ namespace VRAvatar.AvatarCreator
         // no input, the avatar keeps its pose
         Static = 3,
         ViveTracker6Points = 4,
+
+        // the local user's avatar, driven by the headset and controllers
+        Self = VrControl,
+        Npc = NpcControl,
     }
 
     /// <summary>
@@ -44,6 +50,8 @@ namespace VRAvatar.AvatarCreator
         Female = 0,
         Male = 1,
         NotDefined = 2,
+        FEMALE = Female,
+        MALE = Male,
     }
 
     /// <summary>
@@ -92,6 +100,9 @@ namespace VRAvatar.AvatarCreator
         Other = 50,
         Glasses = 51,
         Hair = 52,
+
+        Upperbody = UpperBody,
+        Lowerbody = LowerBody,
     }
 
     /// <summary>
@@ -116,6 +127,26 @@ namespace VRAvatar.AvatarCreator
         UMA = 11,
         // a preset avatar of the app
         DEFAULT = 12,
+        Preset = DEFAULT,
+        // a glb avatar from the avatar service
+        Glb = 13,
+        // a vrm file shipped with the app
+        LocalVrm = 14,
+        // an avatar object of the scene, without avatar data
+        UNITY = 15,
+        Custom = 16,
+        // character creator base bodies
+        CC3BaseMale = 17,
+        CC3BaseFemale = 18,
+        CC3BaseMasculine = 19,
+        CC3BaseFeminine = 20,
+        // avatar models loaded as they are (no decoration)
+        M_Model = 21,
+        LocalAvatar = 22,
+        // hand made avatars: head only, full body, outfit
+        Face = HandMadeAvatarHead,
+        Body = HandMadeAvatarFullBody,
+        Cloth = 23,
     }
 
     internal static class Constants
@@ -136,5 +167,6 @@ namespace VRAvatar.AvatarCreator
     {
         Standard = 0,
         LowQuality = 1,
+        VeryHigh = 2,
     }
 }

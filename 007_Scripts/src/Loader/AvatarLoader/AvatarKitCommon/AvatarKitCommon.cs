@@ -39,6 +39,19 @@ namespace VRAvatar
         StandHandIKState,
         SitHandIKState,
         Size,
+
+        // Pose names that the room code uses for the states above
+        TrackingPose = FreeState,
+        Standing = StandIdleState,
+        Sit = SitState,
+        Sitting = SitState,
+        SittingAction = SitHandIKState,
+        // Poses of the room's seats and movement
+        Walking = 100,
+        Laying = 101,
+        Sofa = 102,
+        HighSit = 103,
+        LowSit = 104,
     }
 
     /// <summary>
@@ -75,7 +88,14 @@ namespace VRAvatar
         Both,
         Right,
         Left,
-        None
+        None,
+
+        // no hand mode chosen (the default animator controller)
+        Invalid = -1,
+        // Names the room code uses: no hand to compute (6DoF controllers or none), or the one hand of a single 3DoF controller
+        NO_HAND = None,
+        ONE_HAND = Right,
+        ONLY_ONE_HAND = Left,
     }
 
     /// <summary>
@@ -112,7 +132,17 @@ namespace VRAvatar
         FacialTrackingMediaPipe,
         None,
         // driven by OSC messages of an outside tracker
-        OSC
+        OSC,
+        // with the jaw bone moved by IK
+        SRanipalAndIKJaw,
+        // from the machine learning face model
+        Tensorflow,
+        TensorflowAndIKJaw,
+
+        // Names by the lip data sent to others (the blend shape weights)
+        BlendShapesWithVisemeBlending = Tensorflow,
+        BlendShapesWithoutVisemeBlending = SRanipalAndIKJaw,
+        AmplitudeAndBlendShapes = TensorflowAndIKJaw,
     }
 
     /// <summary>
@@ -129,7 +159,17 @@ namespace VRAvatar
         FacialTrackingMediaPipe,
         None,
         // driven by OSC messages of an outside tracker
-        OSC
+        OSC,
+        // eye gaze estimated by the machine learning model
+        Tensorflow,
+        EyetrackingTensorflow,
+        // set by the app's own code
+        Custom,
+
+        // Names by the eye data sent to others (gaze and eye blend shape weights)
+        EyeGazeAndBlendShapes = SRanipal,
+        EyeGaze = Tensorflow,
+        BlendShapes = EyetrackingTensorflow,
     }
 
     /// <summary>
@@ -143,6 +183,9 @@ namespace VRAvatar
         // expressions played by the animator
         Animation = 4,
         Personalized = 3,
+        // blend shapes from the machine learning face model (ARKit 51 shapes), low poly teeth, with or without the jaw bone
+        Tensorflow_ARKit51_LowPolyTeeth = 5,
+        Tensorflow_ARKit51_LowPolyTeethJaw = 6,
     }
 
     /// <summary>
@@ -153,7 +196,9 @@ namespace VRAvatar
         VRAvatarIK,
         AnimationBlend,
         HardwareTrackerIK,
-        None
+        None,
+        // driven by the hardware trackers
+        Tracker = HardwareTrackerIK,
     }
 
     /// <summary>
@@ -167,7 +212,13 @@ namespace VRAvatar
         VRMachineLearningIK,
         VRAvatarIK,
         HardwareTrackerIK,
-        None
+        None,
+        // full body driven by the hardware trackers
+        FULLBODYIK = HardwareTrackerIK,
+        FullBody = HardwareTrackerIK,
+        // head and hands: computed by the local avatar, and by FinalIK for the others
+        ThreePointLocal = VRAvatarIK,
+        ThreePoint = VRIK,
     }
 
     /// <summary>
@@ -184,6 +235,17 @@ namespace VRAvatar
         LeftKnee = 6,
         RightKnee = 7,
         Pelvis = 8,
+
+        // Names of the parts by their trackers
+        LeftArmTracker = LeftArm,
+        RightArmTracker = RightArm,
+        LeftElbowTracker = LeftElbow,
+        RightElbowTracker = RightElbow,
+        LeftFootTracker = LeftFoot,
+        RightFootTracker = RightFoot,
+        LeftKneeTracker = LeftKnee,
+        RightKneeTracker = RightKnee,
+        PelvisTracker = Pelvis,
     }
 
     /// <summary>
@@ -204,7 +266,10 @@ namespace VRAvatar
     {
         Male,
         Female,
-        Vrm
+        Vrm,
+
+        SkeletonA = Male,
+        SkeletonB = Female,
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using AvatarSDK;
 
 namespace VRAvatar.Networking
 {

@@ -9,6 +9,7 @@ namespace CommonComponent.HandTracking
         Vector3 previousPosition;
         Vector3 currentPosition;
         Quaternion currentRotation = Quaternion.identity;
+        bool hasFingersPosition = false;
 
         public override bool IsHandDetected => isHandDetected;
 
@@ -29,6 +30,20 @@ namespace CommonComponent.HandTracking
             currentRotation = rotation;
         }
 
+        /// <summary> Sets the joints' world positions, as the device reports them. </summary>
+        public void SetFingersPosition(Vector3[] positions)
+        {
+            hasFingersPosition = positions != null;
+            if (positions == null)
+            {
+                return;
+            }
+            for (int i = 0; i < fingersPosition.Length && i < positions.Length; ++i)
+            {
+                fingersPosition[i] = positions[i];
+            }
+        }
+
         public override bool IsHandMotionNone()
         {
             return !isHandDetected || currentPosition == previousPosition;
@@ -46,6 +61,14 @@ namespace CommonComponent.HandTracking
             handObj.transform.localRotation = currentRotation;
             handRayObj.transform.localPosition = currentPosition;
             handRayObj.transform.localRotation = currentRotation;
+            if (!hasFingersPosition)
+            {
+                // no joint data from the device: all joints at the hand
+                for (int i = 0; i < fingersPosition.Length; ++i)
+                {
+                    fingersPosition[i] = handObj.transform.position;
+                }
+            }
         }
     }
 }

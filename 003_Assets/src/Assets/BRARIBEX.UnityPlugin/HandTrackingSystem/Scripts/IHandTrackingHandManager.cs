@@ -62,5 +62,25 @@ namespace CommonComponent.HandTracking
                 laserPointer.SetLaserPointerVisible(visible);
             }
         }
+
+        /// <summary> Number of hand joints reported: wrist, then four joints per finger from thumb to little finger (8 = index tip). </summary>
+        public const int FingerJointCount = 21;
+
+        protected readonly Vector3[] fingersPosition = new Vector3[FingerJointCount];
+
+        /// <summary> World positions of the hand joints (see FingerJointCount). </summary>
+        public Vector3[] GetFingersPosition()
+        {
+            return fingersPosition;
+        }
+
+        public bool IsShowRaycast { get; private set; } = true;
+
+        /// <summary> Shows or hides the ray that points from the hand. </summary>
+        public void SetShowRaycast(bool show)
+        {
+            IsShowRaycast = show;
+            SetLaserPointerRayVisible(show);
+        }
     }
 }

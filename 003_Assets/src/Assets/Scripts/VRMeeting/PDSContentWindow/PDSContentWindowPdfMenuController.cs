@@ -5,7 +5,7 @@ using VRMeeting;
 using VRMeeting.Events.UI;
 using VRMeeting.Data;
 using VRMeeting.Events.TelemetryEvents;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.Session;
 using VRMeeting.Events.PDS.UI.ContentWindow;
 using VRMeeting.Events.PDS.UI;

@@ -313,6 +313,18 @@ namespace VRMeeting.Menu
             }
         }
 
+        public bool ResumeBackToViverse
+        {
+            get
+            {
+                return PDSSettingsUtils.GetResumeBackToViverse();
+            }
+            set
+            {
+                PDSSettingsUtils.SaveResumeBackToViverse(value, true);
+            }
+        }
+
         public bool Notification
         {
             get

@@ -2,6 +2,7 @@ namespace VRMeeting.Notification
 {
     public enum ViewerNotificationGoalEnum
     {
+        Unknown = -1,
         General,
         SessionButton = 3,
         OmniCommon

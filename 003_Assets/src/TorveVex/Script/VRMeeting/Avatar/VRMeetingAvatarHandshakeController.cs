@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using CommonComponent;
 using VRAvatar;
+using AvatarCreator = VRAvatar.AvatarCreator;
 using VRMeeting.AvatarCollider;
 using VRMeeting.Commands;
 using VRMeeting.Events;

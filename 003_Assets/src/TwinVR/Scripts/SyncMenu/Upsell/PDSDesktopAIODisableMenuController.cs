@@ -30,7 +30,7 @@ namespace VRMeeting.SyncMenu.Upsell
 
         private void OnLanguageSettingsChanged(PDSSettingsChangedEvent theEvent)
         {
-            if (theEvent.settingItemId == VRMeeting.PDS.SettingsItemId.Language)
+            if (theEvent.settingItemId == VRMeeting.SettingsItemId.Language)
             {
                 messageMenuView.ChangeLanguage();
             }

@@ -1,4 +1,4 @@
-namespace VRMeeting.NewLobby
+namespace VRMeeting.NewLobby.Events.UI
 {
     // The join request of the new lobby ended; roomId is the joined room when it succeeded.
     public class NewLobbyJoinRoomCompleteEvent

@@ -69,8 +69,8 @@ public class VRMeetingPDSContentWindowNumManager : ManagerComponent<VRMeetingPDS
         EventBus.StartListeningEvent<PDSReturnSelfPublishedWindowNumEvent>(OnPDSReturnSelfPublishedWindowNumEvent);
         EventBus.StartListeningEvent<PDSReturnPanelNumEvent>(OnPDSReturnPanelNumEvent);
 
-        EventBus.StartListeningEvent<UI.UiStartDragEvent>(OnUiStartDragEvent);
-        EventBus.StartListeningEvent<UI.UiStopDragEvent>(OnUiStopDragEvent);
+        EventBus.StartListeningEvent<Events.UI.UiStartDragEvent>(OnUiStartDragEvent);
+        EventBus.StartListeningEvent<Events.UI.UiStopDragEvent>(OnUiStopDragEvent);
         EventBus.StartListeningEvent<PDSReturnPublishedWindowEvent>(OnPDSReturnPublishedWindowEvent);
         EventBus.StartListeningEvent<PDSReturnContentWindowsEvent>(OnPDSReturnContentWindowsEvent);
         EventBus.StartListeningEvent<PDSReturnPublishedSelfAnnotationNumEvent>(OnPDSReturnPublishedSelfAnnotationNumEvent);
@@ -95,8 +95,8 @@ public class VRMeetingPDSContentWindowNumManager : ManagerComponent<VRMeetingPDS
         EventBus.StopListeningEvent<PDSReturnSelfPublishedWindowNumEvent>(OnPDSReturnSelfPublishedWindowNumEvent);
         EventBus.StopListeningEvent<PDSReturnPanelNumEvent>(OnPDSReturnPanelNumEvent);
 
-        EventBus.StopListeningEvent<UI.UiStartDragEvent>(OnUiStartDragEvent);
-        EventBus.StopListeningEvent<UI.UiStopDragEvent>(OnUiStopDragEvent);
+        EventBus.StopListeningEvent<Events.UI.UiStartDragEvent>(OnUiStartDragEvent);
+        EventBus.StopListeningEvent<Events.UI.UiStopDragEvent>(OnUiStopDragEvent);
 
         EventBus.StopListeningEvent<PDSReturnPublishedWindowEvent>(OnPDSReturnPublishedWindowEvent);
 
@@ -431,7 +431,7 @@ public class VRMeetingPDSContentWindowNumManager : ManagerComponent<VRMeetingPDS
                outputLoggerFive + ", " + outputLoggerSix + ", " + outputLoggerSeven;
     }
 
-    private void OnUiStartDragEvent(UI.UiStartDragEvent inEvent) {
+    private void OnUiStartDragEvent(Events.UI.UiStartDragEvent inEvent) {
         if (Hand.RIGHT == inEvent.Hand) {
             curRightHandDraggingGoId = inEvent.DragGo.GetInstanceID();
         }
@@ -442,7 +442,7 @@ public class VRMeetingPDSContentWindowNumManager : ManagerComponent<VRMeetingPDS
         Debug.Log("[VRMeetingPDSContentWindowNumManager][OnUiStartDragEvent] curRightHandDraggingGoId : " + curRightHandDraggingGoId.ToString() + ", curLeftHandDraggingGoId : " + curLeftHandDraggingGoId.ToString());
     }
 
-    private void OnUiStopDragEvent(UI.UiStopDragEvent inEvent) {
+    private void OnUiStopDragEvent(Events.UI.UiStopDragEvent inEvent) {
         if (Hand.RIGHT == inEvent.Hand) {
             curRightHandDraggingGoId = 0;
         }

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.IO;
 using UnityEngine;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.Data;
 
 namespace VRMeeting.Menu

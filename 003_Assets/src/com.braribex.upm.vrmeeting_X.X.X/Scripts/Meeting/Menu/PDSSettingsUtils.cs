@@ -1424,6 +1424,17 @@ namespace VRMeeting
             EventBus.TriggerEvent(new PDSSettingsChangedEvent(SettingsItemId.ResumeBackToViverse, enable));
         }
 
+        // Altatro builds name the same setting "resume back to Altatro".
+        public static bool GetResumeBackToAltatro()
+        {
+            return GetResumeBackToViverse();
+        }
+
+        public static void SaveResumeBackToAltatro(bool enable, bool saveToServerImmediately = true)
+        {
+            SaveResumeBackToViverse(enable, saveToServerImmediately);
+        }
+
         public static bool GetNotification()
         {
             return VRMeetingDataManager.instance.PersonalSavedData.CurrentData.setting.notifications;

@@ -188,7 +188,7 @@ namespace VRAvatar.AvatarCreator.Decorator
             AvatarAssetProvider assetProvider = GetCorrespondingAssetProvider(assetSource);
             AvatarType type = avatarBase.Type;
             VRAvatarModelData modelData = avatarData.ModelData.CustomizationData;
-            AvatarGender gender = modelData.gender;
+            AvatarGender gender = (AvatarGender)modelData.gender;
 
             SetHand(avatarBase, modelData, assetSource);
             yield return null;
@@ -257,7 +257,7 @@ namespace VRAvatar.AvatarCreator.Decorator
         public void SetUpperbody(AvatarBase avatarBase, VRAvatarModelData modelData, AssetSource assetSource = AssetSource.Local)
         {
             AvatarAssetProvider assetProvider = GetCorrespondingAssetProvider(assetSource);
-            Transform upperbodyRendersRoot = GenerateAvatarPartsById(modelData.upperBodyStyle, avatarBase, modelData.gender, avatarBase.GeneratedLod, avatarBase.Type, AvatarPartsType.UpperBody, assetProvider);
+            Transform upperbodyRendersRoot = GenerateAvatarPartsById(modelData.upperBodyStyle, avatarBase, (AvatarGender)modelData.gender, avatarBase.GeneratedLod, avatarBase.Type, AvatarPartsType.UpperBody, assetProvider);
 
             if (upperbodyRendersRoot != null)
             {
@@ -284,10 +284,10 @@ namespace VRAvatar.AvatarCreator.Decorator
             AvatarAssetProvider assetProvider = GetCorrespondingAssetProvider(assetSource);
 
             // Real textures
-            Texture2D upperbodyTexture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.AlbedoMap);
-            Texture2D upperbodySkinTexture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.SkinMask);
-            Texture2D upperbodyColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.ColorMask, 1);
-            Texture2D upperbodyColorMask2Texture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.ColorMask, 2);
+            Texture2D upperbodyTexture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.AlbedoMap);
+            Texture2D upperbodySkinTexture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.SkinMask);
+            Texture2D upperbodyColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.ColorMask, 1);
+            Texture2D upperbodyColorMask2Texture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.ColorMask, 2);
 
             Texture2D upperbodyColorMask3Texture = null;
             Texture2D upperbodyPatternTexture = null;
@@ -308,7 +308,7 @@ namespace VRAvatar.AvatarCreator.Decorator
             {
                 int patternId = Int32.Parse(upperbodyPatternStyle);
 
-                upperbodyTexture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.PatternAlbedoMap, patternId);
+                upperbodyTexture = assetProvider.LoadAvatarPartsTextureAsset(upperbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.UpperBody, AvatarBodyPartTextureType.PatternAlbedoMap, patternId);
 
                 // White
                 upperbodyColor = Color.white;
@@ -327,18 +327,18 @@ namespace VRAvatar.AvatarCreator.Decorator
 
             // New texture
             Texture2D upperbodyAvatarTexture = AvatarTextureUtilsComputeShader.GenerateBodyPartTexture(
-                originalTexture: upperbodyTexture, 
-                skinTexture: upperbodySkinTexture, 
-                colorMask1Texture: upperbodyColorMask1Texture, 
-                patternTexture: upperbodyPatternTexture, 
-                color1: upperbodyColor, 
-                colorMask2Texture: upperbodyColorMask2Texture, 
-                patternTexture2: upperbodyPatternTexture2, 
-                color2: upperbodyColor2, 
-                colorMask3Texture: upperbodyColorMask3Texture, 
-                patternTexture3: upperbodyPatternTexture3, 
-                color3: upperbodyColor3, 
-                skinColor: skinColor);
+                upperbodyTexture, 
+                upperbodySkinTexture, 
+                upperbodyColorMask1Texture, 
+                upperbodyPatternTexture, 
+                upperbodyColor, 
+                upperbodyColorMask2Texture, 
+                upperbodyPatternTexture2, 
+                upperbodyColor2, 
+                upperbodyColorMask3Texture, 
+                upperbodyPatternTexture3, 
+                upperbodyColor3, 
+                skinColor);
 
             if (upperbodyAvatarTexture != null)
             {
@@ -368,7 +368,7 @@ namespace VRAvatar.AvatarCreator.Decorator
         {
             AvatarAssetProvider assetProvider = GetCorrespondingAssetProvider(assetSource);
 
-            Transform lowerbodyRendersRoot = GenerateAvatarPartsById(modelData.lowerBodyStyle, avatarBase, modelData.gender, avatarBase.GeneratedLod, avatarBase.Type, AvatarPartsType.LowerBody, assetProvider);
+            Transform lowerbodyRendersRoot = GenerateAvatarPartsById(modelData.lowerBodyStyle, avatarBase, (AvatarGender)modelData.gender, avatarBase.GeneratedLod, avatarBase.Type, AvatarPartsType.LowerBody, assetProvider);
 
             if (lowerbodyRendersRoot != null)
             {
@@ -393,10 +393,10 @@ namespace VRAvatar.AvatarCreator.Decorator
             AvatarAssetProvider assetProvider = GetCorrespondingAssetProvider(assetSource);
 
             // Real textures
-            Texture2D lowerbodyTexture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.AlbedoMap);
-            Texture2D lowerbodySkinTexture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.SkinMask);
-            Texture2D lowerbodyColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.ColorMask, 1);
-            Texture2D lowerbodyColorMask2Texture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.ColorMask, 2);
+            Texture2D lowerbodyTexture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.AlbedoMap);
+            Texture2D lowerbodySkinTexture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.SkinMask);
+            Texture2D lowerbodyColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.ColorMask, 1);
+            Texture2D lowerbodyColorMask2Texture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.ColorMask, 2);
 
             Texture2D lowerbodyColorMask3Texture = null;
             Texture2D lowerbodyPatternTexture = null;
@@ -416,7 +416,7 @@ namespace VRAvatar.AvatarCreator.Decorator
             {
                 int patternId = Int32.Parse(lowerbodyPatternStyle);
 
-                lowerbodyTexture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.PatternAlbedoMap, patternId);
+                lowerbodyTexture = assetProvider.LoadAvatarPartsTextureAsset(lowerbodyId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.LowerBody, AvatarBodyPartTextureType.PatternAlbedoMap, patternId);
                 // White
                 lowerbodyColor = Color.white;
                 lowerbodyColor2 = Color.white;
@@ -434,18 +434,18 @@ namespace VRAvatar.AvatarCreator.Decorator
 
             // New texture
             Texture2D lowerAvatarTexture = AvatarTextureUtilsComputeShader.GenerateBodyPartTexture(
-                originalTexture: lowerbodyTexture, 
-                skinTexture: lowerbodySkinTexture, 
-                colorMask1Texture: lowerbodyColorMask1Texture, 
-                patternTexture: lowerbodyPatternTexture, 
-                color1: lowerbodyColor, 
-                colorMask2Texture: lowerbodyColorMask2Texture, 
-                patternTexture2: lowerbodyPatternTexture2, 
-                color2: lowerbodyColor2, 
-                colorMask3Texture: lowerbodyColorMask3Texture, 
-                patternTexture3: lowerbodyPatternTexture3, 
-                color3: lowerbodyColor3, 
-                skinColor: skinColor);
+                lowerbodyTexture, 
+                lowerbodySkinTexture, 
+                lowerbodyColorMask1Texture, 
+                lowerbodyPatternTexture, 
+                lowerbodyColor, 
+                lowerbodyColorMask2Texture, 
+                lowerbodyPatternTexture2, 
+                lowerbodyColor2, 
+                lowerbodyColorMask3Texture, 
+                lowerbodyPatternTexture3, 
+                lowerbodyColor3, 
+                skinColor);
 
             if (lowerAvatarTexture != null)
             {
@@ -474,7 +474,7 @@ namespace VRAvatar.AvatarCreator.Decorator
         public void SetHand(AvatarBase avatarBase, VRAvatarModelData modelData, AssetSource assetSource = AssetSource.Local)
         {
             AvatarAssetProvider assetProvider = GetCorrespondingAssetProvider(assetSource);
-            Transform handRendersRoot = GenerateAvatarPartsById("", avatarBase, modelData.gender, avatarBase.GeneratedLod, avatarBase.Type, AvatarPartsType.Hand, assetProvider);
+            Transform handRendersRoot = GenerateAvatarPartsById("", avatarBase, (AvatarGender)modelData.gender, avatarBase.GeneratedLod, avatarBase.Type, AvatarPartsType.Hand, assetProvider);
 
             if (handRendersRoot != null)
             {
@@ -496,10 +496,10 @@ namespace VRAvatar.AvatarCreator.Decorator
 
             var assetProvider = GetCorrespondingAssetProvider(assetSource);
 
-            Texture2D handTexture = assetProvider.LoadAvatarPartsTextureAsset(handId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hand, AvatarBodyPartTextureType.AlbedoMap);
-            Texture2D handSkinTexture = assetProvider.LoadAvatarPartsTextureAsset(handId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hand, AvatarBodyPartTextureType.SkinMask);
-            Texture2D handColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(handId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hand, AvatarBodyPartTextureType.ColorMask, 1);
-            Texture2D handColorMask2Texture = assetProvider.LoadAvatarPartsTextureAsset(handId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hand, AvatarBodyPartTextureType.ColorMask, 2);
+            Texture2D handTexture = assetProvider.LoadAvatarPartsTextureAsset(handId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hand, AvatarBodyPartTextureType.AlbedoMap);
+            Texture2D handSkinTexture = assetProvider.LoadAvatarPartsTextureAsset(handId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hand, AvatarBodyPartTextureType.SkinMask);
+            Texture2D handColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(handId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hand, AvatarBodyPartTextureType.ColorMask, 1);
+            Texture2D handColorMask2Texture = assetProvider.LoadAvatarPartsTextureAsset(handId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hand, AvatarBodyPartTextureType.ColorMask, 2);
             
             Texture2D handColorMask3Texture = null;
             Texture2D handPatternTexture = null;
@@ -551,7 +551,7 @@ namespace VRAvatar.AvatarCreator.Decorator
         public void SetFeet(AvatarBase avatarBase, VRAvatarModelData modelData, AssetSource assetSource = AssetSource.Local)
         {
             AvatarAssetProvider assetProvider = GetCorrespondingAssetProvider(assetSource);
-            Transform feetRendersRoot = GenerateAvatarPartsById(modelData.feetStyle, avatarBase, modelData.gender, avatarBase.GeneratedLod, avatarBase.Type, AvatarPartsType.Feet, assetProvider);
+            Transform feetRendersRoot = GenerateAvatarPartsById(modelData.feetStyle, avatarBase, (AvatarGender)modelData.gender, avatarBase.GeneratedLod, avatarBase.Type, AvatarPartsType.Feet, assetProvider);
 
             if (feetRendersRoot != null)
             {
@@ -575,10 +575,10 @@ namespace VRAvatar.AvatarCreator.Decorator
             AvatarAssetProvider assetProvider = GetCorrespondingAssetProvider(assetSource);
 
             // Real textures
-            Texture2D feetTexture = assetProvider.LoadAvatarPartsTextureAsset(feetId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.AlbedoMap);
-            Texture2D feetSkinTexture = assetProvider.LoadAvatarPartsTextureAsset(feetId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.SkinMask);
-            Texture2D feetColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(feetId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.ColorMask, 1);
-            Texture2D feetColorMask2Texture = assetProvider.LoadAvatarPartsTextureAsset(feetId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.ColorMask, 2);
+            Texture2D feetTexture = assetProvider.LoadAvatarPartsTextureAsset(feetId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.AlbedoMap);
+            Texture2D feetSkinTexture = assetProvider.LoadAvatarPartsTextureAsset(feetId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.SkinMask);
+            Texture2D feetColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(feetId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.ColorMask, 1);
+            Texture2D feetColorMask2Texture = assetProvider.LoadAvatarPartsTextureAsset(feetId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.ColorMask, 2);
 
             Texture2D feetColorMask3Texture = null;
             Texture2D feetPatternTexture = null;
@@ -599,7 +599,7 @@ namespace VRAvatar.AvatarCreator.Decorator
             else if (!String.IsNullOrEmpty(feetPatternStyle)) // Mesh case
             {
                 int patternId = Int32.Parse(feetPatternStyle);
-                feetTexture = assetProvider.LoadAvatarPartsTextureAsset(feetId, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.PatternAlbedoMap, patternId);
+                feetTexture = assetProvider.LoadAvatarPartsTextureAsset(feetId, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Feet, AvatarBodyPartTextureType.PatternAlbedoMap, patternId);
                 // White
                 feetColor = Color.white;
                 feetColor2 = Color.white;
@@ -706,8 +706,8 @@ namespace VRAvatar.AvatarCreator.Decorator
                 return;
             }
 
-            Texture2D sourceHairTexture = assetProvider.LoadAvatarPartsTextureAsset(hairIdString, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hair, AvatarBodyPartTextureType.AlbedoMap);
-            Texture2D sourceHairColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(hairIdString, avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hair, AvatarBodyPartTextureType.ColorMask, 1);
+            Texture2D sourceHairTexture = assetProvider.LoadAvatarPartsTextureAsset(hairIdString, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hair, AvatarBodyPartTextureType.AlbedoMap);
+            Texture2D sourceHairColorMask1Texture = assetProvider.LoadAvatarPartsTextureAsset(hairIdString, (AvatarGender)avatarModelData.gender, avatarBase.Type, AvatarPartsType.Hair, AvatarBodyPartTextureType.ColorMask, 1);
 
             Color hairColor = AvatarCreatorUtils.GetColor(hairColorString);
 

@@ -18,5 +18,13 @@ namespace VRAvatar.AvatarCreator.Decorator
 
         public abstract Transform LoadGlasses(string assetId, AvatarBase avatarBase, int gender, AvatarGenerateLod generateLod,
             AvatarType type, AvatarPartsType partsType, AvatarAssetProvider assetProvider);
+
+        /// <summary>
+        /// Whether the hair's color can be changed: a chosen hair style has a color mask; no hair has nothing to color
+        /// </summary>
+        public virtual bool IsColorModifiableHair(string hairId)
+        {
+            return !string.IsNullOrEmpty(hairId);
+        }
     }
 }

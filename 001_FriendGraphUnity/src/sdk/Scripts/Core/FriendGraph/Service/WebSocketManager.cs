@@ -264,6 +264,7 @@ namespace FriendGraph
                     Thread.Sleep(20000 - elapsedMs);
                 }
             });
+            wsState.KeepAliveThread.IsBackground = true;
             wsState.KeepAliveThread.Start();
         }
 

@@ -13,7 +13,8 @@ namespace VRMeeting
         SignInWithPrefillEmail,
         SignIn,
         GenericMSSignIn,
-        MSSignIn
+        MSSignIn,
+        UsernameAndPasswordInput
     }
 
     /// <summary>

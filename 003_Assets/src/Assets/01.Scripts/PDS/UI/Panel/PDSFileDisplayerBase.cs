@@ -5,7 +5,7 @@ using System;
 using CommonComponent;
 using VRMeeting;
 using VRMeeting.Events.PDS;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.Menu;
 using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.UI;

@@ -4,7 +4,7 @@ using TMPro;
 using VRMeeting;
 using VRMeeting.Events.Annotation;
 using VRMeeting.Events.HostControl;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.Session;
 using VRMeeting.UI;
 using CommonComponent;

@@ -4,7 +4,7 @@ using VRMeeting;
 using VRMeeting.Events.PDS.UI.Panel;
 using VRMeeting.Events.TelemetryEvents;
 using VRMeeting.Events.UI;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.Menu;
 using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.UI;

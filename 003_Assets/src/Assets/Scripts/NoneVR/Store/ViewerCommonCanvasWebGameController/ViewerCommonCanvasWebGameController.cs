@@ -39,7 +39,7 @@ namespace VRMeeting.NoneVR
         }
         void OnLanguageSettingsChanged(Events.PDS.PDSSettingsChangedEvent theEvent)
         {
-            if (theEvent.settingItemId == Language.PDS.SettingsItemId.Language)
+            if (theEvent.settingItemId == SettingsItemId.Language)
             {
                 ChangeLanguage();
             }

@@ -9,7 +9,7 @@ using VRMeeting.Events.PDS;
 using VRMeeting.Events.PDS.UI.ContentWindow;
 using VRMeeting.Events.PDS.UI.Panel;
 using VRMeeting.Events.Sketchfab;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.Menu;
 using VRMeeting.MVVM;
 

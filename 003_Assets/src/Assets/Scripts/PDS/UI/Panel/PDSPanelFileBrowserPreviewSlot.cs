@@ -2,7 +2,7 @@ using System;
 using CommonComponent;
 using UnityEngine;
 using VRMeeting.Events.PDS.UI;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 
 namespace VRMeeting.PDS.UI.Panel
 {

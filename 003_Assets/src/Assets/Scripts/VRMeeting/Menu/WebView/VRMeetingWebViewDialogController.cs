@@ -30,6 +30,9 @@ namespace VRMeeting
         private int originBackgroundMaskRenderQueue;
 
         private Dictionary<Renderer, int> originControllerRenderQueues = new Dictionary<Renderer, int>();
+
+        // Render queue of the dialog and of the controllers while it is shown (in front of the other UI).
+        private static readonly int WebViewRenderQueue = 3100;
         private System.Action closeCompleteCallback;
 
 
@@ -165,6 +168,17 @@ namespace VRMeeting
             {
                 controllerMats = VRSystem.instance.RightControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
                 RestoreRenderQueue(controllerMats, originControllerRenderQueues);
+            }
+        }
+
+        private void UpdateRenderQueue(Renderer[] renderers, int targetRenderQueue)
+        {
+            for (int i = 0; i < renderers.Length; i++)
+            {
+                if (renderers[i].sharedMaterial != null)
+                {
+                    renderers[i].sharedMaterial.renderQueue = targetRenderQueue;
+                }
             }
         }
 

@@ -3,15 +3,6 @@ using UnityEngine;
 namespace VRMeeting
 {
     /// <summary>
-    /// Kinds of backdrop; the value is the render queue the backdrop is drawn at.
-    /// </summary>
-    public enum BackdropType
-    {
-        Default = 3079,
-        WebView = 3059,
-    }
-
-    /// <summary>
     /// The dark backdrop around the player behind a modal menu or dialog. It is drawn at a render queue just below
     /// the menu's, so everything else in the scene is dimmed while the menu stays in front.
     /// </summary>

@@ -10,7 +10,6 @@ using SelteRen;
 using UnityEngine.SceneManagement;
 using VRMeetingDataManagerLib;
 using TMPro;
-using Whiteboard;
 using VRMeetingHttpLib;
 using VRMeeting.Events.PDS;
 namespace VRMeeting.PDS.UI.ContentWindow

@@ -42,6 +42,22 @@ namespace VRMeeting.Multiplayer
             SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlGroupTeleport, new VRMeetingMultiplayerHostControlGroupTeleportUserMessage(GetLocalPlayerId(), GetSendMessageSerialNum(), inSlaveUserId,
                 inPosition.x, inPosition.y, inPosition.z, inEulerAngles.x, inEulerAngles.y, inEulerAngles.z, inRegionName));
         }
+
+        // every other player gets the message; the host's own device ignores it (it is not sent to the sender)
+        public void SendHostControlKickAllGuestsMessage()
+        {
+            SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlRemoveAllGuests, new VRMeetingMultiplayerHostControlKickAllGuestsMessage(GetLocalPlayerId(), GetSendMessageSerialNum()));
+        }
+
+        public void SendHostControlKickSingleGuestMessage(string inSlaveUserId)
+        {
+            if (string.IsNullOrEmpty(inSlaveUserId))
+            {
+                Debug.LogWarning("[VRMeetingMultiplayerManager][SendHostControlKickSingleGuestMessage] No user id");
+                return;
+            }
+            SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlKickSingleGuest, new VRMeetingMultiplayerHostControlKickSingleGuestMessage(GetLocalPlayerId(), GetSendMessageSerialNum(), inSlaveUserId), inSlaveUserId);
+        }
         #endregion
 
         #region Group teleport summon
@@ -71,12 +87,17 @@ namespace VRMeeting.Multiplayer
         #endregion
 
         #region Clock card
+        // The last clock card sent by the local player, sent again to a player who asks for the clock cards.
+        private VRMeetingMultiplayerClockCardRespondMessage lastClockCardRespondMessage;
+        private VRMeetingMultiplayerWorldMapClockCardRespondMessage lastWorldMapClockCardRespondMessage;
+
         public void SendClockCardRespondMessage(string inCountryName, int inUtcOffset, bool inShowTimeInfo)
         {
             VRMeetingMultiplayerClockCardRespondMessage tempMessage = new VRMeetingMultiplayerClockCardRespondMessage(GetLocalPlayerId(), GetSendMessageSerialNum());
             tempMessage.countryName = inCountryName;
             tempMessage.utcOffset = inUtcOffset;
             tempMessage.showTimeInfo = inShowTimeInfo;
+            lastClockCardRespondMessage = tempMessage;
             SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageClockCardRespond, tempMessage);
         }
 
@@ -88,6 +109,7 @@ namespace VRMeeting.Multiplayer
             tempMessage.longitude = inLongitude;
             tempMessage.latitude = inLatitude;
             tempMessage.showTimeInfo = inShowTimeInfo;
+            lastWorldMapClockCardRespondMessage = tempMessage;
             SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageWorldMapClockCardRespond, tempMessage);
         }
 
@@ -98,7 +120,32 @@ namespace VRMeeting.Multiplayer
             {
                 Debug.LogWarning("[VRMeetingMultiplayerManager][SendClockCardRemoveMessage] Only the own clock card can be removed, user : " + inUserId);
             }
+            lastClockCardRespondMessage = null;
+            lastWorldMapClockCardRespondMessage = null;
             SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageClockCardRemove, new VRMeetingMultiplayerClockCardRemoveMessage(GetLocalPlayerId(), GetSendMessageSerialNum()));
+        }
+
+        // answers a clock card request of inRequesterId with the local player's clock card, if one was sent
+        private void RespondClockCardRequest(string inRequesterId)
+        {
+            if (lastClockCardRespondMessage != null)
+            {
+                VRMeetingMultiplayerClockCardRespondMessage tempMessage = new VRMeetingMultiplayerClockCardRespondMessage(GetLocalPlayerId(), GetSendMessageSerialNum());
+                tempMessage.countryName = lastClockCardRespondMessage.countryName;
+                tempMessage.utcOffset = lastClockCardRespondMessage.utcOffset;
+                tempMessage.showTimeInfo = lastClockCardRespondMessage.showTimeInfo;
+                SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageClockCardRespond, tempMessage, inRequesterId);
+            }
+            if (lastWorldMapClockCardRespondMessage != null)
+            {
+                VRMeetingMultiplayerWorldMapClockCardRespondMessage tempMessage = new VRMeetingMultiplayerWorldMapClockCardRespondMessage(GetLocalPlayerId(), GetSendMessageSerialNum());
+                tempMessage.countryName = lastWorldMapClockCardRespondMessage.countryName;
+                tempMessage.utcOffset = lastWorldMapClockCardRespondMessage.utcOffset;
+                tempMessage.longitude = lastWorldMapClockCardRespondMessage.longitude;
+                tempMessage.latitude = lastWorldMapClockCardRespondMessage.latitude;
+                tempMessage.showTimeInfo = lastWorldMapClockCardRespondMessage.showTimeInfo;
+                SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageWorldMapClockCardRespond, tempMessage, inRequesterId);
+            }
         }
         #endregion
 

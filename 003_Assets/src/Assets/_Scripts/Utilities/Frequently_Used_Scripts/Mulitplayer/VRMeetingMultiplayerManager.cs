@@ -1075,9 +1075,24 @@ namespace VRMeeting.Multiplayer
                         return m != null;
                     }
                 default:
-                    return false;
+                    {
+                        // the in-meeting feature messages are handled in the partial files of each feature
+                        bool handled = false;
+                        DispatchInMeetingMessage(message, ref handled);
+                        if (!handled) DispatchSafeZoneAndLaserPenMessage(message, ref handled);
+                        if (!handled) DispatchDisplayGroupMessage(message, ref handled);
+                        if (!handled) DispatchGroupTeleportSummonMessage(message, ref handled);
+                        if (!handled) DispatchSceneInteractMessage(message, ref handled);
+                        return handled;
+                    }
             }
         }
+
+        partial void DispatchInMeetingMessage(MessageInfo message, ref bool handled);
+        partial void DispatchSafeZoneAndLaserPenMessage(MessageInfo message, ref bool handled);
+        partial void DispatchDisplayGroupMessage(MessageInfo message, ref bool handled);
+        partial void DispatchGroupTeleportSummonMessage(MessageInfo message, ref bool handled);
+        partial void DispatchSceneInteractMessage(MessageInfo message, ref bool handled);
         #endregion
     }
 }

@@ -1,8 +1,4 @@
 using SelteRen;
-using SelteRen.WebViewContentHandler;
-using PDS;
-using PDS.StatusBar;
-using PDSToolkit;
 using SmartLocalization;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,11 +1,8 @@
-using PDS.StatusBar;
-using PDSToolkit;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.Whiteboard;
-using static PDS.StatusBar.PDSWindowCommonStatusBarView;
 
 namespace VRMeeting.PDS.UI.ContentWindow
 {

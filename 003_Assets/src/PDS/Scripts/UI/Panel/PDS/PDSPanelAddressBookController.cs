@@ -5,7 +5,6 @@ using VRMeeting.AddressBook;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.Menu;
 using UnityEngine;
-using VRMeeting.Menu.Item;
 using VRMeeting.UI;
 using CommonComponent.Message;
 using CommonComponent;

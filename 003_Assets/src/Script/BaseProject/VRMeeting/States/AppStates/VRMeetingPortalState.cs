@@ -60,10 +60,10 @@ namespace VRMeeting.States.AppStates
         {
             string teleportText = SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_CallOutHint_Teleport");
 
-            VRSystem.instance.LeftControllerManager.InitControllerCalloutHint<VrMeetingControllerCalloutHint>(true);
+            VRSystem.instance.LeftControllerManager.InitControllerCalloutHint<Events.ControllerHint.VrMeetingControllerHint>(true);
             VRSystem.instance.LeftControllerManager.CalloutHint.ShowCalloutHint(ButtonId.TOUCH_PAD, teleportText);
 
-            VRSystem.instance.RightControllerManager.InitControllerCalloutHint<VrMeetingControllerCalloutHint>(true);
+            VRSystem.instance.RightControllerManager.InitControllerCalloutHint<Events.ControllerHint.VrMeetingControllerHint>(true);
             VRSystem.instance.RightControllerManager.CalloutHint.ShowCalloutHint(ButtonId.TOUCH_PAD, teleportText);
         }
 

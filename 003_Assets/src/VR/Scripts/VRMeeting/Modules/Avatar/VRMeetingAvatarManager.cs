@@ -16,8 +16,6 @@ using VRMeeting.Events.LocalMic;
 using VRMeeting.Menu;
 using VRMeeting.Multiplayer;
 using VRMeeting.Users;
-using VRMeeting.VerseHome.Data;
-using VRMeeting.VerseHome.Events;
 using VRMeeting.VerseHome.LoadingProgress;
 using VRMeeting.AvatarCollider;
 using VRMeeting.NoneVR;
@@ -39,6 +37,7 @@ using VRMeeting.Events.VRMenu;
 using VRMeeting.Data;
 using VRMeeting.Emoji;
 using VRMeeting.ScreenCapture.NameTag;
+using AvatarCreator = VRAvatar.AvatarCreator;
 
 namespace VRMeeting
 {

@@ -39,6 +39,12 @@ namespace VRMeeting.Events.TeleportEvents
             this.isRotation = isRotation;
             this.rotationAngle = rotationAngle;
         }
+
+        // Older form: teleport to a position keeping the direction, or turn in place by rotateAngle.
+        public StartTeleportingEvent(Vector3 targetPosition, bool isWantToRotate = false, float rotateAngle = 0.0f)
+            : this(targetPosition, Vector3.zero, false, isWantToRotate, rotateAngle)
+        {
+        }
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ using VRMeeting.Multiplayer;
 using VRMeeting.PDSBigScreen;
 using VRMeeting.Session;
 using VRMeeting.UI.PDS.PDSOverview;
-using static PDSStatusBarBaseView;
+using static VRMeeting.PDS.UI.PDSStatusBarBaseView;
 
 namespace VRMeeting.PDS.UI.ContentWindow
 {

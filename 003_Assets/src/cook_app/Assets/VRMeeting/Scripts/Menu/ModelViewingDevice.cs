@@ -17,7 +17,7 @@ using VRMeeting.Resource;
 using VRMeeting.Files;
 using VRMeeting.Utils;
 using VRMeeting.CrashReport;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.Multiplayer;
 
 namespace VRMeeting.Menu

@@ -3,7 +3,6 @@ namespace VRMeeting.PDS
 	using System;
 	using System.Collections.Generic;
 	using CommonComponent;
-	using ContentProvider;
 	using Events;
 	using Events.PDS;
 	using Events.PDS.UI.ContentWindow;
@@ -15,8 +14,6 @@ namespace VRMeeting.PDS
 	using PDS.UI.Panel;
 	using PDS.UI.ContentWindow;
 	using UnityEngine;
-	using TrueKiosk.LoginOut;
-	using GlobalConfig;
 	using RecordMemory;
 	using VRMeeting.Events.Multiplayer;
 	using VRMeeting.Telemetry;

@@ -22,6 +22,7 @@ namespace CommonComponent
         readonly Dictionary<ButtonId, ButtonState> buttonStates = new Dictionary<ButtonId, ButtonState>();
         Vector2 touchPadAxis = Vector2.zero;
         float triggerValue = 0.0f;
+        float batteryLevel = 1.0f;
 
         protected GameObject controllerObj;
         protected ILaserPointer pointer;
@@ -45,7 +46,7 @@ namespace CommonComponent
 
         public Vector3 TrackedPosition => controllerObj != null ? controllerObj.transform.position : transform.position;
 
-        public bool IsTracked => isTracked;
+        public bool IsTracked() => isTracked;
 
         // Platform part
         public abstract bool IsReady();
@@ -114,6 +115,17 @@ namespace CommonComponent
             touchPadAxis = axis;
         }
 
+        /// <summary> Battery level of the controller (0 - 1), as the device reports it. </summary>
+        public float GetBatteryStatus()
+        {
+            return batteryLevel;
+        }
+
+        public void SetBatteryStatus(float level)
+        {
+            batteryLevel = Mathf.Clamp01(level);
+        }
+
         public void SetTriggerValue(float value)
         {
             triggerValue = Mathf.Clamp01(value);
@@ -130,20 +142,27 @@ namespace CommonComponent
         #endregion
 
         #region Controller model
-        /// <summary> Shows the controller model when no one asks to hide it any more. </summary>
-        public void ShowControllerModel(string requester)
+        /// <summary>
+        /// Shows the controller model when no one asks to hide it any more. The request is also told to the app
+        /// (ControllerModelVisibilitySetEvent), which may show its own model of the controller instead.
+        /// </summary>
+        public void ShowControllerModel(string requester = "")
         {
             hideModelRequests.Remove(requester ?? string.Empty);
             if (hideModelRequests.Count == 0)
             {
                 SetControllerModelVisible(true);
             }
+            EventBus.TriggerEvent(new ControllerModelVisibilitySetEvent(controllerHand == Hand.RIGHT, true, requester ?? string.Empty));
         }
 
-        public void HideControllerModel(string requester)
+        /// <summary> Hides the controller model; false if the platform could not hide it (yet). </summary>
+        public bool HideControllerModel(string requester = "")
         {
             hideModelRequests.Add(requester ?? string.Empty);
-            SetControllerModelVisible(false);
+            bool hidden = SetControllerModelVisible(false);
+            EventBus.TriggerEvent(new ControllerModelVisibilitySetEvent(controllerHand == Hand.RIGHT, false, requester ?? string.Empty));
+            return hidden;
         }
         #endregion
 

@@ -8,6 +8,29 @@ namespace CommonComponent
     /// </summary>
     public abstract class IInputManager : MonoBehaviour
     {
+        /// <summary> Touchpad directions, as flags, e.g. the directions to turn off while a scroll view is hovered. </summary>
+        [System.Flags]
+        public enum TouchPadDirectionMask
+        {
+            UP = 1 << 0,
+            DOWN = 1 << 1,
+            LEFT = 1 << 2,
+            RIGHT = 1 << 3,
+        }
+
+        /// <summary> Turns the touchpad directions of the mask on (enable) or off. </summary>
+        public class TouchPadDirectionMaskModificationEvent
+        {
+            public readonly bool enable;
+            public readonly TouchPadDirectionMask mask;
+
+            public TouchPadDirectionMaskModificationEvent(bool enable, TouchPadDirectionMask mask)
+            {
+                this.enable = enable;
+                this.mask = mask;
+            }
+        }
+
         static bool isDisableInput = false;
 
         protected static bool IsDisableInput => isDisableInput;

@@ -1,12 +1,15 @@
 using System;
 
-namespace VRMeeting.Events.UI.FileOpUiEvents
+namespace VRMeeting.Events.UI
 {
-    // One storage location of a file: the area key and the url of the blob in that area.
-    [Serializable]
-    public class BlobInfo
+    public static partial class FileOpUiEvents
     {
-        public string location;
-        public string url;
+        // One storage location of a file: the area key and the url of the blob in that area.
+        [Serializable]
+        public class BlobInfo
+        {
+            public string location;
+            public string url;
+        }
     }
 }

@@ -1,13 +1,16 @@
 using System;
 
-namespace VRMeeting.Events.UI.FileOpUiEvents
+namespace VRMeeting.Events.UI
 {
-    // Which file to download and where to write it (empty landingPath: keep it in memory).
-    [Serializable]
-    public class DownloadFileBtnClickEvent
+    public static partial class FileOpUiEvents
     {
-        public string filename;
-        public string underFolder;
-        public string landingPath;
+        // Which file to download and where to write it (empty landingPath: keep it in memory).
+        [Serializable]
+        public class DownloadFileBtnClickEvent
+        {
+            public string filename;
+            public string underFolder;
+            public string landingPath;
+        }
     }
 }

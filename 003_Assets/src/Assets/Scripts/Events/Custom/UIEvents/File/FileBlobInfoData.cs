@@ -1,45 +1,48 @@
 using System;
 
-namespace VRMeeting.Events.UI.FileOpUiEvents
+namespace VRMeeting.Events.UI
 {
-    [Serializable]
-    public class FileBlobInfoData
+    public static partial class FileOpUiEvents
     {
-        public string filename;
-        public BlobInfo[] blobServiceURL;
-        public BlobInfo[] thumbnailBlobServiceURL;
-        public string cdnServiceURL;
-        public string[] cdnURLForPlatforms;
-        public PologonService pologonService;
-        public S3KeyData[] s3Keys;
-        public bool is360Img;
-        public string SketchfabId;
-        public string SketchfabMetadata;
-
-        // The blob url stored in the given area; the first one when that area has none.
-        public string GetBlobUrl(string inAreaKey)
+        [Serializable]
+        public class FileBlobInfoData
         {
-            if (null == blobServiceURL || 0 == blobServiceURL.Length)
+            public string filename;
+            public BlobInfo[] blobServiceURL;
+            public BlobInfo[] thumbnailBlobServiceURL;
+            public string cdnServiceURL;
+            public string[] cdnURLForPlatforms;
+            public PologonService pologonService;
+            public S3KeyData[] s3Keys;
+            public bool is360Img;
+            public string SketchfabId;
+            public string SketchfabMetadata;
+
+            // The blob url stored in the given area; the first one when that area has none.
+            public string GetBlobUrl(string inAreaKey)
             {
+                if (null == blobServiceURL || 0 == blobServiceURL.Length)
+                {
+                    return string.Empty;
+                }
+
+                for (int i = 0; i < blobServiceURL.Length; ++i)
+                {
+                    if (null != blobServiceURL[i] && string.Equals(blobServiceURL[i].location, inAreaKey, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return blobServiceURL[i].url;
+                    }
+                }
+
+                for (int i = 0; i < blobServiceURL.Length; ++i)
+                {
+                    if (null != blobServiceURL[i] && !string.IsNullOrEmpty(blobServiceURL[i].url))
+                    {
+                        return blobServiceURL[i].url;
+                    }
+                }
                 return string.Empty;
             }
-
-            for (int i = 0; i < blobServiceURL.Length; ++i)
-            {
-                if (null != blobServiceURL[i] && string.Equals(blobServiceURL[i].location, inAreaKey, StringComparison.OrdinalIgnoreCase))
-                {
-                    return blobServiceURL[i].url;
-                }
-            }
-
-            for (int i = 0; i < blobServiceURL.Length; ++i)
-            {
-                if (null != blobServiceURL[i] && !string.IsNullOrEmpty(blobServiceURL[i].url))
-                {
-                    return blobServiceURL[i].url;
-                }
-            }
-            return string.Empty;
         }
     }
 }

@@ -1,12 +1,15 @@
 using System;
 
-namespace VRMeeting.Events.UI.FileOpUiEvents
+namespace VRMeeting.Events.UI
 {
-    // The polygon streaming copy of an uploaded model.
-    [Serializable]
-    public class PologonService
+    public static partial class FileOpUiEvents
     {
-        public string fileId;
-        public string fileUrl;
+        // The polygon streaming copy of an uploaded model.
+        [Serializable]
+        public class PologonService
+        {
+            public string fileId;
+            public string fileUrl;
+        }
     }
 }

@@ -1,11 +1,14 @@
 using System;
 
-namespace VRMeeting.Events.UI.FileOpUiEvents
+namespace VRMeeting.Events.UI
 {
-    // The storage key of one converted page of a file (a pdf page).
-    [Serializable]
-    public class S3KeyData
+    public static partial class FileOpUiEvents
     {
-        public string s3Key;
+        // The storage key of one converted page of a file (a pdf page).
+        [Serializable]
+        public class S3KeyData
+        {
+            public string s3Key;
+        }
     }
 }

@@ -1,11 +1,14 @@
 using System;
 
-namespace VRMeeting.Events.UI.FileOpUiEvents
+namespace VRMeeting.Events.UI
 {
-    // The answer of the file list api; also sent to the menus that show the files.
-    [Serializable]
-    public class ShowFileListEvent
+    public static partial class FileOpUiEvents
     {
-        public SingleFileData[] files;
+        // The answer of the file list api; also sent to the menus that show the files.
+        [Serializable]
+        public class ShowFileListEvent
+        {
+            public SingleFileData[] files;
+        }
     }
 }

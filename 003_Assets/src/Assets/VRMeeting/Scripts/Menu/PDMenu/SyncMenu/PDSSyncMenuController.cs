@@ -16,6 +16,10 @@ namespace VRMeeting.SyncMenu
         public static Quaternion SyncMenuRotation;
         public static Vector3 SyncMenuScale;
 
+        // Sound played when the sync menu opens and closes.
+        public bool useAudio = false;
+        public AudioUiController.ButtonAudioType audioType;
+
         private PDSSyncMenuView syncMenuView;
 
         public static bool IsOffline

@@ -2,7 +2,6 @@ using UnityEngine;
 using CommonComponent;
 using Photon.Pun;
 using VRMeeting.Enums;
-using VRMeeting.Events.File;
 using VRMeeting.Events.HostControl;
 using VRMeeting.Events.Multiplayer;
 using VRMeeting.Events.PDS.PdfFile;
@@ -24,7 +23,6 @@ using VRMeeting.Models.PDS.UI.ContentWindow;
 using VRMeeting.Models.PDS.UI;
 using VRMeeting.PDS.UI;
 using VRMeeting.PlacedObjects;
-using VRMeeting.Timer;
 using VRMeeting.RecordMemory;
 using VRMeeting.PDS.Models.SavedContents;
 

@@ -2,7 +2,6 @@ namespace VRMeeting.PDS.UI
 {
 	using Events.PDS;
 	using Menu.InteractionMenu;
-	using Menu.InteractionMenu.Factory;
 	using UI;
 	using UnityEngine;
 

@@ -3,11 +3,8 @@ namespace VRMeeting.PDS.UI
 	using Events.PDS;
 	using JalveVik;
 	using Menu.InteractionMenu;
-	using UI.PDS;
+	using VRMeeting.UI.PDS;
 	using Users;
-	using Altatro.Authentication;
-	using Altatro.Events.Space;
-	using Altatro.Interactivities.RoleManagement;
 	using Altatro.VFB.Events;
 	using UnityEngine;
 

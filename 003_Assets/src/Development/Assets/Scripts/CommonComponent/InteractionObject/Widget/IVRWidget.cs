@@ -29,7 +29,7 @@ namespace CommonComponent
         [SerializeField] protected GameObject cursorPrefab;
         [SerializeField] protected float cursorOffset = 0.002f;
         [SerializeField] protected float hoverHapticPulseTime = 0.02f;
-        readonly Dictionary<Hand, GameObject> cursorOfHand = new Dictionary<Hand, GameObject>();
+        protected readonly Dictionary<Hand, GameObject> cursorOfHand = new Dictionary<Hand, GameObject>();
 
         protected virtual void Start()
         {
@@ -106,6 +106,25 @@ namespace CommonComponent
             return hand == Hand.LEFT ? info.LeftControl : info.RightControl;
         }
 
+        /// <summary> The input of the given hand's controller (null when there is none). </summary>
+        protected ControllerInfo GetControlOfHand(Hand hand, InputInfo info)
+        {
+            return ControllerOf(hand, info);
+        }
+
+        /// <summary> Whether the controller's laser pointer is on (a controller, not a tracked hand). </summary>
+        protected bool IsControllerLaserPointerEnabled(ControllerInfo controller)
+        {
+            return controller != null && controller.controlWay == Control.RAYCAST && controller.controlManager != null
+                && controller.controlManager.Pointer != null && controller.controlManager.Pointer.enabled;
+        }
+
+        /// <summary> Whether the tracked hand's laser pointer is on. </summary>
+        protected bool IsHandLaserPointerEnabled(ControllerInfo controller)
+        {
+            return controller != null && controller.handManager != null && controller.handManager.IsLaserPointerEnabled;
+        }
+
         /// <summary> Shows a cursor where the hand's laser ray hits the widget. </summary>
         protected void CreateCursor(Hand hand, InputInfo info)
         {
@@ -119,7 +138,7 @@ namespace CommonComponent
             MoveCursor(hand, info);
         }
 
-        protected void MoveCursor(Hand hand, InputInfo info)
+        protected virtual void MoveCursor(Hand hand, InputInfo info)
         {
             GameObject cursor;
             ControllerInfo controller = ControllerOf(hand, info);

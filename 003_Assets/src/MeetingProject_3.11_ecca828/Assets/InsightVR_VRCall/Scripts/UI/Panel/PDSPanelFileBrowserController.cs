@@ -8,7 +8,7 @@ using UnityEngine;
 using VRMeeting.Data;
 using VRMeeting.Events.PDS.UI.Panel;
 using VRMeeting.Events.UI;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.Events.SyncMenu;
 using VRMeeting.Events.PDS.UI.ContentWindow;
 

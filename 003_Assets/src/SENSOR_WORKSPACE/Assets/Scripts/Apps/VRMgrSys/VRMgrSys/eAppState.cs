@@ -1,4 +1,4 @@
-namespace VRListSpace
+namespace CommonComponent
 {
     // The install state of an app in the headset's store.
     public enum eAppState

@@ -3,7 +3,7 @@ using VRMeeting.Data;
 using VRMeeting.Enums;
 using UnityEngine;
 using VRMeeting.Base;
-using VRMeeting.Events.UI.FileOpUiEvents;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using System.IO;
 using CommonComponent;
 using VRMeeting.Events.UI;

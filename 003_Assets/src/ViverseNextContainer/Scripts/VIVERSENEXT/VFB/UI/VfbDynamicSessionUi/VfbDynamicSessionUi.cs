@@ -1,4 +1,3 @@
-using BRARIBEX.NCCA.Networking;
 using UnityEngine;
 using VRMeeting.Altatro.VFB.UI;
 

@@ -2,7 +2,6 @@ using CommonComponent;
 using UniRx;
 using UnityEngine;
 using VRMeeting.Events.Gizmo3D;
-using VRMeeting.InputSystem;
 
 namespace VRMeeting.Gizmo3D
 {

@@ -1,0 +1,9 @@
+namespace VRMeeting.Menu
+{
+    /// <summary>
+    /// View of the simplified Chinese (Pinyin) keyboard.
+    /// </summary>
+    public class CHSKeyboardView : MultiLanguageKeyboardBaseView
+    {
+    }
+}

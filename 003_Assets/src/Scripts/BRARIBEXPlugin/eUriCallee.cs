@@ -1,0 +1,8 @@
+namespace CommonComponent
+{
+    /// <summary> What opens a sign-in (SSO) url. </summary>
+    public enum eUriCallee
+    {
+        Browser = 0,
+    }
+}

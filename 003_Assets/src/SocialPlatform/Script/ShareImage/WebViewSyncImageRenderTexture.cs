@@ -1,0 +1,23 @@
+using SelteRen;
+using UnityEngine;
+
+namespace SyncImage
+{
+    /// <summary>
+    /// Source of the image to share: the texture of a web view.
+    /// </summary>
+    public class WebViewSyncImageRenderTexture : MonoBehaviour
+    {
+        private WebView webView;
+
+        public void SetWebView(WebView webView)
+        {
+            this.webView = webView;
+        }
+
+        public Texture GetTexture()
+        {
+            return webView != null ? webView.GetTexture() : null;
+        }
+    }
+}
