@@ -57,7 +57,13 @@ namespace Start
                     new GameObject(type.Name).AddComponent(type);
                 }
                 var stateEnum = app.GetType("VRMeeting.VRMeetingStateEnum");
-                var stateManager = (IStateManager)new GameObject("VRMeetingStateManager").AddComponent(app.GetType("VRMeeting.VRMeetingStateManager", true));
+                var stateManagerType = app.GetType("VRMeeting.VRMeetingStateManager");
+                if (stateManagerType == null)
+                {
+                    Console.WriteLine("boot scene: VRMeeting.VRMeetingStateManager is not in the build, so the app can't start (README: files left out)");
+                    return 1;
+                }
+                var stateManager = (IStateManager)new GameObject("VRMeetingStateManager").AddComponent(stateManagerType);
 
                 int current = -1, held = 0;
                 for (int frame = 0; frame < maxFrames && !EngineHost.HasQuit; frame++)

@@ -1,4 +1,4 @@
-// Stand-in for namespaces of the headset's account and system SDKs that the account code imports and uses none of the types of.
+// Stand-in for namespaces of the headset SDKs and of framework code that some files import and use none of the types of.
 namespace Braribex.Magnet.Apis.Http { internal static class BraribexMagnetApisHttpPlaceholder { } }
 namespace Braribex.Vrs.Common { internal static class BraribexVrsCommonPlaceholder { } }
 namespace Braribex.Vrs.Common.NetworkInfo { internal static class BraribexVrsCommonNetworkInfoPlaceholder { } }
@@ -6,3 +6,4 @@ namespace Braribex.Vrs.Common.Token { internal static class BraribexVrsCommonTok
 namespace Braribex.Vrs.SDK { internal static class BraribexVrsSDKPlaceholder { } }
 namespace AudioSpectrum_SampleExample { internal static class AudioSpectrumSampleExamplePlaceholder { } }
 namespace VRListSpace { internal static class VRListSpacePlaceholder { } }
+namespace FrameworkComponent { internal static class FrameworkComponentPlaceholder { } }

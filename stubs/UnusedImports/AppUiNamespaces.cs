@@ -15,7 +15,7 @@ namespace VRMeeting.Audio { internal static class VRMeetingAudioAppUiPlaceholder
 namespace VRMeeting.SpawnLocation { internal static class VRMeetingSpawnLocationAppUiPlaceholder { } }
 namespace VRMeeting.Players { internal static class VRMeetingPlayersAppUiPlaceholder { } }
 namespace VRAvatar.Sampleservices.AvatarAPIv1 { internal static class VRAvatarSampleservicesAvatarAPIv1AppUiPlaceholder { } }
-namespace AvatarSDK { internal static class AvatarSDKAppUiPlaceholder { } }
+namespace AvatarSDK.Photobooth { internal static class AvatarSDKPhotoboothAppUiPlaceholder { } }
 namespace CommonComponent.Session { internal static class CommonComponentSessionAppUiPlaceholder { } }
 namespace VRMeeting.Agenda { internal static class VRMeetingAgendaAppUiPlaceholder { } }
 namespace VRMeeting.Altatro.CustomScene { internal static class VRMeetingAltatroCustomSceneAppUiPlaceholder { } }
@@ -28,3 +28,5 @@ namespace VRMeeting.SpeakerCam { internal static class VRMeetingSpeakerCamAppUiP
 namespace VRMeeting.SSO { internal static class VRMeetingSSOAppUiPlaceholder { } }
 namespace VRMeeting.Ugc { internal static class VRMeetingUgcAppUiPlaceholder { } }
 namespace VRMeeting.VirtualDesktop { internal static class VRMeetingVirtualDesktopAppUiPlaceholder { } }
+namespace VRMeeting.Multiplayer.Events { internal static class VRMeetingMultiplayerEventsAppUiPlaceholder { } }
+namespace CommonComponent.Notification { internal static class CommonComponentNotificationAppUiPlaceholder { } }

@@ -8,3 +8,5 @@ namespace VRServerAndTool.CommonTool { internal static class VRServerAndToolComm
 namespace VRMeeting.Constants.Urls { internal static class VRMeetingConstantsUrlsPlaceholder { } }
 namespace VRMeeting.NoneVR.UI { internal static class VRMeetingNoneVRUIPlaceholder { } }
 namespace VRMeetingNoneVR.Utils { internal static class VRMeetingNoneVRUtilsPlaceholder { } }
+namespace VRMeeting.Conference { internal static class VRMeetingConferencePlaceholder { } }
+namespace eMeetingVR2022 { internal static class EMeetingVR2022Placeholder { } }

@@ -270,6 +270,7 @@ namespace VRMeeting
             public class WebviewPrefabs : PrefabsBase
             {
                 public GameObject legalWebview => Get(nameof(legalWebview), "IWebViewController");
+                public GameObject webViewSpawnerPrefab => Get(nameof(webViewSpawnerPrefab), "WebView", "CursorPresenter", "WebViewActionsController", "VRMeetingNewWebViewUISpawner");
             }
 
             public class HandTrackingPrefabs : PrefabsBase

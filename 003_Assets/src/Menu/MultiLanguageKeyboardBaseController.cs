@@ -47,8 +47,12 @@ namespace VRMeeting.Menu {
             UPARROW,
             DOWNARROW,
 
+            // symbol keys of the extra symbol pages
+            SPECIAL,
+
             // Other spelling used by some modules.
             CHARACTER = CHAR,
+            NORMAL = CHAR,
         }
         /// <summary>
         /// 兩大小寫切換按鍵
@@ -56,6 +60,9 @@ namespace VRMeeting.Menu {
         protected enum CharacterCase {
             UpperCase,
             LowerCase,
+
+            // Other spelling used by some keyboards.
+            Blockface = UpperCase,
         }
 
         public int MaxStringLength {

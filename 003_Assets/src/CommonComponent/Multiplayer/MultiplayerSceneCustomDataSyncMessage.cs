@@ -72,12 +72,12 @@ namespace CommonComponent.Multiplayer
 					this.PackTransformData(messageData.headTransformData, eSyncPacketKey.tdHead, pakcer);
 				}
 
-				if (messageData.rightHandTransformData != null && !VRMeeting.Data.VRSystem.instance.IsNonVRMode)
+				if (messageData.rightHandTransformData != null && !CommonComponent.VRSystem.instance.IsNonVRMode)
 				{
 					this.PackTransformData(messageData.rightHandTransformData, eSyncPacketKey.tdRightHand, pakcer);
 				}
 
-				if (messageData.leftHandTransformData != null && !VRMeeting.Data.VRSystem.instance.IsNonVRMode)
+				if (messageData.leftHandTransformData != null && !CommonComponent.VRSystem.instance.IsNonVRMode)
 				{
 					this.PackTransformData(messageData.leftHandTransformData, eSyncPacketKey.tdLeftHand, pakcer);
 				}

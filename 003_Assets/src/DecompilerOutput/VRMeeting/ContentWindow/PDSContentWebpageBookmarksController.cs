@@ -2,7 +2,7 @@ using System;
 using CommonComponent;
 using VRMeeting.Events.WebView;
 using SelteRen;
-using SelteRen.WebViewContentHandler;
+using static SelteRen.WebViewContentHandler;
 using UnityEngine;
 using VRMeeting.PDS.UI.Panel;
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using CommonComponent;
 using SelteRen;
-using SelteRen.WebViewContentHandler;
+using static SelteRen.WebViewContentHandler;
 using UnityEngine;
 using VRMeeting.Lofi;
 using VRMeeting.PDS.UI.Panel;

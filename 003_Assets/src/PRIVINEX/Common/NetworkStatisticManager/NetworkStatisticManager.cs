@@ -80,8 +80,8 @@ namespace CommonComponent
             if (multiplayerServerRttData.Count >= queueMultiplayerServerRttNum)
                 multiplayerServerRttData.Dequeue();
             multiplayerServerRttData.Enqueue(rtt);
-            if (dumpImmediately && LogManager.instance != null)
-                LogManager.instance.PerformanceLog(performanceTag + performanceRttTag + " {\"rtt\":" + rtt + "}");
+            if (dumpImmediately && LogManager.LogManager.instance != null)
+                LogManager.LogManager.instance.PerformanceLog(performanceTag + performanceRttTag + " {\"rtt\":" + rtt + "}");
         }
 
         public int GetMultiplayerServerRtt()

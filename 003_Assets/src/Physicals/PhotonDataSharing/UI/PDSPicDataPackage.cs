@@ -9,7 +9,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
         public Texture2D texture2d;
         public bool openIn360Mode;
 
-        public PDSPicDataPackage(FileOpUiEvents.SingleFileData inFileData, Texture2D inTex, bool inOpenIn360Mode)
+        public PDSPicDataPackage(FileOpUiEvents.SingleFileData inFileData, Texture2D inTex = null, bool inOpenIn360Mode = false)
         {
             fileData = inFileData;
             texture2d = inTex;

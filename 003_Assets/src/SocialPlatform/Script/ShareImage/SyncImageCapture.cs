@@ -9,12 +9,12 @@ namespace SyncImage
     {
         public readonly int TIMEOUT_SEC = 5;
 
-        [SerializeField] private WebViewSyncImageRenderTexture imageSource = null;
+        [SerializeField] private SyncImageRenderTexture imageSource = null;
         [SerializeField] private float getTextureTime = 0.1f;
 
         private bool isStarted = false;
-        private string room;
-        private string token;
+        public string room;
+        public string token;
         private bool enableEncryption;
         private float lastGetTextureTime;
         private float lastFrameTime;
@@ -40,17 +40,39 @@ namespace SyncImage
             this.enableEncryption = enableEncryption;
             if (imageSource == null)
             {
-                imageSource = GetComponent<WebViewSyncImageRenderTexture>();
+                imageSource = GetComponent<SyncImageRenderTexture>();
             }
             lastGetTextureTime = Time.time;
             lastFrameTime = Time.time;
             isStarted = true;
+
+            AgoraEncodeSender agoraSender = GetComponent<AgoraEncodeSender>();
+            if (agoraSender != null && agoraSender.IsEnable)
+            {
+                agoraSender.StartSend(room, token, enableEncryption);
+            }
+            GrpcJpgSender jpgSender = GetComponent<GrpcJpgSender>();
+            if (jpgSender != null && jpgSender.IsEnable)
+            {
+                jpgSender.StartSend(room, token, enableEncryption);
+            }
         }
 
         public void StopSendImage()
         {
             isStarted = false;
             lastFrame = null;
+
+            AgoraEncodeSender agoraSender = GetComponent<AgoraEncodeSender>();
+            if (agoraSender != null)
+            {
+                agoraSender.StopSend();
+            }
+            GrpcJpgSender jpgSender = GetComponent<GrpcJpgSender>();
+            if (jpgSender != null)
+            {
+                jpgSender.StopSend();
+            }
         }
 
         /// <summary> True when no frame could be taken from the source for too long. </summary>
@@ -72,6 +94,17 @@ namespace SyncImage
             {
                 lastFrame = frame;
                 lastFrameTime = Time.time;
+
+                AgoraEncodeSender agoraSender = GetComponent<AgoraEncodeSender>();
+                if (agoraSender != null)
+                {
+                    agoraSender.PushFrame(frame);
+                }
+                GrpcJpgSender jpgSender = GetComponent<GrpcJpgSender>();
+                if (jpgSender != null)
+                {
+                    jpgSender.PushFrame(frame);
+                }
             }
         }
     }

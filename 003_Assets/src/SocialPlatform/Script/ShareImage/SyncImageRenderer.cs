@@ -8,6 +8,8 @@ namespace SyncImage
     public class SyncImageRenderer : MonoBehaviour
     {
         public bool enableEncryption = false;
+        public string roomId;
+        public string token;
 
         [SerializeField] private MeshRenderer meshRenderer = null;
         [SerializeField] private Material flatMaterial = null;
@@ -103,6 +105,9 @@ namespace SyncImage
         {
             return MeshRenderer != null ? MeshRenderer.sharedMaterial : null;
         }
+
+        /// <summary> The renderer the shared image is shown on. </summary>
+        public MeshRenderer syncCameraImageRenderer => MeshRenderer;
 
         private MeshRenderer MeshRenderer
         {

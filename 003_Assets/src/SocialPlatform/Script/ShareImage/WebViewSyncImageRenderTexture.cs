@@ -6,7 +6,7 @@ namespace SyncImage
     /// <summary>
     /// Source of the image to share: the texture of a web view.
     /// </summary>
-    public class WebViewSyncImageRenderTexture : MonoBehaviour
+    public class WebViewSyncImageRenderTexture : SyncImageRenderTexture
     {
         private WebView webView;
 
@@ -15,9 +15,9 @@ namespace SyncImage
             this.webView = webView;
         }
 
-        public Texture GetTexture()
+        public override Texture GetTexture()
         {
-            return webView != null ? webView.GetTexture() : null;
+            return webView != null ? webView.GetTexture() : base.GetTexture();
         }
     }
 }

@@ -147,6 +147,9 @@ namespace VRAvatar.AvatarCreator
         Face = HandMadeAvatarHead,
         Body = HandMadeAvatarFullBody,
         Cloth = 23,
+        // built-in avatars of the older app
+        Builtin = 24,
+        EscapeBuiltin = 25,
     }
 
     internal static class Constants

@@ -165,6 +165,10 @@ namespace VRAvatar
         EyetrackingTensorflow,
         // set by the app's own code
         Custom,
+        // eye trackers of other makers
+        TobiiProEyeXSDK,
+        TobiiPro2XSDK,
+        GazeEyeFB,
 
         // Names by the eye data sent to others (gaze and eye blend shape weights)
         EyeGazeAndBlendShapes = SRanipal,

@@ -643,7 +643,7 @@ namespace VRMeeting.NewLobby.DressingRoom
 
         public void OnSettingBtnClick()
         {
-            PDSSettingsMenuHelper.OpenSettingsMenu(PDSSettingsMenuHelper.SettingsPage.PreviousOpened, launchSettingsMenuMethod: LaunchSettingsMenuMethod.Manually, PDSGlobalSettingsMenuController.SpawnPosType.FollowUser);
+            PDSSettingsMenuHelper.OpenSettingsMenu(PDSSettingsMenuHelper.SettingsPage.PreviousOpened, method: LaunchSettingsMenuMethod.Manually, PDSGlobalSettingsMenuController.SpawnPosType.FollowUser);
         }
 
         public void OnSignOutBtnClick()

@@ -8,7 +8,7 @@ namespace VRMeeting.Events.Settings
     {
         public readonly bool restartAppIfNeed;
 
-        public PDSForceCloseSettingsMenuEvent(bool restartAppIfNeed)
+        public PDSForceCloseSettingsMenuEvent(bool restartAppIfNeed = false)
         {
             this.restartAppIfNeed = restartAppIfNeed;
         }

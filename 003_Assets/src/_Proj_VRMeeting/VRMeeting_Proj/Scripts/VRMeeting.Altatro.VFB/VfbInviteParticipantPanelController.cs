@@ -926,10 +926,10 @@ namespace VRMeeting.Altatro.VFB
             }
             else
             {
-                foreach (string tempOrgInfoBasic in vfbUserInfo.userinfos.org)
+                foreach (VfbOrgInfoBasic tempOrgInfoBasic in vfbUserInfo.userinfos.org)
                 {
                     if (tempOrgInfoBasic != null && 
-                        tempOrgInfoBasic == VRMeetingDataManager.instance.UsersData.Me.Profile.OrgId)
+                        tempOrgInfoBasic.org_id == VRMeetingDataManager.instance.UsersData.Me.Profile.OrgId)
                     {
                         Debug.Log("[VfbInviteParticipantPanelController][GetUserInfoByEmailComplete] User has same org with me.");
                         tempHasSameOrgWithMe = true;
@@ -1284,8 +1284,7 @@ namespace VRMeeting.Altatro.VFB
                                 Debug.LogError("[VfbInviteParticipantPanelController][OnCreateSessionButtonPress] GetBuildingInfo failed, start : " + createSessionData.startTimestamp + ", end : " + createSessionData.endTimestamp);
                                 tempHelper.AddDynamicSessionRequest(createSessionData, OnAddDynamicSessionRequestComplete,
                                     OnAddDynamicSessionRequestFailed);
-                            },
-                            skipCache: true);
+                            });
                     }
                     else
                     {

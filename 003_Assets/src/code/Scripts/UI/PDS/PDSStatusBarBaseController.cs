@@ -987,7 +987,7 @@ namespace VRMeeting.PDS.UI
             }
         }
 
-        public virtual void ShowOwnerVisibleUis(bool inShow)
+        public virtual void ShowOwnerVisibleUis(bool inShow = true)
         {
             if (null != statusBarView)
             {

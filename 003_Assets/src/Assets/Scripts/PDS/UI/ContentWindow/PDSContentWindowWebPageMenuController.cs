@@ -17,7 +17,6 @@ using VRMeeting.Events.PDS;
 using VRMeeting.Events.PDS.UI;
 using VRMeeting.Events.PDS.UI.ContentWindow;
 using VRMeeting.Multiplayer;
-using VRMeeting.Multiplayer.Player;
 using VRMeeting.Events.UI;
 using SyncImage;
 using Vuplex.WebView;

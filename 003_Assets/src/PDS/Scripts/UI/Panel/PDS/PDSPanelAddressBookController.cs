@@ -6,7 +6,6 @@ using VRMeeting.Events.FriendGraph;
 using VRMeeting.Menu;
 using UnityEngine;
 using VRMeeting.UI;
-using CommonComponent.Message;
 using CommonComponent;
 using System.Collections.Generic;
 using VRMeeting.PDS.UI.Panel.VFB;

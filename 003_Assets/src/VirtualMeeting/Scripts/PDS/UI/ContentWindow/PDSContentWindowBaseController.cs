@@ -211,7 +211,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
         /// <param name="inInfo"></param>
         public virtual void Open(object inInfo)
         {
-            if (VRMeetingDataManager.instance.UsersData.Me.UserPaidType == CommonComponent.ESyncPaidType.Free)
+            if (VRMeetingDataManager.instance.UsersData.Me.UserPaidType == ESyncPaidType.Free)
             {
                 Debug.Log("[PDSContentWindowBaseController][Open] It's free user, try to show up sell buttons");
                 statusBar.StatusBarView.ShowUpSellBtns();

@@ -7,6 +7,10 @@ namespace VRMeeting.Altatro.DynamicSession
     public class DynamicSessionData
     {
         public long id;
+        // Id and code that let a user join the session by typing them in.
+        public string sessionId;
+        public string sessionCode;
+        public string orgId;
         public string topic;
         public string description;
         public string creatorAccountId;
@@ -35,6 +39,9 @@ namespace VRMeeting.Altatro.DynamicSession
                 return;
             }
             id = other.id;
+            sessionId = other.sessionId;
+            sessionCode = other.sessionCode;
+            orgId = other.orgId;
             topic = other.topic;
             description = other.description;
             creatorAccountId = other.creatorAccountId;

@@ -1,7 +1,8 @@
 using CallbackDefs;
 using VRMeeting.Data;
+using VRMeeting.Altatro.DynamicSession;
 
-namespace VRMeeting.Altatro.DynamicSession
+namespace VRMeeting
 {
     // Web requests for the dynamic (scheduled) sessions of VFB spaces and the users allowed to join them.
     public class VrMeetingWebServiceHelperForVfbDynamicSession

@@ -678,9 +678,9 @@ namespace VRMeeting.Menu.InteractionMenu
 
         }
 
-        public void SetEnableHintWhenDisabled(bool isEnable)
+        public void SetEnableHintWhenDisabled(bool enableHintWhenDisabled)
         {
-            enableHintWhenDisabled = isEnable;
+            this.enableHintWhenDisabled = enableHintWhenDisabled;
         }
 
         public void SetNormalHoverInAnimationClipName(string inName)

@@ -51,6 +51,11 @@ namespace VRMeeting.PDS.UI
             }
         }
 
+        public virtual bool IsBlockerShowing()
+        {
+            return null != blocker && blocker.activeSelf;
+        }
+
         public virtual void SetLaserPenColliderActive(bool inActive)
         {
             if (null != laserPenCollider)

@@ -30,6 +30,7 @@ namespace CommonComponent
         [SerializeField] protected float cursorOffset = 0.002f;
         [SerializeField] protected float hoverHapticPulseTime = 0.02f;
         protected readonly Dictionary<Hand, GameObject> cursorOfHand = new Dictionary<Hand, GameObject>();
+        protected bool isHideCursor = false;
 
         protected virtual void Start()
         {
@@ -125,6 +126,19 @@ namespace CommonComponent
             return controller != null && controller.handManager != null && controller.handManager.IsLaserPointerEnabled;
         }
 
+        /// <summary> Hides (or shows again) the cursors this widget puts where the laser hits it. </summary>
+        public void SetHideCursor(bool hide)
+        {
+            isHideCursor = hide;
+            foreach (GameObject cursor in cursorOfHand.Values)
+            {
+                if (cursor != null)
+                {
+                    cursor.SetActive(!hide);
+                }
+            }
+        }
+
         /// <summary> Shows a cursor where the hand's laser ray hits the widget. </summary>
         protected void CreateCursor(Hand hand, InputInfo info)
         {
@@ -135,6 +149,7 @@ namespace CommonComponent
                 cursor.transform.SetParent(transform, true);
                 cursorOfHand[hand] = cursor;
             }
+            cursor.SetActive(!isHideCursor);
             MoveCursor(hand, info);
         }
 

@@ -49,7 +49,7 @@ namespace VRMeeting.Altatro.VFB.UI {
             Debug.Log("[VfbSingleSelectItemForOrgController][DownloadImage][Enter]");
             var tempWebServiceHelper = new VrMeetingWebServiceHelper();
             tempWebServiceHelper.DownloadFromUrl(inUrl, null, OnDownloadFromUrlComplete, OnDownloadFromUrlComplete,
-                OnDownloadPosterTextureError, timeoutInSec: 60);
+                OnDownloadPosterTextureError, inTimeout: 60);
             Debug.Log("[VfbSingleSelectItemForOrgController][DownloadImage][Leave]");
         }
 

@@ -30,8 +30,8 @@ namespace VRMeeting.Menu
             get { return gameObject.GetInstanceID(); }
         }
 
-        public virtual void CreateOrReOpenInRoomKeyboard(Action<MultiLanguageKeyboardBaseController.KeyType, string> onKeyPress,
-            CurrentKeyboardPlace keyboardPlace = CurrentKeyboardPlace.Room)
+        public virtual void CreateOrReOpenInRoomKeyboard(Action<MultiLanguageKeyboardBaseController.KeyType, string> onKeyPress = null,
+            CurrentKeyboardPlace place = CurrentKeyboardPlace.Room)
         {
             MultiLanguageKeyboardManager keyboardManager = ManagerComponent<MultiLanguageKeyboardManager>.Instance;
             if (null == keyboardManager)
@@ -41,7 +41,7 @@ namespace VRMeeting.Menu
             }
 
             Transform spawnPoint = null != keyboardSpawnPoint ? keyboardSpawnPoint : transform;
-            keyboardManager.CreateOrReOpenKeyboard(KeyboardId, spawnPoint.position, keyboardLocalScale, keyboardLocalRotateAngle, keyboardPlace, autoClearInput,
+            keyboardManager.CreateOrReOpenKeyboard(KeyboardId, spawnPoint.position, keyboardLocalScale, keyboardLocalRotateAngle, place, autoClearInput,
                 OnCloseBtnClicked, onKeyPress, null, null, OnKeyboardClosed);
             keyboardManager.SetKeyPressedCallback(onKeyPress);
         }

@@ -22,7 +22,9 @@ namespace VRMeeting.Menu
         Lobby,
         Room,
         CreateMeetingDescription, // create space description
-        VirtualDesktop
+        VirtualDesktop,
+        CreateMeetingName, // create space name
+        NickName
     }
 
     // Refer to UnicodeEncoding.ASCII / Window's numbering in  https://unicodelookup.com/#mcro/1

@@ -522,7 +522,7 @@ namespace VRMeeting.PDS.UI
         public virtual void SwitchToOpenScaleMenuBtn()
         {
             Debug.Log("[PDSStatusBarBaseView][SwitchToOpenScaleMenuBtn][Enter]");
-            if (VRMeeting.CommonComponent.VRSystem.instance.IsNonVRMode)
+            if (CommonComponent.VRSystem.instance.IsNonVRMode)
             {
                 SetOpenTransformBarBtn();
                 if (null != closeScaleMenuBtn)
@@ -551,7 +551,7 @@ namespace VRMeeting.PDS.UI
         public virtual void SwitchToCloseScaleMenuBtn()
         {
             Debug.Log("[PDSStatusBarBaseView][SwitchToCloseScaleMenuBtn][Enter]");
-            if (VRMeeting.CommonComponent.VRSystem.instance.IsNonVRMode)
+            if (CommonComponent.VRSystem.instance.IsNonVRMode)
             {
                 SetOpenTransformBarBtn();
                 if (null != closeScaleMenuBtn)
@@ -992,7 +992,7 @@ namespace VRMeeting.PDS.UI
                 Debug.Log("[PDSStatusBarBaseView][SetOpenScaleMenuBtnEnable] inEnable : " + inEnable + ", gameObject : " + gameObject.GetInstanceID());
                 openScaleMenuBtn.SetBtnEnable(inEnable);
             }
-            if (VRMeeting.CommonComponent.VRSystem.instance.IsNonVRMode && null != openTransformBarBtn)
+            if (CommonComponent.VRSystem.instance.IsNonVRMode && null != openTransformBarBtn)
             {
                 Debug.Log("[PDSStatusBarBaseView][SetOpenScaleMenuBtnEnable] inEnable : " + inEnable + ", gameObject : " + gameObject.GetInstanceID());
                 openTransformBarBtn.SetBtnEnable(inEnable);
@@ -1183,7 +1183,7 @@ namespace VRMeeting.PDS.UI
         {
             Debug.Log("[PDSUiStackObjView][ShowOpenTutorialCardBtn][Enter] inShow : " + inShow +
                       ", go : " + barController.ParentUiStackObj.gameObject.name + ", id : " + barController.ParentUiStackObj.gameObject.GetInstanceID());
-            if (VRMeeting.CommonComponent.VRSystem.instance.IsNonVRMode)
+            if (CommonComponent.VRSystem.instance.IsNonVRMode)
             {
                 Debug.Log("[PDSUiStackObjView][ShowOpenTutorialCardBtn] It's viewer mode, no need to show this button");
                 inShow = false;
@@ -1370,8 +1370,8 @@ namespace VRMeeting.PDS.UI
         {
             Debug.Log("[PDSUiStackObjView][SetTransformBarActive][Enter] bActive: " + bActive);
             // New designed transform bar
-            if (VRMeeting.CommonComponent.VRSystem.instance != null &&
-                VRMeeting.CommonComponent.VRSystem.instance.IsNonVRMode &&
+            if (CommonComponent.VRSystem.instance != null &&
+                CommonComponent.VRSystem.instance.IsNonVRMode &&
                 null != transformBar)
             {
                 Debug.Log("[PDSUiStackObjView][SetTransformBarActive] transformBar.SetActive " + bActive);
@@ -1412,8 +1412,8 @@ namespace VRMeeting.PDS.UI
                 return;
             }
             // New designed transform bar
-            if (VRMeeting.CommonComponent.VRSystem.instance != null &&
-                VRMeeting.CommonComponent.VRSystem.instance.IsNonVRMode &&
+            if (CommonComponent.VRSystem.instance != null &&
+                CommonComponent.VRSystem.instance.IsNonVRMode &&
                 null != transformBar)
             {
                 if (null != openScaleMenuBtn)

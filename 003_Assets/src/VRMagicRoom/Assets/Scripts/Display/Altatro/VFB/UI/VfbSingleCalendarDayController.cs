@@ -14,6 +14,13 @@ namespace VRMeeting.Altatro.VFB.UI {
         private GameObject selectedIcon;
         [SerializeField]
         private GameObject todayIcon;
+        // Marks of a selected range of days: the link bar through the day, the link to the next day and the range end.
+        [SerializeField]
+        private GameObject linkCenterIcon;
+        [SerializeField]
+        private GameObject linkRightIcon;
+        [SerializeField]
+        private GameObject endIcon;
 
         // Index of the week day column the button stands in (0 = Sunday).
         public int dayOfWeek;
@@ -46,6 +53,27 @@ namespace VRMeeting.Altatro.VFB.UI {
             }
             if (null != todayIcon) {
                 todayIcon.SetActive(false);
+            }
+            ShowLinkCenterIcon(false);
+            ShowLinkRightIcon(false);
+            ShowEndIcon(false);
+        }
+
+        public void ShowLinkCenterIcon(bool inShow) {
+            if (null != linkCenterIcon) {
+                linkCenterIcon.SetActive(inShow);
+            }
+        }
+
+        public void ShowLinkRightIcon(bool inShow) {
+            if (null != linkRightIcon) {
+                linkRightIcon.SetActive(inShow);
+            }
+        }
+
+        public void ShowEndIcon(bool inShow) {
+            if (null != endIcon) {
+                endIcon.SetActive(inShow);
             }
         }
 
