@@ -7,3 +7,4 @@ namespace Braribex.Vrs.SDK { internal static class BraribexVrsSDKPlaceholder { }
 namespace AudioSpectrum_SampleExample { internal static class AudioSpectrumSampleExamplePlaceholder { } }
 namespace VRListSpace { internal static class VRListSpacePlaceholder { } }
 namespace FrameworkComponent { internal static class FrameworkComponentPlaceholder { } }
+namespace Braribex.Magnet.Apis.Embedded { internal static class BraribexMagnetApisEmbeddedPlaceholder { } }

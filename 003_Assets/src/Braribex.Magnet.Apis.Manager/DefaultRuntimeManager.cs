@@ -1,7 +1,7 @@
 using Braribex.Magnet.Apis.Log;
 using Braribex.Magnet.Apis.Runtime;
 using Braribex.Magnet.Apis.Util;
-using Braribex.Magnet.Apis.Util.Win32Registry;
+using static Braribex.Magnet.Apis.Util.Win32Registry;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -49,10 +49,14 @@ namespace VRMeeting.Menu {
 
             // symbol keys of the extra symbol pages
             SPECIAL,
+            // the submit key of keyboards opened for a search field
+            Search,
 
             // Other spelling used by some modules.
             CHARACTER = CHAR,
             NORMAL = CHAR,
+            ALPHANUMERIC = CHAR,
+            Enter = ENTER,
         }
         /// <summary>
         /// 兩大小寫切換按鍵

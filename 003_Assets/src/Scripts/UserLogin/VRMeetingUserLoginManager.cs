@@ -8,6 +8,7 @@ using VRMeeting.AddressBook;
 using VRMeeting.Altatro.VFB.OMC;
 using VRMeeting.ViverseHome.Events;
 using VRMeeting.Events.UerLoginEvent;
+using VRMeeting.SpawnLocation;
 
 namespace VRMeeting
 {
@@ -1844,12 +1845,12 @@ namespace VRMeeting
                 dialogId: "FailedRefreshTokenDialog",
                 priority: VRMeetingDialogManager.DialogPriority.Error,
                 dialogType: Dialog.VRMeetingDialogManager.DialogType.ViverseConfirm,
-                titleLocaleKey: "",
-                messageLocaleKey: "STRING_ErrorHandling_UserLogin_RefreshTokenFailed",
-                confirmButtonLocaleKey: "STRING_MessageMenu_Btn_GotIt",
-                cancelButtonLocaleKey: "",
-                confirmedAction: GoToReturnTellemexLoginState,
-                canceledAction: null,
+                messageBoxTitleLocalizationKey: "",
+                messageBoxContentLocalizationKey: "STRING_ErrorHandling_UserLogin_RefreshTokenFailed",
+                messageBoxConfirmButtonLocalizationKey: "STRING_MessageMenu_Btn_GotIt",
+                messageBoxCancelButtonLocalizationKey: "",
+                confirmButtonCallback: GoToReturnTellemexLoginState,
+                cancelButtonCallback: null,
                 true,
                 false,
                 null,
@@ -1912,7 +1913,7 @@ namespace VRMeeting
                 loginMenu.SetActive(true);
             }
 
-            tellemexLoginWebViewMenuController.OpenAvatarWebSite(reload: true);
+            tellemexLoginWebViewMenuController.OpenAvatarWebSite();
 
 
             PlayVoice("FTU_CreateAvatar", 5f);

@@ -387,7 +387,7 @@ namespace VRMeeting.NoneVR
             PDSSettingsMenuHelper.OpenSettingsMenu(PDSSettingsMenuHelper.SettingsPage.Help,
             LaunchSettingsMenuMethod.Manually,
             PDSGlobalSettingsMenuController.SpawnPosType.FixedPos,
-            tempSettingUiRootObj.transform, isOpenInMyMenu: true);
+            tempSettingUiRootObj.transform);
 
         }
 

@@ -487,7 +487,7 @@ namespace VRMeeting
                         Debug.LogFormat("[VRMeetingLegalInfoManager::SetLegalPopWebViewProp] Url onLoad, set room ratio");
                         webViewController.GetWebView().Zoom(legalInfos[(int)currentlyUsingWebpage].Zoom);
                     }
-                    webViewActionsController.Show(show: true);
+                    webViewActionsController.Show(true);
                 });
             });
         }
@@ -506,7 +506,7 @@ namespace VRMeeting
                 if (webViewController.GetWebView().IsInitialized())
                 {
                     Debug.LogError("[VRMeetingLegalInfoManager::CloseLegalInfo] disable webViewActionController");
-                    webViewActionsController.Show(show: false);
+                    webViewActionsController.Show(false);
                     webViewController.GetWebView().SetUrl(WebView.blankURL);
                 }
 

@@ -574,6 +574,17 @@ namespace VRMeeting.Dialog
                 inIconType, null, null);
         }
 
+        /// <summary>
+        /// Open dialog with its locale keys and actions named as the login flow names them.
+        /// </summary>
+        public void OpenDialog(string dialogId, DialogPriority priority, DialogType dialogType,
+            string titleLocaleKey, string messageLocaleKey, string confirmButtonLocaleKey, string cancelButtonLocaleKey,
+            System.Action confirmedAction, System.Action canceledAction)
+        {
+            OpenDialog(dialogId, priority, dialogType, titleLocaleKey, messageLocaleKey, confirmButtonLocaleKey,
+                cancelButtonLocaleKey, confirmedAction, canceledAction, true, false, null, DialogIconType.None, null, null);
+        }
+
         public void OpenDialog(string dialogId, DialogPriority priority, DialogType dialogType,
             string messageBoxTitleLocalizationKey, string messageBoxContentLocalizationKey,
             string messageBoxConfirmButtonLocalizationKey, string messageBoxCancelButtonLocalizationKey,

@@ -952,9 +952,9 @@ namespace VRMeeting
                     avatarIndex: 0,
                     spawnPosition: Vector3.zero,
                     spawnRotation: Quaternion.identity,
-                    doCalibration: false,
-                    canAdjustCamera: false,
-                    toggleHandToWaist: isNonDominanceHandWaist
+                    isCombineMesh: false,
+                    isCombineShadowMesh: false,
+                    isPushElbowOffsetTowardOut: isNonDominanceHandWaist
                 );
 
             }, (errorString) =>

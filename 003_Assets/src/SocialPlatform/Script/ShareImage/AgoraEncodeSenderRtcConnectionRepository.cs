@@ -23,6 +23,11 @@ namespace SyncImage
             connections.Remove(connection);
         }
 
+        public void RemoveAll()
+        {
+            connections.Clear();
+        }
+
         public RtcConnection GetLast()
         {
             return connections.Count > 0 ? connections[connections.Count - 1] : null;

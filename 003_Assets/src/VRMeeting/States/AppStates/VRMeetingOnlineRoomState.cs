@@ -45,7 +45,6 @@ using VRMeeting.ViverseForBusiness;
 using VRMeeting.Dialog;
 using Viverse.UserInfo;
 using VRMeeting.PositionValidation;
-using VRMeeting.Debug;
 using VRMeeting.PersonalSpaceView;
 using VRMeeting.ProjectionScreen;
 using VRMeeting.DynamicSessionReminder;

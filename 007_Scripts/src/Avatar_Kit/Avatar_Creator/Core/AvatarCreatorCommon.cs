@@ -150,6 +150,10 @@ namespace VRAvatar.AvatarCreator
         // built-in avatars of the older app
         Builtin = 24,
         EscapeBuiltin = 25,
+        // a default avatar picked by its index in the avatar list
+        SimplifiedProceduralModel = 26,
+        // an avatar that another user shared
+        PersonalSharable = 27,
     }
 
     internal static class Constants

@@ -21,7 +21,9 @@ namespace VRAvatar
     {
         AutoDetect,
         Stand,
-        Sit
+        Sit,
+        // the pose follows the tracked body (IK), no idle animation
+        IK
     }
 
     /// <summary>
@@ -40,6 +42,8 @@ namespace VRAvatar
         SitHandIKState,
         Size,
 
+        // A test client whose avatar hasn't started any pose yet
+        NotStart = Unknown,
         // Pose names that the room code uses for the states above
         TrackingPose = FreeState,
         Standing = StandIdleState,
@@ -138,6 +142,8 @@ namespace VRAvatar
         // from the machine learning face model
         Tensorflow,
         TensorflowAndIKJaw,
+        // mouth shapes (visemes) picked from the voice
+        VisemeLipSync,
 
         // Names by the lip data sent to others (the blend shape weights)
         BlendShapesWithVisemeBlending = Tensorflow,

@@ -30,7 +30,28 @@ namespace VRMeeting
             }
         }
 
+        public enum FitMode
+        {
+            FitFree,
+            FitWidth,
+            FitHeight,
+        }
+
+        /// <summary> Camera positions (in CamStatus units) at the corners of the page for the current scale. </summary>
+        public class ViewerBound
+        {
+            public Vector2 topLeft;
+            public Vector2 bottomRight;
+
+            public ViewerBound(Vector2 inTopLeft, Vector2 inBottomRight)
+            {
+                topLeft = inTopLeft;
+                bottomRight = inBottomRight;
+            }
+        }
+
         [SerializeField] private Camera viewerCamera = null;
+        [SerializeField] private FitMode fitMode = FitMode.FitFree;
         [SerializeField] private RenderTexture outputTexture = null;
         [SerializeField] private float minScale = 1.0f;
         [SerializeField] private float maxScale = 5.0f;
@@ -63,6 +84,25 @@ namespace VRMeeting
             {
                 instance = null;
             }
+        }
+
+        public ViewerBound CurrentViewerBound
+        {
+            get
+            {
+                float limit = 1.0f - 1.0f / camStatus.Scale;
+                return new ViewerBound(new Vector2(-limit, limit), new Vector2(limit, -limit));
+            }
+        }
+
+        public FitMode GetFitMode()
+        {
+            return fitMode;
+        }
+
+        public void SetFitMode(FitMode inFitMode)
+        {
+            fitMode = inFitMode;
         }
 
         public CamStatus GetCameraStatus()

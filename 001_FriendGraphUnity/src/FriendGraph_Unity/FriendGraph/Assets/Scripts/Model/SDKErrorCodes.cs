@@ -18,5 +18,6 @@ namespace FriendGraph
         InvaidBRARIBEXToken = -13,
         InternalError = -14,
         SessionNotExist = -15,
+        BusinessSessionNotFound = -16,
     }
 }

@@ -3,10 +3,7 @@ using TMPro;
 using System.Threading.Tasks;
 using VRMeeting;
 using VRMeeting.Altatro.VFB.OMC;
-using VRMeeting.Altatro.VFB.Commons;
 using UnityEngine.XR;
-using VRMeeting.Device;
-using VRMeeting.Photon.Scripts;
 using System;
 
 namespace SyncImage

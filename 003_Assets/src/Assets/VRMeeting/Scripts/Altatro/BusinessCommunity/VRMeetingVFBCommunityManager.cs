@@ -28,6 +28,7 @@ namespace VRMeeting.Altatro.BusinessCommunity
 {
     using FriendGraph.Business;
     using UserRelationship = FriendGraph.Model.UserRelationship;
+    using Constants = FriendGraph.Constants;
 
     /// <summary>
     /// A MonoBehaviour singleton for VRMeeting application.

@@ -128,7 +128,7 @@ namespace VRMeeting.States.AppStates
                     additionnStringList = new List<VRMeetingDialogManager.CommonMessageAdditionString>();
                 additionnStringList.Add(DialogUtils.GenerateCommonAdditionText("({0})",new string[]{
                     ((int)NetworkConnectionErrorCode.Exception).ToString("D5")
-                },false));
+                }, new bool[] { false }));
                 OpenViverseOmniErrorMenu("STRING_ErrorHandling_Network_Exception",additionnStringList.ToArray());
             }
         }
@@ -230,7 +230,7 @@ namespace VRMeeting.States.AppStates
                 List<VRMeetingDialogManager.CommonMessageAdditionString>  additionnStringList = new List<VRMeetingDialogManager.CommonMessageAdditionString>();
                 additionnStringList.Add(DialogUtils.GenerateCommonAdditionText("({0})",new string[]{
                     ((int)eventArg.errorCode).ToString("D5")
-                },false));
+                }, new bool[] { false }));
                 OpenViverseOmniErrorMenu(message,additionnStringList.ToArray());
             }
         }
@@ -287,7 +287,7 @@ namespace VRMeeting.States.AppStates
                 List<VRMeetingDialogManager.CommonMessageAdditionString>  additionnStringList = new List<VRMeetingDialogManager.CommonMessageAdditionString>();
                 additionnStringList.Add(DialogUtils.GenerateCommonAdditionText("({0})",new string[]{
                     ((int)eventArg.result).ToString("D5")
-                },false));
+                }, new bool[] { false }));
                 OpenViverseOmniErrorMenu(message,additionnStringList.ToArray());
             }
         }

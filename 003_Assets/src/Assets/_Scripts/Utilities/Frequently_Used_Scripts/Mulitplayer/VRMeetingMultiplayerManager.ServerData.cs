@@ -11,8 +11,8 @@ namespace VRMeeting.Multiplayer
     /// </summary>
     public partial class VRMeetingMultiplayerManager
     {
-        /// <summary> Reads the presenters of the big screens (from the screen index on) and sends GetContentRoomPresenterDataScreensCompleteEvent. </summary>
-        public void GetCurrentPresenterStateScreens(int inScreenIndex)
+        /// <summary> Reads the presenters of the big screens (from the screen index on, all by default) and sends GetContentRoomPresenterDataScreensCompleteEvent. </summary>
+        public void GetCurrentPresenterStateScreens(int inScreenIndex = 0)
         {
             FileRoomData roomData = GetCurrentFileRoomData("GetCurrentPresenterStateScreens");
             if (null == roomData)

@@ -390,9 +390,12 @@ namespace VRMeeting.Multiplayer
             SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageAck, new VRMeetingMultiplayerAckMessage(GetLocalPlayerId(), GetSendMessageSerialNum(), originalSenderId, originalSerialNum));
         }
 
-        public void SendAliveMessage()
+        // Returns the serial number of the sent message (the others answer with an ack of it).
+        public int SendAliveMessage()
         {
-            SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageAlive, new VRMeetingMultiplayerAliveMessage(GetLocalPlayerId(), GetSendMessageSerialNum()));
+            int serialNum = GetSendMessageSerialNum();
+            SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageAlive, new VRMeetingMultiplayerAliveMessage(GetLocalPlayerId(), serialNum));
+            return serialNum;
         }
 
         public void SendCastPDSScreenWithScreenIndexMessage(int screenIndex, bool inIsOccupiedByRoomCreator)
@@ -1083,6 +1086,8 @@ namespace VRMeeting.Multiplayer
                         if (!handled) DispatchDisplayGroupMessage(message, ref handled);
                         if (!handled) DispatchGroupTeleportSummonMessage(message, ref handled);
                         if (!handled) DispatchSceneInteractMessage(message, ref handled);
+                        if (!handled) DispatchAvatarMessage(message, ref handled);
+                        if (!handled) DispatchPrivateTalkMessage(message, ref handled);
                         return handled;
                     }
             }
@@ -1093,6 +1098,8 @@ namespace VRMeeting.Multiplayer
         partial void DispatchDisplayGroupMessage(MessageInfo message, ref bool handled);
         partial void DispatchGroupTeleportSummonMessage(MessageInfo message, ref bool handled);
         partial void DispatchSceneInteractMessage(MessageInfo message, ref bool handled);
+        partial void DispatchAvatarMessage(MessageInfo message, ref bool handled);
+        partial void DispatchPrivateTalkMessage(MessageInfo message, ref bool handled);
         #endregion
     }
 }

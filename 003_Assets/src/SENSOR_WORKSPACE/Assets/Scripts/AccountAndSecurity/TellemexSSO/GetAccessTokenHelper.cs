@@ -209,7 +209,7 @@ namespace CommonComponent
                 Debug.LogErrorFormat("{0} Can not get internal id for user:{1} ", szFunc, userId);
                 return acProfile;
             }
-            long id = getInternalIdRet.InternalId;
+            string id = getInternalIdRet.InternalId;
             Debug.LogFormat("{0} Get user internal id OK ", szFunc);
 
 

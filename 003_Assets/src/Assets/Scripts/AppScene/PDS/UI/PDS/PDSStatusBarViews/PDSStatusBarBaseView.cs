@@ -648,7 +648,7 @@ namespace VRMeeting.PDS.UI
             }
         }
         
-        public virtual void ShowFlatBtn(bool inShow)
+        public virtual void ShowFlatBtn(bool inShow = true)
         {
             Debug.Log("[PDSStatusBarBaseView][ShowFlatBtn][Enter] inShow : " + inShow);
             if (setFlatBtn?.gameObject.activeSelf != inShow)
@@ -1308,8 +1308,8 @@ namespace VRMeeting.PDS.UI
         public virtual void SetupButtonsByPaidType()
         {
             var userPaidType = VRMeetingDataManager.instance.UsersData.Me.UserPaidType;
-            if (CommonComponent.ESyncPaidType.Free == userPaidType ||
-                     CommonComponent.ESyncPaidType.Personal == userPaidType)
+            if (ESyncPaidType.Free == userPaidType ||
+                     ESyncPaidType.Personal == userPaidType)
             {
                 Debug.Log("[PDSStatusBarBaseView][SetupButtonsByPaidType] User paid type is " + userPaidType);
                 if (null != mirrorBtnsView)
