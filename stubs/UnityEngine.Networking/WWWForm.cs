@@ -171,6 +171,7 @@ namespace UnityEngine
 
         public static string EscapeURL(string s) => UnityWebRequest.EscapeURL(s);
         public static string UnEscapeURL(string s) => UnityWebRequest.UnEscapeURL(s);
+        public static string UnEscapeURL(string s, Encoding e) => UnityWebRequest.UnEscapeURL(s, e);
 
         public void Dispose() => request.Dispose();
     }

@@ -79,6 +79,7 @@ namespace VRMeeting.DataCollection { internal static class VRMeetingDataCollecti
 namespace VRMeeting.DataTypes { internal static class VRMeetingDataTypesPlaceholder { } }
 namespace VRMeeting.Database { internal static class VRMeetingDatabasePlaceholder { } }
 namespace VRMeeting.Database.Entity { internal static class VRMeetingDatabaseEntityPlaceholder { } }
+namespace VRMeeting.Database.Result { internal static class VRMeetingDatabaseResultPlaceholder { } }
 namespace VRMeeting.Datas { internal static class VRMeetingDatasPlaceholder { } }
 namespace VRMeeting.DocumentTransferSystem { internal static class VRMeetingDocumentTransferSystemPlaceholder { } }
 namespace VRMeeting.Drawing3D { internal static class VRMeetingDrawing3DPlaceholder { } }
@@ -92,6 +93,7 @@ namespace VRMeeting.Events.AR { internal static class VRMeetingEventsARPlacehold
 namespace VRMeeting.Events.AccountAndFile { internal static class VRMeetingEventsAccountAndFilePlaceholder { } }
 namespace VRMeeting.Events.AvatarChat.Telemetry { internal static class VRMeetingEventsAvatarChatTelemetryPlaceholder { } }
 namespace VRMeeting.Events.AvatarHead.LipSync { internal static class VRMeetingEventsAvatarHeadLipSyncPlaceholder { } }
+namespace VRMeeting.Events.BigScreen { internal static class VRMeetingEventsBigScreenPlaceholder { } }
 namespace VRMeeting.Events.CaptureStation { internal static class VRMeetingEventsCaptureStationPlaceholder { } }
 namespace VRMeeting.Events.ColorScheme { internal static class VRMeetingEventsColorSchemePlaceholder { } }
 namespace VRMeeting.Events.Communication { internal static class VRMeetingEventsCommunicationPlaceholder { } }

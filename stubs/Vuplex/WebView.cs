@@ -118,6 +118,7 @@ namespace Vuplex.WebView
         void ZoomIn();
         void ZoomOut();
         void PostMessage(string data);
+        Task<byte[]> CaptureScreenshot();
         void Dispose();
     }
 
@@ -239,6 +240,8 @@ namespace Vuplex.WebView
         public void ZoomIn() { ZoomLevel *= 1.1f; }
         public void ZoomOut() { ZoomLevel /= 1.1f; }
         public void PostMessage(string data) { }
+        /// <summary>PNG bytes of the page; the page has no content here, so the array is empty.</summary>
+        public Task<byte[]> CaptureScreenshot() { return Task.FromResult(new byte[0]); }
         public void SetPopupMode(PopupMode popupMode) { PopupMode = popupMode; }
 
         /// <summary>Hands a message from the page to the listeners, as window.vuplex.postMessage does.</summary>
@@ -351,11 +354,52 @@ namespace Vuplex.WebView
         public int FixedWidth { get; private set; }
         public int FixedHeight { get; private set; }
 
+        private RenderTexture renderTexture;
+
         public void SetFixedRenderTextureSize(bool isFixed, int width, int height)
         {
             IsFixedRenderTextureSize = isFixed;
             FixedWidth = width;
             FixedHeight = height;
+        }
+
+        /// <summary>The texture the page is drawn into (made on first use, at the fixed size when one is set).</summary>
+        public RenderTexture GetRenderTexture()
+        {
+            int width = IsFixedRenderTextureSize && FixedWidth > 0 ? FixedWidth : 1280;
+            int height = IsFixedRenderTextureSize && FixedHeight > 0 ? FixedHeight : 720;
+            if (renderTexture == null || renderTexture.width != width || renderTexture.height != height)
+            {
+                renderTexture = new RenderTexture(width, height, 0);
+            }
+            return renderTexture;
+        }
+    }
+
+    /// <summary>The project's renderers of a web view prefab: the whole page, the video only, and the video layer.</summary>
+    public class WebViewPrefabControlRenderer : MonoBehaviour
+    {
+        public MeshRenderer allRenderer;
+        public MeshRenderer onlyVideoRenderer;
+        public MeshRenderer videoRenderer;
+
+        internal static WebViewPrefabControlRenderer Create(Transform parent)
+        {
+            var go = new GameObject("ControlRenderer");
+            go.transform.SetParent(parent, false);
+            var control = go.AddComponent<WebViewPrefabControlRenderer>();
+            control.allRenderer = CreateRenderer(go.transform, "AllRenderer");
+            control.onlyVideoRenderer = CreateRenderer(go.transform, "OnlyVideoRenderer");
+            control.videoRenderer = CreateRenderer(go.transform, "VideoRenderer");
+            return control;
+        }
+
+        private static MeshRenderer CreateRenderer(Transform parent, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.AddComponent<MeshFilter>();
+            return go.AddComponent<MeshRenderer>();
         }
     }
 
@@ -462,6 +506,26 @@ namespace Vuplex.WebView
             Width = width;
             Height = height;
         }
+
+        private WebViewPrefabControlRenderer controlRenderer;
+
+        private WebViewPrefabControlRenderer ControlRenderer
+        {
+            get
+            {
+                if (controlRenderer == null) controlRenderer = GetComponentInChildren<WebViewPrefabControlRenderer>();
+                if (controlRenderer == null) controlRenderer = WebViewPrefabControlRenderer.Create(transform);
+                return controlRenderer;
+            }
+        }
+
+        public MeshRenderer allRenderer { get { return ControlRenderer.allRenderer; } }
+        public MeshRenderer onlyVideoRenderer { get { return ControlRenderer.onlyVideoRenderer; } }
+        public MeshRenderer videoRenderer { get { return ControlRenderer.videoRenderer; } }
+
+        public bool IsScrollBarHidden { get; private set; }
+
+        public void HideScrollBar() { IsScrollBarHidden = true; }
     }
 
     public class CanvasWebViewPrefab : BaseWebViewPrefab

@@ -56,6 +56,7 @@ namespace VRMeeting.Menu {
             CHARACTER = CHAR,
             NORMAL = CHAR,
             ALPHANUMERIC = CHAR,
+            COMMON_KEY = CHAR,
             Enter = ENTER,
         }
         /// <summary>

@@ -1,6 +1,7 @@
 using UnityEngine;
 using VRMeeting;
 using CommonComponent;
+using CommonComponent.HandTracking;
 using System.Collections.Generic;
 using System;
 using VRMeeting.Annotation;

@@ -33,7 +33,7 @@ namespace VRMeeting.UsersProfile
         [SerializeField] private ToggleGroupButtonCtrl toggleGroupCtrl = null;
         [SerializeField] private GameObject ToggleItemPrefab = null;
         [SerializeField] private PDSUGUIViewportHelper viewportHelper = null;
-        [SerializeField] private PDSVertScrollBarHelper scrollBarHelper = null;
+        [SerializeField] private IScrollBarHelper scrollBarHelper = null;
 
         [SerializeField] private SwitchBuildingDialogCtrl switchOrgDialogCtrl = null;
         [SerializeField] private SwitchBuildingDialogCtrl switchBuildingDialogCtrl = null;
@@ -235,7 +235,7 @@ namespace VRMeeting.UsersProfile
                     VRMeetingRoomToRoomManager.Instance.IsRoomToRoom = false;
                     EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                     EventBus.TriggerEvent(new MenuItemSelectEvent());
-                    EventBus.TriggerEvent(new AppEvents.StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
+                    EventBus.TriggerEvent(new VRMeeting.Events.AppEvents.StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                     return;
                 }
                 

@@ -7,8 +7,6 @@ using VRMeeting.RemoteDesktop;
 using VRMeeting.Util;
 using VRMeeting.PDS.UI.ContentWindow;
 using VRMeeting.PDS.UI.Common;
-using ColliderExtension;
-using VRMeeting.Util.Math;
 using static CommonComponent.LaserPointer;
 
 public class VirtualDesktopMouseControl : MonoBehaviour

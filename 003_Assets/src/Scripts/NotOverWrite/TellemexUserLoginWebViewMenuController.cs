@@ -835,7 +835,7 @@ namespace VRMeeting
             }
             else
             {
-                vrsAuthUrl = VRSLoginAuthInfo.GetAuthUrlWithParameter();
+                vrsAuthUrl = ViverseHomeLoginAuthInfo.GetAuthUrlWithParameter(ViverseHomeLoginAuthInfo.LoginOption);
             }
 
             UnityEngine.Debug.Log($"[{TAG}::SetUrlToGetVRSAuthCode] vrsAuthUrl: " +

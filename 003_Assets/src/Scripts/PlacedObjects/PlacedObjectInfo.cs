@@ -24,6 +24,26 @@ namespace VRMeeting.PlacedObjects
 
         public GameObject gameObject { get; protected set; }
 
+        // where the object stands in the room
+        public Vector3 position;
+        public Quaternion rotation = Quaternion.identity;
+        public System.Numerics.Vector2 size;
+
+        public void SetPosition(Vector3 inPosition)
+        {
+            position = inPosition;
+        }
+
+        public void SetRotation(Quaternion inRotation)
+        {
+            rotation = inRotation;
+        }
+
+        public void SetSize(System.Numerics.Vector2 inSize)
+        {
+            size = inSize;
+        }
+
         // Asks the owner of the object to remove it from the room.
         public virtual void EmitRemoveEvent()
         {

@@ -26,7 +26,7 @@ namespace VRMeeting
     {
         private static ViverseHomeDialog leaveSessionDialogueController;
         private static bool isLeaving = false;
-        private static ViverseSuperAppPortalController leavePortal;
+        private static AltatroSuperAppPortalController leavePortal;
         
         public static VRMeetingDialogManager.CommonMessageAdditionString GenerateCommonAdditionText(string pattern, string[] values, bool[] isSupportLocaizations = null)
         {
@@ -46,7 +46,7 @@ namespace VRMeeting
             return null;
         }
         
-        public static void ShowLeaveSessionDialogVFB(ViverseSuperAppPortalController portalController)
+        public static void ShowLeaveSessionDialogVFB(AltatroSuperAppPortalController portalController)
         {
             Debug.Log("[DialogUtils::ShowLeaveSessionDialogVFB]");
 
@@ -413,7 +413,7 @@ namespace VRMeeting
                                 VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
                                 ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                                 //Log telemetry event for the room leave
-                                EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
+                                EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                                 EventBus.TriggerEvent(new MenuItemSelectEvent());
                                 EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                             }
@@ -448,7 +448,7 @@ namespace VRMeeting
                                         VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
                                         ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                                         //Log telemetry event for the room leave
-                                        EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
+                                        EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                                         EventBus.TriggerEvent(new MenuItemSelectEvent());
                                         EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                                     });
@@ -478,7 +478,7 @@ namespace VRMeeting
                                 VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
                                 ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                                 //Log telemetry event for the room leave
-                                EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
+                                EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                                 EventBus.TriggerEvent(new MenuItemSelectEvent());
                                 EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                             }
@@ -505,7 +505,7 @@ namespace VRMeeting
                                     VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
                                     ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                                     //Log telemetry event for the room leave
-                                    EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
+                                    EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                                     EventBus.TriggerEvent(new MenuItemSelectEvent());
                                     EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                                 }
@@ -518,7 +518,7 @@ namespace VRMeeting
                             VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
                             ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                             //Log telemetry event for the room leave
-                            EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
+                            EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                             EventBus.TriggerEvent(new MenuItemSelectEvent());
                             EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                         });
@@ -541,7 +541,7 @@ namespace VRMeeting
                     VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = true;
                     ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
                     //Log telemetry event for the room leave
-                    EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
+                    EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                     EventBus.TriggerEvent(new MenuItemSelectEvent());
                     EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                 }
@@ -612,7 +612,7 @@ namespace VRMeeting
                 ManagerComponent<VRMeetingRoomToRoomManager>.Instance.IsRoomToRoom = false;
 
                 //Log telemetry event for the room leave
-                EventBus.TriggerEvent(new TelemetryEvents.LeaveRoomCauseEvent(TelemetryEvents.LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
+                EventBus.TriggerEvent(new LeaveRoomCauseEvent(LeaveRoomCauseEvent.LeaveRoomCause.LeaveButton));
                 EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                 isLeaving = true;
             }

@@ -5,6 +5,7 @@ namespace VRMeeting.Table
         NotDefined = 0,
         Universal,
         Custom,
+        None = NotDefined,
     };
 
     public enum TableSize
@@ -15,5 +16,6 @@ namespace VRMeeting.Table
         Large,
         Auditorium,
         Custom,
+        None = NotDefined,
     };
 }

@@ -18,6 +18,8 @@ namespace VRMeeting.Table
         [SerializeField] private bool forceFaceDirection = true;
         // a seat the host cannot lock users to (e.g. the presenter's seat)
         [SerializeField] private bool canNotBeHostControlLocked = false;
+        // a seat nobody can teleport onto (e.g. kept free inside the safe zone)
+        [SerializeField] private bool canNotBeTeleportedIn = false;
 
         private string occupiedUserId = string.Empty;
         private Collider thisCollider;
@@ -44,6 +46,11 @@ namespace VRMeeting.Table
         public bool CanNotBeHostControlLocked
         {
             get { return canNotBeHostControlLocked; }
+        }
+
+        public bool CanNotBeTeleportedIn
+        {
+            get { return canNotBeTeleportedIn; }
         }
 
         public bool IsOccupiedByOthers

@@ -63,7 +63,6 @@ using VRMeeting.AOIManager;
 using Tellemex;
 using CommonComponent.Timeline;
 using VRMeeting.Events.Voice;
-using VRMeeting.SpeechToText;
 using VRMeeting.PDS.UI.PublicSpacePoster;
 using VRMeeting.AppStateManager.LifeTime;
 using LightBuzz.Pool;
@@ -735,7 +734,7 @@ namespace VRMeeting.NoneVR.UICanvas
 
         void UpdateRenderImageRect()
         {
-            if (VRMeeting2DMenuManager.UiPlatform != VRMeeting2DMenuManager.UiMenuPlatformType.Web)
+            if (Application.platform != RuntimePlatform.WebGLPlayer)
             {
                 Vector2 referenceResolution = canvasScaler.referenceResolution;
                 float matchWidthOrHeight = canvasScaler.matchWidthOrHeight;

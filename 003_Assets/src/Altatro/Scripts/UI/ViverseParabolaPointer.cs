@@ -41,7 +41,7 @@ namespace VRMeeting.Altatro.UI
                 controller = VRSystem.instance.LeftControllerManager;
             if (VRHeadSetDevice.Focus == VRSystem.instance.CurrentHeadSetDevice || VRHeadSetDevice.Hubble == VRSystem.instance.CurrentHeadSetDevice)
             {
-                if (TrackingType.NO_POS == controller.TrackingType())
+                if (ControllerTrackingType.NO_POS == controller.TrackingType())
                     isHueFocus3Dof = true;
             }
             if (null == sharedMaterial)

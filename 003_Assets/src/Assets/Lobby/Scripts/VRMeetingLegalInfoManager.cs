@@ -306,7 +306,7 @@ namespace VRMeeting
         {
             OpenLegalInfo(legalInfoType, anchor.position, anchor.rotation, anchor.lossyScale, CloseCallback);
         }
-        public void OpenLegalInfo(LegalInfoType legalInfoType, Vector3 anchorPosition, Quaternion anchorRotation, Vector3 anchorScale, Action CloseCallback)
+        public void OpenLegalInfo(LegalInfoType legalInfoType, Vector3 anchorPosition, Quaternion anchorRotation, Vector3 anchorScale, Action CloseCallback = null)
         {
             InstantiateLegalInfoMenu();
             if ((int)legalInfoType < 0 || (int)legalInfoType >= (int)LegalInfoType.COUNT)

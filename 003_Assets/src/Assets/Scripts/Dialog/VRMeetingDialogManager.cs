@@ -305,6 +305,22 @@ namespace VRMeeting.Dialog
             ViverseConfirmCancelWithCheckBoxOption,
             ViverseConfirmWithCheckBox,
             ViverseNoButton,
+
+            // Altatro names of the Viverse layouts
+            AltatroConfirm = ViverseConfirm,
+            AltatroConfirmCancel = ViverseConfirmCancel,
+            AltatroConfirmCancelWithCheckBoxOption = ViverseConfirmCancelWithCheckBoxOption,
+            AltatroConfirmWithCheckBox = ViverseConfirmWithCheckBox,
+            AltatroNoButton = ViverseNoButton,
+        }
+
+        /// <summary>
+        /// Dialog option names, also used as dialog ids
+        /// </summary>
+        public static class DialogOption
+        {
+            public const string DialogOptionOk = VRMeetingDialogManager.DialogOptionOk;
+            public const string DialogOptionCancel = VRMeetingDialogManager.DialogOptionCancel;
         }
 
         /// <summary>
@@ -500,6 +516,11 @@ namespace VRMeeting.Dialog
             return false;
         }
 
+        public bool IsAltatroHomeDialogueOpen(string inDialogueId)
+        {
+            return IsViverseHomeDialogueOpen(inDialogueId);
+        }
+
         public bool IsAnyDialogOpened()
         {
             if (dialogMenuControllers != null)
@@ -561,8 +582,8 @@ namespace VRMeeting.Dialog
         public void OpenDialog(string inDialogId, DialogPriority inPriority, DialogType inType,
             string inTitle, string inTitleLanKey, string inMessageLanKey, string inLowerLeftButtonLanKey,
             System.Action inLowerLeftCallback, System.Action inLowerRightCallback,
-            bool isAnchoredRoomDialog, bool isDisplayInViverse, string[] inMsgParams = null,
-            DialogIconType inIconType = DialogIconType.None)
+            bool isAnchoredRoomDialog, bool isDisplayInViverse, string[] inMsgParams,
+            DialogIconType inIconType)
         {
             var titleKey = string.IsNullOrEmpty(inTitleLanKey) ? inTitle : inTitleLanKey;
             var confirmBtnKey = (inLowerRightCallback != null) ? "STRING_MessageMenu_Btn_OK" : "";
@@ -572,6 +593,17 @@ namespace VRMeeting.Dialog
                 inLowerRightCallback, inLowerLeftCallback,
                 !isAnchoredRoomDialog, inMsgParams != null, inMsgParams,
                 inIconType, null, null);
+        }
+
+        /// <summary>
+        /// Open an information dialog with one (confirm) button that only closes it.
+        /// </summary>
+        public void OpenDialog(string dialogId, DialogPriority priority, DialogType dialogType,
+            string messageBoxTitleLocalizationKey, string messageBoxContentLocalizationKey,
+            string messageBoxConfirmButtonLocalizationKey)
+        {
+            OpenDialog(dialogId, priority, dialogType, messageBoxTitleLocalizationKey, messageBoxContentLocalizationKey,
+                messageBoxConfirmButtonLocalizationKey, "", null, null, true, false, null, DialogIconType.None, null, null);
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using RestSharp;
 using UnityEngine;
 using BRARIBEX.UnityPlugin.PoseTracker;
 using CommonComponent;
-using CommonComponent.Input;
 using SyncStringUtils = CommonComponent.SyncString;
 using VRMeeting.Altatro.VFB.OMC;
 using VRMeeting.Data;

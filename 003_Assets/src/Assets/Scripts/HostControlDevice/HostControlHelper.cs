@@ -1,6 +1,5 @@
 using UnityEngine;
 using CommonComponent;
-using CommonComponent.Input;
 using VRMeeting.Users;
 
 namespace VRMeeting.HostControl

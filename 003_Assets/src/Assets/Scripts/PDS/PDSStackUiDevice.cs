@@ -136,7 +136,7 @@ namespace VRMeeting.PDS
             isGettingAndCreatingPublishedWins = false;
             isFirstTimeGetWindowData = false;
             Debug.Log("[PDSStackUiDevice][OnGetContentWindowDataRequestCompleteAndClearNoOwnerWindow] Set isFirstTimeGetWindowData : " + isFirstTimeGetWindowData);
-            if (RequestType.BUSINESS == CommonComponent.ManagerComponent<WebRequestManager>.Instance.ServiceMode)
+            if (WebRequestManager.Mode.OnlineMode == CommonComponent.ManagerComponent<WebRequestManager>.Instance.ServiceMode)
             {
                 Debug.Log("[PDSStackUiDevice][OnGetContentWindowDataRequestCompleteAndClearNoOwnerWindow] Player joined room, should have online user data, " + "can search no owner windows and help to close them");
                 StartToSearchNoOwnerPublishedWindows(0.5f);

@@ -258,9 +258,9 @@ namespace VRMeeting.Tutorial
                             VRMeetingDialogManager.DialogType.Confirm,
                             "STRING_SurvivalGuide_Interrupted_Title",
                             "STRING_SurvivalGuide_Interrupted_Content",
+                            "", "",
                             OnDialogConfirmed,
-                            null,
-                            hideDefaultButton : true
+                            null
                         );
                     }
 

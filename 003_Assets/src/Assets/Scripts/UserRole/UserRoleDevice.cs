@@ -25,6 +25,8 @@ using VRMeeting.Altatro.VFB.Events;
 using Newtonsoft.Json.Linq;
 using FriendGraph.Model;
 using UserStatus = VRMeeting.Users.UserStatus;
+using UserProfile = VRMeeting.Users.UserProfile;
+using SmartLocalization;
 
 namespace VRMeeting.UserRole
 {
@@ -533,7 +535,7 @@ namespace VRMeeting.UserRole
 
             Debug.Log($"[UserRoleDevice][OnReceivedChannelMessage] Message id: {messageId}");
 
-            if (messageId != (int)ChannelMessageId.RoomStatus)
+            if (messageId != (int)InvitationSyncChannelMessageId.StatusUpdate)
             {
                 Debug.LogError($"[UserRoleDevice][OnReceivedChannelMessage] Unknown channel message.");
                 return;

@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using CommonComponent;
 using VRMeeting.Session;
 using WebSocketSharp;
-using static VRMeeting.ATVSampleApplication.CaressTransitionControl;
 
 namespace VRMeeting.PDS.UI.Panel
 {

@@ -458,11 +458,11 @@ namespace VRMeeting.PDS.UI.Panel
 			{
 				if (friendGameObject.GetUserPreferredName() == user.PreferredUsername)
 				{
-					friendGameObject.ShowSelectedBackground(isShow: true);
+					friendGameObject.ShowSelectedBackground(true);
 				}
 				else
 				{
-					friendGameObject.ShowSelectedBackground(isShow: false);
+					friendGameObject.ShowSelectedBackground(false);
 				}
 			}
 		}
@@ -585,7 +585,7 @@ namespace VRMeeting.PDS.UI.Panel
 			addressBookDetailAreaFriendFriendsListController.ResetData();
 			addressBookDetailAreaFriendFriendsListController.backCallback = delegate
 			{
-				addressBookDetailAreaProfileController.EnableBackButton(isShow: false);
+				addressBookDetailAreaProfileController.EnableBackButton(false);
 				addressBookDetailAreaView.EnableUserProfileUI(callerTab);
 			};
 			addressBookDetailAreaView.EnableFriendFriendsListViewUI(callerTab);
@@ -598,7 +598,7 @@ namespace VRMeeting.PDS.UI.Panel
 			addressBookDetailAreaEditNickNameController.SetTargetUser(user);
 			addressBookDetailAreaEditNickNameController.backCallback = delegate
 			{
-				addressBookDetailAreaProfileController.EnableBackButton(isShow: false);
+				addressBookDetailAreaProfileController.EnableBackButton(false);
 				addressBookDetailAreaView.EnableUserProfileUI(callerTab);
 			};
 			addressBookDetailAreaView.EnableEditNickNameUI();
@@ -722,7 +722,7 @@ namespace VRMeeting.PDS.UI.Panel
 					addressBookContactListView.EnableEmptyListUI(ContactListActiveTab.FriendList, callerTab);
 					if (null != friendListTour && PDSPanelAddressBookController.ActiveTab.ContactList == callerTab)
 					{
-						friendListTour.ShowTour(showOrHide: false);
+						friendListTour.ShowTour(false);
 					}
 				}
 				else if (bForceUpdate || lastUpdateFriendListUITime < VRMeetingAddressBookDataManager.instance.LastRetrieveFriendListDataTime)
@@ -745,7 +745,7 @@ namespace VRMeeting.PDS.UI.Panel
 					}
 					if (null != friendListTour && PDSPanelAddressBookController.ActiveTab.ContactList == callerTab)
 					{
-						friendListTour.ShowTour(showOrHide: true);
+						friendListTour.ShowTour(true);
 					}
 				}
 			}
@@ -1292,7 +1292,7 @@ namespace VRMeeting.PDS.UI.Panel
 					for (int j = 0; j < friendGameObjectList.Count; j++)
 					{
 						friendGameObjectList[j].DisplayHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
-						friendGameObjectList[j].EnableCollider(isEnable: true);
+						friendGameObjectList[j].EnableCollider(true);
 					}
 					yield break;
 				}
@@ -1301,12 +1301,12 @@ namespace VRMeeting.PDS.UI.Panel
 					if (i >= num * startRow && i < num * endRow + num)
 					{
 						friendGameObjectList[i].DisplayHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
-						friendGameObjectList[i].EnableCollider(isEnable: true);
+						friendGameObjectList[i].EnableCollider(true);
 					}
 					else
 					{
 						friendGameObjectList[i].DisplayDefaultHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
-						friendGameObjectList[i].EnableCollider(isEnable: false);
+						friendGameObjectList[i].EnableCollider(false);
 					}
 				}
 			}
@@ -1323,12 +1323,12 @@ namespace VRMeeting.PDS.UI.Panel
 					if (pDSUGUIViewportHelperRequestTab.IsItemVisible(component))
 					{
 						receivedRequestGameObjectList[i].DisplayHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
-						receivedRequestGameObjectList[i].EnableCollider(isEnable: true);
+						receivedRequestGameObjectList[i].EnableCollider(true);
 					}
 					else
 					{
 						receivedRequestGameObjectList[i].DisplayDefaultHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
-						receivedRequestGameObjectList[i].EnableCollider(isEnable: false);
+						receivedRequestGameObjectList[i].EnableCollider(false);
 					}
 				}
 			}
@@ -1340,12 +1340,12 @@ namespace VRMeeting.PDS.UI.Panel
 					if (pDSUGUIViewportHelperRequestTab.IsItemVisible(component2))
 					{
 						sentRequestGameObjectList[j].DisplayHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
-						sentRequestGameObjectList[j].EnableCollider(isEnable: true);
+						sentRequestGameObjectList[j].EnableCollider(true);
 					}
 					else
 					{
 						sentRequestGameObjectList[j].DisplayDefaultHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
-						sentRequestGameObjectList[j].EnableCollider(isEnable: false);
+						sentRequestGameObjectList[j].EnableCollider(false);
 					}
 				}
 			}
@@ -1362,8 +1362,8 @@ namespace VRMeeting.PDS.UI.Panel
 
 		public void OnSearchButtonPress()
 		{
-			addressBookContactListView.EnableTopButtonBar(isEnable: false);
-			addressBookContactListView.EnableSearchbar(isEnable: true);
+			addressBookContactListView.EnableTopButtonBar(false);
+			addressBookContactListView.EnableSearchbar(true);
 			if (null != pdsPanelAddressBookView)
 			{
 				pdsPanelAddressBookView.ShowSearchBarCloseButton(PDSPanelAddressBookView.SearchBarCloseButton.Outside);
@@ -1372,7 +1372,7 @@ namespace VRMeeting.PDS.UI.Panel
 
 		public void EnableTopButtonBar()
 		{
-			addressBookContactListView.EnableTopButtonBar(isEnable: true);
+			addressBookContactListView.EnableTopButtonBar(true);
 		}
 
 		public void OnStatusOptionsButtonPress()

@@ -14,6 +14,7 @@ namespace VRMeeting.Lofi
 
         protected int volume = 25;
         protected bool isRandomSeek = false;
+        protected bool isPlay = false;
 
         /// <summary>
         /// The player this handler drives
@@ -21,14 +22,19 @@ namespace VRMeeting.Lofi
         public virtual void SetCore(object obj) { }
 
         public virtual void InitMusicAndPlay(Music music) { }
-        public virtual void Play() { }
-        public virtual void Pause() { }
-        public virtual void Stop() { }
+        public virtual void Play() { isPlay = true; }
+        public virtual void Pause() { isPlay = false; }
+        public virtual void Stop() { isPlay = false; }
         public virtual void PlayToBeginning() { }
 
         public virtual void SetVolume(int newVolume)
         {
             volume = newVolume;
+        }
+
+        public virtual bool IsPlay()
+        {
+            return isPlay;
         }
 
         public virtual string GetTitle()

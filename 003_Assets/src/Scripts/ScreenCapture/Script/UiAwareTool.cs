@@ -41,7 +41,7 @@ namespace VRMeeting.ScreenCapture
                 var trackingType = currentHand == Hand.Left
                     ? VRSystem.instance.LeftControllerManager.TrackingType()
                     : VRSystem.instance.RightControllerManager.TrackingType();
-                var isControllerConnect = trackingType == HardWareTrackingType.BothArrivedAtExactPosition;
+                var isControllerConnect = trackingType == ControllerTrackingType.Tracking6Dof;
 
                 if (isControllerConnect)
                 {
@@ -78,7 +78,7 @@ namespace VRMeeting.ScreenCapture
         {
             Gizmos.color = Color.red;
             if (VRSystem.instance.RightControllerManager.TrackingType() ==
-                HardWareTrackingType.BothArrivedAtExactPosition)
+                ControllerTrackingType.Tracking6Dof)
             {
                 Gizmos.DrawLine(VRSystem.instance.RightControllerManager.ControllerObj.transform.position,
                     VRSystem.instance.RightControllerManager.ControllerObj.transform.position +

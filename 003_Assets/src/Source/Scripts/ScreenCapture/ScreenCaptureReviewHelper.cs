@@ -13,6 +13,7 @@ using VRMeeting.Data;
 using VRMeeting.Events.PDS.UI.ContentWindow;
 using VRMeeting.Events.ScreenCapture;
 using VRMeeting.Events.UI;
+using static VRMeeting.Events.UI.FileOpUiEvents;
 using VRMeeting.PDS.UI.ContentWindow;
 using UnityEngine;
 using UnityEngine.Rendering;

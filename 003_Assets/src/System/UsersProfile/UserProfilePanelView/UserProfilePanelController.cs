@@ -10,15 +10,16 @@ namespace VRMeeting.UsersProfile
     using Events.UsersProfile;
     using NewLobby.DressingRoom;
     using UI;
+    using VRMeeting.UI;
     using UnityEngine;
     using Users;
     using VRAvatar.AvatarData;
     using VRMeeting.Multiplayer;
-    using Viverse.Dashboard;
-    using Viverse.PublicSpaceDashboard;
-    using Viverse.VFB;
-    using Viverse.VFB.BuildingManagement;
-    using Viverse.VFB.OMC;
+    using Altatro.Dashboard;
+    using Altatro.PublicSpaceDashboard;
+    using Altatro.VFB;
+    using Altatro.VFB.BuildingManagement;
+    using Altatro.VFB.OMC;
     using Data;
     using LoadingUI;
     using Menu.InteractionMenu;
@@ -184,7 +185,7 @@ namespace VRMeeting.UsersProfile
                 userStatusController.Close();
             }
             EventBus.TriggerEvent(new ShowHideUserProfilePanelEvent(false));
-            EventBus.TriggerEvent(new OpenOrCloseSwitchBuildingPanelEvent(Viverse.VFB.Events.PUBLIC_SPACE_LIST_MENU_OPEN_FROM_UI.USER_PROFILE,
+            EventBus.TriggerEvent(new OpenOrCloseSwitchBuildingPanelEvent(Altatro.VFB.Events.PUBLIC_SPACE_LIST_MENU_OPEN_FROM_UI.USER_PROFILE,
                 switchOrgDialogSpawnTransform.position, switchOrgDialogSpawnTransform.rotation));
         }
 

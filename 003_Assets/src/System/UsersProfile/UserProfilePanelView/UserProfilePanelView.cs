@@ -3,7 +3,7 @@ namespace VRMeeting.UsersProfile
     using UnityEngine;
     using TMPro;
     using Users;
-    using Viverse.VFB.OMC;
+    using Altatro.VFB.OMC;
     using Menu.InteractionMenu;
     using FriendGraph;
 

@@ -13,12 +13,10 @@ using VRMeeting.Events.SyncMenu;
 using VRMeeting.Multiplayer;
 
 using VRMeeting.Events.Multiplayer;
-using AvatarSDK.RPM;
 using VRMeeting.Users;
 using VRMeeting.ScreenCaptures;
 using VRMeeting.Events.UI;
 using VRMeeting.Drawing3D;
-using VRMeeting.Emojis;
 using VRMeeting.Events.AvatarChat.Telemetry;
 using VRMeeting.Events.PDS;
 using VRMeeting.Events.PDS.UI;

@@ -8,7 +8,7 @@ namespace VRMeeting.Session
     [Serializable]
     public class ForceUpdateModelIsPublishedByRoomCreatorInputData
     {
-        public string[] ids;
+        public long[] ids;
         public string belongRoomToken;
         public bool isPublishedByRoomCreator;
     }

@@ -6,9 +6,9 @@ namespace VRMeeting.Session
     /// One 3D model of a meeting room as the server returns it; data is the model state json.
     /// </summary>
     [Serializable]
-    public class ModelRootData
+    public class ModelRootData : UpdateContentRoomDataCoOwnerIds
     {
-        public long id;
-        public string data;
+        public bool isPublishedByRoomCreator;
+        public string displayGroup;
     }
 }

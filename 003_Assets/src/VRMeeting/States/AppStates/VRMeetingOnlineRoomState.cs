@@ -56,6 +56,7 @@ using VRMeeting.Modeling.Customization;
 using VRMeeting.PoseRecording;
 using VRMeeting.SpeakerCam;
 using VRMeeting.ViversePublicSpaceDashboard;
+using VRMeeting.Altatro;
 namespace VRMeeting.States.AppStates
 {
     public class VRMeetingOnlineRoomState : IState

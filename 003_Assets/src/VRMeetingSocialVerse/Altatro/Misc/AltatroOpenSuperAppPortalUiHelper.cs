@@ -201,6 +201,23 @@ namespace VRMeeting.Altatro.Portal
             }
         }
 
+        // The poster deeplink settings of the home space: the portal opens their uri or app.
+        public void SetupData(AltatroHomeDeeplinkSettingModel inSetting)
+        {
+            if (null == inSetting)
+            {
+                Debug.LogError("[AltatroOpenSuperAppPortalUiHelper][SetupData] deeplink setting is null");
+                return;
+            }
+
+            AltatroSuperAppPortalModel portalData = new AltatroSuperAppPortalModel();
+            portalData.Uri = inSetting.Uri;
+            portalData.Password = inSetting.Password;
+            portalData.IntentPackage = inSetting.IntentPackage;
+            portalData.OpenByUi = inSetting.OpenByUiTag;
+            SetupData(portalData);
+        }
+
         public virtual void SetupData(AltatroSuperAppPortalModel inData)
         {
             Debug.Log("[AltatroOpenSuperAppPortalUiHelper][SetupData][Enter] go : "+ gameObject.GetInstanceID() +", name : " + this.gameObject.name);

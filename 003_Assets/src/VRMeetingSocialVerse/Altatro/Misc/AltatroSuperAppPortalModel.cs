@@ -25,5 +25,12 @@ namespace VRMeeting.Altatro.Portal
         public Vector3 OpenOnRotation;
 
         [NonSerialized] public Texture PortalTexture;
+
+        // True when the portal leads nowhere: no room, scene, uri nor app to open.
+        public bool IsDataEmpty()
+        {
+            return string.IsNullOrEmpty(RoomId) && string.IsNullOrEmpty(RoomToken) && string.IsNullOrEmpty(sceneKey) &&
+                string.IsNullOrEmpty(Uri) && string.IsNullOrEmpty(IntentPackage);
+        }
     }
 }

@@ -90,6 +90,29 @@ namespace VRMeeting.Data
         public bool isPublishedByRoomCreator;
 
         public string displayGroup;
+
+        public string fileId;
+        public string fileUrl;
+
+        // Kind of file shown in the window, from its content type.
+        [Newtonsoft.Json.JsonIgnore]
+        public VRMeeting.Events.UI.FileType fileType
+        {
+            get
+            {
+                switch (contentType)
+                {
+                    case "mov": return VRMeeting.Events.UI.FileType.Movie;
+                    case "pdf": return VRMeeting.Events.UI.FileType.Pdf;
+                    case "pic": return VRMeeting.Events.UI.FileType.Picture;
+                    case "ppt": return VRMeeting.Events.UI.FileType.PowerPoint;
+                    case "virtualdesktop": return VRMeeting.Events.UI.FileType.VirtualDesktop;
+                    case "webpage": return VRMeeting.Events.UI.FileType.Webpage;
+                    case "whiteboard": return VRMeeting.Events.UI.FileType.Whiteboard;
+                    default: return VRMeeting.Events.UI.FileType.Unknown;
+                }
+            }
+        }
     }
 
     [System.Serializable]

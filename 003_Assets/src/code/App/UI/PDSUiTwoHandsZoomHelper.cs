@@ -577,6 +577,11 @@ namespace VRMeeting.PDS.UI
         /// <summary>
         /// set the scale of cachedTransform, clamped between zoomMin and zoomMax
         /// </summary>
+        public void ZoomTo(float inScale)
+        {
+            ZoomTo(inScale, inScale);
+        }
+
         public void ZoomTo(float inX, float inY)
         {
             if (null != cachedTransform)

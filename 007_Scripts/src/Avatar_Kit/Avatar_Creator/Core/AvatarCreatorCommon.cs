@@ -154,6 +154,10 @@ namespace VRAvatar.AvatarCreator
         SimplifiedProceduralModel = 26,
         // an avatar that another user shared
         PersonalSharable = 27,
+        // a default avatar of the dressing room, picked by its index
+        None = 28,
+        // the default custom avatar made with face tracking
+        FT = 29,
     }
 
     internal static class Constants

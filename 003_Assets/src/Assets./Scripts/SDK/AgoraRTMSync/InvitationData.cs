@@ -12,7 +12,8 @@ namespace VRMeeting.AgoraRtm
         public enum InvitationState
         {
             idle,
-            inviting
+            inviting,
+            completed
         }
 
         public enum InvitationResult

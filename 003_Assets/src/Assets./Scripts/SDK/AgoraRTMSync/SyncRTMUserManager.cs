@@ -48,9 +48,9 @@ namespace VRMeeting.AgoraRtm
                                            EventHandler OnJoinChannelFail,
                                            EventHandler<string> OnAccepted,
                                            EventHandler<DenyResponse> OnCanceled,
-                                           EventHandler OnConnected,
-                                           EventHandler OnDisconnected,
-                                           EventHandler<string> OnOwnerLeftChannel)
+                                           EventHandler OnConnected = null,
+                                           EventHandler OnDisconnected = null,
+                                           EventHandler<string> OnOwnerLeftChannel = null)
         {
             inviteHandler.PropertyChanged += OnPropertyChangedCalback;
             inviteHandler.OnJoinedChannelSuccess += OnJoinChannelSuccess;
@@ -67,9 +67,9 @@ namespace VRMeeting.AgoraRtm
                                              EventHandler OnJoinChannelFail,
                                              EventHandler<string> OnAccepted,
                                              EventHandler<DenyResponse> OnCanceled,
-                                             EventHandler OnConnected,
-                                           EventHandler OnDisconnected,
-                                           EventHandler<string> OnOwnerLeftChannel)
+                                             EventHandler OnConnected = null,
+                                           EventHandler OnDisconnected = null,
+                                           EventHandler<string> OnOwnerLeftChannel = null)
         {
             inviteHandler.PropertyChanged -= OnPropertyChangedCalback;
             inviteHandler.OnJoinedChannelSuccess -= OnJoinChannelSuccess;

@@ -69,6 +69,18 @@ namespace VRMeeting.AgoraRtm
             callHelper.OnRemoteInvitationReceived += OnRemoteInvitationReceivedHandler;
             callHelper.OnRemoteInvitationRefused += OnRemoteInvitationRefusedHandler;
         }
+        protected override void UnInitInteral()
+        {
+            if (callHelper != null)
+            {
+                callHelper.OnRemoteInvitationAccepted -= OnRemoteInvitationAcceptedHandler;
+                callHelper.OnRemoteInvitationCanceled -= OnRemoteInvitationCanceledHandler;
+                callHelper.OnRemoteInvitationFailure -= OnRemoteInvitationFailureHandler;
+                callHelper.OnRemoteInvitationReceived -= OnRemoteInvitationReceivedHandler;
+                callHelper.OnRemoteInvitationRefused -= OnRemoteInvitationRefusedHandler;
+            }
+            base.UnInitInteral();
+        }
         public void SetAttribute(OwnerChannelAttributes attributeEnum, string value)
         {
             Debug.Log(string.Format("SyncRTMUserOwnerHandler::SetAttribute {0}, {1}", attributeEnum, value));

@@ -45,7 +45,7 @@ namespace VRMeeting.PDS.UI{
 
             if (null != inUser)
             {
-                Debug.Log($"[PDSRequestWindowControlUiView][LoadAndShowAvatarIcon] Try to load icon for user : {global::SyncStringUtils.GetHideString(inUser.Profile.Name,1)}");
+                Debug.Log($"[PDSRequestWindowControlUiView][LoadAndShowAvatarIcon] Try to load icon for user : {SyncStringUtils.GetHideString(inUser.Profile.Name,1)}");
 
                 avatarIconGo.SetActive(false);
                 defaultAvatarIconGo.SetActive(true);

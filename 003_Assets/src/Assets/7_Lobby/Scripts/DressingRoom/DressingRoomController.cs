@@ -405,7 +405,7 @@ namespace VRMeeting.NewLobby.DressingRoom
             view.SetMirrorEnable(false);
 
             bool isNoC6h = VRSystem.instance.RightControllerManager.isDominantHand ? VRSystem.instance.RightControllerManager.TrackingType() == ControllerTrackingType.Tracking3Dof : VRSystem.instance.LeftControllerManager.TrackingType() == ControllerTrackingType.Tracking3Dof;
-            VRMeetingAvatarManager.instance.CreateSelfAvatar(defaultAvatarIndex: 0, enterSpawnTransform.position, enterSpawnTransform.rotation, isRecalibrated: false, forceCreateInPrivateArea: false, isNoC6h);
+            VRMeetingAvatarManager.instance.CreateSelfAvatar(0, enterSpawnTransform.position, enterSpawnTransform.rotation, false, false, isNoC6h);
         }
 
         private void DownloadAvatarData()

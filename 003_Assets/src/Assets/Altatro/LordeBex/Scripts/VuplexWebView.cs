@@ -43,7 +43,7 @@ namespace SelteRen
 
         private static bool isInitializeGecko = false;
 
-        private static IWebView webviewForPopup = null;
+        private static Vuplex.WebView.IWebView webviewForPopup = null;
 
         public static PopupMode PopupMode = PopupMode.LoadInNewWebView;
 
@@ -178,7 +178,7 @@ namespace SelteRen
                     initialized = true;
                     if (onInitialized != null)
                     {
-                        onInitialized();
+                        onInitialized.Invoke();
                     }
                     onFirstLoad = false;
                 }
@@ -285,7 +285,7 @@ namespace SelteRen
                     {
                         nowIsEditable = false;
                     }
-                    onNodeEditableChanged("", nowIsEditable, false);
+                    onNodeEditableChanged.Invoke("", nowIsEditable, false);
                 }
             }
             else if (type == "isPasswordElement")
@@ -304,7 +304,7 @@ namespace SelteRen
                     {
                         isPassword = false;
                     }
-                    onNodeEditableChanged("", nowIsEditable, isPassword);
+                    onNodeEditableChanged.Invoke("", nowIsEditable, isPassword);
                 }
             }
             else if (type == "cursorTypeChanged")
@@ -327,7 +327,7 @@ namespace SelteRen
                     {
                         cursorType = CursorType.Hand;
                     }
-                    onCursorChanged(cursorType);
+                    onCursorChanged.Invoke(cursorType);
                 }
             }
             else if (type == "OnMessage")
@@ -336,7 +336,7 @@ namespace SelteRen
                 Debug.Log("VuplexWebView:WebView_MessageEmitted -- onMessage:" + strValue);
                 if (!isShow) return;
                 string[] splitValue = strValue.Split(',');
-                onMessage(splitValue[0], splitValue[1]);
+                onMessage.Invoke(splitValue[0], splitValue[1]);
 
             }
         }
@@ -347,7 +347,7 @@ namespace SelteRen
                                             _webViewPrefab.WebView?.Url ?? string.Empty);
             if (onLoadFailed != null)
             {
-                onLoadFailed();
+                onLoadFailed.Invoke();
             }
         }
 
@@ -357,7 +357,7 @@ namespace SelteRen
                                             _webViewPrefab.WebView?.Url ?? string.Empty);
             if (onLoadFailed != null)
             {
-                onLoadFailed();
+                onLoadFailed.Invoke();
             }
         }
 
@@ -367,7 +367,7 @@ namespace SelteRen
                                             _webViewPrefab.WebView?.Url ?? string.Empty, e.Type);
             if (onTerminated != null)
             {
-                onTerminated(e.Type.ToString());
+                onTerminated.Invoke(e.Type.ToString());
             }
         }
 
@@ -382,7 +382,7 @@ namespace SelteRen
             progress = e.Progress;
             if(onLoadProgressChanged != null)
             {
-                onLoadProgressChanged((int)nowProgressType, progress);
+                onLoadProgressChanged.Invoke((int)nowProgressType, progress);
             }
             if (e.Type == ProgressChangeType.Started || e.Type == ProgressChangeType.Updated)
             {
@@ -403,7 +403,7 @@ namespace SelteRen
                         initialized = true;
                         if (onInitialized != null)
                         {
-                            onInitialized();
+                            onInitialized.Invoke();
                         }
                     }
                     onFirstLoad = false;
@@ -535,7 +535,7 @@ function isPasswordElement()
                 Debug.Log("[VuplexWebView:OnUrlChangedFunc] Invoke url changed callback");
                 if (onUrlChanged != null)
                 {
-                    onUrlChanged(changedUrl, string.Empty);
+                    onUrlChanged.Invoke(changedUrl, string.Empty);
                 }
             }
         }
@@ -546,7 +546,7 @@ function isPasswordElement()
             if (onUrlChanged != null)
             {
                 Debug.Log("[VuplexWebView::OnTitleChangedFunc] Invoke change callback..");
-                onUrlChanged(string.Empty, e.Value);
+                onUrlChanged.Invoke(string.Empty, e.Value);
             }
         }
 

@@ -16,7 +16,7 @@ namespace VRMeeting.Menu.PrivateTalk
         protected Action<string> agreeTalkCallback;
         protected Action<string> talkCancelCallback;
 
-        public byte VoiceGroupId { get; set; }
+        public byte VoiceGroupId;
 
         public PrivateTalkStatus Status
         {

@@ -137,7 +137,7 @@ namespace VRMeeting.NoneVR
         public void OnMinimumButtonClick()
         {
             Debug.Log("[ViewerPrivateTalkMenuController::OnMinimumButtonClick] userId:" + userId);
-            if (VRMeeting2DMenuManager.UiPlatform != ViewerUIPlatform.Mobile)
+            if (VRMeeting2DMenuManager.UiPlatform != ViewerModeUiPlatform.MobilePhone)
             {
 	            SetMinimumMode(!inMinimumView);
             }

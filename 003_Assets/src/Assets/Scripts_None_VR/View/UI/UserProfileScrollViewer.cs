@@ -6,9 +6,7 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using SmartLocalization;
-using VRMeeting.UserSnapshot;
 using VRMeeting.Users;
-using VRMeeting.UIs;
 using VRMeeting.Datas;
 using VRMeeting.Events;
 using VRMeeting.Events.Multiplayer;
@@ -16,7 +14,6 @@ using VRMeeting.Events.PDS;
 using VRMeeting.Events.ViewerMode;
 using VRMeeting.NoneVR.UICanvas;
 using VRMeeting.Menu;
-using Users;
 
 namespace VRMeeting.NoneVR
 {

@@ -9,7 +9,6 @@ using VRMeeting.NORVATEC.UI.Panel;
 using FriendGraph.Business;
 using System.Security.Cryptography;
 using System.Text.RegularExpressions;
-using static AddressBookChatV2Panel;
 
 
 namespace VRMeeting.PDS.UI.Panel.VFB

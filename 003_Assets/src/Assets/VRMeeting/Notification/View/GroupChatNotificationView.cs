@@ -13,7 +13,7 @@ namespace VRMeeting.Notification
     public class GroupChatNotificationView : ParticipantInfoNotificationView
     {
         [SerializeField]
-        private AddressBookUserItemController[] userListViewTitleUserItems;
+        private VRMeeting.PDS.UI.Panel.AddressBookUserItemController[] userListViewTitleUserItems;
         public void ShowNotificationIcon(List<IUserRelationship> users, Action onComplete)
         {
             if (users == null)

@@ -224,7 +224,7 @@ namespace VRMeeting.Whiteboard
                 return;
             }
 
-            BaseControllerManager manager = touchedHand == Hand.LEFT
+            IControllerManager manager = touchedHand == Hand.LEFT
                     ? VRSystem.instance.LeftControllerManager : VRSystem.instance.RightControllerManager;
             manager.HapticPulse(VibrateDuration, amplitude);
         }

@@ -9,7 +9,6 @@ using VRMeeting.Users;
 using VRMeeting.ViewerModeUi;
 
 using Object = UnityEngine.Object;
-using VRMeeting.NoneVR.ViewerModeUi;
 using CommonComponent;
 
 namespace VRMeeting.NoneVR.UICanvas

@@ -77,6 +77,13 @@ namespace VRMeeting.AddressBook
         #endregion
 
         #region Send Instant Invitation
+        // Values of the multiple invitation flag of an instant invitation: who made the invitation reach me.
+        public static class IsWhoInvitingMeTrigger
+        {
+            public const int friend = 0;
+            public const int inviteGroup = 1;
+        }
+
         public string GetInstantInviteData(string targetUserIri, string targetUserPreferredName, int multipleInvitationType)
         {
             InstantInvitationRequestData invitationData = new InstantInvitationRequestData();
@@ -150,9 +157,14 @@ namespace VRMeeting.AddressBook
             {
                 iris.Add(friend.Iri);
             }
+            RetrieveFriendFriendsList(0, retrieveDataNumberPerRequest, isRetrieveAll, iris, service, appRequestTime, onCompleted, onFailed);
+        }
+
+        public void RetrieveFriendFriendsList(int from, int size, bool isRetrieveAll, List<string> iris, string service, long appRequestTime, Action<List<UserFriendInfos>> onCompleted, Action<ErrorResponse> onFailed)
+        {
             System.Collections.Generic.Dictionary<string, UserFriendInfos> friendFriendsInfo = new System.Collections.Generic.Dictionary<string, UserFriendInfos>();
 
-            int getFriendFriendsFrom = 0;
+            int getFriendFriendsFrom = from;
             int getFriendFriendsSize = 0;
 
             void OnGetFriendFriendsCompleted(FriendGraphSession session, long requestTime, IDatas<IUserFriendInfos> responseDatas)
@@ -295,8 +307,8 @@ namespace VRMeeting.AddressBook
                 onFailed?.Invoke(errorResponse);
             }
 
-            Debug.Log($"[VRMeetingAddressBookDataManager][RetrieveFriendFriendsList] Start retrieving data. From {getFriendFriendsFrom} size {retrieveDataNumberPerRequest}");
-            GetFriendMutualFriendsAndRelatedFriends(getFriendFriendsFrom, retrieveDataNumberPerRequest, iris, service, appRequestTime, OnGetFriendFriendsCompleted, OnGetFriendFriendsFailed);
+            Debug.Log($"[VRMeetingAddressBookDataManager][RetrieveFriendFriendsList] Start retrieving data. From {getFriendFriendsFrom} size {size}");
+            GetFriendMutualFriendsAndRelatedFriends(getFriendFriendsFrom, size, iris, service, appRequestTime, OnGetFriendFriendsCompleted, OnGetFriendFriendsFailed);
         }
 
         #endregion

@@ -4,7 +4,6 @@ using VRMeeting.Events.PDS;
 using VRMeeting.Events.PDS.UI.Panel;
 using VRMeeting.Events.SyncMenu;
 using VRMeeting.Events.TelemetryEvents;
-using VRMeeting.Events.User;
 using VRMeeting.Menu;
 
 namespace VRMeeting.SyncMenu.Panel

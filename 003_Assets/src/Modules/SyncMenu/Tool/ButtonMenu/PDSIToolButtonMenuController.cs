@@ -90,6 +90,15 @@ namespace VRMeeting.SyncMenu.Tool
             return CurrentHoldHand != ToolOnHand.None;
         }
 
+        // Lets the tool button be pressed or not.
+        public void SetToolEnabled(bool inEnabled)
+        {
+            if (null != toolButtonMenuView)
+            {
+                toolButtonMenuView.SetToolHitTargetEnabled(inEnabled);
+            }
+        }
+
         public void SetToolProhibited(bool inProhibited)
         {
             isProhibited = inProhibited;

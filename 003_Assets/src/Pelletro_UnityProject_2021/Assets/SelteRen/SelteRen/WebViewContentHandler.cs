@@ -37,6 +37,12 @@ namespace SelteRen
                 Order = order;
             }
 
+            public WebViewData(SerialWebPageData serialData)
+                : this(serialData != null ? serialData.contentProvider : string.Empty, serialData != null ? serialData.url : string.Empty,
+                      serialData != null ? serialData.title : string.Empty, serialData != null && serialData.isLive, serialData != null ? serialData.playTime : 0f, 0)
+            {
+            }
+
             public WebViewData(WebViewData other)
             {
                 if (other == null)

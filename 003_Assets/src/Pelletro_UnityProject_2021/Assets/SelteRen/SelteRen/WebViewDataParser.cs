@@ -23,5 +23,24 @@ namespace SelteRen
                 }
             }
         }
+
+        /// <summary>
+        /// Whether one of the action handlers of the web view handles the url (a video page it can control)
+        /// </summary>
+        public static bool IsHandledUrl(this WebViewContentHandler.WebViewData data, IWebViewActionHandler[] handlers)
+        {
+            if (data == null || handlers == null || string.IsNullOrEmpty(data.Url))
+            {
+                return false;
+            }
+            foreach (IWebViewActionHandler handler in handlers)
+            {
+                if (handler != null && handler.IsHandledUrl(data.Url))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
     }
 }

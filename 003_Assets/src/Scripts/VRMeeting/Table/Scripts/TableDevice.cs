@@ -614,7 +614,7 @@ namespace VRMeeting.Table
                 if (null != VRMeetingAvatarManager.instance && VRMeetingAvatarManager.instance.HMDHeightAdjuster != null && VRMeetingAvatarManager.instance.SelfAvatar != null)
                 {
                     VRMeetingAvatarManager.instance.HMDHeightAdjuster.DisableAlwaysSitMode();
-                    VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Standing;
+                    VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Stand;
 					EventBus.TriggerEvent(new ViewerModeAvatarStandEvent());
 				}
                 else
@@ -627,7 +627,7 @@ namespace VRMeeting.Table
                 if (null != VRMeetingAvatarManager.instance && VRMeetingAvatarManager.instance.HMDHeightAdjuster != null && VRMeetingAvatarManager.instance.SelfAvatar != null)
                 {
                     VRMeetingAvatarManager.instance.HMDHeightAdjuster.EnableAlwaysSitMode();
-                    VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Sitting;
+                    VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Sit;
                     EventBus.TriggerEvent(new ViewerModeAvatarSitEvent(inEvent.seatIndex));
 				}
                 else
@@ -655,7 +655,7 @@ namespace VRMeeting.Table
                 if (null != VRMeetingAvatarManager.instance && VRMeetingAvatarManager.instance.HMDHeightAdjuster != null && VRMeetingAvatarManager.instance.SelfAvatar != null)
                 {
                     VRMeetingAvatarManager.instance.HMDHeightAdjuster.DisableAlwaysSitMode();
-                    VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Standing;
+                    VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Stand;
                     EventBus.TriggerEvent(new ViewerModeAvatarStandEvent());
 				}
                 else
@@ -680,7 +680,7 @@ namespace VRMeeting.Table
 				if (null != VRMeetingAvatarManager.instance && VRMeetingAvatarManager.instance.HMDHeightAdjuster != null && VRMeetingAvatarManager.instance.SelfAvatar != null)
 				{
 					VRMeetingAvatarManager.instance.HMDHeightAdjuster.EnableAlwaysSitMode();
-					VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Sitting;
+					VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Sit;
 					EventBus.TriggerEvent(new ViewerModeAvatarSitEvent(-1));
 				}
 				else

@@ -7,7 +7,7 @@ using VRMeeting.RemoteDesktop;
 
 public class VirtualDesktopKeyboardControl : MonoBehaviour
 {
-    [SerializeField] InteractionMenu.InteractButton keyboardBtn = null;
+    [SerializeField] VRMeeting.Menu.InteractionMenu.InteractButton keyboardBtn = null;
     [SerializeField] BaseKeyBoardSpawner keyboardSpawner = null;
     [SerializeField] PDSContentWindowVirtualDesktopMenuController virtualDesktopMenuController = null;
 

@@ -9,5 +9,7 @@ namespace VRMeeting.Menu
         internal delegate void DownloadErrorDelegate(string msg, bool askRetryDownload, SharedModel sharedModel);
         internal delegate void LoadSuccessDelegate(GameObject rawModel, SharedModel sharedModel);
         internal delegate void LoadErrorDelegate(string msg, SharedModel sharedModel);
+        internal delegate void SaveSuccessDelegate(SharedModel sharedModel);
+        internal delegate void SaveErrorDelegate(string msg, SharedModel sharedModel);
     }
 }

@@ -1,33 +1,23 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using AssetBundleTool;
-using AvatarSDKTool;
 using VRMeeting.Users;
 using VRMeeting.Networking.Http;
 using VRMeeting.Networking.Http.ErrorHandling;
 using VRMeeting.AvatarManager;
-using VRMeeting.AudioManager;
 using VRMeeting.Telemetry.TelemetryManager;
 using VRMeeting.Telemetry;
 using System;
 using VRMeeting.Multiplayer;
-using VRMeeting.Events.Animator;
 using VRMeeting.Menu.ContextMenu;
 using VRMeeting.Events.ContextMenu;
 using VRMeeting.Menu.MenuInterface;
 using VRMeeting.Io.Cloud;
 using VRMeeting.Io.Cloud.SystemMessage;
-using VRMeeting.Io.Cloud.VRMeetingFile3dModel;
 using VRMeeting.FileManager;
-using VRMeeting.Platform;
-using PolygonStreaming;
-using VRMeeting.Room;
-using CommonUtility;
 using VRMeeting.Events.ModelInteraction;
 using VRMeeting.Events.Multiplayer;
-using VRMeeting.SketchfabManager;
 using VRMeeting.Io.Cloud.AoiPos;
-using VRMeeting.Io.Cloud.AssetBundle;
 using VRMeeting.Io.Cloud.VRMeetingFile3dModelContextMenuPosition;
 using VRMeeting.Io.Net;
 using VRMeeting.Networking.Http.DataPool;
@@ -36,7 +26,6 @@ using VRMeeting.Gizmo3D;
 using VRMeeting.Events.Event3DModel;
 using CommonComponent;
 using VRMeeting.UI;
-using Target = VRMeeting.Events.ModelInteraction.DownloadModelBarMenuCloseButtonClickEvent.Target;
 
 using VRMeeting.AssetBundleManagement;
 using VRMeeting.Events.UI;
@@ -50,10 +39,16 @@ namespace VRMeeting.Menu
         {
             public enum State
             {
+                None,            // not started yet
                 WaitForSave,     // Stage 1: 正在同步 Where to find model
+                Saving,          // Stage 1: saving the model state to the server
+                Saved,           // Stage 1: model state saved
                 SaveError,       // Stage 1: 同步 Where to find model 失敗
 
                 WaitForDownload, // Stage 2: 正在下載 模型
+                Downloading,     // Stage 2: downloading
+                Downloaded,      // Stage 2: downloaded
+                WaitForClone,    // Stage 2: the same file is being loaded by another model, copy it when it is ready
 
                 /// <summary>
                 ///    WaitForUserConfirmDownload          
@@ -76,6 +71,7 @@ namespace VRMeeting.Menu
                 AbortLoad,
 
                 Loading,         // Stage 4: 正在 讀取 模型
+                Loaded,          // Stage 4: loaded, being set up
                 Using,           // Stage 4: 模型 顯示在台前
 
                 Closing,         // Stage 5: 模型關閉中

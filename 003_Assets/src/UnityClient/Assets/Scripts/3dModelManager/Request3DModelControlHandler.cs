@@ -7,7 +7,6 @@ using VRMeeting.Menu.MenuInterface;
 using VRMeeting.Users;
 using VRMeeting.Gizmo3D;
 using UnityEngine.SceneManagement;
-using CommonUtility;
 using CommonComponent;
 
 namespace VRMeeting.Menu

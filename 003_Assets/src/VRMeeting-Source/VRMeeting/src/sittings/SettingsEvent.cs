@@ -30,5 +30,17 @@ namespace VRMeeting.Events.Settings
             this.requester = requester;
             this.restart = restart;
         }
+
+        // Settings that ask for a restart, as requester bits.
+        public enum RestartAppReason
+        {
+            ApplyFacialTracking = 1 << 0,
+            ApplyAgoraProxy = 1 << 1,
+        }
+
+        public RestartAppEvent(RestartAppReason reason, bool restart)
+            : this((int)reason, restart)
+        {
+        }
     }
 }

@@ -2,7 +2,6 @@
 
 using AssetBundleTool;
 using CommonComponent;
-using CommonMethod;
 using Newtonsoft.Json;
 using Photon.Pun;
 using Photon.Realtime;
@@ -11,7 +10,6 @@ using TriLibCore.Mappers;
 using UniRx;
 using UnityEngine.Events;
 using UnityEngine;
-using VRMeeting.Asset;
 using VRMeeting.Events.Connection;
 using VRMeeting.Events.Draw3D;
 using VRMeeting.Events.Emoji;
@@ -24,7 +22,6 @@ using VRMeeting.Events.UI;
 using VRMeeting.Events;
 using VRMeeting.Gizmo3D;
 using VRMeeting.LaserPens;
-using VRMeeting.Members;
 using VRMeeting.Multiplayer;
 using VRMeeting.Panels;
 using VRMeeting.RecordMemory;
@@ -45,12 +42,9 @@ using VRMeeting.Events.SyncMenu;
 using VRMeeting.Uis.Scripts;
 using VRMeeting.Events.Multiplayer.HostControl;
 using VRMeeting.Events.HostControl;
-using VRMeeting.Context;
 using VRMeeting.Events.ModelInteraction;
 using VRMeeting.Events.UI.ConfirmDialog;
-using VRMeeting.Camera;
 using Valve.VR;
-using VRMeeting.Devices;
 using VRMeeting.Events.TelemetryEvents;
 using VRMeeting.Events.FileExplorer;
 using VRMeeting.Run;
@@ -62,8 +56,6 @@ using UniRx.Triggers;
 using System.Diagnostics;
 using static VRMeeting.Events.Multiplayer.VRMeetingMultiplayer3DModelSetLockEvent;
 using static VRMeeting.Events.Multiplayer.VRMeetingMultiplayerPlayNew3DModelEvent;
-using static VRMeeting.Events.Multiplayer.VRMeetingMultiplayerTransfer3DModelEvent;
-using static VRMeeting.Events.Multiplayer.VRMeetingMultiplayerUpdateClosed3DModelEvent.ModelTransform;
 
 namespace VRMeeting.Menu
 {

@@ -350,11 +350,11 @@ namespace VRMeeting.Altatro.VFB.UI
         {
             Debug.Log("[SinglePublicSpaceDetailInfoView][OnRetrieveImageUrlByS3KeyComplete][Enter]");
 
-            Data.UrlsData tempUrlsData = null;
+            VRMeeting.Data.UrlsData tempUrlsData = null;
 
             try
             {
-                tempUrlsData = JsonUtility.FromJson<Data.UrlsData>(inStr);
+                tempUrlsData = JsonUtility.FromJson<VRMeeting.Data.UrlsData>(inStr);
             }
             catch (System.Exception e)
             {
@@ -408,7 +408,7 @@ namespace VRMeeting.Altatro.VFB.UI
 
                 s3KeyVsRawImgs.Add(inS3Key, inImgs);
 
-                Data.RetrieveDeepLinkImageUrlByS3KeyInputData tempRetrieveDeepLinkUrlByS3KeyInputData = new VRMeeting.Data.RetrieveDeepLinkImageUrlByS3KeyInputData();
+                VRMeeting.Data.RetrieveDeepLinkImageUrlByS3KeyInputData tempRetrieveDeepLinkUrlByS3KeyInputData = new VRMeeting.Data.RetrieveDeepLinkImageUrlByS3KeyInputData();
                 tempRetrieveDeepLinkUrlByS3KeyInputData.s3Key = inS3Key;
 
                 var tempVrMeetingWebServiceHelper = new VrMeetingWebServiceHelperForVfbOrgDeepLink();

@@ -42,9 +42,9 @@ namespace VRMeeting.NoneVR.Tutorial
             }
         }
 
-        public bool IsUiVisible()
+        public bool IsUiVisible
         {
-            return Root.activeInHierarchy;
+            get { return Root.activeInHierarchy; }
         }
 
         public void SetParentTransform(Transform parent)
@@ -103,7 +103,7 @@ namespace VRMeeting.NoneVR.Tutorial
             }
         }
 
-        public void SetConfirmCancelCallback(Action onConfirm, Action onCancel)
+        public void SetConfirmCancelCallback(Action onConfirm, Action onCancel = null)
         {
             confirmCallback = onConfirm;
             cancelCallback = onCancel;

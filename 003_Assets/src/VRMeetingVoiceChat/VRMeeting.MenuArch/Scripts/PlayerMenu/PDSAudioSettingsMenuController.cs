@@ -287,7 +287,7 @@ namespace VRMeeting.Menu
             if (currentMicType == IVoiceChat.MicrophoneType.Native)
             {
                 Debug.Log("[PDSAudioSettingsMenuController][UpdateMicDropDownList] Mic Type is native");
-                IDeviceEnumerator Recorders = Photon.Voice.Platform.CreateAudioInEnumerator(null);
+                IDeviceEnumerator Recorders = global::Photon.Voice.Platform.CreateAudioInEnumerator(null);
                 micList.Clear();
                 foreach (DeviceInfo info in Recorders)
                 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using CommonComponent;
-using CommonComponent.Input;
 using UnityEngine;
 using SmartLocalization;
 using VRMeeting.Events;
@@ -21,7 +20,7 @@ using VRMeeting.Altatro.VFB.Events;
 using VRMeeting.Notification;
 using VRMeeting.Session;
 using VRMeeting.Users;
-using Version = VRMeeting.Multiplayer.Version;
+using Version = VRMeeting.Version;
 using BRARIBEX.Speech;
 
 namespace VRMeeting
@@ -296,7 +295,7 @@ namespace VRMeeting
                 default:
                     break;
 
-                case VRMeeting.Events.PDS.SettingsItemId.SpeakingLanguage:
+                case SettingsItemId.SpeakingLanguage:
                     {
                         Debug.Log($"{TAG}, OnPDSSettingsChangedEvent SpeakingLanguage {theEvent.newSettingValue}");
 
@@ -305,7 +304,7 @@ namespace VRMeeting
                         break;
                     }
 
-                case VRMeeting.Events.PDS.SettingsItemId.CaptionLanguage:
+                case SettingsItemId.CaptionLanguage:
                     {
                         Debug.Log($"{TAG}, OnPDSSettingsChangedEvent CaptionLanguage {theEvent.newSettingValue}");
 
@@ -314,7 +313,7 @@ namespace VRMeeting
                         break;
                     }
 
-                case VRMeeting.Events.PDS.SettingsItemId.CaptionFontSize:
+                case SettingsItemId.CaptionFontSize:
                     {
                         Debug.Log($"{TAG}, OnPDSSettingsChangedEvent CaptionFontSize {theEvent.newSettingValue}");
 
@@ -322,7 +321,7 @@ namespace VRMeeting
                         PDSSettingsCaptionFontSizeChanged(captionFontSize);
                         break;
                     }
-                case VRMeeting.Events.PDS.SettingsItemId.CaptionMode:
+                case SettingsItemId.CaptionMode:
                     {
                         Debug.Log($"{TAG}, OnPDSSettingsChangedEvent CaptionMode {theEvent.newSettingValue}");
 

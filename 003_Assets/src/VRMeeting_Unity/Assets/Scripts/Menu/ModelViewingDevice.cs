@@ -8,7 +8,6 @@ using Caress;
 using CommonComponent;
 using DateTime = System.DateTime;
 using Debug = UnityEngine.Debug;
-using Event = CommonComponent.Event;
 
 #if PLATFORM_IS_PSVR2
 using Common.UI;

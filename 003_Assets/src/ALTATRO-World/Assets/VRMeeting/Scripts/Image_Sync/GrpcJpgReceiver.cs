@@ -155,7 +155,7 @@ namespace SyncImage
 
         private void CreateNetworkTexClient()
         {
-            string ca = GrpcServiceUtils.GetTextForStreamingAssets("server.pem");
+            string ca = SelteRen.GrpcServiceUtils.GetTextForStreamingAssets("server.pem");
             UnityEngine.Debug.Log(ca);
             var sslCredentials = new SslCredentials(ca);
             var options = new List<ChannelOption>()

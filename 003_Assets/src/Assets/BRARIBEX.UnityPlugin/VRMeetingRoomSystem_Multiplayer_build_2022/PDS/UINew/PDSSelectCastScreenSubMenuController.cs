@@ -111,7 +111,7 @@ namespace VRMeeting.PDS.UI
             menuView.SetBtnEnable(inScreenIndex, inEnable);
         }
 
-        public void ForceClickUnCastToScreenBtnAndNoMoveBack(int inIndex, bool inNeedToMoveToHmd)
+        public void ForceClickUnCastToScreenBtnAndNoMoveBack(int inIndex, bool inNeedToMoveToHmd = false)
         {
             Debug.Log("[PDSSelectCastScreenSubMenuController][ForceClickUnCastToScreenBtnAndNoMoveBack] inIndex : " + inIndex.ToString() + ", inNeedToMoveToHmd : " + inNeedToMoveToHmd.ToString());
             menuView.ForceClickUnCastToScreenBtn(inIndex, inNeedToMoveToHmd);

@@ -8,7 +8,6 @@ using VRMeeting.Events.PublishedContent;
 using VRMeeting.Contents.PublishedContents;
 using VRMeeting.Events.BigScreen;
 using VRMeeting.Events.Contents3D;
-using VRMeeting.Menu.OptionMenu;
 using VRMeeting.Multiplayer;
 using VRMeeting.Network;
 using VRMeeting.Data.SavedContents;

@@ -16,6 +16,9 @@ namespace VRMeeting.Menu
         [SerializeField] private Button requestButton = null;
         [SerializeField] private Button cancelButton = null;
         [SerializeField] private CanvasGroup canvasGroup = null;
+        [SerializeField] private TMP_Text ownerStatusText = null;
+        [SerializeField] private TMP_Text errorText = null;
+        [SerializeField] private GameObject loadingIcon = null;
 
         public Action OnRequestButtonClickedCallback;
         public Action OnCancelButtonClickedCallback;
@@ -76,6 +79,32 @@ namespace VRMeeting.Menu
             if (null != canvasGroup)
             {
                 canvasGroup.alpha = alpha;
+            }
+        }
+
+        // Shows whether the office owner is online, busy or away.
+        public void SetOwnerStatus(VRMeeting.AgoraRtm.OwnerStatus status)
+        {
+            if (null != ownerStatusText)
+            {
+                ownerStatusText.text = status.ToString();
+            }
+        }
+
+        public void SetErrorText(string text)
+        {
+            if (null != errorText)
+            {
+                errorText.text = text ?? string.Empty;
+                errorText.gameObject.SetActive(!string.IsNullOrEmpty(text));
+            }
+        }
+
+        public void SetLoadingIconActive(bool active)
+        {
+            if (null != loadingIcon)
+            {
+                loadingIcon.SetActive(active);
             }
         }
 

@@ -9,9 +9,7 @@ using VRMeeting.Events.ViewerMode;
 using VRMeeting.Events.AccountAndFile;
 using VRMeeting.Events.EventParams;
 using VRMeeting.Events.FileLoad;
-using VRMeeting.Events.Portal;
 using VRMeeting.Events.PlaySync;
-using VRMeeting.Events.RoomState;
 using VRMeeting.Events.ViewerMode.Viewer360Image;
 using VRMeeting.Events.MR;
 using System.Collections.Generic;
@@ -19,14 +17,12 @@ using VRMeeting.Events.Performance;
 using VRMeeting.Events.PlayerEditor;
 using VRMeeting.Events.VirtualGhost;
 using VRMeeting.Events.TableSurfaceContainingAndPlayerSetting;
-using ViveSyncClientSDK.Scripts.Backend.Modules.Events;
 using VRMeeting.Events.UI.NonVRUI;
 using VRMeeting.Events.ViewerMode.Teleport;
 using TMPro;
 using VRMeeting.Events.Videos;
 using VRMeeting.PortalObjects;
 using VRMeeting.Events;
-using CameraController = VRMeeting.ViewerMode.CameraController;
 using VRMeeting.PlacedObjects;
 
 namespace VRMeeting.NoneVR.UICanvas
@@ -81,6 +77,7 @@ namespace VRMeeting.NoneVR.UICanvas
             FirstPerson = 4,
             ContentView = 5,
             PowerSave = 6,
+            Clean = 7,
         }
 
 

@@ -766,7 +766,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
         {
             Debug.Log("[PDSContentWindowWebPageMenuController::OnPopupNewWebView]");
             SetNewWebViewBehavior(nowActiveWebView, false, webpageKeyboardSpawner);
-            activeWebViewHandler.AddWebViewTab(nowActiveWebView);
+            activeWebViewHandler.AddWebViewTab(nowActiveWebView, false);
             activeWebViewHandler.SetActiveWebViewTab(nowActiveWebView);
             activeWebViewHandler.ResetZoom(false);
 

@@ -203,7 +203,7 @@ namespace VRMeeting.PDS.UI.Panel
                             containThumbnailFlag = true;
                         }
 
-                        fileDisplayers[i].Show(inFileData, useThumbnailFlag : containThumbnailFlag);
+                        fileDisplayers[i].Show(inFileData, null, inUseThumbnail : containThumbnailFlag);
                     }
                     else
                     {

@@ -244,25 +244,25 @@ namespace VRMeeting
                 Debug.LogError(id + "::SetupAvatarUrl] unsupport languageCode:" + languageCode);
             }
 
-            if (CommonComponent.SocialManager.instance.GetLoggedType() != UserData.SocialPlatformType.None)
+            if (CommonComponent.SocialManager.instance.GetLoggedType() != CommonComponent.eLoginType.notLogin)
             {
                 CommonComponent.SocialManager.instance.GetAvatarWebSSOUrl(
                     languageCode, (CommonComponent.AccountBaseResult abResult) =>
                     {
-                        if (abResult.nResultCode == (int)AccountErrorCode.Success)
+                        if (abResult.nResultCode == (int)CommonComponent.AccountHelperRetCode.TASK_SUCCESS)
                         {
                             url = abResult.GetResultObject() as string;
                             Debug.Log("[" + id + "::OnAccountHelperCallBack] Success! AvatarWebSite: " + url);
                             ThreadDispatcher.RunOnMainThread(onFinish);
                         }
-                        else if (abResult.nResultCode == (int)AccountErrorCode.RequestTimeout)
+                        else if (abResult.nResultCode == (int)CommonComponent.AccountHelperRetCode.REQUEST_TIMEOUT)
                         {
                             // retry
                             Debug.Log("[" + id + "::OnAccountHelperCallBack] RequestTimeout and retry");
                             CommonComponent.SocialManager.instance.GetAvatarWebSSOUrl(
                                 languageCode, (CommonComponent.AccountBaseResult result) =>
                                 {
-                                    if (result.nResultCode == (int)AccountErrorCode.Success)
+                                    if (result.nResultCode == (int)CommonComponent.AccountHelperRetCode.TASK_SUCCESS)
                                     {
                                         url = result.GetResultObject() as string;
                                         Debug.Log("[" + id + "::OnAccountHelperCallBack] Retry success! AvatarWebSite: " + url);

@@ -18,7 +18,7 @@ using VRMeeting.Data;
 using VRMeeting.Altatro.VFB.Events;
 using VRMeeting.Users;
 using VRMeeting.UI;
-using static CallbackDefs;
+using CallbackDefs;
 using SmartLocalization;
 
 namespace VRMeeting.Altatro.VFB.UI

@@ -62,7 +62,7 @@ namespace VRMeeting.PDS.UI.Panel
         private NoteRequestInfo                                         notesRequestInfo = new NoteRequestInfo();
         private Dictionary<string, ChatNotes>                           chatNotesDict = new Dictionary<string, ChatNotes>();
         private Dictionary<string, string>                              timeLineDict = new Dictionary<string, string>();
-        private List<Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Example.ExampleListItem>   exampleVerticalListItems = new List<Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Example.ExampleListItem>();
+        private List<global::Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Example.ExampleListItem>   exampleVerticalListItems = new List<global::Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Example.ExampleListItem>();
         System.Action<RecyclingState> OnScrollToTopCallback;
         private bool                                                    bMuted = false;
         #endregion
@@ -458,7 +458,7 @@ namespace VRMeeting.PDS.UI.Panel
         {
             for (int i = 0; i < 30; i++)
             {
-                Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Example.ExampleListItem newData = new Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Example.ExampleListItem();
+                global::Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Example.ExampleListItem newData = new global::Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Example.ExampleListItem();
                 newData.SetId(i);
                 exampleVerticalListItems.Add(newData);
             }
@@ -785,8 +785,8 @@ namespace VRMeeting.PDS.UI.Panel
                 }
                 Debug.Log(string.Format("[AddressBookDetailAreaRsrChatController][AddOlderChatMessages] PPPPP AddChatTimeLine AddChatMsgTime={0} sec", Time.realtimeSinceStartup - startAddChatMsgTime));
 
-                recycleListDataSetHelper.UpdateList(currentChat, notes);
-                recycleListDataSetHelper.selectedCallback = OnChatHistoryItemSelected;
+                recycleListDataSetHelper.UpdateList(currentChat as FriendGraph.Business.IBusinessChat, notes.ConvertAll(n => n as FriendGraph.Business.IBusinessNote));
+                recycleListDataSetHelper.selectedCallback = n => OnChatHistoryItemSelected(n as FriendGraph.INote);
 
                 //--- REFRESH DATA SET
                 startRefreshToRsrTime = Time.realtimeSinceStartup;
@@ -986,7 +986,7 @@ namespace VRMeeting.PDS.UI.Panel
         private void AddNewMessage(FriendGraph.INote note)
         {
             AddressBookRsrRecycleListDatasetHelper recycleListDataSetHelper = addressBookDetailAreaView.GetRsrRecycleDatasetHelper();
-            recycleListDataSetHelper.UpdateList(currentChat, note);
+            recycleListDataSetHelper.UpdateList(currentChat as FriendGraph.Business.IBusinessChat, note as FriendGraph.Business.IBusinessNote);
 
             addressBookDetailAreaView.RefreshRsrChatData(AppendMode.HEAD, () => { StartCoroutine(ScrollToItem(0)); });
         }
@@ -1011,13 +1011,13 @@ namespace VRMeeting.PDS.UI.Panel
         {
             DateTimeOffset timeOffset = DateTimeOffset.Now;
             long unixTime = timeOffset.ToUnixTimeMilliseconds();
-            Note timeLineNote = new Note(timeText, unixTime, null, AddressBook.VRMeetingAddressBookDataManager.instance.Me, "DateLine");
+            FriendGraph.Model.Note timeLineNote = new FriendGraph.Model.Note(timeText, unixTime, null, AddressBook.VRMeetingAddressBookDataManager.instance.Me, "DateLine");
             timeLineDict.Add(timeText, timeText);
 
             if(bUpdate)
             {
                 AddressBookRsrRecycleListDatasetHelper recycleListDataSetHelper = addressBookDetailAreaView.GetRsrRecycleDatasetHelper();
-                recycleListDataSetHelper.UpdateList(currentChat, timeLineNote);
+                recycleListDataSetHelper.UpdateList(currentChat as FriendGraph.Business.IBusinessChat, timeLineNote);
             }
 
             return timeLineNote;

@@ -774,6 +774,35 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
         }
     }
 
+    // Creates the community user. Creating my own user keeps it as me; otherwise me is left as it is.
+    // With isSendStateChangeEvent the listeners are told that the current user data changed.
+    public void CreateUser(string account, string name, string preferredUsername, string summary, Action onCompleted,
+        Action<int, string, string> onFailed, bool searchable, bool isCreateUserMyself, bool isSendStateChangeEvent,
+        bool showOnlineLocation = true, bool showOnlineStatus = true)
+    {
+        Action onCreated = () =>
+        {
+            if (isSendStateChangeEvent)
+            {
+                CommonComponent.EventBus.TriggerEvent(new FriendGraphCurrentUserDataChanged());
+            }
+            onCompleted?.Invoke();
+        };
+
+        if (isCreateUserMyself)
+        {
+            CreateUser(account, name, preferredUsername, summary, onCreated, onFailed, searchable, showOnlineLocation,
+                showOnlineStatus);
+            return;
+        }
+
+        fgm.CreateBRARIBEX_User(account, name, preferredUsername, summary, DateTimeOffset.Now.ToUnixTimeMilliseconds(),
+            (session, requestTime, user) => onCreated(),
+            (session, requestTime, errorResponse) =>
+                onFailed?.Invoke((int)errorResponse.errorType, errorResponse.Code, errorResponse.Msg),
+            searchable, showOnlineLocation, showOnlineStatus);
+    }
+
     public void GetCurrentUser(long requestTime, CompletedCallback<IUserRelationship> onCompleted, FailedCallback onFailed
         , string service = null)
     {

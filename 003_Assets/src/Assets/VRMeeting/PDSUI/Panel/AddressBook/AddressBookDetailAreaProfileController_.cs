@@ -304,7 +304,7 @@ namespace VRMeeting.PDS.UI.Panel
         private void NotifyInviteCB(string callbackName)
         {
             Debug.Log("[AddressBookDetailAreaProfileController][NotifyInviteCB] " + callbackName);
-            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.FriendInviteCallbackEvent>(new VRMeeting.Events.FriendInviteCallbackEvent(currentUser, callbackName));
+            CommonComponent.EventBus.TriggerEvent<VRMeeting.FriendInviteCallbackEvent>(new VRMeeting.FriendInviteCallbackEvent(currentUser, callbackName));
         }
 
         public void ChangeProfileViewLanguage()
@@ -1256,7 +1256,7 @@ namespace VRMeeting.PDS.UI.Panel
             VRMeetingAddressBookDataManager.instance.SendFriendRequest(user, DateTimeOffset.Now.ToUnixTimeMilliseconds(), 
                 (FriendGraphSession session, long requestTime) => {
                     UnityEngine.Debug.Log($"[{GetType().Name}][{"OnSendFriendRequestCompleted"}] {requestTime}");
-                    CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.FriendGraph.FriendRequestSentEvent(user));
+                    CommonComponent.EventBus.TriggerEvent(new VRMeeting.FriendRequestSentEvent(user));
                 },
                 OnSendFriendRequestFailed);
 

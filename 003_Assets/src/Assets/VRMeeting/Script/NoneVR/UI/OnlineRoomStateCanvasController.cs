@@ -608,7 +608,7 @@ namespace VRMeeting.NoneVR.UICanvas
             {
                 EventBus.TriggerEvent(new MenuItemSelectEvent());
                 EventBus.TriggerEvent(new LocalMicUnmuteEvent(
-                    LocalMicUnmuteEvent.OperatorType.User));
+                    (int)CommonComponent.VoiceChat.MuteLocalMicRequester.Viewer));
                 UpdateMuteIcon(false);
 
                 EventBus.TriggerEvent(new TelemetryLocalMicUnmuteEvent());
@@ -617,7 +617,7 @@ namespace VRMeeting.NoneVR.UICanvas
             {
                 EventBus.TriggerEvent(new MenuItemSelectEvent());
                 EventBus.TriggerEvent(new LocalMicMuteEvent(
-                    LocalMicMuteEvent.OperatorType.User));
+                    (int)CommonComponent.VoiceChat.MuteLocalMicRequester.Viewer));
                 UpdateMuteIcon(true);
 
                 EventBus.TriggerEvent(new TelemetryLocalMicMuteEvent());

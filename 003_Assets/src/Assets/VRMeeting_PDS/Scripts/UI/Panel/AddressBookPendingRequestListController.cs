@@ -53,7 +53,7 @@ namespace VRMeeting.PDS.UI.Panel
         [SerializeField]
         private AddressBookDetailAreaView addressBookDetailAreaView;
         [SerializeField]
-        private AddressBookDialogManager addressBookDialogManager;
+        private VFB.AddressBookDialogManager addressBookDialogManager;
         [SerializeField]
         private Toggle sentInvitationsToggle;
         [SerializeField]

@@ -128,6 +128,7 @@ namespace VRMeeting.Multiplayer
             acceptedUsers.Clear();
             normalLeftUsers.Clear();
             playersInRoom.Clear();
+            modelStates.Clear();
             CurrentRoomUserRole = RoomUserRole.Guest;
             LastForceLeaveRoomReason = ForceLeaveRoomReason.None;
         }
@@ -1088,6 +1089,12 @@ namespace VRMeeting.Multiplayer
                         if (!handled) DispatchSceneInteractMessage(message, ref handled);
                         if (!handled) DispatchAvatarMessage(message, ref handled);
                         if (!handled) DispatchPrivateTalkMessage(message, ref handled);
+                        if (!handled) DispatchWhiteboardMessage(message, ref handled);
+                        if (!handled) DispatchDraw3DMessage(message, ref handled);
+                        if (!handled) DispatchRequestControlMessage(message, ref handled);
+                        if (!handled) DispatchRoomFeatureMessage(message, ref handled);
+                        if (!handled) DispatchModel3DMessage(message, ref handled);
+                        if (!handled) DispatchDORVIMEXDemoMessage(message, ref handled);
                         return handled;
                     }
             }
@@ -1100,6 +1107,12 @@ namespace VRMeeting.Multiplayer
         partial void DispatchSceneInteractMessage(MessageInfo message, ref bool handled);
         partial void DispatchAvatarMessage(MessageInfo message, ref bool handled);
         partial void DispatchPrivateTalkMessage(MessageInfo message, ref bool handled);
+        partial void DispatchWhiteboardMessage(MessageInfo message, ref bool handled);
+        partial void DispatchDraw3DMessage(MessageInfo message, ref bool handled);
+        partial void DispatchRequestControlMessage(MessageInfo message, ref bool handled);
+        partial void DispatchRoomFeatureMessage(MessageInfo message, ref bool handled);
+        partial void DispatchModel3DMessage(MessageInfo message, ref bool handled);
+        partial void DispatchDORVIMEXDemoMessage(MessageInfo message, ref bool handled);
         #endregion
     }
 }

@@ -579,11 +579,11 @@ namespace VRMeeting.Teleport.States
             {
                 if (canTeleport)
                 {
-                    ViverseTeleportablePortal portal = null;
+                    AltatroTeleportablePortal portal = null;
                     if (null != currentTeleportableTarget)
                     {
                         Debug.Log("[TeleporterIdleState][DoTeleport] currentTeleportableTarget: " + currentTeleportableTarget.gameObject.name);
-                        portal = currentTeleportableTarget as ViverseTeleportablePortal;
+                        portal = currentTeleportableTarget as AltatroTeleportablePortal;
                     }
 
                     if (null == portal)

@@ -287,6 +287,12 @@ namespace VRMeeting.PDS.UI.Panel
             ShowMutualFriendsUI(userRelationship, downloadHeadIconImmediately, mutulFriendsHeadIconUrls);
         }
 
+        // Shows the user again with the name and the head icon, keeping the mutual friends already set.
+        public new void SetUser(IUserRelationship userRelationship)
+        {
+            SetUser(userRelationship, true, true, null, mutulFriendsHeadIconUrls);
+        }
+
         private void ShowMutualFriendsUI(IUserRelationship userRelationship, bool downloadHeadIconImmediately, List<string> mutulFriendsHeadIconUrls = null)
         {
             if (PDSPanelAddressBookController.isTab(PDSPanelAddressBookController.ActiveTab.ContactList) || PDSPanelAddressBookController.isTab(PDSPanelAddressBookController.ActiveTab.FavoriteList))

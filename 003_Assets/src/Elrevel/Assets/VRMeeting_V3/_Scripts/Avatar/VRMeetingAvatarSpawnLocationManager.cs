@@ -697,7 +697,7 @@ namespace VRMeeting
                         VRMeeting.Teleport.TeleportableObject teleportableObject = hit.transform.GetComponent<VRMeeting.Teleport.TeleportableObject>();
 
                         if (teleportableObject == null) continue;
-                        if (teleportableObject.CurrentTeleportingTag == VRMeeting.Teleport.TeleportableObject.TeleportingTag.Unknown) continue;
+                        if (teleportableObject.CurrentTeleportingTag == VRMeeting.Teleport.TeleportingTag.None) continue;
                         bool occupied = false;
                         Vector3 hitPosition = hit.point;
                         foreach (Vector3 otherHMDPosition in otherHMDPositions)

@@ -12,7 +12,6 @@ using VRMeeting.Dialog;
 using VRMeeting.Events.PDS;
 using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.Notification;
-using VRMeeting.Scene;
 using VRMeeting.TimeUtils;
 using VRMeeting.UI;
 using VRMeeting.Altatro;
@@ -75,7 +74,7 @@ namespace VRMeeting.Altatro.Bulletin
         private bool isDontShowAgain;
         private AltatroBulletinController bulletinController;
         private bool isRefreshing;
-        private AltatroPublicSpaceBulletinController publicSpaceBulletinController;
+        private ViversePublicSpaceBulletinController publicSpaceBulletinController;
         #endregion
         #region property
 
@@ -521,7 +520,7 @@ namespace VRMeeting.Altatro.Bulletin
         #endregion
         #region view life cycle
 
-        public void Open(AltatroPublicSpaceBulletinController controller)
+        public void Open(ViversePublicSpaceBulletinController controller)
         {
             Debug.Log("[AltatroBulletinAgendaController]:[Open]: open by public space bulletin");
             

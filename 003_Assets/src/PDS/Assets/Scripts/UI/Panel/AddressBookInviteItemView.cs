@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using SmartLocalization;
 using VRMeeting.Menu;
 using CommonComponent;
-using AvatarSDK.MetaPerson;
 using WebSocketSharp;
 using Caress;
 using VRMeeting.DataCollection;

@@ -23,7 +23,27 @@ namespace VRMeeting.PDS.UI.Panel
         [SerializeField]
         protected float[] bigPreferredWidths = { 1200.0f, 600.0f, 400.0f, 300.0f };
 
+        [SerializeField]
+        protected GameObject rsrMsgHeadIconUserProfileDialog = null;
+
         private string headIconUrl = string.Empty;
+
+        // The profile card shown when hovering the head icon of a chat message.
+        public virtual void ShowRsrMsgHeadIconUserProfileDialog(FriendGraph.Business.IBusinessUser user)
+        {
+            if (null != rsrMsgHeadIconUserProfileDialog && null != user && !rsrMsgHeadIconUserProfileDialog.activeSelf)
+            {
+                rsrMsgHeadIconUserProfileDialog.SetActive(true);
+            }
+        }
+
+        public virtual void HideRsrMsgHeadIconUserProfileDialog()
+        {
+            if (null != rsrMsgHeadIconUserProfileDialog && rsrMsgHeadIconUserProfileDialog.activeSelf)
+            {
+                rsrMsgHeadIconUserProfileDialog.SetActive(false);
+            }
+        }
 
         public virtual void ChangeLanguage()
         {

@@ -14,6 +14,21 @@ namespace VRMeeting.PDS.UI.Panel
 {
     public class PDSPanelAddressBookController : PDSPanelBaseController
     {
+        // The chat page that the address book shows now; the chat controllers set it when they open a page.
+        public enum ActiveChatPage
+        {
+            ChatList,
+            ChatNewChat,
+            ChatNewChatGroup,
+        }
+
+        public static ActiveChatPage CurrentActiveChatPage = ActiveChatPage.ChatList;
+
+        public static bool isChatPage(ActiveChatPage inPage)
+        {
+            return CurrentActiveChatPage == inPage;
+        }
+
         // Component
         [SerializeField]
         PDSPanelAddressBookView addressBookView;

@@ -541,7 +541,7 @@ namespace VRMeeting.Minimap
                 if (portalList[i].transform.position.y < mapFloorData.Floors[floorIndex].MaxY &&
                     portalList[i].transform.position.y >= mapFloorData.Floors[floorIndex].MinY)
                 {
-                    ViverseSuperAppPortalModel tempFirstData = null;
+                    AltatroSuperAppPortalModel tempFirstData = null;
                     if (portalList[i].NormalBtn.Data.Count > 0)
                     {
                         tempFirstData = portalList[i].NormalBtn.Data[0];
@@ -581,7 +581,7 @@ namespace VRMeeting.Minimap
                 if (portalList[i].transform.position.y < mapFloorData.Floors[floorIndex].MaxY &&
                     portalList[i].transform.position.y >= mapFloorData.Floors[floorIndex].MinY)
                 {
-                    ViverseSuperAppPortalModel tempFirstData = null;
+                    AltatroSuperAppPortalModel tempFirstData = null;
                     if (portalList[i].NormalBtn.Data.Count > 0)
                     {
                         tempFirstData = portalList[i].NormalBtn.Data[0];

@@ -22,6 +22,36 @@ namespace VRMeeting.Events.UI
         Polygon_Streaming,
         FileTypeMax,
         // Name that the usage reports use for a movie file.
-        Video = Movie
+        Video = Movie,
+        // Kinds named by the placed objects list and the shared screen menu.
+        Unsupported = FileTypeMax + 1,
+        Div,
+        Msg,
+        Xls,
+        Doc,
+        Ppt,
+        Zip,
+        Music,
+        Insert,
+        Other,
+        Assets,
+        VideoPlayback,
+        Worksheet,
+        DesignGuidanceTool,
+        FlockFly,
+        CanvasFleet,
+        Image,
+        ImageFile,
+        Live,
+        ViveStreaming,
+        Youtube,
+        WebBrowser,
+        SharedScreen,
+        Document,
+        File,
+        IM,
+        Audio,
+        Model,
+        Web
     }
 }

@@ -16,7 +16,7 @@ namespace VRMeeting.Altatro
 {
     public class VfbDynamicSessionPeriodicChecker : MonoBehaviour
     {
-        private AltatroForBusinessDevice parentDevice;
+        private ViverseForBusinessDevice parentDevice;
         private Coroutine checkSessionsCoroutine;
         private Coroutine delayCheckNextComingSessionCoroutine;
         private Coroutine delayKickOutCoroutine;
@@ -39,7 +39,7 @@ namespace VRMeeting.Altatro
             Debug.Log("[VfbDynamicSessionPeriodicChecker][Awake][Leave]");
         }
 
-        public void SetParentDevice(AltatroForBusinessDevice inDevice)
+        public void SetParentDevice(ViverseForBusinessDevice inDevice)
         {
             Debug.Log("[VfbDynamicSessionPeriodicChecker][SetParentDevice][Enter]");
 

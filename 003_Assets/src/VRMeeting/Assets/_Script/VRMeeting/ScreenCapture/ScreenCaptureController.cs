@@ -447,8 +447,8 @@ namespace VRMeeting.ScreenCapture
             ObservableBtnPressedUp(v.BackFromReviewImageModeBtn).Subscribe(_ => screenCaptureReviewHelper.NavigateToLastReviewImage());
             ObservableBtnPressedUp(v.DeleteReviewingImageBtn).Subscribe(_ => screenCaptureReviewHelper.DeleteFocusedImage());
             ObservableBtnPressedUp(v.PublicReviewingImageBtn).Subscribe(_ => screenCaptureReviewHelper.PublicFocusedImage(
-                onDone: () => CloseSelectedToolByHand(currentHoldHand),
-                onError: () => Debug.Log("[ScreenCaptureController][PublicFocusedImage] No opreation")
+                onComplate: () => CloseSelectedToolByHand(currentHoldHand),
+                onNoOpreation: () => Debug.Log("[ScreenCaptureController][PublicFocusedImage] No opreation")
                 ));
             ObservableBtnPressedUp(v.CloseBtn).Subscribe(_ => CloseSelectedToolByHand(currentHoldHand));
 

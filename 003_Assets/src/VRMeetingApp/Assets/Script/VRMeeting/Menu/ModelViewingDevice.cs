@@ -10,13 +10,12 @@ using VRMeeting.Users;
 using VRMeeting.Gizmo3D;
 using System.IO;
 using Caress;
-using TriLib1_8Utils;
+using TriLibCore.TriLib1_8Utils;
 using UnityEngine.UI;
 using VRMeeting.Dialog;
 using UnityEngine.SceneManagement;
 using static VRMeeting.VRMeetingDataManager;
 using CommonComponent;
-using HilbertTransform;
 
 using UnityEngine.Windows;
 #if DEF_NBLog

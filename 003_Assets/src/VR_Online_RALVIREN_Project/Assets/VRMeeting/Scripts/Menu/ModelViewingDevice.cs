@@ -79,10 +79,10 @@ namespace VRMeeting.Menu
                                         OnDownloadFileComplete,
                                         OnWrDownloadComplete,
                                         OnDownloadFileError,
-                                        timeoutSecs: 5,
-                                        needCheckLen: false,
-                                        downloadProgress: DownloadProgressCb,
-                                        localPath: workingPath);
+                                        inTimeout: 5,
+                                        saveToFile: false,
+                                        inProgressCb: DownloadProgressCb,
+                                        inPath: workingPath);
                     return;
                 }
 
@@ -322,10 +322,10 @@ namespace VRMeeting.Menu
                                         OnDownloadFileComplete,
                                         OnWrDownloadComplete,
                                         OnDownloadFileError,
-                                        timeoutSecs: Mathf.Max(60, (int)(length / 1024 / 50)),
-                                        needCheckLen: true,
-                                        downloadProgress: DownloadProgressCb,
-                                        localPath: workingPath);
+                                        inTimeout: Mathf.Max(60, (int)(length / 1024 / 50)),
+                                        saveToFile: true,
+                                        inProgressCb: DownloadProgressCb,
+                                        inPath: workingPath);
                     }
                 });
                 Debug.Log($"[ModelDownloader][DownloadFromUrl][Leave]");

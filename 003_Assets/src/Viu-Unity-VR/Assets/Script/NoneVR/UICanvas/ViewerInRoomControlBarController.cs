@@ -16,41 +16,34 @@ using VRMeeting.Events.VoiceChat;
 using VRMeeting.Events.Minimap;
 using VRMeeting.NoneVR.Tutorial;
 using VRMeeting.Users;
-using AvatarSDK.MetaPerson.Loader;
 using JsonObject = global::JSONObject;
 using VRMeeting.Events.RoomAction;
 using VRMeeting.Network;
-using VRMeeting.Enum;
 using VRMeeting.Events.Multiplayer;
 using VRMeeting.Events.ViewerMode;
 using VRMeeting.Emoji;
 using VRMeeting.Events.Emoji;
 using VRMeeting.Events.LiveCaption;
 using VRMeeting.Altatro;
-using VRMeeting.Viu.AvatarSimulation;
 using VRMeeting.ViverseHomeUI.Events;
 using VRMeeting.Menu;
 using VRMeeting.Avatar.Sketchfab;
 using VRMeeting.Altatro.VFB.Events;
-using VRMeeting.VRInput;
 using VRMeeting.Helper;
 using VRMeeting.NewLobby.Events;
 using CommonComponent;
 using VRMeeting.PlacedObjects;
 using VRMeeting.Events.PlacedObjects;
 using VRMeeting.AvatarEditor.LiteLobby;
-using VRMeeting.FriendGraph;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.Events.Caption;
 using AvatarSDK;
 using VRMeeting.Events.LobbyEvents;
 using VRMeeting.Altatro.VFB;
 using VRMeeting.Events.SavedContents;
-using VRAvatar = VRMeeting.NetworkAvatar.VRAvatar;
 using VRMeeting.Events.Whiteboard;
 using VRMeeting.Menu.SavedContents;
 using VRMeeting.Events.Log;
-using VRMeeting.VR;
 
 namespace VRMeeting.NoneVR.UICanvas
 {
@@ -269,7 +262,7 @@ namespace VRMeeting.NoneVR.UICanvas
 
             controlBarView.SetLiveCaptionButtonVisible(isSupportLiveCaption);
 
-            if (VRMeeting2DMenuManager.UiPlatform == Viu_UI_Platform.Vive_XR)
+            if (VRMeeting2DMenuManager.UiPlatform == ViewerModeUiPlatform.Headset)
             {
                 controlBarView.SetSharedItemsButtonVisible(true);
                 controlBarView.SetRemoteDesktopButtonVisible(true);
@@ -982,7 +975,7 @@ namespace VRMeeting.NoneVR.UICanvas
             if (isStanding)
             {
                 VRMeetingAvatarManager.instance.HMDHeightAdjuster.DisableAlwaysSitMode();
-                VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.IdleStand;
+                VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Stand;
                 NoneVRPlayerUtils.isSelfAvatarForceIdle = true;
                 UpdateStandSitIcon(false);
 
@@ -994,7 +987,7 @@ namespace VRMeeting.NoneVR.UICanvas
             else
             {
                 VRMeetingAvatarManager.instance.HMDHeightAdjuster.EnableAlwaysSitMode();
-                VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.IdleSit;
+                VRMeetingAvatarManager.instance.SelfAvatar.avatarController.PoseMode = VRAvatar.AvatarPoseMode.Sit;
                 NoneVRPlayerUtils.isSelfAvatarForceIdle = true;
                 UpdateStandSitIcon(true);
 

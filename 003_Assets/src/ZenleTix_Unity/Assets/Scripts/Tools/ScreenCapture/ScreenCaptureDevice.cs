@@ -67,7 +67,7 @@ namespace VRMeeting.ScreenCapture
             cameraTool = Instantiate(VRMeetingPrefabManager.instance.ToolPrefabsCategory.screenCapturerPrefab);
             screenCaptureController = cameraTool.GetComponent<ScreenCaptureController>();
             bool isUseHandTracking = (targetHand == Hand.LEFT ? VRSystem.instance.LeftControllerManager.TrackingType()
-                                                              : VRSystem.instance.RightControllerManager.TrackingType()) == TrackingInputType.HANDS;
+                                                              : VRSystem.instance.RightControllerManager.TrackingType()) == ControllerTrackingType.Hands;
             if (isUseHandTracking)
             {
                 cameraTool.transform.SetParent(VRSystem.instance.HmdManager.CameraHeadObj.transform);
@@ -140,7 +140,7 @@ namespace VRMeeting.ScreenCapture
                     }
                     else                //if no hand detected, use controller tracking
                     {
-                        if(VRSystem.instance.LeftControllerManager.TrackingType() == TrackingInputType.HANDS)
+                        if(VRSystem.instance.LeftControllerManager.TrackingType() == ControllerTrackingType.Hands)
                         {
                             CheckParentAndSetTransformFollowMode(cameraHeadTrans, screenCaptureController.SetAsControllerModeTransform);
                         }
@@ -157,7 +157,7 @@ namespace VRMeeting.ScreenCapture
                     }
                     else                //if no hand detected, use controller tracking
                     {
-                        if(VRSystem.instance.RightControllerManager.TrackingType() == TrackingInputType.HANDS)
+                        if(VRSystem.instance.RightControllerManager.TrackingType() == ControllerTrackingType.Hands)
                         {
                             CheckParentAndSetTransformFollowMode(cameraHeadTrans, screenCaptureController.SetAsControllerModeTransform);
                         }

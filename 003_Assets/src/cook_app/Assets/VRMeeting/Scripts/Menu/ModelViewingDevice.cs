@@ -13,8 +13,6 @@ using TriLibCore.Utils;
 using VRMeeting;
 using System;
 using UnityEngine.Networking;
-using VRMeeting.Resource;
-using VRMeeting.Files;
 using VRMeeting.Utils;
 using VRMeeting.CrashReport;
 using static VRMeeting.Events.UI.FileOpUiEvents;

@@ -834,7 +834,7 @@ namespace VRMeeting.NoneVR
                     if (allHit[i].collider.gameObject != null)
                     {
                         if (allHit[i].collider.GetComponent<HoverInteractable>() != null || 
-                            allHit[i].collider.GetComponent<Altatro.UI.AltatroSuperAppParabolaPointer>() != null)
+                            allHit[i].collider.GetComponent<Altatro.UI.ViverseParabolaPointer>() != null)
                         {
                             if (allHit[i].distance <= hitDistanceVr)
                             {

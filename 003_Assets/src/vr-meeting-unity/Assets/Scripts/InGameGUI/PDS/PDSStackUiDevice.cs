@@ -150,7 +150,6 @@ namespace VRMeeting.PDS
 				{					
 					case FileType.Pdf:
 					case FileType.Picture:
-					case FileType.Movie:
 					case FileType.Unsupported:
 					case FileType.Div:
 					case FileType.Msg:

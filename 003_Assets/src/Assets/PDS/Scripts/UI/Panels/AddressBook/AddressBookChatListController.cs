@@ -25,8 +25,11 @@ namespace VRMeeting.PDS.UI.Panel
 
         public static ChatListActiveTab CurrentChatListActiveTab { get { return currentChatListActiveTab; } }
 
+        // Members of my organization (business community), to find chat members not in the chat data.
+        public static List<FriendGraph.Business.IBusinessUser> sOrgMembers = new List<FriendGraph.Business.IBusinessUser>();
+
         [SerializeField]
-        private AddressBookDialogManager addressBookDialogManager;
+        private VFB.AddressBookDialogManager addressBookDialogManager;
         [SerializeField]
         private AddressBookChatListView addressBookChatListView;
         [SerializeField]
@@ -164,7 +167,7 @@ namespace VRMeeting.PDS.UI.Panel
 
         private void OnLanguageSettingsChanged(PDSSettingsChangedEvent theEvent)
         {
-            if (theEvent.settingItemId == PDS.Settings.SettingsItemId.Language)
+            if (theEvent.settingItemId == SettingsItemId.Language)
             {
                 addressBookChatListView.ChangeLanguage();
             }
@@ -426,6 +429,11 @@ namespace VRMeeting.PDS.UI.Panel
             {
                 Debug.Log(string.Format("[AddressBookChatListController][OnGenerateChatListCompleted] current at {0}", PDSPanelAddressBookController.CurrentActiveTab));
             }
+        }
+
+        public Dictionary<string, AddressBookChatItemController> getIriAndChatItemDictionary()
+        {
+            return iriAndChatItemDictionary;
         }
 
         private void ClearChatList()

@@ -42,7 +42,7 @@ namespace VRMeeting.Gizmo3D
                 if (null != gizmoManager)
                 {
                     // ギズモハンドルを掴みつつ、引いて閉じるとき非表示
-                    if (gizmoManager.IsDragging && gizmoManager.DragHand == hand)
+                    if (gizmoManager.IsDragging && (int)gizmoManager.DragHand == (int)hand)
                     {
                         SetLaserPointerVisibility(false);
                     }

@@ -10,6 +10,8 @@ namespace VRMeeting.Events.UI
         {
             public string location;
             public string url;
+            // page index, for files stored one page a blob
+            public int idx;
         }
     }
 }

@@ -43,6 +43,32 @@ namespace VRMeeting.Events.UI
                 }
                 return string.Empty;
             }
+
+            // The thumbnail blob url stored in the given area; the first one when that area has none.
+            public string GetThumbnailBlobUrl(string inAreaKey)
+            {
+                if (null == thumbnailBlobServiceURL || 0 == thumbnailBlobServiceURL.Length)
+                {
+                    return string.Empty;
+                }
+
+                for (int i = 0; i < thumbnailBlobServiceURL.Length; ++i)
+                {
+                    if (null != thumbnailBlobServiceURL[i] && string.Equals(thumbnailBlobServiceURL[i].location, inAreaKey, StringComparison.OrdinalIgnoreCase))
+                    {
+                        return thumbnailBlobServiceURL[i].url;
+                    }
+                }
+
+                for (int i = 0; i < thumbnailBlobServiceURL.Length; ++i)
+                {
+                    if (null != thumbnailBlobServiceURL[i] && !string.IsNullOrEmpty(thumbnailBlobServiceURL[i].url))
+                    {
+                        return thumbnailBlobServiceURL[i].url;
+                    }
+                }
+                return string.Empty;
+            }
         }
     }
 }

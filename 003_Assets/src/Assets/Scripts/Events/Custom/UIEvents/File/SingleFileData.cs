@@ -17,6 +17,7 @@ namespace VRMeeting.Events.UI
             public long lastWriteTimeStamp;
             public long createTimeStamp;
             public bool isAzureMedia;
+            public bool is360Video;
             public FileBlobInfoData blobData;
         }
     }

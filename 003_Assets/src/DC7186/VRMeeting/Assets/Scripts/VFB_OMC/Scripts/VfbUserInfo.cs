@@ -10,6 +10,7 @@ namespace VRMeeting.Altatro.VFB.OMC
         public string acc_id;
         public string name;
         public string email;
+        public string job_title;
         public List<VfbOrgInfoBasic> org = new List<VfbOrgInfoBasic>();
     }
 }

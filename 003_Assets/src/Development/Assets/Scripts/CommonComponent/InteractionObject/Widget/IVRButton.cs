@@ -45,6 +45,7 @@ namespace CommonComponent
         public UnityEvent OnPressedUpEvent = new UnityEvent();
 
         protected Hand pressHand = Hand.RIGHT;
+        public Hand PressHand { get { return pressHand; } }
 
         // The label found under the button (see GetTextMeshComponent).
         protected TextMeshType textMeshType = TextMeshType.None;

@@ -364,7 +364,7 @@ namespace VRMeeting.PDS.UI.Panel
                             addressBookGlobalSearchListView.EnableFriendsEmptyText();
                         }
                         OnGenerateListCompleted();
-                    }, language: "vvh");
+                    }, service: "vvh");
             }
         }
 
@@ -419,7 +419,7 @@ namespace VRMeeting.PDS.UI.Panel
                             OnGenerateListCompleted();
                         }
                         OnGenerateListCompleted();
-                    }, language: "vvh");
+                    }, service: "vvh");
             }
         }
 
@@ -437,15 +437,15 @@ namespace VRMeeting.PDS.UI.Panel
                 currentSearchUsersRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
                 if (filterOption == FilterOption.Friends)
                 {
-                    VRMeetingAddressBookDataManager.instance.SearchFriends(keyword, currentSearchUsersIndex, size, currentSearchUsersRequestTime, OnSearch, OnSearchFailed, language: "vvh");
+                    VRMeetingAddressBookDataManager.instance.SearchFriends(keyword, currentSearchUsersIndex, size, currentSearchUsersRequestTime, OnSearch, OnSearchFailed, service: "vvh");
                 }
                 else if(filterOption == FilterOption.Nonfriends)
                 {
-                    VRMeetingAddressBookDataManager.instance.SearchUnfriends(keyword, currentSearchUsersIndex, size, currentSearchUsersRequestTime, OnSearch, OnSearchFailed, language: "vvh");
+                    VRMeetingAddressBookDataManager.instance.SearchUnfriends(keyword, currentSearchUsersIndex, size, currentSearchUsersRequestTime, OnSearch, OnSearchFailed, service: "vvh");
                 }
                 else
                 {
-                    VRMeetingAddressBookDataManager.instance.SearchUsers(keyword, currentSearchUsersIndex, size, currentSearchUsersRequestTime, OnSearch, OnSearchFailed, language: "vvh");
+                    VRMeetingAddressBookDataManager.instance.SearchUsers(keyword, currentSearchUsersIndex, size, currentSearchUsersRequestTime, OnSearch, OnSearchFailed, service: "vvh");
                 }
             }
 
@@ -503,7 +503,7 @@ namespace VRMeeting.PDS.UI.Panel
                         }
                         else
                         {
-                            VRMeetingAddressBookDataManager.instance.SearchUsers(keyword, currentSearchUsersIndex, size, currentSearchUsersRequestTime, OnSearch, OnSearchFailed, language: "vvh");
+                            VRMeetingAddressBookDataManager.instance.SearchUsers(keyword, currentSearchUsersIndex, size, currentSearchUsersRequestTime, OnSearch, OnSearchFailed, service: "vvh");
                         }
                         
                     }
@@ -623,7 +623,7 @@ namespace VRMeeting.PDS.UI.Panel
                     iriList.Add(item.Iri);
                 }
                 currentSearchFriendsRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
-                VRMeetingAddressBookDataManager.instance.RetrieveFriendMutualFriendsWithHeadIconUrl(iriList, language: "vvh", currentSearchFriendsRequestTime,
+                VRMeetingAddressBookDataManager.instance.RetrieveFriendMutualFriendsWithHeadIconUrl(iriList, service: "vvh", currentSearchFriendsRequestTime,
                     (list) =>
                     {
                         usersMutualFriends = list;
@@ -662,7 +662,7 @@ namespace VRMeeting.PDS.UI.Panel
                         }
 
                         tempAddressBookContactItemController.selectedCallback = OnUserSelected;
-                        tempAddressBookContactItemController.SetUser(peoples[i], isColdData: true, isFromSearch: false, originKeyword: currentSearchKeyword, friendHeadUrlList: tempFriendHeadUrlList);
+                        tempAddressBookContactItemController.SetUser(peoples[i], true, false, currentSearchKeyword, tempFriendHeadUrlList);
 
                         if (VRMeetingAddressBookDataManager.instance.IsUserMyFriend(peoples[i].PreferredUsername))
                         {
@@ -718,7 +718,7 @@ namespace VRMeeting.PDS.UI.Panel
                     if (tempAddressBookContactItemController != null)
                     {
                         tempAddressBookContactItemController.selectedCallback = OnUserSelected;
-                        tempAddressBookContactItemController.SetUser(friend, isColdData: true, isFromSearch: false, originKeyword: currentSearchKeyword);
+                        tempAddressBookContactItemController.SetUser(friend, true, false, currentSearchKeyword);
                         bool isUserItemExisted = false;
 
                         for (int i = 0; i < friendContactItemControllerList.Count; i++)
@@ -768,7 +768,7 @@ namespace VRMeeting.PDS.UI.Panel
                         tempAddressBookContactItemController.rejectCallback = OnRejectReceivedAddFriendRequestPress;
                         tempAddressBookContactItemController.selectedCallback = OnUserSelected;
                         tempAddressBookContactItemController.hoverInCallback = OnSuggestionContactItemHoverIn;
-                        tempAddressBookContactItemController.SetUser(suggestion, isColdData: true, isFromSearch: false, originKeyword: currentSearchKeyword);
+                        tempAddressBookContactItemController.SetUser(suggestion, true, false, currentSearchKeyword);
                         bool isUserItemExisted = false;
 
                         for (int i = 0; i < suggestionContactItemControllerList.Count; i++)
@@ -807,7 +807,7 @@ namespace VRMeeting.PDS.UI.Panel
             }
             
             currentSearchFriendsRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
-            VRMeetingAddressBookDataManager.instance.RetrieveFriendMutualFriendsWithHeadIconUrl(iriList, language: "vvh", currentSearchFriendsRequestTime,
+            VRMeetingAddressBookDataManager.instance.RetrieveFriendMutualFriendsWithHeadIconUrl(iriList, service: "vvh", currentSearchFriendsRequestTime,
                 (list) =>
                 {
                     usersMutualFriends = list;
@@ -849,7 +849,7 @@ namespace VRMeeting.PDS.UI.Panel
                         tempAddressBookContactItemController.rejectCallback = OnRejectReceivedAddFriendRequestPress;
                         tempAddressBookContactItemController.selectedCallback = OnUserSelected;
                         tempAddressBookContactItemController.hoverInCallback = OnSearchUsersContactItemHoverIn;
-                        tempAddressBookContactItemController.SetUser(users[i], isColdData: true, isFromSearch: false, originKeyword: currentSearchKeyword, friendHeadUrlList: tempFriendHeadUrlList);
+                        tempAddressBookContactItemController.SetUser(users[i], true, false, currentSearchKeyword, tempFriendHeadUrlList);
 
                         if (((IOnlineStatus)users[i]).OnlineStatus.Equals("online"))
                         {
@@ -1353,7 +1353,7 @@ namespace VRMeeting.PDS.UI.Panel
                     if (tempAddressBookContactItemController != null)
                     {
                         tempAddressBookContactItemController.selectedCallback = OnUserSelected;
-                        tempAddressBookContactItemController.SetUser(userData, isColdData: true, isFromSearch: false, originKeyword: currentSearchKeyword);
+                        tempAddressBookContactItemController.SetUser(userData, true, false, currentSearchKeyword);
 
                         if (VRMeetingAddressBookDataManager.instance.IsUserMyFriend(userData.PreferredUsername))
                         {

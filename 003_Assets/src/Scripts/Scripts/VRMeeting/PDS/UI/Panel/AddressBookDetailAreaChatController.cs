@@ -812,7 +812,7 @@ namespace VRMeeting.PDS.UI.Panel
             {
                 timeLineObj.transform.SetAsLastSibling();
             }
-            FriendGraph.Model.Note theNote = new FriendGraph.Model.Note(editingChatMessage, requestTime, null, VRMeetingAddressBookDataManager.instance.Me);
+            FriendGraph.Model.Note theNote = new FriendGraph.Model.Note(editingChatMessage, requestTime, null, VRMeetingAddressBookDataManager.instance.Me, "");
             FriendGraph.Model.Note.File image = new FriendGraph.Model.Note.File(){
                 Url = imageUrl,
                 Name = imageFileToBeSent.name,
@@ -848,7 +848,7 @@ namespace VRMeeting.PDS.UI.Panel
             {
                 timeLineObj.transform.SetAsLastSibling();
             }
-            FriendGraph.Model.Note theNote = new FriendGraph.Model.Note(editingChatMessage, requestTime, null, VRMeetingAddressBookDataManager.instance.Me);
+            FriendGraph.Model.Note theNote = new FriendGraph.Model.Note(editingChatMessage, requestTime, null, VRMeetingAddressBookDataManager.instance.Me, "");
             AddressBookChatMessageItemController theMessageItem = AddChatMessageItem(theNote);
             if (theMessageItem != null)
             {

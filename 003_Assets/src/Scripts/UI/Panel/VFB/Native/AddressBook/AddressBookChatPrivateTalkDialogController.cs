@@ -1,6 +1,5 @@
 using UnityEngine;
 using VRMeeting.Menu;
-using VRMeeting.PDS.Menu;
 
 namespace VRMeeting.PDS.UI.Panel.VFB
 {

@@ -1,6 +1,5 @@
 using TMPro;
 using UnityEngine;
-using static VRMeeting.PDS.API.GetConferenceUserListAPI;
 using SmartLocalization;
 using VRMeeting.Menu;
 using CommonComponent;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using PolyAndCode.UI;
 using VRMeeting.PDS.API;
-using static VRMeeting.PDS.API.GetAssetNoteListAPI;
 using FriendGraph.Business;
 
 namespace VRMeeting.PDS.UI.Panel.VFB

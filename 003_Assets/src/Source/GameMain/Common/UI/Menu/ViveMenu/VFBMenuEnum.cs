@@ -3,6 +3,7 @@ namespace VRMeeting
     public enum SpeakingLanguageCode
     {
         auto,
+        Automatic = auto,
         en_US,
         zh_TW,
         zh_CN,

@@ -574,7 +574,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             chatNotesDict[chatIri].AddNewNote(theNote);
         }
 
-        public void SetChat(PDSPanelAddressBookController.ActiveTab tab, IBusinessChat theChat, bool bMuteChat, string targetNoteIri = "", bool clearReadCount = false)
+        public void SetChat(PDSPanelAddressBookController.ActiveTab tab, IBusinessChat theChat, bool bMuteChat = false, string targetNoteIri = "", bool clearReadCount = false)
         {
             this.currentChat = theChat;
             addressBookDetailAreaRsrChatView.EnableChatViewUI(tab);

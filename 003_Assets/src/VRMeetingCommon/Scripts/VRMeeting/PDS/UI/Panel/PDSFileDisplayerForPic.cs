@@ -772,7 +772,7 @@ namespace VRMeeting.PDS.UI.Panel
                     "[PDSFileDisplayerForPic][OpenToPicWindow] Create content window in specific transform in viewer mode.");
                 GameObject tempGameObj = new GameObject();
                 // get target position for viewer mode
-                NoneVRPlayerUtils.MoveInFrontOfViewCameraImmediately(tempGameObj.transform);
+                NoneVRPlayerUtils.MoveInFrontOfViewCameraImmediately(tempGameObj.transform, 1.0f);
 
                 CommonComponent.EventBus.TriggerEvent(
                     new PDSCreatePicFileWindowEvent(CommonComponent.Hand.RIGHT, tempDataPackage,

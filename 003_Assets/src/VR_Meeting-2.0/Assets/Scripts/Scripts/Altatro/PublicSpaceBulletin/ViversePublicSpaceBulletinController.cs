@@ -34,28 +34,28 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
 
 
 
-        private List<ViverseSuperAppPortalModel> portals = new List<ViverseSuperAppPortalModel>();
-        public List<ViverseSuperAppPortalModel> Portals { get { return portals; } }
+        private List<AltatroSuperAppPortalModel> portals = new List<AltatroSuperAppPortalModel>();
+        public List<AltatroSuperAppPortalModel> Portals { get { return portals; } }
         public int NowPortalIndex { get { return nowPortalIndex; } }
 
         private PublicMeetingRoomsData allPublicMeetingRoomsData;
         private PublicMeetingRoomData thePublicMeetingRoomData;
-        private ViverseOpenSuperAppPortalUiHelper portalHelper;
+        private AltatroOpenSuperAppPortalUiHelper portalHelper;
 
         private uint waitForPortalCount = 0;
 
         private int nowPortalIndex = 0;
         private DynamicSessionDataArray dynamicSessionDataArray;
 
-        private ViverseBulletinService bulletinService = new ViverseBulletinService();
+        private AltatroBulletinService bulletinService = new AltatroBulletinService();
 
         private List<GameObject> listPageItem = new List<GameObject>();
 
-        private ViverseBulletinAgendaController agendaController;
+        private AltatroBulletinAgendaController agendaController;
         private bool isViewButtonAddedEvent = false;
 
         // Refresh Space Data
-        private List<IViverseBulletingData> roomBulletins = new List<IViverseBulletingData>();
+        private List<IAltatroBulletingData> roomBulletins = new List<IAltatroBulletingData>();
 
         #region UI
         [SerializeField] private GameObject publicSpaceRoot;
@@ -147,7 +147,7 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
             this.bulletinUiTag = bulletinUiTag;
         }
 
-        public void SetupPortals(ViverseOpenSuperAppPortalUiHelper portalHelper)
+        public void SetupPortals(AltatroOpenSuperAppPortalUiHelper portalHelper)
         {
             Debug.Log("[ViversePublicSpaceBulletinController][SetupPortals]");
 
@@ -1006,7 +1006,7 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
             {
                 try
                 {
-                    ViverseBulletinData data = roomBulletins[0] as ViverseBulletinData;
+                    AltatroBulletinData data = roomBulletins[0] as AltatroBulletinData;
                     if(data != null)
                     {
                         Debug.Log("[ViversePublicSpaceBulletinController][GetRoomType]: bulletin data: " + data.meetingType);
@@ -1057,7 +1057,7 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
 
             try
             {
-                ViverseBulletinData bulletinData = roomBulletins[nowPortalIndex] as ViverseBulletinData;
+                AltatroBulletinData bulletinData = roomBulletins[nowPortalIndex] as AltatroBulletinData;
                 return string.IsNullOrEmpty(bulletinData.version) ? "version 1" : bulletinData.version;
             }
             catch (System.SystemException e)
@@ -1086,7 +1086,7 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
             {
                 try
                 {
-                    ViverseBulletinData data = roomBulletins[nowPortalIndex] as ViverseBulletinData;
+                    AltatroBulletinData data = roomBulletins[nowPortalIndex] as AltatroBulletinData;
                     if(data != null)
                     {
                         Debug.Log("[ViversePublicSpaceBulletinController][GetSpaceName]: bulletin data: " + data.spaceName);
@@ -1233,7 +1233,7 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
             else
             {
                 Debug.Log("[ViversePublicSpaceBulletinController][OnEnterRoom]: enter room");
-                EventBus.TriggerEvent(new VRMeeting.Altatro.Events.ViverseUseSuperAppPortalTransitToOtherRoomEvent(portals[nowPortalIndex], null));
+                EventBus.TriggerEvent(new VRMeeting.Altatro.Events.AltatroUseSuperAppPortalTransitToOtherRoomEvent(portals[nowPortalIndex], null));
             }
         }
 
@@ -1268,7 +1268,7 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
             }
 
             enterSpaceDialog.SetActive(false);
-            EventBus.TriggerEvent(new ViverseUseSuperAppPortalTransitToOtherRoomEvent(portals[nowPortalIndex], null));
+            EventBus.TriggerEvent(new AltatroUseSuperAppPortalTransitToOtherRoomEvent(portals[nowPortalIndex], null));
         }
 
         private void OnViewAgenda()
@@ -1288,7 +1288,7 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
             agendaGo.transform.rotation = transform.rotation;
             agendaGo.transform.localPosition = new Vector3(agendaGo.transform.localPosition.x, agendaGo.transform.localPosition.y, agendaGo.transform.localPosition.z + 0.5f);
             agendaGo.transform.localScale = new Vector3(2, 2, 1);
-            agendaController = agendaGo.GetComponent<ViverseBulletinAgendaController>();
+            agendaController = agendaGo.GetComponent<AltatroBulletinAgendaController>();
             agendaController.Open(this);
         }
 

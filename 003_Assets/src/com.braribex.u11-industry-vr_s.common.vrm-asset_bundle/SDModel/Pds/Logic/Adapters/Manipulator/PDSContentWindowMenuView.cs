@@ -91,6 +91,11 @@ namespace VRMeeting.PDS.UI.ContentWindow
             videoErrorObj.SetActive(bShow);
         }
 
+        public void ShowVideoErrorPanel(bool bShow)
+        {
+            videoErrorObj.SetActive(bShow);
+        }
+
         public void ShowVideoErrorPanel(bool bShow, string errorTitle, string errorMsg)
         {
             Debug.Log("ShowVideoStopped:" + bShow.ToString());

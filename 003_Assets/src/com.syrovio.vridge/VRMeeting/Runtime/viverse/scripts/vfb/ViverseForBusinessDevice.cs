@@ -133,7 +133,7 @@ namespace VRMeeting.Altatro
             {
                 Debug.Log("[ViverseForBusinessDevice][OnEnable] It's personal office, web request service mode : " + ManagerComponent<WebRequestManager>.Instance.ServiceMode);
                 //Change from offline to online event
-                if (ManagerComponent<WebRequestManager>.Instance.ServiceMode == WebRequestServiceMode.Online)
+                if (ManagerComponent<WebRequestManager>.Instance.ServiceMode == WebRequestManager.Mode.OnlineMode)
                 {
                     //make sure to have a backup to wait vfb user info
                     if (null != waitVfbUserInfoReadyCoroutine)
@@ -320,7 +320,7 @@ namespace VRMeeting.Altatro
                     || ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
             {
                 Debug.Log("[ViverseForBusinessDevice][WaitOrgMtingDataThenRecordJoinedRoomToken] It's persistent or dynamic space, try to send record of user joined room to OMC BE");
-                ManagerComponent<VRMeetingVFBOMCManager>.Instance.LastJoinRoom(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+                ManagerComponent<VRMeetingVFBOMCManager>.Instance.LastJoinRoom(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token, null, null);
 
                 Debug.Log("[ViverseForBusinessDevice][WaitOrgMtingDataThenRecordJoinedRoomToken] It's persistent or dynamic space, record to sync BE");
                 SetLastJoinedSpaceRequestInputData tempSetLastJoinedSpaceRequestInputData = new SetLastJoinedSpaceRequestInputData();
@@ -912,7 +912,7 @@ namespace VRMeeting.Altatro
                     ViverseSuperAppPortalModel tempModel = new ViverseSuperAppPortalModel();
                     tempPair.Value.NormalBtn.SetupData(tempModel);
                     
-                    ViverseOpenSuperAppPortalUiHelperForArRoom arUiHelper = tempPair.Value.NormalBtn.GetComponent<ViverseOpenSuperAppPortalUiHelperForArRoom>();
+                    AltatroOpenSuperAppPortalUiHelperForArRoom arUiHelper = tempPair.Value.NormalBtn.GetComponent<AltatroOpenSuperAppPortalUiHelperForArRoom>();
                     if (null != arUiHelper)
                     {
                         Debug.Log("[ViverseForBusinessDevice][DisableUiHelperBtnsWhichNotAssignedData] It's AR btn, no need to disable it even it has no data");
@@ -1122,7 +1122,7 @@ namespace VRMeeting.Altatro
 
             //Wait web request mode to be online
             float tempTimer = 0.0f;
-            while (ManagerComponent<WebRequestManager>.Instance.ServiceMode != WebRequestServiceMode.Online && tempTimer < 10.0f)
+            while (ManagerComponent<WebRequestManager>.Instance.ServiceMode != WebRequestManager.Mode.OnlineMode && tempTimer < 10.0f)
             {
                 tempTimer += Time.unscaledDeltaTime;
                 if (tempTimer >= 10.0f)
@@ -1153,10 +1153,10 @@ namespace VRMeeting.Altatro
                 Debug.Log("[ViverseForBusinessDevice][WaitVfbUserInfoReady] IsGameRoomFull is true, go to last joined meeting room directly");
 
                 float tempWaitTimer = 0.0f;
-                ViverseSuperAppPortalDevice tempPortalDevice = null;
+                AltatroSuperAppPortalDevice tempPortalDevice = null;
                 while (null == tempPortalDevice && tempWaitTimer < 2.0f)
                 {
-                    tempPortalDevice = GameObject.FindObjectOfType<ViverseSuperAppPortalDevice>();
+                    tempPortalDevice = GameObject.FindObjectOfType<AltatroSuperAppPortalDevice>();
                     tempWaitTimer += Time.deltaTime;
                     yield return null;
                 }
@@ -1199,7 +1199,7 @@ namespace VRMeeting.Altatro
                 }
                 else
                 {
-                    Debug.LogError("[ViverseForBusinessDevice][WaitVfbUserInfoReady] Unable to find ViverseSuperAppPortalDevice");
+                    Debug.LogError("[ViverseForBusinessDevice][WaitVfbUserInfoReady] Unable to find AltatroSuperAppPortalDevice");
                 }
 
                 VRMeetingErrorHandlingManager.instance.IsGameRoomFull = false;
@@ -1837,7 +1837,7 @@ namespace VRMeeting.Altatro
                     tempVfbGuestDashboardGO.transform.position = tempPos;
                     tempVfbGuestDashboardGO.transform.rotation = Quaternion.Euler(tempRot);
 
-                    VRMeeting.Altatro.Dashboard.ViverseDashboardController tempDashboardController = tempVfbGuestDashboardGO.GetComponent<VRMeeting.Altatro.Dashboard.ViverseDashboardController>();
+                    VRMeeting.Altatro.Dashboard.AltatroDashboardController tempDashboardController = tempVfbGuestDashboardGO.GetComponent<VRMeeting.Altatro.Dashboard.AltatroDashboardController>();
                     if (null != tempDashboardController)
                     {
                         tempDashboardController.SetDashboard();

@@ -78,7 +78,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
         }
 
         public void OpenCommonConfirmOrcancelDialog(string titleKey, string defaultTitleText, string messageKey, string defaultMessageText,
-            string confirmButtonTextKey, string defaultConfirmButtonText, string cancelButtonTextKey, string defaultCancelButtonText, Action confirmCallback, Action cancelCallback)
+            string confirmButtonTextKey, string defaultConfirmButtonText, string cancelButtonTextKey, string defaultCancelButtonText, Action confirmCallback, Action cancelCallback = null)
         {
             Debug.Log("[AddressBookDialogManager][OpenCommonConfirmOrcancelDialog].");
 
@@ -193,6 +193,15 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             addressBookEditChatNameDialogController.EnableConfirmButton(confirmCallback != null && !string.IsNullOrEmpty(inputFieldContent));
         }
 
+        public void OpenEditChatNameDialogDialog(string titleKey, string messageKey,
+           string confirmButtonTextKey, string cancelButtonTextKey,
+           string contentInvalidErrorTextKey, string contentEmptyErrorTextKey,
+           string inputFieldContent, int inputFieldContentMaxLength, Action<string> confirmCallback, Action cancelCallback)
+        {
+            OpenEditChatNameDialog(titleKey, messageKey, confirmButtonTextKey, cancelButtonTextKey, contentInvalidErrorTextKey, contentEmptyErrorTextKey,
+                inputFieldContent, inputFieldContentMaxLength, confirmCallback, cancelCallback);
+        }
+
         public void OpenUpdateSessionDialog(string titleKey, string messageKey, string toggleKey,
            string confirmButtonTextKey, string cancelButtonTextKey, Action<bool> confirmCallback, Action cancelCallback)
         {
@@ -236,7 +245,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
         }
 
         public void OpenWaitDialog(string titleKey, string defaultTitleText, string messageKey, string defaultMessageText,
-            string confirmButtonTextKey, string defaultConfirmButtonText, string cancelButtonTextKey, string defaultCancelButtonText, Action confirmCallback, Action cancelCallback, Action timeOutCallback, int countdownTime)
+            string confirmButtonTextKey, string defaultConfirmButtonText, string cancelButtonTextKey, string defaultCancelButtonText, Action confirmCallback, Action cancelCallback = null, Action timeOutCallback = null, int countdownTime = 0)
         {
             Debug.Log("[AddressBookDialogManager][OpenWaitDialog].");
             SetGameObjectActive(overlayBackground, true);
@@ -306,7 +315,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
 
 
         public void OpenWaitDialogNoButton(string titleKey, string defaultTitleText, string messageKey, string defaultMessageText,
-            Action timeOutCallback, int countdownTime)
+            Action timeOutCallback, int countdownTime = 0)
         {
             Debug.Log("[AddressBookDialogManager][OpenWaitDialogNoButton].");
             SetGameObjectActive(overlayBackground, true);

@@ -19,6 +19,11 @@ namespace VRMeeting.Altatro.VFB.UI
 
         public VfbOrgMember OrgMemberData { get { return memberData; } }
 
+        public VfbUserInfoBasic GetMemberData()
+        {
+            return memberData;
+        }
+
         public void SetOrgMemberData(VfbOrgMember inData, Action<VfbUserInfoBasic> inCancelCb)
         {
             memberData = inData;

@@ -24,6 +24,9 @@ namespace VRMeeting.PDS.UI.Panel.VFB
         [SerializeField] private GameObject rightView;
         [SerializeField] private GameObject closeSearchInsideSearchBar;
         [SerializeField] private GameObject closeSearchOutsideSearchBar;
+        [SerializeField] private GameObject pendingRequestDot;
+        [SerializeField] private GameObject debugTabButton;
+        [SerializeField] private GameObject exampleTabButton;
 
         public enum SearchBarCloseButton
         {
@@ -136,6 +139,51 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             this.SetGameObjectActive(searchBar, false);
             this.SetGameObjectActive(listViewTitleText.gameObject, true);
             this.SetGameObjectActive(addFriendBackBtnRoot, false);
+        }
+
+        public void EnablePendingRequestDot(bool enable)
+        {
+            this.SetGameObjectActive(pendingRequestDot, enable);
+        }
+
+        public void EnableDebugTab()
+        {
+            this.SetGameObjectActive(chatTabButton, true);
+            this.SetGameObjectActive(chatActiveTabButton, false);
+            this.SetGameObjectActive(searchTabButton, true);
+            this.SetGameObjectActive(searchActiveTabButton, false);
+            this.SetGameObjectActive(debugTabButton, true);
+            this.SetGameObjectActive(searchBar, false);
+            this.SetGameObjectActive(listViewTitleText.gameObject, true);
+            this.SetGameObjectActive(addFriendBackBtnRoot, false);
+        }
+
+        public void EnableExampleTab()
+        {
+            this.SetGameObjectActive(chatTabButton, true);
+            this.SetGameObjectActive(chatActiveTabButton, false);
+            this.SetGameObjectActive(searchTabButton, true);
+            this.SetGameObjectActive(searchActiveTabButton, false);
+            this.SetGameObjectActive(exampleTabButton, true);
+            this.SetGameObjectActive(searchBar, false);
+            this.SetGameObjectActive(listViewTitleText.gameObject, true);
+            this.SetGameObjectActive(addFriendBackBtnRoot, false);
+        }
+
+        public void SetDebugTitle()
+        {
+            if (listViewTitleText != null)
+            {
+                listViewTitleText.text = "Debug";
+            }
+        }
+
+        public void SetExampleTitle()
+        {
+            if (listViewTitleText != null)
+            {
+                listViewTitleText.text = "Example";
+            }
         }
 
         public void EnableUnreadChatNotification()

@@ -88,6 +88,34 @@ namespace VRMeeting.PDS.UI.Panel.VFB
         }
         
         /// <summary>
+        /// Shows the profile of the user and asks for its online status and picture.
+        /// </summary>
+        public void SetUser(IBusinessUser user)
+        {
+            businessUser = user;
+            if (user == null)
+            {
+                Debug.LogError("[UserProfileController][SetUser] user is null");
+                return;
+            }
+            if (checkPrivateTalkCoroutine != null)
+            {
+                StopCoroutine(checkPrivateTalkCoroutine);
+                checkPrivateTalkCoroutine = null;
+            }
+
+            userProfileView.SetText(user.Name, user.Title, user.Email);
+            userProfileView.SetHeadIcon(user.HeadIconDataUrl);
+            userProfileView.SetOnlineStatus(user.OnlineStatus);
+            userProfileView.SetCallBtnEnable(false);
+
+            IUser[] users = new IUser[] { new FriendGraph.Model.UserInfo() { Iri = user.Iri } };
+            VRMeetingVFBCommunityManager.instance.GetUsersOnlineLocationsAndStatuses(users, "vfb", DateTimeOffset.Now.ToUnixTimeMilliseconds(),
+                OnGetUsersOnlineStatusCompleted, OnGetUsersOnlineStatusFailed);
+            VRMeetingVFBCommunityManager.instance.GetUsersInfoListWithAvatarIconUrl(users, "vfb", OnGetUsersInfoCompleted, OnGetUsersInfoFailed);
+        }
+
+        /// <summary>
         /// 使用者profile畫面選則傳訊按鈕
         /// </summary>
         public void OnSendMessagePressed()

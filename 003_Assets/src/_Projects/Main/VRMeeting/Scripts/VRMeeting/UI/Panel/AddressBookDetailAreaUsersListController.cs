@@ -546,7 +546,7 @@ namespace VRMeeting.PDS.UI.Panel
             
             Debug.Log(string.Format("[AddressBookDetailAreaUsersListController::GetChatMembersFriends]  RetrieveFriendFriendsList ++  iris.Count={0}", allChatMembersIris.Count));
             VRMeetingAddressBookDataManager.instance.RetrieveFriendFriendsList(
-                0, chatMembers.Count, false, allChatMembersIris, FriendGraph.Model.FriendStatus.FRIEND, DateTimeOffset.Now.ToUnixTimeMilliseconds(),
+                0, chatMembers.Count, false, allChatMembersIris, FriendshipStatus.Friend, DateTimeOffset.Now.ToUnixTimeMilliseconds(),
                 (List<UserFriendInfos> allChatMembersFriends) =>
                 {
                     int localFriendInfoIndex = 0;
@@ -630,6 +630,46 @@ namespace VRMeeting.PDS.UI.Panel
             successInvitated.Clear();
             failedInvitatedCount = 0;
             CheckAvailableChatMemberAndInvite(theChat);
+        }
+
+        // Invites the online members of the chat one by one, then shows how many invitations were sent.
+        void CheckAvailableChatMemberAndInvite(FriendGraph.IChat theChat)
+        {
+            if (inviteChatMembersToMyHomeCoroutine != null)
+            {
+                StopCoroutine(inviteChatMembersToMyHomeCoroutine);
+            }
+            inviteChatMembersToMyHomeCoroutine = DoInviteChatMembersToMyHome(theChat);
+            StartCoroutine(inviteChatMembersToMyHomeCoroutine);
+        }
+
+        private IEnumerator DoInviteChatMembersToMyHome(FriendGraph.IChat theChat)
+        {
+            bool bHasMe = false;
+            if (theChat != null && theChat.Member != null && theChat.Member.Data != null)
+            {
+                foreach (FriendGraph.IUserRelationship member in theChat.Member.Data)
+                {
+                    if (member == null)
+                    {
+                        continue;
+                    }
+                    if (member.Iri == VRMeeting.AddressBook.VRMeetingAddressBookDataManager.instance.Me.Iri)
+                    {
+                        bHasMe = true;
+                        continue;
+                    }
+                    if (string.IsNullOrEmpty(member.OnlineStatus) || member.OnlineStatus.Equals("offline"))
+                    {
+                        Debug.Log("[AddressBookDetailAreaUsersListController][CheckAvailableChatMemberAndInvite] Offline member skipped.");
+                        continue;
+                    }
+                    DoInviteFriendToMyHome(member.Iri, member.PreferredUsername);
+                    yield return null;
+                }
+            }
+            inviteChatMembersToMyHomeCoroutine = null;
+            showFriendsResult(bHasMe);
         }
 
         private VRMeeting.AgoraRtm.SyncRTMUserInviteHandler syncRTMUserInviteHandler;

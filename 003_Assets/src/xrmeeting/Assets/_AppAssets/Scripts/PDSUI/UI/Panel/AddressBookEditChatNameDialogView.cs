@@ -43,6 +43,9 @@ namespace VRMeeting.PDS.UI.Panel
         [SerializeField]
         private BaseKeyBoardSpawner keyboardSpawner;
 
+        [SerializeField]
+        private GameObject inputEditBoxCursor;
+
         private string titleTextKey = "";
         private string messageTextKey = "";
         private string confirmButtonTextKey = "";
@@ -182,6 +185,39 @@ namespace VRMeeting.PDS.UI.Panel
         public BaseKeyBoardSpawner getKeyboardSpawner()
         {
             return keyboardSpawner;
+        }
+
+        public TMP_InputField InputEditBoxInputField
+        {
+            get { return inputFieldText; }
+        }
+
+        public void SetInputEditBoxText(string value)
+        {
+            SetInputFieldText(value ?? "");
+        }
+
+        public string GetInputEditBoxContent()
+        {
+            return inputFieldText != null ? inputFieldText.text : "";
+        }
+
+        public void SetInputEditBoxCursorActive(bool active)
+        {
+            if (inputEditBoxCursor != null && inputEditBoxCursor.activeSelf != active)
+            {
+                inputEditBoxCursor.SetActive(active);
+            }
+        }
+
+        public void EnableInputEditBoxCursor()
+        {
+            SetInputEditBoxCursorActive(true);
+        }
+
+        public void DisableInputEditBoxCursor()
+        {
+            SetInputEditBoxCursorActive(false);
         }
     }
 

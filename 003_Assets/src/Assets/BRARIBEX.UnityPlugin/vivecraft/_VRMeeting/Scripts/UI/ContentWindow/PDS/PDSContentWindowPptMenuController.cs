@@ -480,9 +480,9 @@ namespace VRMeeting.PDS.UI.ContentWindow
                         VRMeetingDialogManager.instance.OpenDialog(
                             "DialogOptionOk", VRMeetingDialogManager.DialogPriority.Error,
                             VRMeetingDialogManager.DialogType.ViverseConfirm,
-                            title: "Publish fail",
-                            message: "STRING_Notification_Error_SharingTimeNotEnough_Space",
-                            onOk: OnDialogConfirmed, null);
+                            "Publish fail",
+                            "STRING_Notification_Error_SharingTimeNotEnough_Space",
+                            OnDialogConfirmed, null);
                     }
                 }, false);
             }
@@ -742,9 +742,9 @@ namespace VRMeeting.PDS.UI.ContentWindow
                 VRMeetingDialogManager.instance.OpenDialog(
                     "DialogOptionOk", VRMeetingDialogManager.DialogPriority.Error,
                     VRMeetingDialogManager.DialogType.ViverseConfirm,
-                    title: "Publish fail",
-                    message: "STRING_Notification_Error_SharingTimeNotEnough_Space",
-                    onOk: OnDialogConfirmed, null);
+                    "Publish fail",
+                    "STRING_Notification_Error_SharingTimeNotEnough_Space",
+                    OnDialogConfirmed, null);
                 return;
             }
 
@@ -814,9 +814,9 @@ namespace VRMeeting.PDS.UI.ContentWindow
                     VRMeetingDialogManager.instance.OpenDialog(
                         "DialogOptionOk", VRMeetingDialogManager.DialogPriority.Error,
                         VRMeetingDialogManager.DialogType.ViverseConfirm,
-                        title: "Publish fail",
-                        message: "STRING_Notification_Error_SharingTimeNotEnough_Space",
-                        onOk: OnDialogConfirmed, null);
+                        "Publish fail",
+                        "STRING_Notification_Error_SharingTimeNotEnough_Space",
+                        OnDialogConfirmed, null);
 
                     bool tempIsCastingToBigScreen = false;
                     int tempCastingToScreenIndex = -1;

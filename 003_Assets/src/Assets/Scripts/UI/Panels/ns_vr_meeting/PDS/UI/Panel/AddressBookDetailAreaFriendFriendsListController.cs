@@ -112,7 +112,7 @@ namespace VRMeeting.PDS.UI.Panel
 
                     foreach (var aFriend in aUserFriendInfos.Data)
                     {
-                        if (aFriend.GetFStatus().Status.Equals("FRIEND"))
+                        if (aFriend.Status.Equals("FRIEND"))
                         {
                             mutualCount++;
                         }

@@ -144,7 +144,7 @@ namespace VRMeeting.SyncMenu.Tool
                 OpenTool(hand);
             }
 
-            if (!HandTracking.HandTrackingSystem.instance.IsDetectedHandTracking)
+            if (!CommonComponent.HandTracking.HandTrackingSystem.instance.IsDetectedHandTracking)
             {
                 // Haptic vibrate
                 switch (hand)

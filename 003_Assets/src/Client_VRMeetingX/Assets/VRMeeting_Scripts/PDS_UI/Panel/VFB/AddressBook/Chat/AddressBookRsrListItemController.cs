@@ -7,8 +7,6 @@ using FriendGraph.Business;
 using FriendGraph.Infrastructure.RSRClient;
 using FriendGraph.Model;
 using static FriendGraph.Model.Note;
-using Logger;
-using Logger.Module;
 using Newtonsoft.Json;
 using SmartLocalization;
 using UnityEngine;

@@ -302,7 +302,7 @@ namespace VRMeeting.PDS.UI.Panel
             }
 
             Debug.Log("[PDSFileDisplayerForPpt][OnOpenBtnClick] Send telemetry");
-            CommonComponent.EventBus.TriggerEvent(new TelemetryEvents.TelemetryOpenFileRequestEvent(FileType.PowerPoint));
+            CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.TelemetryEvents.TelemetryOpenFileRequestEvent(FileType.PowerPoint));
         }
 
         public void SetFileData(FileOpUiEvents.SingleFileData inData)

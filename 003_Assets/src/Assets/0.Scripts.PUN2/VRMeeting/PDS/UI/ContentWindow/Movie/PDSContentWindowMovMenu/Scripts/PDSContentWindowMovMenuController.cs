@@ -1512,8 +1512,8 @@ namespace VRMeeting.PDS.UI.ContentWindow
             string[] oInsertd = {ownerName};
             Debug.Log($"[PDSContentWindowMovMenuController][ShowEnter360ModeDialog] ownerName: {oInsertd[0]}");
             VRMeetingDialogManager.instance.OpenDialog("Enter360ModeDialog", VRMeetingDialogManager.DialogPriority.Info, VRMeetingDialogManager.DialogType.AltatroConfirmCancel, Sharing360VideoMsgBoxTitleLocalizationKey, Sharing360VideoMsgBoxInfoLocalizationKey, "STRING_ContentWindow_AcceptRejectPermissionWindow_AcceptBtnText", "STRING_ContentWindow_AcceptRejectPermissionWindow_RejectBtnText", 
-            OnConfirmEnter360ModeDialog, OnCancelEnter360ModeDialog, needDarkBackground: true, needStaticUi: true,
-            stringsOfReplacedMessageBody:oInsertd);
+            OnConfirmEnter360ModeDialog, OnCancelEnter360ModeDialog, alwaysMoveInFrontOfPlayer: true, useStringFormatInMsg: true,
+            msgParms: oInsertd);
         }
         private void OnConfirmEnter360ModeDialog()
         {
@@ -1539,7 +1539,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
                 Sharing360VideoMsgBoxNotifyReJoinInfoLocalizationKey = "STRING_Viewer_Rejoin360video_Message";
             }
             Debug.Log("[PDSContentWindowMovMenuController][OnCancelEnter360ModeDialog]");
-            VRMeetingDialogManager.instance.OpenDialog("Enter360ModeCanRejoinDialog", VRMeetingDialogManager.DialogPriority.Info, VRMeetingDialogManager.DialogType.AltatroConfirm, Sharing360VideoMsgBoxTitleLocalizationKey, Sharing360VideoMsgBoxNotifyReJoinInfoLocalizationKey, "STRING_MessageMenu_Btn_OK", "STRING_MessageMenu_Btn_OK");
+            VRMeetingDialogManager.instance.OpenDialog("Enter360ModeCanRejoinDialog", VRMeetingDialogManager.DialogPriority.Info, VRMeetingDialogManager.DialogType.AltatroConfirm, Sharing360VideoMsgBoxTitleLocalizationKey, Sharing360VideoMsgBoxNotifyReJoinInfoLocalizationKey, "STRING_MessageMenu_Btn_OK", "STRING_MessageMenu_Btn_OK", null);
         }
 
         public void On360PlayModeChanged(JalveVik.Control360PanelController.PlayMode mode)

@@ -761,13 +761,13 @@ namespace VRMeeting.PDS.UI.Panel
 		{
 			if (!bChangedChar)
 			{
-				saveNickNameButton.SetBtnEnable(enable: false);
-				SetGameObjectActive(gameObject: removeNickNameButton, value: false);
+				saveNickNameButton.SetBtnEnable(false);
+				SetGameObjectActive(removeNickNameButton, false);
 			}
 			else
 			{
-				saveNickNameButton.SetBtnEnable(enable: true);
-				SetGameObjectActive(gameObject: removeNickNameButton, value: true);
+				saveNickNameButton.SetBtnEnable(true);
+				SetGameObjectActive(removeNickNameButton, true);
 			}
 		}
 		public void SetEditNickNameInputFieldPlaceHolder(string currentNickName)
@@ -2380,17 +2380,17 @@ namespace VRMeeting.PDS.UI.Panel
 		{
 			if (!bEdit)
 			{
-				SetGameObjectActive(gameObject: editGroupNameButton, value: true);
-				SetGameObjectActive(gameObject: enterGroupNameButton, value: false);
-				SetGameObjectActive(gameObject: editGroupNameInputRoot, value: false);
-				SetGameObjectActive(gameObject: groupNameText, value: true);
+				SetGameObjectActive(editGroupNameButton, true);
+				SetGameObjectActive(enterGroupNameButton, false);
+				SetGameObjectActive(editGroupNameInputRoot, false);
+				SetGameObjectActive(groupNameText, true);
 			}
 			else
 			{
-				SetGameObjectActive(gameObject: editGroupNameButton, value: false);
-				SetGameObjectActive(gameObject: enterGroupNameButton, value: true);
-				SetGameObjectActive(gameObject: editGroupNameInputRoot, value: true);
-				SetGameObjectActive(gameObject: groupNameText, value: false);
+				SetGameObjectActive(editGroupNameButton, false);
+				SetGameObjectActive(enterGroupNameButton, true);
+				SetGameObjectActive(editGroupNameInputRoot, true);
+				SetGameObjectActive(groupNameText, false);
 			}
 		}
 		public void SetEditChatGroupNameInputFieldPlaceHolder(string currentGroupName)

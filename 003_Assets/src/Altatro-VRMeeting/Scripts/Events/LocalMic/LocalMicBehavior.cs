@@ -1,0 +1,11 @@
+namespace VRMeeting.Events.LocalMic
+{
+    public static class LocalMicBehavior
+    {
+        // Menus that mute the local mic, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
+        public static class MuteEventSource
+        {
+            public const int UploadLogMenuUI = 5;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace VRMeeting.Events.LocalMic
+{
+    public static class LocalMicState
+    {
+        // Mutes asked by the user, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
+        public static class UserMuteType
+        {
+            public const int VoiceQualityTest = 4;
+        }
+    }
+}

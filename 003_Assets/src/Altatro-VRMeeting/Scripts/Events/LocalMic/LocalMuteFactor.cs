@@ -1,0 +1,8 @@
+namespace VRMeeting.Events.LocalMic
+{
+    // Reasons that mute the local mic, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
+    public enum LocalMuteFactor
+    {
+        LocalBRB = 3,
+    }
+}

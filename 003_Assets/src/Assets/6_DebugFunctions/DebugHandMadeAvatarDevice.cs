@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace VRMeeting.DebugFunctions
+{
+    // Debug device living while the new lobby is shown, for checking the hand made avatars.
+    public class DebugHandMadeAvatarDevice : MonoBehaviour
+    {
+    }
+}

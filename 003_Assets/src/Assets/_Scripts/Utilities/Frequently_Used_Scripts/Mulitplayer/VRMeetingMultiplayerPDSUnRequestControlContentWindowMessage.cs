@@ -1,0 +1,22 @@
+using System;
+
+namespace VRMeeting.Multiplayer
+{
+    [Serializable]
+    public class VRMeetingMultiplayerPDSUnRequestControlContentWindowMessage : VRMeetingMultiplayerBaseMessage
+    {
+        public string guid;
+        public string requesterId;
+
+        public VRMeetingMultiplayerPDSUnRequestControlContentWindowMessage(string senderPlayerId, int serialNum, string inGuid, string inRequesterId) : base(senderPlayerId, serialNum)
+        {
+            this.guid = inGuid;
+            this.requesterId = inRequesterId;
+        }
+
+        public override string ToString()
+        {
+            return base.ToString() + String.Format("guid: {0}, requesterId: {1}", guid, requesterId);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+namespace VRMeeting.Multiplayer
+{
+    [Serializable]
+    public class VRMeetingMultiplayerPDSUnderRequestingControlContentWindowMessage : VRMeetingMultiplayerBaseMessage
+    {
+        public string guid;
+
+        public VRMeetingMultiplayerPDSUnderRequestingControlContentWindowMessage(string senderPlayerId, int serialNum, string inGuid) : base(senderPlayerId, serialNum)
+        {
+            this.guid = inGuid;
+        }
+
+        public override string ToString()
+        {
+            return base.ToString() + String.Format("guid: {0}", guid);
+        }
+    }
+}

@@ -1,0 +1,88 @@
+using System;
+using UnityEngine;
+
+namespace VRMeeting.PDS.UI.Panel
+{
+	// Casting time left to an XR Suite account. Casting counts it down; at zero the listeners are told and casting stops.
+	// Until the remaining time is known, the limit counts as reached.
+	public class CastDataLimited : MonoBehaviour
+	{
+		private static CastDataLimited instance;
+		public static CastDataLimited Instance
+		{
+			get
+			{
+				if (instance == null)
+				{
+					GameObject obj = new GameObject("CastDataLimited");
+					DontDestroyOnLoad(obj);
+					instance = obj.AddComponent<CastDataLimited>();
+				}
+				return instance;
+			}
+		}
+
+		private bool hasRemainingTime = false;
+		private float remainingSeconds = 0f;
+		private event EventHandler onReachLimited;
+		private int countDownListenerCount = 0;
+
+		public float RemainingSeconds => remainingSeconds;
+		public bool IsCountingDown => countDownListenerCount > 0;
+
+		public void SetRemainingTime(float seconds)
+		{
+			hasRemainingTime = true;
+			remainingSeconds = Mathf.Max(0f, seconds);
+		}
+
+		public bool IsReachLimited()
+		{
+			return !hasRemainingTime || remainingSeconds <= 0f;
+		}
+
+		// Returns true when the limit is already reached (nothing starts); else counts down and calls inReachLimited at zero.
+		public bool CheckReachDataLimitedAndStartCountDown(EventHandler inReachLimited)
+		{
+			if (IsReachLimited())
+			{
+				return true;
+			}
+			if (inReachLimited != null)
+			{
+				onReachLimited += inReachLimited;
+				countDownListenerCount++;
+			}
+			return false;
+		}
+
+		public void StopCountDown(EventHandler inReachLimited)
+		{
+			if (inReachLimited == null || onReachLimited == null)
+			{
+				return;
+			}
+			int before = onReachLimited.GetInvocationList().Length;
+			onReachLimited -= inReachLimited;
+			int after = onReachLimited == null ? 0 : onReachLimited.GetInvocationList().Length;
+			countDownListenerCount = Mathf.Max(0, countDownListenerCount - (before - after));
+		}
+
+		private void Update()
+		{
+			if (countDownListenerCount <= 0)
+			{
+				return;
+			}
+
+			remainingSeconds = Mathf.Max(0f, remainingSeconds - Time.unscaledDeltaTime);
+			if (remainingSeconds <= 0f)
+			{
+				EventHandler handlers = onReachLimited;
+				onReachLimited = null;
+				countDownListenerCount = 0;
+				handlers?.Invoke(this, EventArgs.Empty);
+			}
+		}
+	}
+}

@@ -1,0 +1,134 @@
+using System;
+using System.Text.RegularExpressions;
+using CommonComponent;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using VRMeeting.Events.UserName;
+
+namespace VRMeeting.UsersProfile
+{
+    /// <summary>
+    /// Dialog to edit the user's display name.
+    /// </summary>
+    public class EditNameDialogController : MonoBehaviour
+    {
+        private static readonly string TAG = "EditNameDialogController";
+        private const int MaxNameLength = 30;
+        private static readonly Regex SpecialCharacters = new Regex(@"[\[\]\-\^/'""~`!@#$%^&*+=;,{}|<>\(\)\:]");
+
+        [SerializeField]
+        private GameObject dialogRoot;
+        [SerializeField]
+        private TMP_InputField nameInputField;
+        [SerializeField]
+        private Button saveButton;
+        [SerializeField]
+        private Button cancelButton;
+        [SerializeField]
+        private GameObject invalidNameHint;
+
+        /// <summary> Called with true when saving starts and false when it ends. </summary>
+        public Action<bool> SaveUserNameCallback;
+
+        private string currentName = string.Empty;
+
+        private void Awake()
+        {
+            if (saveButton != null)
+            {
+                saveButton.onClick.AddListener(OnSaveBtnClick);
+            }
+            if (cancelButton != null)
+            {
+                cancelButton.onClick.AddListener(Close);
+            }
+        }
+
+        private void OnDestroy()
+        {
+            if (saveButton != null)
+            {
+                saveButton.onClick.RemoveListener(OnSaveBtnClick);
+            }
+            if (cancelButton != null)
+            {
+                cancelButton.onClick.RemoveListener(Close);
+            }
+        }
+
+        public void Initialize(string userName)
+        {
+            currentName = userName ?? string.Empty;
+            if (nameInputField != null)
+            {
+                nameInputField.text = currentName;
+            }
+            SetRootActive(false);
+        }
+
+        public void Open()
+        {
+            if (nameInputField != null)
+            {
+                nameInputField.text = currentName;
+            }
+            SetInvalidHintActive(false);
+            SetRootActive(true);
+        }
+
+        public void Close()
+        {
+            SetRootActive(false);
+        }
+
+        private void OnSaveBtnClick()
+        {
+            string newName = nameInputField != null ? nameInputField.text.Trim() : string.Empty;
+            if (!IsValidName(newName))
+            {
+                Debug.LogWarning($"[{TAG}::OnSaveBtnClick] invalid name");
+                SetInvalidHintActive(true);
+                return;
+            }
+
+            if (newName == currentName)
+            {
+                Close();
+                return;
+            }
+
+            SaveUserNameCallback?.Invoke(true);
+            if (VRMeetingDataManager.instance != null && VRMeetingDataManager.instance.UsersData != null)
+            {
+                VRMeetingDataManager.instance.UsersData.SetMyName(newName);
+            }
+            currentName = newName;
+            EventBus.TriggerEvent(new UpdateUserNameEvent(newName));
+            SaveUserNameCallback?.Invoke(false);
+            Close();
+        }
+
+        private static bool IsValidName(string name)
+        {
+            return !string.IsNullOrWhiteSpace(name) && name.Length <= MaxNameLength && !SpecialCharacters.IsMatch(name);
+        }
+
+        private void SetRootActive(bool isActive)
+        {
+            GameObject root = dialogRoot != null ? dialogRoot : gameObject;
+            if (root.activeSelf != isActive)
+            {
+                root.SetActive(isActive);
+            }
+        }
+
+        private void SetInvalidHintActive(bool isActive)
+        {
+            if (invalidNameHint != null)
+            {
+                invalidNameHint.SetActive(isActive);
+            }
+        }
+    }
+}

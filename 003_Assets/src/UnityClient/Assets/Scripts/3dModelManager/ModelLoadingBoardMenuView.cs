@@ -1,0 +1,67 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace VRMeeting.Menu
+{
+    /// <summary>
+    /// The board that stands under a 3D model while it is placed or downloaded: progress, who asked for it, and whether the spot is valid.
+    /// </summary>
+    public class ModelLoadingBoardMenuView : MenuView
+    {
+        // height of the board above the floor point; the model is placed this much higher
+        public const float MenuHeight = 0.6f;
+
+        [SerializeField] private Text requestByText;
+        [SerializeField] private Image progressBar;
+        [SerializeField] private GameObject loadingAnimationObj;
+        [SerializeField] private GameObject validStateObj;
+        [SerializeField] private GameObject invalidStateObj;
+
+        private float progress = 0f;
+        private bool isPositionValid = true;
+        private bool isLoadingAnimationPlaying = false;
+
+        public float Progress { get { return progress; } }
+        public bool IsPositionValid { get { return isPositionValid; } }
+        public bool IsLoadingAnimationPlaying { get { return isLoadingAnimationPlaying; } }
+
+        public void SetRequestByName(string inName)
+        {
+            if (null != requestByText)
+            {
+                requestByText.text = inName;
+            }
+        }
+
+        public void SetProgress(float inProgress)
+        {
+            progress = Mathf.Clamp01(inProgress);
+            if (null != progressBar)
+            {
+                progressBar.fillAmount = progress;
+            }
+        }
+
+        public void SetPositionValid(bool inIsValid)
+        {
+            isPositionValid = inIsValid;
+            if (null != validStateObj)
+            {
+                validStateObj.SetActive(inIsValid);
+            }
+            if (null != invalidStateObj)
+            {
+                invalidStateObj.SetActive(!inIsValid);
+            }
+        }
+
+        public void SetLoadingAnimation(bool inPlay)
+        {
+            isLoadingAnimationPlaying = inPlay;
+            if (null != loadingAnimationObj)
+            {
+                loadingAnimationObj.SetActive(inPlay);
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting
+{
+    // How captions are shown (settings: simple / detail).
+    public enum CaptionMode
+    {
+        CaptionOnly = 0,
+        CaptionWithDetail = 1,
+    }
+}

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace VRMeeting
+{
+    /// <summary>
+    /// Avatar icons shown beside the caption lines, cached by user id for the time in a room.
+    /// </summary>
+    public static class CaptionTextureUtils
+    {
+        private static readonly Dictionary<string, Texture2D> cachedAvatarIcons = new Dictionary<string, Texture2D>();
+
+        public static void CacheAvatarIcon(string uid, Texture2D icon)
+        {
+            if (string.IsNullOrEmpty(uid) || icon == null)
+            {
+                return;
+            }
+            cachedAvatarIcons[uid] = icon;
+        }
+
+        public static bool TryGetCachedAvatarIcon(string uid, out Texture2D icon)
+        {
+            icon = null;
+            return !string.IsNullOrEmpty(uid) && cachedAvatarIcons.TryGetValue(uid, out icon) && icon != null;
+        }
+
+        public static void ClearCachedAvatarIcons()
+        {
+            foreach (var icon in cachedAvatarIcons.Values)
+            {
+                if (icon != null)
+                {
+                    Object.Destroy(icon);
+                }
+            }
+            cachedAvatarIcons.Clear();
+        }
+    }
+}

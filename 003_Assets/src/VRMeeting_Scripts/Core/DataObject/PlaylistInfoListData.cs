@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace VRMeeting.Data
+{
+    [Serializable]
+    public class PlaylistInfoListData
+    {
+        public List<PlaylistInfoData> data;
+    }
+}
