@@ -3,8 +3,10 @@
 // app at the local stand-in of the meeting backend, and runs the frames, printing each state as the app
 // enters it, until a state waits for the user.
 using System;
+using System.Reflection;
 using CommonComponent;
 using UnityEngine;
+using VRMeeting.Events.AppEvents;
 
 namespace Start
 {
@@ -27,6 +29,7 @@ namespace Start
             "VRMeeting.Dialog.VRMeetingDialogManager",
             "VRMeeting.VRMeetingControllerLaserPointerManager",
             "VRMeeting.VRMeetingControllerHotKeyManager",
+            "VRMeeting.VRMeetingControllerModelManager",
             "CommonComponent.NetworkManager",
             "VRMeeting.Multiplayer.VRMeetingMultiplayerManager",
             "VRMeeting.VRMeetingDataManager",
@@ -34,56 +37,118 @@ namespace Start
         };
 
         // A state that holds this many frames (10 s of app time) is waiting for the user.
-        private const int IdleFrames = 600;
+        internal const int IdleFrames = 600;
+
+        private static readonly Assembly App = typeof(IStateManager).Assembly;
+        private static readonly Type StateEnum = App.GetType("VRMeeting.VRMeetingStateEnum");
 
         private static int Main(string[] args)
         {
             int maxFrames = args.Length > 0 ? int.Parse(args[0]) : 36000;
-            var app = typeof(IStateManager).Assembly;
             using (var backend = new Backend.BackendServer())
             {
                 backend.Start();
                 backend.WriteServerConfig(Application.persistentDataPath);
-
-                new GameObject("Manager").tag = "Manager";
-                foreach (var name in SceneSingletons)
+                var stateManager = CreateBootScene(Console.Out);
+                if (stateManager == null)
                 {
-                    var type = app.GetType(name);
-                    if (type == null)
-                    {
-                        Console.WriteLine("boot scene: " + name + " is not in the build");
-                        continue;
-                    }
-                    new GameObject(type.Name).AddComponent(type);
-                }
-                var stateEnum = app.GetType("VRMeeting.VRMeetingStateEnum");
-                var stateManagerType = app.GetType("VRMeeting.VRMeetingStateManager");
-                if (stateManagerType == null)
-                {
-                    Console.WriteLine("boot scene: VRMeeting.VRMeetingStateManager is not in the build, so the app can't start (README: files left out)");
                     return 1;
                 }
-                var stateManager = (IStateManager)new GameObject("VRMeetingStateManager").AddComponent(stateManagerType);
+                string waiting = RunUntilWaiting(stateManager, maxFrames);
+                if (waiting != null)
+                {
+                    Console.WriteLine("waiting for the user in " + waiting);
+                    return 0;
+                }
+                Console.WriteLine("stopped after " + maxFrames + " frames in " + StateName(stateManager.GetCurStateId()));
+                return EngineHost.HasQuit ? 0 : 1;
+            }
+        }
 
-                int current = -1, held = 0;
+        internal static string StateName(int id)
+        {
+            return Enum.GetName(StateEnum, id);
+        }
+
+        // Creates the boot scene's objects and the state manager, which starts the app on the first frame.
+        // Each state the app enters is written to the log. Null when the state manager is not in the build.
+        internal static IStateManager CreateBootScene(System.IO.TextWriter log)
+        {
+            // The boot scene's objects live on through every scene the app loads after it.
+            var root = new GameObject("Manager");
+            root.tag = "Manager";
+            UnityEngine.Object.DontDestroyOnLoad(root);
+            foreach (var name in SceneSingletons)
+            {
+                var type = App.GetType(name);
+                if (type == null)
+                {
+                    log.WriteLine("boot scene: " + name + " is not in the build");
+                    continue;
+                }
+                var component = new GameObject(type.Name).AddComponent(type);
+                UnityEngine.Object.DontDestroyOnLoad(component.gameObject);
+                if (name == "VRMeeting.VRMeetingSceneManager")
+                {
+                    // In the boot scene the scene manager holds the scene-names asset (here in its plainest form: the
+                    // default names) and the scene transition component beside it.
+                    type.GetField("pcSceneConfig", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(component, ScriptableObject.CreateInstance("VRMeeting.Scenes.VRMeetingSceneConfig"));
+                    var transitionType = App.GetType("CommonComponent.SceneTransitionManager");
+                    type.BaseType.GetField("sceneTransitionManager", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(component, component.gameObject.AddComponent(transitionType));
+                }
+            }
+            var stateManagerType = App.GetType("VRMeeting.VRMeetingStateManager");
+            if (stateManagerType == null)
+            {
+                log.WriteLine("boot scene: VRMeeting.VRMeetingStateManager is not in the build, so the app can't start (README: files left out)");
+                return null;
+            }
+
+            // Every state is written as the app enters it, also one that it leaves within the same frame.
+            // The app's EventBus is internal to it, so the start subscribes through reflection.
+            Action<GoingToEnterAppStateEvent> onEnter = e => log.WriteLine("state: " + StateName(e.stateToEnter));
+            App.GetType("CommonComponent.EventBus").GetMethod("StartListeningEvent")
+                .MakeGenericMethod(typeof(GoingToEnterAppStateEvent))
+                .Invoke(null, new object[] { new Callback<GoingToEnterAppStateEvent>(onEnter) });
+
+            var stateManager = (IStateManager)new GameObject("VRMeetingStateManager").AddComponent(stateManagerType);
+            UnityEngine.Object.DontDestroyOnLoad(stateManager.gameObject);
+            return stateManager;
+        }
+
+        // Runs frames until the app holds one state for IdleFrames frames and returns that state's name;
+        // null when maxFrames pass first or the app quits.
+        internal static string RunUntilWaiting(IStateManager stateManager, int maxFrames)
+        {
+            int entered = 0;
+            Callback<GoingToEnterAppStateEvent> count = e => entered++;
+            var bus = App.GetType("CommonComponent.EventBus");
+            bus.GetMethod("StartListeningEvent").MakeGenericMethod(typeof(GoingToEnterAppStateEvent)).Invoke(null, new object[] { count });
+            try
+            {
+                int current = -1, held = 0, seen = 0;
                 for (int frame = 0; frame < maxFrames && !EngineHost.HasQuit; frame++)
                 {
                     EngineHost.RunFrame();
                     int id = stateManager.GetCurStateId();
-                    if (id != current)
+                    if (id != current || entered != seen)
                     {
                         current = id;
+                        seen = entered;
                         held = 0;
-                        Console.WriteLine("state: " + Enum.GetName(stateEnum, id));
                     }
                     else if (++held == IdleFrames)
                     {
-                        Console.WriteLine("waiting for the user in " + Enum.GetName(stateEnum, id));
-                        return 0;
+                        return StateName(id);
                     }
                 }
-                Console.WriteLine("stopped after " + maxFrames + " frames in " + Enum.GetName(stateEnum, current));
-                return EngineHost.HasQuit ? 0 : 1;
+                return null;
+            }
+            finally
+            {
+                bus.GetMethod("StopListeningEvent").MakeGenericMethod(typeof(GoingToEnterAppStateEvent)).Invoke(null, new object[] { count });
             }
         }
     }

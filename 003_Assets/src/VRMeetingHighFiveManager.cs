@@ -107,7 +107,7 @@ namespace VRMeeting
 
         void OnCollideOthersHand(AvatarColliderType selfColliderType, string otherAvatarUserId, AvatarColliderType otherAvatarCollider, TouchState touchState)
         {
-            if(touchState != TouchState.Enter)
+            if(touchState != TouchState.TouchStart)
             {
                 return;
             }

@@ -14,8 +14,37 @@ namespace UnityEngine
 
         internal static Component Create(Type type)
         {
-            try { return (Component)Activator.CreateInstance(type, true); }
+            Component c;
+            try { c = (Component)Activator.CreateInstance(type, true); }
             catch (TargetInvocationException e) when (e.InnerException != null) { throw e.InnerException; }
+            FillSerializedDefaults(c, 0);
+            return c;
+        }
+
+        // Unity's serializer leaves no serialized field null: arrays and lists come out empty, strings "",
+        // and [Serializable] classes as new objects, also for a component added at run time.
+        internal static void FillSerializedDefaults(object o, int depth)
+        {
+            if (depth > 7) return;
+            for (var t = o.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) continue;
+                    if (f.GetValue(o) != null) continue;
+                    var ft = f.FieldType;
+                    object v = null;
+                    if (ft == typeof(string)) v = "";
+                    else if (ft.IsArray && ft.GetArrayRank() == 1) v = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) v = Activator.CreateInstance(ft);
+                    else if (ft.IsClass && !ft.IsAbstract && !ft.ContainsGenericParameters && ft.IsDefined(typeof(SerializableAttribute), false)
+                        && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        v = Activator.CreateInstance(ft);
+                        FillSerializedDefaults(v, depth + 1);
+                    }
+                    if (v != null) f.SetValue(o, v);
+                }
         }
 
         // Finds a message method by name on the type or its bases (any visibility), with no parameter or one parameter.

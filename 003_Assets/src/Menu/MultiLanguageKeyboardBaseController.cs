@@ -58,6 +58,7 @@ namespace VRMeeting.Menu {
             ALPHANUMERIC = CHAR,
             COMMON_KEY = CHAR,
             Enter = ENTER,
+            NONE = CHAR,
         }
         /// <summary>
         /// 兩大小寫切換按鍵

@@ -5,7 +5,6 @@ using VRMeeting.Cameras;
 using VRMeeting.HostControl;
 using VRMeeting.Voice;
 using VRMeeting.Podium;
-using VRMeeting.WhiteBoard;
 using VRMeeting.UI;
 using VRMeeting.Bubble;
 using VRMeeting.Table;
@@ -14,7 +13,6 @@ using VRMeeting.Events.HostControl;
 using VRMeeting.Events.LocalMic;
 using VRMeeting.Enums;
 using VRMeeting.Events.VrPlayer;
-using VRMeeting.Common.Enum;
 using VRMeeting.Multiplayer;
 
 namespace VRMeeting.HostControl

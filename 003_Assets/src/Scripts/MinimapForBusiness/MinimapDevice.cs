@@ -50,7 +50,7 @@ namespace VRMeeting.Minimap
 
 		//------------------
 		private BusinessMinimapMenuController mapMenuController;
-		private Viverse.Portal.ViverseSuperAppPortalModel portalData;
+		private VRMeeting.Altatro.Portal.ViverseSuperAppPortalModel portalData;
 		//Minihome info
 		private string roomName;
 		private string roomToken;
@@ -63,14 +63,14 @@ namespace VRMeeting.Minimap
 		private bool isPublicPermanent = false;
 		private bool isPublicStarted = false;
 		private bool isGoingPublic = false;
-		private Viverse.PublicMeetingRoom.PublicMeetingRoomData publicSpaceData;
+		private VRMeeting.Altatro.PublicMeetingRoom.PublicMeetingRoomData publicSpaceData;
 		//Dynamic
 		private bool canEnterDynamicSpaceDirectly = false;
 		private bool canEnterDynamicSpaceDirectlyFlagReady = false;
 		//Container back to lobby
 		private bool isGuestAllowToContainer = false;
 		//Dynamic session
-		private Viverse.DynamicSession.DynamicSessionData ongoingDynamicSessionData = null;
+		private VRMeeting.Altatro.DynamicSession.DynamicSessionData ongoingDynamicSessionData = null;
 		//CCU
 		private int currentCcu;
 		private int maxCcu;
@@ -101,13 +101,13 @@ namespace VRMeeting.Minimap
 
 			ChangeLanguage();
 			CommonComponent.EventBus.StartListeningEvent<VRMeeting.Events.PDS.PDSSettingsChangedEvent>( OnLanguageSettingsChanged );
-			CommonComponent.EventBus.StartListeningEvent<Viverse.VFB.Events.VfbReturnIsGuestAndBackToContainerEvent>( OnVfbReturnIsGuestAndBackToContainerEvent );
+			CommonComponent.EventBus.StartListeningEvent<VRMeeting.Altatro.VFB.Events.VfbReturnIsGuestAndBackToContainerEvent>( OnVfbReturnIsGuestAndBackToContainerEvent );
 		}
 
 		private void OnDisable()
 		{
 			CommonComponent.EventBus.StopListeningEvent<VRMeeting.Events.PDS.PDSSettingsChangedEvent>( OnLanguageSettingsChanged );
-			CommonComponent.EventBus.StopListeningEvent<Viverse.VFB.Events.VfbReturnIsGuestAndBackToContainerEvent>( OnVfbReturnIsGuestAndBackToContainerEvent );
+			CommonComponent.EventBus.StopListeningEvent<VRMeeting.Altatro.VFB.Events.VfbReturnIsGuestAndBackToContainerEvent>( OnVfbReturnIsGuestAndBackToContainerEvent );
 			this.isGuestAllowToContainer = false;
 		}
 
@@ -214,7 +214,7 @@ namespace VRMeeting.Minimap
 			if ( VRMeetingDataManager.instance.UsersData.Me.IsGuest )
 			{
 				//參與會議的訪客是否有回大廳權限
-				var backToContainerQueryEvent = new Viverse.VFB.Events.VfbQueryIsGuestAndBackToContainerEvent();
+				var backToContainerQueryEvent = new VRMeeting.Altatro.VFB.Events.VfbQueryIsGuestAndBackToContainerEvent();
 				CommonComponent.EventBus.TriggerEvent( backToContainerQueryEvent );
 
 				if ( this.isGuestAllowToContainer )
@@ -225,8 +225,8 @@ namespace VRMeeting.Minimap
 				}
 			}
 			string userId = VRMeetingDataManager.instance.UsersData.Me.Profile.Id;
-			CommonComponent.ManagerComponent<Viverse.VFB.OMC.VRMeetingVFBOMCManager>.Instance.GetUserBuildings( userId
-				, new Viverse.VFB.OMC.VfbOmcCompletedCallback<Viverse.VFB.OMC.VfbUserBuildingInfos>(
+			CommonComponent.ManagerComponent<VRMeeting.Altatro.VFB.OMC.VRMeetingVFBOMCManager>.Instance.GetUserBuildings( userId
+				, new VRMeeting.Altatro.VFB.OMC.VfbOmcCompletedCallback<VRMeeting.Altatro.VFB.OMC.VfbUserBuildingInfos>(
 					inData =>
 					{
 						bool bIsMember = false;
@@ -252,7 +252,7 @@ namespace VRMeeting.Minimap
 							this.ShowNoPermissionIcon();
 						}
 					} )
-				, new Viverse.VFB.OMC.VfbOmcFailedCallback(
+				, new VRMeeting.Altatro.VFB.OMC.VfbOmcFailedCallback(
 					inErr =>
 					{
 						Debug.LogError( $"[MinimapGridItem::UpdateRoomStateForContainerSpace][Failed][{this.roomName}][{this.roomVersionInfo}] Error: {inErr.Msg}" );
@@ -356,8 +356,8 @@ namespace VRMeeting.Minimap
 									long theCurrentTimestamp = VRMeeting.TimeUtils.TimeUtility.GetCurTimeStamp();
 									Debug.Log( $"[MinimapGridItem::UpdateRoomStateForDynamicSpace][GetDynamicSession-Succeed][{this.roomName}][{this.roomVersionInfo}] currentTimestamp: {theCurrentTimestamp}" );
 									bool isInUse = false;
-									Viverse.DynamicSession.DynamicSessionDataArray sessionArray = JsonUtility.FromJson<Viverse.DynamicSession.DynamicSessionDataArray>(dataMsg);
-									foreach ( Viverse.DynamicSession.DynamicSessionData session in sessionArray.sessions )
+									VRMeeting.Altatro.DynamicSession.DynamicSessionDataArray sessionArray = JsonUtility.FromJson<VRMeeting.Altatro.DynamicSession.DynamicSessionDataArray>(dataMsg);
+									foreach ( VRMeeting.Altatro.DynamicSession.DynamicSessionData session in sessionArray.sessions )
 									{
 										long thisSessionStartTimestamp = session.sessionStartTime;
 										long thisSessionEndTimestamp = session.sessionEndTime;
@@ -599,7 +599,7 @@ namespace VRMeeting.Minimap
 			}
 		}
 		#endregion
-		public void SetRoomInformation( Viverse.Portal.ViverseSuperAppPortalModel portalData, BusinessMinimapMenuController mapMenuController, bool hideVersionText )
+		public void SetRoomInformation( VRMeeting.Altatro.Portal.ViverseSuperAppPortalModel portalData, BusinessMinimapMenuController mapMenuController, bool hideVersionText )
 		{
 			var meetingData = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData( portalData.RoomToken );
 			if ( meetingData == null )
@@ -642,9 +642,9 @@ namespace VRMeeting.Minimap
 			bool isContainerSpace = this.roomType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER;
 
 			//GET CURRENT CCU
-			CommonComponent.ManagerComponent<Viverse.VFB.OMC.VRMeetingVFBOMCManager>.Instance.GetSpaceCurrentCCU(
+			CommonComponent.ManagerComponent<VRMeeting.Altatro.VFB.OMC.VRMeetingVFBOMCManager>.Instance.GetSpaceCurrentCCU(
 				this.roomToken
-				, new Viverse.VFB.OMC.VfbOmcCompletedCallback<Viverse.VFB.OMC.SpaceCurrentCCUResponse>( inData =>
+				, new VRMeeting.Altatro.VFB.OMC.VfbOmcCompletedCallback<VRMeeting.Altatro.VFB.OMC.SpaceCurrentCCUResponse>( inData =>
 				{
 					this.currentCcu = inData.current_ccu;
 					this.currentCcuReady = true;
@@ -673,16 +673,16 @@ namespace VRMeeting.Minimap
 						}
 					}
 				} )
-				, new Viverse.VFB.OMC.VfbOmcFailedCallback( errorResponse =>
+				, new VRMeeting.Altatro.VFB.OMC.VfbOmcFailedCallback( errorResponse =>
 				{
 					Debug.LogError( $"[MinimapRoomInfoPanel::SetCcuInformation] Get space current ccu failed for space: {this.roomName}. Error code: {errorResponse.Code}, Error message: {errorResponse.Msg}." );
 				} )
 				, true );
 
 			//GET MAX CCU
-			CommonComponent.ManagerComponent<Viverse.VFB.OMC.VRMeetingVFBOMCManager>.Instance.GetSpaceInfo(
+			CommonComponent.ManagerComponent<VRMeeting.Altatro.VFB.OMC.VRMeetingVFBOMCManager>.Instance.GetSpaceInfo(
 				this.roomToken
-				, new Viverse.VFB.OMC.VfbOmcCompletedCallback<Viverse.VFB.OMC.VfbSpaceInfo>( inData =>
+				, new VRMeeting.Altatro.VFB.OMC.VfbOmcCompletedCallback<VRMeeting.Altatro.VFB.OMC.VfbSpaceInfo>( inData =>
 				{
 					this.maxCcu = inData.space.photon_ccu;
 					this.maxCcuReady = true;
@@ -711,7 +711,7 @@ namespace VRMeeting.Minimap
 						}
 					}
 				} )
-				, new Viverse.VFB.OMC.VfbOmcFailedCallback( errorResponse =>
+				, new VRMeeting.Altatro.VFB.OMC.VfbOmcFailedCallback( errorResponse =>
 				{
 					Debug.LogError( $"[MinimapRoomInfoPanel::SetCcuInformation] Get space max ccu failed for space: {this.roomName}. Error code: {errorResponse.Code}, Error message: {errorResponse.Msg}." );
 				} )
@@ -1070,7 +1070,7 @@ namespace VRMeeting.Minimap
 		}
 
 		#region Out events
-		private void OnVfbReturnIsGuestAndBackToContainerEvent( Viverse.VFB.Events.VfbReturnIsGuestAndBackToContainerEvent inEvent )
+		private void OnVfbReturnIsGuestAndBackToContainerEvent( VRMeeting.Altatro.VFB.Events.VfbReturnIsGuestAndBackToContainerEvent inEvent )
 		{
 			this.isGuestAllowToContainer = inEvent.isGuestAndAllowToContainer;
 		}

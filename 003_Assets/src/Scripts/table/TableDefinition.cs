@@ -6,6 +6,7 @@ namespace VRMeeting.Table
         Universal,
         Custom,
         None = NotDefined,
+        Null = NotDefined,
     };
 
     public enum TableSize
@@ -17,5 +18,6 @@ namespace VRMeeting.Table
         Auditorium,
         Custom,
         None = NotDefined,
+        Null = NotDefined,
     };
 }

@@ -78,7 +78,8 @@ public class AssistantManager : MonoBehaviour
         CartoonishMale = 3,
         CartoonishFemale = 4,
 
-        ViversePod = 100
+        ViversePod = 100,
+        AltatroPod = ViversePod
     }
 
     public NpcCharacterType CurrentUsingNpcCharacterType = NpcCharacterType.NotDefined;
@@ -711,11 +712,11 @@ public class AssistantManager : MonoBehaviour
         yield return null;
         while (isStartConversation)
         {
-            int position = MicrophoneRecording.MicrophoneRecordingManager.GetWritingPositionInSamples();
+            int position = CommonComponent.MicrophoneRecording.MicrophoneRecordingManager.GetWritingPositionInSamples();
 
             if (isFirstGetAudio)
             {
-                mic = MicrophoneRecording.MicrophoneRecordingManager.GetRecordedClip();
+                mic = CommonComponent.MicrophoneRecording.MicrophoneRecordingManager.GetRecordedClip();
 
                 if (mic != null)
                 {
@@ -728,7 +729,7 @@ public class AssistantManager : MonoBehaviour
             {
                 if (mic == null)
                 {
-                    mic = MicrophoneRecording.MicrophoneRecordingManager.GetRecordedClip();
+                    mic = CommonComponent.MicrophoneRecording.MicrophoneRecordingManager.GetRecordedClip();
                 }
 
                 if (mic != null)

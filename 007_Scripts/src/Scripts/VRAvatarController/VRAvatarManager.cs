@@ -48,6 +48,9 @@ namespace VRAvatar
         [SerializeField] private bool isEnableSRanipalEyeTracking = false;
         [SerializeField] private bool isEnableSRanipalFacialTracking = false;
 
+        private readonly VRAvatarStorage storage = new VRAvatarStorage();
+        public VRAvatarStorage Storage { get { return storage; } }
+
         public GameObject ChairPrefab { get { return chairPrefab; } set { chairPrefab = value; } }
         public GameObject AvatarAppearVFXPrefab { get { return avatarAppearVFXPrefab; } set { avatarAppearVFXPrefab = value; } }
         public GameObject ChairAppearVFXPrefab { get { return chairAppearVFXPrefab; } set { chairAppearVFXPrefab = value; } }

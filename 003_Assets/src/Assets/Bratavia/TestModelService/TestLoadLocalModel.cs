@@ -10,7 +10,6 @@ using TriLibCore.Mappers;
 using TriLibCore.Utils;
 using UnityEngine;
 using VRMeeting;
-using VRMeeting.Config;
 using VRMeeting.Events.UI;
 using VRMeeting.Menu;
 public class TestLoadLocalModel : MonoBehaviour

@@ -1,4 +1,3 @@
-using CommonComponent.Audio;
 using UnityEngine;
 using VRMeeting;
 

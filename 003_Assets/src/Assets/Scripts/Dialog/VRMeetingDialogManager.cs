@@ -596,6 +596,19 @@ namespace VRMeeting.Dialog
         }
 
         /// <summary>
+        /// Open dialog with the callbacks named as the context menus name them. This manager keeps its dialogs across
+        /// scenes and draws no background dimmer, so isDestroyOnSceneChange and enableBackgroundDimmer change nothing here.
+        /// </summary>
+        public void OpenDialog(string dialogId, DialogPriority priority, DialogType dialogType,
+            string titleLocaleKey, string messageLocaleKey, string confirmButtonLocaleKey, string cancelButtonLocaleKey,
+            System.Action onConfirm, System.Action onCancel, bool isDestroyOnSceneChange, bool enableBackgroundDimmer,
+            string[] msgParams, DialogIconType iconType, string[] titleParams)
+        {
+            OpenDialog(dialogId, priority, dialogType, titleLocaleKey, messageLocaleKey, confirmButtonLocaleKey,
+                cancelButtonLocaleKey, onConfirm, onCancel, true, msgParams != null, msgParams, iconType, titleParams, null);
+        }
+
+        /// <summary>
         /// Open an information dialog with one (confirm) button that only closes it.
         /// </summary>
         public void OpenDialog(string dialogId, DialogPriority priority, DialogType dialogType,

@@ -6,12 +6,10 @@ using RestSharp;
 using UnityEngine;
 using BRARIBEX.UnityPlugin.PoseTracker;
 using CommonComponent;
-using SyncStringUtils = CommonComponent.SyncString;
 using VRMeeting.Altatro.VFB.OMC;
 using VRMeeting.Data;
 using VRMeeting.Events.Multiplayer.HostControl;
 using VRMeeting.Users;
-using VRMeeting.Presenter;
 using VRMeeting.Table;
 using VRMeeting.Altatro;
 using VRMeeting.Altatro.UserCredit;
@@ -64,7 +62,7 @@ namespace VRMeeting.HostControl
                         continue;
                     }
 
-                    Debug.Log($"[{TAG}::{nameof(RetrieveVfbHostList)}] Add building owner: {SyncStringUtils.GetHideString(owner.Value.name, 3)}");
+                    Debug.Log($"[{TAG}::RetrieveVfbHostList] Add building owner: {SyncStringUtils.GetHideString(owner.Value.name, 3)}");
                     vfbHostTable.Add(owner.Key, owner.Value);
                     if (owner.Key == user.Profile.Id && !user.IsHost)
                     {

@@ -12,5 +12,19 @@ namespace VRMeeting.HostControl
         public bool IsLockEmoji { get; set; }
         public bool IsLockLaserPen { get; set; }
         public bool IsLockAnnotation { get; set; }
+
+        // Sets every lock of the user at once.
+        public void SetLockAll(bool isLock)
+        {
+            IsMute = isLock;
+            IsLockTeleport = isLock;
+            IsLockShare = isLock;
+            IsLockToSeat = isLock;
+            IsLockSnapshot = isLock;
+            IsLockDrawingPen = isLock;
+            IsLockEmoji = isLock;
+            IsLockLaserPen = isLock;
+            IsLockAnnotation = isLock;
+        }
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using static CommonComponent.InputManager;
 using CommonComponent;
 using System;
 

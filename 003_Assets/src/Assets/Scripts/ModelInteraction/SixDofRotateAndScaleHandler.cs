@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using CommonComponent;
-using static CommonComponent.InputManager;
 
 namespace ModelInteraction
 {

@@ -1,8 +1,6 @@
-using COMMON;
 using CommonComponent;
 using BRARIBEX.UnityPlugin.StageManagerVRUI;
 using BRARIBEX.UnityPlugin.VRModuleManagement;
-using Main;
 using SmartLocalization;
 using System;
 using UIComponent;

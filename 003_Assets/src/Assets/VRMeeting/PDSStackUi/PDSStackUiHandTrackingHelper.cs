@@ -9,7 +9,6 @@ using VRMeeting.PDS.UI;
 using VRMeeting.PDS.UI.ContentWindow;
 using VRMeeting.PDS.UI.FloatingUi;
 using VRMeeting.PDS.UI.Panel;
-using VRMeeting.PDS.UI.Tutorial;
 using VRMeeting.VWIFI;
 
 namespace VRMeeting.PDS

@@ -8,13 +8,10 @@ using BRARIBEX.UnityPlugin.VRModuleManagement;
 using VRMeeting.TimeUtils;
 using VRMeeting.Data;
 using VRMeeting.Users;
-using VRMeeting.Manager;
 using VRMeeting.Minimap;
 using VRMeeting.Settings;
 using VRMeeting.Events.PDS;
-using VRMeeting.EventBus;
 using VRMeeting.Events.Minimap;
-using VRMeeting.Minimap.Events;
 using VRMeeting.Macabre2D;
 using VRMeeting.WebService.Models;
 using VRMeeting.Altatro.VIVERSE;
@@ -31,7 +28,6 @@ using VRMeeting.VideoMonitor;
 using VRMeeting.Vfb.Ui.Util;
 using TMPro;
 using UnityEngine.UI;
-using VRMeeting.AI;
 
 namespace VRMeeting.Minimap
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using VRMeeting.BackgroundMusic;
-using VRMeeting.Constant;
 using VRMeeting.Menu;
 using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.Util;

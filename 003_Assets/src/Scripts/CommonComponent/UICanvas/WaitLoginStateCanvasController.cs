@@ -8,7 +8,6 @@ using VRMeeting.Events.UI;
 using VRMeeting.Menu;
 
 using CommonComponent;
-using VRMeeting.Log.Utils;
 
 namespace VRMeeting.NoneVR.UICanvas
 {

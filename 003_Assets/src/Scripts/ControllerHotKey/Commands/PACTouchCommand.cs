@@ -6,11 +6,11 @@ namespace VRMeeting.Commands
     /// <summary> Touches on the touchpad: reports the touched point of the pad with the hand. </summary>
     public class PACTouchCommand : Command
     {
-        public delegate void TouchDelegate(Hand hand, Vector2 pressedPoint);
+        public delegate void ButtonEvent(Hand hand, Vector2 pressedPoint);
 
-        public event TouchDelegate OnPressDown;
-        public event TouchDelegate OnPress;
-        public event TouchDelegate OnPressUp;
+        public event ButtonEvent OnPressDown;
+        public event ButtonEvent OnPress;
+        public event ButtonEvent OnPressUp;
 
         Vector2 TouchedPoint(Hand handId)
         {

@@ -455,7 +455,7 @@ namespace VRMeeting.NoneVR.UICanvas {
 
         private void OnLogUploadedStatus(VRMeeting.Events.Log.LogUploadedStatusEvent theEvent) {
             Debug.Log("[CommonDebugInfo2DController::OnLogUploadedStatus] result:" + theEvent.errorCode);
-            if (theEvent.errorCode == Proto.Log.ErrorCode.Success) {
+            if (theEvent.errorCode == LogManager.UploadLogErrorCode.Success) {
                 commonDebugInfo2DView.UpdateSendLogButtonText(theEvent.ticketNumber.ToString());
             } else {
                 commonDebugInfo2DView.UpdateSendLogButtonText(theEvent.errorCode.ToString());

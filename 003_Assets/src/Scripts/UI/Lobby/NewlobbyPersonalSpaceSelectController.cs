@@ -13,7 +13,6 @@ namespace VRMeeting.NewLobby {
     using VRMeeting.NoneVR.UICanvas;
     using VRMeeting.sceneAssetBundle;
     using VRMeeting.Session;
-    using VRMeeting.util;
     using VRMeeting.Multiplayer;
     using VRMeeting.Dialog;
     using SmartLocalization;

@@ -6,7 +6,8 @@ namespace VRMeeting
     public enum PrefabComponentLoading
     {
         FromPrefab = 0, // load from prefab generated when spawning PrefabSource.
-        FromAddressableAssets // load from prefab downloaded from URL, which could be customized with different config.
+        FromAddressableAssets, // load from prefab downloaded from URL, which could be customized with different config.
+        FromResources // load from the asset under Resources at prefabComponentsResourcePath.
     }
 
     /// <summary>

@@ -5,6 +5,8 @@ namespace VRMeeting.BigScreenState
         IMSharing,
         OtherSharing,
         NoSharing,
-        Size
+        Size,
+        // I'm sharing (the same state as IMSharing).
+        MeSharing = IMSharing,
     }
 }

@@ -9,8 +9,8 @@ namespace VRMeeting.Session
     public class UpdateMultipleModelDisplayGroupInput
     {
         public string roomToken;
-        public string id;
+        public long id;
         public string guid;
-        public int displayGroup;
+        public string displayGroup;
     }
 }

@@ -6,11 +6,8 @@ namespace VRMeeting.Session
     /// Request body to update (with data) or remove a 3D model of a meeting room.
     /// </summary>
     [Serializable]
-    public class UpdateOrRemoveContentRoomModelInput
+    public class UpdateOrRemoveContentRoomModelInput : UpdateContentRoomData
     {
-        public string roomId;
-        public string token;
         public long id;
-        public string data;
     }
 }

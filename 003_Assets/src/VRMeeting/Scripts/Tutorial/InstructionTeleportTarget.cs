@@ -1,5 +1,4 @@
 using CommonComponent;
-using CommonComponent.DataManager.PersonalData;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Events;

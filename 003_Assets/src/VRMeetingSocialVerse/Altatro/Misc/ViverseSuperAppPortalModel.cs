@@ -20,6 +20,25 @@ namespace VRMeeting.Altatro.Portal
         {
         }
 
+        // Copy of a plain portal model, without channel information.
+        public ViverseSuperAppPortalModel(AltatroSuperAppPortalModel source)
+        {
+            RoomId = source.RoomId;
+            RoomToken = source.RoomToken;
+            Password = source.Password;
+            sceneKey = source.sceneKey;
+            LanuncherScene = source.LanuncherScene;
+            IntentPackage = source.IntentPackage;
+            IntentActivity = source.IntentActivity;
+            IntentExtraKey = source.IntentExtraKey;
+            IntentExtraMsg = source.IntentExtraMsg;
+            Uri = source.Uri;
+            OpenByUi = source.OpenByUi;
+            OpenOnPosition = source.OpenOnPosition;
+            OpenOnRotation = source.OpenOnRotation;
+            PortalTexture = source.PortalTexture;
+        }
+
         public ViverseSuperAppPortalModel(string roomId, string roomToken, string password, string inSceneKey, Vector3 openOnPosition, Vector3 openOnRotation,
             string uri = "", string inChannelCode = "", string inChannelCategory = "", string inChannelArea = "", string inChannelRegion = "",
             string inChannelName = "", string inRefChannelId = null, string inChannelLightPropUrlId = "", string inLightingIndex = "")

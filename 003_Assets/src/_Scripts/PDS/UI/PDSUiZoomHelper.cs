@@ -12,7 +12,6 @@ using VRMeeting.Events.UI;
 
 using CommonComponent.HandTracking;
 using VRMeeting.HandTracking;
-using VRMeeting.Logger;
 
 using VRMeeting.PDS.UI.HandTracking;
 

@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Remoting.Messaging;
 using System.Text;
 using Bunny83.SimpleJSON;
-using Com.BRARIBEX.WVR.RTC.Voip;
 using CommonComponent;
 using BRARIBEX.UnityPlugin.Utility;
 using Newtonsoft.Json;
@@ -15,7 +13,6 @@ using VRMeeting;
 using VRMeeting.Events.Assistant;
 using VRMeeting.Events.Photon;
 using VRMeeting.Events.VoiceChat;
-using VRMeeting.Events.VRMeeting;
 using VRPrototype.VoiceRecognition.Utilities;
 using VRAvatar.SimpleJSON;
 

@@ -35,6 +35,16 @@ namespace VRAvatar.AvatarCreator
         [SerializeField]
         private Transform rightEyeBone;
 
+        [SerializeField]
+        private Transform leftHandBone;
+
+        [SerializeField]
+        private Transform rightHandBone;
+
+        // Height of the chair armrests above the hands of this avatar's sitting pose
+        [SerializeField]
+        private float armrestHeightOffset = 0f;
+
         private AvatarGenerateLod generatedLod = AvatarGenerateLod.None;
         private readonly List<Transform> cullingTransforms = new List<Transform>();
         private readonly List<Texture> allTexturesOnAvatar = new List<Texture>();
@@ -51,6 +61,9 @@ namespace VRAvatar.AvatarCreator
         public Renderer RightEyeRenderer { get { return rightEyeRenderer; } }
         public Transform LeftEyeBone { get { return leftEyeBone; } }
         public Transform RightEyeBone { get { return rightEyeBone; } }
+        public Transform LeftHandBone { get { return leftHandBone; } }
+        public Transform RightHandBone { get { return rightHandBone; } }
+        public float ArmrestHeightOffset { get { return armrestHeightOffset; } set { armrestHeightOffset = value; } }
 
         /// <summary>
         /// Textures created for this avatar; released with the avatar
@@ -124,6 +137,14 @@ namespace VRAvatar.AvatarCreator
             }
             leftEyeBone = animator.GetBoneTransform(HumanBodyBones.LeftEye);
             rightEyeBone = animator.GetBoneTransform(HumanBodyBones.RightEye);
+            if (leftHandBone == null)
+            {
+                leftHandBone = animator.GetBoneTransform(HumanBodyBones.LeftHand);
+            }
+            if (rightHandBone == null)
+            {
+                rightHandBone = animator.GetBoneTransform(HumanBodyBones.RightHand);
+            }
             if (leftEyeBone != null && leftEyeRenderer == null)
             {
                 leftEyeRenderer = leftEyeBone.GetComponentInChildren<Renderer>();

@@ -103,6 +103,9 @@ namespace VRAvatar.AvatarCreator
 
         Upperbody = UpperBody,
         Lowerbody = LowerBody,
+        // the clothing worn on the upper and lower body
+        UpperBodyEquipment = UpperBody,
+        LowerBodyEquipment = LowerBody,
     }
 
     /// <summary>
@@ -158,6 +161,8 @@ namespace VRAvatar.AvatarCreator
         None = 28,
         // the default custom avatar made with face tracking
         FT = 29,
+        // a default avatar saved under an avatar id of the user (not made by the user)
+        Pretend = 30,
     }
 
     internal static class Constants

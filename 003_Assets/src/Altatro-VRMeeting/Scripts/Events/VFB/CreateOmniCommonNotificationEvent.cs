@@ -25,11 +25,12 @@ namespace VRMeeting.Altatro.VFB.Events
             user = inUser;
         }
 
-        public CreateOmniCommonNotificationEvent(OmniCommonNotificationView.NotificationIcon inIconType, float inDuration, string inMessage)
+        public CreateOmniCommonNotificationEvent(OmniCommonNotificationView.NotificationIcon inIconType, float inDuration, string inMessage, bool inBlockByDoNotDisturb = false)
         {
             iconType = inIconType;
             duration = inDuration;
             message = inMessage;
+            blockByDoNotDisturb = inBlockByDoNotDisturb;
         }
 
         public CreateOmniCommonNotificationEvent(OmniCommonNotificationView.NotificationIcon iconType, string message, bool defaultDisplayDuration,

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using CommonComponent.Logging;
-using VRMeeting.Environment;
 using VRMeeting.Altatro.Events;
 using VRMeeting.Altatro.UI;
 using VRMeeting.ViverseHomeUI.Events;

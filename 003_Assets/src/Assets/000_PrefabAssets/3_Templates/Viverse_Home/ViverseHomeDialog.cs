@@ -174,7 +174,7 @@ namespace VerseHomeUI
             SetAdditionTexts();
         }
 
-        public void SetDialogue(string sTitleKey, string sContentKey, string sConfirmBtnKey, string sCancelBtnKey, System.Action confirmCallback, System.Action cancelCallback, bool isAlwaysMoveInFrontOfPlayer)
+        public void SetDialogue(string sTitleKey, string sContentKey, string sConfirmBtnKey, string sCancelBtnKey, System.Action confirmCallback, System.Action cancelCallback, bool isAlwaysMoveInFrontOfPlayer = true)
         {
             SetTitleKey(sTitleKey);
             SetContentKey(sContentKey);

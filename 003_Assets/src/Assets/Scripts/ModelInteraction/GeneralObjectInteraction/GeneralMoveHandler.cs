@@ -1,6 +1,5 @@
 using UnityEngine;
 using CommonComponent;
-using static CommonComponent.InputManager;
 
 namespace ModelInteraction
 {

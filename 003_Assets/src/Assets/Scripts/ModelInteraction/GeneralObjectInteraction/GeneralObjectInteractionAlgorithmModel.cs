@@ -1,6 +1,5 @@
 using UnityEngine;
 using CommonComponent;
-using static CommonComponent.InputManager;
 using System;
 
 namespace ModelInteraction

@@ -464,7 +464,7 @@ namespace VRMeeting.Menu.ContextMenu
                 return;
             }
             
-            EventBus.TriggerEvent(new ResetModelEvent(tempModelController.modelControlOwner, curAdjustingModel, resetPosition: true, resetRotation: true, resetScale: true));
+            EventBus.TriggerEvent(new ResetModelEvent(tempModelController.modelControlOwner, curAdjustingModel, resetPosition: true, resetRotation: true, resetScaling: true));
         }
 
         public void OnDeleteBtnClick()

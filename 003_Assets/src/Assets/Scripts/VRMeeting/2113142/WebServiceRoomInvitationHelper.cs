@@ -149,7 +149,7 @@ namespace VRMeeting
                         MeetingInvitationInfo mri = ConvertToInvitationInfo(j);
                         if(bNotResponseOnly)
                         {
-                            if (mri.Response == (int) InvitationReply.None)
+                            if (mri.Response == (int) InvitationReply.UnRead)
                                 retMeetingRoomList.Add(mri);
                         }
                         else
@@ -299,7 +299,7 @@ namespace VRMeeting
             jsObjBody.AddField("roomId", roomId);
             jsObjBody.AddField("inviteeId", accountId);
 
-            jsObjBody.AddField("response", (int) InvitationReply.None);
+            jsObjBody.AddField("response", (int) InvitationReply.UnRead);
             objBody.m_joPayload = jsObjBody;
             Debug.Log($"[InviteUserJoinMeetingRoomAsync] inviteId: {szInvitedId}");
 

@@ -12,6 +12,7 @@ using VRMeeting.Session;
 using VRMeeting.TransformPose;
 using VRPrototype.VoiceRecognition;
 using VRPrototype.VoiceRecognition.Definitions;
+using SpeechToTextService = VRPrototype.VoiceRecognition.SpeechToTextService;
 using VRMeeting.Events.MultiLangKeyboard;
 using VRMeeting.Events.Draw3D;
 using VRMeeting.Events.LaserPen;

@@ -5,7 +5,6 @@ using UniRx;
 using UnityEngine;
 using VRMeeting.Data;
 using VRMeeting.Gizmo3D;
-using VRMeeting.PDS.Setting;
 using VRMeeting.Session;
 using VRMeeting.Multiplayer;
 

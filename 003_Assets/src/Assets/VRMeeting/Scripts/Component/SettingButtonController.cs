@@ -18,8 +18,8 @@ public class SettingButtonController : MonoBehaviour
             newUser ? PDSSettingsMenuHelper.SettingsPage.CreateUserAccount : PDSSettingsMenuHelper.SettingsPage.GeneralSettings,
             LaunchSettingsMenuMethod.Manually,
             PDSGlobalSettingsMenuController.SpawnPosType.FixedPos,
-            SpawnTransform: SendLogMenuSpawnPostion,
-            isNewUser: newUser);
+            spawnTrans: SendLogMenuSpawnPostion,
+            isGuest: newUser);
     }
 
     private void OnEnable()

@@ -74,9 +74,9 @@ namespace VRMeeting.NewLobby
             validate = true;
         }
 
-        private void OnGetRemainingTimeCallback(Events.BusinessProfile.BProfileGetRemainingTimeEvent theEvent)
+        private void OnGetRemainingTimeCallback(VRMeeting.Events.BusinessProfile.BProfileGetRemainingTimeEvent theEvent)
         {
-            CommonComponent.EventBus.StopListeningEvent<Events.BusinessProfile.BProfileGetRemainingTimeEvent>(OnGetRemainingTimeCallback);
+            CommonComponent.EventBus.StopListeningEvent<VRMeeting.Events.BusinessProfile.BProfileGetRemainingTimeEvent>(OnGetRemainingTimeCallback);
             downLoadingOverlayObj.SetActive(false);
             SetReaminingTime(theEvent.remainMinutes);
         }
@@ -150,7 +150,7 @@ namespace VRMeeting.NewLobby
             roomGuestCode.text = guestCode;
 
             //If current user is enterprise user, use "isHost" to decide to use host or guest code. Otherwise use guest code for any user including host.
-            if (VRMeetingDataManager.instance.UsersData.Me.UserPaidType == CommonComponent.ESyncPaidType.Enterprise)
+            if (VRMeetingDataManager.instance.UsersData.Me.UserPaidType == ESyncPaidType.Enterprise)
             {
                 this.meetingPassword = isHost ? this.hostCode : this.guestCode;
             }

@@ -1421,7 +1421,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             }
             switch (tab)
             {
-                case PDSPanelAddressBookController.ActiveTab.Contact:
+                case PDSPanelAddressBookController.ActiveTab.ContactList:
                     break;
                 case PDSPanelAddressBookController.ActiveTab.Search:
                     EnableEmptyProfileUI(false);
@@ -1516,7 +1516,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             }
             switch (tab)
             {
-                case PDSPanelAddressBookController.ActiveTab.Contact:
+                case PDSPanelAddressBookController.ActiveTab.ContactList:
                     EnableUserProfileUI(true);
                     break;
                 case PDSPanelAddressBookController.ActiveTab.Search:
@@ -1551,7 +1551,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             }
             switch (tab)
             {
-                case PDSPanelAddressBookController.ActiveTab.Contact:
+                case PDSPanelAddressBookController.ActiveTab.ContactList:
                     EnableLoadingScreen();
                     break;
                 case PDSPanelAddressBookController.ActiveTab.Search:

@@ -1,7 +1,6 @@
 using UnityEngine;
 using VRMeeting.Events.UI;
 using VRMeeting.Menu;
-using VRMeeting.NetworkCommon.Events.Users;
 
 namespace VRMeeting.BigScreenState
 {

@@ -11,6 +11,7 @@ using VRMeeting.Session;
 using VRPrototype.VoiceRecognition;
 using VRPrototype.VoiceRecognition.Definitions;
 using VRPrototype.VoiceRecognition.SpeechToTextService;
+using SpeechToTextService = VRPrototype.VoiceRecognition.SpeechToTextService;
 using UnityEngine;
 
 namespace VRMeeting.Menu.Annotation

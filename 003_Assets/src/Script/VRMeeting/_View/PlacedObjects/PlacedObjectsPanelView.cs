@@ -1,5 +1,4 @@
 using CommonComponent;
-using PolygonStreaming;
 using SmartLocalization;
 using System;
 using System.Collections.Generic;

@@ -41,6 +41,9 @@ namespace VRMeeting.NewLobby
         OfficeListDeleteBtn,
         OfficeListCancelBtn,
 
+        CreateMeetingCancelBtn,
+        RecurrentDevBtn,
+
         End
     }
 }

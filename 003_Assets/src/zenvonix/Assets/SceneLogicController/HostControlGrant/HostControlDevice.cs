@@ -9,7 +9,7 @@ using VRMeeting.HostControl.UI;
 using VRMeeting.Models.APIData;
 using VRMeeting.Models.WebsocketClient;
 using VRMeeting.Altatro.Portal;
-using static VRMeetingAppLifeCycleManager;
+using static VRMeeting.VRMeetingAppLifeCycleManager;
 
 namespace VRMeeting.HostControl
 {

@@ -90,13 +90,13 @@ namespace VRMeeting.Altatro
                 message: UpdateText(dialogMessageId, dialogMessageId),
                 // message Text Key
                 messageKey: dialogMessageId,
-                dlgType: CommonMessageDlgCanvasController.DlgType.OnlyConfirm,
-                dlgUpdateGoal: CommonMessageDlgCanvasController.DlgGoal.None,
+                nowDlgType: CommonMessageDlgCanvasController.DlgType.OnlyConfirm,
+                nowDlgGoal: CommonMessageDlgCanvasController.DlgGoal.None,
                 // Dialog Type
-                dialogType: VRMeetingDialogManager.DialogType.Confirm,
-                confirmText: "STRING_BtnHint_Confirm",
-                cancelText: "STRING_Viewer_MessageMenu_UploadLog_Btn_Cancel",
-                param: null
+                nowDialogOptionType: VRMeetingDialogManager.DialogType.Confirm,
+                confirmButtonTextKey: "STRING_BtnHint_Confirm",
+                cancelButtonTextKey: "STRING_Viewer_MessageMenu_UploadLog_Btn_Cancel",
+                goalArgus: null
                 ));
         }
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using VRMeeting.NoneVR.HostModel;
 using VRMeeting.NoneVR.UIView;
-using VRMeeting.NoneVR.Controller;
-using VRMeeting.NoneVR.Model;
 using VRMeeting.Menu;
 
 using VRMeeting.Events.ViewerMode;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using VRMeeting;
-using VRMeeting.Env.Scriptable;
 using VRMeeting.Menu.InteractionMenu;
 
 namespace VRMeeting.Altatro.VFB

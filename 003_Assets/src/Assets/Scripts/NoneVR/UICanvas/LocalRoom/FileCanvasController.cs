@@ -1,13 +1,10 @@
 using CommonComponent;
-using ReportKey;
-using ReportKey.SectionsAndErrorTypes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using VRMeeting.Events.AccountAndFile;
 using VRMeeting.Events.EventParams;
 using VRMeeting.Events.FileLoad;
-using VRMeeting.Events.RoomState;
 using VRMeeting.Events.UI;
 using VRMeeting.Events.UI.NonVRUI;
 using VRMeeting.Events.ViewerMode;

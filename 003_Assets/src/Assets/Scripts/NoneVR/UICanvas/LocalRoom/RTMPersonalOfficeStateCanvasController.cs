@@ -1,8 +1,6 @@
 using CommonComponent;
 using System.Collections;
 using UnityEngine;
-using VRMeeting.Event;
-using VRMeeting.Events.ConnectionStatus;
 using VRMeeting.Events.FileLoad;
 using VRMeeting.Events.PersonalOffice;
 using VRMeeting.Menu;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using VRMeeting.Events.AppEvents;
-using VRMeeting.Events.RoomState;
 using VRMeeting.Events.UerLoginEvent;
 using VRMeeting.Menu;
 

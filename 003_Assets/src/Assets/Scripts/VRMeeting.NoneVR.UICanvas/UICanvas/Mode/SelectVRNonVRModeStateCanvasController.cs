@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using VRMeeting.Audio;
-using VRMeeting.Events.RoomState;
 using VRMeeting.Events.UI;
 using VRMeeting.Menu;
 using CommonComponent;

@@ -3,10 +3,8 @@ using VRMeeting.Log;
 using UnityEngine;
 using VRMeeting.Menu;
 using VRMeeting.Users;
-using cs.VR.Enum;
 using VRMeeting.SavedData;
 using VRMeeting.Multiplayer;
-using VRMeeting.Event;
 using CommonComponent;
 using SmartLocalization;
 using TMPro;
@@ -59,7 +57,7 @@ namespace VRMeeting.NewLobby
             if (keyboardMenuController != null)
             {
                 keyboardMenuController.gameObject.SetActive(true);
-                keyboardMenuController.OpenKeyboard(KeyboardLanguageType.ENG);
+                keyboardMenuController.OpenKeyboard(Menu.KeyboardLanguageType.ENG);
                 keyboardMenuController.SetText(userName);
             }
             else

@@ -7,7 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using VRMeeting.Controller;
 using VRMeeting.Dialog;
-using VRMeeting.Events.Menu;
 using VRMeeting.Events.PersonalOffice;
 using VRMeeting.Events.TelemetryEvents;
 using VRMeeting.Events.UI;

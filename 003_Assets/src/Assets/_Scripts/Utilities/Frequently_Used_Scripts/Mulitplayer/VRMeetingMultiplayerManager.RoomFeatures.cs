@@ -48,7 +48,7 @@ namespace VRMeeting.Multiplayer
         #endregion
 
         #region Cameras
-        public void SendTriggerScreenCaptureMessage(ScreenCaptureStatus inStatus)
+        public void SendTriggerScreenCaptureMessage(ScreenCaptureStatus inStatus, string targetPlayerId = "")
         {
             if (null == inStatus)
             {
@@ -56,7 +56,7 @@ namespace VRMeeting.Multiplayer
             }
             SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageTriggerScreenCapture, new VRMeetingMultiplayerTriggerScreenCaptureMessage(GetLocalPlayerId(), GetSendMessageSerialNum(),
                 inStatus.IsSpawned, inStatus.IsSelfieMode, inStatus.Position.x, inStatus.Position.y, inStatus.Position.z,
-                inStatus.Rotation.x, inStatus.Rotation.y, inStatus.Rotation.z, inStatus.CountdownNumber, inStatus.IsBigFlashTriggerd));
+                inStatus.Rotation.x, inStatus.Rotation.y, inStatus.Rotation.z, inStatus.CountdownNumber, inStatus.IsBigFlashTriggerd), targetPlayerId);
         }
 
         private static ScreenCaptureStatus ToScreenCaptureStatus(VRMeetingMultiplayerTriggerScreenCaptureMessage inMessage)
@@ -138,9 +138,9 @@ namespace VRMeeting.Multiplayer
             SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageActivateAvatarChanged, new VRMeetingMultiplayerActivateAvatarChangedMessage(GetLocalPlayerId(), GetSendMessageSerialNum(), inAvatarId, inIsDefaultAvatar));
         }
 
-        public void SendUpdateEmojiStatusMessage(bool inIsRightHandSpawning, bool inIsLeftHandSpawning, EmojiType inRightHandEmojiType, EmojiType inLeftHandEmojiType)
+        public void SendUpdateEmojiStatusMessage(bool inIsRightHandSpawning, bool inIsLeftHandSpawning, EmojiType inRightHandEmojiType, EmojiType inLeftHandEmojiType, string targetPlayerId = "")
         {
-            SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageUpdateEmojiStatus, new VRMeetingMultiplayerUpdateEmojiStatusMessage(GetLocalPlayerId(), GetSendMessageSerialNum(), inIsRightHandSpawning, inIsLeftHandSpawning, inRightHandEmojiType, inLeftHandEmojiType));
+            SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageUpdateEmojiStatus, new VRMeetingMultiplayerUpdateEmojiStatusMessage(GetLocalPlayerId(), GetSendMessageSerialNum(), inIsRightHandSpawning, inIsLeftHandSpawning, inRightHandEmojiType, inLeftHandEmojiType), targetPlayerId);
         }
 
         public void SendCheckHighFiveSpeedMessage(string inTargetUserId, Vector3 inAvgHandSpeed, bool inOtherHandSide)

@@ -230,7 +230,7 @@ namespace VRMeeting
                 var item = tempGo.GetComponent<IParticipantInfoNotificationController>();
                 if (item != null)
                 {
-                    if (item.TargetMode == ViewerModeUiPlatform.VR)
+                    if (item.TargetMode == NotificationVisibleTargetMode.VR)
                     {
                         tempGo.GetComponent<OmniCommonNotificationController>().SetNotificationInfo(OmniCommonNotificationView.NotificationIcon.Error, tempMessage, DisplayDuration, () => { RemoveAndDestroyNotification(tempGo); });
                     }
@@ -629,7 +629,7 @@ namespace VRMeeting
                 return;
             }
 
-            if (item.TargetMode == ViewerModeUiPlatform.VR)
+            if (item.TargetMode == NotificationVisibleTargetMode.VR)
             {
                 if (IsPersistentNotificationDisplayed() && isPersistent)
                 {
@@ -1040,7 +1040,7 @@ namespace VRMeeting
                     tempConfirmButton = tempConfirmButtonKey;
                 }
                 var tempDuration = 10f;
-                if (IParticipantInfoNotificationController.TargetMode == ViewerModeUiPlatform.VR)
+                if (IParticipantInfoNotificationController.TargetMode == NotificationVisibleTargetMode.VR)
                 {
                     tempGo.GetComponent<OmniCommonButtonNotificationController>().SetNotificationInfo(
                         tempMessage,
@@ -1127,7 +1127,7 @@ namespace VRMeeting
                     if (item != null)
                     {
                         OnNotificationLoaded(networkMonitorWarningToastGameObject, false);
-                        if (item.TargetMode == ViewerModeUiPlatform.VR)
+                        if (item.TargetMode == NotificationVisibleTargetMode.VR)
                         {
                             networkMonitorWarningToastGameObject.GetComponent<OmniCommonNotificationController>().SetNotificationInfo(OmniCommonNotificationView.NotificationIcon.Information, tempMessage, DisplayDuration, () => { RemoveAndDestroyNotification(networkMonitorWarningToastGameObject); });
                         }
@@ -1171,7 +1171,7 @@ namespace VRMeeting
                 var item = tempGo.GetComponent<IParticipantInfoNotificationController>();
                 if (item != null)
                 {
-                    if (item.TargetMode == ViewerModeUiPlatform.VR)
+                    if (item.TargetMode == NotificationVisibleTargetMode.VR)
                     {
                         tempGo.GetComponent<OmniCommonNotificationController>().SetNotificationInfo(OmniCommonNotificationView.NotificationIcon.Success, tempMessage, DisplayDuration, () => { RemoveAndDestroyNotification(tempGo); });
                     }
@@ -1216,7 +1216,7 @@ namespace VRMeeting
                 var item = tempGo.GetComponent<IParticipantInfoNotificationController>();
                 if (item != null)
                 {
-                    if (item.TargetMode == ViewerModeUiPlatform.VR)
+                    if (item.TargetMode == NotificationVisibleTargetMode.VR)
                     {
                         tempGo.GetComponent<OmniCommonNotificationController>().SetNotificationInfo(OmniCommonNotificationView.NotificationIcon.Notice, tempMessage, DisplayDuration, () => { RemoveAndDestroyNotification(tempGo); });
                     }
@@ -1265,7 +1265,7 @@ namespace VRMeeting
                 var item = tempGo.GetComponent<IParticipantInfoNotificationController>();
                 if (item != null)
                 {
-                    if (item.TargetMode == ViewerModeUiPlatform.VR)
+                    if (item.TargetMode == NotificationVisibleTargetMode.VR)
                     {
                         tempGo.GetComponent<OmniCommonNotificationController>().SetNotificationInfo(OmniCommonNotificationView.NotificationIcon.Success, tempMessage, DisplayDuration, () => { RemoveAndDestroyNotification(tempGo); });
                     }
@@ -1308,7 +1308,7 @@ namespace VRMeeting
                 if (item != null)
                 {
                     var tempDuration = theEvent.duration > 0f ? theEvent.duration : DisplayDuration;
-                    if (item.TargetMode == ViewerModeUiPlatform.VR)
+                    if (item.TargetMode == NotificationVisibleTargetMode.VR)
                     {
                         var tempController = tempGo.GetComponent<OmniCommonNotificationController>();
                         if (theEvent.iconType == OmniCommonNotificationView.NotificationIcon.AvatarHeadIcon)
@@ -1389,7 +1389,7 @@ namespace VRMeeting
                 {
                     var durationInSec = theEvent.expireTimeStamp - TimeUtility.GetCurTimeStamp();
                     Debug.Log($"{DebugMessageHeader}[OnCreateOmniCommonButtonNotificationEvent] Duration: {durationInSec}");
-                    if (item.TargetMode == ViewerModeUiPlatform.VR)
+                    if (item.TargetMode == NotificationVisibleTargetMode.VR)
                     {
                         tempGo.GetComponent<OmniCommonButtonNotificationController>().SetNotificationInfo(theEvent.message, durationInSec, theEvent.confirmButtonText, theEvent.data, (data) =>
                         {
@@ -1452,7 +1452,7 @@ namespace VRMeeting
                 if (item != null)
                 {
                     var tempDuration = theEvent.duration > 0f ? theEvent.duration : DisplayDuration;
-                    if (item.TargetMode == ViewerModeUiPlatform.VR)
+                    if (item.TargetMode == NotificationVisibleTargetMode.VR)
                     {
                         tempGo.GetComponent<OmniCommonNotificationController>().SetCountdownNotificationInfo(theEvent.iconType, theEvent.message, tempDuration, () => { RemoveAndDestroyNotification(tempGo); });
                     }
@@ -1604,7 +1604,7 @@ namespace VRMeeting
                 if (item != null)
                 {
                     var tempDuration = theEvent.duration > 0f ? theEvent.duration : DisplayDuration;
-                    if (item.TargetMode == ViewerModeUiPlatform.VR)
+                    if (item.TargetMode == NotificationVisibleTargetMode.VR)
                     {
                         tempGo.GetComponent<OmniCommonNotificationController>().SetAssembleGroupNotificationInfo(theEvent.iconType, theEvent.stringKey, theEvent.stringValue, tempDuration, () => { RemoveAndDestroyNotification(tempGo); });
                     }

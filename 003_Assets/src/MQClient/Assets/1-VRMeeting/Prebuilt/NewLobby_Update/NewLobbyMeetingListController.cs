@@ -1,6 +1,5 @@
 using CommonComponent;
-using CommonDefinition;
-using Globalization;
+using System.Globalization;
 using BRARIBEX.UnityPlugin.Vive;
 using System;
 using System.Collections;
@@ -8,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using VRMeeting;
-using VRMeeting.DynamicSession;
 using VRMeeting.Events;
 using VRMeeting.Events.Agenda;
 using VRMeeting.Events.PDS;
@@ -21,10 +19,8 @@ using VRMeeting.Session;
 using VRMeeting.Toolkit;
 using VRMeeting.Altatro.DynamicSession;
 using VRMeeting.Altatro.Events;
-using VRMeeting.Web;
 using SmartLocalization;
 using UnityEngine;
-using UpsellFeatures;
 using UnityEngine.XR;
 using VRMeeting.Altatro.Framework;
 

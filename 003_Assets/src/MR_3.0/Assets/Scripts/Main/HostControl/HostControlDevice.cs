@@ -513,7 +513,7 @@ namespace VRMeeting.HostControl
 
                 for (int j = 0; j < dataCount; j++)
                 {
-                    VRMeeting.Altatro.Portal.ViverseSuperAppPortalModel tempPortalData = portalList[portalIdx].NormalBtn.Data[j];
+                    VRMeeting.Altatro.Portal.AltatroSuperAppPortalModel tempPortalData = portalList[portalIdx].NormalBtn.Data[j];
 
                     if (string.IsNullOrEmpty(tempPortalData.RoomToken))
                     {
@@ -530,7 +530,7 @@ namespace VRMeeting.HostControl
         {
             Debug.Log("[" + TAG + "::OpenPortal]");
 
-            VRMeeting.Altatro.Portal.ViverseSuperAppPortalModel tempPortalData = null;
+            VRMeeting.Altatro.Portal.AltatroSuperAppPortalModel tempPortalData = null;
             foreach (var data in portalVersionDataList)
             {
                 if (data.RoomToken == roomToken)

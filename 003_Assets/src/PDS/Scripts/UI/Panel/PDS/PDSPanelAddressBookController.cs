@@ -117,6 +117,16 @@ namespace VRMeeting.PDS.UI.Panel
             {
                 theUser = user;
             }
+            public FriendGraph.Business.IBusinessUser theBusinessUser;
+            public FriendGraph.Business.IBusinessChat theBusinessChat;
+            public AddressBookUserProfileChatPressed(FriendGraph.Business.IBusinessUser user)
+            {
+                theBusinessUser = user;
+            }
+            public AddressBookUserProfileChatPressed(FriendGraph.Business.IBusinessChat chat)
+            {
+                theBusinessChat = chat;
+            }
         }
 
         public class AddressBookCreateChatOnGroupDetailPressed

@@ -14,5 +14,6 @@ namespace VRMeeting.Menu
         Disabled,
         Enter,
         Forbidden,
+        UnClicked,
     }
 }

@@ -90,7 +90,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
 			addressBookDetailAreaView.UpdateNextButtonMode(currentChat == null);
 			addressBookDetailAreaView.SetEditChatMemberListSelectCount(0);
 			
-			foreach(IBusinessUser businessUser in VRMeetingTALRATIXCommunityManager.instance.FriendList) {
+			foreach(IBusinessUser businessUser in VRMeetingVFBCommunityManager.instance.FriendList) {
 				GameObject userItemObj = addressBookDetailAreaView.AddUserChatItemMemberL(businessUser);
 				if(userItemObj != null) {
 					AddressBookUserChatItemMemberLController playerItem = userItemObj.GetComponent<AddressBookUserChatItemMemberLController>();

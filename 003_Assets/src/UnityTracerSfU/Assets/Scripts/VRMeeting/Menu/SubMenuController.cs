@@ -8,6 +8,12 @@ namespace VRMeeting.Menu
     {
         private bool isInitialized = false;
 
+        /// <summary> Called when the sub menu is destroyed. </summary>
+        public System.Action OnDestroyCallback;
+
+        /// <summary> The hand whose controller opened the sub menu. </summary>
+        public CommonComponent.Hand Hand { get; set; } = CommonComponent.Hand.RIGHT;
+
         public bool IsInitialized
         {
             get { return isInitialized; }
@@ -29,6 +35,7 @@ namespace VRMeeting.Menu
             {
                 UnInit();
             }
+            OnDestroyCallback?.Invoke();
         }
     }
 }

@@ -6,7 +6,6 @@ namespace VRMeeting.NoneVR.Tutorial
     using VRMeeting.Events.Minimap;
     using CommonComponent;
     using UnityEngine;
-    using VRCommon;
     using UnityEngine.SceneManagement;
 
     /// <summary>

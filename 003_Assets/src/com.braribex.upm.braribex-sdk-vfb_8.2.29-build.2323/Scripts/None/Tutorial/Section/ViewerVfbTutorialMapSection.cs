@@ -6,7 +6,6 @@ namespace VRMeeting.NoneVR.Tutorial
     using VRMeeting.Events.Minimap;
     using CommonComponent;
     using UnityEngine;
-    using VRCommon;
 
     /// <summary>
     /// @ingroup HTCSDK_VFB_GRP_NoneVRTutorial

@@ -158,7 +158,7 @@ namespace VRMeeting.Minimap
                 {
                     if (!string.IsNullOrEmpty(portalVersionData.RoomToken))
                     {
-                        portalVersionMeetingDataList.Add(portalVersionData);
+                        portalVersionMeetingDataList.Add(portalVersionData as ViverseSuperAppPortalModel ?? new ViverseSuperAppPortalModel(portalVersionData));
                         
                         if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(portalVersionData.RoomToken) == null)
                         {

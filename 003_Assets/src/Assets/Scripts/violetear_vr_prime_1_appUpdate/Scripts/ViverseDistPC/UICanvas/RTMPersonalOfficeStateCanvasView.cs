@@ -103,13 +103,13 @@ namespace VRMeeting.NoneVR.UICanvas
             var usedMaterial = userImage.material;
             VRMeetingAvatarSnapshotManager.instance.LoadSelfAvatarSnapshotFromCache
             (
-                onSucceeded: (texture, genderIdx, isDefaultAvatar) =>
+                succCallback: (texture, genderIdx, isDefaultAvatar) =>
                 {
                     Debug.Log("[RTMPersonalOfficeStateCanvasView::OnLoadedAvatarSucceed] name:" + SyncStringUtils.GetHideString(user.Profile.Name, 1) + ", isDefault:" + isDefaultAvatar.ToString());
                     VRMeetingAvatarSnapshotManager.SetupAvatarTexture(texture, usedMaterial, genderIdx, isDefaultAvatar);
                 },
 
-                onFailed: (errorMsg) =>
+                failedCallback: (errorMsg) =>
                 {
                     Debug.LogError("[RTMPersonalOfficeStateCanvasView::OnLoadedAvatarFailed] name:" + SyncStringUtils.GetHideString(user.Profile.Name, 1) + ", msg:" + errorMsg);
                     var defaultGenderIndex = 1;

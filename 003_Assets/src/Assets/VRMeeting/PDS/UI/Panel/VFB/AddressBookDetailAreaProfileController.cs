@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using CommonComponent;
-using Events.LoginLobby;
 using FriendGraph;
 using FriendGraph.Business;
 using FriendGraph.Model;
@@ -510,7 +509,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             {
                 if (arg1.nickName != null)
                 {
-                    AddressBookContactItemController target = arg1.targetUI;
+                    TargetUI target = arg1.targetUI;
                 }
             }
         }

@@ -18,6 +18,7 @@ using VRMeeting.Notification;
 using VRMeeting.NewLobby.Events.UI;
 using VRMeeting.Runtime.TellemexVerification;
 using VRMeeting.Session;
+using VRMeeting.States.AppStates;
 using VRMeeting.Altatro.Events;
 using VRMeeting.Altatro.Portal;
 using VRMeeting.ViverseHomeUI.Events;

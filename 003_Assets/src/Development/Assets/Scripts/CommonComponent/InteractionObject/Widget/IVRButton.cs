@@ -40,6 +40,7 @@ namespace CommonComponent
 
         /// <summary> Raised when the button is pressed down. </summary>
         public UnityEvent pressedEvent = new UnityEvent();
+        public UnityEvent OnPressedEvent { get { return pressedEvent; } }
 
         /// <summary> Raised when the button is let go (a click). </summary>
         public UnityEvent OnPressedUpEvent = new UnityEvent();

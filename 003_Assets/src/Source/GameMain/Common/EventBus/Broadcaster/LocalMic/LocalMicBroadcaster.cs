@@ -19,5 +19,6 @@ namespace VRMeeting.Events.LocalMic
         public const int ConferenceCall = 1 << 4; /// Conference Call is on
         public const int HostControl = 1 << 5; /// user received host control "Lock Mic" event
         public const int Tutorial = 1 << 6; /// Special cases
+        public const int USER = 1 << 7; /// the user muted or unmuted the mic himself
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using VRMeeting.Events.PDS;
-using VRMeeting.Events.BackgroundMusic;
 using VRMeeting.Menu.InteractionMenu;
 using CommonComponent;
 using VRMeeting.Events.SyncMenu;

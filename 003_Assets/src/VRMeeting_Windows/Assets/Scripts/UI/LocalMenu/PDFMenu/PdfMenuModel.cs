@@ -2,7 +2,6 @@ using System;
 using VRMeeting.Data;
 using VRMeeting.Enums;
 using UnityEngine;
-using VRMeeting.Base;
 using static VRMeeting.Events.UI.FileOpUiEvents;
 using System.IO;
 using CommonComponent;

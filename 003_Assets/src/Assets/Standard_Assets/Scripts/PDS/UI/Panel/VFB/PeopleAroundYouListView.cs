@@ -3,7 +3,6 @@ using FriendGraph.Business;
 using SmartLocalization;
 using TMPro;
 using UnityEngine;
-using VRConfig;
 
 namespace VRMeeting.PDS.UI.Panel.VFB
 {

@@ -4,7 +4,6 @@ using CommonComponent;
 using JalveVik;
 using VRMeeting.Multiplayer;
 using VRMeeting.BigScreenState;
-using VRMeeting.BigScreens;
 using VRMeeting.Events;
 using VRMeeting.Events.Multiplayer;
 using VRMeeting.Events.RoomControl;

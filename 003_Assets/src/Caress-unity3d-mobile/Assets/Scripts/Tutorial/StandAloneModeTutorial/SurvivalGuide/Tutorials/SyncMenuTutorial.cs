@@ -2,13 +2,11 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using CommonComponent;
-using CS_MobileProject.UtilityScripts;
 using VRMeeting.VRLog;
 using VRMeeting.SyncMenu;
 using VRMeeting.Events;
 using VRMeeting.Events.SyncMenu;
 using VRMeeting.Events.SurvivalGuide;
-using VRMeeting.Tutorial.Events;
 
 namespace VRMeeting.Tutorial.SurvivalGuide
 {

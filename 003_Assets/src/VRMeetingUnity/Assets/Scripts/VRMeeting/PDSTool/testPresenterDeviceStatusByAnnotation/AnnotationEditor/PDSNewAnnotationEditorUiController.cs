@@ -4,7 +4,6 @@ using VRMeeting;
 using VRMeeting.Menu;
 using VRMeeting.Session;
 using VRMeeting.Events.Annotation;
-using VRMeeting.Events.Keyboard;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using CommonComponent;

@@ -1,5 +1,4 @@
 using CommonComponent;
-using Common;
 using FriendGraph.Model;
 using static FriendGraph.Model.Note;
 using System.Collections.Generic;

@@ -17,7 +17,6 @@ using VRMeeting.Data;
 using VRMeeting.TimeUtils;
 
 using VRMeeting.Altatro.Portal;
-using VRMeeting.Events.Portal;
 using VRMeeting.Altatro.Events;
 
 using VRMeeting.Altatro.VFB;

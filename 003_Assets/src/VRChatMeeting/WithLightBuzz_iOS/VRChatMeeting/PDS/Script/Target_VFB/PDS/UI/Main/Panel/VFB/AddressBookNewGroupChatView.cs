@@ -3,7 +3,6 @@ using TMPro;
 using UnityEngine.UI;
 using VRMeeting.Core;
 using FriendGraph;
-using Common;
 using VRMeeting.Menu.InteractionMenu;
 
 namespace VRMeeting.PDS.UI.Panel.VFB

@@ -1,0 +1,9 @@
+namespace VRMeeting.Events.LocalMic
+{
+    // Mute types, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
+    public static class MuteTypeEnum
+    {
+        // The host muted the whole room.
+        public const int mute_room = 2;
+    }
+}

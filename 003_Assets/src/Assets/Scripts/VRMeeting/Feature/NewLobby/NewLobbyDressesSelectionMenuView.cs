@@ -1,0 +1,8 @@
+using VRMeeting.Menu;
+
+namespace VRMeeting.NewLobby
+{
+    public class NewLobbyDressesSelectionMenuView : MenuView
+    {
+    }
+}

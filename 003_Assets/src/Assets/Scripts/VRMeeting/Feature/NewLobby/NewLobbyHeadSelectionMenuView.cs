@@ -1,0 +1,6 @@
+namespace VRMeeting.NewLobby
+{
+    public class NewLobbyHeadSelectionMenuView : NewLobbyAvatarGridMenuView
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace VRMeeting.HostControl
+{
+    public static class Headset
+    {
+        // Why the headset mic is forced to mute, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
+        public static class ForceMuteReason
+        {
+            public const int HostControl = 2;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace VRMeeting.HostControl
+{
+    // Mute flags, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
+    public static class MuteFlag
+    {
+        // Muted by the host.
+        public const int HostControlBecomeMute = 2;
+    }
+}

@@ -1,0 +1,12 @@
+using VRMeeting.Menu;
+
+namespace VRMeeting.NewLobby
+{
+    public class NewLobbyAvatarSaveMenuView : MenuView
+    {
+        public void OpenMenu()
+        {
+            ShowMenu();
+        }
+    }
+}
