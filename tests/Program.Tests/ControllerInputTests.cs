@@ -11,6 +11,8 @@ namespace Program.Tests
         private static VRSystem FreshVRSystem(string headset)
         {
             EngineHost.Reset();
+            // Viewer mode turns the controllers' input off for the whole app (a static switch); a fresh start has it on.
+            IInputManager.DisableInput(false);
             VRSystem.ConnectedHeadSetName = headset;
             return VRSystem.instance;
         }

@@ -16,6 +16,20 @@ namespace CommonComponent
             Custom,
         }
 
+        // Listeners of the session and speaking events, raised by the solution.
+        protected System.Action localPlayerJoinedSessionAction;
+        protected System.Action<VoiceChatDisconnectedCause> localPlayerDisconnectedAction;
+        protected System.Action<string, SessionAudioInfo> otherPlayerJoinedSessionAction;
+        protected System.Action<string> otherPlayerLeftSessionAction;
+        protected System.Action<string, AudioSource> otherPlayerStartedSpeakingAction;
+        protected System.Action<string> otherPlayerStoppedSpeakingAction;
+        protected System.Action localPlayerStartedSpeakingAction;
+        protected System.Action localPlayerStoppedSpeakingAction;
+
+        // Whether other players' speaking events are raised, and whether their voices are spatialized.
+        protected bool isOtherPlayerSpeakingEventEnabled = false;
+        protected bool isOtherPlayerSpatializeEnabled = true;
+
         public abstract void ActivateVoice(NetworkSolution solution, GameObject parentObj, string localPlayerId, bool isEnableOtherPlayerSpeakingEvent = false, string microphone = "");
         public abstract void DeactivateVoice();
         public abstract void SetMicrophone(MicrophoneType micType, bool forceRestart, string microphoneName = "");

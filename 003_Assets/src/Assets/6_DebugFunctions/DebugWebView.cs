@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using SelteRen;
 using VRMeeting.Lofi.PlayList;
 
 namespace VRMeeting.DebugFunctions

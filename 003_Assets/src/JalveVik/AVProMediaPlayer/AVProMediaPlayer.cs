@@ -59,7 +59,7 @@ namespace JalveVik
                     isFrameAvailable = true;
                     break;                
                 case RenderHeads.Media.AVProVideo.MediaPlayerEvent.EventType.Error:                    
-                    onError?.Invoke(this, errorCode);
+                    onError?.Invoke(this, (ErrorCode)errorCode);
                     break;
                 case RenderHeads.Media.AVProVideo.MediaPlayerEvent.EventType.Stalled:
                     VRMeeting.Multiplayer.VRMeetingNetworkStatisticManager.instance.StartMonitorVideoStalledEvent(nowVideo);
@@ -586,7 +586,7 @@ namespace JalveVik
         {
             if (null != onRenderFirstFrame)
             {
-                onRenderFirstFrame();
+                onRenderFirstFrame.Invoke();
             }
         }
 

@@ -453,6 +453,16 @@ namespace VRMeeting.Menu
             topPanel.transform.localScale = scale;
         }
 
+        public void Open()
+        {
+            ShowMenu();
+        }
+
+        public void Close()
+        {
+            HideMenu();
+        }
+
         public void ShowLoading(bool bShow)
         {
             loadingObj.SetActive(bShow);

@@ -82,7 +82,7 @@ namespace VRMeeting.ThemeMusicPlayer
             onUserLoadPersonalDataComplete.Subscribe(e =>
             {
                 Debug.Log("[ThemeMusicPlayerModel][onUserLoadPersonalDataComplete] Cache index from server");
-                Data.Setting settingData = PersonalSavedDataHandler.CurrentData.setting;
+                var settingData = PersonalSavedDataHandler.CurrentData.setting;
                 LastCachedPersonalSavedDataAssetIndex = settingData.themeMusicIndex;
             }).AddTo(this);
         }

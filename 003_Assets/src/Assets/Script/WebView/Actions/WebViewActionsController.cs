@@ -60,7 +60,7 @@ namespace SelteRen
         public EventHandler webViewClicked;
         public static WebView ActiveWebView { get { return nowActiveWebView; } }
 
-        public static void SetActiveWebView(WebView nowWebView)
+        public static void SetActiveWebView(WebView nowWebView = null)
         {
             nowActiveWebView = nowWebView;
         }

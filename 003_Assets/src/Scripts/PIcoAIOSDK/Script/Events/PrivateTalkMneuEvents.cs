@@ -4,11 +4,14 @@ namespace VRMeeting.Events
     {
         public readonly string userId;
         public readonly bool isShow;
+        // the private talk was asked from the room control hub
+        public readonly bool trigerByFromRCHub;
 
-        public PrivateTalkMenuEvent(string userId, bool isShow)
+        public PrivateTalkMenuEvent(string userId, bool isShow = true, bool trigerByFromRCHub = false)
         {
             this.userId = userId;
             this.isShow = isShow;
+            this.trigerByFromRCHub = trigerByFromRCHub;
         }
     }
 

@@ -1,15 +1,9 @@
 using UnityEngine;
 using TMPro;
 using Cysharp.Threading.Tasks;
-using Characters.Icon;
-using Common;
 using EasyWebSocket;
-using Models.Userdata;
-using Servers.ChatService;
-using Bio.Behavior.Data;
 using System.Linq;
 using System;
-using static FriendGraph.Business.FriendGraphWebSocketManagerV2;
 using WebSocketSharp;
 
 namespace VRMeeting.PDS.UI.Panel.VFB

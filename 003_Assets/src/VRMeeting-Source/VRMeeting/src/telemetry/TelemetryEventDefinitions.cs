@@ -449,7 +449,9 @@ namespace VRMeeting.Events.TelemetryEvents
             QRCode,
             DirectLink,
             Agenda,
-            Unknown
+            Unknown,
+            ManualInput,
+            InputBox,
         }
 
         public readonly InputRoomInfoMethod method;

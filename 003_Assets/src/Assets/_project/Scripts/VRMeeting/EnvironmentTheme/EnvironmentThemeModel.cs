@@ -164,7 +164,7 @@ namespace VRMeeting.EnvironmentTheme
                     .Subscribe(themeIndex =>
                     {
                         // Local save
-                        foreach (KeyValuePair<string, Data> kvp in PersonalSavedDataHandler.TotalData.data)
+                        foreach (var kvp in PersonalSavedDataHandler.TotalData.data)
                         {
                             kvp.Value.setting.environmentThemeIndex = themeIndex;
                         }

@@ -5,6 +5,8 @@ namespace VRMeeting.NoneVR
         Expire = 0,
         InProgress,
         NotStarted,
+        // The user's own home (not a meeting): nothing to join or download.
+        Home,
         NotDefine = 999
     }
 }

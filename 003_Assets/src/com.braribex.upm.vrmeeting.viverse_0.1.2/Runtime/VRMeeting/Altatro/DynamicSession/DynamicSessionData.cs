@@ -27,6 +27,8 @@ namespace VRMeeting.Altatro.DynamicSession
         public bool needShowSessionCode;
         public bool allowGuestToContainer;
         public bool removed;
+        // Iri of the community chat group made for the session.
+        public string communityServiceTargetGroupIri;
 
         public DynamicSessionData()
         {
@@ -58,6 +60,7 @@ namespace VRMeeting.Altatro.DynamicSession
             needShowSessionCode = other.needShowSessionCode;
             allowGuestToContainer = other.allowGuestToContainer;
             removed = other.removed;
+            communityServiceTargetGroupIri = other.communityServiceTargetGroupIri;
         }
     }
 }

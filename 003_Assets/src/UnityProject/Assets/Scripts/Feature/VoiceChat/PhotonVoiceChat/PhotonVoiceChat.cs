@@ -962,7 +962,7 @@ namespace CommonComponent
                 case Photon.Realtime.ClientState.Disconnected:
                     if (localPlayerDisconnectedAction != null)
                     {
-                        localPlayerDisconnectedAction(PunVoiceClient.Instance.Client.DisconnectedCause);
+                        localPlayerDisconnectedAction(System.Enum.TryParse(PunVoiceClient.Instance.Client.DisconnectedCause.ToString(), out VoiceChatDisconnectedCause cause) ? cause : VoiceChatDisconnectedCause.Exception);
                     }
                     break;
             }

@@ -1454,7 +1454,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
 
         private IBusinessNote AddChatTimeLine(string timeText, long timelineMessageLongTime, bool bUpdate)
         {
-            IBusinessNote note = new Note(timeText, timelineMessageLongTime, null , VRMeetingVFBCommunityManager.instance.Me,"DateLine");
+            IBusinessNote note = new FriendGraph.Model.Note(timeText, timelineMessageLongTime, null , VRMeetingVFBCommunityManager.instance.Me,"DateLine");
             timeLineDict.Add(timeText, timeText);
             if (bUpdate)
             {

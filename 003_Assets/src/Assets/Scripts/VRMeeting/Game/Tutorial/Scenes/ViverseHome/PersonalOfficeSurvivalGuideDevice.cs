@@ -9,7 +9,6 @@ using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.NewLobby.DressingRoom;
 using VRMeeting.NewLobby.Events;
 using VRMeeting.Tutorial.Event;
-using VRMeeting.VerseHomeUI;
 using VRMeeting.Altatro.Tutorial;
 using VRMeeting.ViverseHome.Tutorial;
 using VerseHomeUI;
@@ -1109,7 +1108,7 @@ namespace VRMeeting.ViverseHome.Tutorial
                     TutorialViverseHomePanelController controller = TutorialAddingFriendHandGestureHint.GetComponent<TutorialViverseHomePanelController>();
                     if (controller != null)
                     {
-                        controller.MoveInFrontOfPlayerWithRotation();
+                        controller.MoveInFrontOfPlayerWithRotation(null);
                         if (isStartHandTrackingTutorial)
                         {
                             controller.SetupHandTrackingUI();
@@ -1122,7 +1121,7 @@ namespace VRMeeting.ViverseHome.Tutorial
                     TutorialViverseHomePanelController controller = TutorialAddingFriendControllerHint.GetComponent<TutorialViverseHomePanelController>();
                     if (controller != null)
                     {
-                        controller.MoveInFrontOfPlayerWithRotation();
+                        controller.MoveInFrontOfPlayerWithRotation(null);
                         if (isStartHandTrackingTutorial)
                         {
                             controller.SetupHandTrackingUI();
@@ -1294,7 +1293,7 @@ namespace VRMeeting.ViverseHome.Tutorial
             {
                 if (preStepUI == null)
                 {
-                    controller.MoveInFrontOfPlayerWithRotation();
+                    controller.MoveInFrontOfPlayerWithRotation(null);
                 }
                 else
                 {

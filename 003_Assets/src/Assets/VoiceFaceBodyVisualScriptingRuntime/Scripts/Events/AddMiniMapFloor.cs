@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace VfbCustomSceneVisualScripting.Events
+{
+    // The object (with MiniMapFloorDrawer) gives the minimap floors.
+    public class AddMiniMapFloor
+    {
+        public GameObject theGameobject;
+    }
+}

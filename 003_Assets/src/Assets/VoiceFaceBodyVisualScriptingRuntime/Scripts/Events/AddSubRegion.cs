@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace VfbCustomSceneVisualScripting.Events
+{
+    // The room has sub regions.
+    public class AddSubRegion
+    {
+        public GameObject theGameobject;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace VfbCustomSceneVisualScripting.Models
+{
+    // CreateWeb at startTime seconds of the timeline.
+    [Serializable]
+    public class TimeLineCreateWeb : CreateWeb
+    {
+        public float startTime;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace VfbCustomSceneVisualScripting.Models
+{
+    // PlayAnimatior at startTime seconds of the timeline.
+    [Serializable]
+    public class TimeLinePlayAnimatior : PlayAnimatior
+    {
+        public float startTime;
+    }
+}

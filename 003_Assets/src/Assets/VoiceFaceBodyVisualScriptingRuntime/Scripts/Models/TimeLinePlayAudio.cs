@@ -1,0 +1,11 @@
+using System;
+
+namespace VfbCustomSceneVisualScripting.Models
+{
+    // PlayAudio at startTime seconds of the timeline.
+    [Serializable]
+    public class TimeLinePlayAudio : PlayAudio
+    {
+        public float startTime;
+    }
+}

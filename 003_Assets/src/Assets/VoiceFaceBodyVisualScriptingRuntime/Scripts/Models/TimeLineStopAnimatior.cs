@@ -1,0 +1,11 @@
+using System;
+
+namespace VfbCustomSceneVisualScripting.Models
+{
+    // StopAnimatior at startTime seconds of the timeline.
+    [Serializable]
+    public class TimeLineStopAnimatior : StopAnimatior
+    {
+        public float startTime;
+    }
+}
