@@ -298,9 +298,9 @@ namespace Program.Tests
             var upload = Assert.Single(server.UploadedLogs);
             Assert.Equal("Viverse", upload.Fields["AppName"]);
             Assert.Equal("Lobby_" + status.ticketNumber, upload.Fields["RoomId"]);
-            var file = Assert.Single(upload.Files);
-            Assert.Equal((byte)'P', file.Content[0]);
-            Assert.Equal((byte)'K', file.Content[1]);
+            // Each session log file goes as a zip (an earlier test's session in the same folder may add one).
+            Assert.NotEmpty(upload.Files);
+            Assert.All(upload.Files, file => Assert.Equal(new[] { (byte)'P', (byte)'K' }, new[] { file.Content[0], file.Content[1] }));
         }
 
         // The log shipper can't be reached: the upload reports a network error.

@@ -1,4 +1,25 @@
+using System.Collections.Generic;
+using System.Linq;
 using Xunit;
+using Xunit.Abstractions;
 
 // The engine stand-in keeps one frame loop and one scene: tests take turns.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Program.Tests.BootingTestsLast", "Program.Tests")]
+
+namespace Program.Tests
+{
+    // The tests that boot the whole app leave its singletons' static state behind (input switched off in viewer
+    // mode, listeners of the boot scene), so they run after the others, each class in name order.
+    public class BootingTestsLast : ITestCollectionOrderer
+    {
+        private static readonly string[] Booting = { "AccountDataTests", "MultiplayerRoomTests" };
+
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections
+                .OrderBy(c => Booting.Any(b => c.DisplayName.EndsWith("." + b)) ? 1 : 0)
+                .ThenBy(c => c.DisplayName);
+        }
+    }
+}
