@@ -34,6 +34,8 @@ namespace Start
             "VRMeeting.Multiplayer.VRMeetingMultiplayerManager",
             "VRMeeting.VRMeetingDataManager",
             "VRMeeting.VRMeetingPrefabManager",
+            "VRMeeting.VRMeetingVersionControlManager",
+            "VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager",
         };
 
         // A state that holds this many frames (10 s of app time) is waiting for the user.

@@ -73,7 +73,7 @@ namespace Program.Tests
 
             // The managers the room states reach besides the boot scene's first ones.
             foreach (var name in new[] { "SyncRTMManager", "VRMeetingAvatarSpawnLocationManager", "VRMeetingControllerHintManager",
-                "VRMeetingErrorHandlingManager", "VRMeetingStatisticManager", "VRMeetingVersionControlManager",
+                "VRMeetingErrorHandlingManager", "VRMeetingStatisticManager",
                 "VRMeetingVoiceChatManager", "VRMeetingWebProtectManager" })
             {
                 Type type = Array.Find(App.GetTypes(), t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t));
