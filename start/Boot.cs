@@ -109,11 +109,7 @@ namespace Start
             }
 
             // Every state is written as the app enters it, also one that it leaves within the same frame.
-            // The app's EventBus is internal to it, so the start subscribes through reflection.
-            Action<GoingToEnterAppStateEvent> onEnter = e => log.WriteLine("state: " + StateName(e.stateToEnter));
-            App.GetType("CommonComponent.EventBus").GetMethod("StartListeningEvent")
-                .MakeGenericMethod(typeof(GoingToEnterAppStateEvent))
-                .Invoke(null, new object[] { new Callback<GoingToEnterAppStateEvent>(onEnter) });
+            EventBus.StartListeningEvent<GoingToEnterAppStateEvent>(e => log.WriteLine("state: " + StateName(e.stateToEnter)));
 
             var stateManager = (IStateManager)new GameObject("VRMeetingStateManager").AddComponent(stateManagerType);
             UnityEngine.Object.DontDestroyOnLoad(stateManager.gameObject);
@@ -126,8 +122,7 @@ namespace Start
         {
             int entered = 0;
             Callback<GoingToEnterAppStateEvent> count = e => entered++;
-            var bus = App.GetType("CommonComponent.EventBus");
-            bus.GetMethod("StartListeningEvent").MakeGenericMethod(typeof(GoingToEnterAppStateEvent)).Invoke(null, new object[] { count });
+            EventBus.StartListeningEvent(count);
             try
             {
                 int current = -1, held = 0, seen = 0;
@@ -150,7 +145,7 @@ namespace Start
             }
             finally
             {
-                bus.GetMethod("StopListeningEvent").MakeGenericMethod(typeof(GoingToEnterAppStateEvent)).Invoke(null, new object[] { count });
+                EventBus.StopListeningEvent(count);
             }
         }
     }

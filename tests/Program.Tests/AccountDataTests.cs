@@ -66,20 +66,11 @@ namespace Program.Tests
             ViveRegisterApp.Reload();
         }
 
-        // The app's EventBus is internal to it, so the tests reach it through reflection (as the start does).
-        private static readonly Type Bus = typeof(IStateManager).Assembly.GetType("CommonComponent.EventBus");
+        private static void Trigger<T>(T e) => EventBus.TriggerEvent(e);
 
-        private static void Call<T>(string method, object argument)
-        {
-            Bus.GetMethods().Single(m => m.Name == method && m.GetParameters().Length == 1)
-                .MakeGenericMethod(typeof(T)).Invoke(null, new[] { argument });
-        }
+        private static void Listen<T>(Callback<T> callback) => EventBus.StartListeningEvent(callback);
 
-        private static void Trigger<T>(T e) => Call<T>("TriggerEvent", e);
-
-        private static void Listen<T>(Callback<T> callback) => Call<T>("StartListeningEvent", callback);
-
-        private static void StopListening<T>(Callback<T> callback) => Call<T>("StopListeningEvent", callback);
+        private static void StopListening<T>(Callback<T> callback) => EventBus.StopListeningEvent(callback);
 
         private static bool Pause()
         {

@@ -22,16 +22,13 @@ namespace Program.Tests
     {
         private static readonly Assembly App = typeof(IStateManager).Assembly;
 
-        // The app's EventBus is internal to it, so the tests reach it through reflection, as the start does.
-        private static readonly Type Bus = App.GetType("CommonComponent.EventBus");
-
         private readonly List<Action> stopListening = new List<Action>();
 
         private void Listen<T>(Action<T> handler)
         {
-            var callback = new object[] { new Callback<T>(handler) };
-            Bus.GetMethod("StartListeningEvent").MakeGenericMethod(typeof(T)).Invoke(null, callback);
-            stopListening.Add(() => Bus.GetMethod("StopListeningEvent").MakeGenericMethod(typeof(T)).Invoke(null, callback));
+            var callback = new Callback<T>(handler);
+            EventBus.StartListeningEvent(callback);
+            stopListening.Add(() => EventBus.StopListeningEvent(callback));
         }
 
         public void Dispose()
@@ -41,13 +38,7 @@ namespace Program.Tests
 
         private static void Trigger<T>(T eventArg)
         {
-            foreach (var m in Bus.GetMethods())
-            {
-                if (m.Name == "TriggerEvent" && m.GetParameters().Length == 1)
-                {
-                    m.MakeGenericMethod(typeof(T)).Invoke(null, new object[] { eventArg });
-                }
-            }
+            EventBus.TriggerEvent(eventArg);
         }
 
         // The boot scene up to the account choice, the photon client disconnected, and the room the user joins:

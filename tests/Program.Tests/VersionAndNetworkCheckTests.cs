@@ -19,7 +19,7 @@ using Version = VRMeeting.Version;
 
 namespace Program.Tests
 {
-    public class VersionAndNetworkCheckTests
+    public class VersionAndNetworkCheckTests : IDisposable
     {
         // A fresh scene in viewer mode (no headset) whose web requests go to the backend stand-in.
         private static BackendServer OpenScene()
@@ -50,15 +50,20 @@ namespace Program.Tests
             }, maxFrames);
         }
 
-        // The app's EventBus is internal to it: listen through reflection.
-        private static readonly Type Bus = typeof(VRMeetingVersionControlManager).Assembly.GetType("CommonComponent.EventBus");
+        // Listeners of this test, taken off the app's event bus when it ends.
+        private readonly List<Action> stopListening = new List<Action>();
 
-        private static List<T> Listen<T>(List<Action> stop)
+        public void Dispose()
+        {
+            stopListening.ForEach(stop => stop());
+        }
+
+        private List<T> Listen<T>()
         {
             var seen = new List<T>();
             Callback<T> callback = e => seen.Add(e);
-            Bus.GetMethod("StartListeningEvent").MakeGenericMethod(typeof(T)).Invoke(null, new object[] { callback });
-            stop.Add(() => Bus.GetMethod("StopListeningEvent").MakeGenericMethod(typeof(T)).Invoke(null, new object[] { callback }));
+            EventBus.StartListeningEvent(callback);
+            stopListening.Add(() => EventBus.StopListeningEvent(callback));
             return seen;
         }
 
@@ -77,40 +82,32 @@ namespace Program.Tests
         [Fact]
         public void RequiredNewerVersionOpensTheForcedUpdateOverlayInTheLobby()
         {
-            var stop = new List<Action>();
             using (var backend = OpenScene())
             {
-                try
-                {
-                    backend.SetVersionMetaInfo(AppVersionPlus(1, 0), AppVersionPlus(1, 0));
-                    var versions = Add<VRMeetingVersionControlManager>();
-                    var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>(stop);
-                    var overlays = Listen<NewLobbyVersionCheckEvent>(stop);
-                    EngineHost.RunFrame();
+                backend.SetVersionMetaInfo(AppVersionPlus(1, 0), AppVersionPlus(1, 0));
+                var versions = Add<VRMeetingVersionControlManager>();
+                var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>();
+                var overlays = Listen<NewLobbyVersionCheckEvent>();
+                EngineHost.RunFrame();
 
-                    VRMeetingVersionControlManager.instance.GetViverseVersion();
-                    Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
-                    Assert.Equal(AppVersionPlus(1, 0), checkedEvents[0].versionMetaInfo.ClinetVersion);
-                    Assert.Equal(1, CountRequests(backend, "bulletin/getversionmetainfo"));
-                    Assert.False(versions.IsMajorVersionValid);
-                    Assert.False(versions.IsViverseHomeVersionVaild);
-                    Assert.Equal(AppVersionPlus(1, 0), versions.LatestVersion);
+                VRMeetingVersionControlManager.instance.GetViverseVersion();
+                Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
+                Assert.Equal(AppVersionPlus(1, 0), checkedEvents[0].versionMetaInfo.ClinetVersion);
+                Assert.Equal(1, CountRequests(backend, "bulletin/getversionmetainfo"));
+                Assert.False(versions.IsMajorVersionValid);
+                Assert.False(versions.IsViverseHomeVersionVaild);
+                Assert.Equal(AppVersionPlus(1, 0), versions.LatestVersion);
 
-                    // Not shown before the user is in the lobby.
-                    EngineHost.RunFrames(200);
-                    Assert.Empty(overlays);
+                // Not shown before the user is in the lobby.
+                EngineHost.RunFrames(200);
+                Assert.Empty(overlays);
 
-                    VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
-                    EngineHost.RunFrames(100);
-                    var overlay = Assert.Single(overlays);
-                    Assert.Equal(VersionCheckOverlayDisplayType.ClientVersion, overlay.overlayDisplayType);
-                    Assert.Equal(VersionCheckOverlayDisplayMethod.Open, overlay.overlayDisplayMethod);
-                    Assert.Equal(VersionCheckOverlayTarget.ViewerOnly, overlay.overlayTarget);
-                }
-                finally
-                {
-                    stop.ForEach(s => s());
-                }
+                VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
+                EngineHost.RunFrames(100);
+                var overlay = Assert.Single(overlays);
+                Assert.Equal(VersionCheckOverlayDisplayType.ClientVersion, overlay.overlayDisplayType);
+                Assert.Equal(VersionCheckOverlayDisplayMethod.Open, overlay.overlayDisplayMethod);
+                Assert.Equal(VersionCheckOverlayTarget.ViewerOnly, overlay.overlayTarget);
             }
         }
 
@@ -118,41 +115,33 @@ namespace Program.Tests
         [Fact]
         public void RecommendedNewerVersionOpensTheMinorUpdateOverlayUnlessPutOffToday()
         {
-            var stop = new List<Action>();
             using (var backend = OpenScene())
             {
-                try
-                {
-                    backend.SetVersionMetaInfo(AppVersionPlus(0, 1), AppVersionPlus(0, 0));
-                    var versions = Add<VRMeetingVersionControlManager>();
-                    var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>(stop);
-                    var overlays = Listen<NewLobbyVersionCheckEvent>(stop);
-                    VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
-                    EngineHost.RunFrame();
+                backend.SetVersionMetaInfo(AppVersionPlus(0, 1), AppVersionPlus(0, 0));
+                var versions = Add<VRMeetingVersionControlManager>();
+                var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>();
+                var overlays = Listen<NewLobbyVersionCheckEvent>();
+                VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
+                EngineHost.RunFrame();
 
-                    versions.GetViverseVersion();
-                    Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
-                    Assert.True(versions.IsMajorVersionValid);
-                    Assert.False(versions.IsMinorVersionValid);
-                    EngineHost.RunFrames(100);
-                    var overlay = Assert.Single(overlays);
-                    Assert.Equal(VersionCheckOverlayDisplayType.ServerVersion, overlay.overlayDisplayType);
+                versions.GetViverseVersion();
+                Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
+                Assert.True(versions.IsMajorVersionValid);
+                Assert.False(versions.IsMinorVersionValid);
+                EngineHost.RunFrames(100);
+                var overlay = Assert.Single(overlays);
+                Assert.Equal(VersionCheckOverlayDisplayType.ServerVersion, overlay.overlayDisplayType);
 
-                    // "Maybe later" saves today's date; entering a meeting room then shows nothing.
-                    VRMeetingDataManager.instance.PersonalSavedData.TotalData.VersionCheckLaterDate = DateTime.Now.ToString("yyyy/MM/dd");
-                    versions.CheckToShowMinorDialog();
-                    Assert.Single(overlays);
-                    Assert.False(versions.IsCheckingVersion);
+                // "Maybe later" saves today's date; entering a meeting room then shows nothing.
+                VRMeetingDataManager.instance.PersonalSavedData.TotalData.VersionCheckLaterDate = DateTime.Now.ToString("yyyy/MM/dd");
+                versions.CheckToShowMinorDialog();
+                Assert.Single(overlays);
+                Assert.False(versions.IsCheckingVersion);
 
-                    // The day after, it shows again.
-                    VRMeetingDataManager.instance.PersonalSavedData.TotalData.VersionCheckLaterDate = DateTime.Now.AddDays(-1).ToString("yyyy/MM/dd");
-                    versions.CheckToShowMinorDialog();
-                    Assert.Equal(2, overlays.Count);
-                }
-                finally
-                {
-                    stop.ForEach(s => s());
-                }
+                // The day after, it shows again.
+                VRMeetingDataManager.instance.PersonalSavedData.TotalData.VersionCheckLaterDate = DateTime.Now.AddDays(-1).ToString("yyyy/MM/dd");
+                versions.CheckToShowMinorDialog();
+                Assert.Equal(2, overlays.Count);
             }
         }
 
@@ -160,34 +149,26 @@ namespace Program.Tests
         [Fact]
         public void DontAskAgainSilencesOnlyTheMinorUpdate()
         {
-            var stop = new List<Action>();
             using (var backend = OpenScene())
             {
-                try
-                {
-                    var versions = Add<VRMeetingVersionControlManager>();
-                    var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>(stop);
-                    var overlays = Listen<NewLobbyVersionCheckEvent>(stop);
-                    VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
-                    PDSSettingsUtils.SaveAlwaysAskVersionCheck(false, false);
-                    EngineHost.RunFrame();
+                var versions = Add<VRMeetingVersionControlManager>();
+                var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>();
+                var overlays = Listen<NewLobbyVersionCheckEvent>();
+                VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
+                PDSSettingsUtils.SaveAlwaysAskVersionCheck(false, false);
+                EngineHost.RunFrame();
 
-                    backend.SetVersionMetaInfo(AppVersionPlus(0, 1), AppVersionPlus(0, 0));
-                    versions.GetViverseVersion();
-                    Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
-                    EngineHost.RunFrames(100);
-                    Assert.Empty(overlays);
+                backend.SetVersionMetaInfo(AppVersionPlus(0, 1), AppVersionPlus(0, 0));
+                versions.GetViverseVersion();
+                Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
+                EngineHost.RunFrames(100);
+                Assert.Empty(overlays);
 
-                    backend.SetVersionMetaInfo(AppVersionPlus(0, 1), AppVersionPlus(0, 1));
-                    versions.GetViverseVersion();
-                    Assert.True(RunUntil(() => checkedEvents.Count == 2), "no version answer");
-                    EngineHost.RunFrames(100);
-                    Assert.Equal(VersionCheckOverlayDisplayType.ClientVersion, Assert.Single(overlays).overlayDisplayType);
-                }
-                finally
-                {
-                    stop.ForEach(s => s());
-                }
+                backend.SetVersionMetaInfo(AppVersionPlus(0, 1), AppVersionPlus(0, 1));
+                versions.GetViverseVersion();
+                Assert.True(RunUntil(() => checkedEvents.Count == 2), "no version answer");
+                EngineHost.RunFrames(100);
+                Assert.Equal(VersionCheckOverlayDisplayType.ClientVersion, Assert.Single(overlays).overlayDisplayType);
             }
         }
 
@@ -195,35 +176,27 @@ namespace Program.Tests
         [Fact]
         public void CurrentVersionOrNoAnswerOpensNoOverlay()
         {
-            var stop = new List<Action>();
             using (var backend = OpenScene())
             {
-                try
-                {
-                    backend.SetVersionMetaInfo(AppVersionPlus(0, 0), AppVersionPlus(0, 0));
-                    var versions = Add<VRMeetingVersionControlManager>();
-                    var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>(stop);
-                    var overlays = Listen<NewLobbyVersionCheckEvent>(stop);
-                    VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
-                    EngineHost.RunFrame();
+                backend.SetVersionMetaInfo(AppVersionPlus(0, 0), AppVersionPlus(0, 0));
+                var versions = Add<VRMeetingVersionControlManager>();
+                var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>();
+                var overlays = Listen<NewLobbyVersionCheckEvent>();
+                VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
+                EngineHost.RunFrame();
 
-                    versions.GetViverseVersion();
-                    Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
-                    Assert.True(versions.IsViverseHomeVersionVaild);
-                    Assert.False(versions.IsCheckingVersion);
+                versions.GetViverseVersion();
+                Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
+                Assert.True(versions.IsViverseHomeVersionVaild);
+                Assert.False(versions.IsCheckingVersion);
 
-                    backend.Dispose();
-                    versions.GetViverseVersion();
-                    Assert.True(RunUntil(() => versions.IsGotVersion), "no failure");
-                    Assert.Equal("", versions.LatestVersion);
-                    Assert.Single(checkedEvents);
-                    EngineHost.RunFrames(100);
-                    Assert.Empty(overlays);
-                }
-                finally
-                {
-                    stop.ForEach(s => s());
-                }
+                backend.Dispose();
+                versions.GetViverseVersion();
+                Assert.True(RunUntil(() => versions.IsGotVersion), "no failure");
+                Assert.Equal("", versions.LatestVersion);
+                Assert.Single(checkedEvents);
+                EngineHost.RunFrames(100);
+                Assert.Empty(overlays);
             }
         }
 
@@ -231,44 +204,36 @@ namespace Program.Tests
         [Fact]
         public void MaintenanceNoticeHoldsTheLoadUntilConfirmedOnlyInsideItsWindow()
         {
-            var stop = new List<Action>();
             using (var backend = OpenScene())
             {
-                try
-                {
-                    // The boot scene's dialog manager with its dialog prefab.
-                    var dialogs = Add<VRMeetingDialogManager>();
-                    var prefab = new GameObject("ViverseHomeDialog");
-                    prefab.SetActive(false);
-                    prefab.AddComponent<ViverseHomeDialog>();
-                    typeof(VRMeetingDialogManager).GetField("viverseHomeDialoguePrefab", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .SetValue(dialogs, prefab);
-                    var versions = Add<VRMeetingVersionControlManager>();
-                    var notices = Listen<ReceiveBulletinBoardInfoEvent>(stop);
-                    EngineHost.RunFrame();
+                // The boot scene's dialog manager with its dialog prefab.
+                var dialogs = Add<VRMeetingDialogManager>();
+                var prefab = new GameObject("ViverseHomeDialog");
+                prefab.SetActive(false);
+                prefab.AddComponent<ViverseHomeDialog>();
+                typeof(VRMeetingDialogManager).GetField("viverseHomeDialoguePrefab", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .SetValue(dialogs, prefab);
+                var versions = Add<VRMeetingVersionControlManager>();
+                var notices = Listen<ReceiveBulletinBoardInfoEvent>();
+                EngineHost.RunFrame();
 
-                    long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                    backend.SetMaintenance("Maintenance", "Back at noon", now - 7200, now - 3600);
-                    int loaded = 0;
-                    versions.RequestViverseBusinessMaintenance(() => loaded++);
-                    Assert.True(RunUntil(() => loaded == 1), "the load did not go on");
-                    Assert.Empty(notices);
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                backend.SetMaintenance("Maintenance", "Back at noon", now - 7200, now - 3600);
+                int loaded = 0;
+                versions.RequestViverseBusinessMaintenance(() => loaded++);
+                Assert.True(RunUntil(() => loaded == 1), "the load did not go on");
+                Assert.Empty(notices);
 
-                    backend.SetMaintenance("Maintenance", "Back at noon", now - 60, now + 3600);
-                    versions.RequestViverseBusinessMaintenance(() => loaded++);
-                    Assert.True(RunUntil(() => notices.Count == 1), "no notice");
-                    Assert.Equal((true, "Maintenance", "Back at noon"), (notices[0].isSuccess, notices[0].title, notices[0].info));
-                    EngineHost.RunFrames(30);
-                    Assert.Equal(1, loaded);
+                backend.SetMaintenance("Maintenance", "Back at noon", now - 60, now + 3600);
+                versions.RequestViverseBusinessMaintenance(() => loaded++);
+                Assert.True(RunUntil(() => notices.Count == 1), "no notice");
+                Assert.Equal((true, "Maintenance", "Back at noon"), (notices[0].isSuccess, notices[0].title, notices[0].info));
+                EngineHost.RunFrames(30);
+                Assert.Equal(1, loaded);
 
-                    var dialog = UnityEngine.Object.FindObjectsOfType<ViverseHomeDialog>(true).Single(d => d.gameObject != prefab);
-                    dialog.OnClickConfirm();
-                    Assert.Equal(2, loaded);
-                }
-                finally
-                {
-                    stop.ForEach(s => s());
-                }
+                var dialog = UnityEngine.Object.FindObjectsOfType<ViverseHomeDialog>(true).Single(d => d.gameObject != prefab);
+                dialog.OnClickConfirm();
+                Assert.Equal(2, loaded);
             }
         }
 
@@ -276,27 +241,19 @@ namespace Program.Tests
         [Fact]
         public void FailedNetworkCheckRaisesTheWarning()
         {
-            var stop = new List<Action>();
             using (var backend = OpenScene())
             {
-                try
-                {
-                    // The outside site is out of reach here; if it is reached, the unhealthy server fails the check instead.
-                    backend.SetHealthy(false);
-                    var checking = Add<VRMeetingNetworkCheckingManager>();
-                    var results = Listen<NetworkCheckingEvent>(stop);
-                    EngineHost.RunFrame();
+                // The outside site is out of reach here; if it is reached, the unhealthy server fails the check instead.
+                backend.SetHealthy(false);
+                var checking = Add<VRMeetingNetworkCheckingManager>();
+                var results = Listen<NetworkCheckingEvent>();
+                EngineHost.RunFrame();
 
-                    VRMeetingNetworkCheckingManager.instance.StartChecking();
-                    Assert.True(RunUntil(() => results.Count > 0, 20000), "no check result");
-                    Assert.False(results[0].IsSuccess);
-                    Assert.False(string.IsNullOrEmpty(results[0].Message));
-                    Assert.True(checking.IsCheckedFailed());
-                }
-                finally
-                {
-                    stop.ForEach(s => s());
-                }
+                VRMeetingNetworkCheckingManager.instance.StartChecking();
+                Assert.True(RunUntil(() => results.Count > 0, 20000), "no check result");
+                Assert.False(results[0].IsSuccess);
+                Assert.False(string.IsNullOrEmpty(results[0].Message));
+                Assert.True(checking.IsCheckedFailed());
             }
         }
 
@@ -305,33 +262,25 @@ namespace Program.Tests
         [Fact]
         public void SigningInElsewhereRaisesTheMultipleLoginErrorAndEndsTheChecks()
         {
-            var stop = new List<Action>();
             using (var backend = OpenScene())
             {
-                try
-                {
-                    backend.AddAccount("alice-id", "alice-token", "Alice");
-                    VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken = "alice-token";
-                    var checking = Add<VRMeetingNetworkCheckingManager>();
-                    var errors = Listen<WebRequestMultipleDeviceLoginErrorEvent>(stop);
-                    EngineHost.RunFrame();
+                backend.AddAccount("alice-id", "alice-token", "Alice");
+                VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken = "alice-token";
+                var checking = Add<VRMeetingNetworkCheckingManager>();
+                var errors = Listen<WebRequestMultipleDeviceLoginErrorEvent>();
+                EngineHost.RunFrame();
 
-                    checking.StartCheckMultipleLogin();
-                    Assert.True(RunUntil(() => CountRequests(backend, "multiplelogincheck/checkvalidlogin") == 2, 4000), "no login checks");
-                    Assert.All(backend.Requests.Where(r => r.Path.EndsWith("checkvalidlogin")), r => Assert.Equal("alice-token", r.AuthKey));
-                    Assert.Empty(errors);
+                checking.StartCheckMultipleLogin();
+                Assert.True(RunUntil(() => CountRequests(backend, "multiplelogincheck/checkvalidlogin") == 2, 4000), "no login checks");
+                Assert.All(backend.Requests.Where(r => r.Path.EndsWith("checkvalidlogin")), r => Assert.Equal("alice-token", r.AuthKey));
+                Assert.Empty(errors);
 
-                    backend.SignInElsewhere("alice-id", "alice-token-2");
-                    Assert.True(RunUntil(() => errors.Count == 1, 4000), "no multiple-login error");
-                    Assert.True(WebRequestManager.Instance.IsUnAuthorized);
-                    int sent = CountRequests(backend, "multiplelogincheck/checkvalidlogin");
-                    EngineHost.RunFrames(2000);
-                    Assert.Equal(sent, CountRequests(backend, "multiplelogincheck/checkvalidlogin"));
-                }
-                finally
-                {
-                    stop.ForEach(s => s());
-                }
+                backend.SignInElsewhere("alice-id", "alice-token-2");
+                Assert.True(RunUntil(() => errors.Count == 1, 4000), "no multiple-login error");
+                Assert.True(WebRequestManager.Instance.IsUnAuthorized);
+                int sent = CountRequests(backend, "multiplelogincheck/checkvalidlogin");
+                EngineHost.RunFrames(2000);
+                Assert.Equal(sent, CountRequests(backend, "multiplelogincheck/checkvalidlogin"));
             }
         }
 
