@@ -100,6 +100,15 @@ namespace Start
                     type.BaseType.GetField("sceneTransitionManager", BindingFlags.Instance | BindingFlags.NonPublic)
                         .SetValue(component, component.gameObject.AddComponent(transitionType));
                 }
+                if (component is NetworkManager networkManager)
+                {
+                    // In the boot scene the network manager uses Photon for the internet and holds the Photon
+                    // manager's prefab, which it instantiates when it starts.
+                    networkManager.solutionForInternet = NetworkSolution.PHOTON;
+                    typeof(NetworkManager).GetField("photonNetworkManagerPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .SetValue(networkManager, VRMeeting.PrefabTemplates.Get("NetworkManager.photonNetworkManagerPrefab",
+                            "Photon.Pun.PhotonView", "CommonComponent.ResendMessageHandler", "CommonComponent.PhotonNetworkManager"));
+                }
             }
             var stateManagerType = App.GetType("VRMeeting.VRMeetingStateManager");
             if (stateManagerType == null)

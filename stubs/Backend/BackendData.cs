@@ -22,6 +22,10 @@ public class Account
     public readonly List<Device> Devices = new List<Device>();
     public readonly List<Avatar> Avatars = new List<Avatar>();
     public long CurrentAvatarId;
+    /// <summary>The business admin console's record (user/me's agree_legal): the user has answered the usage tracking agreement.</summary>
+    public bool AgreeLegal;
+    /// <summary>Data collection settings by type (e.g. "application_usage_tracking"), 1 = agreed.</summary>
+    public readonly Dictionary<string, int> DataCollect = new Dictionary<string, int>();
     /// <summary>Tokens that were replaced by a later sign-in; they get 401.</summary>
     public readonly List<string> OldTokens = new List<string>();
 }

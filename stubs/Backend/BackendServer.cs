@@ -17,7 +17,7 @@ namespace Backend;
 /// The meeting backend on a free local port. A run or test starts it, calls <see cref="WriteServerConfig"/> with the
 /// app's persistent data folder, and gives it the accounts and rooms it should know. Paths are the ones the app sends:
 /// [BaseUrl]api/[service]/v[n]/[api] (the service prefix is not checked), the health check at [BaseUrl], the
-/// device and role APIs at [BaseUrl]api/meetingentrance/v1/user/..., and the log shipper's upload at [BaseUrl]upload.
+/// device and role APIs at [BaseUrl]api/meetingentrance/v1/user/..., the admin console's user APIs at [BaseUrl]omc/user/..., and the log shipper's upload at [BaseUrl]upload.
 /// Answers of the app's web request layer are {"data": ..., "error": null}; a failure has a non-null "error".
 /// </summary>
 public class BackendServer : IDisposable
@@ -378,7 +378,7 @@ public class BackendServer : IDisposable
         "personalinfoinviverse/getpersonaldata", "personalinfoinchurch/getpersonaldata",
         "personalinfoinviverse/setpersonaldata", "personalinfoinchurch/setpersonaldata",
         "freeuserusage/getuserremainginusage", "freeuserusage/consumeuserusage",
-        "newgenavatar/getavatarlist", "newgenavatar/getcurrentavatarlist",
+        "newgenavatar/getavatarlist", "newgenavatar/getcurrentavatarlist", "avatars",
         "meetingarea/joinroom", "meetingarea/joinroombytoken", "meetingarea/leaveroom",
         "meeting", "meetingarea/getmeetingbytellemexid", "meetingarea/getmeetingbyinvitedtellemexid",
         "meetingarea/createrecurringmeeting", "meetingarea/createpersonalmeeting", "meetingarea/checktimeslot",
@@ -397,6 +397,10 @@ public class BackendServer : IDisposable
         if (key.StartsWith("user/device"))
         {
             return UserDevice(q, api);
+        }
+        if (key.StartsWith("omc/"))
+        {
+            return Omc(q, key.Substring(4).TrimEnd('/'));
         }
 
         switch (key)
@@ -461,6 +465,7 @@ public class BackendServer : IDisposable
 
             case "newgenavatar/getavatarlist":
             case "newgenavatar/getcurrentavatarlist":
+            case "avatars":
                 return Ok(AvatarList(account));
 
             case "meetingarea/joinroom":
@@ -540,8 +545,8 @@ public class BackendServer : IDisposable
             return new Reply(401, new JObject { ["code"] = 401, ["msg"] = "Invalid token" }.ToString(Formatting.None));
         }
 
-        // user/device, or user/device/{type}/{sn}
-        string[] parts = api.Split('/', StringSplitOptions.RemoveEmptyEntries);
+        // user/device, or user/device/{type}/{sn} (the type may be empty)
+        string[] parts = api.Split('/');
         if (parts.Length == 2)
         {
             if (q.Method == "GET")
@@ -587,6 +592,43 @@ public class BackendServer : IDisposable
         return new Reply(404, Fail("Not found: " + q.Path).Body);
     }
 
+    // The business admin console's user APIs (the config's omcUrl): the account's own record and its data collection settings.
+    private Reply Omc(Req q, string api)
+    {
+        var account = FindAccount(q.AuthKey);
+        if (account == null)
+        {
+            return new Reply(401, new JObject { ["Code"] = "401", ["Msg"] = "Invalid token" }.ToString(Formatting.None));
+        }
+        switch (api)
+        {
+            case "user/me":
+                return Raw(new JObject
+                {
+                    ["userinfos"] = new JObject { ["acc_id"] = account.Id, ["name"] = account.Name, ["status"] = "active", ["agree_legal"] = account.AgreeLegal },
+                });
+            case "user/agree_la":
+                account.AgreeLegal = true;
+                return Raw(new JObject { ["message"] = "ok" });
+            case "user/get_data_collect":
+                return Raw(new JArray(account.DataCollect.Select(d => new JObject { ["type"] = d.Key, ["toggle"] = d.Value })));
+            case "user/set_data_collect":
+            {
+                var settings = JToken.Parse(q.Text) as JArray;
+                if (settings == null || settings.Any(t => (string)t["type"] == null || (int?)t["agree_value"] == null))
+                {
+                    return new Reply(400, new JObject { ["Code"] = "400", ["Msg"] = "Invalid request" }.ToString(Formatting.None));
+                }
+                foreach (var setting in settings)
+                {
+                    account.DataCollect[(string)setting["type"]] = (int)setting["agree_value"];
+                }
+                return Raw(new JObject { ["message"] = "ok" });
+            }
+        }
+        return new Reply(404, Fail("Not found: " + q.Path).Body);
+    }
+
     private Reply GetPersonalData(Account account, string service)
     {
         account.PersonalData.TryGetValue(service, out var text);
@@ -621,21 +663,21 @@ public class BackendServer : IDisposable
     {
         if (room == null)
         {
-            return Ok(new JObject { ["success"] = false, ["error"] = "InvalidMeetingRoomId" });
+            return JoinFailed("InvalidMeetingRoomId", null);
         }
         bool isHost = !string.IsNullOrEmpty(room.HostCode) && password == room.HostCode;
         if (!isHost && password != room.Password)
         {
-            return Ok(new JObject { ["success"] = false, ["error"] = "InvalidPassword", ["roomId"] = room.RoomId });
+            return JoinFailed("InvalidPassword", room.RoomId);
         }
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         if (room.StartTime > 0 && now < room.StartTime)
         {
-            return Ok(new JObject { ["success"] = false, ["error"] = "MeetingRoomNotStart", ["roomId"] = room.RoomId });
+            return JoinFailed("MeetingRoomNotStart", room.RoomId);
         }
         if (room.EndTime > 0 && now > room.EndTime)
         {
-            return Ok(new JObject { ["success"] = false, ["error"] = "MeetingRoomExpired", ["roomId"] = room.RoomId });
+            return JoinFailed("MeetingRoomExpired", room.RoomId);
         }
         room.Present.Add(account.Id);
         return Ok(new JObject
@@ -670,6 +712,12 @@ public class BackendServer : IDisposable
             ["displayGroup"] = "",
             ["ugcSceneId"] = -1,
         });
+    }
+
+    // A refused join answers the join's fields too, with no room behind them: no area address and no areas.
+    private static Reply JoinFailed(string error, string roomId)
+    {
+        return Ok(new JObject { ["success"] = false, ["error"] = error, ["roomId"] = roomId ?? "", ["areaAddress"] = "", ["areaList"] = new JArray() });
     }
 
     private Reply MeetingList(Account account, Req q)

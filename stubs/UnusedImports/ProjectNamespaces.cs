@@ -414,3 +414,4 @@ namespace VrMeeting.WebService { internal static class VrMeetingWebServicePlaceh
 namespace VRMeeting.ToolObject { internal static class VRMeetingToolObjectPlaceholder { } }
 namespace SocialOnVR { internal static class SocialOnVRPlaceholder { } }
 namespace VRSAccount { internal static class VRSAccountPlaceholder { } }
+namespace VRUGC { internal static class VRUGCPlaceholder { } }

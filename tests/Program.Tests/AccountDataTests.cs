@@ -8,8 +8,12 @@ using Backend;
 using CommonComponent;
 using CommonComponent.BI;
 using CommonComponent.LogManager;
+using FriendGraph;
+using FriendGraphService;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using VRAvatar.AvatarData;
+using VRAvatar.Networking;
 using VRMeeting;
 using VRMeeting.BI;
 using VRMeeting.Dialog;
@@ -60,6 +64,8 @@ namespace Program.Tests
 
         public void Dispose()
         {
+            FriendGraph.Constants.HTTPS_PROTOCAL = "https://";
+            FriendGraph.Constants.WS_PROTOCAL = "wss";
             Application.logMessageReceivedThreaded -= OnLog;
             backend?.Dispose();
             File.Delete(Path.Combine(Application.persistentDataPath, ViveRegisterApp.SETTING_FILENAME));
@@ -115,23 +121,209 @@ namespace Program.Tests
             return stateManager.GetCurStateId() == (int)state;
         }
 
-        // Job 4: after sign-in the app loads the account's data (paid type, device, saved data, consent, avatar
-        // profile); here up to the paid type and the device registration.
+        // The scene objects the account-data state reaches beside the boot scene's: the friend graph manager with its
+        // Configs asset (its business hosts on the local community service), the address book data manager, the legal
+        // info manager with its two dialogue prefabs, and the avatar creator manager with its avatar data, service and
+        // download components (the avatar service's server settings point at the backend).
+        private void OpenAccountScenes(CommunityServer community)
+        {
+            FriendGraph.Constants.HTTPS_PROTOCAL = "http://";
+            FriendGraph.Constants.WS_PROTOCAL = "ws";
+            FriendGraph.Model.Utility.SetHost(FriendGraph.Model.Configs.BE_ServiceType.CommunityBusiness, FriendGraph.Model.Configs.BE_HostType.Production, community.Host);
+            var friendGraph = new GameObject("FriendGraphManager");
+            friendGraph.SetActive(false);
+            var manager = friendGraph.AddComponent<FriendGraphManager>();
+            typeof(FriendGraphManager).GetField("_configs", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(manager, ScriptableObject.CreateInstance<FriendGraph.Model.Configs>());
+            friendGraph.SetActive(true);
+
+            new GameObject("VRMeetingAddressBookDataManager").AddComponent<VRMeeting.AddressBook.VRMeetingAddressBookDataManager>();
+
+            var legal = new GameObject("VRMeetingLegalInfoManager");
+            legal.SetActive(false);
+            var legalManager = legal.AddComponent<VRMeetingLegalInfoManager>();
+            SetField(legalManager, "viverseBusinessDialoguePrefab", Template<OmniLegalDialogueController>());
+            SetField(legalManager, "viverseBusinessUsageTrackingAgreementPrefab", Template<OmniUsageTrackingController>());
+            legal.SetActive(true);
+
+            var avatar = new GameObject("VRMeetingAvatarCreatorManager");
+            avatar.SetActive(false);
+            var settings = ScriptableObject.CreateInstance<ServerUrlSettingsWithSelection>();
+            var sets = Enum.GetValues(typeof(ServerUrlSettingsWithSelection.ServerOption)).Cast<ServerUrlSettingsWithSelection.ServerOption>()
+                .Select(o => new ServerUrlSettingsWithSelection.ServerUrlSet { option = o, avatarDataApiBase = backend.BaseUrl + "api/avatar/v1/" }).ToArray();
+            SetField(settings, "serverUrlSets", sets);
+            var service = avatar.AddComponent<ViveServerAvatarService>();
+            service.serverUrlSettings = settings;
+            service.webRequestManager = avatar.AddComponent<VRAvatar.Networking.WebRequestManager>();
+            var creator = avatar.AddComponent<VRMeetingAvatarCreatorManager>();
+            SetField(creator, "avatarDataManager", avatar.AddComponent<AvatarDataManager>());
+            SetField(creator, "serverAvatarService", service);
+            SetField(creator, "downloadService", avatar.AddComponent<ViveDownloadService>());
+            avatar.SetActive(true);
+            UnityEngine.Object.DontDestroyOnLoad(avatar);
+            EngineHost.RunFrame();
+            // Sent by the app's start once it knows the SKU; the avatar creator then sets up its avatar service.
+            Trigger(new CheckChinaSkuEndEvent());
+        }
+
+        // A dialogue button pressed by the user: as with the UI's click dispatch, an exception in the handler is logged.
+        private static void Click(Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
+        private static GameObject Template<T>() where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            go.AddComponent<T>();
+            return go;
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        private static T GetField<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        // Signs in and runs the account-data state until the app enters the next state.
+        private List<int> LoadAccountData(string accountId, string token, string name, Action answerDialogs = null,
+            Func<bool> stopped = null)
+        {
+            var entered = new List<int>();
+            Callback<GoingToEnterAppStateEvent> onEnter = e => entered.Add(e.stateToEnter);
+            Listen(onEnter);
+            try
+            {
+                SignIn(accountId, token, name);
+                Trigger(new ExternalTellemexLoginUserCallbackEvent());
+                RunUntil(() =>
+                {
+                    answerDialogs?.Invoke();
+                    return entered.Contains((int)VRMeetingStateEnum.CheckAndWaitTellemexState) || (stopped != null && stopped());
+                }, "the account data state did not move on", 8000);
+            }
+            finally
+            {
+                StopListening(onEnter);
+            }
+            return entered;
+        }
+
+        // Job 4: after sign-in the app loads the account's data: paid type, device registration, maintenance, saved data,
+        // the consents the account gave before (saved legal agreement, usage tracking answer on the admin console), avatar
+        // profile and business community; then it moves on to CheckAndWaitTellemex.
         [Fact]
         public void SignedInAccountLoadsItsDataAndMovesOn()
         {
             var server = StartBackend();
-            server.AddAccount("alice-id", "alice-token", "Alice");
-            var stateManager = BootToAccountChoice();
-            SignIn("alice-id", "alice-token", "Alice");
+            var account = server.AddAccount("alice-id", "alice-token", "Alice");
+            account.AgreeLegal = true;
+            account.DataCollect["application_usage_tracking"] = 1;
+            var saved = new VRMeeting.SavedData.Data.TotalData { HasLoginedAccount = true, AgreeLegalInformation = true };
+            server.SetPersonalData("alice-id", Newtonsoft.Json.JsonConvert.SerializeObject(saved));
+            using var community = new CommunityServer();
+            community.Start();
+            BootToAccountChoice();
+            OpenAccountScenes(community);
 
-            Trigger(new ExternalTellemexLoginUserCallbackEvent());
-            RunUntil(() => server.GetAccount("alice-id").Devices.Count == 1, "device not registered");
+            var entered = LoadAccountData("alice-id", "alice-token", "Alice");
 
-            Assert.True(Entered(stateManager, VRMeetingStateEnum.LoadPersonalResourceState), Trace());
+            Assert.Equal((int)VRMeetingStateEnum.LoadPersonalResourceState, entered.First());
+            Assert.Single(server.GetAccount("alice-id").Devices);
             // The business build takes every signed-in account as Enterprise without asking (as the code says).
             Assert.Equal(ESyncPaidType.Enterprise, VRMeetingDataManager.instance.UsersData.Me.UserPaidType);
+            // The usage tracking answer comes from the admin console's record.
+            Assert.True(VRMeetingDataManager.instance.UsersData.Me.HasSetApplicationUsageTracking);
+            Assert.Equal(1, VRMeetingDataManager.instance.UsersData.Me.ApplicationUsageTrackingSetting);
+            Assert.True(VRMeetingDataManager.instance.PersonalSavedData.TotalData.AgreeLegalInformation);
+            Assert.Contains(server.Requests, r => r.Path.EndsWith("avatars") && r.AuthKey == "alice-token");
             Assert.All(server.Requests.Where(r => r.Path.Contains("user/")), r => Assert.Equal("alice-token", r.AuthKey));
+            Assert.DoesNotContain(server.Requests, r => r.Path.EndsWith("user/set_data_collect"));
+        }
+
+        // A new account has agreed to nothing yet: the state shows the legal dialogue and then the usage tracking
+        // agreement; the user agrees to both and the answers reach the backend before the app moves on.
+        [Fact]
+        public void NewAccountAgreesToTheLegalTermsAndUsageTrackingAndMovesOn()
+        {
+            var server = StartBackend();
+            server.AddAccount("bob-id", "bob-token", "Bob");
+            using var community = new CommunityServer();
+            community.Start();
+            BootToAccountChoice();
+            OpenAccountScenes(community);
+            var legalManager = VRMeetingLegalInfoManager.instance;
+            bool legalShown = false, trackingShown = false;
+
+            LoadAccountData("bob-id", "bob-token", "Bob", () =>
+            {
+                var legal = GetField<OmniLegalDialogueController>(legalManager, "viverseLegalDialogue");
+                if (legal != null && !legalShown)
+                {
+                    legalShown = true;
+                    Click(legal.OnAgreeButtonClicked);
+                }
+                var tracking = GetField<OmniUsageTrackingController>(legalManager, "viverseUsageTrackingController");
+                if (tracking != null && !trackingShown)
+                {
+                    trackingShown = true;
+                    tracking.OnAgreeToggleChanged(true);
+                    Click(tracking.OnContinueButtonClicked);
+                }
+            });
+
+            Assert.True(legalShown && trackingShown, Trace());
+            var account = server.GetAccount("bob-id");
+            Assert.True(account.AgreeLegal);
+            Assert.Equal(1, account.DataCollect["application_usage_tracking"]);
+            Assert.Equal(1, VRMeetingDataManager.instance.UsersData.Me.ApplicationUsageTrackingSetting);
+            // The agreement is saved with the account's data (the save may still be on its way).
+            RunUntil(() => server.GetPersonalData("bob-id") is string text
+                && Newtonsoft.Json.JsonConvert.DeserializeObject<VRMeeting.SavedData.Data.TotalData>(text).AgreeLegalInformation, "agreement not saved");
+        }
+
+        // Disagreeing with the legal terms signs the account out and takes the device registered at the start of the
+        // state off the account; the account data is not taken further. (The app would then quit, but the sign-out
+        // menu it builds first has no menu controller on its prefab here.)
+        [Fact]
+        public void DisagreeingWithTheLegalTermsSignsTheAccountOut()
+        {
+            var server = StartBackend();
+            server.AddAccount("carol-id", "carol-token", "Carol");
+            using var community = new CommunityServer();
+            community.Start();
+            var stateManager = BootToAccountChoice();
+            OpenAccountScenes(community);
+            var legalManager = VRMeetingLegalInfoManager.instance;
+            bool legalShown = false;
+
+            var entered = LoadAccountData("carol-id", "carol-token", "Carol", () =>
+            {
+                var legal = GetField<OmniLegalDialogueController>(legalManager, "viverseLegalDialogue");
+                if (legal != null && !legalShown)
+                {
+                    legalShown = true;
+                    Click(legal.OnDisagreeButtonClicked);
+                }
+            }, () => legalShown && string.IsNullOrEmpty(SocialManager.instance.GetAccessToken()) && server.GetAccount("carol-id").Devices.Count == 0);
+
+            Assert.Contains(server.Requests, r => r.Method == "POST" && r.Path.EndsWith("user/device") && r.AuthKey == "carol-token");
+            Assert.Contains(server.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device/") && r.AuthKey == "carol-token");
+            Assert.DoesNotContain((int)VRMeetingStateEnum.CheckAndWaitTellemexState, entered);
+            Assert.True(Entered(stateManager, VRMeetingStateEnum.LoadPersonalResourceState), Trace());
+            Assert.False(server.GetAccount("carol-id").AgreeLegal);
         }
 
         // Job 51: a Free account asks the backend for its remaining usage with its token and the answer is published

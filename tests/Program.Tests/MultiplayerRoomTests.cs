@@ -51,17 +51,6 @@ namespace Program.Tests
             backend.WriteServerConfig(Application.persistentDataPath);
             var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
 
-            // In the boot scene the network manager uses Photon for the internet and holds the Photon manager's prefab.
-            var prefab = new GameObject("PhotonNetworkManager");
-            prefab.AddComponent<PhotonView>();
-            prefab.AddComponent<ResendMessageHandler>();
-            prefab.AddComponent<PhotonNetworkManager>();
-            NetworkManager.instance.solutionForInternet = NetworkSolution.PHOTON;
-            typeof(NetworkManager).GetField("photonNetworkManagerPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(NetworkManager.instance, prefab);
-            EngineHost.RunFrame();
-            UnityEngine.Object.Destroy(prefab);
-
             // The managers the room states reach besides the boot scene's first ones.
             foreach (var name in new[] { "SyncRTMManager", "VRMeetingAvatarSpawnLocationManager", "VRMeetingControllerHintManager",
                 "VRMeetingErrorHandlingManager", "VRMeetingStatisticManager",

@@ -6,7 +6,8 @@ namespace VRMeeting
 {
     // The app's registration for the account services: app id and secret, account client ids, user API domains,
     // the app type header and the names of the local account files. All are read from the setting file
-    // ViveRegisterApp.json (in the persistent data folder, or else in StreamingAssets); none are kept in the code.
+    // ViveRegisterApp.json (in the persistent data folder, or else in StreamingAssets); none are kept in the code
+    // but the app type header's name, which every request sends.
     public static class ViveRegisterApp
     {
         public const string SETTING_FILENAME = "ViveRegisterApp.json";
@@ -15,7 +16,7 @@ namespace VRMeeting
         private class Settings
         {
             public string appType = string.Empty;
-            public string appTypeHeaderKey = string.Empty;
+            public string appTypeHeaderKey = "X-Vsync-App-Type";
             public string tellemexAppId = string.Empty;
             public string tellemexAppSecret = string.Empty;
             public bool useProfileApi = false;

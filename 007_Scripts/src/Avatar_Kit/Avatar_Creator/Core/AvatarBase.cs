@@ -36,6 +36,9 @@ namespace VRAvatar.AvatarCreator
         private Transform rightEyeBone;
 
         [SerializeField]
+        private Transform headBone;
+
+        [SerializeField]
         private Transform leftHandBone;
 
         [SerializeField]
@@ -63,6 +66,25 @@ namespace VRAvatar.AvatarCreator
         public Transform RightEyeBone { get { return rightEyeBone; } }
         public Transform LeftHandBone { get { return leftHandBone; } }
         public Transform RightHandBone { get { return rightHandBone; } }
+
+        /// <summary>
+        /// Head bone of the humanoid rig (found from the animator the first time)
+        /// </summary>
+        public Transform HeadBone
+        {
+            get
+            {
+                if (headBone == null)
+                {
+                    Animator animator = GetComponentInChildren<Animator>();
+                    if (animator != null && animator.isHuman)
+                    {
+                        headBone = animator.GetBoneTransform(HumanBodyBones.Head);
+                    }
+                }
+                return headBone;
+            }
+        }
         public float ArmrestHeightOffset { get { return armrestHeightOffset; } set { armrestHeightOffset = value; } }
 
         /// <summary>

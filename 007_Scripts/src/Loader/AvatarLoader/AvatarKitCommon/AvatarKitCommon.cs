@@ -175,6 +175,9 @@ namespace VRAvatar
         TobiiProEyeXSDK,
         TobiiPro2XSDK,
         GazeEyeFB,
+        // eyes moved by code only (NPC look-at), or by code on top of recorded data
+        Procedural,
+        Hybrid,
 
         // Names by the eye data sent to others (gaze and eye blend shape weights)
         EyeGazeAndBlendShapes = SRanipal,
@@ -196,6 +199,8 @@ namespace VRAvatar
         // blend shapes from the machine learning face model (ARKit 51 shapes), low poly teeth, with or without the jaw bone
         Tensorflow_ARKit51_LowPolyTeeth = 5,
         Tensorflow_ARKit51_LowPolyTeethJaw = 6,
+        // blend shape expressions on the face, the teeth and jaw meshes following the face
+        Expression = 7,
     }
 
     /// <summary>

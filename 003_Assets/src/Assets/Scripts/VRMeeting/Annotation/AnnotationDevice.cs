@@ -32,6 +32,8 @@ using VRMeeting.Events.WebRequest;
 using VRMeeting.Events.SyncMenu;
 using VRMeeting.Events.SpeechToText;
 using VRMeeting.TimeUtils;
+// The PDS and NORVATEC notes share one layout handler.
+using PDSNewAnnotationsLayoutHandler = VRMeeting.NORVATEC.Tool.Annotation.NORVATECNewAnnotationsLayoutHandler;
 
 namespace VRMeeting.Annotation
 {

@@ -1,4 +1,5 @@
 using System;
+using CommonComponent;
 using UnityEngine;
 
 namespace VRMeeting.ObjectInteraction
@@ -13,6 +14,15 @@ namespace VRMeeting.ObjectInteraction
         protected string currentEventStatusCommand = string.Empty;
 
         private string owner = string.Empty;
+
+        // Controller events on this object, passed on from the HoverInteractable on it or on a child
+        protected PressDownEvent pressDownEvent;
+        protected PressUpEvent pressUpNoMatterHoveringEvent;
+        protected HoverEvent everySingleHandHoverEnterEvent;
+        protected HoverEvent everySingleHandHoverExitEvent;
+        protected bool leftHandPressing;
+        protected bool rightHandPressing;
+        private HoverInteractable hoverInteractable;
 
         public InteractionType InteractionType
         {
@@ -47,6 +57,81 @@ namespace VRMeeting.ObjectInteraction
 
         protected virtual void Awake()
         {
+            hoverInteractable = GetComponentInChildren<HoverInteractable>(true);
+            if (hoverInteractable == null)
+            {
+                return;
+            }
+            if (hoverInteractable.buttonPressDownEvents == null)
+            {
+                hoverInteractable.buttonPressDownEvents = new ButtonPressWithControllerInfoEvent();
+            }
+            if (hoverInteractable.buttonPressUpNoMatterHoveringEvents == null)
+            {
+                hoverInteractable.buttonPressUpNoMatterHoveringEvents = new ButtonPressEvent();
+            }
+            if (hoverInteractable.everySingleHandHoverEnterEvents == null)
+            {
+                hoverInteractable.everySingleHandHoverEnterEvents = new CommonComponent.HoverEvent();
+            }
+            if (hoverInteractable.everySingleHandHoverExitEvents == null)
+            {
+                hoverInteractable.everySingleHandHoverExitEvents = new CommonComponent.HoverEvent();
+            }
+            hoverInteractable.buttonPressDownEvents.AddListener(OnHoverInteractablePressDown);
+            hoverInteractable.buttonPressUpNoMatterHoveringEvents.AddListener(OnHoverInteractablePressUp);
+            hoverInteractable.everySingleHandHoverEnterEvents.AddListener((hand, info) => everySingleHandHoverEnterEvent?.Invoke(hand, info));
+            hoverInteractable.everySingleHandHoverExitEvents.AddListener((hand, info) => everySingleHandHoverExitEvent?.Invoke(hand, info));
+        }
+
+        private void OnHoverInteractablePressDown(Hand hand, InputInfo info)
+        {
+            if (hand == Hand.LEFT)
+            {
+                leftHandPressing = true;
+            }
+            else if (hand == Hand.RIGHT)
+            {
+                rightHandPressing = true;
+            }
+            pressDownEvent?.Invoke(hand);
+        }
+
+        private void OnHoverInteractablePressUp(Hand hand)
+        {
+            if (hand == Hand.LEFT)
+            {
+                leftHandPressing = false;
+            }
+            else if (hand == Hand.RIGHT)
+            {
+                rightHandPressing = false;
+            }
+            pressUpNoMatterHoveringEvent?.Invoke(hand);
+        }
+
+        // Layer of the hover collider: the controller rays and the tracked hands look in different layers
+        protected void SetHoverInteractableLayer(string layerName)
+        {
+            int layer = LayerMask.NameToLayer(layerName);
+            if (hoverInteractable != null && layer >= 0)
+            {
+                hoverInteractable.gameObject.layer = layer;
+            }
+        }
+
+        // Turns the collider the controllers hover on and off, so nobody else takes the object while it is held
+        protected void SetInteractionColliderEnable(bool enable)
+        {
+            if (hoverInteractable == null)
+            {
+                return;
+            }
+            Collider interactionCollider = hoverInteractable.GetComponent<Collider>();
+            if (interactionCollider != null)
+            {
+                interactionCollider.enabled = enable;
+            }
         }
 
         protected virtual void OnOwnerChanged(string inOwner)

@@ -57,6 +57,13 @@ namespace VRMeeting
             return isMainScreenOn;
         }
 
+        // The object that the room's web view screen is drawn on (null when the room has none).
+        public GameObject GetWebViewScreenRoot()
+        {
+            WebViewMonitorController monitorController = FindObjectOfType<WebViewMonitorController>();
+            return monitorController != null ? monitorController.GetWebViewScreenRoot() : null;
+        }
+
         private void OnMonitorOpenStart(MonitorOpenStartEvent theEvent)
         {
             isMainScreenOn = true;

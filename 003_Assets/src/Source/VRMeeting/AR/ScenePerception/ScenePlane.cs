@@ -13,5 +13,9 @@ namespace VRMeeting.AR.ScenePerception
         /// Position and rotation of the plane.
         /// </summary>
         public PlanePose pose;
+        /// <summary>
+        /// Width and height of the plane.
+        /// </summary>
+        public PlaneExtent extent;
     }
 }

@@ -14,6 +14,8 @@ using VRMeeting.Events.PDS.UI;
 using VRMeeting.Session;
 using VRMeeting.Events.UI;
 using VRMeeting.Menu.Annotation;
+// The PDS and NORVATEC notes share one view.
+using PDSNewAnnotationMenuView = VRMeeting.NORVATEC.Tool.Annotation.NORVATECNewAnnotationMenuView;
 
 namespace VRMeeting.PDS.Tool.Annotation
 {

@@ -298,6 +298,27 @@ namespace VRMeeting.Multiplayer
                         handled = m != null;
                         break;
                     }
+                case VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageRequestRoomPerceptionObject:
+                    {
+                        VRMeetingMultiplayerRequestRoomPerceptionObjectMessage m = SerializationHelper<VRMeetingMultiplayerRequestRoomPerceptionObjectMessage>.DeserializeFromBytes(message.data);
+                        if (m != null) EventBus.TriggerEvent(new VRMeeting.Events.AR.OtherPlayerRequestRoomObjectEvent(m.senderPlayerId));
+                        handled = m != null;
+                        break;
+                    }
+                case VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageRoomPerceptionObject:
+                    {
+                        VRMeetingMultiplayerRoomPerceptionObjectMessage m = SerializationHelper<VRMeetingMultiplayerRoomPerceptionObjectMessage>.DeserializeFromBytes(message.data);
+                        if (m != null) OnRoomPerceptionObjectMessage(m);
+                        handled = m != null;
+                        break;
+                    }
+                case VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageShowHideRoomPerceptionObject:
+                    {
+                        VRMeetingMultiplayerShowHideRoomPerceptionObjectMessage m = SerializationHelper<VRMeetingMultiplayerShowHideRoomPerceptionObjectMessage>.DeserializeFromBytes(message.data);
+                        if (m != null) EventBus.TriggerEvent(new VRMeeting.Events.AR.OtherPlayerShowHideRoomObjectEvent(m.senderPlayerId, m.isShow));
+                        handled = m != null;
+                        break;
+                    }
             }
         }
     }

@@ -48,5 +48,20 @@ namespace VRMeeting.Multiplayer
             }
             SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageRoomPerceptionObject, message);
         }
+
+        // Rebuilds the planes of another player's room from his message and hands them on.
+        private void OnRoomPerceptionObjectMessage(VRMeetingMultiplayerRoomPerceptionObjectMessage m)
+        {
+            int count = null == m.planeLabels ? 0 : m.planeLabels.Length;
+            ScenePlane[] planes = new ScenePlane[count];
+            for (int i = 0; i < count; ++i)
+            {
+                planes[i].planeLabel = (PlaneLabel)m.planeLabels[i];
+                planes[i].pose.position = new Vector3(m.posXs[i], m.posYs[i], m.posZs[i]);
+                planes[i].pose.rotation = new Quaternion(m.rotXs[i], m.rotYs[i], m.rotZs[i], m.rotWs[i]);
+            }
+            CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.AR.OtherPlayerShareRoomObjectEvent(m.senderPlayerId, planes,
+                new Vector3(m.rootPosX, m.rootPosY, m.rootPosZ), new Quaternion(m.rootRotX, m.rootRotY, m.rootRotZ, m.rootRotW)));
+        }
     }
 }

@@ -6,9 +6,13 @@ using VRMeeting.PDS.Tool.Annotation;
 using VRMeeting.Events.Annotation;
 using CommonComponent;
 using HandTracking = CommonComponent.HandTracking;
+// The PDS and NORVATEC notes share one view.
+using PDSNewAnnotationMenuView = VRMeeting.NORVATEC.Tool.Annotation.NORVATECNewAnnotationMenuView;
 
 namespace VRMeeting.Menu.Annotation
 {
+    using HandTracking = CommonComponent.HandTracking;
+
     public class PDSNewAnnotationCanScaleTrigger : MonoBehaviour
     {
         const float canScaleTriggerPeriod = 0.2f;

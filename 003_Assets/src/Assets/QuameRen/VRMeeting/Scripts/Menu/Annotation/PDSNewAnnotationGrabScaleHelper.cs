@@ -6,6 +6,8 @@ using CommonComponent;
 using VRMeeting.Events.Annotation;
 using System;
 using VRMeeting.PDS.Tool.Annotation;
+// The PDS and NORVATEC notes share one view.
+using PDSNewAnnotationMenuView = VRMeeting.NORVATEC.Tool.Annotation.NORVATECNewAnnotationMenuView;
 
 namespace VRMeeting.Menu.Annotation
 {

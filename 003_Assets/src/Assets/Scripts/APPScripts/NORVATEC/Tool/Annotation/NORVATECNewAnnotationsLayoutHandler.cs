@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
+// The NORVATEC notes run on the PDS note menu.
+using NORVATECNewAnnotationMenuController = VRMeeting.PDS.Tool.Annotation.PDSNewAnnotationMenuController;
 
 namespace VRMeeting.NORVATEC.Tool.Annotation
 {

@@ -11,6 +11,9 @@ using VRPrototype.VoiceRecognition.SpeechToTextService;
 using VRMeeting.Events.Annotation;
 using VRUGC;
 using VRMeeting.Events.UGC;
+// The NORVATEC notes run on the PDS note menu.
+using NORVATECNewAnnotationMenuController = VRMeeting.PDS.Tool.Annotation.PDSNewAnnotationMenuController;
+using NORVATECNewAnnotationMenuModel = VRMeeting.PDS.Tool.Annotation.PDSNewAnnotationMenuModel;
 
 
 namespace VRMeeting.NORVATEC.Tool.Annotation {

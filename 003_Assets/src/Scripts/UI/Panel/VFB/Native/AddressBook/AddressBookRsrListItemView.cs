@@ -170,6 +170,19 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             }
         }
 
+        public void SetUser(FriendGraph.IUserRelationship user)
+        {
+            // friends from the address book data are business users as well
+            if (user is FriendGraph.Business.IBusinessUser businessUser)
+            {
+                SetUser(businessUser);
+            }
+            else if (user != null && userDisplayNameText != null)
+            {
+                userDisplayNameText.text = user.Name;
+            }
+        }
+
         public void ShowFriendMsgHighlight(bool show)
         {
             if (null != friendMsgHighlight)

@@ -1,0 +1,7 @@
+namespace VRMeeting.TrackerControlledObject.Event
+{
+    // Hide the objects that follow the trackers.
+    public class DisableTrackerObjectEvent
+    {
+    }
+}
