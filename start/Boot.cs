@@ -3,9 +3,12 @@
 // app at the local stand-in of the meeting backend, and runs the frames, printing each state as the app
 // enters it, until a state waits for the user.
 using System;
+using System.Linq;
 using System.Reflection;
 using CommonComponent;
 using UnityEngine;
+using VRAvatar.AvatarData;
+using VRAvatar.Networking;
 using VRMeeting.Events.AppEvents;
 
 namespace Start
@@ -36,6 +39,10 @@ namespace Start
             "VRMeeting.VRMeetingPrefabManager",
             "VRMeeting.VRMeetingVersionControlManager",
             "VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager",
+            "FriendGraph.FriendGraphManager",
+            "VRMeeting.AddressBook.VRMeetingAddressBookDataManager",
+            "VRMeeting.VRMeetingLegalInfoManager",
+            "VRMeeting.VRMeetingAvatarCreatorManager",
         };
 
         // A state that holds this many frames (10 s of app time) is waiting for the user.
@@ -88,8 +95,11 @@ namespace Start
                     log.WriteLine("boot scene: " + name + " is not in the build");
                     continue;
                 }
-                var component = new GameObject(type.Name).AddComponent(type);
-                UnityEngine.Object.DontDestroyOnLoad(component.gameObject);
+                // As when a scene loads, an object wakes up once its serialized fields are set.
+                var go = new GameObject(type.Name);
+                go.SetActive(false);
+                var component = go.AddComponent(type);
+                UnityEngine.Object.DontDestroyOnLoad(go);
                 if (name == "VRMeeting.VRMeetingSceneManager")
                 {
                     // In the boot scene the scene manager holds the scene-names asset (here in its plainest form: the
@@ -109,6 +119,37 @@ namespace Start
                         .SetValue(networkManager, VRMeeting.PrefabTemplates.Get("NetworkManager.photonNetworkManagerPrefab",
                             "Photon.Pun.PhotonView", "CommonComponent.ResendMessageHandler", "CommonComponent.PhotonNetworkManager"));
                 }
+                if (component is FriendGraph.FriendGraphManager)
+                {
+                    // The friend graph manager holds its Configs asset (the default host types).
+                    SetField(component, "_configs", ScriptableObject.CreateInstance<FriendGraph.Model.Configs>());
+                }
+                if (component is VRMeeting.VRMeetingLegalInfoManager)
+                {
+                    // The legal info manager holds the legal dialogue and usage tracking agreement prefabs.
+                    SetField(component, "viverseBusinessDialoguePrefab", VRMeeting.PrefabTemplates.Get(
+                        "VRMeetingLegalInfoManager.viverseBusinessDialoguePrefab", "VRMeeting.OmniLegalDialogueController"));
+                    SetField(component, "viverseBusinessUsageTrackingAgreementPrefab", VRMeeting.PrefabTemplates.Get(
+                        "VRMeetingLegalInfoManager.viverseBusinessUsageTrackingAgreementPrefab", "VRMeeting.OmniUsageTrackingController"));
+                }
+                if (component is VRMeeting.VRMeetingAvatarCreatorManager)
+                {
+                    // The avatar creator holds its avatar data, service and download components. The service's server
+                    // settings give every server option the avatar data address of the app's server setting.
+                    var settings = ScriptableObject.CreateInstance<ServerUrlSettingsWithSelection>();
+                    SetField(settings, "serverUrlSets", Enum.GetValues(typeof(ServerUrlSettingsWithSelection.ServerOption))
+                        .Cast<ServerUrlSettingsWithSelection.ServerOption>()
+                        .Select(o => new ServerUrlSettingsWithSelection.ServerUrlSet
+                            { option = o, avatarDataApiBase = VRMeeting.WebRequestManager.Instance.AccessAvatarDataUrl })
+                        .ToArray());
+                    var service = go.AddComponent<ViveServerAvatarService>();
+                    service.serverUrlSettings = settings;
+                    service.webRequestManager = go.AddComponent<VRAvatar.Networking.WebRequestManager>();
+                    SetField(component, "avatarDataManager", go.AddComponent<AvatarDataManager>());
+                    SetField(component, "serverAvatarService", service);
+                    SetField(component, "downloadService", go.AddComponent<ViveDownloadService>());
+                }
+                go.SetActive(true);
             }
             var stateManagerType = App.GetType("VRMeeting.VRMeetingStateManager");
             if (stateManagerType == null)
@@ -123,6 +164,11 @@ namespace Start
             var stateManager = (IStateManager)new GameObject("VRMeetingStateManager").AddComponent(stateManagerType);
             UnityEngine.Object.DontDestroyOnLoad(stateManager.gameObject);
             return stateManager;
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         // Runs frames until the app holds one state for IdleFrames frames and returns that state's name;

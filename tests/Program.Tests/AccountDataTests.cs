@@ -12,8 +12,6 @@ using FriendGraph;
 using FriendGraphService;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using VRAvatar.AvatarData;
-using VRAvatar.Networking;
 using VRMeeting;
 using VRMeeting.BI;
 using VRMeeting.Dialog;
@@ -121,49 +119,13 @@ namespace Program.Tests
             return stateManager.GetCurStateId() == (int)state;
         }
 
-        // The scene objects the account-data state reaches beside the boot scene's: the friend graph manager with its
-        // Configs asset (its business hosts on the local community service), the address book data manager, the legal
-        // info manager with its two dialogue prefabs, and the avatar creator manager with its avatar data, service and
-        // download components (the avatar service's server settings point at the backend).
-        private void OpenAccountScenes(CommunityServer community)
+        // The boot scene's friend graph manager talks to the local community service: its business host on the host
+        // type the app uses, over plain http and ws.
+        private static void UseCommunityServer(CommunityServer community)
         {
             FriendGraph.Constants.HTTPS_PROTOCAL = "http://";
             FriendGraph.Constants.WS_PROTOCAL = "ws";
             FriendGraph.Model.Utility.SetHost(FriendGraph.Model.Configs.BE_ServiceType.CommunityBusiness, FriendGraph.Model.Configs.BE_HostType.Production, community.Host);
-            var friendGraph = new GameObject("FriendGraphManager");
-            friendGraph.SetActive(false);
-            var manager = friendGraph.AddComponent<FriendGraphManager>();
-            typeof(FriendGraphManager).GetField("_configs", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(manager, ScriptableObject.CreateInstance<FriendGraph.Model.Configs>());
-            friendGraph.SetActive(true);
-
-            new GameObject("VRMeetingAddressBookDataManager").AddComponent<VRMeeting.AddressBook.VRMeetingAddressBookDataManager>();
-
-            var legal = new GameObject("VRMeetingLegalInfoManager");
-            legal.SetActive(false);
-            var legalManager = legal.AddComponent<VRMeetingLegalInfoManager>();
-            SetField(legalManager, "viverseBusinessDialoguePrefab", Template<OmniLegalDialogueController>());
-            SetField(legalManager, "viverseBusinessUsageTrackingAgreementPrefab", Template<OmniUsageTrackingController>());
-            legal.SetActive(true);
-
-            var avatar = new GameObject("VRMeetingAvatarCreatorManager");
-            avatar.SetActive(false);
-            var settings = ScriptableObject.CreateInstance<ServerUrlSettingsWithSelection>();
-            var sets = Enum.GetValues(typeof(ServerUrlSettingsWithSelection.ServerOption)).Cast<ServerUrlSettingsWithSelection.ServerOption>()
-                .Select(o => new ServerUrlSettingsWithSelection.ServerUrlSet { option = o, avatarDataApiBase = backend.BaseUrl + "api/avatar/v1/" }).ToArray();
-            SetField(settings, "serverUrlSets", sets);
-            var service = avatar.AddComponent<ViveServerAvatarService>();
-            service.serverUrlSettings = settings;
-            service.webRequestManager = avatar.AddComponent<VRAvatar.Networking.WebRequestManager>();
-            var creator = avatar.AddComponent<VRMeetingAvatarCreatorManager>();
-            SetField(creator, "avatarDataManager", avatar.AddComponent<AvatarDataManager>());
-            SetField(creator, "serverAvatarService", service);
-            SetField(creator, "downloadService", avatar.AddComponent<ViveDownloadService>());
-            avatar.SetActive(true);
-            UnityEngine.Object.DontDestroyOnLoad(avatar);
-            EngineHost.RunFrame();
-            // Sent by the app's start once it knows the SKU; the avatar creator then sets up its avatar service.
-            Trigger(new CheckChinaSkuEndEvent());
         }
 
         // A dialogue button pressed by the user: as with the UI's click dispatch, an exception in the handler is logged.
@@ -177,19 +139,6 @@ namespace Program.Tests
             {
                 Debug.LogException(e);
             }
-        }
-
-        private static GameObject Template<T>() where T : Component
-        {
-            var go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            go.AddComponent<T>();
-            return go;
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         private static T GetField<T>(object target, string name)
@@ -236,7 +185,7 @@ namespace Program.Tests
             using var community = new CommunityServer();
             community.Start();
             BootToAccountChoice();
-            OpenAccountScenes(community);
+            UseCommunityServer(community);
 
             var entered = LoadAccountData("alice-id", "alice-token", "Alice");
 
@@ -263,7 +212,7 @@ namespace Program.Tests
             using var community = new CommunityServer();
             community.Start();
             BootToAccountChoice();
-            OpenAccountScenes(community);
+            UseCommunityServer(community);
             var legalManager = VRMeetingLegalInfoManager.instance;
             bool legalShown = false, trackingShown = false;
 
@@ -305,7 +254,7 @@ namespace Program.Tests
             using var community = new CommunityServer();
             community.Start();
             var stateManager = BootToAccountChoice();
-            OpenAccountScenes(community);
+            UseCommunityServer(community);
             var legalManager = VRMeetingLegalInfoManager.instance;
             bool legalShown = false;
 

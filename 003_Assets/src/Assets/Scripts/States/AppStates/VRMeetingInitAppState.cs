@@ -12,6 +12,9 @@ namespace VRMeeting.States.AppStates
             // Keep the app running and the screen on while a meeting goes on.
             Application.runInBackground = true;
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
+            // The SKU is known from the build (Version.IsChinaSku): the account and avatar services set up for it.
+            EventBus.TriggerEvent(new CheckChinaSkuEvent());
+            EventBus.TriggerEvent(new CheckChinaSkuEndEvent());
             GotoLoadCommonResourceState();
         }
 

@@ -92,7 +92,7 @@ namespace VRMeeting.SyncMenu
 
             EventBus.StartListeningEvent<PDSSyncMenuIsClosedEvent>(OnSyncMenuIsClosed);
 
-            if (VRMeetingStateManager.instance.GetCurStateId() == StateId.SelfPersonalOfficeStory)
+            if (VRMeetingStateManager.instance.GetCurStateId() == (int)VRMeetingStateEnum.RTMPersonalOfficeState)
             {
                 DisableWedges();
             }

@@ -94,7 +94,7 @@ namespace VRMeeting.PDS.UI
 
             if (VRHeadSetDevice.Focus == VRSystem.instance.CurrentHeadSetDevice || VRHeadSetDevice.Hubble == VRSystem.instance.CurrentHeadSetDevice)
             {
-                if (VRInput.TrackingType.SDKController == manager.TrackingType())
+                if (ControllerTrackingType.Hands != manager.TrackingType())
                 {
                     this.zoomActionTitleText.gameObject.SetActive(false);
                 }
@@ -146,7 +146,7 @@ namespace VRMeeting.PDS.UI
 
             if (VRHeadSetDevice.Focus != VRSystem.instance.CurrentHeadSetDevice &&
                 VRHeadSetDevice.Hubble != VRSystem.instance.CurrentHeadSetDevice ||
-                VRInput.TrackingType.SDKController != manager.TrackingType())
+                ControllerTrackingType.Hands == manager.TrackingType())
             {
                 uis.Add(this.zoomActionTitleText);
                 strs.Add(LanguageManager.Instance.GetTextValue("STRING_ContentTutorial_Zoom_Title"));
