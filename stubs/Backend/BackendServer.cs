@@ -33,6 +33,7 @@ public class BackendServer : IDisposable
     private readonly List<JObject> roomScenes = new List<JObject>();
     private readonly List<JObject> serverAreas = new List<JObject>();
     private readonly List<JObject> monitorCriteria = new List<JObject>();
+    private readonly List<JObject> signageObjects = new List<JObject>();
 
     private string serverVersion = "0.0";
     private string clientLatestVersion = "0.0";
@@ -385,6 +386,7 @@ public class BackendServer : IDisposable
         "meetingarea/areamapping", "meetingarea/getpersonalofficelist",
         "meetingarea/addselfasinviteduserofmeetingroom", "meetingarea/removeselffrominviteduserofmeetingroom",
         "meetingarea/retrieveselfininviteduserofmeetingroom", "meetingarea/updateroomownername",
+        "spacesignage/addsignageobject",
     };
 
     private static readonly Regex ServicePrefix = new Regex("^api/[^/]+/v[0-9]+/", RegexOptions.IgnoreCase);
@@ -531,6 +533,21 @@ public class BackendServer : IDisposable
                 if (room.Creator != account.Id) return Fail("Invalid request");
                 room.OwnerName = (string)q.Json["ownerName"] ?? "";
                 return Ok(MeetingJson(room));
+            }
+            case "spacesignage/addsignageobject":
+            {
+                // one signage instance a signage object of the room: the latest media replaces the former one
+                var room = rooms.FirstOrDefault(r => r.Token == (string)q.Json["roomToken"]);
+                if (room == null) return Fail("Invalid token");
+                string objId = (string)q.Json["signageObjId"] ?? "";
+                signageObjects.RemoveAll(o => (string)o["roomToken"] == room.Token && (string)o["signageObjId"] == objId);
+                var signage = new JObject
+                {
+                    ["id"] = nextId++, ["signageObjId"] = objId, ["roomToken"] = room.Token,
+                    ["mediaUrl"] = (string)q.Json["mediaUrl"] ?? "", ["ownerId"] = account.Id, ["extraData"] = (string)q.Json["extraData"] ?? "",
+                };
+                signageObjects.Add(signage);
+                return Ok(signage.DeepClone());
             }
         }
 

@@ -64,10 +64,10 @@ namespace VRMeeting
                 public GameObject emojiOptionMenuPrefab => Get(nameof(emojiOptionMenuPrefab), "EmojiOptionMenuController");
                 public GameObject extraScreenControlMenuPrefab => Get(nameof(extraScreenControlMenuPrefab), "ExtraScreenControlMenuController");
                 public GameObject ftueMessageMenuPrefab => Get(nameof(ftueMessageMenuPrefab), "FtueMessageMenuController");
-                public GameObject hotSpotMovieMenuPrefab => Get(nameof(hotSpotMovieMenuPrefab), "HotspotMovieMenuController");
-                public GameObject hotSpotPdfViewerPrefab => Get(nameof(hotSpotPdfViewerPrefab), "PdfMenuController");
-                public GameObject hotSpotPicMenuPrefab => Get(nameof(hotSpotPicMenuPrefab), "PicMenuController");
-                public GameObject hotSpotPptViewerPrefab => Get(nameof(hotSpotPptViewerPrefab), "PptMenuController");
+                public GameObject hotSpotMovieMenuPrefab => Get(nameof(hotSpotMovieMenuPrefab), "HotspotMovieMenuController", "MovieMenuView");
+                public GameObject hotSpotPdfViewerPrefab => Get(nameof(hotSpotPdfViewerPrefab), "PdfMenuController", "PdfMenuView");
+                public GameObject hotSpotPicMenuPrefab => Get(nameof(hotSpotPicMenuPrefab), "PicMenuController", "DisplayScreenMenuView");
+                public GameObject hotSpotPptViewerPrefab => Get(nameof(hotSpotPptViewerPrefab), "PptMenuController", "MovieMenuView");
                 public GameObject laserPenOptionMenuPrefab => Get(nameof(laserPenOptionMenuPrefab));
                 public GameObject lobbySettingMenuPrefab => Get(nameof(lobbySettingMenuPrefab), "LobbySettingMenuController");
                 public GameObject loginMenuPrefab => Get(nameof(loginMenuPrefab), "LoginMenuController");

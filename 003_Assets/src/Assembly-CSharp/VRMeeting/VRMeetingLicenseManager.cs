@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace VRMeeting
 {
-    // The app keys of the multiplayer (Photon) and speech (Baidu, Google speech-to-text) services.
+    // The app keys of the multiplayer (Photon) and speech (Baidu, Google, Azure speech-to-text) services.
     // They are settings, read from LicenseConfig.txt (StreamingAssets, or the persistent data folder); without it they stay empty.
     public class VRMeetingLicenseManager : ManagerComponent<VRMeetingLicenseManager>
     {
@@ -31,11 +31,19 @@ namespace VRMeeting
         }
 
         [Serializable]
+        public class AzureSpeechLicense
+        {
+            public string subscriptionKey = string.Empty;
+            public string region = string.Empty;
+        }
+
+        [Serializable]
         public class License
         {
             public PhotonLicense photon = new PhotonLicense();
             public BaiduLicense baidu = new BaiduLicense();
             public GoogleS2TLicense googleS2T = new GoogleS2TLicense();
+            public AzureSpeechLicense azureSpeech = new AzureSpeechLicense();
         }
 
         private License licenseData;
@@ -95,6 +103,10 @@ namespace VRMeeting
             if (loaded.googleS2T == null)
             {
                 loaded.googleS2T = new GoogleS2TLicense();
+            }
+            if (loaded.azureSpeech == null)
+            {
+                loaded.azureSpeech = new AzureSpeechLicense();
             }
             licenseData = loaded;
         }

@@ -32,6 +32,16 @@ namespace VRMeeting.Menu
             }
         }
 
+        /// <summary> Gives the display screen the shape (mesh) of the big screen it is shown on. </summary>
+        public void SetScreenMesh(Mesh mesh)
+        {
+            MeshFilter meshFilter = null != displayScreen ? displayScreen.GetComponent<MeshFilter>() : null;
+            if (null != meshFilter)
+            {
+                meshFilter.sharedMesh = mesh;
+            }
+        }
+
         /// <summary> Writes which movie texture feeds the screen, for the debug label. </summary>
         protected void setMovieTextureDebugText()
         {

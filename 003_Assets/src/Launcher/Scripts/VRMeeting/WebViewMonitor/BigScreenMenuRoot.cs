@@ -19,5 +19,8 @@ namespace VRMeeting
         {
             get { return screenMesh; }
         }
+
+        /// <summary> The hotspot device that shows shared files on this screen (set when it is enabled). </summary>
+        public Menu.HotSpotDevice HotSpotDevice { get; set; }
     }
 }

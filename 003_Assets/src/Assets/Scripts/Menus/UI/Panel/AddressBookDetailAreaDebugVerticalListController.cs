@@ -107,7 +107,7 @@ namespace VRMeeting.PDS.UI.Panel
             yield return null;
         }
 
-        private void OnDebugGridItemSelected(Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Debug.DebugGridItem item)
+        private void OnDebugGridItemSelected(global::Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Debug.DebugGridItem item)
         {
             Debug.Log(string.Format("[AddressBookDetailAreaDebugVerticalListController][OnDebugGridItemSelected] Select item {0}", item.GetId()));
 

@@ -1,0 +1,18 @@
+namespace Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Debug
+{
+    /// <summary> One selected item of the debug grid; its id is the number of list items it opens. </summary>
+    public class DebugGridItem
+    {
+        private int id;
+
+        public void SetId(int id)
+        {
+            this.id = id;
+        }
+
+        public int GetId()
+        {
+            return id;
+        }
+    }
+}
