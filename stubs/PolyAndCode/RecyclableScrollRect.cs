@@ -2,7 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PolyAndCode.UI.RecyclingSystem;
+using static PolyAndCode.UI.RecyclingSystem;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -141,9 +141,62 @@ namespace PolyAndCode.UI
     }
 }
 
-namespace PolyAndCode.UI.RecyclingSystem
+namespace PolyAndCode.UI
 {
-    public enum AppendMode { HEAD, TAIL }
+    /// <summary>
+    /// Base of the layouts that keep a small pool of cells under the content and refill them while scrolling.
+    /// </summary>
+    public abstract class RecyclingSystem
+    {
+        /// <summary>Where new items were added to the data.</summary>
+        public enum AppendMode { HEAD, TAIL }
+
+        public RectTransform PrototypeCell;
+        public RectTransform Viewport;
+        public RectTransform Content;
+        public IRecyclableScrollRectDataSource DataSource;
+        public bool IsGrid;
+
+        /// <summary>The pool holds at least this many cells (fewer if the data is smaller).</summary>
+        protected int MinPoolSize = 10;
+        /// <summary>The pool covers at least this many viewport heights.</summary>
+        protected float MinPoolCoverage = 1.5f;
+        /// <summary>Part of the viewport size added on each side of it before a cell counts as out of view.</summary>
+        protected float RecyclingThreshold = 0.2f;
+        /// <summary>How many items from either end of the data count as reaching the head or the tail.</summary>
+        protected int RecyclingStateThreshold;
+
+        private Action<RecyclingState> recyclingStateListener;
+
+        public RecyclingState CurrentRecyclingState { get; private set; } = RecyclingState.NO_RECYCLE;
+
+        public abstract IEnumerator InitCoroutine(Action onInitialized);
+        public abstract IEnumerator AppendDataCoroutine(bool appendHead, Action onAppended);
+        public abstract IEnumerator OnValueChangedListener(Vector2 direction);
+        public abstract bool ResetCell(int index);
+        public abstract void ClearData();
+        /// <summary>Content position that brings the item at index to the top of the viewport.</summary>
+        public abstract float GetDataPosition(int index);
+
+        public void StartListenRecyclingStateChange(Action<RecyclingState> onChanged, int threshold = 0)
+        {
+            recyclingStateListener = onChanged;
+            RecyclingStateThreshold = threshold;
+        }
+
+        public void StopListenRecyclingStateChange()
+        {
+            recyclingStateListener = null;
+        }
+
+        /// <summary>Records the new state and tells the listener when it changed.</summary>
+        protected void OnRecyclingStateChanged(RecyclingState state)
+        {
+            if (CurrentRecyclingState == state) return;
+            CurrentRecyclingState = state;
+            recyclingStateListener?.Invoke(state);
+        }
+    }
 }
 
 namespace PolyAndCode.UI.Example

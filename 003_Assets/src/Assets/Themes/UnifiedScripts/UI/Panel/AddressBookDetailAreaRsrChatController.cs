@@ -8,7 +8,7 @@ using FriendGraph.Model;
 using FriendGraph.Notification;
 using CommonComponent;
 using PolyAndCode.UI;
-using PolyAndCode.UI.RecyclingSystem;
+using static PolyAndCode.UI.RecyclingSystem;
 using Events = VRMeeting.Events;
 using AddressBookModel = VRMeeting.AddressBook.Model;
 using AddressBook = VRMeeting.AddressBook;

@@ -5,7 +5,7 @@ using FriendGraph.Business;
 using FriendGraph.Model;
 using PolyAndCode.UI;
 using PolyAndCode.UI.Example;
-using PolyAndCode.UI.RecyclingSystem;
+using static PolyAndCode.UI.RecyclingSystem;
 using System;
 using System.Collections;
 using System.Collections.Generic;
