@@ -467,8 +467,9 @@ public class BackendServer : IDisposable
 
             case "newgenavatar/getavatarlist":
             case "newgenavatar/getcurrentavatarlist":
-            case "avatars":
                 return Ok(AvatarList(account));
+            case "avatars":
+                return q.Method == "GET" ? Ok(AvatarList(account)) : new Reply(404, Fail("Not found: " + q.Path).Body);
 
             case "meetingarea/joinroom":
                 return JoinRoom(account, rooms.FirstOrDefault(r => r.RoomId == (string)q.Json["roomId"]), (string)q.Json["password"]);

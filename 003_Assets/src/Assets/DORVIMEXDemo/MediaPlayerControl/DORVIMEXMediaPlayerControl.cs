@@ -118,7 +118,11 @@ public class DORVIMEXMediaPlayerControl : MonoBehaviour {
 
     // useValue false toggles the mute, else sets it to isMute
     public void Mute(bool isSync, bool useValue, bool isMute) {
-        this.isMute = useValue ? isMute : !this.isMute;
+        bool newMute = useValue ? isMute : !this.isMute;
+        if (newMute == this.isMute) {
+            return;
+        }
+        this.isMute = newMute;
         if (this.mediaPlayer != null) {
             this.mediaPlayer.MuteAudio(this.isMute);
         }

@@ -11,13 +11,6 @@ namespace VRMeeting.Menu
         // Shown while the speech recognizer hears a voice
         [UnityEngine.SerializeField] private UnityEngine.GameObject detectVoiceIndicator = null;
 
-        private bool isDetectVoice = false;
-
-        public bool IsDetectVoice
-        {
-            get { return isDetectVoice; }
-        }
-
         public override void OnSwitchVOTBtnClicked()
         {
             UnityEngine.Debug.LogFormat("[VOTKeyboardController] : Switch back to English keyboard button clicked.");
@@ -50,7 +43,6 @@ namespace VRMeeting.Menu
 
         public void SetIsDetectVoice(bool value)
         {
-            isDetectVoice = value;
             if (detectVoiceIndicator != null)
             {
                 detectVoiceIndicator.SetActive(value);

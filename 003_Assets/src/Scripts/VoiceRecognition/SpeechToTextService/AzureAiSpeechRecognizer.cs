@@ -24,10 +24,6 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
         private readonly object pendingLock = new object();
         private readonly Queue<Action> pendingActions = new Queue<Action>();
 
-        public bool IsListening
-        {
-            get { return null != recognizer; }
-        }
 
         public void AddInterimResultCallback(Action<string> inCb) { interimResultCallback += inCb; }
         public void RemoveInterimResultCallback(Action<string> inCb) { interimResultCallback -= inCb; }
@@ -77,6 +73,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
                 {
                     Debug.LogError("[AzureAiSpeechRecognizer][StartListening] " + task.Exception.GetBaseException().Message);
                     Enqueue(StopListening);
+                    Enqueue(() => stopListeningCallback?.Invoke());
                 }
             });
         }

@@ -16,7 +16,7 @@ namespace VRMeeting.Session
         public string ownerName;
         public string editingUserId;
         public string belongRoomToken;
-        // Creation time in ms since 1970 (UTC), null when the server gave none
+        // Creation time in seconds since 1970 (UTC), null when the server gave none
         public long? createTime;
 
         public float posX;

@@ -52,14 +52,16 @@ namespace VRMeeting.Annotation
             if (tempIsHandTracking != isRegisteredOnHandTracking)
             {
                 Debug.Log("[AnnotationPdsToolController][OnUpdate] Input changed, hand tracking : " + tempIsHandTracking);
-                if (isRecordingCmdRegistered)
+                bool tempIsRecordingCmdRegistered = isRecordingCmdRegistered;
+                bool tempIsPublishCmdRegistered = isPublishCmdRegistered;
+                UnregisterRecordingCmd(isRegisteredOnHandTracking);
+                UnregisterPublishCmd(isRegisteredOnHandTracking);
+                if (tempIsRecordingCmdRegistered)
                 {
-                    UnregisterRecordingCmd(isRegisteredOnHandTracking);
                     RegisterRecordingCmd(tempIsHandTracking);
                 }
-                if (isPublishCmdRegistered)
+                if (tempIsPublishCmdRegistered)
                 {
-                    UnregisterPublishCmd(isRegisteredOnHandTracking);
                     RegisterPublishCmd(tempIsHandTracking);
                 }
             }
@@ -131,9 +133,10 @@ namespace VRMeeting.Annotation
             isRegisteredOnHandTracking = inIsHandTracking;
         }
 
+        // Unregisters from where the command is registered now, which OnUpdate may have changed since the caller's choice
         private void Unregister(Command inCmd, bool inIsHandTracking)
         {
-            if (inIsHandTracking)
+            if (isRegisteredOnHandTracking)
             {
                 VRMeetingControllerHotKeyManager.instance.UnregisterHandPinchCommand(inCmd, triggerHand);
             }

@@ -9,13 +9,6 @@ namespace VRMeeting.AR
     /// </summary>
     public abstract class BaseARHandler : MonoBehaviour
     {
-        private bool isPassThroughEnabled = false;
-
-        public bool IsPassThroughEnabled
-        {
-            get { return isPassThroughEnabled; }
-        }
-
         protected abstract ARResult EnableHmdPassThrough();
 
         protected abstract ARResult DisableHmdPassThrough();
@@ -38,22 +31,12 @@ namespace VRMeeting.AR
 
         public ARResult EnablePassThrough()
         {
-            ARResult result = EnableHmdPassThrough();
-            if (result == ARResult.Succeed)
-            {
-                isPassThroughEnabled = true;
-            }
-            return result;
+            return EnableHmdPassThrough();
         }
 
         public ARResult DisablePassThrough()
         {
-            ARResult result = DisableHmdPassThrough();
-            if (result == ARResult.Succeed)
-            {
-                isPassThroughEnabled = false;
-            }
-            return result;
+            return DisableHmdPassThrough();
         }
 
         public ARResult Generate3DObject(
@@ -75,7 +58,6 @@ namespace VRMeeting.AR
         /// </summary>
         public virtual void ResetHandler()
         {
-            isPassThroughEnabled = false;
         }
     }
 }

@@ -12,13 +12,6 @@ namespace VRMeeting.TrackerControlledObject
         [SerializeField]
         private GameObject[] trackerObjects = new GameObject[0];
 
-        private bool isTrackerObjectEnabled = false;
-
-        public bool IsTrackerObjectEnabled
-        {
-            get { return isTrackerObjectEnabled; }
-        }
-
         private void OnEnable()
         {
             EventBus.StartListeningEvent<EnableTrackerObjectEvent>(OnEnableTrackerObject);
@@ -45,7 +38,6 @@ namespace VRMeeting.TrackerControlledObject
 
         private void SetTrackerObjectsActive(bool active)
         {
-            isTrackerObjectEnabled = active;
             if (trackerObjects == null)
             {
                 return;

@@ -11,7 +11,7 @@ namespace VRMeeting.SpaceSignage
     public class SpaceSignageFileBrowserController : MonoBehaviour
     {
         private static readonly string[] imageExtensions = new string[] { ".jpg", ".jpeg", ".png", ".bmp", ".tif", ".tiff" };
-        private static readonly string[] videoExtensions = new string[] { ".avi", ".mp4", ".mpg", ".mov", ".wmv", ".m3u8" };
+        private static readonly string[] videoExtensions = new string[] { ".avi", ".mp4", ".mpg", ".mov", ".wmv", ".m3u8", ".ts", ".264" };
 
         [SerializeField]
         private Transform fileObjRoot = null;

@@ -76,7 +76,6 @@ namespace VRMeeting.Menu
             }
             pptMenuModel.PptHlsDetailData = hlsData;
             pptMenuModel.TotalPageNum = hlsData.totalPage;
-            pptMenuModel.CurrentHlsUrl = hlsData.GetHlsFullUrl();
             PlayPptHls();
         }
 
@@ -122,6 +121,7 @@ namespace VRMeeting.Menu
                 return;
             }
             isStreamMode = true;
+            pptMenuModel.CurrentHlsUrl = pptMenuModel.PptHlsDetailData.GetHlsFullUrl();
             if (null != movieMenuView)
             {
                 movieMenuView.OnMonitorReady();
@@ -156,7 +156,7 @@ namespace VRMeeting.Menu
 
         protected override void OnDestroy()
         {
-            StopPptHls();
+            StopStream();
             base.OnDestroy();
         }
     }

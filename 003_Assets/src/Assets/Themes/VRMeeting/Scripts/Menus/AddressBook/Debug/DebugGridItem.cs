@@ -1,18 +1,7 @@
 namespace Assets.Themes.VRMeeting.Scripts.Menus.AddressBook.Debug
 {
     /// <summary> One selected item of the debug grid; its id is the number of list items it opens. </summary>
-    public class DebugGridItem
+    public class DebugGridItem : DebugListItem
     {
-        private int id;
-
-        public void SetId(int id)
-        {
-            this.id = id;
-        }
-
-        public int GetId()
-        {
-            return id;
-        }
     }
 }
