@@ -16,40 +16,37 @@ namespace Start
     internal static class Boot
     {
         // The boot scene's singletons, created in this order before the state manager wakes up.
-        private static readonly string[] SceneSingletons =
+        private static readonly Type[] SceneSingletons =
         {
-            "VRMeeting.VRMeetingSceneManager",
-            "VRMeeting.VRMeetingScreenFaderManager",
-            "VRMeeting.VRMeetingAppLifeCycleManager",
-            "VRMeeting.VRMeetingUserLoginManager",
-            "CommonComponent.SocialManager",
-            "VRMeeting.VRMeetingAvatarManager",
-            "VRMeeting.VRMeetingAudioLoader",
-            "VRMeeting.VRMeetingAudioMixerManager",
-            "VRMeeting.CaptionManager",
-            "CommonComponent.LogManager.LogManager",
-            "VRMeeting.VRMeetingNetworkCheckingManager",
-            "VRMeeting.Dialog.VRMeetingDialogManager",
-            "VRMeeting.VRMeetingControllerLaserPointerManager",
-            "VRMeeting.VRMeetingControllerHotKeyManager",
-            "VRMeeting.VRMeetingControllerModelManager",
-            "CommonComponent.NetworkManager",
-            "VRMeeting.Multiplayer.VRMeetingMultiplayerManager",
-            "VRMeeting.VRMeetingDataManager",
-            "VRMeeting.VRMeetingPrefabManager",
-            "VRMeeting.VRMeetingVersionControlManager",
-            "VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager",
-            "FriendGraph.FriendGraphManager",
-            "VRMeeting.AddressBook.VRMeetingAddressBookDataManager",
-            "VRMeeting.VRMeetingLegalInfoManager",
-            "VRMeeting.VRMeetingAvatarCreatorManager",
+            typeof(VRMeeting.VRMeetingSceneManager),
+            typeof(VRMeeting.VRMeetingScreenFaderManager),
+            typeof(VRMeeting.VRMeetingAppLifeCycleManager),
+            typeof(VRMeeting.VRMeetingUserLoginManager),
+            typeof(CommonComponent.SocialManager),
+            typeof(VRMeeting.VRMeetingAvatarManager),
+            typeof(VRMeeting.VRMeetingAudioLoader),
+            typeof(VRMeeting.VRMeetingAudioMixerManager),
+            typeof(VRMeeting.CaptionManager),
+            typeof(CommonComponent.LogManager.LogManager),
+            typeof(VRMeeting.VRMeetingNetworkCheckingManager),
+            typeof(VRMeeting.Dialog.VRMeetingDialogManager),
+            typeof(VRMeeting.VRMeetingControllerLaserPointerManager),
+            typeof(VRMeeting.VRMeetingControllerHotKeyManager),
+            typeof(VRMeeting.VRMeetingControllerModelManager),
+            typeof(CommonComponent.NetworkManager),
+            typeof(VRMeeting.Multiplayer.VRMeetingMultiplayerManager),
+            typeof(VRMeeting.VRMeetingDataManager),
+            typeof(VRMeeting.VRMeetingPrefabManager),
+            typeof(VRMeeting.VRMeetingVersionControlManager),
+            typeof(VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager),
+            typeof(FriendGraph.FriendGraphManager),
+            typeof(VRMeeting.AddressBook.VRMeetingAddressBookDataManager),
+            typeof(VRMeeting.VRMeetingLegalInfoManager),
+            typeof(VRMeeting.VRMeetingAvatarCreatorManager),
         };
 
         // A state that holds this many frames (10 s of app time) is waiting for the user.
         internal const int IdleFrames = 600;
-
-        private static readonly Assembly App = typeof(IStateManager).Assembly;
-        private static readonly Type StateEnum = App.GetType("VRMeeting.VRMeetingStateEnum");
 
         private static int Main(string[] args)
         {
@@ -59,10 +56,6 @@ namespace Start
                 backend.Start();
                 backend.WriteServerConfig(Application.persistentDataPath);
                 var stateManager = CreateBootScene(Console.Out);
-                if (stateManager == null)
-                {
-                    return 1;
-                }
                 string waiting = RunUntilWaiting(stateManager, maxFrames);
                 if (waiting != null)
                 {
@@ -76,48 +69,38 @@ namespace Start
 
         internal static string StateName(int id)
         {
-            return Enum.GetName(StateEnum, id);
+            return Enum.GetName(typeof(VRMeeting.VRMeetingStateEnum), id);
         }
 
         // Creates the boot scene's objects and the state manager, which starts the app on the first frame.
-        // Each state the app enters is written to the log. Null when the state manager is not in the build.
+        // Each state the app enters is written to the log.
         internal static IStateManager CreateBootScene(System.IO.TextWriter log)
         {
             // The boot scene's objects live on through every scene the app loads after it.
             var root = new GameObject("Manager");
             root.tag = "Manager";
             UnityEngine.Object.DontDestroyOnLoad(root);
-            foreach (var name in SceneSingletons)
+            foreach (var type in SceneSingletons)
             {
-                var type = App.GetType(name);
-                if (type == null)
-                {
-                    log.WriteLine("boot scene: " + name + " is not in the build");
-                    continue;
-                }
                 // As when a scene loads, an object wakes up once its serialized fields are set.
                 var go = new GameObject(type.Name);
                 go.SetActive(false);
                 var component = go.AddComponent(type);
                 UnityEngine.Object.DontDestroyOnLoad(go);
-                if (name == "VRMeeting.VRMeetingSceneManager")
+                if (component is VRMeeting.VRMeetingSceneManager)
                 {
                     // In the boot scene the scene manager holds the scene-names asset (here in its plainest form: the
                     // default names) and the scene transition component beside it.
-                    type.GetField("pcSceneConfig", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .SetValue(component, ScriptableObject.CreateInstance("VRMeeting.Scenes.VRMeetingSceneConfig"));
-                    var transitionType = App.GetType("CommonComponent.SceneTransitionManager");
-                    type.BaseType.GetField("sceneTransitionManager", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .SetValue(component, component.gameObject.AddComponent(transitionType));
+                    SetField(component, "pcSceneConfig", ScriptableObject.CreateInstance<VRMeeting.Scenes.VRMeetingSceneConfig>());
+                    SetField(component, "sceneTransitionManager", go.AddComponent<SceneTransitionManager>());
                 }
                 if (component is NetworkManager networkManager)
                 {
                     // In the boot scene the network manager uses Photon for the internet and holds the Photon
                     // manager's prefab, which it instantiates when it starts.
                     networkManager.solutionForInternet = NetworkSolution.PHOTON;
-                    typeof(NetworkManager).GetField("photonNetworkManagerPrefab", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .SetValue(networkManager, VRMeeting.PrefabTemplates.Get("NetworkManager.photonNetworkManagerPrefab",
-                            "Photon.Pun.PhotonView", "CommonComponent.ResendMessageHandler", "CommonComponent.PhotonNetworkManager"));
+                    SetField(networkManager, "photonNetworkManagerPrefab", VRMeeting.PrefabTemplates.Get("NetworkManager.photonNetworkManagerPrefab",
+                        "Photon.Pun.PhotonView", "CommonComponent.ResendMessageHandler", "CommonComponent.PhotonNetworkManager"));
                 }
                 if (component is FriendGraph.FriendGraphManager)
                 {
@@ -151,24 +134,27 @@ namespace Start
                 }
                 go.SetActive(true);
             }
-            var stateManagerType = App.GetType("VRMeeting.VRMeetingStateManager");
-            if (stateManagerType == null)
+            // Every state is written as the app enters it, also one that it leaves within the same frame.
+            if (log != System.IO.TextWriter.Null)
             {
-                log.WriteLine("boot scene: VRMeeting.VRMeetingStateManager is not in the build, so the app can't start (README: files left out)");
-                return null;
+                EventBus.StartListeningEvent<GoingToEnterAppStateEvent>(e => log.WriteLine("state: " + StateName(e.stateToEnter)));
             }
 
-            // Every state is written as the app enters it, also one that it leaves within the same frame.
-            EventBus.StartListeningEvent<GoingToEnterAppStateEvent>(e => log.WriteLine("state: " + StateName(e.stateToEnter)));
-
-            var stateManager = (IStateManager)new GameObject("VRMeetingStateManager").AddComponent(stateManagerType);
+            var stateManager = (IStateManager)new GameObject("VRMeetingStateManager").AddComponent<VRMeeting.VRMeetingStateManager>();
             UnityEngine.Object.DontDestroyOnLoad(stateManager.gameObject);
             return stateManager;
         }
 
+        // Sets a serialized field as the scene holds it (declared on the object's class or a base class).
         private static void SetField(object target, string name, object value)
         {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+            var type = target.GetType();
+            FieldInfo field;
+            while ((field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic)) == null)
+            {
+                type = type.BaseType;
+            }
+            field.SetValue(target, value);
         }
 
         // Runs frames until the app holds one state for IdleFrames frames and returns that state's name;

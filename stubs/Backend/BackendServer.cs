@@ -469,7 +469,8 @@ public class BackendServer : IDisposable
             case "newgenavatar/getcurrentavatarlist":
                 return Ok(AvatarList(account));
             case "avatars":
-                return q.Method == "GET" ? Ok(AvatarList(account)) : new Reply(404, Fail("Not found: " + q.Path).Body);
+                if (q.Method == "GET") return Ok(AvatarList(account));
+                break;
 
             case "meetingarea/joinroom":
                 return JoinRoom(account, rooms.FirstOrDefault(r => r.RoomId == (string)q.Json["roomId"]), (string)q.Json["password"]);

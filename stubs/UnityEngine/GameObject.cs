@@ -78,6 +78,7 @@ namespace UnityEngine
                 foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
                     if (req != null && GetComponent(req) == null && !req.IsAbstract) AddComponent(req);
             var c = Lifecycle.Create(componentType);
+            Lifecycle.FillSerializedDefaults(c, 0);
             Attach(c);
             Lifecycle.OnAdded(c);
             return c;

@@ -17,12 +17,11 @@ namespace UnityEngine
             Component c;
             try { c = (Component)Activator.CreateInstance(type, true); }
             catch (TargetInvocationException e) when (e.InnerException != null) { throw e.InnerException; }
-            FillSerializedDefaults(c, 0);
             return c;
         }
 
         // Unity's serializer leaves no serialized field null: arrays and lists come out empty, strings "",
-        // and [Serializable] classes as new objects, also for a component added at run time.
+        // and [Serializable] classes as new objects, also for a component added at run time (a clone copies them).
         internal static void FillSerializedDefaults(object o, int depth)
         {
             if (depth > 7) return;

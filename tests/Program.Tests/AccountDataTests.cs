@@ -36,9 +36,7 @@ namespace Program.Tests
         {
             EngineHost.Reset();
             // A fresh app: no listeners left on the app's event table by the scenes of earlier tests.
-            var table = (System.Collections.IDictionary)typeof(IStateManager).Assembly.GetType("CommonComponent.EventManager")
-                .GetField("eventTable", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            table.Clear();
+            EventManager.CleanupEvents();
             Application.logMessageReceivedThreaded += OnLog;
             backend = new BackendServer();
             backend.Start();

@@ -4,6 +4,6 @@ namespace VRMeeting.HostControl
     public static class MuteFlag
     {
         // Muted by the host.
-        public const int HostControlBecomeMute = 2;
+        public const int HostControlBecomeMute = (int)CommonComponent.VoiceChat.MuteLocalMicRequester.ByHost;
     }
 }

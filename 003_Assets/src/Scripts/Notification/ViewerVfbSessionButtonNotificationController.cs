@@ -8,7 +8,7 @@ namespace VRMeeting.Notification
     public class ViewerVfbSessionButtonNotificationController : IParticipantInfoNotificationController
     {
         [SerializeField]
-        private ViewerVfbSessionButtonNotificationView notificationView = null;
+        protected ViewerVfbSessionButtonNotificationView notificationView = null;
         private Action<object> confirmButtonCallback;
         private Action destroyedCallback;
 

@@ -5,10 +5,10 @@ namespace VRMeeting.Users
     /// </summary>
     public static class OnlineStatus
     {
-        public const string Online = "online";
-        public const string Offline = "offline";
-        public const string BeRightBack = "be-right-back";
-        public const string Busy = "busy";
-        public const string DoNotDisturb = "do-not-disturb";
+        public const string Online = VRMeeting.Events.FriendGraph.UserStatusUtils.ONLINE;
+        public const string Offline = VRMeeting.Events.FriendGraph.UserStatusUtils.OFFLINE;
+        public const string BeRightBack = VRMeeting.Events.FriendGraph.UserStatusUtils.BE_RIGHT_BACK;
+        public const string Busy = VRMeeting.Events.FriendGraph.UserStatusUtils.BUSY;
+        public const string DoNotDisturb = VRMeeting.Events.FriendGraph.UserStatusUtils.DO_NOT_DISTURB;
     }
 }

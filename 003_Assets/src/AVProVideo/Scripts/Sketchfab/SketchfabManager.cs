@@ -98,10 +98,6 @@ namespace VRMeeting.Sketchfab
                 (string inMsg) => { },
                 (byte[] inData, string inLandingPath) =>
                 {
-                    if (!File.Exists(path) && inData != null)
-                    {
-                        File.WriteAllBytes(path, inData);
-                    }
                     if (onComplete != null)
                     {
                         onComplete();

@@ -16,13 +16,6 @@ namespace VRMeeting.Lofi
         private bool isPlaying = false;
         private bool isPaused = false;
 
-        public bool IsPlaying { get { return isPlaying && !isPaused; } }
-
-        public string CurrentClipName
-        {
-            get { return (audioSource != null && audioSource.clip != null) ? audioSource.clip.name : string.Empty; }
-        }
-
         private void Awake()
         {
             if (audioSource == null)

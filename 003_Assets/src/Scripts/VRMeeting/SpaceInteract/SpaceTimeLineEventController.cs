@@ -23,8 +23,6 @@ namespace VRMeeting.SpaceInteract
 
         private void Start()
         {
-            listReaction.Sort((Reaction a, Reaction b) => a.startTime.CompareTo(b.startTime));
-
             if (isAutoStart)
             {
                 StartTimeLineEvents();

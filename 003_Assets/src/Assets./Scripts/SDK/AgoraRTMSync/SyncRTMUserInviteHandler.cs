@@ -202,20 +202,20 @@ namespace VRMeeting.AgoraRtm
                 int intValue;
                 switch (attribute.GetKey())
                 {
-                    case "Owner":
+                    case nameof(SyncRTMUserOwnerHandler.OwnerChannelAttributes.Owner):
                         OwnerId = value;
                         break;
-                    case "OwnerStatus":
+                    case nameof(SyncRTMUserOwnerHandler.OwnerChannelAttributes.OwnerStatus):
                         OwnerStatus = int.TryParse(value, out intValue) && Enum.IsDefined(typeof(OwnerStatus), intValue)
                             ? (OwnerStatus)intValue : OwnerStatus.Unknown;
                         break;
-                    case "MaxUsers":
+                    case nameof(SyncRTMUserOwnerHandler.OwnerChannelAttributes.MaxUsers):
                         MaxUsers = int.TryParse(value, out intValue) ? intValue : 0;
                         break;
-                    case "CurUsers":
+                    case nameof(SyncRTMUserOwnerHandler.OwnerChannelAttributes.CurUsers):
                         CurUsers = int.TryParse(value, out intValue) ? intValue : 0;
                         break;
-                    case "IsAtHome":
+                    case nameof(SyncRTMUserOwnerHandler.OwnerChannelAttributes.IsAtHome):
                         bool atHome;
                         IsOwnerAtHome = bool.TryParse(value, out atHome) && atHome;
                         break;

@@ -84,7 +84,7 @@ namespace VRMeeting.Annotation
             {
                 return;
             }
-            Unregister(recordingCmd, inIsHandTracking);
+            Unregister(recordingCmd);
             isRecordingCmdRegistered = false;
         }
 
@@ -105,7 +105,7 @@ namespace VRMeeting.Annotation
             {
                 return;
             }
-            Unregister(publishCmd, inIsHandTracking);
+            Unregister(publishCmd);
             isPublishCmdRegistered = false;
         }
 
@@ -134,7 +134,7 @@ namespace VRMeeting.Annotation
         }
 
         // Unregisters from where the command is registered now, which OnUpdate may have changed since the caller's choice
-        private void Unregister(Command inCmd, bool inIsHandTracking)
+        private void Unregister(Command inCmd)
         {
             if (isRegisteredOnHandTracking)
             {

@@ -33,15 +33,20 @@ namespace VRMeeting.TransformPose
         private bool canPlace;
         private Vector3 targetPosition;
         private Vector3 invalidHintPosition;
+        private int layerMask;
 
         public bool CanPlace { get { return canPlace; } }
         public Vector3 TargetPosition { get { return targetPosition; } }
         public Vector3 InvalidHintPosition { get { return invalidHintPosition; } }
 
+        private void Awake()
+        {
+            layerMask = LayerMask.GetMask(targetLayerNames);
+        }
+
         // Follows the parabola from the origin's forward direction until it hits a surface or goes below the floor height
         public void UpdateTransform(Transform origin, float floorHeight)
         {
-            int layerMask = LayerMask.GetMask(targetLayerNames);
             Vector3 point = origin.position;
             Vector3 velocity = origin.forward * launchSpeed;
             bool landed = false;

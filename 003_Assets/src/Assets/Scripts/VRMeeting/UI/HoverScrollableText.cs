@@ -51,12 +51,16 @@ namespace VRMeeting.UI
 
         private void Update()
         {
-            if (!isHovering || !IsLongEnoughForScroll())
+            if (!isHovering || text == null || viewport == null)
+            {
+                return;
+            }
+            float overflow = text.preferredWidth - viewport.rect.width;
+            if (overflow <= 0f)
             {
                 return;
             }
             // Scroll to the left, then start again once the whole text has passed.
-            float overflow = text.preferredWidth - viewport.rect.width;
             Vector2 pos = text.rectTransform.anchoredPosition;
             pos.x -= scrollSpeed * Time.deltaTime;
             if (pos.x < originalTextPos.x - overflow)

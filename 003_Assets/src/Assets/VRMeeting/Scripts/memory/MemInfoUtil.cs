@@ -1,17 +1,10 @@
-using System;
-using UnityEngine;
-
 namespace VRMeeting
 {
     /// <summary>
-    /// Reads the memory state of the device, in MB.
+    /// The memory state of the device, in MB.
     /// </summary>
     public static class MemInfoUtil
     {
-        private const long BytesPerMB = 1024 * 1024;
-        // below this the device counts as low on memory
-        private const long LowMemoryThresholdInMB = 256;
-
         public class MemoryInfoReport
         {
             public readonly long availMemInMB;
@@ -29,18 +22,6 @@ namespace VRMeeting
             {
                 get { return availMemInMB < thresholdInMB; }
             }
-        }
-
-        public static MemoryInfoReport GetMemoryInfoReport()
-        {
-            GCMemoryInfo info = GC.GetGCMemoryInfo();
-            long total = info.TotalAvailableMemoryBytes;
-            if (total <= 0)
-            {
-                total = (long)SystemInfo.systemMemorySize * BytesPerMB;
-            }
-            long avail = Math.Max(0L, total - info.MemoryLoadBytes);
-            return new MemoryInfoReport(avail / BytesPerMB, total / BytesPerMB, LowMemoryThresholdInMB);
         }
     }
 }

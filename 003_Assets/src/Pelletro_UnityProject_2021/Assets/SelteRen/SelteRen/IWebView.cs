@@ -89,12 +89,8 @@ namespace SelteRen
         public abstract void PressUp(Vector2 mousePos);
         public abstract void CursorMove(Vector2 mousePos);
         public abstract void SetOnlyVideo(bool isOnlyVideo);
-        // Whether the page is asked for as from a mobile browser
-        public bool IsMobileUserAgent { get; private set; }
-
         public virtual void SetUserAgent(bool isMobile)
         {
-            IsMobileUserAgent = isMobile;
         }
         public abstract Material GetShareMaterial();
         public abstract bool GetIsFixedRenderTextureSize();

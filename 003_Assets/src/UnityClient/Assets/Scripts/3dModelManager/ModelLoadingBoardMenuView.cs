@@ -17,14 +17,6 @@ namespace VRMeeting.Menu
         [SerializeField] private GameObject validStateObj;
         [SerializeField] private GameObject invalidStateObj;
 
-        private float progress = 0f;
-        private bool isPositionValid = true;
-        private bool isLoadingAnimationPlaying = false;
-
-        public float Progress { get { return progress; } }
-        public bool IsPositionValid { get { return isPositionValid; } }
-        public bool IsLoadingAnimationPlaying { get { return isLoadingAnimationPlaying; } }
-
         public void SetRequestByName(string inName)
         {
             if (null != requestByText)
@@ -35,16 +27,14 @@ namespace VRMeeting.Menu
 
         public void SetProgress(float inProgress)
         {
-            progress = Mathf.Clamp01(inProgress);
             if (null != progressBar)
             {
-                progressBar.fillAmount = progress;
+                progressBar.fillAmount = Mathf.Clamp01(inProgress);
             }
         }
 
         public void SetPositionValid(bool inIsValid)
         {
-            isPositionValid = inIsValid;
             if (null != validStateObj)
             {
                 validStateObj.SetActive(inIsValid);
@@ -57,7 +47,6 @@ namespace VRMeeting.Menu
 
         public void SetLoadingAnimation(bool inPlay)
         {
-            isLoadingAnimationPlaying = inPlay;
             if (null != loadingAnimationObj)
             {
                 loadingAnimationObj.SetActive(inPlay);

@@ -10,21 +10,6 @@ namespace VRMeeting
     {
         private static readonly Dictionary<string, Texture2D> cachedAvatarIcons = new Dictionary<string, Texture2D>();
 
-        public static void CacheAvatarIcon(string uid, Texture2D icon)
-        {
-            if (string.IsNullOrEmpty(uid) || icon == null)
-            {
-                return;
-            }
-            cachedAvatarIcons[uid] = icon;
-        }
-
-        public static bool TryGetCachedAvatarIcon(string uid, out Texture2D icon)
-        {
-            icon = null;
-            return !string.IsNullOrEmpty(uid) && cachedAvatarIcons.TryGetValue(uid, out icon) && icon != null;
-        }
-
         public static void ClearCachedAvatarIcons()
         {
             foreach (var icon in cachedAvatarIcons.Values)

@@ -44,14 +44,8 @@ namespace VRMeeting.PDS.UI.Panel
                 return;
             }
             string displayName = string.IsNullOrEmpty(user.NickName) ? user.Name : user.NickName;
-            if (displayNameText != null)
-            {
-                displayNameText.text = displayName;
-            }
-            if (preferredNameText != null)
-            {
-                preferredNameText.text = user.PreferredUsername;
-            }
+            AddressBookCommonUtils.SetText(displayNameText, displayName);
+            AddressBookCommonUtils.SetText(preferredNameText, user.PreferredUsername);
             if (addressBookUserItemView != null)
             {
                 if (string.IsNullOrEmpty(user.HeadIconDataUrl))
@@ -83,10 +77,7 @@ namespace VRMeeting.PDS.UI.Panel
 
         public void SetItemOverlayActive(bool active)
         {
-            if (itemOverlay != null && itemOverlay.activeSelf != active)
-            {
-                itemOverlay.SetActive(active);
-            }
+            AddressBookCommonUtils.SetGameObjectActive(itemOverlay, active);
         }
 
         public bool IsItemOverlayVisible()

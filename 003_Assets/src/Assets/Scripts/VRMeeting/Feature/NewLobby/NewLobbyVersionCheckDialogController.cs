@@ -15,9 +15,6 @@ namespace VRMeeting.NewLobby
         private Action linkBtnClickedEvent;
         private bool dontShowAgain = false;
 
-        public string LinkText { get; private set; }
-        public string DontShowAgainText { get; private set; }
-
         public void OnEnable()
         {
             EventBus.TriggerEvent(new OverlayMenuFocusEvent(gameObject.name));
@@ -32,12 +29,11 @@ namespace VRMeeting.NewLobby
             EventBus.StopListeningEvent<CommonCancelMenuClickedEvent>(OnReceiveCommonCancelMenuClicked);
         }
 
-        // Texts are already localized; a null link, cancel or check box text hides that part.
+        // Texts are already localized; a link text is shown under the content and an empty cancel text hides the cancel button.
+        // dontShowAgainText is not used.
         public void InitCommonDialog(string titleText, string contentText, string linkText, string confirmBtnText, string cancelBtnText,
             string dontShowAgainText, Action<bool> confirmBtnClickedEvent, Action cancelBtnClickedEvent = null, Action linkBtnClickedEvent = null)
         {
-            LinkText = linkText;
-            DontShowAgainText = dontShowAgainText;
             dontShowAgain = false;
             this.confirmBtnClickedEvent = confirmBtnClickedEvent;
             this.cancelBtnClickedEvent = cancelBtnClickedEvent;

@@ -71,7 +71,7 @@ namespace VRMeeting.Multiplayer
         public string ObjectIdInBundle { get { return objectIdInBundle; } }
         public bool IsOriginalModel { get { return isOriginalModel; } }
         public FileOpUiEvents.FileBlobInfoData AssetBundleBlobInfo { get { return assetBundleBlobInfo; } }
-        public bool IsTransformChanged { get { return isTransformChanged; } }
+        public bool IsTransformChanged { get { return isTransformChanged; } set { isTransformChanged = value; } }
         public Vector3 Position { get { return position; } set { position = value; } }
         public Quaternion Rotation { get { return rotation; } set { rotation = value; } }
         public Vector3 Scale { get { return scale; } set { scale = value; } }

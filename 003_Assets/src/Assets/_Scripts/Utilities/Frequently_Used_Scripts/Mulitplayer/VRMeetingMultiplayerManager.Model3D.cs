@@ -157,7 +157,7 @@ namespace VRMeeting.Multiplayer
 
             VRMeeting3DModelState newState = new VRMeeting3DModelState();
             newState.FromJson(knownState.ToJsonString());
-            JsonUtility.FromJsonOverwrite("{\"isTransformChanged\":true}", newState);
+            newState.IsTransformChanged = true;
             if (!string.IsNullOrEmpty(inOwnerId))
             {
                 newState.OwnerId = inOwnerId;

@@ -49,6 +49,7 @@ namespace VRMeeting.Minimap
         private class PortalButtonItem
         {
             public GameObject buttonObj;
+            public RectTransform rect;
             public Vector3 worldPosition;
         }
 
@@ -290,6 +291,7 @@ namespace VRMeeting.Minimap
 
             PortalButtonItem item = new PortalButtonItem();
             item.buttonObj = buttonObj;
+            item.rect = rect;
             item.worldPosition = portalPosition;
             portalButtons.Add(item);
         }
@@ -303,10 +305,9 @@ namespace VRMeeting.Minimap
                     continue;
                 }
 
-                RectTransform rect = item.buttonObj.GetComponent<RectTransform>();
-                if (rect != null)
+                if (item.rect != null)
                 {
-                    rect.anchoredPosition = WorldToMap(item.worldPosition, floorCenterX, floorCenterZ, floorLengthX, floorLengthZ);
+                    item.rect.anchoredPosition = WorldToMap(item.worldPosition, floorCenterX, floorCenterZ, floorLengthX, floorLengthZ);
                 }
             }
         }

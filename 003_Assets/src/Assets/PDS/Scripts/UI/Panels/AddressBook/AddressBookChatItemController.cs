@@ -40,7 +40,6 @@ namespace VRMeeting.PDS.UI.Panel
         public INote ChatNote { get { return chatNote; } set { chatNote = value; } }
         public ReadStatus ChatReadStatus { get { return chatReadStatus; } }
         public List<UserRelationship> ChatMembers { get { return chatMembers; } }
-        public int ChatMemberTotal { get { return chatMemberTotal; } }
         public bool IsChatSurvival { get { return isChatSurvival; } }
         public long UpdatedTime { get { return updatedTime; } }
 
@@ -79,14 +78,7 @@ namespace VRMeeting.PDS.UI.Panel
 
         public void SetFakeChatData(Chat chat)
         {
-            if (chat == null)
-            {
-                Debug.LogError("[AddressBookChatItemController][SetFakeChatData] Null chat.");
-                return;
-            }
-            itemMode = ChatItemMode.General;
-            SetChatData(chat);
-            UpdateChatItemUi(false);
+            SetChat(chat, false, ChatItemMode.General);
         }
 
         private void SetChatData(IChat chat)
@@ -98,23 +90,8 @@ namespace VRMeeting.PDS.UI.Panel
             chatNote = chat.Note;
             chatReadStatus = new ReadStatus(chat.ReadStatus != null ? chat.ReadStatus.UnreadCount : 0, chat.ReadStatus != null ? chat.ReadStatus.Iri : "");
 
-            chatMembers.Clear();
-            chatMemberTotal = 0;
-            if (chat.Member != null)
-            {
-                chatMemberTotal = chat.Member.Total;
-                if (chat.Member.Data != null)
-                {
-                    foreach (IUserRelationship member in chat.Member.Data)
-                    {
-                        UserRelationship user = member as UserRelationship;
-                        if (user != null)
-                        {
-                            chatMembers.Add(user);
-                        }
-                    }
-                }
-            }
+            chatMemberTotal = chat.Member != null ? chat.Member.Total : 0;
+            SetMembers(chat.Member != null ? chat.Member.Data : null);
             updatedTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
         }
 
@@ -133,17 +110,27 @@ namespace VRMeeting.PDS.UI.Panel
             chatMemberTotal = total;
             if (users != null)
             {
-                chatMembers.Clear();
-                foreach (IUserRelationship member in users)
-                {
-                    UserRelationship user = member as UserRelationship;
-                    if (user != null)
-                    {
-                        chatMembers.Add(user);
-                    }
-                }
+                SetMembers(users);
             }
             UpdateChatItemUi(isMuted);
+        }
+
+        // Keeps the members that carry relationship data; a null list leaves no members.
+        private void SetMembers(IEnumerable<IUserRelationship> members)
+        {
+            chatMembers.Clear();
+            if (members == null)
+            {
+                return;
+            }
+            foreach (IUserRelationship member in members)
+            {
+                UserRelationship user = member as UserRelationship;
+                if (user != null)
+                {
+                    chatMembers.Add(user);
+                }
+            }
         }
 
         public void UpdateChatMemberData(IUserRelationship targetUser, string nickName)

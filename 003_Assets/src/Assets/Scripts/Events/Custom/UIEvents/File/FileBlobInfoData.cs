@@ -21,50 +21,35 @@ namespace VRMeeting.Events.UI
             // The blob url stored in the given area; the first one when that area has none.
             public string GetBlobUrl(string inAreaKey)
             {
-                if (null == blobServiceURL || 0 == blobServiceURL.Length)
-                {
-                    return string.Empty;
-                }
-
-                for (int i = 0; i < blobServiceURL.Length; ++i)
-                {
-                    if (null != blobServiceURL[i] && string.Equals(blobServiceURL[i].location, inAreaKey, StringComparison.OrdinalIgnoreCase))
-                    {
-                        return blobServiceURL[i].url;
-                    }
-                }
-
-                for (int i = 0; i < blobServiceURL.Length; ++i)
-                {
-                    if (null != blobServiceURL[i] && !string.IsNullOrEmpty(blobServiceURL[i].url))
-                    {
-                        return blobServiceURL[i].url;
-                    }
-                }
-                return string.Empty;
+                return GetUrl(blobServiceURL, inAreaKey);
             }
 
             // The thumbnail blob url stored in the given area; the first one when that area has none.
             public string GetThumbnailBlobUrl(string inAreaKey)
             {
-                if (null == thumbnailBlobServiceURL || 0 == thumbnailBlobServiceURL.Length)
+                return GetUrl(thumbnailBlobServiceURL, inAreaKey);
+            }
+
+            private static string GetUrl(BlobInfo[] infos, string inAreaKey)
+            {
+                if (null == infos || 0 == infos.Length)
                 {
                     return string.Empty;
                 }
 
-                for (int i = 0; i < thumbnailBlobServiceURL.Length; ++i)
+                for (int i = 0; i < infos.Length; ++i)
                 {
-                    if (null != thumbnailBlobServiceURL[i] && string.Equals(thumbnailBlobServiceURL[i].location, inAreaKey, StringComparison.OrdinalIgnoreCase))
+                    if (null != infos[i] && string.Equals(infos[i].location, inAreaKey, StringComparison.OrdinalIgnoreCase))
                     {
-                        return thumbnailBlobServiceURL[i].url;
+                        return infos[i].url;
                     }
                 }
 
-                for (int i = 0; i < thumbnailBlobServiceURL.Length; ++i)
+                for (int i = 0; i < infos.Length; ++i)
                 {
-                    if (null != thumbnailBlobServiceURL[i] && !string.IsNullOrEmpty(thumbnailBlobServiceURL[i].url))
+                    if (null != infos[i] && !string.IsNullOrEmpty(infos[i].url))
                     {
-                        return thumbnailBlobServiceURL[i].url;
+                        return infos[i].url;
                     }
                 }
                 return string.Empty;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using VRMeeting.Users;
 
@@ -9,30 +8,12 @@ namespace VRMeeting.HostControl.UI
     /// <summary>
     /// Dialog with the lock buttons of one user; a function locked for the whole room can't be changed per user.
     /// </summary>
-    public class IndividualControlDialogCtrl : MonoBehaviour
+    public class IndividualControlDialogCtrl : CommonDialogCtrl
     {
-        [SerializeField] private GameObject dialogRoot = null;
-        [SerializeField] private TextMeshProUGUI userNameText = null;
         [SerializeField] private GameObject spaceOwnerMark = null;
         [SerializeField] private List<RolesAndPermissionsLockBtnCtrl> lockBtns = new List<RolesAndPermissionsLockBtnCtrl>();
 
         private Action<string, HostControlCommand, bool> onLockBtnClick;
-        private string currentUserId;
-
-        public bool IsOpened
-        {
-            get { return DialogRoot.activeSelf; }
-        }
-
-        public string CurrentUserId
-        {
-            get { return currentUserId; }
-        }
-
-        private GameObject DialogRoot
-        {
-            get { return dialogRoot != null ? dialogRoot : gameObject; }
-        }
 
         public void Initialize(Action<string, HostControlCommand, bool> onLockClick)
         {
@@ -47,23 +28,9 @@ namespace VRMeeting.HostControl.UI
             SetDialogActive(false);
         }
 
-        public void Open()
-        {
-            SetDialogActive(true);
-        }
-
-        public void Close()
-        {
-            SetDialogActive(false);
-        }
-
         public void SetUser(User user, bool isSpaceOwner)
         {
-            currentUserId = (user != null && user.Profile != null) ? user.Profile.Id : null;
-            if (userNameText != null)
-            {
-                userNameText.text = (user != null && user.Profile != null) ? user.Profile.Name : string.Empty;
-            }
+            SetUser(user);
             if (spaceOwnerMark != null)
             {
                 spaceOwnerMark.SetActive(isSpaceOwner);
@@ -94,11 +61,11 @@ namespace VRMeeting.HostControl.UI
 
         private void OnLockBtnClick(HostControlCommand command, bool setLock)
         {
-            if (string.IsNullOrEmpty(currentUserId))
+            if (string.IsNullOrEmpty(CurrentUserId))
             {
                 return;
             }
-            onLockBtnClick?.Invoke(currentUserId, command, setLock);
+            onLockBtnClick?.Invoke(CurrentUserId, command, setLock);
         }
 
         private static void GetLockState(HostControlCommand command, HostControlStatusData roomData, HostControlIndividualUserData userData,
@@ -147,14 +114,6 @@ namespace VRMeeting.HostControl.UI
                     isRoomLocked = false;
                     isUserLocked = false;
                     break;
-            }
-        }
-
-        private void SetDialogActive(bool isActive)
-        {
-            if (DialogRoot.activeSelf != isActive)
-            {
-                DialogRoot.SetActive(isActive);
             }
         }
     }

@@ -97,9 +97,10 @@ namespace VRMeeting
             formData.AddBinaryData("filetoupload", inPngData, inFileName, "image/png");
             formData.AddField("version", Version.GetFullVersion());
 
-            WebRequestData requestData = NewWhiteboardWebRequestData(UPLOAD_WHITEBOARD_SNAPSHOT_WEB_API, inCb, inErrorCb);
-            requestData.m_Data = formData;
+            WebRequestData requestData = CreateTableRequestData(UPLOAD_WHITEBOARD_SNAPSHOT_WEB_API, formData);
             requestData.m_UseJson = false;
+            requestData.m_Cb = inCb;
+            requestData.m_ErrorCb = inErrorCb;
             ManagerComponent<WebRequestManager>.Instance.ExecuteWebRequest(requestData);
         }
 
@@ -130,31 +131,16 @@ namespace VRMeeting
             return requestData;
         }
 
-        private static WebRequestData NewWhiteboardWebRequestData(string inApi, StringDelegate inCb, StringDelegate inErrorCb)
-        {
-            WebRequestData requestData = new WebRequestData();
-            requestData.m_Api = inApi;
-            requestData.m_Method = WEB_REQUEST_METHOD.Post;
-            if (null != VRMeetingDataManager.instance && null != VRMeetingDataManager.instance.UsersData &&
-                null != VRMeetingDataManager.instance.UsersData.Me && null != VRMeetingDataManager.instance.UsersData.Me.Profile)
-            {
-                requestData.m_AuthToken = VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken;
-            }
-            requestData.m_Cb = inCb;
-            requestData.m_ErrorCb = inErrorCb;
-            return requestData;
-        }
-
-        private static void ExecuteWhiteboardRequest(string inApi, object inData, StringDelegate inCb, StringDelegate inErrorCb)
+        private void ExecuteWhiteboardRequest(string inApi, object inData, StringDelegate inCb, StringDelegate inErrorCb)
         {
             if (null == ManagerComponent<WebRequestManager>.Instance)
             {
                 Debug.LogError("[VrMeetingWebServiceHelper][ExecuteWhiteboardRequest] WebRequestManager is null, api : " + inApi);
                 return;
             }
-            WebRequestData requestData = NewWhiteboardWebRequestData(inApi, inCb, inErrorCb);
-            requestData.m_UseJson = true;
-            requestData.m_Data = inData;
+            WebRequestData requestData = CreateTableRequestData(inApi, inData);
+            requestData.m_Cb = inCb;
+            requestData.m_ErrorCb = inErrorCb;
             ManagerComponent<WebRequestManager>.Instance.ExecuteWebRequest(requestData);
         }
     }

@@ -1001,7 +1001,7 @@ namespace VRMeeting.NoneVR.UICanvas
                     LayerUtils.SetLayerRecursively(tempWhiteBoard.BoardObj, LayerMask.NameToLayer("2DBigScreen"));
                 }
 
-                Draw3D.WhiteboardLine[] curLines = tempWhiteBoard.GetAllLines().ToArray();
+                List<Draw3D.WhiteboardLine> curLines = tempWhiteBoard.GetAllLines();
                 foreach (Draw3D.WhiteboardLine line in curLines)
                 {
                     line.ChangeLineLayer(isDefault ? LayerMask.NameToLayer("Draw3DLine") : LayerMask.NameToLayer("2DBigScreen"));

@@ -25,10 +25,9 @@ namespace VRMeeting.PDS.UI.Panel
 		private bool hasRemainingTime = false;
 		private float remainingSeconds = 0f;
 		private event EventHandler onReachLimited;
-		private int countDownListenerCount = 0;
 
 		public float RemainingSeconds => remainingSeconds;
-		public bool IsCountingDown => countDownListenerCount > 0;
+		public bool IsCountingDown => onReachLimited != null;
 
 		public void SetRemainingTime(float seconds)
 		{
@@ -51,26 +50,22 @@ namespace VRMeeting.PDS.UI.Panel
 			if (inReachLimited != null)
 			{
 				onReachLimited += inReachLimited;
-				countDownListenerCount++;
 			}
 			return false;
 		}
 
 		public void StopCountDown(EventHandler inReachLimited)
 		{
-			if (inReachLimited == null || onReachLimited == null)
+			if (inReachLimited == null)
 			{
 				return;
 			}
-			int before = onReachLimited.GetInvocationList().Length;
 			onReachLimited -= inReachLimited;
-			int after = onReachLimited == null ? 0 : onReachLimited.GetInvocationList().Length;
-			countDownListenerCount = Mathf.Max(0, countDownListenerCount - (before - after));
 		}
 
 		private void Update()
 		{
-			if (countDownListenerCount <= 0)
+			if (onReachLimited == null)
 			{
 				return;
 			}
@@ -80,7 +75,6 @@ namespace VRMeeting.PDS.UI.Panel
 			{
 				EventHandler handlers = onReachLimited;
 				onReachLimited = null;
-				countDownListenerCount = 0;
 				handlers?.Invoke(this, EventArgs.Empty);
 			}
 		}

@@ -65,18 +65,15 @@ namespace VRMeeting.PDS.UI.Panel
 
         private User me;
         private bool canControl;
-        private bool isPersonalOffice;
         private bool isInMyHome;
         private Action<HostControlCommand> onLockBtnClick;
         private Action<string, HostControlCommand, bool> onUserLockBtnClick;
         private readonly Dictionary<string, UserItem> userItems = new Dictionary<string, UserItem>();
-        private readonly Dictionary<HostControlCommand, bool> roomLocks = new Dictionary<HostControlCommand, bool>();
 
         public void Initialize(User inMe, bool inCanControl, bool inIsPersonalOffice, Action<HostControlCommand> inOnLockBtnClick)
         {
             me = inMe;
             canControl = inCanControl;
-            isPersonalOffice = inIsPersonalOffice;
             onLockBtnClick = inOnLockBtnClick;
             SetLockButtonEnable(canControl);
         }
@@ -211,7 +208,6 @@ namespace VRMeeting.PDS.UI.Panel
         // State of a room lock button.
         public void UpdateRoomLockBtnStatus(HostControlCommand inCommand, bool inIsLocked)
         {
-            roomLocks[inCommand] = inIsLocked;
             ShowLockBtnStatus(roomLockBtns, inCommand, inIsLocked);
         }
 

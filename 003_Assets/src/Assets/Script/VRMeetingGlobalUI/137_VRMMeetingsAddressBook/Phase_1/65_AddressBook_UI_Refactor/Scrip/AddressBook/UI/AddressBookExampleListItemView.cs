@@ -34,30 +34,22 @@ namespace VRMeeting.PDS.UI.Panel
 
         public void SetNameText(string text)
         {
-            SetText(nameText, text);
+            AddressBookCommonUtils.SetText(nameText, text);
         }
 
         public void SetIdText(string text)
         {
-            SetText(idText, text);
+            AddressBookCommonUtils.SetText(idText, text);
         }
 
         public void SetLocationText(string text)
         {
-            SetText(locationText, text);
+            AddressBookCommonUtils.SetText(locationText, text);
         }
 
         public void SetCountText(string text)
         {
-            SetText(countText, text);
-        }
-
-        private static void SetText(TextMeshProUGUI textMeshPro, string text)
-        {
-            if (textMeshPro != null)
-            {
-                textMeshPro.text = text;
-            }
+            AddressBookCommonUtils.SetText(countText, text);
         }
     }
 }
