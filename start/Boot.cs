@@ -134,6 +134,12 @@ namespace Start
                 }
                 go.SetActive(true);
             }
+            foreach (var type in SceneObjects.BootScene)
+            {
+                UnityEngine.Object.DontDestroyOnLoad(SceneObjects.Create(type).gameObject);
+            }
+            // Each later scene's objects are created when the app loads that scene.
+            EngineHost.SceneBuilder = SceneObjects.Build;
             // Every state is written as the app enters it, also one that it leaves within the same frame.
             if (log != System.IO.TextWriter.Null)
             {

@@ -20,7 +20,7 @@ namespace Backend;
 /// device and role APIs at [BaseUrl]api/meetingentrance/v1/user/..., the admin console's user APIs at [BaseUrl]omc/user/..., and the log shipper's upload at [BaseUrl]upload.
 /// Answers of the app's web request layer are {"data": ..., "error": null}; a failure has a non-null "error".
 /// </summary>
-public class BackendServer : IDisposable
+public partial class BackendServer : IDisposable
 {
     private readonly object gate = new object();
     private HttpListener listener;
@@ -431,6 +431,14 @@ public class BackendServer : IDisposable
                 return Ok(maintenance.DeepClone());
             case "bulletin/getappmonitorcriteria":
                 return Ok(new JObject { ["criteria"] = new JArray(monitorCriteria.Select(c => c.DeepClone())) });
+        }
+
+        // the routes of each area of the app, in their own files (BackendServer.<Area>.cs); null when not theirs
+        Reply areaReply = RouteSignIn(q, key) ?? RouteAvatar(q, key) ?? RouteCommunicate(q, key) ?? RouteContent(q, key)
+            ?? RouteMeeting(q, key) ?? RouteSettings(q, key);
+        if (areaReply != null)
+        {
+            return areaReply;
         }
 
         if (!AccountApis.Contains(key))

@@ -7,11 +7,19 @@ namespace VRMeeting
 {
     // Builds the prefab templates in code: a plain GameObject with the named components, kept under an
     // inactive root so that the template itself never runs; its instances (Object.Instantiate) do.
+    // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
+    // component field with a blank child carrying a component of the field's type (its own references filled
+    // the same way, each type once per template), a GameObject field with a blank child, and a prefab field
+    // with the template that PrefabFields names for it. Scene singletons (types with a static instance) are
+    // never made part of a template.
     public static class PrefabTemplates
     {
         private static GameObject templatesRoot;
         private static readonly Dictionary<string, GameObject> templates = new Dictionary<string, GameObject>();
         private static Dictionary<string, Type> componentTypes;
+
+        // The templates of prefab fields, by "ComponentType.fieldName": the template's components.
+        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>();
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
         {
@@ -72,8 +80,93 @@ namespace VRMeeting
                         template.AddComponent(componentType);
                     }
                 }
+                FillSerializedReferences(template);
             }
             return template;
+        }
+
+        // Fills the unset serialized references of the object's components, as a prefab or scene holds them.
+        public static void FillSerializedReferences(GameObject root)
+        {
+            var made = new Dictionary<Type, Component>();
+            foreach (Component component in root.GetComponents<Component>())
+            {
+                made[component.GetType()] = component;
+            }
+            foreach (Component component in root.GetComponents<Component>())
+            {
+                Fill(component, root.transform, made);
+            }
+        }
+
+        private static void Fill(Component component, Transform root, Dictionary<Type, Component> made)
+        {
+            if (component is Transform)
+            {
+                return;
+            }
+            for (Type type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsInitOnly || field.IsNotSerialized || !field.IsPublic && !field.IsDefined(typeof(SerializeField), true)
+                        || field.GetValue(component) as UnityEngine.Object != null)
+                    {
+                        continue;
+                    }
+                    string[] prefabComponents;
+                    if (field.FieldType == typeof(GameObject) && PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents))
+                    {
+                        field.SetValue(component, Get(type.Name + "." + field.Name, prefabComponents));
+                    }
+                    else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
+                    {
+                        field.SetValue(component, Child(root, field.Name));
+                    }
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
+                        && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour) && !IsSceneSingleton(field.FieldType))
+                    {
+                        field.SetValue(component, Made(field.FieldType, field.Name, root, made));
+                    }
+                }
+            }
+        }
+
+        private static Component Made(Type type, string name, Transform root, Dictionary<Type, Component> made)
+        {
+            Component component;
+            if (made.TryGetValue(type, out component))
+            {
+                return component;
+            }
+            GameObject child = Child(root, name);
+            component = type == typeof(Transform) ? child.transform : child.GetComponent(type) ?? child.AddComponent(type);
+            made[type] = component;
+            Fill(component, root, made);
+            return component;
+        }
+
+        private static GameObject Child(Transform root, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(root, false);
+            return child;
+        }
+
+        private static bool IsSceneSingleton(Type type)
+        {
+            const BindingFlags statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (; type != null && type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (MemberInfo member in type.GetMembers(statics))
+                {
+                    if ((member is PropertyInfo || member is FieldInfo) && member.Name.EndsWith("instance", StringComparison.OrdinalIgnoreCase))
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
         }
 
         // Finds a component type by its name (with or without namespace), the app's own types first.

@@ -1,0 +1,71 @@
+// The objects of the app's scenes that the code reaches as scene singletons (X.instance through FindObjectOfType), as
+// each scene asset would hold them: the boot scene's are created with it and kept across scene loads; a room scene's
+// are created when that scene loads and go with it. Each gets the serialized references its scene would give it, in
+// their plainest form (see PrefabTemplates.FillSerializedReferences).
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Start
+{
+    internal static class SceneObjects
+    {
+        // The boot scene's managers besides the singletons that the first states reach (Boot.SceneSingletons).
+        internal static readonly Type[] BootScene =
+        {
+            typeof(VRMeeting.VRMeetingControllerHintManager),
+            typeof(VRMeeting.VRMeetingErrorHandlingManager),
+            typeof(VRMeeting.BackdropUiManager),
+            typeof(VRMeeting.BI.VRMeetingBIManager),
+            typeof(VRMeeting.AgoraRtm.SyncRTMManager),
+            typeof(VRMeeting.AgoraRtm.SyncRTMUserManager),
+            typeof(VRMeeting.VRMeetingVoiceChatManager),
+            typeof(VRMeeting.VRMeetingStatisticManager),
+            typeof(VRMeeting.VRMeetingMicrophoneManager),
+        };
+
+        // A room scene's managers.
+        internal static readonly Type[] RoomScene =
+        {
+            typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
+            typeof(VRMeeting.VRMeetingWebProtectManager),
+            typeof(VRMeeting.Multiplayer.VRMeetingMultiplayerAvatarManager),
+            typeof(VRMeeting.PDSBigScreen.VRMeetingPDSBigScreenManager),
+            typeof(VRMeeting.Lofi.LofiMusicPlayerDataCenter),
+            typeof(VRMeeting.VRMeetingModelPlacingManager),
+            typeof(AssistantManager),
+            typeof(VRMeeting.VRMeetingWebViewBookmarkManager),
+            typeof(PDSVirtualDesktopManager),
+            typeof(VRMeeting.RemoteDesktop.RemoteDesktopManager),
+            typeof(VRMeeting.VRMeetingUserSubregionManager),
+            typeof(VRMeeting.Notification.VRMeetingNotificationManager),
+            typeof(VRMeeting.VRMeetingHighFiveManager),
+        };
+
+        // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.
+        private static readonly string[] NotRooms = { "InitializationScene", "UserLoginScene", "LogoScene", "LobbyScene", "LoadingScene" };
+
+        // Builds a scene's objects as the engine does when the scene loads.
+        internal static void Build(Scene scene)
+        {
+            if (Array.IndexOf(NotRooms, scene.name) < 0)
+            {
+                foreach (var type in RoomScene)
+                {
+                    Create(type);
+                }
+            }
+        }
+
+        // Creates the object in the active scene; it wakes up once its serialized references are set.
+        internal static Component Create(Type type)
+        {
+            var go = new GameObject(type.Name);
+            go.SetActive(false);
+            var component = go.AddComponent(type);
+            VRMeeting.PrefabTemplates.FillSerializedReferences(go);
+            go.SetActive(true);
+            return component;
+        }
+    }
+}
