@@ -19,7 +19,26 @@ namespace VRMeeting
         private static Dictionary<string, Type> componentTypes;
 
         // The templates of prefab fields, by "ComponentType.fieldName": the template's components.
-        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>();
+        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>
+        {
+            { "AssistantManager.aiChatPanelPrefab", new[] { "AIChatPanelController" } },
+            { "AssistantManager.assistantUIControllerPrefab", new[] { "AssistantUIController" } },
+            { "LofiMusicPlayerDataCenter.musicPrefab", new[] { "MusicInPersonalSpaceController" } },
+            { "PDSSyncMenuPocDevice.optionButtonPrefab", new[] { "PDSFloatingOptionButtonController" } },
+            // The sync menu: its view, and the panel and tool buttons of its wings, each with its own view.
+            { "PDSSyncMenuPocDevice.syncMenuPrefab", new[] { "PDSSyncMenuController", "PDSSyncMenuView",
+                "File/PDSFilePanelButtonMenuController", "File/PDSFilePanelButtonMenuView",
+                "Web/PDSWebPanelButtonMenuController", "Web/PDSIPanelButtonMenuView",
+                "DesktopViewer/PDSDesktopViewerPanelButtonMenuController", "DesktopViewer/PDSDesktopViewerPanelButtonMenuView",
+                "Whiteboard/PDSWhiteboardPanelButtonMenuController", "Whiteboard/PDSIPanelButtonMenuView",
+                "HostControl/PDSHostControlPanelButtonMenuController", "HostControl/PDSHostControlPanelButtonMenuView",
+                "DrawingPen/PDSDrawingPenButtonMenuController", "DrawingPen/PDSDrawingPenButtonMenuView",
+                "LaserPen/PDSLaserPenButtonMenuController", "LaserPen/PDSLaserPenButtonMenuView",
+                "Emote/PDSEmoteButtonMenuController", "Emote/PDSEmoteButtonMenuView",
+                "Comment/PDSCommentButtonMenuController", "Comment/PDSIToolButtonMenuView",
+                "Camera/PDSCameraButtonMenuController", "Camera/PDSIToolButtonMenuView",
+                "LiveCaption/PDSLiveCaptionButtonMenuController", "LiveCaption/PDSLiveCaptionButtonMenuView" } },
+        };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
         {
@@ -69,15 +88,23 @@ namespace VRMeeting
             {
                 for (int i = 0; i < componentTypeNames.Length; i++)
                 {
-                    Type componentType = FindComponentType(componentTypeNames[i]);
+                    // "Child/Type" puts the component on the template's child of that name.
+                    string[] path = componentTypeNames[i].Split('/');
+                    Type componentType = FindComponentType(path[path.Length - 1]);
                     if (componentType == null)
                     {
                         Debug.LogWarning("[PrefabTemplates] " + prefabName + ": no component type " + componentTypeNames[i]);
                         continue;
                     }
-                    if (template.GetComponent(componentType) == null)
+                    GameObject holder = template;
+                    if (path.Length > 1)
                     {
-                        template.AddComponent(componentType);
+                        Transform child = template.transform.Find(path[0]);
+                        holder = child != null ? child.gameObject : Child(template.transform, path[0]);
+                    }
+                    if (holder.GetComponent(componentType) == null)
+                    {
+                        holder.AddComponent(componentType);
                     }
                 }
                 FillSerializedReferences(template);
@@ -89,11 +116,15 @@ namespace VRMeeting
         public static void FillSerializedReferences(GameObject root)
         {
             var made = new Dictionary<Type, Component>();
-            foreach (Component component in root.GetComponents<Component>())
+            Component[] components = root.GetComponentsInChildren<Component>(true);
+            foreach (Component component in components)
             {
-                made[component.GetType()] = component;
+                if (!made.ContainsKey(component.GetType()))
+                {
+                    made[component.GetType()] = component;
+                }
             }
-            foreach (Component component in root.GetComponents<Component>())
+            foreach (Component component in components)
             {
                 Fill(component, root.transform, made);
             }
@@ -123,27 +154,80 @@ namespace VRMeeting
                     {
                         field.SetValue(component, Child(root, field.Name));
                     }
-                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
-                        && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour) && !IsSceneSingleton(field.FieldType))
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(Component).Assembly
+                        && !IsSceneSingleton(field.FieldType))
                     {
-                        field.SetValue(component, Made(field.FieldType, field.Name, root, made));
+                        field.SetValue(component, Made(field.FieldType, field.Name, root, component.transform == root ? null : component.gameObject, made));
+                    }
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
+                        && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour))
+                    {
+                        // An engine part (a transform, a text, a button): one of its own for each field.
+                        GameObject child = Child(root, field.Name);
+                        field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType));
                     }
                 }
             }
         }
 
-        private static Component Made(Type type, string name, Transform root, Dictionary<Type, Component> made)
+        // The template's component for a field: the one of its type (or of a subclass) that the template has, else a new one on the
+        // referencing child (a controller's view beside it), or for the root's references on a child of the field's name.
+        private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Dictionary<Type, Component> made)
         {
+            Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
             Component component;
-            if (made.TryGetValue(type, out component))
+            if (type != null && made.TryGetValue(type, out component))
             {
                 return component;
             }
-            GameObject child = Child(root, name);
-            component = type == typeof(Transform) ? child.transform : child.GetComponent(type) ?? child.AddComponent(type);
+            foreach (Component existing in made.Values)
+            {
+                if (fieldType.IsInstanceOfType(existing) && (type == null || !fieldType.IsAbstract))
+                {
+                    return existing;
+                }
+            }
+            if (type == null)
+            {
+                return null;
+            }
+            GameObject child = holder ?? Child(root, name);
+            component = child.GetComponent(type) ?? child.AddComponent(type);
             made[type] = component;
             Fill(component, root, made);
             return component;
+        }
+
+        // The one concrete type of an abstract field type, or among several the one whose own part of the name the field's name holds
+        // (a PDSIToolButtonMenuController drawingPenToolButtonMenuController is a PDSDrawingPenButtonMenuController).
+        private static Type Concrete(Type abstractType, string fieldName)
+        {
+            FindComponentType(abstractType.Name);
+            Type found = null;
+            int foundLength = 0, count = 0;
+            foreach (Type type in new HashSet<Type>(componentTypes.Values))
+            {
+                if (!abstractType.IsAssignableFrom(type))
+                {
+                    continue;
+                }
+                count++;
+                string name = type.Name, baseName = abstractType.Name;
+                int prefix = 0, suffix = 0;
+                while (prefix < name.Length && prefix < baseName.Length && name[prefix] == baseName[prefix]) prefix++;
+                while (suffix < name.Length - prefix && suffix < baseName.Length && name[name.Length - 1 - suffix] == baseName[baseName.Length - 1 - suffix]) suffix++;
+                string own = name.Substring(prefix, name.Length - prefix - suffix);
+                if (own.Length > foundLength && fieldName.IndexOf(own, StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    found = type;
+                    foundLength = own.Length;
+                }
+                else if (count == 1 && found == null)
+                {
+                    found = type;
+                }
+            }
+            return count == 1 || foundLength > 0 ? found : null;
         }
 
         private static GameObject Child(Transform root, string name)

@@ -121,25 +121,25 @@ namespace VRMeeting
             public class PDSStackUiPrefabs : PrefabsBase
             {
                 public GameObject gizmoForNonVrWindow => Get(nameof(gizmoForNonVrWindow), "GizmoManager", "GizmoManagerForNonVrWindow");
-                public GameObject pdsAddressBook => Get(nameof(pdsAddressBook));
+                public GameObject pdsAddressBook => Get(nameof(pdsAddressBook), "PDSPanelAddressBookController");
                 public GameObject pdsFlatPicUiTemplate => Get(nameof(pdsFlatPicUiTemplate), "PdsFlatUiContentWindowPicController");
                 public GameObject pdsGenericOperationTutorialCard => Get(nameof(pdsGenericOperationTutorialCard));
                 public GameObject pdsInnerContentTutorialCard => Get(nameof(pdsInnerContentTutorialCard));
-                public GameObject pdsStackUiCntWinModelTemplate => Get(nameof(pdsStackUiCntWinModelTemplate));
-                public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate));
-                public GameObject pdsStackUiCntWinPdfTemplate => Get(nameof(pdsStackUiCntWinPdfTemplate));
-                public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate));
-                public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate));
-                public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate));
-                public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate));
-                public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate));
-                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate));
-                public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate));
+                public GameObject pdsStackUiCntWinModelTemplate => Get(nameof(pdsStackUiCntWinModelTemplate), "PDSContentWindowModelMenuController");
+                public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate), "PDSContentWindowMovMenuController");
+                public GameObject pdsStackUiCntWinPdfTemplate => Get(nameof(pdsStackUiCntWinPdfTemplate), "PDSContentWindowPdfMenuController");
+                public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate), "PDSContentWindowPicMenuController");
+                public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate), "PDSContentWindowPptMenuController");
+                public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController");
+                public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController");
+                public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController");
+                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController");
+                public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate), "PDSPanelHostControlController");
                 public GameObject pdsStackUiPanelSettingsTemplate => Get(nameof(pdsStackUiPanelSettingsTemplate));
                 public GameObject pdsStackUiPanelTeamsTemplate => Get(nameof(pdsStackUiPanelTeamsTemplate));
-                public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate));
-                public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate));
-                public GameObject pdsStackUiPanelWhiteboardTemplate => Get(nameof(pdsStackUiPanelWhiteboardTemplate));
+                public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate), "PDSPanelVirtualDesktopController");
+                public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "PDSPanelWebBrowserController");
+                public GameObject pdsStackUiPanelWhiteboardTemplate => Get(nameof(pdsStackUiPanelWhiteboardTemplate), "PDSPanelWhiteboardController");
                 public GameObject pdsStackUiRotateBarTemplate => Get(nameof(pdsStackUiRotateBarTemplate), "PDSStackUiHandTrackingController");
                 public GameObject pdsTransformManipulater => Get(nameof(pdsTransformManipulater), "PDSTransformManipulater");
                 public GameObject pdsWebBrowserPanelTutorialCard => Get(nameof(pdsWebBrowserPanelTutorialCard));
@@ -148,12 +148,12 @@ namespace VRMeeting
 
             public class ViverserelatedPrefabs : PrefabsBase
             {
-                public GameObject vfbDashboardTemplate => Get(nameof(vfbDashboardTemplate), "ViverseDashboardController");
+                public GameObject vfbDashboardTemplate => Get(nameof(vfbDashboardTemplate), "AltatroDashboardController");
                 public GameObject vfbPublicSpaceBulletinTemplate => Get(nameof(vfbPublicSpaceBulletinTemplate));
                 public GameObject vfbPublicSpaceDetailInfoUiTemplate => Get(nameof(vfbPublicSpaceDetailInfoUiTemplate), "SinglePublicSpaceDetailInfoController");
                 public GameObject vfbPublicSpaceListUiTemplate => Get(nameof(vfbPublicSpaceListUiTemplate), "PublicSpaceUiController");
                 public GameObject vfbSharePublicSpaceUiTemplate => Get(nameof(vfbSharePublicSpaceUiTemplate), "VfbPublicSpaceSharePanelController");
-                public GameObject viverseBulletinAgendaTemplate => Get(nameof(viverseBulletinAgendaTemplate), "ViverseBulletinAgendaController");
+                public GameObject viverseBulletinAgendaTemplate => Get(nameof(viverseBulletinAgendaTemplate), "AltatroBulletinAgendaController");
                 public GameObject viverseBulletinTemplate => Get(nameof(viverseBulletinTemplate), "ViverseBulletinUIHelper");
                 public GameObject viverseDecoWallTemplate => Get(nameof(viverseDecoWallTemplate));
                 public GameObject viversePodTemplate => Get(nameof(viversePodTemplate), "ViversePodController");
@@ -164,9 +164,9 @@ namespace VRMeeting
             {
                 public GameObject annotationDevicePrefab => Get(nameof(annotationDevicePrefab), "AnnotationDevice");
                 public GameObject controllerStatusPrefab => Get(nameof(controllerStatusPrefab), "ControllerStatusDevice");
-                public GameObject determineOnlineStatusDevicePrefab => Get(nameof(determineOnlineStatusDevicePrefab), "DetermineOnlineStatusDevice", "AltatroDetermineOnlineStatusDevice");
-                public GameObject displayGroupDevicePrefab => Get(nameof(displayGroupDevicePrefab), "DisplayGroupDevice", "SharedItemDisplayGroupDevice");
-                public GameObject draw3DDevicePrefab => Get(nameof(draw3DDevicePrefab), "Draw3DDevice", "PDSDraw3DDevice");
+                public GameObject determineOnlineStatusDevicePrefab => Get(nameof(determineOnlineStatusDevicePrefab), "AltatroDetermineOnlineStatusDevice");
+                public GameObject displayGroupDevicePrefab => Get(nameof(displayGroupDevicePrefab), "SharedItemDisplayGroupDevice");
+                public GameObject draw3DDevicePrefab => Get(nameof(draw3DDevicePrefab), "PDSDraw3DDevice");
                 public GameObject dynamicSessionReminderDevicePrefab => Get(nameof(dynamicSessionReminderDevicePrefab), "DynamicSessionReminderDevice");
                 public GameObject emojiDevicePrefab => Get(nameof(emojiDevicePrefab), "EmojiDevice");
                 public GameObject freeUserUsageDevicePrefab => Get(nameof(freeUserUsageDevicePrefab), "FreeUserUsageDevice");
@@ -186,10 +186,10 @@ namespace VRMeeting
                 public GameObject placedObjectsPanelDevicePrefab => Get(nameof(placedObjectsPanelDevicePrefab), "PlacedObjectsPanelDevice", "PlacedObjectsPanelModel", "PlacedObjectsPanelView", "PlacedObjectsPanelPresenter");
                 public GameObject resourceCapacityDevicePrefab => Get(nameof(resourceCapacityDevicePrefab), "ResourceCapacityDevice");
                 public GameObject safeZoneDevicePrefab => Get(nameof(safeZoneDevicePrefab), "SafeZoneDevice");
-                public GameObject screenCaptureNetworkDevice => Get(nameof(screenCaptureNetworkDevice), "ScreenCaptureNetworkDevice", "ScreenCaptureNetworkViewingDevice");
+                public GameObject screenCaptureNetworkDevice => Get(nameof(screenCaptureNetworkDevice), "ScreenCaptureNetworkViewingDevice");
                 public GameObject spaceSignageDevice => Get(nameof(spaceSignageDevice), "SpaceSignageDevice", "SpaceSignageController");
                 public GameObject speakerCamDevicePrefab => Get(nameof(speakerCamDevicePrefab), "SpeakerCamDevice");
-                public GameObject syncMenuDevicePrefab => Get(nameof(syncMenuDevicePrefab), "SyncMenuDevice");
+                public GameObject syncMenuDevicePrefab => Get(nameof(syncMenuDevicePrefab), "PDSSyncMenuPocDevice");
                 public GameObject tableDevice => Get(nameof(tableDevice), "TableDevice");
                 public GameObject trackerObjectDevicePrefab => Get(nameof(trackerObjectDevicePrefab), "TrackerObjectDevice");
                 public GameObject tutorialDeviceSurvivalGuideForMRPrefab => Get(nameof(tutorialDeviceSurvivalGuideForMRPrefab), "TutorialDevice");
@@ -197,11 +197,11 @@ namespace VRMeeting
                 public GameObject userInVideo360ModeDevicePrefab => Get(nameof(userInVideo360ModeDevicePrefab), "UserInVideo360ModeDevice");
                 public GameObject userProfileDevicePrefab => Get(nameof(userProfileDevicePrefab), "UserProfileDevice");
                 public GameObject userRoleDevicePrefab => Get(nameof(userRoleDevicePrefab), "UserRoleDevice");
-                public GameObject viverseCalendarDevicePrefab => Get(nameof(viverseCalendarDevicePrefab), "ViverseCalendarDevice", "AltatroCalendarDevice");
+                public GameObject viverseCalendarDevicePrefab => Get(nameof(viverseCalendarDevicePrefab), "CalendarDevice");
                 public GameObject viverseForBusinessDevicePrefab => Get(nameof(viverseForBusinessDevicePrefab), "ViverseForBusinessDevice");
-                public GameObject viversePortalEnterVersionDevicePrefab => Get(nameof(viversePortalEnterVersionDevicePrefab), "ViversePortalEnterVersionDevice", "AltatroPortalEnterVersionDevice");
+                public GameObject viversePortalEnterVersionDevicePrefab => Get(nameof(viversePortalEnterVersionDevicePrefab), "AltatroPortalEnterVersionDevice");
                 public GameObject viversePublicSpaceDashboardDevicePrefab => Get(nameof(viversePublicSpaceDashboardDevicePrefab), "ViversePublicSpaceDashboardDevice", "AltatroPublicSpaceDashboardDevice");
-                public GameObject viverseSuperAppPortalDevicePrefab => Get(nameof(viverseSuperAppPortalDevicePrefab), "ViverseSuperAppPortalDevice", "AltatroSuperAppPortalDevice");
+                public GameObject viverseSuperAppPortalDevicePrefab => Get(nameof(viverseSuperAppPortalDevicePrefab), "AltatroSuperAppPortalDevice");
                 public GameObject webAndVirtualDestopDevicePrefab => Get(nameof(webAndVirtualDestopDevicePrefab), "WebAndVirtualDestopDevice", "WebAndVirtualDesktopDevice");
                 public GameObject whiteboardDevicePrefab => Get(nameof(whiteboardDevicePrefab), "WhiteboardDevice");
             }
