@@ -76,6 +76,8 @@ namespace Start
         // Each state the app enters is written to the log.
         internal static IStateManager CreateBootScene(System.IO.TextWriter log)
         {
+            // The prefabs that the app loads from its Resources folder.
+            VRMeeting.PrefabResources.Register();
             // The boot scene's objects live on through every scene the app loads after it.
             var root = new GameObject("Manager");
             root.tag = "Manager";
@@ -132,6 +134,7 @@ namespace Start
                     SetField(component, "serverAvatarService", service);
                     SetField(component, "downloadService", go.AddComponent<ViveDownloadService>());
                 }
+                VRMeeting.PrefabTemplates.FillSerializedReferences(go);
                 go.SetActive(true);
             }
             foreach (var type in SceneObjects.BootScene)

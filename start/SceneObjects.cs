@@ -22,6 +22,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingVoiceChatManager),
             typeof(VRMeeting.VRMeetingStatisticManager),
             typeof(VRMeeting.VRMeetingMicrophoneManager),
+            typeof(VRMeeting.VRMeeting2DMenuManager),
         };
 
         // A room scene's managers.
@@ -40,6 +41,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingUserSubregionManager),
             typeof(VRMeeting.Notification.VRMeetingNotificationManager),
             typeof(VRMeeting.VRMeetingHighFiveManager),
+            typeof(JalveVik.Video360SphereManager),
         };
 
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.

@@ -354,6 +354,9 @@ namespace Program.Tests
         {
             StartBackend();
             BootToAccountChoice();
+            // No account signed in on the platform: the sign-in failure dialog comes first; the user confirms it.
+            UnityEngine.Object.FindObjectOfType<VerseHomeUI.ViverseHomeDialog>().OnClickConfirm();
+            EngineHost.RunFrames(5);
             var upsell = new GameObject("Upsell").AddComponent<VRMeetingUpsellDialogHandler>();
 
             upsell.PopupDialog();

@@ -23,21 +23,35 @@ namespace VRMeeting
         {
             { "AssistantManager.aiChatPanelPrefab", new[] { "AIChatPanelController" } },
             { "AssistantManager.assistantUIControllerPrefab", new[] { "AssistantUIController" } },
+            { "DesktopViewer2DMenuController.commonViewerAgendaPrefab", new[] { "ViewerCommonAgendaController" } },
+            { "DesktopViewer2DMenuController.commonViewerAgendaMobilePrefab", new[] { "ViewerCommonAgendaController" } },
+            { "DesktopViewer2DMenuController.commonViewerAgendaIpadPrefab", new[] { "ViewerCommonAgendaController" } },
+            { "DesktopViewer2DMenuController.commonViewerSendLogPrefab", new[] { "ViewerCommonSendLogController" } },
+            { "DesktopViewer2DMenuController.commonViewerSendLogMobilePrefab", new[] { "ViewerCommonSendLogController" } },
+            { "DesktopViewer2DMenuController.commonViewerSendLogIpadPrefab", new[] { "ViewerCommonSendLogController" } },
+            { "DesktopViewer2DMenuController.commonViewerSettingsPrefab", new[] { "ViewerCommonSettingsController" } },
+            { "DesktopViewer2DMenuController.commonViewerSettingsMobilePrefab", new[] { "ViewerCommonSettingsController" } },
+            { "DesktopViewer2DMenuController.commonViewerSettingsIpadPrefab", new[] { "ViewerCommonSettingsController" } },
+            { "DesktopViewer2DMenuController.commonViewerAvatarSelectPrefab", new[] { "ViewerCommonAvatarSelectController" } },
+            { "DesktopViewer2DMenuController.commonViewerAvatarSelectMobilePrefab", new[] { "ViewerCommonAvatarSelectController" } },
+            { "DesktopViewer2DMenuController.commonViewerAvatarSelectIpadPrefab", new[] { "ViewerCommonAvatarSelectController" } },
+            { "DesktopViewer2DMenuController.commonViewerSceneAssetDownloadPrefab", new[] { "ViewerCommonSceneAssetDownloadController" } },
             { "LofiMusicPlayerDataCenter.musicPrefab", new[] { "MusicInPersonalSpaceController" } },
+            { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog" } },
             { "PDSSyncMenuPocDevice.optionButtonPrefab", new[] { "PDSFloatingOptionButtonController" } },
             // The sync menu: its view, and the panel and tool buttons of its wings, each with its own view.
-            { "PDSSyncMenuPocDevice.syncMenuPrefab", new[] { "PDSSyncMenuController", "PDSSyncMenuView",
-                "File/PDSFilePanelButtonMenuController", "File/PDSFilePanelButtonMenuView",
-                "Web/PDSWebPanelButtonMenuController", "Web/PDSIPanelButtonMenuView",
-                "DesktopViewer/PDSDesktopViewerPanelButtonMenuController", "DesktopViewer/PDSDesktopViewerPanelButtonMenuView",
-                "Whiteboard/PDSWhiteboardPanelButtonMenuController", "Whiteboard/PDSIPanelButtonMenuView",
-                "HostControl/PDSHostControlPanelButtonMenuController", "HostControl/PDSHostControlPanelButtonMenuView",
-                "DrawingPen/PDSDrawingPenButtonMenuController", "DrawingPen/PDSDrawingPenButtonMenuView",
-                "LaserPen/PDSLaserPenButtonMenuController", "LaserPen/PDSLaserPenButtonMenuView",
-                "Emote/PDSEmoteButtonMenuController", "Emote/PDSEmoteButtonMenuView",
-                "Comment/PDSCommentButtonMenuController", "Comment/PDSIToolButtonMenuView",
-                "Camera/PDSCameraButtonMenuController", "Camera/PDSIToolButtonMenuView",
-                "LiveCaption/PDSLiveCaptionButtonMenuController", "LiveCaption/PDSLiveCaptionButtonMenuView" } },
+            { "PDSSyncMenuPocDevice.syncMenuPrefab", new[] { "PDSSyncMenuController",
+                "File/PDSFilePanelButtonMenuController",
+                "Web/PDSWebPanelButtonMenuController",
+                "DesktopViewer/PDSDesktopViewerPanelButtonMenuController",
+                "Whiteboard/PDSWhiteboardPanelButtonMenuController",
+                "HostControl/PDSHostControlPanelButtonMenuController",
+                "DrawingPen/PDSDrawingPenButtonMenuController",
+                "LaserPen/PDSLaserPenButtonMenuController",
+                "Emote/PDSEmoteButtonMenuController",
+                "Comment/PDSCommentButtonMenuController",
+                "Camera/PDSCameraButtonMenuController",
+                "LiveCaption/PDSLiveCaptionButtonMenuController" } },
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -136,6 +150,10 @@ namespace VRMeeting
             {
                 return;
             }
+            if (component is Menu.MenuController && component.GetComponent<Menu.MenuView>() == null)
+            {
+                AddMenuView(component, root, made);
+            }
             for (Type type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -163,7 +181,8 @@ namespace VRMeeting
                         && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour))
                     {
                         // An engine part (a transform, a text, a button): one of its own for each field.
-                        GameObject child = Child(root, field.Name);
+                        Transform named = root.Find(field.Name);
+                        GameObject child = named != null ? named.gameObject : Child(root, field.Name);
                         field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType));
                     }
                 }
@@ -196,6 +215,22 @@ namespace VRMeeting
             made[type] = component;
             Fill(component, root, made);
             return component;
+        }
+
+        // A menu controller takes the view beside it (MenuController.Awake, the first in its children): the MenuView named after the controller or one of its bases.
+        private static void AddMenuView(Component controller, Transform root, Dictionary<Type, Component> made)
+        {
+            for (Type type = controller.GetType(); type != typeof(Menu.MenuController); type = type.BaseType)
+            {
+                Type viewType = FindComponentType(type.Name.Replace("Controller", "View"));
+                if (viewType != null && typeof(Menu.MenuView).IsAssignableFrom(viewType))
+                {
+                    Component view = controller.gameObject.AddComponent(viewType);
+                    made[viewType] = view;
+                    Fill(view, root, made);
+                    return;
+                }
+            }
         }
 
         // The one concrete type of an abstract field type, or among several the one whose own part of the name the field's name holds

@@ -126,6 +126,7 @@ namespace VRMeeting.States.AppStates
             }
             
             VRMeetingDialogManager.instance.CloseAllDialog();
+            VRMeetingErrorHandlingManager.instance.StartInRoomErrorHandling();
             NameCardController.Visibility = NameCardController.VisibilityMode.Automatic;
             VRMeetingControllerHintManager.instance.EnableDefaultHint = true;
 
@@ -263,6 +264,7 @@ namespace VRMeeting.States.AppStates
         public override void ExitState()
         {
             Debug.Log("[VRMeetingOnlineRoomState::ExitState] Add screen fader.");
+            VRMeetingErrorHandlingManager.instance.StopInRoomErrorHandling();
 
             // For telemetry of Fps and Memory usage (Stop)
             Debug.Log("[VRMeetingOnlineRoomState::ExitState]: for telemetry Fps and Memory");

@@ -1,0 +1,51 @@
+using UnityEngine;
+
+namespace VRMeeting
+{
+    // The prefabs that the code loads from Resources by path, registered where the project's Resources folder would hold
+    // them, each a template in its plainest working form (see PrefabTemplates).
+    public static class PrefabResources
+    {
+        // The viewer mode's state canvases (VRMeeting2DMenuManager.LoadCanvasByStatus), by canvas name: its components.
+        private static readonly string[][] StateCanvases =
+        {
+            new[] { "SelectVRNonVRModeStateCanvas", "SelectVRNonVRModeStateCanvasController" },
+            new[] { "LogoStateCanvas", "LogoStateCanvasController" },
+            new[] { "WelcomeStateCanvas", "WelcomeStateCanvasController" },
+            new[] { "MobileWelcomeStateCanvas", "WelcomeStateCanvasController" },
+            new[] { "LoadPersonalResourceStateCanvas", "LoadPersonalResourceStateCanvasController" },
+            new[] { "MobileLoadPersonalResourceStateCanvas", "LoadPersonalResourceStateCanvasController" },
+            new[] { "IpadLoadPersonalResourceStateCanvas", "LoadPersonalResourceStateCanvasController" },
+            new[] { "ReleaseNoteStateCanvas", "ReleaseNoteStateCanvasController" },
+            new[] { "MobileReleaseNoteStateCanvas", "ReleaseNoteStateCanvasController" },
+            new[] { "IpadReleaseNoteStateCanvas", "ReleaseNoteStateCanvasController" },
+            new[] { "LanguageSelectionStateCanvas", "LanguageSelectionStateCanvasController" },
+            new[] { "MobileLanguageSelectionStateCanvas", "LanguageSelectionStateCanvasController" },
+            new[] { "WaitLoginStateCanvas", "WaitLoginStateCanvasController" },
+            new[] { "MobileWaitLoginStateCanvas", "WaitLoginStateCanvasController" },
+            new[] { "IpadWaitLoginStateCanvas", "WaitLoginStateCanvasController" },
+            new[] { "OnlineRoomStateCanvas", "OnlineRoomStateCanvasController", "rawImage/DragableUGUI" },
+            new[] { "MobileOnlineRoomStateCanvas", "OnlineRoomStateCanvasController", "rawImage/DragableUGUI" },
+            new[] { "SelectAccountStateCanvas", "SelectAccountStateController" },
+            new[] { "BootUpScreenStateCanvas", "BootUpScreenStateCanvasView" },
+            new[] { "AvatarSelectionStateCanvas", "AvatarSelectionStateCanvasView" },
+            new[] { "MobileAvatarSelectionStateCanvas", "AvatarSelectionStateCanvasView" },
+            new[] { "IpadAvatarSelectionStateCanvas", "AvatarSelectionStateCanvasView" },
+            new[] { "RTMPersonalOfficeStateCanvas", "RTMPersonalOfficeStateCanvasController" },
+            new[] { "MobileRTMPersonalOfficeStateCanvas", "RTMPersonalOfficeStateCanvasController" },
+            new[] { "IpadRTMPersonalOfficeStateCanvas", "RTMPersonalOfficeStateCanvasController" },
+            new[] { "SettingStateCanvas", "SettingStateCanvasController" },
+        };
+
+        public static void Register()
+        {
+            foreach (string[] canvas in StateCanvases)
+            {
+                string[] components = new string[canvas.Length];
+                components[0] = "UnityEngine.Canvas";
+                System.Array.Copy(canvas, 1, components, 1, canvas.Length - 1);
+                Resources.Register("UIPrefab/" + canvas[0], PrefabTemplates.Get("UIPrefab." + canvas[0], components));
+            }
+        }
+    }
+}

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Backend;
+using CommonComponent;
+using Photon.Pun;
+using SmartLocalization;
+using UnityEngine;
+using VerseHomeUI;
+using VRMeeting;
+using VRMeeting.Dialog;
+using VRMeeting.Events.AppEvents;
+using VRMeeting.Events.HostControl;
+using VRMeeting.Events.PDS.UI.Panel;
+using VRMeeting.Events.SyncMenu;
+using VRMeeting.Events.UI;
+using VRMeeting.Menu;
+using VRMeeting.Multiplayer;
+using VRMeeting.PDS.UI.Panel;
+using VRMeeting.Session;
+using VRMeeting.SyncMenu;
+using VRMeeting.SyncMenu.Panel;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Job 56: the in-room sync menu, the dialogs and the error pop-ups.
+    public class SyncMenuAndDialogTests : IDisposable
+    {
+        private readonly List<Action> stopListening = new List<Action>();
+
+        private void Listen<T>(Action<T> handler)
+        {
+            var callback = new Callback<T>(handler);
+            EventBus.StartListeningEvent(callback);
+            stopListening.Add(() => EventBus.StopListeningEvent(callback));
+        }
+
+        public void Dispose()
+        {
+            stopListening.ForEach(stop => stop());
+        }
+
+        // From the start to the account choice, where the app waits for the platform's account.
+        internal static IStateManager Boot(BackendServer backend)
+        {
+            EngineHost.Reset();
+            PhotonNetwork.ApplicationQuit();
+            backend.Start();
+            backend.WriteServerConfig(Application.persistentDataPath);
+            var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
+            Assert.Equal("SelectAccountState", Start.Boot.RunUntilWaiting(stateManager, 20000));
+            return stateManager;
+        }
+
+        // From the start into a meeting room, as the lobby hands the room the user picked to the server connection.
+        internal static IStateManager EnterRoom(BackendServer backend)
+        {
+            var stateManager = Boot(backend);
+            VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData("room-1", "pw", MultiplayerServer.LocalYellowZoneServer);
+            VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData { roomId = "room-1", token = "tok", maxNumberCanJoin = 8, customScene = "" });
+            VRMeetingPrefabManager.instance.LoadInMeetingPrefab();
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ServerConnectionState));
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<PDSSyncMenuPocDevice>() != null, 3000),
+                Start.Boot.StateName(stateManager.GetCurStateId()));
+            Assert.Equal((int)VRMeetingStateEnum.OnlineRoomState, stateManager.GetCurStateId());
+            return stateManager;
+        }
+
+        // Leaving the room, as the room's leave button does: nothing of the room stays for the next test.
+        internal static void LeaveRoom(IStateManager stateManager)
+        {
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
+            Assert.True(EngineHost.RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.DetermineNextRoomState, 2000));
+        }
+
+        private static string Text(string key)
+        {
+            return LanguageManager.Instance.GetTextValue(key) ?? "";
+        }
+
+        // The sync menu device is created in the room; the menu opens on the hand's request and each wing button raises its
+        // panel's event; the window stack opens the panels the events name.
+        [Fact]
+        public void SyncMenuButtonsOpenTheirPanels()
+        {
+            using (var backend = new BackendServer())
+            {
+                var stateManager = EnterRoom(backend);
+                var raised = new List<string>();
+                Listen<PDSOpenFileBrowserPanelEvent>(e => raised.Add("file"));
+                Listen<PDSOpenWebBrowserPanelEvent>(e => raised.Add("web"));
+                Listen<PDSOpenVirtualDesktopPanelEvent>(e => raised.Add("desktop"));
+                Listen<PDSOpenWhiteboardPanelEvent>(e => raised.Add("whiteboard"));
+                Listen<OpenRolesAndPermissionPanelEvent>(e => raised.Add("host"));
+
+                EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
+                EngineHost.RunFrames(30);
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>());
+                UnityEngine.Object.FindObjectOfType<PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                UnityEngine.Object.FindObjectOfType<PDSWebPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                UnityEngine.Object.FindObjectOfType<PDSDesktopViewerPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                UnityEngine.Object.FindObjectOfType<PDSWhiteboardPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                UnityEngine.Object.FindObjectOfType<PDSHostControlPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                EngineHost.RunFrames(5);
+
+                Assert.Equal(new[] { "file", "web", "desktop", "whiteboard", "host" }, raised);
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelWebBrowserController>());
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelVirtualDesktopController>());
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>());
+
+                // Pressing the file button again closes its panel.
+                UnityEngine.Object.FindObjectOfType<PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                EngineHost.RunFrames(5);
+                Assert.Null(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
+                LeaveRoom(stateManager);
+            }
+        }
+
+        // When the platform has no signed-in account the sign-in fails and its dialog opens with its texts; "Got it" takes
+        // the app on to choosing the next room (back to signing in).
+        [Fact]
+        public void SignInFailureDialogGotItGoesBackToSigningIn()
+        {
+            using (var backend = new BackendServer())
+            {
+                var stateManager = Boot(backend);
+                Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"));
+                var dialog = UnityEngine.Object.FindObjectOfType<ViverseHomeDialog>();
+                Assert.Equal(Text("STRING_ErrorHandling_UserLogin_RefreshTokenFailed"), dialog.GetContentText());
+                Assert.Equal(Text("STRING_MessageMenu_Btn_GotIt"), dialog.textNext.text);
+
+                dialog.OnClickConfirm();
+                EngineHost.RunFrames(5);
+
+                Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"));
+                Assert.NotEqual((int)VRMeetingStateEnum.SelectAccountState, stateManager.GetCurStateId());
+            }
+        }
+
+        // Every dialog type opens with its title and message, and its buttons reach the caller's callbacks.
+        [Fact]
+        public void EachDialogTypeOpensWithItsTextsAndItsButtonsReachTheirCallbacks()
+        {
+            using (var backend = new BackendServer())
+            {
+                Boot(backend);
+                var pressed = new List<string>();
+                foreach (VRMeetingDialogManager.DialogType type in new[] { VRMeetingDialogManager.DialogType.Confirm,
+                    VRMeetingDialogManager.DialogType.ConfirmCancel, VRMeetingDialogManager.DialogType.ConfirmWithCheckBox,
+                    VRMeetingDialogManager.DialogType.ConfirmCancelWithCheckBox, VRMeetingDialogManager.DialogType.ConfirmCancelWithCheckBoxOption,
+                    VRMeetingDialogManager.DialogType.ViverseConfirm, VRMeetingDialogManager.DialogType.ViverseConfirmCancel,
+                    VRMeetingDialogManager.DialogType.ViverseConfirmCancelWithCheckBoxOption, VRMeetingDialogManager.DialogType.ViverseConfirmWithCheckBox })
+                {
+                    foreach (bool confirm in new[] { true, false })
+                    {
+                        bool oneButton = type == VRMeetingDialogManager.DialogType.Confirm || type == VRMeetingDialogManager.DialogType.ConfirmWithCheckBox
+                            || type == VRMeetingDialogManager.DialogType.ViverseConfirm || type == VRMeetingDialogManager.DialogType.ViverseConfirmWithCheckBox;
+                        if (!confirm && oneButton)
+                        {
+                            continue;
+                        }
+                        string id = type + (confirm ? "-ok" : "-cancel");
+                        VRMeetingDialogManager.instance.OpenDialog(id, VRMeetingDialogManager.DialogPriority.Boundary, type,
+                            "STRING_MessageMenu_Title_Warning", "STRING_ErrorHandling_CloudStorageAccessFalse",
+                            "STRING_MessageMenu_Btn_OK", "STRING_MessageMenu_Btn_Cancel",
+                            () => pressed.Add(id + " confirmed"), () => pressed.Add(id + " canceled"));
+                        EngineHost.RunFrames(3);
+                        Assert.True(VRMeetingDialogManager.instance.IsDialogOpened(id), id);
+
+                        if (type >= VRMeetingDialogManager.DialogType.ViverseConfirm)
+                        {
+                            var dialog = Array.Find(UnityEngine.Object.FindObjectsOfType<ViverseHomeDialog>(), d => d.DialogType == type);
+                            Assert.Equal(Text("STRING_ErrorHandling_CloudStorageAccessFalse"), dialog.GetContentText());
+                            Assert.Equal("STRING_ErrorHandling_CloudStorageAccessFalse", dialog.contentKey);
+                            if (confirm) dialog.OnClickConfirm(); else dialog.OnClickCancel();
+                        }
+                        else
+                        {
+                            var dialog = UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>();
+                            var view = dialog.GetComponent<CommonConfirmMessageMenuView>();
+                            Assert.Equal(Text("STRING_MessageMenu_Title_Warning"), view.GetTitle() ?? "");
+                            Assert.Equal("STRING_ErrorHandling_CloudStorageAccessFalse", view.GetMessageKey());
+                            if (confirm) dialog.OnConfirmButtonClicked(); else dialog.OnCancelButtonClicked();
+                        }
+                        EngineHost.RunFrames(3);
+                        Assert.False(VRMeetingDialogManager.instance.IsDialogOpened(id), id);
+                    }
+                }
+
+                Assert.Equal(new[] { "Confirm-ok confirmed", "ConfirmCancel-ok confirmed", "ConfirmCancel-cancel canceled",
+                    "ConfirmWithCheckBox-ok confirmed", "ConfirmCancelWithCheckBox-ok confirmed", "ConfirmCancelWithCheckBox-cancel canceled",
+                    "ConfirmCancelWithCheckBoxOption-ok confirmed", "ConfirmCancelWithCheckBoxOption-cancel canceled",
+                    "ViverseConfirm-ok confirmed", "ViverseConfirmCancel-ok confirmed", "ViverseConfirmCancel-cancel canceled",
+                    "ViverseConfirmCancelWithCheckBoxOption-ok confirmed", "ViverseConfirmCancelWithCheckBoxOption-cancel canceled",
+                    "ViverseConfirmWithCheckBox-ok confirmed" }, pressed);
+            }
+        }
+
+        // In the room, a failed file request shows the error handling's dialog with the request's message; "Got it" closes it.
+        [Fact]
+        public void FileRequestErrorInTheRoomShowsItsDialog()
+        {
+            using (var backend = new BackendServer())
+            {
+                var stateManager = EnterRoom(backend);
+
+                EventBus.TriggerEvent(new FileRequestErrorEvent("STRING_ErrorHandling_CloudStorageAccessFalse"));
+                EngineHost.RunFrames(3);
+
+                Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("FileRequestErrorDialog"));
+                var dialog = Array.Find(UnityEngine.Object.FindObjectsOfType<ViverseHomeDialog>(), d => d.contentKey == "STRING_ErrorHandling_CloudStorageAccessFalse");
+                Assert.NotNull(dialog);
+                dialog.OnClickConfirm();
+                EngineHost.RunFrames(3);
+                Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("FileRequestErrorDialog"));
+                LeaveRoom(stateManager);
+            }
+        }
+    }
+}
