@@ -70,6 +70,8 @@ namespace UnityEngine
         public static string[] GetJoystickNames() => new string[0];
         public static void ResetInputAxes() { }
 
+        /// <summary>Holds a key down or lets it go, as the user does on the keyboard (host and tests; not a Unity API).</summary>
+        public static void SetKey(KeyCode key, bool held) { if (held) s_Held.Add(key); else s_Held.Remove(key); }
         internal static void ResetState() { s_Held.Clear(); s_Touches.Clear(); mousePosition = Vector3.zero; imeCompositionMode = IMECompositionMode.Auto; }
     }
 }

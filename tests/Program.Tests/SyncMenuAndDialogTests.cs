@@ -25,22 +25,8 @@ using Xunit;
 namespace Program.Tests
 {
     // Job 56: the in-room sync menu, the dialogs and the error pop-ups.
-    public class SyncMenuAndDialogTests : IDisposable
+    public class SyncMenuAndDialogTests
     {
-        private readonly List<Action> stopListening = new List<Action>();
-
-        private void Listen<T>(Action<T> handler)
-        {
-            var callback = new Callback<T>(handler);
-            EventBus.StartListeningEvent(callback);
-            stopListening.Add(() => EventBus.StopListeningEvent(callback));
-        }
-
-        public void Dispose()
-        {
-            stopListening.ForEach(stop => stop());
-        }
-
         // From the start to the account choice, where the app waits for the platform's account.
         internal static IStateManager Boot(BackendServer backend)
         {
@@ -63,6 +49,8 @@ namespace Program.Tests
             EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ServerConnectionState));
             Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<PDSSyncMenuPocDevice>() != null, 3000),
                 Start.Boot.StateName(stateManager.GetCurStateId()));
+            // The online room creates the rest of its devices one a frame.
+            EngineHost.RunFrames(150);
             Assert.Equal((int)VRMeetingStateEnum.OnlineRoomState, stateManager.GetCurStateId());
             return stateManager;
         }
@@ -88,11 +76,16 @@ namespace Program.Tests
             {
                 var stateManager = EnterRoom(backend);
                 var raised = new List<string>();
-                Listen<PDSOpenFileBrowserPanelEvent>(e => raised.Add("file"));
-                Listen<PDSOpenWebBrowserPanelEvent>(e => raised.Add("web"));
-                Listen<PDSOpenVirtualDesktopPanelEvent>(e => raised.Add("desktop"));
-                Listen<PDSOpenWhiteboardPanelEvent>(e => raised.Add("whiteboard"));
-                Listen<OpenRolesAndPermissionPanelEvent>(e => raised.Add("host"));
+                Callback<PDSOpenFileBrowserPanelEvent> file = e => raised.Add("file");
+                Callback<PDSOpenWebBrowserPanelEvent> web = e => raised.Add("web");
+                Callback<PDSOpenVirtualDesktopPanelEvent> desktop = e => raised.Add("desktop");
+                Callback<PDSOpenWhiteboardPanelEvent> whiteboard = e => raised.Add("whiteboard");
+                Callback<OpenRolesAndPermissionPanelEvent> host = e => raised.Add("host");
+                EventBus.StartListeningEvent(file);
+                EventBus.StartListeningEvent(web);
+                EventBus.StartListeningEvent(desktop);
+                EventBus.StartListeningEvent(whiteboard);
+                EventBus.StartListeningEvent(host);
 
                 EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
                 EngineHost.RunFrames(30);
@@ -103,6 +96,11 @@ namespace Program.Tests
                 UnityEngine.Object.FindObjectOfType<PDSWhiteboardPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
                 UnityEngine.Object.FindObjectOfType<PDSHostControlPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
                 EngineHost.RunFrames(5);
+                EventBus.StopListeningEvent(file);
+                EventBus.StopListeningEvent(web);
+                EventBus.StopListeningEvent(desktop);
+                EventBus.StopListeningEvent(whiteboard);
+                EventBus.StopListeningEvent(host);
 
                 Assert.Equal(new[] { "file", "web", "desktop", "whiteboard", "host" }, raised);
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());

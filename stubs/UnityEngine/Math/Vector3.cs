@@ -111,6 +111,8 @@ namespace UnityEngine
         }
         public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
         {
+            // As Unity: with a (near) zero vector there is no direction to turn, only the length moves.
+            if (current.magnitude <= kEpsilon || target.magnitude <= kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
             float angle = Angle(current, target) * Mathf.Deg2Rad;
             float t = angle <= 0f ? 1f : Math.Min(1f, maxRadiansDelta / angle);
             var dir = SlerpUnclamped(current.normalized, target.normalized, t).normalized;

@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using Backend;
+using CommonComponent;
+using UnityEngine;
+using VRMeeting;
+using VRMeeting.Events.AppEvents;
+using VRMeeting.Events.PDS.UI.Panel;
+using VRMeeting.Events.UI;
+using VRMeeting.Events.ViewerMode;
+using VRMeeting.NoneVR;
+using VRMeeting.NoneVR.UICanvas;
+using VRMeeting.PDS.UI.Panel;
+using Xunit;
+
+namespace Program.Tests
+{
+    // Job 10: the app without a headset (viewer mode): the 2D menu shows each state's canvas, the login canvas takes a room,
+    // and in the room the control bar and the avatar move controller run.
+    public class ViewerModeTests
+    {
+        // Each state the app enters brings its canvas into the 2D menu, and the previous one goes; the login canvas takes the
+        // room ID and password the user types and hands them on when the user joins.
+        [Fact]
+        public void EachStateShowsItsCanvasAndTheLoginCanvasTakesARoom()
+        {
+            using (var backend = new BackendServer())
+            {
+                var stateManager = SyncMenuAndDialogTests.Boot(backend);
+                Assert.True(VRSystem.instance.IsNonVRMode);
+                Assert.NotNull(VRMeeting2DMenuManager.instance.GetComponentInChildren<SelectAccountStateController>());
+
+                // Signed in, the app reaches the login.
+                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitLoginState));
+                Assert.True(EngineHost.RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.WaitLoginState, 100));
+                EngineHost.RunFrames(5);
+                Assert.Null(VRMeeting2DMenuManager.instance.GetComponentInChildren<SelectAccountStateController>());
+                var login = VRMeeting2DMenuManager.instance.GetComponentInChildren<WaitLoginStateCanvasController>()
+                    .GetComponentInChildren<WaitLoginStateLoginCanvasController>();
+
+                var joined = new List<string>();
+                var callback = new Callback<UI2DRoomIdPasswordConfirmClickEvent>(e => joined.Add(e.roomId + "/" + e.password));
+                EventBus.StartListeningEvent(callback);
+                login.roomIdInputField.text = "123456";
+                login.passwordField.text = "secret";
+                login.OnJoinRoomByCodeView();
+                EventBus.StopListeningEvent(callback);
+
+                Assert.Equal(new[] { "123456/secret" }, joined);
+            }
+        }
+
+        // In the room the viewer canvas holds the avatar move controller, which turns the view while E is held and takes the
+        // walk while W is held, and the control bar, whose file button opens the file browser panel.
+        [Fact]
+        public void InTheRoomTheKeysTurnAndWalkTheAvatarAndTheControlBarOpensPanels()
+        {
+            using (var backend = new BackendServer())
+            {
+                var stateManager = SyncMenuAndDialogTests.EnterRoom(backend);
+                EngineHost.RunFrames(5);
+                var canvas = VRMeeting2DMenuManager.instance.GetComponentInChildren<OnlineRoomStateCanvasController>();
+                Assert.NotNull(canvas);
+
+
+                Assert.NotNull(canvas.GetComponentInChildren<NoneVRAvatarMoveController>());
+                Transform head = VRSystem.instance.HmdManager.CameraHeadObj.transform;
+                float yaw = head.eulerAngles.y;
+                Input.SetKey(KeyCode.E, true);
+                EngineHost.RunFrames(20);
+                Input.SetKey(KeyCode.E, false);
+                Assert.Equal(yaw + 20 * 1.5f, head.eulerAngles.y, 1);
+
+                // Walking: the move is taken and reported; the room scene has no floor here, so the avatar stays where it stood.
+                int moves = 0;
+                var moved = new Callback<ViewerModeAvatarMoveEvent>(e => moves++);
+                EventBus.StartListeningEvent(moved);
+                Vector3 before = head.position;
+                Input.SetKey(KeyCode.W, true);
+                EngineHost.RunFrames(10);
+                Input.SetKey(KeyCode.W, false);
+                EventBus.StopListeningEvent(moved);
+                Assert.Equal(10, moves);
+                Assert.Equal(before, head.position);
+
+                canvas.GetComponentInChildren<ViewerInRoomControlBarController>().OnFileBrowserButtonClick();
+                EngineHost.RunFrames(5);
+                Assert.NotNull(Object.FindObjectOfType<PDSPanelFileBrowserController>());
+
+                SyncMenuAndDialogTests.LeaveRoom(stateManager);
+            }
+        }
+    }
+}
