@@ -22,18 +22,16 @@ namespace Start
             typeof(VRMeeting.VRMeetingVoiceChatManager),
             typeof(VRMeeting.VRMeetingStatisticManager),
             typeof(VRMeeting.VRMeetingMicrophoneManager),
+            typeof(VRMeeting.VRMeetingWebProtectManager),
         };
 
         // A room scene's managers.
         internal static readonly Type[] RoomScene =
         {
             typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
-            typeof(VRMeeting.VRMeetingWebProtectManager),
             typeof(VRMeeting.Multiplayer.VRMeetingMultiplayerAvatarManager),
             typeof(VRMeeting.PDSBigScreen.VRMeetingPDSBigScreenManager),
-            typeof(VRMeeting.Lofi.LofiMusicPlayerDataCenter),
             typeof(VRMeeting.VRMeetingModelPlacingManager),
-            typeof(AssistantManager),
             typeof(VRMeeting.VRMeetingWebViewBookmarkManager),
             typeof(PDSVirtualDesktopManager),
             typeof(VRMeeting.RemoteDesktop.RemoteDesktopManager),

@@ -51,14 +51,6 @@ namespace Program.Tests
             backend.WriteServerConfig(Application.persistentDataPath);
             var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
 
-            // The managers the room states reach besides the boot scene's first ones.
-            foreach (var name in new[] { "SyncRTMManager", "VRMeetingAvatarSpawnLocationManager", "VRMeetingControllerHintManager",
-                "VRMeetingErrorHandlingManager", "VRMeetingStatisticManager",
-                "VRMeetingVoiceChatManager", "VRMeetingWebProtectManager" })
-            {
-                Type type = Array.Find(App.GetTypes(), t => t.Name == name && typeof(MonoBehaviour).IsAssignableFrom(t));
-                UnityEngine.Object.DontDestroyOnLoad(new GameObject(name).AddComponent(type).gameObject);
-            }
             Assert.Equal("SelectAccountState", Start.Boot.RunUntilWaiting(stateManager, 20000));
 
             // The room the user picked, as the lobby sets it before the server connection.
