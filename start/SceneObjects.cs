@@ -22,6 +22,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingVoiceChatManager),
             typeof(VRMeeting.VRMeetingStatisticManager),
             typeof(VRMeeting.VRMeetingMicrophoneManager),
+            typeof(VRMeeting.VRMeetingWebProtectManager),
             typeof(VRMeeting.VRMeeting2DMenuManager),
         };
 
@@ -29,7 +30,6 @@ namespace Start
         internal static readonly Type[] RoomScene =
         {
             typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
-            typeof(VRMeeting.VRMeetingWebProtectManager),
             typeof(VRMeeting.Multiplayer.VRMeetingMultiplayerAvatarManager),
             typeof(VRMeeting.PDSBigScreen.VRMeetingPDSBigScreenManager),
             typeof(VRMeeting.Lofi.LofiMusicPlayerDataCenter),
