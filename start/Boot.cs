@@ -137,10 +137,6 @@ namespace Start
                 VRMeeting.PrefabTemplates.FillSerializedReferences(go);
                 go.SetActive(true);
             }
-            foreach (var type in SceneObjects.BootScene)
-            {
-                UnityEngine.Object.DontDestroyOnLoad(SceneObjects.Create(type).gameObject);
-            }
             // Each later scene's objects are created when the app loads that scene.
             EngineHost.SceneBuilder = SceneObjects.Build;
             // Every state is written as the app enters it, also one that it leaves within the same frame.
@@ -151,6 +147,11 @@ namespace Start
 
             var stateManager = (IStateManager)new GameObject("VRMeetingStateManager").AddComponent<VRMeeting.VRMeetingStateManager>();
             UnityEngine.Object.DontDestroyOnLoad(stateManager.gameObject);
+            // The further managers, which find the state manager in the scene as they wake; the first state comes next frame.
+            foreach (var type in SceneObjects.BootScene)
+            {
+                UnityEngine.Object.DontDestroyOnLoad(SceneObjects.Create(type).gameObject);
+            }
             return stateManager;
         }
 
