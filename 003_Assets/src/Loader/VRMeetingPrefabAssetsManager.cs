@@ -45,11 +45,11 @@ namespace VRMeeting
             public class MenuPrefabs : PrefabsBase
             {
                 public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController");
-                public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab));
+                public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab));
                 public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController");
                 public GameObject bigScreenWebBrowserPrefab => Get(nameof(bigScreenWebBrowserPrefab), "BigScreenWebBrowserController");
-                public GameObject brbMenuPrefab => Get(nameof(brbMenuPrefab));
+                public GameObject brbMenuPrefab => Get(nameof(brbMenuPrefab), "BRBMenuController");
                 public GameObject calibrationMenuPrefab => Get(nameof(calibrationMenuPrefab), "CalibrationMenuController");
                 public GameObject confirmMessageMenuPrefab => Get(nameof(confirmMessageMenuPrefab), "CommonConfirmMessageMenuController", "CameraRigTracker");
                 public GameObject confirmMessageMenuWithCheckBoxPrefab => Get(nameof(confirmMessageMenuWithCheckBoxPrefab), "CommonConfirmMessageMenuController", "CameraRigTracker");
@@ -58,7 +58,7 @@ namespace VRMeeting
                 public GameObject confirmOrCancelWithCheckBoxViverseDialogPrefab => Get(nameof(confirmOrCancelWithCheckBoxViverseDialogPrefab), "ViverseHomeDialog");
                 public GameObject confirmViverseDialogPrefab => Get(nameof(confirmViverseDialogPrefab), "ViverseHomeDialog");
                 public GameObject confirmWithCheckBoxViverseDialogPrefab => Get(nameof(confirmWithCheckBoxViverseDialogPrefab), "ViverseHomeDialog");
-                public GameObject debugMenuPrefab => Get(nameof(debugMenuPrefab));
+                public GameObject debugMenuPrefab => Get(nameof(debugMenuPrefab), "DebugMenuController");
                 public GameObject desktopViewer2DMenu => Get(nameof(desktopViewer2DMenu), "DesktopViewer2DMenuController");
                 public GameObject docSelectMenu => Get(nameof(docSelectMenu), "DocSelectMenuController");
                 public GameObject emojiOptionMenuPrefab => Get(nameof(emojiOptionMenuPrefab), "EmojiOptionMenuController");
@@ -88,7 +88,7 @@ namespace VRMeeting
                 public GameObject thirdPartyLegalConfirmMenuPrefab => Get(nameof(thirdPartyLegalConfirmMenuPrefab), "ThirdPartyLegalConfirmMenuController");
                 public GameObject thirdPartyLegalInfoMenuPrefab => Get(nameof(thirdPartyLegalInfoMenuPrefab), "ThirdPartyLegalInfoMenuController");
                 public GameObject uploadLogMenuPrefab => Get(nameof(uploadLogMenuPrefab), "UploadLogMenuController");
-                public GameObject waitForEneterAvatarCodePrefab => Get(nameof(waitForEneterAvatarCodePrefab));
+                public GameObject waitForEneterAvatarCodePrefab => Get(nameof(waitForEneterAvatarCodePrefab), "WaitForEnterAvatarCodeMenuController");
                 public GameObject waitingRequest3DModelControlUiPrefab => Get(nameof(waitingRequest3DModelControlUiPrefab), "WaitingRequest3DModelControlUiController");
                 public GameObject waitingRequestWindowControlUiPrefab => Get(nameof(waitingRequestWindowControlUiPrefab), "PDSWaitingRequestWindowControlUiController");
                 public GameObject webpageLegalInfoMenuPrefab => Get(nameof(webpageLegalInfoMenuPrefab), "WebpageLegalInfoMenuController");
@@ -96,11 +96,11 @@ namespace VRMeeting
 
             public class ToolPrefabs : PrefabsBase
             {
-                public GameObject curvedScreenInteractionPrefabs => Get(nameof(curvedScreenInteractionPrefabs));
+                public GameObject curvedScreenInteractionPrefabs => Get(nameof(curvedScreenInteractionPrefabs), "ScreenContentInteractable");
                 public GameObject curvedScreenLaserPenInteractionPrefab => Get(nameof(curvedScreenLaserPenInteractionPrefab));
                 public GameObject emojiSpawnerPrefab => Get(nameof(emojiSpawnerPrefab), "EmojiSpawner");
                 public GameObject screenCaptureNameTagPrefab => Get(nameof(screenCaptureNameTagPrefab), "ScreenCaptureNameTagController");
-                public GameObject screenCaptureNetworkPrefab => Get(nameof(screenCaptureNetworkPrefab));
+                public GameObject screenCaptureNetworkPrefab => Get(nameof(screenCaptureNetworkPrefab), "ScreenCaptureNetworkViewController");
                 public GameObject screenCapturerPrefab => Get(nameof(screenCapturerPrefab), "ScreenCaptureController");
             }
 
@@ -135,7 +135,7 @@ namespace VRMeeting
                 public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController");
                 public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController");
                 public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate), "PDSPanelHostControlController");
-                public GameObject pdsStackUiPanelSettingsTemplate => Get(nameof(pdsStackUiPanelSettingsTemplate));
+                public GameObject pdsStackUiPanelSettingsTemplate => Get(nameof(pdsStackUiPanelSettingsTemplate), "PDSGlobalSettingsMenuController");
                 public GameObject pdsStackUiPanelTeamsTemplate => Get(nameof(pdsStackUiPanelTeamsTemplate));
                 public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate), "PDSPanelVirtualDesktopController");
                 public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "PDSPanelWebBrowserController");
@@ -149,7 +149,7 @@ namespace VRMeeting
             public class ViverserelatedPrefabs : PrefabsBase
             {
                 public GameObject vfbDashboardTemplate => Get(nameof(vfbDashboardTemplate), "AltatroDashboardController");
-                public GameObject vfbPublicSpaceBulletinTemplate => Get(nameof(vfbPublicSpaceBulletinTemplate));
+                public GameObject vfbPublicSpaceBulletinTemplate => Get(nameof(vfbPublicSpaceBulletinTemplate), "ViversePublicSpaceBulletinController");
                 public GameObject vfbPublicSpaceDetailInfoUiTemplate => Get(nameof(vfbPublicSpaceDetailInfoUiTemplate), "SinglePublicSpaceDetailInfoController");
                 public GameObject vfbPublicSpaceListUiTemplate => Get(nameof(vfbPublicSpaceListUiTemplate), "PublicSpaceUiController");
                 public GameObject vfbSharePublicSpaceUiTemplate => Get(nameof(vfbSharePublicSpaceUiTemplate), "VfbPublicSpaceSharePanelController");
@@ -208,7 +208,7 @@ namespace VRMeeting
 
             public class MovingToolPrefabs : PrefabsBase
             {
-                public GameObject teleporterPrefab => Get(nameof(teleporterPrefab));
+                public GameObject teleporterPrefab => Get(nameof(teleporterPrefab), "Teleporter");
             }
 
             public class DynamicBoard : PrefabsBase
@@ -240,13 +240,13 @@ namespace VRMeeting
                 public GameObject annotationIntersectArPlaneHintPrefab => Get(nameof(annotationIntersectArPlaneHintPrefab), "PDSNewAnnotationIntersectArPlaneHintView");
                 public GameObject annotationPdsRecordingHintPrefab => Get(nameof(annotationPdsRecordingHintPrefab), "AnnotationPdsRecordingHintView");
                 public GameObject fileBrowserIntersectArPlaneHintPrefab => Get(nameof(fileBrowserIntersectArPlaneHintPrefab));
-                public GameObject modelPlacingMenuPrefab => Get(nameof(modelPlacingMenuPrefab));
+                public GameObject modelPlacingMenuPrefab => Get(nameof(modelPlacingMenuPrefab), "ModelPlacingMenuController");
                 public GameObject operateAnnotationIndicatorPrefab => Get(nameof(operateAnnotationIndicatorPrefab), "AnnotationOperateIndicatorPair");
             }
 
             public class OfficePrefabs : PrefabsBase
             {
-                public GameObject officePreparePrefab => Get(nameof(officePreparePrefab));
+                public GameObject officePreparePrefab => Get(nameof(officePreparePrefab), "OfficePrepareMenuController");
             }
 
             public class PanelPrefabs : PrefabsBase
