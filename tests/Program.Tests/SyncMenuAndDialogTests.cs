@@ -196,6 +196,37 @@ namespace Program.Tests
             }
         }
 
+        // A dialog waits while one of higher priority is shown; when that one is confirmed the waiting dialog of the highest
+        // priority opens; asking for an open dialog again (a double click) leaves the one dialog.
+        [Fact]
+        public void LowerDialogWaitsForTheHigherOneAndAnOpenDialogOpensOnce()
+        {
+            using (var backend = new BackendServer())
+            {
+                Boot(backend);
+                var pressed = new List<string>();
+                VRMeetingDialogManager.instance.OpenDialog("high", VRMeetingDialogManager.DialogPriority.Boundary, VRMeetingDialogManager.DialogType.Confirm,
+                    "", "STRING_ErrorHandling_CloudStorageAccessFalse", "STRING_MessageMenu_Btn_OK", "", () => pressed.Add("high"), null);
+                VRMeetingDialogManager.instance.OpenDialog("high", VRMeetingDialogManager.DialogPriority.Boundary, VRMeetingDialogManager.DialogType.Confirm,
+                    "", "STRING_ErrorHandling_CloudStorageAccessFalse", "STRING_MessageMenu_Btn_OK", "", () => pressed.Add("high again"), null);
+                EngineHost.RunFrames(3);
+                VRMeetingDialogManager.instance.OpenDialog("info", VRMeetingDialogManager.DialogPriority.Info, VRMeetingDialogManager.DialogType.ConfirmCancel,
+                    "", "STRING_ErrorHandling_CloudStorageAccessFalse", "STRING_MessageMenu_Btn_OK", "STRING_MessageMenu_Btn_Cancel", () => pressed.Add("info"), null);
+                EngineHost.RunFrames(3);
+                Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("high"));
+                Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("info"));
+
+                var high = Array.Find(UnityEngine.Object.FindObjectsOfType<CommonConfirmMessageMenuController>(), d => d.gameObject.activeSelf);
+                high.OnConfirmButtonClicked();
+                EngineHost.RunFrames(3);
+
+                // Of the waiting dialogs the sign-in failure (an error) comes before the information.
+                Assert.Equal(new[] { "high" }, pressed);
+                Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"));
+                Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("info"));
+            }
+        }
+
         // In the room, a failed file request shows the error handling's dialog with the request's message; "Got it" closes it.
         [Fact]
         public void FileRequestErrorInTheRoomShowsItsDialog()
