@@ -116,24 +116,28 @@ namespace Program.Tests
             }
         }
 
-        // When the platform has no signed-in account the sign-in fails and its dialog opens with its texts; "Got it" takes
-        // the app on to choosing the next room (back to signing in).
+        // When the platform has no signed-in account the sign-in fails and its dialog opens with its texts; "Got it" signs
+        // out and takes the app on to choosing the next room.
         [Fact]
         public void SignInFailureDialogGotItGoesBackToSigningIn()
         {
             using (var backend = new BackendServer())
             {
-                var stateManager = Boot(backend);
+                Boot(backend);
                 Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"));
                 var dialog = UnityEngine.Object.FindObjectOfType<ViverseHomeDialog>();
                 Assert.Equal(Text("STRING_ErrorHandling_UserLogin_RefreshTokenFailed"), dialog.GetContentText());
                 Assert.Equal(Text("STRING_MessageMenu_Btn_GotIt"), dialog.textNext.text);
 
+                var entered = new List<int>();
+                Callback<GoingToEnterAppStateEvent> enter = e => entered.Add(e.stateToEnter);
+                EventBus.StartListeningEvent(enter);
                 dialog.OnClickConfirm();
                 EngineHost.RunFrames(5);
+                EventBus.StopListeningEvent(enter);
 
                 Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"));
-                Assert.NotEqual((int)VRMeetingStateEnum.SelectAccountState, stateManager.GetCurStateId());
+                Assert.Equal((int)VRMeetingStateEnum.DetermineNextRoomState, entered[0]);
             }
         }
 
