@@ -48,13 +48,21 @@ namespace Start
         // A state that holds this many frames (10 s of app time) is waiting for the user.
         internal const int IdleFrames = 600;
 
+        // Arguments: [frames] [--account ID [PUBLIC NAME]]: the account that the platform has signed in.
         private static int Main(string[] args)
         {
-            int maxFrames = args.Length > 0 ? int.Parse(args[0]) : 36000;
+            int at = Array.IndexOf(args, "--account");
+            int maxFrames = args.Length > 0 && at != 0 ? int.Parse(args[0]) : 36000;
             using (var backend = new Backend.BackendServer())
             {
                 backend.Start();
                 backend.WriteServerConfig(Application.persistentDataPath);
+                backend.WriteAccountConfig(Application.persistentDataPath);
+                if (at >= 0)
+                {
+                    SignInOnPlatform(backend, args[at + 1], args.Length > at + 2 ? args[at + 2] : args[at + 1]);
+                    UsedTheAppBefore(backend, args[at + 1]);
+                }
                 var stateManager = CreateBootScene(Console.Out);
                 string waiting = RunUntilWaiting(stateManager, maxFrames);
                 if (waiting != null)
@@ -65,6 +73,25 @@ namespace Start
                 Console.WriteLine("stopped after " + maxFrames + " frames in " + StateName(stateManager.GetCurStateId()));
                 return EngineHost.HasQuit ? 0 : 1;
             }
+        }
+
+        // The host signs the account in on the platform, which issues its access token; the backend knows the account by
+        // that token, and the app's account settings point the account services at the backend.
+        internal static void SignInOnPlatform(Backend.BackendServer backend, string accountId, string publicName)
+        {
+            Tellemex.User.SignIn(accountId, publicName);
+            backend.AddAccount(accountId, Tellemex.User.GetAccessToken(), publicName);
+        }
+
+        // The account has used the app before: it agreed to the legal terms and to usage tracking, and its saved data is on
+        // the backend.
+        internal static void UsedTheAppBefore(Backend.BackendServer backend, string accountId)
+        {
+            var account = backend.GetAccount(accountId);
+            account.AgreeLegal = true;
+            account.DataCollect["application_usage_tracking"] = 1;
+            backend.SetPersonalData(accountId, Newtonsoft.Json.JsonConvert.SerializeObject(
+                new VRMeeting.SavedData.Data.TotalData { HasLoginedAccount = true, AgreeLegalInformation = true }));
         }
 
         internal static string StateName(int id)

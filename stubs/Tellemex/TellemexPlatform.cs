@@ -1,5 +1,8 @@
-// Stand-in for the Tellemex platform SDK (namespace Tellemex): Api (start/stop), User (the signed-in user) and UserStats.
-// No platform service runs here: Api.Init signs in the account it is given through User.SignIn; stats are kept in memory.
+// Stand-in for the Tellemex platform SDK (namespace Tellemex): Api (start/stop), User (the signed-in user) and UserStats,
+// and for the platform's console service beside the app, which hands the signed-in account (its id, e-mail, public name
+// and an access token with its lifetime) to the app's console client. No platform service runs here: the host signs
+// an account in through User.SignIn; stats are kept in memory.
+using System;
 using System.Collections.Generic;
 
 namespace Tellemex;
@@ -33,21 +36,25 @@ public static class User
 {
     static string s_Id = string.Empty;
     static string s_Name = string.Empty;
+    static string s_Email = string.Empty;
+    static string s_AccessToken = string.Empty;
+
+    /// <summary> How long an access token that the platform issues is valid. </summary>
+    public const int AccessTokenLifetimeSeconds = 3600;
 
     public static bool IsSignedIn => !string.IsNullOrEmpty(s_Id);
 
-    /// <summary> The host signs in the account it is given (what the headset's system account would be). </summary>
-    public static void SignIn(string userId, string userName)
+    /// <summary> The host signs in the account it is given (what the headset's system account would be); the platform
+    /// issues the account a new access token. </summary>
+    public static void SignIn(string userId, string userName, string email = null)
     {
         s_Id = userId ?? string.Empty;
         s_Name = userName ?? string.Empty;
+        s_Email = email ?? string.Empty;
+        s_AccessToken = IsSignedIn ? "tellemex-" + Guid.NewGuid().ToString("N") : string.Empty;
     }
 
-    public static void SignOut()
-    {
-        s_Id = string.Empty;
-        s_Name = string.Empty;
-    }
+    public static void SignOut() => SignIn(null, null);
 
     /// <summary> 1 if the call was accepted; the callback gets 0 when the signed-in user is ready. </summary>
     public static int IsReady(StatusCallback callback)
@@ -59,6 +66,8 @@ public static class User
 
     public static string GetUserId() => s_Id;
     public static string GetUserName() => s_Name;
+    public static string GetEmail() => s_Email;
+    public static string GetAccessToken() => s_AccessToken;
 }
 
 public static class UserStats

@@ -5,8 +5,9 @@ namespace Braribex.Magnet.Apis.Console
 {
 	/// <summary>
 	/// The default console client. It talks to the platform console service that runs beside the app on the
-	/// headset or desktop; where no console service is installed every request answers ConnectionNotReady and
-	/// IsReady is false. Another client can be chosen with LocalControl.Client.Register.
+	/// headset or desktop (Tellemex): the user requests are answered with the account signed in on the platform;
+	/// the content, device and host requests, which this service doesn't offer, answer ConnectionNotReady.
+	/// Another client can be chosen with LocalControl.Client.Register.
 	/// </summary>
 	public class DefaultLocalControl
 	{
@@ -143,7 +144,9 @@ namespace Braribex.Magnet.Apis.Console
 
 			protected override LocalControl.ClientGetUserV1ListResult OnGetUserV1List()
 			{
-				return new LocalControl.ClientGetUserV1ListResult { Status = LocalControl.ClientGenericStatus.ConnectionNotReady };
+				var users = new List<string>();
+				if (global::Tellemex.User.IsSignedIn) users.Add(global::Tellemex.User.GetUserId());
+				return new LocalControl.ClientGetUserV1ListResult { UserList = users, Status = LocalControl.ClientGenericStatus.Ok };
 			}
 
 			protected override LocalControl.ClientGetUserV1LoginStatusResult OnGetUserV1LoginStatus(string loginTrackingId)
@@ -163,22 +166,40 @@ namespace Braribex.Magnet.Apis.Console
 
 			protected override LocalControl.ClientGetUserV1UserInternalDetailsResult OnGetUserV1UserInternalDetails(string userId)
 			{
-				return new LocalControl.ClientGetUserV1UserInternalDetailsResult { Status = LocalControl.ClientGenericStatus.ConnectionNotReady };
+				if (!IsSignedInUser(userId)) return new LocalControl.ClientGetUserV1UserInternalDetailsResult { Status = LocalControl.ClientGenericStatus.InvalidData };
+				return new LocalControl.ClientGetUserV1UserInternalDetailsResult
+				{
+					UserInternalDetails = new LocalControl.UserInternalDetailsInfo
+						{ Id = userId, Email = global::Tellemex.User.GetEmail(), PublicName = global::Tellemex.User.GetUserName() },
+					Status = LocalControl.ClientGenericStatus.Ok
+				};
 			}
 
 			protected override LocalControl.ClientGetUserV1UserInternalIdResult OnGetUserV1UserInternalId(string userId)
 			{
-				return new LocalControl.ClientGetUserV1UserInternalIdResult { Status = LocalControl.ClientGenericStatus.ConnectionNotReady };
+				if (!IsSignedInUser(userId)) return new LocalControl.ClientGetUserV1UserInternalIdResult { Status = LocalControl.ClientGenericStatus.InvalidData };
+				return new LocalControl.ClientGetUserV1UserInternalIdResult { InternalId = userId, Status = LocalControl.ClientGenericStatus.Ok };
 			}
 
 			protected override LocalControl.ClientGetUserV2UserAccessTokenResult OnGetUserV2UserAccessToken(string userId, ISet<string> accessTokenScope, string internalAccountClientId)
 			{
-				return new LocalControl.ClientGetUserV2UserAccessTokenResult { Status = LocalControl.ClientGenericStatus.ConnectionNotReady };
+				if (!IsSignedInUser(userId)) return new LocalControl.ClientGetUserV2UserAccessTokenResult { Status = LocalControl.ClientGenericStatus.InvalidData };
+				return new LocalControl.ClientGetUserV2UserAccessTokenResult
+				{
+					UserAccessToken = new LocalControl.UserAccessTokenInfo
+						{ AccessToken = global::Tellemex.User.GetAccessToken(), AccessTokenExpiryTimeInSec = global::Tellemex.User.AccessTokenLifetimeSeconds },
+					Status = LocalControl.ClientGenericStatus.Ok
+				};
 			}
 
 			protected override bool OnIsReady()
 			{
-				return false;
+				return true;
+			}
+
+			private static bool IsSignedInUser(string userId)
+			{
+				return global::Tellemex.User.IsSignedIn && userId == global::Tellemex.User.GetUserId();
 			}
 
 			protected override LocalControl.ClientLaunchContentV1Result OnLaunchContentV1(string userId, string contentId, string contentBranch, LocalControl.ContentSourceType sourceType)

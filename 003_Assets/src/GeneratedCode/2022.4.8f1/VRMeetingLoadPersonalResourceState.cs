@@ -300,6 +300,7 @@ namespace VRMeeting.States.AppStates {
 				}
 			} else {
 				Debug.Log($"[VRMeetingLoadPersonalResourceState]:[CheckStaySignin]: SSO login, don't ask stay sign in");
+				SocialManager.instance.ForceSaveSigninDataToLocal();
 				bStaySignin = true;
 			}
 

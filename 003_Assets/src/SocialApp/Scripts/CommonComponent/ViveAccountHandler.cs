@@ -81,6 +81,10 @@ namespace CommonComponent
             ReadAccConfig();
             ReadDataFromLocalFolder(m_bEncryptFile);
             m_SavedTellemexUser = ReadTellemexUserDataFromLocalFolder(m_bEncryptFile);
+            m_MagHelper = new ViveMagnetHelper();
+            await m_MagHelper.Init();
+            List<AccountProfile> accountProfileList = m_MagHelper.GetTellemexLoginUsers();
+            m_TellemexLoginUser = accountProfileList.Count == 0 ? null : accountProfileList[0];
             m_bIsInitSSOComplete = true;
             Debug.LogFormat("{0} init complete ", szFunc);
             return;
@@ -1044,7 +1048,7 @@ namespace CommonComponent
         {
             // Get from local info by itself
             Debug.Log("[ViveAccountHandler]:[IsLastLoginExpired]: A");
-            acProfile = m_AccountProfile;
+            acProfile = m_bLastLoginByVieport ? m_TellemexLoginUser : m_AccountProfile;
             if (m_bLocalEnvironment)
                 return false;
 
@@ -1273,6 +1277,8 @@ namespace CommonComponent
                 joCfg.GetField(out szBPEnv, ViveAccountCfg._BPEnvironment, "");
                 Debug.LogFormat("[ViveAccountHandler:ReadAccConfig] BP environment: {0}", szBPEnv);
                 SetBPEnvironment(szBPEnv);
+                joCfg.GetField(out m_AccountDomain, ViveAccountCfg._AccountDomain, m_AccountDomain);
+                joCfg.GetField(out m_ProfileDomain, ViveAccountCfg._ProfileDomain, m_ProfileDomain);
                 Debug.LogFormat("[ViveAccountHandler:ReadAccConfig] Final account domain: {0}", m_AccountDomain);
             }
             else
