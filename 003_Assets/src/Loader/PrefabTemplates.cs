@@ -139,9 +139,14 @@ namespace VRMeeting
             {
                 return component;
             }
-            GameObject child = Child(root, name);
-            component = type == typeof(Transform) ? child.transform : child.GetComponent(type) ?? child.AddComponent(type);
-            made[type] = component;
+            // Each reference of its own name: a child of that name, filled once.
+            Transform named = root.Find(name);
+            if (named != null && (component = named.GetComponent(type)) != null)
+            {
+                return component;
+            }
+            GameObject child = named != null ? named.gameObject : Child(root, name);
+            component = type == typeof(Transform) ? child.transform : child.AddComponent(type);
             Fill(component, root, made);
             return component;
         }

@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Backend;
+using CommonComponent;
+using Photon.Pun;
+using TMPro;
+using UnityEngine;
+using VRMeeting;
+using VRMeeting.Events.AppEvents;
+using VRMeeting.Menu;
+using Xunit;
+
+namespace Program.Tests
+{
+    // The app run from its start as its user runs it, for the tests that need a signed-in user, the lobby or a room:
+    //   var session = AppSession.Boot(backend, "alice-id", "Alice");  // a fresh app: the backend stand-in (started here)
+    //        // and the app's settings pointed at it, the account signed in on the platform (null: none; the account is
+    //        // a returning one that agreed to the terms), the boot scene created; nothing run yet
+    //   session.RunUntil("AvatarSetupState");          // runs frames until the app enters the state (fails with the trace)
+    //   session.EnterLobby();                          // from the start to the lobby (WaitLogin): signs in, confirms the avatar
+    //   session.JoinRoom("123456789", "4321");         // types the room ID and password into the lobby's login menu and
+    //                                                  // confirms; runs until the app is online in the room
+    // session.States lists the states entered, session.Trace() the backend's requests and the last log lines;
+    // Dispose takes the listeners off and stops the backend.
+    public sealed class AppSession : IDisposable
+    {
+        public readonly BackendServer Backend;
+        public readonly IStateManager StateManager;
+        public readonly List<string> States = new List<string>();
+        private readonly List<string> log = new List<string>();
+        private readonly Callback<GoingToEnterAppStateEvent> onEnter;
+
+        private AppSession(BackendServer backend, string accountId, string publicName)
+        {
+            EngineHost.Reset();
+            EventManager.CleanupEvents();
+            PhotonNetwork.ApplicationQuit();
+            Application.logMessageReceivedThreaded += OnLog;
+            Backend = backend;
+            backend.Start();
+            backend.WriteServerConfig(Application.persistentDataPath);
+            backend.WriteAccountConfig(Application.persistentDataPath);
+            ViveRegisterApp.Reload();
+            Tellemex.User.SignOut();
+            if (accountId != null)
+            {
+                Start.Boot.SignInOnPlatform(backend, accountId, publicName);
+                Start.Boot.UsedTheAppBefore(backend, accountId);
+            }
+            StateManager = Start.Boot.CreateBootScene(TextWriter.Null);
+            onEnter = e => States.Add(Start.Boot.StateName(e.stateToEnter));
+            EventBus.StartListeningEvent(onEnter);
+        }
+
+        public static AppSession Boot(BackendServer backend, string accountId, string publicName)
+        {
+            return new AppSession(backend, accountId, publicName);
+        }
+
+        // Deletes the account files that an earlier run of the app left (a first start on this device).
+        public static void ForgetSavedSignIn()
+        {
+            string folder = Path.Combine(Application.persistentDataPath, ViveRegisterApp.APP_DataFolderName);
+            foreach (var name in new[] { ViveRegisterApp.PID_SyncEncFile, ViveRegisterApp.PID_TellemexEncFile })
+            {
+                File.Delete(Path.Combine(folder, name));
+            }
+        }
+
+        public void Dispose()
+        {
+            EventBus.StopListeningEvent(onEnter);
+            Application.logMessageReceivedThreaded -= OnLog;
+            Backend.Dispose();
+        }
+
+        private void OnLog(string message, string stack, LogType type)
+        {
+            lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
+        }
+
+        public string Trace()
+        {
+            string requests = string.Join("\n", Backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.AuthKey));
+            lock (log) return string.Join(", ", States) + "\n" + requests + "\n" + string.Join("\n", log.Skip(Math.Max(0, log.Count - 120)));
+        }
+
+        public void RunUntil(Func<bool> condition, string what, int frames = 6000)
+        {
+            Assert.True(EngineHost.RunUntil(() => condition() || Pause(), frames), what + "\n" + Trace());
+        }
+
+        public void RunUntil(string state, int frames = 6000)
+        {
+            RunUntil(() => States.Contains(state), "the app did not enter " + state, frames);
+        }
+
+        private static bool Pause()
+        {
+            Thread.Sleep(1);
+            return false;
+        }
+
+        // From the start to the lobby: the app signs in by itself and the user confirms the avatar choice.
+        public void EnterLobby()
+        {
+            RunUntil("AvatarSetupState");
+            AvatarSelectionMenuController menu = null;
+            RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<AvatarSelectionMenuController>()) != null, "no avatar selection menu");
+            EngineHost.RunFrames(3);
+            menu.OnConfirmButtonClicked();
+            RunUntil("WaitLoginState");
+        }
+
+        // In the lobby the user types the room ID and password into the login menu and confirms; the app joins the room and
+        // runs on until it is online in it.
+        public void JoinRoom(string roomId, string password)
+        {
+            LoginMenuController menu = null;
+            RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<LoginMenuController>()) != null, "no login menu");
+            EngineHost.RunFrames(2);
+            Field<TMP_InputField>(menu, "roomIdInputField").text = roomId;
+            Field<TMP_InputField>(menu, "passwordInputField").text = password;
+            EngineHost.Context.Post(_ => Field<UnityEngine.UI.Button>(menu, "confirmButton").onClick.Invoke(), null);
+            RunUntil("OnlineRoomState");
+        }
+
+        // A serialized reference of a component, as its prefab holds it.
+        private static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+    }
+}
