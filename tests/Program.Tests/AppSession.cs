@@ -45,6 +45,10 @@ namespace Program.Tests
             backend.WriteServerConfig(Application.persistentDataPath);
             backend.WriteAccountConfig(Application.persistentDataPath);
             ViveRegisterApp.Reload();
+            // The app's Photon keys, kept encrypted with the rooms' cipher that the backend hands out with a room.
+            backend.SetRoomCipher(RoomKey, RoomIv);
+            File.WriteAllText(Path.Combine(Application.persistentDataPath, VRMeetingLicenseManager.LICENSE_CONFIG_FILENAME),
+                "{\"photon\":{\"appId\":\"" + Encrypted("photon-app") + "\",\"voiceAppId\":\"" + Encrypted("photon-voice") + "\"}}");
             Tellemex.User.SignOut();
             if (accountId != null)
             {
@@ -54,6 +58,14 @@ namespace Program.Tests
             StateManager = Start.Boot.CreateBootScene(TextWriter.Null);
             onEnter = e => States.Add(Start.Boot.StateName(e.stateToEnter));
             EventBus.StartListeningEvent(onEnter);
+        }
+
+        private const string RoomKey = "0123456789abcdef0123456789abcdef";
+        private const string RoomIv = "fedcba9876543210";
+
+        private static string Encrypted(string text)
+        {
+            return Convert.ToHexString(VRMeeting.Security.SecurityUtils.EncryptBinary(System.Text.Encoding.UTF8.GetBytes(text), RoomKey, RoomIv));
         }
 
         public static AppSession Boot(BackendServer backend, string accountId, string publicName)
@@ -76,6 +88,7 @@ namespace Program.Tests
             EventBus.StopListeningEvent(onEnter);
             Application.logMessageReceivedThreaded -= OnLog;
             Backend.Dispose();
+            File.Delete(Path.Combine(Application.persistentDataPath, VRMeetingLicenseManager.LICENSE_CONFIG_FILENAME));
         }
 
         private void OnLog(string message, string stack, LogType type)

@@ -171,7 +171,9 @@ namespace UnityEngine.SceneManagement
                 if (mode != LoadSceneMode.Single) s_Active = previous;
             }
             if (mode == LoadSceneMode.Single && old != scene) activeSceneChanged?.Invoke(old, scene);
-            sceneLoaded?.Invoke(scene, mode);
+            // As the engine does, each handler is called; one that throws is logged and the others still run.
+            foreach (var handler in sceneLoaded?.GetInvocationList() ?? Array.Empty<Delegate>())
+                try { ((Action<Scene, LoadSceneMode>)handler)(scene, mode); } catch (Exception e) { Debug.LogException(e); }
         }
 
         static void Unload(Scene scene, bool forLoad = false)
