@@ -1,6 +1,10 @@
+using System.Linq;
 using Backend;
+using CommonComponent;
 using Photon.Pun;
 using VRMeeting;
+using VRMeeting.Menu;
+using VRMeeting.SyncMenu.CentralFunction;
 using Xunit;
 
 namespace Program.Tests
@@ -9,17 +13,35 @@ namespace Program.Tests
     {
         // Job 1: from the start, signed in with the platform's account, through the account data and the avatar choice to
         // the lobby; a room joined by ID and password from the lobby's login menu, through the server connection and the
-        // room states to the online room with its devices; leaving takes the app back to the lobby.
+        // room states to the online room with its devices; the sync menu's leave button takes the app back to the lobby.
         [Fact]
         public void FromTheStartIntoARoomAndBackToTheLobby()
         {
             using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
-            session.Backend.AddRoom("123456789", "4321", creator: "bob-id", description: "Design review");
+            var room = session.Backend.AddRoom("123456789", "4321", creator: "bob-id", description: "Design review");
             session.EnterLobby();
 
             session.JoinRoom("123456789", "4321");
 
+            Assert.Equal(new[] { "WaitState", "ServerConnectionState", "OnlineLobbyState", "LoadRoomResourceState", "LoadRoomSceneState",
+                "PostLoadRoomSceneState", "RoomConnectionState", "OnlineRoomState" }, session.States.SkipWhile(s => s != "WaitState"));
             Assert.True(PhotonNetwork.InRoom, session.Trace());
+            Assert.StartsWith("123456789_", PhotonNetwork.CurrentRoom.Name);
+            Assert.Contains("alice-id", room.Present);
+            Assert.Equal("RoomScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<LocalMicDevice>());
+
+            session.States.Clear();
+            UnityEngine.Object.FindObjectOfType<PDSLeaveMeetingFunction>().LeaveCurrentMeeting();
+            session.RunUntil("WaitLoginState");
+
+            Assert.Equal(new[] { "RoomDisconnectionState", "UnloadRoomResourceState", "DetermineNextRoomState", "ReloadLobbySceneState", "WaitLoginState" },
+                session.States);
+            Assert.False(PhotonNetwork.IsConnected);
+            session.RunUntil(() => !room.Present.Contains("alice-id"), "the room was not left on the backend");
+            Assert.Equal("LobbyScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<LocalMicDevice>());
+            session.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoginMenuController>() != null, "no login menu");
         }
     }
 }

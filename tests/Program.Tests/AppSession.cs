@@ -130,7 +130,7 @@ namespace Program.Tests
         }
 
         // In the lobby the user types the room ID and password into the login menu and confirms; the app joins the room and
-        // runs on until it is online in it.
+        // runs on until it is online in it with its devices.
         public void JoinRoom(string roomId, string password)
         {
             LoginMenuController menu = null;
@@ -138,8 +138,9 @@ namespace Program.Tests
             EngineHost.RunFrames(2);
             Field<TMP_InputField>(menu, "roomIdInputField").text = roomId;
             Field<TMP_InputField>(menu, "passwordInputField").text = password;
+            ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData = null;
             EngineHost.Context.Post(_ => Field<UnityEngine.UI.Button>(menu, "confirmButton").onClick.Invoke(), null);
-            RunUntil("OnlineRoomState");
+            RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData != null, "not online in the room with its devices");
         }
 
         // A serialized reference of a component, as its prefab holds it.

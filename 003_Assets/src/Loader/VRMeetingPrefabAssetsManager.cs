@@ -189,7 +189,7 @@ namespace VRMeeting
                 public GameObject screenCaptureNetworkDevice => Get(nameof(screenCaptureNetworkDevice), "ScreenCaptureNetworkDevice", "ScreenCaptureNetworkViewingDevice");
                 public GameObject spaceSignageDevice => Get(nameof(spaceSignageDevice), "SpaceSignageDevice", "SpaceSignageController");
                 public GameObject speakerCamDevicePrefab => Get(nameof(speakerCamDevicePrefab), "SpeakerCamDevice");
-                public GameObject syncMenuDevicePrefab => Get(nameof(syncMenuDevicePrefab), "SyncMenuDevice");
+                public GameObject syncMenuDevicePrefab => Get(nameof(syncMenuDevicePrefab), "SyncMenuDevice", "PDSLeaveMeetingFunction");
                 public GameObject tableDevice => Get(nameof(tableDevice), "TableDevice");
                 public GameObject trackerObjectDevicePrefab => Get(nameof(trackerObjectDevicePrefab), "TrackerObjectDevice");
                 public GameObject tutorialDeviceSurvivalGuideForMRPrefab => Get(nameof(tutorialDeviceSurvivalGuideForMRPrefab), "TutorialDevice");

@@ -15,12 +15,14 @@ namespace VRMeeting.States.AppStates
         {
             get
             {
-                // A room to go to was already chosen: wait for it and connect, otherwise back to the lobby.
-                if (VRMeetingDataManager.instance.SessionData != null && VRMeetingDataManager.instance.SessionData.CurrentFileRoomData != null)
+                // A room to go to was already joined: wait for it and connect.
+                if (VRMeetingDataManager.instance.SessionData != null && VRMeetingDataManager.instance.SessionData.CurrentFileRoomData != null
+                    && VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.success)
                 {
                     return VRMeetingStateEnum.WaitState;
                 }
-                return VRMeetingStateEnum.NewLobbyLandingState;
+                // The lobby the app signed in to: the new lobby's landing, or the room login of the lobby scene.
+                return ExtendArgumentUtils.IsContainArgument(ExtendArgument.NewLobby) ? VRMeetingStateEnum.NewLobbyLandingState : VRMeetingStateEnum.WaitLoginState;
             }
         }
 
