@@ -2,6 +2,9 @@ using System.Linq;
 using Backend;
 using CommonComponent;
 using VRMeeting;
+using VRMeeting.Dialog;
+using VerseHomeUI;
+using UnityEngine;
 using Xunit;
 
 namespace Program.Tests
@@ -27,6 +30,30 @@ namespace Program.Tests
             Assert.Equal(token, SocialManager.instance.GetAccessToken());
             Assert.Contains(session.Backend.Requests, r => r.Path == "WS/Profiles/v3/Me" && r.AuthKey == token);
             Assert.All(session.Backend.Requests.Where(r => r.Path.Contains("user/")), r => Assert.Equal(token, r.AuthKey));
+        }
+    
+        // No account signed in on the platform: the sign-in fails with the code's own error, the failure dialog opens, and
+        // its "Got it" signs out and goes back to the sign-in, which fails and asks again.
+        [Fact]
+        public void NoPlatformAccountOpensTheFailureDialogAndGotItGoesBackToTheSignIn()
+        {
+            AppSession.ForgetSavedSignIn();
+            using var session = AppSession.Boot(new BackendServer(), null, null);
+            ViverseHomeDialog dialog = null;
+            session.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<ViverseHomeDialog>()) != null, "no failure dialog");
+            EngineHost.RunFrames(3);
+
+            Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"), session.Trace());
+            Assert.Equal("SelectAccountState", session.States.Last());
+            Assert.Equal(eLoginType.notLogin, SocialManager.instance.GetLoggedType());
+            Assert.DoesNotContain(session.Backend.Requests, r => r.Path.Contains("user/"));
+
+            session.States.Clear();
+            dialog.OnClickConfirm();
+            session.RunUntil("SelectAccountState");
+
+            Assert.Equal(new[] { "DetermineNextRoomState", "LoadUserLoginSceneState", "CheckSSOState", "SelectAccountState" }, session.States);
+            session.RunUntil(() => VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"), "the dialog did not open again");
         }
     }
 }

@@ -9,7 +9,7 @@ namespace VRMeeting
     // inactive root so that the template itself never runs; its instances (Object.Instantiate) do.
     // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
     // component field with a blank child carrying a component of the field's type (its own references filled
-    // the same way, each type once per template), a GameObject field with a blank child, and a prefab field
+    // the same way, one child for each field name), a GameObject field with a blank child, and a prefab field
     // with the template that PrefabFields names for it. Scene singletons (types with a static instance) are
     // never made part of a template.
     public static class PrefabTemplates
