@@ -99,7 +99,6 @@ namespace Program.Tests
         public string Trace()
         {
             string requests = string.Join("\n", Backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.AuthKey));
-            lock (log) File.WriteAllLines("/tmp/flowfull.log", log);
             lock (log) return string.Join(", ", States) + "\n" + requests + "\n" + string.Join("\n", log.Skip(Math.Max(0, log.Count - 120)));
         }
 

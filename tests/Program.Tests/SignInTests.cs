@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using Backend;
 using CommonComponent;
 using VRMeeting;
 using VRMeeting.Dialog;
+using VRMeeting.Events.UI;
+using VRMeeting.Menu;
 using VerseHomeUI;
 using UnityEngine;
 using Xunit;
@@ -54,6 +57,46 @@ namespace Program.Tests
 
             Assert.Equal(new[] { "DetermineNextRoomState", "LoadUserLoginSceneState", "CheckSSOState", "SelectAccountState" }, session.States);
             session.RunUntil(() => VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"), "the dialog did not open again");
+        }
+    
+
+        // The mail and password login menu (opened as for an expired sign-in): an empty password is refused by the menu, a
+        // wrong one by the account service; each shows the code's own error.
+        [Fact]
+        public void MailLoginShowsItsErrorsForAnEmptyAndAWrongPassword()
+        {
+            using var session = AppSession.Boot(new BackendServer(), null, null);
+            session.Backend.AddAccount("carol-id", "old-token", "Carol");
+            session.Backend.SetPassword("carol-id", "carol@example.com", "right-password");
+            session.RunUntil("SelectAccountState");
+            SmartLocalization.LanguageManager.Instance.RegisterLanguage("en-US", new Dictionary<string, string>
+            {
+                ["STRING_ErrorHandling_UserLogin_EmptyEmailPassword"] = "Enter your e-mail and password.",
+                ["STRING_ErrorHandling_UserLogin_LoginFailedEmail"] = "The e-mail or password is incorrect.",
+            });
+            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
+            var errors = new List<TellemexLoginErrMsgEvent>();
+            Callback<TellemexLoginErrMsgEvent> onError = e => errors.Add(e);
+            EventBus.StartListeningEvent(onError);
+            try
+            {
+                VRMeetingUserLoginManager.instance.LoginUser();
+                session.RunUntil(() => UnityEngine.Object.FindObjectOfType<TellemexUserLoginMenuController>() != null, "no login menu");
+
+                errors.Clear();
+                EventBus.TriggerEvent(new UserLoginEvent("carol@example.com", "", false));
+                Assert.Equal(("Enter your e-mail and password.", -1), (Assert.Single(errors).errMsg, errors[0].errorCode));
+                EventBus.TriggerEvent(new UserLoginEvent("carol@example.com", "wrong-password", false));
+                session.RunUntil(() => errors.Count == 2, "no error for the wrong password");
+            }
+            finally
+            {
+                EventBus.StopListeningEvent(onError);
+            }
+
+            Assert.Equal(("The e-mail or password is incorrect.", (int)AccountHelperRetCode.LOGIN_WRONG_USERNAME_OR_PASSWORD), (errors[1].errMsg, errors[1].errorCode));
+            Assert.Single(session.Backend.Requests, r => r.Path.EndsWith("email/sign-in"));
+            Assert.Equal("old-token", session.Backend.GetAccount("carol-id").Token);
         }
     }
 }
