@@ -5,12 +5,10 @@ namespace Program.Tests
 {
     public class AppStartTests
     {
-        // Job 1: the start program (in its own process, as it is run) creates the boot scene and the backend
-        // stand-in, and the app runs its states up to the first one that waits for the user.
-        [Fact]
-        public void StartRunsTheStatesUpToTheAccountChoice()
+        // Runs the start program in its own process, as it is run, and returns what it wrote.
+        private static string RunStart(string arguments)
         {
-            var start = new ProcessStartInfo("dotnet", "\"" + typeof(Start.Boot).Assembly.Location + "\" 20000")
+            var start = new ProcessStartInfo("dotnet", "\"" + typeof(Start.Boot).Assembly.Location + "\" 20000 " + arguments)
             {
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
@@ -19,20 +17,43 @@ namespace Program.Tests
             {
                 string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit();
-
                 Assert.Equal(0, process.ExitCode);
-                int at = 0;
-                foreach (var line in new[]
-                {
-                    "state: InitAppState", "state: LoadCommonResourceState", "state: SelectVRNonVRModeState",
-                    "state: LoadUserLoginSceneState", "state: CheckSSOState", "state: SelectAccountState",
-                    "waiting for the user in SelectAccountState",
-                })
-                {
-                    at = output.IndexOf(line + "\n", at);
-                    Assert.True(at >= 0, line + " missing from:\n" + output);
-                }
+                return output;
             }
+        }
+
+        private static void AssertInOrder(string output, params string[] lines)
+        {
+            int at = 0;
+            foreach (var line in lines)
+            {
+                at = output.IndexOf(line + "\n", at);
+                Assert.True(at >= 0, line + " missing from:\n" + output);
+            }
+        }
+
+        // Job 1: the start creates the boot scene and the backend stand-in, the platform signs in the account it is given,
+        // and the app signs it in and runs by itself through the account data to the avatar choice, where it waits.
+        [Fact]
+        public void StartSignsInThePlatformAccountAndRunsToTheAvatarChoice()
+        {
+            string output = RunStart("--account alice-id Alice");
+
+            AssertInOrder(output,
+                "state: InitAppState", "state: LoadCommonResourceState", "state: SelectVRNonVRModeState",
+                "state: LoadUserLoginSceneState", "state: CheckSSOState", "state: SelectAccountState",
+                "state: LoadPersonalResourceState", "state: CheckAndWaitTellemexState", "state: BootUpScreenState",
+                "state: AvatarSetupState", "waiting for the user in AvatarSetupState");
+        }
+
+        // Without an account on the platform the sign-in fails and the app waits in the account choice.
+        [Fact]
+        public void StartWithoutAPlatformAccountWaitsInTheAccountChoice()
+        {
+            string output = RunStart("");
+
+            AssertInOrder(output, "state: CheckSSOState", "state: SelectAccountState", "waiting for the user in SelectAccountState");
+            Assert.DoesNotContain("state: LoadPersonalResourceState", output);
         }
     }
 }

@@ -35,6 +35,27 @@ namespace Program.Tests
             Assert.All(session.Backend.Requests.Where(r => r.Path.Contains("user/")), r => Assert.Equal(token, r.AuthKey));
         }
     
+        // A second start of the app on the same device, the platform's account still signed in: the app signs in again by
+        // itself with the platform's new token and goes on to the lobby without asking for a sign-in.
+        [Fact]
+        public void SecondStartKeepsThePlatformAccountSignedIn()
+        {
+            AppSession.ForgetSavedSignIn();
+            using (var first = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith"))
+            {
+                first.EnterLobby();
+            }
+
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith");
+            session.EnterLobby();
+
+            Assert.Null(UnityEngine.Object.FindObjectOfType<TellemexUserLoginMenuController>());
+            Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"));
+            Assert.Equal(Tellemex.User.GetAccessToken(), VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken);
+            Assert.Contains(session.Backend.Requests, r => r.Path.EndsWith("user/device") && r.AuthKey == Tellemex.User.GetAccessToken());
+            Assert.DoesNotContain(session.Backend.Requests, r => r.Path.EndsWith("email/sign-in"));
+        }
+
         // No account signed in on the platform: the sign-in fails with the code's own error, the failure dialog opens, and
         // its "Got it" signs out and goes back to the sign-in, which fails and asks again.
         [Fact]
