@@ -75,12 +75,12 @@ namespace Start
             }
         }
 
-        // The host signs the account in on the platform, which issues its access token; the backend knows the account by
-        // that token, and the app's account settings point the account services at the backend.
+        // The host signs the account in on the platform, which issues its access token; the backend knows the account (the
+        // one it was given, or a new one) by that token.
         internal static void SignInOnPlatform(Backend.BackendServer backend, string accountId, string publicName)
         {
             Tellemex.User.SignIn(accountId, publicName);
-            backend.AddAccount(accountId, Tellemex.User.GetAccessToken(), publicName);
+            (backend.GetAccount(accountId) ?? backend.AddAccount(accountId, null, publicName)).Token = Tellemex.User.GetAccessToken();
         }
 
         // The account has used the app before: it agreed to the legal terms and to usage tracking, and its saved data is on

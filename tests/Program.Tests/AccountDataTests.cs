@@ -29,6 +29,7 @@ namespace Program.Tests
     public class AccountDataTests : IDisposable
     {
         private BackendServer backend;
+        private IStateManager stateManager;
         private readonly List<string> log = new List<string>();
 
         // The meeting backend, with the app's server and account settings pointing at it.
@@ -41,9 +42,9 @@ namespace Program.Tests
             backend = new BackendServer();
             backend.Start();
             backend.WriteServerConfig(Application.persistentDataPath);
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, ViveRegisterApp.SETTING_FILENAME),
-                "{\"userApiDomain\":\"" + backend.UserApiDomain + "\"}");
+            backend.WriteAccountConfig(Application.persistentDataPath);
             ViveRegisterApp.Reload();
+            Tellemex.User.SignOut();
             return backend;
         }
 
@@ -67,8 +68,6 @@ namespace Program.Tests
             File.Delete(Path.Combine(Application.persistentDataPath, ViveRegisterApp.SETTING_FILENAME));
             ViveRegisterApp.Reload();
         }
-
-        private static void Trigger<T>(T e) => EventBus.TriggerEvent(e);
 
         private static void Listen<T>(Callback<T> callback) => EventBus.StartListeningEvent(callback);
 
@@ -94,22 +93,15 @@ namespace Program.Tests
             return stateManager;
         }
 
-        // What the account sign-in leaves behind: the account's token in the account handler and in the user's profile.
-        private static void SignIn(string accountId, string token, string name)
+        // A returning account signed in on the platform, then the boot scene: the app signs it in by itself, loads its
+        // data and is run until it waits for the avatar choice. The scene's objects can be set up before the app runs.
+        private void BootSignedIn(string accountId, string name, Action setUpScene = null)
         {
-            var handler = (IAccountHandler)typeof(SocialManager).GetField("m_accountHanlder", BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(SocialManager.instance);
-            void Set(string field, object value) =>
-                typeof(IAccountHandler).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(handler, value);
-            Set("m_CurrentAccessToken", token);
-            Set("m_CurrentAccountId", accountId);
-            Set("m_CurrentUserId", accountId);
-            Set("m_currentLoginType", eLoginType.bySSO);
-            var profile = VRMeetingDataManager.instance.UsersData.Me.Profile;
-            profile.TellemexToken = token;
-            profile.Id = accountId;
-            profile.TellemexId = accountId;
-            profile.Name = name;
+            Start.Boot.SignInOnPlatform(backend, accountId, name);
+            Start.Boot.UsedTheAppBefore(backend, accountId);
+            stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
+            setUpScene?.Invoke();
+            RunUntil(() => Entered(stateManager, VRMeetingStateEnum.AvatarSetupState), "not signed in");
         }
 
         private static bool Entered(IStateManager stateManager, VRMeetingStateEnum state)
@@ -144,8 +136,9 @@ namespace Program.Tests
             return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
-        // Signs in and runs the account-data state until the app enters the next state.
-        private List<int> LoadAccountData(string accountId, string token, string name, Action answerDialogs = null,
+        // The account signed in on the platform, the app booted; runs the app (it signs in by itself) through the
+        // account-data state until it enters the next state. The states entered after the account choice are returned.
+        private List<int> LoadAccountData(string accountId, string name, Action answerDialogs = null,
             Func<bool> stopped = null)
         {
             var entered = new List<int>();
@@ -153,8 +146,8 @@ namespace Program.Tests
             Listen(onEnter);
             try
             {
-                SignIn(accountId, token, name);
-                Trigger(new ExternalTellemexLoginUserCallbackEvent());
+                Start.Boot.SignInOnPlatform(backend, accountId, name);
+                stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
                 RunUntil(() =>
                 {
                     answerDialogs?.Invoke();
@@ -165,7 +158,7 @@ namespace Program.Tests
             {
                 StopListening(onEnter);
             }
-            return entered;
+            return entered.SkipWhile(s => s != (int)VRMeetingStateEnum.SelectAccountState).Skip(1).ToList();
         }
 
         // Job 4: after sign-in the app loads the account's data: paid type, device registration, maintenance, saved data,
@@ -182,10 +175,9 @@ namespace Program.Tests
             server.SetPersonalData("alice-id", Newtonsoft.Json.JsonConvert.SerializeObject(saved));
             using var community = new CommunityServer();
             community.Start();
-            BootToAccountChoice();
             UseCommunityServer(community);
 
-            var entered = LoadAccountData("alice-id", "alice-token", "Alice");
+            var entered = LoadAccountData("alice-id", "Alice");
 
             Assert.Equal((int)VRMeetingStateEnum.LoadPersonalResourceState, entered.First());
             Assert.Single(server.GetAccount("alice-id").Devices);
@@ -195,8 +187,8 @@ namespace Program.Tests
             Assert.True(VRMeetingDataManager.instance.UsersData.Me.HasSetApplicationUsageTracking);
             Assert.Equal(1, VRMeetingDataManager.instance.UsersData.Me.ApplicationUsageTrackingSetting);
             Assert.True(VRMeetingDataManager.instance.PersonalSavedData.TotalData.AgreeLegalInformation);
-            Assert.Contains(server.Requests, r => r.Path.EndsWith("avatars") && r.AuthKey == "alice-token");
-            Assert.All(server.Requests.Where(r => r.Path.Contains("user/")), r => Assert.Equal("alice-token", r.AuthKey));
+            Assert.Contains(server.Requests, r => r.Path.EndsWith("avatars") && r.AuthKey == Tellemex.User.GetAccessToken());
+            Assert.All(server.Requests.Where(r => r.Path.Contains("user/")), r => Assert.Equal(Tellemex.User.GetAccessToken(), r.AuthKey));
             Assert.DoesNotContain(server.Requests, r => r.Path.EndsWith("user/set_data_collect"));
         }
 
@@ -209,13 +201,12 @@ namespace Program.Tests
             server.AddAccount("bob-id", "bob-token", "Bob");
             using var community = new CommunityServer();
             community.Start();
-            BootToAccountChoice();
             UseCommunityServer(community);
-            var legalManager = VRMeetingLegalInfoManager.instance;
             bool legalShown = false, trackingShown = false;
 
-            LoadAccountData("bob-id", "bob-token", "Bob", () =>
+            LoadAccountData("bob-id", "Bob", () =>
             {
+                var legalManager = VRMeetingLegalInfoManager.instance;
                 var legal = GetField<OmniLegalDialogueController>(legalManager, "viverseLegalDialogue");
                 if (legal != null && !legalShown)
                 {
@@ -251,13 +242,12 @@ namespace Program.Tests
             server.AddAccount("carol-id", "carol-token", "Carol");
             using var community = new CommunityServer();
             community.Start();
-            var stateManager = BootToAccountChoice();
             UseCommunityServer(community);
-            var legalManager = VRMeetingLegalInfoManager.instance;
             bool legalShown = false;
 
-            var entered = LoadAccountData("carol-id", "carol-token", "Carol", () =>
+            var entered = LoadAccountData("carol-id", "Carol", () =>
             {
+                var legalManager = VRMeetingLegalInfoManager.instance;
                 var legal = GetField<OmniLegalDialogueController>(legalManager, "viverseLegalDialogue");
                 if (legal != null && !legalShown)
                 {
@@ -266,8 +256,8 @@ namespace Program.Tests
                 }
             }, () => legalShown && string.IsNullOrEmpty(SocialManager.instance.GetAccessToken()) && server.GetAccount("carol-id").Devices.Count == 0);
 
-            Assert.Contains(server.Requests, r => r.Method == "POST" && r.Path.EndsWith("user/device") && r.AuthKey == "carol-token");
-            Assert.Contains(server.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device/") && r.AuthKey == "carol-token");
+            Assert.Contains(server.Requests, r => r.Method == "POST" && r.Path.EndsWith("user/device") && r.AuthKey == Tellemex.User.GetAccessToken());
+            Assert.Contains(server.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device/") && r.AuthKey == Tellemex.User.GetAccessToken());
             Assert.DoesNotContain((int)VRMeetingStateEnum.CheckAndWaitTellemexState, entered);
             Assert.True(Entered(stateManager, VRMeetingStateEnum.LoadPersonalResourceState), Trace());
             Assert.False(server.GetAccount("carol-id").AgreeLegal);
@@ -281,8 +271,7 @@ namespace Program.Tests
             var server = StartBackend();
             server.AddAccount("bob-id", "bob-token", "Bob");
             server.SetRemainingUsage("bob-id", 600);
-            BootToAccountChoice();
-            SignIn("bob-id", "bob-token", "Bob");
+            BootSignedIn("bob-id", "Bob");
             VRMeetingDataManager.instance.UsersData.Me.UserPaidType = ESyncPaidType.Free;
 
             BProfileGetRemainingTimeEvent remaining = null;
@@ -299,7 +288,7 @@ namespace Program.Tests
             }
 
             var request = Assert.Single(server.Requests, r => r.Path.EndsWith("freeuserusage/getuserremainginusage"));
-            Assert.Equal("bob-token", request.AuthKey);
+            Assert.Equal(Tellemex.User.GetAccessToken(), request.AuthKey);
             Assert.True(VRMeetingFreeUserUsageManager.Instance.GetUserRemainingTime(out int minutes));
             Assert.Equal(int.MaxValue / 60, minutes);
             Assert.Equal(minutes, remaining.remainMinutes);
@@ -311,8 +300,7 @@ namespace Program.Tests
         {
             var server = StartBackend();
             server.AddAccount("carol-id", "carol-token", "Carol");
-            BootToAccountChoice();
-            SignIn("carol-id", "carol-token", "Carol");
+            BootSignedIn("carol-id", "Carol");
             VRMeetingDataManager.instance.UsersData.Me.UserPaidType = ESyncPaidType.Personal;
 
             VRMeetingFreeUserUsageManager.Instance.UpdateUserRemainingTime();
@@ -327,8 +315,9 @@ namespace Program.Tests
         {
             var server = StartBackend();
             server.AddAccount("bob-id", "bob-token", "Bob");
-            BootToAccountChoice();
-            SignIn("bob-id", "stale-token", "Bob");
+            BootSignedIn("bob-id", "Bob");
+            // The account signs in again elsewhere: the app's token is stale.
+            server.SignInElsewhere("bob-id", "bob-new-token");
             VRMeetingDataManager.instance.UsersData.Me.UserPaidType = ESyncPaidType.Free;
 
             bool failed = false;
@@ -353,7 +342,7 @@ namespace Program.Tests
         public void UpsellOpensTheUpgradeDialog()
         {
             StartBackend();
-            BootToAccountChoice();
+            BootSignedIn("alice-id", "Alice");
             var upsell = new GameObject("Upsell").AddComponent<VRMeetingUpsellDialogHandler>();
 
             upsell.PopupDialog();
@@ -362,12 +351,13 @@ namespace Program.Tests
             Assert.True(VRMeetingDialogManager.instance.IsDialogOpened(VRMeetingDialogManager.DialogIdUpgrade), Trace());
         }
 
-        // The boot scene's log manager, set up as in the scene: with the app's log parameter.
+        // The boot scene's log manager, set up as in the scene (kept across scene loads): with the app's log parameter.
         private static LogManager SceneLogManager()
         {
             UnityEngine.Object.Destroy(LogManager.instance.gameObject);
             EngineHost.RunFrame();
             var go = new GameObject("LogManager");
+            UnityEngine.Object.DontDestroyOnLoad(go);
             go.SetActive(false);
             var parameter = go.AddComponent<VRMeetingLogParameter>();
             var manager = go.AddComponent<LogManager>();
@@ -415,11 +405,8 @@ namespace Program.Tests
         {
             var server = StartBackend();
             server.AddAccount("dave-id", "dave-token", "Dave");
-            BootToAccountChoice();
-            var manager = SceneLogManager();
-            SignIn("dave-id", "dave-token", "Dave");
-            Trigger(new ExternalTellemexLoginUserCallbackEvent());
-            EngineHost.RunFrames(10);
+            LogManager manager = null;
+            BootSignedIn("dave-id", "Dave", () => manager = SceneLogManager());
 
             Assert.Equal(server.LogShipperUrl, UnityLogShipperManager.ServerUrl);
             var status = SendLog(manager, "[LogManager] a session log line");
@@ -452,8 +439,7 @@ namespace Program.Tests
         public void BIDataPointsCarryTheAccountOnlyWithUsageTrackingConsent()
         {
             StartBackend();
-            BootToAccountChoice();
-            SignIn("erin-id", "erin-token", "Erin");
+            BootSignedIn("erin-id", "Erin");
             var bi = new GameObject("BI").AddComponent<VRMeetingBIManager>();
             EngineHost.RunFrame();
             Assert.True(bi.IsInit, Trace());

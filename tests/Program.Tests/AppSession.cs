@@ -18,8 +18,9 @@ namespace Program.Tests
 {
     // The app run from its start as its user runs it, for the tests that need a signed-in user, the lobby or a room:
     //   var session = AppSession.Boot(backend, "alice-id", "Alice");  // a fresh app: the backend stand-in (started here)
-    //        // and the app's settings pointed at it, the account signed in on the platform (null: none; the account is
-    //        // a returning one that agreed to the terms), the boot scene created; nothing run yet
+    //        // and the app's settings pointed at it, the account signed in on the platform (null: none; the backend's
+    //        // account of that id, or a new one, gets the platform's token; it is a returning one that agreed to the
+    //        // terms unless agreed: false), the boot scene created; nothing run yet
     //   session.RunUntil("AvatarSetupState");          // runs frames until the app enters the state (fails with the trace)
     //   session.EnterLobby();                          // from the start to the lobby (WaitLogin): signs in, confirms the avatar
     //   session.JoinRoom("123456789", "4321");         // types the room ID and password into the lobby's login menu and
@@ -34,7 +35,7 @@ namespace Program.Tests
         private readonly List<string> log = new List<string>();
         private readonly Callback<GoingToEnterAppStateEvent> onEnter;
 
-        private AppSession(BackendServer backend, string accountId, string publicName)
+        private AppSession(BackendServer backend, string accountId, string publicName, bool agreed)
         {
             EngineHost.Reset();
             EventManager.CleanupEvents();
@@ -53,7 +54,10 @@ namespace Program.Tests
             if (accountId != null)
             {
                 Start.Boot.SignInOnPlatform(backend, accountId, publicName);
-                Start.Boot.UsedTheAppBefore(backend, accountId);
+                if (agreed)
+                {
+                    Start.Boot.UsedTheAppBefore(backend, accountId);
+                }
             }
             StateManager = Start.Boot.CreateBootScene(TextWriter.Null);
             onEnter = e => States.Add(Start.Boot.StateName(e.stateToEnter));
@@ -68,9 +72,9 @@ namespace Program.Tests
             return Convert.ToHexString(VRMeeting.Security.SecurityUtils.EncryptBinary(System.Text.Encoding.UTF8.GetBytes(text), RoomKey, RoomIv));
         }
 
-        public static AppSession Boot(BackendServer backend, string accountId, string publicName)
+        public static AppSession Boot(BackendServer backend, string accountId, string publicName, bool agreed = true)
         {
-            return new AppSession(backend, accountId, publicName);
+            return new AppSession(backend, accountId, publicName, agreed);
         }
 
         // Deletes the account files that an earlier run of the app left (a first start on this device).
