@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Linq;
+using Backend;
+using CommonComponent;
+using VRMeeting;
+using VRMeeting.Dialog;
+using VRMeeting.Events.UI;
+using VRMeeting.Menu;
+using VerseHomeUI;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class SignInTests
+    {
+        // Job 3: the account that the platform signed in is signed in through the app's login manager and account
+        // handler; its profile comes from the account service and its token goes with the backend calls; the app goes
+        // on to the lobby.
+        [Fact]
+        public void PlatformAccountSignsInAndItsTokenReachesTheBackend()
+        {
+            AppSession.ForgetSavedSignIn();
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith");
+            string token = Tellemex.User.GetAccessToken();
+
+            session.EnterLobby();
+
+            Assert.Equal(new[] { "CheckSSOState", "SelectAccountState", "LoadPersonalResourceState", "CheckAndWaitTellemexState" },
+                session.States.SkipWhile(s => s != "CheckSSOState").Take(4));
+            var me = VRMeetingDataManager.instance.UsersData.Me;
+            Assert.Equal(("alice-id", "Alice Smith", token), (me.Profile.Id, me.Profile.Name, me.Profile.TellemexToken));
+            Assert.Equal(token, SocialManager.instance.GetAccessToken());
+            Assert.Contains(session.Backend.Requests, r => r.Path == "WS/Profiles/v3/Me" && r.AuthKey == token);
+            Assert.All(session.Backend.Requests.Where(r => r.Path.Contains("user/")), r => Assert.Equal(token, r.AuthKey));
+        }
+    
+        // A second start of the app on the same device, the platform's account still signed in: the app signs in again by
+        // itself with the platform's new token and goes on to the lobby without asking for a sign-in.
+        [Fact]
+        public void SecondStartKeepsThePlatformAccountSignedIn()
+        {
+            AppSession.ForgetSavedSignIn();
+            using (var first = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith"))
+            {
+                first.EnterLobby();
+            }
+
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith");
+            session.EnterLobby();
+
+            Assert.Null(UnityEngine.Object.FindObjectOfType<TellemexUserLoginMenuController>());
+            Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"));
+            Assert.Equal(Tellemex.User.GetAccessToken(), VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken);
+            Assert.Contains(session.Backend.Requests, r => r.Path.EndsWith("user/device") && r.AuthKey == Tellemex.User.GetAccessToken());
+            Assert.DoesNotContain(session.Backend.Requests, r => r.Path.EndsWith("email/sign-in"));
+        }
+
+        // No account signed in on the platform: the sign-in fails with the code's own error, the failure dialog opens, and
+        // its "Got it" signs out and goes back to the sign-in, which fails and asks again.
+        [Fact]
+        public void NoPlatformAccountOpensTheFailureDialogAndGotItGoesBackToTheSignIn()
+        {
+            AppSession.ForgetSavedSignIn();
+            using var session = AppSession.Boot(new BackendServer(), null, null);
+            ViverseHomeDialog dialog = null;
+            session.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<ViverseHomeDialog>()) != null, "no failure dialog");
+            EngineHost.RunFrames(3);
+
+            Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"), session.Trace());
+            Assert.Equal("SelectAccountState", session.States.Last());
+            Assert.Equal(eLoginType.notLogin, SocialManager.instance.GetLoggedType());
+            Assert.DoesNotContain(session.Backend.Requests, r => r.Path.Contains("user/"));
+
+            session.States.Clear();
+            dialog.OnClickConfirm();
+            session.RunUntil("SelectAccountState");
+
+            Assert.Equal(new[] { "DetermineNextRoomState", "LoadUserLoginSceneState", "CheckSSOState", "SelectAccountState" }, session.States);
+            session.RunUntil(() => VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"), "the dialog did not open again");
+        }
+    
+
+        // The mail and password login menu (opened as for an expired sign-in): an empty password is refused by the menu, a
+        // wrong one by the account service; each shows the code's own error.
+        [Fact]
+        public void MailLoginShowsItsErrorsForAnEmptyAndAWrongPassword()
+        {
+            using var session = AppSession.Boot(new BackendServer(), null, null);
+            session.Backend.AddAccount("carol-id", "old-token", "Carol");
+            session.Backend.SetPassword("carol-id", "carol@example.com", "right-password");
+            session.RunUntil("SelectAccountState");
+            SmartLocalization.LanguageManager.Instance.RegisterLanguage("en-US", new Dictionary<string, string>
+            {
+                ["STRING_ErrorHandling_UserLogin_EmptyEmailPassword"] = "Enter your e-mail and password.",
+                ["STRING_ErrorHandling_UserLogin_LoginFailedEmail"] = "The e-mail or password is incorrect.",
+            });
+            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
+            var errors = new List<TellemexLoginErrMsgEvent>();
+            Callback<TellemexLoginErrMsgEvent> onError = e => errors.Add(e);
+            EventBus.StartListeningEvent(onError);
+            try
+            {
+                VRMeetingUserLoginManager.instance.LoginUser();
+                session.RunUntil(() => UnityEngine.Object.FindObjectOfType<TellemexUserLoginMenuController>() != null, "no login menu");
+
+                errors.Clear();
+                EventBus.TriggerEvent(new UserLoginEvent("carol@example.com", "", false));
+                Assert.Equal(("Enter your e-mail and password.", -1), (Assert.Single(errors).errMsg, errors[0].errorCode));
+                EventBus.TriggerEvent(new UserLoginEvent("carol@example.com", "wrong-password", false));
+                session.RunUntil(() => errors.Count == 2, "no error for the wrong password");
+            }
+            finally
+            {
+                EventBus.StopListeningEvent(onError);
+            }
+
+            Assert.Equal(("The e-mail or password is incorrect.", (int)AccountHelperRetCode.LOGIN_WRONG_USERNAME_OR_PASSWORD), (errors[1].errMsg, errors[1].errorCode));
+            Assert.Single(session.Backend.Requests, r => r.Path.EndsWith("email/sign-in"));
+            Assert.Equal("old-token", session.Backend.GetAccount("carol-id").Token);
+        }
+    }
+}
