@@ -3,6 +3,8 @@ using Backend;
 using CommonComponent;
 using Photon.Pun;
 using VRMeeting;
+using UnityEngine;
+using VRMeeting.Events.SyncMenu;
 using VRMeeting.Menu;
 using VRMeeting.SyncMenu.CentralFunction;
 using Xunit;
@@ -32,6 +34,8 @@ namespace Program.Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<LocalMicDevice>());
 
             session.States.Clear();
+            EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
+            EngineHost.RunFrames(30);
             UnityEngine.Object.FindObjectOfType<PDSLeaveMeetingFunction>().LeaveCurrentMeeting();
             session.RunUntil("WaitLoginState");
 
