@@ -138,6 +138,7 @@ namespace Start
             {
                 UnityEngine.Object.DontDestroyOnLoad(SceneObjects.Create(type).gameObject);
             }
+            SceneObjects.RegisterResources();
             // Each later scene's objects are created when the app loads that scene.
             EngineHost.SceneBuilder = SceneObjects.Build;
             // Every state is written as the app enters it, also one that it leaves within the same frame.

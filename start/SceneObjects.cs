@@ -22,6 +22,8 @@ namespace Start
             typeof(VRMeeting.VRMeetingVoiceChatManager),
             typeof(VRMeeting.VRMeetingStatisticManager),
             typeof(VRMeeting.VRMeetingMicrophoneManager),
+            typeof(VRMeeting.VRMeetingVoiceChatStatistics),
+            typeof(VRMeeting.AddressBook.VRMeetingAddressBookAvatarUrlManager),
         };
 
         // A room scene's managers.
@@ -45,6 +47,13 @@ namespace Start
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.
         private static readonly string[] NotRooms = { "InitializationScene", "UserLoginScene", "LogoScene", "LobbyScene", "LoadingScene" };
 
+        // The network prefabs that Photon instantiates by name from Resources.
+        internal static void RegisterResources()
+        {
+            Resources.Register("PhotonVoice", VRMeeting.PrefabTemplates.Get("PhotonVoice",
+                "Photon.Pun.PhotonView", "UnityEngine.AudioSource", "Photon.Voice.Unity.Speaker", "CommonComponent.PhotonVoiceHelper"));
+        }
+
         // Builds a scene's objects as the engine does when the scene loads.
         internal static void Build(Scene scene)
         {
@@ -64,6 +73,11 @@ namespace Start
             go.SetActive(false);
             var component = go.AddComponent(type);
             VRMeeting.PrefabTemplates.FillSerializedReferences(go);
+            if (component is CommonComponent.VoiceChatManager voiceChat)
+            {
+                // The scene's voice chat manager talks over Photon.
+                voiceChat.voiceChatSolution = CommonComponent.Vad.VoiceChatSolution.Photon;
+            }
             go.SetActive(true);
             return component;
         }

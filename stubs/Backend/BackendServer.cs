@@ -79,6 +79,7 @@ public partial class BackendServer : IDisposable
             break;
         }
         loop = Task.Run(ListenLoop);
+        Community.Start();
         return BaseUrl;
     }
 
@@ -92,6 +93,7 @@ public partial class BackendServer : IDisposable
             l.Close();
         }
         try { loop?.Wait(2000); } catch (AggregateException) { }
+        Community.Dispose();
     }
 
     /// <summary>Writes ServerLocationConfig.txt into the folder, every URL of the "local" set pointing at this server.</summary>
@@ -112,6 +114,7 @@ public partial class BackendServer : IDisposable
             ["photonServer"] = "",
             ["omcEnterPublicSpaceUrlPrefix"] = BaseUrl + "omc/",
             ["logShipperUrl"] = LogShipperUrl,
+            ["communityServiceUrl"] = "http://" + Community.Host + "/",
         };
         var config = new JObject { ["active"] = "local", ["serverSets"] = new JArray(set) };
         string path = Path.Combine(folder, "ServerLocationConfig.txt");
@@ -129,6 +132,7 @@ public partial class BackendServer : IDisposable
             var account = new Account { Id = accountId, Token = token, Name = name ?? accountId };
             accounts.RemoveAll(a => a.Id == accountId);
             accounts.Add(account);
+            Community.AddAccount(accountId, token, account.Name);
             return account;
         }
     }

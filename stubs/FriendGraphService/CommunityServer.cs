@@ -65,6 +65,7 @@ public sealed class CommunityServer : IDisposable
     readonly HashSet<(string owner, string target)> _favorites = new HashSet<(string, string)>();
     readonly Dictionary<(string owner, string target), string> _nickNames = new Dictionary<(string, string), string>();
     readonly Dictionary<string, Chat> _chats = new Dictionary<string, Chat>();
+    readonly Dictionary<string, (string Owner, string Name, List<string> Members)> _groups = new Dictionary<string, (string, string, List<string>)>();
     readonly List<WebSocket> _sockets = new List<WebSocket>();
     readonly CancellationTokenSource _stop = new CancellationTokenSource();
     HttpListener _listener;
@@ -349,6 +350,22 @@ public sealed class CommunityServer : IDisposable
             case "POST /chat/unmute": ChatFor(me, Text(body, "targetActorIri"), create: false).MutedFor.Remove(me.Id); return "{}";
             case "GET /chat/mute": return Ranged(ChatsOf(me).Where(c => c.MutedFor.Contains(me.Id)).Select(c => ChatJson(c, me)), request).ToString();
 
+            case "POST /category":
+            {
+                string id = "category-" + Now();
+                var members = Iris(body, "memberIris").Select(AccountOf).Where(u => u != null && IsFriend(me, u)).Select(u => u.Id).ToList();
+                _groups[id] = (me.Id, Text(body, "name"), members);
+                return FriendGroupJson(id, me, withMembers: true).ToString();
+            }
+            case "GET /category":
+            {
+                string id = request.QueryString["categoryId"];
+                if (id == null || !_groups.TryGetValue(id, out var group) || group.Owner != me.Id) throw new HttpError(404, "40011", "no such category");
+                return FriendGroupJson(id, me, withMembers: true).ToString();
+            }
+            case "GET /categories":
+                return Container(_groups.Where(g => g.Value.Owner == me.Id).Select(g => FriendGroupJson(g.Key, me, withMembers: false))).ToString();
+
             case "POST /chat/group": return CreateGroup(me, body);
             case "PATCH /chat/group":
             {
@@ -628,6 +645,20 @@ public sealed class CommunityServer : IDisposable
             ["receiver"] = receiver,
             ["readNum"] = chat.Members.Count(id => id != note.SenderId && chat.ReadUpTo.TryGetValue(id, out int read) && read >= index),
             ["files"] = new JArray(),
+        };
+    }
+
+    // A friend group: its members as user infos, or as their iris in a list of groups.
+    JObject FriendGroupJson(string id, Account me, bool withMembers)
+    {
+        var group = _groups[id];
+        var members = group.Members.Select(m => _accounts.GetValueOrDefault(m)).Where(u => u != null);
+        return new JObject
+        {
+            ["categoryId"] = id,
+            ["name"] = group.Name,
+            ["membersNum"] = group.Members.Count,
+            ["members"] = withMembers ? new JArray(members.Select(u => OnlineJson(u, me))) : new JArray(members.Select(u => IriOf(u.Id))),
         };
     }
 

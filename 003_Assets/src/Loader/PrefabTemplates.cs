@@ -19,7 +19,10 @@ namespace VRMeeting
         private static Dictionary<string, Type> componentTypes;
 
         // The templates of prefab fields, by "ComponentType.fieldName": the template's components.
-        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>();
+        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>
+        {
+            { "VoiceChatManager.photonVoiceChatMobileMacOSPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
+        };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
         {

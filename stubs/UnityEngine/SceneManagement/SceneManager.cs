@@ -171,7 +171,9 @@ namespace UnityEngine.SceneManagement
                 if (mode != LoadSceneMode.Single) s_Active = previous;
             }
             if (mode == LoadSceneMode.Single && old != scene) activeSceneChanged?.Invoke(old, scene);
-            sceneLoaded?.Invoke(scene, mode);
+            // As in the engine, an exception in one handler is logged and the others still run.
+            foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded?.GetInvocationList() ?? Array.Empty<Delegate>())
+                try { handler(scene, mode); } catch (Exception e) { Debug.LogException(e); }
         }
 
         static void Unload(Scene scene, bool forLoad = false)

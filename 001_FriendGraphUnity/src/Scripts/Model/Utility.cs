@@ -16,6 +16,26 @@ namespace FriendGraph.Model
             _hosts[HostKey(serviceType, hostType)] = host;
         }
 
+        /// <summary>Point every service on every host type at the service address of the app's server setting
+        /// (its scheme gives the protocols).</summary>
+        public static void SetServiceUrl(string url)
+        {
+            if (string.IsNullOrEmpty(url))
+            {
+                return;
+            }
+            var uri = new Uri(url);
+            Constants.HTTPS_PROTOCAL = uri.Scheme + "://";
+            Constants.WS_PROTOCAL = uri.Scheme == Uri.UriSchemeHttps ? "wss" : "ws";
+            foreach (Configs.BE_ServiceType serviceType in Enum.GetValues(typeof(Configs.BE_ServiceType)))
+            {
+                foreach (Configs.BE_HostType hostType in Enum.GetValues(typeof(Configs.BE_HostType)))
+                {
+                    SetHost(serviceType, hostType, uri.Authority);
+                }
+            }
+        }
+
         /// <summary>Host name of a service on a host type, as set with SetHost.</summary>
         public static string GetHost(Configs.BE_ServiceType serviceType, Configs.BE_HostType hostType)
         {

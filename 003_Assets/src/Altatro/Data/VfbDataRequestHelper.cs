@@ -50,17 +50,17 @@ namespace VRMeeting.Altatro
                 dataCallback(ownerTable, publicRoomData, inviteUserList, memberList);
             };
 
-            if (meetingData.orgMeetingType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_CONTAINER) {
+            if (meetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER) {
                 string buildingId = meetingData.roomToken;
                 RetrieveBuildingOwnerData(buildingId);
                 RetrievePublicSpaceData(buildingId);
             }
-            else if (meetingData.orgMeetingType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT) {
+            else if (meetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT) {
                 string spaceId = meetingData.roomToken;
                 RetrieveSpaceOwnerData(spaceId);
                 RetrievePublicSpaceData(spaceId);
             }
-            else if (meetingData.orgMeetingType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC) {
+            else if (meetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC) {
                 string spaceId = meetingData.roomToken;
                 string buildingId = meetingData.belongToContainer;
                 new DynamicSessionChecker(spaceId, (sessionData) =>

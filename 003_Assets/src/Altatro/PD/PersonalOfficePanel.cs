@@ -732,10 +732,10 @@ namespace VRMeeting.Altatro.PublicSpaceDashboard
                     return;
                 }
                 Debug.Log("[PersonalOfficePanelController]:[SetPublicSpacePhoto]: sPhoto is null or empty");
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.RetrieveOrgMeetingTypeByRoomToken(roomToken, () =>
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.RetrieveOrgMeetingTypeByRoomToken(roomToken, () =>
                 {
                     Debug.Log("[PersonalOfficePanelController][SetPublicSpacePhoto] Got org meeting room data complete");
-                    OrgMeetingAndTypeModel orgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(roomToken);
+                    OrgMeetingAndTypeModel orgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(roomToken);
                     if (orgMeetingData == null)
                     {
                         Debug.LogError("[PersonalOfficePanelController][SetPublicSpacePhoto] tempOrgMeetingRoomData is null");
@@ -1030,7 +1030,7 @@ namespace VRMeeting.Altatro.PublicSpaceDashboard
             if (inData.buildings.Count > 0)
             {
                 Debug.Log("[PersonalOfficePanelController]:[OnGetUserBuildingsComplete]: buildings count: " + inData.buildings.Count.ToString());
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CacheOmcUserBuildingInfo(inData);
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CacheOmcUserBuildingInfo(inData);
                 string accountId = SocialManager.instance.GetLoggedAccountId();
                 string[] accountIds = new string[] { accountId };
                 Debug.Log("[PersonalOfficePanelController]:[OnGetUserBuildingsComplete]: reset VFB user info again");
@@ -1113,7 +1113,7 @@ namespace VRMeeting.Altatro.PublicSpaceDashboard
             string orgId = VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo.org[0].org_id;
             VRMeetingDataManager.instance.UsersData.Me.Profile.OrgId = orgId;
             Debug.Log("[PersonalOfficePanelController]:[OnSetUserNameForVFBComplete]: Org id: " + orgId);
-            ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.RetrieveAllMeetingsOfOrg(orgId, OnRetrieveAllMeetingsOfOrgComplete, OnRetrieveAllMeetingsOfOrgFailed);
+            ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.RetrieveAllMeetingsOfOrg(orgId, OnRetrieveAllMeetingsOfOrgComplete, OnRetrieveAllMeetingsOfOrgFailed);
         }
 
         private void OnSetUserNameForVFBFail(ErrorResponse errorRes)

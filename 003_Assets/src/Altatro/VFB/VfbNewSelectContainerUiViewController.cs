@@ -109,8 +109,8 @@ namespace VRMeeting.Altatro.VFB.UI {
 
             if (inUserBuildingInfo != null) {
                 for (int i = 0; i < inUserBuildingInfo.buildings.Count; i++) {
-                    if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ContainerMeetings.ContainsKey(inUserBuildingInfo.buildings[i].building_id)) {
-                        OrgMeetingAndTypeModel tempData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ContainerMeetings[inUserBuildingInfo.buildings[i].building_id];
+                    if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ContainerMeetings.ContainsKey(inUserBuildingInfo.buildings[i].building_id)) {
+                        OrgMeetingAndTypeModel tempData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ContainerMeetings[inUserBuildingInfo.buildings[i].building_id];
                         validContainers.Add(tempData);
                         Debug.Log("[VfbNewSelectContainerUiController][ShowAllContainers] Room token : " + tempData.roomToken + ", org : " + tempData.orgId);
                     }
@@ -167,9 +167,9 @@ namespace VRMeeting.Altatro.VFB.UI {
                             tempContainerDoorController.SetData(tempContainerData);
                             tempContainerDoorController.WaitCanClickThenOnDoorBtnClick();
 
-                            ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.UserAutoJoinedSelectedContainer = true;
+                            ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.UserAutoJoinedSelectedContainer = true;
 
-                            ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CloseNewContainerSelectionUi();
+                            ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CloseNewContainerSelectionUi();
                         },
                         () => {
                             Debug.Log("[VfbNewSelectContainerUiController][OnContainerItemClick] User click cancel");
@@ -338,7 +338,7 @@ namespace VRMeeting.Altatro.VFB.UI {
                 return;
             }
             if (tempMeetings != null) {
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.StockOrgTypeMeetings(tempMeetings);
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.StockOrgTypeMeetings(tempMeetings);
             } else {
                 Debug.LogError("[VfbNewSelectContainerUiController][OnRetrieveMultipleOrgMeetingsRequestComplete] Unable to parse the string, raw data : " + inStr);
                 tempRefreshFailed = true;

@@ -1685,6 +1685,7 @@ namespace VRMeeting
                                     customSceneUrl = tempSets.serverSets[i].customSceneUrl;
                                     proxyUrl = tempSets.serverSets[i].proxyUrl;
                                     CommonComponent.LogManager.UnityLogShipperManager.ServerUrl = tempSets.serverSets[i].logShipperUrl;
+                                    FriendGraph.Model.Utility.SetServiceUrl(tempSets.serverSets[i].communityServiceUrl);
                                     Debug.Log("[WebRequestManager][LoadServerLocationConfigFile] Overwrited server locations");
                                     return;
                                 }

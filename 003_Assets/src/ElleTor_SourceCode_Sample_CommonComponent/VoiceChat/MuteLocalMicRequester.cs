@@ -1,10 +1,11 @@
 namespace CommonComponent.VoiceChat
 {
-    // Who asked to mute or unmute the local mic (the requester of LocalMicMuteEvent / LocalMicUnmuteEvent).
+    // Who asked to mute or unmute the local mic (the requester of LocalMicMuteEvent / LocalMicUnmuteEvent): the
+    // LocalMicDevice's bit of each requester.
     public enum MuteLocalMicRequester
     {
-        Viewer = 0,
-        ConferenceCall = 1,
-        ByHost = 2,
+        Viewer = VRMeeting.Events.LocalMic.LocalMicRequester.USER,
+        ConferenceCall = VRMeeting.Events.LocalMic.LocalMicRequester.ConferenceCall,
+        ByHost = VRMeeting.Events.LocalMic.LocalMicRequester.HostControl,
     }
 }

@@ -34,7 +34,7 @@ namespace VRMeeting.HostControl
             Debug.Log($"[{TAG}::{nameof(ProcessAllSessionEnd)}]");
 
             var meetingToken = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
-            var meetingData = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(meetingToken);
+            var meetingData = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(meetingToken);
             if (meetingData == null)
             {
                 Debug.LogError($"[{TAG}::{nameof(ProcessAllSessionEnd)}] Could not find OrgMeetingData by token: {meetingToken}");

@@ -126,11 +126,11 @@ namespace VRMeeting.PDS.UI
                     parentUiStackObj.SetLaserPenColliderActive(true);
 
                     //Container space
-                    if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                    if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
                     {
                         Debug.Log("[PDSStatusBarForPdfWindowController][OnPublishBtnClick] It's container space");
 
-                        if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
+                        if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
                         {
                             Debug.Log("[PDSStatusBarForPdfWindowController][OnPublishBtnClick] User is container space owner");
 
@@ -288,8 +288,8 @@ namespace VRMeeting.PDS.UI
                 parentUiStackObj.SetupPublishedContentWindowData(result);
 
                 //Container space
-                if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token) &&
-                    ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
+                if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token) &&
+                    ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
                 {
                     Debug.Log("[PDSStatusBarForPdfWindowController][OnUpdateContentWindowDataRequestComplete] It's container space, and self is space owner");
 

@@ -473,7 +473,7 @@ namespace VRMeeting.Altatro.Calendar
                 Debug.LogWarning("[AltatroCalendarController]:[OpenCalendar]: theDevice == null");
             }
             calendarDevice = theDevice;
-            if (VRMeetingAltatroForBusinessManager.Instance.OmcBuildings == null || VRMeetingAltatroForBusinessManager.Instance.OmcBuildings.Count == 0)
+            if (VRMeetingViverseForBusinessManager.Instance.OmcBuildings == null || VRMeetingViverseForBusinessManager.Instance.OmcBuildings.Count == 0)
             {
                 createSessionBtn.SetActive(false);
             }

@@ -30,6 +30,7 @@ namespace VRMeeting
         public string photonServer;
         public string omcEnterPublicSpaceUrlPrefix;
         public string logShipperUrl;
+        public string communityServiceUrl;
 
         public ServerLocationConfig()
         {

@@ -2968,22 +2968,22 @@ namespace VRMeeting.BI {
             spaceName = keyValueUnknown;
             buildingName = keyValueUnknown;
 
-            if (VRMeetingAltatroForBusinessManager.Instance != null &&
+            if (VRMeetingViverseForBusinessManager.Instance != null &&
                 currentFileRoomData != null &&
                 string.IsNullOrEmpty(currentFileRoomData.token) == false) {
-                var meeting = VRMeetingAltatroForBusinessManager.Instance.GetOrgMeetingData(currentFileRoomData.token);
+                var meeting = VRMeetingViverseForBusinessManager.Instance.GetOrgMeetingData(currentFileRoomData.token);
                 if (meeting != null) {
                     spaceName = meeting.name;
-                    if (VRMeetingAltatroForBusinessManager.Instance.IsMeetingOrgTypeContainer(currentFileRoomData.token)) {
+                    if (VRMeetingViverseForBusinessManager.Instance.IsMeetingOrgTypeContainer(currentFileRoomData.token)) {
                         spaceId = meeting.roomToken;
                         buildingId = meeting.roomToken;
                         buildingName = meeting.name;
-                    } else if (VRMeetingAltatroForBusinessManager.Instance.IsMeetingOrgTypePersistent(currentFileRoomData.token) ||
-                        VRMeetingAltatroForBusinessManager.Instance.IsMeetingOrgTypeDynamic(currentFileRoomData.token)) {
+                    } else if (VRMeetingViverseForBusinessManager.Instance.IsMeetingOrgTypePersistent(currentFileRoomData.token) ||
+                        VRMeetingViverseForBusinessManager.Instance.IsMeetingOrgTypeDynamic(currentFileRoomData.token)) {
                         buildingId = meeting.belongToContainer;
                         spaceId = meeting.roomToken;
                         if (string.IsNullOrEmpty(buildingId) == false) {
-                            var building = VRMeetingAltatroForBusinessManager.Instance.GetOrgMeetingData(buildingId);
+                            var building = VRMeetingViverseForBusinessManager.Instance.GetOrgMeetingData(buildingId);
                             if (building != null) {
                                 buildingName = building.name;
                             }
@@ -3011,8 +3011,8 @@ namespace VRMeeting.BI {
                 Debug.LogError($"[VRMeetingBIManager][GetVFBUserType] Noot logged in.");
                 return keyValueVFBUserTypeUnkown;
             }
-            if (VRMeetingAltatroForBusinessManager.Instance == null) {
-                Debug.LogError($"[VRMeetingBIManager][GetVFBUserType] Failed to get VRMeetingAltatroForBusinessManager instance.");
+            if (VRMeetingViverseForBusinessManager.Instance == null) {
+                Debug.LogError($"[VRMeetingBIManager][GetVFBUserType] Failed to get VRMeetingViverseForBusinessManager instance.");
                 return keyValueVFBUserTypeUnkown;
             }
             if (currentFileRoomData == null || string.IsNullOrEmpty(currentFileRoomData.token)) {
@@ -3023,22 +3023,22 @@ namespace VRMeeting.BI {
                 Debug.Log($"[VRMeetingBIManager][GetVFBUserType] Is personal space.");
                 return keyValueVFBUserTypeUnkown;
             }
-            var orgMeetingData = VRMeetingAltatroForBusinessManager.Instance.GetOrgMeetingData(currentFileRoomData.token);
+            var orgMeetingData = VRMeetingViverseForBusinessManager.Instance.GetOrgMeetingData(currentFileRoomData.token);
             if (orgMeetingData == null) {
                 Debug.LogError($"[VRMeetingBIManager][GetVFBUserType] Failed to get org meeting data.");
                 return keyValueVFBUserTypeUnkown;
             }           
             string vfbUserType = keyValueVFBUserTypeUnkown;
             string buildingId = "";
-            if (VRMeetingAltatroForBusinessManager.Instance.IsMeetingOrgTypeContainer(currentFileRoomData.token)) {
+            if (VRMeetingViverseForBusinessManager.Instance.IsMeetingOrgTypeContainer(currentFileRoomData.token)) {
                 buildingId = orgMeetingData.roomToken;
-            } else if (VRMeetingAltatroForBusinessManager.Instance.IsMeetingOrgTypePersistent(currentFileRoomData.token) ||
-                VRMeetingAltatroForBusinessManager.Instance.IsMeetingOrgTypeDynamic(currentFileRoomData.token)) {
+            } else if (VRMeetingViverseForBusinessManager.Instance.IsMeetingOrgTypePersistent(currentFileRoomData.token) ||
+                VRMeetingViverseForBusinessManager.Instance.IsMeetingOrgTypeDynamic(currentFileRoomData.token)) {
                 buildingId = orgMeetingData.belongToContainer;
             }
-            if (VRMeetingAltatroForBusinessManager.Instance.OmcBuildings != null &&
+            if (VRMeetingViverseForBusinessManager.Instance.OmcBuildings != null &&
                 string.IsNullOrEmpty(buildingId) == false &&
-                VRMeetingAltatroForBusinessManager.Instance.OmcBuildings.ContainsKey(buildingId)) {
+                VRMeetingViverseForBusinessManager.Instance.OmcBuildings.ContainsKey(buildingId)) {
                 vfbUserType = keyValueVFBUserTypeOrgAndBuildingMember;
             } else {
                 if (VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo == null) {

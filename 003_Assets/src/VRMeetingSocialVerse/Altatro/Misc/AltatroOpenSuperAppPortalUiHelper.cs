@@ -341,7 +341,7 @@ namespace VRMeeting.Altatro.Portal
                 {
                     var myRoomToken = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
                     // Check if it is org meeting 
-                    if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(myRoomToken) && this.data.Count > 1)
+                    if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(myRoomToken) && this.data.Count > 1)
                     {
                         Debug.Log("[AltatroOpenSuperAppPortalUiHelper][OnUiBtnClick]  Found room token, is multi-version, open panel to select version");
                         // Open panel to select
@@ -566,7 +566,7 @@ namespace VRMeeting.Altatro.Portal
             if (tempNeedCheckAccount)
             {
                 cachedNextOrgMeetingData = tempMeetingData;
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckUserValidationOfContainerOrPersistentSpace(
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckUserValidationOfContainerOrPersistentSpace(
                     tempMeetingData.roomToken,
                     OnRetrieveUserValidationInOrgMeetingComplete,
                     OnRetrieveUserValidationInOrgMeetingFailed
@@ -608,7 +608,7 @@ namespace VRMeeting.Altatro.Portal
             {
                 Debug.LogError("[AltatroOpenSuperAppPortalUiHelper][OnRetrieveUserValidationInOrgMeetingComplete] This account is not valid");
                 // The current user account is not valid in the target org meeting space
-                if (null != cachedNextOrgMeetingData && cachedNextOrgMeetingData.orgMeetingType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_CONTAINER && VRMeetingDataManager.instance.UsersData.Me.IsGuest && ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                if (null != cachedNextOrgMeetingData && cachedNextOrgMeetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER && VRMeetingDataManager.instance.UsersData.Me.IsGuest && ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
                 {
                     Debug.Log("[AltatroOpenSuperAppPortalUiHelper][OnRetrieveUserValidationInOrgMeetingComplete] Bring user back to his personal office");
                     cachedNextOrgMeetingData = null;

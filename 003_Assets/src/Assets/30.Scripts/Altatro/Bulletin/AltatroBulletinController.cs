@@ -98,7 +98,7 @@ namespace VRMeeting.Altatro.Bulletin
             try
             {
                 string meetingType = viewModel.GetFirstBulletinMeetingType();
-                if (meetingType == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
+                if (meetingType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
                 {
                     if (viewModel.GetFirstBulletinHasDynamicSessions())
                     {
@@ -110,7 +110,7 @@ namespace VRMeeting.Altatro.Bulletin
                         bulletinView.ShowDynamicNoSessions();
                     }
                 }
-                else if(meetingType == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
+                else if(meetingType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
                 {
                     bulletinView.ShowPersistent();
                 }
@@ -174,7 +174,7 @@ namespace VRMeeting.Altatro.Bulletin
 
         public bool IsDynamicMeetingType()
         {
-            if(viewModel.GetFirstBulletinMeetingType() == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
+            if(viewModel.GetFirstBulletinMeetingType() == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
             {
                 return true;
             }
@@ -183,7 +183,7 @@ namespace VRMeeting.Altatro.Bulletin
 
         public bool IsPersistentMeetingType()
         {
-            if (viewModel.GetFirstBulletinMeetingType() == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
+            if (viewModel.GetFirstBulletinMeetingType() == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
             {
                 return true;
             }

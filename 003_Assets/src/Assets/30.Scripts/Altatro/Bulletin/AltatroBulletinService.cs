@@ -48,16 +48,16 @@ namespace VRMeeting.Altatro.Bulletin
         {
             List<IAltatroBulletingData> tmpBulletins = new List<IAltatroBulletingData>();
             AltatroSuperAppPortalModel p = portal;
-            OrgMeetingAndTypeModel meetingData = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(p.RoomToken);
+            OrgMeetingAndTypeModel meetingData = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(p.RoomToken);
             string roomToken = p.RoomToken;
             string meetingType = meetingData.orgMeetingType;
             Debug.Log("[AltatroBulletinService][GetBulletinsByPortalDataAsync] roomToken: " + roomToken + ", meetingType: " + meetingType);
-            if (meetingType == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
+            if (meetingType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
             {
                 AltatroBulletinPersistentData altatroData = new AltatroBulletinPersistentData { spaceName = meetingData.name, version = meetingData.versionInfo, meetingType = meetingType };
                 tmpBulletins.Add(altatroData);
             }
-            else if (meetingType == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
+            else if (meetingType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
             {
                 List<AltatroBulletinDynamicData> meetingBulletins = await GetDynamicBulletinsByMeetingDataAsync(meetingData);
                 if (meetingBulletins == null)

@@ -66,7 +66,7 @@ namespace VRMeeting.Altatro
             }
 
             if(null != VRMeetingDataManager.instance.SessionData && VRMeetingDataManager.instance.SessionData.CurrentFileRoomData != null &&
-                CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
             {
                 Debug.Log("[AltatroSuperAppParabolaPointer][TransitToOtherRoom] It's dynamic meeting room, need to ask user to clear published windows");
                 DialogUtils.ShowLeaveSessionDialogVFB(superAppPortal);

@@ -636,7 +636,7 @@ namespace VRMeeting.Altatro.Dashboard
             {
                 Debug.Log("[AltatroDashboardController]:[OnGetUserBuildingsComplete]: buildings count: " + inData.buildings.Count);
 
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CacheOmcUserBuildingInfo(inData);
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CacheOmcUserBuildingInfo(inData);
 
                 string accountId = SocialManager.instance.GetLoggedAccountId();
                 string[] accounIdArray = { accountId };
@@ -761,7 +761,7 @@ namespace VRMeeting.Altatro.Dashboard
             string orgID = VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo.org[0].org_id;
             VRMeetingDataManager.instance.UsersData.Me.Profile.OrgId = orgID;
             Debug.Log("[AltatroDashboardController]:[OnSetUserNameForVFBComplete]: Org id: " + orgID);
-            ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.RetrieveAllMeetingsOfOrg(orgID, new CallbackDefs.VoidDelegate(OnRetrieveAllMeetingsOfOrgComplete), new CallbackDefs.StringDelegate(OnRetrieveAllMeetingsOfOrgFailed));
+            ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.RetrieveAllMeetingsOfOrg(orgID, new CallbackDefs.VoidDelegate(OnRetrieveAllMeetingsOfOrgComplete), new CallbackDefs.StringDelegate(OnRetrieveAllMeetingsOfOrgFailed));
         }
 
         /// <summary>

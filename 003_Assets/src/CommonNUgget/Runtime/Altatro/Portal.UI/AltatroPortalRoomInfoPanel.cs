@@ -115,7 +115,7 @@ namespace VRMeeting.Altatro.Portal
         public void SetRoomInformation(List<AltatroSuperAppPortalModel> portalVersionDataList)
         {
             // get room information for target room token
-            var orgMeetingData = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(portalVersionDataList[0].RoomToken);
+            var orgMeetingData = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(portalVersionDataList[0].RoomToken);
             if (orgMeetingData != null)
             {
                 // get room name for portal name
@@ -144,7 +144,7 @@ namespace VRMeeting.Altatro.Portal
             var sortedPortalVersionMeetingDataList = portalVersionDataList
                 .Select(portalVersionData =>
                 {
-                    return CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance
+                    return CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance
                         .GetOrgMeetingData(portalVersionData.RoomToken);
                 })
                 .OrderBy(data => data.versionInfo)

@@ -25,7 +25,7 @@ public class RoomDisplayGroupUi : MonoBehaviour
                 return;
             }
         
-            if (meetingRoomType != ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
+            if (meetingRoomType != ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
             {
                 Debug.Log($"[RoomDisplayGroupUi::Start] Meeting room type is not open space, show layer information.");
                 ShowUi();
@@ -60,7 +60,7 @@ public class RoomDisplayGroupUi : MonoBehaviour
     string GetMeetingRoomType()
     {
         var token = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
-        var meetingRoomType = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingType(token);
+        var meetingRoomType = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingType(token);
         return meetingRoomType;
     }
     

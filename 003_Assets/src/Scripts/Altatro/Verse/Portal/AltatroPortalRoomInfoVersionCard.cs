@@ -106,15 +106,15 @@ namespace VRMeeting.Altatro.Portal
 
         public void UpdateRoomState()
         {
-            if (this.roomType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
+            if (this.roomType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
             {
                 UpdateRoomStateForContainerSpace();
             }
-            else if (this.roomType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
+            else if (this.roomType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
             {
                 UpdateRoomStateForPersistentSpace();
             }
-            else if (this.roomType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
+            else if (this.roomType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
             {
                 UpdateRoomStateForDynamicSpace();
             }
@@ -162,13 +162,13 @@ namespace VRMeeting.Altatro.Portal
         {
             UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForPersistentSpace][" + this.roomName + "]");
             
-            ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckUserValidationOfContainerOrPersistentSpace(this.roomToken, 
+            ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckUserValidationOfContainerOrPersistentSpace(this.roomToken, 
                 (bool hasPermission) => {
                     UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForPersistentSpace][CheckPermissionPersistent-Succeed][" + this.roomName + "] Token: " + this.roomToken + " - hasPermission: " + hasPermission);
                     if (hasPermission)
                     {
                         UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForPersistentSpace][CheckPermissionPersistent-Succeed][" + this.roomName + "] Has permission, check room locked.");
-                        ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckMeetingRoomLocked(this.roomToken,
+                        ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckMeetingRoomLocked(this.roomToken,
                             (bool locked) => {
                                 UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForPersistentSpace][CheckMeetingRoomLocked-Succeed][" + this.roomName + "] Token: " + this.roomToken + " - locked: " + locked);
                                 if (locked)
@@ -222,7 +222,7 @@ namespace VRMeeting.Altatro.Portal
                     {
                         UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForDynamicSpace][" + this.roomName + "] I'm the current container space member. Check room lock.");
 
-                        ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(roomToken,
+                        ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(roomToken,
                             (bool hasPermission) => {
                                 UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForDynamicSpace][CheckMemberPermission-Succeed][" + this.roomName + "] Has permission: " + hasPermission);
                                 this.canEnterDynamicSpaceDirectly = hasPermission;
@@ -231,7 +231,7 @@ namespace VRMeeting.Altatro.Portal
                                 UnityEngine.Debug.LogError("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForDynamicSpace][CheckMemberPermission-Failed][" + this.roomName + "] Error message: " + errorMsg);
                             });
 
-                        ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckMeetingRoomLocked(this.roomToken,
+                        ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckMeetingRoomLocked(this.roomToken,
                             (bool locked) => {
                                 UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForDynamicSpace][CheckMeetingRoomLocked-Succeed][" + this.roomName + "] Token: " + this.roomToken + " - locked: " + locked);
                                 if (locked)
@@ -292,12 +292,12 @@ namespace VRMeeting.Altatro.Portal
                     {
                         UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForDynamicSpace][" + this.roomName + "] I'm the current container space guest.");
 
-                        ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(roomToken,
+                        ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(roomToken,
                             (bool hasPermission) => {
                                 if (hasPermission)
                                 {
                                     UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForDynamicSpace][CheckGuestPermission-Succeed][" + this.roomName + "] Has permission, meaning there is an invited session on-going. Check locked or not.");
-                                    ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckMeetingRoomLocked(this.roomToken,
+                                    ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckMeetingRoomLocked(this.roomToken,
                                         (bool locked) => {
                                             if (locked)
                                             {
@@ -404,13 +404,13 @@ namespace VRMeeting.Altatro.Portal
 
         public void SetRoomInformation(AltatroSuperAppPortalModel inPortalVersionData)
         {
-            OrgMeetingAndTypeModel roomData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(inPortalVersionData.RoomToken);
+            OrgMeetingAndTypeModel roomData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(inPortalVersionData.RoomToken);
             if (roomData != null)
             {
                 this.portalVersionData = inPortalVersionData;
                 this.roomName = roomData.name;
                 this.roomToken = inPortalVersionData.RoomToken;
-                this.roomType = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingType(this.roomToken);
+                this.roomType = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingType(this.roomToken);
                 this.roomVersionInfo = string.IsNullOrEmpty(roomData.versionInfo) ? "version 1" : roomData.versionInfo;
             }
             else
@@ -437,7 +437,7 @@ namespace VRMeeting.Altatro.Portal
 
             if (this.roomLockIcon.activeSelf ^ this.roomAvailableIcon.activeSelf ^ this.roomNoPermissionIcon.activeSelf ^ this.roomFullIcon.activeSelf)
             {
-                if (this.roomType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC && !this.canEnterDynamicSpaceDirectly)
+                if (this.roomType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC && !this.canEnterDynamicSpaceDirectly)
                 {
                     UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::OnEnterRoomButtonClicked] Show ID/PWD dialog.");
                     ShowHideJoinInputDialog(true);

@@ -122,11 +122,11 @@ namespace VRMeeting.PDS.UI.ContentWindow
         {
             Debug.Log("[PdsFlatUiContentWindowPicController][CheckUserOrgMeetingOwner][Enter]");
 
-            var tempOrgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+            var tempOrgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
 
             if (null != tempOrgMeetingData)
             {
-                if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
                 {
                     Debug.Log("[PdsFlatUiContentWindowPicController][CheckUserOrgMeetingOwner] It's container, check if building owner");
                     ManagerComponent<VRMeetingVFBOMCManager>.Instance.GetBuildingInfo(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token, (inBuildingInfo) =>
@@ -143,7 +143,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
                         CheckThenGenerateTransformManupulater();
                     }, true);
                 }
-                else if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                else if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
                 {
                     Debug.Log("[PdsFlatUiContentWindowPicController][CheckUserOrgMeetingOwner] It's persistent space, check if space owner");
                     ManagerComponent<VRMeetingVFBOMCManager>.Instance.GetSpaceInfo(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token, (inSpaceInfo) =>
@@ -160,10 +160,10 @@ namespace VRMeeting.PDS.UI.ContentWindow
                         CheckThenGenerateTransformManupulater();
                     }, true);
                 }
-                else if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                else if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
                 {
                     Debug.Log("[PdsFlatUiContentWindowPicController][CheckUserOrgMeetingOwner] It's dynamic space, check if parent building owner");
-                    var tempDynamicMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+                    var tempDynamicMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
                     if (null != tempDynamicMeetingData)
                     {
                         ManagerComponent<VRMeetingVFBOMCManager>.Instance.GetBuildingInfo(tempDynamicMeetingData.belongToContainer, (inBuildingInfo) =>

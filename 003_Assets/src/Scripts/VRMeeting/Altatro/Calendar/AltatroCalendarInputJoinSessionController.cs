@@ -211,7 +211,7 @@ namespace VRMeeting.Altatro.Calendar
                             Debug.Log("[AltatroCalendarInputJoinSessionController]:[OnCheckJoinSessionComplete] no session found");
 
                             // search in meeting
-                            OrgMeetingAndTypeModel meetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(data.dynamicRoomToken);
+                            OrgMeetingAndTypeModel meetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(data.dynamicRoomToken);
                             if (meetingData == null)
                             {
                                 Debug.Log("[AltatroCalendarInputJoinSessionController]:[OnCheckJoinSessionComplete] meeting data is null");
@@ -684,7 +684,7 @@ namespace VRMeeting.Altatro.Calendar
         private void IsUserValidAndAdmitted(DynamicSessionData data, string roomToken)
         {
             Debug.Log($"[AltatroCalendarInputJoinSessionController]:[OnCheckJoinSessionComplete]: CheckUserIsValidToSession");
-            CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(roomToken, (bool inResult) =>
+            CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(roomToken, (bool inResult) =>
             {
                 Debug.Log($"[AltatroCalendarInputJoinSessionController]:[OnCheckJoinSessionComplete]: {inResult}");
                 if (inResult)

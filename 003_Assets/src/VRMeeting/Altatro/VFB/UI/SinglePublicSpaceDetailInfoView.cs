@@ -195,12 +195,12 @@ namespace VRMeeting.Altatro.VFB.UI
 
                 Debug.Log("[SinglePublicSpaceDetailInfoView][ShowDetailsByData] There is no S3 key for public space cover image, try to use meeting room's image instead");
 
-                VRMeetingAltatroForBusinessManager.Instance.RetrieveOrgMeetingTypeByRoomToken(data.roomToken,
+                VRMeetingViverseForBusinessManager.Instance.RetrieveOrgMeetingTypeByRoomToken(data.roomToken,
                                                                                               delegate ()
                                                                                               {
                                                                                                   Debug.Log("[SinglePublicSpaceDetailInfoView][ShowDetailsByData] Got org meeting room data complete");
 
-                                                                                                  VRMeeting.Data.OrgMeetingAndTypeModel tempOrgMeetingRoomData = VRMeetingAltatroForBusinessManager.Instance.GetOrgMeetingData(data.roomToken);
+                                                                                                  VRMeeting.Data.OrgMeetingAndTypeModel tempOrgMeetingRoomData = VRMeetingViverseForBusinessManager.Instance.GetOrgMeetingData(data.roomToken);
 
                                                                                                   if (null != tempOrgMeetingRoomData)
                                                                                                   {
@@ -600,7 +600,7 @@ namespace VRMeeting.Altatro.VFB.UI
                                         {
                                             // Retrieve basic info (to get CCU) complete, then retrieve current ccu
 
-                                            if (VRMeetingAltatroForBusinessManager.Instance.IsMeetingOrgTypeContainer(data.roomToken))
+                                            if (VRMeetingViverseForBusinessManager.Instance.IsMeetingOrgTypeContainer(data.roomToken))
                                             {
                                                 VRMeetingVFBOMCManager.Instance.GetBuildingCurrentCCU(data.roomToken,
                                                                                                       (VFB.OMC.BuildingCurrentCCUResponse inBuildingCcuData) =>
@@ -664,10 +664,10 @@ namespace VRMeeting.Altatro.VFB.UI
                 return;
             }
 
-            VRMeetingAltatroForBusinessManager.Instance.RetrieveOrgMeetingTypeByRoomToken(data.roomToken,
+            VRMeetingViverseForBusinessManager.Instance.RetrieveOrgMeetingTypeByRoomToken(data.roomToken,
                                                                                           delegate ()
                                                                                           {
-                                                                                              if (VRMeetingAltatroForBusinessManager.Instance.IsMeetingOrgTypeContainer(data.roomToken))
+                                                                                              if (VRMeetingViverseForBusinessManager.Instance.IsMeetingOrgTypeContainer(data.roomToken))
                                                                                               {
                                                                                                   VRMeetingVFBOMCManager.Instance.GetBuildingInfo(data.roomToken,
                                                                                                                                                   (VFB.OMC.VfbBuildingInfo inBuildingInfo) =>

@@ -95,11 +95,11 @@ namespace VRMeeting.PDS.UI.Panel
 								parentUiStackObj.SetLaserPenColliderActive(true);
 
 								// Check if current is container space. If it is, then setup wether isRoomCreator flag to true
-								if(ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+								if(ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
 								{
 									Debug.Log("[PDSStatusBarForPicWindowController][OnPublishBtnClick] It's container space");
 
-									if(ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
+									if(ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
 									{
 										Debug.Log("[PDSStatusBarForPicWindowController][OnPublishBtnClick] User is container space owner");
 
@@ -404,8 +404,8 @@ namespace VRMeeting.PDS.UI.Panel
 				parentUiStackObj.SetupPublishedContentWindowData(targetData);
 
 				// Check if current is container space. If it is, then check if owner id is self, make isPublishedByRoomCreator to true
-				if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token) &&
-					ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
+				if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token) &&
+					ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
 				{
 					Debug.Log("[PDSStatusBarForPicWindowController][OnUpdateContentWindowDataRequestComplete] It's container space, and self is space owner");
 

@@ -262,7 +262,7 @@ namespace VRMeeting
                 return SpaceState.UNSUPPORTED;
             }
 
-            VRMeetingAltatroForBusinessManager vfbManager = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance;
+            VRMeetingViverseForBusinessManager vfbManager = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance;
             if (vfbManager == null || string.IsNullOrEmpty(roomToken) || vfbManager.GetOrgMeetingData(roomToken) == null)
             {
                 return SpaceState.NOT_READY;

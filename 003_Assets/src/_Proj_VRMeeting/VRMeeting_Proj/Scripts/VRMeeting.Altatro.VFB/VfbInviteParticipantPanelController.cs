@@ -333,7 +333,7 @@ namespace VRMeeting.Altatro.VFB
             string tempMeetingRoomId = "";
             if (createSessionData !=  null)
             {
-                OrgMeetingAndTypeModel tempOrgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(createSessionData.token);
+                OrgMeetingAndTypeModel tempOrgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(createSessionData.token);
                 if (tempOrgMeetingData != null)
                 {
                     tempMeetingRoomId = tempOrgMeetingData.belongToContainer;
@@ -1250,7 +1250,7 @@ namespace VRMeeting.Altatro.VFB
                     
                     createSessionData.description = "";
 
-                    OrgMeetingAndTypeModel tempOrgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(createSessionData.token);
+                    OrgMeetingAndTypeModel tempOrgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(createSessionData.token);
                     if (tempOrgMeetingData != null)
                     {
                         createSessionData.meetingRoomName = tempOrgMeetingData.name;
@@ -1345,7 +1345,7 @@ namespace VRMeeting.Altatro.VFB
 
                 if (createdSessionDatas.sessions != null && createdSessionDatas.sessions.Length > 0)
                 {
-                    OrgMeetingAndTypeModel tempOrgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(createdSessionDatas.sessions[0].dynamicRoomToken);
+                    OrgMeetingAndTypeModel tempOrgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(createdSessionDatas.sessions[0].dynamicRoomToken);
                     if (tempOrgMeetingData != null)
                     {
                         List<string> tempEmails = new List<string>();

@@ -69,7 +69,7 @@ namespace Draw3D
             {
                 string token = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-                if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(token))
+                if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(token))
                 {
                     isInContainerSpace = true;
                     isFetchingContainerOwner = true;

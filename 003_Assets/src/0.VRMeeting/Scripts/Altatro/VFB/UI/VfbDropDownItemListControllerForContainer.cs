@@ -34,10 +34,10 @@ namespace VRMeeting.Altatro.VFB.UI
             string realToken = "";
             if (null != tokens && tokens.Length > 0)
             {
-                OrgMeetingAndTypeModel currentData = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+                OrgMeetingAndTypeModel currentData = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
                 if (null != currentData)
                 {
-                    if (currentData.orgMeetingType == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
+                    if (currentData.orgMeetingType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
                     {
                         Debug.Log("[VfbDropDownItemListControllerForContainer][SetupInitData] User current meeting room is container");
                         int index = -1;
@@ -54,11 +54,11 @@ namespace VRMeeting.Altatro.VFB.UI
                             realToken = tokens[0];
                         }
                     }
-                    else if (currentData.orgMeetingType == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT
-                        || currentData.orgMeetingType == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
+                    else if (currentData.orgMeetingType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT
+                        || currentData.orgMeetingType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
                     {
                         Debug.Log($"[VfbDropDownItemListControllerForContainer][SetupInitData] belong to room : {currentData.belongToContainer}");
-                        OrgMeetingAndTypeModel tempBelongToContainerOrgMeetingData = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(currentData.belongToContainer);
+                        OrgMeetingAndTypeModel tempBelongToContainerOrgMeetingData = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(currentData.belongToContainer);
                         int index = -1;
                         if (null != tempBelongToContainerOrgMeetingData)
                         {

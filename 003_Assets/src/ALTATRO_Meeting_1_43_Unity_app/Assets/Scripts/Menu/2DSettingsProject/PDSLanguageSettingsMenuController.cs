@@ -794,13 +794,13 @@ namespace VRMeeting.Menu
                 return false;
             }
 
-            if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance == null)
+            if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance == null)
             {
                 return false;
             }
 
-            if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token)
-                || ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+            if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token)
+                || ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
             {
                 return true;
             }

@@ -313,7 +313,7 @@ namespace VRMeeting.Altatro
             {
                 Debug.Log($"[VfbPublicSpacePeriodicChecker][ClosingSoonHandling] isUserSpaceOrBuildingMember : {isUserSpaceOrBuildingMember}");
 
-                var tempCurOrgMeetingRoomData = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+                var tempCurOrgMeetingRoomData = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
                 string tempSpaceName = tempCurOrgMeetingRoomData == null ? "" : tempCurOrgMeetingRoomData.name;
 
                 if (isUserSpaceOrBuildingMember)
@@ -345,7 +345,7 @@ namespace VRMeeting.Altatro
                     string tempMsg = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_Notification_PublicSpace_Close_Soon"), tempSpaceName, tempMinuteToClose);
                     CommonComponent.EventBus.TriggerEvent(new CreateOmniCommonNotificationEvent(OmniCommonNotificationView.NotificationIcon.Warning, tempMsg, defaultDisplayDuration: false, null, client: null));
 
-                    if (tempOrgMeetingType == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
+                    if (tempOrgMeetingType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
                     {
                         // If the space is a Container and the user has published windows, also show a dialog (so the user realizes all of the published windows will be removed)
                         Debug.Log("[VfbPublicSpacePeriodicChecker][CheckAboutClosePublicSpace] It's container, check if user has any self published windows");
@@ -370,7 +370,7 @@ namespace VRMeeting.Altatro
                     }
                     else
                     {
-                        if (tempOrgMeetingType == CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
+                        if (tempOrgMeetingType == CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
                         {
                             Debug.Log("[VfbPublicSpacePeriodicChecker][CheckAboutClosePublicSpace] It's persistent space");
                         }
@@ -486,7 +486,7 @@ namespace VRMeeting.Altatro
                 yield return null;
             }
 
-            var tempCurOrgMeetingRoomData = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+            var tempCurOrgMeetingRoomData = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
             string tempSpaceName = tempCurOrgMeetingRoomData == null ? "" : tempCurOrgMeetingRoomData.name;
 
             string tempMsg = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_Notification_PublicSpace_Closed_SpaceMember"), tempSpaceName);

@@ -88,7 +88,7 @@ namespace VRMeeting.Menu.SavedContents
             Debug.Log("[SavedContentsUiController][OnSaveCurContentsBtnClick][Enter]");
             CreateSavedMeetingRoomContentsInputData inData = new CreateSavedMeetingRoomContentsInputData();
             inData.roomToken = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
-            OrgMeetingAndTypeModel orgMeetingModel = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(inData.roomToken);
+            OrgMeetingAndTypeModel orgMeetingModel = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(inData.roomToken);
             if (orgMeetingModel != null)
             {
                 inData.name = "Snapshot of " + orgMeetingModel.name;

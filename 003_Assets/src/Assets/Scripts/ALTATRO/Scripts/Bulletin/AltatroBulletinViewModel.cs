@@ -60,11 +60,11 @@ namespace VRMeeting.Altatro.Bulletin
                 data.GetType();
                 if (data.GetType() == typeof(AltatroBulletinDynamicData))
                 {
-                    return CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC;
+                    return CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC;
                 }
                 else if (data.GetType() == typeof(AltatroBulletinPersistentData))
                 {
-                    return CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT;
+                    return CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT;
                 }
                 else
                 {

@@ -294,17 +294,17 @@ namespace VRMeeting.NoneVR.UICanvas
 
             string tokenStr = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-            if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(tokenStr) != null)
+            if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(tokenStr) != null)
             {
-                if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(tokenStr))
+                if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(tokenStr))
                 {// Dynamic Room
                     DisplayDynamicQuitDialog();
                 }
-                else if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypePersistent(tokenStr))
+                else if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypePersistent(tokenStr))
                 {// Persistent Room
                     DisplayPersistentQuitDialog();
                 }
-                else if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(tokenStr))
+                else if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(tokenStr))
                 {// Container
                     DisplayContainerQuitDialog();
                 }
@@ -357,7 +357,7 @@ namespace VRMeeting.NoneVR.UICanvas
             string name = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.description;
             string tokenStr = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-            var orgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(tokenStr);
+            var orgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(tokenStr);
             if (orgMeetingData != null)
             {
                 name = orgMeetingData.name;
@@ -383,7 +383,7 @@ namespace VRMeeting.NoneVR.UICanvas
             string name = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.description;
             string tokenStr = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-            var orgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(tokenStr);
+            var orgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(tokenStr);
             if (orgMeetingData != null)
             {
                 name = orgMeetingData.name;
@@ -409,7 +409,7 @@ namespace VRMeeting.NoneVR.UICanvas
             string name = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.description;
             string tokenStr = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-            var orgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(tokenStr);
+            var orgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(tokenStr);
             if (orgMeetingData != null)
             {
                 name = orgMeetingData.name;
@@ -457,7 +457,7 @@ namespace VRMeeting.NoneVR.UICanvas
 
             string tokenStr = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-            var orgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(tokenStr);
+            var orgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(tokenStr);
             if (orgMeetingData == null)
             {
                 Debug.Log($"[OnlineRoomStateCanvasController::LeaveMeeting] Can't find current vfb room data, back to personal office.");
@@ -468,9 +468,9 @@ namespace VRMeeting.NoneVR.UICanvas
             if (vfbRoomType == ViewerVfbRoomType.Dynamic) // Create by container
             {
                 string currentContainerId = orgMeetingData.belongToContainer;
-                VRMeeting.Data.OrgMeetingAndTypeModel currentContainerRoomData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(currentContainerId);
+                VRMeeting.Data.OrgMeetingAndTypeModel currentContainerRoomData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(currentContainerId);
 
-                if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.OmcBuildings.ContainsKey(currentContainerId))
+                if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.OmcBuildings.ContainsKey(currentContainerId))
                 {// Exist in person building list, that consider as building owner
                     Debug.Log($"[OnlineRoomStateCanvasController::LeaveMeeting] In self build dynamic session.");
                     if (currentContainerRoomData != null)
@@ -486,7 +486,7 @@ namespace VRMeeting.NoneVR.UICanvas
                 }
                 else
                 {
-                    bool isSupportBackContainer = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsGuestAndAllowBackToContainer();
+                    bool isSupportBackContainer = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsGuestAndAllowBackToContainer();
                     Debug.Log($"[OnlineRoomStateCanvasController::LeaveMeeting] Not in self building dynamic session, IsSupportBackContainer:{isSupportBackContainer}");
                     if (isSupportBackContainer && (currentContainerRoomData != null || theDynamicContainerRoomInfo != null))
                     {
@@ -505,7 +505,7 @@ namespace VRMeeting.NoneVR.UICanvas
             {
                 string currentContainerId = orgMeetingData.belongToContainer;
 
-                VRMeeting.Data.OrgMeetingAndTypeModel currentContainerRoomData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(currentContainerId);
+                VRMeeting.Data.OrgMeetingAndTypeModel currentContainerRoomData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(currentContainerId);
 
                 if (currentContainerRoomData != null)
                 {

@@ -40,11 +40,11 @@ namespace VRMeeting.Altatro
             Debug.Log("[VfbHandleWindowHelper][WaitHandleWindowThenLeaveRoomCoroutine][Enter]");
 
             float tempTimer;
-            if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+            if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
             {
                 Debug.Log("[VfbHandleWindowHelper][WaitHandleWindowThenLeaveRoomCoroutine] It's dynamic space");
 
-                if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.NeedToWaitUnPublishWindowThenTransit)
+                if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.NeedToWaitUnPublishWindowThenTransit)
                 {
                     Debug.Log("[VfbHandleWindowHelper][WaitHandleWindowThenLeaveRoomCoroutine] User asked to clear all self published windows and models");
                     EventBus.TriggerEvent(new PDSClearSelfPublishedWindowsEvent());
@@ -73,7 +73,7 @@ namespace VRMeeting.Altatro
 
                     yield return null;
 
-                    ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.NeedToWaitUnPublishWindowThenTransit = false;
+                    ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.NeedToWaitUnPublishWindowThenTransit = false;
                     if (inCb != null)
                     {
                         inCb();
@@ -106,7 +106,7 @@ namespace VRMeeting.Altatro
                     yield return WaitUnpublishSelfStreamingWindow(inCb);
                 }
             }
-            else if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+            else if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
             {
                 Debug.Log("[VfbHandleWindowHelper][WaitHandleWindowThenLeaveRoomCoroutine] It's persistent space, un-publish ppt/vd/web windows");
                 EventBus.TriggerEvent(new PDSClearSelfStremingPublishedWindowsEvent());
@@ -115,10 +115,10 @@ namespace VRMeeting.Altatro
 
                 yield return WaitUnpublishSelfStreamingWindow(inCb);
             }
-            else if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+            else if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
             {
                 Debug.Log("[VfbHandleWindowHelper][WaitHandleWindowThenLeaveRoomCoroutine] It's container space");
-                if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
+                if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
                 {
                     Debug.Log("[VfbHandleWindowHelper][WaitHandleWindowThenLeaveRoomCoroutine] User is container space owner");
 

@@ -374,7 +374,7 @@ namespace VRMeeting.Altatro.Bulletin
         private void CheckRoomLocked()
         {
             Debug.Log("[AltatroBulletinAgendaController]:[CheckRoomLocked]");
-            ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckMeetingRoomLocked(currentRoomToken,
+            ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckMeetingRoomLocked(currentRoomToken,
                 CheckMeetingRoomLockedSuccess, CheckMeetingRoomLockedError);
         }
 
@@ -412,7 +412,7 @@ namespace VRMeeting.Altatro.Bulletin
             if (IsDynamicMeetingType())
             {
                 Debug.Log("[AltatroBulletinAgendaController]:[CheckUserVaildForRoom]: Dynamic space");
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(currentRoomToken, (bVaild) =>
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(currentRoomToken, (bVaild) =>
                 {
                     Debug.Log("[AltatroBulletinAgendaController]:[OnCheckValidationSuccess]: bVaild: " + bVaild);
                     createSessionBtn.SetActive(bVaild);
@@ -608,7 +608,7 @@ namespace VRMeeting.Altatro.Bulletin
         public void OnClickCreateSession()
         {
             Debug.Log("[AltatroBulletinAgendaController]:[OnClickCreateSession]");
-            var orgMeetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(currentRoomToken);
+            var orgMeetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(currentRoomToken);
             if (orgMeetingData == null)
             {
                 Debug.LogError("[AltatroBulletinAgendaController]:[OnClickCreateSession]: can not get room data");
@@ -636,11 +636,11 @@ namespace VRMeeting.Altatro.Bulletin
             Debug.Log("[AltatroBulletinAgendaController]:[OnClickCreateSession]: spaceName: " + GetSpaceName());
             if (IsDynamicMeetingType())
             {
-                uiModel.SelectedOrgMeetingData.orgMeetingType = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC;
+                uiModel.SelectedOrgMeetingData.orgMeetingType = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC;
             }
             else if (IsPersistentMeetingType())
             {
-                uiModel.SelectedOrgMeetingData.orgMeetingType = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT;
+                uiModel.SelectedOrgMeetingData.orgMeetingType = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT;
             }
 
             if (portals.Count > 1)
@@ -835,12 +835,12 @@ namespace VRMeeting.Altatro.Bulletin
             {
                 Debug.Log("[AltatroBulletinAgendaController]:[OnClickEnterBtn]: Dynamic space");
                 isCheckingEnterSpace = true;
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(currentRoomToken, CheckValidationOfDynamicSpaceSuccess, CheckValidationOfDynamicSpaceError);
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckUserValidationOfCurrentDynamicSpace(currentRoomToken, CheckValidationOfDynamicSpaceSuccess, CheckValidationOfDynamicSpaceError);
             }
             else if (IsPersistentMeetingType())
             {
                 Debug.Log("[AltatroBulletinAgendaController]:[OnClickEnterBtn]: Persistent space");
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CheckUserValidationOfContainerOrPersistentSpace(currentRoomToken, OnRetrieveUserValidationInOrgMeetingComplete, OnRetrieveUserValidationInOrgMeetingFailed);
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CheckUserValidationOfContainerOrPersistentSpace(currentRoomToken, OnRetrieveUserValidationInOrgMeetingComplete, OnRetrieveUserValidationInOrgMeetingFailed);
             }
             else
             {

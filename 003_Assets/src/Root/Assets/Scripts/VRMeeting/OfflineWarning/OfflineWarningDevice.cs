@@ -270,7 +270,7 @@ namespace VRMeeting.Menu
             }
 
             // Persistent meetings create 3dmodels without checking if their owners are online
-            if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+            if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
             {
                 Debug.Log("[ModelViewingDevice][OnGetMuntiple3DModelStatesCompleteAndClearNoOwnerModel] It's persistent meeting");
                 Create3DModels(modelsData);
@@ -615,19 +615,19 @@ namespace VRMeeting.Menu
                 }
             }
             Debug.Log("[ModelViewingDevice][SearchNoOwner3DModels] permanent : " + VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.permanentPublicWindows);
-            if (null == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance)
+            if (null == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance)
             {
-                Debug.Log("[ModelViewingDevice][SearchNoOwner3DModels] VRMeetingAltatroForBusinessManager is null");
+                Debug.Log("[ModelViewingDevice][SearchNoOwner3DModels] VRMeetingViverseForBusinessManager is null");
             }
             else
             {
-                Debug.Log("[ModelViewingDevice][SearchNoOwner3DModels] org meeting room type : " + ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingType(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token));
-                if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                Debug.Log("[ModelViewingDevice][SearchNoOwner3DModels] org meeting room type : " + ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingType(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token));
+                if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
                 {
                     Debug.Log("[ModelViewingDevice][SearchNoOwner3DModels] The meeting room is persistent, no need to close no owner models");
                     yield break;
                 }
-                else if (ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                else if (ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
                 {
                     Debug.Log("[ModelViewingDevice][SearchNoOwner3DModels] The meeting room is dynamic, no need to close no owner models");
                     yield break;

@@ -169,7 +169,7 @@ namespace VRMeeting.States.AppStates
                 VRMeetingPersonalSpaceEnvObjManager.Instance.FindPersonalSpaceEnvObjs();
                 
                 ManagerComponent<VRMeetingJoinRoomManager>.Instance.DirectlyJoinPersonalOffice(DirectlyJoinPersonalOfficeCallback);
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.RetrieveAllMeetingsOfSelfBelongedOrgs();
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.RetrieveAllMeetingsOfSelfBelongedOrgs();
             }
             else
             {
@@ -225,7 +225,7 @@ namespace VRMeeting.States.AppStates
                 VRMeetingPersonalSpaceEnvObjManager.Instance.FindPersonalSpaceEnvObjs();
 
                 ManagerComponent<VRMeetingJoinRoomManager>.Instance.DirectlyJoinPersonalOffice(DirectlyJoinPersonalOfficeCallback);
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.RetrieveAllMeetingsOfSelfBelongedOrgs();
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.RetrieveAllMeetingsOfSelfBelongedOrgs();
             }
         }
 
@@ -420,7 +420,7 @@ namespace VRMeeting.States.AppStates
         {
             Debug.Log(string.Format("[VRMeetingNewLobbyLandingState][OnViewerModeJoinPersonalSpaceEvent] isSelfSpace:{0}", theEvent.isSelfSpace));
             ManagerComponent<VRMeetingJoinRoomManager>.Instance.DirectlyJoinPersonalOffice(DirectlyJoinPersonalOfficeCallback);
-            ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.RetrieveAllMeetingsOfSelfBelongedOrgs();
+            ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.RetrieveAllMeetingsOfSelfBelongedOrgs();
         }
 
         void GotoWaitState()
@@ -549,7 +549,7 @@ namespace VRMeeting.States.AppStates
         {
             Debug.Log("[VRMeetingNewLobbyLandingState][VfbMultiDeviceLoginHandling][Enter]");
             // Clear flag for and resume vfb activity 
-            ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.UserAutoJoinedSelectedContainer = false;
+            ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.UserAutoJoinedSelectedContainer = false;
             VRMeetingErrorHandlingManager.instance.IsMultiLoginDisconnect = false;
             FadeFromTextureToScreen();
 
@@ -606,7 +606,7 @@ namespace VRMeeting.States.AppStates
                 EventBus.TriggerEvent(new MenuItemSelectEvent());
                 EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
                 VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo = null;
-                ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ClearMeetingsData();
+                ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ClearMeetingsData();
             }
             Debug.Log("[VRMeetingNewLobbyLandingState][OnWebRequestMultipleDeviceLoginVfbSignOut][Leave]");
         }

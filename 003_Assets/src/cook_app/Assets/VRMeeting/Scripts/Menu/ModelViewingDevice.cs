@@ -259,13 +259,13 @@ namespace VRMeeting.Menu
                 sharedModel.ID = output.id;
 
                 // if it's container space, can only room owner to modify isPublishedByRoomCreator to true
-                if (CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance == null)
+                if (CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance == null)
                 {
-                    Debug.LogError("[ModelBroadcaster][OnSaveSuccessForMultipleModel] VRMeetingAltatroForBusinessManager is null");
+                    Debug.LogError("[ModelBroadcaster][OnSaveSuccessForMultipleModel] VRMeetingViverseForBusinessManager is null");
                 }
-                else if (CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(
+                else if (CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(
                              VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token)
-                         && CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
+                         && CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsSelfCurrentRoomOwner())
                 {
                     Debug.Log("[ModelBroadcaster][OnSaveSuccessForMultipleModel] It's container space, and self is space owner");
                     if (sharedModel.IsMine())

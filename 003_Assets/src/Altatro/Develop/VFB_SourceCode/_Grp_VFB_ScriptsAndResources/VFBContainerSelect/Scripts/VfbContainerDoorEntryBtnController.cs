@@ -93,7 +93,7 @@ namespace VRMeeting.Altatro.VFB
                     {
                         SetCanClick(false);
                         CheckMeetingRoomLocked(nextRoomData.token);
-                        CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.RetrieveOrgMeetingTypeByRoomToken(nextRoomData.token, null);
+                        CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.RetrieveOrgMeetingTypeByRoomToken(nextRoomData.token, null);
 
                         // Set data to progress ui
                         if (null != downloadProgressUi)
@@ -116,7 +116,7 @@ namespace VRMeeting.Altatro.VFB
         {
             Debug.Log("[VfbContainerDoorEntryBtnController][OnDoorBtnClick][Enter]");
 
-            CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.RetrieveAllMeetingsOfSelfBelongedOrgs();
+            CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.RetrieveAllMeetingsOfSelfBelongedOrgs();
             VRMeetingDataManager.instance.UsersData.Me.Profile.OrgId = data.orgId;
 
             for (int i = 0; i < VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo.org.Count; ++i)
@@ -127,7 +127,7 @@ namespace VRMeeting.Altatro.VFB
                     break;
                 }
             }
-            CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.SaveUserSelectedOrgAndContainer(VRMeetingDataManager.instance.UsersData.Me.Profile.OrgId, data.roomToken);
+            CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.SaveUserSelectedOrgAndContainer(VRMeetingDataManager.instance.UsersData.Me.Profile.OrgId, data.roomToken);
 
             TransitToOtherRoom();
 
@@ -145,7 +145,7 @@ namespace VRMeeting.Altatro.VFB
                 Vector3 containerPos = VRMeetingUserLoginManager.instance.GetLoginMenuTransform().position;
                 Vector3 camPos = CommonComponent.VRSystem.instance.CameraRigRoot.transform.position;
                 Vector3 newPos = new Vector3(containerPos.x, containerPos.y, (containerPos.z + camPos.z) / 2);
-                CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.CreateNewContainerSelectionUi(VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo,
+                CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.CreateNewContainerSelectionUi(VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo,
                     newPos, VRMeetingUserLoginManager.instance.GetLoginMenuTransform().rotation.eulerAngles);
             }
 

@@ -128,7 +128,7 @@ namespace VRMeeting.Altatro.VFB.UI
 
             Dictionary<string, Dictionary<string, int>> roomVersionCountMap = new Dictionary<string, Dictionary<string, int>>();
 
-            foreach (KeyValuePair<string, OrgMeetingAndTypeModel> pair in CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.DynamicMeetings)
+            foreach (KeyValuePair<string, OrgMeetingAndTypeModel> pair in CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.DynamicMeetings)
             {
                 if (null != pair.Value && !string.IsNullOrEmpty(pair.Value.orgId) && pair.Value.orgId == VRMeetingDataManager.instance.UsersData.Me.Profile.OrgId)
                 {
@@ -231,7 +231,7 @@ namespace VRMeeting.Altatro.VFB.UI
                     if (!orgMeetingTokens.Contains(spaceItems[i].Data.belongToContainer))
                     {
                         orgMeetingTokens.Add(spaceItems[i].Data.belongToContainer);
-                        OrgMeetingAndTypeModel model = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(spaceItems[i].Data.belongToContainer);
+                        OrgMeetingAndTypeModel model = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(spaceItems[i].Data.belongToContainer);
                         if (null != model)
                         {
                             orgMeetingNames.Add(model.name);
@@ -371,7 +371,7 @@ namespace VRMeeting.Altatro.VFB.UI
                     if (!orgMeetingTokens.Contains(spaceItems[i].Data.belongToContainer))
                     {
                         orgMeetingTokens.Add(spaceItems[i].Data.belongToContainer);
-                        OrgMeetingAndTypeModel model = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(spaceItems[i].Data.belongToContainer);
+                        OrgMeetingAndTypeModel model = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(spaceItems[i].Data.belongToContainer);
                         if (null != model)
                         {
                             orgMeetingNames.Add(model.name);

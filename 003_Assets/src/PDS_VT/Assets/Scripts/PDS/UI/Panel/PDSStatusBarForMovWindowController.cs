@@ -59,8 +59,8 @@ namespace VRMeeting.PDS.UI.Panel
 			PublishedContentWindowData data = JsonUtility.FromJson<PublishedContentWindowData>(inStr);
 			if (data != null) {
 				parentUiStackObj.SetupPublishedContentWindowData(data);
-				if (CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token)) {
-					if (CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsSelfCurrentRoomOwner()) {
+				if (CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token)) {
+					if (CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsSelfCurrentRoomOwner()) {
 						Debug.Log($"[PDSStatusBarForMovWindowController][OnUpdateContentWindowDataRequestComplete] It's container space, and self is space owner");
 						if (data.ownerId == VRMeetingDataManager.instance.UsersData.Me.Profile.Id) {
 							Debug.Log($"[PDSStatusBarForMovWindowController][OnUpdateContentWindowDataRequestComplete] Window is owned by self, make this window's isPublishedByRoomCreator to true");

@@ -509,7 +509,7 @@ namespace VRMeeting.HostControl.UI
             //Try to get org info from altatro-for-business
             string orgId = string.Empty;
             string token = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
-            var meetingData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance
+            var meetingData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance
                 .GetOrgMeetingData(token);
             if (meetingData != null)
             {
@@ -1192,7 +1192,7 @@ namespace VRMeeting.HostControl.UI
             panelView.SetRemoveAllBtnActive(meIsHost);
 
             string token = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
-            var orgData = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.GetOrgMeetingData(token);
+            var orgData = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.GetOrgMeetingData(token);
             if (orgData != null)
             {
                 panelView.SetSpaceName(orgData.name);
@@ -1202,7 +1202,7 @@ namespace VRMeeting.HostControl.UI
             panelView.SetInvitedUserListRootActive(isInDynamicSession);
 
             var isContainer = orgData != null && orgData.orgMeetingType ==
-                              ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance
+                              ManagerComponent<VRMeetingViverseForBusinessManager>.Instance
                                   .ORG_MEETING_CONTAINER;
             transcribeUIController.Initialize(spaceOwnerMap, meIsHost, !isContainer && !isInPublicSpace);
             InitAssembleTeleportButtonRoot();
@@ -1233,7 +1233,7 @@ namespace VRMeeting.HostControl.UI
         {
             //Check if is space owner to see db.meeting menu and initial.
             string token = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
-            OrgMeetingAndTypeModel meetingData =  ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance
+            OrgMeetingAndTypeModel meetingData =  ManagerComponent<VRMeetingViverseForBusinessManager>.Instance
                 .GetOrgMeetingData(token);
             if (meetingData == null)
             {
@@ -1241,16 +1241,16 @@ namespace VRMeeting.HostControl.UI
                 return;
             }
 
-            if (meetingData.orgMeetingType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
+            if (meetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
             {
                 //Check room owner
-                bool isSelfCurrentRoomOwner = ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsSelfCurrentRoomOwner();
+                bool isSelfCurrentRoomOwner = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsSelfCurrentRoomOwner();
                 
                 Debug.Log($"[RolesAndPermissionsPanelController][InitAssembleTeleportButtonRoot][Container] " +
                           $"isSelfCurrentRoomOwner: {isSelfCurrentRoomOwner}");  
                 panelView.SetOptionMenuBtnRootActive(isSelfCurrentRoomOwner);
             }
-            else if(meetingData.orgMeetingType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
+            else if(meetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
             {
                 //Get VFB space info.
                 ManagerComponent<VRMeetingVFBOMCManager>.Instance.GetSpaceInfo(token, (inSpaceInfo) =>
@@ -1276,7 +1276,7 @@ namespace VRMeeting.HostControl.UI
                     panelView.SetOptionMenuBtnRootActive(false);
                 }, true);
             }
-            else if (meetingData.orgMeetingType == ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
+            else if (meetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
             {
                 var tempRetrieveInput = new RetrieveDynamicSessionTimePreiodInputModel();
                 var currentTime = System.DateTime.Now.AddMinutes(-5);

@@ -91,11 +91,11 @@ namespace VRMeeting.Altatro.VFB.UI {
       } else {
         // If there is no cover image, we use room's image instead
         Debug.Log("[SinglePublicSpaceItemController][SetData] There is no S3 key for public space cover image, try to use meeting room's image instead");
-        VRMeetingAltatroForBusinessManager.Instance.RetrieveOrgMeetingTypeByRoomToken(
+        VRMeetingViverseForBusinessManager.Instance.RetrieveOrgMeetingTypeByRoomToken(
           data.roomToken,
           () => {
             Debug.Log("[SinglePublicSpaceItemController][SetData] Got org meeting room data complete");
-            OrgMeetingAndTypeModel tempOrgMeetingRoomData = VRMeetingAltatroForBusinessManager.Instance.GetOrgMeetingData(data.roomToken);
+            OrgMeetingAndTypeModel tempOrgMeetingRoomData = VRMeetingViverseForBusinessManager.Instance.GetOrgMeetingData(data.roomToken);
             if (null != tempOrgMeetingRoomData) {
               string tempSceneName = tempOrgMeetingRoomData.customScene;
               if (0 <= tempOrgMeetingRoomData.ugcSceneId) {

@@ -60,8 +60,8 @@ namespace VRMeeting.PDS
                                 });
                             }
                         }
-                        else if (CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token) ||
-                        CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                        else if (CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token) ||
+                        CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
                         {
                             Debug.Log("[PDSStackUiDevice][SearchNoOwnerCastedBigScreensAndClearCoroutine] It's dynamic or persistent space, no need to help other user to clear big screen");
                         }
@@ -283,9 +283,9 @@ namespace VRMeeting.PDS
         {
             Debug.Log("[PDSStackUiDevice][IsAbleToClearIfOwnerOffline][Enter] inWindowType : " + inWindowType + ", permanent : " + VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.permanentPublicWindows + ", is personal office : " + VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.isPersonalOffice);
 
-            bool tempIsRoomDynamic = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
-            bool tempIsRoomPersistent = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
-            bool tempIsRoomContainer = CommonComponent.ManagerComponent<VRMeetingAltatroForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+            bool tempIsRoomDynamic = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeDynamic(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+            bool tempIsRoomPersistent = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypePersistent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+            bool tempIsRoomContainer = CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
             Debug.Log("[PDSStackUiDevice][IsAbleToClearIfOwnerOffline] tempIsRoomPersistent : " + tempIsRoomPersistent);
 
             /// It's virtualdesktop, it's not depending on if the window published by room creator or not, so it's ableToClear

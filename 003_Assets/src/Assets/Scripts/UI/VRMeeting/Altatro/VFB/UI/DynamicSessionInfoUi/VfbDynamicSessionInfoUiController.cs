@@ -79,14 +79,14 @@ namespace VRMeeting.Altatro.VFB.UI
 
 
             // Version info
-            OrgMeetingAndTypeModel tempOrgMeetingData = VRMeetingAltatroForBusinessManager.Instance.GetOrgMeetingData(data.sessions[0].dynamicRoomToken);
+            OrgMeetingAndTypeModel tempOrgMeetingData = VRMeetingViverseForBusinessManager.Instance.GetOrgMeetingData(data.sessions[0].dynamicRoomToken);
             bool hasCS = false;
 
             if (tempOrgMeetingData != null)
             {
                 hasCS = false;
 
-                List<OrgMeetingAndTypeModel> theContainerSubSpaceListOfThisContainerSpace = VRMeetingAltatroForBusinessManager.Instance.GetSameContainerSpaces(tempOrgMeetingData.belongToContainer);
+                List<OrgMeetingAndTypeModel> theContainerSubSpaceListOfThisContainerSpace = VRMeetingViverseForBusinessManager.Instance.GetSameContainerSpaces(tempOrgMeetingData.belongToContainer);
 
                 for (int i = 0; i < theContainerSubSpaceListOfThisContainerSpace.Count; i++)
                 {
@@ -311,7 +311,7 @@ namespace VRMeeting.Altatro.VFB.UI
             {
                 UnityEngine.Debug.Log("[VfbDynamicSessionInfoUiController][OnJoinSessoinBtnClick] session is starting");
 
-                VRMeetingAltatroForBusinessManager.Instance.CheckUserValidationOfCurrentDynamicSpace(data.sessions[0].dynamicRoomToken,
+                VRMeetingViverseForBusinessManager.Instance.CheckUserValidationOfCurrentDynamicSpace(data.sessions[0].dynamicRoomToken,
                         (bool inResult) => // success CB
                         {
                             UnityEngine.Debug.Log("[VfbDynamicSessionInfoUiController][OnJoinSessoinBtnClick] check valid result : " + inResult);
@@ -383,7 +383,7 @@ namespace VRMeeting.Altatro.VFB.UI
                         {
                             UnityEngine.Debug.Log("[VfbDynamicSessionInfoUiController][OnJoinSessoinBtnClick] no session found");
 
-                            OrgMeetingAndTypeModel tempOrgMeetingData = VRMeetingAltatroForBusinessManager.Instance.GetOrgMeetingData(data.sessions[0].dynamicRoomToken);
+                            OrgMeetingAndTypeModel tempOrgMeetingData = VRMeetingViverseForBusinessManager.Instance.GetOrgMeetingData(data.sessions[0].dynamicRoomToken);
                             if (tempOrgMeetingData == null)
                             {
                                 UnityEngine.Debug.Log("[VfbDynamicSessionInfoUiController][OnJoinSessoinBtnClick] meeting data is null");
@@ -431,7 +431,7 @@ namespace VRMeeting.Altatro.VFB.UI
                         {
 
                             UnityEngine.Debug.Log("[VfbDynamicSessionInfoUiController][OnJoinSessoinBtnClick]: session found, check if user is valid");
-                            VRMeetingAltatroForBusinessManager.Instance.CheckUserValidationOfCurrentDynamicSpace(dataArray.sessions[0].dynamicRoomToken, // check self is valid user of the current room.
+                            VRMeetingViverseForBusinessManager.Instance.CheckUserValidationOfCurrentDynamicSpace(dataArray.sessions[0].dynamicRoomToken, // check self is valid user of the current room.
                                 (bool inResult) => // success CB
                                 {
                                     UnityEngine.Debug.Log("[VfbDynamicSessionInfoUiController][OnJoinSessoinBtnClick] : " + inResult);
@@ -787,7 +787,7 @@ namespace VRMeeting.Altatro.VFB.UI
                 string sessionOrgId = data.sessions[0].orgId;
                 if (String.IsNullOrEmpty(sessionOrgId))
                 {
-                    OrgMeetingAndTypeModel tempOrgMeetingData = VRMeetingAltatroForBusinessManager.Instance.GetOrgMeetingData(data.sessions[0].dynamicRoomToken);
+                    OrgMeetingAndTypeModel tempOrgMeetingData = VRMeetingViverseForBusinessManager.Instance.GetOrgMeetingData(data.sessions[0].dynamicRoomToken);
                     if(tempOrgMeetingData != null)
                     {
                         sessionOrgId = tempOrgMeetingData.orgId;

@@ -715,10 +715,10 @@ namespace VRMeeting.PDS.UI.ContentWindow
                     }
                     SetLaserPenColliderActive(true);
 
-                    if(VRMeetingAltatroForBusinessManager.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
+                    if(VRMeetingViverseForBusinessManager.Instance.IsMeetingOrgTypeContainer(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token))
                     {
                         Debug.Log($"[PDSContentWindowMovMenuController][PublishWindow] It's container space");
-                        if (VRMeetingAltatroForBusinessManager.Instance.IsSelfCurrentRoomOwner())
+                        if (VRMeetingViverseForBusinessManager.Instance.IsSelfCurrentRoomOwner())
                         {
                             Debug.Log($"[PDSContentWindowMovMenuController][PublishWindow] User is container space owner");
                             EventBus.TriggerEvent(new PDSMakeSelfPublishWindowIsRoomCreatorEvent(true));

@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using FriendGraph;
+using FriendGraph.Model;
+using Photon.Voice.PUN;
+using UnityEngine;
+using VRMeeting;
+using VRMeeting.AddressBook;
+using VRMeeting.Events.LocalMic;
+using VRMeeting.HostControl;
+using VRMeeting.SyncMenu.CentralFunction;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class CommunicateTests
+    {
+        // Runs frames until the friend graph call answers; a failure fails the test with the service's error.
+        private static T Get<T>(CommunicateApp app, Action<CompletedCallback<T>, FailedCallback> call)
+        {
+            T result = default;
+            ErrorResponse error = null;
+            bool done = false;
+            call((s, t, r) => { result = r; done = true; }, (s, t, e) => { error = e; done = true; });
+            app.RunUntil(() => done, "no answer", 5000);
+            Assert.True(error == null, error?.Code + " " + error?.Msg);
+            return result;
+        }
+
+        private static void Do(CommunicateApp app, Action<CompletedCallback, FailedCallback> call)
+        {
+            Get<bool>(app, (ok, fail) => call((s, t) => ok(s, t, true), fail));
+        }
+
+        private static long Now => DateTimeOffset.Now.ToUnixTimeMilliseconds();
+
+        // Jobs 19 and 20: on a headset the signed-in account's friend graph session reaches the community service that the
+        // app's server setting names; from the address book the user finds Bob, whose client accepts the friend request,
+        // then chats with him, gives him a nickname, puts him in a friend group and starts a group chat with him.
+        [Fact]
+        public void AddressBookReachesTheCommunityServiceOfTheServerSettingForFriendsChatsAndGroups()
+        {
+            using var app = new CommunicateApp("VIVE Focus 3");
+            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
+            app.SignIn("alice-id", "alice-token", "Alice");
+            var book = VRMeetingAddressBookDataManager.instance;
+            app.RunUntil(() => book.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
+            Assert.Equal(app.Backend.Community.IriOf("alice-id"), book.Me.Iri);
+
+            IUserRelationship bob = Assert.Single(Get<IUsers>(app, (ok, fail) => book.SearchUsers("bo", 0, 10, Now, ok, fail)).Data);
+            Assert.Equal(("Bob", FriendshipStatus.None), (bob.Name, bob.Status));
+            Do(app, (ok, fail) => book.SendFriendRequest(bob, Now, ok, fail));
+
+            // Bob's own client sees the request and accepts it.
+            FriendGraphSession bobsClient = FriendGraphManager.Instance.CreateSession("bob-id", "bob-token");
+            IUserRelationship alice = Assert.Single(Get<IUsers>(app, (ok, fail) => bobsClient.GetReceivedFriendRequests(0, 10, Now, ok, fail)).Data);
+            Assert.Equal("Alice", alice.Name);
+            Do(app, (ok, fail) => bobsClient.AcceptFriendRequest(alice, Now, ok, fail));
+
+            IUserRelationship friend = Assert.Single(Get<IUsers>(app, (ok, fail) => book.GetFriendList(null, 0, 10, Now, ok, fail)).Data);
+            Assert.Equal((bob.Iri, FriendshipStatus.Friend), (friend.Iri, friend.Status));
+
+            Do(app, (ok, fail) => book.CreateNote(bob.Iri, "Hi Bob", Now, ok, fail));
+            IChat chat = Assert.Single(Get<IChats>(app, (ok, fail) => bobsClient.GetChats(0, 10, Now, ok, fail)).Data);
+            Assert.Equal(("Hi Bob", "Alice"), (chat.Note.Content, chat.Note.Sender.Name));
+
+            Get<IUser>(app, (ok, fail) => book.SetFriendNickName(bob.Iri, "Bobby", Now, ok, fail));
+            Assert.Equal("Bobby", Assert.Single(Get<IUsers>(app, (ok, fail) => book.GetFriendList(null, 0, 10, Now, ok, fail)).Data).NickName);
+
+            IFriendGroupInfo team = Get<IFriendGroupInfo>(app, (ok, fail) => book.CreateFriendGroup("Team", new[] { bob.Iri }, "vvh", Now, ok, fail));
+            Assert.Equal(("Team", 1), (team.Name, team.MembersNum));
+            IFriendGroup listed = Assert.Single(Get<IDatas<IFriendGroup>>(app, (ok, fail) => book.GetFriendGroupList(Now, ok, fail)).Data);
+            Assert.Equal((team.FriendGroupID, bob.Iri), (listed.FriendGroupID, Assert.Single(listed.Members)));
+
+            IChat group = Get<IChat>(app, (ok, fail) => book.CreateGroupChat("Plans", "", new[] { friend }, Now, ok, fail));
+            Assert.Contains(Get<IChats>(app, (ok, fail) => bobsClient.GetChats(0, 10, Now, ok, fail)).Data, c => c.TargetIri == group.TargetIri && c.Name == "Plans");
+            FriendGraphManager.Instance.DestorySession("bob-id");
+        }
+
+        // A friend group keeps only the owner's friends: a member who is not a friend is left out.
+        [Fact]
+        public void FriendGroupLeavesOutWhoIsNotAFriend()
+        {
+            using var app = new CommunicateApp("VIVE Focus 3");
+            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
+            app.SignIn("alice-id", "alice-token", "Alice");
+            var book = VRMeetingAddressBookDataManager.instance;
+            app.RunUntil(() => book.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
+
+            IFriendGroupInfo team = Get<IFriendGroupInfo>(app, (ok, fail) =>
+                book.CreateFriendGroup("Team", new[] { app.Backend.Community.IriOf("bob-id") }, "vvh", Now, ok, fail));
+            Assert.Equal(0, team.MembersNum);
+        }
+
+        // Job 16: in the room the Photon voice chat starts; the user's own mute and unmute (sync menu) change the mic,
+        // and while the host keeps it locked the user's unmute leaves it muted until the host releases it.
+        [Fact]
+        public void VoiceChatStartsInTheRoomAndTheUsersMuteAndTheHostLockDriveTheMic()
+        {
+            using var app = new CommunicateApp(null);
+            app.SignIn("alice-id", "alice-token", "Alice");
+            app.IntoRoom();
+            var voice = VRMeetingVoiceChatManager.instance;
+            app.RunUntil(() => voice.IsJoinedVoiceChatSession(), "the voice chat did not join the room");
+            Assert.False(voice.IsLocalPlayerMute());
+            Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
+
+            // The sync menu's mute button, as its prefab holds it.
+            var menuButton = SyncMenuMuteButton();
+            menuButton.MuteSelfMic();
+            Assert.True(voice.IsLocalPlayerMute());
+            menuButton.UnmuteSelfMic();
+            Assert.False(voice.IsLocalPlayerMute());
+
+            EventBusTrigger(new LocalMicMuteEvent(MuteFlag.HostControlBecomeMute));
+            Assert.True(voice.IsLocalPlayerMute());
+            menuButton.UnmuteSelfMic();
+            Assert.True(voice.IsLocalPlayerMute());
+            EventBusTrigger(new LocalMicUnmuteEvent(MuteFlag.HostControlBecomeMute));
+            Assert.False(voice.IsLocalPlayerMute());
+            Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
+        }
+
+        private static PDSMuteMicFunction SyncMenuMuteButton()
+        {
+            var go = new GameObject("PDSMuteMicFunction");
+            go.SetActive(false);
+            var button = go.AddComponent<PDSMuteMicFunction>();
+            PrefabTemplates.FillSerializedReferences(go);
+            go.SetActive(true);
+            return button;
+        }
+
+        private static void EventBusTrigger<T>(T e) => CommonComponent.EventBus.TriggerEvent(e);
+    }
+}
