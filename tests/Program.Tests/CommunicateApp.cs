@@ -124,7 +124,7 @@ namespace Program.Tests
             VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData { roomId = "room-1", token = "tok", maxNumberCanJoin = 8, customScene = "" });
             VRMeetingPrefabManager.instance.LoadInMeetingPrefab();
             EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ServerConnectionState));
-            RunUntil(() => states.Contains("OnlineRoomState") && UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.LocalMicDevice>() != null,
+            RunUntil(() => states.Contains("OnlineRoomState") && Logged("[VRMeetingOnlineRoomState][OnCreateDevicesComplete]"),
                 "the app did not get into the room", 3000);
         }
     }

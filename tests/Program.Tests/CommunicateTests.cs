@@ -6,6 +6,9 @@ using Photon.Voice.PUN;
 using UnityEngine;
 using VRMeeting;
 using VRMeeting.AddressBook;
+using VRMeeting.Emoji;
+using VRMeeting.Events.Emoji;
+using VRMeeting.Events.Multiplayer;
 using VRMeeting.Events.LocalMic;
 using VRMeeting.HostControl;
 using VRMeeting.SyncMenu.CentralFunction;
@@ -119,6 +122,38 @@ namespace Program.Tests
             EventBusTrigger(new LocalMicUnmuteEvent(MuteFlag.HostControlBecomeMute));
             Assert.False(voice.IsLocalPlayerMute());
             Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
+        }
+
+        // Job 25: in the room the viewer's emoji button shows my emoji over me and sends it to the room; another player's
+        // emoji, as the room's message of that player raises it, shows over theirs.
+        [Fact]
+        public void EmojiShowsOverMeAndAnotherPlayersOverTheirs()
+        {
+            using var app = new CommunicateApp(null);
+            app.SignIn("alice-id", "alice-token", "Alice");
+            app.IntoRoom();
+
+            EventBusTrigger(new SpawnSelfEmojiAtLocationOneShotEvent(0, EmojiType.Happy));
+            EngineHost.RunFrames(3);
+            EmojiSpawner mine = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "alice-id");
+            Assert.Equal((EmojiType.Happy, true), (mine.CurrentEmojiType, mine.IsSelf));
+
+            var bob = (Photon.Realtime.Player)Activator.CreateInstance(typeof(Photon.Realtime.Player),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { "bob-id", 2, false }, null);
+            bob.CustomProperties = CommonComponent.PhotonNetworkUtility.CreatePlayerProperties(new CommonComponent.PlayerInfo { playerId = "bob-id", playerName = "Bob" });
+            // Photon's callback; as in the engine, an exception of one listener is logged and the others go on.
+            try
+            {
+                UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerEnteredRoom(bob);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+            EventBusTrigger(new VRMeetingMultiplayerSpawnEmojiOneShotEvent("bob-id", EmojiType.ThumbsUp, 0));
+            EngineHost.RunFrames(3);
+            EmojiSpawner bobs = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "bob-id");
+            Assert.Equal((EmojiType.ThumbsUp, false), (bobs.CurrentEmojiType, bobs.IsSelf));
         }
 
         private static PDSMuteMicFunction SyncMenuMuteButton()
