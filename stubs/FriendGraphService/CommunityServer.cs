@@ -16,7 +16,8 @@ namespace FriendGraphService;
 
 /// <summary>
 /// A local community service. The client's host is <see cref="Host"/> ("127.0.0.1:port", plain http and ws).
-/// Requests carry the account's token in the "AuthKey" header; the notification socket is accepted and kept open (nothing is pushed).
+/// Requests carry the account's token in the "AuthKey" header; the account's notification sockets get the service's pushes
+/// (friend requests, new friends, notes).
 /// </summary>
 public sealed class CommunityServer : IDisposable
 {
@@ -67,6 +68,8 @@ public sealed class CommunityServer : IDisposable
     readonly Dictionary<string, Chat> _chats = new Dictionary<string, Chat>();
     readonly Dictionary<string, (string Owner, string Name, List<string> Members)> _groups = new Dictionary<string, (string, string, List<string>)>();
     readonly List<WebSocket> _sockets = new List<WebSocket>();
+    readonly Dictionary<WebSocket, string> _socketAccounts = new Dictionary<WebSocket, string>();
+    readonly List<(string Account, string Message)> _outbox = new List<(string, string)>();   // pushes of the request in hand
     readonly CancellationTokenSource _stop = new CancellationTokenSource();
     HttpListener _listener;
     long _clock;
@@ -157,6 +160,7 @@ public sealed class CommunityServer : IDisposable
 
         int status = 200;
         string answer;
+        var pushes = new List<(WebSocket Socket, string Message)>();
         try
         {
             string body;
@@ -165,6 +169,7 @@ public sealed class CommunityServer : IDisposable
             lock (_lock)
             {
                 answer = Handle(request.HttpMethod, path, request, json);
+                pushes = _outbox.SelectMany(p => _socketAccounts.Where(a => a.Value == p.Account).Select(a => (a.Key, p.Message))).ToList();
             }
         }
         catch (HttpError e)
@@ -176,6 +181,18 @@ public sealed class CommunityServer : IDisposable
         {
             status = 400;
             answer = new JObject { ["Msg"] = e.Message, ["Code"] = "40001" }.ToString(Formatting.None);
+        }
+        finally
+        {
+            lock (_lock) _outbox.Clear();
+        }
+        foreach (var (socket, message) in pushes)
+        {
+            try
+            {
+                lock (socket) socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(message)), WebSocketMessageType.Text, true, CancellationToken.None).Wait(2000);
+            }
+            catch (Exception) { }
         }
         try
         {
@@ -201,7 +218,11 @@ public sealed class CommunityServer : IDisposable
             return;
         }
         WebSocket socket = (await context.AcceptWebSocketAsync(null).ConfigureAwait(false)).WebSocket;
-        lock (_lock) _sockets.Add(socket);
+        lock (_lock)
+        {
+            _sockets.Add(socket);
+            _socketAccounts[socket] = accountId;
+        }
         var buffer = new byte[4096];
         try
         {
@@ -217,7 +238,11 @@ public sealed class CommunityServer : IDisposable
         catch (Exception) { }
         finally
         {
-            lock (_lock) _sockets.Remove(socket);
+            lock (_lock)
+            {
+                _sockets.Remove(socket);
+                _socketAccounts.Remove(socket);
+            }
             socket.Dispose();
         }
     }
@@ -300,7 +325,12 @@ public sealed class CommunityServer : IDisposable
                 string action = Text(body, "action");
                 if (action != "ACCEPT" && action != "REJECT") throw new HttpError(400, "40013", "unknown action");
                 if (!_requests.Remove((from.Id, me.Id))) throw new HttpError(400, "40017", "no such received request");
-                if (action == "ACCEPT") _friends[Pair(me, from)] = Now();
+                if (action == "ACCEPT")
+                {
+                    _friends[Pair(me, from)] = Now();
+                    PushUsers(from, WsFriendList, me);
+                    PushUsers(me, WsFriendList, from);
+                }
                 return "{}";
             }
             case "POST /friends/status/get":
@@ -386,6 +416,25 @@ public sealed class CommunityServer : IDisposable
         throw NotFound(path);
     }
 
+    // ---- notifications over the account's sockets ({req: {kind, code}, res: {ok}, data}), sent once the request is answered
+
+    const int WsFriendList = 1, WsFriendReceiveRequest = 2, WsFriendSendRequest = 3, WsNoteUpdate = 4;
+
+    void Push(string accountId, int code, JObject data)
+    {
+        var message = new JObject
+        {
+            ["req"] = new JObject { ["id"] = Guid.NewGuid().ToString(), ["kind"] = 1, ["code"] = code },
+            ["res"] = new JObject { ["ok"] = true, ["time"] = Now() },
+            ["data"] = data,
+        };
+        _outbox.Add((accountId, message.ToString(Formatting.None)));
+    }
+
+    // A user added to one of the account's lists (friends, received or sent requests).
+    void PushUsers(Account to, int code, Account user) =>
+        Push(to.Id, code, new JObject { ["verb"] = "ADD", ["objectUserList"] = new JArray(UserJson(user, to)) });
+
     static HttpError NotFound(string path) => new HttpError(404, "404", "no such path: " + path);
 
     Account Caller(HttpListenerRequest request)
@@ -424,8 +473,18 @@ public sealed class CommunityServer : IDisposable
         if (target == me) throw new HttpError(400, "40009", "cannot befriend oneself");
         if (IsFriend(me, target)) throw new HttpError(400, "40015", "already friends");
         if (_requests.ContainsKey((me.Id, target.Id))) throw new HttpError(400, "40015", "request already sent");
-        if (_requests.Remove((target.Id, me.Id))) _friends[Pair(me, target)] = Now();
-        else _requests[(me.Id, target.Id)] = Now();
+        if (_requests.Remove((target.Id, me.Id)))
+        {
+            _friends[Pair(me, target)] = Now();
+            PushUsers(target, WsFriendList, me);
+            PushUsers(me, WsFriendList, target);
+        }
+        else
+        {
+            _requests[(me.Id, target.Id)] = Now();
+            PushUsers(target, WsFriendReceiveRequest, me);
+            PushUsers(me, WsFriendSendRequest, target);
+        }
         return "{}";
     }
 
@@ -499,6 +558,15 @@ public sealed class CommunityServer : IDisposable
         chat.Notes.Add(note);
         chat.ReadUpTo[me.Id] = chat.Notes.Count - 1;
         chat.HiddenFor.Clear();
+        foreach (string member in chat.Members.Where(m => m != me.Id && _accounts.ContainsKey(m)))
+        {
+            Push(member, WsNoteUpdate, new JObject
+            {
+                ["verb"] = "ADD",
+                ["targetActorIri"] = chat.Type == PrivateChat ? IriOf(me.Id) : chat.Iri,
+                ["note"] = NoteJson(chat, note, _accounts[member]),
+            });
+        }
         return NoteJson(chat, note, me).ToString();
     }
 

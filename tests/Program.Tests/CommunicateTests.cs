@@ -11,6 +11,7 @@ using VRMeeting.Events.Emoji;
 using VRMeeting.Events.Multiplayer;
 using VRMeeting.Events.LocalMic;
 using VRMeeting.HostControl;
+using VRMeeting.Events.FriendGraph;
 using VRMeeting.SyncMenu.CentralFunction;
 using Xunit;
 
@@ -77,6 +78,34 @@ namespace Program.Tests
 
             IChat group = Get<IChat>(app, (ok, fail) => book.CreateGroupChat("Plans", "", new[] { friend }, Now, ok, fail));
             Assert.Contains(Get<IChats>(app, (ok, fail) => bobsClient.GetChats(0, 10, Now, ok, fail)).Data, c => c.TargetIri == group.TargetIri && c.Name == "Plans");
+            FriendGraphManager.Instance.DestorySession("bob-id");
+        }
+
+        // Job 23: in the room on a headset, a friend request that another account sends reaches the app as the community
+        // service pushes it, joins the received requests and reaches the notification device.
+        [Fact]
+        public void PushedFriendRequestReachesTheAppInTheRoom()
+        {
+            using var app = new CommunicateApp("VIVE Focus 3");
+            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
+            app.SignIn("alice-id", "alice-token", "Alice");
+            var book = VRMeetingAddressBookDataManager.instance;
+            app.RunUntil(() => book.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
+            app.IntoRoom();
+
+            // What the room's participant info device makes its toast from.
+            var toasts = new System.Collections.Generic.List<IUserRelationship>();
+            CommonComponent.Callback<FriendGraphReceivedFriendRequestChanged> onRequests = e => toasts.AddRange(e.newRequests);
+            CommonComponent.EventBus.StartListeningEvent(onRequests);
+            FriendGraphSession bobsClient = FriendGraphManager.Instance.CreateSession("bob-id", "bob-token");
+            IUserRelationship alice = Assert.Single(Get<IUsers>(app, (ok, fail) => bobsClient.SearchUsers("alice", 0, 10, Now, ok, fail)).Data);
+            Do(app, (ok, fail) => bobsClient.SendFriendRequest(alice, Now, ok, fail));
+
+            app.RunUntil(() => book.ReceivedFriendRequestList.Any(), "the pushed request did not arrive");
+            Assert.Equal("Bob", Assert.Single(book.ReceivedFriendRequestList).Name);
+            CommonComponent.EventBus.StopListeningEvent(onRequests);
+            Assert.Equal("Bob", Assert.Single(toasts).Name);
+
             FriendGraphManager.Instance.DestorySession("bob-id");
         }
 

@@ -22,6 +22,12 @@ namespace VRMeeting
         public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>
         {
             { "VoiceChatManager.photonVoiceChatMobileMacOSPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
+            { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController" } },
+            { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController" } },
+            { "ParticipantInfoDevice.vfbCommonNotificationPrefab", new[] { "OmniCommonNotificationController" } },
+            { "ParticipantInfoDevice.omniCommonButtonNotificationPrefab", new[] { "OmniCommonButtonNotificationController" } },
+            { "ParticipantInfoDevice.groupChatNotificationPrefab", new[] { "GroupChatNotificationController", "GroupChatNotificationView" } },
+            { "ParticipantInfoDevice.addressbookNotificationPrefab", new[] { "AddressbookNotificationController", "AddressbookNotificationView" } },
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)

@@ -27,6 +27,27 @@ namespace FriendGraph.Model
             return new List<T>();
         }
 
+        /// <summary>The elements of every list whose element type is T or derives from it (a listener registered
+        /// for a session kind's interface also listens for the generic one it extends).</summary>
+        public List<T> GetEntriesOf<T>()
+        {
+            var found = new List<T>();
+            foreach (KeyValuePair<Type, object> pair in _lists)
+            {
+                if (typeof(T).IsAssignableFrom(pair.Key))
+                {
+                    foreach (object item in (System.Collections.IEnumerable)pair.Value)
+                    {
+                        if (!found.Contains((T)item))
+                        {
+                            found.Add((T)item);
+                        }
+                    }
+                }
+            }
+            return found;
+        }
+
         public bool RemoveEntry<T>()
         {
             return _lists.Remove(typeof(T));

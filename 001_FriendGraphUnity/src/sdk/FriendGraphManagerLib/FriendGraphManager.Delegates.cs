@@ -27,15 +27,15 @@ namespace FriendGraph
             }
         }
 
-        /// <summary>Call invoke on every listener registered for T.</summary>
+        /// <summary>Call invoke on every listener registered for T or for an interface that extends it.</summary>
         public void InvorkDelegate<T>(Action<T> invoke)
         {
-            if (invoke == null || !_delegatesTable.ContainsKey<T>())
+            if (invoke == null)
             {
                 return;
             }
 
-            List<T> listeners = new List<T>(_delegatesTable.GetEntry<T>());
+            List<T> listeners = _delegatesTable.GetEntriesOf<T>();
             foreach (T listener in listeners)
             {
                 try
