@@ -38,17 +38,32 @@ namespace Program.Tests
 
         private static long Now => DateTimeOffset.Now.ToUnixTimeMilliseconds();
 
+        // Alice signed in on a headset (where the app offers the friend graph), her address book session started; Bob has an account too.
+        private static CommunicateApp SignedInOnAHeadset()
+        {
+            var app = new CommunicateApp("VIVE Focus 3");
+            try
+            {
+                app.Backend.AddAccount("bob-id", "bob-token", "Bob");
+                app.SignIn("alice-id", "alice-token", "Alice");
+                app.RunUntil(() => VRMeetingAddressBookDataManager.instance.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
+                return app;
+            }
+            catch
+            {
+                app.Dispose();
+                throw;
+            }
+        }
+
         // Jobs 19 and 20: on a headset the signed-in account's friend graph session reaches the community service that the
         // app's server setting names; from the address book the user finds Bob, whose client accepts the friend request,
         // then chats with him, gives him a nickname, puts him in a friend group and starts a group chat with him.
         [Fact]
         public void AddressBookReachesTheCommunityServiceOfTheServerSettingForFriendsChatsAndGroups()
         {
-            using var app = new CommunicateApp("VIVE Focus 3");
-            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
-            app.SignIn("alice-id", "alice-token", "Alice");
+            using var app = SignedInOnAHeadset();
             var book = VRMeetingAddressBookDataManager.instance;
-            app.RunUntil(() => book.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
             Assert.Equal(app.Backend.Community.IriOf("alice-id"), book.Me.Iri);
 
             IUserRelationship bob = Assert.Single(Get<IUsers>(app, (ok, fail) => book.SearchUsers("bo", 0, 10, Now, ok, fail)).Data);
@@ -86,11 +101,8 @@ namespace Program.Tests
         [Fact]
         public void PushedFriendRequestReachesTheAppInTheRoom()
         {
-            using var app = new CommunicateApp("VIVE Focus 3");
-            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
-            app.SignIn("alice-id", "alice-token", "Alice");
+            using var app = SignedInOnAHeadset();
             var book = VRMeetingAddressBookDataManager.instance;
-            app.RunUntil(() => book.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
             app.IntoRoom();
 
             // What the room's participant info device makes its toast from.
@@ -113,11 +125,8 @@ namespace Program.Tests
         [Fact]
         public void FriendGroupLeavesOutWhoIsNotAFriend()
         {
-            using var app = new CommunicateApp("VIVE Focus 3");
-            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
-            app.SignIn("alice-id", "alice-token", "Alice");
+            using var app = SignedInOnAHeadset();
             var book = VRMeetingAddressBookDataManager.instance;
-            app.RunUntil(() => book.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
 
             IFriendGroupInfo team = Get<IFriendGroupInfo>(app, (ok, fail) =>
                 book.CreateFriendGroup("Team", new[] { app.Backend.Community.IriOf("bob-id") }, "vvh", Now, ok, fail));
