@@ -22,6 +22,7 @@ namespace FriendGraphService;
 public sealed class CommunityServer : IDisposable
 {
     const string Api = "/api/community-service/v1";
+    const string BusinessApi = "/api/community-business";   // the business community: the same service for an organisation's members
     const string AvatarsPath = "/api/user-profile-sync/v1/avatars/get";
     const string Friend = "FRIEND", Favorite = "FAVORITE", None = "NONE", SendRequest = "SEND_REQUEST", ReceiveRequest = "RECEIVE_REQUEST";
     const string PrivateChat = "PRIVATE_CHAT", GroupChat = "GROUP_CHAT";
@@ -30,7 +31,7 @@ public sealed class CommunityServer : IDisposable
 
     sealed class Account
     {
-        public string Id, Token, Name, PreferredUsername, Summary = "";
+        public string Id, Token, Name, PreferredUsername, Summary = "", OrgId;
         public bool Searchable = true, ShowOnlineStatus = true, ShowOnlineLocation = true, ListFriend = true, MessageNotification = true, UploadAccept, IsUsed;
         public string OnlineStatus = Offline, OnlineLocation = "", OnlineLocationUrl = "";
         public DateTime LastHeartbeat;
@@ -73,6 +74,7 @@ public sealed class CommunityServer : IDisposable
     readonly CancellationTokenSource _stop = new CancellationTokenSource();
     HttpListener _listener;
     long _clock;
+    bool _business;   // the request in hand came to the business community
 
     public int Port { get; private set; }
     /// <summary>Host name and port, as the client's host setting takes it.</summary>
@@ -87,6 +89,12 @@ public sealed class CommunityServer : IDisposable
         {
             _accounts[accountId] = new Account { Id = accountId, Token = token, Name = name, PreferredUsername = accountId };
         }
+    }
+
+    /// <summary>Make an account a member of an organisation (its business community).</summary>
+    public void SetOrg(string accountId, string orgId)
+    {
+        lock (_lock) _accounts[accountId].OrgId = orgId;
     }
 
     /// <summary>The iri the service gives an account.</summary>
@@ -209,6 +217,12 @@ public sealed class CommunityServer : IDisposable
     async Task ServeSocket(HttpListenerContext context, string path)
     {
         string accountId = context.Request.QueryString["X-BRARIBEX-Account-Id"];
+        if (path == BusinessApi + "/v2/ws")
+        {
+            string token = context.Request.QueryString["authkey"];
+            lock (_lock) accountId = _accounts.Values.FirstOrDefault(a => a.Token == token)?.Id;
+            path = Api + "/ws";
+        }
         bool known;
         lock (_lock) known = accountId != null && _accounts.ContainsKey(accountId);
         if (path != Api + "/ws" || !known)
@@ -256,6 +270,8 @@ public sealed class CommunityServer : IDisposable
             Caller(request);
             return Avatars(body);
         }
+        _business = path.StartsWith(BusinessApi + "/v");
+        if (_business) path = Api + path.Substring(path.IndexOf('/', BusinessApi.Length + 1));
         if (!path.StartsWith(Api + "/")) throw NotFound(path);
         string route = method + " " + path.Substring(Api.Length);
 
@@ -270,7 +286,7 @@ public sealed class CommunityServer : IDisposable
             case "DELETE /user": return DeleteUser(me);
             case "GET /isused": return new JObject { ["isused"] = me.IsUsed, ["userId"] = me.Id }.ToString();
             case "POST /isused":
-                me.IsUsed = Flag(body, "isUsed");
+                me.IsUsed = Flag(body, _business ? "isused" : "isUsed");
                 return new JObject { ["isused"] = me.IsUsed, ["userId"] = me.Id }.ToString();
             case "POST /searchable": me.Searchable = Flag(body, "searchable"); return UserJson(me, me).ToString();
             case "POST /setting/friend": me.ListFriend = Flag(body, "listFriend"); return UserJson(me, me).ToString();
@@ -354,7 +370,14 @@ public sealed class CommunityServer : IDisposable
             case "GET /friend/favorites":
                 return Container(Friends(me).Where(u => _favorites.Contains((me.Id, u.Id))).Select(u => OnlineJson(u, me))).ToString();
 
-            case "POST /search/users": return Search(me, body, _accounts.Values.Where(u => u != me && u.Searchable));
+            case "POST /search/users":
+                return Search(me, body, _accounts.Values.Where(u => u != me && u.Searchable && (!_business || u.OrgId == ((string)body["orgId"] ?? me.OrgId))));
+            case "POST /org/members/get":
+            {
+                string org = Text(body, "orgId");
+                if (me.OrgId != org) throw new HttpError(403, "40301", "not a member of the organisation");
+                return RangedFrom(_accounts.Values.Where(u => u.OrgId == org).Select(u => UserJson(u, me)), Int(body, "from", 0), Int(body, "size", 50)).ToString();
+            }
             case "POST /search/user/friends": return Search(me, body, Friends(me));
             case "POST /search/user/non-friends": return Search(me, body, _accounts.Values.Where(u => u != me && u.Searchable && !IsFriend(me, u)));
             case "POST /search/friend/receive-requests": return Search(me, body, Received(me));
@@ -552,7 +575,7 @@ public sealed class CommunityServer : IDisposable
         string content = Text(body, "content");
         string target = Text(body, "targetActorIri");
         Account other = AccountOf(target);
-        if (other != null && !IsFriend(me, other)) throw new HttpError(400, "40027", "target is not a friend");
+        if (other != null && !(_business ? other.OrgId == me.OrgId : IsFriend(me, other))) throw new HttpError(400, "40027", "target is not a friend");
         Chat chat = ChatFor(me, target, create: true);
         var note = new Note { Iri = $"http://{Host}{Api}/notes/{Guid.NewGuid():N}", SenderId = me.Id, Content = content, Time = Now() };
         chat.Notes.Add(note);
@@ -588,7 +611,7 @@ public sealed class CommunityServer : IDisposable
     {
         var chat = new Chat { Iri = $"http://{Host}{Api}/groups/{Guid.NewGuid():N}", Type = GroupChat, Name = (string)body["name"] ?? "", Summary = (string)body["summary"] ?? "" };
         chat.Members.Add(me.Id);
-        foreach (Account member in Iris(body, "memberIris").Select(AccountOf))
+        foreach (Account member in Iris(body, _business ? "iriList" : "memberIris").Select(AccountOf))
         {
             if (member == null) throw new HttpError(404, "40011", "no such user");
             if (!chat.Members.Contains(member.Id)) chat.Members.Add(member.Id);
@@ -639,6 +662,7 @@ public sealed class CommunityServer : IDisposable
         json["showOnlineStatus"] = u.ShowOnlineStatus;
         json["summary"] = u.Summary;
         json["userId"] = u.Id;
+        json["orgIds"] = u.OrgId == null ? new JArray() : new JArray(u.OrgId);
         json["createTime"] = since;
         json["headIconDataUrl"] = "";
         json["snapshotDataUrl"] = "";
@@ -732,19 +756,22 @@ public sealed class CommunityServer : IDisposable
 
     static JObject Container(IEnumerable<JObject> items) => new JObject { ["data"] = new JArray(items) };
 
+    const int DefaultPageSize = 20;
+
     static JObject RangedFrom(IEnumerable<JObject> items, int from, int size)
     {
         var all = items.ToList();
         from = Math.Max(0, from);
-        size = Math.Max(0, size);
+        size = size > 0 ? size : DefaultPageSize;
         var page = all.Skip(from).Take(size).ToList();
-        return new JObject { ["data"] = new JArray(page), ["total"] = all.Count, ["from"] = from, ["size"] = page.Count };
+        // the page size asked for (the client reads on while from + size <= total)
+        return new JObject { ["data"] = new JArray(page), ["total"] = all.Count, ["from"] = from, ["size"] = size };
     }
 
     static JObject Ranged(IEnumerable<JObject> items, HttpListenerRequest request)
     {
         int from = int.TryParse(request.QueryString["from"], out int f) ? f : 0;
-        int size = int.TryParse(request.QueryString["size"], out int s) ? s : 20;
+        int size = int.TryParse(request.QueryString["size"], out int s) ? s : DefaultPageSize;
         return RangedFrom(items, from, size);
     }
 
@@ -775,9 +802,12 @@ public sealed class CommunityServer : IDisposable
     Account AccountOf(string iri)
     {
         if (string.IsNullOrEmpty(iri)) return null;
-        string prefix = $"http://{Host}{Api}/users/";
-        if (!iri.StartsWith(prefix)) return null;
-        return _accounts.GetValueOrDefault(iri.Substring(prefix.Length));
+        // the community's iri, or the business community's (host/users/id)
+        foreach (string prefix in new[] { $"http://{Host}{Api}/users/", $"http://{Host}/users/" })
+        {
+            if (iri.StartsWith(prefix)) return _accounts.GetValueOrDefault(iri.Substring(prefix.Length));
+        }
+        return null;
     }
 
     Account Target(JObject body, string field)

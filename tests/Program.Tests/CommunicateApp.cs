@@ -99,7 +99,7 @@ namespace Program.Tests
         // the app loads the account's data.
         public void SignIn(string accountId, string token, string name)
         {
-            Backend.AddAccount(accountId, token, name).AgreeLegal = true;
+            (Backend.GetAccount(accountId) ?? Backend.AddAccount(accountId, token, name)).AgreeLegal = true;
             var handler = (IAccountHandler)typeof(SocialManager).GetField("m_accountHanlder", BindingFlags.Instance | BindingFlags.NonPublic)
                 .GetValue(SocialManager.instance);
             void Set(string field, object value) =>

@@ -121,6 +121,43 @@ namespace Program.Tests
             FriendGraphManager.Instance.DestorySession("bob-id");
         }
 
+        // Job 21: on a PC the business community session starts with the sign-in; the org chat lists the organisation's
+        // members, sends a note to one of them and lists the chat with it.
+        [Fact]
+        public void BusinessCommunityListsTheOrgMembersSendsANoteAndListsTheChat()
+        {
+            using var app = new CommunicateApp(null);
+            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
+            app.Backend.AddAccount("carol-id", "carol-token", "Carol");
+            app.Backend.AddAccount("alice-id", "alice-token", "Alice");
+            app.Backend.Community.SetOrg("alice-id", "org-1");
+            app.Backend.Community.SetOrg("bob-id", "org-1");
+            app.Backend.Community.SetOrg("carol-id", "org-2");
+            app.SignIn("alice-id", "alice-token", "Alice");
+            var community = VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager.instance;
+            app.RunUntil(() => !string.IsNullOrEmpty(community.Me.Iri), "the business session did not start");
+
+            System.Collections.Generic.List<FriendGraph.Business.IBusinessUser> members = null;
+            community.RetrieveOrgMembers("org-1", found => members = found, error => Assert.Fail(error.Msg));
+            app.RunUntil(() => members != null, "no org members");
+            Assert.Equal(new[] { "Alice", "Bob" }, members.Select(m => m.Name).OrderBy(n => n));
+
+            // The user agrees to use the community service.
+            bool agreed = false;
+            community.SetIsUserAgreeUseCommunityService(true, used => agreed = used, (type, code, msg) => Assert.Fail(msg));
+            app.RunUntil(() => agreed, "the agreement was not stored");
+
+            var bob = members.Single(m => m.Name == "Bob");
+            bool sent = false;
+            community.CreateNote(bob.Iri, "Hi Bob", Now, (s, t) => sent = true, (s, t, e) => Assert.Fail(e.Msg));
+            app.RunUntil(() => sent, "the note was not sent");
+            System.Collections.Generic.List<FriendGraph.Business.IBusinessChat> chats = null;
+            community.RetrieveChats(found => chats = found, error => Assert.Fail(error.Msg));
+            app.RunUntil(() => chats != null, "no chats");
+            var chat = Assert.Single(chats);
+            Assert.Equal(("Bob", "Hi Bob"), (chat.Name, chat.Note.Content));
+        }
+
         // A friend group keeps only the owner's friends: a member who is not a friend is left out.
         [Fact]
         public void FriendGroupLeavesOutWhoIsNotAFriend()
