@@ -213,10 +213,44 @@ namespace Program.Tests
             EmojiSpawner mine = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "alice-id");
             Assert.Equal((EmojiType.Happy, true), (mine.CurrentEmojiType, mine.IsSelf));
 
+            BobJoinsTheRoom();
+            EventBusTrigger(new VRMeetingMultiplayerSpawnEmojiOneShotEvent("bob-id", EmojiType.ThumbsUp, 0));
+            EngineHost.RunFrames(3);
+            EmojiSpawner bobs = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "bob-id");
+            Assert.Equal((EmojiType.ThumbsUp, false), (bobs.CurrentEmojiType, bobs.IsSelf));
+        }
+
+        // Job 24: in the room the user invites another player to private talk; the other's acceptance, as the room's
+        // message of that player raises it, starts the talk, and closing the menu ends it.
+        [Fact]
+        public void PrivateTalkInviteAcceptedStartsTheTalkAndClosingEndsIt()
+        {
+            using var app = new CommunicateApp(null);
+            app.SignIn("alice-id", "alice-token", "Alice");
+            app.IntoRoom();
+            BobJoinsTheRoom();
+            // The room scene's private talk manager.
+            var privateTalk = UnityEngine.Object.FindObjectOfType<VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager>();
+            Assert.NotNull(privateTalk);
+
+            EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id"));
+            Assert.False(privateTalk.IsPrivateTalking());
+            EventBusTrigger(new VRMeetingPrivateTalkResponseEvent(new VRMeeting.PrivateTalk.VRMeetingPrivateTalkResponseMessage("bob-id", 1, true)));
+            EngineHost.RunFrames(3);
+            Assert.True(privateTalk.IsPrivateTalking(), app.Trace());
+            Assert.Contains("bob-id", privateTalk.PrivateTalkUserList);
+
+            EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id", false));
+            EngineHost.RunFrames(3);
+            Assert.False(privateTalk.IsPrivateTalking());
+        }
+
+        // Bob's client joins the room: Photon's callback; as in the engine, an exception of one listener is logged and the others go on.
+        private static void BobJoinsTheRoom()
+        {
             var bob = (Photon.Realtime.Player)Activator.CreateInstance(typeof(Photon.Realtime.Player),
                 System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { "bob-id", 2, false }, null);
             bob.CustomProperties = CommonComponent.PhotonNetworkUtility.CreatePlayerProperties(new CommonComponent.PlayerInfo { playerId = "bob-id", playerName = "Bob" });
-            // Photon's callback; as in the engine, an exception of one listener is logged and the others go on.
             try
             {
                 UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerEnteredRoom(bob);
@@ -225,10 +259,6 @@ namespace Program.Tests
             {
                 Debug.LogException(e);
             }
-            EventBusTrigger(new VRMeetingMultiplayerSpawnEmojiOneShotEvent("bob-id", EmojiType.ThumbsUp, 0));
-            EngineHost.RunFrames(3);
-            EmojiSpawner bobs = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "bob-id");
-            Assert.Equal((EmojiType.ThumbsUp, false), (bobs.CurrentEmojiType, bobs.IsSelf));
         }
 
         private static PDSMuteMicFunction SyncMenuMuteButton()

@@ -23,6 +23,7 @@ namespace VRMeeting
         {
             { "VoiceChatManager.photonVoiceChatMobileMacOSPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
             { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController" } },
+            { "VRMeetingPrivateTalkManager.privateTalkViewPrefab", new[] { "ViewerPrivateTalkMenuView", "ViewerPrivateTalkMenuController" } },
             { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController" } },
             { "ParticipantInfoDevice.vfbCommonNotificationPrefab", new[] { "OmniCommonNotificationController" } },
             { "ParticipantInfoDevice.omniCommonButtonNotificationPrefab", new[] { "OmniCommonButtonNotificationController" } },
