@@ -239,8 +239,6 @@ namespace Photon.Realtime
 
         internal void DisconnectImmediately(DisconnectCause cause)
         {
-            // A dropped connection gets no more answers.
-            lock (pending) pending.Clear();
             if (state == ClientState.Disconnected || state == ClientState.PeerCreated) return;
             DisconnectNow(cause);
         }

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    public class CommunicateTests
+    public class RoomCommunicationTests
     {
         // Runs frames until the friend graph call answers; a failure fails the test with the service's error.
         private static T Get<T>(CommunicateApp app, Action<CompletedCallback<T>, FailedCallback> call)
