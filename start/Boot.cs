@@ -165,6 +165,7 @@ namespace Start
                 go.SetActive(true);
             }
             // Each later scene's objects are created when the app loads that scene.
+            SceneObjects.RegisterResources();
             EngineHost.SceneBuilder = SceneObjects.Build;
             // Every state is written as the app enters it, also one that it leaves within the same frame.
             if (log != System.IO.TextWriter.Null)

@@ -24,6 +24,8 @@ namespace Start
             typeof(VRMeeting.VRMeetingMicrophoneManager),
             typeof(VRMeeting.VRMeetingWebProtectManager),
             typeof(VRMeeting.VRMeeting2DMenuManager),
+            typeof(VRMeeting.VRMeetingVoiceChatStatistics),
+            typeof(VRMeeting.AddressBook.VRMeetingAddressBookAvatarUrlManager),
         };
 
         // A room scene's managers.
@@ -42,10 +44,18 @@ namespace Start
             typeof(VRMeeting.Notification.VRMeetingNotificationManager),
             typeof(VRMeeting.VRMeetingHighFiveManager),
             typeof(JalveVik.Video360SphereManager),
+            typeof(VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager),
         };
 
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.
         private static readonly string[] NotRooms = { "InitializationScene", "UserLoginScene", "LogoScene", "LobbyScene", "LoadingScene" };
+
+        // The network prefabs that Photon instantiates by name from Resources.
+        internal static void RegisterResources()
+        {
+            Resources.Register("PhotonVoice", VRMeeting.PrefabTemplates.Get("PhotonVoice",
+                "Photon.Pun.PhotonView", "UnityEngine.AudioSource", "Photon.Voice.Unity.Speaker", "CommonComponent.PhotonVoiceHelper"));
+        }
 
         // Builds a scene's objects as the engine does when the scene loads.
         internal static void Build(Scene scene)
@@ -66,6 +76,11 @@ namespace Start
             go.SetActive(false);
             var component = go.AddComponent(type);
             VRMeeting.PrefabTemplates.FillSerializedReferences(go);
+            if (component is CommonComponent.VoiceChatManager voiceChat)
+            {
+                // The scene's voice chat manager talks over Photon.
+                voiceChat.voiceChatSolution = CommonComponent.Vad.VoiceChatSolution.Photon;
+            }
             go.SetActive(true);
             return component;
         }

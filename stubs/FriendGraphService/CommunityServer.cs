@@ -16,11 +16,13 @@ namespace FriendGraphService;
 
 /// <summary>
 /// A local community service. The client's host is <see cref="Host"/> ("127.0.0.1:port", plain http and ws).
-/// Requests carry the account's token in the "AuthKey" header; the notification socket is accepted and kept open (nothing is pushed).
+/// Requests carry the account's token in the "AuthKey" header; the account's notification sockets get the service's pushes
+/// (friend requests, new friends, notes).
 /// </summary>
 public sealed class CommunityServer : IDisposable
 {
     const string Api = "/api/community-service/v1";
+    const string BusinessApi = "/api/community-business";   // the business community: the same service for an organisation's members
     const string AvatarsPath = "/api/user-profile-sync/v1/avatars/get";
     const string Friend = "FRIEND", Favorite = "FAVORITE", None = "NONE", SendRequest = "SEND_REQUEST", ReceiveRequest = "RECEIVE_REQUEST";
     const string PrivateChat = "PRIVATE_CHAT", GroupChat = "GROUP_CHAT";
@@ -29,7 +31,7 @@ public sealed class CommunityServer : IDisposable
 
     sealed class Account
     {
-        public string Id, Token, Name, PreferredUsername, Summary = "";
+        public string Id, Token, Name, PreferredUsername, Summary = "", OrgId;
         public bool Searchable = true, ShowOnlineStatus = true, ShowOnlineLocation = true, ListFriend = true, MessageNotification = true, UploadAccept, IsUsed;
         public string OnlineStatus = Offline, OnlineLocation = "", OnlineLocationUrl = "";
         public DateTime LastHeartbeat;
@@ -65,10 +67,14 @@ public sealed class CommunityServer : IDisposable
     readonly HashSet<(string owner, string target)> _favorites = new HashSet<(string, string)>();
     readonly Dictionary<(string owner, string target), string> _nickNames = new Dictionary<(string, string), string>();
     readonly Dictionary<string, Chat> _chats = new Dictionary<string, Chat>();
+    readonly Dictionary<string, (string Owner, string Name, List<string> Members)> _groups = new Dictionary<string, (string, string, List<string>)>();
     readonly List<WebSocket> _sockets = new List<WebSocket>();
+    readonly Dictionary<WebSocket, string> _socketAccounts = new Dictionary<WebSocket, string>();
+    readonly List<(string Account, string Message)> _outbox = new List<(string, string)>();   // pushes of the request in hand
     readonly CancellationTokenSource _stop = new CancellationTokenSource();
     HttpListener _listener;
     long _clock;
+    bool _business;   // the request in hand came to the business community
 
     public int Port { get; private set; }
     /// <summary>Host name and port, as the client's host setting takes it.</summary>
@@ -83,6 +89,12 @@ public sealed class CommunityServer : IDisposable
         {
             _accounts[accountId] = new Account { Id = accountId, Token = token, Name = name, PreferredUsername = accountId };
         }
+    }
+
+    /// <summary>Make an account a member of an organisation (its business community).</summary>
+    public void SetOrg(string accountId, string orgId)
+    {
+        lock (_lock) _accounts[accountId].OrgId = orgId;
     }
 
     /// <summary>The iri the service gives an account.</summary>
@@ -156,6 +168,7 @@ public sealed class CommunityServer : IDisposable
 
         int status = 200;
         string answer;
+        var pushes = new List<(WebSocket Socket, string Message)>();
         try
         {
             string body;
@@ -164,6 +177,7 @@ public sealed class CommunityServer : IDisposable
             lock (_lock)
             {
                 answer = Handle(request.HttpMethod, path, request, json);
+                pushes = _outbox.SelectMany(p => _socketAccounts.Where(a => a.Value == p.Account).Select(a => (a.Key, p.Message))).ToList();
             }
         }
         catch (HttpError e)
@@ -175,6 +189,18 @@ public sealed class CommunityServer : IDisposable
         {
             status = 400;
             answer = new JObject { ["Msg"] = e.Message, ["Code"] = "40001" }.ToString(Formatting.None);
+        }
+        finally
+        {
+            lock (_lock) _outbox.Clear();
+        }
+        foreach (var (socket, message) in pushes)
+        {
+            try
+            {
+                lock (socket) socket.SendAsync(new ArraySegment<byte>(Encoding.UTF8.GetBytes(message)), WebSocketMessageType.Text, true, CancellationToken.None).Wait(2000);
+            }
+            catch (Exception) { }
         }
         try
         {
@@ -191,6 +217,12 @@ public sealed class CommunityServer : IDisposable
     async Task ServeSocket(HttpListenerContext context, string path)
     {
         string accountId = context.Request.QueryString["X-BRARIBEX-Account-Id"];
+        if (path == BusinessApi + "/v2/ws")
+        {
+            string token = context.Request.QueryString["authkey"];
+            lock (_lock) accountId = _accounts.Values.FirstOrDefault(a => a.Token == token)?.Id;
+            path = Api + "/ws";
+        }
         bool known;
         lock (_lock) known = accountId != null && _accounts.ContainsKey(accountId);
         if (path != Api + "/ws" || !known)
@@ -200,7 +232,11 @@ public sealed class CommunityServer : IDisposable
             return;
         }
         WebSocket socket = (await context.AcceptWebSocketAsync(null).ConfigureAwait(false)).WebSocket;
-        lock (_lock) _sockets.Add(socket);
+        lock (_lock)
+        {
+            _sockets.Add(socket);
+            _socketAccounts[socket] = accountId;
+        }
         var buffer = new byte[4096];
         try
         {
@@ -216,7 +252,11 @@ public sealed class CommunityServer : IDisposable
         catch (Exception) { }
         finally
         {
-            lock (_lock) _sockets.Remove(socket);
+            lock (_lock)
+            {
+                _sockets.Remove(socket);
+                _socketAccounts.Remove(socket);
+            }
             socket.Dispose();
         }
     }
@@ -230,6 +270,8 @@ public sealed class CommunityServer : IDisposable
             Caller(request);
             return Avatars(body);
         }
+        _business = path.StartsWith(BusinessApi + "/v");
+        if (_business) path = Api + path.Substring(path.IndexOf('/', BusinessApi.Length + 1));
         if (!path.StartsWith(Api + "/")) throw NotFound(path);
         string route = method + " " + path.Substring(Api.Length);
 
@@ -244,7 +286,7 @@ public sealed class CommunityServer : IDisposable
             case "DELETE /user": return DeleteUser(me);
             case "GET /isused": return new JObject { ["isused"] = me.IsUsed, ["userId"] = me.Id }.ToString();
             case "POST /isused":
-                me.IsUsed = Flag(body, "isUsed");
+                me.IsUsed = Flag(body, _business ? "isused" : "isUsed");
                 return new JObject { ["isused"] = me.IsUsed, ["userId"] = me.Id }.ToString();
             case "POST /searchable": me.Searchable = Flag(body, "searchable"); return UserJson(me, me).ToString();
             case "POST /setting/friend": me.ListFriend = Flag(body, "listFriend"); return UserJson(me, me).ToString();
@@ -299,7 +341,12 @@ public sealed class CommunityServer : IDisposable
                 string action = Text(body, "action");
                 if (action != "ACCEPT" && action != "REJECT") throw new HttpError(400, "40013", "unknown action");
                 if (!_requests.Remove((from.Id, me.Id))) throw new HttpError(400, "40017", "no such received request");
-                if (action == "ACCEPT") _friends[Pair(me, from)] = Now();
+                if (action == "ACCEPT")
+                {
+                    _friends[Pair(me, from)] = Now();
+                    PushUsers(from, WsFriendList, me);
+                    PushUsers(me, WsFriendList, from);
+                }
                 return "{}";
             }
             case "POST /friends/status/get":
@@ -323,7 +370,14 @@ public sealed class CommunityServer : IDisposable
             case "GET /friend/favorites":
                 return Container(Friends(me).Where(u => _favorites.Contains((me.Id, u.Id))).Select(u => OnlineJson(u, me))).ToString();
 
-            case "POST /search/users": return Search(me, body, _accounts.Values.Where(u => u != me && u.Searchable));
+            case "POST /search/users":
+                return Search(me, body, _accounts.Values.Where(u => u != me && u.Searchable && (!_business || u.OrgId == ((string)body["orgId"] ?? me.OrgId))));
+            case "POST /org/members/get":
+            {
+                string org = Text(body, "orgId");
+                if (me.OrgId != org) throw new HttpError(403, "40301", "not a member of the organisation");
+                return RangedFrom(_accounts.Values.Where(u => u.OrgId == org).Select(u => UserJson(u, me)), Int(body, "from", 0), Int(body, "size", 50)).ToString();
+            }
             case "POST /search/user/friends": return Search(me, body, Friends(me));
             case "POST /search/user/non-friends": return Search(me, body, _accounts.Values.Where(u => u != me && u.Searchable && !IsFriend(me, u)));
             case "POST /search/friend/receive-requests": return Search(me, body, Received(me));
@@ -349,6 +403,22 @@ public sealed class CommunityServer : IDisposable
             case "POST /chat/unmute": ChatFor(me, Text(body, "targetActorIri"), create: false).MutedFor.Remove(me.Id); return "{}";
             case "GET /chat/mute": return Ranged(ChatsOf(me).Where(c => c.MutedFor.Contains(me.Id)).Select(c => ChatJson(c, me)), request).ToString();
 
+            case "POST /category":
+            {
+                string id = "category-" + Now();
+                var members = Iris(body, "memberIris").Select(AccountOf).Where(u => u != null && IsFriend(me, u)).Select(u => u.Id).ToList();
+                _groups[id] = (me.Id, Text(body, "name"), members);
+                return FriendGroupJson(id, me, withMembers: true).ToString();
+            }
+            case "GET /category":
+            {
+                string id = request.QueryString["categoryId"];
+                if (id == null || !_groups.TryGetValue(id, out var group) || group.Owner != me.Id) throw new HttpError(404, "40011", "no such category");
+                return FriendGroupJson(id, me, withMembers: true).ToString();
+            }
+            case "GET /categories":
+                return Container(_groups.Where(g => g.Value.Owner == me.Id).Select(g => FriendGroupJson(g.Key, me, withMembers: false))).ToString();
+
             case "POST /chat/group": return CreateGroup(me, body);
             case "PATCH /chat/group":
             {
@@ -368,6 +438,25 @@ public sealed class CommunityServer : IDisposable
         }
         throw NotFound(path);
     }
+
+    // ---- notifications over the account's sockets ({req: {kind, code}, res: {ok}, data}), sent once the request is answered
+
+    const int WsFriendList = 1, WsFriendReceiveRequest = 2, WsFriendSendRequest = 3, WsNoteUpdate = 4;
+
+    void Push(string accountId, int code, JObject data)
+    {
+        var message = new JObject
+        {
+            ["req"] = new JObject { ["id"] = Guid.NewGuid().ToString(), ["kind"] = 1, ["code"] = code },
+            ["res"] = new JObject { ["ok"] = true, ["time"] = Now() },
+            ["data"] = data,
+        };
+        _outbox.Add((accountId, message.ToString(Formatting.None)));
+    }
+
+    // A user added to one of the account's lists (friends, received or sent requests).
+    void PushUsers(Account to, int code, Account user) =>
+        Push(to.Id, code, new JObject { ["verb"] = "ADD", ["objectUserList"] = new JArray(UserJson(user, to)) });
 
     static HttpError NotFound(string path) => new HttpError(404, "404", "no such path: " + path);
 
@@ -407,8 +496,18 @@ public sealed class CommunityServer : IDisposable
         if (target == me) throw new HttpError(400, "40009", "cannot befriend oneself");
         if (IsFriend(me, target)) throw new HttpError(400, "40015", "already friends");
         if (_requests.ContainsKey((me.Id, target.Id))) throw new HttpError(400, "40015", "request already sent");
-        if (_requests.Remove((target.Id, me.Id))) _friends[Pair(me, target)] = Now();
-        else _requests[(me.Id, target.Id)] = Now();
+        if (_requests.Remove((target.Id, me.Id)))
+        {
+            _friends[Pair(me, target)] = Now();
+            PushUsers(target, WsFriendList, me);
+            PushUsers(me, WsFriendList, target);
+        }
+        else
+        {
+            _requests[(me.Id, target.Id)] = Now();
+            PushUsers(target, WsFriendReceiveRequest, me);
+            PushUsers(me, WsFriendSendRequest, target);
+        }
         return "{}";
     }
 
@@ -476,12 +575,21 @@ public sealed class CommunityServer : IDisposable
         string content = Text(body, "content");
         string target = Text(body, "targetActorIri");
         Account other = AccountOf(target);
-        if (other != null && !IsFriend(me, other)) throw new HttpError(400, "40027", "target is not a friend");
+        if (other != null && !(_business ? other.OrgId == me.OrgId : IsFriend(me, other))) throw new HttpError(400, "40027", "target is not a friend");
         Chat chat = ChatFor(me, target, create: true);
         var note = new Note { Iri = $"http://{Host}{Api}/notes/{Guid.NewGuid():N}", SenderId = me.Id, Content = content, Time = Now() };
         chat.Notes.Add(note);
         chat.ReadUpTo[me.Id] = chat.Notes.Count - 1;
         chat.HiddenFor.Clear();
+        foreach (string member in chat.Members.Where(m => m != me.Id && _accounts.ContainsKey(m)))
+        {
+            Push(member, WsNoteUpdate, new JObject
+            {
+                ["verb"] = "ADD",
+                ["targetActorIri"] = chat.Type == PrivateChat ? IriOf(me.Id) : chat.Iri,
+                ["note"] = NoteJson(chat, note, _accounts[member]),
+            });
+        }
         return NoteJson(chat, note, me).ToString();
     }
 
@@ -503,7 +611,7 @@ public sealed class CommunityServer : IDisposable
     {
         var chat = new Chat { Iri = $"http://{Host}{Api}/groups/{Guid.NewGuid():N}", Type = GroupChat, Name = (string)body["name"] ?? "", Summary = (string)body["summary"] ?? "" };
         chat.Members.Add(me.Id);
-        foreach (Account member in Iris(body, "memberIris").Select(AccountOf))
+        foreach (Account member in Iris(body, _business ? "iriList" : "memberIris").Select(AccountOf))
         {
             if (member == null) throw new HttpError(404, "40011", "no such user");
             if (!chat.Members.Contains(member.Id)) chat.Members.Add(member.Id);
@@ -554,6 +662,7 @@ public sealed class CommunityServer : IDisposable
         json["showOnlineStatus"] = u.ShowOnlineStatus;
         json["summary"] = u.Summary;
         json["userId"] = u.Id;
+        json["orgIds"] = u.OrgId == null ? new JArray() : new JArray(u.OrgId);
         json["createTime"] = since;
         json["headIconDataUrl"] = "";
         json["snapshotDataUrl"] = "";
@@ -631,21 +740,38 @@ public sealed class CommunityServer : IDisposable
         };
     }
 
+    // A friend group: its members as user infos, or as their iris in a list of groups.
+    JObject FriendGroupJson(string id, Account me, bool withMembers)
+    {
+        var group = _groups[id];
+        var members = group.Members.Select(m => _accounts.GetValueOrDefault(m)).Where(u => u != null);
+        return new JObject
+        {
+            ["categoryId"] = id,
+            ["name"] = group.Name,
+            ["membersNum"] = group.Members.Count,
+            ["members"] = withMembers ? new JArray(members.Select(u => OnlineJson(u, me))) : new JArray(members.Select(u => IriOf(u.Id))),
+        };
+    }
+
     static JObject Container(IEnumerable<JObject> items) => new JObject { ["data"] = new JArray(items) };
+
+    const int DefaultPageSize = 20;
 
     static JObject RangedFrom(IEnumerable<JObject> items, int from, int size)
     {
         var all = items.ToList();
         from = Math.Max(0, from);
-        size = Math.Max(0, size);
+        size = size > 0 ? size : DefaultPageSize;
         var page = all.Skip(from).Take(size).ToList();
-        return new JObject { ["data"] = new JArray(page), ["total"] = all.Count, ["from"] = from, ["size"] = page.Count };
+        // the page size asked for (the client reads on while from + size <= total)
+        return new JObject { ["data"] = new JArray(page), ["total"] = all.Count, ["from"] = from, ["size"] = size };
     }
 
     static JObject Ranged(IEnumerable<JObject> items, HttpListenerRequest request)
     {
         int from = int.TryParse(request.QueryString["from"], out int f) ? f : 0;
-        int size = int.TryParse(request.QueryString["size"], out int s) ? s : 20;
+        int size = int.TryParse(request.QueryString["size"], out int s) ? s : DefaultPageSize;
         return RangedFrom(items, from, size);
     }
 
@@ -676,9 +802,12 @@ public sealed class CommunityServer : IDisposable
     Account AccountOf(string iri)
     {
         if (string.IsNullOrEmpty(iri)) return null;
-        string prefix = $"http://{Host}{Api}/users/";
-        if (!iri.StartsWith(prefix)) return null;
-        return _accounts.GetValueOrDefault(iri.Substring(prefix.Length));
+        // the community's iri, or the business community's (host/users/id)
+        foreach (string prefix in new[] { $"http://{Host}{Api}/users/", $"http://{Host}/users/" })
+        {
+            if (iri.StartsWith(prefix)) return _accounts.GetValueOrDefault(iri.Substring(prefix.Length));
+        }
+        return null;
     }
 
     Account Target(JObject body, string field)

@@ -130,6 +130,13 @@ namespace VRMeeting
             // Nothing is taken from their instances.
             { "SafeZoneDevice.safeZoneObjectVrModePrefab", new string[0] },
             { "SafeZoneDevice.safeZoneObjectViewerModePrefab", new string[0] },
+            { "VoiceChatManager.photonVoiceChatMobileMacOSPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
+            { "VRMeetingPrivateTalkManager.privateTalkViewPrefab", new[] { "ViewerPrivateTalkMenuView", "ViewerPrivateTalkMenuController" } },
+            { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController" } },
+            { "ParticipantInfoDevice.vfbCommonNotificationPrefab", new[] { "OmniCommonNotificationController" } },
+            { "ParticipantInfoDevice.omniCommonButtonNotificationPrefab", new[] { "OmniCommonButtonNotificationController" } },
+            { "ParticipantInfoDevice.groupChatNotificationPrefab", new[] { "GroupChatNotificationController", "GroupChatNotificationView" } },
+            { "ParticipantInfoDevice.addressbookNotificationPrefab", new[] { "AddressbookNotificationController", "AddressbookNotificationView" } },
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)

@@ -1,0 +1,276 @@
+using System;
+using System.Linq;
+using FriendGraph;
+using FriendGraph.Model;
+using Photon.Voice.PUN;
+using UnityEngine;
+using VRMeeting;
+using VRMeeting.AddressBook;
+using VRMeeting.Emoji;
+using VRMeeting.Events.Emoji;
+using VRMeeting.Events.Multiplayer;
+using VRMeeting.Events.LocalMic;
+using VRMeeting.HostControl;
+using VRMeeting.Events.FriendGraph;
+using VRMeeting.SyncMenu.CentralFunction;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class RoomCommunicationTests
+    {
+        // Runs frames until the friend graph call answers; a failure fails the test with the service's error.
+        private static T Get<T>(CommunicateApp app, Action<CompletedCallback<T>, FailedCallback> call)
+        {
+            T result = default;
+            ErrorResponse error = null;
+            bool done = false;
+            call((s, t, r) => { result = r; done = true; }, (s, t, e) => { error = e; done = true; });
+            app.RunUntil(() => done, "no answer", 5000);
+            Assert.True(error == null, error?.Code + " " + error?.Msg);
+            return result;
+        }
+
+        private static void Do(CommunicateApp app, Action<CompletedCallback, FailedCallback> call)
+        {
+            Get<bool>(app, (ok, fail) => call((s, t) => ok(s, t, true), fail));
+        }
+
+        private static long Now => DateTimeOffset.Now.ToUnixTimeMilliseconds();
+
+        // Alice signed in on a headset (where the app offers the friend graph), her address book session started; Bob has an account too.
+        private static CommunicateApp SignedInOnAHeadset()
+        {
+            var app = new CommunicateApp("VIVE Focus 3");
+            try
+            {
+                app.Backend.AddAccount("bob-id", "bob-token", "Bob");
+                app.SignIn("alice-id", "alice-token", "Alice");
+                app.RunUntil(() => VRMeetingAddressBookDataManager.instance.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
+                return app;
+            }
+            catch
+            {
+                app.Dispose();
+                throw;
+            }
+        }
+
+        // Jobs 19 and 20: on a headset the signed-in account's friend graph session reaches the community service that the
+        // app's server setting names; from the address book the user finds Bob, whose client accepts the friend request,
+        // then chats with him, gives him a nickname, puts him in a friend group and starts a group chat with him.
+        [Fact]
+        public void AddressBookReachesTheCommunityServiceOfTheServerSettingForFriendsChatsAndGroups()
+        {
+            using var app = SignedInOnAHeadset();
+            var book = VRMeetingAddressBookDataManager.instance;
+            Assert.Equal(app.Backend.Community.IriOf("alice-id"), book.Me.Iri);
+
+            IUserRelationship bob = Assert.Single(Get<IUsers>(app, (ok, fail) => book.SearchUsers("bo", 0, 10, Now, ok, fail)).Data);
+            Assert.Equal(("Bob", FriendshipStatus.None), (bob.Name, bob.Status));
+            Do(app, (ok, fail) => book.SendFriendRequest(bob, Now, ok, fail));
+
+            // Bob's own client sees the request and accepts it.
+            FriendGraphSession bobsClient = FriendGraphManager.Instance.CreateSession("bob-id", "bob-token");
+            IUserRelationship alice = Assert.Single(Get<IUsers>(app, (ok, fail) => bobsClient.GetReceivedFriendRequests(0, 10, Now, ok, fail)).Data);
+            Assert.Equal("Alice", alice.Name);
+            Do(app, (ok, fail) => bobsClient.AcceptFriendRequest(alice, Now, ok, fail));
+
+            IUserRelationship friend = Assert.Single(Get<IUsers>(app, (ok, fail) => book.GetFriendList(null, 0, 10, Now, ok, fail)).Data);
+            Assert.Equal((bob.Iri, FriendshipStatus.Friend), (friend.Iri, friend.Status));
+
+            Do(app, (ok, fail) => book.CreateNote(bob.Iri, "Hi Bob", Now, ok, fail));
+            IChat chat = Assert.Single(Get<IChats>(app, (ok, fail) => bobsClient.GetChats(0, 10, Now, ok, fail)).Data);
+            Assert.Equal(("Hi Bob", "Alice"), (chat.Note.Content, chat.Note.Sender.Name));
+
+            Get<IUser>(app, (ok, fail) => book.SetFriendNickName(bob.Iri, "Bobby", Now, ok, fail));
+            Assert.Equal("Bobby", Assert.Single(Get<IUsers>(app, (ok, fail) => book.GetFriendList(null, 0, 10, Now, ok, fail)).Data).NickName);
+
+            IFriendGroupInfo team = Get<IFriendGroupInfo>(app, (ok, fail) => book.CreateFriendGroup("Team", new[] { bob.Iri }, "vvh", Now, ok, fail));
+            Assert.Equal(("Team", 1), (team.Name, team.MembersNum));
+            IFriendGroup listed = Assert.Single(Get<IDatas<IFriendGroup>>(app, (ok, fail) => book.GetFriendGroupList(Now, ok, fail)).Data);
+            Assert.Equal((team.FriendGroupID, bob.Iri), (listed.FriendGroupID, Assert.Single(listed.Members)));
+
+            IChat group = Get<IChat>(app, (ok, fail) => book.CreateGroupChat("Plans", "", new[] { friend }, Now, ok, fail));
+            Assert.Contains(Get<IChats>(app, (ok, fail) => bobsClient.GetChats(0, 10, Now, ok, fail)).Data, c => c.TargetIri == group.TargetIri && c.Name == "Plans");
+            FriendGraphManager.Instance.DestorySession("bob-id");
+        }
+
+        // Job 23: in the room on a headset, a friend request that another account sends reaches the app as the community
+        // service pushes it, joins the received requests and reaches the notification device.
+        [Fact]
+        public void PushedFriendRequestReachesTheAppInTheRoom()
+        {
+            using var app = SignedInOnAHeadset();
+            var book = VRMeetingAddressBookDataManager.instance;
+            app.IntoRoom();
+
+            // What the room's participant info device makes its toast from.
+            var toasts = new System.Collections.Generic.List<IUserRelationship>();
+            CommonComponent.Callback<FriendGraphReceivedFriendRequestChanged> onRequests = e => toasts.AddRange(e.newRequests);
+            CommonComponent.EventBus.StartListeningEvent(onRequests);
+            FriendGraphSession bobsClient = FriendGraphManager.Instance.CreateSession("bob-id", "bob-token");
+            IUserRelationship alice = Assert.Single(Get<IUsers>(app, (ok, fail) => bobsClient.SearchUsers("alice", 0, 10, Now, ok, fail)).Data);
+            Do(app, (ok, fail) => bobsClient.SendFriendRequest(alice, Now, ok, fail));
+
+            app.RunUntil(() => book.ReceivedFriendRequestList.Any(), "the pushed request did not arrive");
+            Assert.Equal("Bob", Assert.Single(book.ReceivedFriendRequestList).Name);
+            CommonComponent.EventBus.StopListeningEvent(onRequests);
+            Assert.Equal("Bob", Assert.Single(toasts).Name);
+
+            FriendGraphManager.Instance.DestorySession("bob-id");
+        }
+
+        // Job 21: on a PC the business community session starts with the sign-in; the org chat lists the organisation's
+        // members, sends a note to one of them and lists the chat with it.
+        [Fact]
+        public void BusinessCommunityListsTheOrgMembersSendsANoteAndListsTheChat()
+        {
+            using var app = new CommunicateApp(null);
+            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
+            app.Backend.AddAccount("carol-id", "carol-token", "Carol");
+            app.Backend.AddAccount("alice-id", "alice-token", "Alice");
+            app.Backend.Community.SetOrg("alice-id", "org-1");
+            app.Backend.Community.SetOrg("bob-id", "org-1");
+            app.Backend.Community.SetOrg("carol-id", "org-2");
+            app.SignIn("alice-id", "alice-token", "Alice");
+            var community = VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager.instance;
+            app.RunUntil(() => !string.IsNullOrEmpty(community.Me.Iri), "the business session did not start");
+
+            System.Collections.Generic.List<FriendGraph.Business.IBusinessUser> members = null;
+            community.RetrieveOrgMembers("org-1", found => members = found, error => Assert.Fail(error.Msg));
+            app.RunUntil(() => members != null, "no org members");
+            Assert.Equal(new[] { "Alice", "Bob" }, members.Select(m => m.Name).OrderBy(n => n));
+
+            // The user agrees to use the community service.
+            bool agreed = false;
+            community.SetIsUserAgreeUseCommunityService(true, used => agreed = used, (type, code, msg) => Assert.Fail(msg));
+            app.RunUntil(() => agreed, "the agreement was not stored");
+
+            var bob = members.Single(m => m.Name == "Bob");
+            bool sent = false;
+            community.CreateNote(bob.Iri, "Hi Bob", Now, (s, t) => sent = true, (s, t, e) => Assert.Fail(e.Msg));
+            app.RunUntil(() => sent, "the note was not sent");
+            System.Collections.Generic.List<FriendGraph.Business.IBusinessChat> chats = null;
+            community.RetrieveChats(found => chats = found, error => Assert.Fail(error.Msg));
+            app.RunUntil(() => chats != null, "no chats");
+            var chat = Assert.Single(chats);
+            Assert.Equal(("Bob", "Hi Bob"), (chat.Name, chat.Note.Content));
+        }
+
+        // A friend group keeps only the owner's friends: a member who is not a friend is left out.
+        [Fact]
+        public void FriendGroupLeavesOutWhoIsNotAFriend()
+        {
+            using var app = SignedInOnAHeadset();
+            var book = VRMeetingAddressBookDataManager.instance;
+
+            IFriendGroupInfo team = Get<IFriendGroupInfo>(app, (ok, fail) =>
+                book.CreateFriendGroup("Team", new[] { app.Backend.Community.IriOf("bob-id") }, "vvh", Now, ok, fail));
+            Assert.Equal(0, team.MembersNum);
+        }
+
+        // Job 16: in the room the Photon voice chat starts; the user's own mute and unmute (sync menu) change the mic,
+        // and while the host keeps it locked the user's unmute leaves it muted until the host releases it.
+        [Fact]
+        public void VoiceChatStartsInTheRoomAndTheUsersMuteAndTheHostLockDriveTheMic()
+        {
+            using var app = new CommunicateApp(null);
+            app.SignIn("alice-id", "alice-token", "Alice");
+            app.IntoRoom();
+            var voice = VRMeetingVoiceChatManager.instance;
+            app.RunUntil(() => voice.IsJoinedVoiceChatSession(), "the voice chat did not join the room");
+            Assert.False(voice.IsLocalPlayerMute());
+            Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
+
+            // The sync menu's mute button, as its prefab holds it.
+            var menuButton = SyncMenuMuteButton();
+            menuButton.MuteSelfMic();
+            Assert.True(voice.IsLocalPlayerMute());
+            menuButton.UnmuteSelfMic();
+            Assert.False(voice.IsLocalPlayerMute());
+
+            EventBusTrigger(new LocalMicMuteEvent(MuteFlag.HostControlBecomeMute));
+            Assert.True(voice.IsLocalPlayerMute());
+            menuButton.UnmuteSelfMic();
+            Assert.True(voice.IsLocalPlayerMute());
+            EventBusTrigger(new LocalMicUnmuteEvent(MuteFlag.HostControlBecomeMute));
+            Assert.False(voice.IsLocalPlayerMute());
+            Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
+        }
+
+        // Job 25: in the room the viewer's emoji button shows my emoji over me and sends it to the room; another player's
+        // emoji, as the room's message of that player raises it, shows over theirs.
+        [Fact]
+        public void EmojiShowsOverMeAndAnotherPlayersOverTheirs()
+        {
+            using var app = new CommunicateApp(null);
+            app.SignIn("alice-id", "alice-token", "Alice");
+            app.IntoRoom();
+
+            EventBusTrigger(new SpawnSelfEmojiAtLocationOneShotEvent(0, EmojiType.Happy));
+            EngineHost.RunFrames(3);
+            EmojiSpawner mine = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "alice-id");
+            Assert.Equal((EmojiType.Happy, true), (mine.CurrentEmojiType, mine.IsSelf));
+
+            BobJoinsTheRoom();
+            EventBusTrigger(new VRMeetingMultiplayerSpawnEmojiOneShotEvent("bob-id", EmojiType.ThumbsUp, 0));
+            EngineHost.RunFrames(3);
+            EmojiSpawner bobs = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "bob-id");
+            Assert.Equal((EmojiType.ThumbsUp, false), (bobs.CurrentEmojiType, bobs.IsSelf));
+        }
+
+        // Job 24: in the room the user invites another player to private talk; the other's acceptance, as the room's
+        // message of that player raises it, starts the talk, and closing the menu ends it.
+        [Fact]
+        public void PrivateTalkInviteAcceptedStartsTheTalkAndClosingEndsIt()
+        {
+            using var app = new CommunicateApp(null);
+            app.SignIn("alice-id", "alice-token", "Alice");
+            app.IntoRoom();
+            BobJoinsTheRoom();
+            // The room scene's private talk manager.
+            var privateTalk = UnityEngine.Object.FindObjectOfType<VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager>();
+            Assert.NotNull(privateTalk);
+
+            EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id"));
+            Assert.False(privateTalk.IsPrivateTalking());
+            EventBusTrigger(new VRMeetingPrivateTalkResponseEvent(new VRMeeting.PrivateTalk.VRMeetingPrivateTalkResponseMessage("bob-id", 1, true)));
+            EngineHost.RunFrames(3);
+            Assert.True(privateTalk.IsPrivateTalking(), app.Trace());
+            Assert.Contains("bob-id", privateTalk.PrivateTalkUserList);
+
+            EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id", false));
+            EngineHost.RunFrames(3);
+            Assert.False(privateTalk.IsPrivateTalking());
+        }
+
+        // Bob's client joins the room: Photon's callback; as in the engine, an exception of one listener is logged and the others go on.
+        private static void BobJoinsTheRoom()
+        {
+            var bob = (Photon.Realtime.Player)Activator.CreateInstance(typeof(Photon.Realtime.Player),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { "bob-id", 2, false }, null);
+            bob.CustomProperties = CommonComponent.PhotonNetworkUtility.CreatePlayerProperties(new CommonComponent.PlayerInfo { playerId = "bob-id", playerName = "Bob" });
+            try
+            {
+                UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerEnteredRoom(bob);
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
+        private static PDSMuteMicFunction SyncMenuMuteButton()
+        {
+            var go = new GameObject("PDSMuteMicFunction");
+            go.SetActive(false);
+            var button = go.AddComponent<PDSMuteMicFunction>();
+            PrefabTemplates.FillSerializedReferences(go);
+            go.SetActive(true);
+            return button;
+        }
+
+        private static void EventBusTrigger<T>(T e) => CommonComponent.EventBus.TriggerEvent(e);
+    }
+}
