@@ -153,6 +153,9 @@ namespace UnityEngine
         {
             foreach (var root in s_Roots.ToArray())
                 try { Lifecycle.DestroyGameObject(root); } catch (Exception e) { Debug.LogException(e); }
+            // Also the objects made while the others were destroyed (a destroyed singleton's instance asked for again).
+            foreach (var mb in Snapshot())
+                try { Lifecycle.DestroyGameObject(mb.transform.root.gameObject); } catch (Exception e) { Debug.LogException(e); }
             lock (s_Roots) s_Roots.Clear();
             lock (s_Behaviours) s_Behaviours.Clear();
             lock (s_Assets) s_Assets.Clear();

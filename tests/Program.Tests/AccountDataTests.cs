@@ -64,6 +64,7 @@ namespace Program.Tests
             FriendGraph.Constants.HTTPS_PROTOCAL = "https://";
             FriendGraph.Constants.WS_PROTOCAL = "wss";
             Application.logMessageReceivedThreaded -= OnLog;
+            Tellemex.User.SignOut();
             backend?.Dispose();
             File.Delete(Path.Combine(Application.persistentDataPath, ViveRegisterApp.SETTING_FILENAME));
             ViveRegisterApp.Reload();

@@ -26,7 +26,7 @@ namespace Program.Tests
     //   session.JoinRoom("123456789", "4321");         // types the room ID and password into the lobby's login menu and
     //                                                  // confirms; runs until the app is online in the room
     // session.States lists the states entered, session.Trace() the backend's requests and the last log lines;
-    // Dispose takes the listeners off and stops the backend.
+    // Dispose signs the account out of the platform, takes the listeners off and stops the backend.
     public sealed class AppSession : IDisposable
     {
         public readonly BackendServer Backend;
@@ -90,6 +90,7 @@ namespace Program.Tests
         public void Dispose()
         {
             EventBus.StopListeningEvent(onEnter);
+            Tellemex.User.SignOut();
             Application.logMessageReceivedThreaded -= OnLog;
             Backend.Dispose();
             File.Delete(Path.Combine(Application.persistentDataPath, VRMeetingLicenseManager.LICENSE_CONFIG_FILENAME));
