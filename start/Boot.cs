@@ -118,7 +118,11 @@ namespace Start
                 {
                     // In the boot scene the scene manager holds the scene-names asset (here in its plainest form: the
                     // default names) and the scene transition component beside it.
-                    SetField(component, "pcSceneConfig", ScriptableObject.CreateInstance<VRMeeting.Scenes.VRMeetingSceneConfig>());
+                    var config = ScriptableObject.CreateInstance<VRMeeting.Scenes.VRMeetingSceneConfig>();
+                    SetField(component, "pcSceneConfig", config);
+                    // The scenes built into the app (the build settings): the rooms of other scene keys come as asset bundles.
+                    EngineHost.BuildScenes.Clear();
+                    EngineHost.BuildScenes.AddRange(new[] { config.InitSceneName, config.UserLoginSceneName, config.LogoSceneName, config.VfbLobbySceneName, config.RoomSceneName("") });
                     SetField(component, "sceneTransitionManager", go.AddComponent<SceneTransitionManager>());
                 }
                 if (component is NetworkManager networkManager)

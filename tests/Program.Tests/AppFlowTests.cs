@@ -43,5 +43,23 @@ namespace Program.Tests
             Assert.Null(UnityEngine.Object.FindObjectOfType<LocalMicDevice>());
             session.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoginMenuController>() != null, "no login menu");
         }
+    
+
+        // The join room manager (the new lobby's deep link path) joins a plain room by ID and password: the room's scene is
+        // built into the app, so no scene asset is waited for and the callback reports success.
+        [Fact]
+        public void JoinRoomManagerJoinsAPlainRoomWithoutWaitingForASceneAsset()
+        {
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
+            session.Backend.AddRoom("123456789", "4321");
+            session.EnterLobby();
+            JoinRoomResultType? result = null;
+
+            ManagerComponent<VRMeetingJoinRoomManager>.Instance.JoinFileRoom("123456789", "4321", (r, message) => result = r);
+            session.RunUntil(() => result != null, "no answer");
+
+            Assert.Equal(JoinRoomResultType.Success, result);
+            Assert.True(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.success);
+        }
     }
 }
