@@ -20,7 +20,7 @@ namespace Backend;
 /// device and role APIs at [BaseUrl]api/meetingentrance/v1/user/..., the admin console's user APIs at [BaseUrl]omc/user/..., and the log shipper's upload at [BaseUrl]upload.
 /// Answers of the app's web request layer are {"data": ..., "error": null}; a failure has a non-null "error".
 /// </summary>
-public class BackendServer : IDisposable
+public partial class BackendServer : IDisposable
 {
     private readonly object gate = new object();
     private HttpListener listener;
@@ -351,7 +351,7 @@ public class BackendServer : IDisposable
                 });
                 reply = Route(request);
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(reply.Body ?? "");
+            byte[] bytes = reply.Bytes ?? Encoding.UTF8.GetBytes(reply.Body ?? "");
             context.Response.StatusCode = reply.Status;
             context.Response.ContentType = "application/json; charset=utf-8";
             context.Response.ContentLength64 = bytes.Length;
@@ -379,7 +379,7 @@ public class BackendServer : IDisposable
         "personalinfoinviverse/getpersonaldata", "personalinfoinchurch/getpersonaldata",
         "personalinfoinviverse/setpersonaldata", "personalinfoinchurch/setpersonaldata",
         "freeuserusage/getuserremainginusage", "freeuserusage/consumeuserusage",
-        "newgenavatar/getavatarlist", "newgenavatar/getcurrentavatarlist", "avatars",
+        "newgenavatar/getavatarlist", "newgenavatar/getcurrentavatarlist",
         "meetingarea/joinroom", "meetingarea/joinroombytoken", "meetingarea/leaveroom",
         "meeting", "meetingarea/getmeetingbytellemexid", "meetingarea/getmeetingbyinvitedtellemexid",
         "meetingarea/createrecurringmeeting", "meetingarea/createpersonalmeeting", "meetingarea/checktimeslot",
@@ -399,6 +399,10 @@ public class BackendServer : IDisposable
         if (key.StartsWith("user/device"))
         {
             return UserDevice(q, api);
+        }
+        if (IsAvatarApi(key))
+        {
+            return Avatars(q, key);
         }
         if (key.StartsWith("omc/"))
         {
@@ -468,9 +472,6 @@ public class BackendServer : IDisposable
             case "newgenavatar/getavatarlist":
             case "newgenavatar/getcurrentavatarlist":
                 return Ok(AvatarList(account));
-            case "avatars":
-                if (q.Method == "GET") return Ok(AvatarList(account));
-                break;
 
             case "meetingarea/joinroom":
                 return JoinRoom(account, rooms.FirstOrDefault(r => r.RoomId == (string)q.Json["roomId"]), (string)q.Json["password"]);
@@ -667,14 +668,7 @@ public class BackendServer : IDisposable
         return new JObject
         {
             ["CurrentAvatarId"] = account.CurrentAvatarId,
-            ["Avatars"] = new JArray(account.Avatars.Select(a => new JObject
-            {
-                ["id"] = a.Id,
-                ["data"] = a.Data,
-                ["dataType"] = a.DataType,
-                ["binaryDataUrl"] = a.BinaryDataUrl,
-                ["updateTime"] = a.UpdateTime,
-            })),
+            ["Avatars"] = new JArray(account.Avatars.Select(AvatarJson)),
         };
     }
 
@@ -900,6 +894,7 @@ public class BackendServer : IDisposable
     {
         public readonly int Status;
         public readonly string Body;
+        public byte[] Bytes;
 
         public Reply(int status, string body)
         {

@@ -202,12 +202,24 @@ namespace VRM
         public List<glTF_VRM_BlendShapeGroup> blendShapeGroups = new List<glTF_VRM_BlendShapeGroup>();
     }
 
+    public class glTF_VRM_HumanoidBone
+    {
+        public string bone;
+        public int node = -1;
+    }
+
+    public class glTF_VRM_Humanoid
+    {
+        public List<glTF_VRM_HumanoidBone> humanBones = new List<glTF_VRM_HumanoidBone>();
+    }
+
     [Serializable]
     public class glTF_VRM_extensions
     {
         public string exporterVersion;
         public string specVersion;
         public glTF_VRM_Meta meta = new glTF_VRM_Meta();
+        public glTF_VRM_Humanoid humanoid = new glTF_VRM_Humanoid();
         public glTF_VRM_Firstperson firstPerson = new glTF_VRM_Firstperson();
         public glTF_VRM_BlendShapeMaster blendShapeMaster = new glTF_VRM_BlendShapeMaster();
     }
@@ -277,6 +289,14 @@ namespace VRM
             var instance = GltfHierarchyBuilder.Build(data.Data, string.IsNullOrEmpty(VRM.meta?.title) ? "VRM" : VRM.meta.title);
             var root = instance.gameObject;
 
+            // The humanoid avatar: each VRM human bone mapped to its node, on the root's Animator.
+            var avatar = new Avatar { name = root.name + "Avatar" };
+            foreach (var b in VRM.humanoid?.humanBones ?? new List<glTF_VRM_HumanoidBone>())
+            {
+                if (b.node >= 0 && b.node < instance.Nodes.Count && Enum.TryParse(b.bone, true, out HumanBodyBones bone)) avatar.Bones[bone] = instance.Nodes[b.node];
+            }
+            root.AddComponent<Animator>().avatar = avatar;
+
             var meta = root.AddComponent<VRMMeta>();
             meta.Meta = ReadMeta();
 
@@ -294,16 +314,16 @@ namespace VRM
                 firstPerson.Renderers.Add(new VRMFirstPerson.RendererFirstPersonFlags { Renderer = r, FirstPersonFlag = flag });
             }
 
-            var avatar = ScriptableObject.CreateInstance<BlendShapeAvatar>();
+            var blendShapeAvatar = ScriptableObject.CreateInstance<BlendShapeAvatar>();
             foreach (var g in VRM.blendShapeMaster?.blendShapeGroups ?? new List<glTF_VRM_BlendShapeGroup>())
             {
                 var clip = ScriptableObject.CreateInstance<BlendShapeClip>();
                 clip.BlendShapeName = g.name;
                 clip.Preset = CacheEnum.TryParseOrDefault(g.presetName, true, BlendShapePreset.Unknown);
                 clip.IsBinary = g.isBinary;
-                avatar.Clips.Add(clip);
+                blendShapeAvatar.Clips.Add(clip);
             }
-            root.AddComponent<VRMBlendShapeProxy>().BlendShapeAvatar = avatar;
+            root.AddComponent<VRMBlendShapeProxy>().BlendShapeAvatar = blendShapeAvatar;
             root.AddComponent<VRMLookAtHead>().Head = firstPerson.FirstPersonBone;
             root.AddComponent<VRMLookAtBoneApplyer>();
             return instance;

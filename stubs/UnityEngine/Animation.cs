@@ -123,7 +123,13 @@ namespace UnityEngine
         public void GetOverrides(List<KeyValuePair<AnimationClip, AnimationClip>> overrides) { overrides.Clear(); }
         public void ApplyOverrides(IList<KeyValuePair<AnimationClip, AnimationClip>> overrides) { foreach (var kv in overrides) if (kv.Key != null) m_Overrides[kv.Key.name] = kv.Value; }
     }
-    public sealed class Avatar : Object { public bool isValid => true; public bool isHuman => true; }
+    public sealed class Avatar : Object
+    {
+        public bool isValid => true;
+        public bool isHuman => true;
+        // The human bones of the model this avatar was built for.
+        internal readonly Dictionary<HumanBodyBones, Transform> Bones = new Dictionary<HumanBodyBones, Transform>();
+    }
     public sealed class HumanPoseHandler : IDisposable
     {
         public HumanPoseHandler(Avatar avatar, Transform root) { }
@@ -268,6 +274,7 @@ namespace UnityEngine
         public void ApplyBuiltinRootMotion() { }
         public Transform GetBoneTransform(HumanBodyBones humanBoneId)
         {
+            if (avatar != null && avatar.Bones.TryGetValue(humanBoneId, out var bone)) return bone;
             string n = humanBoneId.ToString();
             foreach (var t in GetComponentsInChildren<Transform>(true))
                 if (t.name.Equals(n, StringComparison.OrdinalIgnoreCase)) return t;

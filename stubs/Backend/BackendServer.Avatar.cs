@@ -1,0 +1,125 @@
+// Stand-in for the meeting backend's avatar data service: the account's avatar records, their files (binary, model,
+// snapshot, head icon) and the avatar in use. It answers the bodies themselves (no {"data","error"} wrapper), as the
+// avatar SDK's web request layer reads them.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Backend;
+
+public partial class BackendServer
+{
+    /// <summary>Uploaded avatar files by key: what was put to the upload address the files API gave.</summary>
+    private readonly Dictionary<string, byte[]> avatarFiles = new Dictionary<string, byte[]>();
+    private long nextAvatarId = 1000;
+
+    /// <summary>An avatar file the backend holds (by key, or the avatar's "snapshot"/"headicon"), null if none.</summary>
+    public byte[] GetAvatarFile(string key)
+    {
+        lock (gate) return avatarFiles.TryGetValue(key, out var bytes) ? bytes : null;
+    }
+
+    private static bool IsAvatarApi(string key) => key == "avatars" || key.StartsWith("avatars/") || key.StartsWith("avatarfiles/");
+
+    // avatars (GET list, POST create), avatars/{id} (GET, PATCH), avatars/active/{id} (PUT), avatars/files (POST),
+    // avatars/files/status (PATCH), avatars/{id}/{snapshot|headicon|binary|vrm} (POST a file form, GET the file),
+    // avatars/{id}/delete (POST); avatarfiles/{key}: the upload address (PUT) and the file's download address (GET).
+    private Reply Avatars(Req q, string key)
+    {
+        string[] parts = key.Split('/');
+        if (parts[0] == "avatarfiles")
+        {
+            if (q.Method == "PUT")
+            {
+                avatarFiles[parts[1]] = q.Body;
+                return new Reply(200, "");
+            }
+            return avatarFiles.TryGetValue(parts[1], out var file) ? new Reply(200, null) { Bytes = file } : new Reply(404, "");
+        }
+        var account = FindAccount(q.AuthKey);
+        if (account == null)
+        {
+            return new Reply(401, Fail("Invalid token").Body);
+        }
+        if (key == "avatars")
+        {
+            if (q.Method == "GET") return Raw(AvatarList(account));
+            var avatar = new Avatar { Id = nextAvatarId++, BinaryDataUrl = "" };
+            account.Avatars.Add(avatar);
+            return Raw(UpdateAvatar(avatar, q.Json));
+        }
+        if (key == "avatars/files")
+        {
+            string fileKey = Guid.NewGuid().ToString("N");
+            return Raw(new JArray(new JObject
+            {
+                ["fileType"] = q.Json["fileType"], ["key"] = fileKey, ["presignedUrl"] = BaseUrl + "avatarfiles/" + fileKey,
+            }));
+        }
+        if (key == "avatars/files/status")
+        {
+            return avatarFiles.ContainsKey((string)q.Json["key"] ?? "") ? Raw(new JObject { ["key"] = q.Json["key"] }) : new Reply(404, Fail("No such file").Body);
+        }
+        bool active = parts[1] == "active";
+        long.TryParse(active ? parts.ElementAtOrDefault(2) : parts[1], out long id);
+        var found = account.Avatars.FirstOrDefault(a => a.Id == id);
+        if (found == null)
+        {
+            return new Reply(404, Fail("No avatar " + id).Body);
+        }
+        if (active)
+        {
+            account.CurrentAvatarId = id;
+            return Raw(AvatarJson(found));
+        }
+        string sub = parts.ElementAtOrDefault(2);
+        if (sub == null)
+        {
+            return Raw(q.Method == "PATCH" ? UpdateAvatar(found, q.Json) : AvatarJson(found));
+        }
+        if (sub == "delete")
+        {
+            account.Avatars.Remove(found);
+            return Raw(new JValue(true));
+        }
+        string name = id + "_" + sub;
+        if (q.Method == "GET")
+        {
+            return avatarFiles.TryGetValue(name, out var file) ? new Reply(200, null) { Bytes = file } : new Reply(404, Fail("No " + sub).Body);
+        }
+        var files = new List<UploadedFile>();
+        FormReader.Read(q.ContentType, q.Body, new Dictionary<string, string>(), files);
+        if (files.Count == 0) return new Reply(400, Fail("No file").Body);
+        avatarFiles[name] = files[0].Content;
+        if (sub == "binary") found.BinaryDataUrl = BaseUrl + "avatarfiles/" + name;
+        found.UpdateTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return Raw(AvatarJson(found));
+    }
+
+    // A create or update (AvatarUpdateData): the model data, its type and the keys of the files uploaded for it.
+    private JObject UpdateAvatar(Avatar avatar, JObject update)
+    {
+        avatar.Data = (string)update["data"] ?? avatar.Data;
+        avatar.DataType = (int?)update["dataType"] ?? avatar.DataType;
+        string binaryKey = (string)update["keyBinary"];
+        if (!string.IsNullOrEmpty(binaryKey)) avatar.BinaryDataUrl = BaseUrl + "avatarfiles/" + binaryKey;
+        foreach (var (field, file) in new[] { ("keySnapshot", "snapshot"), ("keyHeadIcon", "headicon"), ("keyModel", "vrm") })
+        {
+            string fileKey = (string)update[field];
+            if (!string.IsNullOrEmpty(fileKey) && avatarFiles.TryGetValue(fileKey, out var bytes)) avatarFiles[avatar.Id + "_" + file] = bytes;
+        }
+        avatar.UpdateTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        return AvatarJson(avatar);
+    }
+
+    private static JObject AvatarJson(Avatar a) => new JObject
+    {
+        ["id"] = a.Id,
+        ["data"] = a.Data,
+        ["dataType"] = a.DataType,
+        ["binaryDataUrl"] = a.BinaryDataUrl,
+        ["updateTime"] = a.UpdateTime,
+    };
+}
