@@ -21,7 +21,11 @@ public partial class BackendServer
         lock (gate) return avatarFiles.TryGetValue(key, out var bytes) ? bytes : null;
     }
 
-    private static bool IsAvatarApi(string key) => key == "avatars" || key.StartsWith("avatars/") || key.StartsWith("avatarfiles/");
+    // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
+    private partial Reply RouteAvatar(Req q, string key);
+
+    private partial Reply RouteAvatar(Req q, string key) =>
+        key == "avatars" || key.StartsWith("avatars/") || key.StartsWith("avatarfiles/") ? Avatars(q, key) : null;
 
     // avatars (GET list, POST create), avatars/{id} (GET, PATCH), avatars/active/{id} (PUT), avatars/files (POST),
     // avatars/files/status (PATCH), avatars/{id}/{snapshot|headicon|binary|vrm} (POST a file form, GET the file),

@@ -400,10 +400,6 @@ public partial class BackendServer : IDisposable
         {
             return UserDevice(q, api);
         }
-        if (IsAvatarApi(key))
-        {
-            return Avatars(q, key);
-        }
         if (key.StartsWith("omc/"))
         {
             return Omc(q, key.Substring(4).TrimEnd('/'));
@@ -435,6 +431,14 @@ public partial class BackendServer : IDisposable
                 return Ok(maintenance.DeepClone());
             case "bulletin/getappmonitorcriteria":
                 return Ok(new JObject { ["criteria"] = new JArray(monitorCriteria.Select(c => c.DeepClone())) });
+        }
+
+        // the routes of each area of the app, in their own files (BackendServer.<Area>.cs); null when not theirs
+        Reply areaReply = RouteSignIn(q, key) ?? RouteAvatar(q, key) ?? RouteCommunicate(q, key) ?? RouteContent(q, key)
+            ?? RouteMeeting(q, key) ?? RouteSettings(q, key);
+        if (areaReply != null)
+        {
+            return areaReply;
         }
 
         if (!AccountApis.Contains(key))
