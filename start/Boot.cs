@@ -77,6 +77,7 @@ namespace Start
         internal static IStateManager CreateBootScene(System.IO.TextWriter log)
         {
             // The boot scene's objects live on through every scene the app loads after it.
+            AvatarResources.Register();
             var root = new GameObject("Manager");
             root.tag = "Manager";
             UnityEngine.Object.DontDestroyOnLoad(root);
@@ -131,6 +132,7 @@ namespace Start
                     SetField(component, "avatarDataManager", go.AddComponent<AvatarDataManager>());
                     SetField(component, "serverAvatarService", service);
                     SetField(component, "downloadService", go.AddComponent<ViveDownloadService>());
+                    SetField(component, "avatarCreatorManager", go.AddComponent<VRAvatar.AvatarCreator.AvatarCreatorManager>());
                 }
                 go.SetActive(true);
             }

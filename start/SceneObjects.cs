@@ -23,6 +23,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingStatisticManager),
             typeof(VRMeeting.VRMeetingMicrophoneManager),
             typeof(VRMeeting.VRMeetingWebProtectManager),
+            typeof(VRAvatar.VRAvatarManager),
         };
 
         // A room scene's managers.

@@ -14,11 +14,19 @@ public partial class BackendServer
     /// <summary>Uploaded avatar files by key: what was put to the upload address the files API gave.</summary>
     private readonly Dictionary<string, byte[]> avatarFiles = new Dictionary<string, byte[]>();
     private long nextAvatarId = 1000;
+    /// <summary>The avatar type as the client last sent it (its enum's name or number).</summary>
+    private readonly Dictionary<long, JToken> avatarDataTypes = new Dictionary<long, JToken>();
 
     /// <summary>An avatar file the backend holds (by key, or the avatar's "snapshot"/"headicon"), null if none.</summary>
     public byte[] GetAvatarFile(string key)
     {
         lock (gate) return avatarFiles.TryGetValue(key, out var bytes) ? bytes : null;
+    }
+
+    /// <summary>Gives an avatar of the backend its file ("vrm", "binary", "snapshot" or "headicon"), as an upload does.</summary>
+    public void SetAvatarFile(long avatarId, string file, byte[] bytes)
+    {
+        lock (gate) avatarFiles[avatarId + "_" + file] = bytes;
     }
 
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
@@ -97,7 +105,6 @@ public partial class BackendServer
         FormReader.Read(q.ContentType, q.Body, new Dictionary<string, string>(), files);
         if (files.Count == 0) return new Reply(400, Fail("No file").Body);
         avatarFiles[name] = files[0].Content;
-        if (sub == "binary") found.BinaryDataUrl = BaseUrl + "avatarfiles/" + name;
         found.UpdateTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         return Raw(AvatarJson(found));
     }
@@ -106,7 +113,7 @@ public partial class BackendServer
     private JObject UpdateAvatar(Avatar avatar, JObject update)
     {
         avatar.Data = (string)update["data"] ?? avatar.Data;
-        avatar.DataType = (int?)update["dataType"] ?? avatar.DataType;
+        if (update["dataType"] != null) avatarDataTypes[avatar.Id] = update["dataType"];
         string binaryKey = (string)update["keyBinary"];
         if (!string.IsNullOrEmpty(binaryKey)) avatar.BinaryDataUrl = BaseUrl + "avatarfiles/" + binaryKey;
         foreach (var (field, file) in new[] { ("keySnapshot", "snapshot"), ("keyHeadIcon", "headicon"), ("keyModel", "vrm") })
@@ -118,12 +125,13 @@ public partial class BackendServer
         return AvatarJson(avatar);
     }
 
-    private static JObject AvatarJson(Avatar a) => new JObject
+    private JObject AvatarJson(Avatar a) => new JObject
     {
         ["id"] = a.Id,
         ["data"] = a.Data,
-        ["dataType"] = a.DataType,
-        ["binaryDataUrl"] = a.BinaryDataUrl,
+        ["dataType"] = avatarDataTypes.TryGetValue(a.Id, out var type) ? type : a.DataType,
+        ["binaryDataUrl"] = avatarFiles.ContainsKey(a.Id + "_binary") ? BaseUrl + "avatarfiles/" + a.Id + "_binary" : a.BinaryDataUrl,
+        ["vrmBinaryDataUrl"] = avatarFiles.ContainsKey(a.Id + "_vrm") ? BaseUrl + "avatarfiles/" + a.Id + "_vrm" : null,
         ["updateTime"] = a.UpdateTime,
     };
 }

@@ -144,6 +144,16 @@ namespace VRM
                 ext.meta.contactInformation = meta.ContactInformation;
                 ext.meta.reference = meta.Reference;
             }
+            var animator = root.GetComponent<Animator>();
+            if (animator != null)
+            {
+                foreach (HumanBodyBones human in Enum.GetValues(typeof(HumanBodyBones)))
+                {
+                    var t = human == HumanBodyBones.LastBone ? null : animator.GetBoneTransform(human);
+                    if (t != null && index.TryGetValue(t, out var node))
+                        ext.humanoid.humanBones.Add(new glTF_VRM_HumanoidBone { bone = char.ToLowerInvariant(human.ToString()[0]) + human.ToString().Substring(1), node = node });
+                }
+            }
             var firstPerson = root.GetComponent<VRMFirstPerson>();
             if (firstPerson != null)
             {

@@ -6,30 +6,36 @@ using System.Reflection;
 using System.Threading;
 using Backend;
 using CommonComponent;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
+using VRAvatar;
+using VRAvatar.AvatarCreator;
+using VRAvatar.MachineLearning;
 using VRMeeting;
 using VRMeeting.Events.AppEvents;
-using VRMeeting.ViverseHome.Events;
 using VRMeeting.Events.UerLoginEvent;
+using VRMeeting.ViverseHome.Events;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Program.Tests
 {
+    // Jobs 11 and 13: the account's avatar is listed, generated from its VRM file, saved and set as the one in use;
+    // its controller runs the elbow IK each frame from the head and hands.
     public class AvatarTests : IDisposable
     {
         private BackendServer backend;
         private readonly List<string> log = new List<string>();
-        private readonly ITestOutputHelper output;
-
-        public AvatarTests(ITestOutputHelper output)
-        {
-            this.output = output;
-        }
 
         private void OnLog(string message, string stack, LogType type)
         {
             lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
+        }
+
+        private string Trace()
+        {
+            string requests = backend == null ? "" : string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path));
+            lock (log) return requests + "\n" + string.Join("\n", log.Where(l => !l.StartsWith("Log:") && !l.Contains("google") && !l.Contains("getipdata")
+                && !l.Contains("LaserPointer") && !l.Contains("websocket")).TakeLast(40));
         }
 
         public void Dispose()
@@ -38,8 +44,15 @@ namespace Program.Tests
             backend?.Dispose();
         }
 
-        [Fact]
-        public void Explore()
+        private static bool Pause()
+        {
+            Thread.Sleep(2);
+            return false;
+        }
+
+        // The backend with Alice's account (her consents given before) and her saved VRM avatar, the app booted and
+        // signed in, up to the avatar setup.
+        private IStateManager BootToAvatarSetup()
         {
             EngineHost.Reset();
             EventManager.CleanupEvents();
@@ -52,26 +65,18 @@ namespace Program.Tests
             account.DataCollect["application_usage_tracking"] = 1;
             var saved = new VRMeeting.SavedData.Data.TotalData { HasLoginedAccount = true, AgreeLegalInformation = true };
             backend.SetPersonalData("alice-id", Newtonsoft.Json.JsonConvert.SerializeObject(saved));
-            var states = new List<string>();
-            var sm = Start.Boot.CreateBootScene(TextWriter.Null);
-            EventBus.StartListeningEvent<GoingToEnterAppStateEvent>(e => states.Add(Start.Boot.StateName(e.stateToEnter)));
-            Start.Boot.RunUntilWaiting(sm, 5000);
-            AppSignIn("alice-id", "alice-token", "Alice");
-            EventBus.TriggerEvent(new ExternalTellemexLoginUserCallbackEvent());
-            Start.Boot.RunUntilWaiting(sm, 6000);
-            EventBus.TriggerEvent(new SigninSuccessEvent());
-            for (int i = 0; i < 2; i++)
-            {
-                string w = Start.Boot.RunUntilWaiting(sm, 6000);
-                output.WriteLine("waiting: " + w);
-            }
-            output.WriteLine(string.Join(" > ", states));
-            output.WriteLine(string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path)));
-            lock (log) output.WriteLine(string.Join("\n", log.Skip(log.FindIndex(l => l.Contains("OnSigninSuccessEvent"))).Take(400)));
+            backend.AddAvatar("alice-id", 7, "{\"gender\":1}", (int)AvatarType.Vrm);
+            backend.SetAvatarFile(7, "vrm", Start.AvatarResources.HumanoidVrm("Alice"));
+
+            var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
+            Start.Boot.RunUntilWaiting(stateManager, 5000);
+            SignIn(stateManager, "alice-id", "alice-token", "Alice");
+            Assert.True(EngineHost.RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.AvatarSetupState || Pause(), 3000), Trace());
+            return stateManager;
         }
 
-        // The account sign-in: what it leaves behind (the token in the account handler and the user's profile).
-        private static void AppSignIn(string accountId, string token, string name)
+        // The account sign-in, as the platform completes it (the token in the account handler and the user's profile).
+        private static void SignIn(IStateManager stateManager, string accountId, string token, string name)
         {
             var handler = (IAccountHandler)typeof(SocialManager).GetField("m_accountHanlder", BindingFlags.Instance | BindingFlags.NonPublic)
                 .GetValue(SocialManager.instance);
@@ -86,6 +91,64 @@ namespace Program.Tests
             profile.Id = accountId;
             profile.TellemexId = accountId;
             profile.Name = name;
+            EventBus.TriggerEvent(new ExternalTellemexLoginUserCallbackEvent());
+            EngineHost.RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.CheckAndWaitTellemexState || Pause(), 8000);
+            EngineHost.RunFrames(3);
+            EventBus.TriggerEvent(new SigninSuccessEvent());
+        }
+
+        // The self avatar's controller, once generated and initialized.
+        private VRAvatarController SelfAvatarController()
+        {
+            MachineLearningRunner runner = null;
+            Assert.True(EngineHost.RunUntil(() => (runner = UnityEngine.Object.FindObjectOfType<MachineLearningRunner>()) != null && runner.IsInitialized
+                || Pause(), 3000), Trace());
+            EngineHost.RunFrames(30);
+            return UnityEngine.Object.FindObjectOfType<VRAvatarController>();
+        }
+
+        // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones);
+        // saving it updates the backend's record and makes it the avatar in use.
+        [Fact]
+        public void AccountsVrmAvatarIsGeneratedAndSaved()
+        {
+            BootToAvatarSetup();
+            var avatar = SelfAvatarController().gameObject;
+
+            var animator = avatar.GetComponent<Animator>();
+            Assert.Equal("alice-id", VRMeetingDataManager.instance.UsersData.Me.Profile.Id);
+            Assert.Equal("7", VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarId);
+            Assert.Equal("LeftLowerArm", animator.GetBoneTransform(HumanBodyBones.LeftLowerArm).name);
+            Assert.Equal(AvatarType.Vrm, avatar.GetComponent<AvatarBase>().Type);
+
+            bool? saved = null;
+            VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarData(
+                data => VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarAsActivated(() => saved = true, e => saved = false),
+                e => saved = false);
+            Assert.True(EngineHost.RunUntil(() => saved != null || Pause(), 3000), Trace());
+            Assert.True(saved, Trace());
+            Assert.Contains(backend.Requests, r => r.Method == "PATCH" && r.Path.EndsWith("avatars/7"));
+            Assert.Equal(7, backend.GetAccount("alice-id").CurrentAvatarId);
+            Assert.Contains("\"dataType\":\"Vrm\"", backend.Requests.Last(r => r.Method == "PATCH").Body);
+        }
+
+        // Job 13: the self avatar's controller runs the machine-learning elbow IK each frame: the elbows come from the
+        // tracked head and hands through the pose normalizer and the model, left of the head on the left and right on
+        // the right, below the head.
+        [Fact]
+        public void SelfAvatarsElbowIkRunsEachFrame()
+        {
+            BootToAvatarSetup();
+            var controller = SelfAvatarController();
+            var runner = UnityEngine.Object.FindObjectOfType<MachineLearningRunner>();
+            runner.LeftElbow.transform.position = runner.RightElbow.transform.position = new Vector3(9f, 9f, 9f);
+            EngineHost.RunFrames(3);
+
+            Vector3 head = controller.FinalHmd.position;
+            Vector3 left = runner.LeftElbow.transform.position, right = runner.RightElbow.transform.position;
+            Assert.Equal(head, runner.Hmd.transform.position);
+            Assert.True(left.x < head.x && right.x > head.x, left + " " + right + " " + head + "\n" + Trace());
+            Assert.True(left.y < head.y && right.y < head.y, left + " " + right + " " + head);
         }
     }
 }

@@ -1,18 +1,17 @@
+using Unity.Barracuda;
 using UnityEngine;
 
 namespace VRAvatar.MachineLearning
 {
     /// <summary>
-    /// Estimates the elbows from the headset and the two controllers and writes them to the elbow transforms.
-    /// Without an inference model the elbows are solved from the body proportions of the user's height.
+    /// Estimates the elbows from the headset and the two controllers and writes them to the elbow transforms:
+    /// the pose is normalized by the PoseNormalizer, the trained model predicts the elbows, and the prediction is
+    /// mapped back to the user's space.
     /// </summary>
     public class MachineLearningRunner : MonoBehaviour
     {
-        // Body proportions relative to the height (headset height of the standing user)
-        private const float NeckDropRatio = 0.12f;
-        private const float ShoulderHalfWidthRatio = 0.11f;
-        private const float UpperArmRatio = 0.17f;
-        private const float ForearmRatio = 0.16f;
+        [SerializeField]
+        private NNModel modelAsset;
 
         public GameObject Hmd;
         public GameObject LeftHand;
@@ -22,6 +21,9 @@ namespace VRAvatar.MachineLearning
 
         private float height = 1.6f;
         private bool isInitialized = false;
+        private PoseNormalizer poseNormalizer;
+        private IWorker worker;
+        private readonly float[] input = new float[21];
 
         public bool IsInitialized { get { return isInitialized; } }
 
@@ -31,6 +33,8 @@ namespace VRAvatar.MachineLearning
             {
                 height = playerHmdHeight;
             }
+            poseNormalizer = GetComponent<PoseNormalizer>();
+            worker = WorkerFactory.CreateWorker(ModelLoader.Load(modelAsset));
             isInitialized = true;
         }
 
@@ -61,49 +65,45 @@ namespace VRAvatar.MachineLearning
                 RightHand.transform.SetPositionAndRotation(rightHand.position, rightHand.rotation);
             }
 
-            Vector3 forward = hmd.forward;
-            forward.y = 0f;
-            if (forward.sqrMagnitude < 1e-6f)
-            {
-                forward = Vector3.forward;
-            }
-            forward.Normalize();
-            Vector3 right = Vector3.Cross(Vector3.up, forward);
-            Vector3 neck = hmd.position + Vector3.down * (height * NeckDropRatio);
+            float[] x = input;
+            SetPose(x, 0, hmd);
+            SetPose(x, 7, leftHand);
+            SetPose(x, 14, rightHand);
+            float rotationDeltaY = poseNormalizer.NormalizeWithoutElbow(ref x, height);
 
-            if (LeftElbow != null)
+            float[] y;
+            using (var tensor = new Tensor(1, x.Length, x))
             {
-                Vector3 shoulder = neck - right * (height * ShoulderHalfWidthRatio);
-                LeftElbow.transform.position = SolveElbow(shoulder, leftHand.position, -right);
+                y = (float[])worker.Execute(tensor).PeekOutput().ToReadOnlyArray().Clone();
             }
-            if (RightElbow != null)
+            poseNormalizer.UnNormalize(ref x, ref y, height, rotationDeltaY, hmd.position.y);
+
+            if (LeftElbow != null && IsValidNumber(y[0]) && IsValidNumber(y[1]) && IsValidNumber(y[2]))
             {
-                Vector3 shoulder = neck + right * (height * ShoulderHalfWidthRatio);
-                RightElbow.transform.position = SolveElbow(shoulder, rightHand.position, right);
+                LeftElbow.transform.position = new Vector3(y[0], y[1], y[2]);
+            }
+            if (RightElbow != null && IsValidNumber(y[3]) && IsValidNumber(y[4]) && IsValidNumber(y[5]))
+            {
+                RightElbow.transform.position = new Vector3(y[3], y[4], y[5]);
             }
         }
 
-        /// <summary>
-        /// Elbow of a two bone arm from shoulder to hand, bent down and out to the side
-        /// </summary>
-        private Vector3 SolveElbow(Vector3 shoulder, Vector3 hand, Vector3 outward)
+        private static void SetPose(float[] x, int offset, Transform pose)
         {
-            float upper = height * UpperArmRatio;
-            float lower = height * ForearmRatio;
-            Vector3 toHand = hand - shoulder;
-            float distance = Mathf.Clamp(toHand.magnitude, 1e-4f, upper + lower - 1e-4f);
-            Vector3 dir = toHand.sqrMagnitude > 1e-8f ? toHand.normalized : Vector3.down;
+            Vector3 p = pose.position;
+            Quaternion r = pose.rotation;
+            x[offset] = p.x;
+            x[offset + 1] = p.y;
+            x[offset + 2] = p.z;
+            x[offset + 3] = r.x;
+            x[offset + 4] = r.y;
+            x[offset + 5] = r.z;
+            x[offset + 6] = r.w;
+        }
 
-            // distance along the arm to the point below the elbow, and the elbow's offset from that line
-            float along = (upper * upper - lower * lower + distance * distance) / (2f * distance);
-            float offset = Mathf.Sqrt(Mathf.Max(0f, upper * upper - along * along));
-
-            Vector3 bend = Vector3.ProjectOnPlane(Vector3.down + outward * 0.5f, dir);
-            if (bend.sqrMagnitude < 1e-8f)
-            {
-                bend = Vector3.ProjectOnPlane(outward, dir);
-            }
-            return shoulder + dir * along + bend.normalized * offset;
+        private void OnDestroy()
+        {
+            worker?.Dispose();
         }
     }
 }
