@@ -107,6 +107,20 @@ namespace Program.Tests
             return UnityEngine.Object.FindObjectOfType<VRAvatarController>();
         }
 
+        // A wrong token: the avatar list is refused (401) and the creator reports the failure; nothing is generated.
+        [Fact]
+        public void WrongTokenGetsTheListsError()
+        {
+            BootToAvatarSetup();
+            SelfAvatarController();
+            VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken = "wrong-token";
+            string error = null;
+            VRMeetingAvatarCreatorManager.instance.DownloadAvatarList(() => error = "", e => error = e);
+            Assert.True(EngineHost.RunUntil(() => error != null || Pause(), 3000), Trace());
+            Assert.StartsWith("DownloadAvatarList failed! status: GeneralError", error);
+            Assert.Contains(backend.Requests, r => r.Path.EndsWith("avatars") && r.AuthKey == "wrong-token");
+        }
+
         // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones);
         // saving it updates the backend's record and makes it the avatar in use.
         [Fact]

@@ -47,10 +47,10 @@ namespace VRMeeting
                 public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController");
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab));
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab));
-                public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController");
+                public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView");
                 public GameObject bigScreenWebBrowserPrefab => Get(nameof(bigScreenWebBrowserPrefab), "BigScreenWebBrowserController");
                 public GameObject brbMenuPrefab => Get(nameof(brbMenuPrefab));
-                public GameObject calibrationMenuPrefab => Get(nameof(calibrationMenuPrefab), "CalibrationMenuController");
+                public GameObject calibrationMenuPrefab => Get(nameof(calibrationMenuPrefab), "CalibrationMenuController", "CalibrationMenuView");
                 public GameObject confirmMessageMenuPrefab => Get(nameof(confirmMessageMenuPrefab), "CommonConfirmMessageMenuController");
                 public GameObject confirmMessageMenuWithCheckBoxPrefab => Get(nameof(confirmMessageMenuWithCheckBoxPrefab));
                 public GameObject confirmOrCancelMessageMenuPrefab => Get(nameof(confirmOrCancelMessageMenuPrefab), "CommonConfirmMessageMenuController");

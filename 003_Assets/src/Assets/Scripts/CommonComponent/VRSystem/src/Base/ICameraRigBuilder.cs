@@ -43,6 +43,7 @@ namespace CommonComponent
                 GameObject head = new GameObject("Camera (head)");
                 head.transform.SetParent(adjuster.transform, false);
                 head.AddComponent<Camera>();
+                head.tag = "MainCamera";
                 new GameObject("Controller (left)").transform.SetParent(adjuster.transform, false);
                 new GameObject("Controller (right)").transform.SetParent(adjuster.transform, false);
             }
