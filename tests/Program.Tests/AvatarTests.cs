@@ -164,5 +164,40 @@ namespace Program.Tests
             Assert.True(left.x < head.x && right.x > head.x, left + " " + right + " " + head + "\n" + Trace());
             Assert.True(left.y < head.y && right.y < head.y, left + " " + right + " " + head);
         }
+
+        // Job 14: in the VRM test scene the export test binds the generated avatar, exports it to a VRM file and
+        // imports the file again: the imported model has the avatar's humanoid bones. A file that isn't a VRM gives
+        // the importer's error.
+        [Fact]
+        public void GeneratedAvatarIsExportedToVrmAndImportedBack()
+        {
+            BootToAvatarSetup();
+            SelfAvatarController();
+            var export = (VRAvatar.VRMAvatar.TestRuntimeExportVRM)Start.SceneObjects.Create(typeof(VRAvatar.VRMAvatar.TestRuntimeExportVRM));
+            EngineHost.RunFrames(2);
+            Assert.True(export.IsReadyToExport, Trace());
+
+            export.BindAvatar();
+            GameObject imported = null;
+            Assert.True(EngineHost.RunUntil(() => (imported = UnityEngine.Object.FindObjectsOfType<VRM.VRMMeta>()
+                .Select(m => m.gameObject).FirstOrDefault(m => m.transform.position == new Vector3(0.5f, 0f, 0f))) != null || Pause(), 600), Trace());
+            Assert.True(export.IsVRMAvatarExist);
+            Transform hand = imported.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.LeftHand);
+            Assert.Equal("LeftHand", hand.name);
+            Assert.True(hand.IsChildOf(imported.transform));
+
+            var import = (VRAvatar.VRMAvatar.TestRuntimeImportVRM)Start.SceneObjects.Create(typeof(VRAvatar.VRMAvatar.TestRuntimeImportVRM));
+            string bad = Path.Combine(Application.persistentDataPath, "bad.vrm");
+            File.WriteAllText(bad, "not a glb");
+            EngineHost.RunFrames(1);
+            import.ImportAvatar(bad);
+            Assert.True(EngineHost.RunUntil(() => Logged("Import VRM file failed!") || Pause(), 300), Trace());
+        }
+
+        private bool Logged(string text)
+        {
+            lock (log) return log.Any(l => l.Contains(text));
+        }
+
     }
 }
