@@ -52,7 +52,7 @@ namespace Program.Tests
 
         // The backend with Alice's account (her consents given before) and her saved VRM avatar, the app booted and
         // signed in, up to the avatar setup.
-        private IStateManager BootToAvatarSetup()
+        private IStateManager BootToAvatarSetup(bool hasAvatar = true)
         {
             EngineHost.Reset();
             EventManager.CleanupEvents();
@@ -65,8 +65,11 @@ namespace Program.Tests
             account.DataCollect["application_usage_tracking"] = 1;
             var saved = new VRMeeting.SavedData.Data.TotalData { HasLoginedAccount = true, AgreeLegalInformation = true };
             backend.SetPersonalData("alice-id", Newtonsoft.Json.JsonConvert.SerializeObject(saved));
-            backend.AddAvatar("alice-id", 7, "{\"gender\":1}", (int)AvatarType.Vrm);
-            backend.SetAvatarFile(7, "vrm", Start.AvatarResources.HumanoidVrm("Alice"));
+            if (hasAvatar)
+            {
+                backend.AddAvatar("alice-id", 7, "{\"gender\":1}", (int)AvatarType.Vrm);
+                backend.SetAvatarFile(7, "vrm", Start.AvatarResources.HumanoidVrm("Alice"));
+            }
 
             var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
             Start.Boot.RunUntilWaiting(stateManager, 5000);
@@ -119,6 +122,16 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => error != null || Pause(), 3000), Trace());
             Assert.StartsWith("DownloadAvatarList failed! status: GeneralError", error);
             Assert.Contains(backend.Requests, r => r.Path.EndsWith("avatars") && r.AuthKey == "wrong-token");
+        }
+
+        // A new user without a saved avatar gets the app's default avatar (the VRM that ships with the app).
+        [Fact]
+        public void NewUserGetsTheDefaultAvatar()
+        {
+            BootToAvatarSetup(hasAvatar: false);
+            var avatar = SelfAvatarController().gameObject;
+            Assert.Equal(AvatarType.Vrm, avatar.GetComponent<AvatarBase>().Type);
+            Assert.NotNull(avatar.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head));
         }
 
         // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones);
