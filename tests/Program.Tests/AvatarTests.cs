@@ -207,6 +207,35 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => Logged("Import VRM file failed!") || Pause(), 300), Trace());
         }
 
+        // Job 12: from the avatar setup the user recalibrates: with the tracked head at 1.85 m the standing height
+        // measured when the user presses the trigger is 1.85 m, then seated at 1.3 m the sitting height is 1.3 m; both
+        // are saved to the backend when the state is left.
+        [Fact]
+        public void StandingHeightFollowsTheHead()
+        {
+            var stateManager = BootToAvatarSetup();
+            SelfAvatarController();
+            UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarSelectionMenuController>().OnRecalibrateButtonClicked();
+            VRMeeting.Menu.CalibrationMenuController menu = null;
+            Assert.True(EngineHost.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.CalibrationMenuController>()) != null, 30), Trace());
+
+            VRSystem.instance.HmdManager.CameraHeadObj.transform.localPosition = new Vector3(0f, 1.85f, 0f);
+            EngineHost.RunFrames(2);
+            menu.OnMeasuringStandingHeightCallback();
+            menu.OnStandingPoseConfirmedCallback();
+            VRSystem.instance.HmdManager.CameraHeadObj.transform.localPosition = new Vector3(0f, 1.3f, 0f);
+            EngineHost.RunFrames(2);
+            menu.OnMeasuringSittingHeightCallback();
+            menu.OnSittingPoseConfirmedCallback();
+            EngineHost.RunFrames(2);
+
+            var personal = VRMeetingDataManager.instance.PersonalSavedData.CurrentData.personalData;
+            Assert.Equal(1.85f, personal.standingHeight, 3);
+            Assert.Equal(1.3f, personal.sittingHeight, 3);
+            Assert.NotEqual((int)VRMeetingStateEnum.CalibrationState, stateManager.GetCurStateId());
+            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")) || Pause(), 300), Trace());
+        }
+
         private bool Logged(string text)
         {
             lock (log) return log.Any(l => l.Contains(text));

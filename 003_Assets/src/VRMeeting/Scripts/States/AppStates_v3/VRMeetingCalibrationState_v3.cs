@@ -47,8 +47,8 @@ namespace VRMeeting.States.AppStates {
     }
 
     public void OnMeasuringStandingHeight() {
-      VRMeetingAvatarManager.instance.HMDHeightAdjuster.SetHMDHeight(VRMeetingAvatarManager.instance.UnscaledStandPoseHmdHeight);
       float hmdHeight = VRMeetingAvatarManager.instance.RecordStandPoseHeight();
+      VRMeetingAvatarManager.instance.HMDHeightAdjuster.SetHMDHeight(VRMeetingAvatarManager.instance.UnscaledStandPoseHmdHeight);
       VRMeetingDataManager.instance.PersonalSavedData.CurrentData.personalData.standingHeight = hmdHeight;
     }
 

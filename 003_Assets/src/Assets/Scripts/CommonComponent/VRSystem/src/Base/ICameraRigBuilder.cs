@@ -4,7 +4,7 @@ namespace CommonComponent
 {
     /// <summary>
     /// The base of the camera rig builders of each platform. The rig is spawned from the platform's prefab:
-    /// [rig root] / [HeightAdjuster] / head camera and the two controllers.
+    /// [rig root] / [HeightAdjuster] / head camera and the two controllers (a built rig's root is its height adjuster).
     /// </summary>
     public abstract class ICameraRigBuilder : MonoBehaviour
     {
@@ -36,16 +36,15 @@ namespace CommonComponent
             {
                 // The prefab only holds the rig's objects; build them when it isn't there.
                 Debug.LogWarning("[ICameraRigBuilder] Camera rig prefab not found: " + CameraRigPrefabPath + ", building the rig objects.");
+                // The rig root is what the height adjuster moves: the tracked head's height is its height above the root.
                 cameraRigSpawnerObj = new GameObject("[CameraRig]");
                 cameraRigSpawnerObj.transform.SetParent(transform, false);
-                GameObject adjuster = new GameObject(HeightAdjusterObjectName);
-                adjuster.transform.SetParent(cameraRigSpawnerObj.transform, false);
                 GameObject head = new GameObject("Camera (head)");
-                head.transform.SetParent(adjuster.transform, false);
+                head.transform.SetParent(cameraRigSpawnerObj.transform, false);
                 head.AddComponent<Camera>();
                 head.tag = "MainCamera";
-                new GameObject("Controller (left)").transform.SetParent(adjuster.transform, false);
-                new GameObject("Controller (right)").transform.SetParent(adjuster.transform, false);
+                new GameObject("Controller (left)").transform.SetParent(cameraRigSpawnerObj.transform, false);
+                new GameObject("Controller (right)").transform.SetParent(cameraRigSpawnerObj.transform, false);
             }
 
             Transform adjusterTransform = cameraRigSpawnerObj.transform.Find(HeightAdjusterObjectName);
