@@ -106,6 +106,7 @@ namespace Start
             // The prefabs that the app loads from its Resources folder.
             VRMeeting.PrefabResources.Register();
             // The boot scene's objects live on through every scene the app loads after it.
+            AvatarResources.Register();
             var root = new GameObject("Manager");
             root.tag = "Manager";
             UnityEngine.Object.DontDestroyOnLoad(root);
@@ -164,6 +165,7 @@ namespace Start
                     SetField(component, "avatarDataManager", go.AddComponent<AvatarDataManager>());
                     SetField(component, "serverAvatarService", service);
                     SetField(component, "downloadService", go.AddComponent<ViveDownloadService>());
+                    SetField(component, "avatarCreatorManager", go.AddComponent<VRAvatar.AvatarCreator.AvatarCreatorManager>());
                 }
                 VRMeeting.PrefabTemplates.FillSerializedReferences(go);
                 go.SetActive(true);

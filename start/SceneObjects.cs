@@ -26,6 +26,7 @@ namespace Start
             typeof(VRMeeting.VRMeeting2DMenuManager),
             typeof(VRMeeting.VRMeetingVoiceChatStatistics),
             typeof(VRMeeting.AddressBook.VRMeetingAddressBookAvatarUrlManager),
+            typeof(VRAvatar.VRAvatarManager),
         };
 
         // A room scene's managers.

@@ -355,7 +355,7 @@ public partial class BackendServer : IDisposable
                 });
                 reply = Route(request);
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(reply.Body ?? "");
+            byte[] bytes = reply.Bytes ?? Encoding.UTF8.GetBytes(reply.Body ?? "");
             context.Response.StatusCode = reply.Status;
             context.Response.ContentType = "application/json; charset=utf-8";
             context.Response.ContentLength64 = bytes.Length;
@@ -383,7 +383,7 @@ public partial class BackendServer : IDisposable
         "personalinfoinviverse/getpersonaldata", "personalinfoinchurch/getpersonaldata",
         "personalinfoinviverse/setpersonaldata", "personalinfoinchurch/setpersonaldata",
         "freeuserusage/getuserremainginusage", "freeuserusage/consumeuserusage",
-        "newgenavatar/getavatarlist", "newgenavatar/getcurrentavatarlist", "avatars",
+        "newgenavatar/getavatarlist", "newgenavatar/getcurrentavatarlist",
         "meetingarea/joinroom", "meetingarea/joinroombytoken", "meetingarea/leaveroom",
         "meeting", "meetingarea/getmeetingbytellemexid", "meetingarea/getmeetingbyinvitedtellemexid",
         "meetingarea/createrecurringmeeting", "meetingarea/createpersonalmeeting", "meetingarea/checktimeslot",
@@ -480,9 +480,6 @@ public partial class BackendServer : IDisposable
             case "newgenavatar/getavatarlist":
             case "newgenavatar/getcurrentavatarlist":
                 return Ok(AvatarList(account));
-            case "avatars":
-                if (q.Method == "GET") return Ok(AvatarList(account));
-                break;
 
             case "meetingarea/joinroom":
                 return JoinRoom(account, rooms.FirstOrDefault(r => r.RoomId == (string)q.Json["roomId"]), (string)q.Json["password"]);
@@ -679,14 +676,7 @@ public partial class BackendServer : IDisposable
         return new JObject
         {
             ["CurrentAvatarId"] = account.CurrentAvatarId,
-            ["Avatars"] = new JArray(account.Avatars.Select(a => new JObject
-            {
-                ["id"] = a.Id,
-                ["data"] = a.Data,
-                ["dataType"] = a.DataType,
-                ["binaryDataUrl"] = a.BinaryDataUrl,
-                ["updateTime"] = a.UpdateTime,
-            })),
+            ["Avatars"] = new JArray(account.Avatars.Select(AvatarJson)),
         };
     }
 
@@ -912,6 +902,7 @@ public partial class BackendServer : IDisposable
     {
         public readonly int Status;
         public readonly string Body;
+        public byte[] Bytes;
 
         public Reply(int status, string body)
         {

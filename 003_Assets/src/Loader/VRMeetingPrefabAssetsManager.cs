@@ -47,7 +47,7 @@ namespace VRMeeting
                 public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController");
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab));
-                public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController");
+                public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView");
                 public GameObject bigScreenWebBrowserPrefab => Get(nameof(bigScreenWebBrowserPrefab), "BigScreenWebBrowserController");
                 public GameObject brbMenuPrefab => Get(nameof(brbMenuPrefab), "BRBMenuController");
                 public GameObject calibrationMenuPrefab => Get(nameof(calibrationMenuPrefab), "CalibrationMenuController");
