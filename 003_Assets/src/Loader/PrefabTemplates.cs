@@ -19,7 +19,12 @@ namespace VRMeeting
         private static Dictionary<string, Type> componentTypes;
 
         // The templates of prefab fields, by "ComponentType.fieldName": the template's components.
-        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>();
+        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>
+        {
+            // the room scene's managers
+            ["AssistantManager.assistantUIControllerPrefab"] = new[] { "AssistantUIController" },
+            ["LofiMusicPlayerDataCenter.musicPrefab"] = new[] { "MusicInPersonalSpaceController" },
+        };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
         {
