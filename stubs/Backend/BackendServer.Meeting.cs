@@ -1,10 +1,274 @@
 // Stand-in for the meeting backend: the routes of the meeting and the business platform (host control, tables, org, portal, calendar).
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
 namespace Backend;
 
 public partial class BackendServer
 {
+    // By room token: the room's host control data (as the host saved it) and each user's locks.
+    private readonly Dictionary<string, string> hostControlData = new Dictionary<string, string>();
+    private readonly Dictionary<string, Dictionary<string, JObject>> userLocks = new Dictionary<string, Dictionary<string, JObject>>();
+    // By room token: the shared tables.
+    private readonly Dictionary<string, List<JObject>> tables = new Dictionary<string, List<JObject>>();
+    private readonly List<JObject> orgMeetings = new List<JObject>();
+    private readonly List<JObject> publicSpaces = new List<JObject>();
+    private readonly Dictionary<string, JObject> omcSpaces = new Dictionary<string, JObject>();
+    private readonly Dictionary<string, JObject> omcBuildings = new Dictionary<string, JObject>();
+    private readonly JArray btnTagMap = new JArray();
+    private readonly JArray deeplinkSettings = new JArray();
+
+    // The lock names of the individual user lock requests, by their api.
+    private static readonly Dictionary<string, string> UserLockApis = new Dictionary<string, string>
+    {
+        ["hostcontrol/setusersmute"] = "mute",
+        ["hostcontrol/setuserslockteleport"] = "lockTeleport",
+        ["hostcontrol/setuserslockshare"] = "lockShare",
+        ["hostcontrol/setuserslocktoseat"] = "lockToSeat",
+        ["hostcontrol/setuserslocksnapshot"] = "lockSnapshot",
+        ["hostcontrol/setuserslockannotation"] = "lockAnnotation",
+        ["hostcontrol/setuserslockemoji"] = "lockEmoji",
+        ["hostcontrol/setuserslockdrawingpen"] = "lockDrawingPen",
+        ["hostcontrol/setuserslocklaserpen"] = "lockLaserPen",
+    };
+
+    #region What the backend is given
+
+    /// <summary>An org meeting: the room token's org, its type (OrgMeetingRoomType's name) and name.</summary>
+    public void AddOrgMeeting(string roomToken, string orgId, string orgMeetingType, string name, string roomId = "", string customScene = "")
+    {
+        lock (gate) orgMeetings.Add(new JObject
+        {
+            ["id"] = nextId++, ["roomToken"] = roomToken, ["orgId"] = orgId, ["orgMeetingType"] = orgMeetingType, ["roomId"] = roomId,
+            ["hostCode"] = "", ["partCode"] = "", ["ugcSceneId"] = -1, ["name"] = name, ["customScene"] = customScene,
+            ["belongToContainer"] = "", ["regionName"] = "", ["versionInfo"] = "",
+        });
+    }
+
+    /// <summary>A public space (publicspace/retrievepublicspacebytoken answers it for its room token).</summary>
+    public void AddPublicSpace(JObject space)
+    {
+        lock (gate) publicSpaces.Add(space);
+    }
+
+    /// <summary>The admin console's space record (omc/space/info), by its "space_id".</summary>
+    public void AddOmcSpace(JObject space)
+    {
+        lock (gate) omcSpaces[(string)space["space_id"]] = space;
+    }
+
+    /// <summary>The admin console's building record (omc/building/info), by its "building_id".</summary>
+    public void AddOmcBuilding(JObject building)
+    {
+        lock (gate) omcBuildings[(string)building["building_id"]] = building;
+    }
+
+    /// <summary>A portal button tag and the custom scene it leads to.</summary>
+    public void AddBtnTagScene(string btnTag, string customScene)
+    {
+        lock (gate) btnTagMap.Add(new JObject { ["btnTag"] = btnTag, ["customScene"] = customScene });
+    }
+
+    /// <summary>A deep link of the portal, opened by the UI tag.</summary>
+    public void AddDeeplinkSetting(string openByUiTag, string title, string uri)
+    {
+        lock (gate) deeplinkSettings.Add(new JObject { ["OpenByUiTag"] = openByUiTag, ["ShowObj"] = true, ["CanOpenPortal"] = true, ["Title"] = title, ["Uri"] = uri });
+    }
+
+    /// <summary>The room's host control data as the host last saved it (null when none).</summary>
+    public string GetHostControlData(string roomToken)
+    {
+        lock (gate) return hostControlData.TryGetValue(roomToken, out var data) ? data : null;
+    }
+
+    /// <summary>The user's saved lock (e.g. "mute", "lockTeleport") in the room.</summary>
+    public bool GetUserLock(string roomToken, string userId, string lockName)
+    {
+        lock (gate) return userLocks.TryGetValue(roomToken, out var users) && users.TryGetValue(userId, out var status) && (bool)status[lockName];
+    }
+
+    /// <summary>The tables shared in the room, as gettables answers them.</summary>
+    public JObject[] GetTables(string roomToken)
+    {
+        lock (gate) return tables.TryGetValue(roomToken, out var list) ? list.Select(t => (JObject)t.DeepClone()).ToArray() : new JObject[0];
+    }
+
+    #endregion
+
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
     private partial Reply RouteMeeting(Req q, string key);
 
-    private partial Reply RouteMeeting(Req q, string key) => null;
+    private partial Reply RouteMeeting(Req q, string key)
+    {
+        if (!key.StartsWith("hostcontrol/") && !key.StartsWith("meetingtable/") && !key.StartsWith("vfborgmeeting/")
+            && !key.StartsWith("btntagvscustomscene/") && !key.StartsWith("altatroportal/") && !key.StartsWith("publicspace/"))
+        {
+            return null;
+        }
+        if (FindAccount(q.AuthKey) == null)
+        {
+            return new Reply(401, Fail("Invalid token").Body);
+        }
+        lock (gate)
+        {
+            return key.StartsWith("hostcontrol/") ? HostControl(q, key) : key.StartsWith("meetingtable/") ? MeetingTable(q, key) : Platform(q, key);
+        }
+    }
+
+    private Reply HostControl(Req q, string key)
+    {
+        string token = (string)q.Json["token"] ?? "";
+        if (key == "hostcontrol/gethostcontroldata")
+        {
+            return Ok(hostControlData.TryGetValue(token, out var saved) ? new JObject { ["id"] = 1, ["roomToken"] = token, ["hostControlData"] = saved } : null);
+        }
+        if (key == "hostcontrol/getindividualuserlockstatus")
+        {
+            userLocks.TryGetValue(token, out var users);
+            var ids = (q.Json["slaveUserIds"] as JArray)?.Select(t => (string)t).ToList() ?? new List<string>();
+            var status = users == null ? new JObject[0] : users.Where(u => ids.Count == 0 || ids.Contains(u.Key)).Select(u => u.Value).ToArray();
+            return Ok(new JObject { ["usersStatus"] = new JArray(status) });
+        }
+        if (key == "hostcontrol/gethostcodevalid")
+        {
+            var room = rooms.FirstOrDefault(r => r.Token == token);
+            return Ok(new JObject { ["isValid"] = room != null && room.HostCode == (string)q.Json["hostCode"] });
+        }
+
+        // the writes are the host's: the room's host code must come with them
+        var hostRoom = rooms.FirstOrDefault(r => r.Token == token);
+        if (hostRoom == null || hostRoom.HostCode != (string)q.Json["hostCode"])
+        {
+            return Fail("ERROR_HOST_CONTROL_NOT_HOST");
+        }
+        switch (key)
+        {
+            case "hostcontrol/sethostcontroldata":
+                hostControlData[token] = (string)q.Json["data"];
+                return Ok(new JObject { ["roomToken"] = token, ["hostControlData"] = hostControlData[token] });
+            case "hostcontrol/clearhostcontroldata":
+                hostControlData.Remove(token);
+                userLocks.Remove(token);
+                return Ok(null);
+        }
+        if (!UserLockApis.TryGetValue(key, out string lockName))
+        {
+            return new Reply(404, Fail("Not found: " + q.Path).Body);
+        }
+        if (!userLocks.TryGetValue(token, out var roomUsers))
+        {
+            userLocks[token] = roomUsers = new Dictionary<string, JObject>();
+        }
+        foreach (var userId in (q.Json["slaveUserIds"] as JArray ?? new JArray()).Select(t => (string)t))
+        {
+            if (!roomUsers.TryGetValue(userId, out var status))
+            {
+                roomUsers[userId] = status = new JObject { ["userId"] = userId };
+                foreach (var name in UserLockApis.Values)
+                {
+                    status[name] = false;
+                }
+            }
+            status[lockName] = (bool?)q.Json["isLock"] ?? false;
+        }
+        return Ok(null);
+    }
+
+    private Reply MeetingTable(Req q, string key)
+    {
+        string token = (string)q.Json["token"] ?? "";
+        if (!tables.TryGetValue(token, out var roomTables))
+        {
+            tables[token] = roomTables = new List<JObject>();
+        }
+        int tableIndex = (int?)q.Json["tableIndex"] ?? 0;
+        var table = roomTables.FirstOrDefault(t => (int)t["TableIndex"] == tableIndex);
+        string user = (string)q.Json["userGuid"];
+        switch (key)
+        {
+            case "meetingtable/gettables":
+                return Ok(roomTables.Count == 0 ? null : new JObject { ["Tables"] = new JArray(roomTables) });
+            case "meetingtable/sharetable":
+                if (table != null && (string)table["UserGuid"] != user)
+                {
+                    return Fail("ERROR_MEETING_TABLE_SHARE_TABLE_ALREADY_OCCUPIED_BY_OTHERS");
+                }
+                roomTables.Remove(table);
+                int size = (int?)q.Json["size"] ?? 0;
+                // a small table seats 4, each size up 4 more
+                var seats = Enumerable.Range(0, 4 * System.Math.Max(1, size)).Select(i => new JObject { ["SeatIndex"] = i, ["UserGuid"] = "" });
+                roomTables.Add(new JObject
+                {
+                    ["TableIndex"] = tableIndex, ["UserGuid"] = user, ["Shape"] = q.Json["shape"], ["Size"] = size, ["Seats"] = new JArray(seats),
+                });
+                return Ok(null);
+            case "meetingtable/closetable":
+            case "meetingtable/forceclosetable":
+                if (table == null || key == "meetingtable/closetable" && (string)table["UserGuid"] != user)
+                {
+                    return Fail("ERROR_MEETING_TABLE_NOT_FOUND");
+                }
+                roomTables.Remove(table);
+                return Ok(null);
+            case "meetingtable/enterseatoftable":
+            case "meetingtable/leaveseatoftable":
+            {
+                var seat = table?["Seats"]?.FirstOrDefault(s => (int)s["SeatIndex"] == ((int?)q.Json["seatIndex"] ?? -1));
+                if (seat == null)
+                {
+                    return Fail("ERROR_MEETING_TABLE_SEAT_NOT_FOUND");
+                }
+                bool enter = key == "meetingtable/enterseatoftable";
+                string occupant = (string)seat["UserGuid"];
+                if (enter ? !string.IsNullOrEmpty(occupant) && occupant != user : occupant != user)
+                {
+                    return Fail("ERROR_MEETING_TABLE_SEAT_OCCUPIED");
+                }
+                seat["UserGuid"] = enter ? user : "";
+                return Ok(null);
+            }
+        }
+        return new Reply(404, Fail("Not found: " + q.Path).Body);
+    }
+
+    private Reply Platform(Req q, string key)
+    {
+        switch (key)
+        {
+            case "vfborgmeeting/retrieveorgmeetingtypebyroomtoken":
+            {
+                var meeting = orgMeetings.FirstOrDefault(m => (string)m["roomToken"] == (string)q.Json["roomToken"]);
+                return meeting != null ? Ok(meeting.DeepClone()) : Fail("ERROR_ORG_MEETING_NOT_FOUND");
+            }
+            case "publicspace/retrievepublicspacebytoken":
+            {
+                var space = publicSpaces.FirstOrDefault(s => (string)s["roomToken"] == (string)q.Json["roomToken"]);
+                return space != null ? Ok(space.DeepClone()) : Fail("ERROR_PUBLIC_SPACE_NOT_FOUND");
+            }
+            case "btntagvscustomscene/getbtntagvscustomscenemap":
+                return Ok(new JObject { ["btnTagMap"] = btnTagMap.DeepClone() });
+            case "altatroportal/getdeeplinksettings":
+                return Ok(new JObject { ["Settings"] = deeplinkSettings.DeepClone() });
+        }
+        return new Reply(404, Fail("Not found: " + q.Path).Body);
+    }
+
+    // The admin console's space and building records (omc/space/info, omc/building/info); null for other omc apis.
+    private Reply OmcSpace(Req q, string api)
+    {
+        lock (gate)
+        {
+            switch (api)
+            {
+                case "space/info":
+                    return Raw(omcSpaces.TryGetValue((string)q.Json["space_id"] ?? "", out var space) ? new JObject { ["space"] = space.DeepClone() } : new JObject());
+                case "building/info":
+                    return Raw(omcBuildings.TryGetValue((string)q.Json["building_id"] ?? "", out var building)
+                        ? new JObject { ["building_info"] = building.DeepClone() } : new JObject());
+            }
+        }
+        return null;
+    }
 }

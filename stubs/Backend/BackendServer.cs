@@ -653,7 +653,7 @@ public partial class BackendServer : IDisposable
                 return Raw(new JObject { ["message"] = "ok" });
             }
         }
-        return new Reply(404, Fail("Not found: " + q.Path).Body);
+        return OmcSpace(q, api) ?? new Reply(404, Fail("Not found: " + q.Path).Body);
     }
 
     private Reply GetPersonalData(Account account, string service)

@@ -215,7 +215,8 @@ namespace Photon.Realtime
         {
             if (state == ClientState.Disconnected || state == ClientState.PeerCreated) return;
             State = ClientState.Disconnecting;
-            Enqueue(() => DisconnectNow(cause));
+            // (done already when the client was disconnected at once in between)
+            Enqueue(() => { if (state == ClientState.Disconnecting) DisconnectNow(cause); });
         }
 
         private void DisconnectNow(DisconnectCause cause)
@@ -406,6 +407,9 @@ namespace Photon.Realtime
         }
 
         // ---- events ----
+
+        /// <summary>The RPCs this client sent to other players: the target actor (0: all the others) and the RPC's parameters.</summary>
+        public readonly List<KeyValuePair<int, object[]>> SentRpcs = new List<KeyValuePair<int, object[]>>();
 
         /// <summary>Delivers an event to this client's listeners when the receivers include the local player.</summary>
         public virtual bool OpRaiseEvent(byte eventCode, object customEventContent, RaiseEventOptions raiseEventOptions, SendOptions sendOptions)

@@ -216,6 +216,10 @@ namespace Photon.Pun
             {
                 toLocal = targetPlayer != null && targetPlayer.IsLocal;
             }
+            if (targetPlayer == null || !targetPlayer.IsLocal)
+            {
+                PhotonNetwork.NetworkingClient.SentRpcs.Add(new KeyValuePair<int, object[]>(targetPlayer?.ActorNumber ?? 0, parameters));
+            }
             if (!toLocal) return;
             var info = new PhotonMessageInfo(PhotonNetwork.LocalPlayer, PhotonNetwork.ServerTimestamp, this);
             ExecuteRpc(methodName, parameters ?? new object[0], info);

@@ -18,12 +18,33 @@ namespace VRMeeting
         private static readonly Dictionary<string, GameObject> templates = new Dictionary<string, GameObject>();
         private static Dictionary<string, Type> componentTypes;
 
-        // The templates of prefab fields, by "ComponentType.fieldName": the template's components.
+        // The templates of prefab fields, by "ComponentType.fieldName": the template's components (null: a reference the prefab leaves empty).
         public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>
         {
             // the room scene's managers
             ["AssistantManager.assistantUIControllerPrefab"] = new[] { "AssistantUIController" },
             ["LofiMusicPlayerDataCenter.musicPrefab"] = new[] { "MusicInPersonalSpaceController" },
+            // the meeting: host control, participants, group teleport, moving
+            ["HostControlDevice.rolesAndPermissionPanelPrefab"] = new[] { "RolesAndPermissionsPanelController" },
+            ["HostControlDevice.assembleGroupPanelPrefab"] = new[] { "AssembleGroupPanelController" },
+            ["HostControlDevice.transcribeToastPrefab"] = new[] { "TranscribeToastController" },
+            ["HostControlDevice.rolesAndPermissionsPanelController"] = null,
+            ["HostControlDevice.assembleGroupPanelController"] = null,
+            ["HostControlDevice.transcribeToastController"] = null,
+            ["UserProfileDevice.panelPrefab"] = new[] { "UserProfilePanelController" },
+            ["UserProfileDevice.switchBuildingDialogPrefab"] = new[] { "SwitchBuildingPanelController" },
+            ["UserProfileDevice.avatarWebPanelPrefab"] = new[] { "AvatarWebPanelController" },
+            ["ParticipantInfoDevice.notificationPrefab"] = new[] { "ParticipantInfoNotificationController" },
+            ["ParticipantInfoDevice.keyboardNotificationPrefab"] = new[] { "KeyboardInfoNotificationController" },
+            ["ParticipantInfoDevice.connectionStatusNotificationPrefab"] = new[] { "ConnectionStatusNotificationController" },
+            ["ParticipantInfoDevice.groupChatNotificationPrefab"] = new[] { "GroupChatNotificationController", "GroupChatNotificationView" },
+            ["ParticipantInfoDevice.addressbookNotificationPrefab"] = new[] { "AddressbookNotificationController", "AddressbookNotificationView" },
+            ["ParticipantInfoDevice.networkWarningNotificationPrefab"] = new[] { "NetworkMonitorNotificationController" },
+            ["ParticipantInfoDevice.vfbCommonNotificationPrefab"] = new[] { "OmniCommonNotificationController" },
+            ["ParticipantInfoDevice.omniCommonButtonNotificationPrefab"] = new[] { "OmniCommonButtonNotificationController" },
+            ["SafeZoneDevice.safeZoneVisualizationPrefab"] = new string[0],
+            ["SafeZoneDevice.safeZoneObjectVrModePrefab"] = new string[0],
+            ["SafeZoneDevice.safeZoneObjectViewerModePrefab"] = new string[0],
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -120,7 +141,13 @@ namespace VRMeeting
                         continue;
                     }
                     string[] prefabComponents;
-                    if (field.FieldType == typeof(GameObject) && PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents))
+                    bool named = PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents);
+                    if (named && prefabComponents == null)
+                    {
+                        // left empty in the prefab: the code sets it
+                        continue;
+                    }
+                    if (field.FieldType == typeof(GameObject) && named)
                     {
                         field.SetValue(component, Get(type.Name + "." + field.Name, prefabComponents));
                     }

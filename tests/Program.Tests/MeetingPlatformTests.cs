@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Backend;
+using CommonComponent;
+using Photon.Pun;
+using Photon.Realtime;
+using UnityEngine;
+using VRMeeting;
+using VRMeeting.Events;
+using VRMeeting.Events.AppEvents;
+using VRMeeting.Events.HostControl;
+using VRMeeting.HostControl;
+using VRMeeting.Multiplayer;
+using VRMeeting.Session;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class MeetingPlatformTests : IDisposable
+    {
+        private BackendServer backend;
+        private readonly List<string> log = new List<string>();
+        private void OnLog(string message, string stack, LogType type)
+        {
+            lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceivedThreaded -= OnLog;
+            backend?.Dispose();
+        }
+
+        private string Trace()
+        {
+            string requests = backend == null ? "" : string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
+            lock (log) return requests + "\n" + string.Join("\n", log);
+        }
+
+        // Into the room: boots the app, signs the account in, joins the backend's room with the code given (the host
+        // code makes the user its host) as the lobby does, and enters the room on the local Photon server.
+        private void EnterRoom(string roomId, string code, Action<BackendServer> given = null)
+        {
+            EngineHost.Reset();
+            Application.logMessageReceivedThreaded += OnLog;
+            PhotonNetwork.ApplicationQuit();
+            backend = new BackendServer();
+            backend.Start();
+            backend.WriteServerConfig(Application.persistentDataPath);
+            backend.AddAccount("alice-id", "alice-token", "Alice");
+            backend.AddRoom(roomId, "pw", creator: "alice-id", hostCode: "host-1");
+            given?.Invoke(backend);
+            var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
+            Assert.Equal("SelectAccountState", Start.Boot.RunUntilWaiting(stateManager, 20000));
+            VRMeetingDataManager.instance.UsersData.Me.Profile.Id = "alice-id";
+            VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken = "alice-token";
+
+            // (the join's answer is taken before the scene assets are awaited, which the room state waits for again)
+            ManagerComponent<VRMeetingJoinRoomManager>.Instance.JoinFileRoom(roomId, code, (result, message) => { });
+            Assert.True(EngineHost.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData?.roomId == roomId, 2000), Trace());
+            VRMeetingDataManager.instance.SessionData.CurrentMeetingRoomData.CurrentMultiplayerServer = MultiplayerServer.LocalYellowZoneServer;
+            VRMeetingPrefabManager.instance.LoadInMeetingPrefab();
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ServerConnectionState));
+            Assert.True(EngineHost.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData != null, 3000), Trace());
+        }
+
+        // Another client's player joins the room: the Photon server adds it to the room and tells the room's callbacks.
+        private static void OtherPlayerJoins(int actorNumber, string playerId)
+        {
+            var player = (Player)Activator.CreateInstance(typeof(Player), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { playerId, actorNumber, false }, null);
+            player.CustomProperties = PhotonNetworkUtility.CreatePlayerProperties(new PlayerInfo { playerId = playerId, playerName = playerId });
+            typeof(Photon.Realtime.Room).GetMethod("StorePlayer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PhotonNetwork.CurrentRoom, new object[] { player });
+            UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().OnPlayerEnteredRoom(player);
+        }
+
+        // The texts of the app's messages of that id sent to the other players since the mark.
+        private static List<string> SentSince(int mark, VRMeetingMultiplayerMessageId id)
+        {
+            var sent = PhotonNetwork.NetworkingClient.SentRpcs;
+            return sent.GetRange(mark, sent.Count - mark).Where(rpc => rpc.Value.Length > 2 && Equals(rpc.Value[1], (int)id))
+                .Select(rpc => System.Text.Encoding.UTF8.GetString((byte[])rpc.Value[2])).ToList();
+        }
+
+        private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
+
+        // Job 39: the host mutes one participant and locks their teleport: the participant's client gets the Photon
+        // message and the backend keeps the locks; the roles and permissions panel opens.
+        [Fact]
+        public void HostMutesAndLocksAParticipantThroughPhotonAndTheBackend()
+        {
+            EnterRoom("room-1", "host-1");
+            OtherPlayerJoins(2, "bob-id");
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+
+            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "bob-id", true));
+            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockTeleport, "bob-id", true));
+
+            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "bob-id", "mute") && backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"), 6000), Trace());
+            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockShare"));
+            Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => m.Contains("bob-id"));
+            Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlLockTeleport), m => m.Contains("bob-id"));
+
+            EventBus.TriggerEvent(new OpenRolesAndPermissionPanelEvent());
+            EngineHost.RunFrames(5);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>());
+        }
+
+        // A command for a user who isn't in the room names only that user: no one in the room is muted (the backend
+        // keeps it for that user, as the device records locks of users who aren't in yet).
+        [Fact]
+        public void HostCommandForAUserNotInTheRoomMutesNoOneInIt()
+        {
+            EnterRoom("room-1", "host-1");
+            OtherPlayerJoins(2, "bob-id");
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+
+            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "carol-id", true));
+
+            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "carol-id", "mute"), 6000), Trace());
+            Assert.All(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => Assert.DoesNotContain("bob-id", m));
+            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "mute"));
+        }
+
+        // Job 40: a joining player is listed with their role and leaves the list when they go; the profile panel opens.
+        [Fact]
+        public void JoiningPlayersAreListedWithTheirRolesAndTheProfileOpens()
+        {
+            EnterRoom("room-1", "host-1");
+            OtherPlayerJoins(2, "bob-id");
+            EngineHost.RunFrames(5);
+
+            var users = VRMeetingDataManager.instance.UsersData;
+            Assert.NotNull(users.GetOnlineUser("bob-id"));
+            Assert.True(users.Me.IsHost);
+            Assert.False(users.GetOnlineUser("bob-id").IsHost);
+
+            EventBus.TriggerEvent(new VRMeeting.Events.UsersProfile.OpenOrCloseUserProfilePanelEvent());
+            EngineHost.RunFrames(5);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UsersProfile.UserProfilePanelController>());
+        }
+    }
+}
