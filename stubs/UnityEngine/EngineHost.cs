@@ -151,8 +151,10 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var root in s_Roots.ToArray())
-                try { Lifecycle.DestroyGameObject(root); } catch (Exception e) { Debug.LogException(e); }
+            // (objects that the teardown itself makes, e.g. a manager reached from OnDestroy, go too)
+            for (int pass = 0; pass < 3 && s_Roots.Count > 0; pass++)
+                foreach (var root in s_Roots.ToArray())
+                    try { Lifecycle.DestroyGameObject(root); } catch (Exception e) { Debug.LogException(e); }
             lock (s_Roots) s_Roots.Clear();
             lock (s_Behaviours) s_Behaviours.Clear();
             lock (s_Assets) s_Assets.Clear();

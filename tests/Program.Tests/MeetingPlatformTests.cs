@@ -60,7 +60,7 @@ namespace Program.Tests
 
             // (the join's answer is taken before the scene assets are awaited, which the room state waits for again)
             ManagerComponent<VRMeetingJoinRoomManager>.Instance.JoinFileRoom(roomId, code, (result, message) => { });
-            Assert.True(EngineHost.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData?.roomId == roomId, 2000), Trace());
+            Assert.True(EngineHost.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData?.token == backend.GetRoom(roomId).Token, 2000), Trace());
             VRMeetingDataManager.instance.SessionData.CurrentMeetingRoomData.CurrentMultiplayerServer = MultiplayerServer.LocalYellowZoneServer;
             VRMeetingPrefabManager.instance.LoadInMeetingPrefab();
             EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ServerConnectionState));
@@ -141,6 +141,35 @@ namespace Program.Tests
             EventBus.TriggerEvent(new VRMeeting.Events.UsersProfile.OpenOrCloseUserProfilePanelEvent());
             EngineHost.RunFrames(5);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UsersProfile.UserProfilePanelController>());
+        }
+
+        // Job 43: the host shares a table and takes a seat at it: the backend keeps the table with its owner and the
+        // seat with the user in it.
+        [Fact]
+        public void SharedTableAndTakenSeatAreKeptOnTheBackend()
+        {
+            EnterRoom("room-1", "host-1");
+
+            EventBus.TriggerEvent(new VRMeeting.Events.TableEvents.RequestShareTableEvent(VRMeeting.Table.TableShape.Universal, VRMeeting.Table.TableSize.Small, "alice-id"));
+            Assert.True(EngineHost.RunUntil(() => backend.GetTables(RoomToken).Length == 1, 6000), Trace());
+            Assert.Equal("alice-id", (string)backend.GetTables(RoomToken)[0]["UserGuid"]);
+
+            EventBus.TriggerEvent(new VRMeeting.Events.TableEvents.RequestLockToSeatEvent("alice-id", 2));
+            Assert.True(EngineHost.RunUntil(() => (string)backend.GetTables(RoomToken)[0]["Seats"][2]["UserGuid"] == "alice-id", 6000), Trace());
+        }
+
+        // Job 48: the room's org meeting (its org and type) is read for the room's token as the room opens.
+        [Fact]
+        public void OrgMeetingTypeIsReadForTheRoomsToken()
+        {
+            EnterRoom("room-1", "host-1", b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "persistent", "Atrium"));
+
+            var vfb = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance;
+            Assert.True(EngineHost.RunUntil(() => vfb.GetOrgMeetingData(RoomToken) != null, 6000), Trace());
+            Assert.Equal("org-1", vfb.GetOrgMeetingData(RoomToken).orgId);
+            Assert.Equal("Atrium", vfb.GetOrgMeetingData(RoomToken).name);
+            Assert.True(vfb.IsMeetingOrgTypePersistent(RoomToken));
+            Assert.False(vfb.IsMeetingOrgTypeDynamic(RoomToken));
         }
     }
 }
