@@ -171,5 +171,34 @@ namespace Program.Tests
             Assert.True(vfb.IsMeetingOrgTypePersistent(RoomToken));
             Assert.False(vfb.IsMeetingOrgTypeDynamic(RoomToken));
         }
+
+        // Job 41: the host opens the assemble-group panel.
+        [Fact]
+        public void HostOpensTheAssembleGroupPanel()
+        {
+            EnterRoom("room-1", "host-1");
+            OtherPlayerJoins(2, "bob-id");
+
+            EventBus.TriggerEvent(new VRMeeting.Events.AssembleGroup.OpenOrCloseAssembleGroupPanelEvent());
+            EngineHost.RunFrames(5);
+
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.AssembleGroup.UI.AssembleGroupPanelController>());
+        }
+
+        // Job 42: the teleporter moves the avatar to the target; in viewer mode the safe zone stays off (it's for VR only).
+        [Fact]
+        public void TeleporterMovesTheAvatarAndTheSafeZoneIsForVrOnly()
+        {
+            EnterRoom("room-1", "host-1");
+            var target = new Vector3(-4f, 0f, 5f);
+
+            EventBus.TriggerEvent(new VRMeeting.Events.TeleportEvents.StartTeleportingEvent(target, Vector3.forward));
+            Transform head = CommonComponent.VRSystem.instance.HmdManager.CameraHeadObj.transform;
+            Assert.True(EngineHost.RunUntil(() => Vector3.Distance(head.position, target) < 0.01f, 300), Trace());
+
+            Assert.True(CommonComponent.VRSystem.instance.IsNonVRMode);
+            EventBus.TriggerEvent(new VRMeeting.Events.SafeZone.EnableSafeZoneEvent());
+            Assert.False(VRMeeting.SafeZone.SafeZoneDevice.SelfEnableSafeZone);
+        }
     }
 }

@@ -208,7 +208,7 @@ namespace VRMeeting
 
             public class MovingToolPrefabs : PrefabsBase
             {
-                public GameObject teleporterPrefab => Get(nameof(teleporterPrefab));
+                public GameObject teleporterPrefab => Get(nameof(teleporterPrefab), "Teleporter");
             }
 
             public class DynamicBoard : PrefabsBase
