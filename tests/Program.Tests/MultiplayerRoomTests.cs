@@ -170,10 +170,10 @@ namespace Program.Tests
             }
         }
 
-        // The room connection without a server connection first can't reach the room: the disconnection takes the app
-        // out through the room disconnection and the unloading.
+        // The room connection without a server connection first connects to the chosen server itself and joins the
+        // room directly (MultiplayerManager.JoinOrCreateRoom from Disconnected).
         [Fact]
-        public void RoomConnectionWithoutTheServerConnectionLeavesThroughTheRoomDisconnection()
+        public void RoomConnectionWithoutTheServerConnectionConnectsAndJoinsDirectly()
         {
             using (var backend = new BackendServer())
             {
@@ -181,11 +181,11 @@ namespace Program.Tests
                 OpenApp(backend, states, MultiplayerServer.LocalYellowZoneServer);
 
                 Trigger(new StateToChangeEvent(VRMeetingStateEnum.RoomConnectionState));
-                Assert.True(EngineHost.RunUntil(() => Entered(states, "DetermineNextRoomState"), 2000), string.Join(", ", states));
+                Assert.True(EngineHost.RunUntil(() => Entered(states, "OnlineRoomState"), 2000), string.Join(", ", states));
 
-                Assert.Equal(new[] { "RoomConnectionState", "RoomDisconnectionState", "UnloadRoomResourceState", "DetermineNextRoomState" }, states.GetRange(0, 4));
-                Assert.False(PhotonNetwork.IsConnected);
-                Assert.False(Entered(states, "OnlineRoomState"));
+                Assert.Equal(new[] { "RoomConnectionState", "OnlineRoomState" }, states.GetRange(0, 2));
+                Assert.True(PhotonNetwork.InRoom);
+                Assert.EndsWith("tok_v2", PhotonNetwork.CurrentRoom.Name);
             }
         }
     }
