@@ -40,6 +40,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingUserSubregionManager),
             typeof(VRMeeting.Notification.VRMeetingNotificationManager),
             typeof(VRMeeting.VRMeetingHighFiveManager),
+            typeof(VRMeeting.RoomAppearanceChangeDevice),
         };
 
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.

@@ -45,6 +45,7 @@ namespace Program.Tests
         private void EnterRoom(string roomId, string code, Action<BackendServer> given = null)
         {
             EngineHost.Reset();
+            CommonComponent.VRSystem.ConnectedHeadSetName = null;
             Application.logMessageReceivedThreaded += OnLog;
             PhotonNetwork.ApplicationQuit();
             backend = new BackendServer();
@@ -156,6 +157,23 @@ namespace Program.Tests
 
             EventBus.TriggerEvent(new VRMeeting.Events.TableEvents.RequestLockToSeatEvent("alice-id", 2));
             Assert.True(EngineHost.RunUntil(() => (string)backend.GetTables(RoomToken)[0]["Seats"][2]["UserGuid"] == "alice-id", 6000), Trace());
+        }
+
+        // Job 43: a big screen opening turns the room's appearance to its modified theme, closing it turns it back.
+        [Fact]
+        public void OpeningABigScreenChangesTheRoomsTheme()
+        {
+            EnterRoom("room-1", "host-1");
+            var screen = new GameObject("BigScreen");
+            var appearance = RoomAppearanceChangeDevice.instance;
+
+            EventBus.TriggerEvent(new VRMeeting.Events.MonitorOpenStartEvent(screen));
+            Assert.Equal(RoomAppearanceChangeDevice.RoomAppearanceState.Modified, appearance.CurrentRoomAppearanceState);
+            Assert.True(EngineHost.RunUntil(() => appearance.CurrentRoomAppearanceValue == 1f, 300));
+
+            EventBus.TriggerEvent(new VRMeeting.Events.MonitorCloseStartEvent(screen));
+            Assert.Equal(RoomAppearanceChangeDevice.RoomAppearanceState.Original, appearance.CurrentRoomAppearanceState);
+            Assert.True(EngineHost.RunUntil(() => appearance.CurrentRoomAppearanceValue == 0f, 300));
         }
 
         // Job 48: the room's org meeting (its org and type) is read for the room's token as the room opens.
