@@ -52,12 +52,11 @@ namespace Program.Tests
             backend.Start();
             backend.WriteServerConfig(Application.persistentDataPath);
             backend.AddAccount("alice-id", "alice-token", "Alice");
-            backend.AddRoom(roomId, "pw", creator: "alice-id", hostCode: "host-1");
+            backend.AddRoom(roomId, "pw", creator: "alice-id", hostCode: "host-1", isPersonalOffice: roomId.StartsWith("office"));
             given?.Invoke(backend);
             var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
             Assert.Equal("SelectAccountState", Start.Boot.RunUntilWaiting(stateManager, 20000));
-            VRMeetingDataManager.instance.UsersData.Me.Profile.Id = "alice-id";
-            VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken = "alice-token";
+            AccountDataTests.SignIn("alice-id", "alice-token", "Alice");
 
             // (the join's answer is taken before the scene assets are awaited, which the room state waits for again)
             ManagerComponent<VRMeetingJoinRoomManager>.Instance.JoinFileRoom(roomId, code, (result, message) => { });

@@ -28,6 +28,7 @@ namespace VRMeeting
             ["HostControlDevice.rolesAndPermissionPanelPrefab"] = new[] { "RolesAndPermissionsPanelController" },
             ["HostControlDevice.assembleGroupPanelPrefab"] = new[] { "AssembleGroupPanelController" },
             ["HostControlDevice.transcribeToastPrefab"] = new[] { "TranscribeToastController" },
+            ["RolesAndPermissionsPanelController.userItemPrefab"] = new[] { "RolesAndPermissionsUserItemCtrl" },
             ["HostControlDevice.rolesAndPermissionsPanelController"] = null,
             ["HostControlDevice.assembleGroupPanelController"] = null,
             ["HostControlDevice.transcribeToastController"] = null,
