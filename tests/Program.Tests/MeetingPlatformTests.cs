@@ -175,6 +175,29 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => appearance.CurrentRoomAppearanceValue == 0f, 300));
         }
 
+        // Job 46: the room's portal device reads the portal destinations (deep links by UI tag) from the backend and
+        // hands them to the room's portal posters.
+        [Fact]
+        public void PortalDestinationsAreReadAndHandedToThePosters()
+        {
+            VRMeeting.Altatro.Portal.AltatroHomeDeeplinkSettingsModel settings = null;
+            var onSettings = new Callback<VRMeeting.Altatro.Events.AltatroRequestUpdateDeeplinkSettingsEvent>(e => settings = e.settings);
+            EventBus.StartListeningEvent(onSettings);
+            try
+            {
+                EnterRoom("room-1", "host-1", b => b.AddDeeplinkSetting("PortalAtrium", "Atrium", "viverse://room/atrium"));
+                Assert.True(EngineHost.RunUntil(() => settings != null, 6000), Trace());
+            }
+            finally
+            {
+                EventBus.StopListeningEvent(onSettings);
+            }
+            var atrium = settings.FindByUiTag("PortalAtrium");
+            Assert.NotNull(atrium);
+            Assert.Equal("Atrium", atrium.Title);
+            Assert.Equal("viverse://room/atrium", atrium.Uri);
+        }
+
         // Job 48: the room's org meeting (its org and type) is read for the room's token as the room opens.
         [Fact]
         public void OrgMeetingTypeIsReadForTheRoomsToken()
