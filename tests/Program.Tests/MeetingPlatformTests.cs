@@ -125,6 +125,21 @@ namespace Program.Tests
             Assert.False(backend.GetUserLock(RoomToken, "bob-id", "mute"));
         }
 
+        // A participant who joined with the participant code isn't the host: the backend refuses their lock.
+        [Fact]
+        public void LockFromAParticipantIsRefusedByTheBackend()
+        {
+            EnterRoom("room-1", "pw");
+            OtherPlayerJoins(2, "bob-id");
+            Assert.False(VRMeetingDataManager.instance.UsersData.Me.IsHost);
+
+            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockTeleport, "bob-id", true));
+
+            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("hostcontrol/setuserslockteleport")), 6000), Trace());
+            EngineHost.RunFrames(10);
+            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"));
+        }
+
         // Job 40: a joining player is listed with their role and leaves the list when they go; the profile panel opens.
         [Fact]
         public void JoiningPlayersAreListedWithTheirRolesAndTheProfileOpens()
