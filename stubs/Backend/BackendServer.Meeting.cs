@@ -19,6 +19,10 @@ public partial class BackendServer
     private readonly Dictionary<string, JObject> omcBuildings = new Dictionary<string, JObject>();
     private readonly JArray btnTagMap = new JArray();
     private readonly JArray deeplinkSettings = new JArray();
+    // The dynamic (scheduled) sessions, the users registered to each (by session id) and each user's reminders.
+    private readonly List<JObject> dynamicSessions = new List<JObject>();
+    private readonly Dictionary<long, HashSet<string>> sessionUsers = new Dictionary<long, HashSet<string>>();
+    private readonly List<JObject> reminders = new List<JObject>();
 
     // The lock names of the individual user lock requests, by their api.
     private static readonly Dictionary<string, string> UserLockApis = new Dictionary<string, string>
@@ -77,6 +81,22 @@ public partial class BackendServer
         lock (gate) deeplinkSettings.Add(new JObject { ["OpenByUiTag"] = openByUiTag, ["ShowObj"] = true, ["CanOpenPortal"] = true, ["Title"] = title, ["Uri"] = uri });
     }
 
+    /// <summary>A dynamic session the account created (adddynamicsession's input) with the users registered to it (registeruservalidation).</summary>
+    public void AddDynamicSession(string creatorId, JObject input, params string[] accountIds)
+    {
+        lock (gate)
+        {
+            AddSession(input, Need(creatorId));
+            RegisterSessionUsers(dynamicSessions.Last(), accountIds, null, null);
+        }
+    }
+
+    /// <summary>The dynamic sessions as the backend keeps them.</summary>
+    public JObject[] GetDynamicSessions()
+    {
+        lock (gate) return dynamicSessions.Select(t => (JObject)t.DeepClone()).ToArray();
+    }
+
     /// <summary>The room's host control data as the host last saved it (null when none).</summary>
     public string GetHostControlData(string roomToken)
     {
@@ -103,17 +123,20 @@ public partial class BackendServer
     private partial Reply RouteMeeting(Req q, string key)
     {
         if (!key.StartsWith("hostcontrol/") && !key.StartsWith("meetingtable/") && !key.StartsWith("vfborgmeeting/")
-            && !key.StartsWith("btntagvscustomscene/") && !key.StartsWith("altatroportal/") && !key.StartsWith("publicspace/"))
+            && !key.StartsWith("btntagvscustomscene/") && !key.StartsWith("altatroportal/") && !key.StartsWith("publicspace/")
+            && !key.StartsWith("vfbdynamicsession"))
         {
             return null;
         }
-        if (FindAccount(q.AuthKey) == null)
+        var account = FindAccount(q.AuthKey);
+        if (account == null)
         {
             return new Reply(401, Fail("Invalid token").Body);
         }
         lock (gate)
         {
-            return key.StartsWith("hostcontrol/") ? HostControl(q, key) : key.StartsWith("meetingtable/") ? MeetingTable(q, key) : Platform(q, key);
+            return key.StartsWith("hostcontrol/") ? HostControl(q, key) : key.StartsWith("meetingtable/") ? MeetingTable(q, key)
+                : key.StartsWith("vfbdynamicsession") ? DynamicSession(q, key, account) : Platform(q, key);
         }
     }
 
@@ -253,6 +276,122 @@ public partial class BackendServer
                 return Ok(new JObject { ["Settings"] = deeplinkSettings.DeepClone() });
         }
         return new Reply(404, Fail("Not found: " + q.Path).Body);
+    }
+
+    private Reply DynamicSession(Req q, string key, Account account)
+    {
+        var json = q.Json ?? new JObject();
+        long id = (long?)json["id"] ?? (long?)json["sessionId"] ?? -1;
+        var session = dynamicSessions.FirstOrDefault(s => (long)s["id"] == id && !(bool)s["removed"]);
+        switch (key)
+        {
+            case "vfbdynamicsession/adddynamicsession":
+                return AddSession(json, account);
+            case "vfbdynamicsession/retrievedynamicsessionbyid":
+                return Ok(new JObject { ["sessions"] = session == null ? new JArray() : new JArray(session.DeepClone()) });
+            case "vfbdynamicsession/retrievedynamicsessiontimeperiod":
+            case "vfbdynamicsession/retrievedynamicsessiontimeperiodwithouttoken":
+            {
+                long start = (long?)json["startTimestamp"] ?? 0, end = (long?)json["endTimestamp"] ?? long.MaxValue;
+                string token = key.EndsWith("withouttoken") ? null : (string)json["token"];
+                // without a room token: the sessions the user may join
+                var found = dynamicSessions.Where(s => !(bool)s["removed"] && (long)s["sessionStartTime"] <= end && start <= (long)s["sessionEndTime"]
+                    && (token != null ? (string)s["dynamicRoomToken"] == token : sessionUsers[(long)s["id"]].Contains(account.Id)));
+                return Ok(new JObject { ["sessions"] = new JArray(found.Select(s => s.DeepClone())) });
+            }
+            case "vfbdynamicsession/removedynamicsession":
+                if (session == null || (string)session["creatorAccountId"] != account.Id)
+                {
+                    return Fail("ERROR_DYNAMIC_SESSION_NOT_FOUND");
+                }
+                session["removed"] = true;
+                reminders.RemoveAll(r => (long)r["sessionId"] == id);
+                return Ok(null);
+            case "vfbdynamicsession/registeruservalidation":
+            case "vfbdynamicsession/unregisteruservalidation":
+            {
+                if (session == null)
+                {
+                    return Fail("ERROR_DYNAMIC_SESSION_NOT_FOUND");
+                }
+                var ids = (json["accountIds"] as JArray ?? new JArray()).Select(t => (string)t).ToList();
+                if (key == "vfbdynamicsession/unregisteruservalidation")
+                {
+                    sessionUsers[id].ExceptWith(ids);
+                    reminders.RemoveAll(r => (long)r["sessionId"] == id && ids.Contains((string)r["recieverAccountId"]));
+                    return Ok(null);
+                }
+                RegisterSessionUsers(session, ids, (string)json["creatorName"], (long?)json["remindBeforeStart"]);
+                return Ok(null);
+            }
+            case "vfbdynamicsessionreminder/retrievemyreminders":
+                return Ok(new JObject { ["reminders"] = new JArray(reminders.Where(r => (string)r["recieverAccountId"] == account.Id).Select(r => r.DeepClone())) });
+            case "vfbdynamicsessionreminder/removemyreminder":
+            case "vfbdynamicsessionreminder/resetmyreminderupdatetime":
+            {
+                var reminder = reminders.FirstOrDefault(r => (long)r["id"] == ((long?)json["reminderId"] ?? -1) && (string)r["recieverAccountId"] == account.Id);
+                if (reminder == null)
+                {
+                    return Fail("ERROR_DYNAMIC_SESSION_REMINDER_NOT_FOUND");
+                }
+                if (key.EndsWith("removemyreminder"))
+                {
+                    reminders.Remove(reminder);
+                }
+                else
+                {
+                    reminder["sessionUpdateTime"] = 0;
+                }
+                return Ok(null);
+            }
+        }
+        return new Reply(404, Fail("Not found: " + q.Path).Body);
+    }
+
+    // Adds the session the account creates (the input of adddynamicsession), unless its time is empty or overlaps another in the room.
+    private Reply AddSession(JObject json, Account account)
+    {
+        long start = (long?)json["startTimestamp"] ?? 0, end = (long?)json["endTimestamp"] ?? 0;
+        if (end <= start)
+        {
+            return Fail("ERROR_DYNAMIC_SESSION_INVALID_TIME");
+        }
+        if (dynamicSessions.Any(s => !(bool)s["removed"] && (string)s["dynamicRoomToken"] == (string)json["token"]
+            && (long)s["sessionStartTime"] < end && start < (long)s["sessionEndTime"]))
+        {
+            return Fail("ERROR_DYNAMIC_SESSION_TIME_OVERLAPPED");
+        }
+        long id = nextId++;
+        var added = new JObject
+        {
+            ["id"] = id, ["sessionId"] = "S" + id, ["sessionCode"] = (1000 + id).ToString(), ["orgId"] = json["orgId"] ?? "",
+            ["topic"] = json["topic"] ?? "", ["description"] = json["description"] ?? "", ["creatorAccountId"] = account.Id,
+            ["creatorName"] = json["creatorName"] ?? account.Name, ["dynamicRoomToken"] = json["token"] ?? "", ["dynamicRoomId"] = json["roomId"] ?? "",
+            ["dynamicRoomHostCode"] = json["hostCode"] ?? "", ["dynamicRoomPartCode"] = json["partCode"] ?? "", ["customScene"] = json["customScene"] ?? "",
+            ["spaceName"] = json["meetingRoomName"] ?? "", ["sessionStartTime"] = start, ["sessionEndTime"] = end,
+            ["remindBeforeStart"] = json["remindBeforeStart"] ?? 0, ["needShowSessionCode"] = json["needShowSessionCode"] ?? false,
+            ["allowGuestToContainer"] = json["allowGuestToContainer"] ?? false, ["removed"] = false, ["communityServiceTargetGroupIri"] = "",
+        };
+        dynamicSessions.Add(added);
+        sessionUsers[id] = new HashSet<string>();
+        return Ok(new JObject { ["sessions"] = new JArray(added.DeepClone()) });
+    }
+
+    // Registers the users to the session; the creator is registered with them, and each registered user gets a reminder of it.
+    private void RegisterSessionUsers(JObject session, IEnumerable<string> accountIds, string creatorName, long? remindBeforeStart)
+    {
+        long id = (long)session["id"];
+        sessionUsers[id].Add((string)session["creatorAccountId"]);
+        sessionUsers[id].UnionWith(accountIds);
+        foreach (var user in sessionUsers[id].Where(u => !reminders.Any(r => (long)r["sessionId"] == id && (string)r["recieverAccountId"] == u)))
+        {
+            reminders.Add(new JObject
+            {
+                ["id"] = nextId++, ["creatorAccountId"] = session["creatorAccountId"], ["creatorName"] = creatorName ?? (string)session["creatorName"],
+                ["recieverAccountId"] = user, ["sessionId"] = id, ["sessionStartTime"] = session["sessionStartTime"],
+                ["sessionEndTime"] = session["sessionEndTime"], ["remindBeforeStart"] = remindBeforeStart ?? (long)session["remindBeforeStart"], ["sessionUpdateTime"] = 0,
+            });
+        }
     }
 
     // The admin console's space and building records (omc/space/info, omc/building/info); null for other omc apis.

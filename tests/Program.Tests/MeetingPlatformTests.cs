@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Backend;
+using Newtonsoft.Json.Linq;
 using CommonComponent;
 using Photon.Pun;
 using Photon.Realtime;
@@ -254,6 +255,60 @@ namespace Program.Tests
             Assert.True(CommonComponent.VRSystem.instance.IsNonVRMode);
             EventBus.TriggerEvent(new VRMeeting.Events.SafeZone.EnableSafeZoneEvent());
             Assert.False(VRMeeting.SafeZone.SafeZoneDevice.SelfEnableSafeZone);
+        }
+
+        // A dynamic session of the room that Alice created, with its reminder set a quarter of an hour before the start.
+        private static void GivenSession(BackendServer b, string topic, long start, long end)
+        {
+            string token = b.GetRoom("room-1").Token;
+            b.AddOrgMeeting(token, "org-1", "dynamic", "Atrium");
+            b.AddDynamicSession("alice-id", new JObject
+            {
+                ["token"] = token, ["roomId"] = "room-1", ["topic"] = topic, ["startTimestamp"] = start, ["endTimestamp"] = end, ["remindBeforeStart"] = 900,
+            });
+        }
+
+        // Job 47: in the org's room, my session that starts in five minutes fires its reminder with its topic, and the
+        // room's calendar device lists it for this week.
+        [Fact]
+        public void SessionReminderFiresAndTheCalendarListsIt()
+        {
+            var notices = new List<string>();
+            var onNotice = new Callback<VRMeeting.Altatro.VFB.Events.CreateOmniCommonNotificationEvent>(e => { lock (notices) notices.Add(e.message); });
+            EventBus.StartListeningEvent(onNotice);
+            SmartLocalization.LanguageManager.Instance.RegisterLanguage("en-US", new Dictionary<string, string>
+            {
+                ["STRING_Dynamic_Session_Reminder_Will_Start"] = "{0} starts in {1} minutes.",
+            });
+            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
+            try
+            {
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                EnterRoom("room-1", "host-1", b => GivenSession(b, "Design review", now + 300, now + 2100));
+                Assert.True(EngineHost.RunUntil(() => { lock (notices) return notices.Contains("Design review starts in 5 minutes."); }, 6000), Trace());
+            }
+            finally
+            {
+                EventBus.StopListeningEvent(onNotice);
+            }
+
+            var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
+            bool? listed = null;
+            calendar.RefreshCalendar(DateTime.Now, DateTime.Now.AddDays(6), ok => listed = ok);
+            Assert.True(EngineHost.RunUntil(() => listed != null, 3000), Trace());
+            Assert.True(listed);
+            Assert.Contains(calendar.ListSession.Concat(calendar.ListMultiDaySession), s => s.topic == "Design review");
+        }
+
+        // The reminder of a session that has ended is taken off the backend and shows nothing.
+        [Fact]
+        public void ReminderOfAnEndedSessionIsRemovedAndShowsNothing()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            EnterRoom("room-1", "host-1", b => GivenSession(b, "Old review", now - 7200, now - 3600));
+
+            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/removemyreminder")), 6000), Trace());
+            Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("vfbdynamicsession/retrievedynamicsessionbyid"));
         }
     }
 }
