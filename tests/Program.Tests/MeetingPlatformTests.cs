@@ -41,9 +41,10 @@ namespace Program.Tests
             lock (log) return requests + "\n" + string.Join("\n", log);
         }
 
-        // Into the room: boots the app, signs the account in, joins the backend's room with the code given (the host
-        // code makes the user its host) as the lobby does, and enters the room on the local Photon server.
-        private void EnterRoom(string roomId, string code, Action<BackendServer> given = null)
+        // Into the room: boots the app, signs the account in (Alice unless another is named), joins the backend's room with
+        // the code given (the host code makes the user its host) as the lobby does, and enters the room on the local Photon
+        // server (a personal office through its own state, as the login menu goes on).
+        private void EnterRoom(string roomId, string code, Action<BackendServer> given = null, string accountId = "alice-id")
         {
             EngineHost.Reset();
             CommonComponent.VRSystem.ConnectedHeadSetName = null;
@@ -57,14 +58,15 @@ namespace Program.Tests
             given?.Invoke(backend);
             var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
             Assert.Equal("SelectAccountState", Start.Boot.RunUntilWaiting(stateManager, 20000));
-            AccountDataTests.SignIn("alice-id", "alice-token", "Alice");
+            AccountDataTests.SignIn(accountId, accountId.Replace("-id", "-token"), accountId.Replace("-id", ""));
 
             // (the join's answer is taken before the scene assets are awaited, which the room state waits for again)
             ManagerComponent<VRMeetingJoinRoomManager>.Instance.JoinFileRoom(roomId, code, (result, message) => { });
             Assert.True(EngineHost.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData?.token == backend.GetRoom(roomId).Token, 2000), Trace());
             VRMeetingDataManager.instance.SessionData.CurrentMeetingRoomData.CurrentMultiplayerServer = MultiplayerServer.LocalYellowZoneServer;
             VRMeetingPrefabManager.instance.LoadInMeetingPrefab();
-            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ServerConnectionState));
+            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.isPersonalOffice
+                ? VRMeetingStateEnum.RTMPersonalOfficeState : VRMeetingStateEnum.ServerConnectionState));
             Assert.True(EngineHost.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData != null, 3000), Trace());
         }
 
@@ -257,6 +259,31 @@ namespace Program.Tests
             Assert.False(VRMeeting.SafeZone.SafeZoneDevice.SelfEnableSafeZone);
         }
 
+        // The app's text of the key (the language tables are engine assets).
+        private static void UseText(string key, string text)
+        {
+            SmartLocalization.LanguageManager.Instance.RegisterLanguage("en-US", new Dictionary<string, string> { [key] = text });
+            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
+        }
+
+        // The texts of the app's notifications raised while the action runs and then until the awaited one comes (6 s at most).
+        private static List<string> NoticesOf(Action action, string awaited)
+        {
+            var notices = new List<string>();
+            var onNotice = new Callback<VRMeeting.Altatro.VFB.Events.CreateOmniCommonNotificationEvent>(e => { lock (notices) notices.Add(e.message); });
+            EventBus.StartListeningEvent(onNotice);
+            try
+            {
+                action();
+                EngineHost.RunUntil(() => { lock (notices) return notices.Contains(awaited); }, 6000);
+            }
+            finally
+            {
+                EventBus.StopListeningEvent(onNotice);
+            }
+            lock (notices) return notices.ToList();
+        }
+
         // A dynamic session of the room that Alice created, with its reminder set a quarter of an hour before the start.
         private static void GivenSession(BackendServer b, string topic, long start, long end)
         {
@@ -273,24 +300,11 @@ namespace Program.Tests
         [Fact]
         public void SessionReminderFiresAndTheCalendarListsIt()
         {
-            var notices = new List<string>();
-            var onNotice = new Callback<VRMeeting.Altatro.VFB.Events.CreateOmniCommonNotificationEvent>(e => { lock (notices) notices.Add(e.message); });
-            EventBus.StartListeningEvent(onNotice);
-            SmartLocalization.LanguageManager.Instance.RegisterLanguage("en-US", new Dictionary<string, string>
-            {
-                ["STRING_Dynamic_Session_Reminder_Will_Start"] = "{0} starts in {1} minutes.",
-            });
-            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
-            try
-            {
-                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                EnterRoom("room-1", "host-1", b => GivenSession(b, "Design review", now + 300, now + 2100));
-                Assert.True(EngineHost.RunUntil(() => { lock (notices) return notices.Contains("Design review starts in 5 minutes."); }, 6000), Trace());
-            }
-            finally
-            {
-                EventBus.StopListeningEvent(onNotice);
-            }
+            UseText("STRING_Dynamic_Session_Reminder_Will_Start", "{0} starts in {1} minutes.");
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            var notices = NoticesOf(() => EnterRoom("room-1", "host-1", b => GivenSession(b, "Design review", now + 300, now + 2100)),
+                "Design review starts in 5 minutes.");
+            Assert.Contains("Design review starts in 5 minutes.", notices);
 
             var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
             bool? listed = null;
@@ -309,6 +323,29 @@ namespace Program.Tests
 
             Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/removemyreminder")), 6000), Trace());
             Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("vfbdynamicsession/retrievedynamicsessionbyid"));
+        }
+
+        // Job 45: entering my own personal office makes me its owner.
+        [Fact]
+        public void EnteringMyOwnOfficeMakesMeItsOwner()
+        {
+            EnterRoom("office-alice", "pw");
+
+            Assert.True(VRMeetingDataManager.instance.UsersData.Me.IsRoomOwner);
+            Assert.Equal(RoomUserRole.Owner, VRMeetingMultiplayerManager.instance.CurrentRoomUserRole);
+            Assert.True(AppFlowUtils.IsLastOfficeOwner);
+        }
+
+        // Job 45: another user enters my office as a guest; the app keeps it as the last office they were a guest in.
+        [Fact]
+        public void AnotherUserEntersMyOfficeAsAGuest()
+        {
+            EnterRoom("office-alice", "pw", b => b.AddAccount("bob-id", "bob-token", "Bob"), accountId: "bob-id");
+
+            Assert.False(VRMeetingDataManager.instance.UsersData.Me.IsRoomOwner);
+            Assert.Equal(RoomUserRole.Guest, VRMeetingMultiplayerManager.instance.CurrentRoomUserRole);
+            Assert.False(AppFlowUtils.IsLastOfficeOwner);
+            Assert.Equal(backend.GetRoom("office-alice").Token, AppFlowUtils.LastOfficeToken);
         }
     }
 }
