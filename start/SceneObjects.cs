@@ -46,6 +46,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingHighFiveManager),
             typeof(JalveVik.Video360SphereManager),
             typeof(VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager),
+            typeof(VRMeeting.RoomAppearanceChangeDevice),
         };
 
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.

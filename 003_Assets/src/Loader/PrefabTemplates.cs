@@ -137,6 +137,16 @@ namespace VRMeeting
             { "ParticipantInfoDevice.omniCommonButtonNotificationPrefab", new[] { "OmniCommonButtonNotificationController" } },
             { "ParticipantInfoDevice.groupChatNotificationPrefab", new[] { "GroupChatNotificationController", "GroupChatNotificationView" } },
             { "ParticipantInfoDevice.addressbookNotificationPrefab", new[] { "AddressbookNotificationController", "AddressbookNotificationView" } },
+            // the room scene's managers
+            // the meeting: host control, participants, group teleport, moving
+            { "HostControlDevice.assembleGroupPanelPrefab", new[] { "AssembleGroupPanelController" } },
+            { "HostControlDevice.transcribeToastPrefab", new[] { "TranscribeToastController" } },
+            { "HostControlDevice.rolesAndPermissionsPanelController", null },
+            { "HostControlDevice.assembleGroupPanelController", null },
+            { "HostControlDevice.transcribeToastController", null },
+            { "ParticipantInfoDevice.connectionStatusNotificationPrefab", new[] { "ConnectionStatusNotificationController" } },
+            { "ParticipantInfoDevice.networkWarningNotificationPrefab", new[] { "NetworkMonitorNotificationController" } },
+            { "SafeZoneDevice.safeZoneVisualizationPrefab", new string[0] },
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -249,7 +259,13 @@ namespace VRMeeting
                         continue;
                     }
                     string[] prefabComponents;
-                    if (field.FieldType == typeof(GameObject) && PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents))
+                    bool named = PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents);
+                    if (named && prefabComponents == null)
+                    {
+                        // left empty in the prefab: the code sets it
+                        continue;
+                    }
+                    if (field.FieldType == typeof(GameObject) && named)
                     {
                         field.SetValue(component, Get(type.Name + "." + field.Name, prefabComponents));
                     }

@@ -1,0 +1,342 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Backend;
+using Newtonsoft.Json.Linq;
+using CommonComponent;
+using Photon.Pun;
+using Photon.Realtime;
+using UnityEngine;
+using VRMeeting;
+using VRMeeting.Events;
+using VRMeeting.Events.AppEvents;
+using VRMeeting.Events.HostControl;
+using VRMeeting.HostControl;
+using VRMeeting.Multiplayer;
+using VRMeeting.Session;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class MeetingPlatformTests : IDisposable
+    {
+        private AppSession session;
+        private BackendServer backend;
+        private readonly List<string> log = new List<string>();
+        private void OnLog(string message, string stack, LogType type)
+        {
+            lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceivedThreaded -= OnLog;
+            session?.Dispose();
+        }
+
+        private string Trace()
+        {
+            string requests = backend == null ? "" : string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
+            lock (log) return requests + "\n" + string.Join("\n", log);
+        }
+
+        // Into the room: the app started with the account signed in on the platform (Alice unless another is named), the
+        // lobby reached, the backend's room joined with the code given (the host code makes the user its host) by typing it
+        // into the lobby's login menu (a personal office through its own state, as the login menu goes on).
+        private void EnterRoom(string roomId, string code, Action<BackendServer> given = null, string accountId = "alice-id")
+        {
+            CommonComponent.VRSystem.ConnectedHeadSetName = null;
+            session = AppSession.Boot(new BackendServer(), accountId, accountId.Replace("-id", ""));
+            Application.logMessageReceivedThreaded += OnLog;
+            backend = session.Backend;
+            if (backend.GetAccount("alice-id") == null)
+            {
+                backend.AddAccount("alice-id", "alice-token", "Alice");
+            }
+            backend.AddRoom(roomId, "pw", creator: "alice-id", hostCode: "host-1", isPersonalOffice: roomId.StartsWith("office"));
+            given?.Invoke(backend);
+            session.EnterLobby();
+            session.JoinRoom(roomId, code);
+        }
+
+        // Another client's player joins the room: the Photon server adds it to the room and tells the room's callbacks.
+        private static void OtherPlayerJoins(int actorNumber, string playerId)
+        {
+            var player = (Player)Activator.CreateInstance(typeof(Player), BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new object[] { playerId, actorNumber, false }, null);
+            player.CustomProperties = PhotonNetworkUtility.CreatePlayerProperties(new PlayerInfo { playerId = playerId, playerName = playerId });
+            typeof(Photon.Realtime.Room).GetMethod("StorePlayer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PhotonNetwork.CurrentRoom, new object[] { player });
+            UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().OnPlayerEnteredRoom(player);
+        }
+
+        // The texts of the app's messages of that id sent to the other players since the mark.
+        private static List<string> SentSince(int mark, VRMeetingMultiplayerMessageId id)
+        {
+            var sent = PhotonNetwork.NetworkingClient.SentRpcs;
+            return sent.GetRange(mark, sent.Count - mark).Where(rpc => rpc.Value.Length > 2 && Equals(rpc.Value[1], (int)id))
+                .Select(rpc => System.Text.Encoding.UTF8.GetString((byte[])rpc.Value[2])).ToList();
+        }
+
+        private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
+
+        // Job 39: the host mutes one participant and locks their teleport: the participant's client gets the Photon
+        // message and the backend keeps the locks; the roles and permissions panel opens.
+        [Fact]
+        public void HostMutesAndLocksAParticipantThroughPhotonAndTheBackend()
+        {
+            EnterRoom("room-1", "host-1");
+            OtherPlayerJoins(2, "bob-id");
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+
+            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "bob-id", true));
+            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockTeleport, "bob-id", true));
+
+            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "bob-id", "mute") && backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"), 6000), Trace());
+            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockShare"));
+            Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => m.Contains("bob-id"));
+            Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlLockTeleport), m => m.Contains("bob-id"));
+
+            EventBus.TriggerEvent(new OpenRolesAndPermissionPanelEvent());
+            EngineHost.RunFrames(5);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>());
+        }
+
+        // A command for a user who isn't in the room names only that user: no one in the room is muted (the backend
+        // keeps it for that user, as the device records locks of users who aren't in yet).
+        [Fact]
+        public void HostCommandForAUserNotInTheRoomMutesNoOneInIt()
+        {
+            EnterRoom("room-1", "host-1");
+            OtherPlayerJoins(2, "bob-id");
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+
+            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "carol-id", true));
+
+            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "carol-id", "mute"), 6000), Trace());
+            Assert.All(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => Assert.DoesNotContain("bob-id", m));
+            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "mute"));
+        }
+
+        // A participant who joined with the participant code isn't the host: the backend refuses their lock.
+        [Fact]
+        public void LockFromAParticipantIsRefusedByTheBackend()
+        {
+            EnterRoom("room-1", "pw");
+            OtherPlayerJoins(2, "bob-id");
+            Assert.False(VRMeetingDataManager.instance.UsersData.Me.IsHost);
+
+            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockTeleport, "bob-id", true));
+
+            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("hostcontrol/setuserslockteleport")), 6000), Trace());
+            EngineHost.RunFrames(10);
+            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"));
+        }
+
+        // Job 40: a joining player is listed with their role and leaves the list when they go; the profile panel opens.
+        [Fact]
+        public void JoiningPlayersAreListedWithTheirRolesAndTheProfileOpens()
+        {
+            EnterRoom("room-1", "host-1");
+            OtherPlayerJoins(2, "bob-id");
+            EngineHost.RunFrames(5);
+
+            var users = VRMeetingDataManager.instance.UsersData;
+            Assert.NotNull(users.GetOnlineUser("bob-id"));
+            Assert.True(users.Me.IsHost);
+            Assert.False(users.GetOnlineUser("bob-id").IsHost);
+
+            EventBus.TriggerEvent(new VRMeeting.Events.UsersProfile.OpenOrCloseUserProfilePanelEvent());
+            EngineHost.RunFrames(5);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UsersProfile.UserProfilePanelController>());
+        }
+
+        // Job 43: the host shares a table and takes a seat at it: the backend keeps the table with its owner and the
+        // seat with the user in it.
+        [Fact]
+        public void SharedTableAndTakenSeatAreKeptOnTheBackend()
+        {
+            EnterRoom("room-1", "host-1");
+
+            EventBus.TriggerEvent(new VRMeeting.Events.TableEvents.RequestShareTableEvent(VRMeeting.Table.TableShape.Universal, VRMeeting.Table.TableSize.Small, "alice-id"));
+            Assert.True(EngineHost.RunUntil(() => backend.GetTables(RoomToken).Length == 1, 6000), Trace());
+            Assert.Equal("alice-id", (string)backend.GetTables(RoomToken)[0]["UserGuid"]);
+
+            EventBus.TriggerEvent(new VRMeeting.Events.TableEvents.RequestLockToSeatEvent("alice-id", 2));
+            Assert.True(EngineHost.RunUntil(() => (string)backend.GetTables(RoomToken)[0]["Seats"][2]["UserGuid"] == "alice-id", 6000), Trace());
+        }
+
+        // Job 43: a big screen opening turns the room's appearance to its modified theme, closing it turns it back.
+        [Fact]
+        public void OpeningABigScreenChangesTheRoomsTheme()
+        {
+            EnterRoom("room-1", "host-1");
+            var screen = new GameObject("BigScreen");
+            var appearance = RoomAppearanceChangeDevice.instance;
+
+            EventBus.TriggerEvent(new VRMeeting.Events.MonitorOpenStartEvent(screen));
+            Assert.Equal(RoomAppearanceChangeDevice.RoomAppearanceState.Modified, appearance.CurrentRoomAppearanceState);
+            Assert.True(EngineHost.RunUntil(() => appearance.CurrentRoomAppearanceValue == 1f, 300));
+
+            EventBus.TriggerEvent(new VRMeeting.Events.MonitorCloseStartEvent(screen));
+            Assert.Equal(RoomAppearanceChangeDevice.RoomAppearanceState.Original, appearance.CurrentRoomAppearanceState);
+            Assert.True(EngineHost.RunUntil(() => appearance.CurrentRoomAppearanceValue == 0f, 300));
+        }
+
+        // Job 46: the room's portal device reads the portal destinations (deep links by UI tag) from the backend and
+        // hands them to the room's portal posters.
+        [Fact]
+        public void PortalDestinationsAreReadAndHandedToThePosters()
+        {
+            VRMeeting.Altatro.Portal.AltatroHomeDeeplinkSettingsModel settings = null;
+            var onSettings = new Callback<VRMeeting.Altatro.Events.AltatroRequestUpdateDeeplinkSettingsEvent>(e => settings = e.settings);
+            EventBus.StartListeningEvent(onSettings);
+            try
+            {
+                EnterRoom("room-1", "host-1", b => b.AddDeeplinkSetting("PortalAtrium", "Atrium", "viverse://room/atrium"));
+                Assert.True(EngineHost.RunUntil(() => settings != null, 6000), Trace());
+            }
+            finally
+            {
+                EventBus.StopListeningEvent(onSettings);
+            }
+            var atrium = settings.FindByUiTag("PortalAtrium");
+            Assert.NotNull(atrium);
+            Assert.Equal("Atrium", atrium.Title);
+            Assert.Equal("viverse://room/atrium", atrium.Uri);
+        }
+
+        // Job 48: the room's org meeting (its org and type) is read for the room's token as the room opens.
+        [Fact]
+        public void OrgMeetingTypeIsReadForTheRoomsToken()
+        {
+            EnterRoom("room-1", "host-1", b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "persistent", "Atrium"));
+
+            var vfb = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance;
+            Assert.True(EngineHost.RunUntil(() => vfb.GetOrgMeetingData(RoomToken) != null, 6000), Trace());
+            Assert.Equal("org-1", vfb.GetOrgMeetingData(RoomToken).orgId);
+            Assert.Equal("Atrium", vfb.GetOrgMeetingData(RoomToken).name);
+            Assert.True(vfb.IsMeetingOrgTypePersistent(RoomToken));
+            Assert.False(vfb.IsMeetingOrgTypeDynamic(RoomToken));
+        }
+
+        // Job 41: the host opens the assemble-group panel.
+        [Fact]
+        public void HostOpensTheAssembleGroupPanel()
+        {
+            EnterRoom("room-1", "host-1");
+            OtherPlayerJoins(2, "bob-id");
+
+            EventBus.TriggerEvent(new VRMeeting.Events.AssembleGroup.OpenOrCloseAssembleGroupPanelEvent());
+            EngineHost.RunFrames(5);
+
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.AssembleGroup.UI.AssembleGroupPanelController>());
+        }
+
+        // Job 42: the teleporter moves the avatar to the target; in viewer mode the safe zone stays off (it's for VR only).
+        [Fact]
+        public void TeleporterMovesTheAvatarAndTheSafeZoneIsForVrOnly()
+        {
+            EnterRoom("room-1", "host-1");
+            var target = new Vector3(-4f, 0f, 5f);
+
+            EventBus.TriggerEvent(new VRMeeting.Events.TeleportEvents.StartTeleportingEvent(target, Vector3.forward));
+            Transform head = CommonComponent.VRSystem.instance.HmdManager.CameraHeadObj.transform;
+            Assert.True(EngineHost.RunUntil(() => Vector3.Distance(head.position, target) < 0.01f, 300), Trace());
+
+            Assert.True(CommonComponent.VRSystem.instance.IsNonVRMode);
+            EventBus.TriggerEvent(new VRMeeting.Events.SafeZone.EnableSafeZoneEvent());
+            Assert.False(VRMeeting.SafeZone.SafeZoneDevice.SelfEnableSafeZone);
+        }
+
+        // The app's text of the key (the language tables are engine assets).
+        private static void UseText(string key, string text)
+        {
+            SmartLocalization.LanguageManager.Instance.RegisterLanguage("en-US", new Dictionary<string, string> { [key] = text });
+            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
+        }
+
+        // The texts of the app's notifications raised while the action runs and then until the awaited one comes (6 s at most).
+        private static List<string> NoticesOf(Action action, string awaited)
+        {
+            var notices = new List<string>();
+            var onNotice = new Callback<VRMeeting.Altatro.VFB.Events.CreateOmniCommonNotificationEvent>(e => { lock (notices) notices.Add(e.message); });
+            EventBus.StartListeningEvent(onNotice);
+            try
+            {
+                action();
+                EngineHost.RunUntil(() => { lock (notices) return notices.Contains(awaited); }, 6000);
+            }
+            finally
+            {
+                EventBus.StopListeningEvent(onNotice);
+            }
+            lock (notices) return notices.ToList();
+        }
+
+        // A dynamic session of the room that Alice created, with its reminder set a quarter of an hour before the start.
+        private static void GivenSession(BackendServer b, string topic, long start, long end)
+        {
+            string token = b.GetRoom("room-1").Token;
+            b.AddOrgMeeting(token, "org-1", "dynamic", "Atrium");
+            b.AddDynamicSession("alice-id", new JObject
+            {
+                ["token"] = token, ["roomId"] = "room-1", ["topic"] = topic, ["startTimestamp"] = start, ["endTimestamp"] = end, ["remindBeforeStart"] = 900,
+            });
+        }
+
+        // Job 47: in the org's room, my session that starts in five minutes fires its reminder with its topic, and the
+        // room's calendar device lists it for this week.
+        [Fact]
+        public void SessionReminderFiresAndTheCalendarListsIt()
+        {
+            UseText("STRING_Dynamic_Session_Reminder_Will_Start", "{0} starts in {1} minutes.");
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            var notices = NoticesOf(() => EnterRoom("room-1", "host-1", b => GivenSession(b, "Design review", now + 300, now + 2100)),
+                "Design review starts in 5 minutes.");
+            Assert.Contains("Design review starts in 5 minutes.", notices);
+
+            var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
+            bool? listed = null;
+            calendar.RefreshCalendar(DateTime.Now, DateTime.Now.AddDays(6), ok => listed = ok);
+            Assert.True(EngineHost.RunUntil(() => listed != null, 3000), Trace());
+            Assert.True(listed);
+            Assert.Contains(calendar.ListSession.Concat(calendar.ListMultiDaySession), s => s.topic == "Design review");
+        }
+
+        // The reminder of a session that has ended is taken off the backend and shows nothing.
+        [Fact]
+        public void ReminderOfAnEndedSessionIsRemovedAndShowsNothing()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            EnterRoom("room-1", "host-1", b => GivenSession(b, "Old review", now - 7200, now - 3600));
+
+            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/removemyreminder")), 6000), Trace());
+            Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("vfbdynamicsession/retrievedynamicsessionbyid"));
+        }
+
+        // Job 45: entering my own personal office makes me its owner.
+        [Fact]
+        public void EnteringMyOwnOfficeMakesMeItsOwner()
+        {
+            EnterRoom("office-alice", "pw");
+
+            Assert.True(VRMeetingDataManager.instance.UsersData.Me.IsRoomOwner);
+            Assert.Equal(RoomUserRole.Owner, VRMeetingMultiplayerManager.instance.CurrentRoomUserRole);
+            Assert.True(AppFlowUtils.IsLastOfficeOwner);
+        }
+
+        // Job 45: another user enters my office as a guest; the app keeps it as the last office they were a guest in.
+        [Fact]
+        public void AnotherUserEntersMyOfficeAsAGuest()
+        {
+            EnterRoom("office-alice", "pw", b => b.AddAccount("bob-id", "bob-token", "Bob"), accountId: "bob-id");
+
+            Assert.False(VRMeetingDataManager.instance.UsersData.Me.IsRoomOwner);
+            Assert.Equal(RoomUserRole.Guest, VRMeetingMultiplayerManager.instance.CurrentRoomUserRole);
+            Assert.False(AppFlowUtils.IsLastOfficeOwner);
+            Assert.Equal(backend.GetRoom("office-alice").Token, AppFlowUtils.LastOfficeToken);
+        }
+    }
+}
