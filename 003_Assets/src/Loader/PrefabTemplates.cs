@@ -282,8 +282,8 @@ namespace VRMeeting
                         && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour))
                     {
                         // An engine part (a transform, a text, a button): one of its own for each field.
-                        Transform named = root.Find(field.Name);
-                        GameObject child = named != null ? named.gameObject : Child(root, field.Name);
+                        Transform namedChild = root.Find(field.Name);
+                        GameObject child = namedChild != null ? namedChild.gameObject : Child(root, field.Name);
                         field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType));
                     }
                 }
