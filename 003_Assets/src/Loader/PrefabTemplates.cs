@@ -105,8 +105,8 @@ namespace VRMeeting
             { "UserProfileDevice.switchBuildingDialogPrefab", new[] { "SwitchBuildingPanelController" } },
             { "UserProfilePanelController.avatarWebDialogPrefab", new[] { "AvatarWebPanelController" } },
             { "UserProfilePanelController.calibrationMenuPrefab", new[] { "CalibrationController" } },
-            { "UserProfileScrollViewer.userProfileAmountPrefab", new[] { "UserProfile2DAmountController" } },
-            { "UserProfileScrollViewer.userProfilePrefab", new[] { "UserProfile2DController" } },
+            { "UserProfileScrollViewer.userProfileAmountPrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DAmountController" } },
+            { "UserProfileScrollViewer.userProfilePrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DController" } },
             { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog" } },
             { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController" } },
             { "VRMeetingScenesAssetBundleManager.testPortalPrefab", new[] { "TextMeshProUGUI" } },
@@ -271,8 +271,10 @@ namespace VRMeeting
         private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Dictionary<Type, Component> made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
+            // A plain widget behind an I-named base is a part of its own for each field, as an engine part is.
+            bool ownPart = type != null && fieldType.IsAbstract && fieldType.Name == "I" + type.Name;
             Component component;
-            if (type != null && made.TryGetValue(type, out component))
+            if (type != null && !ownPart && made.TryGetValue(type, out component))
             {
                 return component;
             }
@@ -287,9 +289,12 @@ namespace VRMeeting
             {
                 return null;
             }
-            GameObject child = holder ?? Child(root, name);
+            GameObject child = ownPart ? Child(root, name) : holder ?? Child(root, name);
             component = child.GetComponent(type) ?? child.AddComponent(type);
-            made[type] = component;
+            if (!ownPart)
+            {
+                made[type] = component;
+            }
             Fill(component, root, made);
             return component;
         }
@@ -339,7 +344,12 @@ namespace VRMeeting
                     found = type;
                 }
             }
-            return count == 1 || foundLength > 0 ? found : null;
+            if (count == 1 || foundLength > 0)
+            {
+                return found;
+            }
+            // Else the plain one that an I-named base stands for (an IVRButton field is a VRButton).
+            return abstractType.Name.StartsWith("I") ? FindComponentType(abstractType.Name.Substring(1)) : null;
         }
 
         private static GameObject Child(Transform root, string name)
