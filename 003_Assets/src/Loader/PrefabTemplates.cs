@@ -7,11 +7,15 @@ namespace VRMeeting
 {
     // Builds the prefab templates in code: a plain GameObject with the named components, kept under an
     // inactive root so that the template itself never runs; its instances (Object.Instantiate) do.
+    // A component named "Child/Type" sits on the template's child of that name.
     // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
-    // component field with a blank child carrying a component of the field's type (its own references filled
-    // the same way, each type once per template), a GameObject field with a blank child, and a prefab field
-    // with the template that PrefabFields names for it. Scene singletons (types with a static instance) are
-    // never made part of a template.
+    // field of one of the app's component types with the template's component of that type (or a subclass),
+    // else a new one (its own references filled the same way, each type once per template) on a child of the
+    // field's name, or beside the child component that references it; an abstract field type with the concrete
+    // type the field's name names; an engine part (a text, a button, a transform) with one of its own for each
+    // field; a GameObject field with a blank child, and a prefab field with the template that PrefabFields names
+    // for it. A menu controller gets the view named after it. Scene singletons (types with a static instance)
+    // are never made part of a template.
     public static class PrefabTemplates
     {
         private static GameObject templatesRoot;
