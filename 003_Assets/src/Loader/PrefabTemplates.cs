@@ -7,11 +7,15 @@ namespace VRMeeting
 {
     // Builds the prefab templates in code: a plain GameObject with the named components, kept under an
     // inactive root so that the template itself never runs; its instances (Object.Instantiate) do.
+    // A component named "Child/Type" sits on the template's child of that name.
     // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
-    // component field with a blank child carrying a component of the field's type (its own references filled
-    // the same way, each type once per template), a GameObject field with a blank child, and a prefab field
-    // with the template that PrefabFields names for it. Scene singletons (types with a static instance) are
-    // never made part of a template.
+    // field of one of the app's component types with the template's component of that type (or a subclass),
+    // else a new one (its own references filled the same way, each type once per template) on a child of the
+    // field's name, or beside the child component that references it; an abstract field type with the concrete
+    // type the field's name names; an engine part (a text, a button, a transform) with one of its own for each
+    // field; a GameObject field with a blank child, and a prefab field with the template that PrefabFields names
+    // for it. A menu controller gets the view named after it. Scene singletons (types with a static instance)
+    // are never made part of a template.
     public static class PrefabTemplates
     {
         private static GameObject templatesRoot;
@@ -106,8 +110,8 @@ namespace VRMeeting
             { "UserProfileDevice.switchBuildingDialogPrefab", new[] { "SwitchBuildingPanelController" } },
             { "UserProfilePanelController.avatarWebDialogPrefab", new[] { "AvatarWebPanelController" } },
             { "UserProfilePanelController.calibrationMenuPrefab", new[] { "CalibrationController" } },
-            { "UserProfileScrollViewer.userProfileAmountPrefab", new[] { "UserProfile2DAmountController" } },
-            { "UserProfileScrollViewer.userProfilePrefab", new[] { "UserProfile2DController" } },
+            { "UserProfileScrollViewer.userProfileAmountPrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DAmountController" } },
+            { "UserProfileScrollViewer.userProfilePrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DController" } },
             { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog" } },
             { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController" } },
             { "VRMeetingScenesAssetBundleManager.testPortalPrefab", new[] { "TextMeshProUGUI" } },
@@ -295,8 +299,10 @@ namespace VRMeeting
         private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Dictionary<Type, Component> made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
+            // A plain widget behind an I-named base is a part of its own for each field, as an engine part is.
+            bool ownPart = type != null && fieldType.IsAbstract && fieldType.Name == "I" + type.Name;
             Component component;
-            if (type != null && made.TryGetValue(type, out component))
+            if (type != null && !ownPart && made.TryGetValue(type, out component))
             {
                 return component;
             }
@@ -311,9 +317,12 @@ namespace VRMeeting
             {
                 return null;
             }
-            GameObject child = holder ?? Child(root, name);
+            GameObject child = ownPart ? Child(root, name) : holder ?? Child(root, name);
             component = child.GetComponent(type) ?? child.AddComponent(type);
-            made[type] = component;
+            if (!ownPart)
+            {
+                made[type] = component;
+            }
             Fill(component, root, made);
             return component;
         }
@@ -363,7 +372,12 @@ namespace VRMeeting
                     found = type;
                 }
             }
-            return count == 1 || foundLength > 0 ? found : null;
+            if (count == 1 || foundLength > 0)
+            {
+                return found;
+            }
+            // Else the plain one that an I-named base stands for (an IVRButton field is a VRButton).
+            return abstractType.Name.StartsWith("I") ? FindComponentType(abstractType.Name.Substring(1)) : null;
         }
 
         private static GameObject Child(Transform root, string name)
