@@ -331,7 +331,7 @@ namespace Program.Tests
         [Fact]
         public void AnotherUserEntersMyOfficeAsAGuest()
         {
-            EnterRoom("office-alice", "pw", b => b.AddAccount("bob-id", "bob-token", "Bob"), accountId: "bob-id");
+            EnterRoom("office-alice", "pw", accountId: "bob-id");
 
             Assert.False(VRMeetingDataManager.instance.UsersData.Me.IsRoomOwner);
             Assert.Equal(RoomUserRole.Guest, VRMeetingMultiplayerManager.instance.CurrentRoomUserRole);
