@@ -28,6 +28,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingAudioMixerManager),
             typeof(VRMeeting.CaptionManager),
             typeof(CommonComponent.LogManager.LogManager),
+            typeof(VRMeeting.BI.VRMeetingBIManager),
             typeof(VRMeeting.VRMeetingNetworkCheckingManager),
             typeof(VRMeeting.Dialog.VRMeetingDialogManager),
             typeof(VRMeeting.VRMeetingControllerLaserPointerManager),
@@ -102,6 +103,19 @@ namespace Start
                     SetField(networkManager, "photonNetworkManagerPrefab", VRMeeting.PrefabTemplates.Get("NetworkManager.photonNetworkManagerPrefab",
                         "Photon.Pun.PhotonView", "CommonComponent.ResendMessageHandler", "CommonComponent.PhotonNetworkManager"));
                 }
+                if (component is VRMeeting.VRMeetingAudioMixerManager)
+                {
+                    // The audio mixer manager holds the app's mixer (a group under the master for each group the code
+                    // names) and the environment sound's mixer.
+                    SetField(component, "AudioMxr", new UnityEngine.Audio.AudioMixer("VRMeetingAudioMixer", typeof(VRMeeting.VRMeetingAudioMixerManager)
+                        .GetFields().Where(f => f.IsLiteral && f.Name.EndsWith("GroupName")).Select(f => "Master/" + f.GetValue(null)).ToArray()));
+                    SetField(component, "EnvironmentSoundAudioMxr", new UnityEngine.Audio.AudioMixer("EnvironmentSoundAudioMixer", "Master"));
+                }
+                if (component is CommonComponent.LogManager.LogManager)
+                {
+                    // The log manager holds the app's log parameter, beside it.
+                    SetField(component, "logParameter", go.AddComponent<VRMeeting.LogUpload.VRMeetingLogParameter>());
+                }
                 if (component is FriendGraph.FriendGraphManager)
                 {
                     // The friend graph manager holds its Configs asset (the default host types).
@@ -134,6 +148,8 @@ namespace Start
                 }
                 go.SetActive(true);
             }
+            // The resources the code loads by path.
+            Resources.Register("VRSystem/BeamOmni3", VRMeeting.PrefabTemplates.Get("VRSystem/BeamOmni3", "CommonComponent.HandTracking.BeamOmni3"));
             // Every state is written as the app enters it, also one that it leaves within the same frame.
             if (log != System.IO.TextWriter.Null)
             {

@@ -41,8 +41,8 @@ namespace SmartLocalization
         private static LanguageManager s_Instance;
         private static readonly object s_Lock = new object();
 
-        /// Folder read for language files; relative paths are taken from the working folder.
-        public static string LanguageFolder { get; set; } = "SmartLocalizationLanguage";
+        /// Folder read for language files (the app's tables are copied beside the build); relative paths are taken from the working folder.
+        public static string LanguageFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "SmartLocalizationLanguage");
         public static string DefaultLanguageCode { get; set; } = "en-US";
         public const string ResourcesFolder = "SmartLocalizationLanguage";
 

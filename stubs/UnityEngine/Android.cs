@@ -1,5 +1,6 @@
 // Stand-in for Unity's Android JNI classes (AndroidJavaObject, AndroidJavaClass, AndroidJNI, Handheld).
-// No Java VM here: every call goes through AndroidJavaObject.Bridge, which a host or test may set; unset, calls return default.
+// No Java VM here: every call goes through AndroidJavaObject.Bridge, which a host or test may set; by default it answers the
+// device's MemoryStatus class (this machine's available memory) and returns default for any other call.
 using System;
 
 namespace UnityEngine
@@ -7,7 +8,18 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         /// <summary>Answers JNI calls: (class name, method, arguments) -> result. Fields are read as "get:name" and written as "set:name".</summary>
-        public static Func<string, string, object[], object> Bridge { get; set; }
+        public static Func<string, string, object[], object> Bridge { get; set; } = Device;
+
+        // The device's own Java class: MemoryStatus.getAvailMemSizeInMB answers this machine's available memory.
+        static object Device(string className, string method, object[] args)
+        {
+            if (className != "MemoryStatus" || method != "getAvailMemSizeInMB") return null;
+            if (System.IO.File.Exists("/proc/meminfo"))
+                foreach (var line in System.IO.File.ReadLines("/proc/meminfo"))
+                    if (line.StartsWith("MemAvailable:")) return long.Parse(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)[1]) / 1024;
+            var info = GC.GetGCMemoryInfo();
+            return (info.TotalAvailableMemoryBytes - info.MemoryLoadBytes) / (1024 * 1024);
+        }
 
         protected readonly string m_ClassName;
         public AndroidJavaObject(string className, params object[] args)

@@ -186,13 +186,23 @@ namespace UnityEngine.Audio
         public bool SetFloat(string name, float value) { m_Params[name] = value; return true; }
         public bool GetFloat(string name, out float value) => m_Params.TryGetValue(name, out value);
         public bool ClearFloat(string name) => m_Params.Remove(name);
-        public AudioMixerGroup[] FindMatchingGroups(string subPath) => new AudioMixerGroup[0];
+        readonly System.Collections.Generic.List<AudioMixerGroup> m_Groups = new System.Collections.Generic.List<AudioMixerGroup>();
+        public AudioMixer() { }
+        /// <summary>A mixer asset with its groups, each given by its path from the master group ("Master/Sound2D"; host, not a Unity API).</summary>
+        public AudioMixer(string name, params string[] groupPaths)
+        {
+            this.name = name;
+            foreach (var path in groupPaths) m_Groups.Add(new AudioMixerGroup { name = path.Substring(path.LastIndexOf('/') + 1), audioMixer = this, path = path });
+        }
+        /// <summary>The groups whose path contains subPath, in the mixer's order.</summary>
+        public AudioMixerGroup[] FindMatchingGroups(string subPath) => m_Groups.FindAll(g => g.path.Contains(subPath ?? "")).ToArray();
         public AudioMixerSnapshot FindSnapshot(string name) => new AudioMixerSnapshot { name = name, audioMixer = this };
         public void TransitionToSnapshots(AudioMixerSnapshot[] snapshots, float[] weights, float timeToReach) { }
     }
     public class AudioMixerGroup : Object
     {
         public AudioMixer audioMixer { get; set; }
+        internal string path = "";
     }
     public class AudioMixerSnapshot : Object
     {

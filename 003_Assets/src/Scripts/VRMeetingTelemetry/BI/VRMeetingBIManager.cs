@@ -1069,12 +1069,17 @@ namespace VRMeeting.BI {
             }
             Debug.Log($"[VRMeetingBIManager][Start] Use stage server: {isStage}");
             this.isInit = this.Init(appId, Application.persistentDataPath);
+            if (this.isInit) {
+                this.SendAppStart();
+            }
         }
 
         private void OnApplicationQuit() {
+            OnApplicationQuitHandler();
         }
 
         private void OnApplicationPause(bool pause) {
+            OnApplicationPauseHandler(pause);
         }
 
         public void OnApplicationQuitHandler() {

@@ -205,6 +205,8 @@ namespace CommonComponent
         static VRHeadSetDevice HeadSetDeviceFromName(string deviceName)
         {
             string name = deviceName ?? string.Empty;
+            if (name.Contains("Eyra")) return VRHeadSetDevice.Eyra;
+            if (name.Contains("Sunrise15")) return VRHeadSetDevice.Sunrise15;
             if (name.Contains("Focus")) return VRHeadSetDevice.Focus;
             if (name.Contains("Index")) return VRHeadSetDevice.Index;
             if (name.Contains("Quest")) return VRHeadSetDevice.OculusQuest;
