@@ -28,7 +28,6 @@ namespace Start
             typeof(VRMeeting.VRMeetingAudioMixerManager),
             typeof(VRMeeting.CaptionManager),
             typeof(CommonComponent.LogManager.LogManager),
-            typeof(VRMeeting.BI.VRMeetingBIManager),
             typeof(VRMeeting.VRMeetingNetworkCheckingManager),
             typeof(VRMeeting.Dialog.VRMeetingDialogManager),
             typeof(VRMeeting.VRMeetingControllerLaserPointerManager),
@@ -150,6 +149,12 @@ namespace Start
             }
             // The resources the code loads by path.
             Resources.Register("VRSystem/BeamOmni3", VRMeeting.PrefabTemplates.Get("VRSystem/BeamOmni3", "CommonComponent.HandTracking.BeamOmni3"));
+            foreach (var type in SceneObjects.BootScene)
+            {
+                UnityEngine.Object.DontDestroyOnLoad(SceneObjects.Create(type).gameObject);
+            }
+            // Each later scene's objects are created when the app loads that scene.
+            EngineHost.SceneBuilder = SceneObjects.Build;
             // Every state is written as the app enters it, also one that it leaves within the same frame.
             if (log != System.IO.TextWriter.Null)
             {
