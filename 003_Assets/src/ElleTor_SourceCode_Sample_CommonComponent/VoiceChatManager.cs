@@ -586,6 +586,11 @@ namespace CommonComponent
 
         public bool IsAGCEnabled()
         {
+            if (!this.isVoiceChatReady)
+            {
+                return false;
+            }
+
             return this.currentVoiceChatInstance.IsAGCEnabled();
         }
 

@@ -69,15 +69,22 @@ namespace VRMeeting
             {
                 for (int i = 0; i < componentTypeNames.Length; i++)
                 {
-                    Type componentType = FindComponentType(componentTypeNames[i]);
+                    // "child/Type": the component is on the template's child of that name.
+                    GameObject holder = template;
+                    int slash = componentTypeNames[i].LastIndexOf('/');
+                    if (slash >= 0)
+                    {
+                        holder = Child(template.transform, componentTypeNames[i].Substring(0, slash));
+                    }
+                    Type componentType = FindComponentType(componentTypeNames[i].Substring(slash + 1));
                     if (componentType == null)
                     {
                         Debug.LogWarning("[PrefabTemplates] " + prefabName + ": no component type " + componentTypeNames[i]);
                         continue;
                     }
-                    if (template.GetComponent(componentType) == null)
+                    if (holder.GetComponent(componentType) == null)
                     {
-                        template.AddComponent(componentType);
+                        holder.AddComponent(componentType);
                     }
                 }
                 FillSerializedReferences(template);
@@ -89,11 +96,11 @@ namespace VRMeeting
         public static void FillSerializedReferences(GameObject root)
         {
             var made = new Dictionary<Type, Component>();
-            foreach (Component component in root.GetComponents<Component>())
+            foreach (Component component in root.GetComponentsInChildren<Component>(true))
             {
                 made[component.GetType()] = component;
             }
-            foreach (Component component in root.GetComponents<Component>())
+            foreach (Component component in root.GetComponentsInChildren<Component>(true))
             {
                 Fill(component, root.transform, made);
             }
@@ -146,8 +153,14 @@ namespace VRMeeting
             return component;
         }
 
+        // The root's child of that name, made when there is none.
         private static GameObject Child(Transform root, string name)
         {
+            Transform existing = root.Find(name);
+            if (existing != null)
+            {
+                return existing.gameObject;
+            }
             var child = new GameObject(name);
             child.transform.SetParent(root, false);
             return child;

@@ -135,7 +135,33 @@ namespace VRMeeting
                 public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate));
                 public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate));
                 public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate));
-                public GameObject pdsStackUiPanelSettingsTemplate => Get(nameof(pdsStackUiPanelSettingsTemplate));
+                public GameObject pdsStackUiPanelSettingsTemplate
+                {
+                    get
+                    {
+                        // The settings menu and its pages, each page a child with its controller and view.
+                        GameObject template = Get(nameof(pdsStackUiPanelSettingsTemplate), "PDSGlobalSettingsMenuController", "PDSGlobalSettingsMenuView",
+                            "privacySettingsMenuController/PDSPrivacySettingsMenuController", "privacySettingsMenuController/PDSPrivacySettingsMenuView",
+                            "generalSettingsMenuController/PDSGeneralSettingsMenuController", "generalSettingsMenuController/PDSGeneralSettingsMenuView",
+                            "inputSettingsMenuController/PDSInputSettingsMenuController", "inputSettingsMenuController/PDSInputSettingsMenuView",
+                            "languageSettingsMenuController/PDSLanguageSettingsMenuController", "languageSettingsMenuController/PDSLanguageSettingsMenuView",
+                            "audioSettingsMenuController/PDSAudioSettingsMenuController", "audioSettingsMenuController/PDSAudioSettingsMenuView",
+                            "helpSettingsMenuController/PDSHelpSettingsMenuController", "helpSettingsMenuController/PDSHelpSettingsMenuView",
+                            "aboutSettingsMenuController/PDSAboutSettingsMenuController", "aboutSettingsMenuController/PDSAboutSettingsMenuView",
+                            "updateVersionButton/InteractButton");
+                        // The pages' dropdown holds the general page's four power-save choices (three times and "never")
+                        // and its caption text.
+                        var powerSave = template.GetComponentInChildren<TMPro.TMP_Dropdown>(true);
+                        if (powerSave.options.Count == 0)
+                        {
+                            powerSave.AddOptions(new System.Collections.Generic.List<string> { "", "", "", "" });
+                            var caption = new GameObject("Label");
+                            caption.transform.SetParent(powerSave.transform, false);
+                            powerSave.captionText = caption.AddComponent<TMPro.TextMeshProUGUI>();
+                        }
+                        return template;
+                    }
+                }
                 public GameObject pdsStackUiPanelTeamsTemplate => Get(nameof(pdsStackUiPanelTeamsTemplate));
                 public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate));
                 public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate));
