@@ -362,21 +362,6 @@ namespace Program.Tests
             Assert.True(VRMeetingDialogManager.instance.IsDialogOpened(VRMeetingDialogManager.DialogIdUpgrade), Trace());
         }
 
-        // The boot scene's log manager, set up as in the scene: with the app's log parameter.
-        private static LogManager SceneLogManager()
-        {
-            UnityEngine.Object.Destroy(LogManager.instance.gameObject);
-            EngineHost.RunFrame();
-            var go = new GameObject("LogManager");
-            go.SetActive(false);
-            var parameter = go.AddComponent<VRMeetingLogParameter>();
-            var manager = go.AddComponent<LogManager>();
-            typeof(LogManager).GetField("logParameter", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager, parameter);
-            go.SetActive(true);
-            EngineHost.RunFrame();
-            return manager;
-        }
-
         private LogUploadedStatusEvent SendLog(LogManager manager, string text)
         {
             var parameter = ParameterOf(manager);
@@ -416,7 +401,7 @@ namespace Program.Tests
             var server = StartBackend();
             server.AddAccount("dave-id", "dave-token", "Dave");
             BootToAccountChoice();
-            var manager = SceneLogManager();
+            var manager = LogManager.instance;
             SignIn("dave-id", "dave-token", "Dave");
             Trigger(new ExternalTellemexLoginUserCallbackEvent());
             EngineHost.RunFrames(10);
@@ -439,7 +424,7 @@ namespace Program.Tests
         {
             var server = StartBackend();
             BootToAccountChoice();
-            var manager = SceneLogManager();
+            var manager = LogManager.instance;
             server.Dispose();
 
             var status = SendLog(manager, "[LogManager] a line");
@@ -447,29 +432,29 @@ namespace Program.Tests
             Assert.NotEqual(LogManager.UploadLogErrorCode.Success, status.errorCode);
         }
 
-        // The BI data points carry the account only when the user agreed to usage tracking.
+        // Job 53: the boot scene's BI manager records the app's events (its start, its going to the background); a record
+        // carries the account only when the user agreed to usage tracking.
         [Fact]
         public void BIDataPointsCarryTheAccountOnlyWithUsageTrackingConsent()
         {
             StartBackend();
             BootToAccountChoice();
             SignIn("erin-id", "erin-token", "Erin");
-            var bi = new GameObject("BI").AddComponent<VRMeetingBIManager>();
-            EngineHost.RunFrame();
+            var bi = VRMeetingBIManager.instance;
             Assert.True(bi.IsInit, Trace());
             File.Delete(bi.LogFilePath);
 
+            // The app goes to the background (the host pauses it) without, then with the consent.
             VRMeetingDataManager.instance.UsersData.Me.ApplicationUsageTrackingSetting = 0;
-            bi.SendSignIn();
+            EngineHost.Pause(true);
             VRMeetingDataManager.instance.UsersData.Me.ApplicationUsageTrackingSetting = 1;
-            bi.SendSignIn();
-            bi.FlushAll();
+            EngineHost.Pause(true);
 
             var points = File.ReadAllLines(bi.LogFilePath).Select(JObject.Parse).ToList();
-            Assert.Equal(2, points.Count);
-            Assert.All(points, p => Assert.Equal("Sign in", (string)p["ev"]));
-            Assert.Null(points[0]["account_id"]);
-            Assert.Equal("erin-id", (string)points[1]["account_id"]);
+            // The app's start, recorded before the sign-in, goes out with the first pause.
+            Assert.Equal(new[] { "App start", "App pause", "App pause" }, points.Select(p => (string)p["ev"]));
+            Assert.Null(points[1]["account_id"]);
+            Assert.Equal("erin-id", (string)points[2]["account_id"]);
         }
     }
 }
