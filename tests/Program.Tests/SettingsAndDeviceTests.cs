@@ -9,7 +9,11 @@ using UnityEngine;
 using VRMeeting;
 using VRMeeting.Events.AppEvents;
 using SmartLocalization;
+using VRMeeting.Events.Emoji;
+using VRMeeting.Events.WebRequest;
 using VRMeeting.Menu;
+using VRMeeting.Multiplayer;
+using VRMeeting.Session;
 using VRMeeting.NewLobby;
 using Xunit;
 
@@ -26,6 +30,7 @@ namespace Program.Tests
         public void Dispose()
         {
             stopListening.ForEach(stop => stop());
+            lock (log) File.WriteAllLines("/tmp/pdp-19/testlog.txt", log); // DEBUG
             Application.logMessageReceivedThreaded -= OnLog;
             VRSystem.ConnectedHeadSetName = null;
             backend?.Dispose();
@@ -75,6 +80,56 @@ namespace Program.Tests
             Trigger(new StateToChangeEvent(VRMeetingStateEnum.NewLobbyLandingState));
             RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.NewLobbyLandingState, "not in the lobby");
             EngineHost.RunFrames(30);
+        }
+
+        // Into a room of the given custom scene (development path: the room data as the lobby sets it, then the server
+        // connection from the wait state), run until the room's devices are made.
+        private void IntoRoom(string customScene = "")
+        {
+            VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData("room-1", "pw", MultiplayerServer.LocalYellowZoneServer);
+            VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData { roomId = "room-1", token = "tok", maxNumberCanJoin = 8, customScene = customScene });
+            Trigger(new StateToChangeEvent(VRMeetingStateEnum.WaitState));
+            RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.OnlineRoomState, "not in the room");
+            EngineHost.RunFrames(120);
+        }
+
+        // Job 55: in a VR room, with emoji on the right hand, the right grip runs the emoji command (its option menu opens).
+        [Fact]
+        public void RightGripOpensTheEmojiMenuInAVRRoom()
+        {
+            IInputManager.DisableInput(false);
+            Boot("VIVE Focus 3");
+            IntoRoom();
+            Trigger(new EnableSelfEmojiEvent(Hand.RIGHT, true));
+            EngineHost.RunFrames(5);
+
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.GRIP, true);
+            EngineHost.RunFrames(3);
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.GRIP, false);
+            EngineHost.RunFrames(3);
+            Assert.True(false, Trace());
+        }
+
+        // Job 57: offline, the failed network check leaves the open login menu with its login button off (and no throw).
+        [Fact]
+        public void FailedNetworkCheckTurnsTheOpenLoginMenusButtonOff()
+        {
+            Boot();
+            VRMeetingUserLoginManager.instance.OpenLoginMenu();
+            EngineHost.RunFrames(2);
+            var failed = new List<NetworkCheckingEvent>();
+            Listen<NetworkCheckingEvent>(e => failed.Add(e));
+            backend.SetHealthy(false);
+            int logged = log.Count;
+
+            VRMeetingNetworkCheckingManager.instance.StartChecking();
+            RunUntil(() => failed.Count > 0, "no check result", 20000);
+            EngineHost.RunFrames(2);
+
+            Assert.False(failed[0].IsSuccess);
+            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
+            var loginMenu = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.TellemexUserLoginMenuView>();
+            Assert.False(loginMenu.GetComponentsInChildren<CustomVRButton>(true).Any(b => b.IsEnable));
         }
 
         // The environment sound's volume on the boot scene's mixer (its master group's exposed volume).

@@ -84,7 +84,7 @@ namespace VRMeeting
                 public GameObject sranipalConfirmMessageMenuPrefab => Get(nameof(sranipalConfirmMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
                 public GameObject sranipalConfirmOrCancelMessageMenuPrefab => Get(nameof(sranipalConfirmOrCancelMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
                 public GameObject teleportHubPrefab => Get(nameof(teleportHubPrefab));
-                public GameObject tellemexLoginMenuPrefab => Get(nameof(tellemexLoginMenuPrefab), "TellemexUserLoginWebViewMenuController", "TellemexUserLoginMenuController");
+                public GameObject tellemexLoginMenuPrefab => Get(nameof(tellemexLoginMenuPrefab), "TellemexUserLoginWebViewMenuController", "TellemexUserLoginMenuController", "TellemexUserLoginMenuView");
                 public GameObject thirdPartyLegalConfirmMenuPrefab => Get(nameof(thirdPartyLegalConfirmMenuPrefab), "ThirdPartyLegalConfirmMenuController");
                 public GameObject thirdPartyLegalInfoMenuPrefab => Get(nameof(thirdPartyLegalInfoMenuPrefab), "ThirdPartyLegalInfoMenuController");
                 public GameObject uploadLogMenuPrefab => Get(nameof(uploadLogMenuPrefab), "UploadLogMenuController");
