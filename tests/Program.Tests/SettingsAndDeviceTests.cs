@@ -132,6 +132,13 @@ namespace Program.Tests
             Assert.False(loginMenu.GetComponentsInChildren<CustomVRButton>(true).Any(b => b.IsEnable));
         }
 
+        // Part 002: the wrapper's available memory is the device's answer (here this machine's), not the 0 of no answer.
+        [Fact]
+        public void MemoryStatusGivesTheDevicesAvailableMemory()
+        {
+            Assert.InRange(MemoryStatusWrapper.AvailMemSize, 1, int.MaxValue);
+        }
+
         // The environment sound's volume on the boot scene's mixer (its master group's exposed volume).
         private static float EnvironmentSoundVolumeDb()
         {
