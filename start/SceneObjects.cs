@@ -14,6 +14,7 @@ namespace Start
         internal static readonly Type[] BootScene =
         {
             typeof(VRMeeting.VRMeetingControllerHintManager),
+            typeof(VRMeeting.HandTracking.VRMeetingHandTrackingManager),
             typeof(VRMeeting.VRMeetingErrorHandlingManager),
             typeof(VRMeeting.BackdropUiManager),
             typeof(VRMeeting.BI.VRMeetingBIManager),

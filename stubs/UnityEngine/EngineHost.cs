@@ -151,8 +151,10 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var root in s_Roots.ToArray())
-                try { Lifecycle.DestroyGameObject(root); } catch (Exception e) { Debug.LogException(e); }
+            // An object made while the others are destroyed (a singleton asked for in an OnDestroy) goes too.
+            for (int pass = 0; pass < 3 && s_Roots.Count > 0; pass++)
+                foreach (var root in s_Roots.ToArray())
+                    try { Lifecycle.DestroyGameObject(root); } catch (Exception e) { Debug.LogException(e); }
             lock (s_Roots) s_Roots.Clear();
             lock (s_Behaviours) s_Behaviours.Clear();
             lock (s_Assets) s_Assets.Clear();

@@ -9,6 +9,7 @@ using UnityEngine;
 using VRMeeting;
 using VRMeeting.Events.AppEvents;
 using SmartLocalization;
+using VRMeeting.Menu.Emoji;
 using VRMeeting.Events.Emoji;
 using VRMeeting.Events.WebRequest;
 using VRMeeting.Menu;
@@ -30,7 +31,6 @@ namespace Program.Tests
         public void Dispose()
         {
             stopListening.ForEach(stop => stop());
-            lock (log) File.WriteAllLines("/tmp/pdp-19/testlog.txt", log); // DEBUG
             Application.logMessageReceivedThreaded -= OnLog;
             VRSystem.ConnectedHeadSetName = null;
             backend?.Dispose();
@@ -63,9 +63,11 @@ namespace Program.Tests
         // The start's boot scene against the backend stand-in, run until the app waits for the account choice.
         private void Boot(string headset = null)
         {
+            VRSystem.ConnectedHeadSetName = headset;
             EngineHost.Reset();
             EventManager.CleanupEvents();
-            VRSystem.ConnectedHeadSetName = headset;
+            // A fresh start reads the language tables that ship with the app (an earlier test may have set its own).
+            LanguageManager.ResetInstance();
             Application.logMessageReceivedThreaded += OnLog;
             backend ??= new BackendServer();
             backend.Start();
@@ -93,21 +95,27 @@ namespace Program.Tests
             EngineHost.RunFrames(120);
         }
 
-        // Job 55: in a VR room, with emoji on the right hand, the right grip runs the emoji command (its option menu opens).
+        // Job 55: in a VR room the controllers' hints show; with emoji on the right hand, the right grip runs the emoji
+        // command (its option menu opens) and the opened menu turns the hand's laser pointer on with its beam.
         [Fact]
-        public void RightGripOpensTheEmojiMenuInAVRRoom()
+        public void RightGripOpensTheEmojiMenuAndThePointerShowsItsBeamInAVRRoom()
         {
             IInputManager.DisableInput(false);
             Boot("VIVE Focus 3");
             IntoRoom();
+            Assert.True(VRMeetingControllerHintManager.instance.IsShowingRightHint, Trace());
             Trigger(new EnableSelfEmojiEvent(Hand.RIGHT, true));
             EngineHost.RunFrames(5);
+            int logged = log.Count;
 
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.GRIP, true);
             EngineHost.RunFrames(3);
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.GRIP, false);
-            EngineHost.RunFrames(3);
-            Assert.True(false, Trace());
+            EngineHost.RunFrames(10);
+
+            Assert.True(UnityEngine.Object.FindObjectOfType<EmojiOptionMenuController>().gameObject.activeInHierarchy, Trace());
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<CommonComponent.HandTracking.BeamOmni3>());
+            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
         }
 
         // Job 57: offline, the failed network check leaves the open login menu with its login button off (and no throw).
@@ -185,7 +193,6 @@ namespace Program.Tests
 
             Boot();
             Assert.Equal(db, EnvironmentSoundVolumeDb(), 3);
-            LanguageManager.Instance.ChangeLanguage("en-US");
         }
     }
 }

@@ -130,6 +130,18 @@ namespace VRMeeting
                     {
                         field.SetValue(component, Child(root, field.Name));
                     }
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.IsAbstract)
+                    {
+                        // an abstract type's field takes the template's component of a type derived from it
+                        foreach (Component served in made.Values)
+                        {
+                            if (field.FieldType.IsInstanceOfType(served))
+                            {
+                                field.SetValue(component, served);
+                                break;
+                            }
+                        }
+                    }
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
                         && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour) && !IsSceneSingleton(field.FieldType))
                     {

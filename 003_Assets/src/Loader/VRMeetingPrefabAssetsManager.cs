@@ -194,7 +194,19 @@ namespace VRMeeting
                 public GameObject displayGroupDevicePrefab => Get(nameof(displayGroupDevicePrefab), "DisplayGroupDevice", "SharedItemDisplayGroupDevice");
                 public GameObject draw3DDevicePrefab => Get(nameof(draw3DDevicePrefab), "Draw3DDevice", "PDSDraw3DDevice");
                 public GameObject dynamicSessionReminderDevicePrefab => Get(nameof(dynamicSessionReminderDevicePrefab), "DynamicSessionReminderDevice");
-                public GameObject emojiDevicePrefab => Get(nameof(emojiDevicePrefab), "EmojiDevice");
+                public GameObject emojiDevicePrefab
+                {
+                    get
+                    {
+                        // The device's helper makes each hand's emoji tool from its prefab: a controller model showing the emoji.
+                        PrefabTemplates.PrefabFields["EmojiDeviceHelperVRMeetingControllerModel.emojiToolPrefab"] = new[] { "ControllerModel", "EmojiToolVRMeetingControllerModel" };
+                        GameObject template = Get(nameof(emojiDevicePrefab), "EmojiDevice", "EmojiDeviceHelperVRMeetingControllerModel");
+                        // A slot for each emoji type's sprite (the art is missing: blank).
+                        typeof(Emoji.EmojiDevice).GetField("emojiSprites", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                            .SetValue(template.GetComponent<Emoji.EmojiDevice>(), new Sprite[(int)Emoji.EmojiType.Clap + 1]);
+                        return template;
+                    }
+                }
                 public GameObject freeUserUsageDevicePrefab => Get(nameof(freeUserUsageDevicePrefab), "FreeUserUsageDevice");
                 public GameObject gameObjectCreateTimeRecordDevicePrefab => Get(nameof(gameObjectCreateTimeRecordDevicePrefab), "GameObjectCreateTimeRecordDevice");
                 public GameObject hostControlDevicePrefab => Get(nameof(hostControlDevicePrefab), "HostControlDevice");
