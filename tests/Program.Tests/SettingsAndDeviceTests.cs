@@ -31,6 +31,7 @@ namespace Program.Tests
         public void Dispose()
         {
             stopListening.ForEach(stop => stop());
+            lock (log) File.WriteAllLines("/tmp/pdp-19/testlog-" + DateTime.Now.Ticks + ".txt", log); // DEBUG
             Application.logMessageReceivedThreaded -= OnLog;
             VRSystem.ConnectedHeadSetName = null;
             backend?.Dispose();
@@ -86,10 +87,10 @@ namespace Program.Tests
 
         // Into a room of the given custom scene (development path: the room data as the lobby sets it, then the server
         // connection from the wait state), run until the room's devices are made.
-        private void IntoRoom(string customScene = "")
+        private void IntoRoom(string customScene = "", string creator = null)
         {
             VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData("room-1", "pw", MultiplayerServer.LocalYellowZoneServer);
-            VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData { roomId = "room-1", token = "tok", maxNumberCanJoin = 8, customScene = customScene });
+            VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData { roomId = "room-1", token = "tok", maxNumberCanJoin = 8, customScene = customScene, creator = creator });
             Trigger(new StateToChangeEvent(VRMeetingStateEnum.WaitState));
             RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.OnlineRoomState, "not in the room");
             EngineHost.RunFrames(120);
@@ -145,6 +146,23 @@ namespace Program.Tests
         public void MemoryStatusGivesTheDevicesAvailableMemory()
         {
             Assert.InRange(MemoryStatusWrapper.AvailMemSize, 1, int.MaxValue);
+        }
+
+        // Job 54: with an MR headset the user's room of an AR scene is an MR room: its MR tutorial and all its devices are made.
+        [Fact]
+        public void MRHeadsetMakesTheUsersARRoomAnMRRoomWithItsTutorialAndDevices()
+        {
+            Boot("VIVE Eyra");
+            AccountDataTests.SignIn("mia-id", "mia-token", "Mia");
+            IntoRoom("ARPersonal_Office", "mia-id");
+
+            Assert.Equal(VRHeadSetDevice.Eyra, VRSystem.instance.CurrentHeadSetDevice);
+            Assert.Equal(JoinRoomType.MR, VRMeetingJoinRoomManager.CurrentRoomType);
+            var tutorial = UnityEngine.Object.FindObjectOfType<VRMeeting.Tutorial.TutorialDevice>();
+            Assert.StartsWith("tutorialDeviceSurvivalGuideForMRPrefab", tutorial.name);
+            // The devices made after the tutorial's: the last ones of the room.
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UserRole.UserRoleDevice>());
+            Assert.Contains(log, l => l.Contains("[VRMeetingNetworkCheckingManager][StartCheckMultipleLogin]"));
         }
 
         // The environment sound's volume on the boot scene's mixer (its master group's exposed volume).
