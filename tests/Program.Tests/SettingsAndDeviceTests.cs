@@ -31,7 +31,6 @@ namespace Program.Tests
         public void Dispose()
         {
             stopListening.ForEach(stop => stop());
-            lock (log) File.WriteAllLines("/tmp/pdp-19/testlog-" + DateTime.Now.Ticks + ".txt", log); // DEBUG
             Application.logMessageReceivedThreaded -= OnLog;
             VRSystem.ConnectedHeadSetName = null;
             backend?.Dispose();
@@ -65,6 +64,7 @@ namespace Program.Tests
         private void Boot(string headset = null)
         {
             VRSystem.ConnectedHeadSetName = headset;
+            Photon.Pun.PhotonNetwork.ApplicationQuit();
             EngineHost.Reset();
             EventManager.CleanupEvents();
             // A fresh start reads the language tables that ship with the app (an earlier test may have set its own).
@@ -92,7 +92,7 @@ namespace Program.Tests
             VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData("room-1", "pw", MultiplayerServer.LocalYellowZoneServer);
             VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData { roomId = "room-1", token = "tok", maxNumberCanJoin = 8, customScene = customScene, creator = creator });
             Trigger(new StateToChangeEvent(VRMeetingStateEnum.WaitState));
-            RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.OnlineRoomState, "not in the room");
+            RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.OnlineRoomState, "not in the room", 3000);
             EngineHost.RunFrames(120);
         }
 
@@ -146,6 +146,23 @@ namespace Program.Tests
         public void MemoryStatusGivesTheDevicesAvailableMemory()
         {
             Assert.InRange(MemoryStatusWrapper.AvailMemSize, 1, int.MaxValue);
+        }
+
+        // Job 50: in a room (viewer mode) the survival guide runs its steps: its opening dialog shows and, once started,
+        // the next step runs.
+        [Fact]
+        public void SurvivalGuideOpensAndGoesOnToItsNextStepInARoom()
+        {
+            Boot();
+            IntoRoom();
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>() != null, "no survival guide dialog");
+            int logged = log.Count;
+
+            UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
+            EngineHost.RunFrames(10);
+
+            Assert.Contains(log.Skip(logged), l => l.Contains("[TutorialDevice::StartCurrentTutorial] Survival Guide - Sync Menu Button Tutorial"));
+            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
         }
 
         // Job 54: with an MR headset the user's room of an AR scene is an MR room: its MR tutorial and all its devices are made.

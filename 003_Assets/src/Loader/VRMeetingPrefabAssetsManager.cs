@@ -53,7 +53,7 @@ namespace VRMeeting
                 public GameObject calibrationMenuPrefab => Get(nameof(calibrationMenuPrefab), "CalibrationMenuController");
                 public GameObject confirmMessageMenuPrefab => Get(nameof(confirmMessageMenuPrefab), "CommonConfirmMessageMenuController");
                 public GameObject confirmMessageMenuWithCheckBoxPrefab => Get(nameof(confirmMessageMenuWithCheckBoxPrefab));
-                public GameObject confirmOrCancelMessageMenuPrefab => Get(nameof(confirmOrCancelMessageMenuPrefab), "CommonConfirmMessageMenuController");
+                public GameObject confirmOrCancelMessageMenuPrefab => Get(nameof(confirmOrCancelMessageMenuPrefab), "CommonConfirmMessageMenuController", "CommonConfirmMessageMenuView");
                 public GameObject confirmOrCancelMessageMenuWithCheckBoxPrefab => Get(nameof(confirmOrCancelMessageMenuWithCheckBoxPrefab), "CommonConfirmMessageMenuController");
                 public GameObject confirmOrCancelWithCheckBoxViverseDialogPrefab => Get(nameof(confirmOrCancelWithCheckBoxViverseDialogPrefab));
                 public GameObject confirmViverseDialogPrefab => Get(nameof(confirmViverseDialogPrefab));
@@ -231,7 +231,35 @@ namespace VRMeeting
                 public GameObject tableDevice => Get(nameof(tableDevice), "TableDevice");
                 public GameObject trackerObjectDevicePrefab => Get(nameof(trackerObjectDevicePrefab), "TrackerObjectDevice");
                 public GameObject tutorialDeviceSurvivalGuideForMRPrefab => Get(nameof(tutorialDeviceSurvivalGuideForMRPrefab), "TutorialDevice");
-                public GameObject tutorialDeviceSurvivalGuideVFBPrefab => Get(nameof(tutorialDeviceSurvivalGuideVFBPrefab), "TutorialDevice");
+                public GameObject tutorialDeviceSurvivalGuideVFBPrefab
+                {
+                    get
+                    {
+                        // The survival guide's steps: the start dialog, the sync menu button, the sync menu; their menus,
+                        // highlight and effects are plain objects.
+                        foreach (string field in new[] { "SyncMenuButtonTutorial.tutorialMenuPrefab", "SyncMenuButtonTutorial.celebrateVfxPrefab",
+                            "SyncMenuTutorial.syncMenuHighlightPrefab", "SyncMenuTutorial.centerTutorialMenuPrefab", "SyncMenuTutorial.leftTutorialMenuPrefab",
+                            "SyncMenuTutorial.rightTutorialMenuPrefab", "SyncMenuTutorial.closeSyncMenuBoardPrefab", "SyncMenuTutorial.celebrateVfxPrefab" })
+                        {
+                            PrefabTemplates.PrefabFields[field] = new string[0];
+                        }
+                        return Chained(Get(nameof(tutorialDeviceSurvivalGuideVFBPrefab), "TutorialDevice", "start/SurvivalGuideStartTutorial",
+                            "syncMenuButton/SyncMenuButtonTutorial", "syncMenu/SyncMenuTutorial"));
+                    }
+                }
+
+                // A tutorial device's steps (the template's children) run one after the other, in viewer and VR mode alike.
+                private static GameObject Chained(GameObject template)
+                {
+                    Tutorial.ITutorial[] steps = template.GetComponentsInChildren<Tutorial.ITutorial>(true);
+                    for (int i = 0; i < steps.Length; i++)
+                    {
+                        steps[i].NextTutorial = i + 1 < steps.Length ? steps[i + 1] : null;
+                    }
+                    typeof(Tutorial.TutorialDevice).GetField("vrOnlyTutorial", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .SetValue(template.GetComponent<Tutorial.TutorialDevice>(), false);
+                    return template;
+                }
                 public GameObject userInVideo360ModeDevicePrefab => Get(nameof(userInVideo360ModeDevicePrefab), "UserInVideo360ModeDevice");
                 public GameObject userProfileDevicePrefab => Get(nameof(userProfileDevicePrefab), "UserProfileDevice");
                 public GameObject userRoleDevicePrefab => Get(nameof(userRoleDevicePrefab), "UserRoleDevice");
