@@ -382,6 +382,11 @@ namespace VRMeeting
 
         private static GameObject Child(Transform root, string name)
         {
+            Transform existing = root.Find(name);
+            if (existing != null)
+            {
+                return existing.gameObject;
+            }
             var child = new GameObject(name);
             child.transform.SetParent(root, false);
             return child;

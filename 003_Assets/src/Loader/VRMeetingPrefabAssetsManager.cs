@@ -135,7 +135,33 @@ namespace VRMeeting
                 public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController");
                 public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController");
                 public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate), "PDSPanelHostControlController");
-                public GameObject pdsStackUiPanelSettingsTemplate => Get(nameof(pdsStackUiPanelSettingsTemplate), "PDSGlobalSettingsMenuController");
+                public GameObject pdsStackUiPanelSettingsTemplate
+                {
+                    get
+                    {
+                        // The settings menu and its pages, each page a child with its controller and view.
+                        GameObject template = Get(nameof(pdsStackUiPanelSettingsTemplate), "PDSGlobalSettingsMenuController", "PDSGlobalSettingsMenuView",
+                            "privacySettingsMenuController/PDSPrivacySettingsMenuController", "privacySettingsMenuController/PDSPrivacySettingsMenuView",
+                            "generalSettingsMenuController/PDSGeneralSettingsMenuController", "generalSettingsMenuController/PDSGeneralSettingsMenuView",
+                            "inputSettingsMenuController/PDSInputSettingsMenuController", "inputSettingsMenuController/PDSInputSettingsMenuView",
+                            "languageSettingsMenuController/PDSLanguageSettingsMenuController", "languageSettingsMenuController/PDSLanguageSettingsMenuView",
+                            "audioSettingsMenuController/PDSAudioSettingsMenuController", "audioSettingsMenuController/PDSAudioSettingsMenuView",
+                            "helpSettingsMenuController/PDSHelpSettingsMenuController", "helpSettingsMenuController/PDSHelpSettingsMenuView",
+                            "aboutSettingsMenuController/PDSAboutSettingsMenuController", "aboutSettingsMenuController/PDSAboutSettingsMenuView",
+                            "updateVersionButton/InteractButton");
+                        // The pages' dropdown holds the general page's four power-save choices (three times and "never")
+                        // and its caption text.
+                        var powerSave = template.GetComponentInChildren<TMPro.TMP_Dropdown>(true);
+                        if (powerSave.options.Count == 0)
+                        {
+                            powerSave.AddOptions(new System.Collections.Generic.List<string> { "", "", "", "" });
+                            var caption = new GameObject("Label");
+                            caption.transform.SetParent(powerSave.transform, false);
+                            powerSave.captionText = caption.AddComponent<TMPro.TextMeshProUGUI>();
+                        }
+                        return template;
+                    }
+                }
                 public GameObject pdsStackUiPanelTeamsTemplate => Get(nameof(pdsStackUiPanelTeamsTemplate));
                 public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate), "PDSPanelVirtualDesktopController");
                 public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "PDSPanelWebBrowserController");
@@ -168,7 +194,19 @@ namespace VRMeeting
                 public GameObject displayGroupDevicePrefab => Get(nameof(displayGroupDevicePrefab), "SharedItemDisplayGroupDevice");
                 public GameObject draw3DDevicePrefab => Get(nameof(draw3DDevicePrefab), "PDSDraw3DDevice");
                 public GameObject dynamicSessionReminderDevicePrefab => Get(nameof(dynamicSessionReminderDevicePrefab), "DynamicSessionReminderDevice");
-                public GameObject emojiDevicePrefab => Get(nameof(emojiDevicePrefab), "EmojiDevice");
+                public GameObject emojiDevicePrefab
+                {
+                    get
+                    {
+                        // The device's helper makes each hand's emoji tool from its prefab: a controller model showing the emoji.
+                        PrefabTemplates.PrefabFields["EmojiDeviceHelperVRMeetingControllerModel.emojiToolPrefab"] = new[] { "ControllerModel", "EmojiToolVRMeetingControllerModel" };
+                        GameObject template = Get(nameof(emojiDevicePrefab), "EmojiDevice", "EmojiDeviceHelperVRMeetingControllerModel");
+                        // A slot for each emoji type's sprite (the art is missing: blank).
+                        typeof(Emoji.EmojiDevice).GetField("emojiSprites", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                            .SetValue(template.GetComponent<Emoji.EmojiDevice>(), new Sprite[(int)Emoji.EmojiType.Clap + 1]);
+                        return template;
+                    }
+                }
                 public GameObject freeUserUsageDevicePrefab => Get(nameof(freeUserUsageDevicePrefab), "FreeUserUsageDevice");
                 public GameObject gameObjectCreateTimeRecordDevicePrefab => Get(nameof(gameObjectCreateTimeRecordDevicePrefab), "GameObjectCreateTimeRecordDevice");
                 public GameObject hostControlDevicePrefab => Get(nameof(hostControlDevicePrefab), "HostControlDevice");
@@ -193,7 +231,35 @@ namespace VRMeeting
                 public GameObject tableDevice => Get(nameof(tableDevice), "TableDevice");
                 public GameObject trackerObjectDevicePrefab => Get(nameof(trackerObjectDevicePrefab), "TrackerObjectDevice");
                 public GameObject tutorialDeviceSurvivalGuideForMRPrefab => Get(nameof(tutorialDeviceSurvivalGuideForMRPrefab), "TutorialDevice");
-                public GameObject tutorialDeviceSurvivalGuideVFBPrefab => Get(nameof(tutorialDeviceSurvivalGuideVFBPrefab), "TutorialDevice");
+                public GameObject tutorialDeviceSurvivalGuideVFBPrefab
+                {
+                    get
+                    {
+                        // The survival guide's steps: the start dialog, the sync menu button, the sync menu; their menus,
+                        // highlight and effects are plain objects.
+                        foreach (string field in new[] { "SyncMenuButtonTutorial.tutorialMenuPrefab", "SyncMenuButtonTutorial.celebrateVfxPrefab",
+                            "SyncMenuTutorial.syncMenuHighlightPrefab", "SyncMenuTutorial.centerTutorialMenuPrefab", "SyncMenuTutorial.leftTutorialMenuPrefab",
+                            "SyncMenuTutorial.rightTutorialMenuPrefab", "SyncMenuTutorial.closeSyncMenuBoardPrefab", "SyncMenuTutorial.celebrateVfxPrefab" })
+                        {
+                            PrefabTemplates.PrefabFields[field] = new string[0];
+                        }
+                        return Chained(Get(nameof(tutorialDeviceSurvivalGuideVFBPrefab), "TutorialDevice", "start/SurvivalGuideStartTutorial",
+                            "syncMenuButton/SyncMenuButtonTutorial", "syncMenu/SyncMenuTutorial"));
+                    }
+                }
+
+                // A tutorial device's steps (the template's children) run one after the other, in viewer and VR mode alike.
+                private static GameObject Chained(GameObject template)
+                {
+                    Tutorial.ITutorial[] steps = template.GetComponentsInChildren<Tutorial.ITutorial>(true);
+                    for (int i = 0; i < steps.Length; i++)
+                    {
+                        steps[i].NextTutorial = i + 1 < steps.Length ? steps[i + 1] : null;
+                    }
+                    typeof(Tutorial.TutorialDevice).GetField("vrOnlyTutorial", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .SetValue(template.GetComponent<Tutorial.TutorialDevice>(), false);
+                    return template;
+                }
                 public GameObject userInVideo360ModeDevicePrefab => Get(nameof(userInVideo360ModeDevicePrefab), "UserInVideo360ModeDevice");
                 public GameObject userProfileDevicePrefab => Get(nameof(userProfileDevicePrefab), "UserProfileDevice");
                 public GameObject userRoleDevicePrefab => Get(nameof(userRoleDevicePrefab), "UserRoleDevice");
