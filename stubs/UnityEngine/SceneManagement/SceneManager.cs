@@ -171,7 +171,11 @@ namespace UnityEngine.SceneManagement
                 if (mode != LoadSceneMode.Single) s_Active = previous;
             }
             if (mode == LoadSceneMode.Single && old != scene) activeSceneChanged?.Invoke(old, scene);
-            sceneLoaded?.Invoke(scene, mode);
+            // as the engine does, a handler that throws is logged and the others still run
+            foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded?.GetInvocationList() ?? new Delegate[0])
+            {
+                try { handler(scene, mode); } catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         static void Unload(Scene scene, bool forLoad = false)

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Backend;
+using CommonComponent;
+using Photon.Pun;
+using UnityEngine;
+using VRMeeting;
+using VRMeeting.Events.AppEvents;
+using VRMeeting.Multiplayer;
+using VRMeeting.Session;
+using Xunit;
+
+namespace Program.Tests
+{
+    // The content shared in the room (jobs 26-38): each test enters the room as the app does, then only does what
+    // the user does there (the sync menu's buttons raise their events, the windows' buttons call their handlers).
+    public class ContentTests : IDisposable
+    {
+        private readonly BackendServer backend = new BackendServer();
+        private readonly List<string> log = new List<string>();
+        private readonly List<Action> stopListening = new List<Action>();
+
+        public void Dispose()
+        {
+            stopListening.ForEach(stop => stop());
+            Application.logMessageReceivedThreaded -= OnLog;
+            backend.Dispose();
+        }
+
+        private void OnLog(string message, string stack, LogType type)
+        {
+            lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
+        }
+
+        private string Trace()
+        {
+            string requests = string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
+            lock (log) return requests + "\n" + string.Join("\n", log.Skip(Math.Max(0, log.Count - 200)));
+        }
+
+        private void Listen<T>(Action<T> handler)
+        {
+            var callback = new Callback<T>(handler);
+            EventBus.StartListeningEvent(callback);
+            stopListening.Add(() => EventBus.StopListeningEvent(callback));
+        }
+
+        private static void Trigger<T>(T e) => EventBus.TriggerEvent(e);
+
+        private void RunUntil(Func<bool> condition, string what, int frames = 2000)
+        {
+            Assert.True(EngineHost.RunUntil(() => condition() || Pause(), frames), what + "\n" + Trace());
+        }
+
+        private static bool Pause()
+        {
+            Thread.Sleep(1);
+            return false;
+        }
+
+        // Into the room: the boot scene up to the account choice, the account signed in, the room picked as the lobby
+        // sets it, then the server connection through the room states until the online room has created its devices.
+        private void EnterRoom(string accountId = "alice-id", string token = "alice-token")
+        {
+            EngineHost.Reset();
+            EventManager.CleanupEvents();
+            Application.logMessageReceivedThreaded += OnLog;
+            PhotonNetwork.ApplicationQuit();
+            backend.Start();
+            backend.WriteServerConfig(Application.persistentDataPath);
+            backend.AddAccount(accountId, token, "Alice");
+            var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
+            Assert.Equal("SelectAccountState", Start.Boot.RunUntilWaiting(stateManager, 20000));
+
+            var profile = VRMeetingDataManager.instance.UsersData.Me.Profile;
+            profile.TellemexToken = token;
+            profile.Id = accountId;
+            profile.TellemexId = accountId;
+            profile.Name = "Alice";
+            var room = backend.AddRoom("room-1", "pw", accountId);
+            VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData("room-1", "pw", MultiplayerServer.LocalYellowZoneServer);
+            VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData
+                { roomId = "room-1", token = room.Token, maxNumberCanJoin = 8, customScene = "", areaAddress = backend.BaseUrl });
+            VRMeetingPrefabManager.instance.LoadInMeetingPrefab();
+            bool inRoom = false;
+            Listen<GoingToEnterAppStateEvent>(e => inRoom |= e.stateToEnter == (int)VRMeetingStateEnum.OnlineRoomState);
+            Trigger(new StateToChangeEvent(VRMeetingStateEnum.ServerConnectionState));
+            RunUntil(() => inRoom && ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData != null, "into the room");
+            EngineHost.RunFrames(30);
+        }
+
+        [Fact]
+        public void Explore()
+        {
+            EnterRoom();
+            Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
+            EngineHost.RunFrames(60);
+            File.WriteAllText("/tmp/pdp-17/explore.log", Trace());
+        }
+    }
+}
