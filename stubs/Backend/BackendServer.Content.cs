@@ -1,10 +1,268 @@
 // Stand-in for the meeting backend: the routes of shared content in the room (files, big screen, web, models, whiteboard, notes, minutes).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
 namespace Backend;
 
 public partial class BackendServer
 {
+    // the files of each account's cloud storage, by account id
+    private readonly Dictionary<string, List<JObject>> storedFiles = new Dictionary<string, List<JObject>>();
+    // the display group of each room, by room token
+    private readonly Dictionary<string, string> displayGroups = new Dictionary<string, string>();
+    // the meeting minutes status of each room, by room token
+    private readonly Dictionary<string, JObject> minutes = new Dictionary<string, JObject>();
+    // the whiteboards of every room, their lines by board id
+    private readonly List<JObject> whiteboards = new List<JObject>();
+    private readonly Dictionary<long, List<JObject>> whiteboardLines = new Dictionary<long, List<JObject>>();
+    // the annotations and the placed models of every room
+    private readonly List<JObject> annotations = new List<JObject>();
+    private readonly List<JObject> models = new List<JObject>();
+
+    /// <summary>Puts a file into the account's cloud storage (category as the file list gives it: document, image, video, model...).</summary>
+    public void AddFile(string accountId, string name, string category, long size)
+    {
+        lock (gate)
+        {
+            Need(accountId);
+            if (!storedFiles.TryGetValue(accountId, out var files)) storedFiles[accountId] = files = new List<JObject>();
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            files.Add(new JObject
+            {
+                ["name"] = name, ["underFolder"] = "", ["category"] = category, ["s3Key"] = accountId + "/" + name, ["thumbnailS3Key"] = "",
+                ["size"] = size, ["lastWriteTimeStamp"] = now, ["createTimeStamp"] = now, ["isAzureMedia"] = false, ["is360Video"] = false,
+            });
+        }
+    }
+
+    /// <summary>The room's display group as the last update set it ("" when none).</summary>
+    public string GetDisplayGroup(string roomToken)
+    {
+        lock (gate) return displayGroups.TryGetValue(roomToken, out var group) ? group : "";
+    }
+
+    /// <summary>Whether the room records its meeting minutes.</summary>
+    public bool IsRecordingMinutes(string roomToken)
+    {
+        lock (gate) return minutes.TryGetValue(roomToken, out var status) && (bool)status["isRecording"];
+    }
+
+    /// <summary>The whiteboards of the room and the number of lines on each.</summary>
+    public IReadOnlyDictionary<long, int> GetWhiteboards(string roomToken)
+    {
+        lock (gate) return whiteboards.Where(b => (string)b["roomToken"] == roomToken)
+            .ToDictionary(b => (long)b["id"], b => whiteboardLines[(long)b["id"]].Count);
+    }
+
+    /// <summary>The models placed in the room: each one's saved state (json).</summary>
+    public IReadOnlyList<string> GetModels(string roomToken)
+    {
+        lock (gate) return models.Where(m => (string)m["roomToken"] == roomToken).Select(m => (string)m["data"]).ToList();
+    }
+
+    /// <summary>The annotations of the room: each one's content.</summary>
+    public IReadOnlyList<string> GetAnnotations(string roomToken)
+    {
+        lock (gate) return annotations.Where(a => (string)a["belongRoomToken"] == roomToken).Select(a => (string)a["content"]).ToList();
+    }
+
+    private static readonly HashSet<string> ContentApis = new HashSet<string>
+    {
+        "meetingroom/getfilelistuseraccstorage", "meetingarea/updatedisplaygroupofroom",
+        "meetingminutes/setmeetingminutesstatus", "meetingminutes/getmeetingminutesstatus",
+        "annotation/getannotationdata", "annotation/updateannotationdata",
+        "meetingroom/getcontentroommultiplemodeldata", "meetingroom/addcontentroommultiplemodeldata", "meetingroom/updatecontentroommultiplemodeldata",
+        "meetingroom/removecontentroommultiplemodeldata", "meetingroom/forceremovecontentroommultiplemodeldata",
+        "whiteboard/createselfwhiteboard", "whiteboard/getselfwhiteboardlist", "whiteboard/getwhiteboarddatabyid", "whiteboard/updateselfwhiteboard",
+        "whiteboard/removewhiteboarddatabyid", "whiteboard/forceremovewhiteboarddatabyid", "whiteboard/addlinesonwhiteboard", "whiteboard/removelinesonwhiteboard",
+    };
+
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
     private partial Reply RouteContent(Req q, string key);
 
-    private partial Reply RouteContent(Req q, string key) => null;
+    private partial Reply RouteContent(Req q, string key)
+    {
+        if (!ContentApis.Contains(key))
+        {
+            return null;
+        }
+        var account = FindAccount(q.AuthKey);
+        if (account == null)
+        {
+            return new Reply(401, Fail("Invalid token").Body);
+        }
+        string token = (string)q.Json["token"] ?? (string)q.Json["roomToken"] ?? (string)q.Json["belongRoomToken"];
+        var room = rooms.FirstOrDefault(r => r.Token == token);
+        if (room == null)
+        {
+            return Fail("Invalid token");
+        }
+        long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+        switch (key)
+        {
+            case "meetingroom/getfilelistuseraccstorage":
+                storedFiles.TryGetValue(account.Id, out var files);
+                return Ok(new JObject { ["files"] = new JArray((files ?? new List<JObject>()).Select(f => f.DeepClone())) });
+
+            case "meetingarea/updatedisplaygroupofroom":
+                displayGroups[token] = (string)q.Json["displayGroup"] ?? "";
+                return Ok(new JValue(true));
+
+            case "meetingminutes/setmeetingminutesstatus":
+            {
+                bool start = (bool?)q.Json["start"] ?? false;
+                long span = (long?)q.Json["timeSpan"] ?? 0;
+                if (start && span <= 0) return Fail("Invalid time span");
+                MinutesStatus(token, now);
+                var status = minutes[token];
+                status["isRecording"] = start;
+                if (start)
+                {
+                    status["startRecordingTimeStamp"] = now;
+                    status["endRecordingTimeStamp"] = now + span;
+                }
+                else
+                {
+                    status["endRecordingTimeStamp"] = now;
+                }
+                return Ok(MinutesStatus(token, now));
+            }
+            case "meetingminutes/getmeetingminutesstatus":
+                return Ok(MinutesStatus(token, now));
+
+            case "annotation/getannotationdata":
+                return Ok(new JObject { ["annotations"] = new JArray(annotations.Where(a => (string)a["belongRoomToken"] == token)) });
+            case "annotation/updateannotationdata":
+            {
+                // a new annotation (no guid yet) gets its id and guid; a known one takes the new content and place
+                string guid = (string)q.Json["guid"];
+                var annotation = annotations.FirstOrDefault(a => !string.IsNullOrEmpty(guid) && (string)a["guid"] == guid && (string)a["belongRoomToken"] == token);
+                if (annotation == null)
+                {
+                    annotation = new JObject { ["id"] = nextId++, ["guid"] = Guid.NewGuid().ToString(), ["ownerId"] = account.Id, ["ownerName"] = account.Name, ["createTime"] = now };
+                    annotations.Add(annotation);
+                }
+                foreach (var field in q.Json.Properties().Where(f => f.Name != "id" && f.Name != "guid" && f.Name != "ownerId" && f.Name != "createTime"))
+                {
+                    annotation[field.Name] = field.Value.DeepClone();
+                }
+                annotation["belongRoomToken"] = token;
+                return Ok(annotation);
+            }
+
+            case "meetingroom/getcontentroommultiplemodeldata":
+                return Ok(RoomData(models.Where(m => (string)m["roomToken"] == token), now));
+            case "meetingroom/addcontentroommultiplemodeldata":
+            {
+                var model = new JObject
+                {
+                    ["id"] = nextId++, ["roomToken"] = token, ["data"] = (string)q.Json["data"] ?? "", ["coOwnerIds"] = account.Id,
+                    ["isPublishedByRoomCreator"] = false, ["displayGroup"] = "",
+                };
+                models.Add(model);
+                return Ok(RoomData(new[] { model }, now));
+            }
+            case "meetingroom/updatecontentroommultiplemodeldata":
+            case "meetingroom/removecontentroommultiplemodeldata":
+            case "meetingroom/forceremovecontentroommultiplemodeldata":
+            {
+                var model = models.FirstOrDefault(m => (long)m["id"] == ((long?)q.Json["id"] ?? 0) && (string)m["roomToken"] == token);
+                if (model == null) return Fail("Model not found");
+                if (key.StartsWith("meetingroom/update")) model["data"] = (string)q.Json["data"] ?? "";
+                else models.Remove(model);
+                return Ok(RoomData(new[] { model }, now));
+            }
+
+            case "whiteboard/createselfwhiteboard":
+            {
+                var board = new JObject
+                {
+                    ["id"] = nextId++, ["roomToken"] = token, ["ownerId"] = account.Id, ["updatedTimestamp"] = now,
+                    ["snapshotUrl"] = "", ["s3Key"] = "", ["customData"] = "",
+                };
+                whiteboards.Add(board);
+                whiteboardLines[(long)board["id"]] = new List<JObject>();
+                return Ok(board);
+            }
+            case "whiteboard/getselfwhiteboardlist":
+                return Ok(new JObject { ["whiteboards"] = new JArray(whiteboards.Where(b => (string)b["roomToken"] == token && (string)b["ownerId"] == account.Id)) });
+        }
+
+        // the requests on one board of the room
+        var whiteboard = whiteboards.FirstOrDefault(b => (long)b["id"] == ((long?)q.Json["whiteboardId"] ?? 0) && (string)b["roomToken"] == token);
+        if (whiteboard == null)
+        {
+            return Fail("Whiteboard not found");
+        }
+        long boardId = (long)whiteboard["id"];
+        bool own = (string)whiteboard["ownerId"] == account.Id;
+        switch (key)
+        {
+            case "whiteboard/getwhiteboarddatabyid":
+                return Ok(WhiteboardFull(whiteboard, whiteboardLines[boardId]));
+            case "whiteboard/updateselfwhiteboard":
+                if (!own) return Fail("Not the owner");
+                whiteboard["customData"] = (string)q.Json["customData"] ?? "";
+                whiteboard["updatedTimestamp"] = now;
+                return Ok(whiteboard);
+            case "whiteboard/removewhiteboarddatabyid":
+            case "whiteboard/forceremovewhiteboarddatabyid":
+                if (!own && key == "whiteboard/removewhiteboarddatabyid") return Fail("Not the owner");
+                whiteboards.Remove(whiteboard);
+                whiteboardLines.Remove(boardId);
+                return Ok(whiteboard);
+            case "whiteboard/addlinesonwhiteboard":
+            {
+                // the answer lists the lines just added with the ids they got
+                var added = (q.Json["lineData"] as JArray ?? new JArray()).Select(data => new JObject
+                    { ["ownedByWhiteBoardId"] = boardId, ["id"] = nextId++, ["data"] = (string)data }).ToList();
+                whiteboardLines[boardId].AddRange(added);
+                return Ok(WhiteboardFull(whiteboard, added));
+            }
+            case "whiteboard/removelinesonwhiteboard":
+            {
+                var ids = (q.Json["lineIds"] as JArray ?? new JArray()).Select(id => (long)id).ToList();
+                whiteboardLines[boardId].RemoveAll(l => ids.Contains((long)l["id"]));
+                return Ok(WhiteboardFull(whiteboard, whiteboardLines[boardId]));
+            }
+        }
+        return new Reply(404, Fail("Not found: " + q.Path).Body);
+    }
+
+    // The room's minutes status with the time left now; a room that never recorded is not recording.
+    private JObject MinutesStatus(string token, long now)
+    {
+        if (!minutes.TryGetValue(token, out var status))
+        {
+            minutes[token] = status = new JObject
+                { ["id"] = nextId++, ["token"] = token, ["isRecording"] = false, ["startRecordingTimeStamp"] = 0L, ["endRecordingTimeStamp"] = 0L };
+        }
+        long left = Math.Max(0, (long)status["endRecordingTimeStamp"] - now);
+        if (left == 0) status["isRecording"] = false;
+        var answer = (JObject)status.DeepClone();
+        answer["remainingTime"] = (bool)status["isRecording"] ? left : 0;
+        return answer;
+    }
+
+    // The room data answer: success and the data as a json string with the models.
+    private static JObject RoomData(IEnumerable<JObject> roomModels, long now)
+    {
+        var list = new JArray(roomModels.Select(m => new JObject
+        {
+            ["id"] = m["id"], ["data"] = m["data"], ["coOwnerIds"] = m["coOwnerIds"], ["isPublishedByRoomCreator"] = m["isPublishedByRoomCreator"], ["displayGroup"] = m["displayGroup"],
+        }));
+        return new JObject
+        {
+            ["success"] = true, ["data"] = new JObject { ["models"] = list }.ToString(Newtonsoft.Json.Formatting.None), ["error"] = null, ["utcTime"] = now, ["screenIndex"] = 0,
+        };
+    }
+
+    private static JObject WhiteboardFull(JObject whiteboard, List<JObject> lines)
+    {
+        var full = (JObject)whiteboard.DeepClone();
+        full["lineData"] = new JArray(lines.Select(l => l.DeepClone()));
+        return full;
+    }
 }

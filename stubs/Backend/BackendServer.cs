@@ -736,7 +736,7 @@ public partial class BackendServer : IDisposable
             ["roomType"] = room.RoomType,
             ["startTime"] = room.StartTime,
             ["endTime"] = room.EndTime,
-            ["displayGroup"] = "",
+            ["displayGroup"] = displayGroups.TryGetValue(room.Token, out var displayGroup) ? displayGroup : "",
             ["ugcSceneId"] = -1,
         });
     }

@@ -26,6 +26,9 @@ namespace Program.Tests
         public void Dispose()
         {
             stopListening.ForEach(stop => stop());
+            // the app quits, leaving the room at once
+            PhotonNetwork.ApplicationQuit();
+            EngineHost.RunFrames(10);
             Application.logMessageReceivedThreaded -= OnLog;
             backend.Dispose();
         }
@@ -38,7 +41,7 @@ namespace Program.Tests
         private string Trace()
         {
             string requests = string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
-            lock (log) return requests + "\n" + string.Join("\n", log.Skip(Math.Max(0, log.Count - 200)));
+            lock (log) return requests + "\n" + string.Join("\n", log.Skip(Math.Max(0, log.Count - 3000)));
         }
 
         private void Listen<T>(Action<T> handler)
@@ -80,10 +83,12 @@ namespace Program.Tests
             profile.Id = accountId;
             profile.TellemexId = accountId;
             profile.Name = "Alice";
+            // the room as the join answer sets it (its data, and its area's address for the room's requests)
             var room = backend.AddRoom("room-1", "pw", accountId);
             VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData("room-1", "pw", MultiplayerServer.LocalYellowZoneServer);
             VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData
-                { roomId = "room-1", token = room.Token, maxNumberCanJoin = 8, customScene = "", areaAddress = backend.BaseUrl });
+                { roomId = "room-1", token = room.Token, maxNumberCanJoin = 8, customScene = "", areaAddress = backend.BaseUrl, success = true });
+            ManagerComponent<WebRequestManager>.Instance.ServerUrl = backend.BaseUrl;
             VRMeetingPrefabManager.instance.LoadInMeetingPrefab();
             bool inRoom = false;
             Listen<GoingToEnterAppStateEvent>(e => inRoom |= e.stateToEnter == (int)VRMeetingStateEnum.OnlineRoomState);
@@ -92,13 +97,58 @@ namespace Program.Tests
             EngineHost.RunFrames(30);
         }
 
+        private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
+
+        // Job 38: the room creates its meeting minutes device; the host's start button sets the room recording on the
+        // backend and the device starts recording from the answer; the status read back counts down; the stop button ends it.
         [Fact]
-        public void Explore()
+        public void MeetingMinutesRecordingStartsAndStopsOnTheBackend()
         {
             EnterRoom();
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.MeetingMinutes.MeetingMinutesDevice>());
+            int started = 0, stopped = 0;
+            Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStartToRecordEvent>(e => started++);
+            Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStopToRecordEvent>(e => stopped++);
+            var statuses = new List<VRMeeting.Data.MeetingMinuteRoomStatusModelDb>();
+            Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesReturnRecordingStatusEvent>(e => statuses.Add(e.status));
+
+            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesUiRequestStartRecordingEvent(30 * 60));
+            RunUntil(() => started == 1, "recording started", 20000);
+            Assert.True(backend.IsRecordingMinutes(RoomToken));
+            EngineHost.RunFrames(120);
+            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesQueryRecordingStatusEvent());
+            Assert.True(statuses.Last().isRecording);
+            Assert.InRange(statuses.Last().remainingTime, 30 * 60 - 10, 30 * 60 - 1);
+
+            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesUiRequestStopRecordingEvent());
+            RunUntil(() => stopped == 1, "recording stopped", 20000);
+            Assert.False(backend.IsRecordingMinutes(RoomToken));
+            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesQueryRecordingStatusEvent());
+            Assert.False(statuses.Last().isRecording);
+        }
+
+        // Job 34: creating a whiteboard makes it on the backend and opens its window.
+        [Fact]
+        public void WhiteboardIsCreatedOnTheBackendAndOpensItsWindow()
+        {
+            EnterRoom();
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardCreateEvent(null, 1));
+            RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>() != null, "whiteboard window");
+            EngineHost.RunFrames(60);
+            File.WriteAllText("/tmp/pdp-17/wb.log", Trace());
+            Assert.Single(backend.GetWhiteboards(RoomToken));
+        }
+
+        // Job 26
+        [Fact]
+        public void FileBrowserListsTheAccountsFiles()
+        {
+            EnterRoom();
+            backend.AddFile("alice-id", "spec.pdf", "document", 1000);
+            backend.AddFile("alice-id", "photo.jpg", "image", 1000);
             Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
             EngineHost.RunFrames(60);
-            File.WriteAllText("/tmp/pdp-17/explore.log", Trace());
+            File.WriteAllText("/tmp/pdp-17/fb.log", Trace());
         }
     }
 }

@@ -286,6 +286,7 @@ namespace VRMeeting.States.AppStates
             DestroyPdsBigScreenDevice();
             DestroyWebAndVirtualDesktopDevice();
             DestroyNoteDevice();
+            Destroy(meetingMinutesDevice);
             DestroyAnnotationDevice();
             DestroyControllerStatusDevice();
             if(!VRSystem.instance.IsNonVRMode)
@@ -463,7 +464,14 @@ namespace VRMeeting.States.AppStates
             EnableTouchCollider();
 
             yield return null;
-            Debug.Log("[VRMeetingOnlineRoomState::CreateDevicesCoroutine] Don't create meeting minutes device for iOS/MacOS platform.");
+            if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXPlayer || Application.platform == RuntimePlatform.OSXEditor)
+            {
+                Debug.Log("[VRMeetingOnlineRoomState::CreateDevicesCoroutine] Don't create meeting minutes device for iOS/MacOS platform.");
+            }
+            else
+            {
+                meetingMinutesDevice = CreateMeetingMinutesDevice();
+            }
 
             yield return null;
             hostControlDevice = CreateHostControlDevice();
