@@ -19,7 +19,11 @@ namespace VRMeeting
         private static Dictionary<string, Type> componentTypes;
 
         // The templates of prefab fields, by "ComponentType.fieldName": the template's components.
-        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>();
+        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>
+        {
+            // shared content in the room
+            { "WhiteboardBoardHelper.pointPrefab", new[] { "WhiteboardCursorHelper" } },
+        };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
         {
@@ -138,6 +142,14 @@ namespace VRMeeting
             if (made.TryGetValue(type, out component))
             {
                 return component;
+            }
+            // a reference typed by a base class points at the template's component of a derived type
+            foreach (Component other in made.Values)
+            {
+                if (type.IsInstanceOfType(other))
+                {
+                    return other;
+                }
             }
             GameObject child = Child(root, name);
             component = type == typeof(Transform) ? child.transform : child.GetComponent(type) ?? child.AddComponent(type);
