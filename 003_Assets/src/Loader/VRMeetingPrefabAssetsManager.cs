@@ -132,7 +132,7 @@ namespace VRMeeting
                 public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate), "PDSContentWindowPptMenuController", "PDSStatusBarForPptWindowController", "PDSStatusBarForPptWindowView");
                 public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController", "PDSStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView");
                 public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController", "PDSStatusBarForWebPageController", "PDSStatusBarForWebPageWindowView");
-                public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
+                public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController", "PDSContentWindowWhiteboardView", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
                 public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController", "PDSStatusBarForFileBrowserController", "PDSStatusBarForFileBrowserView");
                 public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate));
                 public GameObject pdsStackUiPanelSettingsTemplate => Get(nameof(pdsStackUiPanelSettingsTemplate));
