@@ -127,16 +127,32 @@ namespace Program.Tests
             Assert.False(statuses.Last().isRecording);
         }
 
-        // Job 34: creating a whiteboard makes it on the backend and opens its window.
+        // Job 34: creating a whiteboard makes it on the backend and opens its window; with the pen on, a stroke drawn while
+        // the pen touches the board is sent to the room and saved on the board.
         [Fact]
-        public void WhiteboardIsCreatedOnTheBackendAndOpensItsWindow()
+        public void WhiteboardIsCreatedOnTheBackendAndAStrokeIsSavedAndSentToTheRoom()
         {
             EnterRoom();
+            var sent = new List<string>();
+            Listen<VRMeeting.Events.Whiteboard.WhiteboardAddLineEvent>(e => sent.Add(e.line.lineId));
+
             Trigger(new VRMeeting.Events.Whiteboard.WhiteboardCreateEvent(null, 1));
-            RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>() != null, "whiteboard window");
-            EngineHost.RunFrames(60);
-            File.WriteAllText("/tmp/pdp-17/wb.log", Trace());
-            Assert.Single(backend.GetWhiteboards(RoomToken));
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
+            RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
+                "whiteboard window", 20000);
+            long boardId = Assert.Single(backend.GetWhiteboards(RoomToken)).Key;
+
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardDrawingEnableEvent(boardId, Hand.RIGHT, true));
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardTouchEvent(boardId, true, Hand.RIGHT, true));
+            var pen = UnityEngine.Object.FindObjectOfType<Draw3D.Draw3DPenVRMeetingControllerModel>();
+            for (int i = 0; i < 20; i++)
+            {
+                pen.transform.position = window.transform.position + new Vector3(0.02f * i, 0.01f * i, 0f);
+                EngineHost.RunFrame();
+            }
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardTouchEvent(boardId, false, Hand.RIGHT, true));
+            RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 1, "the stroke saved", 20000);
+            Assert.Single(sent);
         }
 
         // Job 26

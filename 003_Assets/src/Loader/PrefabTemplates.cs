@@ -153,6 +153,11 @@ namespace VRMeeting
             }
             GameObject child = Child(root, name);
             component = type == typeof(Transform) ? child.transform : child.GetComponent(type) ?? child.AddComponent(type);
+            if (component is Renderer renderer)
+            {
+                // the renderer's material is art: a blank one
+                renderer.sharedMaterial = new Material((Shader)null);
+            }
             made[type] = component;
             Fill(component, root, made);
             return component;
