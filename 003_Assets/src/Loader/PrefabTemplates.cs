@@ -127,6 +127,13 @@ namespace VRMeeting
                     {
                         field.SetValue(component, Child(root, field.Name));
                     }
+                    else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
+                    {
+                        // a list of components: one blank element
+                        Array list = Array.CreateInstance(field.FieldType.GetElementType(), 1);
+                        list.SetValue(Made(field.FieldType.GetElementType(), field.Name, root, made), 0);
+                        field.SetValue(component, list);
+                    }
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
                         && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour) && !IsSceneSingleton(field.FieldType))
                     {
@@ -134,6 +141,12 @@ namespace VRMeeting
                     }
                 }
             }
+        }
+
+        private static bool IsFillable(Type type)
+        {
+            return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour)
+                && type != typeof(MonoBehaviour) && type != typeof(Transform) && !IsSceneSingleton(type);
         }
 
         private static Component Made(Type type, string name, Transform root, Dictionary<Type, Component> made)
