@@ -97,6 +97,12 @@ namespace Program.Tests
             EngineHost.RunFrames(30);
         }
 
+        // What a view shows of its data.
+        private static T Read<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+        }
+
         private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
         // Job 38: the room creates its meeting minutes device; the host's start button sets the room recording on the
@@ -144,7 +150,7 @@ namespace Program.Tests
 
             Trigger(new VRMeeting.Events.Whiteboard.WhiteboardDrawingEnableEvent(boardId, Hand.RIGHT, true));
             Trigger(new VRMeeting.Events.Whiteboard.WhiteboardTouchEvent(boardId, true, Hand.RIGHT, true));
-            var pen = UnityEngine.Object.FindObjectOfType<Draw3D.Draw3DPenVRMeetingControllerModel>();
+            var pen = UnityEngine.Object.FindObjectOfType<Draw3D.Draw3DPenVRMeetingControllerModel>(true);
             for (int i = 0; i < 20; i++)
             {
                 pen.transform.position = window.transform.position + new Vector3(0.02f * i, 0.01f * i, 0f);
@@ -155,16 +161,20 @@ namespace Program.Tests
             Assert.Single(sent);
         }
 
-        // Job 26
+        // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage.
         [Fact]
         public void FileBrowserListsTheAccountsFiles()
         {
             EnterRoom();
             backend.AddFile("alice-id", "spec.pdf", "document", 1000);
-            backend.AddFile("alice-id", "photo.jpg", "image", 1000);
+            backend.AddFile("alice-id", "photo.jpg", "image", 2000);
             Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
-            EngineHost.RunFrames(60);
-            File.WriteAllText("/tmp/pdp-17/fb.log", Trace());
+            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserController>();
+            Assert.NotNull(panel);
+            Func<string[]> listed = () => panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
+                .Select(file => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(file, "data")).Where(data => data != null).Select(data => data.name).ToArray();
+            RunUntil(() => listed().Length > 0, "the files listed", 20000);
+            Assert.Equal(new[] { "spec.pdf", "photo.jpg" }, listed());
         }
     }
 }
