@@ -37,6 +37,12 @@ public partial class BackendServer
         }
     }
 
+    /// <summary>The names of the files in the account's storage.</summary>
+    public IReadOnlyList<string> GetFiles(string accountId)
+    {
+        lock (gate) return storedFiles.TryGetValue(accountId, out var files) ? files.Select(f => (string)f["name"]).ToList() : new List<string>();
+    }
+
     /// <summary>The room's display group as the last update set it ("" when none).</summary>
     public string GetDisplayGroup(string roomToken)
     {
@@ -70,7 +76,7 @@ public partial class BackendServer
 
     private static readonly HashSet<string> ContentApis = new HashSet<string>
     {
-        "meetingroom/getfilelistuseraccstorage", "meetingarea/updatedisplaygroupofroom",
+        "meetingroom/getfilelistuseraccstorage", "meetingroom/uploadwithtokenuseraccstorage", "meetingarea/updatedisplaygroupofroom",
         "meetingminutes/setmeetingminutesstatus", "meetingminutes/getmeetingminutesstatus",
         "annotation/getannotationdata", "annotation/updateannotationdata",
         "meetingroom/getcontentroommultiplemodeldata", "meetingroom/addcontentroommultiplemodeldata", "meetingroom/updatecontentroommultiplemodeldata",
@@ -93,7 +99,8 @@ public partial class BackendServer
         {
             return new Reply(401, Fail("Invalid token").Body);
         }
-        string token = (string)q.Json["token"] ?? (string)q.Json["roomToken"] ?? (string)q.Json["belongRoomToken"];
+        string token = (string)q.Json["token"] ?? (string)q.Json["roomToken"] ?? (string)q.Json["belongRoomToken"]
+            ?? (q.IsText ? null : q.Form.GetValueOrDefault("token"));
         var room = rooms.FirstOrDefault(r => r.Token == token);
         if (room == null)
         {
@@ -106,6 +113,26 @@ public partial class BackendServer
                 storedFiles.TryGetValue(account.Id, out var files);
                 return Ok(new JObject { ["files"] = new JArray((files ?? new List<JObject>()).Select(f => f.DeepClone())) });
 
+            case "meetingroom/uploadwithtokenuseraccstorage":
+            {
+                // the file goes into the account's storage, in the folder the form names
+                var upload = new UploadedLog();
+                FormReader.Read(q.ContentType, q.Body, upload.Fields, upload.Files);
+                var file = upload.Files.FirstOrDefault(f => f.FieldName == "filetoupload");
+                if (file == null) return Fail("No file");
+                string folder = upload.Fields.GetValueOrDefault("folder") ?? "";
+                string name = Uri.UnescapeDataString(file.FileName);
+                string extension = System.IO.Path.GetExtension(name).ToLowerInvariant();
+                string category = extension == ".png" || extension == ".jpg" ? "image" : extension == ".mp4" ? "video" : "document";
+                if (!storedFiles.TryGetValue(account.Id, out var stored)) storedFiles[account.Id] = stored = new List<JObject>();
+                stored.Add(new JObject
+                {
+                    ["name"] = name, ["underFolder"] = upload.Fields.GetValueOrDefault("underFolder") ?? "", ["category"] = category,
+                    ["s3Key"] = account.Id + "/" + folder + "/" + name, ["thumbnailS3Key"] = "", ["size"] = file.Content.Length,
+                    ["lastWriteTimeStamp"] = now * 1000, ["createTimeStamp"] = now * 1000, ["isAzureMedia"] = false, ["is360Video"] = false,
+                });
+                return Ok(new JValue(name));
+            }
             case "meetingarea/updatedisplaygroupofroom":
                 displayGroups[token] = (string)q.Json["displayGroup"] ?? "";
                 return Ok(new JValue(true));

@@ -83,12 +83,14 @@ namespace Program.Tests
             profile.Id = accountId;
             profile.TellemexId = accountId;
             profile.Name = "Alice";
-            // the room as the join answer sets it (its data, and its area's address for the room's requests)
-            var room = backend.AddRoom("room-1", "pw", accountId);
+            // the room the user joins with its ID and password: the join answer's room data, and its area's address for the room's requests
+            backend.AddRoom("room-1", "pw", accountId);
+            FileRoomData joined = null;
+            new VrMeetingWebServiceHelper().JoinFileRoomRequest(new EnterContentRoomData { roomId = "room-1", password = "pw" }, data => joined = data, null);
+            RunUntil(() => joined != null, "the join answer");
             VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData("room-1", "pw", MultiplayerServer.LocalYellowZoneServer);
-            VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData
-                { roomId = "room-1", token = room.Token, maxNumberCanJoin = 8, customScene = "", areaAddress = backend.BaseUrl, success = true });
-            ManagerComponent<WebRequestManager>.Instance.ServerUrl = backend.BaseUrl;
+            VRMeetingDataManager.instance.SessionData.SetFileRoomData(joined);
+            ManagerComponent<WebRequestManager>.Instance.ServerUrl = joined.areaAddress;
             VRMeetingPrefabManager.instance.LoadInMeetingPrefab();
             bool inRoom = false;
             Listen<GoingToEnterAppStateEvent>(e => inRoom |= e.stateToEnter == (int)VRMeetingStateEnum.OnlineRoomState);
@@ -159,6 +161,24 @@ namespace Program.Tests
             Trigger(new VRMeeting.Events.Whiteboard.WhiteboardTouchEvent(boardId, false, Hand.RIGHT, true));
             RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 1, "the stroke saved", 20000);
             Assert.Single(sent);
+        }
+
+        // Job 36: saving a whiteboard as a picture makes a note that the note device uploads into the account's storage.
+        [Fact]
+        public void WhiteboardSavedAsPictureIsUploadedAsANote()
+        {
+            EnterRoom();
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardCreateEvent(null, 1));
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
+            RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
+                "whiteboard window", 20000);
+            int saved = 0;
+            Listen<VRMeeting.Events.UI.UploadCompleteEvent>(e => saved++);
+
+            window.OnSaveAsScreenshotBtnClick();
+            RunUntil(() => saved == 1, "the note uploaded", 20000);
+            string note = Assert.Single(backend.GetFiles("alice-id"));
+            Assert.EndsWith(".png", note);
         }
 
         // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage.

@@ -180,10 +180,10 @@ namespace VRMeeting
                 public GameObject minimapDevicePrefab => Get(nameof(minimapDevicePrefab), "MinimapDevice");
                 public GameObject modelViewingDevicePrefab => Get(nameof(modelViewingDevicePrefab), "ModelViewingDevice");
                 public GameObject networkMonitorDevice => Get(nameof(networkMonitorDevice), "NetworkMonitorDevice");
-                public GameObject noteDevicePrefab => Get(nameof(noteDevicePrefab), "NoteDevice");
+                public GameObject noteDevicePrefab => Get(nameof(noteDevicePrefab), "NoteUploadHelper", "NoteDeviceControllerModelHelper");
                 public GameObject participantInfoDevicePrefab => Get(nameof(participantInfoDevicePrefab), "ParticipantInfoDevice");
                 public GameObject pdsStackUiDevicePrefab => Get(nameof(pdsStackUiDevicePrefab), "PDSStackUiDevice");
-                public GameObject placedObjectsPanelDevicePrefab => Get(nameof(placedObjectsPanelDevicePrefab), "PlacedObjectsPanelDevice", "PlacedObjectsPanelModel", "PlacedObjectsPanelView", "PlacedObjectsPanelPresenter");
+                public GameObject placedObjectsPanelDevicePrefab => Get(nameof(placedObjectsPanelDevicePrefab), "PlacedObjectsPanelModel", "PlacedObjectsPanelView", "PlacedObjectsPanelPresenter");
                 public GameObject resourceCapacityDevicePrefab => Get(nameof(resourceCapacityDevicePrefab), "ResourceCapacityDevice");
                 public GameObject safeZoneDevicePrefab => Get(nameof(safeZoneDevicePrefab), "SafeZoneDevice");
                 public GameObject screenCaptureNetworkDevice => Get(nameof(screenCaptureNetworkDevice), "ScreenCaptureNetworkDevice", "ScreenCaptureNetworkViewingDevice");
