@@ -181,6 +181,23 @@ namespace Program.Tests
             Assert.EndsWith(".png", note);
         }
 
+        // Job 27: the room owner picks a visible group in the placed objects panel: the room's display group is saved on the
+        // backend and sent to the room; another user's change that comes in is applied to the room.
+        [Fact]
+        public void DisplayGroupPickedInThePlacedObjectsPanelIsSavedAndOthersChangesApplied()
+        {
+            EnterRoom();
+            var group1 = UnityEngine.Object.FindObjectsOfType<VRMeeting.PlacedObjects.GroupDropDownItem>(true)
+                .Single(item => Read<int>(item, "groupIndex") == (int)VRMeeting.PlacedObjects.VisibleGroup.Group1);
+
+            group1.OnVisibleGroupItemClicked();
+            RunUntil(() => backend.GetDisplayGroup(RoomToken) == "Group1", "the display group saved", 20000);
+            RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group1", "the room's display group");
+
+            Trigger(new VRMeeting.PlacedObjects.VRMeetingMultiplayerChangeRoomDisplayGroupEvent("bob-id", "Group2"));
+            Assert.Equal("Group2", VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup);
+        }
+
         // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage.
         [Fact]
         public void FileBrowserListsTheAccountsFiles()

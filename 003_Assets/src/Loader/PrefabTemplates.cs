@@ -23,6 +23,7 @@ namespace VRMeeting
         {
             // shared content in the room
             { "WhiteboardBoardHelper.pointPrefab", new[] { "WhiteboardCursorHelper" } },
+            { "VisibleGroupDropDownList.dropDownItemObjTemplate", new[] { "GroupDropDownItem" } },
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -119,7 +120,20 @@ namespace VRMeeting
                         continue;
                     }
                     string[] prefabComponents;
-                    if (field.FieldType == typeof(GameObject) && PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents))
+                    if (field.FieldType == typeof(GameObject) && PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents)
+                        && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
+                    {
+                        // a template object inside the prefab, inactive, that the code clones beside it
+                        GameObject inner = Child(root, field.Name);
+                        inner.SetActive(false);
+                        foreach (string name in prefabComponents)
+                        {
+                            inner.AddComponent(FindComponentType(name));
+                        }
+                        FillSerializedReferences(inner);
+                        field.SetValue(component, inner);
+                    }
+                    else if (field.FieldType == typeof(GameObject) && PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents))
                     {
                         field.SetValue(component, Get(type.Name + "." + field.Name, prefabComponents));
                     }
