@@ -198,6 +198,17 @@ namespace Program.Tests
             Assert.Equal("Group2", VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup);
         }
 
+        // Job 32: a model file opened from the file browser is placed in the room: its state is saved on the backend.
+        [Fact]
+        public void ModelFileOpenedIsPlacedAndSavedForTheRoom()
+        {
+            EnterRoom();
+            var blob = new VRMeeting.Events.UI.FileOpUiEvents.FileBlobInfoData { filename = "duck.glb" };
+            Trigger(new VRMeeting.Events.UI.Open3DModelFileEvent("duck.glb", "", blob, new Vector3(1, 0, 2), 1000, null, "alice-id/duck.glb", 4096));
+            RunUntil(() => backend.GetModels(RoomToken).Count == 1, "the model saved", 20000);
+            Assert.Contains("duck.glb", backend.GetModels(RoomToken)[0]);
+        }
+
         // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage.
         [Fact]
         public void FileBrowserListsTheAccountsFiles()
