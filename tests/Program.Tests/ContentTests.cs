@@ -209,6 +209,29 @@ namespace Program.Tests
             Assert.Contains("duck.glb", backend.GetModels(RoomToken)[0]);
         }
 
+        // Job 33: with the annotation tool on, the trigger starts a new annotation that records what the user says; the speech
+        // service's words make its content; stopping and publishing saves it on the backend for the room.
+        [Fact]
+        public void AnnotationIsRecordedFromSpeechAndPublished()
+        {
+            EnterRoom();
+            VRMeeting.Events.SpeechToText.LocalStartSpeechToTextEventEx speech = null;
+            Listen<VRMeeting.Events.SpeechToText.LocalStartSpeechToTextEventEx>(e => speech = e);
+
+            Trigger(new VRMeeting.Events.Annotation.PDSCreateAnnotationToolEvent(Hand.RIGHT, true));
+            Trigger(new VRMeeting.Events.PDS.UI.PDSShowOrCreateAnnotationEvent(Hand.RIGHT));
+            Assert.NotNull(speech);
+            speech.resultCb(new VRPrototype.VoiceRecognition.SpeechToTextService.SpeechToTextRecognizeResult
+            {
+                final = true,
+                alternatives = new[] { new VRPrototype.VoiceRecognition.SpeechToTextService.SpeechToTextRecognitionAlternatives { text = "check the budget" } },
+            });
+            Trigger(new VRMeeting.Events.PDS.UI.PDSStopAnnotationRecordingEvent());
+            Trigger(new VRMeeting.Events.PDS.UI.PDSAnnotationRequestPublishEvent());
+            RunUntil(() => backend.GetAnnotations(RoomToken).Count == 1, "the annotation published", 20000);
+            Assert.Contains("check the budget", backend.GetAnnotations(RoomToken)[0]);
+        }
+
         // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage.
         [Fact]
         public void FileBrowserListsTheAccountsFiles()

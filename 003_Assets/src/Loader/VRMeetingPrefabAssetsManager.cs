@@ -44,7 +44,7 @@ namespace VRMeeting
 
             public class MenuPrefabs : PrefabsBase
             {
-                public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController");
+                public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController", "PDSNewAnnotationRecordingBehaviorHelper");
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab));
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab));
                 public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController");
