@@ -22,6 +22,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingVoiceChatManager),
             typeof(VRMeeting.VRMeetingStatisticManager),
             typeof(VRMeeting.VRMeetingMicrophoneManager),
+            typeof(VRMeeting.HandTracking.VRMeetingHandTrackingManager),
         };
 
         // A room scene's managers.

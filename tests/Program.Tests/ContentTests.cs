@@ -232,6 +232,15 @@ namespace Program.Tests
             Assert.Contains("check the budget", backend.GetAnnotations(RoomToken)[0]);
         }
 
+        // Job 35: the drawing pen's button opens the drawing option menu.
+        [Fact]
+        public void DrawingPenOptionsOpen()
+        {
+            EnterRoom();
+            Trigger(new VRMeeting.Events.Draw3D.PDSDraw3DOptionMenuEnableEvent(true));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.PDSDrawingOptionMenuController>());
+        }
+
         // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage.
         [Fact]
         public void FileBrowserListsTheAccountsFiles()

@@ -24,6 +24,7 @@ namespace VRMeeting
             // shared content in the room
             { "WhiteboardBoardHelper.pointPrefab", new[] { "WhiteboardCursorHelper" } },
             { "VisibleGroupDropDownList.dropDownItemObjTemplate", new[] { "GroupDropDownItem" } },
+            { "PDSDraw3DDevice.optionMenuPrefab", new[] { "PDSDrawingOptionMenuController" } },
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
