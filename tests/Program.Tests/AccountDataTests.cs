@@ -95,7 +95,7 @@ namespace Program.Tests
         }
 
         // What the account sign-in leaves behind: the account's token in the account handler and in the user's profile.
-        private static void SignIn(string accountId, string token, string name)
+        internal static void SignIn(string accountId, string token, string name)
         {
             var handler = (IAccountHandler)typeof(SocialManager).GetField("m_accountHanlder", BindingFlags.Instance | BindingFlags.NonPublic)
                 .GetValue(SocialManager.instance);

@@ -41,7 +41,7 @@ namespace Program.Tests
         private string Trace()
         {
             string requests = string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
-            lock (log) return requests + "\n" + string.Join("\n", log.Skip(Math.Max(0, log.Count - 3000)));
+            lock (log) return requests + "\n" + string.Join("\n", log.Skip(Math.Max(0, log.Count - 200)));
         }
 
         private void Listen<T>(Action<T> handler)
@@ -78,11 +78,7 @@ namespace Program.Tests
             var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
             Assert.Equal("SelectAccountState", Start.Boot.RunUntilWaiting(stateManager, 20000));
 
-            var profile = VRMeetingDataManager.instance.UsersData.Me.Profile;
-            profile.TellemexToken = token;
-            profile.Id = accountId;
-            profile.TellemexId = accountId;
-            profile.Name = "Alice";
+            AccountDataTests.SignIn(accountId, token, "Alice");
             // the room the user joins with its ID and password: the join answer's room data, and its area's address for the room's requests
             backend.AddRoom("room-1", "pw", accountId);
             FileRoomData joined = null;
