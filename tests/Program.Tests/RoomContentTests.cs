@@ -17,7 +17,7 @@ namespace Program.Tests
 {
     // The content shared in the room (jobs 26-38): each test enters the room as the app does, then only does what
     // the user does there (the sync menu's buttons raise their events, the windows' buttons call their handlers).
-    public class ContentTests : IDisposable
+    public class RoomContentTests : IDisposable
     {
         private readonly BackendServer backend = new BackendServer();
         private readonly List<string> log = new List<string>();
