@@ -151,6 +151,8 @@ namespace VRMeeting
             { "ParticipantInfoDevice.connectionStatusNotificationPrefab", new[] { "ConnectionStatusNotificationController" } },
             { "ParticipantInfoDevice.networkWarningNotificationPrefab", new[] { "NetworkMonitorNotificationController" } },
             { "SafeZoneDevice.safeZoneVisualizationPrefab", new string[0] },
+            // shared content in the room
+            { "VisibleGroupDropDownList.dropDownItemObjTemplate", new[] { "GroupDropDownItem" } },
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -269,13 +271,32 @@ namespace VRMeeting
                         // left empty in the prefab: the code sets it
                         continue;
                     }
-                    if (field.FieldType == typeof(GameObject) && named)
+                    if (field.FieldType == typeof(GameObject) && named && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
+                    {
+                        // a template object inside the prefab, inactive, that the code clones beside it
+                        GameObject inner = Child(root, field.Name);
+                        inner.SetActive(false);
+                        foreach (string name in prefabComponents)
+                        {
+                            inner.AddComponent(FindComponentType(name));
+                        }
+                        FillSerializedReferences(inner);
+                        field.SetValue(component, inner);
+                    }
+                    else if (field.FieldType == typeof(GameObject) && named)
                     {
                         field.SetValue(component, Get(type.Name + "." + field.Name, prefabComponents));
                     }
                     else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
                     {
                         field.SetValue(component, Child(root, field.Name));
+                    }
+                    else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
+                    {
+                        // a list of components: one blank element
+                        Array list = Array.CreateInstance(field.FieldType.GetElementType(), 1);
+                        list.SetValue(Made(field.FieldType.GetElementType(), field.Name, root, component.transform == root ? null : component.gameObject, made), 0);
+                        field.SetValue(component, list);
                     }
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(Component).Assembly
                         && !IsSceneSingleton(field.FieldType))
@@ -292,6 +313,12 @@ namespace VRMeeting
                     }
                 }
             }
+        }
+
+        private static bool IsFillable(Type type)
+        {
+            return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour)
+                && type != typeof(MonoBehaviour) && type != typeof(Transform) && !IsSceneSingleton(type);
         }
 
         // The template's component for a field: the one of its type (or of a subclass) that the template has, else a new one on the

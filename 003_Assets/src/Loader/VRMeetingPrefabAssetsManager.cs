@@ -44,7 +44,7 @@ namespace VRMeeting
 
             public class MenuPrefabs : PrefabsBase
             {
-                public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController");
+                public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController", "PDSNewAnnotationRecordingBehaviorHelper");
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab));
                 public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView");
@@ -125,15 +125,15 @@ namespace VRMeeting
                 public GameObject pdsFlatPicUiTemplate => Get(nameof(pdsFlatPicUiTemplate), "PdsFlatUiContentWindowPicController");
                 public GameObject pdsGenericOperationTutorialCard => Get(nameof(pdsGenericOperationTutorialCard));
                 public GameObject pdsInnerContentTutorialCard => Get(nameof(pdsInnerContentTutorialCard));
-                public GameObject pdsStackUiCntWinModelTemplate => Get(nameof(pdsStackUiCntWinModelTemplate), "PDSContentWindowModelMenuController");
-                public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate), "PDSContentWindowMovMenuController");
-                public GameObject pdsStackUiCntWinPdfTemplate => Get(nameof(pdsStackUiCntWinPdfTemplate), "PDSContentWindowPdfMenuController");
-                public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate), "PDSContentWindowPicMenuController");
-                public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate), "PDSContentWindowPptMenuController");
-                public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController");
-                public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController");
-                public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController");
-                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController");
+                public GameObject pdsStackUiCntWinModelTemplate => Get(nameof(pdsStackUiCntWinModelTemplate), "PDSContentWindowModelMenuController", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
+                public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate), "PDSContentWindowMovMenuController", "PDSStatusBarForMovWindowController", "PDSStatusBarForMovWindowView");
+                public GameObject pdsStackUiCntWinPdfTemplate => Get(nameof(pdsStackUiCntWinPdfTemplate), "PDSContentWindowPdfMenuController", "PDSStatusBarForPdfWindowController", "PDSStatusBarForPdfWindowView");
+                public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate), "PDSContentWindowPicMenuController", "PDSStatusBarForPicWindowController", "PDSStatusBarForPicWindowView");
+                public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate), "PDSContentWindowPptMenuController", "PDSStatusBarForPptWindowController", "PDSStatusBarForPptWindowView");
+                public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController", "PDSStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView");
+                public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController", "PDSStatusBarForWebPageController", "PDSStatusBarForWebPageWindowView");
+                public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController", "PDSContentWindowWhiteboardView", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
+                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController", "PDSStatusBarForFileBrowserController", "PDSStatusBarForFileBrowserView");
                 public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate), "PDSPanelHostControlController");
                 public GameObject pdsStackUiPanelSettingsTemplate
                 {
@@ -163,9 +163,9 @@ namespace VRMeeting
                     }
                 }
                 public GameObject pdsStackUiPanelTeamsTemplate => Get(nameof(pdsStackUiPanelTeamsTemplate));
-                public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate), "PDSPanelVirtualDesktopController");
-                public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "PDSPanelWebBrowserController");
-                public GameObject pdsStackUiPanelWhiteboardTemplate => Get(nameof(pdsStackUiPanelWhiteboardTemplate), "PDSPanelWhiteboardController");
+                public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate), "PDSPanelVirtualDesktopController", "PDSPanelStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView");
+                public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "PDSPanelWebBrowserController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
+                public GameObject pdsStackUiPanelWhiteboardTemplate => Get(nameof(pdsStackUiPanelWhiteboardTemplate), "PDSPanelWhiteboardController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
                 public GameObject pdsStackUiRotateBarTemplate => Get(nameof(pdsStackUiRotateBarTemplate), "PDSStackUiHandTrackingController");
                 public GameObject pdsTransformManipulater => Get(nameof(pdsTransformManipulater), "PDSTransformManipulater");
                 public GameObject pdsWebBrowserPanelTutorialCard => Get(nameof(pdsWebBrowserPanelTutorialCard));
@@ -218,7 +218,7 @@ namespace VRMeeting
                 public GameObject minimapDevicePrefab => Get(nameof(minimapDevicePrefab), "MinimapDevice");
                 public GameObject modelViewingDevicePrefab => Get(nameof(modelViewingDevicePrefab), "ModelViewingDevice");
                 public GameObject networkMonitorDevice => Get(nameof(networkMonitorDevice), "NetworkMonitorDevice");
-                public GameObject noteDevicePrefab => Get(nameof(noteDevicePrefab), "NoteDevice");
+                public GameObject noteDevicePrefab => Get(nameof(noteDevicePrefab), "NoteUploadHelper", "NoteDeviceControllerModelHelper");
                 public GameObject participantInfoDevicePrefab => Get(nameof(participantInfoDevicePrefab), "ParticipantInfoDevice");
                 public GameObject pdsStackUiDevicePrefab => Get(nameof(pdsStackUiDevicePrefab), "PDSStackUiDevice");
                 public GameObject placedObjectsPanelDevicePrefab => Get(nameof(placedObjectsPanelDevicePrefab), "PlacedObjectsPanelModel", "PlacedObjectsPanelView", "PlacedObjectsPanelPresenter");

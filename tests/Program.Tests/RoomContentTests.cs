@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Backend;
+using CommonComponent;
+using Photon.Pun;
+using UnityEngine;
+using VRMeeting;
+using VRMeeting.Events.AppEvents;
+using VRMeeting.Multiplayer;
+using VRMeeting.Session;
+using Xunit;
+
+namespace Program.Tests
+{
+    // The content shared in the room (jobs 26-38): each test enters the room as the app does, then only does what
+    // the user does there (the sync menu's buttons raise their events, the windows' buttons call their handlers).
+    public class RoomContentTests : IDisposable
+    {
+        private readonly BackendServer backend = new BackendServer();
+        private AppSession session;
+        private readonly List<string> log = new List<string>();
+        private readonly List<Action> stopListening = new List<Action>();
+
+        public void Dispose()
+        {
+            stopListening.ForEach(stop => stop());
+            // the app quits, leaving the room at once
+            PhotonNetwork.ApplicationQuit();
+            EngineHost.RunFrames(10);
+            Application.logMessageReceivedThreaded -= OnLog;
+            session?.Dispose();
+        }
+
+        private void OnLog(string message, string stack, LogType type)
+        {
+            lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
+        }
+
+        private string Trace()
+        {
+            string requests = string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
+            lock (log) return requests + "\n" + string.Join("\n", log.Skip(Math.Max(0, log.Count - 200)));
+        }
+
+        private void Listen<T>(Action<T> handler)
+        {
+            var callback = new Callback<T>(handler);
+            EventBus.StartListeningEvent(callback);
+            stopListening.Add(() => EventBus.StopListeningEvent(callback));
+        }
+
+        private static void Trigger<T>(T e) => EventBus.TriggerEvent(e);
+
+        private void RunUntil(Func<bool> condition, string what, int frames = 2000)
+        {
+            Assert.True(EngineHost.RunUntil(() => condition() || Pause(), frames), what + "\n" + Trace());
+        }
+
+        private static bool Pause()
+        {
+            Thread.Sleep(1);
+            return false;
+        }
+
+        // Into the room: the app started with the account signed in on the platform, the lobby reached, and the room's ID and
+        // password typed into the lobby's login menu; the app runs until the online room has created its devices.
+        private void EnterRoom(string accountId = "alice-id")
+        {
+            session = AppSession.Boot(backend, accountId, "Alice");
+            Application.logMessageReceivedThreaded += OnLog;
+            backend.AddRoom("room-1", "pw", accountId);
+            session.EnterLobby();
+            session.JoinRoom("room-1", "pw");
+            EngineHost.RunFrames(30);
+        }
+
+        // What a view shows of its data.
+        private static T Read<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+        }
+
+        private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
+
+        // Job 38: the room creates its meeting minutes device; the host's start button sets the room recording on the
+        // backend and the device starts recording from the answer; the status read back counts down; the stop button ends it.
+        [Fact]
+        public void MeetingMinutesRecordingStartsAndStopsOnTheBackend()
+        {
+            EnterRoom();
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.MeetingMinutes.MeetingMinutesDevice>());
+            int started = 0, stopped = 0;
+            Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStartToRecordEvent>(e => started++);
+            Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStopToRecordEvent>(e => stopped++);
+            var statuses = new List<VRMeeting.Data.MeetingMinuteRoomStatusModelDb>();
+            Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesReturnRecordingStatusEvent>(e => statuses.Add(e.status));
+
+            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesUiRequestStartRecordingEvent(30 * 60));
+            RunUntil(() => started == 1, "recording started", 20000);
+            Assert.True(backend.IsRecordingMinutes(RoomToken));
+            EngineHost.RunFrames(120);
+            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesQueryRecordingStatusEvent());
+            Assert.True(statuses.Last().isRecording);
+            Assert.InRange(statuses.Last().remainingTime, 30 * 60 - 10, 30 * 60 - 1);
+
+            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesUiRequestStopRecordingEvent());
+            RunUntil(() => stopped == 1, "recording stopped", 20000);
+            Assert.False(backend.IsRecordingMinutes(RoomToken));
+            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesQueryRecordingStatusEvent());
+            Assert.False(statuses.Last().isRecording);
+        }
+
+        // Job 34: creating a whiteboard makes it on the backend and opens its window; with the pen on, a stroke drawn while
+        // the pen touches the board is sent to the room and saved on the board.
+        [Fact]
+        public void WhiteboardIsCreatedOnTheBackendAndAStrokeIsSavedAndSentToTheRoom()
+        {
+            EnterRoom();
+            var sent = new List<string>();
+            Listen<VRMeeting.Events.Whiteboard.WhiteboardAddLineEvent>(e => sent.Add(e.line.lineId));
+
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardCreateEvent(null, 1));
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
+            RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
+                "whiteboard window", 20000);
+            long boardId = Assert.Single(backend.GetWhiteboards(RoomToken)).Key;
+
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardDrawingEnableEvent(boardId, Hand.RIGHT, true));
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardTouchEvent(boardId, true, Hand.RIGHT, true));
+            var pen = UnityEngine.Object.FindObjectOfType<Draw3D.Draw3DPenVRMeetingControllerModel>(true);
+            for (int i = 0; i < 20; i++)
+            {
+                pen.transform.position = window.transform.position + new Vector3(0.02f * i, 0.01f * i, 0f);
+                EngineHost.RunFrame();
+            }
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardTouchEvent(boardId, false, Hand.RIGHT, true));
+            RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 1, "the stroke saved", 20000);
+            Assert.Single(sent);
+        }
+
+        // Job 36: saving a whiteboard as a picture makes a note that the note device uploads into the account's storage.
+        [Fact]
+        public void WhiteboardSavedAsPictureIsUploadedAsANote()
+        {
+            EnterRoom();
+            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardCreateEvent(null, 1));
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
+            RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
+                "whiteboard window", 20000);
+            int saved = 0;
+            Listen<VRMeeting.Events.UI.UploadCompleteEvent>(e => saved++);
+
+            window.OnSaveAsScreenshotBtnClick();
+            RunUntil(() => saved == 1, "the note uploaded", 20000);
+            string note = Assert.Single(backend.GetFiles("alice-id"));
+            Assert.EndsWith(".png", note);
+        }
+
+        // Job 27: the room owner picks a visible group in the placed objects panel: the room's display group is saved on the
+        // backend and sent to the room; another user's change that comes in is applied to the room.
+        [Fact]
+        public void DisplayGroupPickedInThePlacedObjectsPanelIsSavedAndOthersChangesApplied()
+        {
+            EnterRoom();
+            var group1 = UnityEngine.Object.FindObjectsOfType<VRMeeting.PlacedObjects.GroupDropDownItem>(true)
+                .Single(item => Read<int>(item, "groupIndex") == (int)VRMeeting.PlacedObjects.VisibleGroup.Group1);
+
+            group1.OnVisibleGroupItemClicked();
+            RunUntil(() => backend.GetDisplayGroup(RoomToken) == "Group1", "the display group saved", 20000);
+            RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group1", "the room's display group");
+
+            Trigger(new VRMeeting.PlacedObjects.VRMeetingMultiplayerChangeRoomDisplayGroupEvent("bob-id", "Group2"));
+            Assert.Equal("Group2", VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup);
+        }
+
+        // Job 32: a model file opened from the file browser is placed in the room: its state is saved on the backend.
+        [Fact]
+        public void ModelFileOpenedIsPlacedAndSavedForTheRoom()
+        {
+            EnterRoom();
+            var blob = new VRMeeting.Events.UI.FileOpUiEvents.FileBlobInfoData { filename = "duck.glb" };
+            Trigger(new VRMeeting.Events.UI.Open3DModelFileEvent("duck.glb", "", blob, new Vector3(1, 0, 2), 1000, null, "alice-id/duck.glb", 4096));
+            RunUntil(() => backend.GetModels(RoomToken).Count == 1, "the model saved", 20000);
+            Assert.Contains("duck.glb", backend.GetModels(RoomToken)[0]);
+        }
+
+        // Job 33: with the annotation tool on, the trigger starts a new annotation that records what the user says; the speech
+        // service's words make its content; stopping and publishing saves it on the backend for the room.
+        [Fact]
+        public void AnnotationIsRecordedFromSpeechAndPublished()
+        {
+            EnterRoom();
+            VRMeeting.Events.SpeechToText.LocalStartSpeechToTextEventEx speech = null;
+            Listen<VRMeeting.Events.SpeechToText.LocalStartSpeechToTextEventEx>(e => speech = e);
+
+            Trigger(new VRMeeting.Events.Annotation.PDSCreateAnnotationToolEvent(Hand.RIGHT, true));
+            Trigger(new VRMeeting.Events.PDS.UI.PDSShowOrCreateAnnotationEvent(Hand.RIGHT));
+            Assert.NotNull(speech);
+            speech.resultCb(new VRPrototype.VoiceRecognition.SpeechToTextService.SpeechToTextRecognizeResult
+            {
+                final = true,
+                alternatives = new[] { new VRPrototype.VoiceRecognition.SpeechToTextService.SpeechToTextRecognitionAlternatives { text = "check the budget" } },
+            });
+            Trigger(new VRMeeting.Events.PDS.UI.PDSStopAnnotationRecordingEvent());
+            Trigger(new VRMeeting.Events.PDS.UI.PDSAnnotationRequestPublishEvent());
+            RunUntil(() => backend.GetAnnotations(RoomToken).Count == 1, "the annotation published", 20000);
+            Assert.Contains("check the budget", backend.GetAnnotations(RoomToken)[0]);
+        }
+
+        // Job 35: the drawing pen's button opens the drawing option menu.
+        [Fact]
+        public void DrawingPenOptionsOpen()
+        {
+            EnterRoom();
+            Trigger(new VRMeeting.Events.Draw3D.PDSDraw3DOptionMenuEnableEvent(true));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.PDSDrawingOptionMenuController>());
+        }
+
+        // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage.
+        [Fact]
+        public void FileBrowserListsTheAccountsFiles()
+        {
+            EnterRoom();
+            backend.AddFile("alice-id", "spec.pdf", "document", 1000);
+            backend.AddFile("alice-id", "photo.jpg", "image", 2000);
+            Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
+            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserController>();
+            Assert.NotNull(panel);
+            Func<string[]> listed = () => panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
+                .Select(file => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(file, "data")).Where(data => data != null).Select(data => data.name).ToArray();
+            RunUntil(() => listed().Length > 0, "the files listed", 20000);
+            Assert.Equal(new[] { "spec.pdf", "photo.jpg" }, listed());
+        }
+    }
+}
