@@ -296,7 +296,7 @@ namespace Program.Tests
         }
 
         // Job 47: in the org's room, my session that starts in five minutes fires its reminder with its topic, and the
-        // room's calendar device lists it for this week.
+        // room's agenda device lists it for this week.
         [Fact]
         public void SessionReminderFiresAndTheCalendarListsIt()
         {
@@ -306,6 +306,7 @@ namespace Program.Tests
                 "Design review starts in 5 minutes.");
             Assert.Contains("Design review starts in 5 minutes.", notices);
 
+            // the room's agenda device loads the week as the calendar does when it opens (AltatroCalendarController.OpenCalendar)
             var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
             bool? listed = null;
             calendar.RefreshCalendar(DateTime.Now, DateTime.Now.AddDays(6), ok => listed = ok);
