@@ -326,6 +326,20 @@ namespace Program.Tests
             Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("vfbdynamicsession/retrievedynamicsessionbyid"));
         }
 
+        // Reminders are an org's: in a room that is no org meeting, the reminder device asks for none.
+        [Fact]
+        public void RoomWithoutAnOrgMeetingAsksForNoReminders()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            EnterRoom("room-1", "host-1", b => b.AddDynamicSession("alice-id", new JObject
+            {
+                ["token"] = b.GetRoom("room-1").Token, ["topic"] = "Design review", ["startTimestamp"] = now + 300, ["endTimestamp"] = now + 2100, ["remindBeforeStart"] = 900,
+            }));
+
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.DynamicSessionReminderDevice>() != null, 3000), Trace());
+            Assert.False(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/retrievemyreminders")), 3000));
+        }
+
         // Job 45: entering my own personal office makes me its owner.
         [Fact]
         public void EnteringMyOwnOfficeMakesMeItsOwner()
