@@ -287,7 +287,7 @@ namespace Program.Tests
         }
 
         // Job 47: in the org's room, my session that starts in five minutes fires its reminder with its topic, and the
-        // room's calendar device lists it for this week.
+        // room's agenda device lists it for this week.
         [Fact]
         public void SessionReminderFiresAndTheCalendarListsIt()
         {
@@ -297,6 +297,7 @@ namespace Program.Tests
                 "Design review starts in 5 minutes.");
             Assert.Contains("Design review starts in 5 minutes.", notices);
 
+            // the room's agenda device loads the week as the calendar does when it opens (AltatroCalendarController.OpenCalendar)
             var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
             bool? listed = null;
             calendar.RefreshCalendar(DateTime.Now, DateTime.Now.AddDays(6), ok => listed = ok);
@@ -314,6 +315,20 @@ namespace Program.Tests
 
             Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/removemyreminder")), 6000), Trace());
             Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("vfbdynamicsession/retrievedynamicsessionbyid"));
+        }
+
+        // Reminders are an org's: in a room that is no org meeting, the reminder device asks for none.
+        [Fact]
+        public void RoomWithoutAnOrgMeetingAsksForNoReminders()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            EnterRoom("room-1", "host-1", b => b.AddDynamicSession("alice-id", new JObject
+            {
+                ["token"] = b.GetRoom("room-1").Token, ["topic"] = "Design review", ["startTimestamp"] = now + 300, ["endTimestamp"] = now + 2100, ["remindBeforeStart"] = 900,
+            }));
+
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.DynamicSessionReminderDevice>() != null, 3000), Trace());
+            Assert.False(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/retrievemyreminders")), 3000));
         }
 
         // Job 45: entering my own personal office makes me its owner.
