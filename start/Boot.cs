@@ -80,7 +80,9 @@ namespace Start
         internal static void SignInOnPlatform(Backend.BackendServer backend, string accountId, string publicName)
         {
             Tellemex.User.SignIn(accountId, publicName);
-            (backend.GetAccount(accountId) ?? backend.AddAccount(accountId, null, publicName)).Token = Tellemex.User.GetAccessToken();
+            var account = backend.GetAccount(accountId) ?? backend.AddAccount(accountId, null, publicName);
+            account.Token = Tellemex.User.GetAccessToken();
+            backend.Community.AddAccount(accountId, account.Token, account.Name);
         }
 
         // The account has used the app before: it agreed to the legal terms and to usage tracking, and its saved data is on
