@@ -80,7 +80,8 @@ namespace Start
         internal static void SignInOnPlatform(Backend.BackendServer backend, string accountId, string publicName)
         {
             Tellemex.User.SignIn(accountId, publicName);
-            (backend.GetAccount(accountId) ?? backend.AddAccount(accountId, null, publicName)).Token = Tellemex.User.GetAccessToken();
+            string token = Tellemex.User.GetAccessToken();
+            (backend.GetAccount(accountId) ?? backend.AddAccount(accountId, token, publicName)).Token = token;
         }
 
         // The account has used the app before: it agreed to the legal terms and to usage tracking, and its saved data is on

@@ -45,7 +45,7 @@ namespace Program.Tests
             try
             {
                 app.Backend.AddAccount("bob-id", "bob-token", "Bob");
-                app.SignIn("alice-id", "alice-token", "Alice");
+                app.Session.EnterLobby();
                 app.RunUntil(() => VRMeetingAddressBookDataManager.instance.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
                 return app;
             }
@@ -129,11 +129,10 @@ namespace Program.Tests
             using var app = new CommunicateApp(null);
             app.Backend.AddAccount("bob-id", "bob-token", "Bob");
             app.Backend.AddAccount("carol-id", "carol-token", "Carol");
-            app.Backend.AddAccount("alice-id", "alice-token", "Alice");
             app.Backend.Community.SetOrg("alice-id", "org-1");
             app.Backend.Community.SetOrg("bob-id", "org-1");
             app.Backend.Community.SetOrg("carol-id", "org-2");
-            app.SignIn("alice-id", "alice-token", "Alice");
+            app.Session.EnterLobby();
             var community = VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager.instance;
             app.RunUntil(() => !string.IsNullOrEmpty(community.Me.Iri), "the business session did not start");
 
@@ -176,7 +175,6 @@ namespace Program.Tests
         public void VoiceChatStartsInTheRoomAndTheUsersMuteAndTheHostLockDriveTheMic()
         {
             using var app = new CommunicateApp(null);
-            app.SignIn("alice-id", "alice-token", "Alice");
             app.IntoRoom();
             var voice = VRMeetingVoiceChatManager.instance;
             app.RunUntil(() => voice.IsJoinedVoiceChatSession(), "the voice chat did not join the room");
@@ -205,7 +203,6 @@ namespace Program.Tests
         public void EmojiShowsOverMeAndAnotherPlayersOverTheirs()
         {
             using var app = new CommunicateApp(null);
-            app.SignIn("alice-id", "alice-token", "Alice");
             app.IntoRoom();
 
             EventBusTrigger(new SpawnSelfEmojiAtLocationOneShotEvent(0, EmojiType.Happy));
@@ -226,7 +223,6 @@ namespace Program.Tests
         public void PrivateTalkInviteAcceptedStartsTheTalkAndClosingEndsIt()
         {
             using var app = new CommunicateApp(null);
-            app.SignIn("alice-id", "alice-token", "Alice");
             app.IntoRoom();
             BobJoinsTheRoom();
             // The room scene's private talk manager.
