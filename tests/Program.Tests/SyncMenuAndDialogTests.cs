@@ -19,6 +19,7 @@ using VRMeeting.Multiplayer;
 using VRMeeting.PDS.UI.Panel;
 using VRMeeting.Session;
 using VRMeeting.SyncMenu;
+using VRMeeting.SyncMenu.CentralFunction;
 using VRMeeting.SyncMenu.Panel;
 using Xunit;
 
@@ -39,27 +40,27 @@ namespace Program.Tests
             return stateManager;
         }
 
-        // From the start into a meeting room, as the lobby hands the room the user picked to the server connection.
-        internal static IStateManager EnterRoom(BackendServer backend)
+        // From the start into a meeting room: the app started with the account signed in on the platform, the lobby reached,
+        // and the room's ID and password typed into the lobby's login menu; the online room creates its devices one a frame.
+        internal static AppSession EnterRoom(BackendServer backend)
         {
-            var stateManager = Boot(backend);
-            VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData("room-1", "pw", MultiplayerServer.LocalYellowZoneServer);
-            VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData { roomId = "room-1", token = "tok", maxNumberCanJoin = 8, customScene = "" });
-            VRMeetingPrefabManager.instance.LoadInMeetingPrefab();
-            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.ServerConnectionState));
-            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<PDSSyncMenuPocDevice>() != null, 3000),
-                Start.Boot.StateName(stateManager.GetCurStateId()));
-            // The online room creates the rest of its devices one a frame.
+            var session = AppSession.Boot(backend, "alice-id", "Alice");
+            backend.AddRoom("room-1", "pw", "alice-id");
+            session.EnterLobby();
+            session.JoinRoom("room-1", "pw");
+            session.RunUntil(() => UnityEngine.Object.FindObjectOfType<PDSSyncMenuPocDevice>() != null, "no sync menu device");
             EngineHost.RunFrames(150);
-            Assert.Equal((int)VRMeetingStateEnum.OnlineRoomState, stateManager.GetCurStateId());
-            return stateManager;
+            Assert.Equal((int)VRMeetingStateEnum.OnlineRoomState, session.StateManager.GetCurStateId());
+            return session;
         }
 
-        // Leaving the room, as the room's leave button does: nothing of the room stays for the next test.
-        internal static void LeaveRoom(IStateManager stateManager)
+        // Leaving the room with the sync menu's leave button: the app goes back to the lobby and nothing of the room stays.
+        internal static void LeaveRoom(AppSession session)
         {
-            EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.RoomDisconnectionState));
-            Assert.True(EngineHost.RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.DetermineNextRoomState, 2000));
+            EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
+            EngineHost.RunFrames(30);
+            UnityEngine.Object.FindObjectOfType<PDSLeaveMeetingFunction>().LeaveCurrentMeeting();
+            session.RunUntil("DetermineNextRoomState");
         }
 
         private static string Text(string key)
@@ -72,9 +73,8 @@ namespace Program.Tests
         [Fact]
         public void SyncMenuButtonsOpenTheirPanels()
         {
-            using (var backend = new BackendServer())
+            using (var session = EnterRoom(new BackendServer()))
             {
-                var stateManager = EnterRoom(backend);
                 var raised = new List<string>();
                 Callback<PDSOpenFileBrowserPanelEvent> file = e => raised.Add("file");
                 Callback<PDSOpenWebBrowserPanelEvent> web = e => raised.Add("web");
@@ -112,7 +112,7 @@ namespace Program.Tests
                 UnityEngine.Object.FindObjectOfType<PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
                 EngineHost.RunFrames(5);
                 Assert.Null(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
-                LeaveRoom(stateManager);
+                LeaveRoom(session);
             }
         }
 
@@ -235,9 +235,8 @@ namespace Program.Tests
         [Fact]
         public void FileRequestErrorInTheRoomShowsItsDialog()
         {
-            using (var backend = new BackendServer())
+            using (var session = EnterRoom(new BackendServer()))
             {
-                var stateManager = EnterRoom(backend);
 
                 EventBus.TriggerEvent(new FileRequestErrorEvent("STRING_ErrorHandling_CloudStorageAccessFalse"));
                 EngineHost.RunFrames(3);
@@ -248,7 +247,7 @@ namespace Program.Tests
                 dialog.OnClickConfirm();
                 EngineHost.RunFrames(3);
                 Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("FileRequestErrorDialog"));
-                LeaveRoom(stateManager);
+                LeaveRoom(session);
             }
         }
     }

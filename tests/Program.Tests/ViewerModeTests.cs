@@ -18,20 +18,20 @@ namespace Program.Tests
     // and in the room the control bar and the avatar move controller run.
     public class ViewerModeTests
     {
-        // Each state the app enters brings its canvas into the 2D menu, and the previous one goes; the login canvas takes the
-        // room ID and password the user types and hands them on when the user joins.
+        // Each state the app enters brings its canvas into the 2D menu, and the previous one goes; in the lobby the login
+        // canvas takes the room ID and password the user types, and its join button hands them on and the app joins that room.
         [Fact]
         public void EachStateShowsItsCanvasAndTheLoginCanvasTakesARoom()
         {
-            using (var backend = new BackendServer())
+            using (var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice"))
             {
-                var stateManager = SyncMenuAndDialogTests.Boot(backend);
+                var room = session.Backend.AddRoom("123456", "secret");
+                session.RunUntil("SelectAccountState");
                 Assert.True(VRSystem.instance.IsNonVRMode);
                 Assert.NotNull(VRMeeting2DMenuManager.instance.GetComponentInChildren<SelectAccountStateController>());
 
                 // Signed in, the app reaches the login.
-                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.WaitLoginState));
-                Assert.True(EngineHost.RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.WaitLoginState, 100));
+                session.EnterLobby();
                 EngineHost.RunFrames(5);
                 Assert.Null(VRMeeting2DMenuManager.instance.GetComponentInChildren<SelectAccountStateController>());
                 var login = VRMeeting2DMenuManager.instance.GetComponentInChildren<WaitLoginStateCanvasController>()
@@ -40,12 +40,15 @@ namespace Program.Tests
                 var joined = new List<string>();
                 var callback = new Callback<UI2DRoomIdPasswordConfirmClickEvent>(e => joined.Add(e.roomId + "/" + e.password));
                 EventBus.StartListeningEvent(callback);
+                login.OnSwitchToCodeModeButtonClick();
                 login.roomIdInputField.text = "123456";
                 login.passwordField.text = "secret";
                 login.OnJoinRoomByCodeView();
                 EventBus.StopListeningEvent(callback);
 
                 Assert.Equal(new[] { "123456/secret" }, joined);
+                session.RunUntil("OnlineRoomState");
+                Assert.Contains("alice-id", room.Present);
             }
         }
 
@@ -54,9 +57,8 @@ namespace Program.Tests
         [Fact]
         public void InTheRoomTheKeysTurnAndWalkTheAvatarAndTheControlBarOpensPanels()
         {
-            using (var backend = new BackendServer())
+            using (var session = SyncMenuAndDialogTests.EnterRoom(new BackendServer()))
             {
-                var stateManager = SyncMenuAndDialogTests.EnterRoom(backend);
                 EngineHost.RunFrames(5);
                 var canvas = VRMeeting2DMenuManager.instance.GetComponentInChildren<OnlineRoomStateCanvasController>();
                 Assert.NotNull(canvas);
@@ -86,7 +88,7 @@ namespace Program.Tests
                 EngineHost.RunFrames(5);
                 Assert.NotNull(Object.FindObjectOfType<PDSPanelFileBrowserController>());
 
-                SyncMenuAndDialogTests.LeaveRoom(stateManager);
+                SyncMenuAndDialogTests.LeaveRoom(session);
             }
         }
     }

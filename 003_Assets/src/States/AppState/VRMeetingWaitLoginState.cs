@@ -9,6 +9,7 @@ using VRMeeting.Events.AppEvents;
 using CommonComponent;
 using CommonComponent.Session;
 using VRMeeting.Events.TelemetryEvents;
+using VRMeeting.Multiplayer;
 using SmartLocalization;
 
 namespace VRMeeting.States.AppStates
@@ -28,6 +29,7 @@ namespace VRMeeting.States.AppStates
             EventBus.StartListeningEvent<LobbySettingMenuCloseEvent>(OnLobbySettingMenuClose);
             EventBus.StartListeningEvent<LobbyUploadLogMenuOpenEvent>(OnUploadLogMenuOpen);
             EventBus.StartListeningEvent<UploadLogMenuDisableEvent>(OnUploadLogMenuDisabled);
+            EventBus.StartListeningEvent<UI2DRoomIdPasswordConfirmClickEvent>(On2DUIConfirmClicked);
             EnableTeleportIfNeed();
 
             // Create the self avatar for lobby
@@ -62,6 +64,7 @@ namespace VRMeeting.States.AppStates
             EventBus.StopListeningEvent<LobbySettingMenuCloseEvent>(OnLobbySettingMenuClose);
             EventBus.StopListeningEvent<LobbyUploadLogMenuOpenEvent>(OnUploadLogMenuOpen);
             EventBus.StopListeningEvent<UploadLogMenuDisableEvent>(OnUploadLogMenuDisabled);
+            EventBus.StopListeningEvent<UI2DRoomIdPasswordConfirmClickEvent>(On2DUIConfirmClicked);
         }
 
         public override void UpdateState()
@@ -162,6 +165,13 @@ namespace VRMeeting.States.AppStates
             {
                 JoinFileRoom();
             }
+        }
+
+        // The viewer's 2D login canvas hands over the room it was given as the login menu does.
+        private void On2DUIConfirmClicked(UI2DRoomIdPasswordConfirmClickEvent theEvent)
+        {
+            VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData(theEvent.roomId, theEvent.password, MultiplayerServer.OfficialServer);
+            OnConfirmedButtonClicked();
         }
 
         private void OnPortraitClicked()
