@@ -2,28 +2,25 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Backend;
 using CommonComponent;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using VRAvatar;
 using VRAvatar.AvatarCreator;
 using VRAvatar.MachineLearning;
 using VRMeeting;
-using VRMeeting.Events.AppEvents;
-using VRMeeting.Events.UerLoginEvent;
-using VRMeeting.ViverseHome.Events;
 using Xunit;
 
 namespace Program.Tests
 {
-    // Jobs 11 and 13: the account's avatar is listed, generated from its VRM file, saved and set as the one in use;
-    // its controller runs the elbow IK each frame from the head and hands.
+    // Jobs 11-14: the app started with the account signed in on the platform; the account's avatar is listed, generated
+    // from its VRM file, saved and set as the one in use; the user calibrates; the self avatar's controller runs the elbow
+    // IK each frame from the head and hands; the generated avatar is exported to VRM and imported back.
     public class AvatarTests : IDisposable
     {
-        private BackendServer backend;
+        private readonly BackendServer backend = new BackendServer();
+        private AppSession session;
         private readonly List<string> log = new List<string>();
 
         private void OnLog(string message, string stack, LogType type)
@@ -31,17 +28,12 @@ namespace Program.Tests
             lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
         }
 
-        private string Trace()
-        {
-            string requests = backend == null ? "" : string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path));
-            lock (log) return requests + "\n" + string.Join("\n", log.Where(l => !l.StartsWith("Log:") && !l.Contains("google") && !l.Contains("getipdata")
-                && !l.Contains("LaserPointer") && !l.Contains("websocket")).TakeLast(40));
-        }
+        private string Trace() => session.Trace();
 
         public void Dispose()
         {
             Application.logMessageReceivedThreaded -= OnLog;
-            backend?.Dispose();
+            session?.Dispose();
         }
 
         private static bool Pause()
@@ -50,78 +42,43 @@ namespace Program.Tests
             return false;
         }
 
-        // The backend with Alice's account (her consents given before) and her saved VRM avatar, the app booted and
-        // signed in, up to the avatar setup.
-        private IStateManager BootToAvatarSetup(bool hasAvatar = true)
+        // Alice's saved VRM avatar on the backend, the app started with her account (a returning user) signed in on the
+        // platform; it signs in by itself and runs to the avatar setup.
+        private void BootToAvatarSetup(bool hasAvatar = true)
         {
-            EngineHost.Reset();
-            EventManager.CleanupEvents();
-            Application.logMessageReceivedThreaded += OnLog;
-            backend = new BackendServer();
-            backend.Start();
-            backend.WriteServerConfig(Application.persistentDataPath);
-            var account = backend.AddAccount("alice-id", "alice-token", "Alice");
-            account.AgreeLegal = true;
-            account.DataCollect["application_usage_tracking"] = 1;
-            var saved = new VRMeeting.SavedData.Data.TotalData { HasLoginedAccount = true, AgreeLegalInformation = true };
-            backend.SetPersonalData("alice-id", Newtonsoft.Json.JsonConvert.SerializeObject(saved));
             if (hasAvatar)
             {
+                backend.AddAccount("alice-id", null, "Alice");
                 backend.AddAvatar("alice-id", 7, "{\"gender\":1}", (int)AvatarType.Vrm);
                 backend.SetAvatarFile(7, "vrm", Start.AvatarResources.HumanoidVrm("Alice"));
             }
-
-            var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
-            Start.Boot.RunUntilWaiting(stateManager, 5000);
-            SignIn(stateManager, "alice-id", "alice-token", "Alice");
-            Assert.True(EngineHost.RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.AvatarSetupState || Pause(), 3000), Trace());
-            return stateManager;
+            session = AppSession.Boot(backend, "alice-id", "Alice");
+            Application.logMessageReceivedThreaded += OnLog;
+            session.RunUntil("AvatarSetupState");
         }
 
-        // The account sign-in, as the platform completes it (the token in the account handler and the user's profile).
-        private static void SignIn(IStateManager stateManager, string accountId, string token, string name)
-        {
-            var handler = (IAccountHandler)typeof(SocialManager).GetField("m_accountHanlder", BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(SocialManager.instance);
-            void Set(string field, object value) =>
-                typeof(IAccountHandler).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(handler, value);
-            Set("m_CurrentAccessToken", token);
-            Set("m_CurrentAccountId", accountId);
-            Set("m_CurrentUserId", accountId);
-            Set("m_currentLoginType", eLoginType.bySSO);
-            var profile = VRMeetingDataManager.instance.UsersData.Me.Profile;
-            profile.TellemexToken = token;
-            profile.Id = accountId;
-            profile.TellemexId = accountId;
-            profile.Name = name;
-            EventBus.TriggerEvent(new ExternalTellemexLoginUserCallbackEvent());
-            EngineHost.RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.CheckAndWaitTellemexState || Pause(), 8000);
-            EngineHost.RunFrames(3);
-            EventBus.TriggerEvent(new SigninSuccessEvent());
-        }
-
-        // The self avatar's controller, once generated and initialized.
+        // The self avatar's controller, once generated and initialized (its elbow IK's runner ready).
         private VRAvatarController SelfAvatarController()
         {
             MachineLearningRunner runner = null;
-            Assert.True(EngineHost.RunUntil(() => (runner = UnityEngine.Object.FindObjectOfType<MachineLearningRunner>()) != null && runner.IsInitialized
-                || Pause(), 3000), Trace());
+            session.RunUntil(() => VRMeetingAvatarManager.instance.SelfAvatar?.avatarController != null
+                && (runner = UnityEngine.Object.FindObjectOfType<MachineLearningRunner>()) != null && runner.IsInitialized, "the self avatar was not generated");
             EngineHost.RunFrames(30);
-            return UnityEngine.Object.FindObjectOfType<VRAvatarController>();
+            return VRMeetingAvatarManager.instance.SelfAvatar.avatarController;
         }
 
-        // A wrong token: the avatar list is refused (401) and the creator reports the failure; nothing is generated.
+        // A wrong token: the account signs in again on another device as the app starts, so the backend refuses the
+        // app's token; the app's avatar list is refused (401) and the creator reports the failure.
         [Fact]
         public void WrongTokenGetsTheListsError()
         {
-            BootToAvatarSetup();
-            SelfAvatarController();
-            VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken = "wrong-token";
-            string error = null;
-            VRMeetingAvatarCreatorManager.instance.DownloadAvatarList(() => error = "", e => error = e);
-            Assert.True(EngineHost.RunUntil(() => error != null || Pause(), 3000), Trace());
-            Assert.StartsWith("DownloadAvatarList failed! status: GeneralError", error);
-            Assert.Contains(backend.Requests, r => r.Path.EndsWith("avatars") && r.AuthKey == "wrong-token");
+            backend.AddAccount("alice-id", null, "Alice");
+            session = AppSession.Boot(backend, "alice-id", "Alice");
+            Application.logMessageReceivedThreaded += OnLog;
+            string token = Tellemex.User.GetAccessToken();
+            backend.SignInElsewhere("alice-id", "other-device-token");
+            session.RunUntil(() => Logged("OnDownloadAvatarProfileFailed] Error: DownloadAvatarList failed! status: GeneralError"), "no avatar list error", 3000);
+            Assert.Contains(backend.Requests, r => r.Path.EndsWith("avatars") && r.AuthKey == token);
         }
 
         // A new user without a saved avatar gets the app's default avatar (the VRM that ships with the app).
@@ -167,7 +124,7 @@ namespace Program.Tests
         {
             BootToAvatarSetup();
             var controller = SelfAvatarController();
-            var runner = UnityEngine.Object.FindObjectOfType<MachineLearningRunner>();
+            var runner = UnityEngine.Object.FindObjectsOfType<MachineLearningRunner>().Single(r => r.LeftElbow.transform == controller.LeftElbow);
             runner.LeftElbow.transform.position = runner.RightElbow.transform.position = new Vector3(9f, 9f, 9f);
             EngineHost.RunFrames(3);
 
@@ -213,7 +170,7 @@ namespace Program.Tests
         [Fact]
         public void StandingHeightFollowsTheHead()
         {
-            var stateManager = BootToAvatarSetup();
+            BootToAvatarSetup();
             SelfAvatarController();
             UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarSelectionMenuController>().OnRecalibrateButtonClicked();
             VRMeeting.Menu.CalibrationMenuController menu = null;
@@ -232,7 +189,7 @@ namespace Program.Tests
             var personal = VRMeetingDataManager.instance.PersonalSavedData.CurrentData.personalData;
             Assert.Equal(1.85f, personal.standingHeight, 3);
             Assert.Equal(1.3f, personal.sittingHeight, 3);
-            Assert.NotEqual((int)VRMeetingStateEnum.CalibrationState, stateManager.GetCurStateId());
+            Assert.NotEqual((int)VRMeetingStateEnum.CalibrationState, session.StateManager.GetCurStateId());
             Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")) || Pause(), 300), Trace());
         }
 
