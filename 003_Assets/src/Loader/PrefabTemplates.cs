@@ -105,6 +105,7 @@ namespace VRMeeting
             { "SpeakerCamDevice.camUIPrefab", new[] { "RectTransform" } },
             { "SpeakerCamDevice.camUIRootPrefab", new[] { "HorizontalLayoutGroup" } },
             { "SwitchBuildingPanelController.ToggleItemPrefab", new[] { "SwitchBuildingItemController" } },
+            { "UserRoleDevice.inviteToJoinMenuPrefab", new[] { "InviteToJoinMenuController" } },
             { "UserProfileDevice.avatarWebPanelPrefab", new[] { "AvatarWebPanelController" } },
             { "UserProfileDevice.panelPrefab", new[] { "UserProfilePanelController" } },
             { "UserProfileDevice.switchBuildingDialogPrefab", new[] { "SwitchBuildingPanelController" } },

@@ -64,6 +64,7 @@ namespace VRMeeting.AgoraRtm
                 Debug.Log("SyncRTMUserInteractBase::Init wait for SyncRTMManager inited");
                 isWaitingManager = true;
                 manager.OnInited += OnRTMManagerInited;
+                manager.Init();
             }
         }
 
