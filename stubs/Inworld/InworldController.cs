@@ -1,4 +1,6 @@
-// Stand-in for the Inworld AI Unity SDK (Inworld, Inworld.Packets, Inworld.Util): the cloud service can't be reached, so the controller never finishes its init and no packets arrive.
+// Stand-in for the Inworld AI Unity SDK (Inworld, Inworld.Packets, Inworld.Util) and its cloud service, which can't be had:
+// the controller inits and connects here, and the connected character answers the player's audio by echoing it: each chunk
+// sent comes back as the character's audio.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -52,7 +54,8 @@ namespace Inworld
         {
             if (instance == null) instance = this;
             SetState(ControllerStates.Initializing);
-            SetState(ControllerStates.Error);
+            SetState(ControllerStates.Initialized);
+            IsInworldInited = true;
         }
 
         private void OnDestroy()
@@ -71,6 +74,11 @@ namespace Inworld
         /// <summary>Audio for the current character (the SDK's protobuf byte string); dropped when not connected.</summary>
         public void SendAudioData<TChunk>(TChunk audioData)
         {
+            if (State == ControllerStates.Connected && CurrentCharacter != null && audioData is IEnumerable<byte> audio)
+            {
+                var character = new Actor { Id = CurrentCharacter.ID, Type = "AGENT" };
+                Receive(new AudioChunk { Routing = new Routing { Source = character, Target = new Actor { Type = "PLAYER" } }, Chunk = new AudioBytes(new List<byte>(audio).ToArray()) });
+            }
         }
 
         public void SendText(string text) { }
@@ -78,7 +86,7 @@ namespace Inworld
         public void Reconnect()
         {
             SetState(ControllerStates.Connecting);
-            SetState(ControllerStates.Err_LostConnection);
+            SetState(ControllerStates.Connected);
         }
 
         public Task Disconnect()

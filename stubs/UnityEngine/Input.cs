@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Input (no devices: nothing pressed) and KeyCode, Touch.
+// Stand-in for Unity's UnityEngine.Input (no devices: only the keys that SetKey holds, down in the frame after it) and KeyCode, Touch.
 using System;
 using System.Collections.Generic;
 
@@ -31,6 +31,7 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static readonly List<Touch> s_Touches = new List<Touch>();
+        static readonly Dictionary<KeyCode, int> s_DownFrame = new Dictionary<KeyCode, int>();
 
         public static bool anyKey => s_Held.Count > 0;
         public static bool anyKeyDown => false;
@@ -55,7 +56,7 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);
         public static bool GetKey(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKey(k);
-        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKeyDown(KeyCode key) => s_DownFrame.TryGetValue(key, out var frame) && frame == Time.frameCount;
         public static bool GetKeyDown(string name) => false;
         public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetKeyUp(string name) => false;
@@ -71,7 +72,7 @@ namespace UnityEngine
         public static void ResetInputAxes() { }
 
         /// <summary>Holds a key down or lets it go, as the user does on the keyboard (host and tests; not a Unity API).</summary>
-        public static void SetKey(KeyCode key, bool held) { if (held) s_Held.Add(key); else s_Held.Remove(key); }
-        internal static void ResetState() { s_Held.Clear(); s_Touches.Clear(); mousePosition = Vector3.zero; imeCompositionMode = IMECompositionMode.Auto; }
+        public static void SetKey(KeyCode key, bool held) { if (held && s_Held.Add(key)) s_DownFrame[key] = Time.frameCount + 1; else if (!held) s_Held.Remove(key); }
+        internal static void ResetState() { s_Held.Clear(); s_DownFrame.Clear(); s_Touches.Clear(); mousePosition = Vector3.zero; imeCompositionMode = IMECompositionMode.Auto; }
     }
 }

@@ -37,6 +37,8 @@ namespace VRMeeting
             { "AssembleGroupPanelController.userItemPrefab", new[] { "AssembleGroupUserItemController" } },
             { "AssistantManager.aiChatPanelPrefab", new[] { "AIChatPanelController" } },
             { "AssistantManager.assistantUIControllerPrefab", new[] { "AssistantUIController" } },
+            { "AssistantManager.inworldAssistant", new[] { "InworldAssistantController" } },
+            { "AssistantUIController.voiceCommandChatUIViewerPC", new[] { "ChatUIPCViewerController" } },
             { "AssistantUIController.voiceCommandAudioSourcePrefab", new[] { "AudioSource" } },
             { "CampusWorldMapClockCard.markPrefab", new[] { "CampusBoardRoomClockCardText" } },
             { "CaptionManager.captionSetLanguageDialogPrefab", new[] { "CaptionSetLanguageDialogController" } },
@@ -56,7 +58,8 @@ namespace VRMeeting
             { "DressingRoomController.avatarCreatorWebViewPrefab", new[] { "AvatarCreatorWebController" } },
             { "DressingRoomController.ftueExitDialogPrefab", new[] { "ExitDialogController" } },
             { "HostControlDevice.rolesAndPermissionPanelPrefab", new[] { "RolesAndPermissionsPanelController" } },
-            { "InworldAssistantController.inworldConnectControllerPrefab", new[] { "InworldCharacter" } },
+            { "InworldAssistantController.inworldConnectControllerPrefab", new[] { "InworldController" } },
+            { "InworldAssistantController.voiceCommandCharacterObj", new[] { "InworldCharacter" } },
             { "LofiMusicPlayerDataCenter.musicPrefab", new[] { "MusicInPersonalSpaceController" } },
             { "MinimapDevice.mapMenuPrefab", new[] { "BusinessMinimapMenuController" } },
             { "MixedRealityAttachObjectTutorial.dialogPrefab", new[] { "MRDialogController" } },
@@ -153,6 +156,12 @@ namespace VRMeeting
             { "SafeZoneDevice.safeZoneVisualizationPrefab", new string[0] },
             // shared content in the room
             { "VisibleGroupDropDownList.dropDownItemObjTemplate", new[] { "GroupDropDownItem" } },
+        };
+
+        // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
+        private static readonly HashSet<string> PrefabAssetFields = new HashSet<string>
+        {
+            "AssistantManager.inworldAssistant", "AssistantUIController.voiceCommandChatUIViewerPC", "InworldAssistantController.voiceCommandCharacterObj",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -271,7 +280,8 @@ namespace VRMeeting
                         // left empty in the prefab: the code sets it
                         continue;
                     }
-                    if (field.FieldType == typeof(GameObject) && named && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
+                    if (field.FieldType == typeof(GameObject) && named && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0
+                        && !PrefabAssetFields.Contains(type.Name + "." + field.Name))
                     {
                         // a template object inside the prefab, inactive, that the code clones beside it
                         GameObject inner = Child(root, field.Name);
