@@ -314,13 +314,15 @@ namespace VRMeeting
                     {
                         field.SetValue(component, Made(field.FieldType, field.Name, root, component.transform == root ? null : component.gameObject, made));
                     }
-                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract
+                    else if (typeof(Component).IsAssignableFrom(field.FieldType) && (!field.FieldType.IsAbstract || EnginePart(field.FieldType) != null)
                         && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour))
                     {
-                        // An engine part (a transform, a text, a button): one of its own for each field.
+                        // An engine part (a transform, a text, a button): one of its own for each field; an abstract one (a
+                        // TMP_Text) is the UI's kind of it.
                         Transform namedChild = root.Find(field.Name);
                         GameObject child = namedChild != null ? namedChild.gameObject : Child(root, field.Name);
-                        field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType));
+                        Type partType = field.FieldType.IsAbstract ? EnginePart(field.FieldType) : field.FieldType;
+                        field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(partType) ?? child.AddComponent(partType));
                     }
                 }
             }
@@ -416,6 +418,19 @@ namespace VRMeeting
             }
             // Else the plain one that an I-named base stands for (an IVRButton field is a VRButton).
             return abstractType.Name.StartsWith("I") ? FindComponentType(abstractType.Name.Substring(1)) : null;
+        }
+
+        // The UI component of an abstract engine part: its derived type whose name ends in "UGUI" (TMP_Text: TextMeshProUGUI).
+        private static Type EnginePart(Type abstractType)
+        {
+            foreach (Type type in abstractType.Assembly.GetTypes())
+            {
+                if (!type.IsAbstract && abstractType.IsAssignableFrom(type) && type.Name.EndsWith("UGUI"))
+                {
+                    return type;
+                }
+            }
+            return null;
         }
 
         private static GameObject Child(Transform root, string name)
