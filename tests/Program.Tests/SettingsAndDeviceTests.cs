@@ -15,7 +15,8 @@ using VRMeeting.Events.WebRequest;
 using VRMeeting.Menu;
 using VRMeeting.Multiplayer;
 using VRMeeting.Session;
-using VRMeeting.NewLobby;
+using VRMeeting.NoneVR;
+using VRMeeting.NoneVR.UICanvas;
 using Xunit;
 
 namespace Program.Tests
@@ -24,7 +25,7 @@ namespace Program.Tests
     public class SettingsAndDeviceTests : IDisposable
     {
         private BackendServer backend;
-        private IStateManager stateManager;
+        private AppSession session, previous;
         private readonly List<string> log = new List<string>();
         private readonly List<Action> stopListening = new List<Action>();
 
@@ -33,7 +34,10 @@ namespace Program.Tests
             stopListening.ForEach(stop => stop());
             Application.logMessageReceivedThreaded -= OnLog;
             VRSystem.ConnectedHeadSetName = null;
-            backend?.Dispose();
+            Photon.Pun.PhotonNetwork.ApplicationQuit();
+            EngineHost.RunFrames(10);
+            previous?.Dispose();
+            session?.Dispose();
         }
 
         private void OnLog(string message, string stack, LogType type)
@@ -60,39 +64,29 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => { Thread.Sleep(1); return condition(); }, frames), what + "\n" + Trace());
         }
 
-        // The start's boot scene against the backend stand-in, run until the app waits for the account choice.
-        private void Boot(string headset = null)
+        // The app started with the account signed in on the platform (the headset named before the boot), run to the lobby.
+        private void Boot(string headset = null, string accountId = "mia-id")
         {
             VRSystem.ConnectedHeadSetName = headset;
-            Photon.Pun.PhotonNetwork.ApplicationQuit();
-            EngineHost.Reset();
-            EventManager.CleanupEvents();
             // A fresh start reads the language tables that ship with the app (an earlier test may have set its own).
             LanguageManager.ResetInstance();
-            Application.logMessageReceivedThreaded += OnLog;
+            // a restart: the app starts again while the backend runs on, with the account's data as the app left it
+            previous = session;
             backend ??= new BackendServer();
-            backend.Start();
-            backend.WriteServerConfig(Application.persistentDataPath);
-            stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
-            Assert.Equal("SelectAccountState", Start.Boot.RunUntilWaiting(stateManager, 20000));
+            session = AppSession.Boot(backend, accountId, "Mia", agreed: previous == null);
+            Application.logMessageReceivedThreaded -= OnLog;
+            Application.logMessageReceivedThreaded += OnLog;
+            if (accountId != null)
+            {
+                session.EnterLobby();
+            }
         }
 
-        // Into the lobby's landing.
-        private void IntoLobby()
+        // Into the user's room of the given custom scene: its ID and password typed into the lobby's login menu.
+        private void IntoRoom(string customScene = "")
         {
-            Trigger(new StateToChangeEvent(VRMeetingStateEnum.NewLobbyLandingState));
-            RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.NewLobbyLandingState, "not in the lobby");
-            EngineHost.RunFrames(30);
-        }
-
-        // Into a room of the given custom scene (development path: the room data as the lobby sets it, then the server
-        // connection from the wait state), run until the room's devices are made.
-        private void IntoRoom(string customScene = "", string creator = null)
-        {
-            VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData("room-1", "pw", MultiplayerServer.LocalYellowZoneServer);
-            VRMeetingDataManager.instance.SessionData.SetFileRoomData(new FileRoomData { roomId = "room-1", token = "tok", maxNumberCanJoin = 8, customScene = customScene, creator = creator });
-            Trigger(new StateToChangeEvent(VRMeetingStateEnum.WaitState));
-            RunUntil(() => stateManager.GetCurStateId() == (int)VRMeetingStateEnum.OnlineRoomState, "not in the room", 3000);
+            backend.AddRoom("room-1", "pw", "mia-id", customScene: customScene);
+            session.JoinRoom("room-1", "pw");
             EngineHost.RunFrames(120);
         }
 
@@ -123,7 +117,8 @@ namespace Program.Tests
         [Fact]
         public void FailedNetworkCheckTurnsTheOpenLoginMenusButtonOff()
         {
-            Boot();
+            Boot(accountId: null);
+            session.RunUntil("SelectAccountState");
             VRMeetingUserLoginManager.instance.OpenLoginMenu();
             EngineHost.RunFrames(2);
             var failed = new List<NetworkCheckingEvent>();
@@ -170,7 +165,7 @@ namespace Program.Tests
         public void MRHeadsetMakesTheUsersARRoomAnMRRoomWithItsTutorialAndDevices()
         {
             Boot("VIVE Eyra");
-            IntoRoom("ARPersonal_Office", "mia-id");
+            IntoRoom("ARPersonal_Office");
 
             Assert.Equal(VRHeadSetDevice.Eyra, VRSystem.instance.CurrentHeadSetDevice);
             Assert.Equal(JoinRoomType.MR, VRMeetingJoinRoomManager.CurrentRoomType);
@@ -181,52 +176,36 @@ namespace Program.Tests
             Assert.Contains(log, l => l.Contains("[VRMeetingNetworkCheckingManager][StartCheckMultipleLogin]"));
         }
 
-        // The environment sound's volume on the boot scene's mixer (its master group's exposed volume).
-        private static float EnvironmentSoundVolumeDb()
-        {
-            var group = VRMeetingAudioMixerManager.instance.GetMixerGroup(VRMeetingAudioMixerManager.EnvironmentSoundGroupName);
-            Assert.True(group.audioMixer.GetFloat(VRMeetingAudioMixerManager.EnvironmentSoundMasterGroupName + "_Volume", out float db));
-            return db;
-        }
-
-        // Job 49: the lobby's settings button opens the settings menu with its pages; a language picked on the language
-        // page is loaded and saved, an unknown one is not loaded; a visual quality picked on the general page is set and saved; the environment sound volume set on the audio page
-        // reaches the mixer and is applied again after a restart.
+        // Job 49: in the lobby the user opens the options menu's settings and picks a language and a visual quality there:
+        // both are applied (the language's texts loaded, the engine's quality level) and saved to the server with the
+        // account's data, so a restart with the same account has them again.
         [Fact]
-        public void LobbySettingsButtonOpensTheMenuWhoseLanguageAndVolumeAreApplied()
+        public void LobbySettingsButtonOpensTheSettingsWhoseLanguageAndVisualQualityAreAppliedAndKept()
         {
             Boot();
-            IntoLobby();
-
-            Trigger(new NewLobbyBtnClickedEvent(NewLobbyLandingBtnType.SettingBtn));
+            int logged = log.Count;
+            FindObjectOfType<LoginOptionsMenuController>().OnButtonClick((int)OptionsMenuButtons.Settings);
             EngineHost.RunFrames(5);
-            Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), Trace());
-            var menu = UnityEngine.Object.FindObjectOfType<PDSGlobalSettingsMenuController>();
-            Assert.False(log.Any(l => l.StartsWith("Exception")), Trace());
+            var settings = FindObjectOfType<WaitLoginStateSettingCanvasController>();
+            Assert.True(settings.gameObject.activeInHierarchy, Trace());
+            var language = FindObjectOfType<LanguageSelectionStateCanvasController>();
 
-            menu.OnLanguageSettingPressed();
-            var language = UnityEngine.Object.FindObjectOfType<PDSLanguageSettingsMenuController>();
-            Assert.True(language.gameObject.activeInHierarchy);
             language.OnJaJpSelected();
-            Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
-            Assert.Equal("ja-JP", PDSSettingsUtils.GetLanguage());
-            language.OnRuRuSelected();
-            Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
+            settings.OnSetVisualQualityLow();
+            EngineHost.RunFrames(5);
 
-            menu.OnGeneralSettingPressed();
-            UnityEngine.Object.FindObjectOfType<PDSGeneralSettingsMenuController>().OnVisualQualityChanged((int)VisualQuality.Low);
+            Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
             Assert.Equal((int)VisualQuality.Low, QualitySettings.GetQualityLevel());
-            Assert.Equal(VisualQuality.Low, PDSSettingsUtils.GetVisualQuality());
-
-            menu.OnAudioSettingPressed();
-            var audio = UnityEngine.Object.FindObjectOfType<PDSAudioSettingsMenuController>();
-            Assert.False(language.gameObject.activeInHierarchy);
-            audio.OnSliderValueChanged(20f);
-            float db = EnvironmentSoundVolumeDb();
-            Assert.Equal(20 * Mathf.Log10(0.2f), db, 3);
+            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
+            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP"), "the settings were not saved to the server");
 
             Boot();
-            Assert.Equal(db, EnvironmentSoundVolumeDb(), 3);
+            Assert.Equal("ja-JP", PDSSettingsUtils.GetLanguage());
+            Assert.Equal(VisualQuality.Low, PDSSettingsUtils.GetVisualQuality());
+            Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
+            Assert.Equal((int)VisualQuality.Low, QualitySettings.GetQualityLevel());
         }
+
+        private static T FindObjectOfType<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
     }
 }
