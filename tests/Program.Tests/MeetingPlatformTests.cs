@@ -191,10 +191,14 @@ namespace Program.Tests
         {
             VRMeeting.Altatro.Portal.AltatroHomeDeeplinkSettingsModel settings = null;
             var onSettings = new Callback<VRMeeting.Altatro.Events.AltatroRequestUpdateDeeplinkSettingsEvent>(e => settings = e.settings);
-            EventBus.StartListeningEvent(onSettings);
             try
             {
-                EnterRoom("room-1", "host-1", b => b.AddDeeplinkSetting("PortalAtrium", "Atrium", "viverse://room/atrium"));
+                // listened for once the app has started (its start takes the listeners off), before it enters the room
+                EnterRoom("room-1", "host-1", b =>
+                {
+                    b.AddDeeplinkSetting("PortalAtrium", "Atrium", "viverse://room/atrium");
+                    EventBus.StartListeningEvent(onSettings);
+                });
                 Assert.True(EngineHost.RunUntil(() => settings != null, 6000), Trace());
             }
             finally
@@ -257,15 +261,15 @@ namespace Program.Tests
             SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
         }
 
-        // The texts of the app's notifications raised while the action runs and then until the awaited one comes (6 s at most).
-        private static List<string> NoticesOf(Action action, string awaited)
+        // The texts of the app's notifications raised as the room is entered (listened for once the app has started, as its
+        // start takes the listeners off) and then until the awaited one comes (6 s at most).
+        private List<string> NoticesOnEntering(Action<BackendServer> given, string awaited)
         {
             var notices = new List<string>();
             var onNotice = new Callback<VRMeeting.Altatro.VFB.Events.CreateOmniCommonNotificationEvent>(e => { lock (notices) notices.Add(e.message); });
-            EventBus.StartListeningEvent(onNotice);
             try
             {
-                action();
+                EnterRoom("room-1", "host-1", b => { given(b); EventBus.StartListeningEvent(onNotice); });
                 EngineHost.RunUntil(() => { lock (notices) return notices.Contains(awaited); }, 6000);
             }
             finally
@@ -293,8 +297,7 @@ namespace Program.Tests
         {
             UseText("STRING_Dynamic_Session_Reminder_Will_Start", "{0} starts in {1} minutes.");
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var notices = NoticesOf(() => EnterRoom("room-1", "host-1", b => GivenSession(b, "Design review", now + 300, now + 2100)),
-                "Design review starts in 5 minutes.");
+            var notices = NoticesOnEntering(b => GivenSession(b, "Design review", now + 300, now + 2100), "Design review starts in 5 minutes.");
             Assert.Contains("Design review starts in 5 minutes.", notices);
 
             // the room's agenda device loads the week as the calendar does when it opens (AltatroCalendarController.OpenCalendar)

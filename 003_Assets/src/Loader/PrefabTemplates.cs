@@ -309,7 +309,13 @@ namespace VRMeeting
                         // An engine part (a transform, a text, a button): one of its own for each field.
                         Transform namedChild = root.Find(field.Name);
                         GameObject child = namedChild != null ? namedChild.gameObject : Child(root, field.Name);
-                        field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType));
+                        Component part = field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(field.FieldType) ?? child.AddComponent(field.FieldType);
+                        if (part is Renderer renderer && renderer.sharedMaterial == null)
+                        {
+                            // a renderer shows a blank material in place of the art
+                            renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+                        }
+                        field.SetValue(component, part);
                     }
                 }
             }
