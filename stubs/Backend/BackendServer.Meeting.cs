@@ -23,6 +23,10 @@ public partial class BackendServer
     private readonly List<JObject> dynamicSessions = new List<JObject>();
     private readonly Dictionary<long, HashSet<string>> sessionUsers = new Dictionary<long, HashSet<string>>();
     private readonly List<JObject> reminders = new List<JObject>();
+    // By account id: the public spaces visited (room tokens), the space joined last, and (the admin console's) the space used last.
+    private readonly Dictionary<string, List<string>> visitedSpaces = new Dictionary<string, List<string>>();
+    private readonly Dictionary<string, JObject> lastJoinedSpaces = new Dictionary<string, JObject>();
+    private readonly Dictionary<string, string> lastUsedOmcSpaces = new Dictionary<string, string>();
 
     // The lock names of the individual user lock requests, by their api.
     private static readonly Dictionary<string, string> UserLockApis = new Dictionary<string, string>
@@ -124,7 +128,7 @@ public partial class BackendServer
     {
         if (!key.StartsWith("hostcontrol/") && !key.StartsWith("meetingtable/") && !key.StartsWith("vfborgmeeting/")
             && !key.StartsWith("btntagvscustomscene/") && !key.StartsWith("altatroportal/") && !key.StartsWith("publicspace/")
-            && !key.StartsWith("vfbdynamicsession"))
+            && !key.StartsWith("vfbdynamicsession") && !key.StartsWith("lastjoinedspace/"))
         {
             return null;
         }
@@ -136,7 +140,7 @@ public partial class BackendServer
         lock (gate)
         {
             return key.StartsWith("hostcontrol/") ? HostControl(q, key) : key.StartsWith("meetingtable/") ? MeetingTable(q, key)
-                : key.StartsWith("vfbdynamicsession") ? DynamicSession(q, key, account) : Platform(q, key);
+                : key.StartsWith("vfbdynamicsession") ? DynamicSession(q, key, account) : Platform(q, key, account);
         }
     }
 
@@ -256,10 +260,24 @@ public partial class BackendServer
         return new Reply(404, Fail("Not found: " + q.Path).Body);
     }
 
-    private Reply Platform(Req q, string key)
+    private Reply Platform(Req q, string key, Account account)
     {
         switch (key)
         {
+            case "vfborgmeeting/retrieveorgmeetingsbyorgtype":
+                return Ok(new JObject { ["meetings"] = new JArray(orgMeetings.Where(m => (string)m["orgId"] == (string)q.Json["orgId"]
+                    && (string)m["orgMeetingType"] == (string)q.Json["orgMeetingType"]).Select(m => m.DeepClone())) });
+            case "publicspace/adduservisitedpublicspace":
+                if (!visitedSpaces.TryGetValue(account.Id, out var visited))
+                {
+                    visitedSpaces[account.Id] = visited = new List<string>();
+                }
+                visited.Remove((string)q.Json["roomToken"]);
+                visited.Add((string)q.Json["roomToken"]);
+                return Ok(null);
+            case "lastjoinedspace/setlastjoinedspace":
+                lastJoinedSpaces[account.Id] = new JObject { ["roomToken"] = q.Json["roomToken"], ["password"] = q.Json["password"] };
+                return Ok(lastJoinedSpaces[account.Id].DeepClone());
             case "vfborgmeeting/retrieveorgmeetingtypebyroomtoken":
             {
                 var meeting = orgMeetings.FirstOrDefault(m => (string)m["roomToken"] == (string)q.Json["roomToken"]);
@@ -403,6 +421,9 @@ public partial class BackendServer
             {
                 case "space/info":
                     return Raw(omcSpaces.TryGetValue((string)q.Json["space_id"] ?? "", out var space) ? new JObject { ["space"] = space.DeepClone() } : new JObject());
+                case "space/update_last_used":
+                    lastUsedOmcSpaces[FindAccount(q.AuthKey).Id] = (string)q.Json["room_token"];
+                    return Raw(new JObject { ["message"] = "ok" });
                 case "building/info":
                     return Raw(omcBuildings.TryGetValue((string)q.Json["building_id"] ?? "", out var building)
                         ? new JObject { ["building_info"] = building.DeepClone() } : new JObject());
