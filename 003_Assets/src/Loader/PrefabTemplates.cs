@@ -322,7 +322,13 @@ namespace VRMeeting
                         Transform namedChild = root.Find(field.Name);
                         GameObject child = namedChild != null ? namedChild.gameObject : Child(root, field.Name);
                         Type partType = field.FieldType.IsAbstract ? EnginePart(field.FieldType) : field.FieldType;
-                        field.SetValue(component, field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(partType) ?? child.AddComponent(partType));
+                        Component part = field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(partType) ?? child.AddComponent(partType);
+                        if (part is Renderer renderer && renderer.sharedMaterial == null)
+                        {
+                            // a renderer shows a blank material in place of the art
+                            renderer.sharedMaterial = new Material(Shader.Find("Standard"));
+                        }
+                        field.SetValue(component, part);
                     }
                 }
             }
