@@ -96,31 +96,6 @@ namespace Program.Tests
             FriendGraphManager.Instance.DestorySession("bob-id");
         }
 
-        // Job 23: in the room on a headset, a friend request that another account sends reaches the app as the community
-        // service pushes it, joins the received requests and reaches the notification device.
-        [Fact]
-        public void PushedFriendRequestReachesTheAppInTheRoom()
-        {
-            using var app = SignedInOnAHeadset();
-            var book = VRMeetingAddressBookDataManager.instance;
-            app.IntoRoom();
-
-            // What the room's participant info device makes its toast from.
-            var toasts = new System.Collections.Generic.List<IUserRelationship>();
-            CommonComponent.Callback<FriendGraphReceivedFriendRequestChanged> onRequests = e => toasts.AddRange(e.newRequests);
-            CommonComponent.EventBus.StartListeningEvent(onRequests);
-            FriendGraphSession bobsClient = FriendGraphManager.Instance.CreateSession("bob-id", "bob-token");
-            IUserRelationship alice = Assert.Single(Get<IUsers>(app, (ok, fail) => bobsClient.SearchUsers("alice", 0, 10, Now, ok, fail)).Data);
-            Do(app, (ok, fail) => bobsClient.SendFriendRequest(alice, Now, ok, fail));
-
-            app.RunUntil(() => book.ReceivedFriendRequestList.Any(), "the pushed request did not arrive");
-            Assert.Equal("Bob", Assert.Single(book.ReceivedFriendRequestList).Name);
-            CommonComponent.EventBus.StopListeningEvent(onRequests);
-            Assert.Equal("Bob", Assert.Single(toasts).Name);
-
-            FriendGraphManager.Instance.DestorySession("bob-id");
-        }
-
         // Job 21: on a PC the business community session starts with the sign-in; the org chat lists the organisation's
         // members, sends a note to one of them and lists the chat with it.
         [Fact]

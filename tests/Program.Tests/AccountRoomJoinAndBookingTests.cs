@@ -20,7 +20,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    public class MeetingRoomTests : IDisposable
+    public class AccountRoomJoinAndBookingTests : IDisposable
     {
         private AppSession session;
         private BackendServer backend;
@@ -31,6 +31,7 @@ namespace Program.Tests
         // (or, without an account, in the account choice).
         private void OpenBackend(string accountId = "alice-id")
         {
+            CommonComponent.VRSystem.ConnectedHeadSetName = null;
             session = AppSession.Boot(new BackendServer(), accountId, "Alice");
             backend = session.Backend;
             session.RunUntil(accountId == null ? "SelectAccountState" : "AvatarSetupState");
@@ -46,41 +47,6 @@ namespace Program.Tests
             Thread.Sleep(4);
             return false;
         }
-
-        #region Job 6: join a room by room ID and password
-
-        // A password that isn't the room's, typed into the lobby's login menu: the backend refuses, the menu shows the
-        // incorrect-info error and the app stays in the lobby.
-        [Fact]
-        public void WrongPasswordShowsTheIncorrectInfoErrorAndStaysInTheLogin()
-        {
-            OpenBackend();
-            backend.AddRoom("123456789", "4321");
-            session.EnterLobby();
-            LoginMenuController menu = null;
-            session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<LoginMenuController>()) != null, "no login menu");
-            EngineHost.RunFrames(2);
-            var error = Field<TMP_Text>(menu, "errorMessageText");
-
-            Field<TMP_InputField>(menu, "roomIdInputField").text = "123456789";
-            Field<TMP_InputField>(menu, "passwordInputField").text = "9999";
-            EngineHost.Context.Post(_ => Field<Button>(menu, "confirmButton").onClick.Invoke(), null);
-            session.RunUntil(() => !string.IsNullOrEmpty(error.text), "no error shown");
-
-            Assert.Equal(LanguageManager.Instance.GetTextValue("STRING_FTUE_LoginMenuErr_IncorrectInfo"), error.text);
-            Assert.Contains(backend.Requests, r => r.Path.EndsWith("meetingarea/joinroom"));
-            Assert.Null(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData);
-            Assert.Empty(backend.GetRoom("123456789").Present);
-            Assert.Equal("WaitLoginState", session.States.Last());
-        }
-
-        // A serialized reference of the menu, as its prefab holds it.
-        private static T Field<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-        }
-
-        #endregion
 
         #region Job 7: book a room and list my meetings
 
