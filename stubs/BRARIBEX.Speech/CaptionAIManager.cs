@@ -1,4 +1,5 @@
-// Stand-in for BRARIBEX.Speech.CaptionAIManager, the caption AI service client: in process, init succeeds, no captions arrive.
+// Stand-in for BRARIBEX.Speech.CaptionAIManager, the caption AI service client: in process, init succeeds; no audio is
+// recognised: the host gives the line a user said (Recognise), and each client in that user's room with captions on gets it.
 using System;
 using System.Collections.Generic;
 
@@ -18,6 +19,11 @@ namespace BRARIBEX.Speech
         private meetingStatusListener meetingListener;
         private sttStatusListener sttListener;
         private captionListener onCaption;
+        private string uid;
+        private string userName;
+
+        // The clients that joined a room.
+        private static readonly List<CaptionAIManager> joined = new List<CaptionAIManager>();
 
         public bool IsInit { get; private set; }
         public string RoomId { get; private set; }
@@ -30,6 +36,8 @@ namespace BRARIBEX.Speech
 
         public void Init(string uid, string name, string token, string countryCode, bool isReconnect, Action<bool> onInitCompleted)
         {
+            this.uid = uid;
+            userName = name;
             IsInit = true;
             onInitCompleted?.Invoke(true);
         }
@@ -38,6 +46,7 @@ namespace BRARIBEX.Speech
         {
             IsInit = false;
             RoomId = null;
+            lock (joined) joined.Remove(this);
             onCaption = null;
         }
 
@@ -60,11 +69,39 @@ namespace BRARIBEX.Speech
 
         public void UnMuteMicrophone() => IsMicrophoneMuted = false;
 
-        public void JoinRoom(string roomId) => RoomId = roomId;
+        public void JoinRoom(string roomId)
+        {
+            RoomId = roomId;
+            lock (joined) joined.Add(this);
+        }
+
+        /// <summary>
+        /// The host's side of the service: the line that it recognised from the microphone of the user uid (whose client
+        /// is in a room and not muted), in that client's source language; each client of the room with captions on gets it.
+        /// </summary>
+        public static void Recognise(string uid, string text)
+        {
+            List<CaptionAIManager> listeners;
+            CaptionAIManager speaker;
+            lock (joined)
+            {
+                speaker = joined.Find(c => c.uid == uid && !c.IsMicrophoneMuted);
+                listeners = joined.FindAll(c => speaker != null && c.RoomId == speaker.RoomId && c.onCaption != null);
+            }
+            foreach (CaptionAIManager listener in listeners)
+            {
+                listener.onCaption("onCaption", new Caption
+                {
+                    uid = uid, userName = speaker.userName, text = text, language = speaker.SourceLanguage, isFinal = true,
+                    timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+                });
+            }
+        }
 
         public void LeaveRoom()
         {
             RoomId = null;
+            lock (joined) joined.Remove(this);
             if (IsMeeting)
             {
                 IsMeeting = false;

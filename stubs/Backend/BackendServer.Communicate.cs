@@ -1,4 +1,6 @@
 // Stand-in for the meeting backend: the routes of voice, captions, address book, community and invitations.
+using System.Collections.Generic;
+using System.Linq;
 using FriendGraphService;
 using Newtonsoft.Json.Linq;
 
@@ -12,6 +14,14 @@ public partial class BackendServer
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
     private partial Reply RouteCommunicate(Req q, string key);
 
+    private readonly List<JObject> aiUsages = new List<JObject>();
+
+    /// <summary>An AI service (0 caption, 1 meeting) that the org's admin console switched on (1) or off (0).</summary>
+    public void SetAIUsage(string orgId, int type, int @switch)
+    {
+        lock (aiUsages) aiUsages.Add(new JObject { ["org_id"] = orgId, ["type"] = type, ["switch"] = @switch });
+    }
+
     /// <summary>The Agora app id that the backend hands to the app's RTM client.</summary>
     public string AgoraAppId { get; set; } = "agora-app";
 
@@ -24,6 +34,10 @@ public partial class BackendServer
                 return Ok(new JObject { ["appId"] = AgoraAppId });
             case "agora/getrtmaccesstoken":
                 return Ok(new JObject { ["token"] = "rtm-" + (string)q.Json["uid"] });
+            // the admin console's AI usages of the org (its type: 0 caption, 1 meeting; its switch: 0 off, 1 on)
+            case "omc/org/ai_usage":
+                lock (aiUsages) return Raw(new JArray(aiUsages.Where(u => (string)u["org_id"] == (string)q.Json["org_id"])
+                    .Select(u => new JObject { ["type"] = u["type"], ["switch"] = u["switch"] })));
         }
         return null;
     }

@@ -654,7 +654,7 @@ public partial class BackendServer : IDisposable
                 return Raw(new JObject { ["message"] = "ok" });
             }
         }
-        return OmcSpace(q, api) ?? new Reply(404, Fail("Not found: " + q.Path).Body);
+        return OmcSpace(q, api) ?? RouteCommunicate(q, "omc/" + api) ?? new Reply(404, Fail("Not found: " + q.Path).Body);
     }
 
     private Reply GetPersonalData(Account account, string service)

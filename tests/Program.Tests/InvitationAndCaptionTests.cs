@@ -1,11 +1,16 @@
 using System;
+using System.IO;
 using Backend;
+using BRARIBEX.Speech;
 using CommonComponent;
 using Newtonsoft.Json.Linq;
 using Photon.Pun;
 using VRMeeting;
 using VRMeeting.AgoraRtm;
+using VRMeeting.Events.SyncMenu;
 using VRMeeting.Menu.UserRole;
+using VRMeeting.SyncMenu.Tool;
+using TMPro;
 using UnityEngine;
 using Xunit;
 
@@ -27,14 +32,19 @@ namespace Program.Tests
             EngineHost.RunFrames(10);
             session?.Dispose();
             VRSystem.ConnectedHeadSetName = null;
+            File.Delete(OrgConfig);
         }
 
-        private void EnterRoom()
+        // The device's org setting, read at sign-in when the account names no org.
+        private static readonly string OrgConfig = Path.Combine(Application.persistentDataPath, "OrgInfoConfig.txt");
+
+        private void EnterRoom(Action<BackendServer> given = null)
         {
             VRSystem.ConnectedHeadSetName = "VIVE Focus 3";
             AddressBookUtils.IsSupportFriendGraph = true;
             session = AppSession.Boot(backend, Alice, "Alice");
             backend.AddRoom("room-1", "pw", Alice);
+            given?.Invoke(backend);
             session.EnterLobby();
             session.JoinRoom("room-1", "pw");
         }
@@ -78,6 +88,41 @@ namespace Program.Tests
             session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2",
                 "the app did not go into Bob's room");
             bob.Dispose();
+        }
+
+        // Job 17: in a space of the user's org, whose admin console has captions on, Live caption asks the speaking and caption
+        // languages; once they are picked the caption panel opens, the caption engine is in the room's space and the line that
+        // the speech service recognises from the user shows on the panel; pressing Live caption again closes it.
+        [Fact]
+        public void LiveCaptionInThePickedLanguagesShowsTheRecognisedLine()
+        {
+            File.WriteAllText(OrgConfig, "{\"OrgId\":\"org-1\",\"OrgName\":\"Org\"}");
+            backend.SetAIUsage("org-1", 0, 1);
+            EnterRoom(b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "persistent", "Atrium"));
+            session.RunUntil(() => CaptionManager.instance.IsCaptionAvailable(), "captions are not available");
+            EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
+            PDSLiveCaptionButtonMenuController button = null;
+            session.RunUntil(() => (button = UnityEngine.Object.FindObjectOfType<PDSLiveCaptionButtonMenuController>()) != null, "no Live caption button");
+            button.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+
+            CaptionSetLanguageDialogController dialog = null;
+            session.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<CaptionSetLanguageDialogController>()) != null, "no language dialog");
+            AppSession.Field<TMP_Dropdown>(dialog, "speakingLanguageDropdown").value = (int)SpeakingLanguageCode.de_DE;
+            AppSession.Field<TMP_Dropdown>(dialog, "captionLanguageDropdown").value = (int)CaptionLanguageCode.ja_JP;
+            AppSession.Field<UnityEngine.UI.Button>(dialog, "confirmButton").onClick.Invoke();
+            CaptionUIController panel = null;
+            session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<CaptionUIController>()) != null && panel.IsUIOpen(), "no caption panel");
+            Assert.Equal("de-DE", PDSSettingsUtils.GetSpeakingLanguage());
+            Assert.Equal("ja-JP", PDSSettingsUtils.GetCaptionLanguage());
+
+            var text = AppSession.Field<TextMeshProUGUI>(panel, "captionText");
+            session.RunUntil(() =>
+            {
+                CaptionAIManager.Recognise(Alice, "Guten Morgen");
+                return text.text == "Guten Morgen";
+            }, "the recognised line did not show");
+            button.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            Assert.False(panel.IsUIOpen());
         }
     }
 }

@@ -52,6 +52,7 @@ namespace VRMeeting.States.AppStates {
     void OnSigninSuccessEvent(SigninSuccessEvent evt) {
       Debug.Log("[VRMeetingCheckAndWaitTellemexState::OnSigninSuccessEvent]");
       CreateSelfUserData();
+      CaptionManager.instance.InitByViverse();
       GotoNextState();
     }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using CommonComponent;
 using TMPro;
 using UnityEngine;
@@ -26,6 +28,17 @@ namespace VRMeeting
 
         private void Awake()
         {
+            // One option a language, in the order of the language codes that the values are read as.
+            if (speakingLanguageDropdown != null)
+            {
+                speakingLanguageDropdown.AddOptions(Enum.GetValues(typeof(SpeakingLanguageCode)).Cast<SpeakingLanguageCode>().Distinct()
+                    .Select(code => CaptionUtils.ToSpeakingLanguageText(code)).ToList());
+            }
+            if (captionLanguageDropdown != null)
+            {
+                captionLanguageDropdown.AddOptions(Enum.GetValues(typeof(CaptionLanguageCode)).Cast<CaptionLanguageCode>()
+                    .Select(code => CaptionUtils.LocaleMapping(code)).ToList());
+            }
             if (confirmButton != null)
             {
                 confirmButton.onClick.AddListener(OnConfirmBtnClick);
