@@ -85,7 +85,7 @@ namespace BRARIBEX.Speech
             CaptionAIManager speaker;
             lock (joined)
             {
-                speaker = joined.Find(c => c.uid == uid && !c.IsMicrophoneMuted);
+                speaker = joined.FindLast(c => c.uid == uid && !c.IsMicrophoneMuted);
                 listeners = joined.FindAll(c => speaker != null && c.RoomId == speaker.RoomId && c.onCaption != null);
             }
             foreach (CaptionAIManager listener in listeners)
