@@ -64,8 +64,9 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => { Thread.Sleep(1); return condition(); }, frames), what + "\n" + Trace());
         }
 
-        // The app started with the account signed in on the platform (the headset named before the boot), run to the lobby.
-        private void Boot(string headset = null, string accountId = "mia-id")
+        // The app started with the account signed in on the platform (the headset named before the boot, the device's
+        // language given), run to the lobby.
+        private void Boot(string headset = null, string accountId = "mia-id", SystemLanguage deviceLanguage = SystemLanguage.English)
         {
             VRSystem.ConnectedHeadSetName = headset;
             // A fresh start reads the language tables that ship with the app (an earlier test may have set its own).
@@ -74,6 +75,7 @@ namespace Program.Tests
             previous = session;
             backend ??= new BackendServer();
             session = AppSession.Boot(backend, accountId, "Mia", agreed: previous == null);
+            Application.systemLanguage = deviceLanguage;
             Application.logMessageReceivedThreaded -= OnLog;
             Application.logMessageReceivedThreaded += OnLog;
             if (accountId != null)
@@ -204,6 +206,69 @@ namespace Program.Tests
             Assert.Equal(VisualQuality.Low, PDSSettingsUtils.GetVisualQuality());
             Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
             Assert.Equal((int)VisualQuality.Low, QualitySettings.GetQualityLevel());
+        }
+
+        // The environment sound's volume on the boot scene's mixer (its master group's exposed volume).
+        private static float EnvironmentSoundVolumeDb()
+        {
+            var group = VRMeetingAudioMixerManager.instance.GetMixerGroup(VRMeetingAudioMixerManager.EnvironmentSoundGroupName);
+            Assert.True(group.audioMixer.GetFloat(VRMeetingAudioMixerManager.EnvironmentSoundMasterGroupName + "_Volume", out float db));
+            return db;
+        }
+
+        // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume
+        // dragged on its audio page reaches the mixer and is saved with the account's data, so a restart applies it again.
+        [Fact]
+        public void RoomSettingsAudioPageSetsTheEnvironmentSoundVolumeOnTheMixerAndARestartKeepsIt()
+        {
+            Boot();
+            IntoRoom();
+            int logged = log.Count;
+            FindObjectOfType<ViewerInRoomControlBarController>().OnSettingButtonClick();
+            EngineHost.RunFrames(5);
+            var menu = FindObjectOfType<PDSGlobalSettingsMenuController>();
+            Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), Trace());
+            menu.OnAudioSettingPressed();
+            EngineHost.RunFrames(2);
+            var audio = FindObjectOfType<PDSAudioSettingsMenuController>();
+            Assert.True(audio.gameObject.activeInHierarchy, Trace());
+
+            // the user drags the page's volume slider to 20 and lets it go
+            menu.GetComponentsInChildren<UnityEngine.UI.Slider>(true).Single(s => s.name == "environmentSoundVolumeSlider").value = 20f;
+            audio.OnSliderValueChanged(20f);
+            audio.OnSliderValueStopChange();
+            EngineHost.RunFrames(2);
+
+            float db = EnvironmentSoundVolumeDb();
+            Assert.Equal(20 * Mathf.Log10(0.2f), db, 3);
+            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
+            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"environmentSoundVolume\":20"), "the volume was not saved to the server");
+
+            Boot();
+            Assert.Equal(db, EnvironmentSoundVolumeDb(), 3);
+        }
+
+        // Job 49, an unknown language: picked on the lobby's language page (one the app has no texts for) it is not loaded
+        // but saved as picked, and the next start falls back to the device's language, saved on the server.
+        [Fact]
+        public void AnUnknownLanguagePickedInTheLobbyFallsBackToTheDevicesLanguageOnTheNextStart()
+        {
+            Boot();
+            FindObjectOfType<LoginOptionsMenuController>().OnButtonClick((int)OptionsMenuButtons.Settings);
+            EngineHost.RunFrames(5);
+            var language = FindObjectOfType<LanguageSelectionStateCanvasController>();
+
+            language.OnJaJpSelected();
+            language.OnSvSeSelected();
+            EngineHost.RunFrames(5);
+
+            Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
+            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"sv-SE\""), "the picked language was not saved");
+
+            Boot(deviceLanguage: SystemLanguage.French);
+            Assert.Equal("fr-FR", PDSSettingsUtils.GetLanguage());
+            Assert.Equal("fr-FR", LanguageManager.Instance.LoadedLanguage);
+            RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"fr-FR\""), "the fallback was not saved");
         }
 
         private static T FindObjectOfType<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();

@@ -149,11 +149,12 @@ namespace VRMeeting
                             "helpSettingsMenuController/PDSHelpSettingsMenuController", "helpSettingsMenuController/PDSHelpSettingsMenuView",
                             "aboutSettingsMenuController/PDSAboutSettingsMenuController", "aboutSettingsMenuController/PDSAboutSettingsMenuView",
                             "updateVersionButton/InteractButton");
-                        // The pages' dropdown holds the general page's four power-save choices (three times and "never")
-                        // and its caption text.
-                        var powerSave = template.GetComponentInChildren<TMPro.TMP_Dropdown>(true);
+                        // The general page's dropdown holds its four power-save choices (three times and "never") and its
+                        // caption text; the audio page's environment sound slider goes from 0 to 100 (%).
+                        var powerSave = template.transform.Find("powerSaveDropDown").GetComponent<TMPro.TMP_Dropdown>();
                         if (powerSave.options.Count == 0)
                         {
+                            template.transform.Find("environmentSoundVolumeSlider").GetComponent<UnityEngine.UI.Slider>().maxValue = 100;
                             powerSave.AddOptions(new System.Collections.Generic.List<string> { "", "", "", "" });
                             var caption = new GameObject("Label");
                             caption.transform.SetParent(powerSave.transform, false);
