@@ -145,12 +145,15 @@ namespace Program.Tests
             Assert.InRange(MemoryStatusWrapper.AvailMemSize, 1, int.MaxValue);
         }
 
-        // Job 50: in a room (viewer mode) the survival guide runs its steps: its opening dialog shows and, once started,
-        // the next step runs.
-        [Fact]
-        public void SurvivalGuideOpensAndGoesOnToItsNextStepInARoom()
+        // Job 50: in a room, in viewer mode and in VR mode (the headset's controllers in hand), the survival guide runs its
+        // steps: its opening dialog shows and, once started, the next step runs.
+        [Theory]
+        [InlineData(null)]
+        [InlineData("VIVE Focus 3")]
+        public void SurvivalGuideOpensAndGoesOnToItsNextStepInARoom(string headset)
         {
-            Boot();
+            IInputManager.DisableInput(false);
+            Boot(headset);
             IntoRoom();
             RunUntil(() => UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>() != null, "no survival guide dialog");
             int logged = log.Count;

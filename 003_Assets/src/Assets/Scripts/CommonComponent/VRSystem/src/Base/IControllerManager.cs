@@ -58,9 +58,32 @@ namespace CommonComponent
         public abstract void HapticPulse(float secs, float amplitude);
         protected abstract bool SetControllerModelVisible(bool visible);
 
+        // The model of the worn headset's controllers; none in non-VR mode, not defined for a headset of unknown controllers.
         public virtual VRControllerRenderModelType GetRenderModelType()
         {
-            return VRSystem.instance.IsNonVRMode ? VRControllerRenderModelType.NoDevice : VRControllerRenderModelType.NotDefined;
+            if (VRSystem.instance.IsNonVRMode)
+            {
+                return VRControllerRenderModelType.NoDevice;
+            }
+            switch (VRSystem.instance.CurrentHeadSetDevice)
+            {
+                case VRHeadSetDevice.Vive:
+                case VRHeadSetDevice.VivePro:
+                case VRHeadSetDevice.VivePro2:
+                    return VRControllerRenderModelType.Vive;
+                case VRHeadSetDevice.Focus:
+                    return VRControllerRenderModelType.Focus;
+                case VRHeadSetDevice.Horus:
+                    return VRControllerRenderModelType.Horus;
+                case VRHeadSetDevice.Index:
+                    return VRControllerRenderModelType.Index;
+                case VRHeadSetDevice.Oculus:
+                    return VRControllerRenderModelType.Oculus;
+                case VRHeadSetDevice.OculusQuest:
+                    return VRControllerRenderModelType.OculusQuest;
+                default:
+                    return VRControllerRenderModelType.NotDefined;
+            }
         }
 
         /// <summary> Binds this manager to the controller object of the camera rig. </summary>
