@@ -92,18 +92,28 @@ namespace Program.Tests
             EngineHost.RunFrames(120);
         }
 
-        // Job 55: in a VR room the controllers' hints show; with emoji on the right hand, the right grip runs the emoji
-        // command (its option menu opens) and the opened menu turns the hand's laser pointer on with its beam.
+        // Job 55: in a VR room the controllers' hints show, the touchpad's for its teleport command, which the touchpad runs;
+        // with emoji on the right hand, the right grip runs the emoji command (its option menu opens) and the opened menu
+        // turns the hand's laser pointer on with its beam.
         [Fact]
         public void RightGripOpensTheEmojiMenuAndThePointerShowsItsBeamInAVRRoom()
         {
             IInputManager.DisableInput(false);
             Boot("VIVE Focus 3");
             IntoRoom();
+            int logged = log.Count;
             Assert.True(VRMeetingControllerHintManager.instance.IsShowingRightHint, Trace());
+            // the touchpad's hint names the command bound to it, the teleport (the language table has no text for its key),
+            // and pressing the touchpad runs it
+            var hint = (VRMeeting.Events.ControllerHint.VrMeetingControllerHint)VRSystem.instance.RightControllerManager.CalloutHint;
+            Assert.Equal("STRING_CallOutHint_Teleport", hint.GetHintText(ButtonId.TOUCH_PAD));
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, true);
+            EngineHost.RunFrames(3);
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, false);
+            EngineHost.RunFrames(3);
+            Assert.Contains(log, l => l.Contains("[TeleporterIdleState][ShowTeleportVisualization]"));
             Trigger(new EnableSelfEmojiEvent(Hand.RIGHT, true));
             EngineHost.RunFrames(5);
-            int logged = log.Count;
 
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.GRIP, true);
             EngineHost.RunFrames(3);
