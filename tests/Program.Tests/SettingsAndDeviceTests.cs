@@ -64,8 +64,9 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => { Thread.Sleep(1); return condition(); }, frames), what + "\n" + Trace());
         }
 
-        // The app started with the account signed in on the platform (the headset named before the boot), run to the lobby.
-        private void Boot(string headset = null, string accountId = "mia-id")
+        // The app started with the account signed in on the platform (the headset named before the boot, the device's
+        // language given), run to the lobby.
+        private void Boot(string headset = null, string accountId = "mia-id", SystemLanguage deviceLanguage = SystemLanguage.English)
         {
             VRSystem.ConnectedHeadSetName = headset;
             // A fresh start reads the language tables that ship with the app (an earlier test may have set its own).
@@ -74,6 +75,7 @@ namespace Program.Tests
             previous = session;
             backend ??= new BackendServer();
             session = AppSession.Boot(backend, accountId, "Mia", agreed: previous == null);
+            Application.systemLanguage = deviceLanguage;
             Application.logMessageReceivedThreaded -= OnLog;
             Application.logMessageReceivedThreaded += OnLog;
             if (accountId != null)
@@ -90,18 +92,28 @@ namespace Program.Tests
             EngineHost.RunFrames(120);
         }
 
-        // Job 55: in a VR room the controllers' hints show; with emoji on the right hand, the right grip runs the emoji
-        // command (its option menu opens) and the opened menu turns the hand's laser pointer on with its beam.
+        // Job 55: in a VR room the controllers' hints show, the touchpad's for its teleport command, which the touchpad runs;
+        // with emoji on the right hand, the right grip runs the emoji command (its option menu opens) and the opened menu
+        // turns the hand's laser pointer on with its beam.
         [Fact]
         public void RightGripOpensTheEmojiMenuAndThePointerShowsItsBeamInAVRRoom()
         {
             IInputManager.DisableInput(false);
             Boot("VIVE Focus 3");
             IntoRoom();
+            int logged = log.Count;
             Assert.True(VRMeetingControllerHintManager.instance.IsShowingRightHint, Trace());
+            // the touchpad's hint names the command bound to it, the teleport (the language table has no text for its key),
+            // and pressing the touchpad runs it
+            var hint = (VRMeeting.Events.ControllerHint.VrMeetingControllerHint)VRSystem.instance.RightControllerManager.CalloutHint;
+            Assert.Equal("STRING_CallOutHint_Teleport", hint.GetHintText(ButtonId.TOUCH_PAD));
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, true);
+            EngineHost.RunFrames(3);
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, false);
+            EngineHost.RunFrames(3);
+            Assert.Contains(log, l => l.Contains("[TeleporterIdleState][ShowTeleportVisualization]"));
             Trigger(new EnableSelfEmojiEvent(Hand.RIGHT, true));
             EngineHost.RunFrames(5);
-            int logged = log.Count;
 
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.GRIP, true);
             EngineHost.RunFrames(3);
@@ -143,12 +155,15 @@ namespace Program.Tests
             Assert.InRange(MemoryStatusWrapper.AvailMemSize, 1, int.MaxValue);
         }
 
-        // Job 50: in a room (viewer mode) the survival guide runs its steps: its opening dialog shows and, once started,
-        // the next step runs.
-        [Fact]
-        public void SurvivalGuideOpensAndGoesOnToItsNextStepInARoom()
+        // Job 50: in a room, in viewer mode and in VR mode (the headset's controllers in hand), the survival guide runs its
+        // steps: its opening dialog shows and, once started, the next step runs.
+        [Theory]
+        [InlineData(null)]
+        [InlineData("VIVE Focus 3")]
+        public void SurvivalGuideOpensAndGoesOnToItsNextStepInARoom(string headset)
         {
-            Boot();
+            IInputManager.DisableInput(false);
+            Boot(headset);
             IntoRoom();
             RunUntil(() => UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>() != null, "no survival guide dialog");
             int logged = log.Count;
@@ -204,6 +219,69 @@ namespace Program.Tests
             Assert.Equal(VisualQuality.Low, PDSSettingsUtils.GetVisualQuality());
             Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
             Assert.Equal((int)VisualQuality.Low, QualitySettings.GetQualityLevel());
+        }
+
+        // The environment sound's volume on the boot scene's mixer (its master group's exposed volume).
+        private static float EnvironmentSoundVolumeDb()
+        {
+            var group = VRMeetingAudioMixerManager.instance.GetMixerGroup(VRMeetingAudioMixerManager.EnvironmentSoundGroupName);
+            Assert.True(group.audioMixer.GetFloat(VRMeetingAudioMixerManager.EnvironmentSoundMasterGroupName + "_Volume", out float db));
+            return db;
+        }
+
+        // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume
+        // dragged on its audio page reaches the mixer and is saved with the account's data, so a restart applies it again.
+        [Fact]
+        public void RoomSettingsAudioPageSetsTheEnvironmentSoundVolumeOnTheMixerAndARestartKeepsIt()
+        {
+            Boot();
+            IntoRoom();
+            int logged = log.Count;
+            FindObjectOfType<ViewerInRoomControlBarController>().OnSettingButtonClick();
+            EngineHost.RunFrames(5);
+            var menu = FindObjectOfType<PDSGlobalSettingsMenuController>();
+            Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), Trace());
+            menu.OnAudioSettingPressed();
+            EngineHost.RunFrames(2);
+            var audio = FindObjectOfType<PDSAudioSettingsMenuController>();
+            Assert.True(audio.gameObject.activeInHierarchy, Trace());
+
+            // the user drags the page's volume slider to 20 and lets it go
+            menu.GetComponentsInChildren<UnityEngine.UI.Slider>(true).Single(s => s.name == "environmentSoundVolumeSlider").value = 20f;
+            audio.OnSliderValueChanged(20f);
+            audio.OnSliderValueStopChange();
+            EngineHost.RunFrames(2);
+
+            float db = EnvironmentSoundVolumeDb();
+            Assert.Equal(20 * Mathf.Log10(0.2f), db, 3);
+            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
+            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"environmentSoundVolume\":20"), "the volume was not saved to the server");
+
+            Boot();
+            Assert.Equal(db, EnvironmentSoundVolumeDb(), 3);
+        }
+
+        // Job 49, an unknown language: picked on the lobby's language page (one the app has no texts for) it is not loaded
+        // but saved as picked, and the next start falls back to the device's language, saved on the server.
+        [Fact]
+        public void AnUnknownLanguagePickedInTheLobbyFallsBackToTheDevicesLanguageOnTheNextStart()
+        {
+            Boot();
+            FindObjectOfType<LoginOptionsMenuController>().OnButtonClick((int)OptionsMenuButtons.Settings);
+            EngineHost.RunFrames(5);
+            var language = FindObjectOfType<LanguageSelectionStateCanvasController>();
+
+            language.OnJaJpSelected();
+            language.OnSvSeSelected();
+            EngineHost.RunFrames(5);
+
+            Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
+            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"sv-SE\""), "the picked language was not saved");
+
+            Boot(deviceLanguage: SystemLanguage.French);
+            Assert.Equal("fr-FR", PDSSettingsUtils.GetLanguage());
+            Assert.Equal("fr-FR", LanguageManager.Instance.LoadedLanguage);
+            RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"fr-FR\""), "the fallback was not saved");
         }
 
         private static T FindObjectOfType<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
