@@ -38,6 +38,7 @@ namespace Start
             typeof(VRMeeting.PDSBigScreen.VRMeetingPDSBigScreenManager),
             typeof(VRMeeting.Lofi.LofiMusicPlayerDataCenter),
             typeof(VRMeeting.VRMeetingModelPlacingManager),
+            typeof(VRMeeting.Sketchfab.SketchfabManager),
             typeof(AssistantManager),
             typeof(VRMeeting.VRMeetingWebViewBookmarkManager),
             typeof(PDSVirtualDesktopManager),

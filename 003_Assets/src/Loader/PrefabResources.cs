@@ -46,6 +46,22 @@ namespace VRMeeting
                 System.Array.Copy(canvas, 1, components, 1, canvas.Length - 1);
                 Resources.Register("UIPrefab/" + canvas[0], PrefabTemplates.Get("UIPrefab." + canvas[0], components));
             }
+            // the laser pen's effects (a line, and particles on a child for its points) and one (blank) texture set per pen colour
+            var laserPenVfx = ScriptableObject.CreateInstance<LaserPenVfxPrefabSettings>();
+            laserPenVfx.LineVfxPrefab = Vfx("LaserPen.LineVfx", "UnityEngine.LineRenderer");
+            laserPenVfx.StartPointVfxPrefab = Vfx("LaserPen.StartPointVfx", "Particles/UnityEngine.ParticleSystemRenderer");
+            laserPenVfx.AimPointVfxPrefab = Vfx("LaserPen.AimPointVfx", "Particles/UnityEngine.ParticleSystemRenderer");
+            laserPenVfx.AimPointVfxForUiPrefab = Vfx("LaserPen.AimPointVfxForUi", "Particles/UnityEngine.ParticleSystemRenderer");
+            for (int i = 0; i < laserPenVfx.ColorTextureSet.Length; i++) laserPenVfx.ColorTextureSet[i] = new LaserPenColorTextureSet();
+            Resources.Register("LaserPen/LaserPenVfxPrefabSettings", laserPenVfx);
+        }
+
+        // An effect's template: its renderer with a blank material.
+        private static GameObject Vfx(string name, string renderer)
+        {
+            GameObject template = PrefabTemplates.Get(name, renderer);
+            template.GetComponentInChildren<Renderer>(true).sharedMaterial = new Material((Shader)null);
+            return template;
         }
     }
 }

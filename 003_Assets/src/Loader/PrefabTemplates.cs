@@ -109,6 +109,7 @@ namespace VRMeeting
             { "SpeakerCamDevice.camUIRootPrefab", new[] { "HorizontalLayoutGroup" } },
             { "SwitchBuildingPanelController.ToggleItemPrefab", new[] { "SwitchBuildingItemController" } },
             { "UserRoleDevice.inviteToJoinMenuPrefab", new[] { "InviteToJoinMenuController" } },
+            { "SketchfabManager.panelPrefab", new[] { "SketchfabPanelController" } },
             { "UserProfileDevice.avatarWebPanelPrefab", new[] { "AvatarWebPanelController" } },
             { "UserProfileDevice.panelPrefab", new[] { "UserProfilePanelController" } },
             { "UserProfileDevice.switchBuildingDialogPrefab", new[] { "SwitchBuildingPanelController" } },
@@ -308,6 +309,11 @@ namespace VRMeeting
                         Array list = Array.CreateInstance(field.FieldType.GetElementType(), 1);
                         list.SetValue(Made(field.FieldType.GetElementType(), field.Name, root, component.transform == root ? null : component.gameObject, made), 0);
                         field.SetValue(component, list);
+                    }
+                    else if (field.FieldType == typeof(Material))
+                    {
+                        // a material asset: a blank one in place of the art
+                        field.SetValue(component, new Material(Shader.Find("Standard")));
                     }
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(Component).Assembly
                         && !IsSceneSingleton(field.FieldType))

@@ -101,7 +101,7 @@ namespace VRMeeting
                 public GameObject emojiSpawnerPrefab => Get(nameof(emojiSpawnerPrefab), "EmojiSpawner");
                 public GameObject screenCaptureNameTagPrefab => Get(nameof(screenCaptureNameTagPrefab), "ScreenCaptureNameTagController");
                 public GameObject screenCaptureNetworkPrefab => Get(nameof(screenCaptureNetworkPrefab), "ScreenCaptureNetworkViewController");
-                public GameObject screenCapturerPrefab => Get(nameof(screenCapturerPrefab), "ScreenCaptureController");
+                public GameObject screenCapturerPrefab => Get(nameof(screenCapturerPrefab), "ScreenCaptureController", "setResolutionFHDBtn/UnityEngine.UI.Toggle", "setResolution2KBtn/UnityEngine.UI.Toggle", "setResolution4KBtn/UnityEngine.UI.Toggle", "fovSlider/ScreenCaptureFovVerticalScrollBarHelper", "fovSlider/HoverInteractable");
             }
 
             public class PropPrefabs : PrefabsBase

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using CommonComponent;
 using TriLibCore;
 using UnityEngine;
+using VRMeeting.Events.Sketchfab;
+using VRMeeting.Sketchfab.UI;
 
 namespace VRMeeting.Sketchfab
 {
@@ -30,6 +33,10 @@ namespace VRMeeting.Sketchfab
 
         private static SketchfabManager sInstance;
 
+        [SerializeField]
+        private GameObject panelPrefab;
+        private SketchfabPanelController panel;
+
         public static SketchfabManager instance
         {
             get
@@ -51,6 +58,31 @@ namespace VRMeeting.Sketchfab
             if (sInstance == null)
             {
                 sInstance = this;
+            }
+        }
+
+        private void OnEnable()
+        {
+            EventBus.StartListeningEvent<OpenOrCloseSketchfabPanelEvent>(OnOpenOrCloseSketchfabPanel);
+        }
+
+        private void OnDisable()
+        {
+            EventBus.StopListeningEvent<OpenOrCloseSketchfabPanelEvent>(OnOpenOrCloseSketchfabPanel);
+        }
+
+        // The Sketchfab panel opens, or closes when it is open.
+        private void OnOpenOrCloseSketchfabPanel(OpenOrCloseSketchfabPanelEvent inEvent)
+        {
+            Debug.Log("[SketchfabManager][OnOpenOrCloseSketchfabPanel] panel is open : " + (panel != null));
+            if (panel == null)
+            {
+                panel = Instantiate(panelPrefab).GetComponent<SketchfabPanelController>();
+            }
+            else
+            {
+                Destroy(panel.gameObject);
+                panel = null;
             }
         }
 
