@@ -8,8 +8,8 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Media and tools in the room (jobs 29-32, 35, 37): each test enters the room as the app does, then only does what
-    // the user does there.
+    // Media and tools in the room (jobs 30, 32, 35): each test enters the room as the app does (from the start, signed in,
+    // through the lobby's login menu), then only does what the user does there.
     public class RoomMediaTests : IDisposable
     {
         private readonly BackendServer backend = new BackendServer();
@@ -22,21 +22,12 @@ namespace Program.Tests
             session?.Dispose();
         }
 
-        private void EnterRoom()
-        {
-            session = AppSession.Boot(backend, "alice-id", "Alice");
-            backend.AddRoom("room-1", "pw", "alice-id");
-            session.EnterLobby();
-            session.JoinRoom("room-1", "pw");
-            EngineHost.RunFrames(30);
-        }
-
         // Job 35: the sync menu's laser pen button makes the pen in the right hand and turns it on; the button pressed again
         // turns it off.
         [Fact]
         public void LaserPenTurnsOnAndOff()
         {
-            EnterRoom();
+            session = SyncMenuAndDialogTests.EnterRoom(backend);
             var turned = new System.Collections.Generic.List<string>();
             Callback<VRMeeting.Events.LaserPen.EnableSelfLaserPenEvent> on = e => turned.Add("on " + e.handId);
             Callback<VRMeeting.Events.LaserPen.DisableSelfLaserPenEvent> off = e => turned.Add("off " + e.handId);
@@ -60,7 +51,7 @@ namespace Program.Tests
         [Fact]
         public void CaptureToolTakesAPictureAndTheReviewTakesItIn()
         {
-            EnterRoom();
+            session = SyncMenuAndDialogTests.EnterRoom(backend);
             EventBus.TriggerEvent(new VRMeeting.Events.ScreenCapture.CreateScreenCaptureToolEvent(Hand.RIGHT));
             EngineHost.RunFrames(10);
             var tool = UnityEngine.Object.FindObjectOfType<VRMeeting.ScreenCapture.ScreenCaptureController>();
@@ -79,7 +70,7 @@ namespace Program.Tests
         [Fact]
         public void SketchfabPanelOpensAndCloses()
         {
-            EnterRoom();
+            session = SyncMenuAndDialogTests.EnterRoom(backend);
             EventBus.TriggerEvent(new VRMeeting.Events.Sketchfab.OpenOrCloseSketchfabPanelEvent());
             EngineHost.RunFrames(5);
             var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.Sketchfab.UI.SketchfabPanelController>();
