@@ -47,7 +47,8 @@ namespace Program.Tests
         }
 
         // Job 30: the sync menu's camera button makes the capture tool in front of the user; its capture button takes a
-        // picture of what the tool's camera sees at the screenshot resolution of the settings, and the review takes it in.
+        // picture of what the tool's camera sees at the screenshot resolution of the settings, and the review takes it in;
+        // the host's snapshot lock puts the tool away.
         [Fact]
         public void CaptureToolTakesAPictureAndTheReviewTakesItIn()
         {
@@ -63,6 +64,11 @@ namespace Program.Tests
             Texture2D taken = null;
             session.RunUntil(() => (taken = Read<Texture2D>(review, "lastCapturedImageAtLocal")) != null, "the picture in the review");
             Assert.Equal((1920, 1080), (taken.width, taken.height));
+
+            // the host's lock of the snapshots puts the tool away
+            EventBus.TriggerEvent(new VRMeeting.Events.HostControl.HostControlBeRequestedToLockSnapshotEvent(true));
+            EngineHost.RunFrames(5);
+            Assert.True(tool == null);
         }
 
         // Job 32: the Sketchfab tab's event opens the Sketchfab panel, which the viewer's control bar takes in front of the
