@@ -34,6 +34,7 @@ namespace Program.Tests
         {
             Application.logMessageReceivedThreaded -= OnLog;
             session?.Dispose();
+            VRSystem.ConnectedHeadSetName = null;
         }
 
         private static bool Pause()
@@ -191,6 +192,47 @@ namespace Program.Tests
             Assert.Equal(1.3f, personal.sittingHeight, 3);
             Assert.NotEqual((int)VRMeetingStateEnum.CalibrationState, session.StateManager.GetCurStateId());
             Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")) || Pause(), 300), Trace());
+        }
+
+        // Job 11: on a headset, after recalibrating, the user goes through the head, outfit and colour menus and confirms the
+        // avatar in the confirmation menu (its mirror and name card shown); each menu is closed as its state is left and
+        // the app moves on to the lobby.
+        [Fact]
+        public void HeadOutfitAndColourMenusLeadToTheAvatarConfirmation()
+        {
+            VRSystem.ConnectedHeadSetName = "Valve Index";
+            BootToAvatarSetup();
+            SelfAvatarController();
+            UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarSelectionMenuController>().OnRecalibrateButtonClicked();
+            VRMeeting.Menu.CalibrationMenuController calibration = null;
+            session.RunUntil(() => (calibration = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.CalibrationMenuController>()) != null, "no calibration menu");
+            calibration.OnMeasuringStandingHeightCallback();
+            calibration.OnStandingPoseConfirmedCallback();
+            calibration.OnSittingPoseConfirmedCallback?.Invoke();
+
+            var head = Menu<VRMeeting.Menu.AvatarHeadSelectionMenuController>("AvatarHeadSelectionState");
+            head.OnConfirmButtonClicked();
+            var outfit = Menu<VRMeeting.Menu.AvatarOutfitSelectionMenuController>("AvatarOutfitSelectionState");
+            outfit.OnConfirmButtonClicked();
+            var colour = Menu<VRMeeting.Menu.AvatarColorSelectionMenuController>("AvatarColorSelectionState");
+            colour.OnConfirmButtonClicked();
+
+            VRMeeting.Menu.AvatarConfirmController confirm = null;
+            session.RunUntil(() => (confirm = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarConfirmController>()) != null, "no avatar confirmation menu");
+            EngineHost.RunFrames(40);
+            confirm.OnContinueClicked();
+            session.RunUntil("WaitLoginState");
+            Assert.Null(UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarColorSelectionMenuController>());
+            Assert.False(Logged("Exception: "), Trace());
+        }
+
+        private T Menu<T>(string state) where T : UnityEngine.Object
+        {
+            T menu = null;
+            session.RunUntil(state);
+            session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<T>()) != null, "no menu in " + state);
+            EngineHost.RunFrames(2);
+            return menu;
         }
 
         private bool Logged(string text)

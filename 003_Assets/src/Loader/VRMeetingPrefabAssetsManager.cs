@@ -46,7 +46,10 @@ namespace VRMeeting
             {
                 public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController", "PDSNewAnnotationRecordingBehaviorHelper");
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
-                public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab));
+                public GameObject avatarColorSelectionMenuPrefab => Get(nameof(avatarColorSelectionMenuPrefab), "AvatarColorSelectionMenuController");
+                public GameObject avatarHeadSelectionMenuPrefab => Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController");
+                public GameObject avatarOutfitSelectionMenuPrefab => Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController");
+                public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab), "Camera");
                 public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView");
                 public GameObject bigScreenWebBrowserPrefab => Get(nameof(bigScreenWebBrowserPrefab), "BigScreenWebBrowserController");
                 public GameObject brbMenuPrefab => Get(nameof(brbMenuPrefab), "BRBMenuController");

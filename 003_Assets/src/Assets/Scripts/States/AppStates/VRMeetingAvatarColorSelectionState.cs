@@ -65,7 +65,7 @@ namespace VRMeeting.States.AppStates
 
         private void OpenAvatarColorSelectionMenu()
         {
-            GameObject avatarColorSelectionMenu = Object.Instantiate((GameObject)null, new Vector3(0f, 0f, -2.827f), Quaternion.Euler(new Vector3(0f, 180f, 0f)));
+            GameObject avatarColorSelectionMenu = Object.Instantiate(VRMeetingPrefabManager.instance.MenuPrefabsCategory.avatarColorSelectionMenuPrefab, new Vector3(0f, 0f, -2.827f), Quaternion.Euler(new Vector3(0f, 180f, 0f)));
             avatarColorSelectionMenuController = avatarColorSelectionMenu.GetComponent<AvatarColorSelectionMenuController>();
             avatarColorSelectionMenuController.BlazerColorSelectedCallback += OnBlazerColorSelected;
             avatarColorSelectionMenuController.OutfitSelectedCallback += OnOutfitSelected;

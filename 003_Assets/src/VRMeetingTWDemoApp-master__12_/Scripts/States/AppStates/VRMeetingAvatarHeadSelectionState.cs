@@ -66,7 +66,7 @@ namespace VRMeeting.States.AppStates
 
         private void OpenAvatarHeadSelectionMenu()
         {
-            var selectionMenu = UnityEngine.Object.Instantiate<GameObject>(null, new Vector3(0, 0, -2.827f), Quaternion.Euler(new Vector3(0, 180, 0)));
+            var selectionMenu = UnityEngine.Object.Instantiate<GameObject>(VRMeetingPrefabManager.instance.MenuPrefabsCategory.avatarHeadSelectionMenuPrefab, new Vector3(0, 0, -2.827f), Quaternion.Euler(new Vector3(0, 180, 0)));
             avatarHeadSelectionMenuController = selectionMenu.GetComponent<AvatarHeadSelectionMenuController>();
 
             avatarHeadSelectionMenuController.AvatarSelectedCallback += OnAvatarSelected;

@@ -60,7 +60,7 @@ namespace VRMeeting.States.AppStates
 
         private void OpenAvatarOutfitSelectionMenu()
         {
-            var selectionMenu = UnityEngine.Object.Instantiate<GameObject>(null, new Vector3(0, 0, -2.827f), Quaternion.Euler(new Vector3(0, 180, 0)));
+            var selectionMenu = UnityEngine.Object.Instantiate<GameObject>(VRMeetingPrefabManager.instance.MenuPrefabsCategory.avatarOutfitSelectionMenuPrefab, new Vector3(0, 0, -2.827f), Quaternion.Euler(new Vector3(0, 180, 0)));
 
             avatarOutfitSelectionMenuController = selectionMenu.GetComponent<AvatarOutfitSelectionMenuController>();
 
