@@ -1,6 +1,7 @@
 // Stand-in for the meeting backend's avatar data service: the account's avatar records, their files (binary, model,
 // snapshot, head icon) and the avatar in use. It answers the bodies themselves (no {"data","error"} wrapper), as the
-// avatar SDK's web request layer reads them.
+// avatar SDK's web request layer reads them. Also the AI NPC service's chat, whose NPC answers the line it is given by
+// repeating it, in its voice (a silent WAV, longer the longer the answer).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +34,7 @@ public partial class BackendServer
     private partial Reply RouteAvatar(Req q, string key);
 
     private partial Reply RouteAvatar(Req q, string key) =>
+        key == "chat/completions" ? AiNpcChat(q) :
         key == "avatars" || key.StartsWith("avatars/") || key.StartsWith("avatarfiles/") ? Avatars(q, key) : null;
 
     // avatars (GET list, POST create), avatars/{id} (GET, PATCH), avatars/active/{id} (PUT), avatars/files (POST),
@@ -134,4 +136,21 @@ public partial class BackendServer
         ["vrmBinaryDataUrl"] = avatarFiles.ContainsKey(a.Id + "_vrm") ? BaseUrl + "avatarfiles/" + a.Id + "_vrm" : null,
         ["updateTime"] = a.UpdateTime,
     };
+
+    // chat/completions: the history given, the line (chatInput.content) and the answer added, the answer's voice as WAV.
+    private Reply AiNpcChat(Req q)
+    {
+        string line = (string)q.Json["chatInput"]?["content"] ?? "";
+        string answer = line;
+        var history = q.Json["history"] as JArray ?? new JArray();
+        history.Add(new JObject { ["content"] = line, ["role"] = "user" });
+        history.Add(new JObject { ["content"] = answer, ["role"] = "assistant" });
+        int samples = 160 * (answer.Length + 1);
+        var wav = new System.IO.MemoryStream();
+        var w = new System.IO.BinaryWriter(wav);
+        w.Write("RIFF".ToCharArray()); w.Write(36 + 2 * samples); w.Write("WAVEfmt ".ToCharArray());
+        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(16000); w.Write(32000); w.Write((short)2); w.Write((short)16);
+        w.Write("data".ToCharArray()); w.Write(2 * samples); w.Write(new byte[2 * samples]);
+        return Ok(new JObject { ["history"] = history, ["chatOutput"] = new JObject { ["outputData"] = Convert.ToBase64String(wav.ToArray()) } });
+    }
 }

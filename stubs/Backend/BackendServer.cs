@@ -115,6 +115,7 @@ public partial class BackendServer : IDisposable
             ["omcEnterPublicSpaceUrlPrefix"] = BaseUrl + "omc/",
             ["logShipperUrl"] = LogShipperUrl,
             ["communityServiceUrl"] = "http://" + Community.Host + "/",
+            ["aiNpcUrl"] = BaseUrl + "api/ai-npc/v1/chat/completions",
         };
         var config = new JObject { ["active"] = "local", ["serverSets"] = new JArray(set) };
         string path = Path.Combine(folder, "ServerLocationConfig.txt");

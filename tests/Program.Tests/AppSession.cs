@@ -149,7 +149,7 @@ namespace Program.Tests
         }
 
         // A serialized reference of a component, as its prefab holds it.
-        private static T Field<T>(object target, string name)
+        public static T Field<T>(object target, string name)
         {
             return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }

@@ -61,5 +61,30 @@ namespace Program.Tests
             Assert.False(AssistantManager.instance.IsStartConversation);
             Assert.Equal(Inworld.ControllerStates.Disconnected, Inworld.InworldController.Instance.State);
         }
+
+        // F12 opens the AI chat panel; a line typed into it and submitted goes to the AI NPC service that the server setting
+        // names, and its answer shows under the question in the panel's list.
+        [Fact]
+        public void LineTypedInTheAIChatPanelIsAnsweredInThePanel()
+        {
+            EnterRoom();
+            Input.SetKey(KeyCode.F12, true);
+            EngineHost.RunFrames(1);
+            Input.SetKey(KeyCode.F12, false);
+            AIChatPanelController panel = null;
+            session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<AIChatPanelController>()) != null, "no AI chat panel");
+            var input = AppSession.Field<TMPro.TMP_InputField>(panel, "_inputField");
+            var list = AppSession.Field<GameObject>(panel, "_contentListView").transform;
+            session.RunUntil(() => input.text == "", "the panel's greeting was not answered");
+
+            input.text = "Where is the whiteboard?";
+            input.onSubmit.Invoke(input.text);
+
+            session.RunUntil(() => list.childCount == 2, "no answer in the panel");
+            var item = list.GetChild(1).GetComponent<AIChatItemController>();
+            Assert.Equal("Where is the whiteboard?", AppSession.Field<TMPro.TextMeshProUGUI>(item, "_question").text);
+            Assert.Equal("Where is the whiteboard?", AppSession.Field<TMPro.TextMeshProUGUI>(item, "_answer").text);
+            Assert.Contains(backend.Requests, r => r.Path.EndsWith("chat/completions") && r.Body.Contains("Where is the whiteboard?"));
+        }
     }
 }

@@ -35,6 +35,7 @@ namespace VRMeeting
             { "AddressBookPendingRequestListView.inviteItemPrefab", new[] { "AddressBookContactItemView" } },
             { "AssembleGroupPanelController.tagItemPrefab", new[] { "AssembleGroupTagItemController" } },
             { "AssembleGroupPanelController.userItemPrefab", new[] { "AssembleGroupUserItemController" } },
+            { "AIChatPanelController._aiChatItem", new[] { "AIChatItemController" } },
             { "AssistantManager.aiChatPanelPrefab", new[] { "AIChatPanelController" } },
             { "AssistantManager.assistantUIControllerPrefab", new[] { "AssistantUIController" } },
             { "AssistantManager.inworldAssistant", new[] { "InworldAssistantController" } },

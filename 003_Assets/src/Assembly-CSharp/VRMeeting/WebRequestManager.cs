@@ -1686,6 +1686,7 @@ namespace VRMeeting
                                     proxyUrl = tempSets.serverSets[i].proxyUrl;
                                     CommonComponent.LogManager.UnityLogShipperManager.ServerUrl = tempSets.serverSets[i].logShipperUrl;
                                     FriendGraph.Model.Utility.SetServiceUrl(tempSets.serverSets[i].communityServiceUrl);
+                                    AIChatPanelController.apiUrl = tempSets.serverSets[i].aiNpcUrl;
                                     Debug.Log("[WebRequestManager][LoadServerLocationConfigFile] Overwrited server locations");
                                     return;
                                 }

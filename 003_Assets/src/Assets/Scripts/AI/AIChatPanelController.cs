@@ -32,7 +32,8 @@ public class AIChatPanelController : MonoBehaviour
     private string mQuestion = "";
     private List<object> mHistoryList = new List<object>();
 
-    readonly string apiUrl = "https://ai-npc.example/api/ai-npc/v1/chat/completions";
+    // the AI NPC service's chat address, as the server setting names it
+    internal static string apiUrl = "https://ai-npc.example/api/ai-npc/v1/chat/completions";
 
  
 

@@ -31,6 +31,7 @@ namespace VRMeeting
         public string omcEnterPublicSpaceUrlPrefix;
         public string logShipperUrl;
         public string communityServiceUrl;
+        public string aiNpcUrl;
 
         public ServerLocationConfig()
         {
