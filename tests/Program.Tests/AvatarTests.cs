@@ -165,6 +165,29 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => Logged("Import VRM file failed!") || Pause(), 300), Trace());
         }
 
+        // Job 14: the VRM test scene's avatar loader loads avatar 123 from the file the app keeps of it once downloaded (VRM
+        // caching on): Alice's avatar 123, updated at time 0, is downloaded and kept, and the loader generates a humanoid of it.
+        [Fact]
+        public void TestLoaderGeneratesTheAvatarTheAppKept()
+        {
+            backend.AddAccount("alice-id", null, "Alice");
+            backend.AddAvatar("alice-id", 123, "{\"gender\":1}", (int)AvatarType.Vrm).UpdateTime = 0;
+            backend.SetAvatarFile(123, "vrm", Start.AvatarResources.HumanoidVrm("Alice"));
+            AvatarCreatorManager.VrmCachingEnabled = true;
+            try
+            {
+                session = AppSession.Boot(backend, "alice-id", "Alice");
+                Application.logMessageReceivedThreaded += OnLog;
+                SelfAvatarController();
+                Start.SceneObjects.Create(typeof(AvatarTestLoader));
+                Assert.True(EngineHost.RunUntil(() => Logged("[AvatarTestLoader] Avatar generate success!") || Pause(), 300), Trace());
+            }
+            finally
+            {
+                AvatarCreatorManager.VrmCachingEnabled = false;
+            }
+        }
+
         // Job 12: from the avatar setup the user recalibrates: with the tracked head at 1.85 m the standing height
         // measured when the user presses the trigger is 1.85 m, then seated at 1.3 m the sitting height is 1.3 m; both
         // are saved to the backend when the state is left.

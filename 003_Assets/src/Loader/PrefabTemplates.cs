@@ -331,6 +331,11 @@ namespace VRMeeting
                         }
                         field.SetValue(component, part);
                     }
+                    else if (field.FieldType == typeof(TextAsset))
+                    {
+                        // a text asset of the scene in its plainest form: empty
+                        field.SetValue(component, new TextAsset(""));
+                    }
                 }
             }
         }
