@@ -35,6 +35,7 @@ namespace VRMeeting
             { "AddressBookPendingRequestListView.inviteItemPrefab", new[] { "AddressBookContactItemView" } },
             { "AssembleGroupPanelController.tagItemPrefab", new[] { "AssembleGroupTagItemController" } },
             { "AssembleGroupPanelController.userItemPrefab", new[] { "AssembleGroupUserItemController" } },
+            { "AIChatPanelController._aiChatItem", new[] { "AIChatItemController" } },
             { "AssistantManager.aiChatPanelPrefab", new[] { "AIChatPanelController" } },
             { "AssistantManager.assistantUIControllerPrefab", new[] { "AssistantUIController" } },
             { "AssistantManager.inworldAssistant", new[] { "InworldAssistantController" } },
@@ -338,6 +339,11 @@ namespace VRMeeting
                             renderer.sharedMaterial = new Material(Shader.Find("Standard"));
                         }
                         field.SetValue(component, part);
+                    }
+                    else if (field.FieldType == typeof(TextAsset))
+                    {
+                        // a text asset of the scene in its plainest form: empty
+                        field.SetValue(component, new TextAsset(""));
                     }
                 }
             }
