@@ -10,6 +10,10 @@ public partial class BackendServer
 {
     // the files of each account's cloud storage, by account id
     private readonly Dictionary<string, List<JObject>> storedFiles = new Dictionary<string, List<JObject>>();
+    // what the file service made of each stored file, by its s3 key: a picture's or movie's bytes, a PDF's pages as pictures
+    private readonly Dictionary<string, IList<byte[]>> fileContents = new Dictionary<string, IList<byte[]>>();
+    // the windows published in every room
+    private readonly List<JObject> publishedWindows = new List<JObject>();
     // the display group of each room, by room token
     private readonly Dictionary<string, string> displayGroups = new Dictionary<string, string>();
     // the meeting minutes status of each room, by room token
@@ -21,20 +25,29 @@ public partial class BackendServer
     private readonly List<JObject> annotations = new List<JObject>();
     private readonly List<JObject> models = new List<JObject>();
 
-    /// <summary>Puts a file into the account's cloud storage (category as the file list gives it: document, image, video, model...).</summary>
-    public void AddFile(string accountId, string name, string category, long size)
+    /// <summary>Puts a file into the account's cloud storage (category as the file list gives it: document, image, video, model...),
+    /// with what the file service made of it (a picture's or movie's bytes, a PDF's pages as pictures; none: it can't be read).</summary>
+    public void AddFile(string accountId, string name, string category, long size, params byte[][] content)
     {
         lock (gate)
         {
             Need(accountId);
             if (!storedFiles.TryGetValue(accountId, out var files)) storedFiles[accountId] = files = new List<JObject>();
-            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             files.Add(new JObject
             {
                 ["name"] = name, ["underFolder"] = "", ["category"] = category, ["s3Key"] = accountId + "/" + name, ["thumbnailS3Key"] = "",
                 ["size"] = size, ["lastWriteTimeStamp"] = now, ["createTimeStamp"] = now, ["isAzureMedia"] = false, ["is360Video"] = false,
             });
+            if (content.Length > 0) fileContents[accountId + "/" + name] = content;
         }
+    }
+
+    /// <summary>The windows published in the room: each one's content type and generic data.</summary>
+    public IReadOnlyList<(string Type, string Data)> GetPublishedWindows(string roomToken)
+    {
+        lock (gate) return publishedWindows.Where(w => (string)w["belongRoomToken"] == roomToken)
+            .Select(w => ((string)w["contentType"], (string)w["genericData"])).ToList();
     }
 
     /// <summary>The names of the files in the account's storage.</summary>
@@ -83,6 +96,15 @@ public partial class BackendServer
         "meetingroom/removecontentroommultiplemodeldata", "meetingroom/forceremovecontentroommultiplemodeldata",
         "whiteboard/createselfwhiteboard", "whiteboard/getselfwhiteboardlist", "whiteboard/getwhiteboarddatabyid", "whiteboard/updateselfwhiteboard",
         "whiteboard/removewhiteboarddatabyid", "whiteboard/forceremovewhiteboarddatabyid", "whiteboard/addlinesonwhiteboard", "whiteboard/removelinesonwhiteboard",
+        "meetingroom/downloadwithtoken", "fileoperation/pdftotalpages", "fileoperation/showpdfpageindexuid", "contentroom/getpresenterdatascreens",
+        "publishedcontentwindow/getcontentwindowsdata", "publishedcontentwindow/getspecificcontentwindowsdata",
+        "publishedcontentwindow/updatecontentwindowdata", "publishedcontentwindow/deletecontentwindowdata",
+    };
+
+    // The routes that name no room: a stored file's address and its download, the publish times of the account's files.
+    private static readonly HashSet<string> FileApis = new HashSet<string>
+    {
+        "vfborgdeeplink/retrievedeeplinkimageurlbys3key", "s3/retrieveurlbys3key", "useraccstorageproxy/recorduserfilepublishtime", "useraccstorageproxy/removeuserfilepublishtime",
     };
 
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
@@ -90,7 +112,13 @@ public partial class BackendServer
 
     private partial Reply RouteContent(Req q, string key)
     {
-        if (!ContentApis.Contains(key))
+        if (key.StartsWith("files/"))
+        {
+            // a stored file's download (its first picture)
+            return fileContents.TryGetValue(q.Path.Substring("files/".Length), out var stored)
+                ? new Reply(200, null) { Bytes = stored[0] } : new Reply(404, Fail("Not found: " + q.Path).Body);
+        }
+        if (!ContentApis.Contains(key) && !FileApis.Contains(key))
         {
             return null;
         }
@@ -98,6 +126,19 @@ public partial class BackendServer
         if (account == null)
         {
             return new Reply(401, Fail("Invalid token").Body);
+        }
+        switch (key)
+        {
+            case "vfborgdeeplink/retrievedeeplinkimageurlbys3key":
+            case "s3/retrieveurlbys3key":
+            {
+                string s3Key = (string)q.Json["s3Key"] ?? "";
+                if (!fileContents.ContainsKey(s3Key)) return Fail("No such file");
+                return Ok(new JObject { ["Urls"] = new JArray(new JObject { ["Key"] = s3Key, ["Url"] = BaseUrl + "files/" + Uri.EscapeDataString(s3Key) }), ["StatusCode"] = 200 });
+            }
+            case "useraccstorageproxy/recorduserfilepublishtime":
+            case "useraccstorageproxy/removeuserfilepublishtime":
+                return Ok(new JValue(true));
         }
         string token = (string)q.Json["token"] ?? (string)q.Json["roomToken"] ?? (string)q.Json["belongRoomToken"]
             ?? (q.IsText ? null : q.Form.GetValueOrDefault("token"));
@@ -109,6 +150,51 @@ public partial class BackendServer
         long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         switch (key)
         {
+            case "meetingroom/downloadwithtoken":
+            {
+                // a stored picture, also as its own thumbnail
+                string path = account.Id + "/" + ((string)q.Json["filepath"] ?? "").Replace("_tmbnl", "");
+                return fileContents.TryGetValue(path, out var stored) ? new Reply(200, null) { Bytes = stored[0] } : Fail("Unable to read the file");
+            }
+            case "fileoperation/pdftotalpages":
+            case "fileoperation/showpdfpageindexuid":
+            {
+                // the PDF's pages as the file service made them; a file it couldn't read has none
+                if (!fileContents.TryGetValue(account.Id + "/" + (string)q.Json["filepath"], out var pages)) return Fail("Unable to read the file");
+                if (key == "fileoperation/pdftotalpages") return Ok(new JValue(pages.Count));
+                int page = (int?)q.Json["PageIndex"] ?? 1;
+                return page >= 1 && page <= pages.Count ? new Reply(200, null) { Bytes = pages[page - 1] } : Fail("No such page");
+            }
+            case "contentroom/getpresenterdatascreens":
+                // nobody presents on the room's big screens until one is set
+                return Ok(new JArray());
+            case "publishedcontentwindow/getcontentwindowsdata":
+                return Ok(new JObject { ["contentWindows"] = new JArray(publishedWindows.Where(w => (string)w["belongRoomToken"] == token)) });
+            case "publishedcontentwindow/getspecificcontentwindowsdata":
+            case "publishedcontentwindow/updatecontentwindowdata":
+            case "publishedcontentwindow/deletecontentwindowdata":
+            {
+                // a window without a guid is newly published: it gets its id and guid; a known one takes the new data
+                string guid = (string)q.Json["guid"];
+                var window = publishedWindows.FirstOrDefault(w => !string.IsNullOrEmpty(guid) && (string)w["guid"] == guid && (string)w["belongRoomToken"] == token);
+                if (key != "publishedcontentwindow/updatecontentwindowdata")
+                {
+                    if (window == null) return Fail("Content window not found");
+                    if (key.EndsWith("deletecontentwindowdata")) publishedWindows.Remove(window);
+                    return Ok(window);
+                }
+                if (window == null)
+                {
+                    window = new JObject { ["id"] = nextId++, ["guid"] = Guid.NewGuid().ToString(), ["isPublishedByRoomCreator"] = false, ["displayGroup"] = "" };
+                    publishedWindows.Add(window);
+                }
+                foreach (var field in q.Json.Properties().Where(f => f.Name != "id" && f.Name != "guid"))
+                {
+                    window[field.Name] = field.Value.DeepClone();
+                }
+                window["lastUpdateTimeStamp"] = now;
+                return Ok(window);
+            }
             case "meetingroom/getfilelistuseraccstorage":
                 storedFiles.TryGetValue(account.Id, out var files);
                 return Ok(new JObject { ["files"] = new JArray((files ?? new List<JObject>()).Select(f => f.DeepClone())) });
@@ -129,7 +215,7 @@ public partial class BackendServer
                 {
                     ["name"] = name, ["underFolder"] = upload.Fields.GetValueOrDefault("underFolder") ?? "", ["category"] = category,
                     ["s3Key"] = account.Id + "/" + folder + "/" + name, ["thumbnailS3Key"] = "", ["size"] = file.Content.Length,
-                    ["lastWriteTimeStamp"] = now * 1000, ["createTimeStamp"] = now * 1000, ["isAzureMedia"] = false, ["is360Video"] = false,
+                    ["lastWriteTimeStamp"] = now, ["createTimeStamp"] = now, ["isAzureMedia"] = false, ["is360Video"] = false,
                 });
                 return Ok(new JValue(name));
             }

@@ -234,5 +234,67 @@ namespace Program.Tests
             RunUntil(() => listed().Length > 0, "the files listed", 20000);
             Assert.Equal(new[] { "spec.pdf", "photo.jpg" }, listed());
         }
+
+        // Job 26: a file picked in the file browser opens in its content window: a PDF shows its first page (its pages as the file
+        // service made them), a picture and a movie their own windows; the next page button shows the second page; the publish
+        // button shares the window with the room on the backend; a PDF the file service couldn't read gives the file request error.
+        [Fact]
+        public void FilesOpenInContentWindowsAPageTurnsAndAPublishSharesTheWindow()
+        {
+            EnterRoom();
+            backend.AddFile("alice-id", "spec.pdf", "document", 1000, Picture(40, 60), Picture(60, 40));
+            backend.AddFile("alice-id", "photo.jpg", "image", 2000, Picture(30, 20));
+            backend.AddFile("alice-id", "clip.mp4", "video", 3000, new byte[16]);
+            backend.AddFile("alice-id", "broken.pdf", "document", 500);
+            int fileErrors = 0;
+            Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
+
+            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("spec.pdf", d => d.OnOpenBtnClick());
+            var page = pdf.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf>(true);
+            RunUntil(() => page.CurrentTexture != null, "the first page", 20000);
+            Assert.Equal((2, 40), (pdf.TotalPage, page.CurrentTexture.width));
+            var statusBar = pdf.GetComponent<VRMeeting.PDS.UI.PDSStatusBarForPdfWindowController>();
+            statusBar.OnNextPageBtnClick();
+            RunUntil(() => page.CurrentTexture != null && page.CurrentTexture.width == 60, "the second page", 20000);
+            Assert.Equal(2, pdf.CurrentPage);
+
+            statusBar.OnPublishBtnClick();
+            RunUntil(() => pdf.IsPublished, "the window published", 20000);
+            var shared = Assert.Single(backend.GetPublishedWindows(RoomToken));
+            Assert.Equal("pdf", shared.Type);
+            Assert.Contains("spec.pdf", shared.Data);
+
+            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>("photo.jpg", d => d.OnOpenBtnClick());
+            var shown = picture.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic>(true);
+            RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
+            Assert.Equal(30, shown.CurrentTexture.width);
+            var movie = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForMov, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowMovMenuController>("clip.mp4", d => d.OnOpenBtnClick());
+            Assert.NotNull(movie);
+
+            Assert.Equal(0, fileErrors);
+            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("broken.pdf", d => d.OnOpenBtnClick());
+            RunUntil(() => fileErrors > 0, "the file request error", 20000);
+        }
+
+        // Opens the file browser from the sync menu, picks the file and presses the open button of its preview; the new content window.
+        private TWindow Open<TDisplayer, TWindow>(string name, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
+        {
+            var before = UnityEngine.Object.FindObjectsOfType<TWindow>();
+            Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
+            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserController>();
+            VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController file = null;
+            RunUntil(() => (file = panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
+                .FirstOrDefault(f => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(f, "data")?.name == name)) != null, name + " listed", 20000);
+            file.OnPressDown();
+            file.OnPressUp();
+            open(panel.GetComponentInChildren<TDisplayer>(true));
+            return UnityEngine.Object.FindObjectsOfType<TWindow>().Except(before).SingleOrDefault();
+        }
+
+        // A picture of the given size, as the file service serves a picture or a PDF page.
+        private static byte[] Picture(int width, int height)
+        {
+            return new Texture2D(width, height).EncodeToPNG();
+        }
     }
 }

@@ -165,6 +165,12 @@ namespace VRMeeting
             "AssistantManager.inworldAssistant", "AssistantUIController.voiceCommandChatUIViewerPC", "InworldAssistantController.voiceCommandCharacterObj",
         };
 
+        // The objects inside a prefab that it holds hidden until the code shows them.
+        private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
+        {
+            "PDSUiStackObjView.blocker",
+        };
+
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
         {
             GameObject template;
@@ -300,13 +306,18 @@ namespace VRMeeting
                     }
                     else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
                     {
-                        field.SetValue(component, Child(root, field.Name));
+                        GameObject child = Child(root, field.Name);
+                        child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name));
+                        field.SetValue(component, child);
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
                     {
-                        // a list of components: one blank element
-                        Array list = Array.CreateInstance(field.FieldType.GetElementType(), 1);
-                        list.SetValue(Made(field.FieldType.GetElementType(), field.Name, root, component.transform == root ? null : component.gameObject, made), 0);
+                        // a list of components: the template's own of the app's type beside the component, else one blank element
+                        Type elementType = field.FieldType.GetElementType();
+                        Component[] own = elementType.Assembly != typeof(Component).Assembly ? component.GetComponents(elementType) : new Component[0];
+                        Array list = Array.CreateInstance(elementType, Math.Max(1, own.Length));
+                        if (own.Length > 0) Array.Copy(own, list, own.Length);
+                        else list.SetValue(Made(elementType, field.Name, root, component.transform == root ? null : component.gameObject, made), 0);
                         field.SetValue(component, list);
                     }
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(Component).Assembly

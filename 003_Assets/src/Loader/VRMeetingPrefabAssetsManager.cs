@@ -133,7 +133,7 @@ namespace VRMeeting
                 public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController", "PDSStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView");
                 public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController", "PDSStatusBarForWebPageController", "PDSStatusBarForWebPageWindowView");
                 public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController", "PDSContentWindowWhiteboardView", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
-                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController", "PDSStatusBarForFileBrowserController", "PDSStatusBarForFileBrowserView");
+                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController", "PDSStatusBarForFileBrowserController", "PDSStatusBarForFileBrowserView", "previewSlot/PDSFileDisplayerForPdf", "previewSlot/PDSFileDisplayerForPic", "previewSlot/PDSFileDisplayerForMov");
                 public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate), "PDSPanelHostControlController");
                 public GameObject pdsStackUiPanelSettingsTemplate
                 {
