@@ -12,6 +12,8 @@ public partial class BackendServer
     private readonly Dictionary<string, List<JObject>> storedFiles = new Dictionary<string, List<JObject>>();
     // what the file service made of each stored file, by its s3 key: a picture's or movie's bytes, a PDF's pages as pictures
     private readonly Dictionary<string, IList<byte[]>> fileContents = new Dictionary<string, IList<byte[]>>();
+    // the web bookmarks of each account, by account id
+    private readonly Dictionary<string, List<JObject>> bookmarks = new Dictionary<string, List<JObject>>();
     // the windows published in every room
     private readonly List<JObject> publishedWindows = new List<JObject>();
     // the display group of each room, by room token
@@ -41,6 +43,24 @@ public partial class BackendServer
             });
             if (content.Length > 0) fileContents[accountId + "/" + name] = content;
         }
+    }
+
+    /// <summary>Keeps a web bookmark for the account.</summary>
+    public void AddBookmark(string accountId, string title, string url)
+    {
+        lock (gate) Bookmarks(accountId).Add(new JObject { ["id"] = nextId, ["order"] = nextId++, ["url"] = url, ["title"] = title });
+    }
+
+    /// <summary>The urls of the account's web bookmarks.</summary>
+    public IReadOnlyList<string> GetBookmarks(string accountId)
+    {
+        lock (gate) return Bookmarks(accountId).Select(b => (string)b["url"]).ToList();
+    }
+
+    private List<JObject> Bookmarks(string accountId)
+    {
+        if (!bookmarks.TryGetValue(accountId, out var list)) bookmarks[accountId] = list = new List<JObject>();
+        return list;
     }
 
     /// <summary>The windows published in the room: each one's content type and generic data.</summary>
@@ -104,7 +124,7 @@ public partial class BackendServer
     // The routes that name no room: a stored file's address and its download, the publish times of the account's files.
     private static readonly HashSet<string> FileApis = new HashSet<string>
     {
-        "vfborgdeeplink/retrievedeeplinkimageurlbys3key", "s3/retrieveurlbys3key", "useraccstorageproxy/recorduserfilepublishtime", "useraccstorageproxy/removeuserfilepublishtime",
+        "vfborgdeeplink/retrievedeeplinkimageurlbys3key", "s3/retrieveurlbys3key", "personalbookmark/getbookmarkdata", "personalbookmark/addbookmarkdata", "personalbookmark/removebookmarkdata", "useraccstorageproxy/recorduserfilepublishtime", "useraccstorageproxy/removeuserfilepublishtime",
     };
 
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
@@ -136,6 +156,18 @@ public partial class BackendServer
                 if (!fileContents.ContainsKey(s3Key)) return Fail("No such file");
                 return Ok(new JObject { ["Urls"] = new JArray(new JObject { ["Key"] = s3Key, ["Url"] = BaseUrl + "files/" + Uri.EscapeDataString(s3Key) }), ["StatusCode"] = 200 });
             }
+            case "personalbookmark/getbookmarkdata":
+                return Ok(new JObject { ["bookmarks"] = new JArray(Bookmarks(account.Id)) });
+            case "personalbookmark/addbookmarkdata":
+            {
+                // the answer lists the bookmark just kept
+                var bookmark = new JObject { ["id"] = nextId, ["order"] = nextId++, ["url"] = (string)q.Json["url"] ?? "", ["title"] = (string)q.Json["title"] ?? "" };
+                Bookmarks(account.Id).Add(bookmark);
+                return Ok(new JObject { ["bookmarks"] = new JArray(bookmark) });
+            }
+            case "personalbookmark/removebookmarkdata":
+                Bookmarks(account.Id).RemoveAll(b => (long)b["id"] == ((long?)q.Json["id"] ?? 0));
+                return Ok(new JObject { ["bookmarks"] = new JArray(Bookmarks(account.Id)) });
             case "useraccstorageproxy/recorduserfilepublishtime":
             case "useraccstorageproxy/removeuserfilepublishtime":
                 return Ok(new JValue(true));

@@ -35,9 +35,10 @@ namespace Program.Tests
         private readonly List<string> log = new List<string>();
         private readonly Callback<GoingToEnterAppStateEvent> onEnter;
 
-        private AppSession(BackendServer backend, string accountId, string publicName, bool agreed)
+        private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform)
         {
             EngineHost.Reset();
+            Application.platform = platform;
             EventManager.CleanupEvents();
             PhotonNetwork.ApplicationQuit();
             Application.logMessageReceivedThreaded += OnLog;
@@ -72,9 +73,10 @@ namespace Program.Tests
             return Convert.ToHexString(VRMeeting.Security.SecurityUtils.EncryptBinary(System.Text.Encoding.UTF8.GetBytes(text), RoomKey, RoomIv));
         }
 
-        public static AppSession Boot(BackendServer backend, string accountId, string publicName, bool agreed = true)
+        public static AppSession Boot(BackendServer backend, string accountId, string publicName, bool agreed = true,
+            RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
         {
-            return new AppSession(backend, accountId, publicName, agreed);
+            return new AppSession(backend, accountId, publicName, agreed, platform);
         }
 
         // Deletes the account files that an earlier run of the app left (a first start on this device).

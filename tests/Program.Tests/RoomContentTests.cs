@@ -67,9 +67,9 @@ namespace Program.Tests
 
         // Into the room: the app started with the account signed in on the platform, the lobby reached, and the room's ID and
         // password typed into the lobby's login menu; the app runs until the online room has created its devices.
-        private void EnterRoom(string accountId = "alice-id")
+        private void EnterRoom(string accountId = "alice-id", RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
         {
-            session = AppSession.Boot(backend, accountId, "Alice");
+            session = AppSession.Boot(backend, accountId, "Alice", platform: platform);
             Application.logMessageReceivedThreaded += OnLog;
             backend.AddRoom("room-1", "pw", accountId);
             session.EnterLobby();
@@ -295,6 +295,44 @@ namespace Program.Tests
         private static byte[] Picture(int width, int height)
         {
             return new Texture2D(width, height).EncodeToPNG();
+        }
+
+        // Job 28 (on a PC, whose web view plugin the app's web view sets up): the sync menu's web button opens the web panel
+        // with the account's bookmarks from the backend; a bookmark opens its page in a web page window; the bookmark button
+        // keeps a page typed into the window as a bookmark on the backend; a YouTube, a Vimeo link and the QQ player page
+        // typed into the window load and go to their handlers.
+        [Fact]
+        public void WebPanelOpensABookmarkedPageABookmarkIsKeptAndVideoLinksGoToTheirHandlers()
+        {
+            backend.AddBookmark("alice-id", "Docs", "https://docs.example.com/");
+            EnterRoom(platform: RuntimePlatform.WindowsPlayer);
+            Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenWebBrowserPanelEvent(Hand.RIGHT, null));
+            VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController bookmark = null;
+            RunUntil(() => (bookmark = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>()) != null,
+                "the bookmarks listed", 20000);
+            bookmark.OnBtnClick(Hand.RIGHT, null);
+            var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>();
+            var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
+            RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
+            window.SetURL("https://news.example.com/");
+            RunUntil(() => webView.GetNowUrl() == "https://news.example.com/", "the typed page", 2000);
+            window.OnBookmarkClick();
+            RunUntil(() => backend.GetBookmarks("alice-id").Count == 2, "the bookmark kept", 20000);
+            Assert.Equal("https://news.example.com/", backend.GetBookmarks("alice-id")[1]);
+
+            var links = new Dictionary<string, Type>
+            {
+                { "https://www.youtube.com/watch?v=dQw4w9WgXcQ", typeof(SelteRen.YoutubeWebViewActionHandler) },
+                { "https://vimeo.com/76979871", typeof(SelteRen.VimeoWebViewActionHandler) },
+                { "https://player.example.com/file/qqV2.html?vid=x0033", typeof(SelteRen.QQVideoWebViewActionHandler) },
+            };
+            foreach (var link in links)
+            {
+                window.SetURL(link.Key);
+                RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
+                Assert.IsType(link.Value, webView.GetActionHandler());
+            }
+
         }
     }
 }

@@ -76,8 +76,8 @@ namespace VRMeeting
             { "PDSContentWebpageMusicEditController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWindowWebPageActiveWebViewHandler.tabPrefab", new[] { "PDSContentWebpageTabBtnController" } },
             { "PDSContentWindowWebPageMenuController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
-            { "PDSContentWindowWebPageMenuController.webviewPrefab", new[] { "WebViewActionsController" } },
-            { "PDSContentWindowWebPageMenuView.bookmarkMenuPrefab", new[] { "RectTransform" } },
+            { "PDSContentWindowWebPageMenuController.webviewPrefab", new[] { "WebViewActionsController", "WebView", "HoverInteractable", "MeshFilter", "CursorPresenter", "ScreenContentDraggable", "YoutubeWebViewActionHandler", "VimeoWebViewActionHandler", "QQVideoWebViewActionHandler" } },
+            { "PDSContentWindowWebPageMenuView.bookmarkMenuPrefab", new[] { "RectTransform", "PDSContentWebpageBookmarksController" } },
             { "PDSDesktopViewerMultiDevicesController.deviceUIPrefab", new[] { "PDSContentWindowRemoteDesktopDeviceController" } },
             { "PDSDesktopViewerMultiRDScreensController.screenUIPrefab", new[] { "PDSContentWindowRemoteDesktopScreenController" } },
             { "PDSDesktopViewerMultiScreenController.monitorDisplayPrefab", new[] { "RectTransform" } },
@@ -157,6 +157,7 @@ namespace VRMeeting
             { "SafeZoneDevice.safeZoneVisualizationPrefab", new string[0] },
             // shared content in the room
             { "VisibleGroupDropDownList.dropDownItemObjTemplate", new[] { "GroupDropDownItem" } },
+            { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
         };
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.

@@ -2,6 +2,7 @@ using CommonComponent;
 using UnityEngine;
 using VRMeeting.Events.PDS.UI.Panel;
 using VRMeeting.Events.SyncMenu;
+using VRMeeting.Events.WebView;
 
 namespace VRMeeting.PDS.UI.Panel
 {
@@ -10,6 +11,28 @@ namespace VRMeeting.PDS.UI.Panel
     /// </summary>
     public class PDSPanelWebBrowserController : PDSPanelBaseController
     {
+        [SerializeField]
+        private PDSPanelWebBrowserView panelView;
+
+        /// <summary> Lists the user's bookmarks, each opening its page in a web page window. </summary>
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            EventBus.StartListeningEvent<WebViewBookmarkDataReadyEvent>(OnWebViewBookmarkDataReadyEvent);
+            VRMeetingWebViewBookmarkManager.instance.GetBookmarkDataFromServer();
+        }
+
+        protected override void OnDisable()
+        {
+            EventBus.StopListeningEvent<WebViewBookmarkDataReadyEvent>(OnWebViewBookmarkDataReadyEvent);
+            base.OnDisable();
+        }
+
+        private void OnWebViewBookmarkDataReadyEvent(WebViewBookmarkDataReadyEvent inEvent)
+        {
+            panelView.ShowBookmartList(VRMeetingWebViewBookmarkManager.instance.GetBookmarks());
+        }
+
         /// <summary> Closes the panel, as the panel button of the sync menu does. </summary>
         public void OnCloseBtnPressUp()
         {
