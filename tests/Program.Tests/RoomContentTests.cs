@@ -67,9 +67,9 @@ namespace Program.Tests
 
         // Into the room: the app started with the account signed in on the platform, the lobby reached, and the room's ID and
         // password typed into the lobby's login menu; the app runs until the online room has created its devices.
-        private void EnterRoom(string accountId = "alice-id")
+        private void EnterRoom(string accountId = "alice-id", RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
         {
-            session = AppSession.Boot(backend, accountId, "Alice");
+            session = AppSession.Boot(backend, accountId, "Alice", platform: platform);
             Application.logMessageReceivedThreaded += OnLog;
             backend.AddRoom("room-1", "pw", accountId);
             session.EnterLobby();
@@ -233,6 +233,106 @@ namespace Program.Tests
                 .Select(file => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(file, "data")).Where(data => data != null).Select(data => data.name).ToArray();
             RunUntil(() => listed().Length > 0, "the files listed", 20000);
             Assert.Equal(new[] { "spec.pdf", "photo.jpg" }, listed());
+        }
+
+        // Job 26: a file picked in the file browser opens in its content window: a PDF shows its first page (its pages as the file
+        // service made them), a picture and a movie their own windows; the next page button shows the second page; the publish
+        // button shares the window with the room on the backend; a PDF the file service couldn't read gives the file request error.
+        [Fact]
+        public void FilesOpenInContentWindowsAPageTurnsAndAPublishSharesTheWindow()
+        {
+            EnterRoom();
+            backend.AddFile("alice-id", "spec.pdf", "document", 1000, Picture(40, 60), Picture(60, 40));
+            backend.AddFile("alice-id", "photo.jpg", "image", 2000, Picture(30, 20));
+            backend.AddFile("alice-id", "clip.mp4", "video", 3000, new byte[16]);
+            backend.AddFile("alice-id", "broken.pdf", "document", 500);
+            int fileErrors = 0;
+            Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
+
+            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("spec.pdf", d => d.OnOpenBtnClick());
+            var page = pdf.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf>(true);
+            RunUntil(() => page.CurrentTexture != null, "the first page", 20000);
+            Assert.Equal((2, 40), (pdf.TotalPage, page.CurrentTexture.width));
+            var statusBar = pdf.GetComponent<VRMeeting.PDS.UI.PDSStatusBarForPdfWindowController>();
+            statusBar.OnNextPageBtnClick();
+            RunUntil(() => page.CurrentTexture != null && page.CurrentTexture.width == 60, "the second page", 20000);
+            Assert.Equal(2, pdf.CurrentPage);
+
+            statusBar.OnPublishBtnClick();
+            RunUntil(() => pdf.IsPublished, "the window published", 20000);
+            var shared = Assert.Single(backend.GetPublishedWindows(RoomToken));
+            Assert.Equal("pdf", shared.Type);
+            Assert.Contains("spec.pdf", shared.Data);
+
+            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>("photo.jpg", d => d.OnOpenBtnClick());
+            var shown = picture.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic>(true);
+            RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
+            Assert.Equal(30, shown.CurrentTexture.width);
+            var movie = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForMov, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowMovMenuController>("clip.mp4", d => d.OnOpenBtnClick());
+            Assert.NotNull(movie);
+
+            Assert.Equal(0, fileErrors);
+            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("broken.pdf", d => d.OnOpenBtnClick());
+            RunUntil(() => fileErrors > 0, "the file request error", 20000);
+        }
+
+        // Opens the file browser from the sync menu, picks the file and presses the open button of its preview; the new content window.
+        private TWindow Open<TDisplayer, TWindow>(string name, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
+        {
+            var before = UnityEngine.Object.FindObjectsOfType<TWindow>();
+            Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
+            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserController>();
+            VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController file = null;
+            RunUntil(() => (file = panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
+                .FirstOrDefault(f => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(f, "data")?.name == name)) != null, name + " listed", 20000);
+            file.OnPressDown();
+            file.OnPressUp();
+            open(panel.GetComponentInChildren<TDisplayer>(true));
+            return UnityEngine.Object.FindObjectsOfType<TWindow>().Except(before).SingleOrDefault();
+        }
+
+        // A picture of the given size, as the file service serves a picture or a PDF page.
+        private static byte[] Picture(int width, int height)
+        {
+            return new Texture2D(width, height).EncodeToPNG();
+        }
+
+        // Job 28 (on a PC, whose web view plugin the app's web view sets up): the sync menu's web button opens the web panel
+        // with the account's bookmarks from the backend; a bookmark opens its page in a web page window; the bookmark button
+        // keeps a page typed into the window as a bookmark on the backend; a YouTube, a Vimeo link and the QQ player page
+        // typed into the window load and go to their handlers.
+        [Fact]
+        public void WebPanelOpensABookmarkedPageABookmarkIsKeptAndVideoLinksGoToTheirHandlers()
+        {
+            backend.AddBookmark("alice-id", "Docs", "https://docs.example.com/");
+            EnterRoom(platform: RuntimePlatform.WindowsPlayer);
+            Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenWebBrowserPanelEvent(Hand.RIGHT, null));
+            VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController bookmark = null;
+            RunUntil(() => (bookmark = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>()) != null,
+                "the bookmarks listed", 20000);
+            bookmark.OnBtnClick(Hand.RIGHT, null);
+            var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>();
+            var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
+            RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
+            window.SetURL("https://news.example.com/");
+            RunUntil(() => webView.GetNowUrl() == "https://news.example.com/", "the typed page", 2000);
+            window.OnBookmarkClick();
+            RunUntil(() => backend.GetBookmarks("alice-id").Count == 2, "the bookmark kept", 20000);
+            Assert.Equal("https://news.example.com/", backend.GetBookmarks("alice-id")[1]);
+
+            var links = new Dictionary<string, Type>
+            {
+                { "https://www.youtube.com/watch?v=dQw4w9WgXcQ", typeof(SelteRen.YoutubeWebViewActionHandler) },
+                { "https://vimeo.com/76979871", typeof(SelteRen.VimeoWebViewActionHandler) },
+                { "https://player.example.com/file/qqV2.html?vid=x0033", typeof(SelteRen.QQVideoWebViewActionHandler) },
+            };
+            foreach (var link in links)
+            {
+                window.SetURL(link.Key);
+                RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
+                Assert.IsType(link.Value, webView.GetActionHandler());
+            }
+
         }
     }
 }

@@ -134,9 +134,9 @@ namespace VRMeeting
                 public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate), "PDSContentWindowPicMenuController", "PDSStatusBarForPicWindowController", "PDSStatusBarForPicWindowView");
                 public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate), "PDSContentWindowPptMenuController", "PDSStatusBarForPptWindowController", "PDSStatusBarForPptWindowView");
                 public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController", "PDSStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView");
-                public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController", "PDSStatusBarForWebPageController", "PDSStatusBarForWebPageWindowView");
+                public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController", "PDSStatusBarForWebPageController", "PDSStatusBarForWebPageWindowView", "remindIconTextObj/Animator");
                 public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController", "PDSContentWindowWhiteboardView", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
-                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController", "PDSStatusBarForFileBrowserController", "PDSStatusBarForFileBrowserView");
+                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController", "PDSStatusBarForFileBrowserController", "PDSStatusBarForFileBrowserView", "previewSlot/PDSFileDisplayerForPdf", "previewSlot/PDSFileDisplayerForPic", "previewSlot/PDSFileDisplayerForMov");
                 public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate), "PDSPanelHostControlController");
                 public GameObject pdsStackUiPanelSettingsTemplate
                 {
