@@ -182,6 +182,19 @@ namespace Start
                     SetField(component, "downloadService", go.AddComponent<ViveDownloadService>());
                     SetField(component, "avatarCreatorManager", go.AddComponent<VRAvatar.AvatarCreator.AvatarCreatorManager>());
                 }
+                if (component is VRMeeting.VRMeetingControllerModelManager)
+                {
+                    // The controller model manager holds a blank controller model for each hand of each render model
+                    // type, and the head sets' model offsets (none: the models sit at the controller).
+                    var models = ScriptableObject.CreateInstance<VRMeeting.ControllerModelSettings>();
+                    var model = VRMeeting.PrefabTemplates.Get("ControllerModel", "VRMeeting.ControllerModel").GetComponent<VRMeeting.ControllerModel>();
+                    foreach (VRControllerRenderModelType renderType in Enum.GetValues(typeof(VRControllerRenderModelType)))
+                    {
+                        models.controllerModelPrefabs.Add(new VRMeeting.ControllerModelSettings.ControllerModelPrefabs { renderModelType = renderType, leftPrefab = model, rightPrefab = model });
+                    }
+                    SetField(component, "controllerModelSettings", models);
+                    SetField(component, "controllerModelHeadSetSettings", ScriptableObject.CreateInstance<VRMeeting.ControllerModelHeadSetSettings>());
+                }
                 VRMeeting.PrefabTemplates.FillSerializedReferences(go);
                 go.SetActive(true);
             }
