@@ -200,8 +200,10 @@ namespace UnityEngine
         {
             var c = new Coroutine { m_Owner = owner, m_Root = routine, m_MethodName = methodName };
             c.m_Stack.Push(routine);
-            lock (s_All) s_All.Add(c);
+            // Run to the first yield before the frame loop can see it: a coroutine started off the frame thread
+            // would otherwise be stepped by both threads at once.
             Step(c);
+            if (!c.m_Done) lock (s_All) s_All.Add(c);
             return c;
         }
 

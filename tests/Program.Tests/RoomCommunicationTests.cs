@@ -96,6 +96,26 @@ namespace Program.Tests
             FriendGraphManager.Instance.DestorySession("bob-id");
         }
 
+        // Job 23: in the room on a headset, a friend request that another account sends through the community service is
+        // pushed to the app, joins the received requests and shows its notification.
+        [Fact]
+        public void PushedFriendRequestShowsItsNotificationInTheRoom()
+        {
+            using var app = SignedInOnAHeadset();
+            app.IntoRoom();
+            FriendGraphSession bobsClient = FriendGraphManager.Instance.CreateSession("bob-id", "bob-token");
+            IUserRelationship alice = Assert.Single(Get<IUsers>(app, (ok, fail) => bobsClient.SearchUsers("alice", 0, 10, Now, ok, fail)).Data);
+            Do(app, (ok, fail) => bobsClient.SendFriendRequest(alice, Now, ok, fail));
+
+            app.RunUntil(() => NotificationTexts().Contains("Bob sent you a friend request."), "no friend request notification");
+            Assert.Equal("Bob", Assert.Single(VRMeetingAddressBookDataManager.instance.ReceivedFriendRequestList).Name);
+            FriendGraphManager.Instance.DestorySession("bob-id");
+        }
+
+        // The texts of the notifications the room shows now.
+        private static string[] NotificationTexts() =>
+            VRMeeting.Notification.VRMeetingNotificationManager.instance.NotificationGroupTransform.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
+
         // Job 21: on a PC the business community session starts with the sign-in; the org chat lists the organisation's
         // members, sends a note to one of them and lists the chat with it.
         [Fact]

@@ -140,7 +140,7 @@ namespace VRMeeting
             { "SafeZoneDevice.safeZoneObjectViewerModePrefab", new string[0] },
             { "VoiceChatManager.photonVoiceChatMobileMacOSPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
             { "VRMeetingPrivateTalkManager.privateTalkViewPrefab", new[] { "ViewerPrivateTalkMenuView", "ViewerPrivateTalkMenuController" } },
-            { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController" } },
+            { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController", "ParticipantInfoNotificationView" } },
             { "ParticipantInfoDevice.vfbCommonNotificationPrefab", new[] { "OmniCommonNotificationController" } },
             { "ParticipantInfoDevice.omniCommonButtonNotificationPrefab", new[] { "OmniCommonButtonNotificationController" } },
             { "ParticipantInfoDevice.groupChatNotificationPrefab", new[] { "GroupChatNotificationController", "GroupChatNotificationView" } },

@@ -448,7 +448,7 @@ namespace VRMeeting
         {
             if (!checkPlatform || !CommonComponent.VRSystem.instance.IsNonVRMode)
             {
-                var returnGo = Instantiate(vfbCommonNotificationPrefab);
+                var returnGo = Instantiate(notificationPrefab);
                 returnGo.transform.parent = VRMeetingNotificationManager.instance.NotificationGroupTransform;
                 returnGo.transform.localPosition = LayoutOffset;
                 returnGo.transform.localRotation = Quaternion.identity;
