@@ -27,6 +27,7 @@ public partial class BackendServer
     private readonly Dictionary<string, List<string>> visitedSpaces = new Dictionary<string, List<string>>();
     private readonly Dictionary<string, JObject> lastJoinedSpaces = new Dictionary<string, JObject>();
     private readonly Dictionary<string, string> lastUsedOmcSpaces = new Dictionary<string, string>();
+    private readonly Dictionary<string, string> orgOfAccount = new Dictionary<string, string>();
 
     // The lock names of the individual user lock requests, by their api.
     private static readonly Dictionary<string, string> UserLockApis = new Dictionary<string, string>
@@ -71,6 +72,13 @@ public partial class BackendServer
     public void AddOmcBuilding(JObject building)
     {
         lock (gate) omcBuildings[(string)building["building_id"]] = building;
+    }
+
+    /// <summary>Makes an account a member of an organisation: in the admin console (omc/org/members) and its business community.</summary>
+    public void SetOrg(string accountId, string orgId)
+    {
+        lock (gate) orgOfAccount[accountId] = orgId;
+        Community.SetOrg(accountId, orgId);
     }
 
     /// <summary>A portal button tag and the custom scene it leads to.</summary>
@@ -427,6 +435,21 @@ public partial class BackendServer
                 case "building/info":
                     return Raw(omcBuildings.TryGetValue((string)q.Json["building_id"] ?? "", out var building)
                         ? new JObject { ["building_info"] = building.DeepClone() } : new JObject());
+                case "org/members":
+                {
+                    string org = (string)q.Json["org_id"];
+                    if (org == null || !orgOfAccount.TryGetValue(FindAccount(q.AuthKey).Id, out var mine) || mine != org)
+                    {
+                        return new Reply(403, new JObject { ["Code"] = "403", ["Msg"] = "Not a member of the organisation" }.ToString(Formatting.None));
+                    }
+                    return Raw(new JObject
+                    {
+                        ["org_members"] = new JArray(accounts.Where(a => orgOfAccount.TryGetValue(a.Id, out var o) && o == org).Select(a => new JObject
+                        {
+                            ["acc_id"] = a.Id, ["user_id"] = a.Id, ["name"] = a.Name, ["email"] = "", ["status"] = "active", ["agree_legal"] = a.AgreeLegal,
+                        })),
+                    });
+                }
             }
         }
         return null;

@@ -117,16 +117,16 @@ namespace Program.Tests
             VRMeeting.Notification.VRMeetingNotificationManager.instance.NotificationGroupTransform.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
 
         // Job 21: on a PC the business community session starts with the sign-in; the org chat lists the organisation's
-        // members, sends a note to one of them and lists the chat with it.
+        // members (as the admin console does too), sends a note to one of them and lists the chat with it.
         [Fact]
         public void BusinessCommunityListsTheOrgMembersSendsANoteAndListsTheChat()
         {
             using var app = new CommunicateApp(null);
             app.Backend.AddAccount("bob-id", "bob-token", "Bob");
             app.Backend.AddAccount("carol-id", "carol-token", "Carol");
-            app.Backend.Community.SetOrg("alice-id", "org-1");
-            app.Backend.Community.SetOrg("bob-id", "org-1");
-            app.Backend.Community.SetOrg("carol-id", "org-2");
+            app.Backend.SetOrg("alice-id", "org-1");
+            app.Backend.SetOrg("bob-id", "org-1");
+            app.Backend.SetOrg("carol-id", "org-2");
             app.Session.EnterLobby();
             var community = VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager.instance;
             app.RunUntil(() => !string.IsNullOrEmpty(community.Me.Iri), "the business session did not start");
@@ -135,6 +135,11 @@ namespace Program.Tests
             community.RetrieveOrgMembers("org-1", found => members = found, error => Assert.Fail(error.Msg));
             app.RunUntil(() => members != null, "no org members");
             Assert.Equal(new[] { "Alice", "Bob" }, members.Select(m => m.Name).OrderBy(n => n));
+            // The admin console lists the same members.
+            VRMeeting.Altatro.VFB.OMC.VfbOrgMembers consoleMembers = null;
+            VRMeeting.Altatro.VFB.OMC.VRMeetingVFBOMCManager.Instance.GetOrgMembers("org-1", found => consoleMembers = found, error => Assert.Fail(error.Msg));
+            app.RunUntil(() => consoleMembers != null, "no org members from the admin console");
+            Assert.Equal(new[] { "Alice", "Bob" }, consoleMembers.org_members.Select(m => m.name).OrderBy(n => n));
 
             // The user agrees to use the community service.
             bool agreed = false;
