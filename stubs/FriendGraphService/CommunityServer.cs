@@ -367,6 +367,13 @@ public sealed class CommunityServer : IDisposable
                 else _favorites.Remove((me.Id, friend.Id));
                 return "{}";
             }
+            case "POST /friend/mutual":
+                return Container(Iris(body, "iris").Select(AccountOf).Where(u => u != null).Select(u =>
+                {
+                    JObject mutual = RangedFrom(Friends(me).Where(f => IsFriend(f, u)).Select(f => UserJson(f, me)), 0, 0);
+                    mutual["userIri"] = IriOf(u.Id);
+                    return mutual;
+                })).ToString();
             case "GET /friend/favorites":
                 return Container(Friends(me).Where(u => _favorites.Contains((me.Id, u.Id))).Select(u => OnlineJson(u, me))).ToString();
 

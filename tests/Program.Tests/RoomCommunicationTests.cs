@@ -13,6 +13,11 @@ using VRMeeting.Events.LocalMic;
 using VRMeeting.HostControl;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.SyncMenu.CentralFunction;
+using VRMeeting.Events.PDS.UI.Panel;
+using VRMeeting.Events.SyncMenu;
+using VRMeeting.Menu;
+using VRMeeting.PDS.UI.Panel;
+using VRMeeting.SyncMenu;
 using Xunit;
 
 namespace Program.Tests
@@ -94,6 +99,32 @@ namespace Program.Tests
             IChat group = Get<IChat>(app, (ok, fail) => book.CreateGroupChat("Plans", "", new[] { friend }, Now, ok, fail));
             Assert.Contains(Get<IChats>(app, (ok, fail) => bobsClient.GetChats(0, 10, Now, ok, fail)).Data, c => c.TargetIri == group.TargetIri && c.Name == "Plans");
             FriendGraphManager.Instance.DestorySession("bob-id");
+        }
+
+        // Job 19: in the room on a headset the address book panel opens from the sync menu; a name typed on the keyboard of its
+        // search reaches the community service and the user found is listed.
+        [Fact]
+        public void AddressBookPanelOpensFromTheSyncMenuAndItsSearchListsTheUserFound()
+        {
+            using var app = SignedInOnAHeadset();
+            app.IntoRoom();
+            EventBusTrigger(new PDSOpenSyncMenuEvent(CommonComponent.Hand.RIGHT));
+            PDSSyncMenuController syncMenu = null;
+            app.RunUntil(() => (syncMenu = UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>()) != null, "no sync menu");
+            EventBusTrigger(new PDSOpenAddressBookPanelEvent(CommonComponent.Hand.RIGHT, syncMenu.gameObject));
+            PDSPanelAddressBookController panel = null;
+            app.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<PDSPanelAddressBookController>()) != null, "the address book panel did not open");
+            EngineHost.RunFrames(3);
+
+            panel.OnGlobalSearchTabPress();
+            panel.OnContactListSearchPress();
+            MultiLanguageKeyboardBaseController keyboard = null;
+            app.RunUntil(() => (keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>()) != null, "no keyboard");
+            keyboard.OnKeyEnter("b");
+            keyboard.OnKeyEnter("o");
+            keyboard.OnEnterKeyPressed();
+            app.RunUntil(() => panel.GetComponentsInChildren<AddressBookContactItemController>().Any(), "no user listed");
+            Assert.Equal("Bob", Assert.Single(panel.GetComponentsInChildren<AddressBookContactItemController>()).name);
         }
 
         // Job 23: in the room on a headset, a friend request that another account sends through the community service is

@@ -31,6 +31,8 @@ namespace VRMeeting
             { "AddressBookDetailAreaView.rsrVerticalListItemPrefab", new[] { "AddressBookExampleListItemView" } },
             { "AddressBookDetailAreaView.timeLinePrefab", new[] { "TextMeshProUGUI" } },
             { "AddressBookDetailAreaView.userLabelItemPrefab", new[] { "AddressBookUserContactFriendItemLController" } },
+            { "AddressBookGlobalSearchListView.contactItemPrefab", new[] { "VRMeeting.PDS.UI.Panel.AddressBookContactItemController", "VRMeeting.PDS.UI.Panel.AddressBookContactItemView" } },
+            { "AddressBookGlobalSearchListView.contactItemPrefabW", new[] { "VRMeeting.PDS.UI.Panel.AddressBookContactItemController", "VRMeeting.PDS.UI.Panel.AddressBookContactItemView" } },
             { "AddressBookPendingRequestListView.contactItemPrefab", new[] { "AddressBookContactItemView" } },
             { "AddressBookPendingRequestListView.inviteItemPrefab", new[] { "AddressBookContactItemView" } },
             { "AssembleGroupPanelController.tagItemPrefab", new[] { "AssembleGroupTagItemController" } },

@@ -121,7 +121,7 @@ namespace VRMeeting
             public class PDSStackUiPrefabs : PrefabsBase
             {
                 public GameObject gizmoForNonVrWindow => Get(nameof(gizmoForNonVrWindow), "GizmoManager", "GizmoManagerForNonVrWindow");
-                public GameObject pdsAddressBook => Get(nameof(pdsAddressBook), "PDSPanelAddressBookController");
+                public GameObject pdsAddressBook => Get(nameof(pdsAddressBook), "PDSPanelAddressBookController", "peopleAroundYouListRoot/GridLayoutGroup", "searchUsersListRoot/GridLayoutGroup");
                 public GameObject pdsFlatPicUiTemplate => Get(nameof(pdsFlatPicUiTemplate), "PdsFlatUiContentWindowPicController");
                 public GameObject pdsGenericOperationTutorialCard => Get(nameof(pdsGenericOperationTutorialCard));
                 public GameObject pdsInnerContentTutorialCard => Get(nameof(pdsInnerContentTutorialCard));
