@@ -143,6 +143,24 @@ namespace Program.Tests
             FriendGraphManager.Instance.DestorySession("bob-id");
         }
 
+        // Job 23: as a guest in Bob's office on a headset, the owner's coming back and another guest's leaving each show their
+        // notification.
+        [Fact]
+        public void OwnerComingBackAndAGuestLeavingShowTheirNotifications()
+        {
+            using var app = new CommunicateApp("VIVE Focus 3");
+            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
+            app.Backend.AddRoom("office-bob", "pw", creator: "bob-id", isPersonalOffice: true);
+            app.Session.EnterLobby();
+            app.Session.JoinRoom("office-bob", "pw");
+
+            PlayerJoins("bob-id", "Bob", 2);
+            app.RunUntil(() => NotificationTexts().Contains("Bob, the owner of the space, is back."), "no notification of the owner's coming back");
+            var carol = PlayerJoins("carol-id", "Carol", 3);
+            UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerLeftRoom(carol);
+            app.RunUntil(() => NotificationTexts().Contains("Carol left the space."), "no notification of the guest's leaving");
+        }
+
         // The texts of the notifications the room shows now.
         private static string[] NotificationTexts() =>
             VRMeeting.Notification.VRMeetingNotificationManager.instance.NotificationGroupTransform.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
@@ -273,19 +291,22 @@ namespace Program.Tests
         }
 
         // Bob's client joins the room: Photon's callback; as in the engine, an exception of one listener is logged and the others go on.
-        private static void BobJoinsTheRoom()
+        private static void BobJoinsTheRoom() => PlayerJoins("bob-id", "Bob", 2);
+
+        private static Photon.Realtime.Player PlayerJoins(string playerId, string playerName, int actorNumber)
         {
-            var bob = (Photon.Realtime.Player)Activator.CreateInstance(typeof(Photon.Realtime.Player),
-                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { "bob-id", 2, false }, null);
-            bob.CustomProperties = CommonComponent.PhotonNetworkUtility.CreatePlayerProperties(new CommonComponent.PlayerInfo { playerId = "bob-id", playerName = "Bob" });
+            var player = (Photon.Realtime.Player)Activator.CreateInstance(typeof(Photon.Realtime.Player),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { playerId, actorNumber, false }, null);
+            player.CustomProperties = CommonComponent.PhotonNetworkUtility.CreatePlayerProperties(new CommonComponent.PlayerInfo { playerId = playerId, playerName = playerName });
             try
             {
-                UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerEnteredRoom(bob);
+                UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerEnteredRoom(player);
             }
             catch (Exception e)
             {
                 Debug.LogException(e);
             }
+            return player;
         }
 
         private static PDSMuteMicFunction SyncMenuMuteButton()
