@@ -28,6 +28,7 @@ public partial class BackendServer
     private readonly Dictionary<string, JObject> lastJoinedSpaces = new Dictionary<string, JObject>();
     private readonly Dictionary<string, string> lastUsedOmcSpaces = new Dictionary<string, string>();
     private readonly Dictionary<string, string> orgOfAccount = new Dictionary<string, string>();
+    private readonly HashSet<string> lockedRooms = new HashSet<string>();
 
     // The lock names of the individual user lock requests, by their api.
     private static readonly Dictionary<string, string> UserLockApis = new Dictionary<string, string>
@@ -79,6 +80,12 @@ public partial class BackendServer
     {
         lock (gate) orgOfAccount[accountId] = orgId;
         Community.SetOrg(accountId, orgId);
+    }
+
+    /// <summary>Locks a meeting room (lockstatus/retrievemeetingroomlockstatus answers "lock" for its token).</summary>
+    public void LockRoom(string roomToken)
+    {
+        lock (gate) lockedRooms.Add(roomToken);
     }
 
     /// <summary>A portal button tag and the custom scene it leads to.</summary>
@@ -136,7 +143,7 @@ public partial class BackendServer
     {
         if (!key.StartsWith("hostcontrol/") && !key.StartsWith("meetingtable/") && !key.StartsWith("vfborgmeeting/")
             && !key.StartsWith("btntagvscustomscene/") && !key.StartsWith("altatroportal/") && !key.StartsWith("publicspace/")
-            && !key.StartsWith("vfbdynamicsession") && !key.StartsWith("lastjoinedspace/"))
+            && !key.StartsWith("vfbdynamicsession") && !key.StartsWith("lastjoinedspace/") && !key.StartsWith("lockstatus/"))
         {
             return null;
         }
@@ -300,6 +307,8 @@ public partial class BackendServer
                 return Ok(new JObject { ["btnTagMap"] = btnTagMap.DeepClone() });
             case "altatroportal/getdeeplinksettings":
                 return Ok(new JObject { ["Settings"] = deeplinkSettings.DeepClone() });
+            case "lockstatus/retrievemeetingroomlockstatus":
+                return Ok(new JValue(lockedRooms.Contains((string)q.Json["roomToken"] ?? "") ? "lock" : "unlock"));
         }
         return new Reply(404, Fail("Not found: " + q.Path).Body);
     }

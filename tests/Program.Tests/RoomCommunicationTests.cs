@@ -144,13 +144,17 @@ namespace Program.Tests
         }
 
         // Job 23: as a guest in Bob's office on a headset, the owner's coming back and another guest's leaving each show their
-        // notification.
+        // notification; a building picked whose room its host has locked shows the locked room's one (its door checks the
+        // room on the backend).
         [Fact]
-        public void OwnerComingBackAndAGuestLeavingShowTheirNotifications()
+        public void ParticipantsComingAndGoingAndALockedRoomShowTheirNotifications()
         {
             using var app = new CommunicateApp("VIVE Focus 3");
             app.Backend.AddAccount("bob-id", "bob-token", "Bob");
             app.Backend.AddRoom("office-bob", "pw", creator: "bob-id", isPersonalOffice: true);
+            app.Backend.AddRoom("hq-1", "hq-pw", creator: "bob-id");
+            string locked = app.Backend.GetRoom("hq-1").Token;
+            app.Backend.LockRoom(locked);
             app.Session.EnterLobby();
             app.Session.JoinRoom("office-bob", "pw");
 
@@ -159,6 +163,14 @@ namespace Program.Tests
             var carol = PlayerJoins("carol-id", "Carol", 3);
             UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerLeftRoom(carol);
             app.RunUntil(() => NotificationTexts().Contains("Carol left the space."), "no notification of the guest's leaving");
+
+            // What the switch-building panel raises for the building picked.
+            EventBusTrigger(new VRMeeting.Events.UsersProfile.OpenContainerDoorEntryEvent(new VRMeeting.Data.OrgMeetingAndTypeModel
+            {
+                roomToken = locked, roomId = "hq-1", partCode = "hq-pw", orgId = "org-1", name = "HQ", customScene = "",
+            }));
+            app.RunUntil(() => NotificationTexts().Contains("<b></b>Locked"), "no locked room notification");
+            Assert.Contains(app.Backend.Requests, r => r.Path.EndsWith("lockstatus/retrievemeetingroomlockstatus"));
         }
 
         // The texts of the notifications the room shows now.

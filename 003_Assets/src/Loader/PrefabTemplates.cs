@@ -119,7 +119,8 @@ namespace VRMeeting
             { "UserProfileScrollViewer.userProfileAmountPrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DAmountController" } },
             { "UserProfileScrollViewer.userProfilePrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DController" } },
             { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog" } },
-            { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController" } },
+            { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController", "VfbInvalidAccessNotificationView" } },
+            { "VfbInvalidAccessNotificationView.notificationIcons", new[] { "successIcon", "noticeIcon", "errorIcon" } },
             { "VRMeetingScenesAssetBundleManager.testPortalPrefab", new[] { "TextMeshProUGUI" } },
             { "VRMeetingScreenFaderManager.logoCubeboxPrefab", new[] { "ScreenFaderCubeBox" } },
             { "VRMeetingStatisticManager.statVisualizerPrefab", new[] { "ValueVisualizer" } },
@@ -303,6 +304,11 @@ namespace VRMeeting
                     else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
                     {
                         field.SetValue(component, Child(root, field.Name));
+                    }
+                    else if (named && field.FieldType == typeof(GameObject[]))
+                    {
+                        // a list of objects inside the prefab (its icons): a blank child of each name
+                        field.SetValue(component, Array.ConvertAll(prefabComponents, name => Child(root, name)));
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
                     {
