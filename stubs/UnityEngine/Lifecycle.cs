@@ -200,10 +200,12 @@ namespace UnityEngine
         {
             var c = new Coroutine { m_Owner = owner, m_Root = routine, m_MethodName = methodName };
             c.m_Stack.Push(routine);
-            // Run to the first yield before the frame loop can see it: a coroutine started off the frame thread
+            // The frame loop leaves it until it has run to its first yield: a coroutine started off the frame thread
             // would otherwise be stepped by both threads at once.
+            c.m_Starting = true;
+            lock (s_All) s_All.Add(c);
             Step(c);
-            if (!c.m_Done) lock (s_All) s_All.Add(c);
+            c.m_Starting = false;
             return c;
         }
 
@@ -258,6 +260,7 @@ namespace UnityEngine
             int frame = Time.frameCount;
             foreach (var c in list)
             {
+                if (c.m_Starting) continue;
                 if (!Alive(c)) { c.m_Done = true; continue; }
                 bool ready;
                 switch (c.m_Wait)

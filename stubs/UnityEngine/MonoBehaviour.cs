@@ -132,6 +132,7 @@ namespace UnityEngine
         internal int m_WaitFrame;
         internal float m_WaitUntilTime;
         internal bool m_Done;
+        internal volatile bool m_Starting;
         internal Coroutine() { }
     }
 

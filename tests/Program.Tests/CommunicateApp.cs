@@ -19,6 +19,8 @@ namespace Program.Tests
             AddressBookUtils.IsSupportFriendGraph = true;
             AddressBookUtils.IsSupportBusinessCommunity = true;
             VRSystem.ConnectedHeadSetName = headset;
+            // A fresh start reads the language tables that ship with the app (an earlier test may have set its own).
+            SmartLocalization.LanguageManager.ResetInstance();
             Session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
         }
 
