@@ -27,6 +27,8 @@ public partial class BackendServer
     private readonly Dictionary<string, List<string>> visitedSpaces = new Dictionary<string, List<string>>();
     private readonly Dictionary<string, JObject> lastJoinedSpaces = new Dictionary<string, JObject>();
     private readonly Dictionary<string, string> lastUsedOmcSpaces = new Dictionary<string, string>();
+    private readonly Dictionary<string, string> orgOfAccount = new Dictionary<string, string>();
+    private readonly HashSet<string> lockedRooms = new HashSet<string>();
 
     // The lock names of the individual user lock requests, by their api.
     private static readonly Dictionary<string, string> UserLockApis = new Dictionary<string, string>
@@ -71,6 +73,19 @@ public partial class BackendServer
     public void AddOmcBuilding(JObject building)
     {
         lock (gate) omcBuildings[(string)building["building_id"]] = building;
+    }
+
+    /// <summary>Makes an account a member of an organisation: in the admin console (omc/org/members) and its business community.</summary>
+    public void SetOrg(string accountId, string orgId)
+    {
+        lock (gate) orgOfAccount[accountId] = orgId;
+        Community.SetOrg(accountId, orgId);
+    }
+
+    /// <summary>Locks a meeting room (lockstatus/retrievemeetingroomlockstatus answers "lock" for its token).</summary>
+    public void LockRoom(string roomToken)
+    {
+        lock (gate) lockedRooms.Add(roomToken);
     }
 
     /// <summary>A portal button tag and the custom scene it leads to.</summary>
@@ -128,7 +143,7 @@ public partial class BackendServer
     {
         if (!key.StartsWith("hostcontrol/") && !key.StartsWith("meetingtable/") && !key.StartsWith("vfborgmeeting/")
             && !key.StartsWith("btntagvscustomscene/") && !key.StartsWith("altatroportal/") && !key.StartsWith("publicspace/")
-            && !key.StartsWith("vfbdynamicsession") && !key.StartsWith("lastjoinedspace/"))
+            && !key.StartsWith("vfbdynamicsession") && !key.StartsWith("lastjoinedspace/") && !key.StartsWith("lockstatus/"))
         {
             return null;
         }
@@ -292,6 +307,8 @@ public partial class BackendServer
                 return Ok(new JObject { ["btnTagMap"] = btnTagMap.DeepClone() });
             case "altatroportal/getdeeplinksettings":
                 return Ok(new JObject { ["Settings"] = deeplinkSettings.DeepClone() });
+            case "lockstatus/retrievemeetingroomlockstatus":
+                return Ok(new JValue(lockedRooms.Contains((string)q.Json["roomToken"] ?? "") ? "lock" : "unlock"));
         }
         return new Reply(404, Fail("Not found: " + q.Path).Body);
     }
@@ -427,6 +444,21 @@ public partial class BackendServer
                 case "building/info":
                     return Raw(omcBuildings.TryGetValue((string)q.Json["building_id"] ?? "", out var building)
                         ? new JObject { ["building_info"] = building.DeepClone() } : new JObject());
+                case "org/members":
+                {
+                    string org = (string)q.Json["org_id"];
+                    if (org == null || !orgOfAccount.TryGetValue(FindAccount(q.AuthKey).Id, out var mine) || mine != org)
+                    {
+                        return new Reply(403, new JObject { ["Code"] = "403", ["Msg"] = "Not a member of the organisation" }.ToString(Formatting.None));
+                    }
+                    return Raw(new JObject
+                    {
+                        ["org_members"] = new JArray(accounts.Where(a => orgOfAccount.TryGetValue(a.Id, out var o) && o == org).Select(a => new JObject
+                        {
+                            ["acc_id"] = a.Id, ["user_id"] = a.Id, ["name"] = a.Name, ["email"] = "", ["status"] = "active", ["agree_legal"] = a.AgreeLegal,
+                        })),
+                    });
+                }
             }
         }
         return null;

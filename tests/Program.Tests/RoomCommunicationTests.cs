@@ -13,6 +13,11 @@ using VRMeeting.Events.LocalMic;
 using VRMeeting.HostControl;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.SyncMenu.CentralFunction;
+using VRMeeting.Events.PDS.UI.Panel;
+using VRMeeting.Events.SyncMenu;
+using VRMeeting.Menu;
+using VRMeeting.PDS.UI.Panel;
+using VRMeeting.SyncMenu;
 using Xunit;
 
 namespace Program.Tests
@@ -96,17 +101,93 @@ namespace Program.Tests
             FriendGraphManager.Instance.DestorySession("bob-id");
         }
 
+        // Job 19: in the room on a headset the address book panel opens from the sync menu; a name typed on the keyboard of its
+        // search reaches the community service and the user found is listed.
+        [Fact]
+        public void AddressBookPanelOpensFromTheSyncMenuAndItsSearchListsTheUserFound()
+        {
+            using var app = SignedInOnAHeadset();
+            app.IntoRoom();
+            EventBusTrigger(new PDSOpenSyncMenuEvent(CommonComponent.Hand.RIGHT));
+            PDSSyncMenuController syncMenu = null;
+            app.RunUntil(() => (syncMenu = UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>()) != null, "no sync menu");
+            EventBusTrigger(new PDSOpenAddressBookPanelEvent(CommonComponent.Hand.RIGHT, syncMenu.gameObject));
+            PDSPanelAddressBookController panel = null;
+            app.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<PDSPanelAddressBookController>()) != null, "the address book panel did not open");
+            EngineHost.RunFrames(3);
+
+            panel.OnGlobalSearchTabPress();
+            panel.OnContactListSearchPress();
+            MultiLanguageKeyboardBaseController keyboard = null;
+            app.RunUntil(() => (keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>()) != null, "no keyboard");
+            keyboard.OnKeyEnter("b");
+            keyboard.OnKeyEnter("o");
+            keyboard.OnEnterKeyPressed();
+            app.RunUntil(() => panel.GetComponentsInChildren<AddressBookContactItemController>().Any(), "no user listed");
+            Assert.Equal("Bob", Assert.Single(panel.GetComponentsInChildren<AddressBookContactItemController>()).name);
+        }
+
+        // Job 23: in the room on a headset, a friend request that another account sends through the community service is
+        // pushed to the app, joins the received requests and shows its notification.
+        [Fact]
+        public void PushedFriendRequestShowsItsNotificationInTheRoom()
+        {
+            using var app = SignedInOnAHeadset();
+            app.IntoRoom();
+            FriendGraphSession bobsClient = FriendGraphManager.Instance.CreateSession("bob-id", "bob-token");
+            IUserRelationship alice = Assert.Single(Get<IUsers>(app, (ok, fail) => bobsClient.SearchUsers("alice", 0, 10, Now, ok, fail)).Data);
+            Do(app, (ok, fail) => bobsClient.SendFriendRequest(alice, Now, ok, fail));
+
+            app.RunUntil(() => NotificationTexts().Contains("Bob sent you a friend request."), "no friend request notification");
+            Assert.Equal("Bob", Assert.Single(VRMeetingAddressBookDataManager.instance.ReceivedFriendRequestList).Name);
+            FriendGraphManager.Instance.DestorySession("bob-id");
+        }
+
+        // Job 23: as a guest in Bob's office on a headset, the owner's coming back and another guest's leaving each show their
+        // notification; a building picked whose room its host has locked shows the locked room's one (its door checks the
+        // room on the backend).
+        [Fact]
+        public void ParticipantsComingAndGoingAndALockedRoomShowTheirNotifications()
+        {
+            using var app = new CommunicateApp("VIVE Focus 3");
+            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
+            app.Backend.AddRoom("office-bob", "pw", creator: "bob-id", isPersonalOffice: true);
+            app.Backend.AddRoom("hq-1", "hq-pw", creator: "bob-id");
+            string locked = app.Backend.GetRoom("hq-1").Token;
+            app.Backend.LockRoom(locked);
+            app.Session.EnterLobby();
+            app.Session.JoinRoom("office-bob", "pw");
+
+            PlayerJoins("bob-id", "Bob", 2);
+            app.RunUntil(() => NotificationTexts().Contains("Bob, the owner of the space, is back."), "no notification of the owner's coming back");
+            var carol = PlayerJoins("carol-id", "Carol", 3);
+            UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerLeftRoom(carol);
+            app.RunUntil(() => NotificationTexts().Contains("Carol left the space."), "no notification of the guest's leaving");
+
+            // What the switch-building panel raises for the building picked.
+            EventBusTrigger(new VRMeeting.Events.UsersProfile.OpenContainerDoorEntryEvent(new VRMeeting.Data.OrgMeetingAndTypeModel
+            {
+                roomToken = locked, roomId = "hq-1", partCode = "hq-pw", orgId = "org-1", name = "HQ", customScene = "",
+            }));
+            app.RunUntil(() => NotificationTexts().Contains("<b></b>Locked"), "no locked room notification");
+            Assert.Contains(app.Backend.Requests, r => r.Path.EndsWith("lockstatus/retrievemeetingroomlockstatus"));
+        }
+
+        // The texts of the notifications the room shows now.
+        private static string[] NotificationTexts() =>
+            VRMeeting.Notification.VRMeetingNotificationManager.instance.NotificationGroupTransform.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
+
         // Job 21: on a PC the business community session starts with the sign-in; the org chat lists the organisation's
-        // members, sends a note to one of them and lists the chat with it.
+        // members (as the admin console does too), sends a note to one of them and lists the chat with it.
         [Fact]
         public void BusinessCommunityListsTheOrgMembersSendsANoteAndListsTheChat()
         {
             using var app = new CommunicateApp(null);
             app.Backend.AddAccount("bob-id", "bob-token", "Bob");
             app.Backend.AddAccount("carol-id", "carol-token", "Carol");
-            app.Backend.Community.SetOrg("alice-id", "org-1");
-            app.Backend.Community.SetOrg("bob-id", "org-1");
-            app.Backend.Community.SetOrg("carol-id", "org-2");
+            app.Backend.SetOrg("alice-id", "org-1");
+            app.Backend.SetOrg("bob-id", "org-1");
+            app.Backend.SetOrg("carol-id", "org-2");
             app.Session.EnterLobby();
             var community = VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager.instance;
             app.RunUntil(() => !string.IsNullOrEmpty(community.Me.Iri), "the business session did not start");
@@ -115,6 +196,11 @@ namespace Program.Tests
             community.RetrieveOrgMembers("org-1", found => members = found, error => Assert.Fail(error.Msg));
             app.RunUntil(() => members != null, "no org members");
             Assert.Equal(new[] { "Alice", "Bob" }, members.Select(m => m.Name).OrderBy(n => n));
+            // The admin console lists the same members.
+            VRMeeting.Altatro.VFB.OMC.VfbOrgMembers consoleMembers = null;
+            VRMeeting.Altatro.VFB.OMC.VRMeetingVFBOMCManager.Instance.GetOrgMembers("org-1", found => consoleMembers = found, error => Assert.Fail(error.Msg));
+            app.RunUntil(() => consoleMembers != null, "no org members from the admin console");
+            Assert.Equal(new[] { "Alice", "Bob" }, consoleMembers.org_members.Select(m => m.name).OrderBy(n => n));
 
             // The user agrees to use the community service.
             bool agreed = false;
@@ -217,19 +303,22 @@ namespace Program.Tests
         }
 
         // Bob's client joins the room: Photon's callback; as in the engine, an exception of one listener is logged and the others go on.
-        private static void BobJoinsTheRoom()
+        private static void BobJoinsTheRoom() => PlayerJoins("bob-id", "Bob", 2);
+
+        private static Photon.Realtime.Player PlayerJoins(string playerId, string playerName, int actorNumber)
         {
-            var bob = (Photon.Realtime.Player)Activator.CreateInstance(typeof(Photon.Realtime.Player),
-                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { "bob-id", 2, false }, null);
-            bob.CustomProperties = CommonComponent.PhotonNetworkUtility.CreatePlayerProperties(new CommonComponent.PlayerInfo { playerId = "bob-id", playerName = "Bob" });
+            var player = (Photon.Realtime.Player)Activator.CreateInstance(typeof(Photon.Realtime.Player),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { playerId, actorNumber, false }, null);
+            player.CustomProperties = CommonComponent.PhotonNetworkUtility.CreatePlayerProperties(new CommonComponent.PlayerInfo { playerId = playerId, playerName = playerName });
             try
             {
-                UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerEnteredRoom(bob);
+                UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerEnteredRoom(player);
             }
             catch (Exception e)
             {
                 Debug.LogException(e);
             }
+            return player;
         }
 
         private static PDSMuteMicFunction SyncMenuMuteButton()

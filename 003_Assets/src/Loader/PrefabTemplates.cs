@@ -31,6 +31,8 @@ namespace VRMeeting
             { "AddressBookDetailAreaView.rsrVerticalListItemPrefab", new[] { "AddressBookExampleListItemView" } },
             { "AddressBookDetailAreaView.timeLinePrefab", new[] { "TextMeshProUGUI" } },
             { "AddressBookDetailAreaView.userLabelItemPrefab", new[] { "AddressBookUserContactFriendItemLController" } },
+            { "AddressBookGlobalSearchListView.contactItemPrefab", new[] { "VRMeeting.PDS.UI.Panel.AddressBookContactItemController", "VRMeeting.PDS.UI.Panel.AddressBookContactItemView" } },
+            { "AddressBookGlobalSearchListView.contactItemPrefabW", new[] { "VRMeeting.PDS.UI.Panel.AddressBookContactItemController", "VRMeeting.PDS.UI.Panel.AddressBookContactItemView" } },
             { "AddressBookPendingRequestListView.contactItemPrefab", new[] { "AddressBookContactItemView" } },
             { "AddressBookPendingRequestListView.inviteItemPrefab", new[] { "AddressBookContactItemView" } },
             { "AssembleGroupPanelController.tagItemPrefab", new[] { "AssembleGroupTagItemController" } },
@@ -122,7 +124,8 @@ namespace VRMeeting
             { "UserProfileScrollViewer.userProfileAmountPrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DAmountController" } },
             { "UserProfileScrollViewer.userProfilePrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DController" } },
             { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog" } },
-            { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController" } },
+            { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController", "VfbInvalidAccessNotificationView" } },
+            { "VfbInvalidAccessNotificationView.notificationIcons", new[] { "successIcon", "noticeIcon", "errorIcon" } },
             { "VRMeetingScenesAssetBundleManager.testPortalPrefab", new[] { "TextMeshProUGUI" } },
             { "VRMeetingScreenFaderManager.logoCubeboxPrefab", new[] { "ScreenFaderCubeBox" } },
             { "VRMeetingStatisticManager.statVisualizerPrefab", new[] { "ValueVisualizer" } },
@@ -145,7 +148,7 @@ namespace VRMeeting
             { "SafeZoneDevice.safeZoneObjectViewerModePrefab", new string[0] },
             { "VoiceChatManager.photonVoiceChatMobileMacOSPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
             { "VRMeetingPrivateTalkManager.privateTalkViewPrefab", new[] { "ViewerPrivateTalkMenuView", "ViewerPrivateTalkMenuController" } },
-            { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController" } },
+            { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController", "ParticipantInfoNotificationView" } },
             { "ParticipantInfoDevice.vfbCommonNotificationPrefab", new[] { "OmniCommonNotificationController" } },
             { "ParticipantInfoDevice.omniCommonButtonNotificationPrefab", new[] { "OmniCommonButtonNotificationController" } },
             { "ParticipantInfoDevice.groupChatNotificationPrefab", new[] { "GroupChatNotificationController", "GroupChatNotificationView" } },
@@ -315,6 +318,11 @@ namespace VRMeeting
                         GameObject child = Child(root, field.Name);
                         child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name));
                         field.SetValue(component, child);
+                    }
+                    else if (named && field.FieldType == typeof(GameObject[]))
+                    {
+                        // a list of objects inside the prefab (its icons): a blank child of each name
+                        field.SetValue(component, Array.ConvertAll(prefabComponents, name => Child(root, name)));
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
                     {
