@@ -212,7 +212,9 @@ namespace Program.Tests
             Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
             Assert.Equal((int)VisualQuality.Low, QualitySettings.GetQualityLevel());
             Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
-            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP"), "the settings were not saved to the server");
+            // each change saves the account's whole settings: the last save holds both
+            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP") && backend.GetPersonalData("mia-id").Contains("\"visualQuality\":0"),
+                "the settings were not saved to the server");
 
             Boot();
             Assert.Equal("ja-JP", PDSSettingsUtils.GetLanguage());
