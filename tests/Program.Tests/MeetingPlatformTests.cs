@@ -101,6 +101,10 @@ namespace Program.Tests
             EventBus.TriggerEvent(new OpenRolesAndPermissionPanelEvent());
             EngineHost.RunFrames(5);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>());
+
+            EventBus.TriggerEvent(new VRMeeting.Events.PDS.UI.Panel.PDSOpenHostControlPanelEvent(CommonComponent.Hand.RIGHT, null));
+            EngineHost.RunFrames(5);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelHostControlController>());
         }
 
         // A command for a user who isn't in the room names only that user: no one in the room is muted (the backend
@@ -236,6 +240,23 @@ namespace Program.Tests
             EngineHost.RunFrames(5);
 
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.AssembleGroup.UI.AssembleGroupPanelController>());
+        }
+
+        // Job 41: the host's summon, as the room's message of that player raises it, names me and a place: after its
+        // count-down (its notice shown in the viewer's notifications) my avatar is moved there.
+        [Fact]
+        public void HostsSummonMovesMeToThePlaceItNames()
+        {
+            UseText("STRING_AssembleGroup_Notify_WillBeTeleported", "{0} moves you in a few seconds.");
+            EnterRoom("room-1", "pw");
+            OtherPlayerJoins(2, "bob-id");
+            var target = new Vector3(3f, 0f, -2f);
+
+            EventBus.TriggerEvent(new VRMeeting.GroupTeleportSummon.OtherPlayerSummonEvent("bob-id", new List<string> { "alice-id" },
+                new List<Vector3> { target }, new List<Vector3> { Vector3.zero }, false));
+
+            Transform head = CommonComponent.VRSystem.instance.HmdManager.CameraHeadObj.transform;
+            Assert.True(EngineHost.RunUntil(() => Vector3.Distance(head.position, target) < 0.01f, 900), Trace());
         }
 
         // Job 42: the teleporter moves the avatar to the target; in viewer mode the safe zone stays off (it's for VR only).

@@ -154,6 +154,7 @@ namespace VRMeeting
             { "HostControlDevice.transcribeToastController", null },
             { "ParticipantInfoDevice.connectionStatusNotificationPrefab", new[] { "ConnectionStatusNotificationController" } },
             { "ParticipantInfoDevice.networkWarningNotificationPrefab", new[] { "NetworkMonitorNotificationController" } },
+            { "ViewerCommonNotificationController.notificationOmniCommonPrefab", new[] { "ViewerOmniCommonNotificationController" } },
             { "SafeZoneDevice.safeZoneVisualizationPrefab", new string[0] },
             // shared content in the room
             { "VisibleGroupDropDownList.dropDownItemObjTemplate", new[] { "GroupDropDownItem" } },
