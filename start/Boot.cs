@@ -112,6 +112,8 @@ namespace Start
             var root = new GameObject("Manager");
             root.tag = "Manager";
             UnityEngine.Object.DontDestroyOnLoad(root);
+            // The business manager sits under the managers' root, where ManagerComponent finds it, with its session uis' handler.
+            SceneObjects.Create(typeof(VRMeeting.VRMeetingViverseForBusinessManager)).transform.SetParent(root.transform, false);
             foreach (var type in SceneSingletons)
             {
                 // As when a scene loads, an object wakes up once its serialized fields are set.

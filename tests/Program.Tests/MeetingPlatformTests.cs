@@ -330,6 +330,35 @@ namespace Program.Tests
             Assert.Contains(calendar.ListSession.Concat(calendar.ListMultiDaySession), s => s.topic == "Design review");
         }
 
+        // Job 47: in the org's room the calendar's create button opens the create-session ui with the calendar's slot (today,
+        // reminded a quarter of an hour before) and the user's default topic; the topic typed on the keyboard replaces it.
+        [Fact]
+        public void CalendarsCreateButtonOpensTheCreateSessionUiWhereTheTopicIsTyped()
+        {
+            EnterRoom("room-1", "host-1", b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "dynamic", "Atrium"));
+
+            UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.AltatroCalendarController>().OnClickCreateSession();
+            EngineHost.RunFrames(5);
+            var ui = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>();
+            var view = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiView>();
+            Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Text(view, "multiDayStartDateText"));
+            Assert.Equal(15 * 60, view.GetReminderSelectedTime());
+            Assert.Equal("alice's session", view.GetTopicText());
+
+            // the viewer's keyboard: the old topic taken back key by key, the new one typed and entered
+            ui.OnSessionTopicInputBarClick();
+            var keyboard = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.MultiLanguageKeyboardBaseController>();
+            foreach (char c in "alice's session") keyboard.OnBackEnter();
+            foreach (char c in "design review") keyboard.OnKeyEnter(c.ToString());
+            keyboard.OnEnterKeyPressed();
+            Assert.Equal("design review", view.GetTopicText());
+        }
+
+        private static string Text(object owner, string field)
+        {
+            return ((TMPro.TMP_Text)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).text;
+        }
+
         // The reminder of a session that has ended is taken off the backend and shows nothing.
         [Fact]
         public void ReminderOfAnEndedSessionIsRemovedAndShowsNothing()

@@ -124,6 +124,7 @@ namespace VRMeeting
             { "VRMeetingUpsellDialogHandler.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "VRPetDevice.petPrefab", new[] { "MalbersPetController" } },
             { "VfbSelectUiView.itemPrefab", new[] { "VfbSingleSelectItemController" } },
+            { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController" } },
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
             { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "ViewerContentWindowItemController" } },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },

@@ -263,7 +263,7 @@ namespace VRMeeting
                 public GameObject userInVideo360ModeDevicePrefab => Get(nameof(userInVideo360ModeDevicePrefab), "UserInVideo360ModeDevice");
                 public GameObject userProfileDevicePrefab => Get(nameof(userProfileDevicePrefab), "UserProfileDevice");
                 public GameObject userRoleDevicePrefab => Get(nameof(userRoleDevicePrefab), "UserRoleDevice");
-                public GameObject viverseCalendarDevicePrefab => Get(nameof(viverseCalendarDevicePrefab), "CalendarDevice");
+                public GameObject viverseCalendarDevicePrefab => Get(nameof(viverseCalendarDevicePrefab), "CalendarDevice", "AltatroCalendarController", "scrollContent/UnityEngine.RectTransform");
                 public GameObject viverseForBusinessDevicePrefab => Get(nameof(viverseForBusinessDevicePrefab), "ViverseForBusinessDevice");
                 public GameObject viversePortalEnterVersionDevicePrefab => Get(nameof(viversePortalEnterVersionDevicePrefab), "AltatroPortalEnterVersionDevice");
                 public GameObject viversePublicSpaceDashboardDevicePrefab => Get(nameof(viversePublicSpaceDashboardDevicePrefab), "ViversePublicSpaceDashboardDevice", "AltatroPublicSpaceDashboardDevice");
