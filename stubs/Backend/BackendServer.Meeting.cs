@@ -17,6 +17,9 @@ public partial class BackendServer
     private readonly List<JObject> publicSpaces = new List<JObject>();
     private readonly Dictionary<string, JObject> omcSpaces = new Dictionary<string, JObject>();
     private readonly Dictionary<string, JObject> omcBuildings = new Dictionary<string, JObject>();
+    // By account id: the admin console's member record (its org) and the buildings it is a member of.
+    private readonly Dictionary<string, JObject> omcMembers = new Dictionary<string, JObject>();
+    private readonly Dictionary<string, string[]> omcMemberBuildings = new Dictionary<string, string[]>();
     private readonly JArray btnTagMap = new JArray();
     private readonly JArray deeplinkSettings = new JArray();
     // The dynamic (scheduled) sessions, the users registered to each (by session id) and each user's reminders.
@@ -45,13 +48,13 @@ public partial class BackendServer
     #region What the backend is given
 
     /// <summary>An org meeting: the room token's org, its type (OrgMeetingRoomType's name) and name.</summary>
-    public void AddOrgMeeting(string roomToken, string orgId, string orgMeetingType, string name, string roomId = "", string customScene = "")
+    public void AddOrgMeeting(string roomToken, string orgId, string orgMeetingType, string name, string roomId = "", string customScene = "", string belongToContainer = "")
     {
         lock (gate) orgMeetings.Add(new JObject
         {
             ["id"] = nextId++, ["roomToken"] = roomToken, ["orgId"] = orgId, ["orgMeetingType"] = orgMeetingType, ["roomId"] = roomId,
             ["hostCode"] = "", ["partCode"] = "", ["ugcSceneId"] = -1, ["name"] = name, ["customScene"] = customScene,
-            ["belongToContainer"] = "", ["regionName"] = "", ["versionInfo"] = "",
+            ["belongToContainer"] = belongToContainer, ["regionName"] = "", ["versionInfo"] = "",
         });
     }
 
@@ -71,6 +74,17 @@ public partial class BackendServer
     public void AddOmcBuilding(JObject building)
     {
         lock (gate) omcBuildings[(string)building["building_id"]] = building;
+    }
+
+    /// <summary>The account as the admin console's member of the org and of the buildings (omc/user/info_byaccid, omc/user/buildings).</summary>
+    public void AddOmcMember(string accountId, string orgId, string orgName, params string[] buildingIds)
+    {
+        lock (gate)
+        {
+            omcMembers[accountId] = new JObject { ["acc_id"] = accountId, ["name"] = Need(accountId).Name, ["email"] = "", ["job_title"] = "",
+                ["org"] = new JArray(new JObject { ["org_id"] = orgId, ["name"] = orgName, ["image"] = "" }) };
+            omcMemberBuildings[accountId] = buildingIds;
+        }
     }
 
     /// <summary>A portal button tag and the custom scene it leads to.</summary>
@@ -264,6 +278,8 @@ public partial class BackendServer
     {
         switch (key)
         {
+            case "vfborgmeeting/retrieveallorgmeetings":
+                return Ok(new JObject { ["meetings"] = new JArray(orgMeetings.Where(m => (string)m["orgId"] == (string)q.Json["orgId"]).Select(m => m.DeepClone())) });
             case "vfborgmeeting/retrieveorgmeetingsbyorgtype":
                 return Ok(new JObject { ["meetings"] = new JArray(orgMeetings.Where(m => (string)m["orgId"] == (string)q.Json["orgId"]
                     && (string)m["orgMeetingType"] == (string)q.Json["orgMeetingType"]).Select(m => m.DeepClone())) });
@@ -275,6 +291,8 @@ public partial class BackendServer
                 visited.Remove((string)q.Json["roomToken"]);
                 visited.Add((string)q.Json["roomToken"]);
                 return Ok(null);
+            case "lastjoinedspace/retrievelastjoinedspace":
+                return Ok(lastJoinedSpaces.TryGetValue(account.Id, out var last) ? last.DeepClone() : new JObject());
             case "lastjoinedspace/setlastjoinedspace":
                 lastJoinedSpaces[account.Id] = new JObject { ["roomToken"] = q.Json["roomToken"], ["password"] = q.Json["password"] };
                 return Ok(lastJoinedSpaces[account.Id].DeepClone());
@@ -305,6 +323,12 @@ public partial class BackendServer
         {
             case "vfbdynamicsession/adddynamicsession":
                 return AddSession(json, account);
+            case "vfbdynamicsession/checkifadddynamicsession":
+                // the session as it would be added, none when its time can't be had in the room
+                return Ok(new JObject { ["sessions"] = SessionTimeError(json) != null ? new JArray() : new JArray(new JObject
+                {
+                    ["dynamicRoomToken"] = json["token"], ["sessionStartTime"] = json["startTimestamp"], ["sessionEndTime"] = json["endTimestamp"],
+                }) });
             case "vfbdynamicsession/retrievedynamicsessionbyid":
                 return Ok(new JObject { ["sessions"] = session == null ? new JArray() : new JArray(session.DeepClone()) });
             case "vfbdynamicsession/retrievedynamicsessiontimeperiod":
@@ -366,18 +390,26 @@ public partial class BackendServer
         return new Reply(404, Fail("Not found: " + q.Path).Body);
     }
 
-    // Adds the session the account creates (the input of adddynamicsession), unless its time is empty or overlaps another in the room.
-    private Reply AddSession(JObject json, Account account)
+    // Why the session's time can't be had: empty, or overlapping another session in the room; null when it can.
+    private string SessionTimeError(JObject json)
     {
         long start = (long?)json["startTimestamp"] ?? 0, end = (long?)json["endTimestamp"] ?? 0;
         if (end <= start)
         {
-            return Fail("ERROR_DYNAMIC_SESSION_INVALID_TIME");
+            return "ERROR_DYNAMIC_SESSION_INVALID_TIME";
         }
-        if (dynamicSessions.Any(s => !(bool)s["removed"] && (string)s["dynamicRoomToken"] == (string)json["token"]
-            && (long)s["sessionStartTime"] < end && start < (long)s["sessionEndTime"]))
+        return dynamicSessions.Any(s => !(bool)s["removed"] && (string)s["dynamicRoomToken"] == (string)json["token"]
+            && (long)s["sessionStartTime"] < end && start < (long)s["sessionEndTime"]) ? "ERROR_DYNAMIC_SESSION_TIME_OVERLAPPED" : null;
+    }
+
+    // Adds the session the account creates (the input of adddynamicsession), unless its time is empty or overlaps another in the room.
+    private Reply AddSession(JObject json, Account account)
+    {
+        long start = (long?)json["startTimestamp"] ?? 0, end = (long?)json["endTimestamp"] ?? 0;
+        string error = SessionTimeError(json);
+        if (error != null)
         {
-            return Fail("ERROR_DYNAMIC_SESSION_TIME_OVERLAPPED");
+            return Fail(error);
         }
         long id = nextId++;
         var added = new JObject
@@ -423,6 +455,20 @@ public partial class BackendServer
                     return Raw(omcSpaces.TryGetValue((string)q.Json["space_id"] ?? "", out var space) ? new JObject { ["space"] = space.DeepClone() } : new JObject());
                 case "space/update_last_used":
                     lastUsedOmcSpaces[FindAccount(q.AuthKey).Id] = (string)q.Json["room_token"];
+                    return Raw(new JObject { ["message"] = "ok" });
+                case "user/info_byaccid":
+                    return Raw(new JObject { ["members"] = new JArray(((JArray)q.Json["account_ids"] ?? new JArray()).Select(id => (string)id)
+                        .Where(omcMembers.ContainsKey).Select(id => omcMembers[id].DeepClone())) });
+                case "user/buildings":
+                    return Raw(new JObject { ["buildings"] = new JArray((omcMemberBuildings.TryGetValue((string)q.Json["account_id"] ?? "", out var ids) ? ids : new string[0])
+                        .Where(omcBuildings.ContainsKey).Select(id => new JObject { ["building_id"] = id, ["name"] = omcBuildings[id]["name"], ["is_owner"] = false })) });
+                case "user/update_name":
+                    var member = FindAccount(q.AuthKey);
+                    member.Name = (string)q.Json["username"] ?? member.Name;
+                    if (omcMembers.TryGetValue(member.Id, out var record))
+                    {
+                        record["name"] = member.Name;
+                    }
                     return Raw(new JObject { ["message"] = "ok" });
                 case "building/info":
                     return Raw(omcBuildings.TryGetValue((string)q.Json["building_id"] ?? "", out var building)

@@ -330,12 +330,25 @@ namespace Program.Tests
             Assert.Contains(calendar.ListSession.Concat(calendar.ListMultiDaySession), s => s.topic == "Design review");
         }
 
-        // Job 47: in the org's room the calendar's create button opens the create-session ui with the calendar's slot (today,
-        // reminded a quarter of an hour before) and the user's default topic; the topic typed on the keyboard replaces it.
+        // Job 47: in my office the dashboard's refresh reads my org and its spaces; the calendar's create button opens the
+        // create-session ui with the calendar's slot, I type its topic, pick the org's dynamic space in my building and create
+        // it: the backend adds the session with me in it and the calendar's week lists it.
         [Fact]
-        public void CalendarsCreateButtonOpensTheCreateSessionUiWhereTheTopicIsTyped()
+        public void SessionCreatedInTheCalendarIsAddedOnTheBackendAndListed()
         {
-            EnterRoom("room-1", "host-1", b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "dynamic", "Atrium"));
+            EnterRoom("office-alice", "pw", b =>
+            {
+                b.GetRoom("office-alice").CustomScene = "PersonalOffice";
+                b.AddOmcBuilding(new JObject { ["building_id"] = "bldg-1", ["name"] = "Head office" });
+                b.AddOmcMember("alice-id", "org-1", "Acme", "bldg-1");
+                string atrium = b.AddRoom("room-2", "pw2").Token;
+                b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2", "", "bldg-1");
+                b.AddOmcSpace(new JObject { ["space_id"] = atrium, ["name"] = "Atrium", ["photon_ccu"] = 20 });
+                b.AddOrgMeeting("bldg-1", "org-1", "container", "Head office");
+            });
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>() != null, 1200), Trace());
+            Press(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>().OnClickRefresh);
+            Assert.True(EngineHost.RunUntil(() => ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.DynamicMeetings.Count == 1, 3000), Trace());
 
             UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.AltatroCalendarController>().OnClickCreateSession();
             EngineHost.RunFrames(5);
@@ -343,15 +356,44 @@ namespace Program.Tests
             var view = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiView>();
             Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Text(view, "multiDayStartDateText"));
             Assert.Equal(15 * 60, view.GetReminderSelectedTime());
-            Assert.Equal("alice's session", view.GetTopicText());
-
-            // the viewer's keyboard: the old topic taken back key by key, the new one typed and entered
+            // the viewer's keyboard: the default topic taken back key by key, the new one typed and entered
             ui.OnSessionTopicInputBarClick();
             var keyboard = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.MultiLanguageKeyboardBaseController>();
-            foreach (char c in "alice's session") keyboard.OnBackEnter();
+            foreach (char c in view.GetTopicText()) keyboard.OnBackEnter();
             foreach (char c in "design review") keyboard.OnKeyEnter(c.ToString());
             keyboard.OnEnterKeyPressed();
-            Assert.Equal("design review", view.GetTopicText());
+            Press(ui.OnChooseSpaceBtnClick);
+            var spaces = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbChooseDynamicSpaceUiController>();
+            VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController atrium = null;
+            Assert.True(EngineHost.RunUntil(() => (atrium = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController>(true)
+                .FirstOrDefault(item => item.Data?.name == "Atrium")) != null, 3000), Trace());
+            // the building picked in the spaces' drop-down shows its spaces
+            spaces.OnDropDownListForContainerClick();
+            var building = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbDropDownItemView>()
+                .FirstOrDefault(item => (item.GetData() as VRMeeting.Altatro.VFB.UI.OrgMeetingTokenAndName)?.token == "bldg-1");
+            Assert.True(building != null, Trace());
+            building.OnDropDownItemBtnClick();
+            Assert.True(atrium.gameObject.activeInHierarchy);
+            Press(atrium.OnSingleSpaceItemClick);
+            Press(ui.OnGoToSelectUsersUiBtnClick);
+            Press(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.VfbInviteParticipantPanelController>().OnCreateSessionButtonPress);
+            Assert.True(EngineHost.RunUntil(() => backend.GetDynamicSessions().Length == 1, 3000), Trace());
+            Assert.Equal("design review", (string)backend.GetDynamicSessions()[0]["topic"]);
+
+            // the calendar's week lists it
+            var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
+            bool? listed = null;
+            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("registeruservalidation")), 3000), Trace());
+            calendar.RefreshCalendar(DateTime.Now, DateTime.Now.AddDays(6), ok => listed = ok);
+            Assert.True(EngineHost.RunUntil(() => listed != null, 3000), Trace());
+            Assert.Contains(calendar.ListSession.Concat(calendar.ListMultiDaySession), session => session.topic == "design review");
+        }
+
+        // A button pressed in the frame loop, where the app's awaited requests go on.
+        private static void Press(Action handler)
+        {
+            EngineHost.Context.Post(_ => handler(), null);
+            EngineHost.RunFrames(2);
         }
 
         private static string Text(object owner, string field)

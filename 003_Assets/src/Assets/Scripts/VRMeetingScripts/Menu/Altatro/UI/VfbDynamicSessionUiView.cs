@@ -68,7 +68,8 @@ namespace VRMeeting.Altatro.VFB.UI
         [SerializeField] InteractButton nextBtn;
         [SerializeField] VfbDynamicSessionDeleteUiDialog deleteConfirmDialog;
 
-        private bool isSingleDay = true;
+        // The calendar, its month view and the space bulletin hand their slot over as the multi day dates.
+        private bool isSingleDay = false;
         private bool generateSessionIdCode = false;
         private string selectedSpaceImgScene = "";
 
