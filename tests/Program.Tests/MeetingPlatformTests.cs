@@ -34,6 +34,8 @@ namespace Program.Tests
         {
             Application.logMessageReceivedThreaded -= OnLog;
             session?.Dispose();
+            // a text a test used (UseText) goes with it: the next test reads the language tables again
+            SmartLocalization.LanguageManager.ResetInstance();
         }
 
         private string Trace()
