@@ -132,6 +132,10 @@ namespace VRMeeting
             { "VRMeetingUpsellDialogHandler.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "VRPetDevice.petPrefab", new[] { "MalbersPetController" } },
             { "VfbSelectUiView.itemPrefab", new[] { "VfbSingleSelectItemController" } },
+            { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController" } },
+            { "VfbUiHandler.inviteParticipantUiPrefab", new[] { "VfbInviteParticipantPanelController" } },
+            { "VfbInviteParticipantPanelView.orgMemberTagListItemPrefab", new[] { "VfbOrgMemberTagController" } },
+            { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
             { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "ViewerContentWindowItemController" } },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
@@ -162,6 +166,7 @@ namespace VRMeeting
             { "HostControlDevice.transcribeToastController", null },
             { "ParticipantInfoDevice.connectionStatusNotificationPrefab", new[] { "ConnectionStatusNotificationController" } },
             { "ParticipantInfoDevice.networkWarningNotificationPrefab", new[] { "NetworkMonitorNotificationController" } },
+            { "ViewerCommonNotificationController.notificationOmniCommonPrefab", new[] { "ViewerOmniCommonNotificationController" } },
             { "SafeZoneDevice.safeZoneVisualizationPrefab", new string[0] },
             // shared content in the room
             { "VisibleGroupDropDownList.dropDownItemObjTemplate", new[] { "GroupDropDownItem" } },
