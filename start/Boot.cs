@@ -108,7 +108,6 @@ namespace Start
             // The prefabs that the app loads from its Resources folder.
             VRMeeting.PrefabResources.Register();
             // The boot scene's objects live on through every scene the app loads after it.
-            AvatarResources.Register();
             var root = new GameObject("Manager");
             root.tag = "Manager";
             UnityEngine.Object.DontDestroyOnLoad(root);

@@ -51,7 +51,7 @@ namespace Program.Tests
             {
                 backend.AddAccount("alice-id", null, "Alice");
                 backend.AddAvatar("alice-id", 7, "{\"gender\":1}", (int)AvatarType.Vrm);
-                backend.SetAvatarFile(7, "vrm", Start.AvatarResources.HumanoidVrm("Alice"));
+                backend.SetAvatarFile(7, "vrm", VRMeeting.AvatarResources.HumanoidVrm("Alice"));
             }
             session = AppSession.Boot(backend, "alice-id", "Alice");
             Application.logMessageReceivedThreaded += OnLog;
@@ -172,7 +172,7 @@ namespace Program.Tests
         {
             backend.AddAccount("alice-id", null, "Alice");
             backend.AddAvatar("alice-id", 123, "{\"gender\":1}", (int)AvatarType.Vrm).UpdateTime = 0;
-            backend.SetAvatarFile(123, "vrm", Start.AvatarResources.HumanoidVrm("Alice"));
+            backend.SetAvatarFile(123, "vrm", VRMeeting.AvatarResources.HumanoidVrm("Alice"));
             AvatarCreatorManager.VrmCachingEnabled = true;
             try
             {

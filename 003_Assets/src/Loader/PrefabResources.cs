@@ -54,6 +54,7 @@ namespace VRMeeting
             laserPenVfx.AimPointVfxForUiPrefab = Vfx("LaserPen.AimPointVfxForUi", "Particles/UnityEngine.ParticleSystemRenderer");
             for (int i = 0; i < laserPenVfx.ColorTextureSet.Length; i++) laserPenVfx.ColorTextureSet[i] = new LaserPenColorTextureSet();
             Resources.Register("LaserPen/LaserPenVfxPrefabSettings", laserPenVfx);
+            AvatarResources.Register();
         }
 
         // An effect's template: its renderer with a blank material.

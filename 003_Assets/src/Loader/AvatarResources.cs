@@ -4,9 +4,9 @@
 using System;
 using UnityEngine;
 
-namespace Start
+namespace VRMeeting
 {
-    internal static class AvatarResources
+    public static class AvatarResources
     {
         // The humanoid skeleton: each bone under its parent, at its offset from it (metres, a 1.7 m figure).
         private static readonly (HumanBodyBones bone, HumanBodyBones parent, float x, float y)[] Skeleton =
@@ -31,17 +31,17 @@ namespace Start
             (HumanBodyBones.RightFoot, HumanBodyBones.RightLowerLeg, 0f, -0.42f),
         };
 
-        internal static void Register()
+        public static void Register()
         {
             Resources.Register("DefaultAvatars/DefaultAvatarVrm", new TextAsset(HumanoidVrm("DefaultAvatar")));
-            Resources.Register("MachineLearningAlgorithm", VRMeeting.PrefabTemplates.Get("MachineLearningAlgorithm",
+            Resources.Register("MachineLearningAlgorithm", PrefabTemplates.Get("MachineLearningAlgorithm",
                 "VRAvatar.MachineLearning.PoseNormalizer", "VRAvatar.MachineLearning.MachineLearningRunner"));
             Resources.Register("VRM/AvatarVRMExportSettings", ScriptableObject.CreateInstance<VRAvatar.VRMAvatar.AvatarVRMExportSettings>());
             Resources.Register("AssistantRoomDatas/RoomDatabase", ScriptableObject.CreateInstance<VRMeeting.Assistant.RoomDatabase>());
         }
 
         // A VRM file of a bare humanoid skeleton (no meshes), as UniVRM exports it.
-        internal static byte[] HumanoidVrm(string name)
+        public static byte[] HumanoidVrm(string name)
         {
             var root = new GameObject(name);
             var bones = new System.Collections.Generic.Dictionary<HumanBodyBones, Transform>();
@@ -54,7 +54,7 @@ namespace Start
                 bones[bone].SetParent(bones[parent], false);
                 bones[bone].localPosition = new Vector3(x, y, 0f);
             }
-            root.AddComponent<Animator>().avatar = new Avatar();
+            root.AddComponent<Animator>().avatar = new UnityEngine.Avatar();
             byte[] vrm = VRM.VRMExporter.Export(new UniGLTF.GltfExportSettings(), root, new VRMShaders.RuntimeTextureSerializer()).ToGlbBytes();
             UnityEngine.Object.DestroyImmediate(root);
             return vrm;
