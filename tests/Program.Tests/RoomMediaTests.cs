@@ -4,6 +4,9 @@ using Backend;
 using CommonComponent;
 using Photon.Pun;
 using UnityEngine;
+using VRMeeting;
+using VRMeeting.Menu;
+using VRMeeting.SyncMenu.Panel;
 using Xunit;
 
 namespace Program.Tests
@@ -20,6 +23,7 @@ namespace Program.Tests
             PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
             session?.Dispose();
+            VRSystem.ConnectedHeadSetName = null;
         }
 
         // Job 35: the sync menu's laser pen button makes the pen in the right hand and turns it on; the button pressed again
@@ -86,6 +90,62 @@ namespace Program.Tests
             EventBus.TriggerEvent(new VRMeeting.Events.Sketchfab.OpenOrCloseSketchfabPanelEvent());
             EngineHost.RunFrames(5);
             Assert.True(panel == null);
+        }
+
+        // Job 29: the user's PC runs the remote desktop program, a client of the same message service in the user's discover
+        // channel with its name and screens; the sync menu's desktop button opens the panel, which lists the PC; the user picks
+        // it, types its pin code, picks the second screen of the list, and a virtual desktop window opens and asks the PC to
+        // share that screen.
+        [Fact]
+        public void VirtualDesktopPanelListsThePcsScreensAndOpensOneInAWindow()
+        {
+            // a headset's account, whose id is as long as the RTM client id that the app cuts from it
+            VRSystem.ConnectedHeadSetName = "VIVE Focus 3";
+            AddressBookUtils.IsSupportFriendGraph = true;
+            const string alice = "a11ce000-0000-4000-8000-00000000a11c";
+            session = AppSession.Boot(backend, alice, "Alice");
+            backend.AddRoom("room-1", "pw", alice);
+            session.EnterLobby();
+            session.JoinRoom("room-1", "pw");
+            session.RunUntil(() => VRMeeting.AgoraRtm.SyncRTMManager.instance.IsInited, "the RTM client did not start");
+            string asked = null;
+            var pcEvents = new agora_rtm.RtmClientEventHandler();
+            pcEvents.OnMessageReceivedFromPeer = (id, peer, message) => asked = message.GetText();
+            var pc = new agora_rtm.RtmClient(backend.AgoraAppId, pcEvents);
+            pc.Login("rtm-pc", "office-pc");
+            long request = 0;
+            pc.SetLocalUserAttributes(new[]
+            {
+                new agora_rtm.RtmAttribute { key = "NAME", value = "Office PC" },
+                new agora_rtm.RtmAttribute { key = "SCREENS", value = "[{\"Id\":0,\"Width\":1920,\"Height\":1080},{\"Id\":1,\"Width\":2560,\"Height\":1440}]" },
+            }, ref request);
+            pc.CreateChannel("RD_DISCOVER_" + VRMeeting.AgoraRtm.SyncRTMManager.instance.GetUserId(), new agora_rtm.RtmChannelEventHandler()).Join();
+            EngineHost.RunFrames(5);
+
+            EventBus.TriggerEvent(new VRMeeting.Events.SyncMenu.PDSOpenSyncMenuEvent(Hand.RIGHT));
+            EngineHost.RunFrames(30);
+            UnityEngine.Object.FindObjectOfType<PDSDesktopViewerPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopDeviceController device = null;
+            session.RunUntil(() => (device = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopDeviceController>()) != null, "the PC in the panel");
+            Assert.Equal("Office PC", Read<TMPro.TextMeshProUGUI>(device, "deviceNameText").text);
+
+            device.OnDeviceClick();
+            EngineHost.RunFrames(5);
+            var keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>();
+            Assert.True(keyboard != null, session.Trace());
+            foreach (char c in "ab12") keyboard.OnKeyEnter(c.ToString());
+            keyboard.OnEnterKeyPressed();
+            UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSDesktopViewerPinCodeDlgController>().OnAccessBtnClick();
+            var screens = Array.Empty<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>();
+            session.RunUntil(() => (screens = UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>()).Length == 2, "the PC's screens");
+
+            screens.Single(s => Read<int>(s, "screenId") == 1).OnScreenClick();
+            session.RunUntil(() => asked != null, "the share request at the PC");
+            var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowVirtualDesktopMenuController>();
+            Assert.True(window != null && window.IsRemoteDesktop(), session.Trace());
+            var share = JsonUtility.FromJson<VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.StartShareMessage>(asked);
+            Assert.Equal(("StartShare", 1, "ab12"), (share.Type, share.ScreenId, share.PinCode));
+            pc.Dispose();
         }
 
         private static T Read<T>(object target, string field)

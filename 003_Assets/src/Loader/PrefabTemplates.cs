@@ -178,6 +178,7 @@ namespace VRMeeting
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
         {
             "PDSUiStackObjView.blocker",
+            "PDSDesktopViewerMultiDevicesController.remoteDesktopScreensPanel", "PDSDesktopViewerMultiDevicesController.pinCodeDlgObj",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)

@@ -115,8 +115,17 @@ namespace VRMeeting.RemoteDesktop
             }
             devices.Clear();
             RtmChannelEventHandler handler = new RtmChannelEventHandler();
-            handler.OnJoinSuccess = (id) =>
+            // the devices already in the channel are its members when the join succeeds
+            handler.OnJoinSuccess = (id) => discoverChannel.GetMembers();
+            handler.OnGetMembers = (id, members, count, errorCode) =>
             {
+                foreach (RtmChannelMember member in members)
+                {
+                    if (member.GetUserId() != SyncRTMManager.instance.GetClientId() && !devices.Contains(member.GetUserId()))
+                    {
+                        devices.Add(member.GetUserId());
+                    }
+                }
                 isJoinedDiscoverChannel = true;
                 inCb?.Invoke(true, string.Empty);
             };

@@ -123,6 +123,7 @@ namespace VRMeeting.PDS.UI.Panel
             {
                 case MultiLanguageKeyboardBaseController.KeyType.Enter:
                 case MultiLanguageKeyboardBaseController.KeyType.Search:
+                case MultiLanguageKeyboardBaseController.KeyType.OUTPUT:
                     SetInputText(text);
                     CheckIsInputValid(text);
                     keyboardSpawner.CloseInRoomKeyboard();
