@@ -22,7 +22,7 @@ namespace VRMeeting
         private static readonly Dictionary<string, GameObject> templates = new Dictionary<string, GameObject>();
         private static Dictionary<string, Type> componentTypes;
 
-        // The templates of prefab fields, by "ComponentType.fieldName": the template's components.
+        // The templates of prefab fields, by "ComponentType.fieldName": the template's components (of a list field: its first unit's).
         public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>
         {
             { "AddressBookDetailAreaView.debugVerticalListItemPrefab", new[] { "AddressBookDebugListItemView" } },
@@ -66,7 +66,7 @@ namespace VRMeeting
             { "HostControlDevice.rolesAndPermissionPanelPrefab", new[] { "RolesAndPermissionsPanelController" } },
             { "InworldAssistantController.inworldConnectControllerPrefab", new[] { "InworldController" } },
             { "InworldAssistantController.voiceCommandCharacterObj", new[] { "InworldCharacter" } },
-            { "LofiMusicPlayerDataCenter.musicPrefab", new[] { "MusicInPersonalSpaceController" } },
+            { "LofiMusicPlayerDataCenter.musicPrefab", new[] { "MusicInPersonalSpaceController", "WebView", "YoutubeWebViewActionHandler", "QQVideoWebViewActionHandler", "AudioSourceMusicController" } },
             { "MinimapDevice.mapMenuPrefab", new[] { "BusinessMinimapMenuController" } },
             { "MixedRealityAttachObjectTutorial.dialogPrefab", new[] { "MRDialogController" } },
             { "MixedRealityExploreAfterSetupTutorial.dialogPrefab", new[] { "MRExploreDialogController" } },
@@ -162,9 +162,13 @@ namespace VRMeeting
             { "HostControlDevice.transcribeToastController", null },
             { "ParticipantInfoDevice.connectionStatusNotificationPrefab", new[] { "ConnectionStatusNotificationController" } },
             { "ParticipantInfoDevice.networkWarningNotificationPrefab", new[] { "NetworkMonitorNotificationController" } },
+            { "ViewerCommonNotificationController.notificationOmniCommonPrefab", new[] { "ViewerOmniCommonNotificationController" } },
+            { "ViewerCommonNotificationController.notificationMobileOmniCommonPrefab", new[] { "ViewerOmniCommonNotificationController" } },
             { "SafeZoneDevice.safeZoneVisualizationPrefab", new string[0] },
             // shared content in the room
             { "VisibleGroupDropDownList.dropDownItemObjTemplate", new[] { "GroupDropDownItem" } },
+            { "PlacedObjectsPanelView.placedObjectPanelListUnits_Private", new[] { "PlacedObjectsPanelListUnit" } },
+            { "PlacedObjectsPanelView.placedObjectPanelListUnits_Public", new[] { "PlacedObjectsPanelListUnit" } },
             { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
         };
 
@@ -323,6 +327,19 @@ namespace VRMeeting
                     {
                         // a list of objects inside the prefab (its icons): a blank child of each name
                         field.SetValue(component, Array.ConvertAll(prefabComponents, name => Child(root, name)));
+                    }
+                    else if (named && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        // a list of units inside the prefab that the code clones beside the first: its first unit on a child
+                        GameObject unit = Child(root, field.Name);
+                        foreach (string name in prefabComponents)
+                        {
+                            unit.AddComponent(FindComponentType(name));
+                        }
+                        FillSerializedReferences(unit);
+                        var units = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
+                        units.Add(unit.GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        field.SetValue(component, units);
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
                     {

@@ -229,7 +229,7 @@ namespace VRMeeting
                 public GameObject resourceCapacityDevicePrefab => Get(nameof(resourceCapacityDevicePrefab), "ResourceCapacityDevice");
                 public GameObject safeZoneDevicePrefab => Get(nameof(safeZoneDevicePrefab), "SafeZoneDevice");
                 public GameObject screenCaptureNetworkDevice => Get(nameof(screenCaptureNetworkDevice), "ScreenCaptureNetworkViewingDevice");
-                public GameObject spaceSignageDevice => Get(nameof(spaceSignageDevice), "SpaceSignageDevice", "SpaceSignageController");
+                public GameObject spaceSignageDevice => Get(nameof(spaceSignageDevice), "SpaceSignageDevice", "SpaceSignageController", "preViewImageObj/UnityEngine.UI.Image");
                 public GameObject speakerCamDevicePrefab => Get(nameof(speakerCamDevicePrefab), "SpeakerCamDevice");
                 public GameObject syncMenuDevicePrefab => Get(nameof(syncMenuDevicePrefab), "PDSSyncMenuPocDevice");
                 public GameObject tableDevice => Get(nameof(tableDevice), "TableDevice");
