@@ -211,7 +211,8 @@ namespace Program.Tests
             Assert.Equal("viverse://room/atrium", atrium.Uri);
         }
 
-        // Job 48: the room's org meeting (its org and type) is read for the room's token as the room opens.
+        // Job 48: the room's org meeting (its org and type) is read for the room's token as the room opens, and a notification
+        // tells the user the space's name.
         [Fact]
         public void OrgMeetingTypeIsReadForTheRoomsToken()
         {
@@ -223,6 +224,8 @@ namespace Program.Tests
             Assert.Equal("Atrium", vfb.GetOrgMeetingData(RoomToken).name);
             Assert.True(vfb.IsMeetingOrgTypePersistent(RoomToken));
             Assert.False(vfb.IsMeetingOrgTypeDynamic(RoomToken));
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.Notification.ViewerOmniCommonNotificationView>()
+                .Any(v => AppSession.Field<TMPro.TextMeshProUGUI>(v, "messageText").text == "You are now in Atrium."), 600), Trace());
         }
 
         // Job 41: the host opens the assemble-group panel.
