@@ -440,7 +440,7 @@ public partial class BackendServer : IDisposable
 
         // the routes of each area of the app, in their own files (BackendServer.<Area>.cs); null when not theirs
         Reply areaReply = RouteSignIn(q, key) ?? RouteAvatar(q, key) ?? RouteCommunicate(q, key) ?? RouteContent(q, key)
-            ?? RouteMeeting(q, key) ?? RouteSettings(q, key);
+            ?? RouteMeeting(q, key) ?? RouteSettings(q, key) ?? RouteLocation(q, key);
         if (areaReply != null)
         {
             return areaReply;
