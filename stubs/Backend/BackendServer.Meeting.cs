@@ -179,9 +179,10 @@ public partial class BackendServer
             return Ok(new JObject { ["isValid"] = room != null && room.HostCode == (string)q.Json["hostCode"] });
         }
 
-        // the writes are the host's: the room's host code must come with them
+        // the writes are the host's: the room's host code must come with them; the room's code clears what the host set
         var hostRoom = rooms.FirstOrDefault(r => r.Token == token);
-        if (hostRoom == null || hostRoom.HostCode != (string)q.Json["hostCode"])
+        if (hostRoom == null || hostRoom.HostCode != (string)q.Json["hostCode"]
+            && !(key == "hostcontrol/clearhostcontroldata" && hostRoom.Password == (string)q.Json["hostCode"]))
         {
             return Fail("ERROR_HOST_CONTROL_NOT_HOST");
         }
