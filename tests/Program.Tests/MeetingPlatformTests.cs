@@ -34,6 +34,8 @@ namespace Program.Tests
         {
             Application.logMessageReceivedThreaded -= OnLog;
             session?.Dispose();
+            // the texts a test registered go with it: the next one reads the shipped tables
+            SmartLocalization.LanguageManager.ResetInstance();
         }
 
         private string Trace()
