@@ -25,7 +25,9 @@ namespace Program.Tests
     //   session.EnterLobby();                          // from the start to the lobby (WaitLogin): signs in, confirms the avatar
     //   session.JoinRoom("123456789", "4321");         // types the room ID and password into the lobby's login menu and
     //                                                  // confirms; runs until the app is online in the room
-    // session.States lists the states entered, session.Trace() the backend's requests and the last log lines;
+    // session.States lists the states entered, session.Trace() the backend's requests and the last log lines,
+    // session.Logged(text) whether a log line holds the text, session.LogLines(mark) the log lines since a count of them;
+    // session.Listen<T>(handler) listens to an app event until Dispose.
     // Dispose signs the account out of the platform, takes the listeners off and stops the backend.
     public sealed class AppSession : IDisposable
     {
@@ -34,6 +36,7 @@ namespace Program.Tests
         public readonly List<string> States = new List<string>();
         private readonly List<string> log = new List<string>();
         private readonly Callback<GoingToEnterAppStateEvent> onEnter;
+        private readonly List<Action> stopListening = new List<Action>();
 
         private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform)
         {
@@ -92,6 +95,7 @@ namespace Program.Tests
         public void Dispose()
         {
             EventBus.StopListeningEvent(onEnter);
+            stopListening.ForEach(stop => stop());
             Tellemex.User.SignOut();
             Application.logMessageReceivedThreaded -= OnLog;
             Backend.Dispose();
@@ -101,6 +105,23 @@ namespace Program.Tests
         private void OnLog(string message, string stack, LogType type)
         {
             lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
+        }
+
+        public void Listen<T>(Action<T> handler)
+        {
+            var callback = new Callback<T>(handler);
+            EventBus.StartListeningEvent(callback);
+            stopListening.Add(() => EventBus.StopListeningEvent(callback));
+        }
+
+        public bool Logged(string text)
+        {
+            lock (log) return log.Any(l => l.Contains(text));
+        }
+
+        public List<string> LogLines(int since = 0)
+        {
+            lock (log) return log.Skip(since).ToList();
         }
 
         public string Trace()

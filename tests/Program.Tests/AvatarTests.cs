@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Backend;
 using CommonComponent;
 using UnityEngine;
@@ -21,26 +19,11 @@ namespace Program.Tests
     {
         private readonly BackendServer backend = new BackendServer();
         private AppSession session;
-        private readonly List<string> log = new List<string>();
-
-        private void OnLog(string message, string stack, LogType type)
-        {
-            lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
-        }
-
-        private string Trace() => session.Trace();
 
         public void Dispose()
         {
-            Application.logMessageReceivedThreaded -= OnLog;
             session?.Dispose();
             VRSystem.ConnectedHeadSetName = null;
-        }
-
-        private static bool Pause()
-        {
-            Thread.Sleep(2);
-            return false;
         }
 
         // Alice's saved VRM avatar on the backend, the app started with her account (a returning user) signed in on the
@@ -54,7 +37,6 @@ namespace Program.Tests
                 backend.SetAvatarFile(7, "vrm", VRMeeting.AvatarResources.HumanoidVrm("Alice"));
             }
             session = AppSession.Boot(backend, "alice-id", "Alice");
-            Application.logMessageReceivedThreaded += OnLog;
             session.RunUntil("AvatarSetupState");
         }
 
@@ -75,10 +57,9 @@ namespace Program.Tests
         {
             backend.AddAccount("alice-id", null, "Alice");
             session = AppSession.Boot(backend, "alice-id", "Alice");
-            Application.logMessageReceivedThreaded += OnLog;
             string token = Tellemex.User.GetAccessToken();
             backend.SignInElsewhere("alice-id", "other-device-token");
-            session.RunUntil(() => Logged("OnDownloadAvatarProfileFailed] Error: DownloadAvatarList failed! status: GeneralError"), "no avatar list error", 3000);
+            session.RunUntil(() => session.Logged("OnDownloadAvatarProfileFailed] Error: DownloadAvatarList failed! status: GeneralError"), "no avatar list error", 3000);
             Assert.Contains(backend.Requests, r => r.Path.EndsWith("avatars") && r.AuthKey == token);
         }
 
@@ -110,8 +91,8 @@ namespace Program.Tests
             VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarData(
                 data => VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarAsActivated(() => saved = true, e => saved = false),
                 e => saved = false);
-            Assert.True(EngineHost.RunUntil(() => saved != null || Pause(), 3000), Trace());
-            Assert.True(saved, Trace());
+            session.RunUntil(() => saved != null, "the avatar was not saved", 6000);
+            Assert.True(saved, session.Trace());
             Assert.Contains(backend.Requests, r => r.Method == "PATCH" && r.Path.EndsWith("avatars/7"));
             Assert.Equal(7, backend.GetAccount("alice-id").CurrentAvatarId);
             Assert.Contains("\"dataType\":\"Vrm\"", backend.Requests.Last(r => r.Method == "PATCH").Body);
@@ -132,7 +113,7 @@ namespace Program.Tests
             Vector3 head = controller.FinalHmd.position;
             Vector3 left = runner.LeftElbow.transform.position, right = runner.RightElbow.transform.position;
             Assert.Equal(head, runner.Hmd.transform.position);
-            Assert.True(left.x < head.x && right.x > head.x, left + " " + right + " " + head + "\n" + Trace());
+            Assert.True(left.x < head.x && right.x > head.x, left + " " + right + " " + head + "\n" + session.Trace());
             Assert.True(left.y < head.y && right.y < head.y, left + " " + right + " " + head);
         }
 
@@ -146,12 +127,12 @@ namespace Program.Tests
             SelfAvatarController();
             var export = (VRAvatar.VRMAvatar.TestRuntimeExportVRM)Start.SceneObjects.Create(typeof(VRAvatar.VRMAvatar.TestRuntimeExportVRM));
             EngineHost.RunFrames(2);
-            Assert.True(export.IsReadyToExport, Trace());
+            Assert.True(export.IsReadyToExport, session.Trace());
 
             export.BindAvatar();
             GameObject imported = null;
-            Assert.True(EngineHost.RunUntil(() => (imported = UnityEngine.Object.FindObjectsOfType<VRM.VRMMeta>()
-                .Select(m => m.gameObject).FirstOrDefault(m => m.transform.position == new Vector3(0.5f, 0f, 0f))) != null || Pause(), 600), Trace());
+            session.RunUntil(() => (imported = UnityEngine.Object.FindObjectsOfType<VRM.VRMMeta>()
+                .Select(m => m.gameObject).FirstOrDefault(m => m.transform.position == new Vector3(0.5f, 0f, 0f))) != null, "no imported avatar", 1200);
             Assert.True(export.IsVRMAvatarExist);
             Transform hand = imported.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.LeftHand);
             Assert.Equal("LeftHand", hand.name);
@@ -162,7 +143,7 @@ namespace Program.Tests
             File.WriteAllText(bad, "not a glb");
             EngineHost.RunFrames(1);
             import.ImportAvatar(bad);
-            Assert.True(EngineHost.RunUntil(() => Logged("Import VRM file failed!") || Pause(), 300), Trace());
+            session.RunUntil(() => session.Logged("Import VRM file failed!"), "no import error", 600);
         }
 
         // Job 14: the VRM test scene's avatar loader loads avatar 123 from the file the app keeps of it once downloaded (VRM
@@ -177,10 +158,9 @@ namespace Program.Tests
             try
             {
                 session = AppSession.Boot(backend, "alice-id", "Alice");
-                Application.logMessageReceivedThreaded += OnLog;
                 SelfAvatarController();
                 Start.SceneObjects.Create(typeof(AvatarTestLoader));
-                Assert.True(EngineHost.RunUntil(() => Logged("[AvatarTestLoader] Avatar generate success!") || Pause(), 300), Trace());
+                session.RunUntil(() => session.Logged("[AvatarTestLoader] Avatar generate success!"), "the loader generated no avatar", 600);
             }
             finally
             {
@@ -198,7 +178,7 @@ namespace Program.Tests
             SelfAvatarController();
             UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarSelectionMenuController>().OnRecalibrateButtonClicked();
             VRMeeting.Menu.CalibrationMenuController menu = null;
-            Assert.True(EngineHost.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.CalibrationMenuController>()) != null, 30), Trace());
+            Assert.True(EngineHost.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.CalibrationMenuController>()) != null, 30), session.Trace());
 
             VRSystem.instance.HmdManager.CameraHeadObj.transform.localPosition = new Vector3(0f, 1.85f, 0f);
             EngineHost.RunFrames(2);
@@ -214,7 +194,7 @@ namespace Program.Tests
             Assert.Equal(1.85f, personal.standingHeight, 3);
             Assert.Equal(1.3f, personal.sittingHeight, 3);
             Assert.NotEqual((int)VRMeetingStateEnum.CalibrationState, session.StateManager.GetCurStateId());
-            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")) || Pause(), 300), Trace());
+            session.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")), "the heights were not saved", 600);
         }
 
         // Job 11: on a headset, after recalibrating, the user goes through the head, outfit and colour menus and confirms the
@@ -246,7 +226,7 @@ namespace Program.Tests
             confirm.OnContinueClicked();
             session.RunUntil("WaitLoginState");
             Assert.Null(UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarColorSelectionMenuController>());
-            Assert.False(Logged("Exception: "), Trace());
+            Assert.False(session.Logged("Exception: "), session.Trace());
         }
 
         private T Menu<T>(string state) where T : UnityEngine.Object
@@ -257,11 +237,5 @@ namespace Program.Tests
             EngineHost.RunFrames(2);
             return menu;
         }
-
-        private bool Logged(string text)
-        {
-            lock (log) return log.Any(l => l.Contains(text));
-        }
-
     }
 }
