@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Backend;
 using CommonComponent;
 using Photon.Pun;
@@ -21,56 +20,22 @@ namespace Program.Tests
     {
         private readonly BackendServer backend = new BackendServer();
         private AppSession session;
-        private readonly List<string> log = new List<string>();
-        private readonly List<Action> stopListening = new List<Action>();
 
         public void Dispose()
         {
-            stopListening.ForEach(stop => stop());
             // the app quits, leaving the room at once
             PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
-            Application.logMessageReceivedThreaded -= OnLog;
             session?.Dispose();
         }
 
-        private void OnLog(string message, string stack, LogType type)
-        {
-            lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
-        }
-
-        private string Trace()
-        {
-            string requests = string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
-            lock (log) return requests + "\n" + string.Join("\n", log.Skip(Math.Max(0, log.Count - 200)));
-        }
-
-        private void Listen<T>(Action<T> handler)
-        {
-            var callback = new Callback<T>(handler);
-            EventBus.StartListeningEvent(callback);
-            stopListening.Add(() => EventBus.StopListeningEvent(callback));
-        }
-
         private static void Trigger<T>(T e) => EventBus.TriggerEvent(e);
-
-        private void RunUntil(Func<bool> condition, string what, int frames = 2000)
-        {
-            Assert.True(EngineHost.RunUntil(() => condition() || Pause(), frames), what + "\n" + Trace());
-        }
-
-        private static bool Pause()
-        {
-            Thread.Sleep(1);
-            return false;
-        }
 
         // Into the room: the app started with the account signed in on the platform, the lobby reached, and the room's ID and
         // password typed into the lobby's login menu; the app runs until the online room has created its devices.
         private void EnterRoom(string accountId = "alice-id", RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
         {
             session = AppSession.Boot(backend, accountId, "Alice", platform: platform);
-            Application.logMessageReceivedThreaded += OnLog;
             backend.AddRoom("room-1", "pw", accountId);
             session.EnterLobby();
             session.JoinRoom("room-1", "pw");
@@ -93,13 +58,13 @@ namespace Program.Tests
             EnterRoom();
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.MeetingMinutes.MeetingMinutesDevice>());
             int started = 0, stopped = 0;
-            Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStartToRecordEvent>(e => started++);
-            Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStopToRecordEvent>(e => stopped++);
+            session.Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStartToRecordEvent>(e => started++);
+            session.Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStopToRecordEvent>(e => stopped++);
             var statuses = new List<VRMeeting.Data.MeetingMinuteRoomStatusModelDb>();
-            Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesReturnRecordingStatusEvent>(e => statuses.Add(e.status));
+            session.Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesReturnRecordingStatusEvent>(e => statuses.Add(e.status));
 
             Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesUiRequestStartRecordingEvent(30 * 60));
-            RunUntil(() => started == 1, "recording started", 20000);
+            session.RunUntil(() => started == 1, "recording started", 20000);
             Assert.True(backend.IsRecordingMinutes(RoomToken));
             EngineHost.RunFrames(120);
             Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesQueryRecordingStatusEvent());
@@ -107,7 +72,7 @@ namespace Program.Tests
             Assert.InRange(statuses.Last().remainingTime, 30 * 60 - 10, 30 * 60 - 1);
 
             Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesUiRequestStopRecordingEvent());
-            RunUntil(() => stopped == 1, "recording stopped", 20000);
+            session.RunUntil(() => stopped == 1, "recording stopped", 20000);
             Assert.False(backend.IsRecordingMinutes(RoomToken));
             Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesQueryRecordingStatusEvent());
             Assert.False(statuses.Last().isRecording);
@@ -120,11 +85,11 @@ namespace Program.Tests
         {
             EnterRoom();
             var sent = new List<string>();
-            Listen<VRMeeting.Events.Whiteboard.WhiteboardAddLineEvent>(e => sent.Add(e.line.lineId));
+            session.Listen<VRMeeting.Events.Whiteboard.WhiteboardAddLineEvent>(e => sent.Add(e.line.lineId));
 
             Trigger(new VRMeeting.Events.Whiteboard.WhiteboardCreateEvent(null, 1));
             VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
-            RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
+            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
                 "whiteboard window", 20000);
             long boardId = Assert.Single(backend.GetWhiteboards(RoomToken)).Key;
 
@@ -137,7 +102,7 @@ namespace Program.Tests
                 EngineHost.RunFrame();
             }
             Trigger(new VRMeeting.Events.Whiteboard.WhiteboardTouchEvent(boardId, false, Hand.RIGHT, true));
-            RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 1, "the stroke saved", 20000);
+            session.RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 1, "the stroke saved", 20000);
             Assert.Single(sent);
         }
 
@@ -148,13 +113,13 @@ namespace Program.Tests
             EnterRoom();
             Trigger(new VRMeeting.Events.Whiteboard.WhiteboardCreateEvent(null, 1));
             VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
-            RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
+            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
                 "whiteboard window", 20000);
             int saved = 0;
-            Listen<VRMeeting.Events.UI.UploadCompleteEvent>(e => saved++);
+            session.Listen<VRMeeting.Events.UI.UploadCompleteEvent>(e => saved++);
 
             window.OnSaveAsScreenshotBtnClick();
-            RunUntil(() => saved == 1, "the note uploaded", 20000);
+            session.RunUntil(() => saved == 1, "the note uploaded", 20000);
             string note = Assert.Single(backend.GetFiles("alice-id"));
             Assert.EndsWith(".png", note);
         }
@@ -169,8 +134,8 @@ namespace Program.Tests
                 .Single(item => Read<int>(item, "groupIndex") == (int)VRMeeting.PlacedObjects.VisibleGroup.Group1);
 
             group1.OnVisibleGroupItemClicked();
-            RunUntil(() => backend.GetDisplayGroup(RoomToken) == "Group1", "the display group saved", 20000);
-            RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group1", "the room's display group");
+            session.RunUntil(() => backend.GetDisplayGroup(RoomToken) == "Group1", "the display group saved", 20000);
+            session.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group1", "the room's display group");
 
             Trigger(new VRMeeting.PlacedObjects.VRMeetingMultiplayerChangeRoomDisplayGroupEvent("bob-id", "Group2"));
             Assert.Equal("Group2", VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup);
@@ -183,7 +148,7 @@ namespace Program.Tests
             EnterRoom();
             var blob = new VRMeeting.Events.UI.FileOpUiEvents.FileBlobInfoData { filename = "duck.glb" };
             Trigger(new VRMeeting.Events.UI.Open3DModelFileEvent("duck.glb", "", blob, new Vector3(1, 0, 2), 1000, null, "alice-id/duck.glb", 4096));
-            RunUntil(() => backend.GetModels(RoomToken).Count == 1, "the model saved", 20000);
+            session.RunUntil(() => backend.GetModels(RoomToken).Count == 1, "the model saved", 20000);
             Assert.Contains("duck.glb", backend.GetModels(RoomToken)[0]);
         }
 
@@ -194,7 +159,7 @@ namespace Program.Tests
         {
             EnterRoom();
             VRMeeting.Events.SpeechToText.LocalStartSpeechToTextEventEx speech = null;
-            Listen<VRMeeting.Events.SpeechToText.LocalStartSpeechToTextEventEx>(e => speech = e);
+            session.Listen<VRMeeting.Events.SpeechToText.LocalStartSpeechToTextEventEx>(e => speech = e);
 
             Trigger(new VRMeeting.Events.Annotation.PDSCreateAnnotationToolEvent(Hand.RIGHT, true));
             Trigger(new VRMeeting.Events.PDS.UI.PDSShowOrCreateAnnotationEvent(Hand.RIGHT));
@@ -206,7 +171,7 @@ namespace Program.Tests
             });
             Trigger(new VRMeeting.Events.PDS.UI.PDSStopAnnotationRecordingEvent());
             Trigger(new VRMeeting.Events.PDS.UI.PDSAnnotationRequestPublishEvent());
-            RunUntil(() => backend.GetAnnotations(RoomToken).Count == 1, "the annotation published", 20000);
+            session.RunUntil(() => backend.GetAnnotations(RoomToken).Count == 1, "the annotation published", 20000);
             Assert.Contains("check the budget", backend.GetAnnotations(RoomToken)[0]);
         }
 
@@ -231,7 +196,7 @@ namespace Program.Tests
             Assert.NotNull(panel);
             Func<string[]> listed = () => panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
                 .Select(file => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(file, "data")).Where(data => data != null).Select(data => data.name).ToArray();
-            RunUntil(() => listed().Length > 0, "the files listed", 20000);
+            session.RunUntil(() => listed().Length > 0, "the files listed", 20000);
             Assert.Equal(new[] { "spec.pdf", "photo.jpg" }, listed());
         }
 
@@ -247,33 +212,33 @@ namespace Program.Tests
             backend.AddFile("alice-id", "clip.mp4", "video", 3000, new byte[16]);
             backend.AddFile("alice-id", "broken.pdf", "document", 500);
             int fileErrors = 0;
-            Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
+            session.Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
 
             var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("spec.pdf", d => d.OnOpenBtnClick());
             var page = pdf.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf>(true);
-            RunUntil(() => page.CurrentTexture != null, "the first page", 20000);
+            session.RunUntil(() => page.CurrentTexture != null, "the first page", 20000);
             Assert.Equal((2, 40), (pdf.TotalPage, page.CurrentTexture.width));
             var statusBar = pdf.GetComponent<VRMeeting.PDS.UI.PDSStatusBarForPdfWindowController>();
             statusBar.OnNextPageBtnClick();
-            RunUntil(() => page.CurrentTexture != null && page.CurrentTexture.width == 60, "the second page", 20000);
+            session.RunUntil(() => page.CurrentTexture != null && page.CurrentTexture.width == 60, "the second page", 20000);
             Assert.Equal(2, pdf.CurrentPage);
 
             statusBar.OnPublishBtnClick();
-            RunUntil(() => pdf.IsPublished, "the window published", 20000);
+            session.RunUntil(() => pdf.IsPublished, "the window published", 20000);
             var shared = Assert.Single(backend.GetPublishedWindows(RoomToken));
             Assert.Equal("pdf", shared.Type);
             Assert.Contains("spec.pdf", shared.Data);
 
             var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>("photo.jpg", d => d.OnOpenBtnClick());
             var shown = picture.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic>(true);
-            RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
+            session.RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
             Assert.Equal(30, shown.CurrentTexture.width);
             var movie = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForMov, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowMovMenuController>("clip.mp4", d => d.OnOpenBtnClick());
             Assert.NotNull(movie);
 
             Assert.Equal(0, fileErrors);
             Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("broken.pdf", d => d.OnOpenBtnClick());
-            RunUntil(() => fileErrors > 0, "the file request error", 20000);
+            session.RunUntil(() => fileErrors > 0, "the file request error", 20000);
         }
 
         // Opens the file browser from the sync menu, picks the file and presses the open button of its preview; the new content window.
@@ -283,7 +248,7 @@ namespace Program.Tests
             Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
             var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserController>();
             VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController file = null;
-            RunUntil(() => (file = panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
+            session.RunUntil(() => (file = panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
                 .FirstOrDefault(f => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(f, "data")?.name == name)) != null, name + " listed", 20000);
             file.OnPressDown();
             file.OnPressUp();
@@ -308,16 +273,16 @@ namespace Program.Tests
             EnterRoom(platform: RuntimePlatform.WindowsPlayer);
             Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenWebBrowserPanelEvent(Hand.RIGHT, null));
             VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController bookmark = null;
-            RunUntil(() => (bookmark = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>()) != null,
+            session.RunUntil(() => (bookmark = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>()) != null,
                 "the bookmarks listed", 20000);
             bookmark.OnBtnClick(Hand.RIGHT, null);
             var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>();
             var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
-            RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
+            session.RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
             window.SetURL("https://news.example.com/");
-            RunUntil(() => webView.GetNowUrl() == "https://news.example.com/", "the typed page", 2000);
+            session.RunUntil(() => webView.GetNowUrl() == "https://news.example.com/", "the typed page", 2000);
             window.OnBookmarkClick();
-            RunUntil(() => backend.GetBookmarks("alice-id").Count == 2, "the bookmark kept", 20000);
+            session.RunUntil(() => backend.GetBookmarks("alice-id").Count == 2, "the bookmark kept", 20000);
             Assert.Equal("https://news.example.com/", backend.GetBookmarks("alice-id")[1]);
 
             var links = new Dictionary<string, Type>
@@ -329,7 +294,7 @@ namespace Program.Tests
             foreach (var link in links)
             {
                 window.SetURL(link.Key);
-                RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
+                session.RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
                 Assert.IsType(link.Value, webView.GetActionHandler());
             }
 
