@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Backend;
 using CommonComponent;
 using UnityEngine;
@@ -26,13 +25,9 @@ namespace Program.Tests
     {
         private BackendServer backend;
         private AppSession session, previous;
-        private readonly List<string> log = new List<string>();
-        private readonly List<Action> stopListening = new List<Action>();
 
         public void Dispose()
         {
-            stopListening.ForEach(stop => stop());
-            Application.logMessageReceivedThreaded -= OnLog;
             VRSystem.ConnectedHeadSetName = null;
             Photon.Pun.PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
@@ -40,29 +35,7 @@ namespace Program.Tests
             session?.Dispose();
         }
 
-        private void OnLog(string message, string stack, LogType type)
-        {
-            lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
-        }
-
-        private string Trace()
-        {
-            lock (log) return string.Join("\n", log.Skip(Math.Max(0, log.Count - 120)));
-        }
-
-        private void Listen<T>(Action<T> handler)
-        {
-            var callback = new Callback<T>(handler);
-            EventBus.StartListeningEvent(callback);
-            stopListening.Add(() => EventBus.StopListeningEvent(callback));
-        }
-
         private static void Trigger<T>(T e) => EventBus.TriggerEvent(e);
-
-        private void RunUntil(Func<bool> condition, string what, int frames = 3000)
-        {
-            Assert.True(EngineHost.RunUntil(() => { Thread.Sleep(1); return condition(); }, frames), what + "\n" + Trace());
-        }
 
         // The app started with the account signed in on the platform (the headset named before the boot, the device's
         // language given), run to the lobby.
@@ -76,8 +49,6 @@ namespace Program.Tests
             backend ??= new BackendServer();
             session = AppSession.Boot(backend, accountId, "Mia", agreed: previous == null);
             Application.systemLanguage = deviceLanguage;
-            Application.logMessageReceivedThreaded -= OnLog;
-            Application.logMessageReceivedThreaded += OnLog;
             if (accountId != null)
             {
                 session.EnterLobby();
@@ -101,8 +72,8 @@ namespace Program.Tests
             IInputManager.DisableInput(false);
             Boot("VIVE Focus 3");
             IntoRoom();
-            int logged = log.Count;
-            Assert.True(VRMeetingControllerHintManager.instance.IsShowingRightHint, Trace());
+            int logged = session.LogLines().Count;
+            Assert.True(VRMeetingControllerHintManager.instance.IsShowingRightHint, session.Trace());
             // the touchpad's hint names the command bound to it, the teleport (the language table has no text for its key),
             // and pressing the touchpad runs it
             var hint = (VRMeeting.Events.ControllerHint.VrMeetingControllerHint)VRSystem.instance.RightControllerManager.CalloutHint;
@@ -111,7 +82,7 @@ namespace Program.Tests
             EngineHost.RunFrames(3);
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, false);
             EngineHost.RunFrames(3);
-            Assert.Contains(log, l => l.Contains("[TeleporterIdleState][ShowTeleportVisualization]"));
+            Assert.Contains(session.LogLines(), l => l.Contains("[TeleporterIdleState][ShowTeleportVisualization]"));
             Trigger(new EnableSelfEmojiEvent(Hand.RIGHT, true));
             EngineHost.RunFrames(5);
 
@@ -120,9 +91,9 @@ namespace Program.Tests
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.GRIP, false);
             EngineHost.RunFrames(10);
 
-            Assert.True(UnityEngine.Object.FindObjectOfType<EmojiOptionMenuController>().gameObject.activeInHierarchy, Trace());
+            Assert.True(UnityEngine.Object.FindObjectOfType<EmojiOptionMenuController>().gameObject.activeInHierarchy, session.Trace());
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<CommonComponent.HandTracking.BeamOmni3>());
-            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
+            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
         }
 
         // Job 57: offline, the failed network check leaves the open login menu with its login button off (and no throw).
@@ -134,16 +105,16 @@ namespace Program.Tests
             VRMeetingUserLoginManager.instance.OpenLoginMenu();
             EngineHost.RunFrames(2);
             var failed = new List<NetworkCheckingEvent>();
-            Listen<NetworkCheckingEvent>(e => failed.Add(e));
+            session.Listen<NetworkCheckingEvent>(e => failed.Add(e));
             backend.SetHealthy(false);
-            int logged = log.Count;
+            int logged = session.LogLines().Count;
 
             VRMeetingNetworkCheckingManager.instance.StartChecking();
-            RunUntil(() => failed.Count > 0, "no check result", 20000);
+            session.RunUntil(() => failed.Count > 0, "no check result", 20000);
             EngineHost.RunFrames(2);
 
             Assert.False(failed[0].IsSuccess);
-            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
+            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
             var loginMenu = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.TellemexUserLoginMenuView>();
             Assert.False(loginMenu.GetComponentsInChildren<CustomVRButton>(true).Any(b => b.IsEnable));
         }
@@ -165,14 +136,14 @@ namespace Program.Tests
             IInputManager.DisableInput(false);
             Boot(headset);
             IntoRoom();
-            RunUntil(() => UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>() != null, "no survival guide dialog");
-            int logged = log.Count;
+            session.RunUntil(() => UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>() != null, "no survival guide dialog");
+            int logged = session.LogLines().Count;
 
             UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
             EngineHost.RunFrames(10);
 
-            Assert.Contains(log.Skip(logged), l => l.Contains("[TutorialDevice::StartCurrentTutorial] Survival Guide - Sync Menu Button Tutorial"));
-            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
+            Assert.Contains(session.LogLines(logged), l => l.Contains("[TutorialDevice::StartCurrentTutorial] Survival Guide - Sync Menu Button Tutorial"));
+            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
         }
 
         // Job 54: with an MR headset the user's room of an AR scene is an MR room: its MR tutorial and all its devices are made.
@@ -188,7 +159,7 @@ namespace Program.Tests
             Assert.StartsWith("tutorialDeviceSurvivalGuideForMRPrefab", tutorial.name);
             // The devices made after the tutorial's: the last ones of the room.
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UserRole.UserRoleDevice>());
-            Assert.Contains(log, l => l.Contains("[VRMeetingNetworkCheckingManager][StartCheckMultipleLogin]"));
+            Assert.Contains(session.LogLines(), l => l.Contains("[VRMeetingNetworkCheckingManager][StartCheckMultipleLogin]"));
         }
 
         // Job 49: in the lobby the user opens the options menu's settings and picks a language and a visual quality there:
@@ -198,11 +169,11 @@ namespace Program.Tests
         public void LobbySettingsButtonOpensTheSettingsWhoseLanguageAndVisualQualityAreAppliedAndKept()
         {
             Boot();
-            int logged = log.Count;
+            int logged = session.LogLines().Count;
             FindObjectOfType<LoginOptionsMenuController>().OnButtonClick((int)OptionsMenuButtons.Settings);
             EngineHost.RunFrames(5);
             var settings = FindObjectOfType<WaitLoginStateSettingCanvasController>();
-            Assert.True(settings.gameObject.activeInHierarchy, Trace());
+            Assert.True(settings.gameObject.activeInHierarchy, session.Trace());
             var language = FindObjectOfType<LanguageSelectionStateCanvasController>();
 
             language.OnJaJpSelected();
@@ -211,9 +182,9 @@ namespace Program.Tests
 
             Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
             Assert.Equal((int)VisualQuality.Low, QualitySettings.GetQualityLevel());
-            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
+            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
             // each change saves the account's whole settings: the last save holds both
-            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP") && backend.GetPersonalData("mia-id").Contains("\"visualQuality\":0"),
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP") && backend.GetPersonalData("mia-id").Contains("\"visualQuality\":0"),
                 "the settings were not saved to the server");
 
             Boot();
@@ -238,15 +209,15 @@ namespace Program.Tests
         {
             Boot();
             IntoRoom();
-            int logged = log.Count;
+            int logged = session.LogLines().Count;
             FindObjectOfType<ViewerInRoomControlBarController>().OnSettingButtonClick();
             EngineHost.RunFrames(5);
             var menu = FindObjectOfType<PDSGlobalSettingsMenuController>();
-            Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), Trace());
+            Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), session.Trace());
             menu.OnAudioSettingPressed();
             EngineHost.RunFrames(2);
             var audio = FindObjectOfType<PDSAudioSettingsMenuController>();
-            Assert.True(audio.gameObject.activeInHierarchy, Trace());
+            Assert.True(audio.gameObject.activeInHierarchy, session.Trace());
 
             // the user drags the page's volume slider to 20 and lets it go
             menu.GetComponentsInChildren<UnityEngine.UI.Slider>(true).Single(s => s.name == "environmentSoundVolumeSlider").value = 20f;
@@ -256,8 +227,8 @@ namespace Program.Tests
 
             float db = EnvironmentSoundVolumeDb();
             Assert.Equal(20 * Mathf.Log10(0.2f), db, 3);
-            Assert.False(log.Skip(logged).Any(l => l.StartsWith("Exception")), Trace());
-            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"environmentSoundVolume\":20"), "the volume was not saved to the server");
+            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"environmentSoundVolume\":20"), "the volume was not saved to the server");
 
             Boot();
             Assert.Equal(db, EnvironmentSoundVolumeDb(), 3);
@@ -278,12 +249,12 @@ namespace Program.Tests
             EngineHost.RunFrames(5);
 
             Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
-            RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"sv-SE\""), "the picked language was not saved");
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"sv-SE\""), "the picked language was not saved");
 
             Boot(deviceLanguage: SystemLanguage.French);
             Assert.Equal("fr-FR", PDSSettingsUtils.GetLanguage());
             Assert.Equal("fr-FR", LanguageManager.Instance.LoadedLanguage);
-            RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"fr-FR\""), "the fallback was not saved");
+            session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"fr-FR\""), "the fallback was not saved");
         }
 
         private static T FindObjectOfType<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
