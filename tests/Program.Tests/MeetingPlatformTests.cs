@@ -24,24 +24,12 @@ namespace Program.Tests
     {
         private AppSession session;
         private BackendServer backend;
-        private readonly List<string> log = new List<string>();
-        private void OnLog(string message, string stack, LogType type)
-        {
-            lock (log) log.Add(type + ": " + message + (type == LogType.Exception ? "\n" + stack : ""));
-        }
 
         public void Dispose()
         {
-            Application.logMessageReceivedThreaded -= OnLog;
             session?.Dispose();
             // a text a test used (UseText) goes with it: the next test reads the language tables again
             SmartLocalization.LanguageManager.ResetInstance();
-        }
-
-        private string Trace()
-        {
-            string requests = backend == null ? "" : string.Join("\n", backend.Requests.Select(r => r.Method + " " + r.Path + " " + r.Body));
-            lock (log) return requests + "\n" + string.Join("\n", log);
         }
 
         // Into the room: the app started with the account signed in on the platform (Alice unless another is named), the
@@ -51,7 +39,6 @@ namespace Program.Tests
         {
             CommonComponent.VRSystem.ConnectedHeadSetName = null;
             session = AppSession.Boot(new BackendServer(), accountId, accountId.Replace("-id", ""));
-            Application.logMessageReceivedThreaded += OnLog;
             backend = session.Backend;
             if (backend.GetAccount("alice-id") == null)
             {
@@ -95,7 +82,7 @@ namespace Program.Tests
             EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "bob-id", true));
             EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockTeleport, "bob-id", true));
 
-            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "bob-id", "mute") && backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"), 6000), Trace());
+            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "bob-id", "mute") && backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"), 6000), session.Trace());
             Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockShare"));
             Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => m.Contains("bob-id"));
             Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlLockTeleport), m => m.Contains("bob-id"));
@@ -120,7 +107,7 @@ namespace Program.Tests
 
             EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "carol-id", true));
 
-            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "carol-id", "mute"), 6000), Trace());
+            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "carol-id", "mute"), 6000), session.Trace());
             Assert.All(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => Assert.DoesNotContain("bob-id", m));
             Assert.False(backend.GetUserLock(RoomToken, "bob-id", "mute"));
         }
@@ -135,7 +122,7 @@ namespace Program.Tests
 
             EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockTeleport, "bob-id", true));
 
-            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("hostcontrol/setuserslockteleport")), 6000), Trace());
+            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("hostcontrol/setuserslockteleport")), 6000), session.Trace());
             EngineHost.RunFrames(10);
             Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"));
         }
@@ -166,11 +153,11 @@ namespace Program.Tests
             EnterRoom("room-1", "host-1");
 
             EventBus.TriggerEvent(new VRMeeting.Events.TableEvents.RequestShareTableEvent(VRMeeting.Table.TableShape.Universal, VRMeeting.Table.TableSize.Small, "alice-id"));
-            Assert.True(EngineHost.RunUntil(() => backend.GetTables(RoomToken).Length == 1, 6000), Trace());
+            Assert.True(EngineHost.RunUntil(() => backend.GetTables(RoomToken).Length == 1, 6000), session.Trace());
             Assert.Equal("alice-id", (string)backend.GetTables(RoomToken)[0]["UserGuid"]);
 
             EventBus.TriggerEvent(new VRMeeting.Events.TableEvents.RequestLockToSeatEvent("alice-id", 2));
-            Assert.True(EngineHost.RunUntil(() => (string)backend.GetTables(RoomToken)[0]["Seats"][2]["UserGuid"] == "alice-id", 6000), Trace());
+            Assert.True(EngineHost.RunUntil(() => (string)backend.GetTables(RoomToken)[0]["Seats"][2]["UserGuid"] == "alice-id", 6000), session.Trace());
         }
 
         // Job 43: a big screen opening turns the room's appearance to its modified theme, closing it turns it back.
@@ -205,7 +192,7 @@ namespace Program.Tests
                     b.AddDeeplinkSetting("PortalAtrium", "Atrium", "viverse://room/atrium");
                     EventBus.StartListeningEvent(onSettings);
                 });
-                Assert.True(EngineHost.RunUntil(() => settings != null, 6000), Trace());
+                Assert.True(EngineHost.RunUntil(() => settings != null, 6000), session.Trace());
             }
             finally
             {
@@ -225,13 +212,13 @@ namespace Program.Tests
             EnterRoom("room-1", "host-1", b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "persistent", "Atrium"));
 
             var vfb = ManagerComponent<VRMeetingViverseForBusinessManager>.Instance;
-            Assert.True(EngineHost.RunUntil(() => vfb.GetOrgMeetingData(RoomToken) != null, 6000), Trace());
+            Assert.True(EngineHost.RunUntil(() => vfb.GetOrgMeetingData(RoomToken) != null, 6000), session.Trace());
             Assert.Equal("org-1", vfb.GetOrgMeetingData(RoomToken).orgId);
             Assert.Equal("Atrium", vfb.GetOrgMeetingData(RoomToken).name);
             Assert.True(vfb.IsMeetingOrgTypePersistent(RoomToken));
             Assert.False(vfb.IsMeetingOrgTypeDynamic(RoomToken));
             Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.Notification.ViewerOmniCommonNotificationView>()
-                .Any(v => AppSession.Field<TMPro.TextMeshProUGUI>(v, "messageText").text == "You are now in Atrium."), 600), Trace());
+                .Any(v => AppSession.Field<TMPro.TextMeshProUGUI>(v, "messageText").text == "You are now in Atrium."), 600), session.Trace());
         }
 
         // Job 41: the host opens the assemble-group panel.
@@ -261,7 +248,7 @@ namespace Program.Tests
                 new List<Vector3> { target }, new List<Vector3> { Vector3.zero }, false));
 
             Transform head = CommonComponent.VRSystem.instance.HmdManager.CameraHeadObj.transform;
-            Assert.True(EngineHost.RunUntil(() => Vector3.Distance(head.position, target) < 0.01f, 900), Trace());
+            Assert.True(EngineHost.RunUntil(() => Vector3.Distance(head.position, target) < 0.01f, 900), session.Trace());
         }
 
         // Job 42: the teleporter moves the avatar to the target; in viewer mode the safe zone stays off (it's for VR only).
@@ -273,7 +260,7 @@ namespace Program.Tests
 
             EventBus.TriggerEvent(new VRMeeting.Events.TeleportEvents.StartTeleportingEvent(target, Vector3.forward));
             Transform head = CommonComponent.VRSystem.instance.HmdManager.CameraHeadObj.transform;
-            Assert.True(EngineHost.RunUntil(() => Vector3.Distance(head.position, target) < 0.01f, 300), Trace());
+            Assert.True(EngineHost.RunUntil(() => Vector3.Distance(head.position, target) < 0.01f, 300), session.Trace());
 
             Assert.True(CommonComponent.VRSystem.instance.IsNonVRMode);
             EventBus.TriggerEvent(new VRMeeting.Events.SafeZone.EnableSafeZoneEvent());
@@ -330,7 +317,7 @@ namespace Program.Tests
             var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
             bool? listed = null;
             calendar.RefreshCalendar(DateTime.Now, DateTime.Now.AddDays(6), ok => listed = ok);
-            Assert.True(EngineHost.RunUntil(() => listed != null, 3000), Trace());
+            Assert.True(EngineHost.RunUntil(() => listed != null, 3000), session.Trace());
             Assert.True(listed);
             Assert.Contains(calendar.ListSession.Concat(calendar.ListMultiDaySession), s => s.topic == "Design review");
         }
@@ -351,9 +338,9 @@ namespace Program.Tests
                 b.AddOmcSpace(new JObject { ["space_id"] = atrium, ["name"] = "Atrium", ["photon_ccu"] = 20 });
                 b.AddOrgMeeting("bldg-1", "org-1", "container", "Head office");
             });
-            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>() != null, 1200), Trace());
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>() != null, 1200), session.Trace());
             Press(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>().OnClickRefresh);
-            Assert.True(EngineHost.RunUntil(() => ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.DynamicMeetings.Count == 1, 3000), Trace());
+            Assert.True(EngineHost.RunUntil(() => ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.DynamicMeetings.Count == 1, 3000), session.Trace());
 
             UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.AltatroCalendarController>().OnClickCreateSession();
             EngineHost.RunFrames(5);
@@ -371,26 +358,26 @@ namespace Program.Tests
             var spaces = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbChooseDynamicSpaceUiController>();
             VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController atrium = null;
             Assert.True(EngineHost.RunUntil(() => (atrium = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController>(true)
-                .FirstOrDefault(item => item.Data?.name == "Atrium")) != null, 3000), Trace());
+                .FirstOrDefault(item => item.Data?.name == "Atrium")) != null, 3000), session.Trace());
             // the building picked in the spaces' drop-down shows its spaces
             spaces.OnDropDownListForContainerClick();
             var building = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbDropDownItemView>()
                 .FirstOrDefault(item => (item.GetData() as VRMeeting.Altatro.VFB.UI.OrgMeetingTokenAndName)?.token == "bldg-1");
-            Assert.True(building != null, Trace());
+            Assert.True(building != null, session.Trace());
             building.OnDropDownItemBtnClick();
             Assert.True(atrium.gameObject.activeInHierarchy);
             Press(atrium.OnSingleSpaceItemClick);
             Press(ui.OnGoToSelectUsersUiBtnClick);
             Press(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.VfbInviteParticipantPanelController>().OnCreateSessionButtonPress);
-            Assert.True(EngineHost.RunUntil(() => backend.GetDynamicSessions().Length == 1, 3000), Trace());
+            Assert.True(EngineHost.RunUntil(() => backend.GetDynamicSessions().Length == 1, 3000), session.Trace());
             Assert.Equal("design review", (string)backend.GetDynamicSessions()[0]["topic"]);
 
             // the calendar's week lists it
             var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
             bool? listed = null;
-            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("registeruservalidation")), 3000), Trace());
+            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("registeruservalidation")), 3000), session.Trace());
             calendar.RefreshCalendar(DateTime.Now, DateTime.Now.AddDays(6), ok => listed = ok);
-            Assert.True(EngineHost.RunUntil(() => listed != null, 3000), Trace());
+            Assert.True(EngineHost.RunUntil(() => listed != null, 3000), session.Trace());
             Assert.Contains(calendar.ListSession.Concat(calendar.ListMultiDaySession), session => session.topic == "design review");
         }
 
@@ -413,7 +400,7 @@ namespace Program.Tests
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             EnterRoom("room-1", "host-1", b => GivenSession(b, "Old review", now - 7200, now - 3600));
 
-            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/removemyreminder")), 6000), Trace());
+            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/removemyreminder")), 6000), session.Trace());
             Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("vfbdynamicsession/retrievedynamicsessionbyid"));
         }
 
@@ -427,7 +414,7 @@ namespace Program.Tests
                 ["token"] = b.GetRoom("room-1").Token, ["topic"] = "Design review", ["startTimestamp"] = now + 300, ["endTimestamp"] = now + 2100, ["remindBeforeStart"] = 900,
             }));
 
-            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.DynamicSessionReminderDevice>() != null, 3000), Trace());
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.DynamicSessionReminderDevice>() != null, 3000), session.Trace());
             Assert.False(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/retrievemyreminders")), 3000));
         }
 
