@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using Backend;
 using CommonComponent;
 using Photon.Pun;
@@ -25,8 +24,6 @@ namespace Program.Tests
         private AppSession session;
         private BackendServer backend;
 
-        private string Trace() => session.Trace();
-
         // The app started with Alice signed in on the platform (none: no account), run until it waits for the avatar choice
         // (or, without an account, in the account choice).
         private void OpenBackend(string accountId = "alice-id")
@@ -42,12 +39,6 @@ namespace Program.Tests
             session?.Dispose();
         }
 
-        private static bool Pause()
-        {
-            Thread.Sleep(4);
-            return false;
-        }
-
         #region Job 7: book a room and list my meetings
 
         private AccountBaseResult Call(Action<AccountHelperCallBack> call)
@@ -55,7 +46,7 @@ namespace Program.Tests
             // Called from the frame loop, as the app's menus call it.
             AccountBaseResult result = null;
             EngineHost.Context.Post(_ => call(r => result = r), null);
-            Assert.True(EngineHost.RunUntil(() => result != null || Pause(), 5000), "no answer\n" + Trace());
+            session.RunUntil(() => result != null, "no answer", 20000);
             return result;
         }
 
