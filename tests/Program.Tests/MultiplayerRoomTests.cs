@@ -14,22 +14,8 @@ using Xunit;
 
 namespace Program.Tests
 {
-    public class MultiplayerRoomTests : IDisposable
+    public class MultiplayerRoomTests
     {
-        private readonly List<Action> stopListening = new List<Action>();
-
-        private void Listen<T>(Action<T> handler)
-        {
-            var callback = new Callback<T>(handler);
-            EventBus.StartListeningEvent(callback);
-            stopListening.Add(() => EventBus.StopListeningEvent(callback));
-        }
-
-        public void Dispose()
-        {
-            stopListening.ForEach(stop => stop());
-        }
-
         // A player of another client, as the Photon server hands it to the room's callbacks.
         private static Player OtherPlayer(int actorNumber, string playerId)
         {
@@ -50,8 +36,8 @@ namespace Program.Tests
             session.EnterLobby();
             var joined = new List<string>();
             var left = new List<string>();
-            Listen<OtherPlayerJoinedRoomEvent>(e => joined.Add(e.userId));
-            Listen<OtherPlayerLeftRoomEvent>(e => left.Add(e.user.Profile.Id));
+            session.Listen<OtherPlayerJoinedRoomEvent>(e => joined.Add(e.userId));
+            session.Listen<OtherPlayerLeftRoomEvent>(e => left.Add(e.user.Profile.Id));
 
             session.JoinRoom("123456789", "4321");
 

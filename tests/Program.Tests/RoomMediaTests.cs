@@ -33,10 +33,8 @@ namespace Program.Tests
         {
             session = SyncMenuAndDialogTests.EnterRoom(backend);
             var turned = new System.Collections.Generic.List<string>();
-            Callback<VRMeeting.Events.LaserPen.EnableSelfLaserPenEvent> on = e => turned.Add("on " + e.handId);
-            Callback<VRMeeting.Events.LaserPen.DisableSelfLaserPenEvent> off = e => turned.Add("off " + e.handId);
-            EventBus.StartListeningEvent(on);
-            EventBus.StartListeningEvent(off);
+            session.Listen<VRMeeting.Events.LaserPen.EnableSelfLaserPenEvent>(e => turned.Add("on " + e.handId));
+            session.Listen<VRMeeting.Events.LaserPen.DisableSelfLaserPenEvent>(e => turned.Add("off " + e.handId));
             EventBus.TriggerEvent(new VRMeeting.Events.LaserPen.CreateSelfLaserPenEvent(Hand.RIGHT));
             EngineHost.RunFrames(10);
             var pen = UnityEngine.Object.FindObjectOfType<VRMeeting.LaserPen>();
@@ -44,8 +42,6 @@ namespace Program.Tests
 
             EventBus.TriggerEvent(new VRMeeting.Events.LaserPen.DestroySelfLaserPenEvent());
             EngineHost.RunFrames(10);
-            EventBus.StopListeningEvent(on);
-            EventBus.StopListeningEvent(off);
             Assert.False(pen.gameObject.activeSelf);
             Assert.Equal(new[] { "on RIGHT", "off RIGHT" }, turned.Distinct());
         }
