@@ -33,13 +33,6 @@ namespace Program.Tests
             Session.Dispose();
         }
 
-        public void RunUntil(Func<bool> condition, string what, int frames = 3000)
-        {
-            Session.RunUntil(condition, what, frames);
-        }
-
-        public string Trace() => Session.Trace();
-
         // From the start into the room the user types in the lobby.
         public void IntoRoom()
         {

@@ -31,7 +31,7 @@ namespace Program.Tests
             ErrorResponse error = null;
             bool done = false;
             call((s, t, r) => { result = r; done = true; }, (s, t, e) => { error = e; done = true; });
-            app.RunUntil(() => done, "no answer", 5000);
+            app.Session.RunUntil(() => done, "no answer", 5000);
             Assert.True(error == null, error?.Code + " " + error?.Msg);
             return result;
         }
@@ -51,7 +51,7 @@ namespace Program.Tests
             {
                 app.Backend.AddAccount("bob-id", "bob-token", "Bob");
                 app.Session.EnterLobby();
-                app.RunUntil(() => VRMeetingAddressBookDataManager.instance.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
+                app.Session.RunUntil(() => VRMeetingAddressBookDataManager.instance.IsCurrentFriendGraphAccountValid(), "the address book session did not start");
                 return app;
             }
             catch
@@ -110,20 +110,20 @@ namespace Program.Tests
             app.IntoRoom();
             EventBusTrigger(new PDSOpenSyncMenuEvent(CommonComponent.Hand.RIGHT));
             PDSSyncMenuController syncMenu = null;
-            app.RunUntil(() => (syncMenu = UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>()) != null, "no sync menu");
+            app.Session.RunUntil(() => (syncMenu = UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>()) != null, "no sync menu");
             EventBusTrigger(new PDSOpenAddressBookPanelEvent(CommonComponent.Hand.RIGHT, syncMenu.gameObject));
             PDSPanelAddressBookController panel = null;
-            app.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<PDSPanelAddressBookController>()) != null, "the address book panel did not open");
+            app.Session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<PDSPanelAddressBookController>()) != null, "the address book panel did not open");
             EngineHost.RunFrames(3);
 
             panel.OnGlobalSearchTabPress();
             panel.OnContactListSearchPress();
             MultiLanguageKeyboardBaseController keyboard = null;
-            app.RunUntil(() => (keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>()) != null, "no keyboard");
+            app.Session.RunUntil(() => (keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>()) != null, "no keyboard");
             keyboard.OnKeyEnter("b");
             keyboard.OnKeyEnter("o");
             keyboard.OnEnterKeyPressed();
-            app.RunUntil(() => panel.GetComponentsInChildren<AddressBookContactItemController>().Any(), "no user listed");
+            app.Session.RunUntil(() => panel.GetComponentsInChildren<AddressBookContactItemController>().Any(), "no user listed");
             Assert.Equal("Bob", Assert.Single(panel.GetComponentsInChildren<AddressBookContactItemController>()).name);
         }
 
@@ -138,7 +138,7 @@ namespace Program.Tests
             IUserRelationship alice = Assert.Single(Get<IUsers>(app, (ok, fail) => bobsClient.SearchUsers("alice", 0, 10, Now, ok, fail)).Data);
             Do(app, (ok, fail) => bobsClient.SendFriendRequest(alice, Now, ok, fail));
 
-            app.RunUntil(() => NotificationTexts().Contains("Bob sent you a friend request."), "no friend request notification");
+            app.Session.RunUntil(() => NotificationTexts().Contains("Bob sent you a friend request."), "no friend request notification");
             Assert.Equal("Bob", Assert.Single(VRMeetingAddressBookDataManager.instance.ReceivedFriendRequestList).Name);
             FriendGraphManager.Instance.DestorySession("bob-id");
         }
@@ -159,17 +159,17 @@ namespace Program.Tests
             app.Session.JoinRoom("office-bob", "pw");
 
             PlayerJoins("bob-id", "Bob", 2);
-            app.RunUntil(() => NotificationTexts().Contains("Bob, the owner of the space, is back."), "no notification of the owner's coming back");
+            app.Session.RunUntil(() => NotificationTexts().Contains("Bob, the owner of the space, is back."), "no notification of the owner's coming back");
             var carol = PlayerJoins("carol-id", "Carol", 3);
             UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerLeftRoom(carol);
-            app.RunUntil(() => NotificationTexts().Contains("Carol left the space."), "no notification of the guest's leaving");
+            app.Session.RunUntil(() => NotificationTexts().Contains("Carol left the space."), "no notification of the guest's leaving");
 
             // What the switch-building panel raises for the building picked.
             EventBusTrigger(new VRMeeting.Events.UsersProfile.OpenContainerDoorEntryEvent(new VRMeeting.Data.OrgMeetingAndTypeModel
             {
                 roomToken = locked, roomId = "hq-1", partCode = "hq-pw", orgId = "org-1", name = "HQ", customScene = "",
             }));
-            app.RunUntil(() => NotificationTexts().Contains("<b></b>Locked"), "no locked room notification");
+            app.Session.RunUntil(() => NotificationTexts().Contains("<b></b>Locked"), "no locked room notification");
             Assert.Contains(app.Backend.Requests, r => r.Path.EndsWith("lockstatus/retrievemeetingroomlockstatus"));
         }
 
@@ -190,30 +190,30 @@ namespace Program.Tests
             app.Backend.SetOrg("carol-id", "org-2");
             app.Session.EnterLobby();
             var community = VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager.instance;
-            app.RunUntil(() => !string.IsNullOrEmpty(community.Me.Iri), "the business session did not start");
+            app.Session.RunUntil(() => !string.IsNullOrEmpty(community.Me.Iri), "the business session did not start");
 
             System.Collections.Generic.List<FriendGraph.Business.IBusinessUser> members = null;
             community.RetrieveOrgMembers("org-1", found => members = found, error => Assert.Fail(error.Msg));
-            app.RunUntil(() => members != null, "no org members");
+            app.Session.RunUntil(() => members != null, "no org members");
             Assert.Equal(new[] { "Alice", "Bob" }, members.Select(m => m.Name).OrderBy(n => n));
             // The admin console lists the same members.
             VRMeeting.Altatro.VFB.OMC.VfbOrgMembers consoleMembers = null;
             VRMeeting.Altatro.VFB.OMC.VRMeetingVFBOMCManager.Instance.GetOrgMembers("org-1", found => consoleMembers = found, error => Assert.Fail(error.Msg));
-            app.RunUntil(() => consoleMembers != null, "no org members from the admin console");
+            app.Session.RunUntil(() => consoleMembers != null, "no org members from the admin console");
             Assert.Equal(new[] { "Alice", "Bob" }, consoleMembers.org_members.Select(m => m.name).OrderBy(n => n));
 
             // The user agrees to use the community service.
             bool agreed = false;
             community.SetIsUserAgreeUseCommunityService(true, used => agreed = used, (type, code, msg) => Assert.Fail(msg));
-            app.RunUntil(() => agreed, "the agreement was not stored");
+            app.Session.RunUntil(() => agreed, "the agreement was not stored");
 
             var bob = members.Single(m => m.Name == "Bob");
             bool sent = false;
             community.CreateNote(bob.Iri, "Hi Bob", Now, (s, t) => sent = true, (s, t, e) => Assert.Fail(e.Msg));
-            app.RunUntil(() => sent, "the note was not sent");
+            app.Session.RunUntil(() => sent, "the note was not sent");
             System.Collections.Generic.List<FriendGraph.Business.IBusinessChat> chats = null;
             community.RetrieveChats(found => chats = found, error => Assert.Fail(error.Msg));
-            app.RunUntil(() => chats != null, "no chats");
+            app.Session.RunUntil(() => chats != null, "no chats");
             var chat = Assert.Single(chats);
             Assert.Equal(("Bob", "Hi Bob"), (chat.Name, chat.Note.Content));
         }
@@ -238,7 +238,7 @@ namespace Program.Tests
             using var app = new CommunicateApp(null);
             app.IntoRoom();
             var voice = VRMeetingVoiceChatManager.instance;
-            app.RunUntil(() => voice.IsJoinedVoiceChatSession(), "the voice chat did not join the room");
+            app.Session.RunUntil(() => voice.IsJoinedVoiceChatSession(), "the voice chat did not join the room");
             Assert.False(voice.IsLocalPlayerMute());
             Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
 
@@ -294,7 +294,7 @@ namespace Program.Tests
             Assert.False(privateTalk.IsPrivateTalking());
             EventBusTrigger(new VRMeetingPrivateTalkResponseEvent(new VRMeeting.PrivateTalk.VRMeetingPrivateTalkResponseMessage("bob-id", 1, true)));
             EngineHost.RunFrames(3);
-            Assert.True(privateTalk.IsPrivateTalking(), app.Trace());
+            Assert.True(privateTalk.IsPrivateTalking(), app.Session.Trace());
             Assert.Contains("bob-id", privateTalk.PrivateTalkUserList);
 
             EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id", false));
