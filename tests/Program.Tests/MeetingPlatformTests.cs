@@ -183,21 +183,13 @@ namespace Program.Tests
         public void PortalDestinationsAreReadAndHandedToThePosters()
         {
             VRMeeting.Altatro.Portal.AltatroHomeDeeplinkSettingsModel settings = null;
-            var onSettings = new Callback<VRMeeting.Altatro.Events.AltatroRequestUpdateDeeplinkSettingsEvent>(e => settings = e.settings);
-            try
+            // listened for once the app has started (its start takes the listeners off), before it enters the room
+            EnterRoom("room-1", "host-1", b =>
             {
-                // listened for once the app has started (its start takes the listeners off), before it enters the room
-                EnterRoom("room-1", "host-1", b =>
-                {
-                    b.AddDeeplinkSetting("PortalAtrium", "Atrium", "viverse://room/atrium");
-                    EventBus.StartListeningEvent(onSettings);
-                });
-                Assert.True(EngineHost.RunUntil(() => settings != null, 6000), session.Trace());
-            }
-            finally
-            {
-                EventBus.StopListeningEvent(onSettings);
-            }
+                b.AddDeeplinkSetting("PortalAtrium", "Atrium", "viverse://room/atrium");
+                session.Listen<VRMeeting.Altatro.Events.AltatroRequestUpdateDeeplinkSettingsEvent>(e => settings = e.settings);
+            });
+            Assert.True(EngineHost.RunUntil(() => settings != null, 6000), session.Trace());
             var atrium = settings.FindByUiTag("PortalAtrium");
             Assert.NotNull(atrium);
             Assert.Equal("Atrium", atrium.Title);
@@ -279,16 +271,12 @@ namespace Program.Tests
         private List<string> NoticesOnEntering(Action<BackendServer> given, string awaited)
         {
             var notices = new List<string>();
-            var onNotice = new Callback<VRMeeting.Altatro.VFB.Events.CreateOmniCommonNotificationEvent>(e => { lock (notices) notices.Add(e.message); });
-            try
+            EnterRoom("room-1", "host-1", b =>
             {
-                EnterRoom("room-1", "host-1", b => { given(b); EventBus.StartListeningEvent(onNotice); });
-                EngineHost.RunUntil(() => { lock (notices) return notices.Contains(awaited); }, 6000);
-            }
-            finally
-            {
-                EventBus.StopListeningEvent(onNotice);
-            }
+                given(b);
+                session.Listen<VRMeeting.Altatro.VFB.Events.CreateOmniCommonNotificationEvent>(e => { lock (notices) notices.Add(e.message); });
+            });
+            EngineHost.RunUntil(() => { lock (notices) return notices.Contains(awaited); }, 6000);
             lock (notices) return notices.ToList();
         }
 
