@@ -422,6 +422,7 @@ namespace VRMeeting
             }
             GameObject child = ownPart ? Child(root, name) : holder ?? Child(root, name);
             component = child.GetComponent(type) ?? child.AddComponent(type);
+            if (component is Renderer renderer && renderer.sharedMaterial == null) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
             if (!ownPart)
             {
                 made[type] = component;
