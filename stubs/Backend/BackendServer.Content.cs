@@ -125,6 +125,7 @@ public partial class BackendServer
     private static readonly HashSet<string> FileApis = new HashSet<string>
     {
         "vfborgdeeplink/retrievedeeplinkimageurlbys3key", "s3/retrieveurlbys3key", "personalbookmark/getbookmarkdata", "personalbookmark/addbookmarkdata", "personalbookmark/removebookmarkdata", "useraccstorageproxy/recorduserfilepublishtime", "useraccstorageproxy/removeuserfilepublishtime",
+        "cloudstorage/checkcloudstorageaccess",
     };
 
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
@@ -171,6 +172,9 @@ public partial class BackendServer
             case "useraccstorageproxy/recorduserfilepublishtime":
             case "useraccstorageproxy/removeuserfilepublishtime":
                 return Ok(new JValue(true));
+            case "cloudstorage/checkcloudstorageaccess":
+                // a signed-in account has its cloud storage here (CLOUD_STORAGE_ACCESS_GRANTED)
+                return Ok(new JObject { ["statusCode"] = 1 });
         }
         string token = (string)q.Json["token"] ?? (string)q.Json["roomToken"] ?? (string)q.Json["belongRoomToken"]
             ?? (q.IsText ? null : q.Form.GetValueOrDefault("token"));
