@@ -487,7 +487,7 @@ namespace VRMeeting
             Debug.Log($"[VRMeetingControllerModelManager]: HideOriginalControllerModel End, isRight: {controllerModel.isRight}");
         }
 
-        private VRControllerRenderModelType HeadSetToDefaultControllerRenderModelType(VRHeadSetDevice headSetDevice)
+        internal static VRControllerRenderModelType HeadSetToDefaultControllerRenderModelType(VRHeadSetDevice headSetDevice)
         {
             switch(headSetDevice)
             {

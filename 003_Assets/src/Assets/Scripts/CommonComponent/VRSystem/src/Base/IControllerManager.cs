@@ -58,32 +58,14 @@ namespace CommonComponent
         public abstract void HapticPulse(float secs, float amplitude);
         protected abstract bool SetControllerModelVisible(bool visible);
 
-        // The model of the worn headset's controllers; none in non-VR mode, not defined for a headset of unknown controllers.
+        // The model of the worn headset's controllers (the controller model manager's default for the headset); none in non-VR mode.
         public virtual VRControllerRenderModelType GetRenderModelType()
         {
             if (VRSystem.instance.IsNonVRMode)
             {
                 return VRControllerRenderModelType.NoDevice;
             }
-            switch (VRSystem.instance.CurrentHeadSetDevice)
-            {
-                case VRHeadSetDevice.Vive:
-                case VRHeadSetDevice.VivePro:
-                case VRHeadSetDevice.VivePro2:
-                    return VRControllerRenderModelType.Vive;
-                case VRHeadSetDevice.Focus:
-                    return VRControllerRenderModelType.Focus;
-                case VRHeadSetDevice.Horus:
-                    return VRControllerRenderModelType.Horus;
-                case VRHeadSetDevice.Index:
-                    return VRControllerRenderModelType.Index;
-                case VRHeadSetDevice.Oculus:
-                    return VRControllerRenderModelType.Oculus;
-                case VRHeadSetDevice.OculusQuest:
-                    return VRControllerRenderModelType.OculusQuest;
-                default:
-                    return VRControllerRenderModelType.NotDefined;
-            }
+            return VRMeeting.VRMeetingControllerModelManager.HeadSetToDefaultControllerRenderModelType(VRSystem.instance.CurrentHeadSetDevice);
         }
 
         /// <summary> Binds this manager to the controller object of the camera rig. </summary>
