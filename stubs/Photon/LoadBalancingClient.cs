@@ -1,4 +1,4 @@
-// Stand-in for Photon Realtime's LoadBalancingClient: an in-process server where this client is alone in its rooms.
+// Stand-in for Photon Realtime's LoadBalancingClient: an in-process server; other clients' players join this client's room, leave it and send to it only through the host's calls (JoinOtherPlayer …).
 using System;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
@@ -453,6 +453,47 @@ namespace Photon.Realtime
         internal void QueueMasterClientSwitched(Player newMaster)
         {
             Enqueue(() => ForEach<IInRoomCallbacks>(c => c.OnMasterClientSwitched(newMaster)));
+        }
+
+        // ---- the host: another client's player in this client's room ----
+
+        /// <summary>Another client's player joins the current room with its properties (the next actor number); the room's
+        /// callbacks hear of it on the next frame, as from the server.</summary>
+        public Player JoinOtherPlayer(string userId, string nickName, Hashtable properties = null)
+        {
+            int actor = 1;
+            foreach (int taken in CurrentRoom.Players.Keys) actor = Math.Max(actor, taken + 1);
+            var player = new Player(nickName, actor, false) { client = this, UserId = userId };
+            if (properties != null) RoomInfo.MergeStringKeys(player.CustomProperties, properties);
+            CurrentRoom.StorePlayer(player);
+            Enqueue(() => ForEach<IInRoomCallbacks>(c => c.OnPlayerEnteredRoom(player)));
+            return player;
+        }
+
+        /// <summary>The other client's player leaves the current room; the room's callbacks hear of it on the next frame.</summary>
+        public void LeaveOtherPlayer(Player player)
+        {
+            CurrentRoom.RemovePlayer(player);
+            Enqueue(() => ForEach<IInRoomCallbacks>(c => c.OnPlayerLeftRoom(player)));
+        }
+
+        /// <summary>The other client's player raises an event that reaches this client.</summary>
+        public void RaiseEventFrom(Player sender, byte eventCode, object customEventContent)
+        {
+            var ev = new EventData { Code = eventCode, Sender = sender.ActorNumber, CustomData = customEventContent };
+            ev.Parameters[ev.SenderKey] = ev.Sender;
+            ev.Parameters[ev.CustomDataKey] = customEventContent;
+            Enqueue(() => DeliverEvent(ev));
+        }
+
+        /// <summary>The other client's player calls an RPC on the view of that id, which reaches this client.</summary>
+        public void RpcFrom(Player sender, int viewId, string methodName, params object[] parameters)
+        {
+            Enqueue(() =>
+            {
+                var view = Photon.Pun.PhotonNetwork.GetPhotonView(viewId);
+                view.ExecuteRpc(methodName, parameters ?? new object[0], new Photon.Pun.PhotonMessageInfo(sender, Photon.Pun.PhotonNetwork.ServerTimestamp, view));
+            });
         }
 
         public bool OpSetCustomPropertiesOfRoom(Hashtable propertiesToSet, Hashtable expectedProperties = null, WebFlags webFlags = null)

@@ -202,6 +202,12 @@ namespace Photon.Realtime
             base.PlayerCount = Players.Count;
         }
 
+        internal void RemovePlayer(Player player)
+        {
+            Players.Remove(player.ActorNumber);
+            base.PlayerCount = Players.Count;
+        }
+
         /// <summary>Merges the given properties (null values remove keys) and tells the room's listeners.</summary>
         public virtual bool SetCustomProperties(Hashtable propertiesToSet, Hashtable expectedProperties = null, WebFlags webFlags = null)
         {

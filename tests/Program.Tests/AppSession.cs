@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Backend;
 using CommonComponent;
@@ -27,7 +26,8 @@ namespace Program.Tests
     //                                                  // confirms; runs until the app is online in the room
     // session.States lists the states entered, session.Trace() the backend's requests and the last log lines,
     // session.Logged(text) whether a log line holds the text, session.LogLines(mark) the log lines since a count of them;
-    // session.Listen<T>(handler) listens to an app event until Dispose.
+    // session.Listen<T>(handler) listens to an app event until Dispose; AppSession.Part<T>(menu, name) is a part of a menu
+    // (its child of that name); AppSession.OtherPlayerJoins(id, name) is another client's player joining the room.
     // Dispose signs the account out of the platform, takes the listeners off and stops the backend.
     public sealed class AppSession : IDisposable
     {
@@ -164,17 +164,35 @@ namespace Program.Tests
             LoginMenuController menu = null;
             RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<LoginMenuController>()) != null, "no login menu");
             EngineHost.RunFrames(2);
-            Field<TMP_InputField>(menu, "roomIdInputField").text = roomId;
-            Field<TMP_InputField>(menu, "passwordInputField").text = password;
+            Part<TMP_InputField>(menu, "roomIdInputField").text = roomId;
+            Part<TMP_InputField>(menu, "passwordInputField").text = password;
             ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData = null;
-            EngineHost.Context.Post(_ => Field<UnityEngine.UI.Button>(menu, "confirmButton").onClick.Invoke(), null);
+            EngineHost.Context.Post(_ => Part<UnityEngine.UI.Button>(menu, "confirmButton").onClick.Invoke(), null);
             RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData != null, "not online in the room with its devices");
         }
 
-        // A serialized reference of a component, as its prefab holds it.
-        internal static T Field<T>(object target, string name)
+        // A part of a menu as the user sees it: the nearest object of that name in the menu's hierarchy or its prefab's (a
+        // prefab holds each part that a field references on a child named after the field), or its component of the type.
+        internal static T Part<T>(Component owner, string name)
         {
-            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+            for (Transform holder = owner.transform; holder != null; holder = holder.parent)
+            {
+                Transform part = holder.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.name == name);
+                if (part != null)
+                {
+                    return typeof(T) == typeof(GameObject) ? (T)(object)part.gameObject : part.GetComponent<T>();
+                }
+            }
+            throw new InvalidOperationException(owner.name + " has no part " + name);
+        }
+
+        // Another client's player joins the room through the Photon server (the room's callbacks hear of it on the next frame).
+        public static Photon.Realtime.Player OtherPlayerJoins(string playerId, string playerName)
+        {
+            var player = PhotonNetwork.NetworkingClient.JoinOtherPlayer(playerId, playerName,
+                PhotonNetworkUtility.CreatePlayerProperties(new PlayerInfo { playerId = playerId, playerName = playerName }));
+            EngineHost.RunFrames(2);
+            return player;
         }
     }
 }

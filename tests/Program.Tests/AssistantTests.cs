@@ -73,8 +73,8 @@ namespace Program.Tests
             Input.SetKey(KeyCode.F12, false);
             AIChatPanelController panel = null;
             session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<AIChatPanelController>()) != null, "no AI chat panel");
-            var input = AppSession.Field<TMPro.TMP_InputField>(panel, "_inputField");
-            var list = AppSession.Field<GameObject>(panel, "_contentListView").transform;
+            var input = AppSession.Part<TMPro.TMP_InputField>(panel, "_inputField");
+            var list = AppSession.Part<GameObject>(panel, "_contentListView").transform;
             session.RunUntil(() => input.text == "", "the panel's greeting was not answered");
 
             input.text = "Where is the whiteboard?";
@@ -82,8 +82,8 @@ namespace Program.Tests
 
             session.RunUntil(() => list.childCount == 2, "no answer in the panel");
             var item = list.GetChild(1).GetComponent<AIChatItemController>();
-            Assert.Equal("Where is the whiteboard?", AppSession.Field<TMPro.TextMeshProUGUI>(item, "_question").text);
-            Assert.Equal("Where is the whiteboard?", AppSession.Field<TMPro.TextMeshProUGUI>(item, "_answer").text);
+            Assert.Equal("Where is the whiteboard?", AppSession.Part<TMPro.TextMeshProUGUI>(item, "_question").text);
+            Assert.Equal("Where is the whiteboard?", AppSession.Part<TMPro.TextMeshProUGUI>(item, "_answer").text);
             Assert.Contains(backend.Requests, r => r.Path.EndsWith("chat/completions") && r.Body.Contains("Where is the whiteboard?"));
         }
     }

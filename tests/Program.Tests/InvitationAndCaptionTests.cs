@@ -107,15 +107,15 @@ namespace Program.Tests
 
             CaptionSetLanguageDialogController dialog = null;
             session.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<CaptionSetLanguageDialogController>()) != null, "no language dialog");
-            AppSession.Field<TMP_Dropdown>(dialog, "speakingLanguageDropdown").value = (int)SpeakingLanguageCode.de_DE;
-            AppSession.Field<TMP_Dropdown>(dialog, "captionLanguageDropdown").value = (int)CaptionLanguageCode.ja_JP;
-            AppSession.Field<UnityEngine.UI.Button>(dialog, "confirmButton").onClick.Invoke();
+            AppSession.Part<TMP_Dropdown>(dialog, "speakingLanguageDropdown").value = (int)SpeakingLanguageCode.de_DE;
+            AppSession.Part<TMP_Dropdown>(dialog, "captionLanguageDropdown").value = (int)CaptionLanguageCode.ja_JP;
+            AppSession.Part<UnityEngine.UI.Button>(dialog, "confirmButton").onClick.Invoke();
             CaptionUIController panel = null;
             session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<CaptionUIController>()) != null && panel.IsUIOpen(), "no caption panel");
             Assert.Equal("de-DE", PDSSettingsUtils.GetSpeakingLanguage());
             Assert.Equal("ja-JP", PDSSettingsUtils.GetCaptionLanguage());
 
-            var text = AppSession.Field<TextMeshProUGUI>(panel, "captionText");
+            var text = AppSession.Part<TextMeshProUGUI>(panel, "captionText");
             session.RunUntil(() =>
             {
                 CaptionAIManager.Recognise(Alice, "Guten Morgen");

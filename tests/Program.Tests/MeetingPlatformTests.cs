@@ -51,15 +51,6 @@ namespace Program.Tests
         }
 
         // Another client's player joins the room: the Photon server adds it to the room and tells the room's callbacks.
-        private static void OtherPlayerJoins(int actorNumber, string playerId)
-        {
-            var player = (Player)Activator.CreateInstance(typeof(Player), BindingFlags.Instance | BindingFlags.NonPublic, null,
-                new object[] { playerId, actorNumber, false }, null);
-            player.CustomProperties = PhotonNetworkUtility.CreatePlayerProperties(new PlayerInfo { playerId = playerId, playerName = playerId });
-            typeof(Photon.Realtime.Room).GetMethod("StorePlayer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(PhotonNetwork.CurrentRoom, new object[] { player });
-            UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().OnPlayerEnteredRoom(player);
-        }
-
         // The texts of the app's messages of that id sent to the other players since the mark.
         private static List<string> SentSince(int mark, VRMeetingMultiplayerMessageId id)
         {
@@ -76,7 +67,7 @@ namespace Program.Tests
         public void HostMutesAndLocksAParticipantThroughPhotonAndTheBackend()
         {
             EnterRoom("room-1", "host-1");
-            OtherPlayerJoins(2, "bob-id");
+            AppSession.OtherPlayerJoins("bob-id", "bob-id");
             int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
 
             EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "bob-id", true));
@@ -102,7 +93,7 @@ namespace Program.Tests
         public void HostCommandForAUserNotInTheRoomMutesNoOneInIt()
         {
             EnterRoom("room-1", "host-1");
-            OtherPlayerJoins(2, "bob-id");
+            AppSession.OtherPlayerJoins("bob-id", "bob-id");
             int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
 
             EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "carol-id", true));
@@ -117,7 +108,7 @@ namespace Program.Tests
         public void LockFromAParticipantIsRefusedByTheBackend()
         {
             EnterRoom("room-1", "pw");
-            OtherPlayerJoins(2, "bob-id");
+            AppSession.OtherPlayerJoins("bob-id", "bob-id");
             Assert.False(VRMeetingDataManager.instance.UsersData.Me.IsHost);
 
             EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockTeleport, "bob-id", true));
@@ -132,7 +123,7 @@ namespace Program.Tests
         public void JoiningPlayersAreListedWithTheirRolesAndTheProfileOpens()
         {
             EnterRoom("room-1", "host-1");
-            OtherPlayerJoins(2, "bob-id");
+            AppSession.OtherPlayerJoins("bob-id", "bob-id");
             EngineHost.RunFrames(5);
 
             var users = VRMeetingDataManager.instance.UsersData;
@@ -210,7 +201,7 @@ namespace Program.Tests
             Assert.True(vfb.IsMeetingOrgTypePersistent(RoomToken));
             Assert.False(vfb.IsMeetingOrgTypeDynamic(RoomToken));
             Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.Notification.ViewerOmniCommonNotificationView>()
-                .Any(v => AppSession.Field<TMPro.TextMeshProUGUI>(v, "messageText").text == "You are now in Atrium."), 600), session.Trace());
+                .Any(v => AppSession.Part<TMPro.TextMeshProUGUI>(v, "messageText").text == "You are now in Atrium."), 600), session.Trace());
         }
 
         // Job 41: the host opens the assemble-group panel.
@@ -218,7 +209,7 @@ namespace Program.Tests
         public void HostOpensTheAssembleGroupPanel()
         {
             EnterRoom("room-1", "host-1");
-            OtherPlayerJoins(2, "bob-id");
+            AppSession.OtherPlayerJoins("bob-id", "bob-id");
 
             EventBus.TriggerEvent(new VRMeeting.Events.AssembleGroup.OpenOrCloseAssembleGroupPanelEvent());
             EngineHost.RunFrames(5);
@@ -233,7 +224,7 @@ namespace Program.Tests
         {
             UseText("STRING_AssembleGroup_Notify_WillBeTeleported", "{0} moves you in a few seconds.");
             EnterRoom("room-1", "pw");
-            OtherPlayerJoins(2, "bob-id");
+            AppSession.OtherPlayerJoins("bob-id", "bob-id");
             var target = new Vector3(3f, 0f, -2f);
 
             EventBus.TriggerEvent(new VRMeeting.GroupTeleportSummon.OtherPlayerSummonEvent("bob-id", new List<string> { "alice-id" },

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Backend;
 using CommonComponent;
 using Photon.Pun;
-using Photon.Realtime;
 using UnityEngine;
 using VRMeeting;
 using VRMeeting.Events.Multiplayer;
@@ -16,15 +14,6 @@ namespace Program.Tests
 {
     public class MultiplayerRoomTests
     {
-        // A player of another client, as the Photon server hands it to the room's callbacks.
-        private static Player OtherPlayer(int actorNumber, string playerId)
-        {
-            var player = (Player)Activator.CreateInstance(typeof(Player), BindingFlags.Instance | BindingFlags.NonPublic, null,
-                new object[] { playerId, actorNumber, false }, null);
-            player.CustomProperties = PhotonNetworkUtility.CreatePlayerProperties(new PlayerInfo { playerId = playerId, playerName = playerId });
-            return player;
-        }
-
         // Job 8: the room joined from the lobby: the server connection state connects to the room's server and joins its
         // lobby; the lobby hands over to the room states, which join the room on the same server; another player's joining
         // and leaving raise their events.
@@ -49,13 +38,10 @@ namespace Program.Tests
             Assert.True(VRMeetingMultiplayerManager.instance.IsInRoom());
 
             // The Photon server's callbacks come in on the frame loop.
-            var photon = UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>();
-            var bob = OtherPlayer(2, "bob-id");
-            EngineHost.Context.Post(_ => photon.OnPlayerEnteredRoom(bob), null);
-            EngineHost.RunFrame();
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
             Assert.Equal(new[] { "bob-id" }, joined);
-            EngineHost.Context.Post(_ => photon.OnPlayerLeftRoom(bob), null);
-            EngineHost.RunFrame();
+            PhotonNetwork.NetworkingClient.LeaveOtherPlayer(bob);
+            EngineHost.RunFrames(2);
             Assert.Equal(new[] { "bob-id" }, left);
             Assert.True(VRMeetingMultiplayerManager.instance.IsUserNormalLeftRoom("bob-id"));
         }

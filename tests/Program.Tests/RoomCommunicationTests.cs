@@ -158,10 +158,10 @@ namespace Program.Tests
             app.Session.EnterLobby();
             app.Session.JoinRoom("office-bob", "pw");
 
-            PlayerJoins("bob-id", "Bob", 2);
+            AppSession.OtherPlayerJoins("bob-id", "Bob");
             app.Session.RunUntil(() => NotificationTexts().Contains("Bob, the owner of the space, is back."), "no notification of the owner's coming back");
-            var carol = PlayerJoins("carol-id", "Carol", 3);
-            UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerLeftRoom(carol);
+            var carol = AppSession.OtherPlayerJoins("carol-id", "Carol");
+            Photon.Pun.PhotonNetwork.NetworkingClient.LeaveOtherPlayer(carol);
             app.Session.RunUntil(() => NotificationTexts().Contains("Carol left the space."), "no notification of the guest's leaving");
 
             // What the switch-building panel raises for the building picked.
@@ -303,23 +303,7 @@ namespace Program.Tests
         }
 
         // Bob's client joins the room: Photon's callback; as in the engine, an exception of one listener is logged and the others go on.
-        private static void BobJoinsTheRoom() => PlayerJoins("bob-id", "Bob", 2);
-
-        private static Photon.Realtime.Player PlayerJoins(string playerId, string playerName, int actorNumber)
-        {
-            var player = (Photon.Realtime.Player)Activator.CreateInstance(typeof(Photon.Realtime.Player),
-                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { playerId, actorNumber, false }, null);
-            player.CustomProperties = CommonComponent.PhotonNetworkUtility.CreatePlayerProperties(new CommonComponent.PlayerInfo { playerId = playerId, playerName = playerName });
-            try
-            {
-                UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>().OnPlayerEnteredRoom(player);
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
-            return player;
-        }
+        private static void BobJoinsTheRoom() => AppSession.OtherPlayerJoins("bob-id", "Bob");
 
         private static PDSMuteMicFunction SyncMenuMuteButton()
         {
