@@ -1,6 +1,7 @@
 // Stand-in for Unity's Android JNI classes (AndroidJavaObject, AndroidJavaClass, AndroidJNI, Handheld).
 // No Java VM here: every call goes through AndroidJavaObject.Bridge, which a host or test may set; by default it answers the
-// device's MemoryStatus class (this machine's available memory) and returns default for any other call.
+// device's MemoryStatus class (this machine's available memory), the battery's temperature (this machine's thermal zone)
+// and returns default for any other call.
 using System;
 
 namespace UnityEngine
@@ -10,9 +11,18 @@ namespace UnityEngine
         /// <summary>Answers JNI calls: (class name, method, arguments) -> result. Fields are read as "get:name" and written as "set:name".</summary>
         public static Func<string, string, object[], object> Bridge { get; set; } = Device;
 
-        // The device's own Java class: MemoryStatus.getAvailMemSizeInMB answers this machine's available memory.
+        // The device: the app's activity; the battery-changed broadcast's temperature extra answers this machine's first
+        // thermal zone (in tenths of a degree), else the caller's default; the device's own Java class
+        // MemoryStatus.getAvailMemSizeInMB answers this machine's available memory.
         static object Device(string className, string method, object[] args)
         {
+            if (className == "com.unity3d.player.UnityPlayer" && method == "get:currentActivity") return "android.app.Activity";
+            if (className == "android.app.Activity" && method == "registerReceiver") return "android.content.Intent";
+            if (className == "android.content.Intent" && method == "getIntExtra" && Equals(args[0], "temperature"))
+            {
+                string zone = "/sys/class/thermal/thermal_zone0/temp";
+                return System.IO.File.Exists(zone) ? int.Parse(System.IO.File.ReadAllText(zone).Trim()) / 100 : args[1];
+            }
             if (className != "MemoryStatus" || method != "getAvailMemSizeInMB") return null;
             if (System.IO.File.Exists("/proc/meminfo"))
                 foreach (var line in System.IO.File.ReadLines("/proc/meminfo"))

@@ -119,11 +119,22 @@ namespace Program.Tests
             Assert.False(loginMenu.GetComponentsInChildren<CustomVRButton>(true).Any(b => b.IsEnable));
         }
 
-        // Part 002: the wrapper's available memory is the device's answer (here this machine's), not the 0 of no answer.
+        // Part 002: the wrapper's available memory is the device's answer (here this machine's), not the 0 of no answer; the
+        // temperature is the battery's, which the device reports in tenths of a degree.
         [Fact]
-        public void MemoryStatusGivesTheDevicesAvailableMemory()
+        public void DeviceStatusGivesTheDevicesAvailableMemoryAndBatteryTemperature()
         {
             Assert.InRange(MemoryStatusWrapper.AvailMemSize, 1, int.MaxValue);
+            var device = AndroidJavaObject.Bridge;
+            AndroidJavaObject.Bridge = (cls, method, args) => method == "getIntExtra" && Equals(args[0], "temperature") ? 312 : device(cls, method, args);
+            try
+            {
+                Assert.Equal(31.2f, AndroidTemperature.Get());
+            }
+            finally
+            {
+                AndroidJavaObject.Bridge = device;
+            }
         }
 
         // Job 50: in a room, in viewer mode and in VR mode (the headset's controllers in hand), the survival guide runs its
