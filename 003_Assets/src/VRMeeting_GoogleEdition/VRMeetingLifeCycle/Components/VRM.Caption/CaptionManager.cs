@@ -1399,7 +1399,7 @@ namespace VRMeeting
         #endregion
 
         #region VFB Switch
-        private void UpdateSwitchFromServer()
+        public void UpdateSwitchFromServer()
         {
             VRMeetingVFBOMCManager vRMeetingVFBOMCManager = ManagerComponent<VRMeetingVFBOMCManager>.Instance;
             if (vRMeetingVFBOMCManager == null)

@@ -464,6 +464,7 @@ namespace VRMeeting.Altatro
                 {
                     Debug.LogError("[ViverseForBusinessDevice][OnRetrieveOrgMeetingTypeRequestComplete] User has no org, should be a guest, assign org id of current meeting room");
                     VRMeetingDataManager.instance.UsersData.Me.Profile.OrgId = tempOrgMeetingAndType.orgId;
+                    CaptionManager.instance.UpdateSwitchFromServer();
                 }
 
                 ClearBtnsAssignedDataRecord();
