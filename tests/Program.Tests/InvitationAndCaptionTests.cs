@@ -32,11 +32,7 @@ namespace Program.Tests
             EngineHost.RunFrames(10);
             session?.Dispose();
             VRSystem.ConnectedHeadSetName = null;
-            File.Delete(OrgConfig);
         }
-
-        // The device's org setting, read at sign-in when the account names no org.
-        private static readonly string OrgConfig = Path.Combine(Application.persistentDataPath, "OrgInfoConfig.txt");
 
         private void EnterRoom(Action<BackendServer> given = null)
         {
@@ -49,17 +45,12 @@ namespace Program.Tests
             session.JoinRoom("room-1", "pw");
         }
 
-        // Job 22: Bob invites Alice to his room over RTM; the invitation shows in Alice's room, she accepts, Bob's client
-        // gets her answer and her app goes into Bob's room.
-        [Fact]
-        public void InvitationOverRtmShowsAndItsAcceptJoinsTheInvitersRoom()
+        // Bob's RTM client invites Alice to his office; the invitation shows in Alice's room. Bob's client hears her answer.
+        private (agora_rtm.RtmClient bob, InviteToJoinMenuController menu) BobInvites(agora_rtm.RtmCallEventHandler calls)
         {
             EnterRoom();
             var bobsRoom = backend.AddRoom("room-2", "pw2", Bob, isPersonalOffice: true);
             session.RunUntil(() => SyncRTMManager.instance.IsInited, "the RTM client did not start");
-            string response = null;
-            var calls = new agora_rtm.RtmCallEventHandler();
-            calls.OnLocalInvitationAccepted = (invitation, answer) => response = answer;
             var bob = new agora_rtm.RtmClient(backend.AgoraAppId, new agora_rtm.RtmClientEventHandler());
             bob.Login("rtm-bob", Bob.Substring(0, 30) + "-client");
             var callManager = bob.GetRtmCallManager(calls);
@@ -82,11 +73,37 @@ namespace Program.Tests
             session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<InviteToJoinMenuController>()) != null
                 && menu.gameObject.activeInHierarchy, "the invitation did not show");
             Assert.Equal("Bob", menu.GetRequesterName());
+            return (bob, menu);
+        }
+
+        // Job 22: Alice accepts Bob's invitation: Bob's client gets her answer and her app goes into Bob's room.
+        [Fact]
+        public void InvitationOverRtmShowsAndItsAcceptJoinsTheInvitersRoom()
+        {
+            string response = null;
+            var calls = new agora_rtm.RtmCallEventHandler();
+            calls.OnLocalInvitationAccepted = (invitation, answer) => response = answer;
+            var (bob, menu) = BobInvites(calls);
             menu.OnAcceptButtonClicked();
             session.RunUntil(() => response != null, "Bob got no answer");
             Assert.Equal(2, (int)JObject.Parse(response)["invitationType"]);
             session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2",
                 "the app did not go into Bob's room");
+            bob.Dispose();
+        }
+
+        // Job 22: Alice denies Bob's invitation: Bob's client gets her refusal and she stays in her room.
+        [Fact]
+        public void DeniedInvitationReachesTheInvitersClientAsARefusal()
+        {
+            string refusal = null;
+            var calls = new agora_rtm.RtmCallEventHandler();
+            calls.OnLocalInvitationRefused = (invitation, answer) => refusal = answer ?? "";
+            var (bob, menu) = BobInvites(calls);
+            menu.OnDenyButtonClicked();
+            session.RunUntil(() => refusal != null, "Bob got no refusal");
+            EngineHost.RunFrames(30);
+            Assert.Equal("room-1", ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData.roomId);
             bob.Dispose();
         }
 
@@ -96,9 +113,12 @@ namespace Program.Tests
         [Fact]
         public void LiveCaptionInThePickedLanguagesShowsTheRecognisedLine()
         {
-            File.WriteAllText(OrgConfig, "{\"OrgId\":\"org-1\",\"OrgName\":\"Org\"}");
             backend.SetAIUsage("org-1", 0, 1);
-            EnterRoom(b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "persistent", "Atrium"));
+            EnterRoom(b =>
+            {
+                b.SetOrg(Alice, "org-1");
+                b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "persistent", "Atrium");
+            });
             session.RunUntil(() => CaptionManager.instance.IsCaptionAvailable(), "captions are not available");
             EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
             PDSLiveCaptionButtonMenuController button = null;
