@@ -335,11 +335,15 @@ namespace CommonComponent.Multiplayer
                             QuaternionProcess(ePkKey, qtTemp);
                             break;
 
-                        case eSyncPacketKey.ObjBegin:
+                        case eSyncPacketKey.CustomValueBegin:
                             bFinish = ReadObjectData();
                             break;
 
+                        case eSyncPacketKey.ObjBegin:
+                            break;
+
                         case eSyncPacketKey.PacketBegin:
+                            m_bwReader.ReadByte();
                             break;
                         default:
                             bFinish = false;
