@@ -16,6 +16,7 @@ using VRMeeting.SyncMenu.CentralFunction;
 using VRMeeting.Events.PDS.UI.Panel;
 using VRMeeting.Events.SyncMenu;
 using VRMeeting.Menu;
+using VRMeeting.Multiplayer;
 using VRMeeting.PDS.UI.Panel;
 using VRMeeting.SyncMenu;
 using Xunit;
@@ -258,43 +259,45 @@ namespace Program.Tests
             Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
         }
 
-        // Job 25: in the room the viewer's emoji button shows my emoji over me and sends it to the room; another player's
-        // emoji, as the room's message of that player raises it, shows over theirs.
+        // Job 25: in the room the viewer's emoji button (its control bar's react panel) shows my emoji over me; another
+        // player's emoji, sent by that player's client through the room, shows over theirs.
         [Fact]
         public void EmojiShowsOverMeAndAnotherPlayersOverTheirs()
         {
             using var app = new CommunicateApp(null);
             app.IntoRoom();
-
-            EventBusTrigger(new SpawnSelfEmojiAtLocationOneShotEvent(0, EmojiType.Happy));
+            var controlBar = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>();
+            controlBar.GetComponentInChildren<VRMeeting.NoneVR.UICanvas.ViewerReactEmojiController>(true).OnEmojiButtonClick(EmojiType.Happy);
             EngineHost.RunFrames(3);
             EmojiSpawner mine = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "alice-id");
             Assert.Equal((EmojiType.Happy, true), (mine.CurrentEmojiType, mine.IsSelf));
 
-            BobJoinsTheRoom();
-            EventBusTrigger(new VRMeetingMultiplayerSpawnEmojiOneShotEvent("bob-id", EmojiType.ThumbsUp, 0));
-            EngineHost.RunFrames(3);
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageSpawnEmojiOneShot,
+                new VRMeetingMultiplayerSpawnEmojiOneShotMessage("bob-id", 1, EmojiType.ThumbsUp, 0));
+            app.Session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Any(s => s.UserId == "bob-id"), "Bob's emoji did not show");
             EmojiSpawner bobs = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "bob-id");
             Assert.Equal((EmojiType.ThumbsUp, false), (bobs.CurrentEmojiType, bobs.IsSelf));
         }
 
-        // Job 24: in the room the user invites another player to private talk; the other's acceptance, as the room's
-        // message of that player raises it, starts the talk, and closing the menu ends it.
+        // Job 24: in the room the user invites another player to private talk (the event that the roles panel's and the viewer's
+        // profile private-talk buttons raise; the name card's menu that raises it too is created by nothing); the other
+        // player's client accepts through the room, which starts the talk, and closing the menu ends it.
         [Fact]
         public void PrivateTalkInviteAcceptedStartsTheTalkAndClosingEndsIt()
         {
             using var app = new CommunicateApp(null);
             app.IntoRoom();
-            BobJoinsTheRoom();
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
             // The room scene's private talk manager.
             var privateTalk = UnityEngine.Object.FindObjectOfType<VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager>();
             Assert.NotNull(privateTalk);
 
-            EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id"));
+            EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id", true));
             Assert.False(privateTalk.IsPrivateTalking());
-            EventBusTrigger(new VRMeetingPrivateTalkResponseEvent(new VRMeeting.PrivateTalk.VRMeetingPrivateTalkResponseMessage("bob-id", 1, true)));
-            EngineHost.RunFrames(3);
-            Assert.True(privateTalk.IsPrivateTalking(), app.Session.Trace());
+            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkResponse,
+                new VRMeeting.PrivateTalk.VRMeetingPrivateTalkResponseMessage("bob-id", 1, true));
+            app.Session.RunUntil(() => privateTalk.IsPrivateTalking(), "the private talk did not start");
             Assert.Contains("bob-id", privateTalk.PrivateTalkUserList);
 
             EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id", false));
@@ -302,8 +305,33 @@ namespace Program.Tests
             Assert.False(privateTalk.IsPrivateTalking());
         }
 
-        // Bob's client joins the room: Photon's callback; as in the engine, an exception of one listener is logged and the others go on.
-        private static void BobJoinsTheRoom() => AppSession.OtherPlayerJoins("bob-id", "Bob");
+        // Job 25: another player's client sends where its head and hands are, as it does each moment (the high five and the
+        // handshake go by those hands); the room reads them back for that player's avatar.
+        [Fact]
+        public void AnotherPlayersPoseSentThroughTheRoomIsRead()
+        {
+            using var app = new CommunicateApp("VIVE Focus 3");
+            app.IntoRoom();
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            CommonComponent.TransformData At(float x, float y) => new CommonComponent.TransformData(new Vector3(x, y, 1), Quaternion.identity, Vector3.one);
+            CommonComponent.TransformData head = null;
+            app.Session.RunUntil(() =>
+            {
+                Photon.Pun.PhotonNetwork.NetworkingClient.RaiseEventFrom(bob, (byte)CommonComponent.Multiplayer.NetworkMessageId.MULTIPLAYER_SYNC_PLAYER_TRANSFORM,
+                    new CommonComponent.Multiplayer.MultiplayerSyncPlayerTransformMessage("bob-id", At(0, 0), At(0, 1.6f), At(0.3f, 1.8f), At(-0.3f, 1.8f)).PackDataToBytes());
+                VRMeetingMultiplayerAvatarManager.instance.GetOtherPlayerPose("bob-id", out _, out head, out _, out _);
+                return head != null;
+            }, "Bob's pose was not read");
+            Assert.Equal(new Vector3(0, 1.6f, 1), head.position);
+        }
+
+        // Another client's player sends a message of the room's messages to this client, as its multiplayer manager does.
+        private static void FromPlayer<T>(Photon.Realtime.Player player, VRMeetingMultiplayerMessageId id, T message)
+        {
+            var network = UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>();
+            Photon.Pun.PhotonNetwork.NetworkingClient.RpcFrom(player, network.photonView.ViewID, "RpcSynMessage",
+                (int)CommonComponent.NetworkTargets.SPECIFIC_PLAYER, (int)id, CommonComponent.SerializationHelper<T>.SerializeToBytes(message));
+        }
 
         private static PDSMuteMicFunction SyncMenuMuteButton()
         {
