@@ -28,12 +28,13 @@ namespace Start
             typeof(VRMeeting.VRMeetingVoiceChatStatistics),
             typeof(VRMeeting.AddressBook.VRMeetingAddressBookAvatarUrlManager),
             typeof(VRAvatar.VRAvatarManager),
+            // kept across scenes: my personal office, in the lobby scene, and the rooms spawn the avatars through it
+            typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
         };
 
         // A room scene's managers.
         internal static readonly Type[] RoomScene =
         {
-            typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
             typeof(VRMeeting.Multiplayer.VRMeetingMultiplayerAvatarManager),
             typeof(VRMeeting.PDSBigScreen.VRMeetingPDSBigScreenManager),
             typeof(VRMeeting.Lofi.LofiMusicPlayerDataCenter),

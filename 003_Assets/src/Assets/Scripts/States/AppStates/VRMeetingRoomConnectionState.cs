@@ -20,6 +20,10 @@ namespace VRMeeting.States.AppStates
             EventBus.StartListeningEvent<PlayerCreateRoomFailedEvent>(OnPlayerCreateRoomFailed);
             EventBus.StartListeningEvent<DisconnectedToServerEvent>(OnDisconnectedToServer);
 
+            // The room's avatars, mine and the other players', from the room's join on (the online room's exit stops both).
+            VRMeetingAvatarSpawnLocationManager.instance.StartListeningPlayerJoinedRoomEvents();
+            VRMeetingAvatarManager.instance.StartSyncOtherPlayersAvatars();
+
             // Same room name as the one checked in the lobby by the server connection state.
             string roomName = VRMeetingDataManager.instance.SessionData.CurrentMeetingRoomData.RoomId + "_" +
                               ManagerComponent<WebRequestManager>.Instance.GetCurrentSelectedLoginServerLocation().ToString();
