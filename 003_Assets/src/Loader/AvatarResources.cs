@@ -1,6 +1,6 @@
 // The avatar resources the app loads by path, as the project's Resources folders hold them, in their plainest form:
-// the default avatar (a VRM of a bare humanoid skeleton), the elbow estimator's prefab, the VRM export settings and the
-// assistant's room database.
+// the default avatar (a VRM of a bare humanoid skeleton), the elbow estimator's prefab, the VRM export settings, the
+// assistant's room database and the board that stands in for an avatar not drawn in full.
 using System;
 using UnityEngine;
 
@@ -38,6 +38,11 @@ namespace VRMeeting
                 "VRAvatar.MachineLearning.PoseNormalizer", "VRAvatar.MachineLearning.MachineLearningRunner"));
             Resources.Register("VRM/AvatarVRMExportSettings", ScriptableObject.CreateInstance<VRAvatar.VRMAvatar.AvatarVRMExportSettings>());
             Resources.Register("AssistantRoomDatas/RoomDatabase", ScriptableObject.CreateInstance<VRMeeting.Assistant.RoomDatabase>());
+            // its full body image and silhouette, each on a quad that shows a blank material
+            GameObject dummyBoard = PrefabTemplates.Get("AvatarPrefabs.DummyBoard", "DummyBoardHandler",
+                "fullBodyImage/UnityEngine.MeshRenderer", "fullBodyImage/DummyFullBodyImage", "silhouette/UnityEngine.MeshRenderer", "silhouette/DummySilhouette");
+            foreach (Renderer face in dummyBoard.GetComponentsInChildren<Renderer>(true)) face.sharedMaterial = new Material(Shader.Find("Standard"));
+            Resources.Register("AvatarPrefabs/DummyBoard", dummyBoard);
         }
 
         // A VRM file of a bare humanoid skeleton (no meshes), as UniVRM exports it.

@@ -150,6 +150,9 @@ namespace VRMeeting
             // Nothing is taken from their instances.
             { "SafeZoneDevice.safeZoneObjectVrModePrefab", new string[0] },
             { "SafeZoneDevice.safeZoneObjectViewerModePrefab", new string[0] },
+            { "VRMeetingAvatarManager.nonTeleportableAreaPrefab", new string[0] },
+            { "VRMeetingHighFiveManager.effectSmallPrefab", new string[0] },
+            { "VRMeetingHighFiveManager.effectLargePrefab", new string[0] },
             { "VoiceChatManager.photonVoiceChatMobileMacOSPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
             { "VRMeetingPrivateTalkManager.privateTalkViewPrefab", new[] { "ViewerPrivateTalkMenuView", "ViewerPrivateTalkMenuController" } },
             { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController", "ParticipantInfoNotificationView" } },
