@@ -305,24 +305,30 @@ namespace Program.Tests
             Assert.False(privateTalk.IsPrivateTalking());
         }
 
-        // Job 25: another player's client sends where its head and hands are, as it does each moment (the high five and the
-        // handshake go by those hands); the room reads them back for that player's avatar.
+        // Job 25: in the room joined from the lobby my avatar is built; another player joins and its client sends where its
+        // head and hands are, which builds its avatar. Physics is plain here, so the hands never touch: the high five goes
+        // on from the other player's side (its hand touched mine, it asks my hand's speed) and my client answers it.
         [Fact]
-        public void AnotherPlayersPoseSentThroughTheRoomIsRead()
+        public void AvatarsInTheRoomAndAnotherPlayersHighFiveGetsMyAnswer()
         {
             using var app = new CommunicateApp("VIVE Focus 3");
             app.IntoRoom();
+            app.Session.RunUntil(() => VRMeetingAvatarManager.instance.SelfAvatar?.IsAvatarLoaded == true, "my avatar was not built");
             var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
             CommonComponent.TransformData At(float x, float y) => new CommonComponent.TransformData(new Vector3(x, y, 1), Quaternion.identity, Vector3.one);
-            CommonComponent.TransformData head = null;
             app.Session.RunUntil(() =>
             {
                 Photon.Pun.PhotonNetwork.NetworkingClient.RaiseEventFrom(bob, (byte)CommonComponent.Multiplayer.NetworkMessageId.MULTIPLAYER_SYNC_PLAYER_TRANSFORM,
                     new CommonComponent.Multiplayer.MultiplayerSyncPlayerTransformMessage("bob-id", At(0, 0), At(0, 1.6f), At(0.3f, 1.8f), At(-0.3f, 1.8f)).PackDataToBytes());
-                VRMeetingMultiplayerAvatarManager.instance.GetOtherPlayerPose("bob-id", out _, out head, out _, out _);
-                return head != null;
-            }, "Bob's pose was not read");
-            Assert.Equal(new Vector3(0, 1.6f, 1), head.position);
+                return VRMeetingAvatarManager.instance.OtherPlayersAvatars.TryGetValue("bob-id", out var avatar) && avatar.IsAvatarLoaded;
+            }, "Bob's avatar was not built");
+
+            var sent = Photon.Pun.PhotonNetwork.NetworkingClient.SentRpcs;
+            int mark = sent.Count;
+            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageCheckHighFiveSpeed,
+                new VRMeetingMultiplayerCheckHighFiveSpeedMessage("bob-id", 1, 1f, 0f, 0f, true));
+            app.Session.RunUntil(() => sent.Skip(mark).Any(rpc => rpc.Key == bob.ActorNumber
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageTriggerHighFive)), "my client did not answer Bob's high five");
         }
 
         // Another client's player sends a message of the room's messages to this client, as its multiplayer manager does.
