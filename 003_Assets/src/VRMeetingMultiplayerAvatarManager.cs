@@ -309,7 +309,7 @@ namespace VRMeeting.Multiplayer {
 					elbowPosition
 				);
 			}
-			if(VRMeetingDataManager.instance.UsersData.Me.ControllerTrackingMethod == VRMeeting.Users.UserDeviceTrackingMethod.Track6Dof) {
+			if(VRMeetingDataManager.instance.UsersData.Me.ControllerTrackingMethod == VRMeeting.Users.UserDeviceTrackingMethod._6DoFControllerTracking) {
 				if(VRMeetingAvatarManager.instance.PlayerLeftElbowPosition != null && !VRSystem.instance.IsNonVRMode) {
 					Vector3 elbowPosition = VRMeetingAvatarManager.instance.PlayerLeftElbowPosition.Value;
 					customDatas.Add(

@@ -306,7 +306,7 @@ namespace VRMeeting.Menu
             {
                 case VRHeadSetDevice.Focus:
                 case VRHeadSetDevice.Hubble:
-                    if (userDeviceTrackingMethod == UserDeviceTrackingMethod.Track6Dof)
+                    if (userDeviceTrackingMethod == UserDeviceTrackingMethod._6DoFControllerTracking)
                     {
                         viveTextGroup.SetActive(false);
                         cosmosTextGroup.SetActive(false);
@@ -344,7 +344,7 @@ namespace VRMeeting.Menu
             {
                 case VRHeadSetDevice.Focus:
                 case VRHeadSetDevice.Hubble:
-                    if (userDeviceTrackingMethod == UserDeviceTrackingMethod.Track6Dof)
+                    if (userDeviceTrackingMethod == UserDeviceTrackingMethod._6DoFControllerTracking)
                     {
                         boardRenderer.material.SetTexture("_MainTex", controllerFocus6DofTexture);
                     }

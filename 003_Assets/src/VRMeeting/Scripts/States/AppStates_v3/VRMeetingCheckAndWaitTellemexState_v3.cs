@@ -69,16 +69,19 @@ namespace VRMeeting.States.AppStates {
         account_id = System.Guid.NewGuid().ToString();
       }
 
+      ControllerTrackingType dominantHandControllerTrackingType = (VRSystem.instance.RightControllerManager.isDominantHand)
+        ? VRSystem.instance.RightControllerManager.TrackingType()
+        : VRSystem.instance.LeftControllerManager.TrackingType();
+      UserDeviceTrackingMethod controllerTrackingMethod = (dominantHandControllerTrackingType == ControllerTrackingType.Tracking6Dof) ? UserDeviceTrackingMethod._6DoFControllerTracking : UserDeviceTrackingMethod._3DoFHMDTracking;
+
       if (VRMeetingDataManager.instance.UsersData.Me != null) {
         Debug.Log("[VRMeetingCheckAndWaitTellemexState][CreateSelfUserData] User data existed before, but user login again, need to generate GUID again.");
         VRMeetingDataManager.instance.UsersData.Me.Profile.Id = account_id;
+        VRMeetingDataManager.instance.UsersData.Me.ControllerTrackingMethod = controllerTrackingMethod;
         return;
       }
 
       Debug.Log("[VRMeetingCheckAndWaitTellemexState][CreateSelfUserData] Randomly generated self user id: " + account_id);
-      ControllerTrackingType dominantHandControllerTrackingType = (VRSystem.instance.RightControllerManager.isDominantHand)
-        ? VRSystem.instance.RightControllerManager.TrackingType()
-        : VRSystem.instance.LeftControllerManager.TrackingType();
       VRMeetingDataManager.instance.UsersData.AddUser(
         account_id,
         string.Empty,
@@ -86,7 +89,7 @@ namespace VRMeeting.States.AppStates {
         UserStatus.Online, 
         UserRelationship.Myself,
         VRSystem.instance.CurrentHeadSetDevice,
-        ((dominantHandControllerTrackingType == ControllerTrackingType.Tracking6Dof) ? UserDeviceTrackingMethod._6DoFControllerTracking : UserDeviceTrackingMethod._3DoFHMDTracking),
+        controllerTrackingMethod,
         VRAvatar.AvatarPoseState.TrackingPose,
         null,
         0.0f,

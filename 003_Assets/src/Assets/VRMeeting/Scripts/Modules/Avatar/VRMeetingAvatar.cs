@@ -476,7 +476,7 @@ namespace VRMeeting
                     break;
                 case VRHeadSetDevice.Focus:
                 case VRHeadSetDevice.Hubble:
-                    if(AvatarUser.ControllerTrackingMethod == UserDeviceTrackingMethod.Track6Dof)
+                    if(AvatarUser.ControllerTrackingMethod == UserDeviceTrackingMethod._6DoFControllerTracking)
                     {
                         handMode = HandMode.NO_HAND;
                     }
@@ -585,7 +585,7 @@ namespace VRMeeting
                 }
             }
 
-            yield return avatarController.Initialize(isShowAppearVFX, standHmdHeight, armLength, VRMeetingAvatarControllerAnchorUtils.GetAchorOffset(AvatarUser.HeadSetDevice, AvatarUser.ControllerTrackingMethod == UserDeviceTrackingMethod.Track6Dof, hasPhone));
+            yield return avatarController.Initialize(isShowAppearVFX, standHmdHeight, armLength, VRMeetingAvatarControllerAnchorUtils.GetAchorOffset(AvatarUser.HeadSetDevice, AvatarUser.ControllerTrackingMethod == UserDeviceTrackingMethod._6DoFControllerTracking, hasPhone));
             SetDefaultGesture();
 
             // Hand pose tracker

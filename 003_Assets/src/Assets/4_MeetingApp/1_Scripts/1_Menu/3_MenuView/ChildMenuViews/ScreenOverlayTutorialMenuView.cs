@@ -87,7 +87,7 @@ namespace VRMeeting.Menu
             {
                 UserDeviceTrackingMethod tempControllerTrackingMethod = me.ControllerTrackingMethod;
 
-                if (UserDeviceTrackingMethod.Track6Dof == tempControllerTrackingMethod)
+                if (UserDeviceTrackingMethod._6DoFControllerTracking == tempControllerTrackingMethod)
                 {
                     scrollAction.text = LanguageManager.Instance.GetTextValue("STRING_PdfTutorial_Scroll_Action_Focus6DOF");
                     zoomAction.text = LanguageManager.Instance.GetTextValue("STRING_PdfTutorial_Zoom_Action_Focus6DOF");
