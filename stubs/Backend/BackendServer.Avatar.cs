@@ -1,6 +1,7 @@
 // Stand-in for the meeting backend's avatar data service: the account's avatar records, their files (binary, model,
 // snapshot, head icon) and the avatar in use. It answers the bodies themselves (no {"data","error"} wrapper), as the
-// avatar SDK's web request layer reads them. Also the AI NPC service's chat, whose NPC answers the line it is given by
+// avatar SDK's web request layer reads them. The avatar codes (an avatar made in the avatar app, shown as a code that the
+// user types): registering one makes its avatar the account's avatar in use, answered in the app's wrapper. Also the AI NPC service's chat, whose NPC answers the line it is given by
 // repeating it, in its voice (a silent WAV, longer the longer the answer).
 using System;
 using System.Collections.Generic;
@@ -12,6 +13,15 @@ namespace Backend;
 
 public partial class BackendServer
 {
+    /// <summary>The avatar codes the avatar app gave, each the id of the avatar it was made for.</summary>
+    private readonly Dictionary<string, long> avatarCodes = new Dictionary<string, long>();
+
+    /// <summary>The avatar app shows this code for the account's avatar of that id.</summary>
+    public void AddAvatarCode(string code, long avatarId)
+    {
+        lock (gate) avatarCodes[code] = avatarId;
+    }
+
     /// <summary>Uploaded avatar files by key: what was put to the upload address the files API gave.</summary>
     private readonly Dictionary<string, byte[]> avatarFiles = new Dictionary<string, byte[]>();
     private long nextAvatarId = 1000;
@@ -35,6 +45,7 @@ public partial class BackendServer
 
     private partial Reply RouteAvatar(Req q, string key) =>
         key == "chat/completions" ? AiNpcChat(q) :
+        key.StartsWith("avatarsetting/") ? AvatarSetting(q, key) :
         key == "avatars" || key.StartsWith("avatars/") || key.StartsWith("avatarfiles/") ? Avatars(q, key) : null;
 
     // avatars (GET list, POST create), avatars/{id} (GET, PATCH), avatars/active/{id} (PUT), avatars/files (POST),
@@ -109,6 +120,29 @@ public partial class BackendServer
         avatarFiles[name] = files[0].Content;
         found.UpdateTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         return Raw(AvatarJson(found));
+    }
+
+    // avatarsetting/registeravatarkeyjson ({AvatarKey, TellemexId}): the code's avatar becomes the account's avatar in use;
+    // avatarsetting/downloadavatarsnapshottexture: the snapshot of the avatar in use.
+    private Reply AvatarSetting(Req q, string key)
+    {
+        var account = FindAccount(q.AuthKey);
+        if (account == null)
+        {
+            return new Reply(401, Fail("Invalid token").Body);
+        }
+        if (key == "avatarsetting/registeravatarkeyjson")
+        {
+            bool known = avatarCodes.TryGetValue((string)q.Json["AvatarKey"] ?? "", out long id) && account.Avatars.Any(a => a.Id == id);
+            if (!known) return Fail("Invalid avatar code");
+            account.CurrentAvatarId = id;
+            return Ok(new JValue(true));
+        }
+        if (key == "avatarsetting/downloadavatarsnapshottexture" && avatarFiles.TryGetValue(account.CurrentAvatarId + "_snapshot", out var snapshot))
+        {
+            return new Reply(200, null) { Bytes = snapshot };
+        }
+        return new Reply(404, Fail("Not found: " + q.Path).Body);
     }
 
     // A create or update (AvatarUpdateData): the model data, its type and the keys of the files uploaded for it.

@@ -96,7 +96,9 @@ namespace VRMeeting.States.AppStates
 
         void RequestSelfAvatarDataFromServer()
         {
-            UnityEngine.Debug.LogError($"[VRMeetingWaitForEnterAvatarCodeState::RequestSelfAvatarDataFromServer] The function is empty!!!");
+            VRMeetingAvatarCreatorManager.instance.DownloadAvatarList(
+                () => OnGetAvatarDataSucceed(VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.CustomizationData, VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarKey),
+                OnGetAvatarDataFailed);
         }
 
         void OnGetAvatarDataSucceed(VRAvatarModelData avatarData, string avatarKey)
@@ -121,6 +123,14 @@ namespace VRMeeting.States.AppStates
 
         void OnGetAvatarDataFailed(string errorMessage)
         {
+            if (++avatarDataFailedCount < avatarDataMaxFailedCount)
+            {
+                RequestSelfAvatarDataFromServer();
+                return;
+            }
+            waitForEnterAvatarCodeMenuController.DisableLoading();
+            waitForEnterAvatarCodeMenuController.SetErrorMessage(errorMessage);
+            isWaitingForAvatarKeyAndTellemexCallback = false;
         }
 
         void RequestSelfAvatarSnapshotFromServer()
@@ -182,7 +192,8 @@ namespace VRMeeting.States.AppStates
 
         void OnSkipToPresetClicked(SkipToPresetClickedEvent eventArg)
         {
-            UnityEngine.Debug.LogError($"[VRMeetingWaitForEnterAvatarCodeState::OnSkipToPresetClicked] The function is empty!!!");
+            VRMeetingAvatarCreatorManager.instance.UpdateCurrentAvatarDataByAvatarIndex(0);
+            VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex = 0;
 
             GotoNextState();
         }
