@@ -46,6 +46,12 @@ namespace VRMeeting.States.AppStates
         public void OnConfirmClicked()
         {
             RemoveAllMenuCallbacks();
+            if (VRMeetingAvatarCreatorManager.instance.CurrentAvatarData != null)
+            {
+                VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.CustomizationData = VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData;
+            }
+            VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarData(
+                avatarData => VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarAsActivated(() => { }, Debug.LogError), Debug.LogError);
             StartCoroutine(DestroyAvatarConfirmMenus(GotoWaitLoginState));
         }
 

@@ -58,6 +58,9 @@ namespace VRMeeting.States.AppStates {
     }
 
     void OnAvatarSelected(int selectedAvatarIndex) {
+      if (selectedAvatarIndex != VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex) {
+        VRMeetingAvatarCreatorManager.instance.UpdateCurrentAvatarDataByAvatarIndex(selectedAvatarIndex);
+      }
       VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex = selectedAvatarIndex;
       VRMeetingAvatarManager.instance.CreateSelfAvatar(selectedAvatarIndex, Vector3.zero, Quaternion.identity, false, false, false);
     }
@@ -70,6 +73,8 @@ namespace VRMeeting.States.AppStates {
 
     void OnAvatarSelectionConfirmed() {
       CloseAvatarSelectionMenu();
+      VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarData(
+        avatarData => VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarAsActivated(() => { }, Debug.LogError), Debug.LogError);
       GotoWaitLoginState();
     }
 
