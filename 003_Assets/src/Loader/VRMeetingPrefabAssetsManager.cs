@@ -46,7 +46,7 @@ namespace VRMeeting
             {
                 public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController", "PDSNewAnnotationRecordingBehaviorHelper");
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
-                public GameObject avatarColorSelectionMenuPrefab => Get(nameof(avatarColorSelectionMenuPrefab), "AvatarColorSelectionMenuController");
+                public GameObject avatarColorSelectionMenuPrefab => AvatarColorSelectionMenuTemplate.Fill(Get(nameof(avatarColorSelectionMenuPrefab), "AvatarColorSelectionMenuController"));
                 public GameObject avatarHeadSelectionMenuPrefab => Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController");
                 public GameObject avatarOutfitSelectionMenuPrefab => Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController");
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab), "Camera");

@@ -224,6 +224,7 @@ namespace VRMeeting
                     Debug.Log(string.Format("[{0}::DownloadAvatarList] Current avatar id: {1} index: {2} expiredTime: {3}", TAG, avatarId, avatarIndex, avatarDataExpiredTime));
                     VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarId = avatarId;
                     VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex = avatarIndex;
+                    VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData = CurrentAvatarData.ModelData.CustomizationData;
                     onSucceeded.Invoke();
                 }
                 else if (status == AvatarDataManager.RequestStatus.Empty)

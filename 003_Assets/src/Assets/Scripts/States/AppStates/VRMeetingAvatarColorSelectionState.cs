@@ -136,31 +136,37 @@ namespace VRMeeting.States.AppStates
 
         private void OnBlazerColorSelected(int suitIndex)
         {
-            Debug.LogError("[VRMeetingAvatarColorSelectionState::OnBlazerColorSelected] The function is empty!!!");
+            UserAvatarInfo avatarInfo = VRMeetingDataManager.instance.UsersData.Me.AvatarInfo;
+            bool isMale = avatarInfo.CurrentUsedAvatarData.gender == 1;
+            avatarInfo.SetCurrentUsedUpperBodyStyle((isMale ? maleUpperBodyId : femaleUpperBodyId)[suitIndex]);
+            avatarInfo.SetCurrentUsedLowerBodyStyle((isMale ? maleLowerBodyId : femaleLowerBodyId)[suitIndex % maleLowerBodyId.Length]);
         }
 
         private void OnOutfitSelected(string upperBodyId, string lowerBodyId)
         {
-            Debug.LogError("[VRMeetingAvatarColorSelectionState::OnOutfitSelected] The function is empty!!!");
+            VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.SetCurrentUsedUpperBodyStyle(upperBodyId);
+            VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.SetCurrentUsedLowerBodyStyle(lowerBodyId);
         }
 
         private void OnShirtColorSelected(Color shirtColor)
         {
-            Debug.LogError("[VRMeetingAvatarColorSelectionState::OnShirtColorSelected] The function is empty!!!");
+            VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.upperBodyColor = ColorUtility.ToHtmlStringRGB(shirtColor);
+            VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.upperBodyPatternStyle = string.Empty;
+            VRMeetingAvatarManager.instance.SetSelfClothColor(shirtColor);
         }
 
         private void OnShirtPatternSelected(string shirtPatternKey)
         {
-            Debug.LogError("[VRMeetingAvatarColorSelectionState::OnShirtPatternSelected] The function is empty!!!");
+            VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.upperBodyPatternStyle = shirtPatternKey;
         }
 
         private void OnFatRateChanged(float val)
         {
-            Debug.LogError("[VRMeetingAvatarColorSelectionState::OnFatRateChanged] The function is empty!!!");
+            VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.bodyTypeFatRate = val;
         }
         private void OnMuscleRateChanged(float val)
         {
-            Debug.LogError("[VRMeetingAvatarColorSelectionState::OnMuscleRateChanged] The function is empty!!!");
+            VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.bodyTypeMuscleRate = val;
         }
 
         private void OnAvatarOutfitSelected()

@@ -116,7 +116,12 @@ namespace VRMeeting.States.AppStates
 
         private void OnAvatarSelected(int selectedAvatarIndex)
         {
-            Debug.LogError("[VRMeetingAvatarHeadSelectionState::OnAvatarSelected] The function is empty!!!");
+            if (selectedAvatarIndex != VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex)
+            {
+                VRMeetingAvatarCreatorManager.instance.UpdateCurrentAvatarDataByAvatarIndex(selectedAvatarIndex);
+            }
+            VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex = selectedAvatarIndex;
+            GenerateAvatar();
         }
 
         private void OnAvatarOutfitSelected()

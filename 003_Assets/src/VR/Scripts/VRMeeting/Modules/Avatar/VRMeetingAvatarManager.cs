@@ -353,6 +353,10 @@ namespace VRMeeting
 
         public void SetSelfClothColor(Color clothColor)
         {
+            if (selfAvatar != null)
+            {
+                selfAvatar.avatarController.ClothColor = clothColor;
+            }
         }
 
         public void FitUserIntoAvatar()
