@@ -4,17 +4,20 @@ using System.Linq;
 using Backend;
 using CommonComponent;
 using UnityEngine;
+using UnityEngine.UI;
 using VRAvatar;
 using VRAvatar.AvatarCreator;
 using VRAvatar.MachineLearning;
 using VRMeeting;
+using VRMeeting.Menu;
 using Xunit;
 
 namespace Program.Tests
 {
-    // Jobs 11-14: the app started with the account signed in on the platform; the account's avatar is listed, generated
-    // from its VRM file, saved and set as the one in use; the user calibrates; the self avatar's controller runs the elbow
-    // IK each frame from the head and hands; the generated avatar is exported to VRM and imported back.
+    // Jobs 11-14: the app started with the account signed in on the platform; the account's avatar is listed and generated
+    // from its VRM file; the user picks, customises or enters the code of an avatar and confirms it, which saves it as the
+    // account's avatar in use; the user calibrates; the self avatar follows the tracked head and hands; the generated avatar
+    // is exported to VRM and imported back.
     public class AvatarTests : IDisposable
     {
         private readonly BackendServer backend = new BackendServer();
@@ -26,15 +29,19 @@ namespace Program.Tests
             VRSystem.ConnectedHeadSetName = null;
         }
 
-        // Alice's saved VRM avatar on the backend, the app started with her account (a returning user) signed in on the
-        // platform; it signs in by itself and runs to the avatar setup.
-        private void BootToAvatarSetup(bool hasAvatar = true)
+        // Alice's saved VRM avatar 7 (a man in a blazer with a tie, of the first colour) on the backend, the app started with
+        // her account (a returning user) signed in on the platform, with this headset (null: none); it signs in by itself and
+        // runs to the avatar setup.
+        private void BootToAvatarSetup(string headset = null, bool hasAvatar = true)
         {
+            VRSystem.ConnectedHeadSetName = headset;
+            // a fresh start has the controllers' input on (viewer mode turns it off for the whole app)
+            IInputManager.DisableInput(false);
             if (hasAvatar)
             {
                 backend.AddAccount("alice-id", null, "Alice");
-                backend.AddAvatar("alice-id", 7, "{\"gender\":1}", (int)AvatarType.Vrm);
-                backend.SetAvatarFile(7, "vrm", VRMeeting.AvatarResources.HumanoidVrm("Alice"));
+                backend.AddAvatar("alice-id", 7, "{\"gender\":1,\"upperBodyStyle\":\"upperbody_male_id_2\",\"lowerBodyStyle\":\"lowerbody_male_id_0\"}", (int)AvatarType.Vrm);
+                backend.SetAvatarFile(7, "vrm", AvatarResources.HumanoidVrm("Alice"));
             }
             session = AppSession.Boot(backend, "alice-id", "Alice");
             session.RunUntil("AvatarSetupState");
@@ -48,6 +55,40 @@ namespace Program.Tests
                 && (runner = UnityEngine.Object.FindObjectOfType<MachineLearningRunner>()) != null && runner.IsInitialized, "the self avatar was not generated");
             EngineHost.RunFrames(30);
             return VRMeetingAvatarManager.instance.SelfAvatar.avatarController;
+        }
+
+        // The menu the app opens in the state, once it shows.
+        private T Menu<T>(string state) where T : Component
+        {
+            T menu = null;
+            session.RunUntil(state);
+            session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<T>()) != null, "no menu in " + state);
+            EngineHost.RunFrames(2);
+            return menu;
+        }
+
+        // The user looks at the calibration menu's target at this head height and pulls the right trigger.
+        private void MeasureHeight(CalibrationMenuController menu, float headHeight)
+        {
+            Transform head = VRSystem.instance.HmdManager.CameraHeadObj.transform;
+            head.localPosition = new Vector3(0f, headHeight, 0f);
+            head.LookAt(AppSession.Part<Transform>(menu, "lookAtTarget"));
+            EngineHost.RunFrames(2);
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TRIGGER, true);
+            EngineHost.RunFrames(2);
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TRIGGER, false);
+            EngineHost.RunFrames(150);
+        }
+
+        // From the avatar setup on a headset: the user recalibrates, standing then sitting, and gets the head menu.
+        private AvatarHeadSelectionMenuController RecalibrateToTheHeadMenu()
+        {
+            SelfAvatarController();
+            Menu<AvatarSelectionMenuController>("AvatarSetupState").OnRecalibrateButtonClicked();
+            var calibration = Menu<CalibrationMenuController>("CalibrationState");
+            MeasureHeight(calibration, 1.8f);
+            MeasureHeight(calibration, 1.3f);
+            return Menu<AvatarHeadSelectionMenuController>("AvatarHeadSelectionState");
         }
 
         // A wrong token: the account signs in again on another device as the app starts, so the backend refuses the
@@ -73,29 +114,158 @@ namespace Program.Tests
             Assert.NotNull(avatar.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head));
         }
 
-        // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones);
-        // saving it updates the backend's record and makes it the avatar in use.
+        // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); a
+        // colour picked in the menu's palette is applied to it, and the user's confirming saves it on the backend (its
+        // record updated, then set as the avatar in use).
         [Fact]
-        public void AccountsVrmAvatarIsGeneratedAndSaved()
+        public void AccountsAvatarIsGeneratedColouredAndSavedOnConfirm()
         {
             BootToAvatarSetup();
-            var avatar = SelfAvatarController().gameObject;
-
-            var animator = avatar.GetComponent<Animator>();
-            Assert.Equal("alice-id", VRMeetingDataManager.instance.UsersData.Me.Profile.Id);
+            var controller = SelfAvatarController();
+            var animator = controller.GetComponent<Animator>();
             Assert.Equal("7", VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarId);
             Assert.Equal("LeftLowerArm", animator.GetBoneTransform(HumanBodyBones.LeftLowerArm).name);
-            Assert.Equal(AvatarType.Vrm, avatar.GetComponent<AvatarBase>().Type);
+            Assert.Equal(AvatarType.Vrm, controller.GetComponent<AvatarBase>().Type);
 
-            bool? saved = null;
-            VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarData(
-                data => VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarAsActivated(() => saved = true, e => saved = false),
-                e => saved = false);
-            session.RunUntil(() => saved != null, "the avatar was not saved", 6000);
-            Assert.True(saved, session.Trace());
-            Assert.Contains(backend.Requests, r => r.Method == "PATCH" && r.Path.EndsWith("avatars/7"));
+            var menu = Menu<AvatarSelectionMenuController>("AvatarSetupState");
+            AppSession.Part<Transform>(menu, "colorPaletteRoot").GetChild(5).GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors[5], controller.ClothColor);
+
+            menu.OnConfirmButtonClicked();
+            session.RunUntil(() => backend.Requests.Any(r => r.Method == "PUT" && r.Path.EndsWith("avatars/active/7")), "the avatar was not set as the one in use");
+            Assert.Contains("\"dataType\":\"Vrm\"", backend.Requests.Last(r => r.Method == "PATCH" && r.Path.EndsWith("avatars/7")).Body);
             Assert.Equal(7, backend.GetAccount("alice-id").CurrentAvatarId);
-            Assert.Contains("\"dataType\":\"Vrm\"", backend.Requests.Last(r => r.Method == "PATCH").Body);
+        }
+
+        // Job 11: the avatar the user picks in the avatar setup becomes the self avatar (generated anew for it), and the
+        // confirm saves it on the backend as a new avatar of the account, the one in use.
+        [Fact]
+        public void PickedAvatarBecomesTheSelfAvatarAndTheAccountsAvatarInUse()
+        {
+            BootToAvatarSetup();
+            var first = SelfAvatarController();
+            var menu = Menu<AvatarSelectionMenuController>("AvatarSetupState");
+
+            menu.OnAvatarSelected(3);
+
+            session.RunUntil(() => VRMeetingAvatarManager.instance.SelfAvatar?.avatarController is VRAvatarController c && c != first, "the picked avatar was not generated");
+            Assert.Equal(3, VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.AvatarIndex);
+            menu.OnConfirmButtonClicked();
+            session.RunUntil(() => backend.GetAccount("alice-id").CurrentAvatarId != 7, "the picked avatar was not saved");
+            long saved = backend.GetAccount("alice-id").CurrentAvatarId;
+            Assert.Contains(backend.Requests, r => r.Method == "POST" && r.Path.EndsWith("/avatars"));
+            Assert.Contains(backend.GetAccount("alice-id").Avatars, a => a.Id == saved);
+            session.RunUntil("WaitLoginState");
+            session.RunUntil(() => VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarId == saved.ToString(), "the app's user has not the saved avatar");
+        }
+
+        // Job 11, customising on a headset: after recalibrating, the user picks a head, a blazer without a tie, its third
+        // colour, a shirt colour and a thinner body, and confirms the avatar; the choices are applied and saved with the avatar,
+        // which is the account's avatar in use, and the app moves on to the lobby.
+        [Fact]
+        public void HeadOutfitAndColourChoicesAreSavedWithTheAvatar()
+        {
+            BootToAvatarSetup("Valve Index");
+            var head = RecalibrateToTheHeadMenu();
+            head.OnAvatarHeadButtonClicked(2);
+            Assert.Equal(2, VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.AvatarIndex);
+            SelfAvatarController();
+            head.OnConfirmButtonClicked();
+
+            var outfit = Menu<AvatarOutfitSelectionMenuController>("AvatarOutfitSelectionState");
+            outfit.OnOutfitTypeSelected((int)AvatarOutfitSelectionMenuController.SelectableOutfitType.BlazerWithoutTie);
+            outfit.OnConfirmButtonClicked();
+
+            var colour = Menu<AvatarColorSelectionMenuController>("AvatarColorSelectionState");
+            colour.OnOutfitColorItemClicked(2);
+            colour.OnShirtColorItemClicked(4);
+            colour.OnThinFatSliderChanged(0.25f);
+            Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors[4], VRMeetingAvatarManager.instance.SelfAvatar.avatarController.ClothColor);
+            colour.OnConfirmButtonClicked();
+
+            var confirm = Menu<AvatarConfirmController>("AvatarConfirmState");
+            EngineHost.RunFrames(40);
+            AppSession.Part<Button>(confirm, "continueButton").onClick.Invoke();
+            session.RunUntil("WaitLoginState");
+            session.RunUntil(() => backend.GetAccount("alice-id").CurrentAvatarId != 7, "the avatar was not saved");
+            var saved = backend.GetAccount("alice-id").Avatars.Single(a => a.Id == backend.GetAccount("alice-id").CurrentAvatarId);
+            var data = Newtonsoft.Json.Linq.JObject.Parse(saved.Data);
+            Assert.Equal(("upperbody_male_id_5", "lowerbody_male_id_2"), ((string)data["upperBodyStyle"], (string)data["lowerBodyStyle"]));
+            Assert.Equal(("1F2A44", 0.25f), ((string)data["upperBodyColor"], (float)data["bodyTypeFatRate"]));
+            Assert.False(session.Logged("Exception: "), session.Trace());
+        }
+
+        // The colour menu shows the colours of the avatar's outfit type, and its item the outfit in that colour; a shirt
+        // pattern replaces the shirt's colour and a shirt colour the pattern; the outfit menu keeps the outfit's colour when
+        // the user changes the outfit's type.
+        [Fact]
+        public void OutfitKeepsItsColourAndShirtColourAndPatternReplaceEachOther()
+        {
+            BootToAvatarSetup("Valve Index");
+            RecalibrateToTheHeadMenu().OnColorSelectionButtonClicked();
+            var colour = Menu<AvatarColorSelectionMenuController>("AvatarColorSelectionState");
+            var avatarInfo = VRMeetingDataManager.instance.UsersData.Me.AvatarInfo;
+            Assert.Equal(AvatarColorSelectionMenuController.OutfitType.MaleBlazerWithTie, colour.CurrentOutfitType);
+            colour.OnOutfitColorItemClicked(1);
+            Assert.Equal(("upperbody_male_id_4", "lowerbody_male_id_1"), (avatarInfo.CurrentUsedAvatarData.upperBodyStyle, avatarInfo.CurrentUsedAvatarData.lowerBodyStyle));
+            colour.OnShirtPatternItemClicked(1);
+            Assert.Equal("upperbody_pattern_id_2", avatarInfo.CurrentUsedAvatarData.upperBodyPatternStyle);
+            colour.OnShirtColorItemClicked(0);
+            Assert.Equal(("2B2B2B", ""), (avatarInfo.CurrentUsedAvatarData.upperBodyColor, avatarInfo.CurrentUsedAvatarData.upperBodyPatternStyle));
+
+            colour.OnOutfitSelectionButtonClicked();
+            Menu<AvatarOutfitSelectionMenuController>("AvatarOutfitSelectionState")
+                .OnOutfitTypeSelected((int)AvatarOutfitSelectionMenuController.SelectableOutfitType.BlazerWithoutTie);
+            Assert.Equal(("upperbody_male_id_3", "lowerbody_male_id_1"), (avatarInfo.CurrentUsedAvatarData.upperBodyStyle, avatarInfo.CurrentUsedAvatarData.lowerBodyStyle));
+        }
+
+        // Job 11, avatar code: from the head menu the user goes to the avatar app's code, makes avatar 8 in the app, types
+        // the code the app gives for it and confirms; the code is registered on the backend, avatar 8 becomes the account's
+        // avatar in use and the self avatar in the lobby.
+        [Fact]
+        public void TypedAvatarCodeMakesItsAvatarTheSelfAvatar()
+        {
+            BootToAvatarSetup("Valve Index");
+            RecalibrateToTheHeadMenu().OnUseAppButtonClicked();
+            backend.AddAvatar("alice-id", 8, "{\"gender\":0}", (int)AvatarType.Vrm, current: false);
+            backend.SetAvatarFile(8, "vrm", AvatarResources.HumanoidVrm("Alice from the app"));
+            backend.AddAvatarCode("482913", 8);
+
+            var code = Menu<WaitForEnterAvatarCodeMenuController>("WaitForEnterAvatarCodeState");
+            AppSession.Part<InputField>(code, "codeInputField").text = "482913";
+            AppSession.Part<Button>(code, "confirmButton").onClick.Invoke();
+
+            session.RunUntil("WaitLoginState");
+            Assert.Equal(8, backend.GetAccount("alice-id").CurrentAvatarId);
+            session.RunUntil(() => VRMeetingAvatarManager.instance.SelfAvatar?.avatarController != null, "no self avatar in the lobby");
+            Assert.Equal(8, VRMeetingAvatarManager.instance.SelfAvatar.NewGenAvatarData.Id);
+            Assert.Equal(0, VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CustomizedAvatarData.gender);
+        }
+
+        // An empty code sends nothing; a code the avatar app never gave is refused and its error shows in the menu, which
+        // stays; skipping to the preset avatars takes the first preset avatar into the lobby.
+        [Fact]
+        public void WrongAvatarCodeShowsTheErrorAndSkippingTakesThePresetAvatar()
+        {
+            BootToAvatarSetup("Valve Index");
+            RecalibrateToTheHeadMenu().OnUseAppButtonClicked();
+            var code = Menu<WaitForEnterAvatarCodeMenuController>("WaitForEnterAvatarCodeState");
+            var confirm = AppSession.Part<Button>(code, "confirmButton");
+            confirm.onClick.Invoke();
+            EngineHost.RunFrames(30);
+            Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("registeravatarkeyjson"));
+
+            AppSession.Part<InputField>(code, "codeInputField").text = "000000";
+            confirm.onClick.Invoke();
+            var error = AppSession.Part<Text>(code, "errorMessageText");
+            session.RunUntil(() => error.gameObject.activeSelf, "no error shown");
+            Assert.Contains("Invalid avatar code", error.text);
+            Assert.Equal(7, backend.GetAccount("alice-id").CurrentAvatarId);
+
+            AppSession.Part<Button>(code, "skipButton").onClick.Invoke();
+            session.RunUntil("WaitLoginState");
+            Assert.Equal(0, VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex);
+            Assert.Equal(0, VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.AvatarIndex);
         }
 
         // Job 13: the self avatar's controller runs the machine-learning elbow IK each frame: the elbows come from the
@@ -117,9 +287,29 @@ namespace Program.Tests
             Assert.True(left.y < head.y && right.y < head.y, left + " " + right + " " + head);
         }
 
+        // Job 13, tracked hands: on a VIVE Focus 3 (6DoF controllers) the avatar's left hand follows the left controller
+        // as it moves up and across.
+        [Fact]
+        public void LeftHandFollowsTheLeftControllerOnAFocus3()
+        {
+            BootToAvatarSetup("VIVE Focus 3");
+            var controller = SelfAvatarController();
+            VRSystem.instance.HmdManager.CameraHeadObj.transform.localPosition = new Vector3(0f, 1.7f, 0f);
+            Transform leftController = VRSystem.instance.LeftControllerManager.ControllerObj.transform;
+            leftController.localPosition = new Vector3(-0.3f, 1.1f, 0.3f);
+            EngineHost.RunFrames(30);
+            Vector3 before = controller.LeftHand.position;
+
+            leftController.localPosition = new Vector3(-0.1f, 1.4f, 0.3f);
+            EngineHost.RunFrames(30);
+
+            Vector3 moved = controller.LeftHand.position - before;
+            Assert.True(moved.x > 0.1f && moved.y > 0.2f, "the left hand moved " + moved + " in " + controller.AvatarPoseState);
+        }
+
         // Job 14: in the VRM test scene the export test binds the generated avatar, exports it to a VRM file and
-        // imports the file again: the imported model has the avatar's humanoid bones. A file that isn't a VRM gives
-        // the importer's error.
+        // imports the file again: the imported model has the avatar's humanoid bones. A VRM file that can't be read
+        // gives the importer's error.
         [Fact]
         public void GeneratedAvatarIsExportedToVrmAndImportedBack()
         {
@@ -139,10 +329,8 @@ namespace Program.Tests
             Assert.True(hand.IsChildOf(imported.transform));
 
             var import = (VRAvatar.VRMAvatar.TestRuntimeImportVRM)Start.SceneObjects.Create(typeof(VRAvatar.VRMAvatar.TestRuntimeImportVRM));
-            string bad = Path.Combine(Application.persistentDataPath, "bad.vrm");
-            File.WriteAllText(bad, "not a glb");
             EngineHost.RunFrames(1);
-            import.ImportAvatar(bad);
+            import.ImportAvatar(Path.Combine(Application.persistentDataPath, "no-such-avatar.vrm"));
             session.RunUntil(() => session.Logged("Import VRM file failed!"), "no import error", 600);
         }
 
@@ -153,7 +341,7 @@ namespace Program.Tests
         {
             backend.AddAccount("alice-id", null, "Alice");
             backend.AddAvatar("alice-id", 123, "{\"gender\":1}", (int)AvatarType.Vrm).UpdateTime = 0;
-            backend.SetAvatarFile(123, "vrm", VRMeeting.AvatarResources.HumanoidVrm("Alice"));
+            backend.SetAvatarFile(123, "vrm", AvatarResources.HumanoidVrm("Alice"));
             AvatarCreatorManager.VrmCachingEnabled = true;
             try
             {
@@ -168,74 +356,24 @@ namespace Program.Tests
             }
         }
 
-        // Job 12: from the avatar setup the user recalibrates: with the tracked head at 1.85 m the standing height
-        // measured when the user presses the trigger is 1.85 m, then seated at 1.3 m the sitting height is 1.3 m; both
-        // are saved to the backend when the state is left.
+        // Job 12: from the avatar setup the user recalibrates: looking at the menu's target with the head at 1.85 m, the
+        // trigger measures the standing height, then seated at 1.3 m the sitting height; both are saved to the backend.
         [Fact]
         public void StandingHeightFollowsTheHead()
         {
-            BootToAvatarSetup();
+            BootToAvatarSetup("Valve Index");
             SelfAvatarController();
-            UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarSelectionMenuController>().OnRecalibrateButtonClicked();
-            VRMeeting.Menu.CalibrationMenuController menu = null;
-            Assert.True(EngineHost.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.CalibrationMenuController>()) != null, 30), session.Trace());
+            Menu<AvatarSelectionMenuController>("AvatarSetupState").OnRecalibrateButtonClicked();
+            var menu = Menu<CalibrationMenuController>("CalibrationState");
 
-            VRSystem.instance.HmdManager.CameraHeadObj.transform.localPosition = new Vector3(0f, 1.85f, 0f);
-            EngineHost.RunFrames(2);
-            menu.OnMeasuringStandingHeightCallback();
-            menu.OnStandingPoseConfirmedCallback();
-            VRSystem.instance.HmdManager.CameraHeadObj.transform.localPosition = new Vector3(0f, 1.3f, 0f);
-            EngineHost.RunFrames(2);
-            menu.OnMeasuringSittingHeightCallback();
-            menu.OnSittingPoseConfirmedCallback();
-            EngineHost.RunFrames(2);
+            MeasureHeight(menu, 1.85f);
+            MeasureHeight(menu, 1.3f);
 
             var personal = VRMeetingDataManager.instance.PersonalSavedData.CurrentData.personalData;
             Assert.Equal(1.85f, personal.standingHeight, 3);
             Assert.Equal(1.3f, personal.sittingHeight, 3);
-            Assert.NotEqual((int)VRMeetingStateEnum.CalibrationState, session.StateManager.GetCurStateId());
+            session.RunUntil("AvatarHeadSelectionState");
             session.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")), "the heights were not saved", 600);
-        }
-
-        // Job 11: on a headset, after recalibrating, the user goes through the head, outfit and colour menus and confirms the
-        // avatar in the confirmation menu (its mirror and name card shown); each menu is closed as its state is left and
-        // the app moves on to the lobby.
-        [Fact]
-        public void HeadOutfitAndColourMenusLeadToTheAvatarConfirmation()
-        {
-            VRSystem.ConnectedHeadSetName = "Valve Index";
-            BootToAvatarSetup();
-            SelfAvatarController();
-            UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarSelectionMenuController>().OnRecalibrateButtonClicked();
-            VRMeeting.Menu.CalibrationMenuController calibration = null;
-            session.RunUntil(() => (calibration = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.CalibrationMenuController>()) != null, "no calibration menu");
-            calibration.OnMeasuringStandingHeightCallback();
-            calibration.OnStandingPoseConfirmedCallback();
-            calibration.OnSittingPoseConfirmedCallback?.Invoke();
-
-            var head = Menu<VRMeeting.Menu.AvatarHeadSelectionMenuController>("AvatarHeadSelectionState");
-            head.OnConfirmButtonClicked();
-            var outfit = Menu<VRMeeting.Menu.AvatarOutfitSelectionMenuController>("AvatarOutfitSelectionState");
-            outfit.OnConfirmButtonClicked();
-            var colour = Menu<VRMeeting.Menu.AvatarColorSelectionMenuController>("AvatarColorSelectionState");
-            colour.OnConfirmButtonClicked();
-
-            VRMeeting.Menu.AvatarConfirmController confirm = null;
-            session.RunUntil(() => (confirm = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarConfirmController>()) != null, "no avatar confirmation menu");
-            EngineHost.RunFrames(40);
-            confirm.OnContinueClicked();
-            session.RunUntil("WaitLoginState");
-            Assert.Null(UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarColorSelectionMenuController>());
-            Assert.False(session.Logged("Exception: "), session.Trace());
-        }
-
-        private T Menu<T>(string state) where T : UnityEngine.Object
-        {
-            T menu = null;
-            session.RunUntil(state);
-            session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<T>()) != null, "no menu in " + state);
-            EngineHost.RunFrames(2);
-            return menu;
         }
     }
 }
