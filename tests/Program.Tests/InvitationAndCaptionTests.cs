@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Backend;
 using BRARIBEX.Speech;
 using CommonComponent;
@@ -22,6 +24,7 @@ namespace Program.Tests
     {
         private readonly BackendServer backend = new BackendServer();
         private AppSession session;
+        private agora_rtm.RtmClient bob;
         // Platform account ids are as long as the RTM client ids that the app cuts from them.
         private const string Alice = "a11ce000-0000-4000-8000-00000000a11c";
         private const string Bob = "b0b00000-0000-4000-8000-000000000b0b";
@@ -31,6 +34,7 @@ namespace Program.Tests
             PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
             session?.Dispose();
+            bob?.Dispose();
             VRSystem.ConnectedHeadSetName = null;
             File.Delete(OrgConfig);
         }
@@ -49,18 +53,16 @@ namespace Program.Tests
             session.JoinRoom("room-1", "pw");
         }
 
-        // Job 22: Bob invites Alice to his room over RTM; the invitation shows in Alice's room, she accepts, Bob's client
-        // gets her answer and her app goes into Bob's room.
-        [Fact]
-        public void InvitationOverRtmShowsAndItsAcceptJoinsTheInvitersRoom()
+        // Bob's client (a second RTM client) invites Alice to his office over RTM; the invitation shows in Alice's room.
+        // Bob's answers (accepted or refused) are added to the list given.
+        private InviteToJoinMenuController BobInvites(List<string> answers)
         {
-            EnterRoom();
             var bobsRoom = backend.AddRoom("room-2", "pw2", Bob, isPersonalOffice: true);
             session.RunUntil(() => SyncRTMManager.instance.IsInited, "the RTM client did not start");
-            string response = null;
             var calls = new agora_rtm.RtmCallEventHandler();
-            calls.OnLocalInvitationAccepted = (invitation, answer) => response = answer;
-            var bob = new agora_rtm.RtmClient(backend.AgoraAppId, new agora_rtm.RtmClientEventHandler());
+            calls.OnLocalInvitationAccepted = (invitation, answer) => answers.Add("accepted " + answer);
+            calls.OnLocalInvitationRefused = (invitation, answer) => answers.Add("refused " + answer);
+            bob = new agora_rtm.RtmClient(backend.AgoraAppId, new agora_rtm.RtmClientEventHandler());
             bob.Login("rtm-bob", Bob.Substring(0, 30) + "-client");
             var callManager = bob.GetRtmCallManager(calls);
             var request = new JObject
@@ -82,12 +84,36 @@ namespace Program.Tests
             session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<InviteToJoinMenuController>()) != null
                 && menu.gameObject.activeInHierarchy, "the invitation did not show");
             Assert.Equal("Bob", menu.GetRequesterName());
+            return menu;
+        }
+
+        // Job 22: Bob invites Alice to his room over RTM; the invitation shows in Alice's room, she accepts, Bob's client
+        // gets her answer and her app goes into Bob's room.
+        [Fact]
+        public void InvitationOverRtmShowsAndItsAcceptJoinsTheInvitersRoom()
+        {
+            EnterRoom();
+            var answers = new List<string>();
+            var menu = BobInvites(answers);
             menu.OnAcceptButtonClicked();
-            session.RunUntil(() => response != null, "Bob got no answer");
-            Assert.Equal(2, (int)JObject.Parse(response)["invitationType"]);
+            session.RunUntil(() => answers.Count > 0, "Bob got no answer");
+            Assert.StartsWith("accepted ", answers[0]);
+            Assert.Equal(2, (int)JObject.Parse(answers[0].Substring("accepted ".Length))["invitationType"]);
             session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2",
                 "the app did not go into Bob's room");
-            bob.Dispose();
+        }
+
+        // Job 22, declined: Alice denies Bob's invitation; Bob's client is refused and Alice's notifications say she declined.
+        [Fact]
+        public void InvitationDeniedRefusesTheInviterAndTheNotificationSaysSo()
+        {
+            EnterRoom();
+            var answers = new List<string>();
+            BobInvites(answers).OnDenyButtonClicked();
+            session.RunUntil(() => answers.Count > 0, "Bob got no answer");
+            Assert.StartsWith("refused", answers[0]);
+            session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.Notification.ParticipantInfoNotificationView>()
+                .Any(v => AppSession.Part<TextMeshProUGUI>(v, "messageText").text == "You declined Bob's request."), "no notification of the decline");
         }
 
         // Job 17: in a space of the user's org, whose admin console has captions on, Live caption asks the speaking and caption

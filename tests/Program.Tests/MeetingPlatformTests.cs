@@ -28,7 +28,7 @@ namespace Program.Tests
         public void Dispose()
         {
             session?.Dispose();
-            // a text a test used (UseText) goes with it: the next test reads the language tables again
+            // the next test reads the language tables again
             SmartLocalization.LanguageManager.ResetInstance();
         }
 
@@ -222,7 +222,6 @@ namespace Program.Tests
         [Fact]
         public void HostsSummonMovesMeToThePlaceItNames()
         {
-            UseText("STRING_AssembleGroup_Notify_WillBeTeleported", "{0} moves you in a few seconds.");
             EnterRoom("room-1", "pw");
             AppSession.OtherPlayerJoins("bob-id", "bob-id");
             var target = new Vector3(3f, 0f, -2f);
@@ -248,13 +247,6 @@ namespace Program.Tests
             Assert.True(CommonComponent.VRSystem.instance.IsNonVRMode);
             EventBus.TriggerEvent(new VRMeeting.Events.SafeZone.EnableSafeZoneEvent());
             Assert.False(VRMeeting.SafeZone.SafeZoneDevice.SelfEnableSafeZone);
-        }
-
-        // The app's text of the key (the language tables are engine assets).
-        private static void UseText(string key, string text)
-        {
-            SmartLocalization.LanguageManager.Instance.RegisterLanguage("en-US", new Dictionary<string, string> { [key] = text });
-            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
         }
 
         // The texts of the app's notifications raised as the room is entered (listened for once the app has started, as its
@@ -287,7 +279,6 @@ namespace Program.Tests
         [Fact]
         public void SessionReminderFiresAndTheCalendarListsIt()
         {
-            UseText("STRING_Dynamic_Session_Reminder_Will_Start", "{0} starts in {1} minutes.");
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             var notices = NoticesOnEntering(b => GivenSession(b, "Design review", now + 300, now + 2100), "Design review starts in 5 minutes.");
             Assert.Contains("Design review starts in 5 minutes.", notices);

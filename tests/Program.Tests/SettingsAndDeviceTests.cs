@@ -74,10 +74,9 @@ namespace Program.Tests
             IntoRoom();
             int logged = session.LogLines().Count;
             Assert.True(VRMeetingControllerHintManager.instance.IsShowingRightHint, session.Trace());
-            // the touchpad's hint names the command bound to it, the teleport (the language table has no text for its key),
-            // and pressing the touchpad runs it
+            // the touchpad's hint names the command bound to it, the teleport, and pressing the touchpad runs it
             var hint = (VRMeeting.Events.ControllerHint.VrMeetingControllerHint)VRSystem.instance.RightControllerManager.CalloutHint;
-            Assert.Equal("STRING_CallOutHint_Teleport", hint.GetHintText(ButtonId.TOUCH_PAD));
+            Assert.Equal("Teleport", hint.GetHintText(ButtonId.TOUCH_PAD));
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, true);
             EngineHost.RunFrames(3);
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, false);
@@ -186,6 +185,10 @@ namespace Program.Tests
             // each change saves the account's whole settings: the last save holds both
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP") && backend.GetPersonalData("mia-id").Contains("\"visualQuality\":0"),
                 "the settings were not saved to the server");
+            // a room entered in that language: its placed-objects panel counts the objects in the language's texts
+            IntoRoom();
+            var placed = FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
+            Assert.Equal("All public objects (0)", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "panelListGroupTitleText_Public").text);
 
             Boot();
             Assert.Equal("ja-JP", PDSSettingsUtils.GetLanguage());

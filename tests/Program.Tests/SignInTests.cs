@@ -81,43 +81,40 @@ namespace Program.Tests
         }
     
 
-        // The mail and password login menu (opened as for an expired sign-in): an empty password is refused by the menu, a
-        // wrong one by the account service; each shows the code's own error.
+        // The mail and password login menu (opened as for an expired sign-in): its sign-in pressed with the fields empty
+        // shows the menu's own error, and with a wrong password typed on its keyboard the account service's.
         [Fact]
-        public void MailLoginShowsItsErrorsForAnEmptyAndAWrongPassword()
+        public void MailLoginShowsItsErrorsForEmptyFieldsAndAWrongPassword()
         {
             using var session = AppSession.Boot(new BackendServer(), null, null);
             session.Backend.AddAccount("carol-id", "old-token", "Carol");
             session.Backend.SetPassword("carol-id", "carol@example.com", "right-password");
             session.RunUntil("SelectAccountState");
-            SmartLocalization.LanguageManager.Instance.RegisterLanguage("en-US", new Dictionary<string, string>
-            {
-                ["STRING_ErrorHandling_UserLogin_EmptyEmailPassword"] = "Enter your e-mail and password.",
-                ["STRING_ErrorHandling_UserLogin_LoginFailedEmail"] = "The e-mail or password is incorrect.",
-            });
-            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
-            var errors = new List<TellemexLoginErrMsgEvent>();
-            Callback<TellemexLoginErrMsgEvent> onError = e => errors.Add(e);
-            EventBus.StartListeningEvent(onError);
-            try
-            {
-                VRMeetingUserLoginManager.instance.LoginUser();
-                session.RunUntil(() => UnityEngine.Object.FindObjectOfType<TellemexUserLoginMenuController>() != null, "no login menu");
+            VRMeetingUserLoginManager.instance.LoginUser();
+            TellemexUserLoginMenuController menu = null;
+            session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<TellemexUserLoginMenuController>()) != null, "no login menu");
+            var error = AppSession.Part<TMPro.TextMeshProUGUI>(UnityEngine.Object.FindObjectOfType<TellemexUserLoginMenuView>(), "ErrorMessage");
 
-                errors.Clear();
-                EventBus.TriggerEvent(new UserLoginEvent("carol@example.com", "", false));
-                Assert.Equal(("Enter your e-mail and password.", -1), (Assert.Single(errors).errMsg, errors[0].errorCode));
-                EventBus.TriggerEvent(new UserLoginEvent("carol@example.com", "wrong-password", false));
-                session.RunUntil(() => errors.Count == 2, "no error for the wrong password");
-            }
-            finally
-            {
-                EventBus.StopListeningEvent(onError);
-            }
+            menu.OnConfirmClicked();
+            Assert.Equal("Enter your e-mail and password.", error.text);
 
-            Assert.Equal(("The e-mail or password is incorrect.", (int)AccountHelperRetCode.LOGIN_WRONG_USERNAME_OR_PASSWORD), (errors[1].errMsg, errors[1].errorCode));
+            Type(menu.OnTellemexIdTextboxClicked, "carol@example.com");
+            Type(menu.OnPasswordTextboxClicked, "wrong-password");
+            menu.OnConfirmClicked();
+            session.RunUntil(() => error.text == "The e-mail or password is incorrect.", "no error for the wrong password");
             Assert.Single(session.Backend.Requests, r => r.Path.EndsWith("email/sign-in"));
             Assert.Equal("old-token", session.Backend.GetAccount("carol-id").Token);
+        }
+
+        // A text field of the login menu pressed and the text typed on the keyboard it opens, then entered.
+        private static void Type(System.Action pressField, string text)
+        {
+            pressField();
+            EngineHost.RunFrames(2);
+            var keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>();
+            foreach (char c in text) keyboard.OnKeyEnter(c.ToString());
+            keyboard.OnEnterKeyPressed();
+            EngineHost.RunFrames(2);
         }
     }
 }
