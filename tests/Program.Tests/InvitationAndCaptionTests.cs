@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Backend;
 using BRARIBEX.Speech;
 using CommonComponent;
@@ -92,7 +93,8 @@ namespace Program.Tests
             bob.Dispose();
         }
 
-        // Job 22: Alice denies Bob's invitation: Bob's client gets her refusal and she stays in her room.
+        // Job 22: Alice denies Bob's invitation: Bob's client gets her refusal, she stays in her room and her notifications
+        // say she declined.
         [Fact]
         public void DeniedInvitationReachesTheInvitersClientAsARefusal()
         {
@@ -104,6 +106,8 @@ namespace Program.Tests
             session.RunUntil(() => refusal != null, "Bob got no refusal");
             EngineHost.RunFrames(30);
             Assert.Equal("room-1", ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData.roomId);
+            session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.Notification.ParticipantInfoNotificationView>()
+                .Any(v => AppSession.Part<TextMeshProUGUI>(v, "messageText").text == "You declined Bob's request."), "no notification of the decline");
             bob.Dispose();
         }
 
