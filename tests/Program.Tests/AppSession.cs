@@ -50,10 +50,6 @@ namespace Program.Tests
             backend.WriteServerConfig(Application.persistentDataPath);
             backend.WriteAccountConfig(Application.persistentDataPath);
             ViveRegisterApp.Reload();
-            // The app's Photon keys, kept encrypted with the rooms' cipher that the backend hands out with a room.
-            backend.SetRoomCipher(RoomKey, RoomIv);
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, VRMeetingLicenseManager.LICENSE_CONFIG_FILENAME),
-                "{\"photon\":{\"appId\":\"" + Encrypted("photon-app") + "\",\"voiceAppId\":\"" + Encrypted("photon-voice") + "\"}}");
             Tellemex.User.SignOut();
             if (accountId != null)
             {
@@ -66,14 +62,6 @@ namespace Program.Tests
             StateManager = Start.Boot.CreateBootScene(TextWriter.Null);
             onEnter = e => States.Add(Start.Boot.StateName(e.stateToEnter));
             EventBus.StartListeningEvent(onEnter);
-        }
-
-        private const string RoomKey = "0123456789abcdef0123456789abcdef";
-        private const string RoomIv = "fedcba9876543210";
-
-        private static string Encrypted(string text)
-        {
-            return Convert.ToHexString(VRMeeting.Security.SecurityUtils.EncryptBinary(System.Text.Encoding.UTF8.GetBytes(text), RoomKey, RoomIv));
         }
 
         public static AppSession Boot(BackendServer backend, string accountId, string publicName, bool agreed = true,
@@ -99,7 +87,6 @@ namespace Program.Tests
             Tellemex.User.SignOut();
             Application.logMessageReceivedThreaded -= OnLog;
             Backend.Dispose();
-            File.Delete(Path.Combine(Application.persistentDataPath, VRMeetingLicenseManager.LICENSE_CONFIG_FILENAME));
         }
 
         private void OnLog(string message, string stack, LogType type)
