@@ -690,6 +690,7 @@ namespace UnityEngine
         public static void CaptureScreenshotIntoRenderTexture(RenderTexture renderTexture) { }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }

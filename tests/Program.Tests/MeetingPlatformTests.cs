@@ -87,6 +87,28 @@ namespace Program.Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelHostControlController>());
         }
 
+        // Job 39: the host opens the roles panel from the control bar, picks "assign co-owner" on a participant and confirms
+        // in that dialog: the participant is asked to become co-owner (a Photon message to that player).
+        [Fact]
+        public void HostAssignsAParticipantAsCoOwnerFromTheRolesPanel()
+        {
+            EnterRoom("room-1", "host-1", b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "dynamic", "Atrium"));
+            var bob = AppSession.OtherPlayerJoins("bob-id", "bob-id");
+            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnInRoomUsersButtonClick();
+            VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl item = null;
+            session.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl>()
+                .FirstOrDefault(i => i.CurrentUserId == "bob-id")) != null, "bob is not listed in the roles panel");
+            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>();
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+
+            item.OnAssignCoOwnerBtnClick();
+            AppSession.Part<VRMeeting.HostControl.UI.CommonDialogCtrl>(panel, "assignCoOwnerDialogCtrl").OnConfirmBtnClick();
+            EngineHost.RunFrames(3);
+
+            Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Key == bob.ActorNumber
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlAssignCoHost));
+        }
+
         // A command for a user who isn't in the room names only that user: no one in the room is muted (the backend
         // keeps it for that user, as the device records locks of users who aren't in yet).
         [Fact]

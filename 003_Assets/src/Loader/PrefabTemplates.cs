@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -10,12 +11,12 @@ namespace VRMeeting
     // A component named "Child/Type" sits on the template's child of that name.
     // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
     // field of one of the app's component types with the template's component of that type (or a subclass),
-    // else a new one (its own references filled the same way, each type once per template) on a child of the
+    // else a part of its own for each field name (its own references filled the same way) on a child of the
     // field's name, or beside the child component that references it; an abstract field type with the concrete
     // type the field's name names; an engine part (a text, a button, a transform) with one of its own for each
     // field; a GameObject field with a blank child, and a prefab field with the template that PrefabFields names
     // for it. A menu controller gets the view named after it. Scene singletons (types with a static instance)
-    // are never made part of a template.
+    // are never made part of a template. A child of a UI object (a canvas, a RectTransform) is a UI object.
     public static class PrefabTemplates
     {
         private static GameObject templatesRoot;
@@ -264,13 +265,13 @@ namespace VRMeeting
         // Fills the unset serialized references of the object's components, as a prefab or scene holds them.
         public static void FillSerializedReferences(GameObject root)
         {
-            var made = new Dictionary<Type, Component>();
+            var made = new Parts();
             Component[] components = root.GetComponentsInChildren<Component>(true);
             foreach (Component component in components)
             {
-                if (!made.ContainsKey(component.GetType()))
+                if (!made.Own.ContainsKey(component.GetType()))
                 {
-                    made[component.GetType()] = component;
+                    made.Own[component.GetType()] = component;
                 }
             }
             foreach (Component component in components)
@@ -279,12 +280,13 @@ namespace VRMeeting
             }
         }
 
-        private static void Fill(Component component, Transform root, Dictionary<Type, Component> made)
+        private static void Fill(Component component, Transform root, Parts made)
         {
             if (component is Transform)
             {
                 return;
             }
+            made.Filling.Add(component);
             if (component is Menu.MenuController && component.GetComponent<Menu.MenuView>() == null)
             {
                 AddMenuView(component, root, made);
@@ -364,7 +366,8 @@ namespace VRMeeting
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(Component).Assembly
                         && !IsSceneSingleton(field.FieldType))
                     {
-                        field.SetValue(component, Made(field.FieldType, field.Name, root, component.transform == root ? null : component.gameObject, made));
+                        field.SetValue(component, Inherited(component, type, field.FieldType)
+                            ?? Made(field.FieldType, field.Name, root, component.transform == root ? null : component.gameObject, made));
                     }
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && (!field.FieldType.IsAbstract || EnginePart(field.FieldType) != null)
                         && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour))
@@ -389,6 +392,7 @@ namespace VRMeeting
                     }
                 }
             }
+            made.Filling.Remove(component);
         }
 
         private static bool IsFillable(Type type)
@@ -397,42 +401,74 @@ namespace VRMeeting
                 && type != typeof(MonoBehaviour) && type != typeof(Transform) && !IsSceneSingleton(type);
         }
 
-        // The template's component for a field: the one of its type (or of a subclass) that the template has, else a new one on the
-        // referencing child (a controller's view beside it), or for the root's references on a child of the field's name.
-        private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Dictionary<Type, Component> made)
+        // The parts of a template as it is filled: its own components (those it was given and a menu's view), which every field of
+        // their type refers to; the part made for each field, which a field of that name elsewhere in the template shares; and the
+        // components being filled now, which their parts refer back to.
+        private sealed class Parts
+        {
+            public readonly Dictionary<Type, Component> Own = new Dictionary<Type, Component>();
+            public readonly List<(string Name, Component Part)> Named = new List<(string, Component)>();
+            public readonly List<Component> Filling = new List<Component>();
+        }
+
+        // The template's component for a field: its own of that type (or of a subclass), the component whose part this is, or the
+        // part made for a field of that name; else a part of its own: on the referencing child (a controller's view beside it)
+        // unless that holds one of the type already, else (and for the root's references) on a child of the field's name.
+        private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Parts made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
             // A plain widget behind an I-named base is a part of its own for each field, as an engine part is.
             bool ownPart = type != null && fieldType.IsAbstract && fieldType.Name == "I" + type.Name;
             Component component;
-            if (type != null && !ownPart && made.TryGetValue(type, out component))
+            if (!ownPart)
             {
-                return component;
-            }
-            foreach (Component existing in made.Values)
-            {
-                if (fieldType.IsInstanceOfType(existing) && (type == null || !fieldType.IsAbstract))
+                if (type != null && made.Own.TryGetValue(type, out component))
                 {
-                    return existing;
+                    return component;
+                }
+                var shared = type == null || !fieldType.IsAbstract ? made.Own.Values.Concat(made.Filling) : Enumerable.Empty<Component>();
+                foreach (Component existing in shared.Concat(made.Named.Where(n => n.Name == name).Select(n => n.Part)))
+                {
+                    if (fieldType.IsInstanceOfType(existing))
+                    {
+                        return existing;
+                    }
                 }
             }
             if (type == null)
             {
                 return null;
             }
-            GameObject child = ownPart ? Child(root, name) : holder ?? Child(root, name);
+            GameObject child = ownPart || holder == null ? Child(root, name) : holder.GetComponent(type) == null ? holder : Child(holder.transform, name);
             component = child.GetComponent(type) ?? child.AddComponent(type);
             if (component is Renderer renderer && renderer.sharedMaterial == null) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
             if (!ownPart)
             {
-                made[type] = component;
+                made.Named.Add((name, component));
             }
             Fill(component, root, made);
             return component;
         }
 
+        // The part that a field of a derived class holds, which a base class's field names under its more general type (a panel
+        // controller's view, as its base controller's uiView).
+        private static Component Inherited(Component component, Type declaring, Type fieldType)
+        {
+            for (Type type = component.GetType(); type != declaring; type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (fieldType.IsAssignableFrom(field.FieldType) && field.GetValue(component) is Component part && part != null)
+                    {
+                        return part;
+                    }
+                }
+            }
+            return null;
+        }
+
         // A menu controller takes the view beside it (MenuController.Awake, the first in its children): the MenuView named after the controller or one of its bases.
-        private static void AddMenuView(Component controller, Transform root, Dictionary<Type, Component> made)
+        private static void AddMenuView(Component controller, Transform root, Parts made)
         {
             for (Type type = controller.GetType(); type != typeof(Menu.MenuController); type = type.BaseType)
             {
@@ -440,7 +476,7 @@ namespace VRMeeting
                 if (viewType != null && typeof(Menu.MenuView).IsAssignableFrom(viewType))
                 {
                     Component view = controller.gameObject.AddComponent(viewType);
-                    made[viewType] = view;
+                    made.Own[viewType] = view;
                     Fill(view, root, made);
                     return;
                 }
@@ -505,6 +541,11 @@ namespace VRMeeting
                 return existing.gameObject;
             }
             var child = new GameObject(name);
+            if (root is RectTransform)
+            {
+                // a child of a UI object is a UI object
+                child.AddComponent<RectTransform>();
+            }
             child.transform.SetParent(root, false);
             return child;
         }

@@ -168,7 +168,7 @@ namespace VRMeeting
                 }
                 public GameObject pdsStackUiPanelTeamsTemplate => Get(nameof(pdsStackUiPanelTeamsTemplate));
                 public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate), "PDSPanelVirtualDesktopController", "PDSPanelStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView", "PDSDesktopViewerMultiDevicesController", "remoteDesktopScreensPanel/PDSDesktopViewerMultiRDScreensController", "pinCodeDlgObj/PDSDesktopViewerPinCodeDlgController");
-                public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "PDSPanelWebBrowserController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
+                public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "RectTransform", "PDSPanelWebBrowserController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
                 public GameObject pdsStackUiPanelWhiteboardTemplate => Get(nameof(pdsStackUiPanelWhiteboardTemplate), "PDSPanelWhiteboardController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
                 public GameObject pdsStackUiRotateBarTemplate => Get(nameof(pdsStackUiRotateBarTemplate), "PDSStackUiHandTrackingController");
                 public GameObject pdsTransformManipulater => Get(nameof(pdsTransformManipulater), "PDSTransformManipulater");
