@@ -48,21 +48,24 @@ namespace Start
         // A state that holds this many frames (10 s of app time) is waiting for the user.
         internal const int IdleFrames = 600;
 
-        // Arguments: [frames] [--account ID [PUBLIC NAME]]: the account that the platform has signed in.
+        // Arguments: [frames] [--account ID [PUBLIC NAME]] [--headset MODEL] [-NewLobby]: the account that the platform has
+        // signed in, the headset that it reports (none: the app runs in viewer mode); the app reads its own arguments
+        // (-NewLobby, ExtendArgumentUtils) from the command line.
         private static int Main(string[] args)
         {
-            int at = Array.IndexOf(args, "--account");
-            int maxFrames = args.Length > 0 && at != 0 ? int.Parse(args[0]) : 36000;
+            int maxFrames = args.Length > 0 && int.TryParse(args[0], out int frames) ? frames : 36000;
+            string[] account = Option(args, "--account");
             using (var backend = new Backend.BackendServer())
             {
                 backend.Start();
                 backend.WriteServerConfig(Application.persistentDataPath);
                 backend.WriteAccountConfig(Application.persistentDataPath);
-                if (at >= 0)
+                if (account.Length > 0)
                 {
-                    SignInOnPlatform(backend, args[at + 1], args.Length > at + 2 ? args[at + 2] : args[at + 1]);
-                    UsedTheAppBefore(backend, args[at + 1]);
+                    SignInOnPlatform(backend, account[0], account.Length > 1 ? account[1] : account[0]);
+                    UsedTheAppBefore(backend, account[0]);
                 }
+                WearHeadset(Option(args, "--headset").FirstOrDefault());
                 var stateManager = CreateBootScene(Console.Out);
                 string waiting = RunUntilWaiting(stateManager, maxFrames);
                 if (waiting != null)
@@ -73,6 +76,19 @@ namespace Start
                 Console.WriteLine("stopped after " + maxFrames + " frames in " + StateName(stateManager.GetCurStateId()));
                 return EngineHost.HasQuit ? 0 : 1;
             }
+        }
+
+        // The values given after an option, up to the next option.
+        private static string[] Option(string[] args, string name)
+        {
+            int at = Array.IndexOf(args, name);
+            return at < 0 ? new string[0] : args.Skip(at + 1).TakeWhile(arg => !arg.StartsWith("-")).ToArray();
+        }
+
+        // The platform reports the headset worn (its model; null: none), whose device the XR layer loads at start.
+        internal static void WearHeadset(string model)
+        {
+            UnityEngine.XR.XRDevice.Connect(model);
         }
 
         // The host signs the account in on the platform, which issues its access token; the backend knows the account (the

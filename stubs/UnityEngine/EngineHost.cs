@@ -171,6 +171,7 @@ namespace UnityEngine
             PlayerPrefs.ResetState();
             Input.ResetState();
             Screen.ResetState();
+            XR.XRDevice.Connect(null);
             Debug.unityLogger.logEnabled = true;
             Debug.unityLogger.filterLogType = LogType.Log;
         }

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.XR: no headset is present (XRSettings.enabled false, no devices).
+// Stand-in for Unity's UnityEngine.XR: a headset is present only when the host connects one (XRDevice.Connect, the start's
+// --headset): then the XR device is loaded and active and the headset reports its model; no input devices.
 using System;
 using System.Collections.Generic;
 
@@ -77,9 +78,10 @@ namespace UnityEngine.XR
 
     public static class XRSettings
     {
-        public static bool enabled { get => false; set { } }
-        public static bool isDeviceActive => false;
-        public static string loadedDeviceName => "";
+        static string s_LoadedDevice = "";
+        public static bool enabled { get; set; }
+        public static bool isDeviceActive => enabled && s_LoadedDevice.Length > 0 && XRDevice.isPresent;
+        public static string loadedDeviceName => s_LoadedDevice;
         public static string[] supportedDevices => new string[0];
         public static bool showDeviceView { get; set; } = true;
         public static float eyeTextureResolutionScale { get; set; } = 1f;
@@ -89,21 +91,31 @@ namespace UnityEngine.XR
         public static RenderTextureDescriptor eyeTextureDesc => new RenderTextureDescriptor(0, 0);
         public static bool useOcclusionMesh { get; set; } = true;
         public static float occlusionMaskScale { get; set; } = 1f;
-        public static void LoadDeviceByName(string deviceName) { }
+        public static void LoadDeviceByName(string deviceName) => s_LoadedDevice = deviceName == null || deviceName == "None" ? "" : deviceName;
         public static void LoadDeviceByName(string[] prioritizedDeviceNameList) { }
     }
 
     public static class XRDevice
     {
-        public static bool isPresent => false;
+        static string s_Model = "";
+        public static bool isPresent => s_Model.Length > 0;
         public static float refreshRate => 0f;
         public static UserPresenceState userPresence => UserPresenceState.Unsupported;
-        public static string model => "";
+        public static string model => s_Model;
         public static float fovZoomFactor { get; set; } = 1f;
         public static bool SetTrackingSpaceType(TrackingSpaceType trackingSpaceType) => false;
         public static TrackingSpaceType GetTrackingSpaceType() => TrackingSpaceType.Stationary;
         public static IntPtr GetNativePtr() => IntPtr.Zero;
         public static event Action<string> deviceLoaded;
+
+        // The host's call: a headset of this model is connected (null or empty: none), and the player's XR loads and starts its
+        // device, as it does at start.
+        public static void Connect(string headsetModel)
+        {
+            s_Model = headsetModel ?? "";
+            XRSettings.LoadDeviceByName(isPresent ? "OpenXR" : "None");
+            XRSettings.enabled = isPresent;
+        }
     }
     public enum TrackingSpaceType { Stationary = 0, RoomScale = 1 }
 

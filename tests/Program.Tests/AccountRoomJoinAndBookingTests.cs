@@ -28,7 +28,6 @@ namespace Program.Tests
         // (or, without an account, in the account choice).
         private void OpenBackend(string accountId = "alice-id")
         {
-            CommonComponent.VRSystem.ConnectedHeadSetName = null;
             session = AppSession.Boot(new BackendServer(), accountId, "Alice");
             backend = session.Backend;
             session.RunUntil(accountId == null ? "SelectAccountState" : "AvatarSetupState");

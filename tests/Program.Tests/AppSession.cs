@@ -19,7 +19,8 @@ namespace Program.Tests
     //   var session = AppSession.Boot(backend, "alice-id", "Alice");  // a fresh app: the backend stand-in (started here)
     //        // and the app's settings pointed at it, the account signed in on the platform (null: none; the backend's
     //        // account of that id, or a new one, gets the platform's token; it is a returning one that agreed to the
-    //        // terms unless agreed: false), the boot scene created; nothing run yet
+    //        // terms unless agreed: false), the headset that the platform reports (headset: "VIVE Focus 3"; none: viewer
+    //        // mode), the boot scene created; nothing run yet
     //   session.RunUntil("AvatarSetupState");          // runs frames until the app enters the state (fails with the trace)
     //   session.EnterLobby();                          // from the start to the lobby (WaitLogin): signs in, confirms the avatar
     //   session.JoinRoom("123456789", "4321");         // types the room ID and password into the lobby's login menu and
@@ -38,7 +39,7 @@ namespace Program.Tests
         private readonly Callback<GoingToEnterAppStateEvent> onEnter;
         private readonly List<Action> stopListening = new List<Action>();
 
-        private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform)
+        private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform, string headset)
         {
             EngineHost.Reset();
             Application.platform = platform;
@@ -59,15 +60,16 @@ namespace Program.Tests
                     Start.Boot.UsedTheAppBefore(backend, accountId);
                 }
             }
+            Start.Boot.WearHeadset(headset);
             StateManager = Start.Boot.CreateBootScene(TextWriter.Null);
             onEnter = e => States.Add(Start.Boot.StateName(e.stateToEnter));
             EventBus.StartListeningEvent(onEnter);
         }
 
         public static AppSession Boot(BackendServer backend, string accountId, string publicName, bool agreed = true,
-            RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
+            RuntimePlatform platform = RuntimePlatform.LinuxPlayer, string headset = null)
         {
-            return new AppSession(backend, accountId, publicName, agreed, platform);
+            return new AppSession(backend, accountId, publicName, agreed, platform, headset);
         }
 
         // Deletes the account files that an earlier run of the app left (a first start on this device).

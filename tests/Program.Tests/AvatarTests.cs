@@ -23,12 +23,11 @@ namespace Program.Tests
         public void Dispose()
         {
             session?.Dispose();
-            VRSystem.ConnectedHeadSetName = null;
         }
 
         // Alice's saved VRM avatar on the backend, the app started with her account (a returning user) signed in on the
         // platform; it signs in by itself and runs to the avatar setup.
-        private void BootToAvatarSetup(bool hasAvatar = true)
+        private void BootToAvatarSetup(bool hasAvatar = true, string headset = null)
         {
             if (hasAvatar)
             {
@@ -36,7 +35,7 @@ namespace Program.Tests
                 backend.AddAvatar("alice-id", 7, "{\"gender\":1}", (int)AvatarType.Vrm);
                 backend.SetAvatarFile(7, "vrm", VRMeeting.AvatarResources.HumanoidVrm("Alice"));
             }
-            session = AppSession.Boot(backend, "alice-id", "Alice");
+            session = AppSession.Boot(backend, "alice-id", "Alice", headset: headset);
             session.RunUntil("AvatarSetupState");
         }
 
@@ -203,8 +202,7 @@ namespace Program.Tests
         [Fact]
         public void HeadOutfitAndColourMenusLeadToTheAvatarConfirmation()
         {
-            VRSystem.ConnectedHeadSetName = "Valve Index";
-            BootToAvatarSetup();
+            BootToAvatarSetup(headset: "Valve Index");
             SelfAvatarController();
             UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.AvatarSelectionMenuController>().OnRecalibrateButtonClicked();
             VRMeeting.Menu.CalibrationMenuController calibration = null;

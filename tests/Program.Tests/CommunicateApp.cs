@@ -18,16 +18,14 @@ namespace Program.Tests
         {
             AddressBookUtils.IsSupportFriendGraph = true;
             AddressBookUtils.IsSupportBusinessCommunity = true;
-            VRSystem.ConnectedHeadSetName = headset;
             // A fresh start reads the language tables that ship with the app (an earlier test may have set its own).
             SmartLocalization.LanguageManager.ResetInstance();
-            Session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
+            Session = AppSession.Boot(new BackendServer(), "alice-id", "Alice", headset: headset);
         }
 
         public void Dispose()
         {
             PhotonNetwork.ApplicationQuit();
-            VRSystem.ConnectedHeadSetName = null;
             FriendGraph.Constants.HTTPS_PROTOCAL = "https://";
             FriendGraph.Constants.WS_PROTOCAL = "wss";
             Session.Dispose();

@@ -13,7 +13,7 @@ namespace Program.Tests
             EngineHost.Reset();
             // Viewer mode turns the controllers' input off for the whole app (a static switch); a fresh start has it on.
             IInputManager.DisableInput(false);
-            VRSystem.ConnectedHeadSetName = headset;
+            Start.Boot.WearHeadset(headset);
             return VRSystem.instance;
         }
 

@@ -31,7 +31,6 @@ namespace Program.Tests
             PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
             session?.Dispose();
-            VRSystem.ConnectedHeadSetName = null;
             File.Delete(OrgConfig);
         }
 
@@ -40,9 +39,8 @@ namespace Program.Tests
 
         private void EnterRoom(Action<BackendServer> given = null)
         {
-            VRSystem.ConnectedHeadSetName = "VIVE Focus 3";
             AddressBookUtils.IsSupportFriendGraph = true;
-            session = AppSession.Boot(backend, Alice, "Alice");
+            session = AppSession.Boot(backend, Alice, "Alice", headset: "VIVE Focus 3");
             backend.AddRoom("room-1", "pw", Alice);
             given?.Invoke(backend);
             session.EnterLobby();

@@ -37,7 +37,6 @@ namespace Program.Tests
         // into the lobby's login menu (a personal office through its own state, as the login menu goes on).
         private void EnterRoom(string roomId, string code, Action<BackendServer> given = null, string accountId = "alice-id")
         {
-            CommonComponent.VRSystem.ConnectedHeadSetName = null;
             session = AppSession.Boot(new BackendServer(), accountId, accountId.Replace("-id", ""));
             backend = session.Backend;
             if (backend.GetAccount("alice-id") == null)

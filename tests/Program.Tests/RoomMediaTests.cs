@@ -23,7 +23,6 @@ namespace Program.Tests
             PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
             session?.Dispose();
-            VRSystem.ConnectedHeadSetName = null;
         }
 
         // Job 35: the sync menu's laser pen button makes the pen in the right hand and turns it on; the button pressed again
@@ -96,10 +95,9 @@ namespace Program.Tests
         public void VirtualDesktopPanelListsThePcsScreensAndOpensOneInAWindow()
         {
             // a headset's account, whose id is as long as the RTM client id that the app cuts from it
-            VRSystem.ConnectedHeadSetName = "VIVE Focus 3";
             AddressBookUtils.IsSupportFriendGraph = true;
             const string alice = "a11ce000-0000-4000-8000-00000000a11c";
-            session = AppSession.Boot(backend, alice, "Alice");
+            session = AppSession.Boot(backend, alice, "Alice", headset: "VIVE Focus 3");
             backend.AddRoom("room-1", "pw", alice);
             session.EnterLobby();
             session.JoinRoom("room-1", "pw");

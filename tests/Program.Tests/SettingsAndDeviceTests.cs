@@ -28,7 +28,6 @@ namespace Program.Tests
 
         public void Dispose()
         {
-            VRSystem.ConnectedHeadSetName = null;
             Photon.Pun.PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
             previous?.Dispose();
@@ -37,17 +36,16 @@ namespace Program.Tests
 
         private static void Trigger<T>(T e) => EventBus.TriggerEvent(e);
 
-        // The app started with the account signed in on the platform (the headset named before the boot, the device's
+        // The app started with the account signed in on the platform (with the headset that it reports, the device's
         // language given), run to the lobby.
         private void Boot(string headset = null, string accountId = "mia-id", SystemLanguage deviceLanguage = SystemLanguage.English)
         {
-            VRSystem.ConnectedHeadSetName = headset;
             // A fresh start reads the language tables that ship with the app (an earlier test may have set its own).
             LanguageManager.ResetInstance();
             // a restart: the app starts again while the backend runs on, with the account's data as the app left it
             previous = session;
             backend ??= new BackendServer();
-            session = AppSession.Boot(backend, accountId, "Mia", agreed: previous == null);
+            session = AppSession.Boot(backend, accountId, "Mia", agreed: previous == null, headset: headset);
             Application.systemLanguage = deviceLanguage;
             if (accountId != null)
             {

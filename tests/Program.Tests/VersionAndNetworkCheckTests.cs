@@ -28,7 +28,6 @@ namespace Program.Tests
             var backend = new BackendServer();
             backend.Start();
             backend.WriteServerConfig(Application.persistentDataPath);
-            VRSystem.ConnectedHeadSetName = null;
             Assert.True(VRSystem.instance.IsNonVRMode);
             VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.UnKnow;
             DressingRoomController.IsUserInDressingRoom = false;

@@ -67,24 +67,15 @@ namespace CommonComponent
         /// <summary> True when the app runs without a headset (viewer mode). </summary>
         public bool IsNonVRMode => isNonVRMode;
 
-        /// <summary>
-        /// The headset that the device layer reports connected (its name), or empty when it reports none;
-        /// when not set, the XR layer's loaded and active device is used.
-        /// </summary>
-        public static string ConnectedHeadSetName { get; set; }
-
-        // The name of the headset worn now, or empty.
+        // The name of the headset worn now (its model, else the XR layer's loaded and active device), or empty.
         static string HeadSetName
         {
             get
             {
-                if (ConnectedHeadSetName != null)
-                {
-                    return ConnectedHeadSetName;
-                }
                 if (XRSettings.enabled && XRSettings.isDeviceActive)
                 {
-                    return string.IsNullOrEmpty(XRSettings.loadedDeviceName) ? "Unknown" : XRSettings.loadedDeviceName;
+                    string name = string.IsNullOrEmpty(XRDevice.model) ? XRSettings.loadedDeviceName : XRDevice.model;
+                    return string.IsNullOrEmpty(name) ? "Unknown" : name;
                 }
                 return string.Empty;
             }
