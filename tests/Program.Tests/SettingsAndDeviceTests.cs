@@ -72,10 +72,9 @@ namespace Program.Tests
             IntoRoom();
             int logged = session.LogLines().Count;
             Assert.True(VRMeetingControllerHintManager.instance.IsShowingRightHint, session.Trace());
-            // the touchpad's hint names the command bound to it, the teleport (the language table has no text for its key),
-            // and pressing the touchpad runs it
+            // the touchpad's hint names the command bound to it, the teleport, and pressing the touchpad runs it
             var hint = (VRMeeting.Events.ControllerHint.VrMeetingControllerHint)VRSystem.instance.RightControllerManager.CalloutHint;
-            Assert.Equal("STRING_CallOutHint_Teleport", hint.GetHintText(ButtonId.TOUCH_PAD));
+            Assert.Equal("Teleport", hint.GetHintText(ButtonId.TOUCH_PAD));
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, true);
             EngineHost.RunFrames(3);
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, false);
@@ -117,11 +116,22 @@ namespace Program.Tests
             Assert.False(loginMenu.GetComponentsInChildren<CustomVRButton>(true).Any(b => b.IsEnable));
         }
 
-        // Part 002: the wrapper's available memory is the device's answer (here this machine's), not the 0 of no answer.
+        // Part 002: the wrapper's available memory is the device's answer (here this machine's), not the 0 of no answer; the
+        // temperature is the battery's, which the device reports in tenths of a degree.
         [Fact]
-        public void MemoryStatusGivesTheDevicesAvailableMemory()
+        public void DeviceStatusGivesTheDevicesAvailableMemoryAndBatteryTemperature()
         {
             Assert.InRange(MemoryStatusWrapper.AvailMemSize, 1, int.MaxValue);
+            var device = AndroidJavaObject.Bridge;
+            AndroidJavaObject.Bridge = (cls, method, args) => method == "getIntExtra" && Equals(args[0], "temperature") ? 312 : device(cls, method, args);
+            try
+            {
+                Assert.Equal(31.2f, AndroidTemperature.Get());
+            }
+            finally
+            {
+                AndroidJavaObject.Bridge = device;
+            }
         }
 
         // Job 50: in a room, in viewer mode and in VR mode (the headset's controllers in hand), the survival guide runs its
@@ -184,6 +194,10 @@ namespace Program.Tests
             // each change saves the account's whole settings: the last save holds both
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP") && backend.GetPersonalData("mia-id").Contains("\"visualQuality\":0"),
                 "the settings were not saved to the server");
+            // a room entered in that language: its placed-objects panel counts the objects in the language's texts
+            IntoRoom();
+            var placed = FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
+            Assert.Equal("All public objects (0)", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "panelListGroupTitleText_Public").text);
 
             Boot();
             Assert.Equal("ja-JP", PDSSettingsUtils.GetLanguage());
