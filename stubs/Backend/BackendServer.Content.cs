@@ -39,7 +39,7 @@ public partial class BackendServer
             files.Add(new JObject
             {
                 ["name"] = name, ["underFolder"] = "", ["category"] = category, ["s3Key"] = accountId + "/" + name, ["thumbnailS3Key"] = "",
-                ["size"] = size, ["lastWriteTimeStamp"] = now, ["createTimeStamp"] = now, ["isAzureMedia"] = false, ["is360Video"] = false,
+                ["size"] = size, ["lastWriteTimeStamp"] = now, ["createTimeStamp"] = now, ["isAzureMedia"] = false, ["is360Video"] = content.Length > 0 && IsSphericalVideo(content[0]),
             });
             if (content.Length > 0) fileContents[accountId + "/" + name] = content;
         }
@@ -141,7 +141,7 @@ public partial class BackendServer
         }
         if (!ContentApis.Contains(key) && !FileApis.Contains(key))
         {
-            return null;
+            return RouteMedia(q, key);
         }
         var account = FindAccount(q.AuthKey);
         if (account == null)
