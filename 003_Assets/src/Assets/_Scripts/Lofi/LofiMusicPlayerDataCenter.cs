@@ -269,7 +269,7 @@ namespace VRMeeting.Lofi
 
         private void OnGetPlaylistRequestComplete(string str)
         {
-            Debug.Log(string.Format("[{0}::OnGetPlaylistRequestComplete] str:" + str, this.GetType().Name));
+            Debug.Log(string.Format("[{0}::OnGetPlaylistRequestComplete] str:{1}", this.GetType().Name, str));
             isGettingPlaylist = false;
 
             string nowInputJson = "{\"data\":" + str + "}";
@@ -521,7 +521,7 @@ namespace VRMeeting.Lofi
 
         private void OnAddPlaylistRequestComplete(string str)
         {
-            Debug.Log(string.Format("[{0}][OnAddPlaylistRequestComplete] result: " + str, this.GetType().Name));
+            Debug.Log(string.Format("[{0}][OnAddPlaylistRequestComplete] result: {1}", this.GetType().Name, str));
             isGettingPlaylist = false;
             string nowInputJson = "{\"data\":[" + str + "]}";
 
