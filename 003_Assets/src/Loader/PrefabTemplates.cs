@@ -137,6 +137,7 @@ namespace VRMeeting
             { "VfbInviteParticipantPanelView.orgMemberTagListItemPrefab", new[] { "VfbOrgMemberTagController" } },
             { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
+            { "Video360SphereManager.sphereObj", new[] { "MeshRenderer", "UpdateMultiPassStereo", "ApplyToMesh" } },
             { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "ViewerContentWindowItemController" } },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
             { "WaitLoginStateCanvasCustomAvatarController.mirrorCamPrefab", new[] { "VRAvatarRenderingFullBodyObject" } },
@@ -371,7 +372,9 @@ namespace VRMeeting
                     {
                         // An engine part (a transform, a text, a button): one of its own for each field; an abstract one (a
                         // TMP_Text) is the UI's kind of it.
-                        Transform namedChild = root.Find(field.Name);
+                        // A part named after an object of the prefab and its type (moviePlaneRenderer) is that object's own.
+                        string owner = field.Name.EndsWith(field.FieldType.Name) ? field.Name.Substring(0, field.Name.Length - field.FieldType.Name.Length) : "";
+                        Transform namedChild = root.Find(field.Name) ?? (owner.Length > 0 ? root.Find(owner) : null);
                         GameObject child = namedChild != null ? namedChild.gameObject : Child(root, field.Name);
                         Type partType = field.FieldType.IsAbstract ? EnginePart(field.FieldType) : field.FieldType;
                         Component part = field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(partType) ?? child.AddComponent(partType);

@@ -129,7 +129,7 @@ namespace VRMeeting
                 public GameObject pdsGenericOperationTutorialCard => Get(nameof(pdsGenericOperationTutorialCard));
                 public GameObject pdsInnerContentTutorialCard => Get(nameof(pdsInnerContentTutorialCard));
                 public GameObject pdsStackUiCntWinModelTemplate => Get(nameof(pdsStackUiCntWinModelTemplate), "PDSContentWindowModelMenuController", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
-                public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate), "PDSContentWindowMovMenuController", "PDSStatusBarForMovWindowController", "PDSStatusBarForMovWindowView");
+                public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate), "PDSContentWindowMovMenuController", "PDSStatusBarForMovWindowController", "PDSStatusBarForMovWindowView", "moviePlane/MeshRenderer");
                 public GameObject pdsStackUiCntWinPdfTemplate => Get(nameof(pdsStackUiCntWinPdfTemplate), "PDSContentWindowPdfMenuController", "PDSStatusBarForPdfWindowController", "PDSStatusBarForPdfWindowView");
                 public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate), "PDSContentWindowPicMenuController", "PDSStatusBarForPicWindowController", "PDSStatusBarForPicWindowView");
                 public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate), "PDSContentWindowPptMenuController", "PDSStatusBarForPptWindowController", "PDSStatusBarForPptWindowView");
