@@ -1,4 +1,5 @@
-// Stand-in for Agora RTC 4.x's engine (Agora.Rtc.RtcEngine, IRtcEngine, IRtcEngineEx, VideoSurface): in process, alone in each channel.
+// Stand-in for Agora RTC 4.x's engine (Agora.Rtc.RtcEngine, IRtcEngine, IRtcEngineEx, VideoSurface): in process; the users of other
+// clients (a PC sharing its screen) join a channel and send their video frames through the host's calls on RtcChannels.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -51,7 +52,7 @@ namespace Agora.Rtc
 
     /// <summary>
     /// The engine keeps its settings and the channels it joined; joining or leaving answers through the
-    /// event handler on a later frame, as the SDK does. No remote user ever joins.
+    /// event handler on a later frame, as the SDK does, and so does a remote user's joining or leaving a channel it is in.
     /// </summary>
     public sealed class RtcEngine : IRtcEngineEx
     {
@@ -297,6 +298,8 @@ namespace Agora.Rtc
                 if (!channels.ContainsKey(Key(conn))) return;
                 h.OnConnectionStateChanged(conn, CONNECTION_STATE_TYPE.CONNECTION_STATE_CONNECTED, CONNECTION_CHANGED_REASON_TYPE.CONNECTION_CHANGED_JOIN_SUCCESS);
                 h.OnJoinChannelSuccess(conn, 0);
+                // the users already in the channel
+                foreach (uint uid in RtcChannels.RemoteUsers(conn.channelId)) h.OnUserJoined(conn, uid, 0);
             });
             return ERROR_CODE_TYPE.ERR_OK;
         }
@@ -319,6 +322,23 @@ namespace Agora.Rtc
             return ERROR_CODE_TYPE.ERR_OK;
         }
 
+        // A remote user joined (or left) a channel: each of the engine's connections to it hears of it.
+        internal static void RemoteUserChanged(string channelId, uint uid, bool joined)
+        {
+            var engine = instance;
+            if (engine == null) return;
+            foreach (var conn in new List<RtcConnection>(engine.channels.Values))
+            {
+                if (conn.channelId != channelId) continue;
+                engine.Post(h =>
+                {
+                    if (!engine.channels.ContainsKey(Key(conn))) return;
+                    if (joined) h.OnUserJoined(conn, uid, 0);
+                    else h.OnUserOffline(conn, uid, USER_OFFLINE_REASON_TYPE.USER_OFFLINE_QUIT);
+                });
+            }
+        }
+
         private void Post(System.Action<IRtcEngineEventHandler> call)
         {
             AgoraCallbackQueue.Post(() =>
@@ -329,9 +349,71 @@ namespace Agora.Rtc
         }
     }
 
-    /// <summary>Shows a user's video on the object's renderer; no frames arrive in process.</summary>
+    /// <summary>
+    /// The other clients of the channels, as the host drives them: a user joins a channel, sends video frames (RGBA, bottom row
+    /// first) and leaves it.
+    /// </summary>
+    public static class RtcChannels
+    {
+        internal sealed class Frame
+        {
+            public int Width, Height, Number;
+            public byte[] Rgba;
+        }
+
+        private static readonly Dictionary<string, List<uint>> users = new Dictionary<string, List<uint>>();
+        private static readonly Dictionary<string, Frame> frames = new Dictionary<string, Frame>();
+
+        public static void JoinRemoteUser(string channelId, uint uid)
+        {
+            lock (users)
+            {
+                if (!users.TryGetValue(channelId, out var list)) users[channelId] = list = new List<uint>();
+                if (list.Contains(uid)) return;
+                list.Add(uid);
+            }
+            RtcEngine.RemoteUserChanged(channelId, uid, true);
+        }
+
+        public static void LeaveRemoteUser(string channelId, uint uid)
+        {
+            lock (users)
+            {
+                if (!users.TryGetValue(channelId, out var list) || !list.Remove(uid)) return;
+                frames.Remove(channelId + "#" + uid);
+            }
+            RtcEngine.RemoteUserChanged(channelId, uid, false);
+        }
+
+        /// <summary>The user's next video frame in the channel, which it has joined.</summary>
+        public static void PushVideoFrame(string channelId, uint uid, int width, int height, byte[] rgba)
+        {
+            if (rgba == null || rgba.Length != width * height * 4) throw new System.ArgumentException("an RGBA frame of " + width + "x" + height);
+            lock (users)
+            {
+                if (!users.TryGetValue(channelId, out var list) || !list.Contains(uid)) throw new System.InvalidOperationException(uid + " is not in " + channelId);
+                frames.TryGetValue(channelId + "#" + uid, out var last);
+                frames[channelId + "#" + uid] = new Frame { Width = width, Height = height, Rgba = (byte[])rgba.Clone(), Number = (last?.Number ?? 0) + 1 };
+            }
+        }
+
+        internal static List<uint> RemoteUsers(string channelId)
+        {
+            lock (users) return users.TryGetValue(channelId, out var list) ? new List<uint>(list) : new List<uint>();
+        }
+
+        internal static Frame LastFrame(string channelId, uint uid)
+        {
+            lock (users) return frames.TryGetValue(channelId + "#" + uid, out var frame) ? frame : null;
+        }
+    }
+
+    /// <summary>Shows a remote user's video on the object's renderer: each new frame of the user becomes its material's texture.</summary>
     public class VideoSurface : MonoBehaviour
     {
+        private int shownFrame;
+        private Texture2D texture;
+
         public uint Uid { get; private set; }
         public string ChannelId { get; private set; }
         public VIDEO_SOURCE_TYPE SourceType { get; private set; } = VIDEO_SOURCE_TYPE.VIDEO_SOURCE_CAMERA_PRIMARY;
@@ -342,8 +424,21 @@ namespace Agora.Rtc
             Uid = uid;
             ChannelId = channelId;
             SourceType = sourceType;
+            shownFrame = 0;
         }
 
         public void SetEnable(bool enable) { Enable = enable; }
+
+        private void Update()
+        {
+            var frame = Enable && SourceType == VIDEO_SOURCE_TYPE.VIDEO_SOURCE_REMOTE ? RtcChannels.LastFrame(ChannelId, Uid) : null;
+            var renderer = GetComponent<Renderer>();
+            if (frame == null || frame.Number == shownFrame || renderer == null || renderer.material == null) return;
+            if (texture == null || texture.width != frame.Width || texture.height != frame.Height) texture = new Texture2D(frame.Width, frame.Height, TextureFormat.RGBA32, false);
+            texture.LoadRawTextureData(frame.Rgba);
+            texture.Apply();
+            renderer.material.mainTexture = texture;
+            shownFrame = frame.Number;
+        }
     }
 }
