@@ -22,6 +22,9 @@ public partial class BackendServer
         lock (aiUsages) aiUsages.Add(new JObject { ["org_id"] = orgId, ["type"] = type, ["switch"] = @switch });
     }
 
+    // the media encryption key and salt (32 characters) of each RTC channel
+    private readonly Dictionary<string, (string Key, string Salt)> channelKeys = new Dictionary<string, (string Key, string Salt)>();
+
     /// <summary>The Agora app id that the backend hands to the app's RTM client.</summary>
     public string AgoraAppId { get; set; } = "agora-app";
 
@@ -34,6 +37,17 @@ public partial class BackendServer
                 return Ok(new JObject { ["appId"] = AgoraAppId });
             case "agora/getrtmaccesstoken":
                 return Ok(new JObject { ["token"] = "rtm-" + (string)q.Json["uid"] });
+            // an RTC channel's access token for the uid it names, with the channel's media encryption key and salt
+            case "agora/getaccesstoken":
+            {
+                string channel = (string)q.Json["channelName"] ?? "";
+                lock (channelKeys)
+                {
+                    if (!channelKeys.TryGetValue(channel, out var keys))
+                        channelKeys[channel] = keys = (System.Guid.NewGuid().ToString("N"), System.Guid.NewGuid().ToString("N"));
+                    return Ok(new JObject { ["token"] = "rtc-" + channel + "-" + (string)q.Json["uid"], ["secretKey"] = keys.Key, ["salt"] = keys.Salt });
+                }
+            }
             // the admin console's AI usages of the org (its type: 0 caption, 1 meeting; its switch: 0 off, 1 on)
             case "omc/org/ai_usage":
                 lock (aiUsages) return Raw(new JArray(aiUsages.Where(u => (string)u["org_id"] == (string)q.Json["org_id"])
