@@ -47,6 +47,7 @@ namespace Start
             typeof(VRMeeting.Notification.VRMeetingNotificationManager),
             typeof(VRMeeting.VRMeetingHighFiveManager),
             typeof(JalveVik.Video360SphereManager),
+            typeof(SyncImage.AgoraEngineInstance),
             typeof(VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager),
             typeof(VRMeeting.RoomAppearanceChangeDevice),
         };
