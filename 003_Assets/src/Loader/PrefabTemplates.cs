@@ -175,6 +175,8 @@ namespace VRMeeting
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Private", new[] { "PlacedObjectsPanelListUnit" } },
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Public", new[] { "PlacedObjectsPanelListUnit" } },
             { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
+            // the shared image is shown on the renderer's own mesh, which the renderer finds (its serialized one left empty)
+            { "SyncImageRenderer.meshRenderer", null },
         };
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
@@ -252,9 +254,10 @@ namespace VRMeeting
                         Transform child = template.transform.Find(path[0]);
                         holder = child != null ? child.gameObject : Child(template.transform, path[0]);
                     }
-                    if (holder.GetComponent(componentType) == null)
+                    if (holder.GetComponent(componentType) == null && holder.AddComponent(componentType) is Renderer renderer)
                     {
-                        holder.AddComponent(componentType);
+                        // a renderer shows a blank material in place of the art
+                        renderer.sharedMaterial = new Material(Shader.Find("Standard"));
                     }
                 }
                 FillSerializedReferences(template);
