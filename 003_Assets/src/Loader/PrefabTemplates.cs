@@ -175,6 +175,7 @@ namespace VRMeeting
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Private", new[] { "PlacedObjectsPanelListUnit" } },
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Public", new[] { "PlacedObjectsPanelListUnit" } },
             { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
+            { "PDSPanelFileBrowserSingleFileGoPoolController.singleFileTemplate", new[] { "PDSPanelFileBrowserSingleFileController", "PDSPanelFileBrowserSingleFileView" } },
             // the shared image is shown on the renderer's own mesh, which the renderer finds (its serialized one left empty)
             { "SyncImageRenderer.meshRenderer", null },
         };
@@ -190,6 +191,7 @@ namespace VRMeeting
         {
             "PDSUiStackObjView.blocker",
             "PDSDesktopViewerMultiDevicesController.remoteDesktopScreensPanel", "PDSDesktopViewerMultiDevicesController.pinCodeDlgObj",
+            "PDSContentWindowVirtualDesktopMenuController.remoteDesktopDisconnectDialog",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -340,15 +342,14 @@ namespace VRMeeting
                     else if (named && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
                     {
                         // a list of units inside the prefab that the code clones beside the first: its first unit on a child
-                        GameObject unit = Child(root, field.Name);
-                        foreach (string name in prefabComponents)
-                        {
-                            unit.AddComponent(FindComponentType(name));
-                        }
-                        FillSerializedReferences(unit);
                         var units = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
-                        units.Add(unit.GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        units.Add(Unit(root, field.Name, prefabComponents).GetComponent(field.FieldType.GetGenericArguments()[0]));
                         field.SetValue(component, units);
+                    }
+                    else if (named && typeof(Component).IsAssignableFrom(field.FieldType))
+                    {
+                        // a unit inside the prefab that the code clones (a list's item), with parts of its own
+                        field.SetValue(component, Unit(root, field.Name, prefabComponents).GetComponent(field.FieldType));
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
                     {
@@ -397,6 +398,18 @@ namespace VRMeeting
             }
         }
 
+        // A unit of the prefab that the code clones: a child with the components named, its references filled within it.
+        private static GameObject Unit(Transform root, string name, string[] componentTypeNames)
+        {
+            GameObject unit = Child(root, name);
+            foreach (string typeName in componentTypeNames)
+            {
+                unit.AddComponent(FindComponentType(typeName));
+            }
+            FillSerializedReferences(unit);
+            return unit;
+        }
+
         private static bool IsFillable(Type type)
         {
             return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Component) && type != typeof(Behaviour)
@@ -408,8 +421,8 @@ namespace VRMeeting
         private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Dictionary<Type, Component> made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
-            // A plain widget behind an I-named base is a part of its own for each field, as an engine part is.
-            bool ownPart = type != null && fieldType.IsAbstract && fieldType.Name == "I" + type.Name;
+            // A plain widget behind an I-named base, and a button, is a part of its own for each field, as an engine part is.
+            bool ownPart = type != null && (fieldType.IsAbstract && fieldType.Name == "I" + type.Name || typeof(CommonComponent.IVRButton).IsAssignableFrom(type));
             Component component;
             if (type != null && !ownPart && made.TryGetValue(type, out component))
             {
@@ -417,7 +430,7 @@ namespace VRMeeting
             }
             foreach (Component existing in made.Values)
             {
-                if (fieldType.IsInstanceOfType(existing) && (type == null || !fieldType.IsAbstract))
+                if (!ownPart && fieldType.IsInstanceOfType(existing) && (type == null || !fieldType.IsAbstract))
                 {
                     return existing;
                 }
