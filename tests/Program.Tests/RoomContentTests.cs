@@ -201,7 +201,7 @@ namespace Program.Tests
         }
 
         // Job 26: a file picked in the file browser opens in its content window: a PDF shows its first page (its pages as the file
-        // service made them), a picture and a movie their own windows; the next page button shows the second page; the publish
+        // service made them), a picture its own window; the next page button shows the second page; the publish
         // button shares the window with the room on the backend; a PDF the file service couldn't read gives the file request error.
         [Fact]
         public void FilesOpenInContentWindowsAPageTurnsAndAPublishSharesTheWindow()
@@ -209,12 +209,11 @@ namespace Program.Tests
             EnterRoom();
             backend.AddFile("alice-id", "spec.pdf", "document", 1000, Picture(40, 60), Picture(60, 40));
             backend.AddFile("alice-id", "photo.jpg", "image", 2000, Picture(30, 20));
-            backend.AddFile("alice-id", "clip.mp4", "video", 3000, new byte[16]);
             backend.AddFile("alice-id", "broken.pdf", "document", 500);
             int fileErrors = 0;
             session.Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
 
-            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("spec.pdf", d => d.OnOpenBtnClick());
+            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "spec.pdf", d => d.OnOpenBtnClick());
             var page = pdf.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf>(true);
             session.RunUntil(() => page.CurrentTexture != null, "the first page", 20000);
             Assert.Equal((2, 40), (pdf.TotalPage, page.CurrentTexture.width));
@@ -229,27 +228,26 @@ namespace Program.Tests
             Assert.Equal("pdf", shared.Type);
             Assert.Contains("spec.pdf", shared.Data);
 
-            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>("photo.jpg", d => d.OnOpenBtnClick());
+            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", d => d.OnOpenBtnClick());
             var shown = picture.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic>(true);
             session.RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
             Assert.Equal(30, shown.CurrentTexture.width);
-            var movie = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForMov, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowMovMenuController>("clip.mp4", d => d.OnOpenBtnClick());
-            Assert.NotNull(movie);
 
             Assert.Equal(0, fileErrors);
-            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("broken.pdf", d => d.OnOpenBtnClick());
+            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "broken.pdf", d => d.OnOpenBtnClick());
             session.RunUntil(() => fileErrors > 0, "the file request error", 20000);
         }
 
-        // Opens the file browser from the sync menu, picks the file and presses the open button of its preview; the new content window.
-        private TWindow Open<TDisplayer, TWindow>(string name, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
+        // Opens the file browser from the sync menu, picks the file of that name and presses the open button of its preview; the new
+        // content window.
+        internal static TWindow Open<TDisplayer, TWindow>(AppSession session, string name, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
         {
             var before = UnityEngine.Object.FindObjectsOfType<TWindow>();
             Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
             var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserController>();
             VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController file = null;
             session.RunUntil(() => (file = panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
-                .FirstOrDefault(f => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(f, "data")?.name == name)) != null, name + " listed", 20000);
+                .FirstOrDefault(f => AppSession.Part<TMPro.TextMeshProUGUI>(f, "filenameText").text == name)) != null, name + " listed", 20000);
             file.OnPressDown();
             file.OnPressUp();
             open(panel.GetComponentInChildren<TDisplayer>(true));

@@ -6,12 +6,14 @@ using Photon.Pun;
 using UnityEngine;
 using VRMeeting;
 using VRMeeting.Menu;
+using VRMeeting.PDS.UI.ContentWindow;
+using VRMeeting.PDS.UI.Panel;
 using VRMeeting.SyncMenu.Panel;
 using Xunit;
 
 namespace Program.Tests
 {
-    // Media and tools in the room (jobs 30, 32, 35): each test enters the room as the app does (from the start, signed in,
+    // Media and tools in the room (jobs 26's movies, 29, 30, 31, 32, 35): each test enters the room as the app does (from the start, signed in,
     // through the lobby's login menu), then only does what the user does there.
     public class RoomMediaTests : IDisposable
     {
@@ -91,11 +93,83 @@ namespace Program.Tests
         // Job 29: the user's PC runs the remote desktop program, a client of the same message service in the user's discover
         // channel with its name and screens; the sync menu's desktop button opens the panel, which lists the PC; the user picks
         // it, types its pin code, picks the second screen of the list, and a virtual desktop window opens and asks the PC to
-        // share that screen.
+        // share that screen; the PC answers with the screen's size and sends the screen to the share channel of the video
+        // service, and the window shows it.
         [Fact]
-        public void VirtualDesktopPanelListsThePcsScreensAndOpensOneInAWindow()
+        public void VirtualDesktopWindowShowsThePcsScreen()
         {
-            // a headset's account, whose id is as long as the RTM client id that the app cuts from it
+            var (pc, window, share) = OpenAScreenOfThePc();
+            Assert.Equal(("StartShare", 1, "ab12"), (share.Type, share.ScreenId, share.PinCode));
+
+            pc.Answer(2560, 1440);
+            var screen = new byte[4 * 2 * 4];
+            for (int i = 0; i < screen.Length; i += 4) (screen[i], screen[i + 1], screen[i + 2], screen[i + 3]) = (200, 10, 30, 255);
+            Agora.Rtc.RtcChannels.JoinRemoteUser(share.ChannelName, Pc.Uid);
+            Agora.Rtc.RtcChannels.PushVideoFrame(share.ChannelName, Pc.Uid, 4, 2, screen);
+            var image = AppSession.Part<UnityEngine.UI.RawImage>(window, "rawImage");
+            session.RunUntil(() => image.texture != null && image.texture.width == 4, "the PC's screen in the window");
+            Assert.Equal((4, 2, new Color32(200, 10, 30, 255)), (image.texture.width, image.texture.height, (Color32)((Texture2D)image.texture).GetPixel(3, 1)));
+            Assert.Equal(2560f / 1440f, window.aspectRatioFitter.aspectRatio);
+            Agora.Rtc.RtcChannels.LeaveRemoteUser(share.ChannelName, Pc.Uid);
+            pc.Dispose();
+        }
+
+        // Job 29: the remote desktop program quits while it shares: its leaving the share's control channel stops the window's
+        // image and tells the user that the device is disconnected.
+        [Fact]
+        public void VirtualDesktopWindowTellsOfThePcLeavingTheShare()
+        {
+            var (pc, window, share) = OpenAScreenOfThePc();
+            pc.Answer(1920, 1080);
+            var control = pc.Client.CreateChannel(share.ChannelName, new agora_rtm.RtmChannelEventHandler());
+            control.Join();
+            EngineHost.RunFrames(5);
+            Assert.False(AppSession.Part<GameObject>(window, "remoteDesktopDisconnectDialog").activeSelf);
+
+            control.Leave();
+            session.RunUntil(() => AppSession.Part<GameObject>(window, "remoteDesktopDisconnectDialog").activeSelf, "the disconnected dialog");
+            Assert.False(AppSession.Part<SyncImage.SyncImageRenderer>(window, "imageRenderer").IsStarted());
+            pc.Dispose();
+        }
+
+        // The user's PC in the remote desktop program: logged in to the message service, in the user's discover channel with its
+        // name and screens; it hears the app's requests and answers a share request with the shared screen's size.
+        private sealed class Pc : IDisposable
+        {
+            public const uint Uid = SyncImage.AgoraEncodeSender.SenderIdMin + 7;
+            public readonly agora_rtm.RtmClient Client;
+            public string Asked, App;
+
+            public Pc(BackendServer backend)
+            {
+                var events = new agora_rtm.RtmClientEventHandler();
+                events.OnMessageReceivedFromPeer = (id, peer, message) => (Asked, App) = (message.GetText(), peer);
+                Client = new agora_rtm.RtmClient(backend.AgoraAppId, events);
+                Client.Login("rtm-pc", "office-pc");
+                long request = 0;
+                Client.SetLocalUserAttributes(new[]
+                {
+                    new agora_rtm.RtmAttribute { key = "NAME", value = "Office PC" },
+                    new agora_rtm.RtmAttribute { key = "SCREENS", value = "[{\"Id\":0,\"Width\":1920,\"Height\":1080},{\"Id\":1,\"Width\":2560,\"Height\":1440}]" },
+                }, ref request);
+                Client.CreateChannel("RD_DISCOVER_" + VRMeeting.AgoraRtm.SyncRTMManager.instance.GetUserId(), new agora_rtm.RtmChannelEventHandler()).Join();
+            }
+
+            public void Answer(int width, int height)
+            {
+                var result = new VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.StartShareResultMessage
+                    { ScreenId = 1, ScreenWidth = width, ScreenHeight = height, EnableEncryption = true };
+                Client.SendMessageToPeer(App, Client.CreateMessage(VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.ToJson(result, "StartShareResult")));
+            }
+
+            public void Dispose() => Client.Dispose();
+        }
+
+        // From the start into the room with a headset's account (whose id is as long as the RTM client id that the app cuts from
+        // it); the user opens the desktop panel from the sync menu, picks the PC, types its pin code on the keyboard and picks its
+        // second screen: the window that opens and the share request that the PC got.
+        private (Pc, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowVirtualDesktopMenuController, VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.StartShareMessage) OpenAScreenOfThePc()
+        {
             VRSystem.ConnectedHeadSetName = "VIVE Focus 3";
             AddressBookUtils.IsSupportFriendGraph = true;
             const string alice = "a11ce000-0000-4000-8000-00000000a11c";
@@ -104,18 +178,7 @@ namespace Program.Tests
             session.EnterLobby();
             session.JoinRoom("room-1", "pw");
             session.RunUntil(() => VRMeeting.AgoraRtm.SyncRTMManager.instance.IsInited, "the RTM client did not start");
-            string asked = null;
-            var pcEvents = new agora_rtm.RtmClientEventHandler();
-            pcEvents.OnMessageReceivedFromPeer = (id, peer, message) => asked = message.GetText();
-            var pc = new agora_rtm.RtmClient(backend.AgoraAppId, pcEvents);
-            pc.Login("rtm-pc", "office-pc");
-            long request = 0;
-            pc.SetLocalUserAttributes(new[]
-            {
-                new agora_rtm.RtmAttribute { key = "NAME", value = "Office PC" },
-                new agora_rtm.RtmAttribute { key = "SCREENS", value = "[{\"Id\":0,\"Width\":1920,\"Height\":1080},{\"Id\":1,\"Width\":2560,\"Height\":1440}]" },
-            }, ref request);
-            pc.CreateChannel("RD_DISCOVER_" + VRMeeting.AgoraRtm.SyncRTMManager.instance.GetUserId(), new agora_rtm.RtmChannelEventHandler()).Join();
+            var pc = new Pc(backend);
             EngineHost.RunFrames(5);
 
             EventBus.TriggerEvent(new VRMeeting.Events.SyncMenu.PDSOpenSyncMenuEvent(Hand.RIGHT));
@@ -123,7 +186,7 @@ namespace Program.Tests
             UnityEngine.Object.FindObjectOfType<PDSDesktopViewerPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
             VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopDeviceController device = null;
             session.RunUntil(() => (device = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopDeviceController>()) != null, "the PC in the panel");
-            Assert.Equal("Office PC", Read<TMPro.TextMeshProUGUI>(device, "deviceNameText").text);
+            Assert.Equal("Office PC", AppSession.Part<TMPro.TextMeshProUGUI>(device, "deviceNameText").text);
 
             device.OnDeviceClick();
             EngineHost.RunFrames(5);
@@ -135,13 +198,150 @@ namespace Program.Tests
             var screens = Array.Empty<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>();
             session.RunUntil(() => (screens = UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>()).Length == 2, "the PC's screens");
 
-            screens.Single(s => Read<int>(s, "screenId") == 1).OnScreenClick();
-            session.RunUntil(() => asked != null, "the share request at the PC");
+            screens.Single(s => AppSession.Part<TMPro.TextMeshProUGUI>(s, "screenNameText").text.EndsWith("2")).OnScreenClick();
+            session.RunUntil(() => pc.Asked != null, "the share request at the PC");
             var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowVirtualDesktopMenuController>();
             Assert.True(window != null && window.IsRemoteDesktop(), session.Trace());
-            var share = JsonUtility.FromJson<VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.StartShareMessage>(asked);
-            Assert.Equal(("StartShare", 1, "ab12"), (share.Type, share.ScreenId, share.PinCode));
-            pc.Dispose();
+            return (pc, window, JsonUtility.FromJson<VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.StartShareMessage>(pc.Asked));
+        }
+
+        // Job 26: a movie of the account's storage, picked in the file browser and opened, plays in its window: the window's player
+        // streams the file from the address the file service gives, under its name and with the length of its movie header.
+        [Fact]
+        public void MoviePickedInTheFileBrowserPlaysInItsWindow()
+        {
+            session = SyncMenuAndDialogTests.EnterRoom(backend);
+            byte[] clip = Movie(90, spherical: false);
+            backend.AddFile("alice-id", "clip.mp4", "video", clip.Length, clip);
+            var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "clip.mp4", d => d.OnOpenBtnClick());
+            var player = PlayerOf("clip.mp4");
+            Assert.Equal(JalveVik.MovieTexture.State.Start, player.GetComponent<JalveVik.MovieTexture>().GetState());
+            Assert.True(window.IsPlay && !window.Is360Video);
+            Assert.Equal(clip, new System.Net.Http.HttpClient().GetByteArrayAsync(player.MediaPath.Path).Result);
+            Assert.Equal(("clip.mp4", 90f), (AppSession.Part<TMPro.TextMeshProUGUI>(window, "titleText").text, AppSession.Part<UnityEngine.UI.Slider>(window, "playTimeSlider").maxValue));
+            Assert.IsType<RenderTexture>(AppSession.Part<MeshRenderer>(window, "moviePlane").material.mainTexture);
+        }
+
+        // Job 31: a 360 video (one with spherical metadata) picked in the file browser offers its "open as 360" button; opened so,
+        // the video surrounds the user on the room's 360 sphere, paused, and the 360 panel's play button plays it there.
+        [Fact]
+        public void VideoOpenedAs360PlaysOnTheSphere()
+        {
+            session = SyncMenuAndDialogTests.EnterRoom(backend);
+            backend.AddFile("alice-id", "dive.mp4", "video", 100, Movie(120, spherical: true));
+            var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "dive.mp4", d =>
+            {
+                Assert.True(Offers360(d));
+                d.OnOpenAs360BtnClick();
+            });
+            var spheres = JalveVik.Video360SphereManager.Instance;
+            var sphere = AppSession.Part<RenderHeads.Media.AVProVideo.ApplyToMesh>(spheres, "sphereObj");
+            session.RunUntil(() => spheres.IsShow && sphere.Player != null, "the 360 sphere");
+            EngineHost.RunFrames(5);
+            Assert.False(sphere.Player.IsPlaying() || window.IsPlay);
+
+            AppSession.Part<JalveVik.Control360PanelController>(spheres, "controlPanel").OnPlayPauseClicked();
+            session.RunUntil(() => sphere.Player.IsPlaying(), "the 360 video playing");
+            Assert.Same(PlayerOf("dive.mp4"), sphere.Player);
+            Assert.True(window.IsPlay && window.Is360Video);
+        }
+
+        // Job 26's rules: a movie without spherical metadata offers no 360 button; a file that the file service can't read gives
+        // the file request error and nothing plays.
+        [Fact]
+        public void MovieOffersNo360ButtonAndAnUnreadableOneGivesTheFileError()
+        {
+            session = SyncMenuAndDialogTests.EnterRoom(backend);
+            backend.AddFile("alice-id", "clip.mp4", "video", 100, Movie(30, spherical: false));
+            backend.AddFile("alice-id", "broken.mp4", "video", 100);
+            int fileErrors = 0;
+            session.Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
+            RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "clip.mp4", d =>
+            {
+                Assert.False(Offers360(d));
+                d.OnOpenBtnClick();
+            });
+            Assert.Equal(0, fileErrors);
+
+            RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "broken.mp4", d => d.OnOpenBtnClick());
+            session.RunUntil(() => fileErrors > 0, "the file request error");
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<RenderHeads.Media.AVProVideo.MediaPlayer>(), p => p.MediaPath.Path?.EndsWith("broken.mp4") == true);
+        }
+
+        // Whether the file browser's preview of a movie offers to open it as a 360 video, once the file service has told.
+        private bool Offers360(PDSFileDisplayerForMov preview)
+        {
+            session.RunUntil(() => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(preview, "openBtn").IsEnable, "the movie's data");
+            return AppSession.Part<GameObject>(preview, "openAs360VideoBtn").activeSelf;
+        }
+
+        // Job 31: on a PC, the room's lo-fi music player starts the newest track of the account's playlist (kept on the backend, as
+        // the web window's playlist button adds them); the user presses next, then play, and the player plays the other track.
+        [Fact]
+        public void LofiPlayerPlaysTheTrackPickedFromTheAccountsPlaylist()
+        {
+            session = AppSession.Boot(backend, "alice-id", "Alice", platform: RuntimePlatform.WindowsPlayer);
+            backend.AddRoom("room-1", "pw", "alice-id");
+            backend.AddPlaylistTrack("alice-id", "Rain", "https://www.youtube.com/watch?v=aaaaaaaaaaa");
+            backend.AddPlaylistTrack("alice-id", "Night", "https://www.youtube.com/watch?v=bbbbbbbbbbb");
+            session.EnterLobby();
+            session.JoinRoom("room-1", "pw");
+            var music = VRMeeting.Lofi.LofiMusicPlayerDataCenter.GetMusicInPersonalSpaceInstance();
+            session.RunUntil(() => music.GetTitle() == "Night", "the newest track");
+
+            var player = UnityEngine.Object.FindObjectOfType<VRMeeting.Lofi.LofiMusicPlayerHandler>();
+            player.Next();
+            player.Play();
+            EngineHost.RunFrames(5);
+            Assert.Equal(("Rain", true), (music.GetTitle(), music.IsPlay()));
+            Assert.True(AppSession.Part<GameObject>(player, "pauseButton").activeSelf);
+        }
+
+        // Job 31's rules: the playlist is the account's own: another account's tracks are not played, and with none the player's
+        // next and play buttons (pressed by mistake) play nothing.
+        [Fact]
+        public void LofiPlaylistIsTheAccountsOwn()
+        {
+            session = SyncMenuAndDialogTests.EnterRoom(backend);
+            backend.AddAccount("bob-id", "bob-token", "Bob");
+            backend.AddPlaylistTrack("bob-id", "Bob's track", "https://www.youtube.com/watch?v=ccccccccccc");
+            var music = VRMeeting.Lofi.LofiMusicPlayerDataCenter.GetMusicInPersonalSpaceInstance();
+            session.RunUntil(() => session.Logged("OnGetPlaylistRequestComplete"), "the playlist");
+            var player = UnityEngine.Object.FindObjectOfType<VRMeeting.Lofi.LofiMusicPlayerHandler>();
+            player.Next();
+            player.Play();
+            EngineHost.RunFrames(5);
+            Assert.Empty(music.GetMusics());
+            Assert.False(music.IsPlay());
+            Assert.Equal(new[] { "Bob's track" }, backend.GetPlaylist("bob-id"));
+        }
+
+        // The window's player of the movie of that name, once it plays.
+        private RenderHeads.Media.AVProVideo.MediaPlayer PlayerOf(string name)
+        {
+            RenderHeads.Media.AVProVideo.MediaPlayer player = null;
+            session.RunUntil(() => (player = UnityEngine.Object.FindObjectsOfType<RenderHeads.Media.AVProVideo.MediaPlayer>()
+                .FirstOrDefault(p => p.IsPlaying() && p.MediaPath.Path.EndsWith(name))) != null, name + " playing");
+            return player;
+        }
+
+        // An MP4 movie as far as the file service reads it: its movie header (time scale 1000, the length), and for a 360 video
+        // the spherical video box.
+        private static byte[] Movie(int seconds, bool spherical)
+        {
+            var movie = new System.Collections.Generic.List<byte>();
+            void Box(string type, params byte[] content)
+            {
+                movie.AddRange(BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder(8 + content.Length)));
+                movie.AddRange(System.Text.Encoding.ASCII.GetBytes(type));
+                movie.AddRange(content);
+            }
+            var header = new byte[20];
+            BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder(1000)).CopyTo(header, 12);
+            BitConverter.GetBytes(System.Net.IPAddress.HostToNetworkOrder(seconds * 1000)).CopyTo(header, 16);
+            Box("mvhd", header);
+            if (spherical) Box("sv3d");
+            return movie.ToArray();
         }
 
         private static T Read<T>(object target, string field)
