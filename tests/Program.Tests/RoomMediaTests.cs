@@ -247,7 +247,7 @@ namespace Program.Tests
         }
 
         // Job 26's rules: a movie without spherical metadata offers no 360 button; a file that the file service can't read gives
-        // the file request error and nothing plays.
+        // the file request error and nothing plays (the first movie's window asked for its HD version too, which isn't there).
         [Fact]
         public void MovieOffersNo360ButtonAndAnUnreadableOneGivesTheFileError()
         {
@@ -261,10 +261,12 @@ namespace Program.Tests
                 Assert.False(Offers360(d));
                 d.OnOpenBtnClick();
             });
-            Assert.Equal(0, fileErrors);
+            PlayerOf("clip.mp4");
+            session.RunUntil(() => session.Logged("not find hd movie data"), "the HD version asked for");
+            int errors = fileErrors;
 
             RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "broken.mp4", d => d.OnOpenBtnClick());
-            session.RunUntil(() => fileErrors > 0, "the file request error");
+            session.RunUntil(() => fileErrors > errors, "the file request error");
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<RenderHeads.Media.AVProVideo.MediaPlayer>(), p => p.MediaPath.Path?.EndsWith("broken.mp4") == true);
         }
 
