@@ -138,6 +138,7 @@ namespace VRMeeting
             { "VfbInviteParticipantPanelView.orgMemberTagListItemPrefab", new[] { "VfbOrgMemberTagController" } },
             { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
+            { "Video360SphereManager.sphereObj", new[] { "MeshRenderer", "UpdateMultiPassStereo", "ApplyToMesh" } },
             { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "ViewerContentWindowItemController" } },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
             { "WaitLoginStateCanvasCustomAvatarController.mirrorCamPrefab", new[] { "VRAvatarRenderingFullBodyObject" } },
@@ -178,6 +179,9 @@ namespace VRMeeting
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Private", new[] { "PlacedObjectsPanelListUnit" } },
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Public", new[] { "PlacedObjectsPanelListUnit" } },
             { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
+            { "PDSPanelFileBrowserSingleFileGoPoolController.singleFileTemplate", new[] { "PDSPanelFileBrowserSingleFileController", "PDSPanelFileBrowserSingleFileView" } },
+            // the shared image is shown on the renderer's own mesh, which the renderer finds (its serialized one left empty)
+            { "SyncImageRenderer.meshRenderer", null },
         };
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
@@ -191,6 +195,7 @@ namespace VRMeeting
         {
             "PDSUiStackObjView.blocker",
             "PDSDesktopViewerMultiDevicesController.remoteDesktopScreensPanel", "PDSDesktopViewerMultiDevicesController.pinCodeDlgObj",
+            "PDSContentWindowVirtualDesktopMenuController.remoteDesktopDisconnectDialog",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -255,9 +260,10 @@ namespace VRMeeting
                         Transform child = template.transform.Find(path[0]);
                         holder = child != null ? child.gameObject : Child(template.transform, path[0]);
                     }
-                    if (holder.GetComponent(componentType) == null)
+                    if (holder.GetComponent(componentType) == null && holder.AddComponent(componentType) is Renderer renderer)
                     {
-                        holder.AddComponent(componentType);
+                        // a renderer shows a blank material in place of the art
+                        renderer.sharedMaterial = new Material(Shader.Find("Standard"));
                     }
                 }
                 FillSerializedReferences(template);
@@ -341,15 +347,14 @@ namespace VRMeeting
                     else if (named && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
                     {
                         // a list of units inside the prefab that the code clones beside the first: its first unit on a child
-                        GameObject unit = Child(root, field.Name);
-                        foreach (string name in prefabComponents)
-                        {
-                            unit.AddComponent(FindComponentType(name));
-                        }
-                        FillSerializedReferences(unit);
                         var units = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
-                        units.Add(unit.GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        units.Add(Unit(root, field.Name, prefabComponents).GetComponent(field.FieldType.GetGenericArguments()[0]));
                         field.SetValue(component, units);
+                    }
+                    else if (named && typeof(Component).IsAssignableFrom(field.FieldType))
+                    {
+                        // a unit inside the prefab that the code clones (a list's item), with parts of its own
+                        field.SetValue(component, Unit(root, field.Name, prefabComponents).GetComponent(field.FieldType));
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
                     {
@@ -377,7 +382,9 @@ namespace VRMeeting
                     {
                         // An engine part (a transform, a text, a button): one of its own for each field; an abstract one (a
                         // TMP_Text) is the UI's kind of it.
-                        Transform namedChild = root.Find(field.Name);
+                        // A part named after an object of the prefab and its type (moviePlaneRenderer) is that object's own.
+                        string owner = field.Name.EndsWith(field.FieldType.Name) ? field.Name.Substring(0, field.Name.Length - field.FieldType.Name.Length) : "";
+                        Transform namedChild = root.Find(field.Name) ?? (owner.Length > 0 ? root.Find(owner) : null);
                         GameObject child = namedChild != null ? namedChild.gameObject : Child(root, field.Name);
                         Type partType = field.FieldType.IsAbstract ? EnginePart(field.FieldType) : field.FieldType;
                         Component part = field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(partType) ?? child.AddComponent(partType);
@@ -396,6 +403,18 @@ namespace VRMeeting
                 }
             }
             made.Filling.Remove(component);
+        }
+
+        // A unit of the prefab that the code clones: a child with the components named, its references filled within it.
+        private static GameObject Unit(Transform root, string name, string[] componentTypeNames)
+        {
+            GameObject unit = Child(root, name);
+            foreach (string typeName in componentTypeNames)
+            {
+                unit.AddComponent(FindComponentType(typeName));
+            }
+            FillSerializedReferences(unit);
+            return unit;
         }
 
         private static bool IsFillable(Type type)
@@ -420,8 +439,8 @@ namespace VRMeeting
         private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Parts made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
-            // A plain widget behind an I-named base is a part of its own for each field, as an engine part is.
-            bool ownPart = type != null && fieldType.IsAbstract && fieldType.Name == "I" + type.Name;
+            // A plain widget behind an I-named base, and a button, is a part of its own for each field, as an engine part is.
+            bool ownPart = type != null && (fieldType.IsAbstract && fieldType.Name == "I" + type.Name || typeof(CommonComponent.IVRButton).IsAssignableFrom(type));
             Component component;
             if (!ownPart)
             {
