@@ -276,6 +276,8 @@ namespace VRMeeting.HostControl
             if (meetingData == null)
             {
                 Debug.LogError($"[{TAG}::RetrieveVfbHostList] Could not find OrgMeetingData by token: {token}");
+                isRetrievingData = false;
+                UpdateRequest();
                 yield break;
             }
 
