@@ -176,6 +176,17 @@ namespace VRMeeting
             { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
         };
 
+        // The units that a prefab holds each with its own serialized value, by "ComponentType.fieldName" (a list field: the list of
+        // them; a transform field: its children): the unit's "ComponentType.valueField", then one unit a value, on a child of its name.
+        public static readonly Dictionary<string, string[]> ValueUnits = new Dictionary<string, string[]>
+        {
+            // the roles panel's lock buttons, one a host-control command: a user's in the user's lock dialog, the room's under the root
+            { "IndividualControlDialogCtrl.lockBtns", new[] { "RolesAndPermissionsLockBtnCtrl.lockCommand",
+                "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
+            { "RolesAndPermissionsPanelController.lockBtnRoot", new[] { "RolesAndPermissionsLockBtnCtrl.lockCommand",
+                "LockAll", "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
+        };
+
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
         private static readonly HashSet<string> PrefabAssetFields = new HashSet<string>
         {
@@ -299,6 +310,11 @@ namespace VRMeeting
                         continue;
                     }
                     string[] prefabComponents;
+                    if (ValueUnits.TryGetValue(type.Name + "." + field.Name, out prefabComponents))
+                    {
+                        field.SetValue(component, AddValueUnits(field, component, root, prefabComponents));
+                        continue;
+                    }
                     bool named = PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents);
                     if (named && prefabComponents == null)
                     {
@@ -389,6 +405,26 @@ namespace VRMeeting
                     }
                 }
             }
+        }
+
+        // The units of a ValueUnits field, each with its value and its own references: beside the component that lists them, or under
+        // the transform that holds them.
+        private static object AddValueUnits(FieldInfo field, Component owner, Transform root, string[] units)
+        {
+            string[] valueField = units[0].Split('.');
+            Type unitType = FindComponentType(valueField[0]);
+            FieldInfo value = unitType.GetField(valueField[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Transform holder = field.FieldType == typeof(Transform) ? Child(root, field.Name).transform : owner.transform;
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(unitType));
+            for (int i = 1; i < units.Length; i++)
+            {
+                GameObject unit = Child(holder, units[i]);
+                Component unitComponent = unit.AddComponent(unitType);
+                value.SetValue(unitComponent, Enum.Parse(value.FieldType, units[i]));
+                FillSerializedReferences(unit);
+                list.Add(unitComponent);
+            }
+            return field.FieldType == typeof(Transform) ? (object)holder : list;
         }
 
         private static bool IsFillable(Type type)
