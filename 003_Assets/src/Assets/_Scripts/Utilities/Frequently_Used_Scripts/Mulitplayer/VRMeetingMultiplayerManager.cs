@@ -255,6 +255,11 @@ namespace VRMeeting.Multiplayer
             {
                 user = new User(new UserProfile(playerInfo.playerId, playerInfo.playerName), null);
             }
+            else
+            {
+                // no longer one of the room's online users, as the event's listeners read them
+                VRMeetingDataManager.instance.UsersData.RemoveUser(playerInfo.playerId);
+            }
             EventBus.TriggerEvent(new OtherPlayerLeftRoomEvent(user));
         }
 
