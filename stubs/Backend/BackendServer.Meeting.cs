@@ -30,6 +30,8 @@ public partial class BackendServer
     private readonly Dictionary<string, List<string>> visitedSpaces = new Dictionary<string, List<string>>();
     private readonly Dictionary<string, JObject> lastJoinedSpaces = new Dictionary<string, JObject>();
     private readonly Dictionary<string, string> lastUsedOmcSpaces = new Dictionary<string, string>();
+    // The admin console's record of guests entering its spaces: "room token/account id".
+    private readonly HashSet<string> guestEntries = new HashSet<string>();
     private readonly Dictionary<string, string> orgOfAccount = new Dictionary<string, string>();
     private readonly HashSet<string> lockedRooms = new HashSet<string>();
 
@@ -66,13 +68,13 @@ public partial class BackendServer
         lock (gate) publicSpaces.Add(space);
     }
 
-    /// <summary>The admin console's space record (omc/space/info), by its "space_id".</summary>
+    /// <summary>The admin console's space record (omc/space/info), by its "space_id"; its "ownerList" ({acc_id, name}) gives is_owner.</summary>
     public void AddOmcSpace(JObject space)
     {
         lock (gate) omcSpaces[(string)space["space_id"]] = space;
     }
 
-    /// <summary>The admin console's building record (omc/building/info), by its "building_id".</summary>
+    /// <summary>The admin console's building record (omc/building/info), by its "building_id"; its "ownerList" gives is_owner.</summary>
     public void AddOmcBuilding(JObject building)
     {
         lock (gate) omcBuildings[(string)building["building_id"]] = building;
@@ -140,6 +142,12 @@ public partial class BackendServer
     public bool GetUserLock(string roomToken, string userId, string lockName)
     {
         lock (gate) return userLocks.TryGetValue(roomToken, out var users) && users.TryGetValue(userId, out var status) && (bool)status[lockName];
+    }
+
+    /// <summary>Whether the admin console recorded the account entering the space of that room token as a guest.</summary>
+    public bool GuestEntered(string roomToken, string accountId)
+    {
+        lock (gate) return guestEntries.Contains(roomToken + "/" + accountId);
     }
 
     /// <summary>The tables shared in the room, as gettables answers them.</summary>
@@ -470,16 +478,23 @@ public partial class BackendServer
             switch (api)
             {
                 case "space/info":
-                    return Raw(omcSpaces.TryGetValue((string)q.Json["space_id"] ?? "", out var space) ? new JObject { ["space"] = space.DeepClone() } : new JObject());
+                    return Raw(omcSpaces.TryGetValue((string)q.Json["space_id"] ?? "", out var space) ? new JObject { ["space"] = OwnedBy(space, FindAccount(q.AuthKey).Id) } : new JObject());
+                case "space/set_guest_entry_time":
+                    guestEntries.Add((string)q.Json["room_token"] + "/" + FindAccount(q.AuthKey).Id);
+                    return Raw(new JObject { ["message"] = "ok" });
                 case "space/update_last_used":
                     lastUsedOmcSpaces[FindAccount(q.AuthKey).Id] = (string)q.Json["room_token"];
                     return Raw(new JObject { ["message"] = "ok" });
                 case "user/info_byaccid":
+                    // an org member's record, else the plain record of an account without an org
                     return Raw(new JObject { ["members"] = new JArray(((JArray)q.Json["account_ids"] ?? new JArray()).Select(id => (string)id)
-                        .Where(omcMembers.ContainsKey).Select(id => omcMembers[id].DeepClone())) });
+                        .Select(id => omcMembers.TryGetValue(id, out var m) ? m.DeepClone() : accounts.Where(a => a.Id == id).Select(a => new JObject
+                        {
+                            ["acc_id"] = a.Id, ["name"] = a.Name, ["email"] = "", ["job_title"] = "", ["org"] = new JArray(),
+                        }).FirstOrDefault()).Where(m => m != null)) });
                 case "user/buildings":
                     return Raw(new JObject { ["buildings"] = new JArray((omcMemberBuildings.TryGetValue((string)q.Json["account_id"] ?? "", out var ids) ? ids : new string[0])
-                        .Where(omcBuildings.ContainsKey).Select(id => new JObject { ["building_id"] = id, ["name"] = omcBuildings[id]["name"], ["is_owner"] = false })) });
+                        .Where(omcBuildings.ContainsKey).Select(id => new JObject { ["building_id"] = id, ["name"] = omcBuildings[id]["name"], ["is_owner"] = OwnedBy(omcBuildings[id], (string)q.Json["account_id"])["is_owner"] })) });
                 case "user/update_name":
                     var member = FindAccount(q.AuthKey);
                     member.Name = (string)q.Json["username"] ?? member.Name;
@@ -490,7 +505,7 @@ public partial class BackendServer
                     return Raw(new JObject { ["message"] = "ok" });
                 case "building/info":
                     return Raw(omcBuildings.TryGetValue((string)q.Json["building_id"] ?? "", out var building)
-                        ? new JObject { ["building_info"] = building.DeepClone() } : new JObject());
+                        ? new JObject { ["building_info"] = OwnedBy(building, FindAccount(q.AuthKey).Id) } : new JObject());
                 case "org/members":
                 {
                     string org = (string)q.Json["org_id"];
@@ -509,5 +524,13 @@ public partial class BackendServer
             }
         }
         return null;
+    }
+
+    // The space's or building's record as the account sees it: is_owner when its owner list names the account.
+    private static JObject OwnedBy(JObject record, string accountId)
+    {
+        var seen = (JObject)record.DeepClone();
+        seen["is_owner"] = (record["ownerList"] as JArray ?? new JArray()).Any(owner => (string)owner["acc_id"] == accountId);
+        return seen;
     }
 }
