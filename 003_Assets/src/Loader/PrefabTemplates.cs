@@ -7,7 +7,7 @@ namespace VRMeeting
 {
     // Builds the prefab templates in code: a plain GameObject with the named components, kept under an
     // inactive root so that the template itself never runs; its instances (Object.Instantiate) do.
-    // A component named "Child/Type" sits on the template's child of that name.
+    // A component named "Child/Type" sits on the template's child of that name ("Child/Grandchild/Type" on its child's child).
     // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
     // field of one of the app's component types with the template's component of that type (or a subclass),
     // else a new one (its own references filled the same way, each type once per template) on a child of the
@@ -248,7 +248,7 @@ namespace VRMeeting
             {
                 for (int i = 0; i < componentTypeNames.Length; i++)
                 {
-                    // "Child/Type" puts the component on the template's child of that name.
+                    // "Child/Type" puts the component on the template's child of that name, "Child/Grandchild/Type" deeper.
                     string[] path = componentTypeNames[i].Split('/');
                     Type componentType = FindComponentType(path[path.Length - 1]);
                     if (componentType == null)
@@ -257,10 +257,9 @@ namespace VRMeeting
                         continue;
                     }
                     GameObject holder = template;
-                    if (path.Length > 1)
+                    for (int level = 0; level < path.Length - 1; level++)
                     {
-                        Transform child = template.transform.Find(path[0]);
-                        holder = child != null ? child.gameObject : Child(template.transform, path[0]);
+                        holder = Child(holder.transform, path[level]);
                     }
                     if (holder.GetComponent(componentType) == null)
                     {

@@ -267,7 +267,12 @@ namespace VRMeeting
                 public GameObject userInVideo360ModeDevicePrefab => Get(nameof(userInVideo360ModeDevicePrefab), "UserInVideo360ModeDevice");
                 public GameObject userProfileDevicePrefab => Get(nameof(userProfileDevicePrefab), "UserProfileDevice");
                 public GameObject userRoleDevicePrefab => Get(nameof(userRoleDevicePrefab), "UserRoleDevice");
-                public GameObject viverseCalendarDevicePrefab => Get(nameof(viverseCalendarDevicePrefab), "CalendarDevice", "AltatroCalendarController", "scrollContent/UnityEngine.RectTransform");
+                public GameObject viverseCalendarDevicePrefab => Get(nameof(viverseCalendarDevicePrefab), "CalendarDevice", "AltatroCalendarController", "scrollContent/UnityEngine.RectTransform", "closeBtnVR/InteractButton",
+                    "lineRoot/UnityEngine.RectTransform", "lineDay1/UnityEngine.RectTransform", "lineDay1/Line/UnityEngine.RectTransform",
+                    "lineDay2/UnityEngine.RectTransform", "lineDay2/Line/UnityEngine.RectTransform", "lineDay3/UnityEngine.RectTransform",
+                    "lineDay3/Line/UnityEngine.RectTransform", "lineDay4/UnityEngine.RectTransform", "lineDay4/Line/UnityEngine.RectTransform",
+                    "lineDay5/UnityEngine.RectTransform", "lineDay5/Line/UnityEngine.RectTransform",
+                    "sessionItem/UnityEngine.RectTransform", "sessionItem/BoxCollider", "sessionItem/Title/TMPro.TextMeshProUGUI");
                 public GameObject viverseForBusinessDevicePrefab => Get(nameof(viverseForBusinessDevicePrefab), "ViverseForBusinessDevice");
                 public GameObject viversePortalEnterVersionDevicePrefab => Get(nameof(viversePortalEnterVersionDevicePrefab), "AltatroPortalEnterVersionDevice");
                 public GameObject viversePublicSpaceDashboardDevicePrefab => Get(nameof(viversePublicSpaceDashboardDevicePrefab), "ViversePublicSpaceDashboardDevice", "AltatroPublicSpaceDashboardDevice");

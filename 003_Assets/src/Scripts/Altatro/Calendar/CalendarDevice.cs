@@ -1,13 +1,19 @@
 using System;
 using System.Collections.Generic;
+using CommonComponent;
 using UnityEngine;
 using VRMeeting.Altatro.DynamicSession;
+using VRMeeting.Altatro.VFB.Events;
 using VRMeeting.Data;
+using VRMeeting.Events;
 using VRMeeting.TimeUtils;
+using VRMeeting.ViverseHomeUI.Events;
 
 namespace VRMeeting.Altatro.Calendar
 {
-    // Loads the user's dynamic sessions of a time range for the calendar ui, split in one-day and multi-day sessions.
+    // Loads the user's dynamic sessions of a time range for the calendar ui, split in one-day and multi-day sessions. It is the
+    // agenda's side of the room: asked to show the agenda (the control bar's calendar button, the sync menu's guide in an org's
+    // space) it opens its calendar, and the calendar's close hides it.
     public class CalendarDevice : MonoBehaviour
     {
         private List<DynamicSessionData> listSession = new List<DynamicSessionData>();
@@ -22,6 +28,38 @@ namespace VRMeeting.Altatro.Calendar
         public List<DynamicSessionData> ListMultiDaySession
         {
             get { return listMultiDaySession; }
+        }
+
+        private void OnEnable()
+        {
+            EventBus.StartListeningEvent<ShowOrHideAgendaEvent>(OnShowOrHideAgenda);
+            EventBus.StartListeningEvent<HideAgendaEvent>(OnHideAgenda);
+        }
+
+        private void OnDisable()
+        {
+            EventBus.StopListeningEvent<ShowOrHideAgendaEvent>(OnShowOrHideAgenda);
+            EventBus.StopListeningEvent<HideAgendaEvent>(OnHideAgenda);
+        }
+
+        private void OnShowOrHideAgenda(ShowOrHideAgendaEvent inEvent)
+        {
+            AltatroCalendarController calendar = GetComponentInChildren<AltatroCalendarController>(true);
+            if (inEvent.bShow)
+            {
+                calendar.OpenCalendar(this);
+                EventBus.TriggerEvent(new AgendaOpenedEvent(gameObject));
+            }
+            else
+            {
+                calendar.SetCalendarHide();
+                EventBus.TriggerEvent(new AgendaClosedEvent(gameObject));
+            }
+        }
+
+        private void OnHideAgenda(HideAgendaEvent inEvent)
+        {
+            EventBus.TriggerEvent(new ShowOrHideAgendaEvent(false));
         }
 
         public void RefreshCalendar(DateTime inStartDate, DateTime inEndDate, Action<bool> inCb)

@@ -755,7 +755,7 @@ namespace VRMeeting.NoneVR.UICanvas
         {
             Debug.Log("[ViewerInRoomControlBarController::OnCalendarButtonClick]");
             OnInRoomButtonsClick(InRoomButtonEnum.Calendar);
-            EventBus.TriggerEvent(new SwitchAgendaVisibleEvent(true));
+            EventBus.TriggerEvent(new ShowOrHideAgendaEvent(true));
         }
 
         public void OnCalendarButtonHoverEnter()
