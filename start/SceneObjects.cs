@@ -51,6 +51,10 @@ namespace Start
             typeof(VRMeeting.RoomAppearanceChangeDevice),
         };
 
+        // The lobby's scenes, where a personal office runs (the room scene's load is skipped for it): what the office's room reaches there.
+        private static readonly string[] LobbyScenes = { "UserLoginScene", "LobbyScene" };
+        internal static readonly Type[] LobbyScene = { typeof(JalveVik.Video360SphereManager) };
+
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.
         private static readonly string[] NotRooms = { "InitializationScene", "UserLoginScene", "LogoScene", "LobbyScene", "LoadingScene" };
 
@@ -67,6 +71,13 @@ namespace Start
             if (Array.IndexOf(NotRooms, scene.name) < 0)
             {
                 foreach (var type in RoomScene)
+                {
+                    Create(type);
+                }
+            }
+            else if (Array.IndexOf(LobbyScenes, scene.name) >= 0)
+            {
+                foreach (var type in LobbyScene)
                 {
                     Create(type);
                 }
