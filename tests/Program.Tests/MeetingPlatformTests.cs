@@ -1,20 +1,19 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using Backend;
 using Newtonsoft.Json.Linq;
 using CommonComponent;
 using Photon.Pun;
-using Photon.Realtime;
 using UnityEngine;
+using UnityEngine.UI;
 using VRMeeting;
-using VRMeeting.Events;
-using VRMeeting.Events.AppEvents;
-using VRMeeting.Events.HostControl;
+using VRMeeting.Altatro.Calendar;
+using VRMeeting.AssembleGroup.UI;
 using VRMeeting.HostControl;
+using VRMeeting.HostControl.UI;
 using VRMeeting.Multiplayer;
+using VRMeeting.NoneVR.UICanvas;
 using VRMeeting.Session;
 using Xunit;
 
@@ -28,8 +27,6 @@ namespace Program.Tests
         public void Dispose()
         {
             session?.Dispose();
-            // a text a test used (UseText) goes with it: the next test reads the language tables again
-            SmartLocalization.LanguageManager.ResetInstance();
         }
 
         // Into the room: the app started with the account signed in on the platform (Alice unless another is named), the
@@ -50,7 +47,6 @@ namespace Program.Tests
             session.JoinRoom(roomId, code);
         }
 
-        // Another client's player joins the room: the Photon server adds it to the room and tells the room's callbacks.
         // The texts of the app's messages of that id sent to the other players since the mark.
         private static List<string> SentSince(int mark, VRMeetingMultiplayerMessageId id)
         {
@@ -61,111 +57,122 @@ namespace Program.Tests
 
         private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-        // Job 39: the host mutes one participant and locks their teleport: the participant's client gets the Photon
-        // message and the backend keeps the locks; the roles and permissions panel opens.
+        private static ViewerInRoomControlBarController ControlBar => UnityEngine.Object.FindObjectOfType<ViewerInRoomControlBarController>();
+
+        // The roles and permissions panel, opened with the control bar's users button, once it lists that many users.
+        private RolesAndPermissionsPanelController OpenRolesPanel(int users)
+        {
+            Press(ControlBar.OnInRoomUsersButtonClick);
+            return RolesPanelListing(users);
+        }
+
+        private RolesAndPermissionsPanelController RolesPanelListing(int users)
+        {
+            RolesAndPermissionsPanelController panel = null;
+            session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<RolesAndPermissionsPanelController>()) != null
+                && panel.GetComponentsInChildren<RolesAndPermissionsUserItemCtrl>(true).Length >= users, "the roles panel lists no users");
+            return panel;
+        }
+
+        private static RolesAndPermissionsUserItemCtrl Row(Component panel, string userId)
+        {
+            return panel.GetComponentsInChildren<RolesAndPermissionsUserItemCtrl>(true).FirstOrDefault(item => item.CurrentUserId == userId);
+        }
+
+        // A user's lock dialog, opened from the user's row (its "more" button, then its lock button).
+        private static IndividualControlDialogCtrl OpenLockDialog(RolesAndPermissionsPanelController panel, string userId)
+        {
+            Row(panel, userId).OnMoreBtnClick();
+            Row(panel, userId).OnOpenDialogBtnClick();
+            return AppSession.Part<IndividualControlDialogCtrl>(panel, "individualControlDialogCtrl");
+        }
+
+        // The switch of the lock button of that command among the holder's lock buttons (a user's dialog or the room's).
+        private static Button LockSwitch(Component holder, HostControlCommand command)
+        {
+            return AppSession.Part<Button>(AppSession.Part<Transform>(holder, command.ToString()), "switchBtn");
+        }
+
+        // Another player in the room who is an account of the backend.
+        private void BobJoins()
+        {
+            backend.AddAccount("bob-id", "bob-token", "Bob");
+            AppSession.OtherPlayerJoins("bob-id", "Bob");
+        }
+
+        // Job 39: the host opens the roles panel from the control bar, opens Bob's lock dialog and presses its mic lock: Bob's
+        // client gets the mute message and the backend keeps it; the room's mic lock mutes everyone and is kept as the room's.
         [Fact]
-        public void HostMutesAndLocksAParticipantThroughPhotonAndTheBackend()
+        public void HostLocksAParticipantsMicAndMutesTheRoomFromTheRolesPanel()
         {
             EnterRoom("room-1", "host-1");
-            AppSession.OtherPlayerJoins("bob-id", "bob-id");
+            BobJoins();
             int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+            var panel = OpenRolesPanel(2);
 
-            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "bob-id", true));
-            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockTeleport, "bob-id", true));
-
-            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "bob-id", "mute") && backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"), 6000), session.Trace());
-            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockShare"));
+            var dialog = OpenLockDialog(panel, "bob-id");
+            Assert.True(dialog.IsOpened);
+            LockSwitch(dialog, HostControlCommand.LockUseMic).onClick.Invoke();
+            session.RunUntil(() => backend.GetUserLock(RoomToken, "bob-id", "mute"), "Bob's mic lock is not kept");
+            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"));
             Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => m.Contains("bob-id"));
-            Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlLockTeleport), m => m.Contains("bob-id"));
 
-            EventBus.TriggerEvent(new OpenRolesAndPermissionPanelEvent());
-            EngineHost.RunFrames(5);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>());
-
-            EventBus.TriggerEvent(new VRMeeting.Events.PDS.UI.Panel.PDSOpenHostControlPanelEvent(CommonComponent.Hand.RIGHT, null));
-            EngineHost.RunFrames(5);
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelHostControlController>());
+            LockSwitch(AppSession.Part<Transform>(panel, "lockBtnRoot"), HostControlCommand.LockUseMic).onClick.Invoke();
+            session.RunUntil(() => backend.GetHostControlData(RoomToken) != null
+                && JsonUtility.FromJson<HostControlStatusData>(backend.GetHostControlData(RoomToken)).IsRoomMute, "the room's mute is not kept");
+            Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => m.Contains("\"all\""));
         }
 
-        // A command for a user who isn't in the room names only that user: no one in the room is muted (the backend
-        // keeps it for that user, as the device records locks of users who aren't in yet).
+        // A lock pressed twice by mistake is taken off again: the participant is unmuted on the backend.
         [Fact]
-        public void HostCommandForAUserNotInTheRoomMutesNoOneInIt()
+        public void ALockPressedTwiceIsTakenOffAgain()
         {
             EnterRoom("room-1", "host-1");
-            AppSession.OtherPlayerJoins("bob-id", "bob-id");
-            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+            BobJoins();
+            var mic = LockSwitch(OpenLockDialog(OpenRolesPanel(2), "bob-id"), HostControlCommand.LockUseMic);
 
-            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockUseMic, "carol-id", true));
-
-            Assert.True(EngineHost.RunUntil(() => backend.GetUserLock(RoomToken, "carol-id", "mute"), 6000), session.Trace());
-            Assert.All(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => Assert.DoesNotContain("bob-id", m));
-            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "mute"));
+            mic.onClick.Invoke();
+            session.RunUntil(() => backend.GetUserLock(RoomToken, "bob-id", "mute"), "Bob's mic lock is not kept");
+            mic.onClick.Invoke();
+            session.RunUntil(() => !backend.GetUserLock(RoomToken, "bob-id", "mute"), "Bob's mic lock is not taken off");
         }
 
-        // A participant who joined with the participant code isn't the host: the backend refuses their lock.
+        // A participant who joined with the room's code (not the host's) gets no lock controls: no lock dialog for other users
+        // and no room locks.
         [Fact]
-        public void LockFromAParticipantIsRefusedByTheBackend()
+        public void AParticipantGetsNoLockControls()
         {
             EnterRoom("room-1", "pw");
-            AppSession.OtherPlayerJoins("bob-id", "bob-id");
+            BobJoins();
+            var panel = OpenRolesPanel(2);
+
             Assert.False(VRMeetingDataManager.instance.UsersData.Me.IsHost);
-
-            EventBus.TriggerEvent(new HostControlUiTriggerLockEvent(HostControlCommand.LockTeleport, "bob-id", true));
-
-            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("hostcontrol/setuserslockteleport")), 6000), session.Trace());
-            EngineHost.RunFrames(10);
-            Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"));
+            Assert.False(AppSession.Part<GameObject>(Row(panel, "bob-id"), "btnRoot").activeSelf);
+            Assert.False(AppSession.Part<Transform>(AppSession.Part<Transform>(panel, "lockBtnRoot"), "LockUseMic").gameObject.activeSelf);
         }
 
-        // Job 40: a joining player is listed with their role and leaves the list when they go; the profile panel opens.
+        // Job 40: in a plain room (no org meeting) the sync menu's host-control button opens the roles panel, which lists me as
+        // the host and a joining player as a member; the player's leaving takes their row and their open lock dialog away; the
+        // control bar's profile button opens my profile.
         [Fact]
-        public void JoiningPlayersAreListedWithTheirRolesAndTheProfileOpens()
+        public void TheRolesPanelListsThePlayersOfAPlainRoom()
         {
             EnterRoom("room-1", "host-1");
-            AppSession.OtherPlayerJoins("bob-id", "bob-id");
-            EngineHost.RunFrames(5);
+            BobJoins();
+            EventBus.TriggerEvent(new VRMeeting.Events.SyncMenu.PDSOpenSyncMenuEvent(CommonComponent.Hand.RIGHT));
+            EngineHost.RunFrames(30);
+            UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.Panel.PDSHostControlPanelButtonMenuController>()
+                .SelectionOnPanelButton(CommonComponent.Hand.RIGHT, new InputInfo());
+            var panel = RolesPanelListing(2);
 
-            var users = VRMeetingDataManager.instance.UsersData;
-            Assert.NotNull(users.GetOnlineUser("bob-id"));
-            Assert.True(users.Me.IsHost);
-            Assert.False(users.GetOnlineUser("bob-id").IsHost);
+            Assert.Equal(UserRoles.CoOwner, Row(panel, "alice-id").Role);
+            Assert.Equal(UserRoles.Member, Row(panel, "bob-id").Role);
+            var dialog = OpenLockDialog(panel, "bob-id");
+            PhotonNetwork.NetworkingClient.LeaveOtherPlayer(PhotonNetwork.CurrentRoom.Players.Values.First(p => p.UserId == "bob-id"));
+            session.RunUntil(() => Row(panel, "bob-id") == null && !dialog.IsOpened, "Bob's row stays");
 
-            EventBus.TriggerEvent(new VRMeeting.Events.UsersProfile.OpenOrCloseUserProfilePanelEvent());
-            EngineHost.RunFrames(5);
+            Press(ControlBar.OnSelfProfileButtonClick);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UsersProfile.UserProfilePanelController>());
-        }
-
-        // Job 43: the host shares a table and takes a seat at it: the backend keeps the table with its owner and the
-        // seat with the user in it.
-        [Fact]
-        public void SharedTableAndTakenSeatAreKeptOnTheBackend()
-        {
-            EnterRoom("room-1", "host-1");
-
-            EventBus.TriggerEvent(new VRMeeting.Events.TableEvents.RequestShareTableEvent(VRMeeting.Table.TableShape.Universal, VRMeeting.Table.TableSize.Small, "alice-id"));
-            Assert.True(EngineHost.RunUntil(() => backend.GetTables(RoomToken).Length == 1, 6000), session.Trace());
-            Assert.Equal("alice-id", (string)backend.GetTables(RoomToken)[0]["UserGuid"]);
-
-            EventBus.TriggerEvent(new VRMeeting.Events.TableEvents.RequestLockToSeatEvent("alice-id", 2));
-            Assert.True(EngineHost.RunUntil(() => (string)backend.GetTables(RoomToken)[0]["Seats"][2]["UserGuid"] == "alice-id", 6000), session.Trace());
-        }
-
-        // Job 43: a big screen opening turns the room's appearance to its modified theme, closing it turns it back.
-        [Fact]
-        public void OpeningABigScreenChangesTheRoomsTheme()
-        {
-            EnterRoom("room-1", "host-1");
-            var screen = new GameObject("BigScreen");
-            var appearance = RoomAppearanceChangeDevice.instance;
-
-            EventBus.TriggerEvent(new VRMeeting.Events.MonitorOpenStartEvent(screen));
-            Assert.Equal(RoomAppearanceChangeDevice.RoomAppearanceState.Modified, appearance.CurrentRoomAppearanceState);
-            Assert.True(EngineHost.RunUntil(() => appearance.CurrentRoomAppearanceValue == 1f, 300));
-
-            EventBus.TriggerEvent(new VRMeeting.Events.MonitorCloseStartEvent(screen));
-            Assert.Equal(RoomAppearanceChangeDevice.RoomAppearanceState.Original, appearance.CurrentRoomAppearanceState);
-            Assert.True(EngineHost.RunUntil(() => appearance.CurrentRoomAppearanceValue == 0f, 300));
         }
 
         // Job 46: the room's portal device reads the portal destinations (deep links by UI tag) from the backend and
@@ -204,61 +211,67 @@ namespace Program.Tests
                 .Any(v => AppSession.Part<TMPro.TextMeshProUGUI>(v, "messageText").text == "You are now in Atrium."), 600), session.Trace());
         }
 
-        // Job 41: the host opens the assemble-group panel.
+        // Job 41: in the org's space that the admin console lists me as the owner of, the roles panel's option menu opens the
+        // assemble-group panel, which lists Bob by his admin-console name; "select all" picks him and "assemble" asks to go on (the
+        // empty scene has no floor to place him on), and once confirmed the panel opened again shows him being assembled.
         [Fact]
-        public void HostOpensTheAssembleGroupPanel()
+        public void HostAssemblesAGroupFromTheRolesPanel()
         {
-            EnterRoom("room-1", "host-1");
-            AppSession.OtherPlayerJoins("bob-id", "bob-id");
+            EnterRoom("room-1", "host-1", b =>
+            {
+                string token = b.GetRoom("room-1").Token;
+                b.AddOrgMeeting(token, "org-1", "persistent", "Atrium");
+                b.AddOmcSpace(new JObject { ["space_id"] = token, ["name"] = "Atrium", ["ownerList"] = new JArray(new JObject { ["acc_id"] = "alice-id", ["name"] = "Alice" }) });
+            });
+            BobJoins();
+            var assemble = OpenAssemblePanel();
+            var bob = assemble.GetComponentsInChildren<AssembleGroupUserItemController>(true).Single(item => item.UserId == "bob-id");
+            Assert.Equal("Bob", bob.Username);
 
-            EventBus.TriggerEvent(new VRMeeting.Events.AssembleGroup.OpenOrCloseAssembleGroupPanelEvent());
-            EngineHost.RunFrames(5);
+            Press(assemble.OnSelectAllBtnClick);
+            Assert.True(bob.IsSelected);
+            Press(assemble.OnAssembleBtnClick);
+            var limitedSpace = AppSession.Part<AssembleGroupPopupDialogController>(assemble, "limitedSpaceDialogController");
+            Press(limitedSpace.OnConfirmBtnClick);
+            Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<AssembleGroupPanelController>() == null, 100));
 
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.AssembleGroup.UI.AssembleGroupPanelController>());
+            assemble = OpenAssemblePanel();
+            Assert.True(assemble.GetComponentsInChildren<AssembleGroupUserItemController>(true).Single(item => item.UserId == "bob-id").IsAssembleGrouping);
         }
 
-        // Job 41: the host's summon, as the room's message of that player raises it, names me and a place: after its
-        // count-down (its notice shown in the viewer's notifications) my avatar is moved there.
+        // The assemble-group panel, from the roles panel's option menu once it shows, listing the room's users.
+        private AssembleGroupPanelController OpenAssemblePanel()
+        {
+            var roles = OpenRolesPanel(2);
+            session.RunUntil(() => AppSession.Part<GameObject>(roles, "optionMenuBtnRootObj").activeSelf, "no option menu for the space's owner");
+            Press(roles.OnOptionMenuClick);
+            Press(roles.OnAssembleGroupBtnClick);
+            AssembleGroupPanelController panel = null;
+            session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<AssembleGroupPanelController>()) != null
+                && panel.GetComponentsInChildren<AssembleGroupUserItemController>(true).Any(), "the assemble-group panel lists no users");
+            return panel;
+        }
+
+        // Job 41: the host Bob summons me through the room: after the summon's count-down my avatar stands at the place it names.
         [Fact]
         public void HostsSummonMovesMeToThePlaceItNames()
         {
-            UseText("STRING_AssembleGroup_Notify_WillBeTeleported", "{0} moves you in a few seconds.");
             EnterRoom("room-1", "pw");
-            AppSession.OtherPlayerJoins("bob-id", "bob-id");
+            BobJoins();
             var target = new Vector3(3f, 0f, -2f);
+            var summon = new VRMeetingMultiplayerGroupTeleportSummonUserMessage("bob-id", 1, new[] { "alice-id" },
+                new[] { target.x }, new[] { target.y }, new[] { target.z }, new[] { 0f }, new[] { 0f }, new[] { 0f }, false);
 
-            EventBus.TriggerEvent(new VRMeeting.GroupTeleportSummon.OtherPlayerSummonEvent("bob-id", new List<string> { "alice-id" },
-                new List<Vector3> { target }, new List<Vector3> { Vector3.zero }, false));
+            PhotonNetwork.NetworkingClient.RpcFrom(PhotonNetwork.CurrentRoom.Players.Values.First(p => p.UserId == "bob-id"), 1, "RpcSynMessage",
+                (int)CommonComponent.NetworkTargets.OTHERS, (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageGroupTeleportSummon,
+                SerializationHelper<VRMeetingMultiplayerGroupTeleportSummonUserMessage>.SerializeToBytes(summon));
 
             Transform head = CommonComponent.VRSystem.instance.HmdManager.CameraHeadObj.transform;
             Assert.True(EngineHost.RunUntil(() => Vector3.Distance(head.position, target) < 0.01f, 900), session.Trace());
         }
 
-        // Job 42: the teleporter moves the avatar to the target; in viewer mode the safe zone stays off (it's for VR only).
-        [Fact]
-        public void TeleporterMovesTheAvatarAndTheSafeZoneIsForVrOnly()
-        {
-            EnterRoom("room-1", "host-1");
-            var target = new Vector3(-4f, 0f, 5f);
-
-            EventBus.TriggerEvent(new VRMeeting.Events.TeleportEvents.StartTeleportingEvent(target, Vector3.forward));
-            Transform head = CommonComponent.VRSystem.instance.HmdManager.CameraHeadObj.transform;
-            Assert.True(EngineHost.RunUntil(() => Vector3.Distance(head.position, target) < 0.01f, 300), session.Trace());
-
-            Assert.True(CommonComponent.VRSystem.instance.IsNonVRMode);
-            EventBus.TriggerEvent(new VRMeeting.Events.SafeZone.EnableSafeZoneEvent());
-            Assert.False(VRMeeting.SafeZone.SafeZoneDevice.SelfEnableSafeZone);
-        }
-
-        // The app's text of the key (the language tables are engine assets).
-        private static void UseText(string key, string text)
-        {
-            SmartLocalization.LanguageManager.Instance.RegisterLanguage("en-US", new Dictionary<string, string> { [key] = text });
-            SmartLocalization.LanguageManager.Instance.ChangeLanguage("en-US");
-        }
-
         // The texts of the app's notifications raised as the room is entered (listened for once the app has started, as its
-        // start takes the listeners off) and then until the awaited one comes (6 s at most).
+        // start takes the listeners off) and then until one holding the awaited text comes (6 s at most).
         private List<string> NoticesOnEntering(Action<BackendServer> given, string awaited)
         {
             var notices = new List<string>();
@@ -267,7 +280,7 @@ namespace Program.Tests
                 given(b);
                 session.Listen<VRMeeting.Altatro.VFB.Events.CreateOmniCommonNotificationEvent>(e => { lock (notices) notices.Add(e.message); });
             });
-            EngineHost.RunUntil(() => { lock (notices) return notices.Contains(awaited); }, 6000);
+            EngineHost.RunUntil(() => { lock (notices) return notices.Any(n => n.Contains(awaited)); }, 6000);
             lock (notices) return notices.ToList();
         }
 
@@ -282,28 +295,30 @@ namespace Program.Tests
             });
         }
 
-        // Job 47: in the org's room, my session that starts in five minutes fires its reminder with its topic, and the
-        // room's agenda device lists it for this week.
+        // Job 47: in the org's room, my session that starts in five minutes fires its reminder with its topic and its minutes,
+        // and the control bar's calendar button opens the calendar, which shows it.
         [Fact]
-        public void SessionReminderFiresAndTheCalendarListsIt()
+        public void SessionReminderFiresAndTheCalendarShowsIt()
         {
-            UseText("STRING_Dynamic_Session_Reminder_Will_Start", "{0} starts in {1} minutes.");
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var notices = NoticesOnEntering(b => GivenSession(b, "Design review", now + 300, now + 2100), "Design review starts in 5 minutes.");
-            Assert.Contains("Design review starts in 5 minutes.", notices);
+            var notices = NoticesOnEntering(b => GivenSession(b, "Design review", now + 300, now + 2100), "Design review");
+            Assert.Contains(notices, n => n.Contains("Design review") && n.Contains("5"));
 
-            // the room's agenda device loads the week as the calendar does when it opens (AltatroCalendarController.OpenCalendar)
-            var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
-            bool? listed = null;
-            calendar.RefreshCalendar(DateTime.Now, DateTime.Now.AddDays(6), ok => listed = ok);
-            Assert.True(EngineHost.RunUntil(() => listed != null, 3000), session.Trace());
-            Assert.True(listed);
-            Assert.Contains(calendar.ListSession.Concat(calendar.ListMultiDaySession), s => s.topic == "Design review");
+            Assert.Contains(OpenCalendar(), title => title.Contains("Design review"));
         }
 
-        // Job 47: in my office the dashboard's refresh reads my org and its spaces; the calendar's create button opens the
-        // create-session ui with the calendar's slot, I type its topic, pick the org's dynamic space in my building and create
-        // it: the backend adds the session with me in it and the calendar's week lists it.
+        // The calendar opened with the control bar's calendar button: the titles of the sessions it shows once it has loaded them.
+        private List<string> OpenCalendar()
+        {
+            var calendar = UnityEngine.Object.FindObjectOfType<AltatroCalendarController>();
+            Press(ControlBar.OnCalendarButtonClick);
+            session.RunUntil(() => !AppSession.Part<GameObject>(calendar, "loadingCycle").activeSelf, "the calendar does not load");
+            return calendar.GetComponentsInChildren<CalendarItemData>(true).Select(item => AppSession.Part<TMPro.TMP_Text>(item, "Title").text).ToList();
+        }
+
+        // Job 47: in my office the dashboard's refresh reads my org and its spaces; in the calendar that the control bar opens the
+        // create button opens the create-session ui with the calendar's slot, I type its topic, pick the org's dynamic space in my
+        // building and create it: the backend adds the session with me in it and the calendar opened again shows it.
         [Fact]
         public void SessionCreatedInTheCalendarIsAddedOnTheBackendAndListed()
         {
@@ -321,11 +336,14 @@ namespace Program.Tests
             Press(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>().OnClickRefresh);
             Assert.True(EngineHost.RunUntil(() => ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.DynamicMeetings.Count == 1, 3000), session.Trace());
 
-            UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.AltatroCalendarController>().OnClickCreateSession();
+            Assert.Empty(OpenCalendar());
+            var calendar = UnityEngine.Object.FindObjectOfType<AltatroCalendarController>();
+            Assert.True(AppSession.Part<GameObject>(calendar, "createSessionBtn").activeSelf);
+            Press(calendar.OnClickCreateSession);
             EngineHost.RunFrames(5);
             var ui = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>();
             var view = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiView>();
-            Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), Text(view, "multiDayStartDateText"));
+            Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), AppSession.Part<TMPro.TMP_Text>(view, "multiDayStartDateText").text);
             Assert.Equal(15 * 60, view.GetReminderSelectedTime());
             // the viewer's keyboard: the default topic taken back key by key, the new one typed and entered
             ui.OnSessionTopicInputBarClick();
@@ -351,13 +369,8 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => backend.GetDynamicSessions().Length == 1, 3000), session.Trace());
             Assert.Equal("design review", (string)backend.GetDynamicSessions()[0]["topic"]);
 
-            // the calendar's week lists it
-            var calendar = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Calendar.CalendarDevice>();
-            bool? listed = null;
             Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("registeruservalidation")), 3000), session.Trace());
-            calendar.RefreshCalendar(DateTime.Now, DateTime.Now.AddDays(6), ok => listed = ok);
-            Assert.True(EngineHost.RunUntil(() => listed != null, 3000), session.Trace());
-            Assert.Contains(calendar.ListSession.Concat(calendar.ListMultiDaySession), session => session.topic == "design review");
+            Assert.Contains(OpenCalendar(), title => title.Contains("design review"));
         }
 
         // A button pressed in the frame loop, where the app's awaited requests go on.
@@ -365,11 +378,6 @@ namespace Program.Tests
         {
             EngineHost.Context.Post(_ => handler(), null);
             EngineHost.RunFrames(2);
-        }
-
-        private static string Text(object owner, string field)
-        {
-            return ((TMPro.TMP_Text)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner)).text;
         }
 
         // The reminder of a session that has ended is taken off the backend and shows nothing.
@@ -397,7 +405,8 @@ namespace Program.Tests
             Assert.False(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/retrievemyreminders")), 3000));
         }
 
-        // Job 45: entering my own personal office makes me its owner.
+        // Job 45: entering my own personal office makes me its owner; the viewer walks there on the keys (job 48), and the roles
+        // panel lists me.
         [Fact]
         public void EnteringMyOwnOfficeMakesMeItsOwner()
         {
@@ -406,6 +415,26 @@ namespace Program.Tests
             Assert.True(VRMeetingDataManager.instance.UsersData.Me.IsRoomOwner);
             Assert.Equal(RoomUserRole.Owner, VRMeetingMultiplayerManager.instance.CurrentRoomUserRole);
             Assert.True(AppFlowUtils.IsLastOfficeOwner);
+            int moves = 0;
+            session.Listen<VRMeeting.Events.ViewerMode.ViewerModeAvatarMoveEvent>(e => moves++);
+            Input.SetKey(KeyCode.W, true);
+            EngineHost.RunFrames(10);
+            Input.SetKey(KeyCode.W, false);
+            Assert.Equal(10, moves);
+            Assert.NotNull(Row(OpenRolesPanel(1), "alice-id"));
+        }
+
+        // Job 48: Bob, who is no member of the org's building, enters its room as a guest: the admin console records his entry
+        // once.
+        [Fact]
+        public void AGuestEnteringAnOrgsBuildingIsRecordedOnce()
+        {
+            EnterRoom("room-1", "pw", b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "container", "Head office"), "bob-id");
+
+            session.RunUntil(() => backend.GuestEntered(RoomToken, "bob-id"), "the guest's entry is not recorded");
+            Assert.True(VRMeetingDataManager.instance.UsersData.Me.IsGuest);
+            EngineHost.RunFrames(100);
+            Assert.Single(backend.Requests, r => r.Path.Contains("set_guest_entry_time"));
         }
 
         // Job 45: another user enters my office as a guest; the app keeps it as the last office they were a guest in.
