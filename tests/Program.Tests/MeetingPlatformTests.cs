@@ -27,6 +27,8 @@ namespace Program.Tests
         public void Dispose()
         {
             session?.Dispose();
+            // the next test reads the language tables again
+            SmartLocalization.LanguageManager.ResetInstance();
         }
 
         // Into the room: the app started with the account signed in on the platform (Alice unless another is named), the
