@@ -30,6 +30,8 @@ namespace Start
             typeof(VRAvatar.VRAvatarManager),
             // kept across scenes: my personal office, in the lobby scene, and the rooms spawn the avatars through it
             typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
+            // and the office's viewer canvas and avatar move controller read the 360 video sphere as a room's do
+            typeof(JalveVik.Video360SphereManager),
         };
 
         // A room scene's managers.
@@ -47,14 +49,9 @@ namespace Start
             typeof(VRMeeting.VRMeetingUserSubregionManager),
             typeof(VRMeeting.Notification.VRMeetingNotificationManager),
             typeof(VRMeeting.VRMeetingHighFiveManager),
-            typeof(JalveVik.Video360SphereManager),
             typeof(VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager),
             typeof(VRMeeting.RoomAppearanceChangeDevice),
         };
-
-        // The lobby's scenes, where a personal office runs (the room scene's load is skipped for it): what the office's room reaches there.
-        private static readonly string[] LobbyScenes = { "UserLoginScene", "LobbyScene" };
-        internal static readonly Type[] LobbyScene = { typeof(JalveVik.Video360SphereManager) };
 
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.
         private static readonly string[] NotRooms = { "InitializationScene", "UserLoginScene", "LogoScene", "LobbyScene", "LoadingScene" };
@@ -72,13 +69,6 @@ namespace Start
             if (Array.IndexOf(NotRooms, scene.name) < 0)
             {
                 foreach (var type in RoomScene)
-                {
-                    Create(type);
-                }
-            }
-            else if (Array.IndexOf(LobbyScenes, scene.name) >= 0)
-            {
-                foreach (var type in LobbyScene)
                 {
                     Create(type);
                 }
