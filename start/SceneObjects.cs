@@ -30,6 +30,8 @@ namespace Start
             typeof(VRAvatar.VRAvatarManager),
             // kept across scenes: my personal office, in the lobby scene, and the rooms spawn the avatars through it
             typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
+            // and the office's viewer canvas and avatar move controller read the 360 video sphere as a room's do
+            typeof(JalveVik.Video360SphereManager),
         };
 
         // A room scene's managers.
@@ -47,7 +49,6 @@ namespace Start
             typeof(VRMeeting.VRMeetingUserSubregionManager),
             typeof(VRMeeting.Notification.VRMeetingNotificationManager),
             typeof(VRMeeting.VRMeetingHighFiveManager),
-            typeof(JalveVik.Video360SphereManager),
             typeof(SyncImage.AgoraEngineInstance),
             typeof(VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager),
             typeof(VRMeeting.RoomAppearanceChangeDevice),

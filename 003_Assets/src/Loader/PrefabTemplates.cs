@@ -8,7 +8,7 @@ namespace VRMeeting
 {
     // Builds the prefab templates in code: a plain GameObject with the named components, kept under an
     // inactive root so that the template itself never runs; its instances (Object.Instantiate) do.
-    // A component named "Child/Type" sits on the template's child of that name.
+    // A component named "Child/Type" sits on the template's child of that name ("Child/Grandchild/Type" on its child's child).
     // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
     // field of one of the app's component types with the template's component of that type (or a subclass),
     // else a part of its own for each field name (its own references filled the same way) on a child of the
@@ -184,6 +184,17 @@ namespace VRMeeting
             { "SyncImageRenderer.meshRenderer", null },
         };
 
+        // The units that a prefab holds each with its own serialized value, by "ComponentType.fieldName" (a list field: the list of
+        // them; a transform field: its children): the unit's "ComponentType.valueField", then one unit a value, on a child of its name.
+        public static readonly Dictionary<string, string[]> ValueUnits = new Dictionary<string, string[]>
+        {
+            // the roles panel's lock buttons, one a host-control command: a user's in the user's lock dialog, the room's under the root
+            { "IndividualControlDialogCtrl.lockBtns", new[] { "RolesAndPermissionsLockBtnCtrl.lockCommand",
+                "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
+            { "RolesAndPermissionsPanelController.lockBtnRoot", new[] { "RolesAndPermissionsLockBtnCtrl.lockCommand",
+                "LockAll", "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
+        };
+
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
         private static readonly HashSet<string> PrefabAssetFields = new HashSet<string>
         {
@@ -246,7 +257,7 @@ namespace VRMeeting
             {
                 for (int i = 0; i < componentTypeNames.Length; i++)
                 {
-                    // "Child/Type" puts the component on the template's child of that name.
+                    // "Child/Type" puts the component on the template's child of that name, "Child/Grandchild/Type" deeper.
                     string[] path = componentTypeNames[i].Split('/');
                     Type componentType = FindComponentType(path[path.Length - 1]);
                     if (componentType == null)
@@ -255,10 +266,9 @@ namespace VRMeeting
                         continue;
                     }
                     GameObject holder = template;
-                    if (path.Length > 1)
+                    for (int level = 0; level < path.Length - 1; level++)
                     {
-                        Transform child = template.transform.Find(path[0]);
-                        holder = child != null ? child.gameObject : Child(template.transform, path[0]);
+                        holder = Child(holder.transform, path[level]);
                     }
                     if (holder.GetComponent(componentType) == null && holder.AddComponent(componentType) is Renderer renderer)
                     {
@@ -310,6 +320,11 @@ namespace VRMeeting
                         continue;
                     }
                     string[] prefabComponents;
+                    if (ValueUnits.TryGetValue(type.Name + "." + field.Name, out prefabComponents))
+                    {
+                        field.SetValue(component, AddValueUnits(field, component, root, prefabComponents));
+                        continue;
+                    }
                     bool named = PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents);
                     if (named && prefabComponents == null)
                     {
@@ -415,6 +430,26 @@ namespace VRMeeting
             }
             FillSerializedReferences(unit);
             return unit;
+        }
+
+        // The units of a ValueUnits field, each with its value and its own references: beside the component that lists them, or under
+        // the transform that holds them.
+        private static object AddValueUnits(FieldInfo field, Component owner, Transform root, string[] units)
+        {
+            string[] valueField = units[0].Split('.');
+            Type unitType = FindComponentType(valueField[0]);
+            FieldInfo value = unitType.GetField(valueField[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Transform holder = field.FieldType == typeof(Transform) ? Child(root, field.Name).transform : owner.transform;
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(unitType));
+            for (int i = 1; i < units.Length; i++)
+            {
+                GameObject unit = Child(holder, units[i]);
+                Component unitComponent = unit.AddComponent(unitType);
+                value.SetValue(unitComponent, Enum.Parse(value.FieldType, units[i]));
+                FillSerializedReferences(unit);
+                list.Add(unitComponent);
+            }
+            return field.FieldType == typeof(Transform) ? (object)holder : list;
         }
 
         private static bool IsFillable(Type type)
