@@ -19,15 +19,17 @@ namespace Program.Tests
     //   var session = AppSession.Boot(backend, "alice-id", "Alice");  // a fresh app: the backend stand-in (started here)
     //        // and the app's settings pointed at it, the account signed in on the platform (null: none; the backend's
     //        // account of that id, or a new one, gets the platform's token; it is a returning one that agreed to the
-    //        // terms unless agreed: false), the boot scene created; nothing run yet
+    //        // terms unless agreed: false), the boot scene created; nothing run yet; args: the start's arguments ("-NewLobby")
     //   session.RunUntil("AvatarSetupState");          // runs frames until the app enters the state (fails with the trace)
-    //   session.EnterLobby();                          // from the start to the lobby (WaitLogin): signs in, confirms the avatar
+    //   session.EnterLobby();                          // from the start to the lobby (WaitLogin, or with -NewLobby
+    //                                                  // EnterLobby("NewLobbyLandingState")): signs in, confirms the avatar
     //   session.JoinRoom("123456789", "4321");         // types the room ID and password into the lobby's login menu and
     //                                                  // confirms; runs until the app is online in the room
     // session.States lists the states entered, session.Trace() the backend's requests and the last log lines,
     // session.Logged(text) whether a log line holds the text, session.LogLines(mark) the log lines since a count of them;
-    // session.Listen<T>(handler) listens to an app event until Dispose; AppSession.Part<T>(menu, name) is a part of a menu
-    // (its child of that name); AppSession.OtherPlayerJoins(id, name) is another client's player joining the room.
+    // session.Listen<T>(handler) listens to an app event until Dispose; session.Find<T>() is the menu of that type the app
+    // shows; AppSession.Part<T>(menu, name) is a part of a menu (its child of that name); AppSession.OtherPlayerJoins(id, name)
+    // is another client's player joining the room.
     // Dispose signs the account out of the platform, takes the listeners off and stops the backend.
     public sealed class AppSession : IDisposable
     {
@@ -38,9 +40,14 @@ namespace Program.Tests
         private readonly Callback<GoingToEnterAppStateEvent> onEnter;
         private readonly List<Action> stopListening = new List<Action>();
 
-        private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform)
+        private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform, string[] args)
         {
             EngineHost.Reset();
+            // The arguments the app is started with (-NewLobby, a room's -roomid=… -guestcode=…), and its flow as a new process has it.
+            ExtendArgumentUtils.LoadArguments(args);
+            VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = VRMeetingAppFlowSupportingData.IsErrorBackToLobby = false;
+            VRMeetingAppFlowSupportingData.IsBackToOfflineHome = VRMeetingAppFlowSupportingData.IsRegisterCurrentDevice = false;
+            VRMeetingAppFlowSupportingData.ClearVisitedStates();
             Application.platform = platform;
             EventManager.CleanupEvents();
             PhotonNetwork.ApplicationQuit();
@@ -77,9 +84,9 @@ namespace Program.Tests
         }
 
         public static AppSession Boot(BackendServer backend, string accountId, string publicName, bool agreed = true,
-            RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
+            RuntimePlatform platform = RuntimePlatform.LinuxPlayer, params string[] args)
         {
-            return new AppSession(backend, accountId, publicName, agreed, platform);
+            return new AppSession(backend, accountId, publicName, agreed, platform, args);
         }
 
         // Deletes the account files that an earlier run of the app left (a first start on this device).
@@ -100,6 +107,7 @@ namespace Program.Tests
             Application.logMessageReceivedThreaded -= OnLog;
             Backend.Dispose();
             File.Delete(Path.Combine(Application.persistentDataPath, VRMeetingLicenseManager.LICENSE_CONFIG_FILENAME));
+            ExtendArgumentUtils.LoadArguments(null);
         }
 
         private void OnLog(string message, string stack, LogType type)
@@ -147,14 +155,14 @@ namespace Program.Tests
         }
 
         // From the start to the lobby: the app signs in by itself and the user confirms the avatar choice.
-        public void EnterLobby()
+        public void EnterLobby(string lobbyState = "WaitLoginState")
         {
             RunUntil("AvatarSetupState");
             AvatarSelectionMenuController menu = null;
             RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<AvatarSelectionMenuController>()) != null, "no avatar selection menu");
             EngineHost.RunFrames(3);
             menu.OnConfirmButtonClicked();
-            RunUntil("WaitLoginState");
+            RunUntil(lobbyState);
         }
 
         // In the lobby the user types the room ID and password into the login menu and confirms; the app joins the room and
@@ -169,6 +177,15 @@ namespace Program.Tests
             ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData = null;
             EngineHost.Context.Post(_ => Part<UnityEngine.UI.Button>(menu, "confirmButton").onClick.Invoke(), null);
             RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData != null, "not online in the room with its devices");
+        }
+
+        // The menu (or other part) of type T that the app shows: runs until an active one is there, then a few frames on.
+        public T Find<T>() where T : Component
+        {
+            T found = null;
+            RunUntil(() => (found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy)) != null, "no " + typeof(T).Name);
+            EngineHost.RunFrames(3);
+            return found;
         }
 
         // A part of a menu as the user sees it: the nearest object of that name in the menu's hierarchy or its prefab's (a

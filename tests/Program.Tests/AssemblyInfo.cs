@@ -13,7 +13,7 @@ namespace Program.Tests
     // mode, listeners of the boot scene), so they run after the others, each class in name order.
     public class BootingTestsLast : ITestCollectionOrderer
     {
-        private static readonly string[] Booting = { "AccountDataTests", "AccountRoomJoinAndBookingTests", "MultiplayerRoomTests", "SyncMenuAndDialogTests", "ViewerModeTests", "SignInTests", "AppFlowTests", "RoomCommunicationTests", "AvatarTests", "SettingsAndDeviceTests", "RoomContentTests", "InvitationAndCaptionTests", "AssistantTests", "RoomMediaTests" };
+        private static readonly string[] Booting = { "AccountDataTests", "AccountRoomJoinAndBookingTests", "MultiplayerRoomTests", "SyncMenuAndDialogTests", "ViewerModeTests", "SignInTests", "AppFlowTests", "RoomCommunicationTests", "AvatarTests", "SettingsAndDeviceTests", "RoomContentTests", "InvitationAndCaptionTests", "AssistantTests", "RoomMediaTests", "NewLobbyTests", "VersionAndNetworkCheckTests" };
 
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
         {
