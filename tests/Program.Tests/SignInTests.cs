@@ -81,6 +81,23 @@ namespace Program.Tests
         }
     
 
+        // Job 3: the sign-out button of the viewer's lobby asks; once confirmed the account is signed out (its device taken off
+        // the backend) and the app goes back to the sign-in.
+        [Fact]
+        public void SignOutFromTheLobbyGoesBackToTheSignIn()
+        {
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith");
+            session.EnterLobby();
+            session.States.Clear();
+
+            session.Find<VRMeeting.NoneVR.UICanvas.WaitLoginStateLoginCanvasController>().OnQuitBtnClick();
+            session.Find<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
+            session.RunUntil("SelectAccountState");
+
+            Assert.Equal(new[] { "CheckSSOState", "SelectAccountState" }, session.States);
+            Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
+        }
+
         // The mail and password login menu (opened as for an expired sign-in): an empty password is refused by the menu, a
         // wrong one by the account service; each shows the code's own error.
         [Fact]

@@ -11,6 +11,7 @@ using CommonComponent.Session;
 using VRMeeting.Events.TelemetryEvents;
 using VRMeeting.Multiplayer;
 using SmartLocalization;
+using VRMeeting.NewLobby;
 
 namespace VRMeeting.States.AppStates
 {
@@ -30,6 +31,7 @@ namespace VRMeeting.States.AppStates
             EventBus.StartListeningEvent<LobbyUploadLogMenuOpenEvent>(OnUploadLogMenuOpen);
             EventBus.StartListeningEvent<UploadLogMenuDisableEvent>(OnUploadLogMenuDisabled);
             EventBus.StartListeningEvent<UI2DRoomIdPasswordConfirmClickEvent>(On2DUIConfirmClicked);
+            EventBus.StartListeningEvent<NewLobbyBtnClickedEvent>(OnSignOutBtnClicked);
             EnableTeleportIfNeed();
 
             // Create the self avatar for lobby
@@ -65,6 +67,7 @@ namespace VRMeeting.States.AppStates
             EventBus.StopListeningEvent<LobbyUploadLogMenuOpenEvent>(OnUploadLogMenuOpen);
             EventBus.StopListeningEvent<UploadLogMenuDisableEvent>(OnUploadLogMenuDisabled);
             EventBus.StopListeningEvent<UI2DRoomIdPasswordConfirmClickEvent>(On2DUIConfirmClicked);
+            EventBus.StopListeningEvent<NewLobbyBtnClickedEvent>(OnSignOutBtnClicked);
         }
 
         public override void UpdateState()
@@ -172,6 +175,22 @@ namespace VRMeeting.States.AppStates
         {
             VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData(theEvent.roomId, theEvent.password, MultiplayerServer.OfficialServer);
             OnConfirmedButtonClicked();
+        }
+
+        // The viewer's lobby canvas signs out as the new lobby's landing does: the login manager asks, signs out, then the sign-in.
+        private void OnSignOutBtnClicked(NewLobbyBtnClickedEvent theEvent)
+        {
+            if (theEvent.btnType != NewLobbyLandingBtnType.SignOutBtn)
+            {
+                return;
+            }
+            EventBus.TriggerEvent(new MenuItemSelectEvent());
+            VRMeetingUserLoginManager.instance.ConfirmedLogoutCallback = () =>
+            {
+                VRMeetingUserLoginManager.instance.ConfirmedLogoutCallback = null;
+                EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.CheckSSOState));
+            };
+            VRMeetingUserLoginManager.instance.OpenLogoutMenu();
         }
 
         private void OnPortraitClicked()
