@@ -15,6 +15,8 @@ namespace VRMeeting.States.AppStates
             // The SKU is known from the build (Version.IsChinaSku): the account and avatar services set up for it.
             EventBus.TriggerEvent(new CheckChinaSkuEvent());
             EventBus.TriggerEvent(new CheckChinaSkuEndEvent());
+            // The app's generic error handling (a sign-in on another device, the web requests' retries) runs from the start.
+            VRMeetingErrorHandlingManager.instance.StartGenericErrorHandling();
             GotoLoadCommonResourceState();
         }
 

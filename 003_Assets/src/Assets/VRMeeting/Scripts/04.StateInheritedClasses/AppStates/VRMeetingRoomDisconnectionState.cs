@@ -20,6 +20,7 @@ namespace VRMeeting.States.AppStates
 
         public override void EnterState()
         {
+            waitTillFileClosedCoroutine = null;
             EventBus.TriggerEvent(new StopAllMySharingEvent(true));
             SendCheckCloudStorageAccessRequest();
             //要離開房間了 所有以下RoomData欄位都無效 一定要設成Null
