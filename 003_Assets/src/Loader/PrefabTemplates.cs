@@ -182,11 +182,12 @@ namespace VRMeeting
             "AssistantManager.inworldAssistant", "AssistantUIController.voiceCommandChatUIViewerPC", "InworldAssistantController.voiceCommandCharacterObj",
         };
 
-        // The objects inside a prefab that it holds hidden until the code shows them.
+        // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
         {
             "PDSUiStackObjView.blocker",
             "PDSDesktopViewerMultiDevicesController.remoteDesktopScreensPanel", "PDSDesktopViewerMultiDevicesController.pinCodeDlgObj",
+            "VersionCheckCavnasController.uiRootObject",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -325,7 +326,7 @@ namespace VRMeeting
                     else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
                     {
                         GameObject child = Child(root, field.Name);
-                        child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name));
+                        child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name) && !HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name));
                         field.SetValue(component, child);
                     }
                     else if (named && field.FieldType == typeof(GameObject[]))

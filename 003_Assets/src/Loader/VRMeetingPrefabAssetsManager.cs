@@ -27,9 +27,13 @@ namespace VRMeeting
 
             public class NewLobbyMenuPrefabs : PrefabsBase
             {
-                public GameObject landingPrefab => Get(nameof(landingPrefab), "NewLobbyLandingController");
+                // The landing menu: its menu buttons, room login, meeting list, calendar, office list and version info panels.
+                public GameObject landingPrefab => Get(nameof(landingPrefab), "NewLobbyLandingController", "menuBtn/NewlobbyMenuBtnController",
+                    "loginRoom/NewLobbyLoginRoomController", "meetingList/NewLobbyMeetingListController", "calendar/NewLobbyCalendarController",
+                    "officeList/NewLobbyOfficeListController", "otherInfo/NewLobbyOtherInfoController");
+                public GameObject avatarCreatorMenuPrefab => Get(nameof(avatarCreatorMenuPrefab), "NewLobbyAvatarCreatorMenuController");
                 public GameObject meetingPrefab => Get(nameof(meetingPrefab), "MeetingsController");
-                public GameObject officeItemPrefab => Get(nameof(officeItemPrefab));
+                public GameObject officeItemPrefab => Get(nameof(officeItemPrefab), "OfficeItemController", "UnityEngine.UI.LayoutElement");
                 public GameObject versionCheckBoard => Get(nameof(versionCheckBoard), "NewLobbyVersionCheckDialogController");
             }
 
@@ -62,11 +66,13 @@ namespace VRMeeting
                 public GameObject confirmViverseDialogPrefab => Get(nameof(confirmViverseDialogPrefab), "ViverseHomeDialog");
                 public GameObject confirmWithCheckBoxViverseDialogPrefab => Get(nameof(confirmWithCheckBoxViverseDialogPrefab), "ViverseHomeDialog");
                 public GameObject debugMenuPrefab => Get(nameof(debugMenuPrefab), "DebugMenuController");
-                public GameObject desktopViewer2DMenu => Get(nameof(desktopViewer2DMenu), "DesktopViewer2DMenuController");
+                // The viewer's window: its common canvases, among them the version check overlay.
+                public GameObject desktopViewer2DMenu => Get(nameof(desktopViewer2DMenu), "DesktopViewer2DMenuController", "versionCheckCanvas/VersionCheckCavnasController");
                 public GameObject docSelectMenu => Get(nameof(docSelectMenu), "DocSelectMenuController");
                 public GameObject emojiOptionMenuPrefab => Get(nameof(emojiOptionMenuPrefab), "EmojiOptionMenuController");
                 public GameObject extraScreenControlMenuPrefab => Get(nameof(extraScreenControlMenuPrefab), "ExtraScreenControlMenuController");
                 public GameObject ftueMessageMenuPrefab => Get(nameof(ftueMessageMenuPrefab), "FtueMessageMenuController");
+                public GameObject heightInformationMenuPrefab => Get(nameof(heightInformationMenuPrefab), "HeightInformationMenuController");
                 public GameObject hotSpotMovieMenuPrefab => Get(nameof(hotSpotMovieMenuPrefab), "HotspotMovieMenuController", "MovieMenuView");
                 public GameObject hotSpotPdfViewerPrefab => Get(nameof(hotSpotPdfViewerPrefab), "PdfMenuController", "PdfMenuView");
                 public GameObject hotSpotPicMenuPrefab => Get(nameof(hotSpotPicMenuPrefab), "PicMenuController", "DisplayScreenMenuView");
