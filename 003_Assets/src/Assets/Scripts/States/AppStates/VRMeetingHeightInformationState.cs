@@ -1,56 +1,61 @@
 using UnityEngine;
 using CommonComponent;
 using VRMeeting.Events.AppEvents;
-using VRMeeting.Events.UI;
+using VRMeeting.Menu;
+using VRMeeting.NewLobby;
+using VRMeeting.SavedData;
 
 namespace VRMeeting.States.AppStates
 {
+    // The user's height typed in the height information menu: it is the standing height, kept in the personal data.
     public class VRMeetingHeightInformationState : IState
     {
-        private bool isStateExiting;
+        private HeightInformationMenuController heightInformationMenuController;
 
         public override void EnterState()
         {
             Debug.Log("[VRMeetingHeightInformationState][EnterState]");
-            isStateExiting = false;
-            EventBus.StartListeningEvent<AvatarContinueClickEvent>(OnAvatarContinueClickEvent);
+            GameObject menu = GameObject.Instantiate(VRMeetingPrefabManager.instance.MenuPrefabsCategory.heightInformationMenuPrefab);
+            menu.transform.localPosition = UiGlobal.LobbyCommonMenuPos;
+            menu.transform.localEulerAngles = UiGlobal.LobbyCommonMenuEulerAngle;
+            heightInformationMenuController = menu.GetComponent<HeightInformationMenuController>();
+            float standingHeight = VRMeetingDataManager.instance.PersonalSavedData.CurrentData.personalData.standingHeight;
+            heightInformationMenuController.SetUnitAndHeight(CalibrationUnit.Metric,
+                standingHeight > 0 ? standingHeight : VRMeetingAvatarManager.DefaultUserHeight);
+            heightInformationMenuController.SetBackButtonActive(IsEditedFromNewLobby);
+            heightInformationMenuController.ConfirmButtonCallback = OnHeightConfirmed;
+            heightInformationMenuController.BackButtonCallback = GotoNextState;
+            heightInformationMenuController.Open();
         }
 
         public override void ExitState()
         {
-            isStateExiting = true;
-            EventBus.StopListeningEvent<AvatarContinueClickEvent>(OnAvatarContinueClickEvent);
+            if (heightInformationMenuController != null)
+            {
+                GameObject.Destroy(heightInformationMenuController.gameObject);
+                heightInformationMenuController = null;
+            }
         }
 
         public override void UpdateState()
         {
         }
 
-        private void OnAvatarContinueClickEvent(AvatarContinueClickEvent theEvent)
-        {
-            if (isStateExiting) return;
+        // Edited from the new lobby: go back to it, otherwise go on with the avatar setup.
+        private static bool IsEditedFromNewLobby => VRMeetingAppFlowSupportingData.IsStateVisited(VRMeetingStateEnum.NewLobbyLandingState);
 
-            // Edited from the new lobby: go back to it, otherwise go on with the avatar setup.
-            if (VRMeetingAppFlowSupportingData.IsStateVisited(VRMeetingStateEnum.NewLobbyLandingState))
-            {
-                GotoNewLobbyLandingState();
-            }
-            else
-            {
-                GotoPoseSelectionState();
-            }
+        private void OnHeightConfirmed(float heightMeters, CalibrationUnit unit)
+        {
+            VRMeetingAvatarManager.instance.SetStandHeight(heightMeters);
+            VRMeetingDataManager.instance.PersonalSavedData.CurrentData.personalData.standingHeight = heightMeters;
+            VRMeetingDataManager.instance.PersonalSavedData.SaveDataToServer();
+            GotoNextState();
         }
 
-        private void GotoNewLobbyLandingState()
+        private void GotoNextState()
         {
-            Debug.Log("[VRMeetingHeightInformationState][GotoNewLobbyLandingState]");
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.NewLobbyLandingState));
-        }
-
-        private void GotoPoseSelectionState()
-        {
-            Debug.Log("[VRMeetingHeightInformationState][GotoPoseSelectionState]");
-            EventBus.TriggerEvent(new StateToChangeEvent((int)VRMeetingStateEnum.PoseSelectionState));
+            Debug.Log("[VRMeetingHeightInformationState][GotoNextState] from the new lobby: " + IsEditedFromNewLobby);
+            EventBus.TriggerEvent(new StateToChangeEvent((int)(IsEditedFromNewLobby ? VRMeetingStateEnum.NewLobbyLandingState : VRMeetingStateEnum.PoseSelectionState)));
         }
     }
 }

@@ -70,6 +70,11 @@ namespace VRMeeting.States.AppStates {
 
     void OnAvatarSelectionConfirmed() {
       CloseAvatarSelectionMenu();
+      // Started for the new lobby: its landing, as the pose selection leads there on a headset.
+      if (ExtendArgumentUtils.IsContainArgument(ExtendArgument.NewLobby)) {
+        EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.NewLobbyLandingState));
+        return;
+      }
       GotoWaitLoginState();
     }
 
