@@ -49,21 +49,18 @@ namespace Program.Tests
         }
     
 
-        // The join room manager (the new lobby's deep link path) joins a plain room by ID and password: the room's scene is
-        // built into the app, so no scene asset is waited for and the callback reports success.
+        // Job 6 in the new lobby: started with a room's ID and guest code (as a meeting's link starts the app), the app goes
+        // from the new lobby's landing into that room.
         [Fact]
-        public void JoinRoomManagerJoinsAPlainRoomWithoutWaitingForASceneAsset()
+        public void StartedWithARoomTheNewLobbyJoinsIt()
         {
-            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
-            session.Backend.AddRoom("123456789", "4321");
-            session.EnterLobby();
-            JoinRoomResultType? result = null;
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice", args: new[] { "-NewLobby", "-roomid=123456789", "-guestcode=4321" });
+            var room = session.Backend.AddRoom("123456789", "4321");
+            session.EnterLobby("OnlineRoomState");
 
-            ManagerComponent<VRMeetingJoinRoomManager>.Instance.JoinFileRoom("123456789", "4321", (r, message) => result = r);
-            session.RunUntil(() => result != null, "no answer");
-
-            Assert.Equal(JoinRoomResultType.Success, result);
-            Assert.True(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.success);
+            Assert.Equal(new[] { "NewLobbyLandingState", "WaitState", "ServerConnectionState" }, session.States.SkipWhile(s => s != "NewLobbyLandingState").Take(3));
+            Assert.StartsWith("123456789_", PhotonNetwork.CurrentRoom.Name);
+            Assert.Contains("alice-id", room.Present);
         }
     }
 }

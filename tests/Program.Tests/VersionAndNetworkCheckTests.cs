@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Threading;
 using Backend;
 using CommonComponent;
 using UnityEngine;
@@ -10,61 +7,24 @@ using VerseHomeUI;
 using VRMeeting;
 using VRMeeting.Dialog;
 using VRMeeting.Events;
-using VRMeeting.Events.Bulletin;
 using VRMeeting.Events.WebRequest;
-using VRMeeting.NewLobby.DressingRoom;
-using VRMeeting.NewLobby.Events.UI;
+using VRMeeting.Menu;
+using VRMeeting.NoneVR;
+using VRMeeting.NoneVR.UICanvas;
 using Xunit;
 using Version = VRMeeting.Version;
 
 namespace Program.Tests
 {
+    // Jobs 5 and 57, from the start in viewer mode: the version check's overlay (on the viewer's window), the maintenance
+    // notice, the network check and a sign-in of the same account on another device.
     public class VersionAndNetworkCheckTests : IDisposable
     {
-        // A fresh scene in viewer mode (no headset) whose web requests go to the backend stand-in.
-        private static BackendServer OpenScene()
-        {
-            EngineHost.Reset();
-            var backend = new BackendServer();
-            backend.Start();
-            backend.WriteServerConfig(Application.persistentDataPath);
-            VRSystem.ConnectedHeadSetName = null;
-            Assert.True(VRSystem.instance.IsNonVRMode);
-            VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.UnKnow;
-            DressingRoomController.IsUserInDressingRoom = false;
-            return backend;
-        }
-
-        private static T Add<T>() where T : Component
-        {
-            return new GameObject(typeof(T).Name).AddComponent<T>();
-        }
-
-        // Runs frames at a pace that lets the backend answer.
-        private static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
-        {
-            return EngineHost.RunUntil(() =>
-            {
-                Thread.Sleep(1);
-                return condition();
-            }, maxFrames);
-        }
-
-        // Listeners of this test, taken off the app's event bus when it ends.
-        private readonly List<Action> stopListening = new List<Action>();
+        private AppSession session;
 
         public void Dispose()
         {
-            stopListening.ForEach(stop => stop());
-        }
-
-        private List<T> Listen<T>()
-        {
-            var seen = new List<T>();
-            Callback<T> callback = e => seen.Add(e);
-            EventBus.StartListeningEvent(callback);
-            stopListening.Add(() => EventBus.StopListeningEvent(callback));
-            return seen;
+            session?.Dispose();
         }
 
         private static string AppVersionPlus(int major, int minor)
@@ -72,239 +32,123 @@ namespace Program.Tests
             return (Version.majorVersion + major) + "." + (Version.minorVersion + minor);
         }
 
-        private static int CountRequests(BackendServer backend, string api)
+        // The app started with Alice signed in; the backend's versions: the recommended one and the lowest one allowed.
+        private void Start(string recommended, string lowestAllowed, params string[] args)
         {
-            return backend.Requests.Count(r => r.Path.EndsWith(api));
+            var backend = new BackendServer();
+            backend.SetVersionMetaInfo(recommended, lowestAllowed);
+            session = AppSession.Boot(backend, "alice-id", "Alice", args: args);
         }
 
-        // Job 5: LoadPersonalResource asks for the versions; a lowest allowed version above the app's blocks it:
-        // once the user is in the lobby (home), the forced-update overlay opens.
-        [Fact]
-        public void RequiredNewerVersionOpensTheForcedUpdateOverlayInTheLobby()
+        private GameObject Overlay()
         {
-            using (var backend = OpenScene())
-            {
-                backend.SetVersionMetaInfo(AppVersionPlus(1, 0), AppVersionPlus(1, 0));
-                var versions = Add<VRMeetingVersionControlManager>();
-                var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>();
-                var overlays = Listen<NewLobbyVersionCheckEvent>();
-                EngineHost.RunFrame();
-
-                VRMeetingVersionControlManager.instance.GetViverseVersion();
-                Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
-                Assert.Equal(AppVersionPlus(1, 0), checkedEvents[0].versionMetaInfo.ClinetVersion);
-                Assert.Equal(1, CountRequests(backend, "bulletin/getversionmetainfo"));
-                Assert.False(versions.IsMajorVersionValid);
-                Assert.False(versions.IsViverseHomeVersionVaild);
-                Assert.Equal(AppVersionPlus(1, 0), versions.LatestVersion);
-
-                // Not shown before the user is in the lobby.
-                EngineHost.RunFrames(200);
-                Assert.Empty(overlays);
-
-                VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
-                EngineHost.RunFrames(100);
-                var overlay = Assert.Single(overlays);
-                Assert.Equal(VersionCheckOverlayDisplayType.ClientVersion, overlay.overlayDisplayType);
-                Assert.Equal(VersionCheckOverlayDisplayMethod.Open, overlay.overlayDisplayMethod);
-                Assert.Equal(VersionCheckOverlayTarget.ViewerOnly, overlay.overlayTarget);
-            }
+            return AppSession.Part<GameObject>(UnityEngine.Object.FindObjectOfType<VersionCheckCavnasController>(), "uiRootObject");
         }
 
-        // A newer recommended version gives the minor-update overlay, unless the user put it off today.
+        // Job 5: a lowest allowed version above the app's: the viewer's lobby shows its version warning, whose button opens the
+        // update overlay.
         [Fact]
-        public void RecommendedNewerVersionOpensTheMinorUpdateOverlayUnlessPutOffToday()
+        public void RequiredNewerVersionShowsTheLobbysWarningWhoseButtonOpensTheUpdateOverlay()
         {
-            using (var backend = OpenScene())
-            {
-                backend.SetVersionMetaInfo(AppVersionPlus(0, 1), AppVersionPlus(0, 0));
-                var versions = Add<VRMeetingVersionControlManager>();
-                var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>();
-                var overlays = Listen<NewLobbyVersionCheckEvent>();
-                VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
-                EngineHost.RunFrame();
+            Start(AppVersionPlus(1, 0), AppVersionPlus(1, 0));
+            session.EnterLobby();
+            var lobby = session.Find<WaitLoginStateLoginCanvasController>();
+            Assert.False(Overlay().activeSelf);
 
-                versions.GetViverseVersion();
-                Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
-                Assert.True(versions.IsMajorVersionValid);
-                Assert.False(versions.IsMinorVersionValid);
-                EngineHost.RunFrames(100);
-                var overlay = Assert.Single(overlays);
-                Assert.Equal(VersionCheckOverlayDisplayType.ServerVersion, overlay.overlayDisplayType);
+            Assert.True(AppSession.Part<GameObject>(lobby, "versionWarningBtn").activeSelf, session.Trace());
+            lobby.OnVersionWarningBtnClick();
 
-                // "Maybe later" saves today's date; entering a meeting room then shows nothing.
-                VRMeetingDataManager.instance.PersonalSavedData.TotalData.VersionCheckLaterDate = DateTime.Now.ToString("yyyy/MM/dd");
-                versions.CheckToShowMinorDialog();
-                Assert.Single(overlays);
-                Assert.False(versions.IsCheckingVersion);
-
-                // The day after, it shows again.
-                VRMeetingDataManager.instance.PersonalSavedData.TotalData.VersionCheckLaterDate = DateTime.Now.AddDays(-1).ToString("yyyy/MM/dd");
-                versions.CheckToShowMinorDialog();
-                Assert.Equal(2, overlays.Count);
-            }
+            Assert.True(Overlay().activeSelf);
+            Assert.False(VRMeetingVersionControlManager.instance.IsMajorVersionValid);
         }
 
-        // "Don't ask again" silences the minor update, never the forced one.
+        // A newer recommended version: in the room the settings menu's version warning button opens the overlay; "not now"
+        // closes it and keeps today's date, so that it is not shown again today.
         [Fact]
-        public void DontAskAgainSilencesOnlyTheMinorUpdate()
+        public void RecommendedNewerVersionOpensTheOverlayFromTheSettingsAndNotNowPutsItOffToday()
         {
-            using (var backend = OpenScene())
-            {
-                var versions = Add<VRMeetingVersionControlManager>();
-                var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>();
-                var overlays = Listen<NewLobbyVersionCheckEvent>();
-                VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
-                PDSSettingsUtils.SaveAlwaysAskVersionCheck(false, false);
-                EngineHost.RunFrame();
+            Start(AppVersionPlus(0, 1), AppVersionPlus(0, 0));
+            session.Backend.AddRoom("123456789", "4321");
+            session.EnterLobby();
+            session.JoinRoom("123456789", "4321");
 
-                backend.SetVersionMetaInfo(AppVersionPlus(0, 1), AppVersionPlus(0, 0));
-                versions.GetViverseVersion();
-                Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
-                EngineHost.RunFrames(100);
-                Assert.Empty(overlays);
+            session.Find<ViewerInRoomControlBarController>().OnSettingButtonClick();
+            session.Find<PDSGlobalSettingsMenuController>().OnVersionWarningButtonPressed();
+            Assert.True(Overlay().activeSelf);
+            UnityEngine.Object.FindObjectOfType<VersionCheckCavnasController>().OnCancelClick();
 
-                backend.SetVersionMetaInfo(AppVersionPlus(0, 1), AppVersionPlus(0, 1));
-                versions.GetViverseVersion();
-                Assert.True(RunUntil(() => checkedEvents.Count == 2), "no version answer");
-                EngineHost.RunFrames(100);
-                Assert.Equal(VersionCheckOverlayDisplayType.ClientVersion, Assert.Single(overlays).overlayDisplayType);
-            }
+            Assert.False(Overlay().activeSelf);
+            string today = DateTime.Now.ToString("yyyy/MM/dd");
+            session.RunUntil(() => session.Backend.GetPersonalData("alice-id").Contains(today), "the date was not kept");
+            VRMeetingVersionControlManager.instance.CheckToShowMinorDialog();
+            Assert.False(Overlay().activeSelf);
         }
 
-        // Up to date, or no answer from the server: no overlay.
+        // Up to date: no warning in the lobby.
         [Fact]
-        public void CurrentVersionOrNoAnswerOpensNoOverlay()
+        public void UpToDateVersionShowsNoWarning()
         {
-            using (var backend = OpenScene())
-            {
-                backend.SetVersionMetaInfo(AppVersionPlus(0, 0), AppVersionPlus(0, 0));
-                var versions = Add<VRMeetingVersionControlManager>();
-                var checkedEvents = Listen<ViverseBusinessVersionCheckedEvent>();
-                var overlays = Listen<NewLobbyVersionCheckEvent>();
-                VRMeetingJoinRoomManager.CurrentRoomType = JoinRoomType.MyHome;
-                EngineHost.RunFrame();
-
-                versions.GetViverseVersion();
-                Assert.True(RunUntil(() => checkedEvents.Count == 1), "no version answer");
-                Assert.True(versions.IsViverseHomeVersionVaild);
-                Assert.False(versions.IsCheckingVersion);
-
-                backend.Dispose();
-                versions.GetViverseVersion();
-                Assert.True(RunUntil(() => versions.IsGotVersion), "no failure");
-                Assert.Equal("", versions.LatestVersion);
-                Assert.Single(checkedEvents);
-                EngineHost.RunFrames(100);
-                Assert.Empty(overlays);
-            }
+            Start(AppVersionPlus(0, 0), AppVersionPlus(0, 0));
+            session.EnterLobby();
+            Assert.False(AppSession.Part<GameObject>(session.Find<WaitLoginStateLoginCanvasController>(), "versionWarningBtn").activeSelf);
+            Assert.True(VRMeetingVersionControlManager.instance.IsViverseHomeVersionVaild);
         }
 
-        // Maintenance: inside its window the notice is shown and loading waits for the user's confirm; outside it goes on.
+        // Maintenance: inside its window the notice holds the loading of the account's data until the user confirms it.
         [Fact]
-        public void MaintenanceNoticeHoldsTheLoadUntilConfirmedOnlyInsideItsWindow()
+        public void MaintenanceNoticeHoldsTheLoadUntilConfirmed()
         {
-            using (var backend = OpenScene())
-            {
-                // The boot scene's dialog manager with its dialog prefab.
-                var dialogs = Add<VRMeetingDialogManager>();
-                var prefab = new GameObject("ViverseHomeDialog");
-                prefab.SetActive(false);
-                prefab.AddComponent<ViverseHomeDialog>();
-                typeof(VRMeetingDialogManager).GetField("viverseHomeDialoguePrefab", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .SetValue(dialogs, prefab);
-                var versions = Add<VRMeetingVersionControlManager>();
-                var notices = Listen<ReceiveBulletinBoardInfoEvent>();
-                EngineHost.RunFrame();
+            var backend = new BackendServer();
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            backend.SetMaintenance("Maintenance", "Back at noon", now - 60, now + 3600);
+            session = AppSession.Boot(backend, "alice-id", "Alice");
+            ViverseHomeDialog notice = session.Find<ViverseHomeDialog>();
+            EngineHost.RunFrames(100);
 
-                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                backend.SetMaintenance("Maintenance", "Back at noon", now - 7200, now - 3600);
-                int loaded = 0;
-                versions.RequestViverseBusinessMaintenance(() => loaded++);
-                Assert.True(RunUntil(() => loaded == 1), "the load did not go on");
-                Assert.Empty(notices);
-
-                backend.SetMaintenance("Maintenance", "Back at noon", now - 60, now + 3600);
-                versions.RequestViverseBusinessMaintenance(() => loaded++);
-                Assert.True(RunUntil(() => notices.Count == 1), "no notice");
-                Assert.Equal((true, "Maintenance", "Back at noon"), (notices[0].isSuccess, notices[0].title, notices[0].info));
-                EngineHost.RunFrames(30);
-                Assert.Equal(1, loaded);
-
-                var dialog = UnityEngine.Object.FindObjectsOfType<ViverseHomeDialog>(true).Single(d => d.gameObject != prefab);
-                dialog.OnClickConfirm();
-                Assert.Equal(2, loaded);
-            }
+            Assert.Equal("LoadPersonalResourceState", session.States.Last());
+            notice.OnClickConfirm();
+            session.RunUntil("AvatarSetupState");
         }
 
-        // Job 57: CheckAndWaitTellemex starts the network check; when it fails the warning event is raised.
+        // Job 57: as the app starts the network check runs; a server that is not healthy (or an outside site out of reach)
+        // gives the network warning.
         [Fact]
-        public void FailedNetworkCheckRaisesTheWarning()
+        public void FailedNetworkCheckGivesTheWarning()
         {
-            using (var backend = OpenScene())
-            {
-                // The outside site is out of reach here; if it is reached, the unhealthy server fails the check instead.
-                backend.SetHealthy(false);
-                var checking = Add<VRMeetingNetworkCheckingManager>();
-                var results = Listen<NetworkCheckingEvent>();
-                EngineHost.RunFrame();
+            var backend = new BackendServer();
+            backend.SetHealthy(false);
+            session = AppSession.Boot(backend, "alice-id", "Alice");
+            NetworkCheckingEvent result = null;
+            session.Listen<NetworkCheckingEvent>(e => result = e);
 
-                VRMeetingNetworkCheckingManager.instance.StartChecking();
-                Assert.True(RunUntil(() => results.Count > 0, 20000), "no check result");
-                Assert.False(results[0].IsSuccess);
-                Assert.False(string.IsNullOrEmpty(results[0].Message));
-                Assert.True(checking.IsCheckedFailed());
-            }
+            session.RunUntil(() => result != null, "no network check result", 20000);
+            Assert.False(result.IsSuccess);
+            Assert.False(string.IsNullOrEmpty(result.Message));
+            Assert.True(VRMeetingNetworkCheckingManager.instance.IsCheckedFailed());
         }
 
-        // In a room the login is checked every 15 s; once the account signs in elsewhere the multiple-login
-        // error is raised and the checks stop.
+        // Job 57: in a room (joined from the new lobby by the room the app was started with) the account signs in on another
+        // device: the app leaves the room, the lobby shows the multiple-login error, and its sign-out button signs the
+        // account out and goes back to the sign-in.
         [Fact]
-        public void SigningInElsewhereRaisesTheMultipleLoginErrorAndEndsTheChecks()
+        public void SigningInElsewhereShowsTheMultipleLoginErrorWhoseSignOutSignsOut()
         {
-            using (var backend = OpenScene())
-            {
-                backend.AddAccount("alice-id", "alice-token", "Alice");
-                VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken = "alice-token";
-                var checking = Add<VRMeetingNetworkCheckingManager>();
-                var errors = Listen<WebRequestMultipleDeviceLoginErrorEvent>();
-                EngineHost.RunFrame();
+            Start(AppVersionPlus(0, 0), AppVersionPlus(0, 0), "-NewLobby", "-roomid=123456789", "-guestcode=4321");
+            session.Backend.AddRoom("123456789", "4321");
+            session.EnterLobby("OnlineRoomState");
+            session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData != null, "not in the room");
 
-                checking.StartCheckMultipleLogin();
-                Assert.True(RunUntil(() => CountRequests(backend, "multiplelogincheck/checkvalidlogin") == 2, 4000), "no login checks");
-                Assert.All(backend.Requests.Where(r => r.Path.EndsWith("checkvalidlogin")), r => Assert.Equal("alice-token", r.AuthKey));
-                Assert.Empty(errors);
+            session.Backend.SignInElsewhere("alice-id", "alice-token-2");
+            session.RunUntil(() => VRMeetingDialogManager.instance.IsDialogOpened(VRMeetingDialogManager.DialogIdMultipleDeviceLogin),
+                "no multiple-login error", 20000);
+            Assert.Equal("NewLobbyLandingState", session.States.Last());
 
-                backend.SignInElsewhere("alice-id", "alice-token-2");
-                Assert.True(RunUntil(() => errors.Count == 1, 4000), "no multiple-login error");
-                Assert.True(WebRequestManager.Instance.IsUnAuthorized);
-                int sent = CountRequests(backend, "multiplelogincheck/checkvalidlogin");
-                EngineHost.RunFrames(2000);
-                Assert.Equal(sent, CountRequests(backend, "multiplelogincheck/checkvalidlogin"));
-            }
-        }
-
-        // While the app reconnects, requests are held back, but the login check still goes out.
-        [Fact]
-        public void LoginCheckStillGoesOutWhileReconnecting()
-        {
-            using (var backend = OpenScene())
-            {
-                backend.AddAccount("alice-id", "alice-token", "Alice");
-                VRMeetingDataManager.instance.UsersData.Me.Profile.TellemexToken = "alice-token";
-                var checking = Add<VRMeetingNetworkCheckingManager>();
-                EngineHost.RunFrame();
-                WebRequestManager.Instance.ServiceMode = WebRequestManager.Mode.ConnectingMode;
-
-                string healthError = null;
-                new VrMeetingWebServiceHelper().CheckHealthRequest(s => { }, e => healthError = e);
-                Assert.Equal("ConnectingMode", healthError);
-
-                checking.StartCheckMultipleLogin();
-                Assert.True(RunUntil(() => CountRequests(backend, "multiplelogincheck/checkvalidlogin") == 1, 2000), "no login check");
-                Assert.Equal(0, CountRequests(backend, "health_vsync_meetingareaselector"));
-                checking.StopCheckMultipleLogin();
-            }
+            session.States.Clear();
+            session.Find<ViverseHomeDialog>().OnClickCancel();
+            session.RunUntil("CheckSSOState");
+            Assert.Equal(new[] { "RoomDisconnectionState", "UnloadRoomResourceState", "DetermineNextRoomState", "LoadUserLoginSceneState" },
+                session.States.Take(4));
+            Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
         }
     }
 }

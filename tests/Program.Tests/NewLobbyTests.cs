@@ -1,0 +1,113 @@
+using System;
+using System.Linq;
+using Backend;
+using CommonComponent;
+using UnityEngine;
+using VRMeeting;
+using VRMeeting.Menu;
+using VRMeeting.NewLobby;
+using Xunit;
+
+namespace Program.Tests
+{
+    // The new lobby (the app started with -NewLobby), in viewer mode: the avatar choice leads to its landing, whose menu
+    // buttons (avatar creator, recalibration, settings, height, sign-out) and office list work from there.
+    public class NewLobbyTests : IDisposable
+    {
+        private readonly AppSession session = AppSession.Boot(new BackendServer(), "alice-id", "Alice", args: new[] { "-NewLobby" });
+
+        public void Dispose()
+        {
+            session.Dispose();
+        }
+
+        private NewlobbyMenuBtnController EnterLanding()
+        {
+            session.EnterLobby("NewLobbyLandingState");
+            return session.Find<NewlobbyMenuBtnController>();
+        }
+
+        private void RunUntilBackAtTheLanding()
+        {
+            session.RunUntil(() => session.States.Count(s => s == "NewLobbyLandingState") == 2, "not back at the landing");
+        }
+
+        // Jobs 1 and 3: the landing follows the avatar choice, in the lobby scene; its sign-out button asks, and once confirmed
+        // the account is signed out (its device taken off the backend) and the app quits.
+        [Fact]
+        public void AvatarChoiceLeadsToTheLandingWhoseSignOutSignsOutAndQuits()
+        {
+            var menu = EnterLanding();
+            Assert.Equal(new[] { "AvatarSetupState", "NewLobbyLandingState" }, session.States.Skip(session.States.Count - 2));
+            Assert.Equal("LobbyScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.NotNull(menu.GetComponentInParent<NewLobbyLandingController>());
+
+            menu.OnSignOutBtnClicked();
+            session.Find<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
+            session.RunUntil(() => EngineHost.HasQuit, "the app did not quit");
+            Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
+        }
+
+        // Job 49: the settings button opens the settings menu.
+        [Fact]
+        public void SettingsButtonOpensTheSettingsMenu()
+        {
+            EnterLanding().OnSettingBtnClicked();
+            Assert.NotNull(session.Find<PDSGlobalSettingsMenuController>());
+        }
+
+        // Job 12: the height typed in the height menu (one centimetre up from the default 1.70 m) is kept as the standing
+        // height on the backend, and the app goes back to the landing; its recalibrate button opens the calibration.
+        [Fact]
+        public void EditedHeightIsKeptAndRecalibrateOpensTheCalibration()
+        {
+            var menu = EnterLanding();
+            menu.OnEditHeightBtnClicked();
+            var height = session.Find<HeightInformationMenuController>();
+            height.OnButtonUp2Clicked();
+            height.OnConfirmButtonClicked();
+            RunUntilBackAtTheLanding();
+
+            Assert.Equal(1.71f, VRMeetingDataManager.instance.UsersData.Me.StandPoseHmdHeight, 3);
+            session.RunUntil(() => Math.Abs((float)Newtonsoft.Json.Linq.JObject.Parse(session.Backend.GetPersonalData("alice-id"))
+                .SelectToken("$..standingHeight") - 1.71f) < 0.001f, "the height was not kept");
+
+            session.Find<NewlobbyMenuBtnController>().OnReCalibrationBtnClicked();
+            Assert.NotNull(session.Find<CalibrationMenuController>());
+            Assert.Equal("CalibrationState", session.States.Last());
+        }
+
+        // Job 11: the avatar creator button opens the avatar creator; its save button uploads the avatar in use and sets it as
+        // the account's active one; the save menu's message closes and the app goes back to the landing.
+        [Fact]
+        public void AvatarCreatorSavesTheAvatarAndGoesBackToTheLanding()
+        {
+            EnterLanding().OnAvatarCreatorBtnClicked();
+            var creator = session.Find<NewLobbyAvatarCreatorMenuController>();
+
+            creator.OnSaveBtnClick();
+            RunUntilBackAtTheLanding();
+
+            var account = session.Backend.GetAccount("alice-id");
+            Assert.Single(account.Avatars);
+            Assert.Equal(account.Avatars[0].Id, account.CurrentAvatarId);
+            Assert.Equal(account.CurrentAvatarId.ToString(), VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarId);
+        }
+
+        // Job 45: the office list's refresh button lists the personal offices the user was invited to.
+        [Fact]
+        public void OfficeListRefreshListsTheOfficesIWasInvitedTo()
+        {
+            var office = session.Backend.AddRoom("555000111", "1111", creator: "bob-id");
+            office.IsPersonalOffice = true;
+            office.OwnerName = "Bob";
+            office.Invited.Add("alice-id");
+            EnterLanding();
+
+            session.Find<NewLobbyOfficeListController>().OnRefreshButtonClicked();
+
+            var item = session.Find<OfficeItemController>();
+            Assert.Equal(("555000111", "Bob"), (item.MeetingId, item.OwnerName));
+        }
+    }
+}
