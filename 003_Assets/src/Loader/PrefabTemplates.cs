@@ -74,6 +74,7 @@ namespace VRMeeting
             { "ModelControl.gizmoPrefab", new[] { "GizmoManager" } },
             { "ModelControl.grabbablePrefab", new[] { "Grabbable" } },
             { "ModelControlHelper.laserPointerReticlePrefab", new[] { "LaserPointerReticle" } },
+            { "NewLobbyCalendarController.dayTimeControllers", new[] { "CalendarDayTimeController" } },
             { "NewlobbyPersonalSpaceSelectController.customScenePrefab", new[] { "SceneItemController" } },
             { "PDSAboutSettingsMenuController.regulatoryPrefab", new[] { "PDSSettingsRegulatoryInfoMenuController" } },
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
@@ -174,6 +175,12 @@ namespace VRMeeting
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Private", new[] { "PlacedObjectsPanelListUnit" } },
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Public", new[] { "PlacedObjectsPanelListUnit" } },
             { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
+        };
+
+        // The lists of units that the prefab holds in full (the code does not clone them), by field: their number.
+        private static readonly Dictionary<string, int> ListUnitCounts = new Dictionary<string, int>
+        {
+            { "NewLobbyCalendarController.dayTimeControllers", 42 },
         };
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
@@ -345,6 +352,11 @@ namespace VRMeeting
                         FillSerializedReferences(unit);
                         var units = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
                         units.Add(unit.GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        ListUnitCounts.TryGetValue(type.Name + "." + field.Name, out int count);
+                        for (int i = 1; i < count; i++)
+                        {
+                            units.Add(UnityEngine.Object.Instantiate(unit, unit.transform.parent).GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        }
                         field.SetValue(component, units);
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
