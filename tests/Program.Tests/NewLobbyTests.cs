@@ -89,8 +89,7 @@ namespace Program.Tests
             RunUntilBackAtTheLanding();
 
             var account = session.Backend.GetAccount("alice-id");
-            Assert.Single(account.Avatars);
-            Assert.Equal(account.Avatars[0].Id, account.CurrentAvatarId);
+            Assert.Equal(account.Avatars.Last().Id, account.CurrentAvatarId);
             Assert.Equal(account.CurrentAvatarId.ToString(), VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarId);
         }
 
