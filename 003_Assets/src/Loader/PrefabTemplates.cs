@@ -75,6 +75,7 @@ namespace VRMeeting
             { "ModelControl.gizmoPrefab", new[] { "GizmoManager" } },
             { "ModelControl.grabbablePrefab", new[] { "Grabbable" } },
             { "ModelControlHelper.laserPointerReticlePrefab", new[] { "LaserPointerReticle" } },
+            { "NewLobbyCalendarController.dayTimeControllers", new[] { "CalendarDayTimeController" } },
             { "NewlobbyPersonalSpaceSelectController.customScenePrefab", new[] { "SceneItemController" } },
             { "PDSAboutSettingsMenuController.regulatoryPrefab", new[] { "PDSSettingsRegulatoryInfoMenuController" } },
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
@@ -195,18 +196,25 @@ namespace VRMeeting
                 "LockAll", "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
         };
 
+        // The lists of units that the prefab holds in full (the code does not clone them), by field: their number.
+        private static readonly Dictionary<string, int> ListUnitCounts = new Dictionary<string, int>
+        {
+            { "NewLobbyCalendarController.dayTimeControllers", 42 },
+        };
+
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
         private static readonly HashSet<string> PrefabAssetFields = new HashSet<string>
         {
             "AssistantManager.inworldAssistant", "AssistantUIController.voiceCommandChatUIViewerPC", "InworldAssistantController.voiceCommandCharacterObj",
         };
 
-        // The objects inside a prefab that it holds hidden until the code shows them.
+        // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
         {
             "PDSUiStackObjView.blocker",
             "PDSDesktopViewerMultiDevicesController.remoteDesktopScreensPanel", "PDSDesktopViewerMultiDevicesController.pinCodeDlgObj",
             "PDSContentWindowVirtualDesktopMenuController.remoteDesktopDisconnectDialog",
+            "VersionCheckCavnasController.uiRootObject",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -351,7 +359,7 @@ namespace VRMeeting
                     else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
                     {
                         GameObject child = Child(root, field.Name);
-                        child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name));
+                        child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name) && !HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name));
                         field.SetValue(component, child);
                     }
                     else if (named && field.FieldType == typeof(GameObject[]))
@@ -363,7 +371,13 @@ namespace VRMeeting
                     {
                         // a list of units inside the prefab that the code clones beside the first: its first unit on a child
                         var units = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
-                        units.Add(Unit(root, field.Name, prefabComponents).GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        GameObject unit = Unit(root, field.Name, prefabComponents);
+                        units.Add(unit.GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        ListUnitCounts.TryGetValue(type.Name + "." + field.Name, out int count);
+                        for (int i = 1; i < count; i++)
+                        {
+                            units.Add(UnityEngine.Object.Instantiate(unit, unit.transform.parent).GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        }
                         field.SetValue(component, units);
                     }
                     else if (named && typeof(Component).IsAssignableFrom(field.FieldType))
