@@ -484,7 +484,8 @@ namespace VRMeeting
 
         // The template's component for a field: its own of that type (or of a subclass), the component whose part this is, or the
         // part made for a field of that name; else a part of its own: on the referencing child (a controller's view beside it)
-        // unless that holds one of the type already, else (and for the root's references) on a child of the field's name.
+        // unless that holds one of the type already or the part is a widget (a button), else on its child of the field's name (for
+        // the root's references, and a widget that the template holds by that name, on the root's).
         private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Parts made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
@@ -510,7 +511,8 @@ namespace VRMeeting
             {
                 return null;
             }
-            GameObject child = ownPart || holder == null ? Child(root, name) : holder.GetComponent(type) == null ? holder : Child(holder.transform, name);
+            GameObject child = holder == null || ownPart && root.Find(name) != null ? Child(root, name)
+                : !ownPart && holder.GetComponent(type) == null ? holder : Child(holder.transform, name);
             component = child.GetComponent(type) ?? child.AddComponent(type);
             if (component is Renderer renderer && renderer.sharedMaterial == null) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
             if (!ownPart)
