@@ -1,6 +1,7 @@
 // Stand-in for Unity's UnityEngine.Events (UnityAction, UnityEvent, UnityEventBase).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -13,11 +14,50 @@ namespace UnityEngine.Events
     public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
     public enum UnityEventCallState { Off = 0, EditorAndRuntime = 1, RuntimeOnly = 2 }
 
-    /// Keeps the runtime listeners of an event; Invoke calls them in the order they were added.
+    /// Keeps the persistent listeners of an event (set up in the editor: a target object and its method's name, copied with
+    /// the event, so that an instance of a prefab calls its own copy of the target) and its runtime listeners; Invoke calls
+    /// the persistent ones, then the runtime ones, each in the order they were added.
     [Serializable]
     public abstract class UnityEventBase
     {
+        [Serializable]
+        private class PersistentCall
+        {
+            public Object m_Target;
+            public string m_MethodName;
+        }
+
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
         [NonSerialized] private readonly List<Delegate> m_Calls = new List<Delegate>();
+
+        internal void AddPersistentCall(Object target, string methodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
+        }
+
+        // Calls each persistent listener's method on its target: with the event's arguments, or none (a void listener).
+        protected void InvokePersistent(params object[] args)
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (!Object.IsAlive(call.m_Target)) continue;
+                MethodInfo method = null;
+                foreach (MethodInfo m in call.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    int count = m.GetParameters().Length;
+                    if (m.Name == call.m_MethodName && (count == args.Length || count == 0 && method == null)) method = m;
+                }
+                if (method == null) throw new MissingMethodException(call.m_Target.GetType().Name, call.m_MethodName);
+                try
+                {
+                    method.Invoke(call.m_Target, method.GetParameters().Length == 0 ? null : args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+                }
+            }
+        }
 
         protected void AddCall(Delegate call) { if (call != null) m_Calls.Add(call); }
 
@@ -30,9 +70,9 @@ namespace UnityEngine.Events
         protected Delegate[] Calls() => m_Calls.ToArray();
 
         public void RemoveAllListeners() => m_Calls.Clear();
-        public int GetPersistentEventCount() => 0;
-        public string GetPersistentMethodName(int index) => null;
-        public Object GetPersistentTarget(int index) => null;
+        public int GetPersistentEventCount() => m_PersistentCalls.Count;
+        public string GetPersistentMethodName(int index) => m_PersistentCalls[index].m_MethodName;
+        public Object GetPersistentTarget(int index) => m_PersistentCalls[index].m_Target;
         public void SetPersistentListenerState(int index, UnityEventCallState state) { }
         internal int ListenerCount => m_Calls.Count;
     }
@@ -42,7 +82,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) => AddCall(call);
         public void RemoveListener(UnityAction call) => RemoveCall(call);
-        public void Invoke() { foreach (var c in Calls()) ((UnityAction)c)(); }
+        public void Invoke() { InvokePersistent(); foreach (var c in Calls()) ((UnityAction)c)(); }
     }
 
     [Serializable]
@@ -50,7 +90,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0> call) => AddCall(call);
         public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
-        public void Invoke(T0 arg0) { foreach (var c in Calls()) ((UnityAction<T0>)c)(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (var c in Calls()) ((UnityAction<T0>)c)(arg0); }
     }
 
     [Serializable]
@@ -58,7 +98,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
         public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
-        public void Invoke(T0 arg0, T1 arg1) { foreach (var c in Calls()) ((UnityAction<T0, T1>)c)(arg0, arg1); }
+        public void Invoke(T0 arg0, T1 arg1) { InvokePersistent(arg0, arg1); foreach (var c in Calls()) ((UnityAction<T0, T1>)c)(arg0, arg1); }
     }
 
     [Serializable]
@@ -66,7 +106,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2> call) => AddCall(call);
         public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveCall(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (var c in Calls()) ((UnityAction<T0, T1, T2>)c)(arg0, arg1, arg2); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { InvokePersistent(arg0, arg1, arg2); foreach (var c in Calls()) ((UnityAction<T0, T1, T2>)c)(arg0, arg1, arg2); }
     }
 
     [Serializable]
@@ -74,6 +114,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddCall(call);
         public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveCall(call);
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (var c in Calls()) ((UnityAction<T0, T1, T2, T3>)c)(arg0, arg1, arg2, arg3); }
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { InvokePersistent(arg0, arg1, arg2, arg3); foreach (var c in Calls()) ((UnityAction<T0, T1, T2, T3>)c)(arg0, arg1, arg2, arg3); }
     }
 }
