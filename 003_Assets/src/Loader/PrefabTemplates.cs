@@ -104,6 +104,16 @@ namespace VRMeeting
                 "Comment/PDSCommentButtonMenuController",
                 "Camera/PDSCameraButtonMenuController",
                 "LiveCaption/PDSLiveCaptionButtonMenuController",
+                // its central functions (the icons PDSSyncMenuIconsStrategy shows, the mic and the settings)
+                "Mute/PDSMuteMicFunction",
+                "Settings/PDSSettingsFunction",
+                "RoomInfo/PDSRoomInfoFunction",
+                "Minimap/PDSMinimapFunction",
+                "UserGuide/PDSUserGuideFunction",
+                // the user guide's icon images, which it sizes (UI objects)
+                "imageNormal/UnityEngine.RectTransform", "imageHover/UnityEngine.RectTransform",
+                "imageClick/UnityEngine.RectTransform", "imageDisabled/UnityEngine.RectTransform",
+                "Signout/PDSSignoutFunction",
                 "Leave/PDSLeaveMeetingFunction" } },
             { "ParticipantInfoDevice.keyboardNotificationPrefab", new[] { "KeyboardInfoNotificationController" } },
             { "RolesAndPermissionsPanelController.userItemPrefab", new[] { "RolesAndPermissionsUserItemCtrl" } },
@@ -123,7 +133,7 @@ namespace VRMeeting
             { "UserProfilePanelController.calibrationMenuPrefab", new[] { "CalibrationController" } },
             { "UserProfileScrollViewer.userProfileAmountPrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DAmountController" } },
             { "UserProfileScrollViewer.userProfilePrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DController" } },
-            { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog" } },
+            { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog", "dialogueRoot/UnityEngine.UI.VerticalLayoutGroup" } },
             { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController", "VfbInvalidAccessNotificationView" } },
             { "VfbInvalidAccessNotificationView.notificationIcons", new[] { "successIcon", "noticeIcon", "errorIcon" } },
             { "VRMeetingScenesAssetBundleManager.testPortalPrefab", new[] { "TextMeshProUGUI" } },
@@ -139,6 +149,8 @@ namespace VRMeeting
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
             { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "ViewerContentWindowItemController" } },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
+            // the text chat's address book panel, as the window stack's (pdsAddressBook)
+            { "ViewerInRoomControlBarController.addressBookPanelPrefab", new[] { "PDSPanelAddressBookController", "peopleAroundYouListRoot/GridLayoutGroup", "searchUsersListRoot/GridLayoutGroup" } },
             { "WaitLoginStateCanvasCustomAvatarController.mirrorCamPrefab", new[] { "VRAvatarRenderingFullBodyObject" } },
             { "WebViewMirrorMenuView.mirrorCursorPrefab", new[] { "Renderer" } },
             { "WhiteboardBoardHelper.pointPrefab", new[] { "WhiteboardCursorHelper" } },
@@ -176,6 +188,24 @@ namespace VRMeeting
             { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
         };
 
+        // The buttons that a prefab's inspector wires to a method, by "ComponentType.fieldName": the method that a press calls (a
+        // persistent listener on the button's pressedEvent), of the component naming the field or else of the template's component
+        // that has it. One method: the field's own button (of a GameObject field, its object's); several: the field's object
+        // holds a button for each, in that order, named after its method ("OnAddFriendButtonPress": "AddFriendButton").
+        public static readonly Dictionary<string, string[]> PressedMethods = new Dictionary<string, string[]>
+        {
+            { "PDSMuteMicFunction.muteButtonObject", new[] { "MuteSelfMic" } },
+            { "PDSMuteMicFunction.unmuteButtonObject", new[] { "UnmuteSelfMic" } },
+            { "PDSSettingsFunction.settingButton", new[] { "CreateSettingsMenu" } },
+            { "PDSRoomInfoFunction.colliderObject", new[] { "ShowRoomInfoDialog" } },
+            { "PDSMinimapFunction.mapBtn", new[] { "OpenMinimap" } },
+            { "PDSUserGuideFunction.userGuideButton", new[] { "ShowUserGuide" } },
+            { "PDSSignoutFunction.signout", new[] { "Signout" } },
+            { "PDSLeaveMeetingFunction.leaveBtn", new[] { "LeaveCurrentMeeting" } },
+            // a contact's buttons: reject (or cancel the sent request), accept, add friend
+            { "AddressBookContactItemView.buttonsRoot", new[] { "OnRejectButtonPress", "OnAcceptButtonPress", "OnAddFriendButtonPress" } },
+        };
+
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
         private static readonly HashSet<string> PrefabAssetFields = new HashSet<string>
         {
@@ -187,6 +217,7 @@ namespace VRMeeting
         {
             "PDSUiStackObjView.blocker",
             "PDSDesktopViewerMultiDevicesController.remoteDesktopScreensPanel", "PDSDesktopViewerMultiDevicesController.pinCodeDlgObj",
+            "OnlineRoomStateCanvasController.SendLogUI", "OnlineRoomStateCanvasController.actionTutorialUI",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -298,6 +329,12 @@ namespace VRMeeting
                     {
                         continue;
                     }
+                    string[] pressedMethods;
+                    if (PressedMethods.TryGetValue(type.Name + "." + field.Name, out pressedMethods))
+                    {
+                        field.SetValue(component, WiredButtons(component, field, pressedMethods, root, made));
+                        continue;
+                    }
                     string[] prefabComponents;
                     bool named = PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents);
                     if (named && prefabComponents == null)
@@ -389,6 +426,37 @@ namespace VRMeeting
                     }
                 }
             }
+        }
+
+        // The field's button (or its object holding a button for each method) on the component's child named after the field.
+        private static object WiredButtons(Component component, FieldInfo field, string[] methods, Transform root, Dictionary<Type, Component> made)
+        {
+            GameObject holder = Child(component.transform, field.Name);
+            if (methods.Length == 1)
+            {
+                Menu.InteractionMenu.InteractButton button = WiredButton(holder, component, methods[0], root, made);
+                return field.FieldType == typeof(GameObject) ? (object)holder : button;
+            }
+            foreach (string method in methods)
+            {
+                string name = method.StartsWith("On") ? method.Substring(2) : method;
+                WiredButton(Child(holder.transform, name.EndsWith("Press") ? name.Substring(0, name.Length - 5) : name), component, method, root, made);
+            }
+            return holder;
+        }
+
+        private static Menu.InteractionMenu.InteractButton WiredButton(GameObject holder, Component component, string method, Transform root, Dictionary<Type, Component> made)
+        {
+            var button = holder.GetComponent<Menu.InteractionMenu.InteractButton>() ?? holder.AddComponent<Menu.InteractionMenu.InteractButton>();
+            Fill(button, root, made);
+            Component target = component.GetType().GetMethod(method, Type.EmptyTypes) != null ? component
+                : Array.Find(root.GetComponentsInChildren<Component>(true), c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
+            if (target != null)
+            {
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(button.pressedEvent,
+                    (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+            }
+            return button;
         }
 
         private static bool IsFillable(Type type)

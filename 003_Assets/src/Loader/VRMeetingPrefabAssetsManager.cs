@@ -242,11 +242,14 @@ namespace VRMeeting
                         // The survival guide's steps: the start dialog, the sync menu button, the sync menu; their menus,
                         // highlight and effects are plain objects.
                         foreach (string field in new[] { "SyncMenuButtonTutorial.tutorialMenuPrefab", "SyncMenuButtonTutorial.celebrateVfxPrefab",
-                            "SyncMenuTutorial.syncMenuHighlightPrefab", "SyncMenuTutorial.centerTutorialMenuPrefab", "SyncMenuTutorial.leftTutorialMenuPrefab",
+                            "SyncMenuTutorial.centerTutorialMenuPrefab", "SyncMenuTutorial.leftTutorialMenuPrefab",
                             "SyncMenuTutorial.rightTutorialMenuPrefab", "SyncMenuTutorial.closeSyncMenuBoardPrefab", "SyncMenuTutorial.celebrateVfxPrefab" })
                         {
                             PrefabTemplates.PrefabFields[field] = new string[0];
                         }
+                        // The sync menu's highlight holds the right and the left wedge's highlight (its first and second child).
+                        PrefabTemplates.PrefabFields["SyncMenuTutorial.syncMenuHighlightPrefab"] = new[] { "rightWedgeHighlight/UnityEngine.Transform",
+                            "leftWedgeHighlight/UnityEngine.Transform" };
                         return Chained(Get(nameof(tutorialDeviceSurvivalGuideVFBPrefab), "TutorialDevice", "start/SurvivalGuideStartTutorial",
                             "syncMenuButton/SyncMenuButtonTutorial", "syncMenu/SyncMenuTutorial"));
                     }
