@@ -4,21 +4,25 @@ using CommonComponent;
 using Photon.Pun;
 using VRMeeting;
 using UnityEngine;
-using VRMeeting.Events.SyncMenu;
 using VRMeeting.Menu;
-using VRMeeting.SyncMenu.CentralFunction;
 using Xunit;
 
 namespace Program.Tests
 {
-    public class AppFlowTests
+    public class AppFlowTests : System.IDisposable
     {
-        // Job 1: from the start, signed in with the platform's account, through the account data and the avatar choice to
-        // the lobby; a room joined by ID and password from the lobby's login menu, through the server connection and the
-        // room states to the online room with its devices; the sync menu's leave button takes the app back to the lobby.
+        public void Dispose()
+        {
+            VRSystem.ConnectedHeadSetName = null;
+        }
+
+        // Job 1: from the start on a headset, signed in with the platform's account, through the account data and the avatar
+        // choice to the lobby; a room joined by ID and password from the lobby's login menu, through the server connection and
+        // the room states to the online room with its devices; the sync menu's leave button takes the app back to the lobby.
         [Fact]
         public void FromTheStartIntoARoomAndBackToTheLobby()
         {
+            VRSystem.ConnectedHeadSetName = "VIVE Focus 3";
             using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
             var room = session.Backend.AddRoom("123456789", "4321", creator: "bob-id", description: "Design review");
             session.EnterLobby();
@@ -34,9 +38,7 @@ namespace Program.Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<LocalMicDevice>());
 
             session.States.Clear();
-            EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
-            EngineHost.RunFrames(30);
-            UnityEngine.Object.FindObjectOfType<PDSLeaveMeetingFunction>().LeaveCurrentMeeting();
+            SyncMenuAndDialogTests.LeaveRoom(session);
             session.RunUntil("WaitLoginState");
 
             Assert.Equal(new[] { "RoomDisconnectionState", "UnloadRoomResourceState", "DetermineNextRoomState", "ReloadLobbySceneState", "WaitLoginState" },

@@ -41,6 +41,9 @@ namespace Program.Tests
         private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform)
         {
             EngineHost.Reset();
+            // Viewer mode turns the controllers' input off for the whole app (a static switch, also as the last run's objects
+            // go); a fresh start has it on.
+            IInputManager.DisableInput(false);
             Application.platform = platform;
             EventManager.CleanupEvents();
             PhotonNetwork.ApplicationQuit();

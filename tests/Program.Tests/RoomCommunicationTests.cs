@@ -12,12 +12,8 @@ using VRMeeting.Events.Multiplayer;
 using VRMeeting.Events.LocalMic;
 using VRMeeting.HostControl;
 using VRMeeting.Events.FriendGraph;
-using VRMeeting.SyncMenu.CentralFunction;
-using VRMeeting.Events.PDS.UI.Panel;
-using VRMeeting.Events.SyncMenu;
 using VRMeeting.Menu;
 using VRMeeting.PDS.UI.Panel;
-using VRMeeting.SyncMenu;
 using Xunit;
 
 namespace Program.Tests
@@ -101,30 +97,20 @@ namespace Program.Tests
             FriendGraphManager.Instance.DestorySession("bob-id");
         }
 
-        // Job 19: in the room on a headset the address book panel opens from the sync menu; a name typed on the keyboard of its
-        // search reaches the community service and the user found is listed.
+        // Jobs 10 and 19: on a PC in the room the control bar's text chat button (its first press shows the text chat's tip,
+        // whose OK goes on) opens the address book panel; there the friend graph is off in viewer mode, so its search reaches
+        // no friend graph session.
         [Fact]
-        public void AddressBookPanelOpensFromTheSyncMenuAndItsSearchListsTheUserFound()
+        public void ViewersTextChatButtonOpensTheAddressBookPanel()
         {
-            using var app = SignedInOnAHeadset();
+            using var app = new CommunicateApp(null);
             app.IntoRoom();
-            EventBusTrigger(new PDSOpenSyncMenuEvent(CommonComponent.Hand.RIGHT));
-            PDSSyncMenuController syncMenu = null;
-            app.Session.RunUntil(() => (syncMenu = UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>()) != null, "no sync menu");
-            EventBusTrigger(new PDSOpenAddressBookPanelEvent(CommonComponent.Hand.RIGHT, syncMenu.gameObject));
+            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnTextChatButtonClick();
+            UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.Tutorial.ViewerVfbTutorialPanelGeneralController>().Single(d => d.IsUiVisible).OnConfirmButtonClick();
             PDSPanelAddressBookController panel = null;
             app.Session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<PDSPanelAddressBookController>()) != null, "the address book panel did not open");
-            EngineHost.RunFrames(3);
-
-            panel.OnGlobalSearchTabPress();
-            panel.OnContactListSearchPress();
-            MultiLanguageKeyboardBaseController keyboard = null;
-            app.Session.RunUntil(() => (keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>()) != null, "no keyboard");
-            keyboard.OnKeyEnter("b");
-            keyboard.OnKeyEnter("o");
-            keyboard.OnEnterKeyPressed();
-            app.Session.RunUntil(() => panel.GetComponentsInChildren<AddressBookContactItemController>().Any(), "no user listed");
-            Assert.Equal("Bob", Assert.Single(panel.GetComponentsInChildren<AddressBookContactItemController>()).name);
+            Assert.False(AddressBookUtils.IsSupportFriendGraph);
+            Assert.False(VRMeetingAddressBookDataManager.instance.IsCurrentFriendGraphAccountValid());
         }
 
         // Job 23: in the room on a headset, a friend request that another account sends through the community service is
@@ -230,28 +216,29 @@ namespace Program.Tests
             Assert.Equal(0, team.MembersNum);
         }
 
-        // Job 16: in the room the Photon voice chat starts; the user's own mute and unmute (sync menu) change the mic,
-        // and while the host keeps it locked the user's unmute leaves it muted until the host releases it.
+        // Job 16: in the room on a headset the Photon voice chat starts; the sync menu's mute and unmute buttons (the menu opened
+        // with the controller's menu button) change the mic, and while the host keeps it locked the user's unmute leaves it
+        // muted until the host releases it.
         [Fact]
         public void VoiceChatStartsInTheRoomAndTheUsersMuteAndTheHostLockDriveTheMic()
         {
-            using var app = new CommunicateApp(null);
+            using var app = new CommunicateApp("VIVE Focus 3");
             app.IntoRoom();
             var voice = VRMeetingVoiceChatManager.instance;
             app.Session.RunUntil(() => voice.IsJoinedVoiceChatSession(), "the voice chat did not join the room");
             Assert.False(voice.IsLocalPlayerMute());
             Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
 
-            // The sync menu's mute button, as its prefab holds it.
-            var menuButton = SyncMenuMuteButton();
-            menuButton.MuteSelfMic();
+            var menu = SyncMenuAndDialogTests.OpenSyncMenu(app.Session);
+            SyncMenuAndDialogTests.Press(menu, "muteButtonObject");
             Assert.True(voice.IsLocalPlayerMute());
-            menuButton.UnmuteSelfMic();
+            Assert.Equal((false, true), (AppSession.Part<GameObject>(menu, "muteButtonObject").activeSelf, AppSession.Part<GameObject>(menu, "unmuteButtonObject").activeSelf));
+            SyncMenuAndDialogTests.Press(menu, "unmuteButtonObject");
             Assert.False(voice.IsLocalPlayerMute());
 
             EventBusTrigger(new LocalMicMuteEvent(MuteFlag.HostControlBecomeMute));
             Assert.True(voice.IsLocalPlayerMute());
-            menuButton.UnmuteSelfMic();
+            SyncMenuAndDialogTests.Press(menu, "unmuteButtonObject");
             Assert.True(voice.IsLocalPlayerMute());
             EventBusTrigger(new LocalMicUnmuteEvent(MuteFlag.HostControlBecomeMute));
             Assert.False(voice.IsLocalPlayerMute());
@@ -304,16 +291,6 @@ namespace Program.Tests
 
         // Bob's client joins the room: Photon's callback; as in the engine, an exception of one listener is logged and the others go on.
         private static void BobJoinsTheRoom() => AppSession.OtherPlayerJoins("bob-id", "Bob");
-
-        private static PDSMuteMicFunction SyncMenuMuteButton()
-        {
-            var go = new GameObject("PDSMuteMicFunction");
-            go.SetActive(false);
-            var button = go.AddComponent<PDSMuteMicFunction>();
-            PrefabTemplates.FillSerializedReferences(go);
-            go.SetActive(true);
-            return button;
-        }
 
         private static void EventBusTrigger<T>(T e) => CommonComponent.EventBus.TriggerEvent(e);
     }

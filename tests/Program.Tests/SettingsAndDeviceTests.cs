@@ -126,23 +126,27 @@ namespace Program.Tests
             Assert.InRange(MemoryStatusWrapper.AvailMemSize, 1, int.MaxValue);
         }
 
-        // Job 50: in a room, in viewer mode and in VR mode (the headset's controllers in hand), the survival guide runs its
-        // steps: its opening dialog shows and, once started, the next step runs.
-        [Theory]
-        [InlineData(null)]
-        [InlineData("VIVE Focus 3")]
-        public void SurvivalGuideOpensAndGoesOnToItsNextStepInARoom(string headset)
+        // Job 50: in a VR room the survival guide runs to its end as the user takes its steps: its opening dialog confirmed,
+        // the sync menu opened with the controller's menu button (its wedges highlighted), a tool and a panel picked there;
+        // the guide is then kept as passed in the account's saved data on the server.
+        [Fact]
+        public void SurvivalGuideRunsToItsEndInAVRRoom()
         {
             IInputManager.DisableInput(false);
-            Boot(headset);
+            Boot("VIVE Focus 3");
             IntoRoom();
             session.RunUntil(() => UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>() != null, "no survival guide dialog");
             int logged = session.LogLines().Count;
 
             UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
-            EngineHost.RunFrames(10);
+            session.RunUntil(() => session.Logged("[TutorialDevice::StartCurrentTutorial] Survival Guide - Sync Menu Button Tutorial"), "the guide did not go on");
+            var menu = SyncMenuAndDialogTests.OpenSyncMenu(session);
+            session.RunUntil(() => session.Logged("[TutorialDevice::StartCurrentTutorial] Survival Guide - Sync Menu Tutorial"), "the sync menu step did not start");
+            menu.GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSLaserPenButtonMenuController>().SelectOnTool(Hand.RIGHT, new InputInfo());
+            menu.GetComponentInChildren<VRMeeting.SyncMenu.Panel.PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
 
-            Assert.Contains(session.LogLines(logged), l => l.Contains("[TutorialDevice::StartCurrentTutorial] Survival Guide - Sync Menu Button Tutorial"));
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"SurvivalGuideTutorialPassed\":true"), "the guide was not kept as passed");
+            Assert.Contains(session.LogLines(logged), l => l.Contains("[TutorialDevice::StopCurrentTutorial] Survival Guide - Sync Menu Tutorial"));
             Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Backend;
 using CommonComponent;
 using Photon.Pun;
@@ -12,22 +13,26 @@ using VRMeeting.Dialog;
 using VRMeeting.Events.AppEvents;
 using VRMeeting.Events.HostControl;
 using VRMeeting.Events.PDS.UI.Panel;
-using VRMeeting.Events.SyncMenu;
 using VRMeeting.Events.UI;
 using VRMeeting.Menu;
+using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.Multiplayer;
 using VRMeeting.PDS.UI.Panel;
 using VRMeeting.Session;
 using VRMeeting.SyncMenu;
-using VRMeeting.SyncMenu.CentralFunction;
 using VRMeeting.SyncMenu.Panel;
 using Xunit;
 
 namespace Program.Tests
 {
     // Job 56: the in-room sync menu, the dialogs and the error pop-ups.
-    public class SyncMenuAndDialogTests
+    public class SyncMenuAndDialogTests : IDisposable
     {
+        public void Dispose()
+        {
+            VRSystem.ConnectedHeadSetName = null;
+        }
+
         // From the start to the account choice, where the app waits for the platform's account.
         internal static IStateManager Boot(BackendServer backend)
         {
@@ -40,10 +45,12 @@ namespace Program.Tests
             return stateManager;
         }
 
-        // From the start into a meeting room: the app started with the account signed in on the platform, the lobby reached,
-        // and the room's ID and password typed into the lobby's login menu; the online room creates its devices one a frame.
-        internal static AppSession EnterRoom(BackendServer backend)
+        // From the start into a meeting room: the app started with the account signed in on the platform (on the headset named, in
+        // viewer mode without one), the lobby reached, and the room's ID and password typed into the lobby's login menu; the online
+        // room creates its devices one a frame.
+        internal static AppSession EnterRoom(BackendServer backend, string headset = null)
         {
+            VRSystem.ConnectedHeadSetName = headset;
             var session = AppSession.Boot(backend, "alice-id", "Alice");
             backend.AddRoom("room-1", "pw", "alice-id");
             session.EnterLobby();
@@ -54,12 +61,40 @@ namespace Program.Tests
             return session;
         }
 
-        // Leaving the room with the sync menu's leave button: the app goes back to the lobby and nothing of the room stays.
+        // On a headset the user presses the right controller's menu button: the sync menu opens once no second press follows.
+        internal static PDSSyncMenuController OpenSyncMenu(AppSession session)
+        {
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.APPLICATION_MENU, true);
+            EngineHost.RunFrames(2);
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.APPLICATION_MENU, false);
+            PDSSyncMenuController menu = null;
+            session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>()) != null, "the sync menu did not open");
+            EngineHost.RunFrames(30);
+            return menu;
+        }
+
+        // A button of the sync menu pressed (its part of that name).
+        internal static void Press(PDSSyncMenuController menu, string button)
+        {
+            AppSession.Part<InteractButton>(menu, button).OnPressDown(Hand.RIGHT, new InputInfo());
+        }
+
+        // Leaving the room: on a headset the sync menu's leave button, in viewer mode the control bar's quit button and the
+        // dialog's confirm; the app goes back to the lobby and nothing of the room stays.
         internal static void LeaveRoom(AppSession session)
         {
-            EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
-            EngineHost.RunFrames(30);
-            UnityEngine.Object.FindObjectOfType<PDSLeaveMeetingFunction>().LeaveCurrentMeeting();
+            if (VRSystem.instance.IsNonVRMode)
+            {
+                UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnQuitButtonClick();
+                VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController dialog = null;
+                session.RunUntil(() => (dialog = UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController>()
+                    .FirstOrDefault(d => d.DialogGoal == VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController.DlgGoal.NonVrInRoomQuit)) != null, "no leave dialog");
+                dialog.OnConfirmClick(false);
+            }
+            else
+            {
+                Press(OpenSyncMenu(session), "leaveBtn");
+            }
             session.RunUntil("DetermineNextRoomState");
         }
 
@@ -68,39 +103,27 @@ namespace Program.Tests
             return LanguageManager.Instance.GetTextValue(key) ?? "";
         }
 
-        // The sync menu device is created in the room; the menu opens on the hand's request and each wing button raises its
-        // panel's event; the window stack opens the panels the events name.
+        // Job 56: on a headset in the room the right controller's menu button opens the sync menu; each wing button raises its
+        // panel's event and the window stack opens the panels the events name.
         [Fact]
         public void SyncMenuButtonsOpenTheirPanels()
         {
-            using (var session = EnterRoom(new BackendServer()))
+            using (var session = EnterRoom(new BackendServer(), "VIVE Focus 3"))
             {
                 var raised = new List<string>();
-                Callback<PDSOpenFileBrowserPanelEvent> file = e => raised.Add("file");
-                Callback<PDSOpenWebBrowserPanelEvent> web = e => raised.Add("web");
-                Callback<PDSOpenVirtualDesktopPanelEvent> desktop = e => raised.Add("desktop");
-                Callback<PDSOpenWhiteboardPanelEvent> whiteboard = e => raised.Add("whiteboard");
-                Callback<OpenRolesAndPermissionPanelEvent> host = e => raised.Add("host");
-                EventBus.StartListeningEvent(file);
-                EventBus.StartListeningEvent(web);
-                EventBus.StartListeningEvent(desktop);
-                EventBus.StartListeningEvent(whiteboard);
-                EventBus.StartListeningEvent(host);
+                session.Listen<PDSOpenFileBrowserPanelEvent>(e => raised.Add("file"));
+                session.Listen<PDSOpenWebBrowserPanelEvent>(e => raised.Add("web"));
+                session.Listen<PDSOpenVirtualDesktopPanelEvent>(e => raised.Add("desktop"));
+                session.Listen<PDSOpenWhiteboardPanelEvent>(e => raised.Add("whiteboard"));
+                session.Listen<OpenRolesAndPermissionPanelEvent>(e => raised.Add("host"));
 
-                EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
-                EngineHost.RunFrames(30);
-                Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>());
-                UnityEngine.Object.FindObjectOfType<PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
-                UnityEngine.Object.FindObjectOfType<PDSWebPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
-                UnityEngine.Object.FindObjectOfType<PDSDesktopViewerPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
-                UnityEngine.Object.FindObjectOfType<PDSWhiteboardPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
-                UnityEngine.Object.FindObjectOfType<PDSHostControlPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                var menu = OpenSyncMenu(session);
+                menu.GetComponentInChildren<PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                menu.GetComponentInChildren<PDSWebPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                menu.GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                menu.GetComponentInChildren<PDSWhiteboardPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                menu.GetComponentInChildren<PDSHostControlPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
                 EngineHost.RunFrames(5);
-                EventBus.StopListeningEvent(file);
-                EventBus.StopListeningEvent(web);
-                EventBus.StopListeningEvent(desktop);
-                EventBus.StopListeningEvent(whiteboard);
-                EventBus.StopListeningEvent(host);
 
                 Assert.Equal(new[] { "file", "web", "desktop", "whiteboard", "host" }, raised);
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
@@ -109,10 +132,56 @@ namespace Program.Tests
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>());
 
                 // Pressing the file button again closes its panel.
-                UnityEngine.Object.FindObjectOfType<PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                menu.GetComponentInChildren<PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
                 EngineHost.RunFrames(5);
                 Assert.Null(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
                 LeaveRoom(session);
+            }
+        }
+
+        // Jobs 49 and 1: on a headset the sync menu's settings button opens the settings menu (and closes the sync menu); its
+        // leave button takes the app out of the room and back to the lobby.
+        [Fact]
+        public void SyncMenuSettingsButtonOpensTheSettingsAndItsLeaveButtonGoesBackToTheLobby()
+        {
+            using (var session = EnterRoom(new BackendServer(), "VIVE Focus 3"))
+            {
+                var menu = OpenSyncMenu(session);
+                Press(menu, "settingButton");
+                session.RunUntil(() => UnityEngine.Object.FindObjectOfType<PDSGlobalSettingsMenuController>() != null, "the settings did not open");
+                session.RunUntil(() => UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>() == null, "the sync menu stayed open");
+
+                session.States.Clear();
+                LeaveRoom(session);
+                session.RunUntil("WaitLoginState");
+                Assert.Equal(new[] { "RoomDisconnectionState", "UnloadRoomResourceState", "DetermineNextRoomState", "ReloadLobbySceneState", "WaitLoginState" },
+                    session.States);
+            }
+        }
+
+        // The sync menu's other central buttons reach their functions and close the menu: room info opens the room's
+        // information dialog, the minimap button asks for the minimap, the user guide opens its web page, sign out asks to
+        // confirm.
+        [Fact]
+        public void SyncMenuCentralButtonsReachTheirFunctions()
+        {
+            using (var session = EnterRoom(new BackendServer(), "VIVE Focus 3"))
+            {
+                var raised = new List<string>();
+                session.Listen<VRMeeting.Events.Minimap.OpenMinimapEvent>(e => raised.Add("minimap"));
+                session.Listen<VRMeeting.Events.PDS.UI.ContentWindow.PDSCreateWebPageWindowAtFixedPointEvent>(e => raised.Add("user guide"));
+                var results = new List<bool>();
+                foreach (var (button, result) in new (string, Func<bool>)[] {
+                    ("colliderObject", () => VRMeetingDialogManager.instance.IsDialogOpened("RoomInfoForGuestCodeDialogue")),
+                    ("mapBtn", () => raised.Contains("minimap")),
+                    ("userGuideButton", () => raised.Contains("user guide")),
+                    ("signout", () => UnityEngine.Object.FindObjectsOfType<ViverseHomeDialog>().Any(d => d.contentKey == "STRING_MessageMenu_Message_SignOut")) })
+                {
+                    Press(OpenSyncMenu(session), button);
+                    session.RunUntil(() => UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>() == null, button + " left the sync menu open");
+                    results.Add(result());
+                }
+                Assert.Equal(new[] { true, true, true, true }, results);
             }
         }
 
