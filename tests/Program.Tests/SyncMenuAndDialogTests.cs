@@ -26,13 +26,8 @@ using Xunit;
 namespace Program.Tests
 {
     // Job 56: the in-room sync menu, the dialogs and the error pop-ups.
-    public class SyncMenuAndDialogTests : IDisposable
+    public class SyncMenuAndDialogTests
     {
-        public void Dispose()
-        {
-            VRSystem.ConnectedHeadSetName = null;
-        }
-
         // From the start to the account choice, where the app waits for the platform's account.
         internal static IStateManager Boot(BackendServer backend)
         {
@@ -50,8 +45,7 @@ namespace Program.Tests
         // room creates its devices one a frame.
         internal static AppSession EnterRoom(BackendServer backend, string headset = null)
         {
-            VRSystem.ConnectedHeadSetName = headset;
-            var session = AppSession.Boot(backend, "alice-id", "Alice");
+            var session = AppSession.Boot(backend, "alice-id", "Alice", headset: headset);
             backend.AddRoom("room-1", "pw", "alice-id");
             session.EnterLobby();
             session.JoinRoom("room-1", "pw");
