@@ -44,6 +44,9 @@ namespace Program.Tests
         private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform, string headset, string[] args)
         {
             EngineHost.Reset();
+            // Viewer mode turns the controllers' input off for the whole app (a static switch, also as the last run's objects
+            // go); a fresh start has it on.
+            IInputManager.DisableInput(false);
             // The arguments the app is started with (-NewLobby, a room's -roomid=… -guestcode=…), and its flow as a new process has it.
             ExtendArgumentUtils.LoadArguments(args);
             VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = VRMeetingAppFlowSupportingData.IsErrorBackToLobby = false;
