@@ -424,9 +424,10 @@ namespace VRMeeting
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
                     {
-                        // a list of components: the template's own of the app's type beside the component, else one blank element
+                        // a list of components: the template's own of the app's type beside the component, or under it, else one blank element
                         Type elementType = field.FieldType.GetElementType();
                         Component[] own = elementType.Assembly != typeof(Component).Assembly ? component.GetComponents(elementType) : new Component[0];
+                        if (own.Length == 0 && elementType.Assembly != typeof(Component).Assembly) own = component.GetComponentsInChildren(elementType, true);
                         Array list = Array.CreateInstance(elementType, Math.Max(1, own.Length));
                         if (own.Length > 0) Array.Copy(own, list, own.Length);
                         else list.SetValue(Made(elementType, field.Name, root, component.transform == root ? null : component.gameObject, made), 0);
@@ -599,7 +600,7 @@ namespace VRMeeting
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (fieldType.IsAssignableFrom(field.FieldType) && field.GetValue(component) is Component part && part != null)
+                    if (fieldType != field.FieldType && fieldType.IsAssignableFrom(field.FieldType) && field.GetValue(component) is Component part && part != null)
                     {
                         return part;
                     }
