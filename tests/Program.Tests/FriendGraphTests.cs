@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using System.Threading;
 using FriendGraph;
 using FriendGraph.Model;
@@ -12,6 +11,7 @@ namespace Program.Tests
     public class FriendGraphTests : IDisposable
     {
         private readonly CommunityServer server = new CommunityServer();
+        private AppSession session;
 
         public FriendGraphTests()
         {
@@ -20,19 +20,15 @@ namespace Program.Tests
             server.Start();
         }
 
-        // Called from the test itself: objects made outside a test would bind the runner's thread to the frame loop.
+        // Called from the test itself: objects made outside a test would bind the runner's thread to the frame loop. The app's
+        // start (no account signed in) creates the boot scene, whose friend graph manager holds its Configs asset.
         private FriendGraphManager OpenScene()
         {
-            EngineHost.Reset();
+            session = AppSession.Boot(new Backend.BackendServer(), null, null);
             Constants.HTTPS_PROTOCAL = "http://";
             Constants.WS_PROTOCAL = "ws";
             Utility.SetHost(Configs.BE_ServiceType.Community, Configs.BE_HostType.CUSTOM, server.Host);
             Utility.SetHost(Configs.BE_ServiceType.Sync, Configs.BE_HostType.CUSTOM, server.Host);
-
-            // The boot scene holds the manager with its Configs asset.
-            var manager = new GameObject("FriendGraphManager").AddComponent<FriendGraphManager>();
-            typeof(FriendGraphManager).GetField("_configs", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(manager, ScriptableObject.CreateInstance<Configs>());
 
             // As VRMeetingAddressBookDataManager.InitFriendGraphSession sets it up.
             Singleton<FriendGraphManager>.Instance.Configs.CommunityHost = Configs.BE_HostType.CUSTOM;
@@ -42,6 +38,7 @@ namespace Program.Tests
 
         public void Dispose()
         {
+            session?.Dispose();
             server.Dispose();
             Constants.HTTPS_PROTOCAL = "https://";
             Constants.WS_PROTOCAL = "wss";

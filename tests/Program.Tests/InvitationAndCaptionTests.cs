@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using Photon.Pun;
 using VRMeeting;
 using VRMeeting.AgoraRtm;
-using VRMeeting.Events.SyncMenu;
 using VRMeeting.Menu.UserRole;
 using VRMeeting.SyncMenu.Tool;
 using TMPro;
@@ -122,9 +121,7 @@ namespace Program.Tests
                 b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "persistent", "Atrium");
             });
             session.RunUntil(() => CaptionManager.instance.IsCaptionAvailable(), "captions are not available");
-            EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
-            PDSLiveCaptionButtonMenuController button = null;
-            session.RunUntil(() => (button = UnityEngine.Object.FindObjectOfType<PDSLiveCaptionButtonMenuController>()) != null, "no Live caption button");
+            var button = SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<PDSLiveCaptionButtonMenuController>();
             button.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
 
             CaptionSetLanguageDialogController dialog = null;

@@ -64,11 +64,6 @@ namespace Program.Tests
         private RolesAndPermissionsPanelController OpenRolesPanel(int users)
         {
             Press(ControlBar.OnInRoomUsersButtonClick);
-            return RolesPanelListing(users);
-        }
-
-        private RolesAndPermissionsPanelController RolesPanelListing(int users)
-        {
             RolesAndPermissionsPanelController panel = null;
             session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<RolesAndPermissionsPanelController>()) != null
                 && panel.GetComponentsInChildren<RolesAndPermissionsUserItemCtrl>(true).Length >= users, "the roles panel lists no users");
@@ -174,19 +169,15 @@ namespace Program.Tests
             Assert.False(AppSession.Part<Transform>(AppSession.Part<Transform>(panel, "lockBtnRoot"), "LockUseMic").gameObject.activeSelf);
         }
 
-        // Job 40: in a plain room (no org meeting) the sync menu's host-control button opens the roles panel, which lists me as
-        // the host and a joining player as a member; the player's leaving takes their row and their open lock dialog away; the
-        // control bar's profile button opens my profile.
+        // Job 40: in a plain room (no org meeting) the viewer's control bar's users button opens the roles panel, which lists me
+        // as the host and a joining player as a member; the player's leaving takes their row and their open lock dialog away;
+        // the control bar's profile button opens my profile.
         [Fact]
         public void TheRolesPanelListsThePlayersOfAPlainRoom()
         {
             EnterRoom("room-1", "host-1");
             BobJoins();
-            EventBus.TriggerEvent(new VRMeeting.Events.SyncMenu.PDSOpenSyncMenuEvent(CommonComponent.Hand.RIGHT));
-            EngineHost.RunFrames(30);
-            UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.Panel.PDSHostControlPanelButtonMenuController>()
-                .SelectionOnPanelButton(CommonComponent.Hand.RIGHT, new InputInfo());
-            var panel = RolesPanelListing(2);
+            var panel = OpenRolesPanel(2);
 
             Assert.Equal(UserRoles.CoOwner, Row(panel, "alice-id").Role);
             Assert.Equal(UserRoles.Member, Row(panel, "bob-id").Role);

@@ -9,8 +9,6 @@ using VRMeeting.AddressBook;
 using VRMeeting.Emoji;
 using VRMeeting.Events.Emoji;
 using VRMeeting.Events.Multiplayer;
-using VRMeeting.Events.LocalMic;
-using VRMeeting.HostControl;
 using VRMeeting.Events.FriendGraph;
 using VRMeeting.Menu;
 using VRMeeting.Multiplayer;
@@ -218,8 +216,8 @@ namespace Program.Tests
         }
 
         // Job 16: in the room on a headset the Photon voice chat starts; the sync menu's mute and unmute buttons (the menu opened
-        // with the controller's menu button) change the mic, and while the host keeps it locked the user's unmute leaves it
-        // muted until the host releases it.
+        // with the controller's menu button) change the mic, and while the host Bob keeps it locked (his lock sent through the
+        // room) the user's unmute leaves it muted until he releases it.
         [Fact]
         public void VoiceChatStartsInTheRoomAndTheUsersMuteAndTheHostLockDriveTheMic()
         {
@@ -237,12 +235,15 @@ namespace Program.Tests
             SyncMenuAndDialogTests.Press(menu, "unmuteButtonObject");
             Assert.False(voice.IsLocalPlayerMute());
 
-            EventBusTrigger(new LocalMicMuteEvent(MuteFlag.HostControlBecomeMute));
-            Assert.True(voice.IsLocalPlayerMute());
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            void HostLock(bool mute) => FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute,
+                new VRMeetingMultiplayerHostControlMuteUserMessage("bob-id", 1, "alice-id", mute));
+            HostLock(true);
+            app.Session.RunUntil(() => voice.IsLocalPlayerMute(), "the host's lock did not mute the mic");
             SyncMenuAndDialogTests.Press(menu, "unmuteButtonObject");
             Assert.True(voice.IsLocalPlayerMute());
-            EventBusTrigger(new LocalMicUnmuteEvent(MuteFlag.HostControlBecomeMute));
-            Assert.False(voice.IsLocalPlayerMute());
+            HostLock(false);
+            app.Session.RunUntil(() => !voice.IsLocalPlayerMute(), "the host's release did not unmute the mic");
             Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
         }
 
@@ -267,9 +268,9 @@ namespace Program.Tests
             Assert.Equal((EmojiType.ThumbsUp, false), (bobs.CurrentEmojiType, bobs.IsSelf));
         }
 
-        // Job 24: in the room the user invites another player to private talk (the event that the roles panel's and the viewer's
-        // profile private-talk buttons raise; the name card's menu that raises it too is created by nothing); the other
-        // player's client accepts through the room, which starts the talk, and closing the menu ends it.
+        // Job 24: in the room the user invites another player to private talk from the roles panel (the control bar's users
+        // button, the player's row and the dialog's confirm); the other player's client accepts through the room, which starts
+        // the talk, and the private talk menu's cancel button ends it.
         [Fact]
         public void PrivateTalkInviteAcceptedStartsTheTalkAndClosingEndsIt()
         {
@@ -280,14 +281,19 @@ namespace Program.Tests
             var privateTalk = UnityEngine.Object.FindObjectOfType<VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager>();
             Assert.NotNull(privateTalk);
 
-            EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id", true));
+            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnInRoomUsersButtonClick();
+            VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl row = null;
+            app.Session.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl>()
+                .FirstOrDefault(i => i.CurrentUserId == "bob-id")) != null, "Bob is not listed in the roles panel");
+            row.OnItemClick();
+            AppSession.Part<VRMeeting.HostControl.UI.DontShowAgainDialogCtrl>(row, "privateTalkDialogCtrl").OnConfirmBtnClick();
             Assert.False(privateTalk.IsPrivateTalking());
             FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkResponse,
                 new VRMeeting.PrivateTalk.VRMeetingPrivateTalkResponseMessage("bob-id", 1, true));
             app.Session.RunUntil(() => privateTalk.IsPrivateTalking(), "the private talk did not start");
             Assert.Contains("bob-id", privateTalk.PrivateTalkUserList);
 
-            EventBusTrigger(new VRMeeting.Events.PrivateTalkMenuEvent("bob-id", false));
+            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPrivateTalkMenuController>().OnCancelButtonClicked();
             EngineHost.RunFrames(3);
             Assert.False(privateTalk.IsPrivateTalking());
         }
@@ -319,7 +325,7 @@ namespace Program.Tests
         }
 
         // Another client's player sends a message of the room's messages to this client, as its multiplayer manager does.
-        private static void FromPlayer<T>(Photon.Realtime.Player player, VRMeetingMultiplayerMessageId id, T message)
+        internal static void FromPlayer<T>(Photon.Realtime.Player player, VRMeetingMultiplayerMessageId id, T message)
         {
             var network = UnityEngine.Object.FindObjectOfType<CommonComponent.PhotonNetworkManager>();
             Photon.Pun.PhotonNetwork.NetworkingClient.RpcFrom(player, network.photonView.ViewID, "RpcSynMessage",

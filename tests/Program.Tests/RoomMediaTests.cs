@@ -27,49 +27,50 @@ namespace Program.Tests
             session?.Dispose();
         }
 
-        // Job 35: the sync menu's laser pen button makes the pen in the right hand and turns it on; the button pressed again
-        // turns it off.
+        // Job 35: on a headset the sync menu's laser pen button makes the pen in the right hand and turns it on; the button
+        // pressed again turns it off.
         [Fact]
         public void LaserPenTurnsOnAndOff()
         {
-            session = SyncMenuAndDialogTests.EnterRoom(backend);
+            session = SyncMenuAndDialogTests.EnterRoom(backend, "VIVE Focus 3");
             var turned = new System.Collections.Generic.List<string>();
             session.Listen<VRMeeting.Events.LaserPen.EnableSelfLaserPenEvent>(e => turned.Add("on " + e.handId));
             session.Listen<VRMeeting.Events.LaserPen.DisableSelfLaserPenEvent>(e => turned.Add("off " + e.handId));
-            EventBus.TriggerEvent(new VRMeeting.Events.LaserPen.CreateSelfLaserPenEvent(Hand.RIGHT));
+            var button = SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSLaserPenButtonMenuController>();
+            button.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
             EngineHost.RunFrames(10);
             var pen = UnityEngine.Object.FindObjectOfType<VRMeeting.LaserPen>();
             Assert.True(pen != null && pen.IsSelf && pen.HandId == Hand.RIGHT, session.Trace());
 
-            EventBus.TriggerEvent(new VRMeeting.Events.LaserPen.DestroySelfLaserPenEvent());
+            button.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
             EngineHost.RunFrames(10);
             Assert.False(pen.gameObject.activeSelf);
             Assert.Equal(new[] { "on RIGHT", "off RIGHT" }, turned.Distinct());
         }
 
-        // Job 30: the sync menu's camera button makes the capture tool in front of the user; its capture button takes a
-        // picture of what the tool's camera sees at the screenshot resolution of the settings, and the review takes it in;
-        // the host's snapshot lock puts the tool away.
+        // Job 30: on a headset the sync menu's camera button makes the capture tool in front of the user; its capture button
+        // takes a picture of what the tool's camera sees at the screenshot resolution of the settings; the host Bob's snapshot
+        // lock, sent through the room, puts the tool away.
         [Fact]
-        public void CaptureToolTakesAPictureAndTheReviewTakesItIn()
+        public void CaptureToolTakesAPictureAndTheHostsSnapshotLockPutsItAway()
         {
-            session = SyncMenuAndDialogTests.EnterRoom(backend);
-            EventBus.TriggerEvent(new VRMeeting.Events.ScreenCapture.CreateScreenCaptureToolEvent(Hand.RIGHT));
+            session = SyncMenuAndDialogTests.EnterRoom(backend, "VIVE Focus 3");
+            RenderTexture taken = null;
+            session.Listen<VRMeeting.Events.ScreenCapture.ScreenCaptureEvent>(e => taken = e.renderTexture);
+            SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSCameraButtonMenuController>()
+                .OnToolButtonClicked(Hand.RIGHT, new InputInfo());
             EngineHost.RunFrames(10);
             var tool = UnityEngine.Object.FindObjectOfType<VRMeeting.ScreenCapture.ScreenCaptureController>();
             Assert.True(tool != null && tool.IsEnable, session.Trace());
-            var view = tool.GetComponentInChildren<VRMeeting.ScreenCapture.ScreenCaptureView>(true);
-            var review = tool.GetComponentInChildren<VRMeeting.ScreenCapture.ScreenCaptureReviewHelper>(true);
 
-            view.CaptureBtn.OnPressedUpEvent.Invoke();
-            Texture2D taken = null;
-            session.RunUntil(() => (taken = Read<Texture2D>(review, "lastCapturedImageAtLocal")) != null, "the picture in the review");
+            tool.GetComponentInChildren<VRMeeting.ScreenCapture.ScreenCaptureView>(true).CaptureBtn.OnPressedUpEvent.Invoke();
+            session.RunUntil(() => taken != null, "no picture taken");
             Assert.Equal((1920, 1080), (taken.width, taken.height));
 
-            // the host's lock of the snapshots puts the tool away
-            EventBus.TriggerEvent(new VRMeeting.Events.HostControl.HostControlBeRequestedToLockSnapshotEvent(true));
-            EngineHost.RunFrames(5);
-            Assert.True(tool == null);
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            RoomCommunicationTests.FromPlayer(bob, VRMeeting.Multiplayer.VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlLockSnapshot,
+                new VRMeeting.Multiplayer.VRMeetingMultiplayerHostControlLockSnapshotRoomMessage("bob-id", 1, "alice-id", true));
+            session.RunUntil(() => tool == null, "the tool stayed");
         }
 
         // Job 32: the Sketchfab tab's event opens the Sketchfab panel, which the viewer's control bar takes in front of the
@@ -180,9 +181,7 @@ namespace Program.Tests
             var pc = new Pc(backend);
             EngineHost.RunFrames(5);
 
-            EventBus.TriggerEvent(new VRMeeting.Events.SyncMenu.PDSOpenSyncMenuEvent(Hand.RIGHT));
-            EngineHost.RunFrames(30);
-            UnityEngine.Object.FindObjectOfType<PDSDesktopViewerPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
             VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopDeviceController device = null;
             session.RunUntil(() => (device = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopDeviceController>()) != null, "the PC in the panel");
             Assert.Equal("Office PC", AppSession.Part<TMPro.TextMeshProUGUI>(device, "deviceNameText").text);
@@ -343,11 +342,6 @@ namespace Program.Tests
             Box("mvhd", header);
             if (spherical) Box("sv3d");
             return movie.ToArray();
-        }
-
-        private static T Read<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
         }
     }
 }

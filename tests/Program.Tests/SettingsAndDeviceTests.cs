@@ -9,7 +9,6 @@ using VRMeeting;
 using VRMeeting.Events.AppEvents;
 using SmartLocalization;
 using VRMeeting.Menu.Emoji;
-using VRMeeting.Events.Emoji;
 using VRMeeting.Events.WebRequest;
 using VRMeeting.Menu;
 using VRMeeting.Multiplayer;
@@ -33,8 +32,6 @@ namespace Program.Tests
             previous?.Dispose();
             session?.Dispose();
         }
-
-        private static void Trigger<T>(T e) => EventBus.TriggerEvent(e);
 
         // The app started with the account signed in on the platform (with the headset that it reports, the device's
         // language given), run to the lobby.
@@ -62,8 +59,8 @@ namespace Program.Tests
         }
 
         // Job 55: in a VR room the controllers' hints show, the touchpad's for its teleport command, which the touchpad runs;
-        // with emoji on the right hand, the right grip runs the emoji command (its option menu opens) and the opened menu
-        // turns the hand's laser pointer on with its beam.
+        // with emoji taken into the right hand (the sync menu's emoji button), the right grip runs the emoji command (its
+        // option menu opens) and the opened menu turns the hand's laser pointer on with its beam.
         [Fact]
         public void RightGripOpensTheEmojiMenuAndThePointerShowsItsBeamInAVRRoom()
         {
@@ -80,7 +77,8 @@ namespace Program.Tests
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, false);
             EngineHost.RunFrames(3);
             Assert.Contains(session.LogLines(), l => l.Contains("[TeleporterIdleState][ShowTeleportVisualization]"));
-            Trigger(new EnableSelfEmojiEvent(Hand.RIGHT, true));
+            SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSEmoteButtonMenuController>()
+                .OnToolButtonClicked(Hand.RIGHT, new InputInfo());
             EngineHost.RunFrames(5);
 
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.GRIP, true);
