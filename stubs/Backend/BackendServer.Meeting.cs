@@ -57,7 +57,7 @@ public partial class BackendServer
         lock (gate) orgMeetings.Add(new JObject
         {
             ["id"] = nextId++, ["roomToken"] = roomToken, ["orgId"] = orgId, ["orgMeetingType"] = orgMeetingType, ["roomId"] = roomId,
-            ["hostCode"] = "", ["partCode"] = "", ["ugcSceneId"] = -1, ["name"] = name, ["customScene"] = customScene,
+            ["hostCode"] = "", ["partCode"] = rooms.FirstOrDefault(r => r.Token == roomToken)?.Password ?? "", ["ugcSceneId"] = -1, ["name"] = name, ["customScene"] = customScene,
             ["belongToContainer"] = belongToContainer, ["regionName"] = "", ["versionInfo"] = "",
         });
     }
@@ -493,8 +493,20 @@ public partial class BackendServer
                             ["acc_id"] = a.Id, ["name"] = a.Name, ["email"] = "", ["job_title"] = "", ["org"] = new JArray(),
                         }).FirstOrDefault()).Where(m => m != null)) });
                 case "user/buildings":
-                    return Raw(new JObject { ["buildings"] = new JArray((omcMemberBuildings.TryGetValue((string)q.Json["account_id"] ?? "", out var ids) ? ids : new string[0])
-                        .Where(omcBuildings.ContainsKey).Select(id => new JObject { ["building_id"] = id, ["name"] = omcBuildings[id]["name"], ["is_owner"] = OwnedBy(omcBuildings[id], (string)q.Json["account_id"])["is_owner"] })) });
+                    return Raw(new JObject { ["buildings"] = MemberBuildings((string)q.Json["account_id"] ?? "") });
+                case "org/member":
+                {
+                    // the member's record with the buildings it belongs to
+                    string id = (string)q.Json["account_id"] ?? "";
+                    if (!omcMembers.TryGetValue(id, out var orgMember)) return Raw(new JObject());
+                    var seen = (JObject)orgMember.DeepClone();
+                    seen["buildings"] = MemberBuildings(id);
+                    return Raw(seen);
+                }
+                case "org/buildings":
+                    // the admin console's records of the org's buildings (its container meetings)
+                    return Raw(new JObject { ["buildingList"] = new JArray(orgMeetings.Where(m => (string)m["orgId"] == (string)q.Json["org_id"]
+                        && (string)m["orgMeetingType"] == "container" && omcBuildings.ContainsKey((string)m["roomToken"])).Select(m => omcBuildings[(string)m["roomToken"]].DeepClone())) });
                 case "user/update_name":
                     var member = FindAccount(q.AuthKey);
                     member.Name = (string)q.Json["username"] ?? member.Name;
@@ -524,6 +536,13 @@ public partial class BackendServer
             }
         }
         return null;
+    }
+
+    // The admin console's buildings that the account is a member of, each with whether it owns it.
+    private JArray MemberBuildings(string accountId)
+    {
+        return new JArray((omcMemberBuildings.TryGetValue(accountId, out var ids) ? ids : new string[0])
+            .Where(omcBuildings.ContainsKey).Select(id => new JObject { ["building_id"] = id, ["name"] = omcBuildings[id]["name"], ["is_owner"] = OwnedBy(omcBuildings[id], accountId)["is_owner"] }));
     }
 
     // The space's or building's record as the account sees it: is_owner when its owner list names the account.

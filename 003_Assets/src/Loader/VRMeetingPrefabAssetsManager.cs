@@ -298,7 +298,7 @@ namespace VRMeeting
             public class DynamicBoard : PrefabsBase
             {
                 public GameObject commonMsgBoard => Get(nameof(commonMsgBoard), "NewLobbyCommonDailogController");
-                public GameObject ftuNewSelectBuildingUiPrefab => Get(nameof(ftuNewSelectBuildingUiPrefab), "VfbNewSelectContainerUiController");
+                public GameObject ftuNewSelectBuildingUiPrefab => Get(nameof(ftuNewSelectBuildingUiPrefab), "VfbNewSelectContainerUiController", "VfbNewSelectContainerUiView");
                 public GameObject ftuSelectBuildingUiPrefab => Get(nameof(ftuSelectBuildingUiPrefab), "VfbSelectContainerUiController");
                 public GameObject ftuSelectOrgUiPrefab => Get(nameof(ftuSelectOrgUiPrefab), "VfbSelectOrgUiController");
             }
