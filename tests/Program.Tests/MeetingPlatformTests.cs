@@ -388,7 +388,7 @@ namespace Program.Tests
         }
 
         // A button pressed in the frame loop, where the app's awaited requests go on.
-        private static void Press(Action handler)
+        internal static void Press(Action handler)
         {
             EngineHost.Context.Post(_ => handler(), null);
             EngineHost.RunFrames(2);

@@ -129,17 +129,13 @@ namespace Program.Tests
         }
 
         // Job 23: as a guest in Bob's office on a headset, the owner's coming back and another guest's leaving each show their
-        // notification; a building picked whose room its host has locked shows the locked room's one (its door checks the
-        // room on the backend).
+        // notification.
         [Fact]
-        public void ParticipantsComingAndGoingAndALockedRoomShowTheirNotifications()
+        public void ParticipantsComingAndGoingShowTheirNotifications()
         {
             using var app = new CommunicateApp("VIVE Focus 3");
             app.Backend.AddAccount("bob-id", "bob-token", "Bob");
             app.Backend.AddRoom("office-bob", "pw", creator: "bob-id", isPersonalOffice: true);
-            app.Backend.AddRoom("hq-1", "hq-pw", creator: "bob-id");
-            string locked = app.Backend.GetRoom("hq-1").Token;
-            app.Backend.LockRoom(locked);
             app.Session.EnterLobby();
             app.Session.JoinRoom("office-bob", "pw");
 
@@ -148,12 +144,48 @@ namespace Program.Tests
             var carol = AppSession.OtherPlayerJoins("carol-id", "Carol");
             Photon.Pun.PhotonNetwork.NetworkingClient.LeaveOtherPlayer(carol);
             app.Session.RunUntil(() => NotificationTexts().Contains("Carol left the space."), "no notification of the guest's leaving");
+        }
 
-            // What the switch-building panel raises for the building picked.
-            EventBusTrigger(new VRMeeting.Events.UsersProfile.OpenContainerDoorEntryEvent(new VRMeeting.Data.OrgMeetingAndTypeModel
+        // Job 23: on a PC, in my office the dashboard's refresh offers my org's buildings and the one I pick takes me in through its
+        // door; there my profile's switch-building button lists the org's buildings, and the one I pick, whose room its host has
+        // locked, shows the locked room's notification (its door checks the room on the backend).
+        [Fact]
+        public void ABuildingPickedWhoseRoomIsLockedShowsItsNotification()
+        {
+            using var app = new CommunicateApp(null);
+            var backend = app.Backend;
+            backend.AddAccount("bob-id", "bob-token", "Bob");
+            backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).CustomScene = "PersonalOffice";
+            string head = backend.AddRoom("head-1", "pw-h", creator: "bob-id").Token, locked = backend.AddRoom("hq-1", "pw-q", creator: "bob-id").Token;
+            backend.LockRoom(locked);
+            foreach (var (token, name, id) in new[] { (head, "Head office", "head-1"), (locked, "HQ", "hq-1") })
             {
-                roomToken = locked, roomId = "hq-1", partCode = "hq-pw", orgId = "org-1", name = "HQ", customScene = "",
-            }));
+                backend.AddOrgMeeting(token, "org-1", "container", name, id);
+                backend.AddOmcBuilding(new Newtonsoft.Json.Linq.JObject { ["building_id"] = token, ["name"] = name });
+            }
+            backend.AddOmcMember("alice-id", "org-1", "Acme", head, locked);
+            app.Session.EnterLobby();
+            app.Session.JoinRoom("office-alice", "pw");
+
+            MeetingPlatformTests.Press(app.Session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>().OnClickRefresh);
+            VRMeeting.Altatro.VFB.UI.VfbSingleSelectItemController building = null;
+            app.Session.RunUntil(() => (building = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleSelectItemController>()
+                .FirstOrDefault(i => (i.GetData() as VRMeeting.Data.OrgMeetingAndTypeModel)?.name == "Head office")) != null, "my buildings are not offered");
+            building.OnItemClick();
+            VerseHomeUI.ViverseHomeDialog enter = null;
+            app.Session.RunUntil(() => (enter = UnityEngine.Object.FindObjectsOfType<VerseHomeUI.ViverseHomeDialog>()
+                .FirstOrDefault(d => d.contentKey == "STRING_Map_EnterRoomConfirmDialog_Content")) != null, "no dialog to enter the building");
+            enter.OnClickConfirm();
+            // online in the building with its devices
+            app.Session.RunUntil(() => CommonComponent.ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.token == head, "not in the building");
+
+            MeetingPlatformTests.Press(app.Session.Find<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnSelfProfileButtonClick);
+            app.Session.Find<VRMeeting.UsersProfile.UserProfilePanelController>().OnSwitchBuildBtnClick();
+            VRMeeting.Altatro.VFB.OMC.SwitchBuildingItemController hq = null;
+            app.Session.RunUntil(() => (hq = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.OMC.SwitchBuildingItemController>()
+                .FirstOrDefault(i => i.DisplayName == "HQ")) != null, "the org's buildings are not listed");
+            hq.GetComponent<VRMeeting.Menu.InteractionMenu.InteractButton>().OnPressedUpEvent.Invoke();
+            AppSession.Part<VRMeeting.UsersProfile.UI.SwitchBuildingDialogCtrl>(hq, "switchBuildingDialogCtrl").OnConfirmBtnClick();
             app.Session.RunUntil(() => NotificationTexts().Contains("<b></b>Locked"), "no locked room notification");
             Assert.Contains(app.Backend.Requests, r => r.Path.EndsWith("lockstatus/retrievemeetingroomlockstatus"));
         }
@@ -331,7 +363,5 @@ namespace Program.Tests
             Photon.Pun.PhotonNetwork.NetworkingClient.RpcFrom(player, network.photonView.ViewID, "RpcSynMessage",
                 (int)CommonComponent.NetworkTargets.SPECIFIC_PLAYER, (int)id, CommonComponent.SerializationHelper<T>.SerializeToBytes(message));
         }
-
-        private static void EventBusTrigger<T>(T e) => CommonComponent.EventBus.TriggerEvent(e);
     }
 }

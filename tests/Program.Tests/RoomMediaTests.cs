@@ -245,7 +245,8 @@ namespace Program.Tests
         }
 
         // Job 26's rules: a movie without spherical metadata offers no 360 button; a file that the file service can't read gives
-        // the file request error and nothing plays (the first movie's window asked for its HD version too, which isn't there).
+        // the file request error and nothing plays (the first movie's window asked for its HD version too, which isn't there);
+        // the error carries no message, so the error handling opens no dialog for it.
         [Fact]
         public void MovieOffersNo360ButtonAndAnUnreadableOneGivesTheFileError()
         {
@@ -266,6 +267,7 @@ namespace Program.Tests
             RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "broken.mp4", d => d.OnOpenBtnClick());
             session.RunUntil(() => fileErrors > errors, "the file request error");
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<RenderHeads.Media.AVProVideo.MediaPlayer>(), p => p.MediaPath.Path?.EndsWith("broken.mp4") == true);
+            Assert.False(VRMeeting.Dialog.VRMeetingDialogManager.instance.IsDialogOpened("FileRequestErrorDialog"));
         }
 
         // Whether the file browser's preview of a movie offers to open it as a 360 video, once the file service has told.

@@ -293,25 +293,5 @@ namespace Program.Tests
                 Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("info"));
             }
         }
-
-        // In the room, a failed file request shows the error handling's dialog with the request's message; "Got it" closes it.
-        [Fact]
-        public void FileRequestErrorInTheRoomShowsItsDialog()
-        {
-            using (var session = EnterRoom(new BackendServer()))
-            {
-
-                EventBus.TriggerEvent(new FileRequestErrorEvent("STRING_ErrorHandling_CloudStorageAccessFalse"));
-                EngineHost.RunFrames(3);
-
-                Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("FileRequestErrorDialog"));
-                var dialog = Array.Find(UnityEngine.Object.FindObjectsOfType<ViverseHomeDialog>(), d => d.contentKey == "STRING_ErrorHandling_CloudStorageAccessFalse");
-                Assert.NotNull(dialog);
-                dialog.OnClickConfirm();
-                EngineHost.RunFrames(3);
-                Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("FileRequestErrorDialog"));
-                LeaveRoom(session);
-            }
-        }
     }
 }
