@@ -216,6 +216,19 @@ namespace Program.Tests
             return db;
         }
 
+        // In the room the control bar's settings button opens the settings menu, whose page button opens the page.
+        private T OpenRoomSettingsPage<T>(Action<PDSGlobalSettingsMenuController> pageButton) where T : Component
+        {
+            FindObjectOfType<ViewerInRoomControlBarController>().OnSettingButtonClick();
+            EngineHost.RunFrames(5);
+            Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), session.Trace());
+            pageButton(FindObjectOfType<PDSGlobalSettingsMenuController>());
+            EngineHost.RunFrames(2);
+            var page = FindObjectOfType<T>();
+            Assert.True(page.gameObject.activeInHierarchy, session.Trace());
+            return page;
+        }
+
         // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume
         // dragged on its audio page reaches the mixer and is saved with the account's data, so a restart applies it again.
         [Fact]
@@ -224,17 +237,10 @@ namespace Program.Tests
             Boot();
             IntoRoom();
             int logged = session.LogLines().Count;
-            FindObjectOfType<ViewerInRoomControlBarController>().OnSettingButtonClick();
-            EngineHost.RunFrames(5);
-            var menu = FindObjectOfType<PDSGlobalSettingsMenuController>();
-            Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), session.Trace());
-            menu.OnAudioSettingPressed();
-            EngineHost.RunFrames(2);
-            var audio = FindObjectOfType<PDSAudioSettingsMenuController>();
-            Assert.True(audio.gameObject.activeInHierarchy, session.Trace());
+            var audio = OpenRoomSettingsPage<PDSAudioSettingsMenuController>(m => m.OnAudioSettingPressed());
 
             // the user drags the page's volume slider to 20 and lets it go
-            menu.GetComponentsInChildren<UnityEngine.UI.Slider>(true).Single(s => s.name == "environmentSoundVolumeSlider").value = 20f;
+            AppSession.Part<UnityEngine.UI.Slider>(audio, "environmentSoundVolumeSlider").value = 20f;
             audio.OnSliderValueChanged(20f);
             audio.OnSliderValueStopChange();
             EngineHost.RunFrames(2);
@@ -246,6 +252,32 @@ namespace Program.Tests
 
             Boot();
             Assert.Equal(db, EnvironmentSoundVolumeDb(), 3);
+        }
+
+        // Job 49: the settings menu's privacy page turns do-not-disturb on and usage tracking off (the account agreed to it
+        // before): the one is saved with the account's data, the other on the admin console, and a restart has them so.
+        [Fact]
+        public void RoomSettingsPrivacyPageSavesDoNotDisturbAndUsageTrackingAndARestartKeepsThem()
+        {
+            Boot();
+            IntoRoom();
+            int logged = session.LogLines().Count;
+            var privacy = OpenRoomSettingsPage<VRMeeting.NewLobby.SettingsMenu.Privacy.PDSPrivacySettingsMenuController>(m => m.OnPrivacySettingPressed());
+            Assert.True(AppSession.Part<GameObject>(privacy, "applicationUsageTrackingButtonPressed").activeSelf);
+
+            privacy.OnDoNotDisturbPressed();
+            privacy.OnApplicationUsageTrackingPressed();
+            EngineHost.RunFrames(2);
+
+            Assert.True(AppSession.Part<GameObject>(privacy, "doNotDisturbButtonPressed").activeSelf);
+            Assert.False(AppSession.Part<GameObject>(privacy, "applicationUsageTrackingButtonPressed").activeSelf);
+            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"doNotDisturb\":true")
+                && backend.GetAccount("mia-id").DataCollect["application_usage_tracking"] == 0, "the privacy settings were not saved");
+
+            Boot();
+            Assert.True(PDSSettingsUtils.GetDoNotDisturb());
+            Assert.Equal(0, VRMeetingDataManager.instance.UsersData.Me.ApplicationUsageTrackingSetting);
         }
 
         // Job 49, an unknown language: picked on the lobby's language page (one the app has no texts for) it is not loaded
