@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Backend;
 using CommonComponent;
 using CommonComponent.BI;
-using CommonComponent.LogManager;
 using FriendGraph;
 using FriendGraphService;
 using Newtonsoft.Json.Linq;
@@ -17,9 +15,7 @@ using VRMeeting.BI;
 using VRMeeting.Dialog;
 using VRMeeting.Events.AppEvents;
 using VRMeeting.Events.BusinessProfile;
-using VRMeeting.Events.Log;
 using VRMeeting.Events.WebRequest;
-using VRMeeting.LogUpload;
 using VRMeeting.Menu;
 using VRMeeting.ViverseHome.Events;
 using Xunit;
@@ -85,15 +81,6 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => condition() || Pause(), frames), what + "\n" + Trace());
         }
 
-        // The boot scene, run until the app waits for the user to pick an account.
-        private IStateManager BootToAccountChoice()
-        {
-            var stateManager = Start.Boot.CreateBootScene(TextWriter.Null);
-            Assert.NotNull(stateManager);
-            Assert.True("SelectAccountState" == Start.Boot.RunUntilWaiting(stateManager, 5000), Trace());
-            return stateManager;
-        }
-
         // A returning account signed in on the platform, then the boot scene: the app signs it in by itself, loads its
         // data and is run until it waits for the avatar choice. The scene's objects can be set up before the app runs.
         private void BootSignedIn(string accountId, string name, Action setUpScene = null)
@@ -130,11 +117,6 @@ namespace Program.Tests
             {
                 Debug.LogException(e);
             }
-        }
-
-        private static T GetField<T>(object target, string name)
-        {
-            return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
         }
 
         // The account signed in on the platform, the app booted; runs the app (it signs in by itself) through the
@@ -207,14 +189,13 @@ namespace Program.Tests
 
             LoadAccountData("bob-id", "Bob", () =>
             {
-                var legalManager = VRMeetingLegalInfoManager.instance;
-                var legal = GetField<OmniLegalDialogueController>(legalManager, "viverseLegalDialogue");
+                var legal = UnityEngine.Object.FindObjectOfType<OmniLegalDialogueController>();
                 if (legal != null && !legalShown)
                 {
                     legalShown = true;
                     Click(legal.OnAgreeButtonClicked);
                 }
-                var tracking = GetField<OmniUsageTrackingController>(legalManager, "viverseUsageTrackingController");
+                var tracking = UnityEngine.Object.FindObjectOfType<OmniUsageTrackingController>();
                 if (tracking != null && !trackingShown)
                 {
                     trackingShown = true;
@@ -248,8 +229,7 @@ namespace Program.Tests
 
             var entered = LoadAccountData("carol-id", "Carol", () =>
             {
-                var legalManager = VRMeetingLegalInfoManager.instance;
-                var legal = GetField<OmniLegalDialogueController>(legalManager, "viverseLegalDialogue");
+                var legal = UnityEngine.Object.FindObjectOfType<OmniLegalDialogueController>();
                 if (legal != null && !legalShown)
                 {
                     legalShown = true;
@@ -350,73 +330,6 @@ namespace Program.Tests
             EngineHost.RunFrames(5);
 
             Assert.True(VRMeetingDialogManager.instance.IsDialogOpened(VRMeetingDialogManager.DialogIdUpgrade), Trace());
-        }
-
-        private LogUploadedStatusEvent SendLog(LogManager manager, string text)
-        {
-            var parameter = ParameterOf(manager);
-            if (Directory.Exists(parameter.GetLogFolderPath()))
-            {
-                Directory.Delete(parameter.GetLogFolderPath(), true);
-            }
-            Directory.CreateDirectory(parameter.GetLogFolderPath());
-            File.WriteAllText(Path.Combine(parameter.GetLogFolderPath(), parameter.GetLogName()), text);
-
-            LogUploadedStatusEvent status = null;
-            Callback<LogUploadedStatusEvent> onStatus = e => status = e;
-            Listen(onStatus);
-            try
-            {
-                int ticket = manager.UploadCurrentLog(true);
-                Assert.True(ticket > 0, Trace());
-                RunUntil(() => status != null, "no upload status");
-                Assert.Equal(ticket, status.ticketNumber);
-            }
-            finally
-            {
-                StopListening(onStatus);
-            }
-            return status;
-        }
-
-        private static ILogParameter ParameterOf(LogManager manager)
-        {
-            return (ILogParameter)typeof(LogManager).GetField("logParameter", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
-        }
-
-        // Job 53: the logger starts at sign-in, and a log that the user sends reaches the backend's log shipper.
-        [Fact]
-        public void SignInStartsTheLoggerAndASentLogReachesTheLogShipper()
-        {
-            var server = StartBackend();
-            server.AddAccount("dave-id", "dave-token", "Dave");
-            BootSignedIn("dave-id", "Dave");
-            var manager = LogManager.instance;
-
-            Assert.Equal(server.LogShipperUrl, UnityLogShipperManager.ServerUrl);
-            var status = SendLog(manager, "[LogManager] a session log line");
-
-            Assert.Equal(LogManager.UploadLogErrorCode.Success, status.errorCode);
-            var upload = Assert.Single(server.UploadedLogs);
-            Assert.Equal("Viverse", upload.Fields["AppName"]);
-            Assert.Equal("Lobby_" + status.ticketNumber, upload.Fields["RoomId"]);
-            // Each session log file goes as a zip (an earlier test's session in the same folder may add one).
-            Assert.NotEmpty(upload.Files);
-            Assert.All(upload.Files, file => Assert.Equal(new[] { (byte)'P', (byte)'K' }, new[] { file.Content[0], file.Content[1] }));
-        }
-
-        // The log shipper can't be reached: the upload reports a network error.
-        [Fact]
-        public void LogUploadToAnUnreachableShipperReportsTheError()
-        {
-            var server = StartBackend();
-            BootToAccountChoice();
-            var manager = LogManager.instance;
-            server.Dispose();
-
-            var status = SendLog(manager, "[LogManager] a line");
-
-            Assert.NotEqual(LogManager.UploadLogErrorCode.Success, status.errorCode);
         }
 
         // Job 53: the boot scene's BI manager records the app's events (its start, its going to the background); a record

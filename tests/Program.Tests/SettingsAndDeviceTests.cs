@@ -303,6 +303,63 @@ namespace Program.Tests
             session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"fr-FR\""), "the fallback was not saved");
         }
 
+        // In the lobby the options menu's "Send log" opens the send-log page; its send button is pressed.
+        private SendLogCanvasController SendLogFromTheLobby()
+        {
+            FindObjectOfType<LoginOptionsMenuController>().OnButtonClick((int)OptionsMenuButtons.SendLog);
+            EngineHost.RunFrames(5);
+            var sendLog = FindObjectOfType<SendLogCanvasController>();
+            Assert.True(sendLog.gameObject.activeInHierarchy, session.Trace());
+            sendLog.OnSendLogSendBtnClick();
+            return sendLog;
+        }
+
+        // The lines of the files in an uploaded zip, opened with the log server's password for the upload's path: the
+        // MD5 (base64) of the 2nd, 5th and 8th of the last 8 characters of the path's first part.
+        private static IEnumerable<string> ZippedLines(byte[] zip, string destPath)
+        {
+            string part = destPath.Split(Path.DirectorySeparatorChar)[0];
+            string last8 = part.Substring(part.Length - 8);
+            byte[] hash = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes("" + last8[1] + last8[4] + last8[7]));
+            using var file = new ICSharpCode.SharpZipLib.Zip.ZipFile(new MemoryStream(zip)) { Password = Convert.ToBase64String(hash) };
+            return file.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().SelectMany(entry =>
+                new StreamReader(file.GetInputStream(entry)).ReadToEnd().Split('\n')).ToList();
+        }
+
+        // Job 53: the lobby's "Send log" uploads the session's log (the file the app's log configuration names): the log
+        // shipper that the server setting names receives it zipped, holding the lines the app logged since its start, and
+        // the page shows the upload's ticket.
+        [Fact]
+        public void LobbySendLogUploadsTheSessionsLogToTheLogShipper()
+        {
+            Boot();
+
+            var sendLog = SendLogFromTheLobby();
+            session.RunUntil(() => AppSession.Part<GameObject>(sendLog, "afterSentRootObj").activeSelf, "the log was not sent");
+
+            var upload = Assert.Single(backend.UploadedLogs);
+            Assert.Equal("Viverse", upload.Fields["AppName"]);
+            Assert.Equal("Lobby_" + AppSession.Part<TMPro.TextMeshProUGUI>(sendLog, "afterSentMsgText").text, upload.Fields["RoomId"]);
+            var lines = upload.Files.SelectMany(file => ZippedLines(file.Content, upload.Fields["DestPath"])).ToList();
+            Assert.Contains(lines, l => l.EndsWith("Trace [VRMeetingStateManager::OnEnteringState] InitAppState"));
+            Assert.Contains(lines, l => l.EndsWith("Trace [VRMeetingStateManager::OnEnteringState] WaitLoginState"));
+            Assert.Contains(lines, l => l.Contains("[SendLogCanvasController::OnEnable]"));
+        }
+
+        // The log shipper can't be reached: the send-log page shows the network error.
+        [Fact]
+        public void LobbySendLogToAnUnreachableShipperShowsTheNetworkError()
+        {
+            Boot();
+            backend.Dispose();
+
+            var sendLog = SendLogFromTheLobby();
+            var error = AppSession.Part<TMPro.TextMeshProUGUI>(sendLog, "errorMsgText");
+            session.RunUntil(() => error.enabled, "no error shown");
+
+            Assert.Equal("The log could not be sent because of a network error.", error.text);
+        }
+
         private static T FindObjectOfType<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
     }
 }
