@@ -28,6 +28,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingVoiceChatStatistics),
             typeof(VRMeeting.AddressBook.VRMeetingAddressBookAvatarUrlManager),
             typeof(VRAvatar.VRAvatarManager),
+            typeof(VRMeeting.AR.VRMeetingARManager),
         };
 
         // A room scene's managers.

@@ -156,20 +156,44 @@ namespace Program.Tests
             Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
         }
 
-        // Job 54: with an MR headset the user's room of an AR scene is an MR room: its MR tutorial and all its devices are made.
+        // Job 54: with an MR headset the user's room of an AR scene is an MR room with all its devices, whose MR guide runs:
+        // its explore dialog's button pressed, the next step attaches samples to the room's wall and desk, asking the AR
+        // manager for the room's planes (the headset found none here, so it places nothing and the guide waits there).
         [Fact]
-        public void MRHeadsetMakesTheUsersARRoomAnMRRoomWithItsTutorialAndDevices()
+        public void MRHeadsetMakesTheUsersARRoomAnMRRoomWhoseGuideRuns()
         {
+            IInputManager.DisableInput(false);
             Boot("VIVE Eyra");
             IntoRoom("ARPersonal_Office");
 
             Assert.Equal(VRHeadSetDevice.Eyra, VRSystem.instance.CurrentHeadSetDevice);
             Assert.Equal(JoinRoomType.MR, VRMeetingJoinRoomManager.CurrentRoomType);
-            var tutorial = UnityEngine.Object.FindObjectOfType<VRMeeting.Tutorial.TutorialDevice>();
-            Assert.StartsWith("tutorialDeviceSurvivalGuideForMRPrefab", tutorial.name);
-            // The devices made after the tutorial's: the last ones of the room.
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UserRole.UserRoleDevice>());
-            Assert.Contains(session.LogLines(), l => l.Contains("[VRMeetingNetworkCheckingManager][StartCheckMultipleLogin]"));
+            Assert.NotNull(FindObjectOfType<VRMeeting.UserRole.UserRoleDevice>());
+            VRMeeting.Tutorial.MixedReality.MRExploreDialogController dialog = null;
+            session.RunUntil(() => (dialog = FindObjectOfType<VRMeeting.Tutorial.MixedReality.MRExploreDialogController>()) != null, "no MR guide");
+            Assert.Equal("Explore the mixed reality space", AppSession.Part<TMPro.TextMeshProUGUI>(dialog, "titleText").text);
+            int logged = session.LogLines().Count;
+
+            dialog.OnButtonClicked();
+            session.RunUntil(() => session.LogLines(logged).Any(l => l.Contains("scenePlanes number is 0. Do nothing.")), "the attach step did not ask for the room's planes");
+
+            Assert.Contains(session.LogLines(logged), l => l.Contains("[TutorialDevice::StartCurrentTutorial] MR - MR Attach Object Tutorial"));
+            Assert.True(VRMeetingDataManager.instance.PersonalSavedData.TotalData.MRTutorialPassed);
+            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
+        }
+
+        // A headset without mixed reality in the user's AR room: the room has no guide (nothing made of no prefab) but all
+        // its devices after it.
+        [Fact]
+        public void NonMRHeadsetEntersTheUsersARRoomWithItsDevicesAndNoGuide()
+        {
+            Boot("VIVE Focus 3");
+            int logged = session.LogLines().Count;
+            IntoRoom("ARPersonal_Office");
+
+            Assert.NotNull(FindObjectOfType<VRMeeting.UserRole.UserRoleDevice>());
+            Assert.Null(FindObjectOfType<VRMeeting.Tutorial.TutorialDevice>());
+            Assert.DoesNotContain(session.LogLines(logged), l => l.Contains("The Object you want to instantiate is null"));
         }
 
         // Job 49: in the lobby the user opens the options menu's settings and picks a language and a visual quality there:

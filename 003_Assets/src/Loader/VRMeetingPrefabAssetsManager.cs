@@ -234,7 +234,10 @@ namespace VRMeeting
                 public GameObject syncMenuDevicePrefab => Get(nameof(syncMenuDevicePrefab), "PDSSyncMenuPocDevice");
                 public GameObject tableDevice => Get(nameof(tableDevice), "TableDevice");
                 public GameObject trackerObjectDevicePrefab => Get(nameof(trackerObjectDevicePrefab), "TrackerObjectDevice");
-                public GameObject tutorialDeviceSurvivalGuideForMRPrefab => Get(nameof(tutorialDeviceSurvivalGuideForMRPrefab), "TutorialDevice");
+                // The MR room's guide: exploring the room from the start, the samples attached to its wall and desk, then
+                // exploring after that setup.
+                public GameObject tutorialDeviceSurvivalGuideForMRPrefab => Chained(Get(nameof(tutorialDeviceSurvivalGuideForMRPrefab), "TutorialDevice",
+                    "exploreFromStart/MixedRealityExploreFromStartTutorial", "attachObject/MixedRealityAttachObjectTutorial", "exploreAfterSetup/MixedRealityExploreAfterSetupTutorial"));
                 public GameObject tutorialDeviceSurvivalGuideVFBPrefab
                 {
                     get

@@ -34,10 +34,10 @@ namespace VRMeeting.Tutorial
             return false;
         }
 
-        // The voice-over clips played when the step starts (none by default).
+        // The voice-over clips played when the step starts (none by default: the device plays nothing for null).
         public virtual string[] GetVoiceName()
         {
-            return new string[0];
+            return null;
         }
 
         public virtual float GetVoiceDelay()

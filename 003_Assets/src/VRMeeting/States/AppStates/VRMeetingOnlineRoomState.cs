@@ -866,7 +866,8 @@ namespace VRMeeting.States.AppStates
                 tutorialDeviceSandwatchPrefab = VRMeetingPrefabManager.instance.DevicePrefabsCategory.tutorialDeviceSurvivalGuideVFBPrefab;
             }
 
-            return Instantiate(tutorialDeviceSandwatchPrefab);
+            // An AR room on a headset without mixed reality has no guide.
+            return tutorialDeviceSandwatchPrefab != null ? Instantiate(tutorialDeviceSandwatchPrefab) : null;
         }
 
         private GameObject CreateviverseAgendaDevice()
