@@ -4,22 +4,20 @@ using CommonComponent;
 using Photon.Pun;
 using VRMeeting;
 using UnityEngine;
-using VRMeeting.Events.SyncMenu;
 using VRMeeting.Menu;
-using VRMeeting.SyncMenu.CentralFunction;
 using Xunit;
 
 namespace Program.Tests
 {
     public class AppFlowTests
     {
-        // Job 1: from the start, signed in with the platform's account, through the account data and the avatar choice to
-        // the lobby; a room joined by ID and password from the lobby's login menu, through the server connection and the
-        // room states to the online room with its devices; the sync menu's leave button takes the app back to the lobby.
+        // Job 1: from the start on a headset, signed in with the platform's account, through the account data and the avatar
+        // choice to the lobby; a room joined by ID and password from the lobby's login menu, through the server connection and
+        // the room states to the online room with its devices; the sync menu's leave button takes the app back to the lobby.
         [Fact]
         public void FromTheStartIntoARoomAndBackToTheLobby()
         {
-            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice", headset: "VIVE Focus 3");
             var room = session.Backend.AddRoom("123456789", "4321", creator: "bob-id", description: "Design review");
             session.EnterLobby();
 
@@ -34,9 +32,7 @@ namespace Program.Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<LocalMicDevice>());
 
             session.States.Clear();
-            EventBus.TriggerEvent(new PDSOpenSyncMenuEvent(Hand.RIGHT));
-            EngineHost.RunFrames(30);
-            UnityEngine.Object.FindObjectOfType<PDSLeaveMeetingFunction>().LeaveCurrentMeeting();
+            SyncMenuAndDialogTests.LeaveRoom(session);
             session.RunUntil("WaitLoginState");
 
             Assert.Equal(new[] { "RoomDisconnectionState", "UnloadRoomResourceState", "DetermineNextRoomState", "ReloadLobbySceneState", "WaitLoginState" },
@@ -49,21 +45,18 @@ namespace Program.Tests
         }
     
 
-        // The join room manager (the new lobby's deep link path) joins a plain room by ID and password: the room's scene is
-        // built into the app, so no scene asset is waited for and the callback reports success.
+        // Job 6 in the new lobby: started with a room's ID and guest code (as a meeting's link starts the app), the app goes
+        // from the new lobby's landing into that room.
         [Fact]
-        public void JoinRoomManagerJoinsAPlainRoomWithoutWaitingForASceneAsset()
+        public void StartedWithARoomTheNewLobbyJoinsIt()
         {
-            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
-            session.Backend.AddRoom("123456789", "4321");
-            session.EnterLobby();
-            JoinRoomResultType? result = null;
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice", args: new[] { "-NewLobby", "-roomid=123456789", "-guestcode=4321" });
+            var room = session.Backend.AddRoom("123456789", "4321");
+            session.EnterLobby("OnlineRoomState");
 
-            ManagerComponent<VRMeetingJoinRoomManager>.Instance.JoinFileRoom("123456789", "4321", (r, message) => result = r);
-            session.RunUntil(() => result != null, "no answer");
-
-            Assert.Equal(JoinRoomResultType.Success, result);
-            Assert.True(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.success);
+            Assert.Equal(new[] { "NewLobbyLandingState", "WaitState", "ServerConnectionState" }, session.States.SkipWhile(s => s != "NewLobbyLandingState").Take(3));
+            Assert.StartsWith("123456789_", PhotonNetwork.CurrentRoom.Name);
+            Assert.Contains("alice-id", room.Present);
         }
     }
 }

@@ -19,15 +19,18 @@ namespace Program.Tests
     //   var session = AppSession.Boot(backend, "alice-id", "Alice");  // a fresh app: the backend stand-in (started here)
     //        // and the app's settings pointed at it, the account signed in on the platform (null: none; the backend's
     //        // account of that id, or a new one, gets the platform's token; it is a returning one that agreed to the
-    //        // terms unless agreed: false), the boot scene created; nothing run yet
+    //        // terms unless agreed: false), the headset that the platform reports (headset: "VIVE Focus 3"; none: viewer
+    //        // mode), the boot scene created; nothing run yet; args: the start's arguments ("-NewLobby")
     //   session.RunUntil("AvatarSetupState");          // runs frames until the app enters the state (fails with the trace)
-    //   session.EnterLobby();                          // from the start to the lobby (WaitLogin): signs in, confirms the avatar
+    //   session.EnterLobby();                          // from the start to the lobby (WaitLogin, or with -NewLobby
+    //                                                  // EnterLobby("NewLobbyLandingState")): signs in, confirms the avatar
     //   session.JoinRoom("123456789", "4321");         // types the room ID and password into the lobby's login menu and
     //                                                  // confirms; runs until the app is online in the room
     // session.States lists the states entered, session.Trace() the backend's requests and the last log lines,
     // session.Logged(text) whether a log line holds the text, session.LogLines(mark) the log lines since a count of them;
-    // session.Listen<T>(handler) listens to an app event until Dispose; AppSession.Part<T>(menu, name) is a part of a menu
-    // (its child of that name); AppSession.OtherPlayerJoins(id, name) is another client's player joining the room.
+    // session.Listen<T>(handler) listens to an app event until Dispose; session.Find<T>() is the menu of that type the app
+    // shows; AppSession.Part<T>(menu, name) is a part of a menu (its child of that name); AppSession.OtherPlayerJoins(id, name)
+    // is another client's player joining the room.
     // Dispose signs the account out of the platform, takes the listeners off and stops the backend.
     public sealed class AppSession : IDisposable
     {
@@ -38,9 +41,17 @@ namespace Program.Tests
         private readonly Callback<GoingToEnterAppStateEvent> onEnter;
         private readonly List<Action> stopListening = new List<Action>();
 
-        private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform)
+        private AppSession(BackendServer backend, string accountId, string publicName, bool agreed, RuntimePlatform platform, string headset, string[] args)
         {
             EngineHost.Reset();
+            // Viewer mode turns the controllers' input off for the whole app (a static switch, also as the last run's objects
+            // go); a fresh start has it on.
+            IInputManager.DisableInput(false);
+            // The arguments the app is started with (-NewLobby, a room's -roomid=… -guestcode=…), and its flow as a new process has it.
+            ExtendArgumentUtils.LoadArguments(args);
+            VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = VRMeetingAppFlowSupportingData.IsErrorBackToLobby = false;
+            VRMeetingAppFlowSupportingData.IsBackToOfflineHome = VRMeetingAppFlowSupportingData.IsRegisterCurrentDevice = false;
+            VRMeetingAppFlowSupportingData.ClearVisitedStates();
             Application.platform = platform;
             EventManager.CleanupEvents();
             PhotonNetwork.ApplicationQuit();
@@ -50,10 +61,6 @@ namespace Program.Tests
             backend.WriteServerConfig(Application.persistentDataPath);
             backend.WriteAccountConfig(Application.persistentDataPath);
             ViveRegisterApp.Reload();
-            // The app's Photon keys, kept encrypted with the rooms' cipher that the backend hands out with a room.
-            backend.SetRoomCipher(RoomKey, RoomIv);
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, VRMeetingLicenseManager.LICENSE_CONFIG_FILENAME),
-                "{\"photon\":{\"appId\":\"" + Encrypted("photon-app") + "\",\"voiceAppId\":\"" + Encrypted("photon-voice") + "\"}}");
             Tellemex.User.SignOut();
             if (accountId != null)
             {
@@ -63,23 +70,16 @@ namespace Program.Tests
                     Start.Boot.UsedTheAppBefore(backend, accountId);
                 }
             }
+            Start.Boot.WearHeadset(headset);
             StateManager = Start.Boot.CreateBootScene(TextWriter.Null);
             onEnter = e => States.Add(Start.Boot.StateName(e.stateToEnter));
             EventBus.StartListeningEvent(onEnter);
         }
 
-        private const string RoomKey = "0123456789abcdef0123456789abcdef";
-        private const string RoomIv = "fedcba9876543210";
-
-        private static string Encrypted(string text)
-        {
-            return Convert.ToHexString(VRMeeting.Security.SecurityUtils.EncryptBinary(System.Text.Encoding.UTF8.GetBytes(text), RoomKey, RoomIv));
-        }
-
         public static AppSession Boot(BackendServer backend, string accountId, string publicName, bool agreed = true,
-            RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
+            RuntimePlatform platform = RuntimePlatform.LinuxPlayer, string headset = null, params string[] args)
         {
-            return new AppSession(backend, accountId, publicName, agreed, platform);
+            return new AppSession(backend, accountId, publicName, agreed, platform, headset, args);
         }
 
         // Deletes the account files that an earlier run of the app left (a first start on this device).
@@ -99,7 +99,7 @@ namespace Program.Tests
             Tellemex.User.SignOut();
             Application.logMessageReceivedThreaded -= OnLog;
             Backend.Dispose();
-            File.Delete(Path.Combine(Application.persistentDataPath, VRMeetingLicenseManager.LICENSE_CONFIG_FILENAME));
+            ExtendArgumentUtils.LoadArguments(null);
         }
 
         private void OnLog(string message, string stack, LogType type)
@@ -147,14 +147,14 @@ namespace Program.Tests
         }
 
         // From the start to the lobby: the app signs in by itself and the user confirms the avatar choice.
-        public void EnterLobby()
+        public void EnterLobby(string lobbyState = "WaitLoginState")
         {
             RunUntil("AvatarSetupState");
             AvatarSelectionMenuController menu = null;
             RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<AvatarSelectionMenuController>()) != null, "no avatar selection menu");
             EngineHost.RunFrames(3);
             menu.OnConfirmButtonClicked();
-            RunUntil("WaitLoginState");
+            RunUntil(lobbyState);
         }
 
         // In the lobby the user types the room ID and password into the login menu and confirms; the app joins the room and
@@ -169,6 +169,15 @@ namespace Program.Tests
             ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData = null;
             EngineHost.Context.Post(_ => Part<UnityEngine.UI.Button>(menu, "confirmButton").onClick.Invoke(), null);
             RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData != null, "not online in the room with its devices");
+        }
+
+        // The menu (or other part) of type T that the app shows: runs until an active one is there, then a few frames on.
+        public T Find<T>() where T : Component
+        {
+            T found = null;
+            RunUntil(() => (found = UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.gameObject.activeInHierarchy)) != null, "no " + typeof(T).Name);
+            EngineHost.RunFrames(3);
+            return found;
         }
 
         // A part of a menu as the user sees it: the nearest object of that name in the menu's hierarchy or its prefab's (a

@@ -26,7 +26,6 @@ namespace Program.Tests
         public void Dispose()
         {
             session?.Dispose();
-            VRSystem.ConnectedHeadSetName = null;
         }
 
         // Alice's saved VRM avatar 7 (a man in a blazer with a tie, of the first colour) on the backend, the app started with
@@ -34,7 +33,6 @@ namespace Program.Tests
         // runs to the avatar setup.
         private void BootToAvatarSetup(string headset = null, bool hasAvatar = true)
         {
-            VRSystem.ConnectedHeadSetName = headset;
             // a fresh start has the controllers' input on (viewer mode turns it off for the whole app)
             IInputManager.DisableInput(false);
             if (hasAvatar)
@@ -43,7 +41,7 @@ namespace Program.Tests
                 backend.AddAvatar("alice-id", 7, "{\"gender\":1,\"upperBodyStyle\":\"upperbody_male_id_2\",\"lowerBodyStyle\":\"lowerbody_male_id_0\"}", (int)AvatarType.Vrm);
                 backend.SetAvatarFile(7, "vrm", AvatarResources.HumanoidVrm("Alice"));
             }
-            session = AppSession.Boot(backend, "alice-id", "Alice");
+            session = AppSession.Boot(backend, "alice-id", "Alice", headset: headset);
             session.RunUntil("AvatarSetupState");
         }
 

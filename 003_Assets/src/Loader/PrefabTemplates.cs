@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -7,15 +8,15 @@ namespace VRMeeting
 {
     // Builds the prefab templates in code: a plain GameObject with the named components, kept under an
     // inactive root so that the template itself never runs; its instances (Object.Instantiate) do.
-    // A component named "Child/Type" sits on the template's child of that name.
+    // A component named "Child/Type" sits on the template's child of that name ("Child/Grandchild/Type" on its child's child).
     // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
     // field of one of the app's component types with the template's component of that type (or a subclass),
-    // else a new one (its own references filled the same way, each type once per template) on a child of the
+    // else a part of its own for each field name (its own references filled the same way) on a child of the
     // field's name, or beside the child component that references it; an abstract field type with the concrete
     // type the field's name names; an engine part (a text, a button, a transform) with one of its own for each
     // field; a GameObject field with a blank child, and a prefab field with the template that PrefabFields names
     // for it. A menu controller gets the view named after it. Scene singletons (types with a static instance)
-    // are never made part of a template.
+    // are never made part of a template. A child of a UI object (a canvas, a RectTransform) is a UI object.
     public static class PrefabTemplates
     {
         private static GameObject templatesRoot;
@@ -74,6 +75,7 @@ namespace VRMeeting
             { "ModelControl.gizmoPrefab", new[] { "GizmoManager" } },
             { "ModelControl.grabbablePrefab", new[] { "Grabbable" } },
             { "ModelControlHelper.laserPointerReticlePrefab", new[] { "LaserPointerReticle" } },
+            { "NewLobbyCalendarController.dayTimeControllers", new[] { "CalendarDayTimeController" } },
             { "NewlobbyPersonalSpaceSelectController.customScenePrefab", new[] { "SceneItemController" } },
             { "PDSAboutSettingsMenuController.regulatoryPrefab", new[] { "PDSSettingsRegulatoryInfoMenuController" } },
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
@@ -104,6 +106,16 @@ namespace VRMeeting
                 "Comment/PDSCommentButtonMenuController",
                 "Camera/PDSCameraButtonMenuController",
                 "LiveCaption/PDSLiveCaptionButtonMenuController",
+                // its central functions (the icons PDSSyncMenuIconsStrategy shows, the mic and the settings)
+                "Mute/PDSMuteMicFunction",
+                "Settings/PDSSettingsFunction",
+                "RoomInfo/PDSRoomInfoFunction",
+                "Minimap/PDSMinimapFunction",
+                "UserGuide/PDSUserGuideFunction",
+                // the user guide's icon images, which it sizes (UI objects)
+                "imageNormal/UnityEngine.RectTransform", "imageHover/UnityEngine.RectTransform",
+                "imageClick/UnityEngine.RectTransform", "imageDisabled/UnityEngine.RectTransform",
+                "Signout/PDSSignoutFunction",
                 "Leave/PDSLeaveMeetingFunction" } },
             { "ParticipantInfoDevice.keyboardNotificationPrefab", new[] { "KeyboardInfoNotificationController" } },
             { "RolesAndPermissionsPanelController.userItemPrefab", new[] { "RolesAndPermissionsUserItemCtrl" } },
@@ -123,7 +135,7 @@ namespace VRMeeting
             { "UserProfilePanelController.calibrationMenuPrefab", new[] { "CalibrationController" } },
             { "UserProfileScrollViewer.userProfileAmountPrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DAmountController" } },
             { "UserProfileScrollViewer.userProfilePrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DController" } },
-            { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog" } },
+            { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog", "dialogueRoot/UnityEngine.UI.VerticalLayoutGroup" } },
             { "VRMeetingNotificationManager.vfbInvalidAccessNotificationPrefab", new[] { "VfbInvalidAccessNotificationController", "VfbInvalidAccessNotificationView" } },
             { "VfbInvalidAccessNotificationView.notificationIcons", new[] { "successIcon", "noticeIcon", "errorIcon" } },
             { "VRMeetingScenesAssetBundleManager.testPortalPrefab", new[] { "TextMeshProUGUI" } },
@@ -137,8 +149,11 @@ namespace VRMeeting
             { "VfbInviteParticipantPanelView.orgMemberTagListItemPrefab", new[] { "VfbOrgMemberTagController" } },
             { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
+            { "Video360SphereManager.sphereObj", new[] { "MeshRenderer", "UpdateMultiPassStereo", "ApplyToMesh" } },
             { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "ViewerContentWindowItemController" } },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
+            // the text chat's address book panel, as the window stack's (pdsAddressBook)
+            { "ViewerInRoomControlBarController.addressBookPanelPrefab", new[] { "PDSPanelAddressBookController", "peopleAroundYouListRoot/GridLayoutGroup", "searchUsersListRoot/GridLayoutGroup" } },
             { "WaitLoginStateCanvasCustomAvatarController.mirrorCamPrefab", new[] { "VRAvatarRenderingFullBodyObject" } },
             { "WebViewMirrorMenuView.mirrorCursorPrefab", new[] { "Renderer" } },
             { "WhiteboardBoardHelper.pointPrefab", new[] { "WhiteboardCursorHelper" } },
@@ -150,6 +165,9 @@ namespace VRMeeting
             // Nothing is taken from their instances.
             { "SafeZoneDevice.safeZoneObjectVrModePrefab", new string[0] },
             { "SafeZoneDevice.safeZoneObjectViewerModePrefab", new string[0] },
+            { "VRMeetingAvatarManager.nonTeleportableAreaPrefab", new string[0] },
+            { "VRMeetingHighFiveManager.effectSmallPrefab", new string[0] },
+            { "VRMeetingHighFiveManager.effectLargePrefab", new string[0] },
             { "VoiceChatManager.photonVoiceChatMobileMacOSPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
             { "VRMeetingPrivateTalkManager.privateTalkViewPrefab", new[] { "ViewerPrivateTalkMenuView", "ViewerPrivateTalkMenuController" } },
             { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController", "ParticipantInfoNotificationView" } },
@@ -174,6 +192,44 @@ namespace VRMeeting
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Private", new[] { "PlacedObjectsPanelListUnit" } },
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Public", new[] { "PlacedObjectsPanelListUnit" } },
             { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
+            { "PDSPanelFileBrowserSingleFileGoPoolController.singleFileTemplate", new[] { "PDSPanelFileBrowserSingleFileController", "PDSPanelFileBrowserSingleFileView" } },
+            // the shared image is shown on the renderer's own mesh, which the renderer finds (its serialized one left empty)
+            { "SyncImageRenderer.meshRenderer", null },
+        };
+
+        // The units that a prefab holds each with its own serialized value, by "ComponentType.fieldName" (a list field: the list of
+        // them; a transform field: its children): the unit's "ComponentType.valueField", then one unit a value, on a child of its name.
+        public static readonly Dictionary<string, string[]> ValueUnits = new Dictionary<string, string[]>
+        {
+            // the roles panel's lock buttons, one a host-control command: a user's in the user's lock dialog, the room's under the root
+            { "IndividualControlDialogCtrl.lockBtns", new[] { "RolesAndPermissionsLockBtnCtrl.lockCommand",
+                "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
+            { "RolesAndPermissionsPanelController.lockBtnRoot", new[] { "RolesAndPermissionsLockBtnCtrl.lockCommand",
+                "LockAll", "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
+        };
+
+        // The lists of units that the prefab holds in full (the code does not clone them), by field: their number.
+        private static readonly Dictionary<string, int> ListUnitCounts = new Dictionary<string, int>
+        {
+            { "NewLobbyCalendarController.dayTimeControllers", 42 },
+        };
+
+        // The buttons that a prefab's inspector wires to a method, by "ComponentType.fieldName": the method that a press calls (a
+        // persistent listener on the button's pressedEvent), of the component naming the field or else of the template's component
+        // that has it. One method: the field's own button (of a GameObject field, its object's); several: the field's object
+        // holds a button for each, in that order, named after its method ("OnAddFriendButtonPress": "AddFriendButton").
+        public static readonly Dictionary<string, string[]> PressedMethods = new Dictionary<string, string[]>
+        {
+            { "PDSMuteMicFunction.muteButtonObject", new[] { "MuteSelfMic" } },
+            { "PDSMuteMicFunction.unmuteButtonObject", new[] { "UnmuteSelfMic" } },
+            { "PDSSettingsFunction.settingButton", new[] { "CreateSettingsMenu" } },
+            { "PDSRoomInfoFunction.colliderObject", new[] { "ShowRoomInfoDialog" } },
+            { "PDSMinimapFunction.mapBtn", new[] { "OpenMinimap" } },
+            { "PDSUserGuideFunction.userGuideButton", new[] { "ShowUserGuide" } },
+            { "PDSSignoutFunction.signout", new[] { "Signout" } },
+            { "PDSLeaveMeetingFunction.leaveBtn", new[] { "LeaveCurrentMeeting" } },
+            // a contact's buttons: reject (or cancel the sent request), accept, add friend
+            { "AddressBookContactItemView.buttonsRoot", new[] { "OnRejectButtonPress", "OnAcceptButtonPress", "OnAddFriendButtonPress" } },
         };
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
@@ -182,11 +238,14 @@ namespace VRMeeting
             "AssistantManager.inworldAssistant", "AssistantUIController.voiceCommandChatUIViewerPC", "InworldAssistantController.voiceCommandCharacterObj",
         };
 
-        // The objects inside a prefab that it holds hidden until the code shows them.
+        // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
         {
             "PDSUiStackObjView.blocker",
             "PDSDesktopViewerMultiDevicesController.remoteDesktopScreensPanel", "PDSDesktopViewerMultiDevicesController.pinCodeDlgObj",
+            "OnlineRoomStateCanvasController.SendLogUI", "OnlineRoomStateCanvasController.actionTutorialUI",
+            "PDSContentWindowVirtualDesktopMenuController.remoteDesktopDisconnectDialog",
+            "VersionCheckCavnasController.uiRootObject",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -237,7 +296,7 @@ namespace VRMeeting
             {
                 for (int i = 0; i < componentTypeNames.Length; i++)
                 {
-                    // "Child/Type" puts the component on the template's child of that name.
+                    // "Child/Type" puts the component on the template's child of that name, "Child/Grandchild/Type" deeper.
                     string[] path = componentTypeNames[i].Split('/');
                     Type componentType = FindComponentType(path[path.Length - 1]);
                     if (componentType == null)
@@ -246,14 +305,14 @@ namespace VRMeeting
                         continue;
                     }
                     GameObject holder = template;
-                    if (path.Length > 1)
+                    for (int level = 0; level < path.Length - 1; level++)
                     {
-                        Transform child = template.transform.Find(path[0]);
-                        holder = child != null ? child.gameObject : Child(template.transform, path[0]);
+                        holder = Child(holder.transform, path[level]);
                     }
-                    if (holder.GetComponent(componentType) == null)
+                    if (holder.GetComponent(componentType) == null && holder.AddComponent(componentType) is Renderer renderer)
                     {
-                        holder.AddComponent(componentType);
+                        // a renderer shows a blank material in place of the art
+                        renderer.sharedMaterial = new Material(Shader.Find("Standard"));
                     }
                 }
                 FillSerializedReferences(template);
@@ -264,13 +323,13 @@ namespace VRMeeting
         // Fills the unset serialized references of the object's components, as a prefab or scene holds them.
         public static void FillSerializedReferences(GameObject root)
         {
-            var made = new Dictionary<Type, Component>();
+            var made = new Parts();
             Component[] components = root.GetComponentsInChildren<Component>(true);
             foreach (Component component in components)
             {
-                if (!made.ContainsKey(component.GetType()))
+                if (!made.Own.ContainsKey(component.GetType()))
                 {
-                    made[component.GetType()] = component;
+                    made.Own[component.GetType()] = component;
                 }
             }
             foreach (Component component in components)
@@ -279,12 +338,13 @@ namespace VRMeeting
             }
         }
 
-        private static void Fill(Component component, Transform root, Dictionary<Type, Component> made)
+        private static void Fill(Component component, Transform root, Parts made)
         {
             if (component is Transform)
             {
                 return;
             }
+            made.Filling.Add(component);
             if (component is Menu.MenuController && component.GetComponent<Menu.MenuView>() == null)
             {
                 AddMenuView(component, root, made);
@@ -298,7 +358,18 @@ namespace VRMeeting
                     {
                         continue;
                     }
+                    string[] pressedMethods;
+                    if (PressedMethods.TryGetValue(type.Name + "." + field.Name, out pressedMethods))
+                    {
+                        field.SetValue(component, WiredButtons(component, field, pressedMethods, root, made));
+                        continue;
+                    }
                     string[] prefabComponents;
+                    if (ValueUnits.TryGetValue(type.Name + "." + field.Name, out prefabComponents))
+                    {
+                        field.SetValue(component, AddValueUnits(field, component, root, prefabComponents));
+                        continue;
+                    }
                     bool named = PrefabFields.TryGetValue(type.Name + "." + field.Name, out prefabComponents);
                     if (named && prefabComponents == null)
                     {
@@ -325,7 +396,7 @@ namespace VRMeeting
                     else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
                     {
                         GameObject child = Child(root, field.Name);
-                        child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name));
+                        child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name) && !HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name));
                         field.SetValue(component, child);
                     }
                     else if (named && field.FieldType == typeof(GameObject[]))
@@ -336,21 +407,27 @@ namespace VRMeeting
                     else if (named && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
                     {
                         // a list of units inside the prefab that the code clones beside the first: its first unit on a child
-                        GameObject unit = Child(root, field.Name);
-                        foreach (string name in prefabComponents)
-                        {
-                            unit.AddComponent(FindComponentType(name));
-                        }
-                        FillSerializedReferences(unit);
                         var units = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
+                        GameObject unit = Unit(root, field.Name, prefabComponents);
                         units.Add(unit.GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        ListUnitCounts.TryGetValue(type.Name + "." + field.Name, out int count);
+                        for (int i = 1; i < count; i++)
+                        {
+                            units.Add(UnityEngine.Object.Instantiate(unit, unit.transform.parent).GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        }
                         field.SetValue(component, units);
+                    }
+                    else if (named && typeof(Component).IsAssignableFrom(field.FieldType))
+                    {
+                        // a unit inside the prefab that the code clones (a list's item), with parts of its own
+                        field.SetValue(component, Unit(root, field.Name, prefabComponents).GetComponent(field.FieldType));
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
                     {
-                        // a list of components: the template's own of the app's type beside the component, else one blank element
+                        // a list of components: the template's own of the app's type beside the component, or under it, else one blank element
                         Type elementType = field.FieldType.GetElementType();
                         Component[] own = elementType.Assembly != typeof(Component).Assembly ? component.GetComponents(elementType) : new Component[0];
+                        if (own.Length == 0 && elementType.Assembly != typeof(Component).Assembly) own = component.GetComponentsInChildren(elementType, true);
                         Array list = Array.CreateInstance(elementType, Math.Max(1, own.Length));
                         if (own.Length > 0) Array.Copy(own, list, own.Length);
                         else list.SetValue(Made(elementType, field.Name, root, component.transform == root ? null : component.gameObject, made), 0);
@@ -364,14 +441,17 @@ namespace VRMeeting
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(Component).Assembly
                         && !IsSceneSingleton(field.FieldType))
                     {
-                        field.SetValue(component, Made(field.FieldType, field.Name, root, component.transform == root ? null : component.gameObject, made));
+                        field.SetValue(component, Inherited(component, type, field.FieldType)
+                            ?? Made(field.FieldType, field.Name, root, component.transform == root ? null : component.gameObject, made));
                     }
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && (!field.FieldType.IsAbstract || EnginePart(field.FieldType) != null)
                         && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour))
                     {
                         // An engine part (a transform, a text, a button): one of its own for each field; an abstract one (a
                         // TMP_Text) is the UI's kind of it.
-                        Transform namedChild = root.Find(field.Name);
+                        // A part named after an object of the prefab and its type (moviePlaneRenderer) is that object's own.
+                        string owner = field.Name.EndsWith(field.FieldType.Name) ? field.Name.Substring(0, field.Name.Length - field.FieldType.Name.Length) : "";
+                        Transform namedChild = root.Find(field.Name) ?? (owner.Length > 0 ? root.Find(owner) : null);
                         GameObject child = namedChild != null ? namedChild.gameObject : Child(root, field.Name);
                         Type partType = field.FieldType.IsAbstract ? EnginePart(field.FieldType) : field.FieldType;
                         Component part = field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(partType) ?? child.AddComponent(partType);
@@ -389,6 +469,70 @@ namespace VRMeeting
                     }
                 }
             }
+            made.Filling.Remove(component);
+        }
+
+        // A unit of the prefab that the code clones: a child with the components named, its references filled within it.
+        private static GameObject Unit(Transform root, string name, string[] componentTypeNames)
+        {
+            GameObject unit = Child(root, name);
+            foreach (string typeName in componentTypeNames)
+            {
+                unit.AddComponent(FindComponentType(typeName));
+            }
+            FillSerializedReferences(unit);
+            return unit;
+        }
+
+        // The units of a ValueUnits field, each with its value and its own references: beside the component that lists them, or under
+        // the transform that holds them.
+        private static object AddValueUnits(FieldInfo field, Component owner, Transform root, string[] units)
+        {
+            string[] valueField = units[0].Split('.');
+            Type unitType = FindComponentType(valueField[0]);
+            FieldInfo value = unitType.GetField(valueField[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Transform holder = field.FieldType == typeof(Transform) ? Child(root, field.Name).transform : owner.transform;
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(unitType));
+            for (int i = 1; i < units.Length; i++)
+            {
+                GameObject unit = Child(holder, units[i]);
+                Component unitComponent = unit.AddComponent(unitType);
+                value.SetValue(unitComponent, Enum.Parse(value.FieldType, units[i]));
+                FillSerializedReferences(unit);
+                list.Add(unitComponent);
+            }
+            return field.FieldType == typeof(Transform) ? (object)holder : list;
+        }
+
+        // The field's button (or its object holding a button for each method) on the component's child named after the field.
+        private static object WiredButtons(Component component, FieldInfo field, string[] methods, Transform root, Parts made)
+        {
+            GameObject holder = Child(component.transform, field.Name);
+            if (methods.Length == 1)
+            {
+                Menu.InteractionMenu.InteractButton button = WiredButton(holder, component, methods[0], root, made);
+                return field.FieldType == typeof(GameObject) ? (object)holder : button;
+            }
+            foreach (string method in methods)
+            {
+                string name = method.StartsWith("On") ? method.Substring(2) : method;
+                WiredButton(Child(holder.transform, name.EndsWith("Press") ? name.Substring(0, name.Length - 5) : name), component, method, root, made);
+            }
+            return holder;
+        }
+
+        private static Menu.InteractionMenu.InteractButton WiredButton(GameObject holder, Component component, string method, Transform root, Parts made)
+        {
+            var button = holder.GetComponent<Menu.InteractionMenu.InteractButton>() ?? holder.AddComponent<Menu.InteractionMenu.InteractButton>();
+            Fill(button, root, made);
+            Component target = component.GetType().GetMethod(method, Type.EmptyTypes) != null ? component
+                : Array.Find(root.GetComponentsInChildren<Component>(true), c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
+            if (target != null)
+            {
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(button.pressedEvent,
+                    (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+            }
+            return button;
         }
 
         private static bool IsFillable(Type type)
@@ -397,42 +541,76 @@ namespace VRMeeting
                 && type != typeof(MonoBehaviour) && type != typeof(Transform) && !IsSceneSingleton(type);
         }
 
-        // The template's component for a field: the one of its type (or of a subclass) that the template has, else a new one on the
-        // referencing child (a controller's view beside it), or for the root's references on a child of the field's name.
-        private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Dictionary<Type, Component> made)
+        // The parts of a template as it is filled: its own components (those it was given and a menu's view), which every field of
+        // their type refers to; the part made for each field, which a field of that name elsewhere in the template shares; and the
+        // components being filled now, which their parts refer back to.
+        private sealed class Parts
+        {
+            public readonly Dictionary<Type, Component> Own = new Dictionary<Type, Component>();
+            public readonly List<(string Name, Component Part)> Named = new List<(string, Component)>();
+            public readonly List<Component> Filling = new List<Component>();
+        }
+
+        // The template's component for a field: its own of that type (or of a subclass), the component whose part this is, or the
+        // part made for a field of that name; else a part of its own: on the referencing child (a controller's view beside it)
+        // unless that holds one of the type already or the part is a widget (a button), else on its child of the field's name (for
+        // the root's references, and a widget that the template holds by that name, on the root's).
+        private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Parts made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
-            // A plain widget behind an I-named base is a part of its own for each field, as an engine part is.
-            bool ownPart = type != null && fieldType.IsAbstract && fieldType.Name == "I" + type.Name;
+            // A plain widget behind an I-named base, and a button, is a part of its own for each field, as an engine part is.
+            bool ownPart = type != null && (fieldType.IsAbstract && fieldType.Name == "I" + type.Name || typeof(CommonComponent.IVRButton).IsAssignableFrom(type));
             Component component;
-            if (type != null && !ownPart && made.TryGetValue(type, out component))
+            if (!ownPart)
             {
-                return component;
-            }
-            foreach (Component existing in made.Values)
-            {
-                if (fieldType.IsInstanceOfType(existing) && (type == null || !fieldType.IsAbstract))
+                if (type != null && made.Own.TryGetValue(type, out component))
                 {
-                    return existing;
+                    return component;
+                }
+                var shared = type == null || !fieldType.IsAbstract ? made.Own.Values.Concat(made.Filling) : Enumerable.Empty<Component>();
+                foreach (Component existing in shared.Concat(made.Named.Where(n => n.Name == name).Select(n => n.Part)))
+                {
+                    if (fieldType.IsInstanceOfType(existing))
+                    {
+                        return existing;
+                    }
                 }
             }
             if (type == null)
             {
                 return null;
             }
-            GameObject child = ownPart ? Child(root, name) : holder ?? Child(root, name);
+            GameObject child = holder == null || ownPart && root.Find(name) != null ? Child(root, name)
+                : !ownPart && holder.GetComponent(type) == null ? holder : Child(holder.transform, name);
             component = child.GetComponent(type) ?? child.AddComponent(type);
             if (component is Renderer renderer && renderer.sharedMaterial == null) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
             if (!ownPart)
             {
-                made[type] = component;
+                made.Named.Add((name, component));
             }
             Fill(component, root, made);
             return component;
         }
 
+        // The part that a field of a derived class holds, which a base class's field names under its more general type (a panel
+        // controller's view, as its base controller's uiView).
+        private static Component Inherited(Component component, Type declaring, Type fieldType)
+        {
+            for (Type type = component.GetType(); type != declaring; type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (fieldType != field.FieldType && fieldType.IsAssignableFrom(field.FieldType) && field.GetValue(component) is Component part && part != null)
+                    {
+                        return part;
+                    }
+                }
+            }
+            return null;
+        }
+
         // A menu controller takes the view beside it (MenuController.Awake, the first in its children): the MenuView named after the controller or one of its bases.
-        private static void AddMenuView(Component controller, Transform root, Dictionary<Type, Component> made)
+        private static void AddMenuView(Component controller, Transform root, Parts made)
         {
             for (Type type = controller.GetType(); type != typeof(Menu.MenuController); type = type.BaseType)
             {
@@ -440,7 +618,7 @@ namespace VRMeeting
                 if (viewType != null && typeof(Menu.MenuView).IsAssignableFrom(viewType))
                 {
                     Component view = controller.gameObject.AddComponent(viewType);
-                    made[viewType] = view;
+                    made.Own[viewType] = view;
                     Fill(view, root, made);
                     return;
                 }
@@ -505,6 +683,11 @@ namespace VRMeeting
                 return existing.gameObject;
             }
             var child = new GameObject(name);
+            if (root is RectTransform)
+            {
+                // a child of a UI object is a UI object
+                child.AddComponent<RectTransform>();
+            }
             child.transform.SetParent(root, false);
             return child;
         }

@@ -75,6 +75,11 @@ namespace VRMeeting.States.AppStates {
       CloseAvatarSelectionMenu();
       VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarData(
         avatarData => VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarAsActivated(() => { }, Debug.LogError), Debug.LogError);
+      // Started for the new lobby: its landing, as the pose selection leads there on a headset.
+      if (ExtendArgumentUtils.IsContainArgument(ExtendArgument.NewLobby)) {
+        EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.NewLobbyLandingState));
+        return;
+      }
       GotoWaitLoginState();
     }
 
