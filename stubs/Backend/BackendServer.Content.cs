@@ -1,4 +1,4 @@
-// Stand-in for the meeting backend: the routes of shared content in the room (files, big screen, web, models, whiteboard, notes, minutes).
+// Stand-in for the meeting backend: the routes of shared content in the room (files, big screen, web, models, 3D drawing, whiteboard, notes, minutes).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,6 +26,8 @@ public partial class BackendServer
     // the annotations and the placed models of every room
     private readonly List<JObject> annotations = new List<JObject>();
     private readonly List<JObject> models = new List<JObject>();
+    // the 3D drawing lines of each room, by room token: each line's data by its line id, in the order drawn
+    private readonly Dictionary<string, List<(string LineId, string Data)>> drawLines = new Dictionary<string, List<(string LineId, string Data)>>();
 
     /// <summary>Puts a file into the account's cloud storage (category as the file list gives it: document, image, video, model...),
     /// with what the file service made of it (a picture's or movie's bytes, a PDF's pages as pictures; none: it can't be read).</summary>
@@ -107,8 +109,15 @@ public partial class BackendServer
         lock (gate) return annotations.Where(a => (string)a["belongRoomToken"] == roomToken).Select(a => (string)a["content"]).ToList();
     }
 
+    /// <summary>The ids of the 3D drawing lines kept for the room.</summary>
+    public IReadOnlyList<string> GetDrawLines(string roomToken)
+    {
+        lock (gate) return drawLines.TryGetValue(roomToken, out var lines) ? lines.Select(l => l.LineId).ToList() : new List<string>();
+    }
+
     private static readonly HashSet<string> ContentApis = new HashSet<string>
     {
+        "contentroom/syncdraw3ddata", "contentroom/adddraw3ddata", "contentroom/cleardraw3ddata", "contentroom/deletedraw3ddata",
         "meetingroom/getfilelistuseraccstorage", "meetingroom/uploadwithtokenuseraccstorage", "meetingarea/updatedisplaygroupofroom",
         "meetingminutes/setmeetingminutesstatus", "meetingminutes/getmeetingminutesstatus",
         "annotation/getannotationdata", "annotation/updateannotationdata",
@@ -301,6 +310,33 @@ public partial class BackendServer
                 return Ok(annotation);
             }
 
+            case "contentroom/syncdraw3ddata":
+            case "contentroom/adddraw3ddata":
+            case "contentroom/cleardraw3ddata":
+            case "contentroom/deletedraw3ddata":
+            {
+                // the room's lines: a line drawn is kept under its line id (its data answered back), a deleted one (data: its
+                // line id) and a cleared room's are dropped; the sync answers every line as one list of serialized lines
+                if (!drawLines.TryGetValue(token, out var lines)) drawLines[token] = lines = new List<(string LineId, string Data)>();
+                string data = (string)q.Json["data"] ?? "";
+                switch (key)
+                {
+                    case "contentroom/adddraw3ddata":
+                        string lineId = (string)q.Json["lineId"] ?? "";
+                        if (lineId.Length == 0) return Ok(RoomDataReply(false, "", "No line id", now));
+                        lines.RemoveAll(l => l.LineId == lineId);
+                        lines.Add((lineId, data));
+                        return Ok(RoomDataReply(true, data, null, now));
+                    case "contentroom/deletedraw3ddata":
+                        return Ok(lines.RemoveAll(l => l.LineId == data) > 0 ? RoomDataReply(true, data, null, now) : RoomDataReply(false, "", "Line not found", now));
+                    case "contentroom/cleardraw3ddata":
+                        lines.Clear();
+                        return Ok(RoomDataReply(true, "", null, now));
+                }
+                var all = new JObject { ["serializedData"] = new JArray(lines.Select(l => JObject.Parse(l.Data))) };
+                return Ok(RoomDataReply(true, all.ToString(Newtonsoft.Json.Formatting.None), null, now));
+            }
+
             case "meetingroom/getcontentroommultiplemodeldata":
                 return Ok(RoomData(models.Where(m => (string)m["roomToken"] == token), now));
             case "meetingroom/addcontentroommultiplemodeldata":
@@ -395,17 +431,20 @@ public partial class BackendServer
         return answer;
     }
 
-    // The room data answer: success and the data as a json string with the models.
+    // The room data answer with the models: their list as the data's json string.
     private static JObject RoomData(IEnumerable<JObject> roomModels, long now)
     {
         var list = new JArray(roomModels.Select(m => new JObject
         {
             ["id"] = m["id"], ["data"] = m["data"], ["coOwnerIds"] = m["coOwnerIds"], ["isPublishedByRoomCreator"] = m["isPublishedByRoomCreator"], ["displayGroup"] = m["displayGroup"],
         }));
-        return new JObject
-        {
-            ["success"] = true, ["data"] = new JObject { ["models"] = list }.ToString(Newtonsoft.Json.Formatting.None), ["error"] = null, ["utcTime"] = now, ["screenIndex"] = 0,
-        };
+        return RoomDataReply(true, new JObject { ["models"] = list }.ToString(Newtonsoft.Json.Formatting.None), null, now);
+    }
+
+    // The room data answer: whether it succeeded, the data as a json string, the error and the time.
+    private static JObject RoomDataReply(bool success, string data, string error, long now)
+    {
+        return new JObject { ["success"] = success, ["data"] = data, ["error"] = error, ["utcTime"] = now, ["screenIndex"] = 0 };
     }
 
     private static JObject WhiteboardFull(JObject whiteboard, List<JObject> lines)
