@@ -49,6 +49,7 @@ namespace Start
             typeof(JalveVik.Video360SphereManager),
             typeof(VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager),
             typeof(VRMeeting.RoomAppearanceChangeDevice),
+            typeof(VRMeeting.Multiplayer.VRMeetingMultiplayerTransformSyncManager),
         };
 
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.

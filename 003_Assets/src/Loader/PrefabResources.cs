@@ -54,6 +54,8 @@ namespace VRMeeting
             laserPenVfx.AimPointVfxForUiPrefab = Vfx("LaserPen.AimPointVfxForUi", "Particles/UnityEngine.ParticleSystemRenderer");
             for (int i = 0; i < laserPenVfx.ColorTextureSet.Length; i++) laserPenVfx.ColorTextureSet[i] = new LaserPenColorTextureSet();
             Resources.Register("LaserPen/LaserPenVfxPrefabSettings", laserPenVfx);
+            // the 3D model gizmos' settings, as their asset's defaults
+            Resources.Register("Settings/Gizmo3DParamsSettings", ScriptableObject.CreateInstance<Gizmo3D.Gizmo3DParamsSettings>());
             AvatarResources.Register();
         }
 

@@ -74,6 +74,7 @@ namespace VRMeeting
             { "ModelControl.gizmoPrefab", new[] { "GizmoManager" } },
             { "ModelControl.grabbablePrefab", new[] { "Grabbable" } },
             { "ModelControlHelper.laserPointerReticlePrefab", new[] { "LaserPointerReticle" } },
+            { "ModelControlHelper.modelControlPrefab", new[] { "ModelControl" } },
             { "NewlobbyPersonalSpaceSelectController.customScenePrefab", new[] { "SceneItemController" } },
             { "PDSAboutSettingsMenuController.regulatoryPrefab", new[] { "PDSSettingsRegulatoryInfoMenuController" } },
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },

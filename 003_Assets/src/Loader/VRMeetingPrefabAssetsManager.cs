@@ -15,6 +15,37 @@ namespace VRMeeting
                 {
                     return PrefabTemplates.Get(GetType().Name + "." + prefabName, componentTypeNames);
                 }
+
+                // One unit of a list inside a prefab: a child of the parent with the component, its serialized values as given and
+                // its references filled within it.
+                protected static Component Unit(Transform parent, string name, System.Type type, bool active, params (string Field, object Value)[] values)
+                {
+                    var unit = new GameObject(name);
+                    unit.transform.SetParent(parent, false);
+                    unit.SetActive(active);
+                    Component component = unit.AddComponent(type);
+                    foreach (var value in values)
+                    {
+                        SetSerialized(component, value.Field, value.Value);
+                    }
+                    PrefabTemplates.FillSerializedReferences(unit);
+                    return component;
+                }
+
+                // A serialized value of a component, as the prefab asset holds it.
+                protected static void SetSerialized(Component component, string field, object value)
+                {
+                    for (System.Type type = component.GetType(); type != null; type = type.BaseType)
+                    {
+                        var info = type.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                        if (info != null)
+                        {
+                            info.SetValue(component, value);
+                            return;
+                        }
+                    }
+                    throw new System.MissingFieldException(component.GetType().Name, field);
+                }
             }
 
             [System.Serializable]
@@ -136,7 +167,52 @@ namespace VRMeeting
                 public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController", "PDSStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView");
                 public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController", "PDSStatusBarForWebPageController", "PDSStatusBarForWebPageWindowView", "remindIconTextObj/Animator");
                 public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController", "PDSContentWindowWhiteboardView", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
-                public GameObject pdsStackUiPanelFileBrowserTemplate => Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController", "PDSStatusBarForFileBrowserController", "PDSStatusBarForFileBrowserView", "previewSlot/PDSFileDisplayerForPdf", "previewSlot/PDSFileDisplayerForPic", "previewSlot/PDSFileDisplayerForMov");
+                public GameObject pdsStackUiPanelFileBrowserTemplate
+                {
+                    get
+                    {
+                        // The lists inside the panel are its own units, made below.
+                        foreach (string field in new[] { "PDSPanelFileBrowserController.filelistSlots", "PDSPanelFileBrowserCategorySlot.filelistSlots",
+                            "PDSPanelFileBrowserCategorySlot.tabBtns", "PDSPanelFileBrowserCategorySlot.activatedTabBtns", "PDSPanelFileBrowserPreviewSlot.fileDisplayers",
+                            "PDSPanelFileBrowserSingleFileGoPoolController.singleFileTemplate" })
+                        {
+                            PrefabTemplates.PrefabFields[field] = null;
+                        }
+                        GameObject template = Get(nameof(pdsStackUiPanelFileBrowserTemplate), "PDSPanelFileBrowserController", "PDSStatusBarForFileBrowserController", "PDSStatusBarForFileBrowserView", "previewSlot/PDSPanelFileBrowserPreviewSlot");
+                        var browser = template.GetComponent<PDS.UI.Panel.PDSPanelFileBrowserController>();
+                        if (template.transform.Find("documentFileList") == null)
+                        {
+                            // The preview slot shows a picked file in the displayer of its kind, each one hidden until it shows a file.
+                            var preview = template.GetComponentInChildren<PDS.UI.Panel.PDSPanelFileBrowserPreviewSlot>(true);
+                            var displayers = System.Array.ConvertAll(new[] { typeof(PDS.UI.Panel.PDSFileDisplayerForPdf), typeof(PDS.UI.Panel.PDSFileDisplayerForPpt),
+                                typeof(PDS.UI.Panel.PDSFileDisplayerForPic), typeof(PDS.UI.Panel.PDSFileDisplayerForMov), typeof(PDS.UI.Panel.PDSFileDisplayerForModel),
+                                typeof(PDS.UI.Panel.PDSFileDisplayerForAnnotation) }, type => (PDS.UI.Panel.PDSFileDisplayerBase)Unit(preview.transform, type.Name, type, false));
+                            SetSerialized(preview, "fileDisplayers", displayers);
+                            // A file list and its tab for each category of the files the file service lists, the documents' list shown
+                            // first; the sketchfab list opens the Sketchfab panel.
+                            var categorySlot = template.GetComponentInChildren<PDS.UI.Panel.PDSPanelFileBrowserCategorySlot>(true);
+                            string[] categories = { "document", "video", "model", "image", "snapshot", "annotation", "sketchfab" };
+                            var lists = new PDS.UI.Panel.PDSPanelFileBrowserFileListSlot[categories.Length];
+                            var tabs = new PDS.UI.PDSFileCategoryTabBtn[categories.Length];
+                            for (int i = 0; i < categories.Length; i++)
+                            {
+                                lists[i] = (PDS.UI.Panel.PDSPanelFileBrowserFileListSlot)Unit(template.transform, categories[i] + "FileList",
+                                    typeof(PDS.UI.Panel.PDSPanelFileBrowserFileListSlot), i == 0, ("category", categories[i]));
+                                tabs[i] = (PDS.UI.PDSFileCategoryTabBtn)Unit(template.transform, categories[i] + "Tab", typeof(PDS.UI.PDSFileCategoryTabBtn), true,
+                                    ("category", categories[i]), ("categorySlot", categorySlot));
+                            }
+                            SetSerialized(browser, "filelistSlots", lists);
+                            SetSerialized(categorySlot, "filelistSlots", lists);
+                            SetSerialized(categorySlot, "tabBtns", tabs);
+                            SetSerialized(categorySlot, "activatedTabBtns", new PDS.UI.PDSFileCategoryTabBtn[0]);
+                            SetSerialized(categorySlot, "defaultCategory", categories[0]);
+                            // The list's file entry that the pool clones for each file.
+                            var pool = template.GetComponentInChildren<PDS.UI.Panel.PDSPanelFileBrowserSingleFileGoPoolController>(true);
+                            SetSerialized(pool, "singleFileTemplate", Unit(pool.transform, "singleFileTemplate", typeof(PDS.UI.Panel.PDSPanelFileBrowserSingleFileController), false));
+                        }
+                        return template;
+                    }
+                }
                 public GameObject pdsStackUiPanelHostControlTemplate => Get(nameof(pdsStackUiPanelHostControlTemplate), "PDSPanelHostControlController");
                 public GameObject pdsStackUiPanelSettingsTemplate
                 {
@@ -220,7 +296,7 @@ namespace VRMeeting
                 public GameObject mainMenuDevicePrefab => Get(nameof(mainMenuDevicePrefab), "MainMenuDevice");
                 public GameObject meetingMinutesDevicePrefab => Get(nameof(meetingMinutesDevicePrefab), "MeetingMinutesDevice");
                 public GameObject minimapDevicePrefab => Get(nameof(minimapDevicePrefab), "MinimapDevice");
-                public GameObject modelViewingDevicePrefab => Get(nameof(modelViewingDevicePrefab), "ModelViewingDevice");
+                public GameObject modelViewingDevicePrefab => Get(nameof(modelViewingDevicePrefab), "ModelViewingDevice", "ModelControlHelper");
                 public GameObject networkMonitorDevice => Get(nameof(networkMonitorDevice), "NetworkMonitorDevice");
                 public GameObject noteDevicePrefab => Get(nameof(noteDevicePrefab), "NoteUploadHelper", "NoteDeviceControllerModelHelper");
                 public GameObject participantInfoDevicePrefab => Get(nameof(participantInfoDevicePrefab), "ParticipantInfoDevice");
@@ -310,7 +386,7 @@ namespace VRMeeting
                 public GameObject annotationIntersectArPlaneHintPrefab => Get(nameof(annotationIntersectArPlaneHintPrefab), "PDSNewAnnotationIntersectArPlaneHintView");
                 public GameObject annotationPdsRecordingHintPrefab => Get(nameof(annotationPdsRecordingHintPrefab), "AnnotationPdsRecordingHintView");
                 public GameObject fileBrowserIntersectArPlaneHintPrefab => Get(nameof(fileBrowserIntersectArPlaneHintPrefab));
-                public GameObject modelPlacingMenuPrefab => Get(nameof(modelPlacingMenuPrefab), "ModelPlacingMenuController");
+                public GameObject modelPlacingMenuPrefab => Get(nameof(modelPlacingMenuPrefab), "ModelPlacingMenuController", "ParabolaPositionPointer");
                 public GameObject operateAnnotationIndicatorPrefab => Get(nameof(operateAnnotationIndicatorPrefab), "AnnotationOperateIndicatorPair");
             }
 
