@@ -186,9 +186,16 @@ namespace Start
                 if (component is VRMeeting.VRMeetingControllerModelManager)
                 {
                     // The controller model manager holds a blank controller model for each hand of each render model
-                    // type, and the head sets' model offsets (none: the models sit at the controller).
+                    // type, and the head sets' model offsets (none: the models sit at the controller). A model shows the
+                    // drawing pen and eraser (each on its own child) in their modes.
                     var models = ScriptableObject.CreateInstance<VRMeeting.ControllerModelSettings>();
-                    var model = VRMeeting.PrefabTemplates.Get("ControllerModel", "VRMeeting.ControllerModel").GetComponent<VRMeeting.ControllerModel>();
+                    var model = VRMeeting.PrefabTemplates.Get("ControllerModel", "VRMeeting.ControllerModel",
+                        "drawingPen/Draw3D.Draw3DPenVRMeetingControllerModel", "drawingEraser/Draw3D.Draw3DEraserVRMeetingControllerModel").GetComponent<VRMeeting.ControllerModel>();
+                    SetField(model, "modeObjects", new System.Collections.Generic.List<VRMeeting.ControllerModel.ModeObject>
+                    {
+                        new VRMeeting.ControllerModel.ModeObject { mode = VRMeeting.ControllerModel.Mode.DrawingPen, root = model.transform.Find("drawingPen").gameObject },
+                        new VRMeeting.ControllerModel.ModeObject { mode = VRMeeting.ControllerModel.Mode.DrawingEraser, root = model.transform.Find("drawingEraser").gameObject },
+                    });
                     foreach (VRControllerRenderModelType renderType in Enum.GetValues(typeof(VRControllerRenderModelType)))
                     {
                         models.controllerModelPrefabs.Add(new VRMeeting.ControllerModelSettings.ControllerModelPrefabs { renderModelType = renderType, leftPrefab = model, rightPrefab = model });

@@ -241,7 +241,9 @@ namespace Draw3D
                 VRMeetingControllerModelManager.instance.SwitchModelModeStatus(isRight, ControllerModel.Mode.DrawingEraser, isOn && useEraserObj);
             }
             myDrawTool.Mode = !isOn ? ControllerModel.Mode.Default : (useEraserObj ? ControllerModel.Mode.DrawingEraser : ControllerModel.Mode.DrawingPen);
+            // the hand holds the tools at once (a whiteboard in edit mode reaches for the pen straight away)
             DirtyDrawTools();
+            RefreshDrawTools();
 
             if (!isOn)
             {
