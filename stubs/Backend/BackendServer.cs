@@ -116,6 +116,7 @@ public partial class BackendServer : IDisposable
             ["logShipperUrl"] = LogShipperUrl,
             ["communityServiceUrl"] = "http://" + Community.Host + "/",
             ["aiNpcUrl"] = BaseUrl + "api/ai-npc/v1/chat/completions",
+            ["speechToTextUrl"] = BaseUrl + "api/speech/v1/speech:recognize",
         };
         var config = new JObject { ["active"] = "local", ["serverSets"] = new JArray(set) };
         string path = Path.Combine(folder, "ServerLocationConfig.txt");
@@ -440,7 +441,7 @@ public partial class BackendServer : IDisposable
 
         // the routes of each area of the app, in their own files (BackendServer.<Area>.cs); null when not theirs
         Reply areaReply = RouteSignIn(q, key) ?? RouteAvatar(q, key) ?? RouteCommunicate(q, key) ?? RouteContent(q, key)
-            ?? RouteMeeting(q, key) ?? RouteSettings(q, key) ?? RouteLocation(q, key);
+            ?? RouteMeeting(q, key) ?? RouteSettings(q, key) ?? RouteLocation(q, key) ?? RouteSpeech(q, key);
         if (areaReply != null)
         {
             return areaReply;

@@ -1,4 +1,5 @@
-// Stand-in for Unity's audio (AudioSource, AudioClip, AudioListener, Microphone, AudioSettings, AudioMixer): values kept, no sound.
+// Stand-in for Unity's audio (AudioSource, AudioClip, AudioListener, Microphone, AudioSettings, AudioMixer): values kept, no sound;
+// the microphone records the voice that the host has the user speak.
 using System;
 using System.Collections.Generic;
 
@@ -137,15 +138,60 @@ namespace UnityEngine
     public sealed class AudioHighPassFilter : Behaviour { public float cutoffFrequency { get; set; } = 5000f; }
     public sealed class AudioEchoFilter : Behaviour { public float delay { get; set; } = 500f; }
 
-    // No microphone is present.
+    // The machine's one microphone: a recording fills its clip as the time passes (its position the samples recorded, round
+    // the clip when it loops) with what the microphone hears: silence, or the user's voice while the host has the user speak.
     public sealed class Microphone
     {
-        public static string[] devices => new string[0];
-        public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) => null;
-        public static void End(string deviceName) { }
-        public static bool IsRecording(string deviceName) => false;
-        public static int GetPosition(string deviceName) => 0;
+        const string Device = "Microphone";
+        static AudioClip s_Clip;
+        static bool s_Loop;
+        static float s_StartTime;
+        static int s_Recorded;
+        static float s_VoiceUntil;
+
+        public static string[] devices => new[] { Device };
+        public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
+        {
+            if (!string.IsNullOrEmpty(deviceName) && deviceName != Device) return null;
+            s_Clip = AudioClip.Create(Device, lengthSec * frequency, 1, frequency, false);
+            s_Loop = loop;
+            s_StartTime = Time.realtimeSinceStartup;
+            s_Recorded = 0;
+            return s_Clip;
+        }
+        public static void End(string deviceName) { s_Clip = null; }
+        public static bool IsRecording(string deviceName) => s_Clip != null && (s_Loop || Record() < s_Clip.samples);
+        public static int GetPosition(string deviceName) => s_Clip == null ? 0 : Record() % s_Clip.samples;
         public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
+
+        /// <summary>The host's side: the user speaks into the microphone for the seconds from now (a voice at speaking level).</summary>
+        public static void Speak(float seconds)
+        {
+            Record();
+            s_VoiceUntil = Time.realtimeSinceStartup + seconds;
+        }
+
+        // Records up to now: a 200 Hz voice while the user speaks, else silence; the samples recorded so far.
+        static int Record()
+        {
+            int frequency = s_Clip.frequency;
+            int now = (int)((Time.realtimeSinceStartup - s_StartTime) * frequency);
+            if (!s_Loop) now = Math.Min(now, s_Clip.samples);
+            if (now > s_Recorded)
+            {
+                var heard = new float[now - s_Recorded];
+                for (int i = 0; i < heard.Length; i++)
+                {
+                    float t = (float)(s_Recorded + i) / frequency;
+                    heard[i] = s_StartTime + t < s_VoiceUntil ? 0.3f * (float)Math.Sin(2 * Math.PI * 200 * t) : 0f;
+                }
+                s_Clip.SetData(heard, s_Recorded % s_Clip.samples);
+                s_Recorded = now;
+            }
+            return s_Recorded;
+        }
+
+        internal static void ResetState() { s_Clip = null; s_VoiceUntil = 0f; }
     }
 
     public struct AudioConfiguration

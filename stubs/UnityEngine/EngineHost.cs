@@ -171,6 +171,7 @@ namespace UnityEngine
             PlayerPrefs.ResetState();
             Input.ResetState();
             Screen.ResetState();
+            Microphone.ResetState();
             Debug.unityLogger.logEnabled = true;
             Debug.unityLogger.filterLogType = LogType.Log;
         }

@@ -1687,6 +1687,7 @@ namespace VRMeeting
                                     CommonComponent.LogManager.UnityLogShipperManager.ServerUrl = tempSets.serverSets[i].logShipperUrl;
                                     FriendGraph.Model.Utility.SetServiceUrl(tempSets.serverSets[i].communityServiceUrl);
                                     AIChatPanelController.apiUrl = tempSets.serverSets[i].aiNpcUrl;
+                                    VRPrototype.VoiceRecognition.SpeechToTextService.GoogleNonStreamingSpeechToTextHandler.serviceUrl = tempSets.serverSets[i].speechToTextUrl;
                                     Debug.Log("[WebRequestManager][LoadServerLocationConfigFile] Overwrited server locations");
                                     return;
                                 }

@@ -32,6 +32,7 @@ namespace VRMeeting
         public string logShipperUrl;
         public string communityServiceUrl;
         public string aiNpcUrl;
+        public string speechToTextUrl;
 
         public ServerLocationConfig()
         {

@@ -20,7 +20,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             LanguageCode.ko_KR
 
         };
-        private string                      serviceUrl = @"https://speech.googleapis.com/v1p1beta1/speech:recognize/";
+        internal static string              serviceUrl = @"https://speech.googleapis.com/v1p1beta1/speech:recognize/";
         private string                      serviceApiKeyParameter = "key";
         private string                      encryptedServiceKey = "";
         private string                      serviceKey = "";
