@@ -75,7 +75,31 @@ namespace VRMeeting
 
             public class MenuPrefabs : PrefabsBase
             {
-                public GameObject annotationUiPrefab => Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController", "PDSNewAnnotationRecordingBehaviorHelper");
+                public GameObject annotationUiPrefab
+                {
+                    get
+                    {
+                        // The note's scale triggers sit at its corners, inside the note's canvas and frame (each trigger takes
+                        // the note four levels up).
+                        PrefabTemplates.PrefabFields["AnnotationMenuController.scaleTriggers"] = null;
+                        GameObject template = Get(nameof(annotationUiPrefab), "AnnotationMenuController", "PDSNewAnnotationMenuController", "PDSNewAnnotationRecordingBehaviorHelper");
+                        if (template.transform.Find("canvas") == null)
+                        {
+                            Transform corners = template.transform;
+                            foreach (string level in new[] { "canvas", "frame", "corners" })
+                            {
+                                var child = new GameObject(level).transform;
+                                child.SetParent(corners, false);
+                                corners = child;
+                            }
+                            var corner = new[] { Menu.Annotation.AnnotationCorner.UpperLeft, Menu.Annotation.AnnotationCorner.UpperRight,
+                                Menu.Annotation.AnnotationCorner.BottomLeft, Menu.Annotation.AnnotationCorner.BottomRight };
+                            SetSerialized(template.GetComponent<Menu.Annotation.AnnotationMenuController>(), "scaleTriggers", System.Array.ConvertAll(corner,
+                                c => (Menu.Annotation.AnnotationCanScaleTrigger)Unit(corners, c + "ScaleTrigger", typeof(Menu.Annotation.AnnotationCanScaleTrigger), true, ("corner", c))));
+                        }
+                        return template;
+                    }
+                }
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
                 public GameObject avatarColorSelectionMenuPrefab => Get(nameof(avatarColorSelectionMenuPrefab), "AvatarColorSelectionMenuController");
                 public GameObject avatarHeadSelectionMenuPrefab => Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController");
