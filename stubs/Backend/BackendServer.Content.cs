@@ -125,6 +125,7 @@ public partial class BackendServer
         "meetingroom/removecontentroommultiplemodeldata", "meetingroom/forceremovecontentroommultiplemodeldata",
         "whiteboard/createselfwhiteboard", "whiteboard/getselfwhiteboardlist", "whiteboard/getwhiteboarddatabyid", "whiteboard/updateselfwhiteboard",
         "whiteboard/removewhiteboarddatabyid", "whiteboard/forceremovewhiteboarddatabyid", "whiteboard/addlinesonwhiteboard", "whiteboard/removelinesonwhiteboard",
+        "whiteboard/uploadwhiteboardsnapshotbywhiteboardid",
         "meetingroom/downloadwithtoken", "fileoperation/pdftotalpages", "fileoperation/showpdfpageindexuid", "contentroom/getpresenterdatascreens",
         "publishedcontentwindow/getcontentwindowsdata", "publishedcontentwindow/getspecificcontentwindowsdata",
         "publishedcontentwindow/updatecontentwindowdata", "publishedcontentwindow/deletecontentwindowdata",
@@ -186,7 +187,7 @@ public partial class BackendServer
                 return Ok(new JObject { ["statusCode"] = 1 });
         }
         string token = (string)q.Json["token"] ?? (string)q.Json["roomToken"] ?? (string)q.Json["belongRoomToken"]
-            ?? (q.IsText ? null : q.Form.GetValueOrDefault("token"));
+            ?? (q.IsText ? null : q.Form.GetValueOrDefault("token") ?? q.Form.GetValueOrDefault("roomToken"));
         var room = rooms.FirstOrDefault(r => r.Token == token);
         if (room == null)
         {
@@ -376,7 +377,8 @@ public partial class BackendServer
         }
 
         // the requests on one board of the room
-        var whiteboard = whiteboards.FirstOrDefault(b => (long)b["id"] == ((long?)q.Json["whiteboardId"] ?? 0) && (string)b["roomToken"] == token);
+        long askedBoard = (long?)q.Json["whiteboardId"] ?? (q.IsText ? 0 : long.Parse(q.Form.GetValueOrDefault("whiteboardId") ?? "0"));
+        var whiteboard = whiteboards.FirstOrDefault(b => (long)b["id"] == askedBoard && (string)b["roomToken"] == token);
         if (whiteboard == null)
         {
             return Fail("Whiteboard not found");
@@ -398,6 +400,21 @@ public partial class BackendServer
                 whiteboards.Remove(whiteboard);
                 whiteboardLines.Remove(boardId);
                 return Ok(whiteboard);
+            case "whiteboard/uploadwhiteboardsnapshotbywhiteboardid":
+            {
+                // the board's picture, kept as a stored file that the board's snapshot address serves
+                if (!own) return Fail("Not the owner");
+                var upload = new UploadedLog();
+                FormReader.Read(q.ContentType, q.Body, upload.Fields, upload.Files);
+                var snapshot = upload.Files.FirstOrDefault(f => f.FieldName == "filetoupload");
+                if (snapshot == null) return Fail("No file");
+                string s3Key = account.Id + "/whiteboard/" + Uri.UnescapeDataString(snapshot.FileName);
+                fileContents[s3Key] = new[] { snapshot.Content };
+                whiteboard["s3Key"] = s3Key;
+                whiteboard["snapshotUrl"] = BaseUrl + "files/" + Uri.EscapeDataString(s3Key);
+                whiteboard["updatedTimestamp"] = now;
+                return Ok(whiteboard);
+            }
             case "whiteboard/addlinesonwhiteboard":
             {
                 // the answer lists the lines just added with the ids they got

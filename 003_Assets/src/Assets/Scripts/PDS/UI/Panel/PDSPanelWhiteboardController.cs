@@ -20,7 +20,6 @@ namespace VRMeeting.PDS.UI.Panel
         {
             base.OnEnable();
             EventBus.StartListeningEvent<RetrieveWhiteboardListEvent>(OnRetrieveWhiteboardListEvent);
-            EventBus.TriggerEvent(new GetWhiteboardListEvent());
         }
 
         protected override void OnDisable()
@@ -62,8 +61,10 @@ namespace VRMeeting.PDS.UI.Panel
             EventBus.TriggerEvent(new PDSCreateWhiteboardWindowEvent(Hand.RIGHT, gameObject, new WhiteboardDataPackage(inBoardIndex, board.id)));
         }
 
+        // The user's board at the index in the device's list as it is now.
         private SingleWhiteboardData FindBoard(int inBoardIndex)
         {
+            EventBus.TriggerEvent(new GetWhiteboardListEvent());
             if (null == boards || null == boards.whiteboards)
             {
                 return null;
