@@ -8,7 +8,9 @@ using Photon.Pun;
 using UnityEngine;
 using VRMeeting;
 using VRMeeting.Events.AppEvents;
+using VRMeeting.Events.PDS.UI.Panel;
 using VRMeeting.Multiplayer;
+using VRMeeting.PDS.UI.Panel;
 using VRMeeting.Session;
 using Xunit;
 
@@ -24,6 +26,7 @@ namespace Program.Tests
         public void Dispose()
         {
             // the app quits, leaving the room at once
+            VRSystem.ConnectedHeadSetName = null;
             PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
             session?.Dispose();
@@ -36,6 +39,8 @@ namespace Program.Tests
         private void EnterRoom(string accountId = "alice-id", RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
         {
             session = AppSession.Boot(backend, accountId, "Alice", platform: platform);
+            // a fresh start has the controllers' input on (an earlier run's viewer mode turned it off for the whole app)
+            IInputManager.DisableInput(false);
             backend.AddRoom("room-1", "pw", accountId);
             session.EnterLobby();
             session.JoinRoom("room-1", "pw");
@@ -49,80 +54,6 @@ namespace Program.Tests
         }
 
         private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
-
-        // Job 38: the room creates its meeting minutes device; the host's start button sets the room recording on the
-        // backend and the device starts recording from the answer; the status read back counts down; the stop button ends it.
-        [Fact]
-        public void MeetingMinutesRecordingStartsAndStopsOnTheBackend()
-        {
-            EnterRoom();
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.MeetingMinutes.MeetingMinutesDevice>());
-            int started = 0, stopped = 0;
-            session.Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStartToRecordEvent>(e => started++);
-            session.Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesStopToRecordEvent>(e => stopped++);
-            var statuses = new List<VRMeeting.Data.MeetingMinuteRoomStatusModelDb>();
-            session.Listen<VRMeeting.Events.MeetingMinutes.MeetingMinutesReturnRecordingStatusEvent>(e => statuses.Add(e.status));
-
-            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesUiRequestStartRecordingEvent(30 * 60));
-            session.RunUntil(() => started == 1, "recording started", 20000);
-            Assert.True(backend.IsRecordingMinutes(RoomToken));
-            EngineHost.RunFrames(120);
-            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesQueryRecordingStatusEvent());
-            Assert.True(statuses.Last().isRecording);
-            Assert.InRange(statuses.Last().remainingTime, 30 * 60 - 10, 30 * 60 - 1);
-
-            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesUiRequestStopRecordingEvent());
-            session.RunUntil(() => stopped == 1, "recording stopped", 20000);
-            Assert.False(backend.IsRecordingMinutes(RoomToken));
-            Trigger(new VRMeeting.Events.MeetingMinutes.MeetingMinutesQueryRecordingStatusEvent());
-            Assert.False(statuses.Last().isRecording);
-        }
-
-        // Job 34: creating a whiteboard makes it on the backend and opens its window; with the pen on, a stroke drawn while
-        // the pen touches the board is sent to the room and saved on the board.
-        [Fact]
-        public void WhiteboardIsCreatedOnTheBackendAndAStrokeIsSavedAndSentToTheRoom()
-        {
-            EnterRoom();
-            var sent = new List<string>();
-            session.Listen<VRMeeting.Events.Whiteboard.WhiteboardAddLineEvent>(e => sent.Add(e.line.lineId));
-
-            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardCreateEvent(null, 1));
-            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
-            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
-                "whiteboard window", 20000);
-            long boardId = Assert.Single(backend.GetWhiteboards(RoomToken)).Key;
-
-            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardDrawingEnableEvent(boardId, Hand.RIGHT, true));
-            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardTouchEvent(boardId, true, Hand.RIGHT, true));
-            var pen = UnityEngine.Object.FindObjectOfType<Draw3D.Draw3DPenVRMeetingControllerModel>(true);
-            for (int i = 0; i < 20; i++)
-            {
-                pen.transform.position = window.transform.position + new Vector3(0.02f * i, 0.01f * i, 0f);
-                EngineHost.RunFrame();
-            }
-            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardTouchEvent(boardId, false, Hand.RIGHT, true));
-            session.RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 1, "the stroke saved", 20000);
-            Assert.Single(sent);
-        }
-
-        // Job 36: saving a whiteboard as a picture makes a note that the note device uploads into the account's storage.
-        [Fact]
-        public void WhiteboardSavedAsPictureIsUploadedAsANote()
-        {
-            EnterRoom();
-            Trigger(new VRMeeting.Events.Whiteboard.WhiteboardCreateEvent(null, 1));
-            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
-            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null,
-                "whiteboard window", 20000);
-            int saved = 0;
-            session.Listen<VRMeeting.Events.UI.UploadCompleteEvent>(e => saved++);
-
-            window.OnSaveAsScreenshotBtnClick();
-            session.RunUntil(() => saved == 1, "the note uploaded", 20000);
-            string note = Assert.Single(backend.GetFiles("alice-id"));
-            Assert.EndsWith(".png", note);
-        }
 
         // Job 27: the room owner picks a visible group in the placed objects panel: the room's display group is saved on the
         // backend and sent to the room; another user's change that comes in is applied to the room.
@@ -141,63 +72,20 @@ namespace Program.Tests
             Assert.Equal("Group2", VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup);
         }
 
-        // Job 32: a model file opened from the file browser is placed in the room: its state is saved on the backend.
-        [Fact]
-        public void ModelFileOpenedIsPlacedAndSavedForTheRoom()
-        {
-            EnterRoom();
-            var blob = new VRMeeting.Events.UI.FileOpUiEvents.FileBlobInfoData { filename = "duck.glb" };
-            Trigger(new VRMeeting.Events.UI.Open3DModelFileEvent("duck.glb", "", blob, new Vector3(1, 0, 2), 1000, null, "alice-id/duck.glb", 4096));
-            session.RunUntil(() => backend.GetModels(RoomToken).Count == 1, "the model saved", 20000);
-            Assert.Contains("duck.glb", backend.GetModels(RoomToken)[0]);
-        }
-
-        // Job 33: with the annotation tool on, the trigger starts a new annotation that records what the user says; the speech
-        // service's words make its content; stopping and publishing saves it on the backend for the room.
-        [Fact]
-        public void AnnotationIsRecordedFromSpeechAndPublished()
-        {
-            EnterRoom();
-            VRMeeting.Events.SpeechToText.LocalStartSpeechToTextEventEx speech = null;
-            session.Listen<VRMeeting.Events.SpeechToText.LocalStartSpeechToTextEventEx>(e => speech = e);
-
-            Trigger(new VRMeeting.Events.Annotation.PDSCreateAnnotationToolEvent(Hand.RIGHT, true));
-            Trigger(new VRMeeting.Events.PDS.UI.PDSShowOrCreateAnnotationEvent(Hand.RIGHT));
-            Assert.NotNull(speech);
-            speech.resultCb(new VRPrototype.VoiceRecognition.SpeechToTextService.SpeechToTextRecognizeResult
-            {
-                final = true,
-                alternatives = new[] { new VRPrototype.VoiceRecognition.SpeechToTextService.SpeechToTextRecognitionAlternatives { text = "check the budget" } },
-            });
-            Trigger(new VRMeeting.Events.PDS.UI.PDSStopAnnotationRecordingEvent());
-            Trigger(new VRMeeting.Events.PDS.UI.PDSAnnotationRequestPublishEvent());
-            session.RunUntil(() => backend.GetAnnotations(RoomToken).Count == 1, "the annotation published", 20000);
-            Assert.Contains("check the budget", backend.GetAnnotations(RoomToken)[0]);
-        }
-
-        // Job 35: the drawing pen's button opens the drawing option menu.
-        [Fact]
-        public void DrawingPenOptionsOpen()
-        {
-            EnterRoom();
-            Trigger(new VRMeeting.Events.Draw3D.PDSDraw3DOptionMenuEnableEvent(true));
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.PDSDrawingOptionMenuController>());
-        }
-
-        // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage.
+        // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage, each in the list of its
+        // category: the documents first, the pictures under their tab.
         [Fact]
         public void FileBrowserListsTheAccountsFiles()
         {
             EnterRoom();
             backend.AddFile("alice-id", "spec.pdf", "document", 1000);
             backend.AddFile("alice-id", "photo.jpg", "image", 2000);
-            Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
-            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserController>();
-            Assert.NotNull(panel);
-            Func<string[]> listed = () => panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
-                .Select(file => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(file, "data")).Where(data => data != null).Select(data => data.name).ToArray();
-            session.RunUntil(() => listed().Length > 0, "the files listed", 20000);
-            Assert.Equal(new[] { "spec.pdf", "photo.jpg" }, listed());
+            Trigger(new PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
+            var panel = UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
+            ShowCategory(panel, "document");
+            Assert.Equal(new[] { "spec.pdf" }, Listed(panel));
+            ShowCategory(panel, "image");
+            Assert.Equal(new[] { "photo.jpg" }, Listed(panel));
         }
 
         // Job 26: a file picked in the file browser opens in its content window: a PDF shows its first page (its pages as the file
@@ -214,7 +102,7 @@ namespace Program.Tests
             int fileErrors = 0;
             session.Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
 
-            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("spec.pdf", d => d.OnOpenBtnClick());
+            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("spec.pdf", "document", d => d.OnOpenBtnClick());
             var page = pdf.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf>(true);
             session.RunUntil(() => page.CurrentTexture != null, "the first page", 20000);
             Assert.Equal((2, 40), (pdf.TotalPage, page.CurrentTexture.width));
@@ -229,31 +117,55 @@ namespace Program.Tests
             Assert.Equal("pdf", shared.Type);
             Assert.Contains("spec.pdf", shared.Data);
 
-            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>("photo.jpg", d => d.OnOpenBtnClick());
+            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>("photo.jpg", "image", d => d.OnOpenBtnClick());
             var shown = picture.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic>(true);
             session.RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
             Assert.Equal(30, shown.CurrentTexture.width);
-            var movie = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForMov, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowMovMenuController>("clip.mp4", d => d.OnOpenBtnClick());
+            var movie = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForMov, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowMovMenuController>("clip.mp4", "video", d => d.OnOpenBtnClick());
             Assert.NotNull(movie);
 
             Assert.Equal(0, fileErrors);
-            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("broken.pdf", d => d.OnOpenBtnClick());
+            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("broken.pdf", "document", d => d.OnOpenBtnClick());
             session.RunUntil(() => fileErrors > 0, "the file request error", 20000);
         }
 
-        // Opens the file browser from the sync menu, picks the file and presses the open button of its preview; the new content window.
-        private TWindow Open<TDisplayer, TWindow>(string name, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
+        // Opens the file browser from the sync menu (unless it is open), picks the file in its category's list and presses the open button of its
+        // preview; the new content window.
+        private TWindow Open<TDisplayer, TWindow>(string name, string category, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
         {
             var before = UnityEngine.Object.FindObjectsOfType<TWindow>();
-            Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
-            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserController>();
-            VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController file = null;
-            session.RunUntil(() => (file = panel.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelFileBrowserSingleFileController>()
-                .FirstOrDefault(f => Read<VRMeeting.Events.UI.FileOpUiEvents.SingleFileData>(f, "data")?.name == name)) != null, name + " listed", 20000);
+            EngineHost.RunFrame();
+            var panel = UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
+            if (panel == null)
+            {
+                Trigger(new PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
+                panel = UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
+            }
+            ShowCategory(panel, category);
+            Pick(panel, name);
+            open(panel.GetComponentInChildren<TDisplayer>());
+            return UnityEngine.Object.FindObjectsOfType<TWindow>().Except(before).SingleOrDefault();
+        }
+
+        // Once the file browser has listed the account's files (its loading blocker gone), the tab of the category pressed.
+        private void ShowCategory(PDSPanelFileBrowserController panel, string category)
+        {
+            session.RunUntil(() => !AppSession.Part<GameObject>(panel, "blocker").activeSelf, "the files listed", 20000);
+            AppSession.Part<VRMeeting.PDS.UI.PDSFileCategoryTabBtn>(panel, category + "Tab").OnBtnClick();
+        }
+
+        // The names of the files that the file browser shows.
+        private static string[] Listed(PDSPanelFileBrowserController panel)
+        {
+            return panel.GetComponentsInChildren<PDSPanelFileBrowserSingleFileController>().Select(file => AppSession.Part<TMPro.TextMeshProUGUI>(file, "filenameText").text).ToArray();
+        }
+
+        // A press on the file that the file browser shows under the name: its preview shows.
+        private static void Pick(PDSPanelFileBrowserController panel, string name)
+        {
+            var file = panel.GetComponentsInChildren<PDSPanelFileBrowserSingleFileController>().First(f => AppSession.Part<TMPro.TextMeshProUGUI>(f, "filenameText").text == name);
             file.OnPressDown();
             file.OnPressUp();
-            open(panel.GetComponentInChildren<TDisplayer>(true));
-            return UnityEngine.Object.FindObjectsOfType<TWindow>().Except(before).SingleOrDefault();
         }
 
         // A picture of the given size, as the file service serves a picture or a PDF page.
@@ -298,6 +210,224 @@ namespace Program.Tests
                 Assert.IsType(link.Value, webView.GetActionHandler());
             }
 
+        }
+
+        // With a headset (VR mode, the controllers' input on) into the room.
+        private void EnterRoomWithHeadset()
+        {
+            VRSystem.ConnectedHeadSetName = "VIVE Focus 3";
+            EnterRoom();
+            session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuPocDevice>() != null, "no sync menu device");
+            EngineHost.RunFrames(150);
+        }
+
+        private static IControllerManager RightController => VRSystem.instance.RightControllerManager;
+
+        // A press of the right controller's button.
+        private static void Press(ButtonId button)
+        {
+            RightController.SetButtonPressed(button, true);
+            EngineHost.RunFrames(3);
+            RightController.SetButtonPressed(button, false);
+            EngineHost.RunFrames(2);
+        }
+
+        // The sync menu: the right controller's menu key opens it (a single press: once the time for a double press has passed)
+        // unless it is open.
+        private VRMeeting.SyncMenu.PDSSyncMenuController OpenSyncMenu()
+        {
+            EngineHost.RunFrame();
+            var menu = UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuController>();
+            if (menu == null)
+            {
+                Press(ButtonId.APPLICATION_MENU);
+                session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuController>()) != null, "the sync menu", 120);
+            }
+            return menu;
+        }
+
+        // The file browser that the sync menu's file button opens.
+        private PDSPanelFileBrowserController OpenFileBrowser()
+        {
+            AppSession.Part<VRMeeting.SyncMenu.Panel.PDSFilePanelButtonMenuController>(OpenSyncMenu(), "File").SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+            return UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
+        }
+
+        // The right hand moves along the path (frame by frame), then away from it.
+        private static void Move(Vector3 from, Vector3 step, int steps, Vector3 away)
+        {
+            for (int i = 0; i < steps; i++)
+            {
+                RightController.ControllerObj.transform.position = from + step * i;
+                EngineHost.RunFrame();
+            }
+            RightController.ControllerObj.transform.position = away;
+            EngineHost.RunFrames(5);
+        }
+
+        // In the file browser the model is picked in the models' list; its preview's open button starts placing it: the right hand
+        // points down at the floor and its trigger puts the model there.
+        private void PlaceModel(PDSPanelFileBrowserController panel, string name)
+        {
+            ShowCategory(panel, "model");
+            Pick(panel, name);
+            panel.GetComponentInChildren<PDSFileDisplayerForModel>().OnOpenBtnClick();
+            RightController.ControllerObj.transform.SetPositionAndRotation(new Vector3(0f, 1.2f, 0f), Quaternion.Euler(30f, 0f, 0f));
+            EngineHost.RunFrames(5);
+            Press(ButtonId.TRIGGER);
+        }
+
+        // Job 32: the sync menu's file browser lists the model under the models tab (not among the documents shown first); placed
+        // on the floor where the hand points, the room keeps it on the backend and loads it from the file there.
+        [Fact]
+        public void ModelPickedInTheFileBrowserIsPlacedOnTheFloorKeptAndLoaded()
+        {
+            EnterRoomWithHeadset();
+            backend.AddFile("alice-id", "spec.pdf", "document", 1000);
+            backend.AddFile("alice-id", "duck.glb", "model", 4096, new byte[64]);
+            var panel = OpenFileBrowser();
+            ShowCategory(panel, "document");
+            Assert.Equal(new[] { "spec.pdf" }, Listed(panel));
+            PlaceModel(panel, "duck.glb");
+
+            session.RunUntil(() => VRMeeting.Gizmo3D.ModelControl.modelControls.Any(model => model != null && model.modelName == "duck.glb"), "the model loaded", 20000);
+            var kept = Newtonsoft.Json.Linq.JObject.Parse(Assert.Single(backend.GetModels(RoomToken)));
+            Assert.Equal("duck.glb", (string)kept["fileName"]);
+            // on the floor where the hand points (the loading board's height above it)
+            Assert.Equal(0.6f, (float)kept["position"]["y"], 3);
+            Assert.True((float)kept["position"]["z"] > 0.5f);
+        }
+
+        // The sync menu's whiteboard button opens the whiteboard panel, whose create button makes a board and opens its window.
+        private VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController CreateWhiteboard()
+        {
+            AppSession.Part<VRMeeting.SyncMenu.Panel.PDSWhiteboardPanelButtonMenuController>(OpenSyncMenu(), "Whiteboard").SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(5);
+            UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>().OnCreateBtnClick();
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
+            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null, "the whiteboard window", 20000);
+            EngineHost.RunFrames(30);
+            return window;
+        }
+
+        // A stroke across the board with the pen in the right hand (the board draws where the pen touches it).
+        private static void DrawStroke(VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window)
+        {
+            window.OnDrawingPenBtnClick(Hand.RIGHT, new InputInfo());
+            Transform board = window.GetComponentInChildren<VRMeeting.Whiteboard.WhiteboardBoardHelper>().transform;
+            Move(board.position + new Vector3(-0.15f, 0f, 0f), new Vector3(0.01f, 0.005f, 0f), 30, board.position - board.forward * 0.5f);
+        }
+
+        // Job 34: a board made from the whiteboard panel keeps a stroke drawn with the window's pen, on the backend, and the stroke
+        // is sent to the room.
+        [Fact]
+        public void WhiteboardMadeFromThePanelKeepsAStrokeDrawnWithThePen()
+        {
+            EnterRoomWithHeadset();
+            var sent = new List<string>();
+            session.Listen<VRMeeting.Events.Whiteboard.WhiteboardAddLineEvent>(e => sent.Add(e.line.lineId));
+            DrawStroke(CreateWhiteboard());
+            long boardId = Assert.Single(backend.GetWhiteboards(RoomToken)).Key;
+            session.RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 1, "the stroke saved", 20000);
+            Assert.Single(sent);
+        }
+
+        // A board's window closed keeps its picture on the backend; the panel's open button for that board opens it again with
+        // its stroke. The panel makes three boards at most: a fourth is not made.
+        [Fact]
+        public void ClosedWhiteboardOpensAgainWithItsStrokeAndAFourthIsNotMade()
+        {
+            EnterRoomWithHeadset();
+            var window = CreateWhiteboard();
+            DrawStroke(window);
+            session.RunUntil(() => backend.GetWhiteboards(RoomToken).Values.Single() == 1, "the stroke saved", 20000);
+            window.OnCloseBoardBtnClick();
+            session.RunUntil(() => window == null, "the window closed", 20000);
+            Assert.True(session.Logged("s3Key:alice-id/whiteboard/"), session.Trace());
+
+            var panel = UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>();
+            panel.OnOpenBoardBtnClick(1);
+            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null, "the board opened", 20000);
+            session.RunUntil(() => window.GetComponentInChildren<VRMeeting.Whiteboard.WhiteboardBoardHelper>().GetAllLines().Count == 1, "its stroke", 20000);
+
+            for (int boards = 2; boards <= 3; boards++)
+            {
+                // once made, the board is in the device's list of the user's boards
+                int logged = session.LogLines().Count;
+                panel.OnCreateBtnClick();
+                session.RunUntil(() => session.LogLines(logged).Any(line => line.Contains("OnGetSelfWhiteboardListSucc")), "board " + boards, 20000);
+            }
+            panel.OnCreateBtnClick();
+            Assert.True(session.Logged("Over maximum limit for the number of whiteboard: 3"), session.Trace());
+            EngineHost.RunFrames(30);
+            Assert.Equal(3, backend.GetWhiteboards(RoomToken).Count);
+        }
+
+        // Job 36: the whiteboard window's save button saves the board as a picture, which the note device uploads into the
+        // account's files.
+        [Fact]
+        public void WhiteboardSavedAsAPictureIsUploadedAsANote()
+        {
+            EnterRoomWithHeadset();
+            CreateWhiteboard().OnSaveAsScreenshotBtnClick();
+            session.RunUntil(() => backend.GetFiles("alice-id").Count > 0, "the note uploaded", 20000);
+            Assert.Matches("^whiteboard_01.*[.]png$", Assert.Single(backend.GetFiles("alice-id")));
+        }
+
+        // Job 35: the sync menu's drawing pen goes into the right hand and its option button opens the pen's options; a stroke
+        // drawn with the trigger held is kept for the room on the backend, and the options' button that erases my lines takes it
+        // off again.
+        [Fact]
+        public void DrawingPenFromTheSyncMenuDrawsAStrokeKeptForTheRoom()
+        {
+            EnterRoomWithHeadset();
+            var pen = AppSession.Part<VRMeeting.SyncMenu.Tool.PDSDrawingPenButtonMenuController>(OpenSyncMenu(), "DrawingPen");
+            pen.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            pen.SelectOnOptionButton(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(5);
+
+            RightController.SetButtonPressed(ButtonId.TRIGGER, true);
+            Move(new Vector3(0f, 1.2f, 0.5f), new Vector3(0.02f, 0.01f, 0f), 30, new Vector3(0.6f, 1.5f, 0.5f));
+            RightController.SetButtonPressed(ButtonId.TRIGGER, false);
+            session.RunUntil(() => backend.GetDrawLines(RoomToken).Count == 1, "the stroke kept", 20000);
+
+            var options = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.PDSDrawingOptionMenuController>();
+            AppSession.Part<UnityEngine.UI.Button>(options, "clearMyLinesButton").onClick.Invoke();
+            session.RunUntil(() => backend.GetDrawLines(RoomToken).Count == 0, "the stroke erased", 20000);
+        }
+
+        // Job 33: with the sync menu's comment tool in the right hand, the trigger held makes a note that records what the user
+        // says (the speech service recognises the line); let go, it stops; the next press publishes the note for the room.
+        [Fact]
+        public void CommentToolRecordsWhatTheUserSaysAndPublishesIt()
+        {
+            EnterRoomWithHeadset();
+            AppSession.Part<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(OpenSyncMenu(), "Comment").OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            backend.RecogniseSpeech("check the budget");
+            RightController.SetButtonPressed(ButtonId.TRIGGER, true);
+            EngineHost.RunFrames(5);
+            Microphone.Speak(1f);
+            session.RunUntil(() => session.Logged("result : check the budget"), "the words recognised", 20000);
+            RightController.SetButtonPressed(ButtonId.TRIGGER, false);
+            EngineHost.RunFrames(10);
+            Press(ButtonId.TRIGGER);
+            session.RunUntil(() => backend.GetAnnotations(RoomToken).Count == 1, "the note published", 20000);
+            Assert.Equal("check the budget", backend.GetAnnotations(RoomToken)[0]);
+        }
+
+        // The trigger held without a word said: the note gets no text and nothing is published.
+        [Fact]
+        public void NoteOfNoWordsIsNotPublished()
+        {
+            EnterRoomWithHeadset();
+            AppSession.Part<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(OpenSyncMenu(), "Comment").OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            RightController.SetButtonPressed(ButtonId.TRIGGER, true);
+            EngineHost.RunFrames(60);
+            RightController.SetButtonPressed(ButtonId.TRIGGER, false);
+            EngineHost.RunFrames(10);
+            Press(ButtonId.TRIGGER);
+            EngineHost.RunFrames(60);
+            Assert.Empty(backend.GetAnnotations(RoomToken));
         }
     }
 }

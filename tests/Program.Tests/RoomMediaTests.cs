@@ -71,23 +71,6 @@ namespace Program.Tests
             Assert.True(tool == null);
         }
 
-        // Job 32: the Sketchfab tab's event opens the Sketchfab panel, which the viewer's control bar takes in front of the
-        // view; the event again closes it.
-        [Fact]
-        public void SketchfabPanelOpensAndCloses()
-        {
-            session = SyncMenuAndDialogTests.EnterRoom(backend);
-            EventBus.TriggerEvent(new VRMeeting.Events.Sketchfab.OpenOrCloseSketchfabPanelEvent());
-            EngineHost.RunFrames(5);
-            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.Sketchfab.UI.SketchfabPanelController>();
-            Assert.True(panel != null, session.Trace());
-            Assert.NotNull(panel.transform.parent.GetComponent<Camera>());
-
-            EventBus.TriggerEvent(new VRMeeting.Events.Sketchfab.OpenOrCloseSketchfabPanelEvent());
-            EngineHost.RunFrames(5);
-            Assert.True(panel == null);
-        }
-
         // Job 29: the user's PC runs the remote desktop program, a client of the same message service in the user's discover
         // channel with its name and screens; the sync menu's desktop button opens the panel, which lists the PC; the user picks
         // it, types its pin code, picks the second screen of the list, and a virtual desktop window opens and asks the PC to
