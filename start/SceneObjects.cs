@@ -28,12 +28,15 @@ namespace Start
             typeof(VRMeeting.VRMeetingVoiceChatStatistics),
             typeof(VRMeeting.AddressBook.VRMeetingAddressBookAvatarUrlManager),
             typeof(VRAvatar.VRAvatarManager),
+            // kept across scenes: my personal office, in the lobby scene, and the rooms spawn the avatars through it
+            typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
+            // and the office's viewer canvas and avatar move controller read the 360 video sphere as a room's do
+            typeof(JalveVik.Video360SphereManager),
         };
 
         // A room scene's managers.
         internal static readonly Type[] RoomScene =
         {
-            typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
             typeof(VRMeeting.Multiplayer.VRMeetingMultiplayerAvatarManager),
             typeof(VRMeeting.PDSBigScreen.VRMeetingPDSBigScreenManager),
             typeof(VRMeeting.Lofi.LofiMusicPlayerDataCenter),
@@ -46,7 +49,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingUserSubregionManager),
             typeof(VRMeeting.Notification.VRMeetingNotificationManager),
             typeof(VRMeeting.VRMeetingHighFiveManager),
-            typeof(JalveVik.Video360SphereManager),
+            typeof(SyncImage.AgoraEngineInstance),
             typeof(VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager),
             typeof(VRMeeting.RoomAppearanceChangeDevice),
             typeof(VRMeeting.Multiplayer.VRMeetingMultiplayerTransformSyncManager),

@@ -172,6 +172,7 @@ namespace UnityEngine
             Input.ResetState();
             Screen.ResetState();
             Microphone.ResetState();
+            XR.XRDevice.Connect(null);
             Debug.unityLogger.logEnabled = true;
             Debug.unityLogger.filterLogType = LogType.Log;
         }

@@ -32,14 +32,12 @@ namespace Program.Tests
             PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
             session?.Dispose();
-            VRSystem.ConnectedHeadSetName = null;
         }
 
         private void EnterRoom(Action<BackendServer> given = null)
         {
-            VRSystem.ConnectedHeadSetName = "VIVE Focus 3";
             AddressBookUtils.IsSupportFriendGraph = true;
-            session = AppSession.Boot(backend, Alice, "Alice");
+            session = AppSession.Boot(backend, Alice, "Alice", headset: "VIVE Focus 3");
             backend.AddRoom("room-1", "pw", Alice);
             given?.Invoke(backend);
             session.EnterLobby();

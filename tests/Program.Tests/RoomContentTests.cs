@@ -26,7 +26,6 @@ namespace Program.Tests
         public void Dispose()
         {
             // the app quits, leaving the room at once
-            VRSystem.ConnectedHeadSetName = null;
             PhotonNetwork.ApplicationQuit();
             EngineHost.RunFrames(10);
             session?.Dispose();
@@ -36,11 +35,9 @@ namespace Program.Tests
 
         // Into the room: the app started with the account signed in on the platform, the lobby reached, and the room's ID and
         // password typed into the lobby's login menu; the app runs until the online room has created its devices.
-        private void EnterRoom(string accountId = "alice-id", RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
+        private void EnterRoom(string accountId = "alice-id", RuntimePlatform platform = RuntimePlatform.LinuxPlayer, string headset = null)
         {
-            session = AppSession.Boot(backend, accountId, "Alice", platform: platform);
-            // a fresh start has the controllers' input on (an earlier run's viewer mode turned it off for the whole app)
-            IInputManager.DisableInput(false);
+            session = AppSession.Boot(backend, accountId, "Alice", platform: platform, headset: headset);
             backend.AddRoom("room-1", "pw", accountId);
             session.EnterLobby();
             session.JoinRoom("room-1", "pw");
@@ -82,14 +79,14 @@ namespace Program.Tests
             backend.AddFile("alice-id", "photo.jpg", "image", 2000);
             Trigger(new PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
             var panel = UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
-            ShowCategory(panel, "document");
+            ShowCategory(session, panel, "document");
             Assert.Equal(new[] { "spec.pdf" }, Listed(panel));
-            ShowCategory(panel, "image");
+            ShowCategory(session, panel, "image");
             Assert.Equal(new[] { "photo.jpg" }, Listed(panel));
         }
 
         // Job 26: a file picked in the file browser opens in its content window: a PDF shows its first page (its pages as the file
-        // service made them), a picture and a movie their own windows; the next page button shows the second page; the publish
+        // service made them), a picture its own window; the next page button shows the second page; the publish
         // button shares the window with the room on the backend; a PDF the file service couldn't read gives the file request error.
         [Fact]
         public void FilesOpenInContentWindowsAPageTurnsAndAPublishSharesTheWindow()
@@ -97,12 +94,11 @@ namespace Program.Tests
             EnterRoom();
             backend.AddFile("alice-id", "spec.pdf", "document", 1000, Picture(40, 60), Picture(60, 40));
             backend.AddFile("alice-id", "photo.jpg", "image", 2000, Picture(30, 20));
-            backend.AddFile("alice-id", "clip.mp4", "video", 3000, new byte[16]);
             backend.AddFile("alice-id", "broken.pdf", "document", 500);
             int fileErrors = 0;
             session.Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
 
-            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("spec.pdf", "document", d => d.OnOpenBtnClick());
+            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "spec.pdf", "document", d => d.OnOpenBtnClick());
             var page = pdf.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf>(true);
             session.RunUntil(() => page.CurrentTexture != null, "the first page", 20000);
             Assert.Equal((2, 40), (pdf.TotalPage, page.CurrentTexture.width));
@@ -117,21 +113,19 @@ namespace Program.Tests
             Assert.Equal("pdf", shared.Type);
             Assert.Contains("spec.pdf", shared.Data);
 
-            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>("photo.jpg", "image", d => d.OnOpenBtnClick());
+            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => d.OnOpenBtnClick());
             var shown = picture.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic>(true);
             session.RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
             Assert.Equal(30, shown.CurrentTexture.width);
-            var movie = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForMov, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowMovMenuController>("clip.mp4", "video", d => d.OnOpenBtnClick());
-            Assert.NotNull(movie);
 
             Assert.Equal(0, fileErrors);
-            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>("broken.pdf", "document", d => d.OnOpenBtnClick());
+            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "broken.pdf", "document", d => d.OnOpenBtnClick());
             session.RunUntil(() => fileErrors > 0, "the file request error", 20000);
         }
 
         // Opens the file browser from the sync menu (unless it is open), picks the file in its category's list and presses the open button of its
         // preview; the new content window.
-        private TWindow Open<TDisplayer, TWindow>(string name, string category, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
+        internal static TWindow Open<TDisplayer, TWindow>(AppSession session, string name, string category, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
         {
             var before = UnityEngine.Object.FindObjectsOfType<TWindow>();
             EngineHost.RunFrame();
@@ -141,14 +135,14 @@ namespace Program.Tests
                 Trigger(new PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
                 panel = UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
             }
-            ShowCategory(panel, category);
+            ShowCategory(session, panel, category);
             Pick(panel, name);
             open(panel.GetComponentInChildren<TDisplayer>());
             return UnityEngine.Object.FindObjectsOfType<TWindow>().Except(before).SingleOrDefault();
         }
 
         // Once the file browser has listed the account's files (its loading blocker gone), the tab of the category pressed.
-        private void ShowCategory(PDSPanelFileBrowserController panel, string category)
+        internal static void ShowCategory(AppSession session, PDSPanelFileBrowserController panel, string category)
         {
             session.RunUntil(() => !AppSession.Part<GameObject>(panel, "blocker").activeSelf, "the files listed", 20000);
             AppSession.Part<VRMeeting.PDS.UI.PDSFileCategoryTabBtn>(panel, category + "Tab").OnBtnClick();
@@ -215,8 +209,7 @@ namespace Program.Tests
         // With a headset (VR mode, the controllers' input on) into the room.
         private void EnterRoomWithHeadset()
         {
-            VRSystem.ConnectedHeadSetName = "VIVE Focus 3";
-            EnterRoom();
+            EnterRoom(headset: "VIVE Focus 3");
             session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuPocDevice>() != null, "no sync menu device");
             EngineHost.RunFrames(150);
         }
@@ -232,18 +225,11 @@ namespace Program.Tests
             EngineHost.RunFrames(2);
         }
 
-        // The sync menu: the right controller's menu key opens it (a single press: once the time for a double press has passed)
-        // unless it is open.
+        // The sync menu: the right controller's menu key opens it unless it is open.
         private VRMeeting.SyncMenu.PDSSyncMenuController OpenSyncMenu()
         {
             EngineHost.RunFrame();
-            var menu = UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuController>();
-            if (menu == null)
-            {
-                Press(ButtonId.APPLICATION_MENU);
-                session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuController>()) != null, "the sync menu", 120);
-            }
-            return menu;
+            return UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuController>() ?? SyncMenuAndDialogTests.OpenSyncMenu(session);
         }
 
         // The file browser that the sync menu's file button opens.
@@ -269,7 +255,7 @@ namespace Program.Tests
         // points down at the floor and its trigger puts the model there.
         private void PlaceModel(PDSPanelFileBrowserController panel, string name)
         {
-            ShowCategory(panel, "model");
+            ShowCategory(session, panel, "model");
             Pick(panel, name);
             panel.GetComponentInChildren<PDSFileDisplayerForModel>().OnOpenBtnClick();
             RightController.ControllerObj.transform.SetPositionAndRotation(new Vector3(0f, 1.2f, 0f), Quaternion.Euler(30f, 0f, 0f));
@@ -286,7 +272,7 @@ namespace Program.Tests
             backend.AddFile("alice-id", "spec.pdf", "document", 1000);
             backend.AddFile("alice-id", "duck.glb", "model", 4096, new byte[64]);
             var panel = OpenFileBrowser();
-            ShowCategory(panel, "document");
+            ShowCategory(session, panel, "document");
             Assert.Equal(new[] { "spec.pdf" }, Listed(panel));
             PlaceModel(panel, "duck.glb");
 

@@ -58,9 +58,13 @@ namespace VRMeeting
 
             public class NewLobbyMenuPrefabs : PrefabsBase
             {
-                public GameObject landingPrefab => Get(nameof(landingPrefab), "NewLobbyLandingController");
+                // The landing menu: its menu buttons, room login, meeting list, calendar, office list and version info panels.
+                public GameObject landingPrefab => Get(nameof(landingPrefab), "NewLobbyLandingController", "menuBtn/NewlobbyMenuBtnController",
+                    "loginRoom/NewLobbyLoginRoomController", "meetingList/NewLobbyMeetingListController", "calendar/NewLobbyCalendarController",
+                    "officeList/NewLobbyOfficeListController", "otherInfo/NewLobbyOtherInfoController");
+                public GameObject avatarCreatorMenuPrefab => Get(nameof(avatarCreatorMenuPrefab), "NewLobbyAvatarCreatorMenuController");
                 public GameObject meetingPrefab => Get(nameof(meetingPrefab), "MeetingsController");
-                public GameObject officeItemPrefab => Get(nameof(officeItemPrefab));
+                public GameObject officeItemPrefab => Get(nameof(officeItemPrefab), "OfficeItemController", "UnityEngine.UI.LayoutElement");
                 public GameObject versionCheckBoard => Get(nameof(versionCheckBoard), "NewLobbyVersionCheckDialogController");
             }
 
@@ -101,7 +105,7 @@ namespace VRMeeting
                     }
                 }
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
-                public GameObject avatarColorSelectionMenuPrefab => Get(nameof(avatarColorSelectionMenuPrefab), "AvatarColorSelectionMenuController");
+                public GameObject avatarColorSelectionMenuPrefab => AvatarColorSelectionMenuTemplate.Fill(Get(nameof(avatarColorSelectionMenuPrefab), "AvatarColorSelectionMenuController"));
                 public GameObject avatarHeadSelectionMenuPrefab => Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController");
                 public GameObject avatarOutfitSelectionMenuPrefab => Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController");
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab), "Camera");
@@ -117,11 +121,13 @@ namespace VRMeeting
                 public GameObject confirmViverseDialogPrefab => Get(nameof(confirmViverseDialogPrefab), "ViverseHomeDialog");
                 public GameObject confirmWithCheckBoxViverseDialogPrefab => Get(nameof(confirmWithCheckBoxViverseDialogPrefab), "ViverseHomeDialog");
                 public GameObject debugMenuPrefab => Get(nameof(debugMenuPrefab), "DebugMenuController");
-                public GameObject desktopViewer2DMenu => Get(nameof(desktopViewer2DMenu), "DesktopViewer2DMenuController");
+                // The viewer's window: its common canvases, among them the version check overlay.
+                public GameObject desktopViewer2DMenu => Get(nameof(desktopViewer2DMenu), "DesktopViewer2DMenuController", "versionCheckCanvas/VersionCheckCavnasController");
                 public GameObject docSelectMenu => Get(nameof(docSelectMenu), "DocSelectMenuController");
                 public GameObject emojiOptionMenuPrefab => Get(nameof(emojiOptionMenuPrefab), "EmojiOptionMenuController");
                 public GameObject extraScreenControlMenuPrefab => Get(nameof(extraScreenControlMenuPrefab), "ExtraScreenControlMenuController");
                 public GameObject ftueMessageMenuPrefab => Get(nameof(ftueMessageMenuPrefab), "FtueMessageMenuController");
+                public GameObject heightInformationMenuPrefab => Get(nameof(heightInformationMenuPrefab), "HeightInformationMenuController");
                 public GameObject hotSpotMovieMenuPrefab => Get(nameof(hotSpotMovieMenuPrefab), "HotspotMovieMenuController", "MovieMenuView");
                 public GameObject hotSpotPdfViewerPrefab => Get(nameof(hotSpotPdfViewerPrefab), "PdfMenuController", "PdfMenuView");
                 public GameObject hotSpotPicMenuPrefab => Get(nameof(hotSpotPicMenuPrefab), "PicMenuController", "DisplayScreenMenuView");
@@ -184,11 +190,11 @@ namespace VRMeeting
                 public GameObject pdsGenericOperationTutorialCard => Get(nameof(pdsGenericOperationTutorialCard));
                 public GameObject pdsInnerContentTutorialCard => Get(nameof(pdsInnerContentTutorialCard));
                 public GameObject pdsStackUiCntWinModelTemplate => Get(nameof(pdsStackUiCntWinModelTemplate), "PDSContentWindowModelMenuController", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
-                public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate), "PDSContentWindowMovMenuController", "PDSStatusBarForMovWindowController", "PDSStatusBarForMovWindowView");
+                public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate), "PDSContentWindowMovMenuController", "PDSStatusBarForMovWindowController", "PDSStatusBarForMovWindowView", "moviePlane/MeshRenderer");
                 public GameObject pdsStackUiCntWinPdfTemplate => Get(nameof(pdsStackUiCntWinPdfTemplate), "PDSContentWindowPdfMenuController", "PDSStatusBarForPdfWindowController", "PDSStatusBarForPdfWindowView");
                 public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate), "PDSContentWindowPicMenuController", "PDSStatusBarForPicWindowController", "PDSStatusBarForPicWindowView");
                 public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate), "PDSContentWindowPptMenuController", "PDSStatusBarForPptWindowController", "PDSStatusBarForPptWindowView");
-                public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController", "PDSStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView");
+                public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController", "PDSStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView", "imageRenderer/MeshRenderer", "imageRenderer/AgoraDecodeReceiver");
                 public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController", "PDSStatusBarForWebPageController", "PDSStatusBarForWebPageWindowView", "remindIconTextObj/Animator");
                 public GameObject pdsStackUiCntWinWhiteboardTemplate => Get(nameof(pdsStackUiCntWinWhiteboardTemplate), "PDSContentWindowWhiteboardController", "PDSContentWindowWhiteboardView", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
                 public GameObject pdsStackUiPanelFileBrowserTemplate
@@ -268,7 +274,7 @@ namespace VRMeeting
                 }
                 public GameObject pdsStackUiPanelTeamsTemplate => Get(nameof(pdsStackUiPanelTeamsTemplate));
                 public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate), "PDSPanelVirtualDesktopController", "PDSPanelStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView", "PDSDesktopViewerMultiDevicesController", "remoteDesktopScreensPanel/PDSDesktopViewerMultiRDScreensController", "pinCodeDlgObj/PDSDesktopViewerPinCodeDlgController");
-                public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "PDSPanelWebBrowserController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
+                public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "RectTransform", "PDSPanelWebBrowserController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
                 public GameObject pdsStackUiPanelWhiteboardTemplate => Get(nameof(pdsStackUiPanelWhiteboardTemplate), "PDSPanelWhiteboardController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
                 public GameObject pdsStackUiRotateBarTemplate => Get(nameof(pdsStackUiRotateBarTemplate), "PDSStackUiHandTrackingController");
                 public GameObject pdsTransformManipulater => Get(nameof(pdsTransformManipulater), "PDSTransformManipulater");
@@ -342,11 +348,14 @@ namespace VRMeeting
                         // The survival guide's steps: the start dialog, the sync menu button, the sync menu; their menus,
                         // highlight and effects are plain objects.
                         foreach (string field in new[] { "SyncMenuButtonTutorial.tutorialMenuPrefab", "SyncMenuButtonTutorial.celebrateVfxPrefab",
-                            "SyncMenuTutorial.syncMenuHighlightPrefab", "SyncMenuTutorial.centerTutorialMenuPrefab", "SyncMenuTutorial.leftTutorialMenuPrefab",
+                            "SyncMenuTutorial.centerTutorialMenuPrefab", "SyncMenuTutorial.leftTutorialMenuPrefab",
                             "SyncMenuTutorial.rightTutorialMenuPrefab", "SyncMenuTutorial.closeSyncMenuBoardPrefab", "SyncMenuTutorial.celebrateVfxPrefab" })
                         {
                             PrefabTemplates.PrefabFields[field] = new string[0];
                         }
+                        // The sync menu's highlight holds the right and the left wedge's highlight (its first and second child).
+                        PrefabTemplates.PrefabFields["SyncMenuTutorial.syncMenuHighlightPrefab"] = new[] { "rightWedgeHighlight/UnityEngine.Transform",
+                            "leftWedgeHighlight/UnityEngine.Transform" };
                         return Chained(Get(nameof(tutorialDeviceSurvivalGuideVFBPrefab), "TutorialDevice", "start/SurvivalGuideStartTutorial",
                             "syncMenuButton/SyncMenuButtonTutorial", "syncMenu/SyncMenuTutorial"));
                     }
@@ -367,7 +376,12 @@ namespace VRMeeting
                 public GameObject userInVideo360ModeDevicePrefab => Get(nameof(userInVideo360ModeDevicePrefab), "UserInVideo360ModeDevice");
                 public GameObject userProfileDevicePrefab => Get(nameof(userProfileDevicePrefab), "UserProfileDevice");
                 public GameObject userRoleDevicePrefab => Get(nameof(userRoleDevicePrefab), "UserRoleDevice");
-                public GameObject viverseCalendarDevicePrefab => Get(nameof(viverseCalendarDevicePrefab), "CalendarDevice", "AltatroCalendarController", "scrollContent/UnityEngine.RectTransform");
+                public GameObject viverseCalendarDevicePrefab => Get(nameof(viverseCalendarDevicePrefab), "CalendarDevice", "AltatroCalendarController", "scrollContent/UnityEngine.RectTransform", "closeBtnVR/InteractButton",
+                    "lineRoot/UnityEngine.RectTransform", "lineDay1/UnityEngine.RectTransform", "lineDay1/Line/UnityEngine.RectTransform",
+                    "lineDay2/UnityEngine.RectTransform", "lineDay2/Line/UnityEngine.RectTransform", "lineDay3/UnityEngine.RectTransform",
+                    "lineDay3/Line/UnityEngine.RectTransform", "lineDay4/UnityEngine.RectTransform", "lineDay4/Line/UnityEngine.RectTransform",
+                    "lineDay5/UnityEngine.RectTransform", "lineDay5/Line/UnityEngine.RectTransform",
+                    "sessionItem/UnityEngine.RectTransform", "sessionItem/BoxCollider", "sessionItem/Title/TMPro.TextMeshProUGUI");
                 public GameObject viverseForBusinessDevicePrefab => Get(nameof(viverseForBusinessDevicePrefab), "ViverseForBusinessDevice");
                 public GameObject viversePortalEnterVersionDevicePrefab => Get(nameof(viversePortalEnterVersionDevicePrefab), "AltatroPortalEnterVersionDevice");
                 public GameObject viversePublicSpaceDashboardDevicePrefab => Get(nameof(viversePublicSpaceDashboardDevicePrefab), "ViversePublicSpaceDashboardDevice", "AltatroPublicSpaceDashboardDevice");
