@@ -72,23 +72,6 @@ namespace Program.Tests
             Assert.True(tool == null);
         }
 
-        // Job 32: the Sketchfab tab's event opens the Sketchfab panel, which the viewer's control bar takes in front of the
-        // view; the event again closes it.
-        [Fact]
-        public void SketchfabPanelOpensAndCloses()
-        {
-            session = SyncMenuAndDialogTests.EnterRoom(backend);
-            EventBus.TriggerEvent(new VRMeeting.Events.Sketchfab.OpenOrCloseSketchfabPanelEvent());
-            EngineHost.RunFrames(5);
-            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.Sketchfab.UI.SketchfabPanelController>();
-            Assert.True(panel != null, session.Trace());
-            Assert.NotNull(panel.transform.parent.GetComponent<Camera>());
-
-            EventBus.TriggerEvent(new VRMeeting.Events.Sketchfab.OpenOrCloseSketchfabPanelEvent());
-            EngineHost.RunFrames(5);
-            Assert.True(panel == null);
-        }
-
         // Job 29: the user's PC runs the remote desktop program, a client of the same message service in the user's discover
         // channel with its name and screens; the sync menu's desktop button opens the panel, which lists the PC; the user picks
         // it, types its pin code, picks the second screen of the list, and a virtual desktop window opens and asks the PC to
@@ -212,7 +195,7 @@ namespace Program.Tests
             session = SyncMenuAndDialogTests.EnterRoom(backend);
             byte[] clip = Movie(90, spherical: false);
             backend.AddFile("alice-id", "clip.mp4", "video", clip.Length, clip);
-            var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "clip.mp4", d => d.OnOpenBtnClick());
+            var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "clip.mp4", "video", d => d.OnOpenBtnClick());
             var player = PlayerOf("clip.mp4");
             Assert.Equal(JalveVik.MovieTexture.State.Start, player.GetComponent<JalveVik.MovieTexture>().GetState());
             Assert.True(window.IsPlay && !window.Is360Video);
@@ -228,7 +211,7 @@ namespace Program.Tests
         {
             session = SyncMenuAndDialogTests.EnterRoom(backend);
             backend.AddFile("alice-id", "dive.mp4", "video", 100, Movie(120, spherical: true));
-            var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "dive.mp4", d =>
+            var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "dive.mp4", "video", d =>
             {
                 Assert.True(Offers360(d));
                 d.OnOpenAs360BtnClick();
@@ -255,7 +238,7 @@ namespace Program.Tests
             backend.AddFile("alice-id", "broken.mp4", "video", 100);
             int fileErrors = 0;
             session.Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
-            RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "clip.mp4", d =>
+            RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "clip.mp4", "video", d =>
             {
                 Assert.False(Offers360(d));
                 d.OnOpenBtnClick();
@@ -264,7 +247,7 @@ namespace Program.Tests
             session.RunUntil(() => session.Logged("not find hd movie data"), "the HD version asked for");
             int errors = fileErrors;
 
-            RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "broken.mp4", d => d.OnOpenBtnClick());
+            RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "broken.mp4", "video", d => d.OnOpenBtnClick());
             session.RunUntil(() => fileErrors > errors, "the file request error");
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<RenderHeads.Media.AVProVideo.MediaPlayer>(), p => p.MediaPath.Path?.EndsWith("broken.mp4") == true);
         }

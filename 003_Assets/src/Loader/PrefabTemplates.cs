@@ -75,6 +75,7 @@ namespace VRMeeting
             { "ModelControl.gizmoPrefab", new[] { "GizmoManager" } },
             { "ModelControl.grabbablePrefab", new[] { "Grabbable" } },
             { "ModelControlHelper.laserPointerReticlePrefab", new[] { "LaserPointerReticle" } },
+            { "ModelControlHelper.modelControlPrefab", new[] { "ModelControl" } },
             { "NewLobbyCalendarController.dayTimeControllers", new[] { "CalendarDayTimeController" } },
             { "NewlobbyPersonalSpaceSelectController.customScenePrefab", new[] { "SceneItemController" } },
             { "PDSAboutSettingsMenuController.regulatoryPrefab", new[] { "PDSSettingsRegulatoryInfoMenuController" } },
