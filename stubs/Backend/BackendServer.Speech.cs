@@ -2,6 +2,10 @@
 // speech:recognize, which the server setting's speechToTextUrl names): no language is understood; the host gives the line
 // that the user says (RecogniseSpeech), and the next sentence the app sends with a voice in it is answered with that line.
 // A sentence without a voice, or with no line given, is answered with no results, as the service does.
+// Also the natural language service's sentiment analysis (Google Cloud Natural Language's documents:analyzeSentiment, which
+// the server setting's naturalLanguageUrl names): the host gives the sentiment of a line (SetSentiment, a score from -1,
+// negative, to 1, positive); a text is answered with that score for the whole and for its sentence, a line given none is
+// answered neutral (0).
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
@@ -19,11 +23,27 @@ public partial class BackendServer
         lock (gate) spokenLines.Enqueue(line);
     }
 
+    // the sentiment score of each line the host gives
+    private readonly Dictionary<string, float> sentiments = new Dictionary<string, float>();
+
+    /// <summary>The host's side: the sentiment that the language service finds in the line (-1 negative to 1 positive).</summary>
+    public void SetSentiment(string line, float score)
+    {
+        lock (gate) sentiments[line] = score;
+    }
+
     // Answers the request when it is the service's route (key: the api path in lower case); null otherwise.
     private partial Reply RouteSpeech(Req q, string key);
 
     private partial Reply RouteSpeech(Req q, string key)
     {
+        if (key == "documents:analyzesentiment")
+        {
+            string text = (string)q.Json["document"]?["content"] ?? "";
+            var sentiment = new JObject { ["score"] = sentiments.TryGetValue(text, out float score) ? score : 0f, ["magnitude"] = Math.Abs(score) };
+            var sentence = new JObject { ["text"] = new JObject { ["content"] = text, ["beginOffset"] = 0 }, ["sentiment"] = sentiment.DeepClone() };
+            return Raw(new JObject { ["documentSentiment"] = sentiment, ["language"] = (string)q.Json["document"]?["language"], ["sentences"] = new JArray(sentence) });
+        }
         if (key != "speech:recognize")
         {
             return null;

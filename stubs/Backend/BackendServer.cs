@@ -117,6 +117,7 @@ public partial class BackendServer : IDisposable
             ["communityServiceUrl"] = "http://" + Community.Host + "/",
             ["aiNpcUrl"] = BaseUrl + "api/ai-npc/v1/chat/completions",
             ["speechToTextUrl"] = BaseUrl + "api/speech/v1/speech:recognize",
+            ["naturalLanguageUrl"] = BaseUrl + "api/language/v1/documents:analyzeSentiment",
         };
         var config = new JObject { ["active"] = "local", ["serverSets"] = new JArray(set) };
         string path = Path.Combine(folder, "ServerLocationConfig.txt");

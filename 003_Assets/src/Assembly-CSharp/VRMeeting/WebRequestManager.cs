@@ -1688,6 +1688,7 @@ namespace VRMeeting
                                     FriendGraph.Model.Utility.SetServiceUrl(tempSets.serverSets[i].communityServiceUrl);
                                     AIChatPanelController.apiUrl = tempSets.serverSets[i].aiNpcUrl;
                                     VRPrototype.VoiceRecognition.SpeechToTextService.GoogleNonStreamingSpeechToTextHandler.serviceUrl = tempSets.serverSets[i].speechToTextUrl;
+                                    VRPrototype.VoiceRecognition.EmotionRecognitionService.GoogleNaturalLanguageEmotionRecognitionHandler.serviceUrl = tempSets.serverSets[i].naturalLanguageUrl;
                                     Debug.Log("[WebRequestManager][LoadServerLocationConfigFile] Overwrited server locations");
                                     return;
                                 }

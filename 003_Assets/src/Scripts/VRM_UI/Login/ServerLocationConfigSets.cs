@@ -33,6 +33,7 @@ namespace VRMeeting
         public string communityServiceUrl;
         public string aiNpcUrl;
         public string speechToTextUrl;
+        public string naturalLanguageUrl;
 
         public ServerLocationConfig()
         {

@@ -129,9 +129,13 @@ namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
             bool isSucceed = false;
             emotionRecognition = null;
             // register emotion 
-            isSucceed = false;
+            isSucceed = CreateHandler(id, emotionRecognitionMethod, out emotionRecognition, useEmotionHandlerInstance,
+                SpeechToTextRecognitionMethod.GoogleNonStreaming, true, audioRingBuffer, defineSampleStep ? sampleSteps : 0);
 
-            Debug.LogErrorFormat("[EmotionRecognitionManager::RegisterMachine] id: {0} unexpected exceptions, abort...", id);
+            if (!isSucceed)
+            {
+                Debug.LogErrorFormat("[EmotionRecognitionManager::RegisterMachine] id: {0} unexpected exceptions, abort...", id);
+            }
 
 
             if (isSucceed)
@@ -209,9 +213,13 @@ namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
             bool isSucceed = false;
             emotionRecognition = null;
             // register emotion 
-            isSucceed = false;
+            isSucceed = CreateHandler(id, emotionRecognitionMethod, out emotionRecognition, useEmotionHandlerInstance,
+                speechToTextMethod, useSpeechToTextHandlerInstance, audioSource != null ? new AudioSourceResource(audioSource) : null, 0);
 
-            Debug.LogErrorFormat("[EmotionRecognitionManager::RegisterMachine] id: {0} unexpected exceptions, abort...", id);
+            if (!isSucceed)
+            {
+                Debug.LogErrorFormat("[EmotionRecognitionManager::RegisterMachine] id: {0} unexpected exceptions, abort...", id);
+            }
 
 
             if (isSucceed)
@@ -222,6 +230,40 @@ namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
             return isSucceed;
         } // end RegisterMachine
 
+
+        // Creates the handler component of the method (its speech to text settings set before it wakes), on its own object kept by
+        // the manager, or, without a handler instance, one the manager recycles at unregistering; the audio it recognizes is the
+        // resource given (sampled in steps of that size when one is given), else its speech to text's own recording (the microphone).
+        private bool CreateHandler(string id, EmotionRecognitionMethod method, out EmotionRecognition emotionRecognition, bool useEmotionHandlerInstance,
+            SpeechToTextRecognitionMethod speechToTextMethod, bool useSpeechToTextHandlerInstance, IAudioResource audioResource, int sampleStep)
+        {
+            emotionRecognition = null;
+            if (method != EmotionRecognitionMethod.GoogleNaturalLanguageProcessing)
+            {
+                Debug.LogErrorFormat("[EmotionRecognitionManager::CreateHandler] method {0} is not available in this build", method);
+                return false;
+            }
+
+            GameObject handlerObject = new GameObject("EmotionRecognitionHandler_" + id);
+            handlerObject.SetActive(false);
+            handlerObject.transform.SetParent(transform, false);
+            var handler = handlerObject.AddComponent<GoogleNaturalLanguageEmotionRecognitionHandler>();
+            handler.SpeechRecognitionMethod = speechToTextMethod;
+            handler.UseSpeechToTextInstance = useSpeechToTextHandlerInstance;
+            handlerObject.SetActive(true);
+            if (audioResource != null && !handler.Setup(audioResource, sampleStep))
+            {
+                Destroy(handlerObject);
+                return false;
+            }
+
+            if (!useEmotionHandlerInstance)
+            {
+                nonInstanceHandlers.Add(id, handler);
+            }
+            emotionRecognition = new EmotionRecognition(handler);
+            return true;
+        }
 
         /// <summary>
         ///

@@ -127,6 +127,18 @@ namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
             }
         } // end UseSpeechToTextInstance property
 
+        /// <summary>
+        ///
+        /// Setup the audio resource that the speech to text recognizes (without one it records the microphone),
+        /// with a sample step when one is given (> 0)
+        ///
+        /// </summary>
+        public bool Setup(IAudioResource audioResource, int sampleStep = 0)
+        {
+            var handler = speechToTextRecognizer != null ? speechToTextRecognizer.RecognitionHandler as NonStreamingSpeechToTextHandler : null;
+            return handler != null && (sampleStep > 0 ? handler.Setup(audioResource, sampleStep) : handler.Setup(audioResource));
+        }
+
         //
         // Unity lifecycle methods
         //

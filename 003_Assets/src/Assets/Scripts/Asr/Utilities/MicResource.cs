@@ -6,7 +6,7 @@ namespace VRPrototype.VoiceRecognition.Utilities
     /// <summary>
     /// The app's shared microphone recording (MicrophoneRecordingManager) as an audio resource; creating it starts the recording.
     /// </summary>
-    public class MicResource : IAudioResource
+    public class MicResource : AudioClipResource
     {
         private readonly string requester;
 
@@ -18,46 +18,16 @@ namespace VRPrototype.VoiceRecognition.Utilities
 
         public string Requester => requester;
 
-        private AudioClip Clip => MicrophoneRecordingManager.GetRecordedClip();
+        protected override AudioClip Clip => MicrophoneRecordingManager.GetRecordedClip();
 
-        public bool IsValid()
-        {
-            return Clip != null;
-        }
-
-        public bool IsRunning()
+        public override bool IsRunning()
         {
             return IsValid() && MicrophoneRecordingManager.IsRecording();
         }
 
-        public int GetFrequency()
-        {
-            return IsValid() ? Clip.frequency : 0;
-        }
-
-        public int GetChannels()
-        {
-            return IsValid() ? Clip.channels : 0;
-        }
-
-        public int GetSampleLength()
-        {
-            return IsValid() ? Clip.samples : 0;
-        }
-
-        public float GetLengthInSecs()
-        {
-            return IsValid() ? Clip.length : 0f;
-        }
-
-        public int GetWritePosition()
+        public override int GetWritePosition()
         {
             return MicrophoneRecordingManager.GetWritingPositionInSamples();
-        }
-
-        public bool GetData(float[] data, int position)
-        {
-            return IsValid() && Clip.GetData(data, position);
         }
     }
 }

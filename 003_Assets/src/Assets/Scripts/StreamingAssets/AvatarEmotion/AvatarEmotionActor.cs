@@ -40,13 +40,19 @@ namespace AvatarEmotion
 
         protected override void OnRecognition(EmotionRecognizeResult result)
         {
-            if (!result.documentEmotionAnalyze || emotionProfile == null)
+            if (!(result.documentEmotionAnalyze || result.documentSentimentAnalyze) || emotionProfile == null)
             {
                 return;
             }
 
             EmotionPerformingStrengths strengths = emotionProfile.PerformingStrengths;
             EmotionRecognizeEmotionScore score = result.documentEmotionScore;
+            if (!result.documentEmotionAnalyze)
+            {
+                // a sentiment only: its positive side is joy and its negative side sadness, as the emotion players show a sentiment
+                float sentiment = result.documentSentimentScore.score;
+                score = new EmotionRecognizeEmotionScore { joy = Mathf.Max(sentiment, 0f), sadness = Mathf.Max(-sentiment, 0f) };
+            }
             EmotionFactors recognized = new EmotionFactors
             {
                 anger = score.anger * strengths.anger,
