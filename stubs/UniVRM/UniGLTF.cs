@@ -1,4 +1,4 @@
-// Stand-in for UniVRM's UniGLTF (GLB parsing, runtime instance) and UniGLTF.MeshUtility: the GLB container and JSON are read for real; meshes are plain.
+// Stand-in for UniVRM's UniGLTF (GLB parsing, runtime instance) and UniGLTF.MeshUtility: the GLB container and JSON are read for real; meshes are plain, with their blend shapes' names.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,6 +46,7 @@ namespace UniGLTF
     public class GltfMesh
     {
         public string name;
+        public string[] targetNames = new string[0];
     }
 
     /// <summary>The glTF JSON document, with the parts the importer reads.</summary>
@@ -157,7 +158,7 @@ namespace UniGLTF
             }
             if (root["meshes"] is JArray meshes)
             {
-                foreach (var m in meshes) g.meshes.Add(new GltfMesh { name = (string)m["name"] });
+                foreach (var m in meshes) g.meshes.Add(new GltfMesh { name = (string)m["name"], targetNames = m["extras"]?["targetNames"]?.ToObject<string[]>() ?? new string[0] });
             }
             if (root["scenes"] is JArray scenes)
             {
@@ -209,6 +210,8 @@ namespace UniGLTF
             var root = new GameObject(string.IsNullOrEmpty(rootName) ? "GLTF" : rootName);
             var instance = root.AddComponent<RuntimeGltfInstance>();
             var meshes = g.meshes.Select((m, i) => new Mesh { name = string.IsNullOrEmpty(m.name) ? "mesh_" + i : m.name }).ToList();
+            // each mesh's blend shapes by their names (extras.targetNames, as UniVRM writes them)
+            for (int i = 0; i < meshes.Count; i++) foreach (var target in g.meshes[i].targetNames) meshes[i].AddBlendShapeFrame(target, 100f, null, null, null);
             foreach (var m in meshes) instance.Add(m);
             var objects = new List<GameObject>();
             for (int i = 0; i < g.nodes.Count; i++)

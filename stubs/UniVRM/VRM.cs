@@ -39,11 +39,21 @@ namespace VRM
         public override string ToString() { return Name; }
     }
 
+    /// <summary>A blend shape of a mesh that a clip moves: the renderer's path from the model's root, its index, its weight (0..100).</summary>
+    [Serializable]
+    public struct BlendShapeBinding
+    {
+        public string RelativePath;
+        public int Index;
+        public float Weight;
+    }
+
     public class BlendShapeClip : ScriptableObject
     {
         public string BlendShapeName = "";
         public BlendShapePreset Preset;
         public bool IsBinary;
+        public BlendShapeBinding[] Values = new BlendShapeBinding[0];
 
         public BlendShapeKey Key => Preset == BlendShapePreset.Unknown ? BlendShapeKey.CreateUnknown(BlendShapeName) : BlendShapeKey.CreateFromPreset(Preset);
     }
@@ -194,6 +204,15 @@ namespace VRM
         public string name;
         public string presetName;
         public bool isBinary;
+        public List<glTF_VRM_BlendShapeBind> binds = new List<glTF_VRM_BlendShapeBind>();
+    }
+
+    [Serializable]
+    public class glTF_VRM_BlendShapeBind
+    {
+        public int mesh = -1;
+        public int index = -1;
+        public float weight;
     }
 
     [Serializable]
@@ -321,12 +340,21 @@ namespace VRM
                 clip.BlendShapeName = g.name;
                 clip.Preset = CacheEnum.TryParseOrDefault(g.presetName, true, BlendShapePreset.Unknown);
                 clip.IsBinary = g.isBinary;
+                // each bind's mesh is the renderer of the node that holds that mesh
+                clip.Values = (g.binds ?? new List<glTF_VRM_BlendShapeBind>()).Where(b => b.mesh >= 0 && b.mesh < instance.Meshes.Count)
+                    .Select(b => new BlendShapeBinding { RelativePath = RelativePath(root.transform, instance.Renderers.First(r => r.transform.GetSharedMesh() == instance.Meshes[b.mesh]).transform), Index = b.index, Weight = b.weight })
+                    .ToArray();
                 blendShapeAvatar.Clips.Add(clip);
             }
             root.AddComponent<VRMBlendShapeProxy>().BlendShapeAvatar = blendShapeAvatar;
             root.AddComponent<VRMLookAtHead>().Head = firstPerson.FirstPersonBone;
             root.AddComponent<VRMLookAtBoneApplyer>();
             return instance;
+        }
+
+        private static string RelativePath(Transform root, Transform t)
+        {
+            return t == root ? "" : t.parent == root ? t.name : RelativePath(root, t.parent) + "/" + t.name;
         }
 
         public Task<RuntimeGltfInstance> LoadAsync(IAwaitCaller awaitCaller = null)

@@ -1,7 +1,8 @@
-// Stand-in for UniVRM 0.x's runtime export (VRM.VRMExporter, UniGLTF.GltfExportSettings/ExportingGltfData, VRMShaders texture serializer): writes a real GLB with the node hierarchy and the VRM extension; meshes carry names only.
+// Stand-in for UniVRM 0.x's runtime export (VRM.VRMExporter, UniGLTF.GltfExportSettings/ExportingGltfData, VRMShaders texture serializer): writes a real GLB with the node hierarchy and the VRM extension; meshes carry their names and their blend shapes' names.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -101,7 +102,9 @@ namespace VRM
                     {
                         mi = meshes.Count;
                         meshIndex[mesh] = mi;
-                        meshes.Add(new JObject { ["name"] = mesh.name });
+                        var targetNames = new JArray();
+                        for (int b = 0; b < mesh.blendShapeCount; b++) targetNames.Add(mesh.GetBlendShapeName(b));
+                        meshes.Add(new JObject { ["name"] = mesh.name, ["extras"] = new JObject { ["targetNames"] = targetNames } });
                     }
                     node["mesh"] = mi;
                     if (renderer is SkinnedMeshRenderer smr)
@@ -175,7 +178,9 @@ namespace VRM
                     {
                         name = string.IsNullOrEmpty(clip.BlendShapeName) ? clip.Preset.ToString() : clip.BlendShapeName,
                         presetName = clip.Preset.ToString().ToLowerInvariant(),
-                        isBinary = clip.IsBinary
+                        isBinary = clip.IsBinary,
+                        binds = clip.Values.Select(v => root.transform.Find(v.RelativePath)?.GetSharedMesh()).Zip(clip.Values, (mesh, v) =>
+                            new glTF_VRM_BlendShapeBind { mesh = mesh != null && meshIndex.TryGetValue(mesh, out var mi) ? mi : -1, index = v.Index, weight = v.Weight }).ToList()
                     });
                 }
             }

@@ -1,6 +1,6 @@
 // The avatar resources the app loads by path, as the project's Resources folders hold them, in their plainest form:
-// the default avatar (a VRM of a bare humanoid skeleton), the elbow estimator's prefab, the VRM export settings, the
-// assistant's room database and the board that stands in for an avatar not drawn in full.
+// the default avatar (a VRM of a bare humanoid skeleton with a face), the elbow estimator's prefab, the VRM export settings, the
+// assistant's room database, the avatar emotion profile and the board that stands in for an avatar not drawn in full.
 using System;
 using UnityEngine;
 
@@ -31,6 +31,15 @@ namespace VRMeeting
             (HumanBodyBones.RightFoot, HumanBodyBones.RightLowerLeg, 0f, -0.42f),
         };
 
+        // The face's expressions: each VRM clip and the blend shape it moves.
+        private static readonly (VRM.BlendShapePreset preset, string shape)[] FaceExpressions =
+        {
+            (VRM.BlendShapePreset.Neutral, "FacialExpression.Neutral"),
+            (VRM.BlendShapePreset.Joy, "FacialExpression.Smile"),
+            (VRM.BlendShapePreset.Sorrow, "FacialExpression.Sad"),
+            (VRM.BlendShapePreset.Angry, "FacialExpression.Anger"),
+        };
+
         public static void Register()
         {
             Resources.Register("DefaultAvatars/DefaultAvatarVrm", new TextAsset(HumanoidVrm("DefaultAvatar")));
@@ -38,6 +47,14 @@ namespace VRMeeting
                 "VRAvatar.MachineLearning.PoseNormalizer", "VRAvatar.MachineLearning.MachineLearningRunner"));
             Resources.Register("VRM/AvatarVRMExportSettings", ScriptableObject.CreateInstance<VRAvatar.VRMAvatar.AvatarVRMExportSettings>());
             Resources.Register("AssistantRoomDatas/RoomDatabase", ScriptableObject.CreateInstance<VRMeeting.Assistant.RoomDatabase>());
+            // the profile a recognized emotion is shown with on an avatar's face: over 2 s it rises to the emotion and goes back
+            var emotionProfile = ScriptableObject.CreateInstance<AvatarEmotion.AvatarEmotionProfile>();
+            JsonUtility.FromJsonOverwrite("{\"performingCurve\":{},\"performingTime\":2,\"performingStrengths\":"
+                + "{\"anger\":1,\"disgust\":1,\"fear\":1,\"joy\":1,\"sadness\":1,\"neutral\":1}}", emotionProfile);
+            emotionProfile.PerformingCurve.AddKey(0f, 0f);
+            emotionProfile.PerformingCurve.AddKey(0.5f, 1f);
+            emotionProfile.PerformingCurve.AddKey(1f, 0f);
+            Resources.Register("AvatarEmotion\\DefaultAvatarProfile", emotionProfile);
             // its full body image and silhouette, each on a quad that shows a blank material
             GameObject dummyBoard = PrefabTemplates.Get("AvatarPrefabs.DummyBoard", "DummyBoardHandler",
                 "fullBodyImage/UnityEngine.MeshRenderer", "fullBodyImage/DummyFullBodyImage", "silhouette/UnityEngine.MeshRenderer", "silhouette/DummySilhouette");
@@ -45,7 +62,7 @@ namespace VRMeeting
             Resources.Register("AvatarPrefabs/DummyBoard", dummyBoard);
         }
 
-        // A VRM file of a bare humanoid skeleton (no meshes), as UniVRM exports it.
+        // A VRM file of a bare humanoid skeleton and its face, as UniVRM exports it.
         public static byte[] HumanoidVrm(string name)
         {
             var root = new GameObject(name);
@@ -60,6 +77,19 @@ namespace VRMeeting
                 bones[bone].localPosition = new Vector3(x, y, 0f);
             }
             root.AddComponent<Animator>().avatar = new UnityEngine.Avatar();
+            // the face: a mesh (no geometry) with the expression blend shapes the app's avatars hold, moved by the VRM's clips
+            var face = new GameObject("Face").AddComponent<SkinnedMeshRenderer>();
+            face.transform.SetParent(bones[HumanBodyBones.Head], false);
+            face.sharedMesh = new Mesh { name = "Face" };
+            var clips = root.AddComponent<VRM.VRMBlendShapeProxy>().BlendShapeAvatar = ScriptableObject.CreateInstance<VRM.BlendShapeAvatar>();
+            foreach (var (preset, shape) in FaceExpressions)
+            {
+                face.sharedMesh.AddBlendShapeFrame(shape, 100f, null, null, null);
+                var clip = ScriptableObject.CreateInstance<VRM.BlendShapeClip>();
+                clip.Preset = preset;
+                clip.Values = new[] { new VRM.BlendShapeBinding { RelativePath = "Hips/Spine/Chest/Neck/Head/Face", Index = face.sharedMesh.blendShapeCount - 1, Weight = 100f } };
+                clips.Clips.Add(clip);
+            }
             byte[] vrm = VRM.VRMExporter.Export(new UniGLTF.GltfExportSettings(), root, new VRMShaders.RuntimeTextureSerializer()).ToGlbBytes();
             UnityEngine.Object.DestroyImmediate(root);
             return vrm;

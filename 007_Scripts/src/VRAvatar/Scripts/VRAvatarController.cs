@@ -273,6 +273,10 @@ namespace VRAvatar
             {
                 return headSkinnedMesh;
             }
+            set
+            {
+                headSkinnedMesh = value;
+            }
         }
         public SkinnedMeshRenderer BodySkinnedMesh {
             get

@@ -2,6 +2,7 @@ using UnityEngine;
 using VRAvatar.AvatarCreator.AssetProvider;
 using System.Collections.Generic;
 using System;
+using System.Linq;
 
 using VRAvatar.AvatarCreator.Decorator;
 using VRAvatar.AvatarData;
@@ -448,6 +449,14 @@ namespace VRAvatar.AvatarCreator.Generator
                     avatarController.FacialExpressionType = FacialExpressionType.VRM;
                     avatarController.CalibrationType = CalibrationType.UniformScale;
                     avatarController.AvatarData.AvatarSkeletonType = SkeletonType.Vrm;
+
+                    // the face: the mesh that the VRM's blend shape clips move
+                    Transform face = avatarController.GetComponent<VRM.VRMBlendShapeProxy>()?.BlendShapeAvatar.Clips.SelectMany(clip => clip.Values)
+                        .Select(binding => avatarController.transform.Find(binding.RelativePath)).FirstOrDefault(t => t != null);
+                    if (face != null)
+                    {
+                        avatarController.HeadSkinnedMesh = face.GetComponent<SkinnedMeshRenderer>();
+                    }
 
                     var animatorComponent = avatarController.gameObject.GetComponent<Animator>();
 

@@ -236,6 +236,7 @@ namespace VRMeeting
         private VRMeetingAvatarSpeakingController avatarSpeakingController;
         private VRMeetingAvatarVoiceChatController avatarVoiceChatController;
         private VRMeetingAvatarEyeFocusController avatarEyeFocusController;
+        private RecognitionExpressionController recognitionExpressionController;
         private VRMeetingFacialExpressionBlendShapeFollower blendShapeFollower;
 
         private Action<VRMeetingAvatar> onAvatarLoadedCallback;
@@ -621,6 +622,12 @@ namespace VRMeeting
             Debug.Log("[VRMeetingAvatar::InitAvatarCoroutine] new VRMeetingAvatarSpeakingController");
             avatarSpeakingController = new VRMeetingAvatarSpeakingController();
             avatarSpeakingController.Initialize(avatarController, isLocal);
+
+            // Emotion recognized in the user's voice, on the face
+            Debug.Log("[VRMeetingAvatar::InitAvatarCoroutine] AddComponent RecognitionExpressionController");
+            recognitionExpressionController = avatarObj.AddComponent<RecognitionExpressionController>();
+            recognitionExpressionController.AvatarController = avatarController;
+            recognitionExpressionController.Initialize();
 
             // Eye focus
             Debug.Log("[VRMeetingAvatar::InitAvatarCoroutine] new VRMeetingAvatarEyeFocusController");
@@ -1188,6 +1195,7 @@ namespace VRMeeting
             {
                 avatarVoiceChatController.Deinitialize();
                 avatarSpeakingController.Deinitialize();
+                recognitionExpressionController.Deinitialize();
 
                 if(isLocal)
                 {

@@ -32,6 +32,8 @@ namespace VRAvatar
                             neutralBlendShapeName, joyBlendShapeName, sadBlendShapeName,
                             fearBlendShapeName, disgustBlendShapeName, angerBlendShapeName);
             actor.SetPlayer(emotionPlayer);
+            CommonComponent.EventBus.StartListeningEvent<VRMeeting.Events.VoiceChat.VoiceChatOtherPlayerJoinedSessionEvent>(OnOtherPlayerJoinedRoom);
+            isListeningEvent = true;
         }
 
         public override void UpdateController()
@@ -54,6 +56,7 @@ namespace VRAvatar
         {
             if (eventArg.playerId != AvatarController.UserId)
                 return;
+            StartCoroutine(StartActorCouroutine(eventArg.audioSessionInfo.audioSource));
         }
 
         private void OnAudioFilterReadCallback(float[] data, int channel)
