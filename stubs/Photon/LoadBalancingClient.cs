@@ -486,6 +486,13 @@ namespace Photon.Realtime
             Enqueue(() => DeliverEvent(ev));
         }
 
+        /// <summary>The other client's player instantiates a networked prefab (PhotonNetwork.Instantiate), which appears on this
+        /// client as that player's.</summary>
+        public void InstantiateFrom(Player sender, string prefabName)
+        {
+            Enqueue(() => Photon.Pun.PhotonNetwork.NetworkInstantiate(prefabName, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity, 0, null, false, sender));
+        }
+
         /// <summary>The other client's player calls an RPC on the view of that id, which reaches this client.</summary>
         public void RpcFrom(Player sender, int viewId, string methodName, params object[] parameters)
         {

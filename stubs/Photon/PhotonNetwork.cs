@@ -433,17 +433,19 @@ namespace Photon.Pun
             return NetworkInstantiate(prefabName, position, rotation, group, data, true);
         }
 
-        private static GameObject NetworkInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, bool roomObject)
+        // The networked object made on this client; its views are the owner's (another client's player when it instantiates it).
+        internal static GameObject NetworkInstantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data, bool roomObject, Player owner = null)
         {
+            owner = owner ?? LocalPlayer;
             var go = PrefabPool.Instantiate(prefabName, position, rotation);
             if (go == null) return null;
             foreach (var view in go.GetComponentsInChildren<PhotonView>(true))
             {
-                view.ViewID = AllocateViewID(roomObject ? 0 : LocalPlayer.ActorNumber);
+                view.ViewID = AllocateViewID(roomObject ? 0 : owner.ActorNumber);
                 view.InstantiationData = data;
                 view.Group = group;
                 view.prefabName = prefabName;
-                view.SetOwnerInternal(roomObject ? null : LocalPlayer, roomObject ? 0 : LocalPlayer.ActorNumber);
+                view.SetOwnerInternal(roomObject ? null : owner, roomObject ? 0 : owner.ActorNumber);
                 view.isRuntimeInstantiated = true;
             }
             if (!go.activeSelf) go.SetActive(true);

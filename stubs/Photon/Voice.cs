@@ -1,4 +1,6 @@
-// Stand-in for Photon Voice 2 (Photon.Voice, Photon.Voice.Unity, Photon.Voice.PUN): settings kept, no audio is sent.
+// Stand-in for Photon Voice 2 (Photon.Voice, Photon.Voice.Unity, Photon.Voice.PUN): settings kept, no audio is sent; another
+// client's player's voice plays on its voice object's speaker as the host has that player send and speak (PunVoiceClient's
+// RemoteVoiceFrom, SpeakFrom).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -268,9 +270,15 @@ namespace Photon.Voice.Unity
         }
     }
 
-    /// <summary>Plays a remote voice; in process there is none, so it only reports its state.</summary>
+    /// <summary>Plays a remote voice through its object's AudioSource: a looping clip that the voice's stream fills ahead of the
+    /// playing position (PlayDelayMs): a 200 Hz voice while the host has the player speak, else silence.</summary>
     public class Speaker : VoiceComponent
     {
+        private AudioSource source;
+        private float playStart;
+        private float voiceUntil;
+        private int received;
+
         public Action<Speaker> OnRemoteVoiceRemoveAction;
         public int PlayDelayMs = 200;
         public bool PlaybackOnlyWhenEnabled;
@@ -292,6 +300,33 @@ namespace Photon.Voice.Unity
         {
             RemoteVoice = link;
             IsPlaying = true;
+            source = GetComponent<AudioSource>();
+            source.clip = AudioClip.Create("RemoteVoice", link.VoiceInfo.SamplingRate, link.VoiceInfo.Channels, link.VoiceInfo.SamplingRate, true);
+            source.loop = true;
+            source.Play();
+            playStart = Time.time;
+            received = 0;
+        }
+
+        internal void Speak(float seconds)
+        {
+            voiceUntil = Time.time + seconds;
+        }
+
+        private void Update()
+        {
+            if (RemoteVoice == null || source == null || source.clip == null) return;
+            int frequency = source.clip.frequency;
+            int upTo = (int)((Time.time - playStart) * frequency) + PlayDelayMs * frequency / 1000;
+            if (upTo <= received) return;
+            var samples = new float[upTo - received];
+            for (int i = 0; i < samples.Length; i++)
+            {
+                float t = (float)(received + i) / frequency;
+                samples[i] = playStart + t < voiceUntil ? 0.3f * (float)Math.Sin(2 * Math.PI * 200 * t) : 0f;
+            }
+            source.clip.SetData(samples, received % source.clip.samples);
+            received = upTo;
         }
 
         internal void Unlink()
@@ -450,6 +485,31 @@ namespace Photon.Voice.PUN
         }
 
         private string pendingRoom;
+
+        /// <summary>The host's side: another client's player sends its voice: the speaker of that player's voice object (a Speaker
+        /// on a view the player owns) is linked to the remote voice.</summary>
+        public void RemoteVoiceFrom(Photon.Realtime.Player player)
+        {
+            foreach (var speaker in FindObjectsOfType<Speaker>())
+            {
+                var view = speaker.GetComponent<PhotonView>();
+                if (!speaker.IsLinked && view != null && view.OwnerActorNr == player.ActorNumber)
+                {
+                    var info = new VoiceInfo { Codec = Codec.AudioOpus, SamplingRate = 24000, Channels = 1, FrameDurationUs = 20000 };
+                    speaker.Link(new RemoteVoiceLink(info, player.ActorNumber, 1, 0));
+                    RaiseSpeakerLinked(speaker);
+                }
+            }
+        }
+
+        /// <summary>The host's side: that player speaks into its microphone for the seconds from now.</summary>
+        public void SpeakFrom(Photon.Realtime.Player player, float seconds)
+        {
+            foreach (var speaker in FindObjectsOfType<Speaker>())
+            {
+                if (speaker.IsLinked && speaker.RemoteVoice.PlayerId == player.ActorNumber) speaker.Speak(seconds);
+            }
+        }
 
         private void JoinWhenOnMaster(ClientState from, ClientState to)
         {

@@ -299,6 +299,19 @@ namespace Program.Tests
         public void AvatarsInTheRoomAndAnotherPlayersHighFiveGetsMyAnswer()
         {
             using var app = new CommunicateApp("VIVE Focus 3");
+            var bob = BobsAvatarInTheRoom(app);
+
+            var sent = Photon.Pun.PhotonNetwork.NetworkingClient.SentRpcs;
+            int mark = sent.Count;
+            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageCheckHighFiveSpeed,
+                new VRMeetingMultiplayerCheckHighFiveSpeedMessage("bob-id", 1, 1f, 0f, 0f, true));
+            app.Session.RunUntil(() => sent.Skip(mark).Any(rpc => rpc.Key == bob.ActorNumber
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageTriggerHighFive)), "my client did not answer Bob's high five");
+        }
+
+        // In the room joined from the lobby my avatar is built; Bob joins and his client sends where his head and hands are.
+        private static Photon.Realtime.Player BobsAvatarInTheRoom(CommunicateApp app)
+        {
             app.IntoRoom();
             app.Session.RunUntil(() => VRMeetingAvatarManager.instance.SelfAvatar?.IsAvatarLoaded == true, "my avatar was not built");
             var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
@@ -309,13 +322,31 @@ namespace Program.Tests
                     new CommonComponent.Multiplayer.MultiplayerSyncPlayerTransformMessage("bob-id", At(0, 0), At(0, 1.6f), At(0.3f, 1.8f), At(-0.3f, 1.8f)).PackDataToBytes());
                 return VRMeetingAvatarManager.instance.OtherPlayersAvatars.TryGetValue("bob-id", out var avatar) && avatar.IsAvatarLoaded;
             }, "Bob's avatar was not built");
+            return bob;
+        }
 
-            var sent = Photon.Pun.PhotonNetwork.NetworkingClient.SentRpcs;
-            int mark = sent.Count;
-            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageCheckHighFiveSpeed,
-                new VRMeetingMultiplayerCheckHighFiveSpeedMessage("bob-id", 1, 1f, 0f, 0f, true));
-            app.Session.RunUntil(() => sent.Skip(mark).Any(rpc => rpc.Key == bob.ActorNumber
-                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageTriggerHighFive)), "my client did not answer Bob's high five");
+        // Job 18: Bob's client puts his voice in the room; each line he says reaches my client, the speech service recognises it
+        // and the language service finds its sentiment, which Bob's face shows: a happy line smiles, a negative one is sad.
+        [Fact]
+        public void TheEmotionInAnotherPlayersVoiceShowsOnHisFace()
+        {
+            using var app = new CommunicateApp("VIVE Focus 3");
+            var bob = BobsAvatarInTheRoom(app);
+            Photon.Pun.PhotonNetwork.NetworkingClient.InstantiateFrom(bob, "PhotonVoice");
+            EngineHost.RunFrames(2);
+            PunVoiceClient.Instance.RemoteVoiceFrom(bob);
+            EngineHost.RunFrames(60);
+            var face = VRMeetingAvatarManager.instance.OtherPlayersAvatars["bob-id"].avatarController.HeadSkinnedMesh;
+            void Says(string line, float sentiment, string shape)
+            {
+                app.Backend.RecogniseSpeech(line);
+                app.Backend.SetSentiment(line, sentiment);
+                PunVoiceClient.Instance.SpeakFrom(bob, 1.5f);
+                int index = face.sharedMesh.GetBlendShapeIndex(shape);
+                app.Session.RunUntil(() => face.GetBlendShapeWeight(index) > 50f, "Bob's face does not show " + shape, 20000);
+            }
+            Says("I am so happy today", 0.9f, "FacialExpression.Smile");
+            Says("this meeting is a disaster", -0.8f, "FacialExpression.Sad");
         }
 
         // Another client's player sends a message of the room's messages to this client, as its multiplayer manager does.
