@@ -623,11 +623,14 @@ namespace VRMeeting
             avatarSpeakingController = new VRMeetingAvatarSpeakingController();
             avatarSpeakingController.Initialize(avatarController, isLocal);
 
-            // Emotion recognized in the user's voice, on the face
-            Debug.Log("[VRMeetingAvatar::InitAvatarCoroutine] AddComponent RecognitionExpressionController");
-            recognitionExpressionController = avatarObj.AddComponent<RecognitionExpressionController>();
-            recognitionExpressionController.AvatarController = avatarController;
-            recognitionExpressionController.Initialize();
+            // Emotion recognized in the user's voice, on the face (an avatar whose face has its blend shapes)
+            if (avatarController.HeadSkinnedMesh != null)
+            {
+                Debug.Log("[VRMeetingAvatar::InitAvatarCoroutine] AddComponent RecognitionExpressionController");
+                recognitionExpressionController = avatarObj.AddComponent<RecognitionExpressionController>();
+                recognitionExpressionController.AvatarController = avatarController;
+                recognitionExpressionController.Initialize();
+            }
 
             // Eye focus
             Debug.Log("[VRMeetingAvatar::InitAvatarCoroutine] new VRMeetingAvatarEyeFocusController");
@@ -1195,7 +1198,7 @@ namespace VRMeeting
             {
                 avatarVoiceChatController.Deinitialize();
                 avatarSpeakingController.Deinitialize();
-                recognitionExpressionController.Deinitialize();
+                recognitionExpressionController?.Deinitialize();
 
                 if(isLocal)
                 {
