@@ -28,6 +28,7 @@ namespace Start
             typeof(VRMeeting.VRMeetingVoiceChatStatistics),
             typeof(VRMeeting.AddressBook.VRMeetingAddressBookAvatarUrlManager),
             typeof(VRAvatar.VRAvatarManager),
+            typeof(VRMeeting.AR.VRMeetingARManager),
             // kept across scenes: my personal office, in the lobby scene, and the rooms spawn the avatars through it
             typeof(VRMeeting.VRMeetingAvatarSpawnLocationManager),
             // and the office's viewer canvas and avatar move controller read the 360 video sphere as a room's do
@@ -52,6 +53,7 @@ namespace Start
             typeof(SyncImage.AgoraEngineInstance),
             typeof(VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager),
             typeof(VRMeeting.RoomAppearanceChangeDevice),
+            typeof(VRMeeting.Multiplayer.VRMeetingMultiplayerTransformSyncManager),
         };
 
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.

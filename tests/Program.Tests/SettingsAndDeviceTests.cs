@@ -156,20 +156,44 @@ namespace Program.Tests
             Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
         }
 
-        // Job 54: with an MR headset the user's room of an AR scene is an MR room: its MR tutorial and all its devices are made.
+        // Job 54: with an MR headset the user's room of an AR scene is an MR room with all its devices, whose MR guide runs:
+        // its explore dialog's button pressed, the next step attaches samples to the room's wall and desk, asking the AR
+        // manager for the room's planes (the headset found none here, so it places nothing and the guide waits there).
         [Fact]
-        public void MRHeadsetMakesTheUsersARRoomAnMRRoomWithItsTutorialAndDevices()
+        public void MRHeadsetMakesTheUsersARRoomAnMRRoomWhoseGuideRuns()
         {
+            IInputManager.DisableInput(false);
             Boot("VIVE Eyra");
             IntoRoom("ARPersonal_Office");
 
             Assert.Equal(VRHeadSetDevice.Eyra, VRSystem.instance.CurrentHeadSetDevice);
             Assert.Equal(JoinRoomType.MR, VRMeetingJoinRoomManager.CurrentRoomType);
-            var tutorial = UnityEngine.Object.FindObjectOfType<VRMeeting.Tutorial.TutorialDevice>();
-            Assert.StartsWith("tutorialDeviceSurvivalGuideForMRPrefab", tutorial.name);
-            // The devices made after the tutorial's: the last ones of the room.
-            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UserRole.UserRoleDevice>());
-            Assert.Contains(session.LogLines(), l => l.Contains("[VRMeetingNetworkCheckingManager][StartCheckMultipleLogin]"));
+            Assert.NotNull(FindObjectOfType<VRMeeting.UserRole.UserRoleDevice>());
+            VRMeeting.Tutorial.MixedReality.MRExploreDialogController dialog = null;
+            session.RunUntil(() => (dialog = FindObjectOfType<VRMeeting.Tutorial.MixedReality.MRExploreDialogController>()) != null, "no MR guide");
+            Assert.Equal("Explore the mixed reality space", AppSession.Part<TMPro.TextMeshProUGUI>(dialog, "titleText").text);
+            int logged = session.LogLines().Count;
+
+            dialog.OnButtonClicked();
+            session.RunUntil(() => session.LogLines(logged).Any(l => l.Contains("scenePlanes number is 0. Do nothing.")), "the attach step did not ask for the room's planes");
+
+            Assert.Contains(session.LogLines(logged), l => l.Contains("[TutorialDevice::StartCurrentTutorial] MR - MR Attach Object Tutorial"));
+            Assert.True(VRMeetingDataManager.instance.PersonalSavedData.TotalData.MRTutorialPassed);
+            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
+        }
+
+        // A headset without mixed reality in the user's AR room: the room has no guide (nothing made of no prefab) but all
+        // its devices after it.
+        [Fact]
+        public void NonMRHeadsetEntersTheUsersARRoomWithItsDevicesAndNoGuide()
+        {
+            Boot("VIVE Focus 3");
+            int logged = session.LogLines().Count;
+            IntoRoom("ARPersonal_Office");
+
+            Assert.NotNull(FindObjectOfType<VRMeeting.UserRole.UserRoleDevice>());
+            Assert.Null(FindObjectOfType<VRMeeting.Tutorial.TutorialDevice>());
+            Assert.DoesNotContain(session.LogLines(logged), l => l.Contains("The Object you want to instantiate is null"));
         }
 
         // Job 49: in the lobby the user opens the options menu's settings and picks a language and a visual quality there:
@@ -216,6 +240,19 @@ namespace Program.Tests
             return db;
         }
 
+        // In the room the control bar's settings button opens the settings menu, whose page button opens the page.
+        private T OpenRoomSettingsPage<T>(Action<PDSGlobalSettingsMenuController> pageButton) where T : Component
+        {
+            FindObjectOfType<ViewerInRoomControlBarController>().OnSettingButtonClick();
+            EngineHost.RunFrames(5);
+            Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), session.Trace());
+            pageButton(FindObjectOfType<PDSGlobalSettingsMenuController>());
+            EngineHost.RunFrames(2);
+            var page = FindObjectOfType<T>();
+            Assert.True(page.gameObject.activeInHierarchy, session.Trace());
+            return page;
+        }
+
         // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume
         // dragged on its audio page reaches the mixer and is saved with the account's data, so a restart applies it again.
         [Fact]
@@ -224,17 +261,10 @@ namespace Program.Tests
             Boot();
             IntoRoom();
             int logged = session.LogLines().Count;
-            FindObjectOfType<ViewerInRoomControlBarController>().OnSettingButtonClick();
-            EngineHost.RunFrames(5);
-            var menu = FindObjectOfType<PDSGlobalSettingsMenuController>();
-            Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), session.Trace());
-            menu.OnAudioSettingPressed();
-            EngineHost.RunFrames(2);
-            var audio = FindObjectOfType<PDSAudioSettingsMenuController>();
-            Assert.True(audio.gameObject.activeInHierarchy, session.Trace());
+            var audio = OpenRoomSettingsPage<PDSAudioSettingsMenuController>(m => m.OnAudioSettingPressed());
 
             // the user drags the page's volume slider to 20 and lets it go
-            menu.GetComponentsInChildren<UnityEngine.UI.Slider>(true).Single(s => s.name == "environmentSoundVolumeSlider").value = 20f;
+            AppSession.Part<UnityEngine.UI.Slider>(audio, "environmentSoundVolumeSlider").value = 20f;
             audio.OnSliderValueChanged(20f);
             audio.OnSliderValueStopChange();
             EngineHost.RunFrames(2);
@@ -246,6 +276,32 @@ namespace Program.Tests
 
             Boot();
             Assert.Equal(db, EnvironmentSoundVolumeDb(), 3);
+        }
+
+        // Job 49: the settings menu's privacy page turns do-not-disturb on and usage tracking off (the account agreed to it
+        // before): the one is saved with the account's data, the other on the admin console, and a restart has them so.
+        [Fact]
+        public void RoomSettingsPrivacyPageSavesDoNotDisturbAndUsageTrackingAndARestartKeepsThem()
+        {
+            Boot();
+            IntoRoom();
+            int logged = session.LogLines().Count;
+            var privacy = OpenRoomSettingsPage<VRMeeting.NewLobby.SettingsMenu.Privacy.PDSPrivacySettingsMenuController>(m => m.OnPrivacySettingPressed());
+            Assert.True(AppSession.Part<GameObject>(privacy, "applicationUsageTrackingButtonPressed").activeSelf);
+
+            privacy.OnDoNotDisturbPressed();
+            privacy.OnApplicationUsageTrackingPressed();
+            EngineHost.RunFrames(2);
+
+            Assert.True(AppSession.Part<GameObject>(privacy, "doNotDisturbButtonPressed").activeSelf);
+            Assert.False(AppSession.Part<GameObject>(privacy, "applicationUsageTrackingButtonPressed").activeSelf);
+            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"doNotDisturb\":true")
+                && backend.GetAccount("mia-id").DataCollect["application_usage_tracking"] == 0, "the privacy settings were not saved");
+
+            Boot();
+            Assert.True(PDSSettingsUtils.GetDoNotDisturb());
+            Assert.Equal(0, VRMeetingDataManager.instance.UsersData.Me.ApplicationUsageTrackingSetting);
         }
 
         // Job 49, an unknown language: picked on the lobby's language page (one the app has no texts for) it is not loaded
@@ -269,6 +325,63 @@ namespace Program.Tests
             Assert.Equal("fr-FR", PDSSettingsUtils.GetLanguage());
             Assert.Equal("fr-FR", LanguageManager.Instance.LoadedLanguage);
             session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"fr-FR\""), "the fallback was not saved");
+        }
+
+        // In the lobby the options menu's "Send log" opens the send-log page; its send button is pressed.
+        private SendLogCanvasController SendLogFromTheLobby()
+        {
+            FindObjectOfType<LoginOptionsMenuController>().OnButtonClick((int)OptionsMenuButtons.SendLog);
+            EngineHost.RunFrames(5);
+            var sendLog = FindObjectOfType<SendLogCanvasController>();
+            Assert.True(sendLog.gameObject.activeInHierarchy, session.Trace());
+            sendLog.OnSendLogSendBtnClick();
+            return sendLog;
+        }
+
+        // The lines of the files in an uploaded zip, opened with the log server's password for the upload's path: the
+        // MD5 (base64) of the 2nd, 5th and 8th of the last 8 characters of the path's first part.
+        private static IEnumerable<string> ZippedLines(byte[] zip, string destPath)
+        {
+            string part = destPath.Split(Path.DirectorySeparatorChar)[0];
+            string last8 = part.Substring(part.Length - 8);
+            byte[] hash = System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes("" + last8[1] + last8[4] + last8[7]));
+            using var file = new ICSharpCode.SharpZipLib.Zip.ZipFile(new MemoryStream(zip)) { Password = Convert.ToBase64String(hash) };
+            return file.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().SelectMany(entry =>
+                new StreamReader(file.GetInputStream(entry)).ReadToEnd().Split('\n')).ToList();
+        }
+
+        // Job 53: the lobby's "Send log" uploads the session's log (the file the app's log configuration names): the log
+        // shipper that the server setting names receives it zipped, holding the lines the app logged since its start, and
+        // the page shows the upload's ticket.
+        [Fact]
+        public void LobbySendLogUploadsTheSessionsLogToTheLogShipper()
+        {
+            Boot();
+
+            var sendLog = SendLogFromTheLobby();
+            session.RunUntil(() => AppSession.Part<GameObject>(sendLog, "afterSentRootObj").activeSelf, "the log was not sent");
+
+            var upload = Assert.Single(backend.UploadedLogs);
+            Assert.Equal("Viverse", upload.Fields["AppName"]);
+            Assert.Equal("Lobby_" + AppSession.Part<TMPro.TextMeshProUGUI>(sendLog, "afterSentMsgText").text, upload.Fields["RoomId"]);
+            var lines = upload.Files.SelectMany(file => ZippedLines(file.Content, upload.Fields["DestPath"])).ToList();
+            Assert.Contains(lines, l => l.EndsWith("Trace [VRMeetingStateManager::OnEnteringState] InitAppState"));
+            Assert.Contains(lines, l => l.EndsWith("Trace [VRMeetingStateManager::OnEnteringState] WaitLoginState"));
+            Assert.Contains(lines, l => l.Contains("[SendLogCanvasController::OnEnable]"));
+        }
+
+        // The log shipper can't be reached: the send-log page shows the network error.
+        [Fact]
+        public void LobbySendLogToAnUnreachableShipperShowsTheNetworkError()
+        {
+            Boot();
+            backend.Dispose();
+
+            var sendLog = SendLogFromTheLobby();
+            var error = AppSession.Part<TMPro.TextMeshProUGUI>(sendLog, "errorMsgText");
+            session.RunUntil(() => error.enabled, "no error shown");
+
+            Assert.Equal("The log could not be sent because of a network error.", error.text);
         }
 
         private static T FindObjectOfType<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();

@@ -32,6 +32,8 @@ namespace VRMeeting
         public string logShipperUrl;
         public string communityServiceUrl;
         public string aiNpcUrl;
+        public string speechToTextUrl;
+        public string naturalLanguageUrl;
 
         public ServerLocationConfig()
         {
