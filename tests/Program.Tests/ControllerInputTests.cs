@@ -1,69 +1,70 @@
+using System;
+using System.Collections.Generic;
+using Backend;
 using CommonComponent;
 using UnityEngine;
 using VRMeeting;
-using VRMeeting.Commands;
+using VRMeeting.Events.Emoji;
 using Xunit;
 
 namespace Program.Tests
 {
-    public class ControllerInputTests
+    public class ControllerInputTests : IDisposable
     {
-        private static VRSystem FreshVRSystem(string headset)
+        private readonly BackendServer backend = new BackendServer();
+        private AppSession session;
+
+        public void Dispose()
         {
-            EngineHost.Reset();
+            Photon.Pun.PhotonNetwork.ApplicationQuit();
+            EngineHost.RunFrames(10);
+            session?.Dispose();
+        }
+
+        // The app started with the account signed in and the headset the platform reports (none: a PC), run to the lobby.
+        private void Boot(string headset)
+        {
             // Viewer mode turns the controllers' input off for the whole app (a static switch); a fresh start has it on.
             IInputManager.DisableInput(false);
-            Start.Boot.WearHeadset(headset);
-            return VRSystem.instance;
+            session = AppSession.Boot(backend, "alice-id", "Alice", headset: headset);
+            session.EnterLobby();
         }
 
-        [Fact]
-        public void NoHeadsetGivesViewerModeAndVRModeStaysOff()
+        // The mode state picks VR mode only when a headset is worn.
+        [Theory]
+        [InlineData(null, true, VRHeadSetDevice.PurePc)]
+        [InlineData("VIVE Focus 3", false, VRHeadSetDevice.Focus)]
+        public void TheWornHeadsetDecidesBetweenVRAndViewerMode(string headset, bool viewerMode, VRHeadSetDevice device)
         {
-            var vr = FreshVRSystem(null);
-            Assert.True(vr.IsNonVRMode);
-            Assert.Equal(VRHeadSetDevice.PurePc, vr.CurrentHeadSetDevice);
-            vr.SetNonVRMode(false);
-            Assert.True(vr.IsNonVRMode);
+            Boot(headset);
+            Assert.Equal(viewerMode, VRSystem.instance.IsNonVRMode);
+            Assert.Equal(device, VRSystem.instance.CurrentHeadSetDevice);
         }
 
+        // In a VR room, with emoji taken into the right hand (the sync menu's emoji button), the emoji's spawn command is bound
+        // to the right trigger only: the left trigger spawns nothing, the right one spawns the right hand's emoji.
         [Fact]
-        public void WornHeadsetGivesVRMode()
+        public void TriggerPressRunsTheCommandBoundToTheRightHandOnly()
         {
-            var vr = FreshVRSystem("VIVE Focus 3");
-            Assert.False(vr.IsNonVRMode);
-            Assert.Equal(VRHeadSetDevice.Focus, vr.CurrentHeadSetDevice);
-        }
+            Boot("VIVE Focus 3");
+            backend.AddRoom("room-1", "pw", "alice-id");
+            session.JoinRoom("room-1", "pw");
+            EngineHost.RunFrames(120);
+            SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSEmoteButtonMenuController>()
+                .OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(5);
+            var spawned = new List<Hand>();
+            session.Listen<SpawnSelfEmojiEvent>(e => spawned.Add(e.handId));
 
-        [Fact]
-        public void TriggerPressRunsTheBoundCommandOnTheRightHandOnly()
-        {
-            var vr = FreshVRSystem(null);
-            var hotKeys = new GameObject("HotKeys").AddComponent<VRMeetingControllerHotKeyManager>();
-            int down = 0, held = 0, up = 0;
-            var scroll = new ScrollBarScrollDownByControllerButtonCommand
+            foreach (var controller in new[] { VRSystem.instance.LeftControllerManager, VRSystem.instance.RightControllerManager })
             {
-                OnPressedDown = () => down++,
-                Callback = () => held++,
-                OnPressedUp = () => up++,
-            };
-            hotKeys.RegisterTriggerButtonCommand(scroll, Command.TriggerHand.RightOnly);
-            EngineHost.RunFrames(2);
+                controller.SetButtonPressed(ButtonId.TRIGGER, true);
+                EngineHost.RunFrames(3);
+                controller.SetButtonPressed(ButtonId.TRIGGER, false);
+                EngineHost.RunFrames(3);
+            }
 
-            vr.LeftControllerManager.SetButtonPressed(ButtonId.TRIGGER, true);
-            EngineHost.RunFrames(3);
-            vr.LeftControllerManager.SetButtonPressed(ButtonId.TRIGGER, false);
-            EngineHost.RunFrames(2);
-            Assert.Equal((0, 0, 0), (down, held, up));
-
-            vr.RightControllerManager.SetButtonPressed(ButtonId.TRIGGER, true);
-            EngineHost.RunFrames(3);
-            Assert.Equal(1, down);
-            Assert.True(held >= 2);
-            vr.RightControllerManager.SetButtonPressed(ButtonId.TRIGGER, false);
-            EngineHost.RunFrames(2);
-            Assert.Equal((1, 1), (down, up));
-            Assert.Same(scroll, hotKeys.GetTriggerButtonPressedCommand(Hand.RIGHT));
+            Assert.Equal(new[] { Hand.RIGHT }, spawned);
         }
     }
 }

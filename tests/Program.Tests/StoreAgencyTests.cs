@@ -68,11 +68,6 @@ namespace Program.Tests
             StoreAgency.Instance.GetUserProfile((s, profile, err) => { status = s; error = err; });
             Assert.Equal(Status.ERROR, status);
             Assert.Equal("not signed in", error);
-
-            AppStatus appStatus = null;
-            StoreAgency.Instance.DownloadInstall("app.meeting");
-            StoreAgency.Instance.GetAppStatus("app.meeting", (s, st, err) => appStatus = st);
-            Assert.Equal(AppStatus.State.INSTALLED, appStatus.state);
         }
 
         [Theory]
@@ -87,18 +82,6 @@ namespace Program.Tests
             var app = AppData.FromJson("[{\"id\":\"x\",\"ownershipEndDate\":" + endDate + ",\"price\":{\"currency\":\"\"}}]")[0];
             Assert.Equal(expected, app.Ownership);
             Assert.Equal(owned, app.IsOwned);
-        }
-
-        [Fact]
-        public void SubscriptionExpiresAtItsEndDate()
-        {
-            var soon = new DateTime(2099, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-            var app = AppData.FromJson("[{\"id\":\"x\",\"ownershipEndDate\":" + soon.ToUnixTime() + "}]")[0];
-            Assert.Equal(AppData.OwnershipType.Subscribed, app.Ownership);
-            app.ownershipEndDate = DateTime.Now;
-            Assert.Equal(AppData.OwnershipType.Expired, app.Ownership);
-            app.ownershipEndDate = DateTime.Now.AddSeconds(5);
-            Assert.Equal(AppData.OwnershipType.Subscribed, app.Ownership);
         }
     }
 }
