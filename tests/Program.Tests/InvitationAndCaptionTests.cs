@@ -82,7 +82,7 @@ namespace Program.Tests
             var calls = new agora_rtm.RtmCallEventHandler();
             calls.OnLocalInvitationAccepted = (invitation, answer) => response = answer;
             var (bob, menu) = BobInvites(calls);
-            menu.OnAcceptButtonClicked();
+            MeetingPlatformTests.Click(menu, "AcceptButtonClicked");
             session.RunUntil(() => response != null, "Bob got no answer");
             Assert.Equal(2, (int)JObject.Parse(response)["invitationType"]);
             session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2",
@@ -99,7 +99,7 @@ namespace Program.Tests
             var calls = new agora_rtm.RtmCallEventHandler();
             calls.OnLocalInvitationRefused = (invitation, answer) => refusal = answer ?? "";
             var (bob, menu) = BobInvites(calls);
-            menu.OnDenyButtonClicked();
+            MeetingPlatformTests.Click(menu, "DenyButtonClicked");
             session.RunUntil(() => refusal != null, "Bob got no refusal");
             EngineHost.RunFrames(30);
             Assert.Equal("room-1", ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData.roomId);

@@ -63,7 +63,7 @@ namespace Program.Tests
         // The roles and permissions panel, opened with the control bar's users button, once it lists that many users.
         private RolesAndPermissionsPanelController OpenRolesPanel(int users)
         {
-            Press(ControlBar.OnInRoomUsersButtonClick);
+            Click(ControlBar, "inRoomUsersButton");
             RolesAndPermissionsPanelController panel = null;
             session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<RolesAndPermissionsPanelController>()) != null
                 && panel.GetComponentsInChildren<RolesAndPermissionsUserItemCtrl>(true).Length >= users, "the roles panel lists no users");
@@ -78,8 +78,8 @@ namespace Program.Tests
         // A user's lock dialog, opened from the user's row (its "more" button, then its lock button).
         private static IndividualControlDialogCtrl OpenLockDialog(RolesAndPermissionsPanelController panel, string userId)
         {
-            Row(panel, userId).OnMoreBtnClick();
-            Row(panel, userId).OnOpenDialogBtnClick();
+            Click(Row(panel, userId), "MoreBtnClick");
+            Click(Row(panel, userId), "OpenDialogBtnClick");
             return AppSession.Part<IndividualControlDialogCtrl>(panel, "individualControlDialogCtrl");
         }
 
@@ -126,16 +126,11 @@ namespace Program.Tests
         {
             EnterRoom("room-1", "host-1", b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "dynamic", "Atrium"));
             var bob = AppSession.OtherPlayerJoins("bob-id", "bob-id");
-            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnInRoomUsersButtonClick();
-            VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl item = null;
-            session.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl>()
-                .FirstOrDefault(i => i.CurrentUserId == "bob-id")) != null, "bob is not listed in the roles panel");
-            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>();
+            var panel = OpenRolesPanel(2);
             int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
 
-            item.OnAssignCoOwnerBtnClick();
-            AppSession.Part<VRMeeting.HostControl.UI.CommonDialogCtrl>(panel, "assignCoOwnerDialogCtrl").OnConfirmBtnClick();
-            EngineHost.RunFrames(3);
+            Click(Row(panel, "bob-id"), "AssignCoOwnerBtnClick");
+            Click(AppSession.Part<CommonDialogCtrl>(panel, "assignCoOwnerDialogCtrl"), "ConfirmBtnClick");
 
             Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Key == bob.ActorNumber
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlAssignCoHost));
@@ -185,7 +180,7 @@ namespace Program.Tests
             PhotonNetwork.NetworkingClient.LeaveOtherPlayer(PhotonNetwork.CurrentRoom.Players.Values.First(p => p.UserId == "bob-id"));
             session.RunUntil(() => Row(panel, "bob-id") == null && !dialog.IsOpened, "Bob's row stays");
 
-            Press(ControlBar.OnSelfProfileButtonClick);
+            Click(ControlBar, "selfProfileButton");
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UsersProfile.UserProfilePanelController>());
         }
 
@@ -242,11 +237,11 @@ namespace Program.Tests
             var bob = assemble.GetComponentsInChildren<AssembleGroupUserItemController>(true).Single(item => item.UserId == "bob-id");
             Assert.Equal("Bob", bob.Username);
 
-            Press(assemble.OnSelectAllBtnClick);
+            Click(assemble, "SelectAllBtnClick");
             Assert.True(bob.IsSelected);
-            Press(assemble.OnAssembleBtnClick);
+            Click(assemble, "AssembleBtnClick");
             var limitedSpace = AppSession.Part<AssembleGroupPopupDialogController>(assemble, "limitedSpaceDialogController");
-            Press(limitedSpace.OnConfirmBtnClick);
+            Click(limitedSpace, "ConfirmBtnClick");
             Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<AssembleGroupPanelController>() == null, 100));
 
             assemble = OpenAssemblePanel();
@@ -258,8 +253,8 @@ namespace Program.Tests
         {
             var roles = OpenRolesPanel(2);
             session.RunUntil(() => AppSession.Part<GameObject>(roles, "optionMenuBtnRootObj").activeSelf, "no option menu for the space's owner");
-            Press(roles.OnOptionMenuClick);
-            Press(roles.OnAssembleGroupBtnClick);
+            Click(roles, "OptionMenuClick");
+            Click(roles, "AssembleGroupBtnClick");
             AssembleGroupPanelController panel = null;
             session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<AssembleGroupPanelController>()) != null
                 && panel.GetComponentsInChildren<AssembleGroupUserItemController>(true).Any(), "the assemble-group panel lists no users");
@@ -325,7 +320,7 @@ namespace Program.Tests
         private List<string> OpenCalendar()
         {
             var calendar = UnityEngine.Object.FindObjectOfType<AltatroCalendarController>();
-            Press(ControlBar.OnCalendarButtonClick);
+            Click(ControlBar, "calendarButton");
             session.RunUntil(() => !AppSession.Part<GameObject>(calendar, "loadingCycle").activeSelf, "the calendar does not load");
             return calendar.GetComponentsInChildren<CalendarItemData>(true).Select(item => AppSession.Part<TMPro.TMP_Text>(item, "Title").text).ToList();
         }
@@ -347,39 +342,39 @@ namespace Program.Tests
                 b.AddOrgMeeting("bldg-1", "org-1", "container", "Head office");
             });
             Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>() != null, 1200), session.Trace());
-            Press(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>().OnClickRefresh);
+            Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>(), "ClickRefresh");
             Assert.True(EngineHost.RunUntil(() => ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.DynamicMeetings.Count == 1, 3000), session.Trace());
 
             Assert.Empty(OpenCalendar());
             var calendar = UnityEngine.Object.FindObjectOfType<AltatroCalendarController>();
             Assert.True(AppSession.Part<GameObject>(calendar, "createSessionBtn").activeSelf);
-            Press(calendar.OnClickCreateSession);
+            Click(calendar, "ClickCreateSession");
             EngineHost.RunFrames(5);
             var ui = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>();
             var view = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiView>();
             Assert.Equal(DateTime.Now.ToString("yyyy/MM/dd"), AppSession.Part<TMPro.TMP_Text>(view, "multiDayStartDateText").text);
             Assert.Equal(15 * 60, view.GetReminderSelectedTime());
             // the viewer's keyboard: the default topic taken back key by key, the new one typed and entered
-            ui.OnSessionTopicInputBarClick();
+            Click(ui, "SessionTopicInputBarClick");
             var keyboard = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.MultiLanguageKeyboardBaseController>();
             foreach (char c in view.GetTopicText()) keyboard.OnBackEnter();
             foreach (char c in "design review") keyboard.OnKeyEnter(c.ToString());
             keyboard.OnEnterKeyPressed();
-            Press(ui.OnChooseSpaceBtnClick);
+            Click(ui, "ChooseSpaceBtnClick");
             var spaces = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbChooseDynamicSpaceUiController>();
             VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController atrium = null;
             Assert.True(EngineHost.RunUntil(() => (atrium = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController>(true)
                 .FirstOrDefault(item => item.Data?.name == "Atrium")) != null, 3000), session.Trace());
             // the building picked in the spaces' drop-down shows its spaces
-            spaces.OnDropDownListForContainerClick();
+            Click(spaces, "DropDownListForContainerClick");
             var building = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbDropDownItemView>()
                 .FirstOrDefault(item => (item.GetData() as VRMeeting.Altatro.VFB.UI.OrgMeetingTokenAndName)?.token == "bldg-1");
             Assert.True(building != null, session.Trace());
-            building.OnDropDownItemBtnClick();
+            Click(building, "DropDownItemBtnClick");
             Assert.True(atrium.gameObject.activeInHierarchy);
-            Press(atrium.OnSingleSpaceItemClick);
-            Press(ui.OnGoToSelectUsersUiBtnClick);
-            Press(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.VfbInviteParticipantPanelController>().OnCreateSessionButtonPress);
+            Click(atrium, "SingleSpaceItemClick");
+            Click(ui, "GoToSelectUsersUiBtnClick");
+            Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.VfbInviteParticipantPanelController>(), "CreateSessionButtonPress");
             Assert.True(EngineHost.RunUntil(() => backend.GetDynamicSessions().Length == 1, 3000), session.Trace());
             Assert.Equal("design review", (string)backend.GetDynamicSessions()[0]["topic"]);
 
@@ -392,6 +387,13 @@ namespace Program.Tests
         {
             EngineHost.Context.Post(_ => handler(), null);
             EngineHost.RunFrames(2);
+        }
+
+        // The button of that name that the owner's prefab wires, pressed (a control bar's, or one named after its handler).
+        internal static void Click(Component owner, string button)
+        {
+            var pressed = AppSession.Part<Button>(owner, button);
+            Press(pressed.onClick.Invoke);
         }
 
         // The reminder of a session that has ended is taken off the backend and shows nothing.

@@ -19,6 +19,8 @@ namespace Program.Tests
 {
     public class RoomCommunicationTests
     {
+        private static void C(Component owner, string button) => MeetingPlatformTests.Click(owner, button);
+
         // Runs frames until the friend graph call answers; a failure fails the test with the service's error.
         private static T Get<T>(CommunicateApp app, Action<CompletedCallback<T>, FailedCallback> call)
         {
@@ -104,8 +106,8 @@ namespace Program.Tests
         {
             using var app = new CommunicateApp(null);
             app.IntoRoom();
-            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnTextChatButtonClick();
-            UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.Tutorial.ViewerVfbTutorialPanelGeneralController>().Single(d => d.IsUiVisible).OnConfirmButtonClick();
+            C(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "textChatButton");
+            C(UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.Tutorial.ViewerVfbTutorialPanelGeneralController>().Single(d => d.IsUiVisible), "ConfirmButtonClick");
             PDSPanelAddressBookController panel = null;
             app.Session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<PDSPanelAddressBookController>()) != null, "the address book panel did not open");
             Assert.False(AddressBookUtils.IsSupportFriendGraph);
@@ -167,25 +169,25 @@ namespace Program.Tests
             app.Session.EnterLobby();
             app.Session.JoinRoom("office-alice", "pw");
 
-            MeetingPlatformTests.Press(app.Session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>().OnClickRefresh);
+            C(app.Session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>(), "ClickRefresh");
             VRMeeting.Altatro.VFB.UI.VfbSingleSelectItemController building = null;
             app.Session.RunUntil(() => (building = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleSelectItemController>()
                 .FirstOrDefault(i => (i.GetData() as VRMeeting.Data.OrgMeetingAndTypeModel)?.name == "Head office")) != null, "my buildings are not offered");
-            building.OnItemClick();
+            C(building, "ItemClick");
             VerseHomeUI.ViverseHomeDialog enter = null;
             app.Session.RunUntil(() => (enter = UnityEngine.Object.FindObjectsOfType<VerseHomeUI.ViverseHomeDialog>()
                 .FirstOrDefault(d => d.contentKey == "STRING_Map_EnterRoomConfirmDialog_Content")) != null, "no dialog to enter the building");
-            enter.OnClickConfirm();
+            C(enter, "ClickConfirm");
             // online in the building with its devices
             app.Session.RunUntil(() => CommonComponent.ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.token == head, "not in the building");
 
-            MeetingPlatformTests.Press(app.Session.Find<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnSelfProfileButtonClick);
-            app.Session.Find<VRMeeting.UsersProfile.UserProfilePanelController>().OnSwitchBuildBtnClick();
+            C(app.Session.Find<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "selfProfileButton");
+            C(app.Session.Find<VRMeeting.UsersProfile.UserProfilePanelController>(), "SwitchBuildBtnClick");
             VRMeeting.Altatro.VFB.OMC.SwitchBuildingItemController hq = null;
             app.Session.RunUntil(() => (hq = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.OMC.SwitchBuildingItemController>()
                 .FirstOrDefault(i => i.DisplayName == "HQ")) != null, "the org's buildings are not listed");
             hq.GetComponent<VRMeeting.Menu.InteractionMenu.InteractButton>().OnPressedUpEvent.Invoke();
-            AppSession.Part<VRMeeting.UsersProfile.UI.SwitchBuildingDialogCtrl>(hq, "switchBuildingDialogCtrl").OnConfirmBtnClick();
+            C(AppSession.Part<VRMeeting.UsersProfile.UI.SwitchBuildingDialogCtrl>(hq, "switchBuildingDialogCtrl"), "ConfirmBtnClick");
             app.Session.RunUntil(() => NotificationTexts().Contains("<b></b>Locked"), "no locked room notification");
             Assert.Contains(app.Backend.Requests, r => r.Path.EndsWith("lockstatus/retrievemeetingroomlockstatus"));
         }
@@ -313,20 +315,20 @@ namespace Program.Tests
             var privateTalk = UnityEngine.Object.FindObjectOfType<VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager>();
             Assert.NotNull(privateTalk);
 
-            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnInRoomUsersButtonClick();
+            C(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "inRoomUsersButton");
             VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl row = null;
             app.Session.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl>()
                 .FirstOrDefault(i => i.CurrentUserId == "bob-id")) != null, "Bob is not listed in the roles panel");
-            row.OnItemClick();
-            AppSession.Part<VRMeeting.HostControl.UI.DontShowAgainDialogCtrl>(row, "privateTalkDialogCtrl").OnConfirmBtnClick();
+            C(row, "ItemClick");
+            C(AppSession.Part<VRMeeting.HostControl.UI.DontShowAgainDialogCtrl>(row, "privateTalkDialogCtrl"), "ConfirmBtnClick");
             Assert.False(privateTalk.IsPrivateTalking());
             FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkResponse,
                 new VRMeeting.PrivateTalk.VRMeetingPrivateTalkResponseMessage("bob-id", 1, true));
             app.Session.RunUntil(() => privateTalk.IsPrivateTalking(), "the private talk did not start");
             Assert.Contains("bob-id", privateTalk.PrivateTalkUserList);
 
-            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPrivateTalkMenuController>().OnCancelButtonClicked();
-            EngineHost.RunFrames(3);
+            C(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPrivateTalkMenuController>(), "CancelButtonClicked");
+            EngineHost.RunFrames(1);
             Assert.False(privateTalk.IsPrivateTalking());
         }
 

@@ -231,6 +231,36 @@ namespace VRMeeting
             { "PDSLeaveMeetingFunction.leaveBtn", new[] { "LeaveCurrentMeeting" } },
             // a contact's buttons: reject (or cancel the sent request), accept, add friend
             { "AddressBookContactItemView.buttonsRoot", new[] { "OnRejectButtonPress", "OnAcceptButtonPress", "OnAddFriendButtonPress" } },
+            // the viewer's control bar: its buttons call the controller beside the view
+            { "ViewerInRoomControlBarView.selfProfileButton", new[] { "OnSelfProfileButtonClick" } },
+            { "ViewerInRoomControlBarView.inRoomUsersButton", new[] { "OnInRoomUsersButtonClick" } },
+            { "ViewerInRoomControlBarView.calendarButton", new[] { "OnCalendarButtonClick" } },
+            { "ViewerInRoomControlBarView.textChatButton", new[] { "OnTextChatButtonClick" } },
+        };
+
+        // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
+        // by component type (or a base type): one button a method, each on the component's child named after the method without "On".
+        public static readonly Dictionary<string, string[]> ClickedMethods = new Dictionary<string, string[]>
+        {
+            { "RolesAndPermissionsUserItemCtrl", new[] { "OnItemClick", "OnMoreBtnClick", "OnOpenDialogBtnClick", "OnAssignCoOwnerBtnClick" } },
+            { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick" } },
+            { "CommonDialogCtrl", new[] { "OnConfirmBtnClick" } },
+            { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick" } },
+            { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
+            { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked" } },
+            { "InviteToJoinMenuController", new[] { "OnAcceptButtonClicked", "OnDenyButtonClicked" } },
+            { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick" } },
+            { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
+            { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick" } },
+            { "ViverseHomeDialog", new[] { "OnClickConfirm" } },
+            { "VfbSingleSelectItemController", new[] { "OnItemClick" } },
+            { "AltatroDashboardController", new[] { "OnClickRefresh" } },
+            { "AltatroCalendarController", new[] { "OnClickCreateSession" } },
+            { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnGoToSelectUsersUiBtnClick" } },
+            { "VfbChooseDynamicSpaceUiController", new[] { "OnDropDownListForContainerClick" } },
+            { "VfbDropDownItemView", new[] { "OnDropDownItemBtnClick" } },
+            { "VfbSingleSpaceItemController", new[] { "OnSingleSpaceItemClick" } },
+            { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress" } },
         };
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
@@ -352,6 +382,10 @@ namespace VRMeeting
             }
             for (Type type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
             {
+                if (ClickedMethods.TryGetValue(type.Name, out string[] clicked))
+                {
+                    Array.ForEach(clicked, method => ClickButton(Child(component.transform, method.Substring(2)), component, method, root));
+                }
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (field.IsInitOnly || field.IsNotSerialized || !field.IsPublic && !field.IsDefined(typeof(SerializeField), true)
@@ -509,6 +543,10 @@ namespace VRMeeting
         private static object WiredButtons(Component component, FieldInfo field, string[] methods, Transform root, Parts made)
         {
             GameObject holder = Child(component.transform, field.Name);
+            if (field.FieldType == typeof(UnityEngine.UI.Button))
+            {
+                return ClickButton(holder, component, methods[0], root);
+            }
             if (methods.Length == 1)
             {
                 Menu.InteractionMenu.InteractButton button = WiredButton(holder, component, methods[0], root, made);
@@ -526,14 +564,32 @@ namespace VRMeeting
         {
             var button = holder.GetComponent<Menu.InteractionMenu.InteractButton>() ?? holder.AddComponent<Menu.InteractionMenu.InteractButton>();
             Fill(button, root, made);
+            Listen(button.pressedEvent, component, method, root);
+            return button;
+        }
+
+        // A UI button on the object (once) whose click calls the method.
+        private static UnityEngine.UI.Button ClickButton(GameObject holder, Component component, string method, Transform root)
+        {
+            UnityEngine.UI.Button button = holder.GetComponent<UnityEngine.UI.Button>();
+            if (button == null)
+            {
+                button = holder.AddComponent<UnityEngine.UI.Button>();
+                Listen(button.onClick, component, method, root);
+            }
+            return button;
+        }
+
+        // The event's persistent listener: the method of the component, or else of the template's component that has it.
+        private static void Listen(UnityEngine.Events.UnityEvent pressed, Component component, string method, Transform root)
+        {
             Component target = component.GetType().GetMethod(method, Type.EmptyTypes) != null ? component
                 : Array.Find(root.GetComponentsInChildren<Component>(true), c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
             if (target != null)
             {
-                UnityEditor.Events.UnityEventTools.AddPersistentListener(button.pressedEvent,
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(pressed,
                     (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
             }
-            return button;
         }
 
         private static bool IsFillable(Type type)
