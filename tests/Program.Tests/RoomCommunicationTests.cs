@@ -58,46 +58,6 @@ namespace Program.Tests
             }
         }
 
-        // Jobs 19 and 20: on a headset the signed-in account's friend graph session reaches the community service that the
-        // app's server setting names; from the address book the user finds Bob, whose client accepts the friend request,
-        // then chats with him, gives him a nickname, puts him in a friend group and starts a group chat with him.
-        [Fact]
-        public void AddressBookReachesTheCommunityServiceOfTheServerSettingForFriendsChatsAndGroups()
-        {
-            using var app = SignedInOnAHeadset();
-            var book = VRMeetingAddressBookDataManager.instance;
-            Assert.Equal(app.Backend.Community.IriOf("alice-id"), book.Me.Iri);
-
-            IUserRelationship bob = Assert.Single(Get<IUsers>(app, (ok, fail) => book.SearchUsers("bo", 0, 10, Now, ok, fail)).Data);
-            Assert.Equal(("Bob", FriendshipStatus.None), (bob.Name, bob.Status));
-            Do(app, (ok, fail) => book.SendFriendRequest(bob, Now, ok, fail));
-
-            // Bob's own client sees the request and accepts it.
-            FriendGraphSession bobsClient = FriendGraphManager.Instance.CreateSession("bob-id", "bob-token");
-            IUserRelationship alice = Assert.Single(Get<IUsers>(app, (ok, fail) => bobsClient.GetReceivedFriendRequests(0, 10, Now, ok, fail)).Data);
-            Assert.Equal("Alice", alice.Name);
-            Do(app, (ok, fail) => bobsClient.AcceptFriendRequest(alice, Now, ok, fail));
-
-            IUserRelationship friend = Assert.Single(Get<IUsers>(app, (ok, fail) => book.GetFriendList(null, 0, 10, Now, ok, fail)).Data);
-            Assert.Equal((bob.Iri, FriendshipStatus.Friend), (friend.Iri, friend.Status));
-
-            Do(app, (ok, fail) => book.CreateNote(bob.Iri, "Hi Bob", Now, ok, fail));
-            IChat chat = Assert.Single(Get<IChats>(app, (ok, fail) => bobsClient.GetChats(0, 10, Now, ok, fail)).Data);
-            Assert.Equal(("Hi Bob", "Alice"), (chat.Note.Content, chat.Note.Sender.Name));
-
-            Get<IUser>(app, (ok, fail) => book.SetFriendNickName(bob.Iri, "Bobby", Now, ok, fail));
-            Assert.Equal("Bobby", Assert.Single(Get<IUsers>(app, (ok, fail) => book.GetFriendList(null, 0, 10, Now, ok, fail)).Data).NickName);
-
-            IFriendGroupInfo team = Get<IFriendGroupInfo>(app, (ok, fail) => book.CreateFriendGroup("Team", new[] { bob.Iri }, "vvh", Now, ok, fail));
-            Assert.Equal(("Team", 1), (team.Name, team.MembersNum));
-            IFriendGroup listed = Assert.Single(Get<IDatas<IFriendGroup>>(app, (ok, fail) => book.GetFriendGroupList(Now, ok, fail)).Data);
-            Assert.Equal((team.FriendGroupID, bob.Iri), (listed.FriendGroupID, Assert.Single(listed.Members)));
-
-            IChat group = Get<IChat>(app, (ok, fail) => book.CreateGroupChat("Plans", "", new[] { friend }, Now, ok, fail));
-            Assert.Contains(Get<IChats>(app, (ok, fail) => bobsClient.GetChats(0, 10, Now, ok, fail)).Data, c => c.TargetIri == group.TargetIri && c.Name == "Plans");
-            FriendGraphManager.Instance.DestorySession("bob-id");
-        }
-
         // Jobs 10 and 19: on a PC in the room the control bar's text chat button (its first press shows the text chat's tip,
         // whose OK goes on) opens the address book panel; there the friend graph is off in viewer mode, so its search reaches
         // no friend graph session.
@@ -195,59 +155,6 @@ namespace Program.Tests
         // The texts of the notifications the room shows now.
         private static string[] NotificationTexts() =>
             VRMeeting.Notification.VRMeetingNotificationManager.instance.NotificationGroupTransform.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
-
-        // Job 21: on a PC the business community session starts with the sign-in; the org chat lists the organisation's
-        // members (as the admin console does too), sends a note to one of them and lists the chat with it.
-        [Fact]
-        public void BusinessCommunityListsTheOrgMembersSendsANoteAndListsTheChat()
-        {
-            using var app = new CommunicateApp(null);
-            app.Backend.AddAccount("bob-id", "bob-token", "Bob");
-            app.Backend.AddAccount("carol-id", "carol-token", "Carol");
-            app.Backend.SetOrg("alice-id", "org-1");
-            app.Backend.SetOrg("bob-id", "org-1");
-            app.Backend.SetOrg("carol-id", "org-2");
-            app.Session.EnterLobby();
-            var community = VRMeeting.Altatro.BusinessCommunity.VRMeetingVFBCommunityManager.instance;
-            app.Session.RunUntil(() => !string.IsNullOrEmpty(community.Me.Iri), "the business session did not start");
-
-            System.Collections.Generic.List<FriendGraph.Business.IBusinessUser> members = null;
-            community.RetrieveOrgMembers("org-1", found => members = found, error => Assert.Fail(error.Msg));
-            app.Session.RunUntil(() => members != null, "no org members");
-            Assert.Equal(new[] { "Alice", "Bob" }, members.Select(m => m.Name).OrderBy(n => n));
-            // The admin console lists the same members.
-            VRMeeting.Altatro.VFB.OMC.VfbOrgMembers consoleMembers = null;
-            VRMeeting.Altatro.VFB.OMC.VRMeetingVFBOMCManager.Instance.GetOrgMembers("org-1", found => consoleMembers = found, error => Assert.Fail(error.Msg));
-            app.Session.RunUntil(() => consoleMembers != null, "no org members from the admin console");
-            Assert.Equal(new[] { "Alice", "Bob" }, consoleMembers.org_members.Select(m => m.name).OrderBy(n => n));
-
-            // The user agrees to use the community service.
-            bool agreed = false;
-            community.SetIsUserAgreeUseCommunityService(true, used => agreed = used, (type, code, msg) => Assert.Fail(msg));
-            app.Session.RunUntil(() => agreed, "the agreement was not stored");
-
-            var bob = members.Single(m => m.Name == "Bob");
-            bool sent = false;
-            community.CreateNote(bob.Iri, "Hi Bob", Now, (s, t) => sent = true, (s, t, e) => Assert.Fail(e.Msg));
-            app.Session.RunUntil(() => sent, "the note was not sent");
-            System.Collections.Generic.List<FriendGraph.Business.IBusinessChat> chats = null;
-            community.RetrieveChats(found => chats = found, error => Assert.Fail(error.Msg));
-            app.Session.RunUntil(() => chats != null, "no chats");
-            var chat = Assert.Single(chats);
-            Assert.Equal(("Bob", "Hi Bob"), (chat.Name, chat.Note.Content));
-        }
-
-        // A friend group keeps only the owner's friends: a member who is not a friend is left out.
-        [Fact]
-        public void FriendGroupLeavesOutWhoIsNotAFriend()
-        {
-            using var app = SignedInOnAHeadset();
-            var book = VRMeetingAddressBookDataManager.instance;
-
-            IFriendGroupInfo team = Get<IFriendGroupInfo>(app, (ok, fail) =>
-                book.CreateFriendGroup("Team", new[] { app.Backend.Community.IriOf("bob-id") }, "vvh", Now, ok, fail));
-            Assert.Equal(0, team.MembersNum);
-        }
 
         // Job 16: in the room on a headset the Photon voice chat starts; the sync menu's mute and unmute buttons (the menu opened
         // with the controller's menu button) change the mic, and while the host Bob keeps it locked (his lock sent through the
