@@ -5,6 +5,7 @@ using CommonComponent;
 using UnityEngine;
 using VRMeeting;
 using VRMeeting.Menu;
+using VRMeeting.Menu.InteractionMenu;
 using VRMeeting.NewLobby;
 using Xunit;
 
@@ -27,6 +28,12 @@ namespace Program.Tests
             return session.Find<NewlobbyMenuBtnController>();
         }
 
+        // A button of the menu (its part of that name) pressed.
+        private static void Press(Component menu, string button)
+        {
+            AppSession.Part<InteractButton>(menu, button).OnPressDown(Hand.RIGHT, new InputInfo());
+        }
+
         private void RunUntilBackAtTheLanding()
         {
             session.RunUntil(() => session.States.Count(s => s == "NewLobbyLandingState") == 2, "not back at the landing");
@@ -42,7 +49,7 @@ namespace Program.Tests
             Assert.Equal("LobbyScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.NotNull(menu.GetComponentInParent<NewLobbyLandingController>());
 
-            menu.OnSignOutBtnClicked();
+            Press(menu, "signOutBtn");
             session.Find<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
             session.RunUntil(() => EngineHost.HasQuit, "the app did not quit");
             Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
@@ -52,7 +59,7 @@ namespace Program.Tests
         [Fact]
         public void SettingsButtonOpensTheSettingsMenu()
         {
-            EnterLanding().OnSettingBtnClicked();
+            Press(EnterLanding(), "settingsBtn");
             Assert.NotNull(session.Find<PDSGlobalSettingsMenuController>());
         }
 
@@ -62,9 +69,9 @@ namespace Program.Tests
         public void EditedHeightIsKeptAndRecalibrateOpensTheCalibration()
         {
             var menu = EnterLanding();
-            menu.OnEditHeightBtnClicked();
+            Press(menu, "editHeightBtn");
             var height = session.Find<HeightInformationMenuController>();
-            height.OnButtonUp2Clicked();
+            Press(session.Find<HeightInformationMenuView>(), "digit2UpButton");
             height.OnConfirmButtonClicked();
             RunUntilBackAtTheLanding();
 
@@ -72,7 +79,7 @@ namespace Program.Tests
             session.RunUntil(() => Math.Abs((float)Newtonsoft.Json.Linq.JObject.Parse(session.Backend.GetPersonalData("alice-id"))
                 .SelectToken("$..standingHeight") - 1.71f) < 0.001f, "the height was not kept");
 
-            session.Find<NewlobbyMenuBtnController>().OnReCalibrationBtnClicked();
+            Press(session.Find<NewlobbyMenuBtnController>(), "recalibrationBtn");
             Assert.NotNull(session.Find<CalibrationMenuController>());
             Assert.Equal("CalibrationState", session.States.Last());
         }
@@ -82,7 +89,7 @@ namespace Program.Tests
         [Fact]
         public void AvatarCreatorSavesTheAvatarAndGoesBackToTheLanding()
         {
-            EnterLanding().OnAvatarCreatorBtnClicked();
+            Press(EnterLanding(), "avatarCreatorBtn");
             var creator = session.Find<NewLobbyAvatarCreatorMenuController>();
 
             creator.OnSaveBtnClick();
@@ -103,7 +110,7 @@ namespace Program.Tests
             office.Invited.Add("alice-id");
             EnterLanding();
 
-            session.Find<NewLobbyOfficeListController>().OnRefreshButtonClicked();
+            Press(session.Find<NewLobbyOfficeListController>(), "refreshButton");
 
             var item = session.Find<OfficeItemController>();
             Assert.Equal(("555000111", "Bob"), (item.MeetingId, item.OwnerName));

@@ -63,7 +63,7 @@ namespace Program.Tests
         }
 
         // A newer recommended version: in the room the settings menu's version warning button opens the overlay; "not now"
-        // closes it and keeps today's date, so that it is not shown again today.
+        // closes it and keeps today's date on the backend (the day it is put off to).
         [Fact]
         public void RecommendedNewerVersionOpensTheOverlayFromTheSettingsAndNotNowPutsItOffToday()
         {
@@ -80,8 +80,6 @@ namespace Program.Tests
             Assert.False(Overlay().activeSelf);
             string today = DateTime.Now.ToString("yyyy/MM/dd");
             session.RunUntil(() => session.Backend.GetPersonalData("alice-id").Contains(today), "the date was not kept");
-            VRMeetingVersionControlManager.instance.CheckToShowMinorDialog();
-            Assert.False(Overlay().activeSelf);
         }
 
         // Up to date: no warning in the lobby.

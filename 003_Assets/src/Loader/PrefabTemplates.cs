@@ -231,6 +231,17 @@ namespace VRMeeting
             { "PDSLeaveMeetingFunction.leaveBtn", new[] { "LeaveCurrentMeeting" } },
             // a contact's buttons: reject (or cancel the sent request), accept, add friend
             { "AddressBookContactItemView.buttonsRoot", new[] { "OnRejectButtonPress", "OnAcceptButtonPress", "OnAddFriendButtonPress" } },
+            // the new lobby's menu buttons, its office list's refresh button, the height menu's arrows
+            { "NewlobbyMenuBtnController.avatarCreatorBtn", new[] { "OnAvatarCreatorBtnClicked" } },
+            { "NewlobbyMenuBtnController.recalibrationBtn", new[] { "OnReCalibrationBtnClicked" } },
+            { "NewlobbyMenuBtnController.settingsBtn", new[] { "OnSettingBtnClicked" } },
+            { "NewlobbyMenuBtnController.editHeightBtn", new[] { "OnEditHeightBtnClicked" } },
+            { "NewlobbyMenuBtnController.signOutBtn", new[] { "OnSignOutBtnClicked" } },
+            { "NewLobbyOfficeListController.refreshButton", new[] { "OnRefreshButtonClicked" } },
+            { "HeightInformationMenuView.digit1UpButton", new[] { "OnButtonUp1Clicked" } },
+            { "HeightInformationMenuView.digit1DownButton", new[] { "OnButtonDown1Clicked" } },
+            { "HeightInformationMenuView.digit2UpButton", new[] { "OnButtonUp2Clicked" } },
+            { "HeightInformationMenuView.digit2DownButton", new[] { "OnButtonDown2Clicked" } },
         };
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
