@@ -16,5 +16,17 @@ namespace UnityEditor.Events
             }
             unityEvent.AddPersistentCall(target, call.Method.Name);
         }
+
+        // A persistent listener of an event with an argument (a slider's value): the method gets the event's argument.
+        public static void AddPersistentListener<T0>(UnityEvent<T0> unityEvent, UnityAction<T0> call)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
+        }
+
+        // A persistent listener with the int argument set in the inspector (an item's index).
+        public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument);
+        }
     }
 }

@@ -25,6 +25,8 @@ namespace UnityEngine.Events
         {
             public Object m_Target;
             public string m_MethodName;
+            public bool m_HasIntArgument;
+            public int m_IntArgument;
         }
 
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
@@ -35,12 +37,19 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName });
         }
 
+        internal void AddPersistentCall(Object target, string methodName, int argument)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_HasIntArgument = true, m_IntArgument = argument });
+        }
+
         // Calls each persistent listener's method on its target: with the event's arguments, or none (a void listener).
         protected void InvokePersistent(params object[] args)
         {
+            object[] eventArgs = args;
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
             {
                 if (!Object.IsAlive(call.m_Target)) continue;
+                args = call.m_HasIntArgument ? new object[] { call.m_IntArgument } : eventArgs;
                 MethodInfo method = null;
                 foreach (MethodInfo m in call.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {

@@ -65,6 +65,14 @@ namespace Program.Tests
             return menu;
         }
 
+        // The user presses the menu's button ("list/item": an item's button in its list).
+        private static void Press(Component menu, string button)
+        {
+            string[] path = button.Split('/');
+            Transform part = AppSession.Part<Transform>(menu, path[0]);
+            (path.Length > 1 ? part.Find(path[1]) : part).GetComponent<Button>().onClick.Invoke();
+        }
+
         // The user looks at the calibration menu's target at this head height and pulls the right trigger.
         private void MeasureHeight(CalibrationMenuController menu, float headHeight)
         {
@@ -82,7 +90,7 @@ namespace Program.Tests
         private AvatarHeadSelectionMenuController RecalibrateToTheHeadMenu()
         {
             SelfAvatarController();
-            Menu<AvatarSelectionMenuController>("AvatarSetupState").OnRecalibrateButtonClicked();
+            Press(Menu<AvatarSelectionMenuController>("AvatarSetupState"), "RecalibrateButton");
             var calibration = Menu<CalibrationMenuController>("CalibrationState");
             MeasureHeight(calibration, 1.8f);
             MeasureHeight(calibration, 1.3f);
@@ -129,7 +137,7 @@ namespace Program.Tests
             AppSession.Part<Transform>(menu, "colorPaletteRoot").GetChild(5).GetComponent<Button>().onClick.Invoke();
             Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors[5], controller.ClothColor);
 
-            menu.OnConfirmButtonClicked();
+            Press(menu, "ConfirmButton");
             session.RunUntil(() => backend.Requests.Any(r => r.Method == "PUT" && r.Path.EndsWith("avatars/active/7")), "the avatar was not set as the one in use");
             Assert.Contains("\"dataType\":\"Vrm\"", backend.Requests.Last(r => r.Method == "PATCH" && r.Path.EndsWith("avatars/7")).Body);
             Assert.Equal(7, backend.GetAccount("alice-id").CurrentAvatarId);
@@ -144,11 +152,11 @@ namespace Program.Tests
             var first = SelfAvatarController();
             var menu = Menu<AvatarSelectionMenuController>("AvatarSetupState");
 
-            menu.OnAvatarSelected(3);
+            Press(menu, "AvatarSelected3");
 
             session.RunUntil(() => VRMeetingAvatarManager.instance.SelfAvatar?.avatarController is VRAvatarController c && c != first, "the picked avatar was not generated");
             Assert.Equal(3, VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.AvatarIndex);
-            menu.OnConfirmButtonClicked();
+            Press(menu, "ConfirmButton");
             session.RunUntil(() => backend.GetAccount("alice-id").CurrentAvatarId != 7, "the picked avatar was not saved");
             long saved = backend.GetAccount("alice-id").CurrentAvatarId;
             Assert.Contains(backend.Requests, r => r.Method == "POST" && r.Path.EndsWith("/avatars"));
@@ -165,21 +173,21 @@ namespace Program.Tests
         {
             BootToAvatarSetup("Valve Index");
             var head = RecalibrateToTheHeadMenu();
-            head.OnAvatarHeadButtonClicked(2);
+            Press(head, "AvatarHeadButton2");
             Assert.Equal(2, VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.AvatarIndex);
             SelfAvatarController();
-            head.OnConfirmButtonClicked();
+            Press(head, "ConfirmButton");
 
             var outfit = Menu<AvatarOutfitSelectionMenuController>("AvatarOutfitSelectionState");
-            outfit.OnOutfitTypeSelected((int)AvatarOutfitSelectionMenuController.SelectableOutfitType.BlazerWithoutTie);
-            outfit.OnConfirmButtonClicked();
+            Press(outfit, "OutfitTypeSelected" + (int)AvatarOutfitSelectionMenuController.SelectableOutfitType.BlazerWithoutTie);
+            Press(outfit, "ConfirmButton");
 
             var colour = Menu<AvatarColorSelectionMenuController>("AvatarColorSelectionState");
-            colour.OnOutfitColorItemClicked(2);
-            colour.OnShirtColorItemClicked(4);
-            colour.OnThinFatSliderChanged(0.25f);
+            Press(colour, colour.CurrentOutfitType + "/Color2");
+            Press(colour, "shirtColorItems/Color4");
+            AppSession.Part<Slider>(colour, "ThinFatSlider").value = 0.25f;
             Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors[4], VRMeetingAvatarManager.instance.SelfAvatar.avatarController.ClothColor);
-            colour.OnConfirmButtonClicked();
+            Press(colour, "ConfirmButton");
 
             var confirm = Menu<AvatarConfirmController>("AvatarConfirmState");
             EngineHost.RunFrames(40);
@@ -200,20 +208,20 @@ namespace Program.Tests
         public void OutfitKeepsItsColourAndShirtColourAndPatternReplaceEachOther()
         {
             BootToAvatarSetup("Valve Index");
-            RecalibrateToTheHeadMenu().OnColorSelectionButtonClicked();
+            Press(RecalibrateToTheHeadMenu(), "ColorSelectionButton");
             var colour = Menu<AvatarColorSelectionMenuController>("AvatarColorSelectionState");
             var avatarInfo = VRMeetingDataManager.instance.UsersData.Me.AvatarInfo;
             Assert.Equal(AvatarColorSelectionMenuController.OutfitType.MaleBlazerWithTie, colour.CurrentOutfitType);
-            colour.OnOutfitColorItemClicked(1);
+            Press(colour, colour.CurrentOutfitType + "/Color1");
             Assert.Equal(("upperbody_male_id_4", "lowerbody_male_id_1"), (avatarInfo.CurrentUsedAvatarData.upperBodyStyle, avatarInfo.CurrentUsedAvatarData.lowerBodyStyle));
-            colour.OnShirtPatternItemClicked(1);
+            Press(colour, "shirtPatternItems/Pattern2");
             Assert.Equal("upperbody_pattern_id_2", avatarInfo.CurrentUsedAvatarData.upperBodyPatternStyle);
-            colour.OnShirtColorItemClicked(0);
+            Press(colour, "shirtColorItems/Color0");
             Assert.Equal(("2B2B2B", ""), (avatarInfo.CurrentUsedAvatarData.upperBodyColor, avatarInfo.CurrentUsedAvatarData.upperBodyPatternStyle));
 
-            colour.OnOutfitSelectionButtonClicked();
-            Menu<AvatarOutfitSelectionMenuController>("AvatarOutfitSelectionState")
-                .OnOutfitTypeSelected((int)AvatarOutfitSelectionMenuController.SelectableOutfitType.BlazerWithoutTie);
+            Press(colour, "OutfitSelectionButton");
+            Press(Menu<AvatarOutfitSelectionMenuController>("AvatarOutfitSelectionState"),
+                "OutfitTypeSelected" + (int)AvatarOutfitSelectionMenuController.SelectableOutfitType.BlazerWithoutTie);
             Assert.Equal(("upperbody_male_id_3", "lowerbody_male_id_1"), (avatarInfo.CurrentUsedAvatarData.upperBodyStyle, avatarInfo.CurrentUsedAvatarData.lowerBodyStyle));
         }
 
@@ -224,7 +232,7 @@ namespace Program.Tests
         public void TypedAvatarCodeMakesItsAvatarTheSelfAvatar()
         {
             BootToAvatarSetup("Valve Index");
-            RecalibrateToTheHeadMenu().OnUseAppButtonClicked();
+            Press(RecalibrateToTheHeadMenu(), "UseAppButton");
             backend.AddAvatar("alice-id", 8, "{\"gender\":0}", (int)AvatarType.Vrm, current: false);
             backend.SetAvatarFile(8, "vrm", AvatarResources.HumanoidVrm("Alice from the app"));
             backend.AddAvatarCode("482913", 8);
@@ -246,7 +254,7 @@ namespace Program.Tests
         public void WrongAvatarCodeShowsTheErrorAndSkippingTakesThePresetAvatar()
         {
             BootToAvatarSetup("Valve Index");
-            RecalibrateToTheHeadMenu().OnUseAppButtonClicked();
+            Press(RecalibrateToTheHeadMenu(), "UseAppButton");
             var code = Menu<WaitForEnterAvatarCodeMenuController>("WaitForEnterAvatarCodeState");
             var confirm = AppSession.Part<Button>(code, "confirmButton");
             confirm.onClick.Invoke();
@@ -361,7 +369,7 @@ namespace Program.Tests
         {
             BootToAvatarSetup("Valve Index");
             SelfAvatarController();
-            Menu<AvatarSelectionMenuController>("AvatarSetupState").OnRecalibrateButtonClicked();
+            Press(Menu<AvatarSelectionMenuController>("AvatarSetupState"), "RecalibrateButton");
             var menu = Menu<CalibrationMenuController>("CalibrationState");
 
             MeasureHeight(menu, 1.85f);

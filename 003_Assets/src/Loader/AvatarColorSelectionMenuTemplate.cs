@@ -42,6 +42,16 @@ namespace VRMeeting
             var patterns = Child(template.transform, "shirtPatternItems", true);
             Field("shirtPatternItems").SetValue(view, Enumerable.Range(1, ShirtPatternCount)
                 .Select(i => new AvatarColorSelectionMenuView.ShirtPatternItem { patternKey = ShirtPatternPrefix + i, selectedMark = Mark(patterns, "Pattern" + i) }).ToArray());
+            // each item's button gives the controller its index in its list
+            var controller = template.GetComponent<AvatarColorSelectionMenuController>();
+            foreach (var (items, method) in ((AvatarColorSelectionMenuView.OutfitGroup[])Field("outfitGroups").GetValue(view))
+                .Select(group => (group.root, "OnOutfitColorItemClicked")).Append((shirts, "OnShirtColorItemClicked")).Append((patterns, "OnShirtPatternItemClicked")))
+            {
+                for (int i = 0; i < items.transform.childCount; i++)
+                    MenuButtons.Press(items.transform.GetChild(i).gameObject, controller, method, i);
+            }
+            MenuButtons.Wire(template, "OnThinFatSliderChanged~", "OnMuscleSliderChanged~", "OnOutfitSelectionButtonClicked", "OnHeadSelectionButtonClicked",
+                "OnConfirmButtonClicked", "OnBackButtonClicked");
             return template;
         }
 

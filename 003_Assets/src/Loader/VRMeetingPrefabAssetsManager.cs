@@ -106,10 +106,13 @@ namespace VRMeeting
                 }
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
                 public GameObject avatarColorSelectionMenuPrefab => AvatarColorSelectionMenuTemplate.Fill(Get(nameof(avatarColorSelectionMenuPrefab), "AvatarColorSelectionMenuController"));
-                public GameObject avatarHeadSelectionMenuPrefab => Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController");
-                public GameObject avatarOutfitSelectionMenuPrefab => Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController");
+                public GameObject avatarHeadSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController"),
+                    "OnAvatarHeadButtonClicked/8", "OnUseAppButtonClicked", "OnOutfitSelectionButtonClicked", "OnColorSelectionButtonClicked", "OnConfirmButtonClicked", "OnBackButtonClicked");
+                public GameObject avatarOutfitSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController"),
+                    "OnOutfitTypeSelected/4", "OnColorSelectionButtonClicked", "OnHeadSelectionButtonClicked", "OnConfirmButtonClicked", "OnBackButtonClicked");
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab), "Camera");
-                public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView");
+                public GameObject avatarSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView"),
+                    "OnAvatarSelected/8", "OnGenderSelected", "OnConfirmButtonClicked", "OnRecalibrateButtonClicked");
                 public GameObject bigScreenWebBrowserPrefab => Get(nameof(bigScreenWebBrowserPrefab), "BigScreenWebBrowserController");
                 public GameObject brbMenuPrefab => Get(nameof(brbMenuPrefab), "BRBMenuController");
                 public GameObject calibrationMenuPrefab => Get(nameof(calibrationMenuPrefab), "CalibrationMenuController");
