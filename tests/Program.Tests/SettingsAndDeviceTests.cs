@@ -265,7 +265,6 @@ namespace Program.Tests
 
             // the user drags the page's volume slider to 20 and lets it go
             AppSession.Part<UnityEngine.UI.Slider>(audio, "environmentSoundVolumeSlider").value = 20f;
-            audio.OnSliderValueChanged(20f);
             audio.OnSliderValueStopChange();
             EngineHost.RunFrames(2);
 
@@ -289,8 +288,8 @@ namespace Program.Tests
             var privacy = OpenRoomSettingsPage<VRMeeting.NewLobby.SettingsMenu.Privacy.PDSPrivacySettingsMenuController>(m => m.OnPrivacySettingPressed());
             Assert.True(AppSession.Part<GameObject>(privacy, "applicationUsageTrackingButtonPressed").activeSelf);
 
-            privacy.OnDoNotDisturbPressed();
-            privacy.OnApplicationUsageTrackingPressed();
+            foreach (string button in new[] { "doNotDisturbButton", "applicationUsageTrackingButtonPressed" })
+                AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(privacy, button).OnPressDown(Hand.RIGHT, new InputInfo());
             EngineHost.RunFrames(2);
 
             Assert.True(AppSession.Part<GameObject>(privacy, "doNotDisturbButtonPressed").activeSelf);

@@ -251,6 +251,14 @@ namespace VRMeeting
                 {
                     get
                     {
+                        // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler.
+                        foreach (string setting in new[] { "DoNotDisturb", "AllowPrivateTalk", "LocationAllow", "LocationNever", "AgoraProxy", "SafeZone",
+                            "SafeZoneSizePersonal", "SafeZoneSizeSocial", "SafeZoneMute", "SafeZoneNameplateCard", "EncryptWhileSharing", "GlobalSearch",
+                            "ShowOnlineStatus", "ApplicationUsageTracking" })
+                        {
+                            string field = "PDSPrivacySettingsMenuView." + char.ToLower(setting[0]) + setting.Substring(1) + "Button";
+                            PrefabTemplates.PressedMethods[field] = PrefabTemplates.PressedMethods[field + "Pressed"] = new[] { "On" + setting + "Pressed" };
+                        }
                         // The settings menu and its pages, each page a child with its controller and view.
                         GameObject template = Get(nameof(pdsStackUiPanelSettingsTemplate), "PDSGlobalSettingsMenuController", "PDSGlobalSettingsMenuView",
                             "privacySettingsMenuController/PDSPrivacySettingsMenuController", "privacySettingsMenuController/PDSPrivacySettingsMenuView",
@@ -266,7 +274,10 @@ namespace VRMeeting
                         var powerSave = template.transform.Find("powerSaveDropDown").GetComponent<TMPro.TMP_Dropdown>();
                         if (powerSave.options.Count == 0)
                         {
-                            template.transform.Find("environmentSoundVolumeSlider").GetComponent<UnityEngine.UI.Slider>().maxValue = 100;
+                            var volume = template.transform.Find("environmentSoundVolumeSlider").GetComponent<UnityEngine.UI.Slider>();
+                            volume.maxValue = 100;
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(volume.onValueChanged,
+                                template.GetComponentInChildren<Menu.PDSAudioSettingsMenuController>(true).OnSliderValueChanged);
                             powerSave.AddOptions(new System.Collections.Generic.List<string> { "", "", "", "" });
                             var caption = new GameObject("Label");
                             caption.transform.SetParent(powerSave.transform, false);
