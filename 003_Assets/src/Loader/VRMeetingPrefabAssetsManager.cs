@@ -106,10 +106,13 @@ namespace VRMeeting
                 }
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
                 public GameObject avatarColorSelectionMenuPrefab => AvatarColorSelectionMenuTemplate.Fill(Get(nameof(avatarColorSelectionMenuPrefab), "AvatarColorSelectionMenuController"));
-                public GameObject avatarHeadSelectionMenuPrefab => Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController");
-                public GameObject avatarOutfitSelectionMenuPrefab => Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController");
+                public GameObject avatarHeadSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController"),
+                    "OnAvatarHeadButtonClicked/8", "OnUseAppButtonClicked", "OnOutfitSelectionButtonClicked", "OnColorSelectionButtonClicked", "OnConfirmButtonClicked", "OnBackButtonClicked");
+                public GameObject avatarOutfitSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController"),
+                    "OnOutfitTypeSelected/4", "OnColorSelectionButtonClicked", "OnHeadSelectionButtonClicked", "OnConfirmButtonClicked", "OnBackButtonClicked");
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab), "Camera");
-                public GameObject avatarSelectionMenuPrefab => Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView");
+                public GameObject avatarSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView"),
+                    "OnAvatarSelected/8", "OnGenderSelected", "OnConfirmButtonClicked", "OnRecalibrateButtonClicked");
                 public GameObject bigScreenWebBrowserPrefab => Get(nameof(bigScreenWebBrowserPrefab), "BigScreenWebBrowserController");
                 public GameObject brbMenuPrefab => Get(nameof(brbMenuPrefab), "BRBMenuController");
                 public GameObject calibrationMenuPrefab => Get(nameof(calibrationMenuPrefab), "CalibrationMenuController");
@@ -248,6 +251,14 @@ namespace VRMeeting
                 {
                     get
                     {
+                        // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler.
+                        foreach (string setting in new[] { "DoNotDisturb", "AllowPrivateTalk", "LocationAllow", "LocationNever", "AgoraProxy", "SafeZone",
+                            "SafeZoneSizePersonal", "SafeZoneSizeSocial", "SafeZoneMute", "SafeZoneNameplateCard", "EncryptWhileSharing", "GlobalSearch",
+                            "ShowOnlineStatus", "ApplicationUsageTracking" })
+                        {
+                            string field = "PDSPrivacySettingsMenuView." + char.ToLower(setting[0]) + setting.Substring(1) + "Button";
+                            PrefabTemplates.PressedMethods[field] = PrefabTemplates.PressedMethods[field + "Pressed"] = new[] { "On" + setting + "Pressed" };
+                        }
                         // The settings menu and its pages, each page a child with its controller and view.
                         GameObject template = Get(nameof(pdsStackUiPanelSettingsTemplate), "PDSGlobalSettingsMenuController", "PDSGlobalSettingsMenuView",
                             "privacySettingsMenuController/PDSPrivacySettingsMenuController", "privacySettingsMenuController/PDSPrivacySettingsMenuView",
@@ -263,7 +274,10 @@ namespace VRMeeting
                         var powerSave = template.transform.Find("powerSaveDropDown").GetComponent<TMPro.TMP_Dropdown>();
                         if (powerSave.options.Count == 0)
                         {
-                            template.transform.Find("environmentSoundVolumeSlider").GetComponent<UnityEngine.UI.Slider>().maxValue = 100;
+                            var volume = template.transform.Find("environmentSoundVolumeSlider").GetComponent<UnityEngine.UI.Slider>();
+                            volume.maxValue = 100;
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(volume.onValueChanged,
+                                template.GetComponentInChildren<Menu.PDSAudioSettingsMenuController>(true).OnSliderValueChanged);
                             powerSave.AddOptions(new System.Collections.Generic.List<string> { "", "", "", "" });
                             var caption = new GameObject("Label");
                             caption.transform.SetParent(powerSave.transform, false);
