@@ -195,7 +195,7 @@ namespace Program.Tests
                 var entered = new List<int>();
                 Callback<GoingToEnterAppStateEvent> enter = e => entered.Add(e.stateToEnter);
                 EventBus.StartListeningEvent(enter);
-                dialog.OnClickConfirm();
+                MeetingPlatformTests.Click(dialog, "ClickConfirm");
                 EngineHost.RunFrames(5);
                 EventBus.StopListeningEvent(enter);
 
