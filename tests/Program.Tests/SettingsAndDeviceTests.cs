@@ -369,6 +369,21 @@ namespace Program.Tests
             Assert.Contains(lines, l => l.Contains("[SendLogCanvasController::OnEnable]"));
         }
 
+        // Job 53 in the room: the settings' help page's Send log opens the upload-log menu, whose send button uploads the log.
+        [Fact]
+        public void RoomHelpPageSendLogUploadsTheLog()
+        {
+            Boot();
+            IntoRoom();
+            var help = OpenRoomSettingsPage<PDSHelpSettingsMenuController>(m => m.OnHelpSettingPressed());
+            AppSession.Part<UnityEngine.UI.Button>(help, "SendLogPressed").onClick.Invoke();
+            EngineHost.RunFrames(2);
+            AppSession.Part<UnityEngine.UI.Button>(FindObjectOfType<UploadLogMenuController>(), "SendButtonClicked").onClick.Invoke();
+            session.RunUntil(() => backend.UploadedLogs.Count == 1, "the log was not sent", 20000);
+            Assert.Contains(backend.UploadedLogs[0].Files.SelectMany(file => ZippedLines(file.Content, backend.UploadedLogs[0].Fields["DestPath"])),
+                l => l.Contains("[PDSHelpSettingsMenuController::OnSendLogPressed]"));
+        }
+
         // The log shipper can't be reached: the send-log page shows the network error.
         [Fact]
         public void LobbySendLogToAnUnreachableShipperShowsTheNetworkError()

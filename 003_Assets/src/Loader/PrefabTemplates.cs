@@ -272,6 +272,8 @@ namespace VRMeeting
             { "VfbDropDownItemView", new[] { "OnDropDownItemBtnClick" } },
             { "VfbSingleSpaceItemController", new[] { "OnSingleSpaceItemClick" } },
             { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress" } },
+            { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed" } },
+            { "UploadLogMenuController", new[] { "OnSendButtonClicked" } },
         };
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
