@@ -31,8 +31,6 @@ namespace Program.Tests
             session?.Dispose();
         }
 
-        private static void Trigger<T>(T e) => EventBus.TriggerEvent(e);
-
         // Into the room: the app started with the account signed in on the platform, the lobby reached, and the room's ID and
         // password typed into the lobby's login menu; the app runs until the online room has created its devices.
         private void EnterRoom(string accountId = "alice-id", RuntimePlatform platform = RuntimePlatform.LinuxPlayer, string headset = null)
@@ -44,12 +42,6 @@ namespace Program.Tests
             EngineHost.RunFrames(30);
         }
 
-        // What a view shows of its data.
-        private static T Read<T>(object target, string field)
-        {
-            return (T)target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
-        }
-
         private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
         // Job 27: the room owner picks a visible group in the placed objects panel: the room's display group is saved on the
@@ -58,15 +50,19 @@ namespace Program.Tests
         public void DisplayGroupPickedInThePlacedObjectsPanelIsSavedAndOthersChangesApplied()
         {
             EnterRoom();
-            var group1 = UnityEngine.Object.FindObjectsOfType<VRMeeting.PlacedObjects.GroupDropDownItem>(true)
-                .Single(item => Read<int>(item, "groupIndex") == (int)VRMeeting.PlacedObjects.VisibleGroup.Group1);
+            var group1 = UnityEngine.Object.FindObjectsOfType<VRMeeting.PlacedObjects.GroupDropDownItem>()
+                .Single(item => AppSession.Part<TMPro.TextMeshProUGUI>(item, "itemText").text == "Group1");
 
-            group1.OnVisibleGroupItemClicked();
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(group1, "interactButton").OnPressDown(Hand.RIGHT, new InputInfo());
             session.RunUntil(() => backend.GetDisplayGroup(RoomToken) == "Group1", "the display group saved", 20000);
             session.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group1", "the room's display group");
 
-            Trigger(new VRMeeting.PlacedObjects.VRMeetingMultiplayerChangeRoomDisplayGroupEvent("bob-id", "Group2"));
-            Assert.Equal("Group2", VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup);
+            // Bob's client sends his change to the others in the room, as the room's multiplayer manager sends it
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            PhotonNetwork.NetworkingClient.RpcFrom(bob, UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().photonView.ViewID, "RpcSynMessage",
+                (int)NetworkTargets.OTHERS, (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageChangeRoomDisplayGroupEvent,
+                SerializationHelper<VRMeetingMultiplayerChangeRoomDisplayGroupMessage>.SerializeToBytes(new VRMeetingMultiplayerChangeRoomDisplayGroupMessage("bob-id", 1, "Group2")));
+            session.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group2", "Bob's display group");
         }
 
         // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage, each in the list of its
@@ -77,8 +73,7 @@ namespace Program.Tests
             EnterRoom();
             backend.AddFile("alice-id", "spec.pdf", "document", 1000);
             backend.AddFile("alice-id", "photo.jpg", "image", 2000);
-            Trigger(new PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
-            var panel = UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
+            var panel = OpenFileBrowserFromTheControlBar();
             ShowCategory(session, panel, "document");
             Assert.Equal(new[] { "spec.pdf" }, Listed(panel));
             ShowCategory(session, panel, "image");
@@ -130,15 +125,18 @@ namespace Program.Tests
             var before = UnityEngine.Object.FindObjectsOfType<TWindow>();
             EngineHost.RunFrame();
             var panel = UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
-            if (panel == null)
-            {
-                Trigger(new PDSOpenFileBrowserPanelEvent(Hand.RIGHT, null));
-                panel = UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
-            }
+            panel = panel ?? OpenFileBrowserFromTheControlBar();
             ShowCategory(session, panel, category);
             Pick(panel, name);
             open(panel.GetComponentInChildren<TDisplayer>());
             return UnityEngine.Object.FindObjectsOfType<TWindow>().Except(before).SingleOrDefault();
+        }
+
+        // In viewer mode the control bar's file button opens the file browser.
+        private static PDSPanelFileBrowserController OpenFileBrowserFromTheControlBar()
+        {
+            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnFileBrowserButtonClick();
+            return UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
         }
 
         // Once the file browser has listed the account's files (its loading blocker gone), the tab of the category pressed.
@@ -176,8 +174,8 @@ namespace Program.Tests
         public void WebPanelOpensABookmarkedPageABookmarkIsKeptAndVideoLinksGoToTheirHandlers()
         {
             backend.AddBookmark("alice-id", "Docs", "https://docs.example.com/");
-            EnterRoom(platform: RuntimePlatform.WindowsPlayer);
-            Trigger(new VRMeeting.Events.PDS.UI.Panel.PDSOpenWebBrowserPanelEvent(Hand.RIGHT, null));
+            EnterRoomWithHeadset(RuntimePlatform.WindowsPlayer);
+            AppSession.Part<VRMeeting.SyncMenu.Panel.PDSWebPanelButtonMenuController>(OpenSyncMenu(), "Web").SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
             VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController bookmark = null;
             session.RunUntil(() => (bookmark = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>()) != null,
                 "the bookmarks listed", 20000);
@@ -207,9 +205,9 @@ namespace Program.Tests
         }
 
         // With a headset (VR mode, the controllers' input on) into the room.
-        private void EnterRoomWithHeadset()
+        private void EnterRoomWithHeadset(RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
         {
-            EnterRoom(headset: "VIVE Focus 3");
+            EnterRoom(platform: platform, headset: "VIVE Focus 3");
             session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuPocDevice>() != null, "no sync menu device");
             EngineHost.RunFrames(150);
         }

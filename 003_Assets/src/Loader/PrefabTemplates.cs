@@ -229,6 +229,8 @@ namespace VRMeeting
             { "PDSUserGuideFunction.userGuideButton", new[] { "ShowUserGuide" } },
             { "PDSSignoutFunction.signout", new[] { "Signout" } },
             { "PDSLeaveMeetingFunction.leaveBtn", new[] { "LeaveCurrentMeeting" } },
+            // a visible group's item in the placed objects panel's drop-down list
+            { "GroupDropDownItem.interactButton", new[] { "OnVisibleGroupItemClicked" } },
             // a contact's buttons: reject (or cancel the sent request), accept, add friend
             { "AddressBookContactItemView.buttonsRoot", new[] { "OnRejectButtonPress", "OnAcceptButtonPress", "OnAddFriendButtonPress" } },
         };
