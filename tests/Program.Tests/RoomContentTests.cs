@@ -53,7 +53,7 @@ namespace Program.Tests
             var group1 = UnityEngine.Object.FindObjectsOfType<VRMeeting.PlacedObjects.GroupDropDownItem>()
                 .Single(item => AppSession.Part<TMPro.TextMeshProUGUI>(item, "itemText").text == "Group1");
 
-            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(group1, "interactButton").OnPressDown(Hand.RIGHT, new InputInfo());
+            Press(group1, "interactButton");
             session.RunUntil(() => backend.GetDisplayGroup(RoomToken) == "Group1", "the display group saved", 20000);
             session.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group1", "the room's display group");
 
@@ -93,7 +93,7 @@ namespace Program.Tests
             int fileErrors = 0;
             session.Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
 
-            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "spec.pdf", "document", d => d.OnOpenBtnClick());
+            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "spec.pdf", "document", d => Press(d, "openBtn"));
             var page = pdf.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf>(true);
             session.RunUntil(() => page.CurrentTexture != null, "the first page", 20000);
             Assert.Equal((2, 40), (pdf.TotalPage, page.CurrentTexture.width));
@@ -108,18 +108,18 @@ namespace Program.Tests
             Assert.Equal("pdf", shared.Type);
             Assert.Contains("spec.pdf", shared.Data);
 
-            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => d.OnOpenBtnClick());
+            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => Press(d, "openBtn"));
             var shown = picture.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic>(true);
             session.RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
             Assert.Equal(30, shown.CurrentTexture.width);
 
             Assert.Equal(0, fileErrors);
-            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "broken.pdf", "document", d => d.OnOpenBtnClick());
+            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "broken.pdf", "document", d => Press(d, "openBtn"));
             session.RunUntil(() => fileErrors > 0, "the file request error", 20000);
         }
 
-        // Opens the file browser from the sync menu (unless it is open), picks the file in its category's list and presses the open button of its
-        // preview; the new content window.
+        // Opens the file browser with the control bar's file button (unless it is open), picks the file in its category's list and presses the open button of its
+        // preview once it is enabled; the new content window.
         internal static TWindow Open<TDisplayer, TWindow>(AppSession session, string name, string category, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
         {
             var before = UnityEngine.Object.FindObjectsOfType<TWindow>();
@@ -128,8 +128,16 @@ namespace Program.Tests
             panel = panel ?? OpenFileBrowserFromTheControlBar();
             ShowCategory(session, panel, category);
             Pick(panel, name);
-            open(panel.GetComponentInChildren<TDisplayer>());
+            var preview = panel.GetComponentInChildren<TDisplayer>();
+            session.RunUntil(() => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(preview, "openBtn").IsEnable, "the preview's open button");
+            open(preview);
             return UnityEngine.Object.FindObjectsOfType<TWindow>().Except(before).SingleOrDefault();
+        }
+
+        // A button of a window or panel pressed (its part of that name).
+        internal static void Press(Component owner, string button)
+        {
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(owner, button).OnPressDown(Hand.RIGHT, new InputInfo());
         }
 
         // In viewer mode the control bar's file button opens the file browser.
@@ -255,7 +263,7 @@ namespace Program.Tests
         {
             ShowCategory(session, panel, "model");
             Pick(panel, name);
-            panel.GetComponentInChildren<PDSFileDisplayerForModel>().OnOpenBtnClick();
+            Press(panel.GetComponentInChildren<PDSFileDisplayerForModel>(), "openBtn");
             RightController.ControllerObj.transform.SetPositionAndRotation(new Vector3(0f, 1.2f, 0f), Quaternion.Euler(30f, 0f, 0f));
             EngineHost.RunFrames(5);
             Press(ButtonId.TRIGGER);

@@ -186,16 +186,22 @@ namespace Program.Tests
             return (pc, window, JsonUtility.FromJson<VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.StartShareMessage>(pc.Asked));
         }
 
-        // Job 26: a movie of the account's storage, picked in the file browser and opened, plays in its window: the window's player
-        // streams the file from the address the file service gives, under its name and with the length of its movie header.
+        // Job 26: a movie of the account's storage, picked in the file browser (without spherical metadata it offers no 360 button)
+        // and opened, plays in its window: the window's player streams the file from the address the file service gives, under its
+        // name and with the length of its movie header (it asks for its HD version too, which isn't there).
         [Fact]
         public void MoviePickedInTheFileBrowserPlaysInItsWindow()
         {
             session = SyncMenuAndDialogTests.EnterRoom(backend);
             byte[] clip = Movie(90, spherical: false);
             backend.AddFile("alice-id", "clip.mp4", "video", clip.Length, clip);
-            var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "clip.mp4", "video", d => d.OnOpenBtnClick());
+            var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "clip.mp4", "video", d =>
+            {
+                Assert.False(Offers360(d));
+                RoomContentTests.Press(d, "openBtn");
+            });
             var player = PlayerOf("clip.mp4");
+            session.RunUntil(() => session.Logged("not find hd movie data"), "the HD version asked for");
             Assert.Equal(JalveVik.MovieTexture.State.Start, player.GetComponent<JalveVik.MovieTexture>().GetState());
             Assert.True(window.IsPlay && !window.Is360Video);
             Assert.Equal(clip, new System.Net.Http.HttpClient().GetByteArrayAsync(player.MediaPath.Path).Result);
@@ -213,7 +219,7 @@ namespace Program.Tests
             var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "dive.mp4", "video", d =>
             {
                 Assert.True(Offers360(d));
-                d.OnOpenAs360BtnClick();
+                RoomContentTests.Press(d, "openAs360VideoBtn");
             });
             var spheres = JalveVik.Video360SphereManager.Instance;
             var sphere = AppSession.Part<RenderHeads.Media.AVProVideo.ApplyToMesh>(spheres, "sphereObj");
@@ -227,28 +233,17 @@ namespace Program.Tests
             Assert.True(window.IsPlay && window.Is360Video);
         }
 
-        // Job 26's rules: a movie without spherical metadata offers no 360 button; a file that the file service can't read gives
-        // the file request error and nothing plays (the first movie's window asked for its HD version too, which isn't there);
-        // the error carries no message, so the error handling opens no dialog for it.
+        // Job 26's rules: a file that the file service can't read gives the file request error and nothing plays; the error
+        // carries no message, so the error handling opens no dialog for it.
         [Fact]
-        public void MovieOffersNo360ButtonAndAnUnreadableOneGivesTheFileError()
+        public void UnreadableMovieGivesTheFileError()
         {
             session = SyncMenuAndDialogTests.EnterRoom(backend);
-            backend.AddFile("alice-id", "clip.mp4", "video", 100, Movie(30, spherical: false));
             backend.AddFile("alice-id", "broken.mp4", "video", 100);
             int fileErrors = 0;
             session.Listen<VRMeeting.Events.UI.FileRequestErrorEvent>(e => fileErrors++);
-            RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "clip.mp4", "video", d =>
-            {
-                Assert.False(Offers360(d));
-                d.OnOpenBtnClick();
-            });
-            PlayerOf("clip.mp4");
-            session.RunUntil(() => session.Logged("not find hd movie data"), "the HD version asked for");
-            int errors = fileErrors;
-
-            RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "broken.mp4", "video", d => d.OnOpenBtnClick());
-            session.RunUntil(() => fileErrors > errors, "the file request error");
+            RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "broken.mp4", "video", d => RoomContentTests.Press(d, "openBtn"));
+            session.RunUntil(() => fileErrors > 0, "the file request error");
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<RenderHeads.Media.AVProVideo.MediaPlayer>(), p => p.MediaPath.Path?.EndsWith("broken.mp4") == true);
             Assert.False(VRMeeting.Dialog.VRMeetingDialogManager.instance.IsDialogOpened("FileRequestErrorDialog"));
         }

@@ -9,7 +9,6 @@ using VRMeeting.Events.UI;
 using VRMeeting.Events.ViewerMode;
 using VRMeeting.NoneVR;
 using VRMeeting.NoneVR.UICanvas;
-using VRMeeting.PDS.UI.Panel;
 using Xunit;
 
 namespace Program.Tests
@@ -53,9 +52,9 @@ namespace Program.Tests
         }
 
         // In the room the viewer canvas holds the avatar move controller, which turns the view while E is held and takes the
-        // walk while W is held, and the control bar, whose file button opens the file browser panel.
+        // walk while W is held (the control bar's file button: RoomContentTests).
         [Fact]
-        public void InTheRoomTheKeysTurnAndWalkTheAvatarAndTheControlBarOpensPanels()
+        public void InTheRoomTheKeysTurnAndWalkTheAvatar()
         {
             using (var session = SyncMenuAndDialogTests.EnterRoom(new BackendServer()))
             {
@@ -83,10 +82,6 @@ namespace Program.Tests
                 EventBus.StopListeningEvent(moved);
                 Assert.Equal(10, moves);
                 Assert.Equal(before, head.position);
-
-                canvas.GetComponentInChildren<ViewerInRoomControlBarController>().OnFileBrowserButtonClick();
-                EngineHost.RunFrames(5);
-                Assert.NotNull(Object.FindObjectOfType<PDSPanelFileBrowserController>());
 
                 SyncMenuAndDialogTests.LeaveRoom(session);
             }

@@ -231,6 +231,9 @@ namespace VRMeeting
             { "PDSLeaveMeetingFunction.leaveBtn", new[] { "LeaveCurrentMeeting" } },
             // a visible group's item in the placed objects panel's drop-down list
             { "GroupDropDownItem.interactButton", new[] { "OnVisibleGroupItemClicked" } },
+            // a file's preview in the file browser: open, and for a 360 movie open as 360
+            { "PDSFileDisplayerBase.openBtn", new[] { "OnOpenBtnClick" } },
+            { "PDSFileDisplayerForMov.openAs360VideoBtn", new[] { "OnOpenAs360BtnClick" } },
             // a contact's buttons: reject (or cancel the sent request), accept, add friend
             { "AddressBookContactItemView.buttonsRoot", new[] { "OnRejectButtonPress", "OnAcceptButtonPress", "OnAddFriendButtonPress" } },
         };
