@@ -143,7 +143,7 @@ namespace Program.Tests
         // In viewer mode the control bar's file button opens the file browser.
         private static PDSPanelFileBrowserController OpenFileBrowserFromTheControlBar()
         {
-            UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnFileBrowserButtonClick();
+            MeetingPlatformTests.Click(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "fileBrowserButton");
             return UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
         }
 

@@ -252,6 +252,7 @@ namespace VRMeeting
             { "ViewerInRoomControlBarView.inRoomUsersButton", new[] { "OnInRoomUsersButtonClick" } },
             { "ViewerInRoomControlBarView.calendarButton", new[] { "OnCalendarButtonClick" } },
             { "ViewerInRoomControlBarView.textChatButton", new[] { "OnTextChatButtonClick" } },
+            { "ViewerInRoomControlBarView.fileBrowserButton", new[] { "OnFileBrowserButtonClick" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
