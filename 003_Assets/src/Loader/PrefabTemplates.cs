@@ -229,6 +229,11 @@ namespace VRMeeting
             { "PDSUserGuideFunction.userGuideButton", new[] { "ShowUserGuide" } },
             { "PDSSignoutFunction.signout", new[] { "Signout" } },
             { "PDSLeaveMeetingFunction.leaveBtn", new[] { "LeaveCurrentMeeting" } },
+            // a visible group's item in the placed objects panel's drop-down list
+            { "GroupDropDownItem.interactButton", new[] { "OnVisibleGroupItemClicked" } },
+            // a file's preview in the file browser: open, and for a 360 movie open as 360
+            { "PDSFileDisplayerBase.openBtn", new[] { "OnOpenBtnClick" } },
+            { "PDSFileDisplayerForMov.openAs360VideoBtn", new[] { "OnOpenAs360BtnClick" } },
             // a contact's buttons: reject (or cancel the sent request), accept, add friend
             { "AddressBookContactItemView.buttonsRoot", new[] { "OnRejectButtonPress", "OnAcceptButtonPress", "OnAddFriendButtonPress" } },
             // the new lobby's menu buttons, its office list's refresh button, the height menu's arrows
@@ -247,6 +252,7 @@ namespace VRMeeting
             { "ViewerInRoomControlBarView.inRoomUsersButton", new[] { "OnInRoomUsersButtonClick" } },
             { "ViewerInRoomControlBarView.calendarButton", new[] { "OnCalendarButtonClick" } },
             { "ViewerInRoomControlBarView.textChatButton", new[] { "OnTextChatButtonClick" } },
+            { "ViewerInRoomControlBarView.fileBrowserButton", new[] { "OnFileBrowserButtonClick" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
