@@ -62,7 +62,6 @@ namespace Program.Tests
                 var canvas = VRMeeting2DMenuManager.instance.GetComponentInChildren<OnlineRoomStateCanvasController>();
                 Assert.NotNull(canvas);
 
-
                 Assert.NotNull(canvas.GetComponentInChildren<NoneVRAvatarMoveController>());
                 Transform head = VRSystem.instance.HmdManager.CameraHeadObj.transform;
                 float yaw = head.eulerAngles.y;
