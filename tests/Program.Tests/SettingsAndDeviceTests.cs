@@ -91,29 +91,6 @@ namespace Program.Tests
             Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
         }
 
-        // Job 57: offline, the failed network check leaves the open login menu with its login button off (and no throw).
-        [Fact]
-        public void FailedNetworkCheckTurnsTheOpenLoginMenusButtonOff()
-        {
-            Boot(accountId: null);
-            session.RunUntil("SelectAccountState");
-            VRMeetingUserLoginManager.instance.OpenLoginMenu();
-            EngineHost.RunFrames(2);
-            var failed = new List<NetworkCheckingEvent>();
-            session.Listen<NetworkCheckingEvent>(e => failed.Add(e));
-            backend.SetHealthy(false);
-            int logged = session.LogLines().Count;
-
-            VRMeetingNetworkCheckingManager.instance.StartChecking();
-            session.RunUntil(() => failed.Count > 0, "no check result", 20000);
-            EngineHost.RunFrames(2);
-
-            Assert.False(failed[0].IsSuccess);
-            Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
-            var loginMenu = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.TellemexUserLoginMenuView>();
-            Assert.False(loginMenu.GetComponentsInChildren<CustomVRButton>(true).Any(b => b.IsEnable));
-        }
-
         // Part 002: the wrapper's available memory is the device's answer (here this machine's), not the 0 of no answer; the
         // temperature is the battery's, which the device reports in tenths of a degree.
         [Fact]

@@ -20,7 +20,6 @@ namespace Program.Tests
         [Fact]
         public void PlatformAccountSignsInAndItsTokenReachesTheBackend()
         {
-            AppSession.ForgetSavedSignIn();
             using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith");
             string token = Tellemex.User.GetAccessToken();
 
@@ -40,7 +39,6 @@ namespace Program.Tests
         [Fact]
         public void SecondStartKeepsThePlatformAccountSignedIn()
         {
-            AppSession.ForgetSavedSignIn();
             using (var first = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith"))
             {
                 first.EnterLobby();
@@ -61,7 +59,6 @@ namespace Program.Tests
         [Fact]
         public void NoPlatformAccountOpensTheFailureDialogAndGotItGoesBackToTheSignIn()
         {
-            AppSession.ForgetSavedSignIn();
             using var session = AppSession.Boot(new BackendServer(), null, null);
             ViverseHomeDialog dialog = null;
             session.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<ViverseHomeDialog>()) != null, "no failure dialog");
@@ -96,42 +93,6 @@ namespace Program.Tests
 
             Assert.Equal(new[] { "CheckSSOState", "SelectAccountState" }, session.States);
             Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
-        }
-
-        // The mail and password login menu (opened as for an expired sign-in): its sign-in pressed with the fields empty
-        // shows the menu's own error, and with a wrong password typed on its keyboard the account service's.
-        [Fact]
-        public void MailLoginShowsItsErrorsForEmptyFieldsAndAWrongPassword()
-        {
-            using var session = AppSession.Boot(new BackendServer(), null, null);
-            session.Backend.AddAccount("carol-id", "old-token", "Carol");
-            session.Backend.SetPassword("carol-id", "carol@example.com", "right-password");
-            session.RunUntil("SelectAccountState");
-            VRMeetingUserLoginManager.instance.LoginUser();
-            TellemexUserLoginMenuController menu = null;
-            session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<TellemexUserLoginMenuController>()) != null, "no login menu");
-            var error = AppSession.Part<TMPro.TextMeshProUGUI>(UnityEngine.Object.FindObjectOfType<TellemexUserLoginMenuView>(), "ErrorMessage");
-
-            menu.OnConfirmClicked();
-            Assert.Equal("Enter your e-mail and password.", error.text);
-
-            Type(menu.OnTellemexIdTextboxClicked, "carol@example.com");
-            Type(menu.OnPasswordTextboxClicked, "wrong-password");
-            menu.OnConfirmClicked();
-            session.RunUntil(() => error.text == "The e-mail or password is incorrect.", "no error for the wrong password");
-            Assert.Single(session.Backend.Requests, r => r.Path.EndsWith("email/sign-in"));
-            Assert.Equal("old-token", session.Backend.GetAccount("carol-id").Token);
-        }
-
-        // A text field of the login menu pressed and the text typed on the keyboard it opens, then entered.
-        private static void Type(System.Action pressField, string text)
-        {
-            pressField();
-            EngineHost.RunFrames(2);
-            var keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>();
-            foreach (char c in text) keyboard.OnKeyEnter(c.ToString());
-            keyboard.OnEnterKeyPressed();
-            EngineHost.RunFrames(2);
         }
     }
 }

@@ -288,6 +288,7 @@ namespace VRMeeting
             "OnlineRoomStateCanvasController.SendLogUI", "OnlineRoomStateCanvasController.actionTutorialUI",
             "PDSContentWindowVirtualDesktopMenuController.remoteDesktopDisconnectDialog",
             "VersionCheckCavnasController.uiRootObject",
+            "LoadPersonalResourceStateCanvasView.altatroBusinessLegalUiRoot", "LoadPersonalResourceStateCanvasView.appUsageUiRoot",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
