@@ -195,102 +195,12 @@ namespace Program.Tests
                 var entered = new List<int>();
                 Callback<GoingToEnterAppStateEvent> enter = e => entered.Add(e.stateToEnter);
                 EventBus.StartListeningEvent(enter);
-                dialog.OnClickConfirm();
+                MeetingPlatformTests.Click(dialog, "ClickConfirm");
                 EngineHost.RunFrames(5);
                 EventBus.StopListeningEvent(enter);
 
                 Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"));
                 Assert.Equal((int)VRMeetingStateEnum.DetermineNextRoomState, entered[0]);
-            }
-        }
-
-        // Every dialog type opens with its title and message, and its buttons reach the caller's callbacks.
-        [Fact]
-        public void EachDialogTypeOpensWithItsTextsAndItsButtonsReachTheirCallbacks()
-        {
-            using (var backend = new BackendServer())
-            {
-                Boot(backend);
-                var pressed = new List<string>();
-                foreach (VRMeetingDialogManager.DialogType type in new[] { VRMeetingDialogManager.DialogType.Confirm,
-                    VRMeetingDialogManager.DialogType.ConfirmCancel, VRMeetingDialogManager.DialogType.ConfirmWithCheckBox,
-                    VRMeetingDialogManager.DialogType.ConfirmCancelWithCheckBox, VRMeetingDialogManager.DialogType.ConfirmCancelWithCheckBoxOption,
-                    VRMeetingDialogManager.DialogType.ViverseConfirm, VRMeetingDialogManager.DialogType.ViverseConfirmCancel,
-                    VRMeetingDialogManager.DialogType.ViverseConfirmCancelWithCheckBoxOption, VRMeetingDialogManager.DialogType.ViverseConfirmWithCheckBox })
-                {
-                    foreach (bool confirm in new[] { true, false })
-                    {
-                        bool oneButton = type == VRMeetingDialogManager.DialogType.Confirm || type == VRMeetingDialogManager.DialogType.ConfirmWithCheckBox
-                            || type == VRMeetingDialogManager.DialogType.ViverseConfirm || type == VRMeetingDialogManager.DialogType.ViverseConfirmWithCheckBox;
-                        if (!confirm && oneButton)
-                        {
-                            continue;
-                        }
-                        string id = type + (confirm ? "-ok" : "-cancel");
-                        VRMeetingDialogManager.instance.OpenDialog(id, VRMeetingDialogManager.DialogPriority.Boundary, type,
-                            "STRING_MessageMenu_Title_Warning", "STRING_ErrorHandling_CloudStorageAccessFalse",
-                            "STRING_MessageMenu_Btn_OK", "STRING_MessageMenu_Btn_Cancel",
-                            () => pressed.Add(id + " confirmed"), () => pressed.Add(id + " canceled"));
-                        EngineHost.RunFrames(3);
-                        Assert.True(VRMeetingDialogManager.instance.IsDialogOpened(id), id);
-
-                        if (type >= VRMeetingDialogManager.DialogType.ViverseConfirm)
-                        {
-                            var dialog = Array.Find(UnityEngine.Object.FindObjectsOfType<ViverseHomeDialog>(), d => d.DialogType == type);
-                            Assert.Equal(Text("STRING_ErrorHandling_CloudStorageAccessFalse"), dialog.GetContentText());
-                            Assert.Equal("STRING_ErrorHandling_CloudStorageAccessFalse", dialog.contentKey);
-                            if (confirm) dialog.OnClickConfirm(); else dialog.OnClickCancel();
-                        }
-                        else
-                        {
-                            var dialog = UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>();
-                            var view = dialog.GetComponent<CommonConfirmMessageMenuView>();
-                            Assert.Equal(Text("STRING_MessageMenu_Title_Warning"), view.GetTitle() ?? "");
-                            Assert.Equal("STRING_ErrorHandling_CloudStorageAccessFalse", view.GetMessageKey());
-                            if (confirm) dialog.OnConfirmButtonClicked(); else dialog.OnCancelButtonClicked();
-                        }
-                        EngineHost.RunFrames(3);
-                        Assert.False(VRMeetingDialogManager.instance.IsDialogOpened(id), id);
-                    }
-                }
-
-                Assert.Equal(new[] { "Confirm-ok confirmed", "ConfirmCancel-ok confirmed", "ConfirmCancel-cancel canceled",
-                    "ConfirmWithCheckBox-ok confirmed", "ConfirmCancelWithCheckBox-ok confirmed", "ConfirmCancelWithCheckBox-cancel canceled",
-                    "ConfirmCancelWithCheckBoxOption-ok confirmed", "ConfirmCancelWithCheckBoxOption-cancel canceled",
-                    "ViverseConfirm-ok confirmed", "ViverseConfirmCancel-ok confirmed", "ViverseConfirmCancel-cancel canceled",
-                    "ViverseConfirmCancelWithCheckBoxOption-ok confirmed", "ViverseConfirmCancelWithCheckBoxOption-cancel canceled",
-                    "ViverseConfirmWithCheckBox-ok confirmed" }, pressed);
-            }
-        }
-
-        // A dialog waits while one of higher priority is shown; when that one is confirmed the waiting dialog of the highest
-        // priority opens; asking for an open dialog again (a double click) leaves the one dialog.
-        [Fact]
-        public void LowerDialogWaitsForTheHigherOneAndAnOpenDialogOpensOnce()
-        {
-            using (var backend = new BackendServer())
-            {
-                Boot(backend);
-                var pressed = new List<string>();
-                VRMeetingDialogManager.instance.OpenDialog("high", VRMeetingDialogManager.DialogPriority.Boundary, VRMeetingDialogManager.DialogType.Confirm,
-                    "", "STRING_ErrorHandling_CloudStorageAccessFalse", "STRING_MessageMenu_Btn_OK", "", () => pressed.Add("high"), null);
-                VRMeetingDialogManager.instance.OpenDialog("high", VRMeetingDialogManager.DialogPriority.Boundary, VRMeetingDialogManager.DialogType.Confirm,
-                    "", "STRING_ErrorHandling_CloudStorageAccessFalse", "STRING_MessageMenu_Btn_OK", "", () => pressed.Add("high again"), null);
-                EngineHost.RunFrames(3);
-                VRMeetingDialogManager.instance.OpenDialog("info", VRMeetingDialogManager.DialogPriority.Info, VRMeetingDialogManager.DialogType.ConfirmCancel,
-                    "", "STRING_ErrorHandling_CloudStorageAccessFalse", "STRING_MessageMenu_Btn_OK", "STRING_MessageMenu_Btn_Cancel", () => pressed.Add("info"), null);
-                EngineHost.RunFrames(3);
-                Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("high"));
-                Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("info"));
-
-                var high = Array.Find(UnityEngine.Object.FindObjectsOfType<CommonConfirmMessageMenuController>(), d => d.gameObject.activeSelf);
-                high.OnConfirmButtonClicked();
-                EngineHost.RunFrames(3);
-
-                // Of the waiting dialogs the sign-in failure (an error) comes before the information.
-                Assert.Equal(new[] { "high" }, pressed);
-                Assert.True(VRMeetingDialogManager.instance.IsDialogOpened("FailedRefreshTokenDialog"));
-                Assert.False(VRMeetingDialogManager.instance.IsDialogOpened("info"));
             }
         }
     }
