@@ -70,7 +70,7 @@ namespace Program.Tests
             Assert.DoesNotContain(session.Backend.Requests, r => r.Path.Contains("user/"));
 
             session.States.Clear();
-            dialog.OnClickConfirm();
+            AppSession.Part<UnityEngine.UI.Button>(dialog, "ClickConfirm").onClick.Invoke();
             session.RunUntil("SelectAccountState");
 
             Assert.Equal(new[] { "DetermineNextRoomState", "LoadUserLoginSceneState", "CheckSSOState", "SelectAccountState" }, session.States);
