@@ -82,16 +82,6 @@ namespace Program.Tests
             return new AppSession(backend, accountId, publicName, agreed, platform, headset, args);
         }
 
-        // Deletes the account files that an earlier run of the app left (a first start on this device).
-        public static void ForgetSavedSignIn()
-        {
-            string folder = Path.Combine(Application.persistentDataPath, ViveRegisterApp.APP_DataFolderName);
-            foreach (var name in new[] { ViveRegisterApp.PID_SyncEncFile, ViveRegisterApp.PID_TellemexEncFile })
-            {
-                File.Delete(Path.Combine(folder, name));
-            }
-        }
-
         public void Dispose()
         {
             EventBus.StopListeningEvent(onEnter);
