@@ -21,7 +21,7 @@ namespace VRMeeting
                 if (entry.EndsWith("~"))
                 {
                     if (template.transform.Find(name) == null)
-                        UnityEventTools.AddPersistentListener(Child(template, name).AddComponent<Slider>().onValueChanged,
+                        UnityEventTools.AddPersistentListener(PrefabTemplates.Child(template.transform, name).AddComponent<Slider>().onValueChanged,
                             (UnityAction<float>)Delegate.CreateDelegate(typeof(UnityAction<float>), target, method));
                     continue;
                 }
@@ -29,9 +29,9 @@ namespace VRMeeting
                 for (int i = 0; i < Math.Max(count, 1); i++)
                 {
                     if (count == 0)
-                        Press(Child(template, name), target, method);
+                        Press(PrefabTemplates.Child(template.transform, name), target, method);
                     else
-                        Press(Child(template, name + i), target, method, i);
+                        Press(PrefabTemplates.Child(template.transform, name + i), target, method, i);
                 }
             }
             return template;
@@ -48,16 +48,6 @@ namespace VRMeeting
                     (UnityAction<int>)Delegate.CreateDelegate(typeof(UnityAction<int>), target, method), index.Value);
             else
                 UnityEventTools.AddPersistentListener(button.onClick, (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, method));
-        }
-
-        private static GameObject Child(GameObject template, string name)
-        {
-            Transform child = template.transform.Find(name);
-            if (child != null)
-                return child.gameObject;
-            var made = new GameObject(name);
-            made.transform.SetParent(template.transform, false);
-            return made;
         }
     }
 }

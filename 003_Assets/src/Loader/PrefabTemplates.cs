@@ -591,25 +591,29 @@ namespace VRMeeting
         // A UI button on the object (once) whose click calls the method.
         private static UnityEngine.UI.Button ClickButton(GameObject holder, Component component, string method, Transform root)
         {
-            UnityEngine.UI.Button button = holder.GetComponent<UnityEngine.UI.Button>();
-            if (button == null)
+            Component target = Target(component, method, root);
+            if (target != null)
             {
-                button = holder.AddComponent<UnityEngine.UI.Button>();
-                Listen(button.onClick, component, method, root);
+                MenuButtons.Press(holder, target, method);
             }
-            return button;
+            return holder.GetComponent<UnityEngine.UI.Button>() ?? holder.AddComponent<UnityEngine.UI.Button>();
         }
 
         // The event's persistent listener: the method of the component, or else of the template's component that has it.
         private static void Listen(UnityEngine.Events.UnityEvent pressed, Component component, string method, Transform root)
         {
-            Component target = component.GetType().GetMethod(method, Type.EmptyTypes) != null ? component
-                : Array.Find(root.GetComponentsInChildren<Component>(true), c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
+            Component target = Target(component, method, root);
             if (target != null)
             {
                 UnityEditor.Events.UnityEventTools.AddPersistentListener(pressed,
                     (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
             }
+        }
+
+        private static Component Target(Component component, string method, Transform root)
+        {
+            return component.GetType().GetMethod(method, Type.EmptyTypes) != null ? component
+                : Array.Find(root.GetComponentsInChildren<Component>(true), c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
         }
 
         private static bool IsFillable(Type type)
@@ -752,7 +756,7 @@ namespace VRMeeting
             return null;
         }
 
-        private static GameObject Child(Transform root, string name)
+        internal static GameObject Child(Transform root, string name)
         {
             Transform existing = root.Find(name);
             if (existing != null)
