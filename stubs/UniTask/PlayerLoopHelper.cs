@@ -32,6 +32,15 @@ namespace Cysharp.Threading.Tasks
         static bool armed;
         static int armedAtFrame;
 
+        // The engine's reset ends the run: the work waiting for its frames goes with the objects, as when play mode ends.
+        static PlayerLoopHelper()
+        {
+            UnityEngine.EngineHost.Resetting += () =>
+            {
+                lock (gate) { actions.Clear(); addedActions.Clear(); continuations.Clear(); armed = false; }
+            };
+        }
+
         public static SynchronizationContext UnitySynchronizationContext => UnityEngine.EngineHost.Context;
         public static bool IsMainThread => UnityEngine.EngineHost.IsMainThread;
 

@@ -149,12 +149,17 @@ namespace UnityEngine
             Application.RaiseFocus(focused);
         }
 
+        /// <summary>Raised as the engine resets, after its objects went: what a library keeps waiting for frames goes too.</summary>
+        public static event Action Resetting;
+
         public static void Reset()
         {
             // An object that a destroyed one makes while it goes (a singleton reached from OnDestroy) goes too.
             for (int pass = 0; pass < 3 && s_Roots.Count > 0; pass++)
                 foreach (var root in s_Roots.ToArray())
                     try { Lifecycle.DestroyGameObject(root); } catch (Exception e) { Debug.LogException(e); }
+            Resetting?.Invoke();
+            lock (s_FrameTasks) s_FrameTasks.Clear();
             lock (s_Roots) s_Roots.Clear();
             lock (s_Behaviours) s_Behaviours.Clear();
             lock (s_Assets) s_Assets.Clear();
