@@ -282,6 +282,18 @@ namespace VRMeeting
             { "UploadLogMenuController", new[] { "OnSendButtonClicked" } },
         };
 
+        // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler.
+        static PrefabTemplates()
+        {
+            foreach (string setting in new[] { "DoNotDisturb", "AllowPrivateTalk", "LocationAllow", "LocationNever", "AgoraProxy", "SafeZone",
+                "SafeZoneSizePersonal", "SafeZoneSizeSocial", "SafeZoneMute", "SafeZoneNameplateCard", "EncryptWhileSharing", "GlobalSearch",
+                "ShowOnlineStatus", "ApplicationUsageTracking" })
+            {
+                string field = "PDSPrivacySettingsMenuView." + char.ToLower(setting[0]) + setting.Substring(1) + "Button";
+                PressedMethods[field] = PressedMethods[field + "Pressed"] = new[] { "On" + setting + "Pressed" };
+            }
+        }
+
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
         private static readonly HashSet<string> PrefabAssetFields = new HashSet<string>
         {

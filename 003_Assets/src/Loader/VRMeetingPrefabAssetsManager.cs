@@ -251,14 +251,6 @@ namespace VRMeeting
                 {
                     get
                     {
-                        // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler.
-                        foreach (string setting in new[] { "DoNotDisturb", "AllowPrivateTalk", "LocationAllow", "LocationNever", "AgoraProxy", "SafeZone",
-                            "SafeZoneSizePersonal", "SafeZoneSizeSocial", "SafeZoneMute", "SafeZoneNameplateCard", "EncryptWhileSharing", "GlobalSearch",
-                            "ShowOnlineStatus", "ApplicationUsageTracking" })
-                        {
-                            string field = "PDSPrivacySettingsMenuView." + char.ToLower(setting[0]) + setting.Substring(1) + "Button";
-                            PrefabTemplates.PressedMethods[field] = PrefabTemplates.PressedMethods[field + "Pressed"] = new[] { "On" + setting + "Pressed" };
-                        }
                         // The settings menu and its pages, each page a child with its controller and view.
                         GameObject template = Get(nameof(pdsStackUiPanelSettingsTemplate), "PDSGlobalSettingsMenuController", "PDSGlobalSettingsMenuView",
                             "privacySettingsMenuController/PDSPrivacySettingsMenuController", "privacySettingsMenuController/PDSPrivacySettingsMenuView",
