@@ -22,6 +22,8 @@ namespace UnityEngine.Networking
         public const string kHttpVerbCREATE = "CREATE";
         public const string kHttpVerbDELETE = "DELETE";
 
+        static int s_InFlight;
+        internal static int InFlight => Volatile.Read(ref s_InFlight);
         static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler
         {
             AllowAutoRedirect = true,
@@ -112,6 +114,7 @@ namespace UnityEngine.Networking
             }
             else
             {
+                Interlocked.Increment(ref s_InFlight);
                 Task.Run(() => SendAsync(target));
             }
             return m_Operation;
@@ -220,6 +223,7 @@ namespace UnityEngine.Networking
             finally
             {
                 timeoutCts?.Dispose();
+                Interlocked.Decrement(ref s_InFlight);
             }
         }
 

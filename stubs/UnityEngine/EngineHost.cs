@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Action> s_FrameTasks = new List<Action>();
         static readonly EngineSynchronizationContext s_Context = new EngineSynchronizationContext();
         static int s_MainThread = -1;
+        static readonly System.Diagnostics.Stopwatch s_FrameClock = System.Diagnostics.Stopwatch.StartNew();
         static bool s_InFrame;
 
         /// <summary>The context that queues continuations onto the frame loop.</summary>
@@ -45,9 +46,17 @@ namespace UnityEngine
         public static void RunFrame()
         {
             if (s_InFrame) throw new InvalidOperationException("RunFrame called from inside a frame");
-            var previous = SynchronizationContext.Current;
+            // The frame thread keeps the engine's context between frames too, as Unity's main thread does: what the host
+            // does there (a press) continues its awaits on the frame thread.
             SynchronizationContext.SetSynchronizationContext(s_Context);
             s_MainThread = Thread.CurrentThread.ManagedThreadId;
+            // A frame takes real time while a web request is out, so the code's timeouts in game time wait as long as Unity's do.
+            if (UnityEngine.Networking.UnityWebRequest.InFlight > 0)
+            {
+                long wait = (long)(FrameTime * 1000) - s_FrameClock.ElapsedMilliseconds;
+                if (wait > 0) Thread.Sleep((int)wait);
+            }
+            s_FrameClock.Restart();
             s_InFrame = true;
             try
             {
@@ -70,7 +79,6 @@ namespace UnityEngine
             finally
             {
                 s_InFrame = false;
-                if (previous != null && previous != s_Context) SynchronizationContext.SetSynchronizationContext(previous);
             }
         }
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }

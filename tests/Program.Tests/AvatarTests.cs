@@ -198,7 +198,8 @@ namespace Program.Tests
             var data = Newtonsoft.Json.Linq.JObject.Parse(saved.Data);
             Assert.Equal(("upperbody_male_id_5", "lowerbody_male_id_2"), ((string)data["upperBodyStyle"], (string)data["lowerBodyStyle"]));
             Assert.Equal(("1F2A44", 0.25f), ((string)data["upperBodyColor"], (float)data["bodyTypeFatRate"]));
-            Assert.DoesNotContain(session.LogLines(), line => line.Contains("Exception: "));
+            string exceptions = string.Join("\n", session.LogLines().Where(line => line.Contains("Exception: ")));
+            Assert.True(exceptions.Length == 0, exceptions);
         }
 
         // The colour menu shows the colours of the avatar's outfit type, and its item the outfit in that colour; a shirt
