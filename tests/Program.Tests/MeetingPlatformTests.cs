@@ -382,18 +382,12 @@ namespace Program.Tests
             Assert.Contains(OpenCalendar(), title => title.Contains("design review"));
         }
 
-        // A button pressed in the frame loop, where the app's awaited requests go on.
-        internal static void Press(Action handler)
-        {
-            EngineHost.Context.Post(_ => handler(), null);
-            EngineHost.RunFrames(2);
-        }
-
-        // The button of that name that the owner's prefab wires, pressed (a control bar's, or one named after its handler).
+        // The button of that name that the owner's prefab wires, pressed (a control bar's, or one named after its handler); two
+        // frames go by.
         internal static void Click(Component owner, string button)
         {
-            var pressed = AppSession.Part<Button>(owner, button);
-            Press(pressed.onClick.Invoke);
+            AppSession.Part<Button>(owner, button).onClick.Invoke();
+            EngineHost.RunFrames(2);
         }
 
         // The reminder of a session that has ended is taken off the backend and shows nothing.
