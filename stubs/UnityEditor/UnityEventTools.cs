@@ -28,5 +28,17 @@ namespace UnityEditor.Events
         {
             unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument);
         }
+
+        // A persistent listener with the bool argument set in the inspector.
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument);
+        }
+
+        // A persistent listener that takes none of the event's arguments (a toggle's change calling a method without one).
+        public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
+        }
     }
 }
