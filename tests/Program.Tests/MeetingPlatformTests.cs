@@ -75,11 +75,18 @@ namespace Program.Tests
             return panel.GetComponentsInChildren<RolesAndPermissionsUserItemCtrl>(true).FirstOrDefault(item => item.CurrentUserId == userId);
         }
 
-        // A user's lock dialog, opened from the user's row (its "more" button, then its lock button).
+        // A button of a user's row menu pressed: the row's "more" button, then the menu's button.
+        private static void PressRowMenu(RolesAndPermissionsPanelController panel, string userId, string button)
+        {
+            RoomContentTests.Press(Row(panel, userId), "moreBtn");
+            RoomContentTests.Press(Row(panel, userId), button);
+            EngineHost.RunFrames(2);
+        }
+
+        // A user's lock dialog, opened from the user's row menu.
         private static IndividualControlDialogCtrl OpenLockDialog(RolesAndPermissionsPanelController panel, string userId)
         {
-            Click(Row(panel, userId), "MoreBtnClick");
-            Click(Row(panel, userId), "OpenDialogBtnClick");
+            PressRowMenu(panel, userId, "openDialogBtn");
             return AppSession.Part<IndividualControlDialogCtrl>(panel, "individualControlDialogCtrl");
         }
 
@@ -129,11 +136,38 @@ namespace Program.Tests
             var panel = OpenRolesPanel(2);
             int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
 
-            Click(Row(panel, "bob-id"), "AssignCoOwnerBtnClick");
+            PressRowMenu(panel, "bob-id", "assignCoOwnerBtn");
             Click(AppSession.Part<CommonDialogCtrl>(panel, "assignCoOwnerDialogCtrl"), "ConfirmBtnClick");
 
             Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Key == bob.ActorNumber
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlAssignCoHost));
+        }
+
+        // Job 39: the host picks "kick" in a participant's row menu and confirms: that player is told to leave; the panel's
+        // remove-all button, confirmed, tells the room's guests to leave; its clear-objects button, confirmed, clears my windows.
+        [Fact]
+        public void HostKicksRemovesGuestsAndClearsObjectsFromTheRolesPanel()
+        {
+            EnterRoom("room-1", "host-1");
+            var bob = AppSession.OtherPlayerJoins("bob-id", "bob-id");
+            var panel = OpenRolesPanel(2);
+            var kickDialog = AppSession.Part<KickUserDialogCtrl>(panel, "kickUserDialogCtrl");
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+
+            PressRowMenu(panel, "bob-id", "kickUserBtn");
+            Click(kickDialog, "ConfirmBtnClick");
+            Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Key == bob.ActorNumber
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlKickSingleGuest));
+
+            RoomContentTests.Press(panel, "removeAllBtn");
+            Click(kickDialog, "ConfirmBtnClick");
+            Assert.NotEmpty(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlRemoveAllGuests));
+
+            bool cleared = false;
+            session.Listen<VRMeeting.Events.PDS.UI.ContentWindow.PDSClearSelfPublishedWindowsEvent>(e => cleared = true);
+            Click(panel, "ClearObjectBtnClick");
+            Click(AppSession.Part<ClearObjectDialogCtrl>(panel, "clearObjectDialogCtrl"), "ConfirmBtnClick");
+            Assert.True(cleared);
         }
 
         // A lock pressed twice by mistake is taken off again: the participant is unmuted on the backend.

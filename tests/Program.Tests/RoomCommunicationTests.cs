@@ -188,7 +188,7 @@ namespace Program.Tests
             Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
         }
 
-        // Job 25: in the room the viewer's emoji button (its control bar's react panel) shows my emoji over me; another
+        // Job 25: in the room the viewer's emoji button (in the react panel its control bar's react toggle opens) shows my emoji over me; another
         // player's emoji, sent by that player's client through the room, shows over theirs.
         [Fact]
         public void EmojiShowsOverMeAndAnotherPlayersOverTheirs()
@@ -196,8 +196,9 @@ namespace Program.Tests
             using var app = new CommunicateApp(null);
             app.IntoRoom();
             var controlBar = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>();
-            controlBar.GetComponentInChildren<VRMeeting.NoneVR.UICanvas.ViewerReactEmojiController>(true).OnEmojiButtonClick(EmojiType.Happy);
-            EngineHost.RunFrames(3);
+            AppSession.Part<UnityEngine.UI.Toggle>(controlBar, "reactToggle").isOn = true;
+            Assert.True(AppSession.Part<GameObject>(controlBar, "reactPanelObject").activeSelf);
+            C(controlBar, "Happy");
             EmojiSpawner mine = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "alice-id");
             Assert.Equal((EmojiType.Happy, true), (mine.CurrentEmojiType, mine.IsSelf));
 
@@ -226,7 +227,7 @@ namespace Program.Tests
             VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl row = null;
             app.Session.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl>()
                 .FirstOrDefault(i => i.CurrentUserId == "bob-id")) != null, "Bob is not listed in the roles panel");
-            C(row, "ItemClick");
+            RoomContentTests.Press(row, "userItemBtn");
             C(AppSession.Part<VRMeeting.HostControl.UI.DontShowAgainDialogCtrl>(row, "privateTalkDialogCtrl"), "ConfirmBtnClick");
             Assert.False(privateTalk.IsPrivateTalking());
             FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkResponse,

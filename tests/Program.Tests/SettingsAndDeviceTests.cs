@@ -220,7 +220,7 @@ namespace Program.Tests
         // In the room the control bar's settings button opens the settings menu, whose page button opens the page.
         private T OpenRoomSettingsPage<T>(Action<PDSGlobalSettingsMenuController> pageButton) where T : Component
         {
-            FindObjectOfType<ViewerInRoomControlBarController>().OnSettingButtonClick();
+            MeetingPlatformTests.Click(FindObjectOfType<ViewerInRoomControlBarController>(), "settingsButton");
             EngineHost.RunFrames(5);
             Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), session.Trace());
             pageButton(FindObjectOfType<PDSGlobalSettingsMenuController>());

@@ -79,11 +79,11 @@ namespace Program.Tests
         {
             if (VRSystem.instance.IsNonVRMode)
             {
-                UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>().OnQuitButtonClick();
+                MeetingPlatformTests.Click(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "quitButton");
                 VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController dialog = null;
                 session.RunUntil(() => (dialog = UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController>()
                     .FirstOrDefault(d => d.DialogGoal == VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController.DlgGoal.NonVrInRoomQuit)) != null, "no leave dialog");
-                dialog.OnConfirmClick(false);
+                RoomContentTests.Press(dialog, "confirmBtn");
             }
             else
             {

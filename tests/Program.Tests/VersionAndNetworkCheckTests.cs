@@ -72,7 +72,7 @@ namespace Program.Tests
             session.EnterLobby();
             session.JoinRoom("123456789", "4321");
 
-            session.Find<ViewerInRoomControlBarController>().OnSettingButtonClick();
+            MeetingPlatformTests.Click(session.Find<ViewerInRoomControlBarController>(), "settingsButton");
             session.Find<PDSGlobalSettingsMenuController>().OnVersionWarningButtonPressed();
             Assert.True(Overlay().activeSelf);
             UnityEngine.Object.FindObjectOfType<VersionCheckCavnasController>().OnCancelClick();

@@ -85,5 +85,31 @@ namespace Program.Tests
                 SyncMenuAndDialogTests.LeaveRoom(session);
             }
         }
+
+        // Jobs 16, 42 and 28: in the room the control bar's mute button mutes my mic and unmutes it again, its map button asks
+        // for the minimap (which the room scene's floor data would show), and the web view button of the tools panel (its tools toggle) opens a web page window.
+        [Fact]
+        public void TheControlBarsMuteMapAndWebViewButtonsReachTheirFunctions()
+        {
+            using (var session = SyncMenuAndDialogTests.EnterRoom(new BackendServer()))
+            {
+                var controlBar = Object.FindObjectOfType<ViewerInRoomControlBarController>();
+                var voice = VRMeetingVoiceChatManager.instance;
+                session.RunUntil(() => voice.IsJoinedVoiceChatSession(), "the voice chat did not join the room");
+                MeetingPlatformTests.Click(controlBar, "muteButton");
+                Assert.True(voice.IsLocalPlayerMute());
+                MeetingPlatformTests.Click(controlBar, "muteButton");
+                Assert.False(voice.IsLocalPlayerMute());
+
+                bool mapAsked = false;
+                session.Listen<VRMeeting.Events.Minimap.OpenMinimapEvent>(e => mapAsked = true);
+                MeetingPlatformTests.Click(controlBar, "mapButton");
+                Assert.True(mapAsked);
+
+                AppSession.Part<UnityEngine.UI.Toggle>(controlBar, "toolsToggle").isOn = true;
+                MeetingPlatformTests.Click(controlBar, "webViewButton");
+                session.RunUntil(() => Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>() != null, "no web page window");
+            }
+        }
     }
 }

@@ -207,6 +207,9 @@ namespace VRMeeting
                 "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
             { "RolesAndPermissionsPanelController.lockBtnRoot", new[] { "RolesAndPermissionsLockBtnCtrl.lockCommand",
                 "LockAll", "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
+            // the viewer's react panel: one button an emoji
+            { "ViewerReactEmojiController.emojiButtons", new[] { "EmojiButtonItem.emojiType",
+                "Happy", "ThumbsDown", "Laughing", "Shocked", "Heart", "Skeptical", "Cool", "ThumbsUp", "Sad", "Clap" } },
         };
 
         // The lists of units that the prefab holds in full (the code does not clone them), by field: their number.
@@ -216,7 +219,7 @@ namespace VRMeeting
         };
 
         // The buttons that a prefab's inspector wires to a method, by "ComponentType.fieldName": the method that a press calls (a
-        // persistent listener on the button's pressedEvent), of the component naming the field or else of the template's component
+        // persistent listener on the button's pressedEvent or onClick, on a toggle's change), of the component naming the field or else of the template's component
         // that has it. One method: the field's own button (of a GameObject field, its object's); several: the field's object
         // holds a button for each, in that order, named after its method ("OnAddFriendButtonPress": "AddFriendButton").
         public static readonly Dictionary<string, string[]> PressedMethods = new Dictionary<string, string[]>
@@ -253,15 +256,44 @@ namespace VRMeeting
             { "ViewerInRoomControlBarView.calendarButton", new[] { "OnCalendarButtonClick" } },
             { "ViewerInRoomControlBarView.textChatButton", new[] { "OnTextChatButtonClick" } },
             { "ViewerInRoomControlBarView.fileBrowserButton", new[] { "OnFileBrowserButtonClick" } },
+            { "ViewerInRoomControlBarView.perspectiveSwitchButton", new[] { "OnPerspectiveSwitchButtonClick" } },
+            { "ViewerInRoomControlBarView.mapButton", new[] { "OnMapButtonClick" } },
+            { "ViewerInRoomControlBarView.toolsToggle", new[] { "OnToolsToggleChange" } },
+            { "ViewerInRoomControlBarView.contentWindowButton", new[] { "OnContentWindowButtonClick" } },
+            { "ViewerInRoomControlBarView.muteButton", new[] { "OnMuteButtonClick" } },
+            { "ViewerInRoomControlBarView.reactToggle", new[] { "OnReactToggleChange" } },
+            { "ViewerInRoomControlBarView.settingsButton", new[] { "OnSettingButtonClick" } },
+            { "ViewerInRoomControlBarView.remoteDesktopButton", new[] { "OnRemoteDesktopButtonClick" } },
+            { "ViewerInRoomControlBarView.sharedItemsButton", new[] { "OnSharedItemButtonClick" } },
+            { "ViewerInRoomControlBarView.webViewButton", new[] { "OnWebViewButtonClick" } },
+            { "ViewerInRoomControlBarView.liveCaptionButton", new[] { "OnLiveCaptionButtonClick" } },
+            { "ViewerInRoomControlBarView.reactStandButton", new[] { "OnReactStandButtonClick" } },
+            { "ViewerInRoomControlBarView.reactSitButton", new[] { "OnReactSitButtonClick" } },
+            { "ViewerInRoomControlBarView.quitButton", new[] { "OnQuitButtonClick" } },
+            // the viewer's message dialog (the control bar's leave asks in it)
+            { "CommonMessageDlgCanvasController.confirmBtn", new[] { "OnConfirmClick" } },
+            { "CommonMessageDlgCanvasController.cancelBtn", new[] { "OnCancelClick" } },
+            // the roles panel that the users button opens: its close, remove-all-guests and search buttons, and a user's row (private
+            // talk, its more menu and the menu's lock dialog, co-owner and kick buttons)
+            { "RolesAndPermissionsPanelView.closeBtn", new[] { "OnCloseBtnClick" } },
+            { "RolesAndPermissionsPanelView.mobileCloseBtn", new[] { "OnCloseBtnClick" } },
+            { "RolesAndPermissionsPanelView.removeAllBtn", new[] { "OnRemoveAllBtnClick" } },
+            { "RolesAndPermissionsPanelView.searchBtn", new[] { "OnSearchButtonPress" } },
+            { "RolesAndPermissionsPanelView.stopSearchBtn", new[] { "OnStopSearchButtonPress" } },
+            { "RolesAndPermissionsUserItemView.userItemBtn", new[] { "OnItemClick" } },
+            { "RolesAndPermissionsUserItemView.moreBtn", new[] { "OnMoreBtnClick" } },
+            { "RolesAndPermissionsUserItemView.openDialogBtn", new[] { "OnOpenDialogBtnClick" } },
+            { "RolesAndPermissionsUserItemView.assignCoOwnerBtn", new[] { "OnAssignCoOwnerBtnClick" } },
+            { "RolesAndPermissionsUserItemView.removeCoOwnerBtn", new[] { "OnRemoveCoOwnerBtnClick" } },
+            { "RolesAndPermissionsUserItemView.kickUserBtn", new[] { "OnKickUserBtnClick" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
         // by component type (or a base type): one button a method, each on the component's child named after the method without "On".
         public static readonly Dictionary<string, string[]> ClickedMethods = new Dictionary<string, string[]>
         {
-            { "RolesAndPermissionsUserItemCtrl", new[] { "OnItemClick", "OnMoreBtnClick", "OnOpenDialogBtnClick", "OnAssignCoOwnerBtnClick" } },
-            { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick" } },
-            { "CommonDialogCtrl", new[] { "OnConfirmBtnClick" } },
+            { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick", "OnSeparateGroupBtnClick", "OnClearObjectBtnClick" } },
+            { "CommonDialogCtrl", new[] { "OnConfirmBtnClick", "OnCancelBtnClick" } },
             { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick" } },
             { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
             { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked" } },
@@ -552,21 +584,28 @@ namespace VRMeeting
         }
 
         // The units of a ValueUnits field, each with its value and its own references: beside the component that lists them, or under
-        // the transform that holds them.
+        // the transform that holds them; an array's plain items (not components) each hold their unit's engine parts (its button).
         private static object AddValueUnits(FieldInfo field, Component owner, Transform root, string[] units)
         {
             string[] valueField = units[0].Split('.');
-            Type unitType = FindComponentType(valueField[0]);
+            Type unitType = FindComponentType(valueField[0]) ?? field.FieldType.GetElementType();
             FieldInfo value = unitType.GetField(valueField[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             Transform holder = field.FieldType == typeof(Transform) ? Child(root, field.Name).transform : owner.transform;
             var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(unitType));
             for (int i = 1; i < units.Length; i++)
             {
                 GameObject unit = Child(holder, units[i]);
-                Component unitComponent = unit.AddComponent(unitType);
-                value.SetValue(unitComponent, Enum.Parse(value.FieldType, units[i]));
-                FillSerializedReferences(unit);
-                list.Add(unitComponent);
+                object item = typeof(Component).IsAssignableFrom(unitType) ? unit.AddComponent(unitType) : Activator.CreateInstance(unitType);
+                value.SetValue(item, Enum.Parse(value.FieldType, units[i]));
+                if (item is Component) FillSerializedReferences(unit);
+                else foreach (FieldInfo part in unitType.GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType))) part.SetValue(item, unit.AddComponent(part.FieldType));
+                list.Add(item);
+            }
+            if (field.FieldType.IsArray)
+            {
+                Array array = Array.CreateInstance(unitType, list.Count);
+                list.CopyTo(array, 0);
+                return array;
             }
             return field.FieldType == typeof(Transform) ? (object)holder : list;
         }
@@ -578,6 +617,12 @@ namespace VRMeeting
             if (field.FieldType == typeof(UnityEngine.UI.Button))
             {
                 return ClickButton(holder, component, methods[0], root);
+            }
+            if (field.FieldType == typeof(UnityEngine.UI.Toggle))
+            {
+                var toggle = holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>();
+                Listen(toggle.onValueChanged, component, methods[0], root);
+                return toggle;
             }
             if (methods.Length == 1)
             {
@@ -611,21 +656,27 @@ namespace VRMeeting
             return holder.GetComponent<UnityEngine.UI.Button>() ?? holder.AddComponent<UnityEngine.UI.Button>();
         }
 
-        // The event's persistent listener: the method of the component, or else of the template's component that has it.
-        private static void Listen(UnityEngine.Events.UnityEvent pressed, Component component, string method, Transform root)
+        // The event's persistent listener: the method of the component, or else of the template's component that has it; a
+        // method that takes a bool gets the inspector's default argument, false.
+        private static void Listen(UnityEngine.Events.UnityEventBase pressed, Component component, string method, Transform root)
         {
             Component target = Target(component, method, root);
-            if (target != null)
+            if (target != null && target.GetType().GetMethod(method, Type.EmptyTypes) != null)
             {
-                UnityEditor.Events.UnityEventTools.AddPersistentListener(pressed,
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(pressed,
                     (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+            }
+            else if (target != null)
+            {
+                UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(pressed,
+                    (UnityEngine.Events.UnityAction<bool>)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<bool>), target, method), false);
             }
         }
 
         private static Component Target(Component component, string method, Transform root)
         {
-            return component.GetType().GetMethod(method, Type.EmptyTypes) != null ? component
-                : Array.Find(root.GetComponentsInChildren<Component>(true), c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
+            Predicate<Component> has = c => c.GetType().GetMethod(method, Type.EmptyTypes) != null || c.GetType().GetMethod(method, new[] { typeof(bool) }) != null;
+            return has(component) ? component : Array.Find(root.GetComponentsInChildren<Component>(true), has);
         }
 
         private static bool IsFillable(Type type)
