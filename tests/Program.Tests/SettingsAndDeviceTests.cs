@@ -197,10 +197,6 @@ namespace Program.Tests
             // each change saves the account's whole settings: the last save holds both
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP") && backend.GetPersonalData("mia-id").Contains("\"visualQuality\":0"),
                 "the settings were not saved to the server");
-            // a room entered in that language: its placed-objects panel counts the objects in the language's texts
-            IntoRoom();
-            var placed = FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
-            Assert.Equal("All public objects (0)", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "panelListGroupTitleText_Public").text);
 
             Boot();
             Assert.Equal("ja-JP", PDSSettingsUtils.GetLanguage());
@@ -218,16 +214,36 @@ namespace Program.Tests
         }
 
         // In the room the control bar's settings button opens the settings menu, whose page button opens the page.
-        private T OpenRoomSettingsPage<T>(Action<PDSGlobalSettingsMenuController> pageButton) where T : Component
+        private T OpenRoomSettingsPage<T>(string pageButton) where T : Component
         {
             MeetingPlatformTests.Click(FindObjectOfType<ViewerInRoomControlBarController>(), "settingsButton");
             EngineHost.RunFrames(5);
             Assert.True(PDSSettingsMenuHelper.IsSettingsMenuExist(), session.Trace());
-            pageButton(FindObjectOfType<PDSGlobalSettingsMenuController>());
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(FindObjectOfType<PDSGlobalSettingsMenuController>(), pageButton)
+                .OnPressDown(Hand.RIGHT, new InputInfo());
             EngineHost.RunFrames(2);
             var page = FindObjectOfType<T>();
             Assert.True(page.gameObject.activeInHierarchy, session.Trace());
             return page;
+        }
+
+        // Job 49: in the room the settings menu's language page picks Japanese in its drop-down: the room shows its texts in
+        // Japanese (the settings menu's title, the placed-objects panel's group title), and the choice is saved with the account.
+        [Fact]
+        public void RoomSettingsLanguagePagePicksJapaneseAndTheRoomShowsItsTextsInIt()
+        {
+            Boot();
+            IntoRoom();
+            var dropDown = OpenRoomSettingsPage<PDSLanguageSettingsMenuController>("languageSettingsButton").languageDropDown.dropDown;
+
+            dropDown.value = dropDown.options.FindIndex(o => o.text == "日本語");
+            EngineHost.RunFrames(2);
+
+            Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
+            Assert.Equal("設定", AppSession.Part<TMPro.TextMeshProUGUI>(FindObjectOfType<PDSGlobalSettingsMenuController>(), "titleGlobalSettingsText").text);
+            var placed = FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
+            Assert.Equal("すべての公開オブジェクト (0)", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "panelListGroupTitleText_Public").text);
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP"), "the language was not saved to the server");
         }
 
         // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume
@@ -238,7 +254,7 @@ namespace Program.Tests
             Boot();
             IntoRoom();
             int logged = session.LogLines().Count;
-            var audio = OpenRoomSettingsPage<PDSAudioSettingsMenuController>(m => m.OnAudioSettingPressed());
+            var audio = OpenRoomSettingsPage<PDSAudioSettingsMenuController>("audioSettingsButton");
 
             // the user drags the page's volume slider to 20 and lets it go
             AppSession.Part<UnityEngine.UI.Slider>(audio, "environmentSoundVolumeSlider").value = 20f;
@@ -262,7 +278,7 @@ namespace Program.Tests
             Boot();
             IntoRoom();
             int logged = session.LogLines().Count;
-            var privacy = OpenRoomSettingsPage<VRMeeting.NewLobby.SettingsMenu.Privacy.PDSPrivacySettingsMenuController>(m => m.OnPrivacySettingPressed());
+            var privacy = OpenRoomSettingsPage<VRMeeting.NewLobby.SettingsMenu.Privacy.PDSPrivacySettingsMenuController>("privacySettingsButton");
             Assert.True(AppSession.Part<GameObject>(privacy, "applicationUsageTrackingButtonPressed").activeSelf);
 
             foreach (string button in new[] { "doNotDisturbButton", "applicationUsageTrackingButtonPressed" })
@@ -352,7 +368,7 @@ namespace Program.Tests
         {
             Boot();
             IntoRoom();
-            var help = OpenRoomSettingsPage<PDSHelpSettingsMenuController>(m => m.OnHelpSettingPressed());
+            var help = OpenRoomSettingsPage<PDSHelpSettingsMenuController>("helpSettingsButton");
             AppSession.Part<UnityEngine.UI.Button>(help, "SendLogPressed").onClick.Invoke();
             EngineHost.RunFrames(2);
             AppSession.Part<UnityEngine.UI.Button>(FindObjectOfType<UploadLogMenuController>(), "SendButtonClicked").onClick.Invoke();

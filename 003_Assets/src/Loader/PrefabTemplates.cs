@@ -314,7 +314,8 @@ namespace VRMeeting
             { "UploadLogMenuController", new[] { "OnSendButtonClicked" } },
         };
 
-        // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler.
+        // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler; the
+        // settings menu's page tabs.
         static PrefabTemplates()
         {
             foreach (string setting in new[] { "DoNotDisturb", "AllowPrivateTalk", "LocationAllow", "LocationNever", "AgoraProxy", "SafeZone",
@@ -323,6 +324,11 @@ namespace VRMeeting
             {
                 string field = "PDSPrivacySettingsMenuView." + char.ToLower(setting[0]) + setting.Substring(1) + "Button";
                 PressedMethods[field] = PressedMethods[field + "Pressed"] = new[] { "On" + setting + "Pressed" };
+            }
+            // the settings menu's page tabs, each opening its page
+            foreach (string page in new[] { "Privacy", "General", "Input", "Language", "Audio", "Help", "About" })
+            {
+                PressedMethods["PDSGlobalSettingsMenuController." + page.ToLower() + "SettingsButton"] = new[] { "On" + page + "SettingPressed" };
             }
         }
 

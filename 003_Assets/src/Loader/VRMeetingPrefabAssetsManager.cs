@@ -262,7 +262,8 @@ namespace VRMeeting
                             "aboutSettingsMenuController/PDSAboutSettingsMenuController", "aboutSettingsMenuController/PDSAboutSettingsMenuView",
                             "updateVersionButton/InteractButton");
                         // The general page's dropdown holds its four power-save choices (three times and "never") and its
-                        // caption text; the audio page's environment sound slider goes from 0 to 100 (%).
+                        // caption text; the audio page's environment sound slider goes from 0 to 100 (%); the language page's
+                        // drop-down, a list of its own, picks the app's language.
                         var powerSave = template.transform.Find("powerSaveDropDown").GetComponent<TMPro.TMP_Dropdown>();
                         if (powerSave.options.Count == 0)
                         {
@@ -270,6 +271,10 @@ namespace VRMeeting
                             volume.maxValue = 100;
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(volume.onValueChanged,
                                 template.GetComponentInChildren<Menu.PDSAudioSettingsMenuController>(true).OnSliderValueChanged);
+                            var language = template.GetComponentInChildren<Menu.PDSLanguageSettingsMenuController>(true);
+                            language.languageDropDown.dropDown = PrefabTemplates.Child(language.languageDropDown.transform, "languageList").AddComponent<TMPro.TMP_Dropdown>();
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(language.languageDropDown.dropDown.onValueChanged,
+                                language.OnLanguageDropDownValueChanged);
                             powerSave.AddOptions(new System.Collections.Generic.List<string> { "", "", "", "" });
                             var caption = new GameObject("Label");
                             caption.transform.SetParent(powerSave.transform, false);
