@@ -23,6 +23,18 @@ namespace UnityEditor.Events
             unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
         }
 
+        // A persistent listener of an event with two arguments (a hit target's press: the hand and its input).
+        public static void AddPersistentListener<T0, T1>(UnityEvent<T0, T1> unityEvent, UnityAction<T0, T1> call)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
+        }
+
+        // A persistent listener whose method takes none of the event's arguments (a toggle's change to a plain method).
+        public static void AddVoidPersistentListener(UnityEventBase unityEvent, UnityAction call)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name);
+        }
+
         // A persistent listener with the int argument set in the inspector (an item's index).
         public static void AddIntPersistentListener(UnityEventBase unityEvent, UnityAction<int> call, int argument)
         {

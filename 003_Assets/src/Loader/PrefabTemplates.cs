@@ -253,6 +253,22 @@ namespace VRMeeting
             { "ViewerInRoomControlBarView.calendarButton", new[] { "OnCalendarButtonClick" } },
             { "ViewerInRoomControlBarView.textChatButton", new[] { "OnTextChatButtonClick" } },
             { "ViewerInRoomControlBarView.fileBrowserButton", new[] { "OnFileBrowserButtonClick" } },
+            // the sync menu's wedges: a panel's and a tool's hit target, a tool's option button (the controller beside the view)
+            { "PDSIPanelButtonMenuView.panelButtonCollider", new[] { "SelectionOnPanelButton" } },
+            { "PDSIToolButtonMenuView.toolButtonCollider", new[] { "OnToolButtonClicked" } },
+            { "PDSIToolButtonMenuView.optionToolButton", new[] { "SelectOnOptionButton" } },
+            // getting in: the viewer's lobby login canvas, its legal and usage tracking canvas, the version overlay and warnings
+            { "WaitLoginStateLoginCanvasController.loginBtn", new[] { "OnJoinRoomByCodeView" } },
+            { "WaitLoginStateLoginCanvasController.switchToCodeViewBtn", new[] { "OnSwitchToCodeModeButtonClick" } },
+            { "WaitLoginStateLoginCanvasController.quitBtn", new[] { "OnQuitBtnClick" } },
+            { "WaitLoginStateLoginCanvasController.versionWarningBtn", new[] { "OnVersionWarningBtnClick" } },
+            { "WaitLoginStateLoginCanvasController.upSellBtn", new[] { "OnUpSellButtonClick" } },
+            { "LoadPersonalResourceStateCanvasView.altatroBusinessReadedToggle", new[] { "OnAltatroBusinessReadedToggleChange" } },
+            { "LoadPersonalResourceStateCanvasView.altatroBusinessAgreeButton", new[] { "OnAgreeClick" } },
+            { "LoadPersonalResourceStateCanvasView.appUsageTrackingTurnOnToggle", new[] { "OnAltatroBusinessAppUsageTrackingToggleChange" } },
+            { "VersionCheckCavnasView.confirmBtnObject", new[] { "OnConfirmdClick" } },
+            { "VersionCheckCavnasView.cancelBtnObject", new[] { "OnCancelClick" } },
+            { "PDSGlobalSettingsMenuView.versionWarningButton", new[] { "OnVersionWarningButtonPressed" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
@@ -280,6 +296,12 @@ namespace VRMeeting
             { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress" } },
             { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed" } },
             { "UploadLogMenuController", new[] { "OnSendButtonClicked" } },
+            // the legal and usage tracking canvas's disagree and continue, and the VR legal and usage tracking dialogues
+            { "LoadPersonalResourceStateCanvasController", new[] { "OnDisagreeClick", "OnAppUsageDialogContinueButtonClick" } },
+            { "OmniLegalDialogueController", new[] { "OnAgreeButtonClicked", "OnDisagreeButtonClicked" } },
+            { "OmniUsageTrackingController", new[] { "OnAgreeToggleChanged", "OnContinueButtonClicked" } },
+            // the VR confirm dialogue (a sign-out's, the survival guide's opening)
+            { "CommonConfirmMessageMenuController", new[] { "OnConfirmButtonClicked", "OnCancelButtonClicked" } },
         };
 
         // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler.
@@ -416,7 +438,13 @@ namespace VRMeeting
             {
                 if (ClickedMethods.TryGetValue(type.Name, out string[] clicked))
                 {
-                    Array.ForEach(clicked, method => ClickButton(Child(component.transform, method.Substring(2)), component, method, root));
+                    foreach (string method in clicked)
+                    {
+                        // a method named "...Changed" is a toggle's
+                        GameObject holder = Child(component.transform, method.Substring(2));
+                        if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
+                        else ClickButton(holder, component, method, root);
+                    }
                 }
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -575,9 +603,29 @@ namespace VRMeeting
         private static object WiredButtons(Component component, FieldInfo field, string[] methods, Transform root, Parts made)
         {
             GameObject holder = Child(component.transform, field.Name);
-            if (field.FieldType == typeof(UnityEngine.UI.Button))
+            Component target = Target(component, methods[0], root);
+            if (target != null && target.GetType().GetMethod(methods[0], new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
             {
-                return ClickButton(holder, component, methods[0], root);
+                // a hit target: the collider that the laser pointer hits, whose interactable's press calls the method
+                var hit = holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
+                hit.buttonPressDownEvents = hit.buttonPressDownEvents ?? new CommonComponent.ButtonPressWithControllerInfoEvent();
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(hit.buttonPressDownEvents, (UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>)
+                    Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>), target, methods[0]));
+                Component collider = holder.GetComponent<Collider>() ?? holder.AddComponent(field.FieldType == typeof(GameObject) ? typeof(BoxCollider) : field.FieldType);
+                return field.FieldType == typeof(GameObject) ? (object)holder : collider;
+            }
+            if (field.FieldType == typeof(UnityEngine.UI.Toggle))
+            {
+                var toggle = holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>();
+                Toggled(toggle, target, methods[0]);
+                return toggle;
+            }
+            if (field.FieldType == typeof(UnityEngine.UI.Button) || field.FieldType == typeof(GameObject)
+                && (root.GetComponent<Canvas>() != null || component.GetComponent<NoneVR.UICanvas.ViewerModeCanvasController>() != null))
+            {
+                // a button of a viewer's 2D canvas is a UI button
+                UnityEngine.UI.Button button = ClickButton(holder, component, methods[0], root);
+                return field.FieldType == typeof(GameObject) ? (object)holder : button;
             }
             if (methods.Length == 1)
             {
@@ -611,6 +659,17 @@ namespace VRMeeting
             return holder.GetComponent<UnityEngine.UI.Button>() ?? holder.AddComponent<UnityEngine.UI.Button>();
         }
 
+        // The toggle's change calls the method of the target: with the toggle's value, or a method without it.
+        private static void Toggled(UnityEngine.UI.Toggle toggle, Component target, string method)
+        {
+            if (target.GetType().GetMethod(method, new[] { typeof(bool) }) != null)
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(toggle.onValueChanged,
+                    (UnityEngine.Events.UnityAction<bool>)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<bool>), target, method));
+            else
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(toggle.onValueChanged,
+                    (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+        }
+
         // The event's persistent listener: the method of the component, or else of the template's component that has it.
         private static void Listen(UnityEngine.Events.UnityEvent pressed, Component component, string method, Transform root)
         {
@@ -622,10 +681,12 @@ namespace VRMeeting
             }
         }
 
+        // The component that has the method: the component itself, else the one beside it (a view's controller), else the template's.
         private static Component Target(Component component, string method, Transform root)
         {
-            return component.GetType().GetMethod(method, Type.EmptyTypes) != null ? component
-                : Array.Find(root.GetComponentsInChildren<Component>(true), c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
+            Predicate<Component> has = c => c != null && c.GetType().GetMethods().Any(m => m.Name == method);
+            return has(component) ? component : Array.Find(component.GetComponents<Component>(), has)
+                ?? Array.Find(root.GetComponentsInChildren<Component>(true), c => c.GetType().GetMethod(method, Type.EmptyTypes) != null);
         }
 
         private static bool IsFillable(Type type)
