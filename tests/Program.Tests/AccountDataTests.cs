@@ -61,18 +61,15 @@ namespace Program.Tests
         public void NewAccountAgreesToTheLegalTermsAndUsageTrackingAndMovesOn()
         {
             var canvas = LegalTerms("bob-id", "Bob");
+            var agree = AppSession.Part<Button>(canvas, "altatroBusinessAgreeButton");
+            Assert.False(agree.interactable);
             AppSession.Part<Toggle>(canvas, "altatroBusinessReadedToggle").isOn = true;
-            canvas.OnAltatroBusinessReadedToggleChange();
-            canvas.OnAgreeClick();
+            Assert.True(agree.interactable);
+            agree.onClick.Invoke();
             session.RunUntil(() => AppSession.Part<GameObject>(canvas, "appUsageUiRoot").activeSelf, "no usage tracking agreement");
             AppSession.Part<Toggle>(canvas, "appUsageTrackingTurnOnToggle").isOn = true;
-            canvas.OnAltatroBusinessAppUsageTrackingToggleChange();
-            canvas.OnAppUsageDialogContinueButtonClick();
-            session.RunUntil("CheckAndWaitTellemexState");
-
-            var account = session.Backend.GetAccount("bob-id");
-            Assert.True(account.AgreeLegal);
-            Assert.Equal(1, account.DataCollect["application_usage_tracking"]);
+            AppSession.Part<Button>(canvas, "AppUsageDialogContinueButtonClick").onClick.Invoke();
+            MovesOnAgreed("bob-id");
             Assert.Equal(1, VRMeetingDataManager.instance.UsersData.Me.ApplicationUsageTrackingSetting);
             // The agreement is saved with the account's data (the save may still be on its way).
             session.RunUntil(() => session.Backend.GetPersonalData("bob-id") is string text
@@ -86,13 +83,34 @@ namespace Program.Tests
         {
             var canvas = LegalTerms("carol-id", "Carol");
             string token = Tellemex.User.GetAccessToken();
-            canvas.OnDisagreeClick();
+            AppSession.Part<Button>(canvas, "DisagreeClick").onClick.Invoke();
             session.RunUntil(() => string.IsNullOrEmpty(SocialManager.instance.GetAccessToken())
                 && session.Backend.GetAccount("carol-id").Devices.Count == 0, "not signed out");
 
             Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device/") && r.AuthKey == token);
             Assert.DoesNotContain("CheckAndWaitTellemexState", session.States);
             Assert.False(session.Backend.GetAccount("carol-id").AgreeLegal);
+        }
+
+        // Job 4 on a headset: a new account's legal dialogue and usage tracking dialogue; the user agrees, turns tracking on and
+        // continues; the answers reach the backend and the app moves on.
+        [Fact]
+        public void NewAccountOnAHeadsetAgreesInTheLegalDialogues()
+        {
+            session = AppSession.Boot(new BackendServer(), "dan-id", "Dan", agreed: false, headset: "VIVE Focus 3");
+            AppSession.Part<Button>(session.Find<OmniLegalDialogueController>(), "AgreeButtonClicked").onClick.Invoke();
+            var tracking = session.Find<OmniUsageTrackingController>();
+            AppSession.Part<Toggle>(tracking, "AgreeToggleChanged").isOn = true;
+            AppSession.Part<Button>(tracking, "ContinueButtonClicked").onClick.Invoke();
+            MovesOnAgreed("dan-id");
+        }
+
+        // The app moves on with the answers on the backend: the legal terms agreed to, usage tracking on.
+        private void MovesOnAgreed(string accountId)
+        {
+            session.RunUntil("CheckAndWaitTellemexState");
+            Assert.True(session.Backend.GetAccount(accountId).AgreeLegal);
+            Assert.Equal(1, session.Backend.GetAccount(accountId).DataCollect["application_usage_tracking"]);
         }
 
         // Job 53: the boot scene's BI manager records the app's going to the background (the host pauses it); the record

@@ -143,7 +143,7 @@ namespace Program.Tests
             AvatarSelectionMenuController menu = null;
             RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<AvatarSelectionMenuController>()) != null, "no avatar selection menu");
             EngineHost.RunFrames(3);
-            menu.OnConfirmButtonClicked();
+            Part<UnityEngine.UI.Button>(menu, "ConfirmButton").onClick.Invoke();
             RunUntil(lobbyState);
         }
 

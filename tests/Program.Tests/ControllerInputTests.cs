@@ -50,8 +50,7 @@ namespace Program.Tests
             backend.AddRoom("room-1", "pw", "alice-id");
             session.JoinRoom("room-1", "pw");
             EngineHost.RunFrames(120);
-            SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSEmoteButtonMenuController>()
-                .OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSEmoteButtonMenuController>());
             EngineHost.RunFrames(5);
             var spawned = new List<Hand>();
             session.Listen<SpawnSelfEmojiEvent>(e => spawned.Add(e.handId));

@@ -122,7 +122,7 @@ namespace Program.Tests
             });
             session.RunUntil(() => CaptionManager.instance.IsCaptionAvailable(), "captions are not available");
             var button = SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<PDSLiveCaptionButtonMenuController>();
-            button.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(button);
 
             CaptionSetLanguageDialogController dialog = null;
             session.RunUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<CaptionSetLanguageDialogController>()) != null, "no language dialog");
@@ -140,7 +140,7 @@ namespace Program.Tests
                 CaptionAIManager.Recognise(Alice, "Guten Morgen");
                 return text.text == "Guten Morgen";
             }, "the recognised line did not show");
-            button.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(button);
             Assert.False(panel.IsUIOpen());
         }
     }

@@ -50,7 +50,7 @@ namespace Program.Tests
             Assert.NotNull(menu.GetComponentInParent<NewLobbyLandingController>());
 
             Press(menu, "signOutBtn");
-            session.Find<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
+            AppSession.Part<UnityEngine.UI.Button>(session.Find<CommonConfirmMessageMenuController>(), "ConfirmButtonClicked").onClick.Invoke();
             session.RunUntil(() => EngineHost.HasQuit, "the app did not quit");
             Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
         }

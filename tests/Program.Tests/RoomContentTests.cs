@@ -183,7 +183,7 @@ namespace Program.Tests
         {
             backend.AddBookmark("alice-id", "Docs", "https://docs.example.com/");
             EnterRoomWithHeadset(RuntimePlatform.WindowsPlayer);
-            AppSession.Part<VRMeeting.SyncMenu.Panel.PDSWebPanelButtonMenuController>(OpenSyncMenu(), "Web").SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(AppSession.Part<VRMeeting.SyncMenu.Panel.PDSWebPanelButtonMenuController>(OpenSyncMenu(), "Web"));
             VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController bookmark = null;
             session.RunUntil(() => (bookmark = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>()) != null,
                 "the bookmarks listed", 20000);
@@ -241,7 +241,7 @@ namespace Program.Tests
         // The file browser that the sync menu's file button opens.
         private PDSPanelFileBrowserController OpenFileBrowser()
         {
-            AppSession.Part<VRMeeting.SyncMenu.Panel.PDSFilePanelButtonMenuController>(OpenSyncMenu(), "File").SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(AppSession.Part<VRMeeting.SyncMenu.Panel.PDSFilePanelButtonMenuController>(OpenSyncMenu(), "File"));
             return UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>();
         }
 
@@ -293,7 +293,7 @@ namespace Program.Tests
         // The sync menu's whiteboard button opens the whiteboard panel, whose create button makes a board and opens its window.
         private VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController CreateWhiteboard()
         {
-            AppSession.Part<VRMeeting.SyncMenu.Panel.PDSWhiteboardPanelButtonMenuController>(OpenSyncMenu(), "Whiteboard").SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(AppSession.Part<VRMeeting.SyncMenu.Panel.PDSWhiteboardPanelButtonMenuController>(OpenSyncMenu(), "Whiteboard"));
             EngineHost.RunFrames(5);
             UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>().OnCreateBtnClick();
             VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
@@ -374,8 +374,8 @@ namespace Program.Tests
         {
             EnterRoomWithHeadset();
             var pen = AppSession.Part<VRMeeting.SyncMenu.Tool.PDSDrawingPenButtonMenuController>(OpenSyncMenu(), "DrawingPen");
-            pen.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
-            pen.SelectOnOptionButton(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(pen);
+            SyncMenuAndDialogTests.PressWedge(pen, "optionToolButton");
             EngineHost.RunFrames(5);
 
             RightController.SetButtonPressed(ButtonId.TRIGGER, true);
@@ -394,7 +394,7 @@ namespace Program.Tests
         public void CommentToolRecordsWhatTheUserSaysAndPublishesIt()
         {
             EnterRoomWithHeadset();
-            AppSession.Part<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(OpenSyncMenu(), "Comment").OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(AppSession.Part<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(OpenSyncMenu(), "Comment"));
             backend.RecogniseSpeech("check the budget");
             RightController.SetButtonPressed(ButtonId.TRIGGER, true);
             EngineHost.RunFrames(5);
@@ -412,7 +412,7 @@ namespace Program.Tests
         public void NoteOfNoWordsIsNotPublished()
         {
             EnterRoomWithHeadset();
-            AppSession.Part<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(OpenSyncMenu(), "Comment").OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(AppSession.Part<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(OpenSyncMenu(), "Comment"));
             RightController.SetButtonPressed(ButtonId.TRIGGER, true);
             EngineHost.RunFrames(60);
             RightController.SetButtonPressed(ButtonId.TRIGGER, false);

@@ -37,12 +37,12 @@ namespace Program.Tests
             session.Listen<VRMeeting.Events.LaserPen.EnableSelfLaserPenEvent>(e => turned.Add("on " + e.handId));
             session.Listen<VRMeeting.Events.LaserPen.DisableSelfLaserPenEvent>(e => turned.Add("off " + e.handId));
             var button = SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSLaserPenButtonMenuController>();
-            button.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(button);
             EngineHost.RunFrames(10);
             var pen = UnityEngine.Object.FindObjectOfType<VRMeeting.LaserPen>();
             Assert.True(pen != null && pen.IsSelf && pen.HandId == Hand.RIGHT, session.Trace());
 
-            button.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(button);
             EngineHost.RunFrames(10);
             Assert.False(pen.gameObject.activeSelf);
             Assert.Equal(new[] { "on RIGHT", "off RIGHT" }, turned.Distinct());
@@ -57,8 +57,7 @@ namespace Program.Tests
             session = SyncMenuAndDialogTests.EnterRoom(backend, "VIVE Focus 3");
             RenderTexture taken = null;
             session.Listen<VRMeeting.Events.ScreenCapture.ScreenCaptureEvent>(e => taken = e.renderTexture);
-            SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSCameraButtonMenuController>()
-                .OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSCameraButtonMenuController>());
             EngineHost.RunFrames(10);
             var tool = UnityEngine.Object.FindObjectOfType<VRMeeting.ScreenCapture.ScreenCaptureController>();
             Assert.True(tool != null && tool.IsEnable, session.Trace());
@@ -164,7 +163,7 @@ namespace Program.Tests
             var pc = new Pc(backend);
             EngineHost.RunFrames(5);
 
-            SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>());
             VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopDeviceController device = null;
             session.RunUntil(() => (device = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopDeviceController>()) != null, "the PC in the panel");
             Assert.Equal("Office PC", AppSession.Part<TMPro.TextMeshProUGUI>(device, "deviceNameText").text);

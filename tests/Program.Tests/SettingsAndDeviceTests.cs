@@ -77,8 +77,7 @@ namespace Program.Tests
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TOUCH_PAD, false);
             EngineHost.RunFrames(3);
             Assert.Contains(session.LogLines(), l => l.Contains("[TeleporterIdleState][ShowTeleportVisualization]"));
-            SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSEmoteButtonMenuController>()
-                .OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSEmoteButtonMenuController>());
             EngineHost.RunFrames(5);
 
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.GRIP, true);
@@ -121,12 +120,12 @@ namespace Program.Tests
             session.RunUntil(() => UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>() != null, "no survival guide dialog");
             int logged = session.LogLines().Count;
 
-            UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
+            AppSession.Part<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<CommonConfirmMessageMenuController>(), "ConfirmButtonClicked").onClick.Invoke();
             session.RunUntil(() => session.Logged("[TutorialDevice::StartCurrentTutorial] Survival Guide - Sync Menu Button Tutorial"), "the guide did not go on");
             var menu = SyncMenuAndDialogTests.OpenSyncMenu(session);
             session.RunUntil(() => session.Logged("[TutorialDevice::StartCurrentTutorial] Survival Guide - Sync Menu Tutorial"), "the sync menu step did not start");
-            menu.GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSLaserPenButtonMenuController>().SelectOnTool(Hand.RIGHT, new InputInfo());
-            menu.GetComponentInChildren<VRMeeting.SyncMenu.Panel.PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+            SyncMenuAndDialogTests.PressWedge(menu.GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSLaserPenButtonMenuController>());
+            SyncMenuAndDialogTests.PressWedge(menu.GetComponentInChildren<VRMeeting.SyncMenu.Panel.PDSFilePanelButtonMenuController>());
 
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"SurvivalGuideTutorialPassed\":true"), "the guide was not kept as passed");
             Assert.Contains(session.LogLines(logged), l => l.Contains("[TutorialDevice::StopCurrentTutorial] Survival Guide - Sync Menu Tutorial"));

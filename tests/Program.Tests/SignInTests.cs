@@ -87,7 +87,7 @@ namespace Program.Tests
             session.EnterLobby();
             session.States.Clear();
 
-            session.Find<VRMeeting.NoneVR.UICanvas.WaitLoginStateLoginCanvasController>().OnQuitBtnClick();
+            AppSession.Part<UnityEngine.UI.Button>(session.Find<VRMeeting.NoneVR.UICanvas.WaitLoginStateLoginCanvasController>(), "quitBtn").onClick.Invoke();
             session.Find<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
             session.RunUntil("SelectAccountState");
 

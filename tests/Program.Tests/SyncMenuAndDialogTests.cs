@@ -73,6 +73,16 @@ namespace Program.Tests
             AppSession.Part<InteractButton>(menu, button).OnPressDown(Hand.RIGHT, new InputInfo());
         }
 
+        // A wedge of the sync menu pressed: the right controller's press on its view's hit target (the panel's or tool's button,
+        // or the name of another, a tool's option button), which its laser reaches only while the target is on.
+        internal static void PressWedge(Component wedge, string hitTarget = null)
+        {
+            HoverInteractable hit = wedge.GetComponentsInChildren<HoverInteractable>(true)
+                .First(h => hitTarget == null ? h.name.EndsWith("ButtonCollider") : h.name == hitTarget);
+            Assert.True(hit.GetComponent<Collider>().enabled, wedge.name + "'s hit target is off");
+            hit.buttonPressDownEvents.Invoke(Hand.RIGHT, new InputInfo());
+        }
+
         // Leaving the room: on a headset the sync menu's leave button, in viewer mode the control bar's quit button and the
         // dialog's confirm; the app goes back to the lobby and nothing of the room stays.
         internal static void LeaveRoom(AppSession session)
@@ -112,11 +122,11 @@ namespace Program.Tests
                 session.Listen<OpenRolesAndPermissionPanelEvent>(e => raised.Add("host"));
 
                 var menu = OpenSyncMenu(session);
-                menu.GetComponentInChildren<PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
-                menu.GetComponentInChildren<PDSWebPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
-                menu.GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
-                menu.GetComponentInChildren<PDSWhiteboardPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
-                menu.GetComponentInChildren<PDSHostControlPanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                PressWedge(menu.GetComponentInChildren<PDSFilePanelButtonMenuController>());
+                PressWedge(menu.GetComponentInChildren<PDSWebPanelButtonMenuController>());
+                PressWedge(menu.GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>());
+                PressWedge(menu.GetComponentInChildren<PDSWhiteboardPanelButtonMenuController>());
+                PressWedge(menu.GetComponentInChildren<PDSHostControlPanelButtonMenuController>());
                 EngineHost.RunFrames(5);
 
                 Assert.Equal(new[] { "file", "web", "desktop", "whiteboard", "host" }, raised);
@@ -126,7 +136,7 @@ namespace Program.Tests
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>());
 
                 // Pressing the file button again closes its panel.
-                menu.GetComponentInChildren<PDSFilePanelButtonMenuController>().SelectionOnPanelButton(Hand.RIGHT, new InputInfo());
+                PressWedge(menu.GetComponentInChildren<PDSFilePanelButtonMenuController>());
                 EngineHost.RunFrames(5);
                 Assert.Null(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
                 LeaveRoom(session);

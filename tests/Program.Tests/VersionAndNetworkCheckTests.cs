@@ -56,7 +56,7 @@ namespace Program.Tests
             Assert.False(Overlay().activeSelf);
 
             Assert.True(AppSession.Part<GameObject>(lobby, "versionWarningBtn").activeSelf, session.Trace());
-            lobby.OnVersionWarningBtnClick();
+            AppSession.Part<UnityEngine.UI.Button>(lobby, "versionWarningBtn").onClick.Invoke();
 
             Assert.True(Overlay().activeSelf);
             Assert.False(VRMeetingVersionControlManager.instance.IsMajorVersionValid);
@@ -73,9 +73,9 @@ namespace Program.Tests
             session.JoinRoom("123456789", "4321");
 
             session.Find<ViewerInRoomControlBarController>().OnSettingButtonClick();
-            session.Find<PDSGlobalSettingsMenuController>().OnVersionWarningButtonPressed();
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(session.Find<PDSGlobalSettingsMenuController>(), "versionWarningButton").OnPressDown(Hand.RIGHT, new InputInfo());
             Assert.True(Overlay().activeSelf);
-            UnityEngine.Object.FindObjectOfType<VersionCheckCavnasController>().OnCancelClick();
+            AppSession.Part<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<VersionCheckCavnasController>(), "cancelBtnObject").onClick.Invoke();
 
             Assert.False(Overlay().activeSelf);
             string today = DateTime.Now.ToString("yyyy/MM/dd");
@@ -104,7 +104,7 @@ namespace Program.Tests
             EngineHost.RunFrames(100);
 
             Assert.Equal("LoadPersonalResourceState", session.States.Last());
-            notice.OnClickConfirm();
+            AppSession.Part<UnityEngine.UI.Button>(notice, "ClickConfirm").onClick.Invoke();
             session.RunUntil("AvatarSetupState");
         }
 

@@ -39,10 +39,11 @@ namespace Program.Tests
                 var joined = new List<string>();
                 var callback = new Callback<UI2DRoomIdPasswordConfirmClickEvent>(e => joined.Add(e.roomId + "/" + e.password));
                 EventBus.StartListeningEvent(callback);
-                login.OnSwitchToCodeModeButtonClick();
+                AppSession.Part<UnityEngine.UI.Button>(login, "switchToCodeViewBtn").onClick.Invoke();
                 login.roomIdInputField.text = "123456";
                 login.passwordField.text = "secret";
-                login.OnJoinRoomByCodeView();
+                Assert.True(AppSession.Part<GameObject>(login, "loginBtn").activeInHierarchy);
+                AppSession.Part<UnityEngine.UI.Button>(login, "loginBtn").onClick.Invoke();
                 EventBus.StopListeningEvent(callback);
 
                 Assert.Equal(new[] { "123456/secret" }, joined);
