@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using VRAvatar;
 using VRAvatar.AvatarCreator;
+using VRAvatar.AvatarData;
 using VRAvatar.MachineLearning;
 using VRMeeting;
 using VRMeeting.Menu;
@@ -21,10 +22,11 @@ namespace Program.Tests
     public class AvatarTests : IDisposable
     {
         private readonly BackendServer backend = new BackendServer();
-        private AppSession session;
+        private AppSession session, previous;
 
         public void Dispose()
         {
+            previous?.Dispose();
             session?.Dispose();
         }
 
@@ -43,6 +45,18 @@ namespace Program.Tests
             }
             session = AppSession.Boot(backend, "alice-id", "Alice", headset: headset);
             session.RunUntil("AvatarSetupState");
+        }
+
+        // Once the avatar in use is saved, the app started again with the same account and backend (with the account's data as
+        // the app left it), run to the avatar setup: the avatar record its self avatar is built from.
+        private VRAvatarData SavedAndBuiltAgain(string headset = null)
+        {
+            session.RunUntil(() => backend.Requests.Any(r => r.Method == "PUT" && r.Path.EndsWith("avatars/active/7")), "the avatar was not saved");
+            previous = session;
+            session = AppSession.Boot(backend, "alice-id", "Alice", agreed: false, headset: headset);
+            session.RunUntil("AvatarSetupState");
+            SelfAvatarController();
+            return VRMeetingAvatarManager.instance.SelfAvatar.NewGenAvatarData;
         }
 
         // The self avatar's controller, once generated and initialized (its elbow IK's runner ready).
@@ -122,7 +136,7 @@ namespace Program.Tests
 
         // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); a
         // colour picked in the menu's palette is applied to it, and the user's confirming saves it on the backend (its
-        // record updated, then set as the avatar in use).
+        // record updated, then set as the avatar in use): the next start builds it with that colour.
         [Fact]
         public void AccountsAvatarIsGeneratedColouredAndSavedOnConfirm()
         {
@@ -138,43 +152,39 @@ namespace Program.Tests
             Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors[5], controller.ClothColor);
 
             Press(menu, "ConfirmButton");
-            session.RunUntil(() => backend.Requests.Any(r => r.Method == "PUT" && r.Path.EndsWith("avatars/active/7")), "the avatar was not set as the one in use");
-            Assert.Contains("\"dataType\":\"Vrm\"", backend.Requests.Last(r => r.Method == "PATCH" && r.Path.EndsWith("avatars/7")).Body);
-            Assert.Equal(7, backend.GetAccount("alice-id").CurrentAvatarId);
+            var built = SavedAndBuiltAgain();
+            Assert.Equal((7L, AvatarType.Vrm), (built.Id, built.DataType));
+            Assert.Equal(ColorUtility.ToHtmlStringRGB(new AvatarSelectionMenuModel().AvatarClothColors[5]), built.ModelData.CustomizationData.upperBodyColor);
         }
 
         // Job 11: the avatar the user picks in the avatar setup becomes the self avatar (generated anew for it), and the
-        // confirm saves it on the backend as a new avatar of the account, the one in use.
+        // confirm saves the pick with the account's avatar in use: the next start builds that avatar with the picked index.
         [Fact]
-        public void PickedAvatarBecomesTheSelfAvatarAndTheAccountsAvatarInUse()
+        public void PickedAvatarIsSavedAndTheNextStartBuildsIt()
         {
             BootToAvatarSetup();
             var first = SelfAvatarController();
             var menu = Menu<AvatarSelectionMenuController>("AvatarSetupState");
 
-            Press(menu, "AvatarSelected3");
+            Press(menu, "AvatarSelected5");
 
             session.RunUntil(() => VRMeetingAvatarManager.instance.SelfAvatar?.avatarController is VRAvatarController c && c != first, "the picked avatar was not generated");
-            Assert.Equal(3, VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.AvatarIndex);
             Press(menu, "ConfirmButton");
-            session.RunUntil(() => backend.GetAccount("alice-id").CurrentAvatarId != 7, "the picked avatar was not saved");
-            long saved = backend.GetAccount("alice-id").CurrentAvatarId;
-            Assert.Contains(backend.Requests, r => r.Method == "POST" && r.Path.EndsWith("/avatars"));
-            Assert.Contains(backend.GetAccount("alice-id").Avatars, a => a.Id == saved);
             session.RunUntil("WaitLoginState");
-            session.RunUntil(() => VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarId == saved.ToString(), "the app's user has not the saved avatar");
+            var built = SavedAndBuiltAgain();
+            Assert.Equal((7L, 5), (built.Id, built.ModelData.AvatarIndex));
+            Assert.Equal(5, VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex);
         }
 
         // Job 11, customising on a headset: after recalibrating, the user picks a head, a blazer without a tie, its third
         // colour, a shirt colour and a thinner body, and confirms the avatar; the choices are applied and saved with the avatar,
-        // which is the account's avatar in use, and the app moves on to the lobby.
+        // which is the account's avatar in use, and the app moves on to the lobby; the next start builds it so.
         [Fact]
         public void HeadOutfitAndColourChoicesAreSavedWithTheAvatar()
         {
             BootToAvatarSetup("Valve Index");
             var head = RecalibrateToTheHeadMenu();
-            Press(head, "AvatarHeadButton2");
-            Assert.Equal(2, VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.AvatarIndex);
+            Press(head, "AvatarHeadButton4");
             SelfAvatarController();
             Press(head, "ConfirmButton");
 
@@ -193,13 +203,14 @@ namespace Program.Tests
             EngineHost.RunFrames(40);
             AppSession.Part<Button>(confirm, "continueButton").onClick.Invoke();
             session.RunUntil("WaitLoginState");
-            session.RunUntil(() => backend.GetAccount("alice-id").CurrentAvatarId != 7, "the avatar was not saved");
-            var saved = backend.GetAccount("alice-id").Avatars.Single(a => a.Id == backend.GetAccount("alice-id").CurrentAvatarId);
-            var data = Newtonsoft.Json.Linq.JObject.Parse(saved.Data);
-            Assert.Equal(("upperbody_male_id_5", "lowerbody_male_id_2"), ((string)data["upperBodyStyle"], (string)data["lowerBodyStyle"]));
-            Assert.Equal(("1F2A44", 0.25f), ((string)data["upperBodyColor"], (float)data["bodyTypeFatRate"]));
             string exceptions = string.Join("\n", session.LogLines().Where(line => line.Contains("Exception: ")));
             Assert.True(exceptions.Length == 0, exceptions);
+
+            var built = SavedAndBuiltAgain("Valve Index");
+            var data = built.ModelData.CustomizationData;
+            Assert.Equal((7L, 4), (built.Id, built.ModelData.AvatarIndex));
+            Assert.Equal(("upperbody_male_id_5", "lowerbody_male_id_2"), (data.upperBodyStyle, data.lowerBodyStyle));
+            Assert.Equal(("1F2A44", 0.25f), (data.upperBodyColor, data.bodyTypeFatRate));
         }
 
         // The colour menu shows the colours of the avatar's outfit type, and its item the outfit in that colour; a shirt

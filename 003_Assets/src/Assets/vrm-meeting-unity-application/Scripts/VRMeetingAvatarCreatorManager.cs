@@ -590,7 +590,10 @@ namespace VRMeeting
         public void UpdateCurrentAvatarDataByAvatarIndex(int avatarIdx)
         {
             Debug.Log("[" + TAG + "::UpdateCurrentAvatarDataByAvatarIndex] avatarIdx: " + avatarIdx);
-            VRAvatarData avatarData = new VRAvatarData(availableBatchSize: -1, avatarModelData: new VRAvatarIndexWithModelData(index: avatarIdx));
+            // A pick keeps the avatar in use (its record and files) with the picked index, as the dressing room's pick does.
+            VRAvatarData avatarData = CurrentAvatarData != null ? new VRAvatarData(CurrentAvatarData)
+                : new VRAvatarData(availableBatchSize: -1, avatarModelData: new VRAvatarIndexWithModelData(index: avatarIdx));
+            avatarData.ModelData.AvatarIndex = avatarIdx;
             avatarDataManager?.UpdateCurrentAvatarData(avatarData);
         }
 

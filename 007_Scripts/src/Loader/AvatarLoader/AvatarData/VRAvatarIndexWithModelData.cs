@@ -66,6 +66,11 @@ namespace VRAvatar.AvatarData
             try
             {
                 CustomizationData = JsonConvert.DeserializeObject<VRAvatarModelData>(customizationJson);
+                // a preset's index is saved as presetIndex, counted from 1
+                if (AvatarIndex < 0 && CustomizationData.presetIndex > 0)
+                {
+                    AvatarIndex = CustomizationData.presetIndex - 1;
+                }
                 return true;
             }
             catch (JsonException e)
@@ -80,7 +85,12 @@ namespace VRAvatar.AvatarData
         /// </summary>
         public string ToJson()
         {
-            return JsonConvert.SerializeObject(CustomizationData);
+            VRAvatarModelData data = CustomizationData;
+            if (AvatarIndex >= 0)
+            {
+                data.presetIndex = AvatarIndex + 1;
+            }
+            return JsonConvert.SerializeObject(data);
         }
     }
 }

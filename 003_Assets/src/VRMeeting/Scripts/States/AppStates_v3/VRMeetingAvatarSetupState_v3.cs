@@ -53,6 +53,7 @@ namespace VRMeeting.States.AppStates {
 
     void OnColorSelected(Color color) {
       VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor = color;
+      VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.upperBodyColor = ColorUtility.ToHtmlStringRGB(color);
       VRMeetingAvatarManager.instance.SetSelfClothColor(color);
       Debug.Log("Selected avatar color: " + color);
     }
@@ -73,6 +74,9 @@ namespace VRMeeting.States.AppStates {
 
     void OnAvatarSelectionConfirmed() {
       CloseAvatarSelectionMenu();
+      if (VRMeetingAvatarCreatorManager.instance.CurrentAvatarData != null) {
+        VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.CustomizationData = VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData;
+      }
       VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarData(
         avatarData => VRMeetingAvatarCreatorManager.instance.UploadCurrentAvatarAsActivated(() => { }, Debug.LogError), Debug.LogError);
       // Started for the new lobby: its landing, as the pose selection leads there on a headset.
