@@ -66,6 +66,7 @@ namespace Program.Tests
         {
             using var app = new CommunicateApp(null);
             app.IntoRoom();
+            ViewerModeTests.SkipTutorial(app.Session);
             C(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "textChatButton");
             C(UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.Tutorial.ViewerVfbTutorialPanelGeneralController>().Single(d => d.IsUiVisible), "ConfirmButtonClick");
             PDSPanelAddressBookController panel = null;

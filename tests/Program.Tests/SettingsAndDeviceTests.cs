@@ -14,6 +14,7 @@ using VRMeeting.Menu;
 using VRMeeting.Multiplayer;
 using VRMeeting.Session;
 using VRMeeting.NoneVR;
+using VRMeeting.NoneVR.Tutorial;
 using VRMeeting.NoneVR.UICanvas;
 using Xunit;
 
@@ -107,6 +108,28 @@ namespace Program.Tests
             {
                 AndroidJavaObject.Bridge = device;
             }
+        }
+
+        // Job 50: in a viewer room the guided tutorial opens at the entry and leads through its sections (welcome, menu, tools,
+        // map, calendar, complete), each page's button pressed as it shows; it is kept as taught only once the last is done.
+        [Fact]
+        public void ViewerTutorialLeadsThroughItsSectionsInAViewerRoom()
+        {
+            Boot();
+            IntoRoom();
+            int pages = 0;
+            ViewerVfbTutorialPanelGeneralController page;
+            while ((page = UnityEngine.Object.FindObjectsOfType<ViewerVfbTutorialPanelGeneralController>().SingleOrDefault(p => p.IsUiVisible)) != null)
+            {
+                Assert.False(VRMeetingDataManager.instance.PersonalSavedData.CurrentData.setting.viewerModeActionTutorial);
+                MeetingPlatformTests.Click(page, "ConfirmButtonClick");
+                pages++;
+                session.RunUntil(() => !page.IsUiVisible, "the page stayed");
+                EngineHost.RunFrames(40);
+            }
+            Assert.Equal(21, pages);
+            Assert.True(session.Logged("[ViewerVfbTutorial::Complete_Start] Confirm click"), session.Trace());
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"viewerModeActionTutorial\":true"), "the tutorial was not kept as taught");
         }
 
         // Job 50: in a VR room the survival guide runs to its end as the user takes its steps: its opening dialog confirmed,

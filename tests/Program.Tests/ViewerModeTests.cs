@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Backend;
 using CommonComponent;
 using UnityEngine;
@@ -51,6 +52,16 @@ namespace Program.Tests
             }
         }
 
+        // A new viewer's guided tutorial, which opens as the room is entered, skipped on its welcome page.
+        internal static void SkipTutorial(AppSession session)
+        {
+            VRMeeting.NoneVR.Tutorial.ViewerVfbTutorialPanelGeneralController page = null;
+            session.RunUntil(() => (page = UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.Tutorial.ViewerVfbTutorialPanelGeneralController>()
+                .FirstOrDefault(p => p.IsUiVisible)) != null, "no tutorial");
+            MeetingPlatformTests.Click(page, "CancelButtonClick");
+            EngineHost.RunFrames(5);
+        }
+
         // In the room the viewer canvas holds the avatar move controller, which turns the view while E is held and takes the
         // walk while W is held (the control bar's file button: RoomContentTests).
         [Fact]
@@ -58,7 +69,7 @@ namespace Program.Tests
         {
             using (var session = SyncMenuAndDialogTests.EnterRoom(new BackendServer()))
             {
-                EngineHost.RunFrames(5);
+                SkipTutorial(session);
                 var canvas = VRMeeting2DMenuManager.instance.GetComponentInChildren<OnlineRoomStateCanvasController>();
                 Assert.NotNull(canvas);
 

@@ -24,8 +24,8 @@ namespace VRMeeting
             new[] { "WaitLoginStateCanvas", "WaitLoginStateCanvasController", "loginCanvasController/WaitLoginStateLoginCanvasController", "loginCanvasController/WaitLoginStateCanvasView", "settingUIController/WaitLoginStateCanvasSettingsView", "languageSelectionStateCanvasController/LanguageSelectionStateCanvasController" },
             new[] { "MobileWaitLoginStateCanvas", "WaitLoginStateCanvasController", "loginCanvasController/WaitLoginStateLoginCanvasController", "loginCanvasController/WaitLoginStateCanvasView", "settingUIController/WaitLoginStateCanvasSettingsView", "languageSelectionStateCanvasController/LanguageSelectionStateCanvasController" },
             new[] { "IpadWaitLoginStateCanvas", "WaitLoginStateCanvasController", "loginCanvasController/WaitLoginStateLoginCanvasController", "loginCanvasController/WaitLoginStateCanvasView", "settingUIController/WaitLoginStateCanvasSettingsView", "languageSelectionStateCanvasController/LanguageSelectionStateCanvasController" },
-            new[] { "OnlineRoomStateCanvas", "OnlineRoomStateCanvasController", "rawImage/DragableUGUI", "functionIconLayoutRoot/UnityEngine.UI.HorizontalLayoutGroup" },
-            new[] { "MobileOnlineRoomStateCanvas", "OnlineRoomStateCanvasController", "rawImage/DragableUGUI", "functionIconLayoutRoot/UnityEngine.UI.HorizontalLayoutGroup" },
+            OnlineRoomCanvas("OnlineRoomStateCanvas"),
+            OnlineRoomCanvas("MobileOnlineRoomStateCanvas"),
             new[] { "SelectAccountStateCanvas", "SelectAccountStateController" },
             new[] { "BootUpScreenStateCanvas", "BootUpScreenStateCanvasView" },
             new[] { "AvatarSelectionStateCanvas", "AvatarSelectionStateCanvasView" },
@@ -36,6 +36,15 @@ namespace VRMeeting
             new[] { "IpadRTMPersonalOfficeStateCanvas", "RTMPersonalOfficeStateCanvasController" },
             new[] { "SettingStateCanvas", "SettingStateCanvasController" },
         };
+
+        // The room canvas: its controller, and the viewer tutorial's service with its sections in the order they teach.
+        private static string[] OnlineRoomCanvas(string name)
+        {
+            return new[] { name, "OnlineRoomStateCanvasController", "rawImage/DragableUGUI", "functionIconLayoutRoot/UnityEngine.UI.HorizontalLayoutGroup",
+                "vfbTutorialService/ViewerVfbTutorialService", "vfbTutorialService/ViewerVfbTutorialWelcomeSection", "vfbTutorialService/ViewerVfbTutorialMenuSection",
+                "vfbTutorialService/ViewerVfbTutorialToolsSection", "vfbTutorialService/ViewerVfbTutorialMapSection",
+                "vfbTutorialService/ViewerVfbTutorialCalendarSection", "vfbTutorialService/ViewerVfbTutorialCompleteSection" };
+        }
 
         public static void Register()
         {

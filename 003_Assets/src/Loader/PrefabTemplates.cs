@@ -153,6 +153,10 @@ namespace VRMeeting
             { "Video360SphereManager.sphereObj", new[] { "MeshRenderer", "UpdateMultiPassStereo", "ApplyToMesh" } },
             { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "ViewerContentWindowItemController" } },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
+            // the viewer tutorial's two dialogs, each with its own parts, and the menu lessons' overlay
+            { "ViewerVfbTutorialMenuSection.overlayRectTrans", new[] { "menuLessonOverlay" } },
+            { "ViewerVfbTutorialService.generalPanel", new[] { "ViewerVfbTutorialPanelGeneralController" } },
+            { "ViewerVfbTutorialService.generalTopAnchorPanel", new[] { "ViewerVfbTutorialPanelGeneralController" } },
             // the text chat's address book panel, as the window stack's (pdsAddressBook)
             { "ViewerInRoomControlBarController.addressBookPanelPrefab", new[] { "PDSPanelAddressBookController", "peopleAroundYouListRoot/GridLayoutGroup", "searchUsersListRoot/GridLayoutGroup" } },
             { "WaitLoginStateCanvasCustomAvatarController.mirrorCamPrefab", new[] { "VRAvatarRenderingFullBodyObject" } },
@@ -268,7 +272,7 @@ namespace VRMeeting
             { "InviteToJoinMenuController", new[] { "OnAcceptButtonClicked", "OnDenyButtonClicked" } },
             { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick" } },
             { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
-            { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick" } },
+            { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick", "OnCancelButtonClick" } },
             { "ViverseHomeDialog", new[] { "OnClickConfirm" } },
             { "VfbSingleSelectItemController", new[] { "OnItemClick" } },
             { "AltatroDashboardController", new[] { "OnClickRefresh" } },
@@ -309,6 +313,7 @@ namespace VRMeeting
             "PDSContentWindowVirtualDesktopMenuController.remoteDesktopDisconnectDialog",
             "VersionCheckCavnasController.uiRootObject",
             "LoadPersonalResourceStateCanvasView.altatroBusinessLegalUiRoot", "LoadPersonalResourceStateCanvasView.appUsageUiRoot",
+            "ViewerVfbTutorialPanelGeneralController.uiRoot",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -466,10 +471,17 @@ namespace VRMeeting
                         child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name) && !HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name));
                         field.SetValue(component, child);
                     }
-                    else if (named && field.FieldType == typeof(GameObject[]))
+                    else if (named && field.FieldType.IsArray)
                     {
-                        // a list of objects inside the prefab (its icons): a blank child of each name
-                        field.SetValue(component, Array.ConvertAll(prefabComponents, name => Child(root, name)));
+                        // a list of objects inside the prefab (its icons, a menu's overlays): a blank child of each name (its part of the list's type)
+                        Type elementType = field.FieldType.GetElementType();
+                        Array list = Array.CreateInstance(elementType, prefabComponents.Length);
+                        for (int i = 0; i < list.Length; i++)
+                        {
+                            GameObject child = Child(root, prefabComponents[i]);
+                            list.SetValue(elementType == typeof(GameObject) ? child : (object)(child.GetComponent(elementType) ?? child.AddComponent(elementType)), i);
+                        }
+                        field.SetValue(component, list);
                     }
                     else if (named && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
                     {
@@ -489,9 +501,11 @@ namespace VRMeeting
                         // a unit inside the prefab that the code clones (a list's item), with parts of its own
                         field.SetValue(component, Unit(root, field.Name, prefabComponents).GetComponent(field.FieldType));
                     }
-                    else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && IsFillable(field.FieldType.GetElementType()))
+                    else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && (IsFillable(field.FieldType.GetElementType())
+                        || typeof(MonoBehaviour).IsAssignableFrom(field.FieldType.GetElementType()) && component.GetComponents(field.FieldType.GetElementType()).Length > 0))
                     {
-                        // a list of components: the template's own of the app's type beside the component, or under it, else one blank element
+                        // a list of components: the template's own of the app's type beside the component (of an abstract type: those
+                        // there), or under it, else one blank element
                         Type elementType = field.FieldType.GetElementType();
                         Component[] own = elementType.Assembly != typeof(Component).Assembly ? component.GetComponents(elementType) : new Component[0];
                         if (own.Length == 0 && elementType.Assembly != typeof(Component).Assembly) own = component.GetComponentsInChildren(elementType, true);

@@ -390,7 +390,8 @@ namespace VRMeeting
                     "lineDay2/UnityEngine.RectTransform", "lineDay2/Line/UnityEngine.RectTransform", "lineDay3/UnityEngine.RectTransform",
                     "lineDay3/Line/UnityEngine.RectTransform", "lineDay4/UnityEngine.RectTransform", "lineDay4/Line/UnityEngine.RectTransform",
                     "lineDay5/UnityEngine.RectTransform", "lineDay5/Line/UnityEngine.RectTransform",
-                    "sessionItem/UnityEngine.RectTransform", "sessionItem/BoxCollider", "sessionItem/Title/TMPro.TextMeshProUGUI");
+                    "sessionItem/UnityEngine.RectTransform", "sessionItem/BoxCollider", "sessionItem/Title/TMPro.TextMeshProUGUI",
+                    "tutorialSessionItem/Image/UnityEngine.UI.Image");
                 public GameObject viverseForBusinessDevicePrefab => Get(nameof(viverseForBusinessDevicePrefab), "ViverseForBusinessDevice");
                 public GameObject viversePortalEnterVersionDevicePrefab => Get(nameof(viversePortalEnterVersionDevicePrefab), "AltatroPortalEnterVersionDevice");
                 public GameObject viversePublicSpaceDashboardDevicePrefab => Get(nameof(viversePublicSpaceDashboardDevicePrefab), "ViversePublicSpaceDashboardDevice", "AltatroPublicSpaceDashboardDevice");
