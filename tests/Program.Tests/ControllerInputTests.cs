@@ -42,7 +42,7 @@ namespace Program.Tests
         }
 
         // In a VR room, with emoji taken into the right hand (the sync menu's emoji button), the emoji's spawn command is bound
-        // to the right trigger only: the left trigger spawns nothing, the right one spawns the right hand's emoji.
+        // to the right trigger only: the left trigger spawns nothing, the right one spawns the right hand's emoji, which shows.
         [Fact]
         public void TriggerPressRunsTheCommandBoundToTheRightHandOnly()
         {
@@ -65,6 +65,7 @@ namespace Program.Tests
             }
 
             Assert.Equal(new[] { Hand.RIGHT }, spawned);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<EmojiTool>(), e => e.GetType() == typeof(EmojiTool) && e.isSelf);
         }
     }
 }

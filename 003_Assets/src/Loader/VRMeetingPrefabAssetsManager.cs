@@ -165,7 +165,24 @@ namespace VRMeeting
             {
                 public GameObject curvedScreenInteractionPrefabs => Get(nameof(curvedScreenInteractionPrefabs), "ScreenContentInteractable");
                 public GameObject curvedScreenLaserPenInteractionPrefab => Get(nameof(curvedScreenLaserPenInteractionPrefab));
-                public GameObject emojiSpawnerPrefab => Get(nameof(emojiSpawnerPrefab), "EmojiSpawner");
+                public GameObject emojiSpawnerPrefab
+                {
+                    get
+                    {
+                        // The spawner's emoji, one a type: a blank emoji tool (the art is missing).
+                        GameObject template = Get(nameof(emojiSpawnerPrefab), "EmojiSpawner");
+                        var emojis = new System.Collections.Generic.List<Emoji.EmojiSpawner.EmojiPrefabItem>();
+                        foreach (Emoji.EmojiType type in System.Enum.GetValues(typeof(Emoji.EmojiType)))
+                        {
+                            if (type != Emoji.EmojiType.None)
+                            {
+                                emojis.Add(new Emoji.EmojiSpawner.EmojiPrefabItem { emojiType = type, prefab = Get("emoji" + type, "EmojiTool") });
+                            }
+                        }
+                        SetSerialized(template.GetComponent<Emoji.EmojiSpawner>(), "emojiPrefabs", emojis);
+                        return template;
+                    }
+                }
                 public GameObject screenCaptureNameTagPrefab => Get(nameof(screenCaptureNameTagPrefab), "ScreenCaptureNameTagController");
                 public GameObject screenCaptureNetworkPrefab => Get(nameof(screenCaptureNetworkPrefab), "ScreenCaptureNetworkViewController");
                 public GameObject screenCapturerPrefab => Get(nameof(screenCapturerPrefab), "ScreenCaptureController", "setResolutionFHDBtn/UnityEngine.UI.Toggle", "setResolution2KBtn/UnityEngine.UI.Toggle", "setResolution4KBtn/UnityEngine.UI.Toggle", "fovSlider/ScreenCaptureFovVerticalScrollBarHelper", "fovSlider/HoverInteractable");
