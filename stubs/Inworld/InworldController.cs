@@ -1,6 +1,6 @@
 // Stand-in for the Inworld AI Unity SDK (Inworld, Inworld.Packets, Inworld.Util) and its cloud service, which can't be had:
 // the controller inits and connects here, and the connected character answers the player's audio by echoing it: each chunk
-// sent comes back as the character's audio.
+// sent comes back as the character's audio (a WAV file, as the service sends it).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -77,8 +77,19 @@ namespace Inworld
             if (State == ControllerStates.Connected && CurrentCharacter != null && audioData is IEnumerable<byte> audio)
             {
                 var character = new Actor { Id = CurrentCharacter.ID, Type = "AGENT" };
-                Receive(new AudioChunk { Routing = new Routing { Source = character, Target = new Actor { Type = "PLAYER" } }, Chunk = new AudioBytes(new List<byte>(audio).ToArray()) });
+                Receive(new AudioChunk { Routing = new Routing { Source = character, Target = new Actor { Type = "PLAYER" } }, Chunk = new AudioBytes(Wav(new List<byte>(audio).ToArray())) });
             }
+        }
+
+        // The character's audio as the service sends it: a WAV file of the session's 16 kHz mono 16-bit samples.
+        private static byte[] Wav(byte[] samples)
+        {
+            var wav = new System.IO.MemoryStream();
+            var writer = new System.IO.BinaryWriter(wav);
+            writer.Write(System.Text.Encoding.ASCII.GetBytes("RIFF")); writer.Write(36 + samples.Length); writer.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt "));
+            writer.Write(16); writer.Write((short)1); writer.Write((short)1); writer.Write(16000); writer.Write(32000); writer.Write((short)2); writer.Write((short)16);
+            writer.Write(System.Text.Encoding.ASCII.GetBytes("data")); writer.Write(samples.Length); writer.Write(samples);
+            return wav.ToArray();
         }
 
         public void SendText(string text) { }

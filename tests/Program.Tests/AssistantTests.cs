@@ -40,7 +40,8 @@ namespace Program.Tests
         }
 
         // The room holds the assistant with its Inworld adapter; Space starts the voice command conversation (the adapter's
-        // session connects to the character and the chat panel shows), and Space again ends it.
+        // session connects to the character, which gets its greeting trigger, and the chat panel shows), what the user says
+        // into the microphone reaches the character and its answer comes back and plays, and Space again ends it.
         [Fact]
         public void SpaceStartsTheVoiceCommandConversationWithTheInworldAdapterAndItsChatPanel()
         {
@@ -55,6 +56,10 @@ namespace Program.Tests
             Assert.NotNull(Inworld.InworldController.Instance.CurrentCharacter);
             var chat = UnityEngine.Object.FindObjectOfType<ChatUIPCViewerController>();
             Assert.True(chat != null && chat.gameObject.activeInHierarchy, session.Trace());
+            Microphone.Speak(1f);
+            session.RunUntil(() => session.Logged("[DisplayAndPlayResponse][Leave]"), "the character's answer did not come back");
+            Assert.True(session.Logged("Send Greeting Trigger. request_greet"), session.Trace());
+            Assert.DoesNotContain(session.LogLines(), l => l.StartsWith("Exception") && l.Contains("Assistant") || l.Contains("ParseWAV"));
 
             PressSpace();
 

@@ -43,7 +43,7 @@ namespace VRMeeting
             { "AssistantManager.assistantUIControllerPrefab", new[] { "AssistantUIController" } },
             { "AssistantManager.inworldAssistant", new[] { "InworldAssistantController" } },
             { "AssistantUIController.voiceCommandChatUIViewerPC", new[] { "ChatUIPCViewerController" } },
-            { "AssistantUIController.voiceCommandAudioSourcePrefab", new[] { "AudioSource" } },
+            { "AssistantUIController.voiceCommandAudioSourcePrefab", new[] { "AudioSource", "AssistantAudioController" } },
             { "CampusWorldMapClockCard.markPrefab", new[] { "CampusBoardRoomClockCardText" } },
             { "CaptionManager.captionSetLanguageDialogPrefab", new[] { "CaptionSetLanguageDialogController" } },
             { "CaptionManager.captionUIVRPrefab", new[] { "CaptionUIController" } },
@@ -304,6 +304,13 @@ namespace VRMeeting
             "AssistantManager.inworldAssistant", "AssistantUIController.voiceCommandChatUIViewerPC", "InworldAssistantController.voiceCommandCharacterObj",
         };
 
+        // The values that a prefab asset's components hold, by prefab key: the voice command's Inworld character holds its greeting
+        // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first.
+        private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
+        {
+            { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
+        };
+
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
         {
@@ -384,6 +391,10 @@ namespace VRMeeting
                     }
                 }
                 FillSerializedReferences(template);
+            }
+            if (AssetValues.TryGetValue(prefabKey, out Action<GameObject> values))
+            {
+                values(template);
             }
             return template;
         }
