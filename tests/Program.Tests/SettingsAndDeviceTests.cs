@@ -110,7 +110,8 @@ namespace Program.Tests
         }
 
         // Job 50: in a viewer room the guided tutorial opens at the entry and leads through its sections (welcome, menu, tools,
-        // map, calendar, complete), each page's button pressed as it shows; it is kept as taught only once the last is done.
+        // map, calendar, complete), each page's button pressed as it shows; it is kept as taught only once the last is done;
+        // the settings help page's Tutorial button starts it again.
         [Fact]
         public void ViewerTutorialLeadsThroughItsSectionsInAViewerRoom()
         {
@@ -129,6 +130,9 @@ namespace Program.Tests
             Assert.Equal(21, pages);
             Assert.True(session.Logged("[ViewerVfbTutorial::Complete_Start] Confirm click"), session.Trace());
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"viewerModeActionTutorial\":true"), "the tutorial was not kept as taught");
+
+            MeetingPlatformTests.Click(OpenRoomSettingsPage<PDSHelpSettingsMenuController>("helpSettingsButton"), "TutorialClick");
+            session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ViewerVfbTutorialPanelGeneralController>().Any(p => p.IsUiVisible), "the tutorial did not start again");
         }
 
         // Job 50: in a VR room the survival guide runs to its end as the user takes its steps: its opening dialog confirmed,

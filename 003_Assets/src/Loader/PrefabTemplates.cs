@@ -330,7 +330,7 @@ namespace VRMeeting
             { "VfbDropDownItemView", new[] { "OnDropDownItemBtnClick" } },
             { "VfbSingleSpaceItemController", new[] { "OnSingleSpaceItemClick" } },
             { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress" } },
-            { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed" } },
+            { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed", "OnTutorialClick" } },
             { "UploadLogMenuController", new[] { "OnSendButtonClicked" } },
             // the legal and usage tracking canvas's disagree and continue, and the VR legal and usage tracking dialogues
             { "LoadPersonalResourceStateCanvasController", new[] { "OnDisagreeClick", "OnAppUsageDialogContinueButtonClick" } },
