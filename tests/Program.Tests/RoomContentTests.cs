@@ -17,7 +17,7 @@ using Xunit;
 namespace Program.Tests
 {
     // The content shared in the room (jobs 26-38): each test enters the room as the app does, then only does what
-    // the user does there (the sync menu's buttons raise their events, the windows' buttons call their handlers).
+    // the user does there (the sync menu's buttons raise their events, the windows' buttons are pressed).
     public class RoomContentTests : IDisposable
     {
         private readonly BackendServer backend = new BackendServer();
@@ -97,12 +97,11 @@ namespace Program.Tests
             var page = pdf.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf>(true);
             session.RunUntil(() => page.CurrentTexture != null, "the first page", 20000);
             Assert.Equal((2, 40), (pdf.TotalPage, page.CurrentTexture.width));
-            var statusBar = pdf.GetComponent<VRMeeting.PDS.UI.PDSStatusBarForPdfWindowController>();
-            statusBar.OnNextPageBtnClick();
+            Press(pdf, "nextPageBtn");
             session.RunUntil(() => page.CurrentTexture != null && page.CurrentTexture.width == 60, "the second page", 20000);
             Assert.Equal(2, pdf.CurrentPage);
 
-            statusBar.OnPublishBtnClick();
+            Press(pdf, "publishBtn");
             session.RunUntil(() => pdf.IsPublished, "the window published", 20000);
             var shared = Assert.Single(backend.GetPublishedWindows(RoomToken));
             Assert.Equal("pdf", shared.Type);
@@ -140,6 +139,12 @@ namespace Program.Tests
             AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(owner, button).OnPressDown(Hand.RIGHT, new InputInfo());
         }
 
+        // The hit target of that name of a window or panel pressed (the laser's press on it).
+        private static void PressHit(Component owner, string hitTarget)
+        {
+            AppSession.Part<HoverInteractable>(owner, hitTarget).buttonPressDownEvents.Invoke(Hand.RIGHT, new InputInfo());
+        }
+
         // In viewer mode the control bar's file button opens the file browser.
         private static PDSPanelFileBrowserController OpenFileBrowserFromTheControlBar()
         {
@@ -151,7 +156,7 @@ namespace Program.Tests
         internal static void ShowCategory(AppSession session, PDSPanelFileBrowserController panel, string category)
         {
             session.RunUntil(() => !AppSession.Part<GameObject>(panel, "blocker").activeSelf, "the files listed", 20000);
-            AppSession.Part<VRMeeting.PDS.UI.PDSFileCategoryTabBtn>(panel, category + "Tab").OnBtnClick();
+            AppSession.Part<VRMeeting.PDS.UI.PDSFileCategoryTabBtn>(panel, category + "Tab").OnPressDown(Hand.RIGHT, new InputInfo());
         }
 
         // The names of the files that the file browser shows.
@@ -187,7 +192,7 @@ namespace Program.Tests
             VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController bookmark = null;
             session.RunUntil(() => (bookmark = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>()) != null,
                 "the bookmarks listed", 20000);
-            bookmark.OnBtnClick(Hand.RIGHT, null);
+            PressHit(bookmark, "hoverInteractable");
             var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>();
             var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
             session.RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
@@ -295,7 +300,7 @@ namespace Program.Tests
         {
             SyncMenuAndDialogTests.PressWedge(AppSession.Part<VRMeeting.SyncMenu.Panel.PDSWhiteboardPanelButtonMenuController>(OpenSyncMenu(), "Whiteboard"));
             EngineHost.RunFrames(5);
-            UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>().OnCreateBtnClick();
+            MeetingPlatformTests.Click(UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>(), "CreateBtnClick");
             VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window = null;
             session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null, "the whiteboard window", 20000);
             EngineHost.RunFrames(30);
@@ -305,7 +310,7 @@ namespace Program.Tests
         // A stroke across the board with the pen in the right hand (the board draws where the pen touches it).
         private static void DrawStroke(VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window)
         {
-            window.OnDrawingPenBtnClick(Hand.RIGHT, new InputInfo());
+            PressHit(window, "penBtn");
             Transform board = window.GetComponentInChildren<VRMeeting.Whiteboard.WhiteboardBoardHelper>().transform;
             Move(board.position + new Vector3(-0.15f, 0f, 0f), new Vector3(0.01f, 0.005f, 0f), 30, board.position - board.forward * 0.5f);
         }
@@ -333,12 +338,12 @@ namespace Program.Tests
             var window = CreateWhiteboard();
             DrawStroke(window);
             session.RunUntil(() => backend.GetWhiteboards(RoomToken).Values.Single() == 1, "the stroke saved", 20000);
-            window.OnCloseBoardBtnClick();
+            MeetingPlatformTests.Click(window, "CloseBoardBtnClick");
             session.RunUntil(() => window == null, "the window closed", 20000);
             Assert.True(session.Logged("s3Key:alice-id/whiteboard/"), session.Trace());
 
             var panel = UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>();
-            panel.OnOpenBoardBtnClick(1);
+            MeetingPlatformTests.Click(panel, "OpenBoardBtn1");
             session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null, "the board opened", 20000);
             session.RunUntil(() => window.GetComponentInChildren<VRMeeting.Whiteboard.WhiteboardBoardHelper>().GetAllLines().Count == 1, "its stroke", 20000);
 
@@ -346,10 +351,10 @@ namespace Program.Tests
             {
                 // once made, the board is in the device's list of the user's boards
                 int logged = session.LogLines().Count;
-                panel.OnCreateBtnClick();
+                MeetingPlatformTests.Click(panel, "CreateBtnClick");
                 session.RunUntil(() => session.LogLines(logged).Any(line => line.Contains("OnGetSelfWhiteboardListSucc")), "board " + boards, 20000);
             }
-            panel.OnCreateBtnClick();
+            MeetingPlatformTests.Click(panel, "CreateBtnClick");
             Assert.True(session.Logged("Over maximum limit for the number of whiteboard: 3"), session.Trace());
             EngineHost.RunFrames(30);
             Assert.Equal(3, backend.GetWhiteboards(RoomToken).Count);
@@ -361,7 +366,7 @@ namespace Program.Tests
         public void WhiteboardSavedAsAPictureIsUploadedAsANote()
         {
             EnterRoomWithHeadset();
-            CreateWhiteboard().OnSaveAsScreenshotBtnClick();
+            MeetingPlatformTests.Click(CreateWhiteboard(), "SaveAsScreenshotBtnClick");
             session.RunUntil(() => backend.GetFiles("alice-id").Count > 0, "the note uploaded", 20000);
             Assert.Matches("^whiteboard_01.*[.]png$", Assert.Single(backend.GetFiles("alice-id")));
         }

@@ -168,17 +168,17 @@ namespace Program.Tests
             session.RunUntil(() => (device = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopDeviceController>()) != null, "the PC in the panel");
             Assert.Equal("Office PC", AppSession.Part<TMPro.TextMeshProUGUI>(device, "deviceNameText").text);
 
-            device.OnDeviceClick();
+            MeetingPlatformTests.Click(device, "DeviceClick");
             EngineHost.RunFrames(5);
             var keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>();
             Assert.True(keyboard != null, session.Trace());
             foreach (char c in "ab12") keyboard.OnKeyEnter(c.ToString());
             keyboard.OnEnterKeyPressed();
-            UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSDesktopViewerPinCodeDlgController>().OnAccessBtnClick();
+            MeetingPlatformTests.Click(UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSDesktopViewerPinCodeDlgController>(), "AccessBtnClick");
             var screens = Array.Empty<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>();
             session.RunUntil(() => (screens = UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>()).Length == 2, "the PC's screens");
 
-            screens.Single(s => AppSession.Part<TMPro.TextMeshProUGUI>(s, "screenNameText").text.EndsWith("2")).OnScreenClick();
+            MeetingPlatformTests.Click(screens.Single(s => AppSession.Part<TMPro.TextMeshProUGUI>(s, "screenNameText").text.EndsWith("2")), "ScreenClick");
             session.RunUntil(() => pc.Asked != null, "the share request at the PC");
             var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowVirtualDesktopMenuController>();
             Assert.True(window != null && window.IsRemoteDesktop(), session.Trace());
@@ -226,7 +226,7 @@ namespace Program.Tests
             EngineHost.RunFrames(5);
             Assert.False(sphere.Player.IsPlaying() || window.IsPlay);
 
-            AppSession.Part<JalveVik.Control360PanelController>(spheres, "controlPanel").OnPlayPauseClicked();
+            RoomContentTests.Press(AppSession.Part<JalveVik.Control360PanelController>(spheres, "controlPanel"), "playBtn");
             session.RunUntil(() => sphere.Player.IsPlaying(), "the 360 video playing");
             Assert.Same(PlayerOf("dive.mp4"), sphere.Player);
             Assert.True(window.IsPlay && window.Is360Video);

@@ -302,6 +302,17 @@ namespace VRMeeting
             { "VersionCheckCavnasView.confirmBtnObject", new[] { "OnConfirmdClick" } },
             { "VersionCheckCavnasView.cancelBtnObject", new[] { "OnCancelClick" } },
             { "PDSGlobalSettingsMenuView.versionWarningButton", new[] { "OnVersionWarningButtonPressed" } },
+            // the room's content and media: a PDF window's page buttons, a window's publish (the status bar's and its view's, as the
+            // code's own publishing calls both), a web page window's bookmark button, a bookmark's hit target, the whiteboard window's
+            // pen and the 360 panel's play and pause
+            { "PDSStatusBarForPdfWindowView.nextPageBtn", new[] { "OnNextPageBtnClick" } },
+            { "PDSStatusBarForPdfWindowView.prevPageBtn", new[] { "OnPreviousPageBtnClick" } },
+            { "PDSStatusBarBaseView.publishBtn", new[] { "OnPublishBtnClick", "PDSStatusBarBaseController.OnPublishBtnClick" } },
+            { "PDSContentWindowWebPageMenuView.bookmarkBtn", new[] { "OnBookmarkClick" } },
+            { "PDSPanelWebBrowserBookmarkBtnController.hoverInteractable", new[] { "OnBtnClick" } },
+            { "PDSContentWindowWhiteboardView.penBtn", new[] { "OnDrawingPenBtnClick" } },
+            { "Control360PanelView.playBtn", new[] { "OnPlayPauseClicked" } },
+            { "Control360PanelView.pauseBtn", new[] { "OnPlayPauseClicked" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
@@ -334,6 +345,13 @@ namespace VRMeeting
             { "OmniUsageTrackingController", new[] { "OnAgreeToggleChanged", "OnContinueButtonClicked" } },
             // the VR confirm dialogue (a sign-out's, the survival guide's opening)
             { "CommonConfirmMessageMenuController", new[] { "OnConfirmButtonClicked", "OnCancelButtonClicked" } },
+            // the room's content and media: the whiteboard panel's create, the whiteboard window's close and save as a picture, a PC
+            // and a screen of it in the desktop panel, the pin code dialog's access
+            { "PDSPanelWhiteboardController", new[] { "OnCreateBtnClick" } },
+            { "PDSContentWindowWhiteboardController", new[] { "OnCloseBoardBtnClick", "OnSaveAsScreenshotBtnClick" } },
+            { "PDSContentWindowRemoteDesktopDeviceController", new[] { "OnDeviceClick" } },
+            { "PDSContentWindowRemoteDesktopScreenController", new[] { "OnScreenClick" } },
+            { "PDSDesktopViewerPinCodeDlgController", new[] { "OnAccessBtnClick" } },
         };
 
         // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler; the
@@ -656,8 +674,10 @@ namespace VRMeeting
                 hit.buttonPressDownEvents = hit.buttonPressDownEvents ?? new CommonComponent.ButtonPressWithControllerInfoEvent();
                 UnityEditor.Events.UnityEventTools.AddPersistentListener(hit.buttonPressDownEvents, (UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>)
                     Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>), target, methods[0]));
-                Component collider = holder.GetComponent<Collider>() ?? holder.AddComponent(field.FieldType == typeof(GameObject) ? typeof(BoxCollider) : field.FieldType);
-                return field.FieldType == typeof(GameObject) ? (object)holder : collider;
+                // the field's part on it: its collider, its interactable, or a button that it is (filled as the prefab's)
+                Component collider = holder.GetComponent<Collider>() ?? holder.AddComponent(field.FieldType == typeof(GameObject) || field.FieldType == hit.GetType() ? typeof(BoxCollider) : field.FieldType);
+                if (!(collider is Collider)) Fill(collider, root, made);
+                return field.FieldType == typeof(GameObject) ? (object)holder : field.FieldType == hit.GetType() ? hit : collider;
             }
             if (field.FieldType == typeof(UnityEngine.UI.Toggle))
             {
@@ -672,9 +692,11 @@ namespace VRMeeting
                 UnityEngine.UI.Button button = ClickButton(holder, component, methods[0], root);
                 return field.FieldType == typeof(GameObject) ? (object)holder : button;
             }
-            if (methods.Length == 1)
+            if (methods.Length == 1 || field.FieldType != typeof(GameObject))
             {
+                // a button field's press calls each of its methods
                 Menu.InteractionMenu.InteractButton button = WiredButton(holder, component, methods[0], root, made);
+                foreach (string method in methods.Skip(1)) Listen(button.pressedEvent, component, method, root);
                 return field.FieldType == typeof(GameObject) ? (object)holder : button;
             }
             foreach (string method in methods)
@@ -724,6 +746,7 @@ namespace VRMeeting
         private static void Listen(UnityEngine.Events.UnityEventBase pressed, Component component, string method, Transform root)
         {
             Component target = Target(component, method, root);
+            method = method.Substring(method.IndexOf('.') + 1);
             if (target != null && target.GetType().GetMethod(method, Type.EmptyTypes) != null)
             {
                 UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(pressed,
@@ -736,9 +759,20 @@ namespace VRMeeting
             }
         }
 
-        // The component that has the method: the component itself, else the one beside it (a view's controller), else the template's.
+        // The component that has the method: the component itself, else the one beside it (a view's controller), else the template's;
+        // of a method named with its type ("PDSStatusBarBaseController.OnPublishBtnClick"), the component of that type beside it, else the template's.
         private static Component Target(Component component, string method, Transform root)
         {
+            string[] typed = method.Split('.');
+            if (typed.Length == 2)
+            {
+                Func<Component, bool> ofType = c =>
+                {
+                    for (Type type = c?.GetType(); type != null; type = type.BaseType) if (type.Name == typed[0]) return true;
+                    return false;
+                };
+                return component.GetComponents<Component>().FirstOrDefault(ofType) ?? root.GetComponentsInChildren<Component>(true).FirstOrDefault(ofType);
+            }
             Predicate<Component> has = c => c != null && c.GetType().GetMethods().Any(m => m.Name == method);
             return has(component) ? component : Array.Find(component.GetComponents<Component>(), has) ?? Array.Find(root.GetComponentsInChildren<Component>(true),
                 c => c.GetType().GetMethod(method, Type.EmptyTypes) != null || c.GetType().GetMethod(method, new[] { typeof(bool) }) != null);

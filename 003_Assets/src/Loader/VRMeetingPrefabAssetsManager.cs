@@ -233,6 +233,8 @@ namespace VRMeeting
                                     typeof(PDS.UI.Panel.PDSPanelFileBrowserFileListSlot), i == 0, ("category", categories[i]));
                                 tabs[i] = (PDS.UI.PDSFileCategoryTabBtn)Unit(template.transform, categories[i] + "Tab", typeof(PDS.UI.PDSFileCategoryTabBtn), true,
                                     ("category", categories[i]), ("categorySlot", categorySlot));
+                                // a tab is its own button: its press shows its category
+                                UnityEditor.Events.UnityEventTools.AddPersistentListener(tabs[i].pressedEvent, tabs[i].OnBtnClick);
                             }
                             SetSerialized(browser, "filelistSlots", lists);
                             SetSerialized(categorySlot, "filelistSlots", lists);
@@ -286,7 +288,19 @@ namespace VRMeeting
                 public GameObject pdsStackUiPanelTeamsTemplate => Get(nameof(pdsStackUiPanelTeamsTemplate));
                 public GameObject pdsStackUiPanelVirtualDesktopTemplate => Get(nameof(pdsStackUiPanelVirtualDesktopTemplate), "PDSPanelVirtualDesktopController", "PDSPanelStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView", "PDSDesktopViewerMultiDevicesController", "remoteDesktopScreensPanel/PDSDesktopViewerMultiRDScreensController", "pinCodeDlgObj/PDSDesktopViewerPinCodeDlgController");
                 public GameObject pdsStackUiPanelWebBrowserTemplate => Get(nameof(pdsStackUiPanelWebBrowserTemplate), "RectTransform", "PDSPanelWebBrowserController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
-                public GameObject pdsStackUiPanelWhiteboardTemplate => Get(nameof(pdsStackUiPanelWhiteboardTemplate), "PDSPanelWhiteboardController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
+                public GameObject pdsStackUiPanelWhiteboardTemplate
+                {
+                    get
+                    {
+                        // an open button for each of the user's boards, by its index (Whiteboard 01 is 1)
+                        GameObject template = Get(nameof(pdsStackUiPanelWhiteboardTemplate), "PDSPanelWhiteboardController", "PDSStatusBarBaseController", "PDSStatusBarBaseView");
+                        for (int i = 1; i <= Whiteboard.WhiteboardDevice.MaxWhiteboardNumber; i++)
+                        {
+                            MenuButtons.Press(PrefabTemplates.Child(template.transform, "OpenBoardBtn" + i), template.GetComponent<PDS.UI.Panel.PDSPanelWhiteboardController>(), "OnOpenBoardBtnClick", i);
+                        }
+                        return template;
+                    }
+                }
                 public GameObject pdsStackUiRotateBarTemplate => Get(nameof(pdsStackUiRotateBarTemplate), "PDSStackUiHandTrackingController");
                 public GameObject pdsTransformManipulater => Get(nameof(pdsTransformManipulater), "PDSTransformManipulater");
                 public GameObject pdsWebBrowserPanelTutorialCard => Get(nameof(pdsWebBrowserPanelTutorialCard));
