@@ -24,7 +24,7 @@ namespace Program.Tests
             session.EnterLobby("NewLobbyLandingState");
 
             var calendar = session.Find<NewLobbyCalendarController>();
-            calendar.OnGoBackTodayBtbPressed();
+            AppSession.Part<UnityEngine.UI.Button>(calendar, "GoBackTodayBtbPressed").onClick.Invoke();
 
             Func<CalendarDayTimeController[]> marked = () => UnityEngine.Object.FindObjectsOfType<CalendarDayTimeController>()
                 .Where(day => AppSession.Part<GameObject>(day, "existEventMark").activeSelf).ToArray();

@@ -72,7 +72,7 @@ namespace Program.Tests
             Press(menu, "editHeightBtn");
             var height = session.Find<HeightInformationMenuController>();
             Press(session.Find<HeightInformationMenuView>(), "digit2UpButton");
-            height.OnConfirmButtonClicked();
+            AppSession.Part<UnityEngine.UI.Button>(height, "ConfirmButtonClicked").onClick.Invoke();
             RunUntilBackAtTheLanding();
 
             Assert.Equal(1.71f, VRMeetingDataManager.instance.UsersData.Me.StandPoseHmdHeight, 3);
@@ -92,7 +92,7 @@ namespace Program.Tests
             Press(EnterLanding(), "avatarCreatorBtn");
             var creator = session.Find<NewLobbyAvatarCreatorMenuController>();
 
-            creator.OnSaveBtnClick();
+            AppSession.Part<UnityEngine.UI.Button>(creator, "SaveBtnClick").onClick.Invoke();
             RunUntilBackAtTheLanding();
 
             var account = session.Backend.GetAccount("alice-id");

@@ -137,7 +137,7 @@ namespace Program.Tests
             VerseHomeUI.ViverseHomeDialog enter = null;
             app.Session.RunUntil(() => (enter = UnityEngine.Object.FindObjectsOfType<VerseHomeUI.ViverseHomeDialog>()
                 .FirstOrDefault(d => d.contentKey == "STRING_Map_EnterRoomConfirmDialog_Content")) != null, "no dialog to enter the building");
-            C(enter, "ClickConfirm");
+            RoomContentTests.Press(enter, "nextBtn");
             // online in the building with its devices
             app.Session.RunUntil(() => CommonComponent.ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.token == head, "not in the building");
 

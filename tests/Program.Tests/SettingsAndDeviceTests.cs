@@ -180,14 +180,13 @@ namespace Program.Tests
         {
             Boot();
             int logged = session.LogLines().Count;
-            FindObjectOfType<LoginOptionsMenuController>().OnButtonClick((int)OptionsMenuButtons.Settings);
-            EngineHost.RunFrames(5);
+            PressLobbyOption(OptionsMenuButtons.Settings);
             var settings = FindObjectOfType<WaitLoginStateSettingCanvasController>();
             Assert.True(settings.gameObject.activeInHierarchy, session.Trace());
             var language = FindObjectOfType<LanguageSelectionStateCanvasController>();
 
-            language.OnJaJpSelected();
-            settings.OnSetVisualQualityLow();
+            AppSession.Part<UnityEngine.UI.Button>(language, "JaJpSelected").onClick.Invoke();
+            AppSession.Part<UnityEngine.UI.Button>(settings, "VQBtnLow").onClick.Invoke();
             EngineHost.RunFrames(5);
 
             Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
@@ -301,12 +300,11 @@ namespace Program.Tests
         public void AnUnknownLanguagePickedInTheLobbyFallsBackToTheDevicesLanguageOnTheNextStart()
         {
             Boot();
-            FindObjectOfType<LoginOptionsMenuController>().OnButtonClick((int)OptionsMenuButtons.Settings);
-            EngineHost.RunFrames(5);
+            PressLobbyOption(OptionsMenuButtons.Settings);
             var language = FindObjectOfType<LanguageSelectionStateCanvasController>();
 
-            language.OnJaJpSelected();
-            language.OnSvSeSelected();
+            AppSession.Part<UnityEngine.UI.Button>(language, "JaJpSelected").onClick.Invoke();
+            AppSession.Part<UnityEngine.UI.Button>(language, "SvSeSelected").onClick.Invoke();
             EngineHost.RunFrames(5);
 
             Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
@@ -318,14 +316,20 @@ namespace Program.Tests
             session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"fr-FR\""), "the fallback was not saved");
         }
 
+        // In the viewer lobby the options menu's button of the option is pressed.
+        private void PressLobbyOption(OptionsMenuButtons option)
+        {
+            AppSession.Part<UnityEngine.UI.Button>(session.Find<LoginOptionsMenuController>(), "ButtonClick" + (int)option).onClick.Invoke();
+            EngineHost.RunFrames(5);
+        }
+
         // In the lobby the options menu's "Send log" opens the send-log page; its send button is pressed.
         private SendLogCanvasController SendLogFromTheLobby()
         {
-            FindObjectOfType<LoginOptionsMenuController>().OnButtonClick((int)OptionsMenuButtons.SendLog);
-            EngineHost.RunFrames(5);
+            PressLobbyOption(OptionsMenuButtons.SendLog);
             var sendLog = FindObjectOfType<SendLogCanvasController>();
             Assert.True(sendLog.gameObject.activeInHierarchy, session.Trace());
-            sendLog.OnSendLogSendBtnClick();
+            AppSession.Part<UnityEngine.UI.Button>(sendLog, "SendLogSendBtnClick").onClick.Invoke();
             return sendLog;
         }
 

@@ -70,7 +70,7 @@ namespace Program.Tests
             Assert.DoesNotContain(session.Backend.Requests, r => r.Path.Contains("user/"));
 
             session.States.Clear();
-            AppSession.Part<UnityEngine.UI.Button>(dialog, "ClickConfirm").onClick.Invoke();
+            RoomContentTests.Press(dialog, "nextBtn");
             session.RunUntil("SelectAccountState");
 
             Assert.Equal(new[] { "DetermineNextRoomState", "LoadUserLoginSceneState", "CheckSSOState", "SelectAccountState" }, session.States);
@@ -88,7 +88,7 @@ namespace Program.Tests
             session.States.Clear();
 
             AppSession.Part<UnityEngine.UI.Button>(session.Find<VRMeeting.NoneVR.UICanvas.WaitLoginStateLoginCanvasController>(), "quitBtn").onClick.Invoke();
-            session.Find<CommonConfirmMessageMenuController>().OnConfirmButtonClicked();
+            RoomContentTests.Press(session.Find<VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController>(), "confirmBtn");
             session.RunUntil("SelectAccountState");
 
             Assert.Equal(new[] { "CheckSSOState", "SelectAccountState" }, session.States);

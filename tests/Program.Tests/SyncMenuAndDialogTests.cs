@@ -205,7 +205,7 @@ namespace Program.Tests
                 var entered = new List<int>();
                 Callback<GoingToEnterAppStateEvent> enter = e => entered.Add(e.stateToEnter);
                 EventBus.StartListeningEvent(enter);
-                MeetingPlatformTests.Click(dialog, "ClickConfirm");
+                RoomContentTests.Press(dialog, "nextBtn");
                 EngineHost.RunFrames(5);
                 EventBus.StopListeningEvent(enter);
 

@@ -104,7 +104,7 @@ namespace Program.Tests
             EngineHost.RunFrames(100);
 
             Assert.Equal("LoadPersonalResourceState", session.States.Last());
-            AppSession.Part<UnityEngine.UI.Button>(notice, "ClickConfirm").onClick.Invoke();
+            RoomContentTests.Press(notice, "nextBtn");
             session.RunUntil("AvatarSetupState");
         }
 
@@ -142,7 +142,7 @@ namespace Program.Tests
             Assert.Equal("NewLobbyLandingState", session.States.Last());
 
             session.States.Clear();
-            session.Find<ViverseHomeDialog>().OnClickCancel();
+            RoomContentTests.Press(session.Find<ViverseHomeDialog>(), "skipBtn");
             session.RunUntil("CheckSSOState");
             Assert.Equal(new[] { "RoomDisconnectionState", "UnloadRoomResourceState", "DetermineNextRoomState", "LoadUserLoginSceneState" },
                 session.States.Take(4));

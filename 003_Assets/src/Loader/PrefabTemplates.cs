@@ -302,6 +302,14 @@ namespace VRMeeting
             { "VersionCheckCavnasView.confirmBtnObject", new[] { "OnConfirmdClick" } },
             { "VersionCheckCavnasView.cancelBtnObject", new[] { "OnCancelClick" } },
             { "PDSGlobalSettingsMenuView.versionWarningButton", new[] { "OnVersionWarningButtonPressed" } },
+            // the lobby's settings (its visual quality buttons), the home dialogue's next and skip (a sign-in failure's, the
+            // maintenance notice's, the multiple-login error's) and the height menu's back
+            { "WaitLoginStateSettingCanvasController.VQBtnHigh", new[] { "OnSetVisualQualityHigh" } },
+            { "WaitLoginStateSettingCanvasController.VQBtnMedium", new[] { "OnSetVisualQualityMid" } },
+            { "WaitLoginStateSettingCanvasController.VQBtnLow", new[] { "OnSetVisualQualityLow" } },
+            { "ViverseHomeDialog.nextBtn", new[] { "OnClickConfirm" } },
+            { "ViverseHomeDialog.skipBtn", new[] { "OnClickCancel" } },
+            { "HeightInformationMenuView.backButton", new[] { "OnBackButtonClicked" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
@@ -317,7 +325,6 @@ namespace VRMeeting
             { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick" } },
             { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
             { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick" } },
-            { "ViverseHomeDialog", new[] { "OnClickConfirm" } },
             { "VfbSingleSelectItemController", new[] { "OnItemClick" } },
             { "AltatroDashboardController", new[] { "OnClickRefresh" } },
             { "AltatroCalendarController", new[] { "OnClickCreateSession" } },
@@ -334,6 +341,17 @@ namespace VRMeeting
             { "OmniUsageTrackingController", new[] { "OnAgreeToggleChanged", "OnContinueButtonClicked" } },
             // the VR confirm dialogue (a sign-out's, the survival guide's opening)
             { "CommonConfirmMessageMenuController", new[] { "OnConfirmButtonClicked", "OnCancelButtonClicked" } },
+            // the viewer lobby's options menu (a button an OptionsMenuButtons value, which it passes), the send-log page's send,
+            // the language page's buttons (a headset's), the new lobby's height confirm, avatar creator's save and calendar's
+            // month and today buttons
+            { "LoginOptionsMenuController", new[] { "OnButtonClick/5" } },
+            { "SendLogCanvasController", new[] { "OnSendLogSendBtnClick" } },
+            { "LanguageSelectionStateCanvasController", new[] { "OnEnglishSelected", "OnZhTwSelected", "OnZhCNSelected", "OnFrFrSelected",
+                "OnDeDeSelected", "OnJaJpSelected", "OnKoKRSelected", "OnRuRUSelected", "OnCsCzSelected", "OnDaDkSelected", "OnNlNlSelected",
+                "OnFiFiSelected", "OnItItSelected", "OnNoSelected", "OnPlPlSelected", "OnEsEsSelected", "OnEsLatinoSelected", "OnSvSeSelected" } },
+            { "HeightInformationMenuController", new[] { "OnConfirmButtonClicked" } },
+            { "NewLobbyAvatarCreatorMenuController", new[] { "OnSaveBtnClick" } },
+            { "NewLobbyCalendarController", new[] { "OnPreviousMonthBtnPressed", "OnNextMonthBtnPressed", "OnGoBackTodayBtbPressed" } },
         };
 
         // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler; the
@@ -478,7 +496,8 @@ namespace VRMeeting
                 {
                     foreach (string method in clicked)
                     {
-                        // a method named "...Changed" is a toggle's
+                        // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's
+                        if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, method); continue; }
                         GameObject holder = Child(component.transform, method.Substring(2));
                         if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
                         else ClickButton(holder, component, method, root);
