@@ -59,6 +59,12 @@ namespace Start
         // The scenes that are not rooms (VRMeetingSceneConfig's default names, and the transition scene); every other scene the app loads is a room.
         private static readonly string[] NotRooms = { "InitializationScene", "UserLoginScene", "LogoScene", "LobbyScene", "LoadingScene" };
 
+        // The lobby's scenes (the login scene, or with -NewLobby the lobby scene) hold my personal office, a room that the app enters
+        // without loading a scene (VRMeetingLoadRoomSceneState): they hold the room scene's managers that its devices reach, all but the
+        // two that read the joined room as they wake (in Awake), which a scene loaded before any room can't hold.
+        private static readonly string[] LobbyScenes = { "UserLoginScene", "LobbyScene" };
+        private static readonly Type[] WakeInARoom = { typeof(VRMeeting.Lofi.LofiMusicPlayerDataCenter), typeof(SyncImage.AgoraEngineInstance) };
+
         // The network prefabs that Photon instantiates by name from Resources.
         internal static void RegisterResources()
         {
@@ -69,11 +75,15 @@ namespace Start
         // Builds a scene's objects as the engine does when the scene loads.
         internal static void Build(Scene scene)
         {
-            if (Array.IndexOf(NotRooms, scene.name) < 0)
+            bool lobby = Array.IndexOf(LobbyScenes, scene.name) >= 0;
+            if (lobby || Array.IndexOf(NotRooms, scene.name) < 0)
             {
                 foreach (var type in RoomScene)
                 {
-                    Create(type);
+                    if (!lobby || Array.IndexOf(WakeInARoom, type) < 0)
+                    {
+                        Create(type);
+                    }
                 }
             }
         }
