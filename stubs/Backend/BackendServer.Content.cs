@@ -324,18 +324,18 @@ public partial class BackendServer
                 {
                     case "contentroom/adddraw3ddata":
                         string lineId = (string)q.Json["lineId"] ?? "";
-                        if (lineId.Length == 0) return Ok(RoomDataReply(false, "", "No line id", now));
+                        if (lineId.Length == 0) return Raw(RoomDataReply(false, "", "No line id", now));
                         lines.RemoveAll(l => l.LineId == lineId);
                         lines.Add((lineId, data));
-                        return Ok(RoomDataReply(true, data, null, now));
+                        return Raw(RoomDataReply(true, data, null, now));
                     case "contentroom/deletedraw3ddata":
-                        return Ok(lines.RemoveAll(l => l.LineId == data) > 0 ? RoomDataReply(true, data, null, now) : RoomDataReply(false, "", "Line not found", now));
+                        return Raw(lines.RemoveAll(l => l.LineId == data) > 0 ? RoomDataReply(true, data, null, now) : RoomDataReply(false, "", "Line not found", now));
                     case "contentroom/cleardraw3ddata":
                         lines.Clear();
-                        return Ok(RoomDataReply(true, "", null, now));
+                        return Raw(RoomDataReply(true, "", null, now));
                 }
                 var all = new JObject { ["serializedData"] = new JArray(lines.Select(l => JObject.Parse(l.Data))) };
-                return Ok(RoomDataReply(true, all.ToString(Newtonsoft.Json.Formatting.None), null, now));
+                return Raw(RoomDataReply(true, all.ToString(Newtonsoft.Json.Formatting.None), null, now));
             }
 
             case "meetingroom/getcontentroommultiplemodeldata":
