@@ -25,9 +25,20 @@ namespace UniGLTF
         public Task<T> Run<T>(Func<T> action) { return Task.FromResult(action()); }
     }
 
-    public class RuntimeOnlyAwaitCaller : ImmediateCaller
+    /// <summary>As UniGLTF's: Run does the work on a worker thread, NextFrame completes on the next frame of the engine's loop.</summary>
+    public class RuntimeOnlyAwaitCaller : IAwaitCaller
     {
         public RuntimeOnlyAwaitCaller(float timeoutInSeconds = 1f / 30f) { }
+
+        public Task NextFrame()
+        {
+            var next = new TaskCompletionSource<object>();
+            UnityEngine.EngineHost.Context.Post(_ => next.SetResult(null), null);
+            return next.Task;
+        }
+
+        public Task Run(Action action) { return Task.Run(action); }
+        public Task<T> Run<T>(Func<T> action) { return Task.Run(action); }
     }
 
     public interface IMaterialDescriptorGenerator { }

@@ -357,9 +357,21 @@ namespace VRM
             return t == root ? "" : t.parent == root ? t.name : RelativePath(root, t.parent) + "/" + t.name;
         }
 
-        public Task<RuntimeGltfInstance> LoadAsync(IAwaitCaller awaitCaller = null)
+        // As UniGLTF's ImporterContext.LoadAsync with the caller it is given: each mesh is read through the caller's Run, and a
+        // frame is awaited after the geometry, the nodes and the hierarchy, and after VRM's meta, humanoid, blend shapes and
+        // spring bones (VRMImporterContext.OnLoadHierarchy); the objects are built at the end.
+        public async Task<RuntimeGltfInstance> LoadAsync(IAwaitCaller awaitCaller = null)
         {
-            return Task.FromResult(Load());
+            awaitCaller = awaitCaller ?? new ImmediateCaller();
+            foreach (var mesh in Data.GLTF.meshes)
+            {
+                await awaitCaller.Run(() => mesh.targetNames.Length);
+            }
+            for (int step = 0; step < 7; step++)
+            {
+                await awaitCaller.NextFrame();
+            }
+            return Load();
         }
 
         public void Dispose() { }
