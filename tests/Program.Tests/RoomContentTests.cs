@@ -367,25 +367,39 @@ namespace Program.Tests
         }
 
         // Job 35: the sync menu's drawing pen goes into the right hand and its option button opens the pen's options; a stroke
-        // drawn with the trigger held is kept for the room on the backend, and the options' button that erases my lines takes it
-        // off again.
+        // drawn with the trigger held is kept for the room on the backend and sent to the others; back in the room after leaving
+        // it, the user's stroke is there again, and the options' button that erases my lines takes it off the room.
         [Fact]
         public void DrawingPenFromTheSyncMenuDrawsAStrokeKeptForTheRoom()
         {
             EnterRoomWithHeadset();
-            var pen = AppSession.Part<VRMeeting.SyncMenu.Tool.PDSDrawingPenButtonMenuController>(OpenSyncMenu(), "DrawingPen");
-            pen.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
-            pen.SelectOnOptionButton(Hand.RIGHT, new InputInfo());
-            EngineHost.RunFrames(5);
-
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+            TakePenAndOptions();
             RightController.SetButtonPressed(ButtonId.TRIGGER, true);
             Move(new Vector3(0f, 1.2f, 0.5f), new Vector3(0.02f, 0.01f, 0f), 30, new Vector3(0.6f, 1.5f, 0.5f));
             RightController.SetButtonPressed(ButtonId.TRIGGER, false);
             session.RunUntil(() => backend.GetDrawLines(RoomToken).Count == 1, "the stroke kept", 20000);
+            session.RunUntil(() => PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark).Any(rpc => rpc.Value.Length > 2
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageDraw3DSetData)), "the room not told of the stroke");
 
+            SyncMenuAndDialogTests.LeaveRoom(session);
+            session.JoinRoom("room-1", "pw");
+            session.RunUntil(() => Draw3D.PDSDraw3DDevice.Instance.GetSelfLinesCount() == 1, "the stroke not there again", 2000);
+
+            TakePenAndOptions();
             var options = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.PDSDrawingOptionMenuController>();
             AppSession.Part<UnityEngine.UI.Button>(options, "clearMyLinesButton").onClick.Invoke();
-            session.RunUntil(() => backend.GetDrawLines(RoomToken).Count == 0, "the stroke erased", 20000);
+            session.RunUntil(() => backend.GetDrawLines(RoomToken).Count == 0, "the stroke not erased", 20000);
+            session.RunUntil(() => Draw3D.PDSDraw3DDevice.Instance.GetSelfLinesCount() == 0, "the stroke still shown", 2000);
+        }
+
+        // The sync menu's drawing pen taken into the right hand, and its options opened with its option button.
+        private void TakePenAndOptions()
+        {
+            var pen = AppSession.Part<VRMeeting.SyncMenu.Tool.PDSDrawingPenButtonMenuController>(OpenSyncMenu(), "DrawingPen");
+            pen.OnToolButtonClicked(Hand.RIGHT, new InputInfo());
+            pen.SelectOnOptionButton(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(5);
         }
 
         // Job 33: with the sync menu's comment tool in the right hand, the trigger held makes a note that records what the user
