@@ -402,9 +402,9 @@ namespace Program.Tests
             AppSession.Part<UnityEngine.UI.Button>(help, "SendLogPressed").onClick.Invoke();
             EngineHost.RunFrames(2);
             AppSession.Part<UnityEngine.UI.Button>(FindObjectOfType<UploadLogMenuController>(), "SendButtonClicked").onClick.Invoke();
-            session.RunUntil(() => backend.UploadedLogs.Count == 1, "the log was not sent", 20000);
-            Assert.Contains(backend.UploadedLogs[0].Files.SelectMany(file => ZippedLines(file.Content, backend.UploadedLogs[0].Fields["DestPath"])),
-                l => l.Contains("[PDSHelpSettingsMenuController::OnSendLogPressed]"));
+            // (the last run's log, kept when its app quit, may be uploaded beside it)
+            session.RunUntil(() => backend.UploadedLogs.Any(upload => upload.Files.SelectMany(file => ZippedLines(file.Content, upload.Fields["DestPath"]))
+                .Any(l => l.Contains("[PDSHelpSettingsMenuController::OnSendLogPressed]"))), "the log was not sent", 20000);
         }
 
         // The log shipper can't be reached: the send-log page shows the network error.
