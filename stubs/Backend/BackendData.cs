@@ -24,6 +24,8 @@ public class Account
     public long CurrentAvatarId;
     /// <summary>The business admin console's record (user/me's agree_legal): the user has answered the usage tracking agreement.</summary>
     public bool AgreeLegal;
+    /// <summary>The user agreed to the terms of use (recorduseraction/recordagreetermofuse).</summary>
+    public bool AgreedTermOfUse;
     /// <summary>Data collection settings by type (e.g. "application_usage_tracking"), 1 = agreed.</summary>
     public readonly Dictionary<string, int> DataCollect = new Dictionary<string, int>();
     /// <summary>Tokens that were replaced by a later sign-in; they get 401.</summary>

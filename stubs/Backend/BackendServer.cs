@@ -393,7 +393,7 @@ public partial class BackendServer : IDisposable
         "meetingarea/areamapping", "meetingarea/getpersonalofficelist",
         "meetingarea/addselfasinviteduserofmeetingroom", "meetingarea/removeselffrominviteduserofmeetingroom",
         "meetingarea/retrieveselfininviteduserofmeetingroom", "meetingarea/updateroomownername",
-        "spacesignage/addsignageobject",
+        "spacesignage/addsignageobject", "recorduseraction/recordagreetermofuse",
     };
 
     private static readonly Regex ServicePrefix = new Regex("^api/[^/]+/v[0-9]+/", RegexOptions.IgnoreCase);
@@ -465,6 +465,9 @@ public partial class BackendServer : IDisposable
             case "user/role":
                 return Raw(new JObject { ["userId"] = account.Id, ["role"] = account.PaidType });
             case "multiplelogincheck/checkvalidlogin":
+                return Ok(new JValue(true));
+            case "recorduseraction/recordagreetermofuse":
+                account.AgreedTermOfUse = true;
                 return Ok(new JValue(true));
 
             case "personalinfoinviverse/getpersonaldata":

@@ -92,17 +92,22 @@ namespace Program.Tests
             Assert.False(session.Backend.GetAccount("carol-id").AgreeLegal);
         }
 
-        // Job 4 on a headset: a new account's legal dialogue and usage tracking dialogue; the user agrees, turns tracking on and
-        // continues; the answers reach the backend and the app moves on.
+        // Job 4 on a headset: a new account's legal dialogue and usage tracking dialogue; the user agrees (the agreement to the
+        // terms of use is recorded on the backend), leaves the tracking switch off as it shows and continues; the answers reach
+        // the backend and the app moves on.
         [Fact]
         public void NewAccountOnAHeadsetAgreesInTheLegalDialogues()
         {
             session = AppSession.Boot(new BackendServer(), "dan-id", "Dan", agreed: false, headset: "VIVE Focus 3");
             AppSession.Part<Button>(session.Find<OmniLegalDialogueController>(), "AgreeButtonClicked").onClick.Invoke();
             var tracking = session.Find<OmniUsageTrackingController>();
-            AppSession.Part<Toggle>(tracking, "AgreeToggleChanged").isOn = true;
+            Assert.False(AppSession.Part<Toggle>(tracking, "AgreeToggleChanged").isOn);
             AppSession.Part<Button>(tracking, "ContinueButtonClicked").onClick.Invoke();
-            MovesOnAgreed("dan-id");
+            session.RunUntil("CheckAndWaitTellemexState");
+            var account = session.Backend.GetAccount("dan-id");
+            Assert.True(account.AgreeLegal);
+            Assert.Equal(0, account.DataCollect["application_usage_tracking"]);
+            session.RunUntil(() => account.AgreedTermOfUse, "the agreement to the terms of use was not recorded");
         }
 
         // The app moves on with the answers on the backend: the legal terms agreed to, usage tracking on.

@@ -19,7 +19,8 @@ namespace Program.Tests
     public class ViewerModeTests
     {
         // Each state the app enters brings its canvas into the 2D menu, and the previous one goes; in the lobby the login
-        // canvas takes the room ID and password the user types, and its join button hands them on and the app joins that room.
+        // canvas takes the room ID and password the user types, and its join button hands them on and the app joins that room;
+        // a mistake before (the room ID left empty, a wrong password) shows its message on the canvas.
         [Fact]
         public void EachStateShowsItsCanvasAndTheLoginCanvasTakesARoom()
         {
@@ -37,13 +38,27 @@ namespace Program.Tests
                 var login = VRMeeting2DMenuManager.instance.GetComponentInChildren<WaitLoginStateCanvasController>()
                     .GetComponentInChildren<WaitLoginStateLoginCanvasController>();
 
+                // A mistake shows its message on the canvas and turns its join button back on: the room ID left empty, then a
+                // wrong password.
+                AppSession.Part<UnityEngine.UI.Button>(login, "switchToCodeViewBtn").onClick.Invoke();
+                var loginBtn = AppSession.Part<GameObject>(login, "loginBtn");
+                login.passwordField.text = "secret";
+                AppSession.Part<UnityEngine.UI.Button>(login, "loginBtn").onClick.Invoke();
+                session.RunUntil(() => loginBtn.activeSelf, "the join button stayed off");
+                Assert.Equal(SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_FTUE_LoginMenuErr_EmptyField"), login.messages.text);
+                login.roomIdInputField.text = "123456";
+                login.passwordField.text = "wrong";
+                AppSession.Part<UnityEngine.UI.Button>(login, "loginBtn").onClick.Invoke();
+                Assert.False(loginBtn.activeSelf);
+                session.RunUntil(() => loginBtn.activeSelf, "the join button stayed off");
+                Assert.Equal(SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_FTUE_LoginMenuErr_IncorrectInfo"), login.messages.text);
+
+                // The next good try joins.
                 var joined = new List<string>();
                 var callback = new Callback<UI2DRoomIdPasswordConfirmClickEvent>(e => joined.Add(e.roomId + "/" + e.password));
                 EventBus.StartListeningEvent(callback);
-                AppSession.Part<UnityEngine.UI.Button>(login, "switchToCodeViewBtn").onClick.Invoke();
-                login.roomIdInputField.text = "123456";
                 login.passwordField.text = "secret";
-                Assert.True(AppSession.Part<GameObject>(login, "loginBtn").activeInHierarchy);
+                Assert.True(loginBtn.activeInHierarchy);
                 AppSession.Part<UnityEngine.UI.Button>(login, "loginBtn").onClick.Invoke();
                 EventBus.StopListeningEvent(callback);
 

@@ -9,7 +9,6 @@ using VRMeeting.Events.AppEvents;
 using CommonComponent;
 using CommonComponent.Session;
 using VRMeeting.Events.TelemetryEvents;
-using VRMeeting.Multiplayer;
 using SmartLocalization;
 using VRMeeting.NewLobby;
 
@@ -170,11 +169,12 @@ namespace VRMeeting.States.AppStates
             }
         }
 
-        // The viewer's 2D login canvas hands over the room it was given as the login menu does.
+        // The viewer's 2D login canvas hands over the room it was given to the login menu, which checks it as its own confirm does.
         private void On2DUIConfirmClicked(UI2DRoomIdPasswordConfirmClickEvent theEvent)
         {
-            VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData(theEvent.roomId, theEvent.password, MultiplayerServer.OfficialServer);
-            OnConfirmedButtonClicked();
+            loginMenuController.SetRoomId(theEvent.roomId);
+            loginMenuController.SetPassword(theEvent.password);
+            loginMenuController.OnConfirmClicked();
         }
 
         // The viewer's lobby canvas signs out as the new lobby's landing does: the login manager asks, signs out, then the sign-in.

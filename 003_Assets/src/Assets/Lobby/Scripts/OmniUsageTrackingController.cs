@@ -8,7 +8,7 @@ namespace VRMeeting
     {
         public Action<bool> IContinueCallback;
 
-        private bool isAgree = true;
+        private bool isAgree = false;
 
         public void OnAgreeToggleChanged(bool agree)
         {

@@ -16,6 +16,7 @@ namespace VRMeeting
         private void SendRequest(string inApi, WEB_REQUEST_METHOD inMethod, object inData, StringDelegate inCb, StringDelegate inErrorCb)
         {
             WebRequestData webApi = new WebRequestData();
+            webApi.m_Url = WebRequestManager.Instance.LoginServerUrl;
             webApi.m_Api = inApi;
             webApi.m_Method = inMethod;
             webApi.m_UseJson = true;

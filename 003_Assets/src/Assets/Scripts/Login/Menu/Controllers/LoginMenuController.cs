@@ -4,6 +4,7 @@ using SmartLocalization;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using VRMeeting.Events.UI;
 
 namespace VRMeeting.Menu
 {
@@ -95,6 +96,7 @@ namespace VRMeeting.Menu
 
         public void SetErrorMessageText(string text)
         {
+            EventBus.TriggerEvent(new LoginMenuErrMsgEvent(text));
             if (null == errorMessageText)
             {
                 return;
