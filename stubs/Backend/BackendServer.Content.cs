@@ -72,6 +72,16 @@ public partial class BackendServer
             .Select(w => ((string)w["contentType"], (string)w["genericData"])).ToList();
     }
 
+    /// <summary>Keeps a window that a player's client published in the room (its owner, content type and generic data).</summary>
+    public void AddPublishedWindow(string roomToken, string ownerId, string contentType, string genericData)
+    {
+        lock (gate) publishedWindows.Add(new JObject
+        {
+            ["id"] = nextId++, ["guid"] = Guid.NewGuid().ToString(), ["belongRoomToken"] = roomToken, ["ownerId"] = ownerId,
+            ["contentType"] = contentType, ["genericData"] = genericData, ["isPublishedByRoomCreator"] = false, ["displayGroup"] = "",
+        });
+    }
+
     /// <summary>The names of the files in the account's storage.</summary>
     public IReadOnlyList<string> GetFiles(string accountId)
     {
@@ -117,7 +127,7 @@ public partial class BackendServer
 
     private static readonly HashSet<string> ContentApis = new HashSet<string>
     {
-        "contentroom/syncdraw3ddata", "contentroom/adddraw3ddata", "contentroom/cleardraw3ddata", "contentroom/deletedraw3ddata",
+        "contentroom/syncdraw3ddata", "contentroom/adddraw3ddata", "contentroom/cleardraw3ddata", "contentroom/deletedraw3ddata", "contentroom/clearallcontentdata",
         "meetingroom/getfilelistuseraccstorage", "meetingroom/uploadwithtokenuseraccstorage", "meetingarea/updatedisplaygroupofroom",
         "meetingminutes/setmeetingminutesstatus", "meetingminutes/getmeetingminutesstatus",
         "annotation/getannotationdata", "annotation/updateannotationdata",
@@ -337,6 +347,14 @@ public partial class BackendServer
                 var all = new JObject { ["serializedData"] = new JArray(lines.Select(l => JObject.Parse(l.Data))) };
                 return Raw(RoomDataReply(true, all.ToString(Newtonsoft.Json.Formatting.None), null, now));
             }
+
+            case "contentroom/clearallcontentdata":
+                // the room's contents go, whoever placed them: its published windows, annotations, models and 3D lines
+                publishedWindows.RemoveAll(w => (string)w["belongRoomToken"] == token);
+                annotations.RemoveAll(a => (string)a["belongRoomToken"] == token);
+                models.RemoveAll(m => (string)m["roomToken"] == token);
+                drawLines.Remove(token);
+                return Ok(RoomDataReply(true, "", null, now));
 
             case "meetingroom/getcontentroommultiplemodeldata":
                 return Ok(RoomData(models.Where(m => (string)m["roomToken"] == token), now));

@@ -127,9 +127,11 @@ namespace Program.Tests
         }
 
         // Job 39: the host opens the roles panel from the control bar, picks "assign co-owner" on a participant and confirms
-        // in that dialog: the participant is asked to become co-owner (a Photon message to that player).
+        // in that dialog: the participant is asked to become co-owner (a Photon message to that player). Once the participant's
+        // client takes it (its player info, now a host's), the row's menu offers "remove co-owner", which asks the participant
+        // to step down.
         [Fact]
-        public void HostAssignsAParticipantAsCoOwnerFromTheRolesPanel()
+        public void HostAssignsAndRemovesACoOwnerFromTheRolesPanel()
         {
             EnterRoom("room-1", "host-1", b => b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "dynamic", "Atrium"));
             var bob = AppSession.OtherPlayerJoins("bob-id", "bob-id");
@@ -141,10 +143,20 @@ namespace Program.Tests
 
             Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Key == bob.ActorNumber
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlAssignCoHost));
+
+            // Bob's client takes it and publishes his player info
+            bob.SetCustomProperties(PhotonNetworkUtility.CreatePlayerDiffProperties(PhotonNetworkUtility.GetPlayerInfoFromPhotonPlayer(bob), new PlayerInfo
+                { playerId = "bob-id", playerName = "bob-id", customData = new Dictionary<int, object> { { VRMeetingMultiplayerManager.PlayerInfoIsHostKey, true } } }));
+            session.RunUntil(() => Row(panel, "bob-id").Role == UserRoles.CoOwner, "Bob is not shown as co-owner");
+            PressRowMenu(panel, "bob-id", "removeCoOwnerBtn");
+            Click(AppSession.Part<CommonDialogCtrl>(panel, "removeCoOwnerDialogCtrl"), "ConfirmBtnClick");
+            Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Key == bob.ActorNumber
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlUnAssignCoHost));
         }
 
         // Job 39: the host picks "kick" in a participant's row menu and confirms: that player is told to leave; the panel's
-        // remove-all button, confirmed, tells the room's guests to leave; its clear-objects button, confirmed, clears my windows.
+        // remove-all button, confirmed, tells the room's guests to leave; its clear-objects button, confirmed, clears the room's
+        // contents on the backend (Bob's window too) and tells the room.
         [Fact]
         public void HostKicksRemovesGuestsAndClearsObjectsFromTheRolesPanel()
         {
@@ -163,11 +175,11 @@ namespace Program.Tests
             Click(kickDialog, "ConfirmBtnClick");
             Assert.NotEmpty(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlRemoveAllGuests));
 
-            bool cleared = false;
-            session.Listen<VRMeeting.Events.PDS.UI.ContentWindow.PDSClearSelfPublishedWindowsEvent>(e => cleared = true);
+            backend.AddPublishedWindow(RoomToken, "bob-id", "pic", "{}");
             Click(panel, "ClearObjectBtnClick");
             Click(AppSession.Part<ClearObjectDialogCtrl>(panel, "clearObjectDialogCtrl"), "ConfirmBtnClick");
-            Assert.True(cleared);
+            session.RunUntil(() => SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageClearAll).Count > 0, "the room is not told");
+            Assert.Empty(backend.GetPublishedWindows(RoomToken));
         }
 
         // A lock pressed twice by mistake is taken off again: the participant is unmuted on the backend.

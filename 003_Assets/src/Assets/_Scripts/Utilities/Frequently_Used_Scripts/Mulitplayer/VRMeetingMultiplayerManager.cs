@@ -143,6 +143,11 @@ namespace VRMeeting.Multiplayer
             base.DisconnectToServer(isLeavingRoom);
         }
 
+        /// <summary>
+        /// The key of the player's host state in the custom data of its player info.
+        /// </summary>
+        public const int PlayerInfoIsHostKey = 0;
+
         private string GetLocalPlayerId()
         {
             return GetLocalPlayerInfo().playerId;
@@ -156,6 +161,8 @@ namespace VRMeeting.Multiplayer
             {
                 localPlayerInfo.playerId = VRMeetingDataManager.instance.UsersData.Me.Profile.Id;
                 localPlayerInfo.playerName = VRMeetingDataManager.instance.UsersData.Me.Profile.Name;
+                // a new table each time, so that a change differs from the one the player's properties hold
+                localPlayerInfo.customData = new Dictionary<int, object> { { PlayerInfoIsHostKey, VRMeetingDataManager.instance.UsersData.Me.IsHost } };
             }
             return localPlayerInfo;
         }
@@ -288,6 +295,12 @@ namespace VRMeeting.Multiplayer
         public override void OnPlayerInfoChanged(string playerId, PlayerInfo.DataType dataType, object value)
         {
             Debug.Log("[VRMeetingMultiplayerManager][OnPlayerInfoChanged] Player: " + playerId + ", type: " + dataType);
+            // another player's host state, as its client publishes it with its player info
+            if (dataType == PlayerInfo.DataType.CustomData && ((Dictionary<int, object>)value).TryGetValue(PlayerInfoIsHostKey, out object isHost)
+                && VRMeetingDataManager.instance.UsersData.SetOnlineUserIsHost(playerId, (bool)isHost))
+            {
+                EventBus.TriggerEvent(new VRMeetingMultiplayerUserIsHostChangeEvent(playerId, (bool)isHost));
+            }
         }
 
         public override void OnPause()
