@@ -311,22 +311,32 @@ namespace Program.Tests
         private static void DrawStroke(VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window)
         {
             PressHit(window, "penBtn");
-            Transform board = window.GetComponentInChildren<VRMeeting.Whiteboard.WhiteboardBoardHelper>().transform;
-            Move(board.position + new Vector3(-0.15f, 0f, 0f), new Vector3(0.01f, 0.005f, 0f), 30, board.position - board.forward * 0.5f);
+            DrawStroke(window, 0f);
         }
 
-        // Job 34: a board made from the whiteboard panel keeps a stroke drawn with the window's pen, on the backend, and the stroke
-        // is sent to the room.
+        // A stroke across the board with the pen kept in hand, starting the height given above the board's middle.
+        private static void DrawStroke(VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController window, float height)
+        {
+            Transform board = window.GetComponentInChildren<VRMeeting.Whiteboard.WhiteboardBoardHelper>().transform;
+            Move(board.position + new Vector3(-0.15f, height, 0f), new Vector3(0.01f, 0.005f, 0f), 30, board.position - board.forward * 0.5f);
+        }
+
+        // Job 34: a board made from the whiteboard panel keeps two strokes drawn in a row with the window's pen (pressed once), on
+        // the backend, and each finished stroke is sent to the room; the board holds the line being drawn from its start.
         [Fact]
-        public void WhiteboardMadeFromThePanelKeepsAStrokeDrawnWithThePen()
+        public void WhiteboardMadeFromThePanelKeepsTwoStrokesDrawnWithThePen()
         {
             EnterRoomWithHeadset();
-            var sent = new List<string>();
-            session.Listen<VRMeeting.Events.Whiteboard.WhiteboardAddLineEvent>(e => sent.Add(e.line.lineId));
-            DrawStroke(CreateWhiteboard());
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+            var window = CreateWhiteboard();
+            DrawStroke(window);
+            DrawStroke(window, -0.2f);
             long boardId = Assert.Single(backend.GetWhiteboards(RoomToken)).Key;
-            session.RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 1, "the stroke saved", 20000);
-            Assert.Single(sent);
+            session.RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 2, "the two strokes saved", 20000);
+            Assert.Equal(2, PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark).Count(rpc => rpc.Value.Length > 2
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageWhiteboardLineData)
+                && !SerializationHelper<VRMeetingMultiplayerWhiteboardLineDataMessage>.DeserializeFromBytes((byte[])rpc.Value[2]).isSyncData));
+            Assert.False(session.Logged("Line is deleted or invalid"), session.Trace());
         }
 
         // A board's window closed keeps its picture on the backend; the panel's open button for that board opens it again with

@@ -144,8 +144,14 @@ namespace VRMeeting
             transform.localRotation = localRotation;
         }
 
+        /// <summary> Holds the model at a world position (a whiteboard keeps the touching pen on it); zero puts it back on its controller. </summary>
         public void SetControllerPos(Vector3 position)
         {
+            if (position == Vector3.zero)
+            {
+                transform.localPosition = initLocalPosition;
+                return;
+            }
             transform.position = position;
         }
 

@@ -47,8 +47,8 @@ namespace Draw3D
             }
         }
 
-        /// <summary> Whether the line is shown and has points. </summary>
-        public bool IsValid => lineObject != null && points.Count > 0;
+        /// <summary> Whether the line is shown (from its start, before its first point). </summary>
+        public bool IsValid => lineObject != null;
 
         public GameObject LineObject => lineObject;
 
