@@ -61,7 +61,8 @@ namespace Program.Tests
 
         // Job 55: in a VR room the controllers' hints show, the touchpad's for its teleport command, which the touchpad runs;
         // with emoji taken into the right hand (the sync menu's emoji button), the right grip runs the emoji command (its
-        // option menu opens) and the opened menu turns the hand's laser pointer on with its beam.
+        // option menu opens) and the opened menu turns the hand's laser pointer on with its beam; an option's button changes
+        // the emoji in the hand.
         [Fact]
         public void RightGripOpensTheEmojiMenuAndThePointerShowsItsBeamInAVRRoom()
         {
@@ -88,6 +89,11 @@ namespace Program.Tests
 
             Assert.True(UnityEngine.Object.FindObjectOfType<EmojiOptionMenuController>().gameObject.activeInHierarchy, session.Trace());
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<CommonComponent.HandTracking.BeamOmni3>());
+            // an option's button changes the emoji in the hand: the right trigger spawns that emoji
+            AppSession.Part<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<EmojiOptionMenuController>(), "ThumbsUp").onClick.Invoke();
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TRIGGER, true);
+            EngineHost.RunFrames(3);
+            Assert.Equal(VRMeeting.Emoji.EmojiType.ThumbsUp, UnityEngine.Object.FindObjectsOfType<VRMeeting.Emoji.EmojiSpawner>().Single(s => s.IsSelf && s.HandId == Hand.RIGHT).CurrentEmojiType);
             Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
         }
 

@@ -214,6 +214,9 @@ namespace VRMeeting
             // the viewer's react panel: one button an emoji
             { "ViewerReactEmojiController.emojiButtons", new[] { "EmojiButtonItem.emojiType",
                 "Happy", "ThumbsDown", "Laughing", "Shocked", "Heart", "Skeptical", "Cool", "ThumbsUp", "Sad", "Clap" } },
+            // the emoji option menu: one option an emoji, each with its button
+            { "EmojiOptionMenuController.options", new[] { "EmojiOption.emojiType",
+                "Happy", "ThumbsDown", "Laughing", "Shocked", "Heart", "Skeptical", "Cool", "ThumbsUp", "Sad", "Clap" } },
         };
 
         // The lists of units that the prefab holds in full (the code does not clone them), by field: their number.
@@ -680,11 +683,11 @@ namespace VRMeeting
         }
 
         // The units of a ValueUnits field, each with its value and its own references: beside the component that lists them, or under
-        // the transform that holds them; an array's plain items (not components) each hold their unit's engine parts (its button).
+        // the transform that holds them; an array's or a list's plain items (not components) each hold their unit's engine parts (its button).
         private static object AddValueUnits(FieldInfo field, Component owner, Transform root, string[] units)
         {
             string[] valueField = units[0].Split('.');
-            Type unitType = FindComponentType(valueField[0]) ?? field.FieldType.GetElementType();
+            Type unitType = FindComponentType(valueField[0]) ?? field.FieldType.GetElementType() ?? field.FieldType.GetGenericArguments()[0];
             FieldInfo value = unitType.GetField(valueField[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             Transform holder = field.FieldType == typeof(Transform) ? Child(root, field.Name).transform : owner.transform;
             var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(unitType));
