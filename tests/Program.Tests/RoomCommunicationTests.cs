@@ -189,8 +189,8 @@ namespace Program.Tests
             Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
         }
 
-        // Job 25: in the room the viewer's emoji button (in the react panel its control bar's react toggle opens) shows my emoji over me; another
-        // player's emoji, sent by that player's client through the room, shows over theirs.
+        // Job 25: in the room the viewer's emoji button (in the react panel its control bar's react toggle opens) shows my emoji over me, and
+        // the toggle closes the panel with its buttons; another player's emoji, sent by that player's client through the room, shows over theirs.
         [Fact]
         public void EmojiShowsOverMeAndAnotherPlayersOverTheirs()
         {
@@ -202,6 +202,15 @@ namespace Program.Tests
             C(controlBar, "Happy");
             EmojiSpawner mine = UnityEngine.Object.FindObjectsOfType<EmojiSpawner>().Single(s => s.UserId == "alice-id");
             Assert.Equal((EmojiType.Happy, true), (mine.CurrentEmojiType, mine.IsSelf));
+            // the toggle closes the panel with its emoji buttons; pressed again at once it keeps the panel shut, a moment later it opens it
+            var toggle = AppSession.Part<UnityEngine.UI.Toggle>(controlBar, "reactToggle");
+            toggle.isOn = !toggle.isOn;
+            Assert.False(AppSession.Part<GameObject>(controlBar, "Happy").activeInHierarchy);
+            toggle.isOn = !toggle.isOn;
+            Assert.False(AppSession.Part<GameObject>(controlBar, "reactPanelObject").activeSelf);
+            EngineHost.RunFrames(30);
+            toggle.isOn = !toggle.isOn;
+            Assert.True(AppSession.Part<GameObject>(controlBar, "Happy").activeInHierarchy);
 
             var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
             FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageSpawnEmojiOneShot,
