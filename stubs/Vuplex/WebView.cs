@@ -437,6 +437,8 @@ namespace Vuplex.WebView
         internal void Init(IWebView webView)
         {
             WebView = webView;
+            // the material the page is shown through (blank: nothing is rendered)
+            material = new Material(Shader.Find("Standard"));
             if (GetComponent<MipmappedTextureUpdater>() == null) gameObject.AddComponent<MipmappedTextureUpdater>();
             VuplexDispatcher.Post(() =>
             {

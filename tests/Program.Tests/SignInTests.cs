@@ -78,6 +78,23 @@ namespace Program.Tests
         }
     
 
+        // Job 3: in viewer mode the app coming back from the background refreshes the account's token, which makes the sign-in menu
+        // with its canvas web view; that web view initializes (its page loaded, drawn through its material) without an error.
+        [Fact]
+        public void SignInCanvasWebViewInitializesAsTheAppComesBack()
+        {
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith");
+            session.EnterLobby();
+            int logged = session.LogLines().Count;
+
+            EngineHost.Pause(true);
+            EngineHost.Pause(false);
+            session.RunUntil(() => session.Logged("[TellemexUserLoginCanvasWebViewMenuControllerImpl::OnCanvasWebViewInitialized] Load Url"), "the canvas web view did not initialize");
+            EngineHost.RunFrames(2);
+
+            Assert.DoesNotContain(session.LogLines(logged), l => l.StartsWith("Exception") && l.Contains("TellemexUserLoginCanvasWebViewMenuController"));
+        }
+
         // Job 3: the sign-out button of the viewer's lobby asks; once confirmed the account is signed out (its device taken off
         // the backend) and the app goes back to the sign-in.
         [Fact]
