@@ -177,7 +177,7 @@ namespace Program.Tests
             Assert.Equal("Explore the mixed reality space", AppSession.Part<TMPro.TextMeshProUGUI>(dialog, "titleText").text);
             int logged = session.LogLines().Count;
 
-            dialog.OnButtonClicked();
+            AppSession.Part<UnityEngine.UI.Button>(dialog, "ButtonClicked").onClick.Invoke();
             session.RunUntil(() => session.LogLines(logged).Any(l => l.Contains("scenePlanes number is 0. Do nothing.")), "the attach step did not ask for the room's planes");
 
             Assert.Contains(session.LogLines(logged), l => l.Contains("[TutorialDevice::StartCurrentTutorial] MR - MR Attach Object Tutorial"));
@@ -269,6 +269,44 @@ namespace Program.Tests
             var placed = FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
             Assert.Equal("すべての公開オブジェクト (0)", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "panelListGroupTitleText_Public").text);
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP"), "the language was not saved to the server");
+        }
+
+        // Job 49: the settings menu's input page: its buttons of the settings that are on (asking on a different height, facial
+        // and hand tracking) each turn theirs off, and the choices are saved with the account's data.
+        [Fact]
+        public void RoomSettingsInputPageButtonsTurnItsSettingsOffAndSaveThem()
+        {
+            Boot();
+            IntoRoom();
+            var input = OpenRoomSettingsPage<PDSInputSettingsMenuController>("inputSettingsButton");
+
+            foreach (string button in new[] { "alwaysAskWhenDetectDifferentHeightButtonPressed", "facialTrackingButtonPressed", "handTrackingButtonPressed" })
+                AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(input, button).OnPressDown(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(2);
+
+            Assert.False(PDSSettingsUtils.GetAlwaysAskWhenDetectDifferentHeight());
+            Assert.False(PDSSettingsUtils.GetFacialTracking());
+            Assert.False(PDSSettingsUtils.GetHandTracking());
+            Assert.True(AppSession.Part<GameObject>(input, "handTrackingButton").activeSelf);
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"handTracking\":false")
+                && backend.GetPersonalData("mia-id").Contains("\"facialTracking\":false"), "the input settings were not saved");
+        }
+
+        // Job 49: the settings menu's general page picks the high visual quality in its drop-down: the engine's quality level
+        // is set and the choice is saved with the account's data.
+        [Fact]
+        public void RoomSettingsGeneralPagePicksAVisualQualityAndSetsIt()
+        {
+            Boot();
+            IntoRoom();
+            var dropDown = OpenRoomSettingsPage<PDSGeneralSettingsMenuController>("generalSettingsButton").visualQualityDropDown.dropDown;
+
+            dropDown.value = dropDown.options.FindIndex(o => o.text == "High");
+            EngineHost.RunFrames(2);
+
+            Assert.Equal((int)VisualQuality.High, QualitySettings.GetQualityLevel());
+            Assert.Equal(VisualQuality.High, PDSSettingsUtils.GetVisualQuality());
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"visualQuality\":2"), "the visual quality was not saved");
         }
 
         // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume

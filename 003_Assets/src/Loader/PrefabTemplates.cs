@@ -356,6 +356,8 @@ namespace VRMeeting
             { "OmniUsageTrackingController", new[] { "OnAgreeToggleChanged", "OnContinueButtonClicked" } },
             // the VR confirm dialogue (a sign-out's, the survival guide's opening)
             { "CommonConfirmMessageMenuController", new[] { "OnConfirmButtonClicked", "OnCancelButtonClicked" } },
+            // the mixed reality guide's explore dialog
+            { "MRExploreDialogController", new[] { "OnButtonClicked" } },
             // the room's content and media: the whiteboard panel's create, the whiteboard window's close and save as a picture, a PC
             // and a screen of it in the desktop panel, the pin code dialog's access
             { "PDSPanelWhiteboardController", new[] { "OnCreateBtnClick" } },
@@ -386,6 +388,13 @@ namespace VRMeeting
             {
                 string field = "PDSPrivacySettingsMenuView." + char.ToLower(setting[0]) + setting.Substring(1) + "Button";
                 PressedMethods[field] = PressedMethods[field + "Pressed"] = new[] { "On" + setting + "Pressed" };
+            }
+            // the input page's switches, the same way (the hand tracking's handler is OnHandTrackingressed)
+            foreach (string setting in new[] { "alwaysAskWhenDetectDifferentHeight/OnAlwaysAskWhenDetectDifferentHeightPressed",
+                "facialTracking/OnFacialTrackingPressed", "handTracking/OnHandTrackingressed" })
+            {
+                string field = "PDSInputSettingsMenuView." + setting.Split('/')[0] + "Button";
+                PressedMethods[field] = PressedMethods[field + "Pressed"] = new[] { setting.Split('/')[1] };
             }
             // the settings menu's page tabs, each opening its page
             foreach (string page in new[] { "Privacy", "General", "Input", "Language", "Audio", "Help", "About" })

@@ -294,6 +294,11 @@ namespace VRMeeting
                             language.languageDropDown.dropDown = PrefabTemplates.Child(language.languageDropDown.transform, "languageList").AddComponent<TMPro.TMP_Dropdown>();
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(language.languageDropDown.dropDown.onValueChanged,
                                 language.OnLanguageDropDownValueChanged);
+                            // the general page's drop-downs, each a list of its own; its visual quality's sets the quality
+                            var general = template.GetComponentInChildren<Menu.PDSGeneralSettingsMenuController>(true);
+                            foreach (var dropDown in new[] { general.nameCardDropDown, general.visualQualityDropDown, general.whiteboardSensitivityDropDown, general.screenshotResolutionDropDown })
+                                dropDown.dropDown = PrefabTemplates.Child(dropDown.transform, "list").AddComponent<TMPro.TMP_Dropdown>();
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(general.visualQualityDropDown.dropDown.onValueChanged, general.OnVisualQualityChanged);
                             powerSave.AddOptions(new System.Collections.Generic.List<string> { "", "", "", "" });
                             var caption = new GameObject("Label");
                             caption.transform.SetParent(powerSave.transform, false);
