@@ -293,20 +293,24 @@ namespace Program.Tests
         }
 
         // Job 49: the settings menu's general page picks the high visual quality in its drop-down: the engine's quality level
-        // is set and the choice is saved with the account's data.
+        // is set and the choice is saved with the account's data; so is hiding the name cards, picked in theirs.
         [Fact]
         public void RoomSettingsGeneralPagePicksAVisualQualityAndSetsIt()
         {
             Boot();
             IntoRoom();
-            var dropDown = OpenRoomSettingsPage<PDSGeneralSettingsMenuController>("generalSettingsButton").visualQualityDropDown.dropDown;
+            var general = OpenRoomSettingsPage<PDSGeneralSettingsMenuController>("generalSettingsButton");
+            var dropDown = general.visualQualityDropDown.dropDown;
 
             dropDown.value = dropDown.options.FindIndex(o => o.text == "High");
+            general.nameCardDropDown.dropDown.value = general.nameCardDropDown.dropDown.options.FindIndex(o => o.text == "Hide");
             EngineHost.RunFrames(2);
 
             Assert.Equal((int)VisualQuality.High, QualitySettings.GetQualityLevel());
             Assert.Equal(VisualQuality.High, PDSSettingsUtils.GetVisualQuality());
-            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"visualQuality\":2"), "the visual quality was not saved");
+            Assert.Equal(NameCardController.VisibilityMode.AlwaysHide, PDSSettingsUtils.GetNameplateCard());
+            session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"visualQuality\":2")
+                && backend.GetPersonalData("mia-id").Contains("\"nameplateCard\":2"), "the visual quality and name card were not saved");
         }
 
         // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume

@@ -294,11 +294,14 @@ namespace VRMeeting
                             language.languageDropDown.dropDown = PrefabTemplates.Child(language.languageDropDown.transform, "languageList").AddComponent<TMPro.TMP_Dropdown>();
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(language.languageDropDown.dropDown.onValueChanged,
                                 language.OnLanguageDropDownValueChanged);
-                            // the general page's drop-downs, each a list of its own; its visual quality's sets the quality
+                            // the general page's drop-downs, each a list of its own calling its handler (the visual quality's sets the quality)
                             var general = template.GetComponentInChildren<Menu.PDSGeneralSettingsMenuController>(true);
                             foreach (var dropDown in new[] { general.nameCardDropDown, general.visualQualityDropDown, general.whiteboardSensitivityDropDown, general.screenshotResolutionDropDown })
                                 dropDown.dropDown = PrefabTemplates.Child(dropDown.transform, "list").AddComponent<TMPro.TMP_Dropdown>();
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(general.visualQualityDropDown.dropDown.onValueChanged, general.OnVisualQualityChanged);
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(general.nameCardDropDown.dropDown.onValueChanged, general.OnNameplateCardSettingChanged);
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(general.whiteboardSensitivityDropDown.dropDown.onValueChanged, general.OnWhiteboardSensitivityChanged);
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(general.screenshotResolutionDropDown.dropDown.onValueChanged, general.OnScreenshotResolutionChanged);
                             powerSave.AddOptions(new System.Collections.Generic.List<string> { "", "", "", "" });
                             var caption = new GameObject("Label");
                             caption.transform.SetParent(powerSave.transform, false);
