@@ -156,11 +156,13 @@ namespace Program.Tests
 
         // Job 39: the host picks "kick" in a participant's row menu and confirms: that player is told to leave; the panel's
         // remove-all button, confirmed, tells the room's guests to leave; its clear-objects button, confirmed, clears the room's
-        // contents on the backend (Bob's window too) and tells the room.
+        // contents on the backend (Bob's window too) and tells the room, and the host's own window leaves the host's screen.
         [Fact]
         public void HostKicksRemovesGuestsAndClearsObjectsFromTheRolesPanel()
         {
-            EnterRoom("room-1", "host-1");
+            EnterRoom("room-1", "host-1", b => b.AddPublishedWindow(b.GetRoom("room-1").Token, "alice-id", "pic", "{}"));
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController mine = null;
+            session.RunUntil(() => (mine = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>()) != null, "my window is not shown");
             var bob = AppSession.OtherPlayerJoins("bob-id", "bob-id");
             var panel = OpenRolesPanel(2);
             var kickDialog = AppSession.Part<KickUserDialogCtrl>(panel, "kickUserDialogCtrl");
@@ -180,6 +182,7 @@ namespace Program.Tests
             Click(AppSession.Part<ClearObjectDialogCtrl>(panel, "clearObjectDialogCtrl"), "ConfirmBtnClick");
             session.RunUntil(() => SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageClearAll).Count > 0, "the room is not told");
             Assert.Empty(backend.GetPublishedWindows(RoomToken));
+            session.RunUntil(() => mine == null, "my window stays on my screen");
         }
 
         // A lock pressed twice by mistake is taken off again: the participant is unmuted on the backend.

@@ -425,6 +425,7 @@ namespace VRMeeting.Multiplayer
         public void SendClearAllMessage()
         {
             SendVRMeetingMessage(VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageClearAll, new VRMeetingMultiplayerClearAllMessage(GetLocalPlayerId(), GetSendMessageSerialNum()));
+            LocalClearAllMessage();
         }
 
         public void SendClearBigScreenContentMessage()
