@@ -136,7 +136,8 @@ namespace Program.Tests
 
         // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); a
         // colour picked in the menu's palette is applied to it, and the user's confirming saves it on the backend (its
-        // record updated, then set as the avatar in use): the next start builds it with that colour.
+        // record updated, then set as the avatar in use): the next start builds it with that colour, and a plain confirm
+        // there keeps it in the saved record.
         [Fact]
         public void AccountsAvatarIsGeneratedColouredAndSavedOnConfirm()
         {
@@ -153,8 +154,15 @@ namespace Program.Tests
 
             Press(menu, "ConfirmButton");
             var built = SavedAndBuiltAgain();
+            string chosen = ColorUtility.ToHtmlStringRGB(new AvatarSelectionMenuModel().AvatarClothColors[5]);
             Assert.Equal((7L, AvatarType.Vrm), (built.Id, built.DataType));
-            Assert.Equal(ColorUtility.ToHtmlStringRGB(new AvatarSelectionMenuModel().AvatarClothColors[5]), built.ModelData.CustomizationData.upperBodyColor);
+            Assert.Equal(chosen, built.ModelData.CustomizationData.upperBodyColor);
+
+            int saves = backend.Requests.Count(r => r.Method == "PUT" && r.Path.EndsWith("avatars/active/7"));
+            Press(Menu<AvatarSelectionMenuController>("AvatarSetupState"), "ConfirmButton");
+            session.RunUntil(() => backend.Requests.Count(r => r.Method == "PUT" && r.Path.EndsWith("avatars/active/7")) > saves, "the avatar was not saved again");
+            var saved = backend.GetAccount("alice-id").Avatars.Single(a => a.Id == 7);
+            Assert.Equal(chosen, (string)Newtonsoft.Json.Linq.JObject.Parse(saved.Data)["upperBodyColor"]);
         }
 
         // Job 11: the avatar the user picks in the avatar setup becomes the self avatar (generated anew for it), and the

@@ -16,6 +16,7 @@ namespace VRMeeting.States.AppStates {
   public class VRMeetingAvatarSetupState : IState {
     AvatarSelectionMenuController avatarSelectionMenuController;
     bool isInSetupState;
+    bool isMenuOpening;
 
     public override void EnterState() {
       StartCoroutine(EnterAvatarSetupStateCoroutine());
@@ -40,6 +41,7 @@ namespace VRMeeting.States.AppStates {
       avatarSelectionMenuController.ConfirmClickedCallback += OnAvatarSelectionConfirmed;
       avatarSelectionMenuController.BackClickedCallback += OnAvatarSelectionBacked;
       avatarSelectionMenuController.ColorPaletteClickedCallback += OnColorSelected;
+      isMenuOpening = true;
       avatarSelectionMenuController.Open();
     }
 
@@ -52,6 +54,11 @@ namespace VRMeeting.States.AppStates {
     }
 
     void OnColorSelected(Color color) {
+      // The menu opens on the palette's first colour: the avatar's saved colour is kept instead, so a plain confirm keeps it.
+      if (isMenuOpening && ColorUtility.TryParseHtmlString("#" + VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.upperBodyColor, out Color savedColor)) {
+        color = savedColor;
+      }
+      isMenuOpening = false;
       VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor = color;
       VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.upperBodyColor = ColorUtility.ToHtmlStringRGB(color);
       VRMeetingAvatarManager.instance.SetSelfClothColor(color);
