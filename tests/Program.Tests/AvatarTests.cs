@@ -136,8 +136,8 @@ namespace Program.Tests
 
         // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); a
         // colour picked in the menu's palette is applied to it, and the user's confirming saves it on the backend (its
-        // record updated, then set as the avatar in use): the next start builds it with that colour, and a plain confirm
-        // there keeps it in the saved record.
+        // record updated, then set as the avatar in use): the next start builds it with that colour, its choice shows it
+        // (marked in the palette, worn by the self avatar), and a plain confirm there keeps it in the saved record.
         [Fact]
         public void AccountsAvatarIsGeneratedColouredAndSavedOnConfirm()
         {
@@ -157,9 +157,13 @@ namespace Program.Tests
             string chosen = ColorUtility.ToHtmlStringRGB(new AvatarSelectionMenuModel().AvatarClothColors[5]);
             Assert.Equal((7L, AvatarType.Vrm), (built.Id, built.DataType));
             Assert.Equal(chosen, built.ModelData.CustomizationData.upperBodyColor);
+            var again = Menu<AvatarSelectionMenuController>("AvatarSetupState");
+            var marked = AppSession.Part<Transform>(again, "colorPaletteRoot").Cast<Transform>().Single(button => button.Find("Selected").gameObject.activeSelf);
+            Assert.Equal(chosen, ColorUtility.ToHtmlStringRGB(new AvatarSelectionMenuModel().AvatarClothColors[marked.GetSiblingIndex()]));
+            Assert.Equal(chosen, ColorUtility.ToHtmlStringRGB(VRMeetingAvatarManager.instance.SelfAvatar.avatarController.ClothColor));
 
             int saves = backend.Requests.Count(r => r.Method == "PUT" && r.Path.EndsWith("avatars/active/7"));
-            Press(Menu<AvatarSelectionMenuController>("AvatarSetupState"), "ConfirmButton");
+            Press(again, "ConfirmButton");
             session.RunUntil(() => backend.Requests.Count(r => r.Method == "PUT" && r.Path.EndsWith("avatars/active/7")) > saves, "the avatar was not saved again");
             var saved = backend.GetAccount("alice-id").Avatars.Single(a => a.Id == 7);
             Assert.Equal(chosen, (string)Newtonsoft.Json.Linq.JObject.Parse(saved.Data)["upperBodyColor"]);

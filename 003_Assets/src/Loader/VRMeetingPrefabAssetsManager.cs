@@ -111,8 +111,17 @@ namespace VRMeeting
                 public GameObject avatarOutfitSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController"),
                     "OnOutfitTypeSelected/4", "OnColorSelectionButtonClicked", "OnHeadSelectionButtonClicked", "OnConfirmButtonClicked", "OnBackButtonClicked");
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab), "Camera");
-                public GameObject avatarSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView"),
-                    "OnAvatarSelected/8", "OnGenderSelected", "OnConfirmButtonClicked", "OnRecalibrateButtonClicked");
+                public GameObject avatarSelectionMenuPrefab
+                {
+                    get
+                    {
+                        GameObject template = MenuButtons.Wire(Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView"),
+                            "OnAvatarSelected/8", "OnGenderSelected", "OnConfirmButtonClicked", "OnRecalibrateButtonClicked");
+                        // the palette's colour button, cloned for each colour, with its selected mark, hidden
+                        PrefabTemplates.Child(template.transform.Find("colorButtonPrefab"), "Selected").SetActive(false);
+                        return template;
+                    }
+                }
                 public GameObject bigScreenWebBrowserPrefab => Get(nameof(bigScreenWebBrowserPrefab), "BigScreenWebBrowserController");
                 public GameObject brbMenuPrefab => Get(nameof(brbMenuPrefab), "BRBMenuController");
                 public GameObject calibrationMenuPrefab => Get(nameof(calibrationMenuPrefab), "CalibrationMenuController");

@@ -51,6 +51,12 @@ namespace VRMeeting.States.AppStates {
       avatarSelectionMenuController.SelectAvatar(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex);
       yield return null;
       isInSetupState = true;
+      // The opening marks the palette's first colour, and the self avatar is built after it: the avatar's colour is shown once both are done.
+      yield return new WaitWhile(() => isInSetupState && (isMenuOpening || VRMeetingAvatarManager.instance.SelfAvatar == null));
+      if (isInSetupState) {
+        avatarSelectionMenuController.GetComponentInChildren<AvatarSelectionMenuView>(true).UpdateColorPaletteState(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor);
+        VRMeetingAvatarManager.instance.SetSelfClothColor(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor);
+      }
     }
 
     void OnColorSelected(Color color) {
