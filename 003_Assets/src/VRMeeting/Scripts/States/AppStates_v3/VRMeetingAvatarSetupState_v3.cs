@@ -16,6 +16,7 @@ namespace VRMeeting.States.AppStates {
   public class VRMeetingAvatarSetupState : IState {
     AvatarSelectionMenuController avatarSelectionMenuController;
     bool isInSetupState;
+    bool isMenuOpening;
 
     public override void EnterState() {
       StartCoroutine(EnterAvatarSetupStateCoroutine());
@@ -40,6 +41,7 @@ namespace VRMeeting.States.AppStates {
       avatarSelectionMenuController.ConfirmClickedCallback += OnAvatarSelectionConfirmed;
       avatarSelectionMenuController.BackClickedCallback += OnAvatarSelectionBacked;
       avatarSelectionMenuController.ColorPaletteClickedCallback += OnColorSelected;
+      isMenuOpening = true;
       avatarSelectionMenuController.Open();
     }
 
@@ -49,9 +51,20 @@ namespace VRMeeting.States.AppStates {
       avatarSelectionMenuController.SelectAvatar(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex);
       yield return null;
       isInSetupState = true;
+      // The opening marks the palette's first colour, and the self avatar is built after it: the avatar's colour is shown once both are done.
+      yield return new WaitWhile(() => isInSetupState && (isMenuOpening || VRMeetingAvatarManager.instance.SelfAvatar == null));
+      if (isInSetupState) {
+        avatarSelectionMenuController.GetComponentInChildren<AvatarSelectionMenuView>(true).UpdateColorPaletteState(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor);
+        VRMeetingAvatarManager.instance.SetSelfClothColor(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor);
+      }
     }
 
     void OnColorSelected(Color color) {
+      // The menu opens on the palette's first colour: the avatar's saved colour is kept instead, so a plain confirm keeps it.
+      if (isMenuOpening && ColorUtility.TryParseHtmlString("#" + VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.upperBodyColor, out Color savedColor)) {
+        color = savedColor;
+      }
+      isMenuOpening = false;
       VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor = color;
       VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.CurrentUsedAvatarData.upperBodyColor = ColorUtility.ToHtmlStringRGB(color);
       VRMeetingAvatarManager.instance.SetSelfClothColor(color);
