@@ -135,7 +135,7 @@ namespace Program.Tests
         }
 
         // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); a
-        // colour picked in the menu's palette is applied to it, and the user's confirming saves it on the backend (its
+        // colour picked in the menu's palette is applied to it and to another avatar picked after it, and the user's confirming saves it on the backend (its
         // record updated, then set as the avatar in use): the next start builds it with that colour, its choice shows it
         // (marked in the palette, worn by the self avatar), and a plain confirm there keeps it in the saved record.
         [Fact]
@@ -151,6 +151,8 @@ namespace Program.Tests
             var menu = Menu<AvatarSelectionMenuController>("AvatarSetupState");
             AppSession.Part<Transform>(menu, "colorPaletteRoot").GetChild(5).GetComponent<Button>().onClick.Invoke();
             Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors[5], controller.ClothColor);
+            Press(menu, "AvatarSelected5");
+            Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors[5], SelfAvatarController().ClothColor);
 
             Press(menu, "ConfirmButton");
             var built = SavedAndBuiltAgain();

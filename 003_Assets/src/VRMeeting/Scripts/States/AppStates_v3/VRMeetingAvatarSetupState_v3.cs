@@ -11,6 +11,7 @@ using VRMeeting.Menu;
 using VRMeeting.Events.AppFlow;
 using VRMeeting.Events.AppEvents;
 using VRMeeting.Events.ModerationEvents;
+using VRMeeting.VerseHome.LoadingProgress;
 
 namespace VRMeeting.States.AppStates {
   public class VRMeetingAvatarSetupState : IState {
@@ -25,6 +26,7 @@ namespace VRMeeting.States.AppStates {
     public override void ExitState() {
       isInSetupState = false;
       EventBus.StopListeningEvent<ForceToCalibrationStateEvent>(ForceToCalibrationState);
+      EventBus.StopListeningEvent<AvatarLoadedEvent>(OnSelfAvatarLoaded);
     }
 
     public override void UpdateState() {
@@ -47,6 +49,7 @@ namespace VRMeeting.States.AppStates {
 
     IEnumerator EnterAvatarSetupStateCoroutine() {
       EventBus.StartListeningEvent<ForceToCalibrationStateEvent>(ForceToCalibrationState);
+      EventBus.StartListeningEvent<AvatarLoadedEvent>(OnSelfAvatarLoaded);
       OpenAvatarSelectionMenu();
       avatarSelectionMenuController.SelectAvatar(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex);
       yield return null;
@@ -55,8 +58,12 @@ namespace VRMeeting.States.AppStates {
       yield return new WaitWhile(() => isInSetupState && (isMenuOpening || VRMeetingAvatarManager.instance.SelfAvatar == null));
       if (isInSetupState) {
         avatarSelectionMenuController.GetComponentInChildren<AvatarSelectionMenuView>(true).UpdateColorPaletteState(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor);
-        VRMeetingAvatarManager.instance.SetSelfClothColor(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor);
       }
+    }
+
+    // Every self avatar built in the choice (the first and one of another avatar picked) wears the chosen colour.
+    void OnSelfAvatarLoaded(AvatarLoadedEvent eventArg) {
+      VRMeetingAvatarManager.instance.SetSelfClothColor(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor);
     }
 
     void OnColorSelected(Color color) {
