@@ -54,8 +54,8 @@ namespace VRMeeting.States.AppStates {
       avatarSelectionMenuController.SelectAvatar(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex);
       yield return null;
       isInSetupState = true;
-      // The opening marks the palette's first colour, and the self avatar is built after it: the avatar's colour is shown once both are done.
-      yield return new WaitWhile(() => isInSetupState && (isMenuOpening || VRMeetingAvatarManager.instance.SelfAvatar == null));
+      // The opening marks the palette's first colour: the avatar's colour is marked once it is done.
+      yield return new WaitWhile(() => isInSetupState && isMenuOpening);
       if (isInSetupState) {
         avatarSelectionMenuController.GetComponentInChildren<AvatarSelectionMenuView>(true).UpdateColorPaletteState(VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.ClothColor);
       }
