@@ -212,12 +212,16 @@ namespace VRMeeting
             { "RolesAndPermissionsPanelController.lockBtnRoot", new[] { "RolesAndPermissionsLockBtnCtrl.lockCommand",
                 "LockAll", "LockUseMic", "LockTeleport", "LockShare", "LockToSeat", "LockCamera", "LockDrawing", "LockEmoji", "LockLaser", "LockTeamNote" } },
             // the viewer's react panel: one button an emoji
-            { "ViewerReactEmojiController.emojiButtons", new[] { "EmojiButtonItem.emojiType",
-                "Happy", "ThumbsDown", "Laughing", "Shocked", "Heart", "Skeptical", "Cool", "ThumbsUp", "Sad", "Clap" } },
+            { "ViewerReactEmojiController.emojiButtons", EachEmoji("EmojiButtonItem.emojiType") },
             // the emoji option menu: one option an emoji, each with its button
-            { "EmojiOptionMenuController.options", new[] { "EmojiOption.emojiType",
-                "Happy", "ThumbsDown", "Laughing", "Shocked", "Heart", "Skeptical", "Cool", "ThumbsUp", "Sad", "Clap" } },
+            { "EmojiOptionMenuController.options", EachEmoji("EmojiOption.emojiType") },
         };
+
+        // The units of a list of emoji: the unit's value field, then each emoji type (its None left out).
+        private static string[] EachEmoji(string valueField)
+        {
+            return new[] { valueField }.Concat(Enum.GetNames(typeof(Emoji.EmojiType)).Where(name => name != nameof(Emoji.EmojiType.None))).ToArray();
+        }
 
         // The lists of units that the prefab holds in full (the code does not clone them), by field: their number.
         private static readonly Dictionary<string, int> ListUnitCounts = new Dictionary<string, int>
