@@ -138,6 +138,7 @@ namespace Program.Tests
             var panel = OpenRolesPanel(2);
             int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
 
+            Assert.True(AppSession.Part<GameObject>(Row(panel, "bob-id"), "moreBtn").activeInHierarchy);
             PressRowMenu(panel, "bob-id", "assignCoOwnerBtn");
             Click(AppSession.Part<CommonDialogCtrl>(panel, "assignCoOwnerDialogCtrl"), "ConfirmBtnClick");
 
@@ -152,6 +153,23 @@ namespace Program.Tests
             Click(AppSession.Part<CommonDialogCtrl>(panel, "removeCoOwnerDialogCtrl"), "ConfirmBtnClick");
             Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Key == bob.ActorNumber
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlUnAssignCoHost));
+        }
+
+        // Job 39: a player who is a co-owner as they join (their player info carries their host state) shows as co-owner in the
+        // host's roles panel, whose row menu offers "remove co-owner".
+        [Fact]
+        public void APlayerWhoJoinsAsCoOwnerShowsAsCoOwnerInTheRolesPanel()
+        {
+            EnterRoom("room-1", "host-1");
+            backend.AddAccount("bob-id", "bob-token", "Bob");
+            PhotonNetwork.NetworkingClient.JoinOtherPlayer("bob-id", "Bob", PhotonNetworkUtility.CreatePlayerProperties(new PlayerInfo
+                { playerId = "bob-id", playerName = "Bob", customData = new Dictionary<int, object> { { VRMeetingMultiplayerManager.PlayerInfoIsHostKey, true } } }));
+            EngineHost.RunFrames(2);
+            var panel = OpenRolesPanel(2);
+
+            Assert.Equal(UserRoles.CoOwner, Row(panel, "bob-id").Role);
+            RoomContentTests.Press(Row(panel, "bob-id"), "moreBtn");
+            Assert.True(AppSession.Part<GameObject>(Row(panel, "bob-id"), "removeCoOwnerBtn").activeInHierarchy);
         }
 
         // Job 39: the host picks "kick" in a participant's row menu and confirms: that player is told to leave; the panel's
@@ -200,7 +218,7 @@ namespace Program.Tests
         }
 
         // A participant who joined with the room's code (not the host's) gets no lock controls: no lock dialog for other users
-        // and no room locks.
+        // (no more button on their rows) and no room locks.
         [Fact]
         public void AParticipantGetsNoLockControls()
         {
@@ -210,6 +228,7 @@ namespace Program.Tests
 
             Assert.False(VRMeetingDataManager.instance.UsersData.Me.IsHost);
             Assert.False(AppSession.Part<GameObject>(Row(panel, "bob-id"), "btnRoot").activeSelf);
+            Assert.False(AppSession.Part<GameObject>(Row(panel, "bob-id"), "moreBtn").activeInHierarchy);
             Assert.False(AppSession.Part<Transform>(AppSession.Part<Transform>(panel, "lockBtnRoot"), "LockUseMic").gameObject.activeSelf);
         }
 

@@ -417,10 +417,17 @@ namespace VRMeeting
         };
 
         // The values that a prefab asset's components hold, by prefab key: the voice command's Inworld character holds its greeting
-        // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first.
+        // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first; the roles panel's user row
+        // holds its host buttons (the more button and its menu's) inside btnRoot, which the row hides from a participant.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
+            { "RolesAndPermissionsPanelController.userItemPrefab", row =>
+                {
+                    Transform[] parts = row.GetComponentsInChildren<Transform>(true);
+                    foreach (string button in new[] { "moreBtn", "openDialogBtn", "assignCoOwnerBtn", "removeCoOwnerBtn", "kickUserBtn" })
+                        parts.First(part => part.name == button).SetParent(parts.First(part => part.name == "btnRoot"), false);
+                } },
         };
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).

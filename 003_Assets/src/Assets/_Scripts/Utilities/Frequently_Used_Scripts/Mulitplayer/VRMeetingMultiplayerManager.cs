@@ -376,6 +376,8 @@ namespace VRMeeting.Multiplayer
             {
                 VRMeetingDataManager.instance.UsersData.AddUser(new User(new UserProfile(playerInfo.playerId, playerInfo.playerName), null));
             }
+            // the host state that the player's info carries as it is added, as at a change
+            OnPlayerInfoChanged(playerInfo.playerId, PlayerInfo.DataType.CustomData, playerInfo.customData);
         }
         #endregion
 
