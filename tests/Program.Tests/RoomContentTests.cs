@@ -322,7 +322,9 @@ namespace Program.Tests
         }
 
         // Job 34: a board made from the whiteboard panel keeps two strokes drawn in a row with the window's pen (pressed once), on
-        // the backend, and each finished stroke is sent to the room; the board holds the line being drawn from its start.
+        // the backend, and each finished stroke is sent to the room; the board holds the line being drawn from its start. With the
+        // pen, the window's option menu button opens the pen's options (a colour sets the pen's, the eraser puts it in erase
+        // mode); the window's clear asks first: cancelled, the strokes stay; confirmed, the backend's are gone and the room is told.
         [Fact]
         public void WhiteboardMadeFromThePanelKeepsTwoStrokesDrawnWithThePen()
         {
@@ -337,6 +339,29 @@ namespace Program.Tests
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageWhiteboardLineData)
                 && !SerializationHelper<VRMeetingMultiplayerWhiteboardLineDataMessage>.DeserializeFromBytes((byte[])rpc.Value[2]).isSyncData));
             Assert.False(session.Logged("Line is deleted or invalid"), session.Trace());
+
+            Press(window, "menuBtn");
+            var options = session.Find<VRMeeting.Menu.PDSWhiteboardOptionMenuController>();
+            var pen = UnityEngine.Object.FindObjectOfType<VRMeeting.Whiteboard.WhiteboardDevice>();
+            MeetingPlatformTests.Click(options, "red");
+            Assert.Equal(Color.red, pen.PenColor);
+            AppSession.Part<UnityEngine.UI.Toggle>(options, "eraserToggle").isOn = true;
+            Assert.True(pen.IsEraserModeOn);
+
+            var dialog = AppSession.Part<GameObject>(window, "ClearWhiteboardCanvasDialog");
+            MeetingPlatformTests.Click(window, "OpenClearCanvasDialogClick");
+            Assert.True(dialog.activeSelf);
+            MeetingPlatformTests.Click(window, "CancelBtnClick");
+            EngineHost.RunFrames(60);
+            Assert.False(dialog.activeSelf);
+            Assert.Equal(2, backend.GetWhiteboards(RoomToken)[boardId]);
+            Assert.Equal(2, window.GetAllLines().Count);
+            MeetingPlatformTests.Click(window, "OpenClearCanvasDialogClick");
+            MeetingPlatformTests.Click(window, "ConfirmBtnClick");
+            session.RunUntil(() => backend.GetWhiteboards(RoomToken)[boardId] == 0, "the board cleared", 20000);
+            session.RunUntil(() => window.GetAllLines().Count == 0, "the board's lines taken off", 2000);
+            Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Value.Length > 2
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageWhiteboardClearCanvas));
         }
 
         // A board's window closed keeps its picture on the backend; the panel's open button for that board opens it again with

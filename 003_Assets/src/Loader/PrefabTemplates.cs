@@ -87,6 +87,7 @@ namespace VRMeeting
             { "PDSContentWindowWebPageMenuController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWindowWebPageMenuController.webviewPrefab", new[] { "WebViewActionsController", "WebView", "HoverInteractable", "MeshFilter", "CursorPresenter", "ScreenContentDraggable", "YoutubeWebViewActionHandler", "VimeoWebViewActionHandler", "QQVideoWebViewActionHandler" } },
             { "PDSContentWindowWebPageMenuView.bookmarkMenuPrefab", new[] { "RectTransform", "PDSContentWebpageBookmarksController" } },
+            { "PDSContentWindowWhiteboardDialogController.dialogs", new[] { "ClearWhiteboardCanvasDialog" } },
             { "PDSDesktopViewerMultiDevicesController.deviceUIPrefab", new[] { "PDSContentWindowRemoteDesktopDeviceController" } },
             { "PDSDesktopViewerMultiRDScreensController.screenUIPrefab", new[] { "PDSContentWindowRemoteDesktopScreenController" } },
             { "PDSDesktopViewerMultiScreenController.monitorDisplayPrefab", new[] { "RectTransform" } },
@@ -203,7 +204,8 @@ namespace VRMeeting
         };
 
         // The units that a prefab holds each with its own serialized value, by "ComponentType.fieldName" (a list field: the list of
-        // them; a transform field: its children): the unit's "ComponentType.valueField", then one unit a value, on a child of its name.
+        // them; a transform field: its children): the unit's "ComponentType.valueField", then one unit a value (of an enum, or a value that
+        // its type names: Color.red), on a child of its name.
         public static readonly Dictionary<string, string[]> ValueUnits = new Dictionary<string, string[]>
         {
             // the roles panel's lock buttons, one a host-control command: a user's in the user's lock dialog, the room's under the root
@@ -215,6 +217,8 @@ namespace VRMeeting
             { "ViewerReactEmojiController.emojiButtons", EachEmoji("EmojiButtonItem.emojiType") },
             // the emoji option menu: one option an emoji, each with its button
             { "EmojiOptionMenuController.options", EachEmoji("EmojiOption.emojiType") },
+            // the whiteboard pen's options: one button a colour
+            { "PDSWhiteboardOptionMenuController.colorButtons", new[] { "ColorButton.color", "black", "red", "blue", "green" } },
         };
 
         // The units of a list of emoji: the unit's value field, then each emoji type (its None left out).
@@ -315,13 +319,14 @@ namespace VRMeeting
             { "PDSGlobalSettingsMenuView.versionWarningButton", new[] { "OnVersionWarningButtonPressed" } },
             // the room's content and media: a PDF window's page buttons, a window's publish (the status bar's and its view's, as the
             // code's own publishing calls both), a web page window's bookmark button, a bookmark's hit target, the whiteboard window's
-            // pen and the 360 panel's play and pause
+            // pen and option menu buttons and the 360 panel's play and pause
             { "PDSStatusBarForPdfWindowView.nextPageBtn", new[] { "OnNextPageBtnClick" } },
             { "PDSStatusBarForPdfWindowView.prevPageBtn", new[] { "OnPreviousPageBtnClick" } },
             { "PDSStatusBarBaseView.publishBtn", new[] { "OnPublishBtnClick", "PDSStatusBarBaseController.OnPublishBtnClick" } },
             { "PDSContentWindowWebPageMenuView.bookmarkBtn", new[] { "OnBookmarkClick" } },
             { "PDSPanelWebBrowserBookmarkBtnController.hoverInteractable", new[] { "OnBtnClick" } },
             { "PDSContentWindowWhiteboardView.penBtn", new[] { "OnDrawingPenBtnClick" } },
+            { "PDSContentWindowWhiteboardView.menuBtn", new[] { "OnOptionMenuBtnClick" } },
             { "Control360PanelView.playBtn", new[] { "OnPlayPauseClicked" } },
             { "Control360PanelView.pauseBtn", new[] { "OnPlayPauseClicked" } },
             // the lobby's settings (its visual quality buttons), the home dialogue's next and skip (a sign-in failure's, the
@@ -365,10 +370,11 @@ namespace VRMeeting
             { "CommonConfirmMessageMenuController", new[] { "OnConfirmButtonClicked", "OnCancelButtonClicked" } },
             // the mixed reality guide's explore dialog
             { "MRExploreDialogController", new[] { "OnButtonClicked" } },
-            // the room's content and media: the whiteboard panel's create, the whiteboard window's close and save as a picture, a PC
-            // and a screen of it in the desktop panel, the pin code dialog's access
+            // the room's content and media: the whiteboard panel's create, the whiteboard window's close, save as a picture and clear
+            // (its dialog's confirm and cancel), a PC and a screen of it in the desktop panel, the pin code dialog's access
             { "PDSPanelWhiteboardController", new[] { "OnCreateBtnClick" } },
-            { "PDSContentWindowWhiteboardController", new[] { "OnCloseBoardBtnClick", "OnSaveAsScreenshotBtnClick" } },
+            { "PDSContentWindowWhiteboardController", new[] { "OnCloseBoardBtnClick", "OnSaveAsScreenshotBtnClick", "OnOpenClearCanvasDialogClick" } },
+            { "PDSContentWindowWhiteboardDialogController", new[] { "OnConfirmBtnClick", "OnCancelBtnClick" } },
             { "PDSContentWindowRemoteDesktopDeviceController", new[] { "OnDeviceClick" } },
             { "PDSContentWindowRemoteDesktopScreenController", new[] { "OnScreenClick" } },
             { "PDSDesktopViewerPinCodeDlgController", new[] { "OnAccessBtnClick" } },
@@ -417,10 +423,12 @@ namespace VRMeeting
         };
 
         // The values that a prefab asset's components hold, by prefab key: the voice command's Inworld character holds its greeting
-        // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first.
+        // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first; the whiteboard window's
+        // dialog is hidden until it opens.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
+            { "pdsStackUiCntWinWhiteboardTemplate", window => window.transform.Find("ClearWhiteboardCanvasDialog").gameObject.SetActive(false) },
         };
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
@@ -708,7 +716,7 @@ namespace VRMeeting
             {
                 GameObject unit = Child(holder, units[i]);
                 object item = typeof(Component).IsAssignableFrom(unitType) ? unit.AddComponent(unitType) : Activator.CreateInstance(unitType);
-                value.SetValue(item, Enum.Parse(value.FieldType, units[i]));
+                value.SetValue(item, value.FieldType.IsEnum ? Enum.Parse(value.FieldType, units[i]) : value.FieldType.GetProperty(units[i]).GetValue(null));
                 if (item is Component) FillSerializedReferences(unit);
                 else foreach (FieldInfo part in unitType.GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType))) part.SetValue(item, unit.AddComponent(part.FieldType));
                 list.Add(item);

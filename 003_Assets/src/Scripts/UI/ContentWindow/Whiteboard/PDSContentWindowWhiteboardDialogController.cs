@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace VRMeeting.PDS.UI.ContentWindow
@@ -10,7 +9,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
     /// </summary>
     public class PDSContentWindowWhiteboardDialogController : MonoBehaviour
     {
-        [SerializeField] private List<GameObject> dialogs = new List<GameObject>();
+        [SerializeField] private GameObject[] dialogs = new GameObject[0];
         [SerializeField] private GameObject blocker = null;
 
         private GameObject openedDialog;
@@ -21,7 +20,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
 
         public void Open(string inDialogName, Action inConfirmAction, Action inCancelAction)
         {
-            GameObject dialog = dialogs.Find(it => null != it && it.name == inDialogName);
+            GameObject dialog = Array.Find(dialogs, it => null != it && it.name == inDialogName);
             if (null == dialog)
             {
                 Debug.LogError("[PDSContentWindowWhiteboardDialogController::Open] no dialog named " + inDialogName);
