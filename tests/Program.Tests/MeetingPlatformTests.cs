@@ -156,18 +156,29 @@ namespace Program.Tests
 
         // Job 39: the host picks "kick" in a participant's row menu and confirms: that player is told to leave; the panel's
         // remove-all button, confirmed, tells the room's guests to leave; its clear-objects button, confirmed, clears the room's
-        // contents on the backend (Bob's window too) and tells the room, and the host's own window leaves the host's screen.
+        // contents on the backend and tells the room, and both pictures leave the host's screen: the host's own, published with its
+        // window's publish button (jobs 26 and 39), and Bob's, which shows once Bob's client tells the room he published it.
         [Fact]
         public void HostKicksRemovesGuestsAndClearsObjectsFromTheRolesPanel()
         {
-            EnterRoom("room-1", "host-1", b => b.AddPublishedWindow(b.GetRoom("room-1").Token, "alice-id", "pic", "{}"));
-            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController mine = null;
-            session.RunUntil(() => (mine = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>()) != null, "my window is not shown");
+            EnterRoom("room-1", "host-1", b => b.AddFile("alice-id", "photo.jpg", "image", 2000));
+            var mine = RoomContentTests.Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => RoomContentTests.Press(d, "openBtn"));
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+            RoomContentTests.Press(mine, "publishBtn");
+            session.RunUntil(() => SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePublishNewContentWindow).Count > 0, "my picture does not reach the room", 20000);
+            Assert.Contains(backend.GetPublishedWindows(RoomToken), w => w.Type == "pic" && w.Data.Contains("photo.jpg"));
+
             var bob = AppSession.OtherPlayerJoins("bob-id", "bob-id");
+            backend.AddPublishedWindow(RoomToken, "bob-id", "pic", "{}");
+            PhotonNetwork.NetworkingClient.RpcFrom(bob, UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().photonView.ViewID, "RpcSynMessage",
+                (int)NetworkTargets.OTHERS, (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePublishNewContentWindow,
+                SerializationHelper<VRMeetingMultiplayerPublishNewContentWindowMessage>.SerializeToBytes(new VRMeetingMultiplayerPublishNewContentWindowMessage("bob-id", 1, "")));
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController bobs = null;
+            session.RunUntil(() => (bobs = UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>()
+                .FirstOrDefault(w => w.MyPublishedContentWindowData?.ownerId == "bob-id")) != null, "Bob's picture is not shown");
+
             var panel = OpenRolesPanel(2);
             var kickDialog = AppSession.Part<KickUserDialogCtrl>(panel, "kickUserDialogCtrl");
-            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
-
             PressRowMenu(panel, "bob-id", "kickUserBtn");
             Click(kickDialog, "ConfirmBtnClick");
             Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Key == bob.ActorNumber
@@ -177,12 +188,11 @@ namespace Program.Tests
             Click(kickDialog, "ConfirmBtnClick");
             Assert.NotEmpty(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlRemoveAllGuests));
 
-            backend.AddPublishedWindow(RoomToken, "bob-id", "pic", "{}");
             Click(panel, "ClearObjectBtnClick");
             Click(AppSession.Part<ClearObjectDialogCtrl>(panel, "clearObjectDialogCtrl"), "ConfirmBtnClick");
             session.RunUntil(() => SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageClearAll).Count > 0, "the room is not told");
             Assert.Empty(backend.GetPublishedWindows(RoomToken));
-            session.RunUntil(() => mine == null, "my window stays on my screen");
+            session.RunUntil(() => mine == null && bobs == null, "the pictures stay on my screen");
         }
 
         // A lock pressed twice by mistake is taken off again: the participant is unmuted on the backend.

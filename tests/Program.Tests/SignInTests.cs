@@ -78,12 +78,12 @@ namespace Program.Tests
         }
     
 
-        // Job 3: in viewer mode the app coming back from the background refreshes the account's token, which makes the sign-in menu
-        // with its canvas web view; that web view initializes (its page loaded, drawn through its material) without an error.
+        // Job 3: in viewer mode on a PC the app coming back from the background refreshes the account's token, which makes the sign-in
+        // menu with its canvas web view; that web view initializes (its page loaded, drawn through its material) without an error.
         [Fact]
         public void SignInCanvasWebViewInitializesAsTheAppComesBack()
         {
-            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith");
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith", platform: RuntimePlatform.WindowsPlayer);
             session.EnterLobby();
             int logged = session.LogLines().Count;
 
@@ -92,7 +92,7 @@ namespace Program.Tests
             session.RunUntil(() => session.Logged("[TellemexUserLoginCanvasWebViewMenuControllerImpl::OnCanvasWebViewInitialized] Load Url"), "the canvas web view did not initialize");
             EngineHost.RunFrames(2);
 
-            Assert.DoesNotContain(session.LogLines(logged), l => l.StartsWith("Exception") && l.Contains("TellemexUserLoginCanvasWebViewMenuController"));
+            Assert.DoesNotContain(session.LogLines(logged), l => l.StartsWith("Exception") && l.Contains("WebView"));
         }
 
         // Job 3: the sign-out button of the viewer's lobby asks; once confirmed the account is signed out (its device taken off

@@ -160,7 +160,16 @@ namespace VRMeeting
                 public GameObject sranipalConfirmMessageMenuPrefab => Get(nameof(sranipalConfirmMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
                 public GameObject sranipalConfirmOrCancelMessageMenuPrefab => Get(nameof(sranipalConfirmOrCancelMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
                 public GameObject teleportHubPrefab => Get(nameof(teleportHubPrefab));
-                public GameObject tellemexLoginMenuPrefab => Get(nameof(tellemexLoginMenuPrefab), "TellemexUserLoginWebViewMenuController", "TellemexUserLoginMenuController", "TellemexUserLoginMenuView");
+                public GameObject tellemexLoginMenuPrefab
+                {
+                    get
+                    {
+                        // The web view's actions object draws the page on a mesh of its own and, as it shows or hides, toggles none of the menu's parts.
+                        GameObject template = Get(nameof(tellemexLoginMenuPrefab), "TellemexUserLoginWebViewMenuController", "TellemexUserLoginMenuController", "TellemexUserLoginMenuView", "actionsController/MeshFilter");
+                        SetSerialized(template.GetComponentInChildren<SelteRen.WebViewActionsController>(true), "showToggleComponents", new MonoBehaviour[0]);
+                        return template;
+                    }
+                }
                 public GameObject thirdPartyLegalConfirmMenuPrefab => Get(nameof(thirdPartyLegalConfirmMenuPrefab), "ThirdPartyLegalConfirmMenuController");
                 public GameObject thirdPartyLegalInfoMenuPrefab => Get(nameof(thirdPartyLegalInfoMenuPrefab), "ThirdPartyLegalInfoMenuController");
                 public GameObject uploadLogMenuPrefab => Get(nameof(uploadLogMenuPrefab), "UploadLogMenuController");
@@ -221,7 +230,7 @@ namespace VRMeeting
                 public GameObject pdsStackUiCntWinModelTemplate => Get(nameof(pdsStackUiCntWinModelTemplate), "PDSContentWindowModelMenuController", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
                 public GameObject pdsStackUiCntWinMovTemplate => Get(nameof(pdsStackUiCntWinMovTemplate), "PDSContentWindowMovMenuController", "PDSStatusBarForMovWindowController", "PDSStatusBarForMovWindowView", "moviePlane/MeshRenderer");
                 public GameObject pdsStackUiCntWinPdfTemplate => Get(nameof(pdsStackUiCntWinPdfTemplate), "PDSContentWindowPdfMenuController", "PDSStatusBarForPdfWindowController", "PDSStatusBarForPdfWindowView");
-                public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate), "PDSContentWindowPicMenuController", "PDSStatusBarForPicWindowController", "PDSStatusBarForPicWindowView");
+                public GameObject pdsStackUiCntWinPicTemplate => Get(nameof(pdsStackUiCntWinPicTemplate), "PDSContentWindowPicMenuController", "PDSStatusBarForPicWindowController", "PDSStatusBarForPicWindowView", "PDSContentWindowThumbnailCaptureHelper");
                 public GameObject pdsStackUiCntWinPptTemplate => Get(nameof(pdsStackUiCntWinPptTemplate), "PDSContentWindowPptMenuController", "PDSStatusBarForPptWindowController", "PDSStatusBarForPptWindowView");
                 public GameObject pdsStackUiCntWinVirtualDesktopTemplate => Get(nameof(pdsStackUiCntWinVirtualDesktopTemplate), "PDSContentWindowVirtualDesktopMenuController", "PDSStatusBarForVirtualDesktopController", "PDSStatusBarForVirtualDesktopView", "imageRenderer/MeshRenderer", "imageRenderer/AgoraDecodeReceiver");
                 public GameObject pdsStackUiCntWinWebPageTemplate => Get(nameof(pdsStackUiCntWinWebPageTemplate), "PDSContentWindowWebPageMenuController", "PDSStatusBarForWebPageController", "PDSStatusBarForWebPageWindowView", "remindIconTextObj/Animator");
