@@ -62,7 +62,7 @@ namespace Program.Tests
         // Job 55: in a VR room the controllers' hints show, the touchpad's for its teleport command, which the touchpad runs;
         // with emoji taken into the right hand (the sync menu's emoji button), the right grip runs the emoji command (its
         // option menu opens) and the opened menu turns the hand's laser pointer on with its beam; an option's button changes
-        // the emoji in the hand.
+        // the emoji in the hand, and only that option shows its mark.
         [Fact]
         public void RightGripOpensTheEmojiMenuAndThePointerShowsItsBeamInAVRRoom()
         {
@@ -89,8 +89,11 @@ namespace Program.Tests
 
             Assert.True(UnityEngine.Object.FindObjectOfType<EmojiOptionMenuController>().gameObject.activeInHierarchy, session.Trace());
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<CommonComponent.HandTracking.BeamOmni3>());
-            // an option's button changes the emoji in the hand: the right trigger spawns that emoji
-            AppSession.Part<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<EmojiOptionMenuController>(), "ThumbsUp").onClick.Invoke();
+            // an option's button changes the emoji in the hand, which its mark shows (another's not): the right trigger spawns that emoji
+            var options = UnityEngine.Object.FindObjectOfType<EmojiOptionMenuController>();
+            AppSession.Part<UnityEngine.UI.Button>(options, "ThumbsUp").onClick.Invoke();
+            Assert.Equal((true, false), (AppSession.Part<GameObject>(AppSession.Part<Transform>(options, "ThumbsUp"), "selectedMark").activeSelf,
+                AppSession.Part<GameObject>(AppSession.Part<Transform>(options, "Sad"), "selectedMark").activeSelf));
             VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TRIGGER, true);
             EngineHost.RunFrames(3);
             Assert.Equal(VRMeeting.Emoji.EmojiType.ThumbsUp, UnityEngine.Object.FindObjectsOfType<VRMeeting.Emoji.EmojiSpawner>().Single(s => s.IsSelf && s.HandId == Hand.RIGHT).CurrentEmojiType);

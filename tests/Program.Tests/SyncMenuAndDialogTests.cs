@@ -108,7 +108,7 @@ namespace Program.Tests
         }
 
         // Job 56: on a headset in the room the right controller's menu button opens the sync menu; each wing button raises its
-        // panel's event and the window stack opens the panels the events name.
+        // panel's event and the window stack opens the panels the events name; each wedge has its own label and highlight.
         [Fact]
         public void SyncMenuButtonsOpenTheirPanels()
         {
@@ -122,11 +122,10 @@ namespace Program.Tests
                 session.Listen<OpenRolesAndPermissionPanelEvent>(e => raised.Add("host"));
 
                 var menu = OpenSyncMenu(session);
-                PressWedge(menu.GetComponentInChildren<PDSFilePanelButtonMenuController>());
-                PressWedge(menu.GetComponentInChildren<PDSWebPanelButtonMenuController>());
-                PressWedge(menu.GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>());
-                PressWedge(menu.GetComponentInChildren<PDSWhiteboardPanelButtonMenuController>());
-                PressWedge(menu.GetComponentInChildren<PDSHostControlPanelButtonMenuController>());
+                var wedges = new Component[] { menu.GetComponentInChildren<PDSFilePanelButtonMenuController>(), menu.GetComponentInChildren<PDSWebPanelButtonMenuController>(),
+                    menu.GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>(), menu.GetComponentInChildren<PDSWhiteboardPanelButtonMenuController>(),
+                    menu.GetComponentInChildren<PDSHostControlPanelButtonMenuController>() };
+                foreach (var wedge in wedges) PressWedge(wedge);
                 EngineHost.RunFrames(5);
 
                 Assert.Equal(new[] { "file", "web", "desktop", "whiteboard", "host" }, raised);
@@ -135,10 +134,13 @@ namespace Program.Tests
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelVirtualDesktopController>());
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>());
 
-                // Pressing the file button again closes its panel.
-                PressWedge(menu.GetComponentInChildren<PDSFilePanelButtonMenuController>());
+                // Pressing the file button again closes its panel and takes its wedge's highlight off, the web wedge's stays; the
+                // wedges that name themselves show their own labels.
+                PressWedge(wedges[0]);
                 EngineHost.RunFrames(5);
                 Assert.Null(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
+                Assert.Equal((false, true), (AppSession.Part<GameObject>(wedges[0], "selectedBoard").activeSelf, AppSession.Part<GameObject>(wedges[1], "selectedBoard").activeSelf));
+                Assert.Equal(new[] { "Files", "Desktop", "Host controls" }, new[] { wedges[0], wedges[2], wedges[4] }.Select(w => AppSession.Part<TMPro.TextMeshProUGUI>(w, "panelLabel").text));
                 LeaveRoom(session);
             }
         }

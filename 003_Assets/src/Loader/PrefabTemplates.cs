@@ -11,11 +11,11 @@ namespace VRMeeting
     // A component named "Child/Type" sits on the template's child of that name ("Child/Grandchild/Type" on its child's child).
     // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
     // field of one of the app's component types with the template's component of that type (or a subclass),
-    // else a part of its own for each field name (its own references filled the same way) on a child of the
-    // field's name, or beside the child component that references it; an abstract field type with the concrete
-    // type the field's name names; an engine part (a text, a button, a transform) with one of its own for each
-    // field; a GameObject field with a blank child, and a prefab field with the template that PrefabFields names
-    // for it. A menu controller gets the view named after it. Scene singletons (types with a static instance)
+    // else a part of its own for each field (its own references filled the same way); an abstract field type with
+    // the concrete type the field's name names; an engine part (a text, a button, a transform) with one of its own for
+    // each field; a GameObject field with a blank child, and a prefab field with the template that PrefabFields names
+    // for it. A component's own part sits on its child of the field's name (as a prefab holds one for each), unless the
+    // template's root holds an object of that name. A menu controller gets the view named after it. Scene singletons (types with a static instance)
     // are never made part of a template. A child of a UI object (a canvas, a RectTransform) is a UI object.
     public static class PrefabTemplates
     {
@@ -597,7 +597,7 @@ namespace VRMeeting
                     }
                     else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
                     {
-                        GameObject child = Child(root, field.Name);
+                        GameObject child = (component.transform.Find(field.Name) ?? root.Find(field.Name))?.gameObject ?? Child(component.transform, field.Name);
                         child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name) && !HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name));
                         field.SetValue(component, child);
                     }
@@ -662,8 +662,8 @@ namespace VRMeeting
                         // TMP_Text) is the UI's kind of it.
                         // A part named after an object of the prefab and its type (moviePlaneRenderer) is that object's own.
                         string owner = field.Name.EndsWith(field.FieldType.Name) ? field.Name.Substring(0, field.Name.Length - field.FieldType.Name.Length) : "";
-                        Transform namedChild = root.Find(field.Name) ?? (owner.Length > 0 ? root.Find(owner) : null);
-                        GameObject child = namedChild != null ? namedChild.gameObject : Child(root, field.Name);
+                        Transform namedChild = component.transform.Find(field.Name) ?? root.Find(field.Name) ?? (owner.Length > 0 ? root.Find(owner) : null);
+                        GameObject child = namedChild != null ? namedChild.gameObject : Child(component.transform, field.Name);
                         Type partType = field.FieldType.IsAbstract ? EnginePart(field.FieldType) : field.FieldType;
                         Component part = field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(partType) ?? child.AddComponent(partType);
                         if (part is Renderer renderer && renderer.sharedMaterial == null)
@@ -710,7 +710,8 @@ namespace VRMeeting
                 object item = typeof(Component).IsAssignableFrom(unitType) ? unit.AddComponent(unitType) : Activator.CreateInstance(unitType);
                 value.SetValue(item, Enum.Parse(value.FieldType, units[i]));
                 if (item is Component) FillSerializedReferences(unit);
-                else foreach (FieldInfo part in unitType.GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType))) part.SetValue(item, unit.AddComponent(part.FieldType));
+                else foreach (FieldInfo part in unitType.GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject)))
+                    part.SetValue(item, part.FieldType == typeof(GameObject) ? Child(unit.transform, part.Name) : (object)unit.AddComponent(part.FieldType));
                 list.Add(item);
             }
             if (field.FieldType.IsArray)
@@ -845,19 +846,18 @@ namespace VRMeeting
         }
 
         // The parts of a template as it is filled: its own components (those it was given and a menu's view), which every field of
-        // their type refers to; the part made for each field, which a field of that name elsewhere in the template shares; and the
+        // their type refers to; the part made for each field, which a field of that name on the same object shares; and the
         // components being filled now, which their parts refer back to.
         private sealed class Parts
         {
             public readonly Dictionary<Type, Component> Own = new Dictionary<Type, Component>();
-            public readonly List<(string Name, Component Part)> Named = new List<(string, Component)>();
+            public readonly List<(string Name, GameObject Holder, Component Part)> Named = new List<(string, GameObject, Component)>();
             public readonly List<Component> Filling = new List<Component>();
         }
 
         // The template's component for a field: its own of that type (or of a subclass), the component whose part this is, or the
-        // part made for a field of that name; else a part of its own: on the referencing child (a controller's view beside it)
-        // unless that holds one of the type already or the part is a widget (a button), else on its child of the field's name (for
-        // the root's references, and a widget that the template holds by that name, on the root's).
+        // part made for a field of that name on the same object; else a part of its own on the referencing child's child of the
+        // field's name (for the root's references, and a widget that the template holds by that name, on the root's).
         private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Parts made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
@@ -871,7 +871,7 @@ namespace VRMeeting
                     return component;
                 }
                 var shared = type == null || !fieldType.IsAbstract ? made.Own.Values.Concat(made.Filling) : Enumerable.Empty<Component>();
-                foreach (Component existing in shared.Concat(made.Named.Where(n => n.Name == name).Select(n => n.Part)))
+                foreach (Component existing in shared.Concat(made.Named.Where(n => n.Name == name && n.Holder == holder).Select(n => n.Part)))
                 {
                     if (fieldType.IsInstanceOfType(existing))
                     {
@@ -883,13 +883,12 @@ namespace VRMeeting
             {
                 return null;
             }
-            GameObject child = holder == null || ownPart && root.Find(name) != null ? Child(root, name)
-                : !ownPart && holder.GetComponent(type) == null ? holder : Child(holder.transform, name);
+            GameObject child = holder == null || ownPart && root.Find(name) != null ? Child(root, name) : Child(holder.transform, name);
             component = child.GetComponent(type) ?? child.AddComponent(type);
             if (component is Renderer renderer && renderer.sharedMaterial == null) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
             if (!ownPart)
             {
-                made.Named.Add((name, component));
+                made.Named.Add((name, holder, component));
             }
             Fill(component, root, made);
             return component;

@@ -291,22 +291,19 @@ namespace VRMeeting
                             "updateVersionButton/InteractButton");
                         // The general page's dropdown holds its four power-save choices (three times and "never") and its
                         // caption text; the audio page's environment sound slider goes from 0 to 100 (%); the language page's
-                        // drop-down, a list of its own, picks the app's language.
-                        var powerSave = template.transform.Find("powerSaveDropDown").GetComponent<TMPro.TMP_Dropdown>();
+                        // drop-down picks the app's language.
+                        var powerSave = template.transform.Find("generalSettingsMenuController/powerSaveDropDown").GetComponent<TMPro.TMP_Dropdown>();
                         if (powerSave.options.Count == 0)
                         {
-                            var volume = template.transform.Find("environmentSoundVolumeSlider").GetComponent<UnityEngine.UI.Slider>();
+                            var volume = template.transform.Find("audioSettingsMenuController/environmentSoundVolumeSlider").GetComponent<UnityEngine.UI.Slider>();
                             volume.maxValue = 100;
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(volume.onValueChanged,
                                 template.GetComponentInChildren<Menu.PDSAudioSettingsMenuController>(true).OnSliderValueChanged);
                             var language = template.GetComponentInChildren<Menu.PDSLanguageSettingsMenuController>(true);
-                            language.languageDropDown.dropDown = PrefabTemplates.Child(language.languageDropDown.transform, "languageList").AddComponent<TMPro.TMP_Dropdown>();
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(language.languageDropDown.dropDown.onValueChanged,
                                 language.OnLanguageDropDownValueChanged);
-                            // the general page's drop-downs, each a list of its own calling its handler (the visual quality's sets the quality)
+                            // the general page's drop-downs, each calling its handler (the visual quality's sets the quality)
                             var general = template.GetComponentInChildren<Menu.PDSGeneralSettingsMenuController>(true);
-                            foreach (var dropDown in new[] { general.nameCardDropDown, general.visualQualityDropDown, general.whiteboardSensitivityDropDown, general.screenshotResolutionDropDown })
-                                dropDown.dropDown = PrefabTemplates.Child(dropDown.transform, "list").AddComponent<TMPro.TMP_Dropdown>();
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(general.visualQualityDropDown.dropDown.onValueChanged, general.OnVisualQualityChanged);
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(general.nameCardDropDown.dropDown.onValueChanged, general.OnNameplateCardSettingChanged);
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(general.whiteboardSensitivityDropDown.dropDown.onValueChanged, general.OnWhiteboardSensitivityChanged);
