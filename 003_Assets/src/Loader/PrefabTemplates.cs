@@ -11,12 +11,13 @@ namespace VRMeeting
     // A component named "Child/Type" sits on the template's child of that name ("Child/Grandchild/Type" on its child's child).
     // Each serialized reference of a template's components is filled as the prefab asset would hold it: a
     // field of one of the app's component types with the template's component of that type (or a subclass),
-    // else a part of its own for each field (its own references filled the same way); an abstract field type with
-    // the concrete type the field's name names; an engine part (a text, a button, a transform) with one of its own for
-    // each field; a GameObject field with a blank child, and a prefab field with the template that PrefabFields names
-    // for it. A component's own part sits on its child of the field's name (as a prefab holds one for each), unless the
-    // template's root holds an object of that name. A menu controller gets the view named after it. Scene singletons (types with a static instance)
-    // are never made part of a template. A child of a UI object (a canvas, a RectTransform) is a UI object.
+    // else a part of its own for each field name (its own references filled the same way) on a child of the
+    // field's name, or beside the child component that references it; an abstract field type with the concrete
+    // type the field's name names; an engine part (a text, a button, a transform) with one of its own for each
+    // field; a GameObject field with a blank child, and a prefab field with the template that PrefabFields names
+    // for it. A component's own engine part or object sits on its child of the field's name (as a prefab holds one for each),
+    // unless the template's root holds an object of that name. A menu controller gets the view named after it. Scene singletons
+    // (types with a static instance) are never made part of a template. A child of a UI object (a canvas, a RectTransform) is a UI object.
     public static class PrefabTemplates
     {
         private static GameObject templatesRoot;
@@ -861,18 +862,19 @@ namespace VRMeeting
         }
 
         // The parts of a template as it is filled: its own components (those it was given and a menu's view), which every field of
-        // their type refers to; the part made for each field, which a field of that name on the same object shares; and the
+        // their type refers to; the part made for each field, which a field of that name elsewhere in the template shares; and the
         // components being filled now, which their parts refer back to.
         private sealed class Parts
         {
             public readonly Dictionary<Type, Component> Own = new Dictionary<Type, Component>();
-            public readonly List<(string Name, GameObject Holder, Component Part)> Named = new List<(string, GameObject, Component)>();
+            public readonly List<(string Name, Component Part)> Named = new List<(string, Component)>();
             public readonly List<Component> Filling = new List<Component>();
         }
 
         // The template's component for a field: its own of that type (or of a subclass), the component whose part this is, or the
-        // part made for a field of that name on the same object; else a part of its own on the referencing child's child of the
-        // field's name (for the root's references, and a widget that the template holds by that name, on the root's).
+        // part made for a field of that name; else a part of its own: on the referencing child (a controller's view beside it)
+        // unless that holds one of the type already or the part is a widget (a button), else on its child of the field's name (for
+        // the root's references, and a widget that the template holds by that name, on the root's).
         private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Parts made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
@@ -886,7 +888,7 @@ namespace VRMeeting
                     return component;
                 }
                 var shared = type == null || !fieldType.IsAbstract ? made.Own.Values.Concat(made.Filling) : Enumerable.Empty<Component>();
-                foreach (Component existing in shared.Concat(made.Named.Where(n => n.Name == name && n.Holder == holder).Select(n => n.Part)))
+                foreach (Component existing in shared.Concat(made.Named.Where(n => n.Name == name).Select(n => n.Part)))
                 {
                     if (fieldType.IsInstanceOfType(existing))
                     {
@@ -898,12 +900,13 @@ namespace VRMeeting
             {
                 return null;
             }
-            GameObject child = holder == null || ownPart && root.Find(name) != null ? Child(root, name) : Child(holder.transform, name);
+            GameObject child = holder == null || ownPart && root.Find(name) != null ? Child(root, name)
+                : !ownPart && holder.GetComponent(type) == null ? holder : Child(holder.transform, name);
             component = child.GetComponent(type) ?? child.AddComponent(type);
             if (component is Renderer renderer && renderer.sharedMaterial == null) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
             if (!ownPart)
             {
-                made.Named.Add((name, holder, component));
+                made.Named.Add((name, component));
             }
             Fill(component, root, made);
             return component;
