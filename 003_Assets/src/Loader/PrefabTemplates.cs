@@ -651,13 +651,13 @@ namespace VRMeeting
                         || typeof(MonoBehaviour).IsAssignableFrom(field.FieldType.GetElementType()) && component.GetComponents(field.FieldType.GetElementType()).Length > 0))
                     {
                         // a list of components: the template's own of the app's type beside the component (of an abstract type: those
-                        // there), or under it, else one blank element
+                        // there), or under it, else one blank element; a list of plain MonoBehaviours names no part: empty, as unassigned
                         Type elementType = field.FieldType.GetElementType();
                         Component[] own = elementType.Assembly != typeof(Component).Assembly ? component.GetComponents(elementType) : new Component[0];
                         if (own.Length == 0 && elementType.Assembly != typeof(Component).Assembly) own = component.GetComponentsInChildren(elementType, true);
-                        Array list = Array.CreateInstance(elementType, Math.Max(1, own.Length));
+                        Array list = Array.CreateInstance(elementType, elementType == typeof(MonoBehaviour) ? 0 : Math.Max(1, own.Length));
                         if (own.Length > 0) Array.Copy(own, list, own.Length);
-                        else list.SetValue(Made(elementType, field.Name, root, component.transform == root ? null : component.gameObject, made), 0);
+                        else if (list.Length > 0) list.SetValue(Made(elementType, field.Name, root, component.transform == root ? null : component.gameObject, made), 0);
                         field.SetValue(component, list);
                     }
                     else if (field.FieldType == typeof(Material))

@@ -160,16 +160,8 @@ namespace VRMeeting
                 public GameObject sranipalConfirmMessageMenuPrefab => Get(nameof(sranipalConfirmMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
                 public GameObject sranipalConfirmOrCancelMessageMenuPrefab => Get(nameof(sranipalConfirmOrCancelMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
                 public GameObject teleportHubPrefab => Get(nameof(teleportHubPrefab));
-                public GameObject tellemexLoginMenuPrefab
-                {
-                    get
-                    {
-                        // The web view's actions object draws the page on a mesh of its own and, as it shows or hides, toggles none of the menu's parts.
-                        GameObject template = Get(nameof(tellemexLoginMenuPrefab), "TellemexUserLoginWebViewMenuController", "TellemexUserLoginMenuController", "TellemexUserLoginMenuView", "actionsController/MeshFilter");
-                        SetSerialized(template.GetComponentInChildren<SelteRen.WebViewActionsController>(true), "showToggleComponents", new MonoBehaviour[0]);
-                        return template;
-                    }
-                }
+                // the web view's actions object draws the page on a mesh of its own
+                public GameObject tellemexLoginMenuPrefab => Get(nameof(tellemexLoginMenuPrefab), "TellemexUserLoginWebViewMenuController", "TellemexUserLoginMenuController", "TellemexUserLoginMenuView", "actionsController/MeshFilter");
                 public GameObject thirdPartyLegalConfirmMenuPrefab => Get(nameof(thirdPartyLegalConfirmMenuPrefab), "ThirdPartyLegalConfirmMenuController");
                 public GameObject thirdPartyLegalInfoMenuPrefab => Get(nameof(thirdPartyLegalInfoMenuPrefab), "ThirdPartyLegalInfoMenuController");
                 public GameObject uploadLogMenuPrefab => Get(nameof(uploadLogMenuPrefab), "UploadLogMenuController");
