@@ -83,6 +83,20 @@ namespace Program.Tests
             hit.buttonPressDownEvents.Invoke(Hand.RIGHT, new InputInfo());
         }
 
+        // The sync menu's hit target of that name (a wedge's, or its expansion area's), which the laser reaches only while it is on.
+        private static HoverInteractable HitTarget(PDSSyncMenuController menu, string name)
+        {
+            HoverInteractable hit = menu.GetComponentsInChildren<HoverInteractable>(true).FirstOrDefault(h => h.name == name);
+            Assert.True(hit != null && hit.gameObject.activeInHierarchy, "the sync menu's " + name + " is off");
+            return hit;
+        }
+
+        // The marks of that name (selectedBoard, prohibitedMark) that the wedges show.
+        private static bool[] Marks(IEnumerable<Component> wedges, string mark)
+        {
+            return wedges.Select(wedge => AppSession.Part<GameObject>(wedge, mark).activeSelf).ToArray();
+        }
+
         // Leaving the room: on a headset the sync menu's leave button, in viewer mode the control bar's quit button and the
         // dialog's confirm; the app goes back to the lobby and nothing of the room stays.
         internal static void LeaveRoom(AppSession session)
@@ -108,7 +122,8 @@ namespace Program.Tests
         }
 
         // Job 56: on a headset in the room the right controller's menu button opens the sync menu; each wing button raises its
-        // panel's event and the window stack opens the panels the events name; each wedge has its own label and highlight.
+        // panel's event and the window stack opens the panels the events name; each wedge has its own label and highlight, which
+        // shows a panel's wedge selected while its panel is open and a tool's wedge prohibited while the host locks the tool.
         [Fact]
         public void SyncMenuButtonsOpenTheirPanels()
         {
@@ -125,23 +140,63 @@ namespace Program.Tests
                 var wedges = new Component[] { menu.GetComponentInChildren<PDSFilePanelButtonMenuController>(), menu.GetComponentInChildren<PDSWebPanelButtonMenuController>(),
                     menu.GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>(), menu.GetComponentInChildren<PDSWhiteboardPanelButtonMenuController>(),
                     menu.GetComponentInChildren<PDSHostControlPanelButtonMenuController>() };
-                foreach (var wedge in wedges) PressWedge(wedge);
-                EngineHost.RunFrames(5);
+                var tools = menu.GetComponentsInChildren<VRMeeting.SyncMenu.Tool.PDSIToolButtonMenuController>();
+                var all = wedges.Concat(tools).ToArray();
+                Assert.Equal(new bool[2 * all.Length], Marks(all, "selectedBoard").Concat(Marks(all, "prohibitedMark")));
 
-                Assert.Equal(new[] { "file", "web", "desktop", "whiteboard", "host" }, raised);
+                PressWedge(wedges[0]);
+                PressWedge(wedges[1]);
+                EngineHost.RunFrames(5);
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
+                Assert.Equal(new[] { true, true, false, false, false }, Marks(wedges, "selectedBoard"));
+
+                // Pressing the file button again closes its panel and takes its wedge's highlight off, the web wedge's stays.
+                PressWedge(wedges[0]);
+                EngineHost.RunFrames(5);
+                Assert.Null(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
+                Assert.Equal(new[] { false, true, false, false, false }, Marks(wedges, "selectedBoard"));
+
+                foreach (var wedge in wedges.Skip(2)) PressWedge(wedge);
+                EngineHost.RunFrames(5);
+                Assert.Equal(new[] { "file", "web", "file", "desktop", "whiteboard", "host" }, raised);
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelWebBrowserController>());
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelVirtualDesktopController>());
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelWhiteboardController>());
 
-                // Pressing the file button again closes its panel and takes its wedge's highlight off, the web wedge's stays; the
-                // wedges that name themselves show their own labels.
-                PressWedge(wedges[0]);
-                EngineHost.RunFrames(5);
-                Assert.Null(UnityEngine.Object.FindObjectOfType<PDSPanelFileBrowserController>());
-                Assert.Equal((false, true), (AppSession.Part<GameObject>(wedges[0], "selectedBoard").activeSelf, AppSession.Part<GameObject>(wedges[1], "selectedBoard").activeSelf));
+                // The wedges that name themselves show their own labels.
                 Assert.Equal(new[] { "Files", "Desktop", "Host controls" }, new[] { wedges[0], wedges[2], wedges[4] }.Select(w => AppSession.Part<TMPro.TextMeshProUGUI>(w, "panelLabel").text));
+
+                // The host Bob locks Alice's laser pen: only the laser pen's wedge shows prohibited.
+                var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+                RoomCommunicationTests.FromPlayer(bob, VRMeeting.Multiplayer.VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlLockLaser,
+                    new VRMeeting.Multiplayer.VRMeetingMultiplayerHostControlLockLaserRoomMessage("bob-id", 1, "alice-id", true));
+                EngineHost.RunFrames(10);
+                Assert.Equal(tools.Select(tool => tool is VRMeeting.SyncMenu.Tool.PDSLaserPenButtonMenuController), Marks(tools, "prohibitedMark"));
                 LeaveRoom(session);
+            }
+        }
+
+        // Job 56: the laser entering the sync menu's right wedge opens the wedge, and its leaving the wedge's expansion area closes
+        // it; a panel picked in the open wedge leaves the sync menu open until the wedge closes, then the menu hides itself.
+        [Fact]
+        public void SyncMenuClosesAsItsRightWedgeClosesAfterAPanelIsPicked()
+        {
+            using (var session = EnterRoom(new BackendServer(), "VIVE Focus 3"))
+            {
+                var raised = new List<string>();
+                session.Listen<VRMeeting.Events.SyncMenu.PDSOpenRightWedgeEvent>(e => raised.Add("open"));
+                session.Listen<VRMeeting.Events.SyncMenu.PDSCloseRightWedgeEvent>(e => raised.Add("close"));
+                var menu = OpenSyncMenu(session);
+
+                HitTarget(menu, "rightWedgeCollider").firstHandHoverEnterEvents.Invoke(Hand.RIGHT, new InputInfo());
+                PressWedge(menu.GetComponentInChildren<PDSWebPanelButtonMenuController>());
+                EngineHost.RunFrames(5);
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSPanelWebBrowserController>());
+                Assert.NotNull(UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>());
+
+                HitTarget(menu, "rightExpansionHitTarget").lastHandHoverExitEvents.Invoke(Hand.RIGHT, new InputInfo());
+                session.RunUntil(() => UnityEngine.Object.FindObjectOfType<PDSSyncMenuController>() == null, "the sync menu stayed open");
+                Assert.Equal(new[] { "open", "close" }, raised);
             }
         }
 

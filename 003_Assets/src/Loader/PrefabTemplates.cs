@@ -119,7 +119,9 @@ namespace VRMeeting
                 "imageNormal/UnityEngine.RectTransform", "imageHover/UnityEngine.RectTransform",
                 "imageClick/UnityEngine.RectTransform", "imageDisabled/UnityEngine.RectTransform",
                 "Signout/PDSSignoutFunction",
-                "Leave/PDSLeaveMeetingFunction" } },
+                "Leave/PDSLeaveMeetingFunction",
+                // the wedges' opening and closing
+                "PDSWedgeHandler" } },
             { "ParticipantInfoDevice.keyboardNotificationPrefab", new[] { "KeyboardInfoNotificationController" } },
             { "RolesAndPermissionsPanelController.userItemPrefab", new[] { "RolesAndPermissionsUserItemCtrl" } },
             { "SelectOrgDialogCtrl.orgItemPrefab", new[] { "InteractButton", "SwitchBuildingItemController", "VRMeeting.UsersProfile.RoleTypeLocalizationHelper" } },
@@ -392,6 +394,17 @@ namespace VRMeeting
             { "NewLobbyCalendarController", new[] { "OnPreviousMonthBtnPressed", "OnNextMonthBtnPressed", "OnGoBackTodayBtbPressed" } },
         };
 
+        // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (a GameObject
+        // field): the event of the object's interactable and the method of the component that it calls. The sync menu's wedges open as
+        // the first hand's laser enters a wedge and close as the last leaves the wedge's expansion area.
+        public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
+        {
+            { "PDSWedgeHandler.leftWedgeCollider", new[] { "firstHandHoverEnterEvents", "OpenLeftExpansionArea" } },
+            { "PDSWedgeHandler.rightWedgeCollider", new[] { "firstHandHoverEnterEvents", "OpenRightExpansionArea" } },
+            { "PDSWedgeHandler.leftExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseLeftExpansionArea" } },
+            { "PDSWedgeHandler.rightExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseRightExpansionArea" } },
+        };
+
         // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler; the
         // settings menu's page tabs.
         static PrefabTemplates()
@@ -449,6 +462,11 @@ namespace VRMeeting
             "VersionCheckCavnasController.uiRootObject",
             "LoadPersonalResourceStateCanvasView.altatroBusinessLegalUiRoot", "LoadPersonalResourceStateCanvasView.appUsageUiRoot",
             "ViewerVfbTutorialPanelGeneralController.uiRoot",
+            // the sync menu's wedges: a panel's or a tool's selected board and prohibited mark
+            "PDSIPanelButtonMenuView.selectedBoard", "PDSIPanelButtonMenuView.prohibitedMark",
+            "PDSIToolButtonMenuView.selectedBoard", "PDSIToolButtonMenuView.prohibitedMark",
+            // the sync menu's expansion areas, shown as their wedge opens
+            "PDSWedgeHandler.leftExpansionHitTarget", "PDSWedgeHandler.rightExpansionHitTarget",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -615,6 +633,7 @@ namespace VRMeeting
                     {
                         GameObject child = (component.transform.Find(field.Name) ?? root.Find(field.Name))?.gameObject ?? Child(component.transform, field.Name);
                         child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name) && !HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name));
+                        if (HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered)) Hovered(child, component, hovered[0], hovered[1]);
                         field.SetValue(component, child);
                     }
                     else if (named && field.FieldType.IsArray)
@@ -805,6 +824,18 @@ namespace VRMeeting
                 MenuButtons.Press(holder, target, method);
             }
             return holder.GetComponent<UnityEngine.UI.Button>() ?? holder.AddComponent<UnityEngine.UI.Button>();
+        }
+
+        // The object's hit target (a collider and its interactable) whose hover event calls the component's method.
+        private static void Hovered(GameObject holder, Component component, string hoverEvent, string method)
+        {
+            var hit = holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
+            FieldInfo hover = typeof(CommonComponent.HoverInteractable).GetField(hoverEvent);
+            var hovered = (CommonComponent.HoverEvent)hover.GetValue(hit) ?? new CommonComponent.HoverEvent();
+            hover.SetValue(hit, hovered);
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(hovered, (UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>)
+                Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>), component, method));
+            if (holder.GetComponent<Collider>() == null) holder.AddComponent<BoxCollider>();
         }
 
         // The toggle's change calls the method of the target: with the toggle's value, or a method without it.
