@@ -87,6 +87,10 @@ namespace Program.Tests
             (path.Length > 1 ? part.Find(path[1]) : part).GetComponent<Button>().onClick.Invoke();
         }
 
+        // The items whose buttons under the holder (named with their index) show their selected marks.
+        private static int[] Marked(Transform holder, string button, int count) =>
+            Enumerable.Range(0, count).Where(i => holder.Find(button + i)?.Find("Selected")?.gameObject.activeSelf == true).ToArray();
+
         // The user looks at the calibration menu's target at this head height and pulls the right trigger.
         private void MeasureHeight(CalibrationMenuController menu, float headHeight)
         {
@@ -134,8 +138,8 @@ namespace Program.Tests
             Assert.NotNull(avatar.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head));
         }
 
-        // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); a
-        // colour picked in the menu's palette is applied to it and to another avatar picked after it, and the user's confirming saves it on the backend (its
+        // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); the menu's
+        // palette shows its colours; a colour picked in the palette is applied to it and to another avatar picked after it, and the user's confirming saves it on the backend (its
         // record updated, then set as the avatar in use): the next start builds it with that colour, its choice shows it
         // (marked in the palette, worn by the self avatar), and a plain confirm there keeps it in the saved record.
         [Fact]
@@ -149,6 +153,8 @@ namespace Program.Tests
             Assert.Equal(AvatarType.Vrm, controller.GetComponent<AvatarBase>().Type);
 
             var menu = Menu<AvatarSelectionMenuController>("AvatarSetupState");
+            var swatches = AppSession.Part<Transform>(menu, "colorPaletteRoot").Cast<Transform>().Select(button => button.GetComponent<Image>());
+            Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors.Select(ColorUtility.ToHtmlStringRGB), swatches.Select(image => image == null ? "none" : ColorUtility.ToHtmlStringRGB(image.color)));
             AppSession.Part<Transform>(menu, "colorPaletteRoot").GetChild(5).GetComponent<Button>().onClick.Invoke();
             Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors[5], controller.ClothColor);
             Press(menu, "AvatarSelected5");
@@ -190,7 +196,8 @@ namespace Program.Tests
             Assert.Equal(5, VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex);
         }
 
-        // Job 11, customising on a headset: after recalibrating, the user picks a head, a blazer without a tie, its third
+        // Job 11, customising on a headset: after recalibrating, the user picks a head, a blazer without a tie (among the male
+        // outfits, the female ones hidden), each marked alone in its menu, its third
         // colour, a shirt colour and a thinner body, and confirms the avatar; the choices are applied and saved with the avatar,
         // which is the account's avatar in use, and the app moves on to the lobby; the next start builds it so.
         [Fact]
@@ -199,11 +206,14 @@ namespace Program.Tests
             BootToAvatarSetup("Valve Index");
             var head = RecalibrateToTheHeadMenu();
             Press(head, "AvatarHeadButton4");
+            Assert.Equal(new[] { 4 }, Marked(head.transform, "AvatarHeadButton", 8));
             SelfAvatarController();
             Press(head, "ConfirmButton");
 
             var outfit = Menu<AvatarOutfitSelectionMenuController>("AvatarOutfitSelectionState");
-            Press(outfit, "OutfitTypeSelected" + (int)AvatarOutfitSelectionMenuController.SelectableOutfitType.BlazerWithoutTie);
+            Press(outfit, "maleOptionsRoot/OutfitTypeSelected" + (int)AvatarOutfitSelectionMenuController.SelectableOutfitType.BlazerWithoutTie);
+            Assert.Equal(new[] { (int)AvatarOutfitSelectionMenuController.SelectableOutfitType.BlazerWithoutTie }, Marked(AppSession.Part<Transform>(outfit, "maleOptionsRoot"), "OutfitTypeSelected", 4));
+            Assert.False(AppSession.Part<GameObject>(outfit, "femaleOptionsRoot").activeSelf);
             Press(outfit, "ConfirmButton");
 
             var colour = Menu<AvatarColorSelectionMenuController>("AvatarColorSelectionState");
@@ -386,6 +396,41 @@ namespace Program.Tests
             {
                 AvatarCreatorManager.VrmCachingEnabled = false;
             }
+        }
+
+        // Job 12, from my profile in my office on a headset: the dashboard's avatar icon opens the profile panel, whose calibrate
+        // button starts a calibration; its cancel ends it unsaved; started again and the standing height measured at 1.85 m,
+        // the skip of the sitting height ends it, saving the standing height.
+        [Fact]
+        public void ProfileCalibrationIsCanceledOrItsSittingHeightSkipped()
+        {
+            BootToAvatarSetup("Valve Index");
+            backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).CustomScene = "PersonalOffice";
+            session.EnterLobby();
+            session.JoinRoom("office-alice", "pw");
+            var dashboard = session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>();
+            AppSession.Part<Button>(dashboard, "ClickAvatarIcon").onClick.Invoke();
+            var profile = session.Find<VRMeeting.UsersProfile.UserProfilePanelController>();
+            var calibrate = AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(profile, "calibrateBtn");
+
+            int saves = backend.Requests.Count(r => r.Path.EndsWith("setpersonaldata"));
+            calibrate.pressedEvent.Invoke();
+            var menu = session.Find<CalibrationMenuController>();
+            var cancel = AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(menu, "cancelButton");
+            Assert.True(cancel.gameObject.activeInHierarchy);
+            cancel.pressedEvent.Invoke();
+            session.RunUntil(() => menu == null, "the calibration was not canceled");
+            EngineHost.RunFrames(60);
+            Assert.Equal(saves, backend.Requests.Count(r => r.Path.EndsWith("setpersonaldata")));
+
+            calibrate.pressedEvent.Invoke();
+            menu = session.Find<CalibrationMenuController>();
+            MeasureHeight(menu, 1.85f);
+            var skip = AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(menu, "skipButton");
+            Assert.True(skip.gameObject.activeInHierarchy);
+            skip.pressedEvent.Invoke();
+            session.RunUntil(() => menu == null, "the sitting height was not skipped");
+            session.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")), "the standing height was not saved", 600);
         }
 
         // Job 12: from the avatar setup the user recalibrates: looking at the menu's target with the head at 1.85 m, the

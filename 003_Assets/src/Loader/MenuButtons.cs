@@ -1,6 +1,7 @@
 // The buttons and sliders of a menu prefab as its inspector wires them to the menu's controller: each on the template's child
 // named after its method without "On" and "Clicked" ("OnConfirmButtonClicked": "ConfirmButton"); "Method/N" is one button an
-// item, the item's index the inspector's argument ("AvatarHeadButton0" to N-1); "Method~" a slider whose value it gets.
+// item, the item's index the inspector's argument ("AvatarHeadButton0" to N-1); "Method~" a slider whose value it gets. The
+// buttons of a part inside the template (an options root) are on that part's children; an item's button can hold its selected mark.
 using System;
 using UnityEditor.Events;
 using UnityEngine;
@@ -13,6 +14,12 @@ namespace VRMeeting
     {
         public static GameObject Wire(GameObject template, params string[] methods)
         {
+            return Wire(template, template.transform, methods);
+        }
+
+        // The buttons on the parent's children (an options root inside the template), calling the template's controller.
+        public static GameObject Wire(GameObject template, Transform parent, params string[] methods)
+        {
             foreach (string entry in methods)
             {
                 string method = entry.Split('/')[0].TrimEnd('~');
@@ -20,8 +27,8 @@ namespace VRMeeting
                 Component target = Array.Find(template.GetComponents<Component>(), c => c.GetType().GetMethod(method) != null);
                 if (entry.EndsWith("~"))
                 {
-                    if (template.transform.Find(name) == null)
-                        UnityEventTools.AddPersistentListener(PrefabTemplates.Child(template.transform, name).AddComponent<Slider>().onValueChanged,
+                    if (parent.Find(name) == null)
+                        UnityEventTools.AddPersistentListener(PrefabTemplates.Child(parent, name).AddComponent<Slider>().onValueChanged,
                             (UnityAction<float>)Delegate.CreateDelegate(typeof(UnityAction<float>), target, method));
                     continue;
                 }
@@ -29,12 +36,24 @@ namespace VRMeeting
                 for (int i = 0; i < Math.Max(count, 1); i++)
                 {
                     if (count == 0)
-                        Press(PrefabTemplates.Child(template.transform, name), target, method);
+                        Press(PrefabTemplates.Child(parent, name), target, method);
                     else
-                        Press(PrefabTemplates.Child(template.transform, name + i), target, method, i);
+                        Press(PrefabTemplates.Child(parent, name + i), target, method, i);
                 }
             }
             return template;
+        }
+
+        // The selected marks of an item's buttons ("Method/N" on the parent's children): each button's child "Selected", hidden.
+        public static GameObject[] SelectedMarks(Transform parent, string method, int count)
+        {
+            var marks = new GameObject[count];
+            for (int i = 0; i < count; i++)
+            {
+                marks[i] = PrefabTemplates.Child(parent.Find(method.Substring(2).Replace("Clicked", "") + i), "Selected");
+                marks[i].SetActive(false);
+            }
+            return marks;
         }
 
         // The object's button calls the method of the target (an item's button: with its index).

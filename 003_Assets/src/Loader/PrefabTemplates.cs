@@ -135,7 +135,7 @@ namespace VRMeeting
             { "UserProfileDevice.panelPrefab", new[] { "UserProfilePanelController" } },
             { "UserProfileDevice.switchBuildingDialogPrefab", new[] { "SwitchBuildingPanelController", "scrollBarHelper/SingleContentRectScrollBarHelper" } },
             { "UserProfilePanelController.avatarWebDialogPrefab", new[] { "AvatarWebPanelController" } },
-            { "UserProfilePanelController.calibrationMenuPrefab", new[] { "CalibrationController" } },
+            { "UserProfilePanelController.calibrationMenuPrefab", new[] { "CalibrationController", "CalibrationMenuController" } },
             { "UserProfileScrollViewer.userProfileAmountPrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DAmountController" } },
             { "UserProfileScrollViewer.userProfilePrefab", new[] { "UnityEngine.RectTransform", "UserProfile2DController" } },
             { "VRMeetingDialogManager.viverseHomeDialoguePrefab", new[] { "ViverseHomeDialog", "dialogueRoot/UnityEngine.UI.VerticalLayoutGroup" } },
@@ -338,6 +338,10 @@ namespace VRMeeting
             { "ViverseHomeDialog.nextBtn", new[] { "OnClickConfirm" } },
             { "ViverseHomeDialog.skipBtn", new[] { "OnClickCancel" } },
             { "HeightInformationMenuView.backButton", new[] { "OnBackButtonClicked" } },
+            // the profile panel's calibrate button, and the calibration menu's skip (of the sitting height) and cancel
+            { "UserProfilePanelView.calibrateBtn", new[] { "OnCalibrationBtnClick" } },
+            { "CalibrationMenuView.skipButton", new[] { "OnSkipButtonPressed" } },
+            { "CalibrationMenuView.cancelButton", new[] { "OnCancelButtonPressed" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
@@ -354,7 +358,7 @@ namespace VRMeeting
             { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
             { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick", "OnCancelButtonClick" } },
             { "VfbSingleSelectItemController", new[] { "OnItemClick" } },
-            { "AltatroDashboardController", new[] { "OnClickRefresh" } },
+            { "AltatroDashboardController", new[] { "OnClickRefresh", "OnClickAvatarIcon" } },
             { "AltatroCalendarController", new[] { "OnClickCreateSession" } },
             { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnGoToSelectUsersUiBtnClick" } },
             { "VfbChooseDynamicSpaceUiController", new[] { "OnDropDownListForContainerClick" } },

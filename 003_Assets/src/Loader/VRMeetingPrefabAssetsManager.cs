@@ -106,10 +106,34 @@ namespace VRMeeting
                 }
                 public GameObject avatarConfirmMenuPrefab => Get(nameof(avatarConfirmMenuPrefab), "AvatarConfirmController");
                 public GameObject avatarColorSelectionMenuPrefab => AvatarColorSelectionMenuTemplate.Fill(Get(nameof(avatarColorSelectionMenuPrefab), "AvatarColorSelectionMenuController"));
-                public GameObject avatarHeadSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController"),
-                    "OnAvatarHeadButtonClicked/8", "OnUseAppButtonClicked", "OnOutfitSelectionButtonClicked", "OnColorSelectionButtonClicked", "OnConfirmButtonClicked", "OnBackButtonClicked");
-                public GameObject avatarOutfitSelectionMenuPrefab => MenuButtons.Wire(Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController"),
-                    "OnOutfitTypeSelected/4", "OnColorSelectionButtonClicked", "OnHeadSelectionButtonClicked", "OnConfirmButtonClicked", "OnBackButtonClicked");
+                public GameObject avatarHeadSelectionMenuPrefab
+                {
+                    get
+                    {
+                        GameObject template = MenuButtons.Wire(Get(nameof(avatarHeadSelectionMenuPrefab), "AvatarHeadSelectionMenuController"),
+                            "OnAvatarHeadButtonClicked/8", "OnUseAppButtonClicked", "OnOutfitSelectionButtonClicked", "OnColorSelectionButtonClicked", "OnConfirmButtonClicked", "OnBackButtonClicked");
+                        // each head's button holds its selected mark, hidden
+                        SetSerialized(template.GetComponent<Menu.AvatarHeadSelectionMenuView>(), "headSelectedMarks", MenuButtons.SelectedMarks(template.transform, "OnAvatarHeadButtonClicked", 8));
+                        return template;
+                    }
+                }
+                public GameObject avatarOutfitSelectionMenuPrefab
+                {
+                    get
+                    {
+                        GameObject template = MenuButtons.Wire(Get(nameof(avatarOutfitSelectionMenuPrefab), "AvatarOutfitSelectionMenuController"),
+                            "OnColorSelectionButtonClicked", "OnHeadSelectionButtonClicked", "OnConfirmButtonClicked", "OnBackButtonClicked");
+                        // each gender's outfit buttons sit inside its options root, which the view shows for the avatar's gender, each
+                        // holding its selected mark, hidden
+                        foreach (string gender in new[] { "male", "female" })
+                        {
+                            Transform options = template.transform.Find(gender + "OptionsRoot");
+                            MenuButtons.Wire(template, options, "OnOutfitTypeSelected/4");
+                            SetSerialized(template.GetComponent<Menu.AvatarOutfitSelectionMenuView>(), gender + "OutfitSelectedMarks", MenuButtons.SelectedMarks(options, "OnOutfitTypeSelected", 4));
+                        }
+                        return template;
+                    }
+                }
                 public GameObject avatarMirrorPrefab => Get(nameof(avatarMirrorPrefab), "Camera");
                 public GameObject avatarSelectionMenuPrefab
                 {
@@ -117,8 +141,10 @@ namespace VRMeeting
                     {
                         GameObject template = MenuButtons.Wire(Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView"),
                             "OnAvatarSelected/8", "OnGenderSelected", "OnConfirmButtonClicked", "OnRecalibrateButtonClicked");
-                        // the palette's colour button, cloned for each colour, with its selected mark, hidden
-                        PrefabTemplates.Child(template.transform.Find("colorButtonPrefab"), "Selected").SetActive(false);
+                        // the palette's colour button, cloned for each colour, with its image (which shows the colour) and its selected mark, hidden
+                        Transform colorButton = template.transform.Find("colorButtonPrefab");
+                        if (colorButton.GetComponent<UnityEngine.UI.Image>() == null) colorButton.gameObject.AddComponent<UnityEngine.UI.Image>();
+                        PrefabTemplates.Child(colorButton, "Selected").SetActive(false);
                         return template;
                     }
                 }
