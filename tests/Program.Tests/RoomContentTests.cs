@@ -331,6 +331,9 @@ namespace Program.Tests
             EnterRoomWithHeadset();
             int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
             var window = CreateWhiteboard();
+            var dialog = AppSession.Part<GameObject>(window, "ClearWhiteboardCanvasDialog");
+            var blocker = AppSession.Part<GameObject>(window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardDialogController>(true), "blocker");
+            Assert.Equal((false, false), (dialog.activeSelf, blocker.activeSelf));
             DrawStroke(window);
             DrawStroke(window, -0.2f);
             long boardId = Assert.Single(backend.GetWhiteboards(RoomToken)).Key;
@@ -348,12 +351,11 @@ namespace Program.Tests
             AppSession.Part<UnityEngine.UI.Toggle>(options, "eraserToggle").isOn = true;
             Assert.True(pen.IsEraserModeOn);
 
-            var dialog = AppSession.Part<GameObject>(window, "ClearWhiteboardCanvasDialog");
             MeetingPlatformTests.Click(window, "OpenClearCanvasDialogClick");
-            Assert.True(dialog.activeSelf);
+            Assert.Equal((true, true), (dialog.activeSelf, blocker.activeSelf));
             MeetingPlatformTests.Click(window, "CancelBtnClick");
             EngineHost.RunFrames(60);
-            Assert.False(dialog.activeSelf);
+            Assert.Equal((false, false), (dialog.activeSelf, blocker.activeSelf));
             Assert.Equal(2, backend.GetWhiteboards(RoomToken)[boardId]);
             Assert.Equal(2, window.GetAllLines().Count);
             MeetingPlatformTests.Click(window, "OpenClearCanvasDialogClick");

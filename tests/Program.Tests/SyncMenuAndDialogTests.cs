@@ -125,6 +125,10 @@ namespace Program.Tests
                 var wedges = new Component[] { menu.GetComponentInChildren<PDSFilePanelButtonMenuController>(), menu.GetComponentInChildren<PDSWebPanelButtonMenuController>(),
                     menu.GetComponentInChildren<PDSDesktopViewerPanelButtonMenuController>(), menu.GetComponentInChildren<PDSWhiteboardPanelButtonMenuController>(),
                     menu.GetComponentInChildren<PDSHostControlPanelButtonMenuController>() };
+                // at opening the web, whiteboard, comment and camera wedges show their names
+                var labels = new[] { (wedges[1], "panelLabel"), (wedges[3], "panelLabel"),
+                    (menu.GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(), "toolLabel"), (menu.GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSCameraButtonMenuController>(), "toolLabel") };
+                Assert.Equal(new[] { "Web", "Whiteboard", "Comment", "Camera" }, labels.Select(l => AppSession.Part<TMPro.TextMeshProUGUI>(l.Item1, l.Item2).text));
                 foreach (var wedge in wedges) PressWedge(wedge);
                 EngineHost.RunFrames(5);
 

@@ -426,7 +426,8 @@ namespace VRMeeting
         // The values that a prefab asset's components hold, by prefab key: the voice command's Inworld character holds its greeting
         // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first; the roles panel's user row
         // holds its host buttons (the more button and its menu's) inside btnRoot, which the row hides from a participant; the
-        // whiteboard window's dialog is hidden until it opens.
+        // whiteboard window's dialog is hidden until it opens; the sync menu's wedges that the language tables name no key for hold
+        // their labels' text.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -436,13 +437,18 @@ namespace VRMeeting
                     foreach (string button in new[] { "moreBtn", "openDialogBtn", "assignCoOwnerBtn", "removeCoOwnerBtn", "kickUserBtn" })
                         parts.First(part => part.name == button).SetParent(parts.First(part => part.name == "btnRoot"), false);
                 } },
-            { "pdsStackUiCntWinWhiteboardTemplate", window => window.transform.Find("ClearWhiteboardCanvasDialog").gameObject.SetActive(false) },
+            { "PDSStackUiPrefabs.pdsStackUiCntWinWhiteboardTemplate", window => window.transform.Find("ClearWhiteboardCanvasDialog").gameObject.SetActive(false) },
+            { "PDSSyncMenuPocDevice.syncMenuPrefab", menu =>
+                {
+                    foreach (string wedge in new[] { "Web", "Whiteboard", "Comment" })
+                        menu.transform.Find(wedge).GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).First(label => label.name == "panelLabel" || label.name == "toolLabel").text = wedge;
+                } },
         };
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
         {
-            "PDSUiStackObjView.blocker",
+            "PDSUiStackObjView.blocker", "PDSContentWindowWhiteboardDialogController.blocker",
             "PDSDesktopViewerMultiDevicesController.remoteDesktopScreensPanel", "PDSDesktopViewerMultiDevicesController.pinCodeDlgObj",
             "OnlineRoomStateCanvasController.SendLogUI", "OnlineRoomStateCanvasController.actionTutorialUI",
             "PDSContentWindowVirtualDesktopMenuController.remoteDesktopDisconnectDialog",

@@ -26,6 +26,7 @@ namespace VRMeeting.SyncMenu.Tool
             base.Awake();
 
             optionMenuName = PDSCloseOptionMenuEvent.CameraOptionMenuName;
+            cameraButtonMenuView.ChangeToolLabelLanguage("STRING_BtnHint_Camera");
             EventBus.StartListeningEvent<PDSSettingsChangedEvent>(OnLanguageSettingsChanged);
             EventBus.StartListeningEvent<PDSCloseOptionMenuEvent>(OnOptionMenuClosedByOtherComponent);
         }
