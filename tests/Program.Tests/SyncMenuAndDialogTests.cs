@@ -143,6 +143,10 @@ namespace Program.Tests
                 var tools = menu.GetComponentsInChildren<VRMeeting.SyncMenu.Tool.PDSIToolButtonMenuController>();
                 var all = wedges.Concat(tools).ToArray();
                 Assert.Equal(new bool[2 * all.Length], Marks(all, "selectedBoard").Concat(Marks(all, "prohibitedMark")));
+                // at opening the web, whiteboard, comment and camera wedges show their names
+                var labels = new[] { (wedges[1], "panelLabel"), (wedges[3], "panelLabel"),
+                    (menu.GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(), "toolLabel"), (menu.GetComponentInChildren<VRMeeting.SyncMenu.Tool.PDSCameraButtonMenuController>(), "toolLabel") };
+                Assert.Equal(new[] { "Web", "Whiteboard", "Comment", "Camera" }, labels.Select(l => AppSession.Part<TMPro.TextMeshProUGUI>(l.Item1, l.Item2).text));
 
                 PressWedge(wedges[0]);
                 PressWedge(wedges[1]);
