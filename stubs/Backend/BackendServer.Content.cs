@@ -72,12 +72,14 @@ public partial class BackendServer
             .Select(w => ((string)w["contentType"], (string)w["genericData"])).ToList();
     }
 
-    /// <summary>Keeps a window that a player's client published in the room (its owner, content type and generic data).</summary>
+    /// <summary>Keeps a window that a player's client published in the room (its owner, content type and generic data), with the
+    /// owner's account name as the client sends it.</summary>
     public void AddPublishedWindow(string roomToken, string ownerId, string contentType, string genericData)
     {
         lock (gate) publishedWindows.Add(new JObject
         {
             ["id"] = nextId++, ["guid"] = Guid.NewGuid().ToString(), ["belongRoomToken"] = roomToken, ["ownerId"] = ownerId,
+            ["ownerName"] = accounts.FirstOrDefault(a => a.Id == ownerId)?.Name,
             ["contentType"] = contentType, ["genericData"] = genericData, ["isPublishedByRoomCreator"] = false, ["displayGroup"] = "",
         });
     }

@@ -213,6 +213,40 @@ namespace Program.Tests
             session.RunUntil(() => mine == null && bobs == null, "the pictures stay on my screen");
         }
 
+        // Jobs 26 and 39 in the viewer: the room holds my picture, published on an earlier visit; I publish a PDF with its
+        // window's publish button, and Bob publishes his picture (his client tells the room). The control bar's content window
+        // button lists each window with its type's icon, its owner and its title, and neither the list nor the room's window
+        // data throws.
+        [Fact]
+        public void ContentWindowListShowsEachPublishedWindowsTypeOwnerAndTitle()
+        {
+            int mark = 0;
+            EnterRoom("room-1", "host-1", b =>
+            {
+                mark = session.LogLines().Count;
+                b.AddFile("alice-id", "spec.pdf", "document", 1000);
+                b.AddPublishedWindow(b.GetRoom("room-1").Token, "alice-id", "pic", new JObject { ["name"] = "photo.jpg", ["s3Key"] = "alice-id/photo.jpg" }.ToString());
+            });
+            var pdf = RoomContentTests.Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "spec.pdf", "document", d => RoomContentTests.Press(d, "openBtn"));
+            RoomContentTests.Press(pdf, "publishBtn");
+            session.RunUntil(() => pdf.IsPublished, "my PDF is not published", 20000);
+            backend.AddAccount("bob-id", "bob-token", "Bob");
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            backend.AddPublishedWindow(RoomToken, "bob-id", "pic", new JObject { ["name"] = "beach.jpg", ["s3Key"] = "bob-id/beach.jpg" }.ToString());
+            PhotonNetwork.NetworkingClient.RpcFrom(bob, UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().photonView.ViewID, "RpcSynMessage",
+                (int)NetworkTargets.OTHERS, (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePublishNewContentWindow,
+                SerializationHelper<VRMeetingMultiplayerPublishNewContentWindowMessage>.SerializeToBytes(new VRMeetingMultiplayerPublishNewContentWindowMessage("bob-id", 1, "")));
+
+            Click(ControlBar, "contentWindowButton");
+            string[] items = null;
+            session.RunUntil(() => (items = UnityEngine.Object.FindObjectsOfType<ViewerContentWindowItemController>().Select(item => string.Join(" | ",
+                AppSession.Part<Image>(item, "contentIconImage").sprite?.name, AppSession.Part<TMPro.TextMeshProUGUI>(item, "contentWindowNameText").text,
+                AppSession.Part<TMPro.TextMeshProUGUI>(item, "contentWindowDescriptionText").text)).OrderBy(item => item).ToArray()).Length == 3
+                && items.All(item => !item.EndsWith(" | ")), "the list has no item of each window", 2000);
+            Assert.Equal(new[] { "Pdf | alice (me) | spec.pdf", "Picture | alice (me) | photo.jpg", "Picture | Bob | beach.jpg" }, items);
+            Assert.DoesNotContain(session.LogLines(mark), line => line.StartsWith("Exception") && line.Contains("ViewerContentWindow") || line.Contains("getcontentwindowsdata, exception"));
+        }
+
         // A lock pressed twice by mistake is taken off again: the participant is unmuted on the backend.
         [Fact]
         public void ALockPressedTwiceIsTakenOffAgain()

@@ -426,7 +426,8 @@ namespace VRMeeting
         // The values that a prefab asset's components hold, by prefab key: the voice command's Inworld character holds its greeting
         // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first; the roles panel's user row
         // holds its host buttons (the more button and its menu's) inside btnRoot, which the row hides from a participant; the
-        // whiteboard window's dialog is hidden until it opens.
+        // whiteboard window's dialog is hidden until it opens; the viewer's content window item holds an icon for each content
+        // type (blank, named after its type), which it shows by its window's type.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -437,6 +438,10 @@ namespace VRMeeting
                         parts.First(part => part.name == button).SetParent(parts.First(part => part.name == "btnRoot"), false);
                 } },
             { "pdsStackUiCntWinWhiteboardTemplate", window => window.transform.Find("ClearWhiteboardCanvasDialog").gameObject.SetActive(false) },
+            { "ViewerContentWindowPanelController.contentWindowItemPrefab", item => typeof(NoneVR.UICanvas.ViewerContentWindowItemView)
+                .GetField("contentIconTextures", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item.GetComponent<NoneVR.UICanvas.ViewerContentWindowItemView>(),
+                    Enumerable.Range(0, (int)NoneVR.UICanvas.ContentItemType.Size).Select(type => Sprite.Create(new Texture2D(1, 1) { name = ((NoneVR.UICanvas.ContentItemType)type).ToString() },
+                        new Rect(0, 0, 1, 1), Vector2.zero)).ToArray()) },
         };
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
