@@ -126,10 +126,11 @@ namespace Program.Tests
             Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => m.Contains("\"all\""));
         }
 
-        // Job 39: the host opens the roles panel from the control bar, picks "assign co-owner" on a participant and confirms
+        // Job 39: the host opens the roles panel from the control bar, whose participant's row shows its menu only while its
+        // more button has it open (for a member: lock dialog, assign co-owner and kick), picks "assign co-owner" there and confirms
         // in that dialog: the participant is asked to become co-owner (a Photon message to that player). Once the participant's
-        // client takes it (its player info, now a host's), the row's menu offers "remove co-owner", which asks the participant
-        // to step down.
+        // client takes it (its player info, now a host's), the row's menu offers "remove co-owner" (and kick) alone, which asks the
+        // participant to step down.
         [Fact]
         public void HostAssignsAndRemovesACoOwnerFromTheRolesPanel()
         {
@@ -139,6 +140,13 @@ namespace Program.Tests
             int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
 
             Assert.True(AppSession.Part<GameObject>(Row(panel, "bob-id"), "moreBtn").activeInHierarchy);
+            Func<bool[]> menu = () => new[] { "openDialogBtn", "assignCoOwnerBtn", "removeCoOwnerBtn", "kickUserBtn" }
+                .Select(button => AppSession.Part<GameObject>(Row(panel, "bob-id"), button).activeInHierarchy).ToArray();
+            Assert.Equal(new[] { false, false, false, false }, menu());
+            RoomContentTests.Press(Row(panel, "bob-id"), "moreBtn");
+            Assert.Equal(new[] { true, true, false, true }, menu());
+            RoomContentTests.Press(Row(panel, "bob-id"), "moreBtn");
+            Assert.Equal(new[] { false, false, false, false }, menu());
             PressRowMenu(panel, "bob-id", "assignCoOwnerBtn");
             Click(AppSession.Part<CommonDialogCtrl>(panel, "assignCoOwnerDialogCtrl"), "ConfirmBtnClick");
 
@@ -149,7 +157,10 @@ namespace Program.Tests
             bob.SetCustomProperties(PhotonNetworkUtility.CreatePlayerDiffProperties(PhotonNetworkUtility.GetPlayerInfoFromPhotonPlayer(bob), new PlayerInfo
                 { playerId = "bob-id", playerName = "bob-id", customData = new Dictionary<int, object> { { VRMeetingMultiplayerManager.PlayerInfoIsHostKey, true } } }));
             session.RunUntil(() => Row(panel, "bob-id").Role == UserRoles.CoOwner, "Bob is not shown as co-owner");
-            PressRowMenu(panel, "bob-id", "removeCoOwnerBtn");
+            RoomContentTests.Press(Row(panel, "bob-id"), "moreBtn");
+            Assert.Equal(new[] { false, false, true, true }, menu());
+            RoomContentTests.Press(Row(panel, "bob-id"), "removeCoOwnerBtn");
+            EngineHost.RunFrames(2);
             Click(AppSession.Part<CommonDialogCtrl>(panel, "removeCoOwnerDialogCtrl"), "ConfirmBtnClick");
             Assert.Contains(PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark), rpc => rpc.Key == bob.ActorNumber
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlUnAssignCoHost));

@@ -221,8 +221,8 @@ namespace Program.Tests
         }
 
         // Job 24: in the room the user invites another player to private talk from the roles panel (the control bar's users
-        // button, the player's row and the dialog's confirm); the other player's client accepts through the room, which starts
-        // the talk, and the private talk menu's cancel button ends it.
+        // button, the player's row and the dialog's confirm, whose buttons show only while it is open); the other player's client
+        // accepts through the room, which starts the talk, and the private talk menu's cancel button ends it.
         [Fact]
         public void PrivateTalkInviteAcceptedStartsTheTalkAndClosingEndsIt()
         {
@@ -237,8 +237,14 @@ namespace Program.Tests
             VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl row = null;
             app.Session.RunUntil(() => (row = UnityEngine.Object.FindObjectsOfType<VRMeeting.HostControl.UI.RolesAndPermissionsUserItemCtrl>()
                 .FirstOrDefault(i => i.CurrentUserId == "bob-id")) != null, "Bob is not listed in the roles panel");
+            var dialog = AppSession.Part<VRMeeting.HostControl.UI.DontShowAgainDialogCtrl>(row, "privateTalkDialogCtrl");
+            Func<bool[]> shown = () => new[] { dialog.IsOpened, AppSession.Part<GameObject>(dialog, "ConfirmBtnClick").activeInHierarchy,
+                AppSession.Part<GameObject>(dialog, "CancelBtnClick").activeInHierarchy };
+            Assert.Equal(new[] { false, false, false }, shown());
             RoomContentTests.Press(row, "userItemBtn");
-            C(AppSession.Part<VRMeeting.HostControl.UI.DontShowAgainDialogCtrl>(row, "privateTalkDialogCtrl"), "ConfirmBtnClick");
+            Assert.Equal(new[] { true, true, true }, shown());
+            C(dialog, "ConfirmBtnClick");
+            Assert.Equal(new[] { false, false, false }, shown());
             Assert.False(privateTalk.IsPrivateTalking());
             FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkResponse,
                 new VRMeeting.PrivateTalk.VRMeetingPrivateTalkResponseMessage("bob-id", 1, true));

@@ -119,8 +119,8 @@ namespace Program.Tests
         }
 
         // Job 50: in a viewer room the guided tutorial opens at the entry and leads through its sections (welcome, menu, tools,
-        // map, calendar, complete), each page's button pressed as it shows; it is kept as taught only once the last is done;
-        // the settings help page's Tutorial button starts it again.
+        // map, calendar, complete), each page's button pressed as it shows (a page gone shows neither its OK nor its cancel); it
+        // is kept as taught only once the last is done; the settings help page's Tutorial button starts it again.
         [Fact]
         public void ViewerTutorialLeadsThroughItsSectionsInAViewerRoom()
         {
@@ -131,9 +131,11 @@ namespace Program.Tests
             while ((page = UnityEngine.Object.FindObjectsOfType<ViewerVfbTutorialPanelGeneralController>().SingleOrDefault(p => p.IsUiVisible)) != null)
             {
                 Assert.False(VRMeetingDataManager.instance.PersonalSavedData.CurrentData.setting.viewerModeActionTutorial);
+                Assert.True(AppSession.Part<GameObject>(page, "ConfirmButtonClick").activeInHierarchy);
                 MeetingPlatformTests.Click(page, "ConfirmButtonClick");
                 pages++;
                 session.RunUntil(() => !page.IsUiVisible, "the page stayed");
+                Assert.False(AppSession.Part<GameObject>(page, "ConfirmButtonClick").activeInHierarchy || AppSession.Part<GameObject>(page, "CancelButtonClick").activeInHierarchy);
                 EngineHost.RunFrames(40);
             }
             Assert.Equal(21, pages);

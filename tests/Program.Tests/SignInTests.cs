@@ -95,17 +95,29 @@ namespace Program.Tests
             Assert.DoesNotContain(session.LogLines(logged), l => l.StartsWith("Exception") && l.Contains("WebView"));
         }
 
-        // Job 3: the sign-out button of the viewer's lobby asks; once confirmed the account is signed out (its device taken off
-        // the backend) and the app goes back to the sign-in.
+        // Job 3: the sign-out button of the viewer's lobby asks in the message dialog, whose cancel closes it with its buttons and
+        // texts; asked again and confirmed, the account is signed out (its device taken off the backend) and the app goes back to the sign-in.
         [Fact]
         public void SignOutFromTheLobbyGoesBackToTheSignIn()
         {
             using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith");
             session.EnterLobby();
             session.States.Clear();
+            var quit = AppSession.Part<UnityEngine.UI.Button>(session.Find<VRMeeting.NoneVR.UICanvas.WaitLoginStateLoginCanvasController>(), "quitBtn");
+            // the dialog on the screen (the app's current one) and which of its parts show
+            System.Func<VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController> dialog = () => VRMeeting2DMenuManager.instance.GetViewerCommonDialog();
+            System.Func<bool[]> shown = () => new[] { dialog().IsDialogDisplaying, dialog().confirmBtn.activeInHierarchy, dialog().cancelBtn.activeInHierarchy,
+                dialog().message.gameObject.activeInHierarchy, dialog().title.gameObject.activeInHierarchy };
 
-            AppSession.Part<UnityEngine.UI.Button>(session.Find<VRMeeting.NoneVR.UICanvas.WaitLoginStateLoginCanvasController>(), "quitBtn").onClick.Invoke();
-            RoomContentTests.Press(session.Find<VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController>(), "confirmBtn");
+            Assert.Equal(new[] { false, false, false, false, false }, shown());
+            quit.onClick.Invoke();
+            Assert.Equal(new[] { true, true, true, true, true }, shown());
+            RoomContentTests.Press(dialog(), "cancelBtn");
+            session.RunUntil(() => !dialog().IsDialogDisplaying, "the dialog stayed");
+            Assert.Equal(new[] { false, false, false, false, false }, shown());
+
+            quit.onClick.Invoke();
+            RoomContentTests.Press(dialog(), "confirmBtn");
             session.RunUntil("SelectAccountState");
 
             Assert.Equal(new[] { "CheckSSOState", "SelectAccountState" }, session.States);

@@ -16,7 +16,8 @@ namespace VRMeeting
     // type the field's name names; an engine part (a text, a button, a transform) with one of its own for each
     // field; a GameObject field with a blank child, and a prefab field with the template that PrefabFields names
     // for it. A component's own engine part or object sits on its child of the field's name (as a prefab holds one for each),
-    // unless the template's root holds an object of that name. A menu controller gets the view named after it. Scene singletons
+    // unless the template's root holds an object of that name; a dialog's parts and buttons sit inside its root object
+    // (RootObjectFields). A menu controller gets the view named after it. Scene singletons
     // (types with a static instance) are never made part of a template. A child of a UI object (a canvas, a RectTransform) is a UI object.
     public static class PrefabTemplates
     {
@@ -425,7 +426,8 @@ namespace VRMeeting
 
         // The values that a prefab asset's components hold, by prefab key: the voice command's Inworld character holds its greeting
         // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first; the roles panel's user row
-        // holds its host buttons (the more button and its menu's) inside btnRoot, which the row hides from a participant; the
+        // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
+        // buttons inside controlDialogRoot, which the more button shows and hides; the
         // whiteboard window's dialog is hidden until it opens.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
@@ -433,10 +435,20 @@ namespace VRMeeting
             { "RolesAndPermissionsPanelController.userItemPrefab", row =>
                 {
                     Transform[] parts = row.GetComponentsInChildren<Transform>(true);
-                    foreach (string button in new[] { "moreBtn", "openDialogBtn", "assignCoOwnerBtn", "removeCoOwnerBtn", "kickUserBtn" })
-                        parts.First(part => part.name == button).SetParent(parts.First(part => part.name == "btnRoot"), false);
+                    foreach (string button in new[] { "btnRoot/moreBtn", "btnRoot/controlDialogRoot", "controlDialogRoot/openDialogBtn",
+                        "controlDialogRoot/assignCoOwnerBtn", "controlDialogRoot/removeCoOwnerBtn", "controlDialogRoot/kickUserBtn" })
+                        parts.First(part => part.name == button.Split('/')[1]).SetParent(parts.First(part => part.name == button.Split('/')[0]), false);
                 } },
             { "pdsStackUiCntWinWhiteboardTemplate", window => window.transform.Find("ClearWhiteboardCanvasDialog").gameObject.SetActive(false) },
+        };
+
+        // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
+        // code shows and hides as a whole, which holds the component's other parts and its buttons (PressedMethods, ClickedMethods,
+        // ValueUnits). Only these: an object of such a name is often shared by several components of a template (the lobby canvas's,
+        // the agenda's and the room canvas's uiRoot), whose parts it would hide with any one of them.
+        private static readonly HashSet<string> RootObjectFields = new HashSet<string>
+        {
+            "CommonMessageDlgCanvasController.UIRoot", "ViewerVfbTutorialPanelGeneralController.uiRoot", "CommonDialogCtrl.dialogRoot",
         };
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
@@ -448,7 +460,7 @@ namespace VRMeeting
             "PDSContentWindowVirtualDesktopMenuController.remoteDesktopDisconnectDialog",
             "VersionCheckCavnasController.uiRootObject",
             "LoadPersonalResourceStateCanvasView.altatroBusinessLegalUiRoot", "LoadPersonalResourceStateCanvasView.appUsageUiRoot",
-            "ViewerVfbTutorialPanelGeneralController.uiRoot",
+            "ViewerVfbTutorialPanelGeneralController.uiRoot", "CommonMessageDlgCanvasController.UIRoot",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -552,6 +564,7 @@ namespace VRMeeting
                 return;
             }
             made.Filling.Add(component);
+            Transform parts = PartsHolder(component);
             if (component is Menu.MenuController && component.GetComponent<Menu.MenuView>() == null)
             {
                 AddMenuView(component, root, made);
@@ -564,7 +577,7 @@ namespace VRMeeting
                     {
                         // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's
                         if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, method); continue; }
-                        GameObject holder = Child(component.transform, method.Substring(2));
+                        GameObject holder = Child(parts, method.Substring(2));
                         if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
                         else ClickButton(holder, component, method, root);
                     }
@@ -613,7 +626,7 @@ namespace VRMeeting
                     }
                     else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
                     {
-                        GameObject child = (component.transform.Find(field.Name) ?? root.Find(field.Name))?.gameObject ?? Child(component.transform, field.Name);
+                        GameObject child = (parts.Find(field.Name) ?? component.transform.Find(field.Name) ?? root.Find(field.Name))?.gameObject ?? Child(parts, field.Name);
                         child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name) && !HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name));
                         field.SetValue(component, child);
                     }
@@ -678,8 +691,8 @@ namespace VRMeeting
                         // TMP_Text) is the UI's kind of it.
                         // A part named after an object of the prefab and its type (moviePlaneRenderer) is that object's own.
                         string owner = field.Name.EndsWith(field.FieldType.Name) ? field.Name.Substring(0, field.Name.Length - field.FieldType.Name.Length) : "";
-                        Transform namedChild = component.transform.Find(field.Name) ?? root.Find(field.Name) ?? (owner.Length > 0 ? root.Find(owner) : null);
-                        GameObject child = namedChild != null ? namedChild.gameObject : Child(component.transform, field.Name);
+                        Transform namedChild = parts.Find(field.Name) ?? component.transform.Find(field.Name) ?? root.Find(field.Name) ?? (owner.Length > 0 ? root.Find(owner) : null);
+                        GameObject child = namedChild != null ? namedChild.gameObject : Child(parts, field.Name);
                         Type partType = field.FieldType.IsAbstract ? EnginePart(field.FieldType) : field.FieldType;
                         Component part = field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(partType) ?? child.AddComponent(partType);
                         if (part is Renderer renderer && renderer.sharedMaterial == null)
@@ -697,6 +710,20 @@ namespace VRMeeting
                 }
             }
             made.Filling.Remove(component);
+        }
+
+        // Where a component's parts sit: inside its root object (RootObjectFields), its own child of that name; else on its own object.
+        private static Transform PartsHolder(Component component)
+        {
+            for (Type type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+            {
+                string field = RootObjectFields.FirstOrDefault(name => name.StartsWith(type.Name + "."));
+                if (field != null)
+                {
+                    return Child(component.transform, field.Substring(type.Name.Length + 1)).transform;
+                }
+            }
+            return component.transform;
         }
 
         // A unit of the prefab that the code clones: a child with the components named, its references filled within it.
@@ -718,7 +745,7 @@ namespace VRMeeting
             string[] valueField = units[0].Split('.');
             Type unitType = FindComponentType(valueField[0]) ?? field.FieldType.GetElementType() ?? field.FieldType.GetGenericArguments()[0];
             FieldInfo value = unitType.GetField(valueField[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            Transform holder = field.FieldType == typeof(Transform) ? Child(root, field.Name).transform : owner.transform;
+            Transform holder = field.FieldType == typeof(Transform) ? Child(root, field.Name).transform : PartsHolder(owner);
             var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(unitType));
             for (int i = 1; i < units.Length; i++)
             {
@@ -742,7 +769,7 @@ namespace VRMeeting
         // The field's button (or its object holding a button for each method) on the component's child named after the field.
         private static object WiredButtons(Component component, FieldInfo field, string[] methods, Transform root, Parts made)
         {
-            GameObject holder = Child(component.transform, field.Name);
+            GameObject holder = Child(PartsHolder(component), field.Name);
             Component target = Target(component, methods[0], root);
             if (target != null && target.GetType().GetMethod(methods[0], new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
             {
