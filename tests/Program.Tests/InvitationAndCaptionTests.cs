@@ -74,7 +74,8 @@ namespace Program.Tests
             return (bob, menu);
         }
 
-        // Job 22: Alice accepts Bob's invitation: Bob's client gets her answer and her app goes into Bob's room.
+        // Job 22: Alice accepts Bob's invitation (its title and accept button in her language, the button on as Bob's room has
+        // room): Bob's client gets her answer and her app goes into Bob's room.
         [Fact]
         public void InvitationOverRtmShowsAndItsAcceptJoinsTheInvitersRoom()
         {
@@ -82,7 +83,10 @@ namespace Program.Tests
             var calls = new agora_rtm.RtmCallEventHandler();
             calls.OnLocalInvitationAccepted = (invitation, answer) => response = answer;
             var (bob, menu) = BobInvites(calls);
-            MeetingPlatformTests.Click(menu, "AcceptButtonClicked");
+            Assert.Equal("Invited you to join.", AppSession.Part<TextMeshProUGUI>(menu, "titleText").text);
+            Assert.Equal("Accept", AppSession.Part<TextMeshProUGUI>(menu, "acceptButtonText").text);
+            Assert.True(AppSession.Part<UnityEngine.UI.Button>(menu, "acceptButton").interactable);
+            MeetingPlatformTests.Click(menu, "acceptButton");
             session.RunUntil(() => response != null, "Bob got no answer");
             Assert.Equal(2, (int)JObject.Parse(response)["invitationType"]);
             session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2",

@@ -394,9 +394,10 @@ namespace Program.Tests
             session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"fr-FR\""), "the fallback was not saved");
         }
 
-        // In the viewer lobby the options menu's button of the option is pressed.
+        // In the viewer lobby the selfie opens the options menu, whose button of the option is pressed.
         private void PressLobbyOption(OptionsMenuButtons option)
         {
+            AppSession.Part<UnityEngine.UI.Button>(session.Find<ViewerSelfieController>(), "ItemClick").onClick.Invoke();
             AppSession.Part<UnityEngine.UI.Button>(session.Find<LoginOptionsMenuController>(), "ButtonClick" + (int)option).onClick.Invoke();
             EngineHost.RunFrames(5);
         }

@@ -111,5 +111,26 @@ namespace Program.Tests
             Assert.Equal(new[] { "CheckSSOState", "SelectAccountState" }, session.States);
             Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
         }
+
+        // Job 3: the viewer lobby's options menu is closed until the user's selfie is pressed, which opens it; pressing the
+        // selfie again closes it, and so does its close option.
+        [Fact]
+        public void TheLobbysSelfieOpensAndClosesTheOptionsMenu()
+        {
+            using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice Smith");
+            session.EnterLobby();
+            var menu = session.Find<VRMeeting.NoneVR.LoginOptionsMenuController>();
+            var selfie = AppSession.Part<UnityEngine.UI.Button>(session.Find<VRMeeting.NoneVR.ViewerSelfieController>(), "ItemClick");
+            var close = AppSession.Part<UnityEngine.UI.Button>(menu, "ButtonClick" + (int)VRMeeting.NoneVR.OptionsMenuButtons.Close);
+            Assert.False(close.gameObject.activeInHierarchy);
+
+            selfie.onClick.Invoke();
+            Assert.True(close.gameObject.activeInHierarchy);
+            selfie.onClick.Invoke();
+            Assert.False(close.gameObject.activeInHierarchy);
+            selfie.onClick.Invoke();
+            close.onClick.Invoke();
+            Assert.False(close.gameObject.activeInHierarchy);
+        }
     }
 }

@@ -113,8 +113,8 @@ namespace Program.Tests
             }
         }
 
-        // Jobs 16, 42 and 28: in the room the control bar's mute button mutes my mic and unmutes it again, its map button asks
-        // for the minimap (which the room scene's floor data would show), and the web view button of the tools panel (its tools toggle) opens a web page window.
+        // Jobs 16, 42 and 28: in the room the control bar's mute button (its lock hidden, as nothing locks the mic) mutes my mic
+        // and unmutes it again, its map button asks for the minimap (which the room scene's floor data would show), and the web view button of the tools panel (its tools toggle) opens a web page window.
         [Fact]
         public void TheControlBarsMuteMapAndWebViewButtonsReachTheirFunctions()
         {
@@ -123,6 +123,7 @@ namespace Program.Tests
                 var controlBar = Object.FindObjectOfType<ViewerInRoomControlBarController>();
                 var voice = VRMeetingVoiceChatManager.instance;
                 session.RunUntil(() => voice.IsJoinedVoiceChatSession(), "the voice chat did not join the room");
+                Assert.False(AppSession.Part<GameObject>(controlBar, "lockMicIconObject").activeSelf);
                 MeetingPlatformTests.Click(controlBar, "muteButton");
                 Assert.True(voice.IsLocalPlayerMute());
                 MeetingPlatformTests.Click(controlBar, "muteButton");

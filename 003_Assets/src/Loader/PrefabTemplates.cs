@@ -338,6 +338,8 @@ namespace VRMeeting
             { "ViverseHomeDialog.nextBtn", new[] { "OnClickConfirm" } },
             { "ViverseHomeDialog.skipBtn", new[] { "OnClickCancel" } },
             { "HeightInformationMenuView.backButton", new[] { "OnBackButtonClicked" } },
+            // the invitation's accept button (which a full room turns off)
+            { "InviteToJoinMenuView.acceptButton", new[] { "OnAcceptButtonClicked" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
@@ -349,7 +351,7 @@ namespace VRMeeting
             { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick" } },
             { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
             { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked" } },
-            { "InviteToJoinMenuController", new[] { "OnAcceptButtonClicked", "OnDenyButtonClicked" } },
+            { "InviteToJoinMenuController", new[] { "OnDenyButtonClicked" } },
             { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick" } },
             { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
             { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick", "OnCancelButtonClick" } },
@@ -379,10 +381,11 @@ namespace VRMeeting
             { "PDSContentWindowRemoteDesktopDeviceController", new[] { "OnDeviceClick" } },
             { "PDSContentWindowRemoteDesktopScreenController", new[] { "OnScreenClick" } },
             { "PDSDesktopViewerPinCodeDlgController", new[] { "OnAccessBtnClick" } },
-            // the viewer lobby's options menu (a button an OptionsMenuButtons value, which it passes), the send-log page's send,
-            // the language page's buttons (a headset's), the new lobby's height confirm, avatar creator's save and calendar's
-            // month and today buttons
+            // the viewer lobby's options menu (a button an OptionsMenuButtons value, which it passes) and its selfie item, which
+            // opens it, the send-log page's send, the language page's buttons (a headset's), the new lobby's height confirm, avatar
+            // creator's save and calendar's month and today buttons
             { "LoginOptionsMenuController", new[] { "OnButtonClick/5" } },
+            { "ViewerSelfieController", new[] { "OnItemClick" } },
             { "SendLogCanvasController", new[] { "OnSendLogSendBtnClick" } },
             { "LanguageSelectionStateCanvasController", new[] { "OnEnglishSelected", "OnZhTwSelected", "OnZhCNSelected", "OnFrFrSelected",
                 "OnDeDeSelected", "OnJaJpSelected", "OnKoKRSelected", "OnRuRUSelected", "OnCsCzSelected", "OnDaDkSelected", "OnNlNlSelected",
@@ -426,7 +429,7 @@ namespace VRMeeting
         // The values that a prefab asset's components hold, by prefab key: the voice command's Inworld character holds its greeting
         // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first; the roles panel's user row
         // holds its host buttons (the more button and its menu's) inside btnRoot, which the row hides from a participant; the
-        // whiteboard window's dialog is hidden until it opens.
+        // whiteboard window's dialog is hidden until it opens; the viewer lobby's options menu holds its buttons inside its uiRoot.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -437,7 +440,17 @@ namespace VRMeeting
                         parts.First(part => part.name == button).SetParent(parts.First(part => part.name == "btnRoot"), false);
                 } },
             { "pdsStackUiCntWinWhiteboardTemplate", window => window.transform.Find("ClearWhiteboardCanvasDialog").gameObject.SetActive(false) },
+            { "UIPrefab.WaitLoginStateCanvas", OptionsMenuButtonsInside },
+            { "UIPrefab.MobileWaitLoginStateCanvas", OptionsMenuButtonsInside },
+            { "UIPrefab.IpadWaitLoginStateCanvas", OptionsMenuButtonsInside },
         };
+
+        private static void OptionsMenuButtonsInside(GameObject lobby)
+        {
+            Transform menu = lobby.GetComponentInChildren<NoneVR.LoginOptionsMenuController>(true).transform;
+            foreach (UnityEngine.UI.Button button in menu.GetComponentsInChildren<UnityEngine.UI.Button>(true))
+                button.transform.SetParent(menu.Find("uiRoot"), false);
+        }
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
@@ -449,6 +462,7 @@ namespace VRMeeting
             "VersionCheckCavnasController.uiRootObject",
             "LoadPersonalResourceStateCanvasView.altatroBusinessLegalUiRoot", "LoadPersonalResourceStateCanvasView.appUsageUiRoot",
             "ViewerVfbTutorialPanelGeneralController.uiRoot",
+            "ViewerInRoomControlBarView.lockMicIconObject", "LoginOptionsMenuController.uiRoot",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)

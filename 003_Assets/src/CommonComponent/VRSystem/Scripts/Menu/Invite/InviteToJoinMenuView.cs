@@ -13,12 +13,12 @@ namespace VRMeeting.Menu.UserRole
     public class InviteToJoinMenuView : MenuView
     {
         [SerializeField] private TextMeshProUGUI titleText = null;
-        [SerializeField] private string titleTextKey = "";
+        [SerializeField] private string titleTextKey = "STRING_Viverse_ContentWindow_Invitation_Content";
         [SerializeField] private TextMeshProUGUI userNameText = null;
         [SerializeField] private TextMeshProUGUI multipleInvitationText = null;
         [SerializeField] private string multipleInvitationTextKey = "";
         [SerializeField] private TextMeshProUGUI acceptButtonText = null;
-        [SerializeField] private string acceptButtonTextKey = "";
+        [SerializeField] private string acceptButtonTextKey = "STRING_MessageMenu_Btn_Accept";
         [SerializeField] private string cancelInvitationsButtonTextKey = "";
         [SerializeField] private Button acceptButton = null;
         [SerializeField] private GameObject roomFullHint = null;
