@@ -345,6 +345,8 @@ namespace VRMeeting
             { "UserProfilePanelView.calibrateBtn", new[] { "OnCalibrationBtnClick" } },
             { "CalibrationMenuView.skipButton", new[] { "OnSkipButtonPressed" } },
             { "CalibrationMenuView.cancelButton", new[] { "OnCancelButtonPressed" } },
+            // the invitation's accept button (which a full room turns off)
+            { "InviteToJoinMenuView.acceptButton", new[] { "OnAcceptButtonClicked" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
@@ -356,7 +358,7 @@ namespace VRMeeting
             { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick" } },
             { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
             { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked" } },
-            { "InviteToJoinMenuController", new[] { "OnAcceptButtonClicked", "OnDenyButtonClicked" } },
+            { "InviteToJoinMenuController", new[] { "OnDenyButtonClicked" } },
             { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick" } },
             { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
             { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick", "OnCancelButtonClick" } },
@@ -386,10 +388,11 @@ namespace VRMeeting
             { "PDSContentWindowRemoteDesktopDeviceController", new[] { "OnDeviceClick" } },
             { "PDSContentWindowRemoteDesktopScreenController", new[] { "OnScreenClick" } },
             { "PDSDesktopViewerPinCodeDlgController", new[] { "OnAccessBtnClick" } },
-            // the viewer lobby's options menu (a button an OptionsMenuButtons value, which it passes), the send-log page's send,
-            // the language page's buttons (a headset's), the new lobby's height confirm, avatar creator's save and calendar's
-            // month and today buttons
+            // the viewer lobby's options menu (a button an OptionsMenuButtons value, which it passes) and its selfie item, which
+            // opens it, the send-log page's send, the language page's buttons (a headset's), the new lobby's height confirm, avatar
+            // creator's save and calendar's month and today buttons
             { "LoginOptionsMenuController", new[] { "OnButtonClick/5" } },
+            { "ViewerSelfieController", new[] { "OnItemClick" } },
             { "SendLogCanvasController", new[] { "OnSendLogSendBtnClick" } },
             { "LanguageSelectionStateCanvasController", new[] { "OnEnglishSelected", "OnZhTwSelected", "OnZhCNSelected", "OnFrFrSelected",
                 "OnDeDeSelected", "OnJaJpSelected", "OnKoKRSelected", "OnRuRUSelected", "OnCsCzSelected", "OnDaDkSelected", "OnNlNlSelected",
@@ -446,7 +449,8 @@ namespace VRMeeting
         // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
         // buttons inside controlDialogRoot, which the more button shows and hides; the whiteboard window's dialog is hidden until it
         // opens; the sync menu's wedges that the language tables name no key for hold their labels' text; the viewer's content window
-        // item holds an icon for each content type (blank, named after its type), which it shows by its window's type.
+        // item holds an icon for each content type (blank, named after its type), which it shows by its window's type; the viewer
+        // lobby's options menu holds its buttons inside its uiRoot.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -467,6 +471,9 @@ namespace VRMeeting
                 .GetField("contentIconTextures", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item.GetComponent<NoneVR.UICanvas.ViewerContentWindowItemView>(),
                     Enumerable.Range(0, (int)NoneVR.UICanvas.ContentItemType.Size).Select(type => Sprite.Create(new Texture2D(1, 1) { name = ((NoneVR.UICanvas.ContentItemType)type).ToString() },
                         new Rect(0, 0, 1, 1), Vector2.zero)).ToArray()) },
+            { "UIPrefab.WaitLoginStateCanvas", OptionsMenuButtonsInside },
+            { "UIPrefab.MobileWaitLoginStateCanvas", OptionsMenuButtonsInside },
+            { "UIPrefab.IpadWaitLoginStateCanvas", OptionsMenuButtonsInside },
         };
 
         // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
@@ -477,6 +484,13 @@ namespace VRMeeting
         {
             "CommonMessageDlgCanvasController.UIRoot", "ViewerVfbTutorialPanelGeneralController.uiRoot", "CommonDialogCtrl.dialogRoot",
         };
+
+        private static void OptionsMenuButtonsInside(GameObject lobby)
+        {
+            Transform menu = lobby.GetComponentInChildren<NoneVR.LoginOptionsMenuController>(true).transform;
+            foreach (UnityEngine.UI.Button button in menu.GetComponentsInChildren<UnityEngine.UI.Button>(true))
+                button.transform.SetParent(menu.Find("uiRoot"), false);
+        }
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
@@ -493,6 +507,7 @@ namespace VRMeeting
             "PDSIToolButtonMenuView.selectedBoard", "PDSIToolButtonMenuView.prohibitedMark",
             // the sync menu's expansion areas, shown as their wedge opens
             "PDSWedgeHandler.leftExpansionHitTarget", "PDSWedgeHandler.rightExpansionHitTarget",
+            "ViewerInRoomControlBarView.lockMicIconObject", "LoginOptionsMenuController.uiRoot",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
