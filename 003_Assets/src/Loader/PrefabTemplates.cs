@@ -449,8 +449,7 @@ namespace VRMeeting
         // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
         // buttons inside controlDialogRoot, which the more button shows and hides; the whiteboard window's dialog is hidden until it
         // opens; the sync menu's wedges that the language tables name no key for hold their labels' text; the viewer's content window
-        // item holds an icon for each content type (blank, named after its type), which it shows by its window's type; the viewer
-        // lobby's options menu holds its buttons inside its uiRoot.
+        // item holds an icon for each content type (blank, named after its type), which it shows by its window's type.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -471,26 +470,18 @@ namespace VRMeeting
                 .GetField("contentIconTextures", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item.GetComponent<NoneVR.UICanvas.ViewerContentWindowItemView>(),
                     Enumerable.Range(0, (int)NoneVR.UICanvas.ContentItemType.Size).Select(type => Sprite.Create(new Texture2D(1, 1) { name = ((NoneVR.UICanvas.ContentItemType)type).ToString() },
                         new Rect(0, 0, 1, 1), Vector2.zero)).ToArray()) },
-            { "UIPrefab.WaitLoginStateCanvas", OptionsMenuButtonsInside },
-            { "UIPrefab.MobileWaitLoginStateCanvas", OptionsMenuButtonsInside },
-            { "UIPrefab.IpadWaitLoginStateCanvas", OptionsMenuButtonsInside },
         };
 
         // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
         // code shows and hides as a whole, which holds the component's other parts and its buttons (PressedMethods, ClickedMethods,
         // ValueUnits). Only these: an object of such a name is often shared by several components of a template (the lobby canvas's,
-        // the agenda's and the room canvas's uiRoot), whose parts it would hide with any one of them.
+        // the agenda's and the room canvas's uiRoot), whose parts it would hide with any one of them; the viewer lobby's options menu
+        // sits on its own object.
         private static readonly HashSet<string> RootObjectFields = new HashSet<string>
         {
             "CommonMessageDlgCanvasController.UIRoot", "ViewerVfbTutorialPanelGeneralController.uiRoot", "CommonDialogCtrl.dialogRoot",
+            "LoginOptionsMenuController.uiRoot",
         };
-
-        private static void OptionsMenuButtonsInside(GameObject lobby)
-        {
-            Transform menu = lobby.GetComponentInChildren<NoneVR.LoginOptionsMenuController>(true).transform;
-            foreach (UnityEngine.UI.Button button in menu.GetComponentsInChildren<UnityEngine.UI.Button>(true))
-                button.transform.SetParent(menu.Find("uiRoot"), false);
-        }
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
@@ -623,7 +614,7 @@ namespace VRMeeting
                     foreach (string method in clicked)
                     {
                         // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's
-                        if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, method); continue; }
+                        if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, parts, method); continue; }
                         GameObject holder = Child(parts, method.Substring(2));
                         if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
                         else ClickButton(holder, component, method, root);
