@@ -428,15 +428,24 @@ namespace Program.Tests
         }
 
         // Job 47: in the org's room, my session that starts in five minutes fires its reminder with its topic and its minutes,
-        // and the control bar's calendar button opens the calendar, which shows it.
+        // and the control bar's calendar button opens the calendar, which shows it and my session that runs into the next day.
         [Fact]
         public void SessionReminderFiresAndTheCalendarShowsIt()
         {
             long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-            var notices = NoticesOnEntering(b => GivenSession(b, "Design review", now + 300, now + 2100), "Design review");
+            var notices = NoticesOnEntering(b =>
+            {
+                GivenSession(b, "Design review", now + 300, now + 2100);
+                b.AddDynamicSession("alice-id", new JObject
+                {
+                    ["token"] = b.GetRoom("room-1").Token, ["roomId"] = "room-1", ["topic"] = "Offsite", ["startTimestamp"] = now + 3600, ["endTimestamp"] = now + 3600 + 86400,
+                });
+            }, "Design review");
             Assert.Contains(notices, n => n.Contains("Design review") && n.Contains("5"));
 
-            Assert.Contains(OpenCalendar(), title => title.Contains("Design review"));
+            var titles = OpenCalendar();
+            Assert.Contains(titles, title => title.Contains("Design review"));
+            Assert.Contains(titles, title => title.Contains("Offsite"));
         }
 
         // The calendar opened with the control bar's calendar button: the titles of the sessions it shows once it has loaded them.

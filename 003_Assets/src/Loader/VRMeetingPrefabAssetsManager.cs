@@ -468,7 +468,9 @@ namespace VRMeeting
                     "lineDay3/Line/UnityEngine.RectTransform", "lineDay4/UnityEngine.RectTransform", "lineDay4/Line/UnityEngine.RectTransform",
                     "lineDay5/UnityEngine.RectTransform", "lineDay5/Line/UnityEngine.RectTransform",
                     "sessionItem/UnityEngine.RectTransform", "sessionItem/BoxCollider", "sessionItem/Title/TMPro.TextMeshProUGUI",
-                    "tutorialSessionItem/Image/UnityEngine.UI.Image");
+                    "multiDaySessionItem/UnityEngine.RectTransform", "multiDaySessionItem/BoxCollider", "multiDaySessionItem/Title/TMPro.TextMeshProUGUI",
+                    "multiDaySessionItem/HeadMark/UnityEngine.RectTransform", "multiSessionScrollContent/UnityEngine.RectTransform",
+                    "multiDayRoot/UnityEngine.UI.LayoutElement", "tutorialSessionItem/Image/UnityEngine.UI.Image");
                 public GameObject viverseForBusinessDevicePrefab => Get(nameof(viverseForBusinessDevicePrefab), "ViverseForBusinessDevice");
                 public GameObject viversePortalEnterVersionDevicePrefab => Get(nameof(viversePortalEnterVersionDevicePrefab), "AltatroPortalEnterVersionDevice");
                 public GameObject viversePublicSpaceDashboardDevicePrefab => Get(nameof(viversePublicSpaceDashboardDevicePrefab), "ViversePublicSpaceDashboardDevice", "AltatroPublicSpaceDashboardDevice");
