@@ -498,6 +498,7 @@ namespace VRMeeting
             "PDSIToolButtonMenuView.selectedBoard", "PDSIToolButtonMenuView.prohibitedMark",
             // the sync menu's expansion areas, shown as their wedge opens
             "PDSWedgeHandler.leftExpansionHitTarget", "PDSWedgeHandler.rightExpansionHitTarget",
+            // the viewer's mute lock, shown as a lock arrives, and the lobby's options menu, which the selfie's button opens
             "ViewerInRoomControlBarView.lockMicIconObject", "LoginOptionsMenuController.uiRoot",
         };
 
