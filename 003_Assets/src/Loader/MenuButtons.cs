@@ -23,7 +23,7 @@ namespace VRMeeting
             foreach (string entry in methods)
             {
                 string method = entry.Split('/')[0].TrimEnd('~');
-                string name = method.Substring(2).Replace("Clicked", "").Replace("Changed", "");
+                string name = ButtonName(method);
                 Component target = Array.Find(template.GetComponents<Component>(), c => c.GetType().GetMethod(method) != null);
                 if (entry.EndsWith("~"))
                 {
@@ -50,10 +50,16 @@ namespace VRMeeting
             var marks = new GameObject[count];
             for (int i = 0; i < count; i++)
             {
-                marks[i] = PrefabTemplates.Child(parent.Find(method.Substring(2).Replace("Clicked", "") + i), "Selected");
+                marks[i] = PrefabTemplates.Child(parent.Find(ButtonName(method) + i), "Selected");
                 marks[i].SetActive(false);
             }
             return marks;
+        }
+
+        // The name of a method's button: the method without "On" and "Clicked" (a slider's without "Changed").
+        private static string ButtonName(string method)
+        {
+            return method.Substring(2).Replace("Clicked", "").Replace("Changed", "");
         }
 
         // The object's button calls the method of the target (an item's button: with its index).
