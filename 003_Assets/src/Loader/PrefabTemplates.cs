@@ -447,9 +447,9 @@ namespace VRMeeting
         // The values that a prefab asset's components hold, by prefab key: the voice command's Inworld character holds its greeting
         // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first; the roles panel's user row
         // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
-        // buttons inside controlDialogRoot, which the more button shows and hides; the whiteboard window's dialog is hidden until it
-        // opens; the sync menu's wedges that the language tables name no key for hold their labels' text; the viewer's content window
-        // item holds an icon for each content type (blank, named after its type), which it shows by its window's type.
+        // buttons inside controlDialogRoot, which the more button shows and hides; the sync menu's wedges that the language tables
+        // name no key for hold their labels' text; the viewer's content window item holds an icon for each content type (blank, named
+        // after its type), which it shows by its window's type.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -460,7 +460,6 @@ namespace VRMeeting
                         "controlDialogRoot/assignCoOwnerBtn", "controlDialogRoot/removeCoOwnerBtn", "controlDialogRoot/kickUserBtn" })
                         parts.First(part => part.name == button.Split('/')[1]).SetParent(parts.First(part => part.name == button.Split('/')[0]), false);
                 } },
-            { "PDSStackUiPrefabs.pdsStackUiCntWinWhiteboardTemplate", window => window.transform.Find("ClearWhiteboardCanvasDialog").gameObject.SetActive(false) },
             { "PDSSyncMenuPocDevice.syncMenuPrefab", menu =>
                 {
                     foreach (string wedge in new[] { "Web", "Whiteboard", "Comment" })
@@ -483,10 +482,11 @@ namespace VRMeeting
             "LoginOptionsMenuController.uiRoot",
         };
 
-        // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own).
+        // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own;
+        // a list field: each of its objects).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
         {
-            "PDSUiStackObjView.blocker", "PDSContentWindowWhiteboardDialogController.blocker",
+            "PDSUiStackObjView.blocker", "PDSContentWindowWhiteboardDialogController.blocker", "PDSContentWindowWhiteboardDialogController.dialogs",
             "PDSDesktopViewerMultiDevicesController.remoteDesktopScreensPanel", "PDSDesktopViewerMultiDevicesController.pinCodeDlgObj",
             "OnlineRoomStateCanvasController.SendLogUI", "OnlineRoomStateCanvasController.actionTutorialUI",
             "PDSContentWindowVirtualDesktopMenuController.remoteDesktopDisconnectDialog",
@@ -666,18 +666,24 @@ namespace VRMeeting
                     else if (field.FieldType == typeof(GameObject) && field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) < 0)
                     {
                         GameObject child = (parts.Find(field.Name) ?? component.transform.Find(field.Name) ?? root.Find(field.Name))?.gameObject ?? Child(parts, field.Name);
-                        child.SetActive(!HiddenObjectFields.Contains(type.Name + "." + field.Name) && !HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name));
-                        if (HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered)) Hovered(child, component, hovered[0], hovered[1]);
+                        child.SetActive(!Hidden(type, component, field));
+                        if (HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered))
+                        {
+                            HitTarget(child, hovered[0], component, hovered[1]);
+                            if (child.GetComponent<Collider>() == null) child.AddComponent<BoxCollider>();
+                        }
                         field.SetValue(component, child);
                     }
                     else if (named && field.FieldType.IsArray)
                     {
-                        // a list of objects inside the prefab (its icons, a menu's overlays): a blank child of each name (its part of the list's type)
+                        // a list of objects inside the prefab (its icons, a menu's overlays, a window's dialogs): a blank child of each name (its
+                        // part of the list's type), hidden where the prefab holds them hidden
                         Type elementType = field.FieldType.GetElementType();
                         Array list = Array.CreateInstance(elementType, prefabComponents.Length);
                         for (int i = 0; i < list.Length; i++)
                         {
                             GameObject child = Child(root, prefabComponents[i]);
+                            if (Hidden(type, component, field)) child.SetActive(false);
                             list.SetValue(elementType == typeof(GameObject) ? child : (object)(child.GetComponent(elementType) ?? child.AddComponent(elementType)), i);
                         }
                         field.SetValue(component, list);
@@ -752,6 +758,12 @@ namespace VRMeeting
             made.Filling.Remove(component);
         }
 
+        // Whether the prefab holds the field's object (or objects) hidden until the code shows it (HiddenObjectFields).
+        private static bool Hidden(Type declaring, Component component, FieldInfo field)
+        {
+            return HiddenObjectFields.Contains(declaring.Name + "." + field.Name) || HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name);
+        }
+
         // Where a component's parts sit: inside its root object (RootObjectFields), its own child of that name; else on its own object.
         private static Transform PartsHolder(Component component)
         {
@@ -814,10 +826,7 @@ namespace VRMeeting
             if (target != null && target.GetType().GetMethod(methods[0], new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
             {
                 // a hit target: the collider that the laser pointer hits, whose interactable's press calls the method
-                var hit = holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
-                hit.buttonPressDownEvents = hit.buttonPressDownEvents ?? new CommonComponent.ButtonPressWithControllerInfoEvent();
-                UnityEditor.Events.UnityEventTools.AddPersistentListener(hit.buttonPressDownEvents, (UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>)
-                    Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>), target, methods[0]));
+                var hit = HitTarget(holder, nameof(CommonComponent.HoverInteractable.buttonPressDownEvents), target, methods[0]);
                 // the field's part on it: its collider, its interactable, or a button that it is (filled as the prefab's)
                 Component collider = holder.GetComponent<Collider>() ?? holder.AddComponent(field.FieldType == typeof(GameObject) || field.FieldType == hit.GetType() ? typeof(BoxCollider) : field.FieldType);
                 if (!(collider is Collider)) Fill(collider, root, made);
@@ -874,16 +883,16 @@ namespace VRMeeting
             return holder.GetComponent<UnityEngine.UI.Button>() ?? holder.AddComponent<UnityEngine.UI.Button>();
         }
 
-        // The object's hit target (a collider and its interactable) whose hover event calls the component's method.
-        private static void Hovered(GameObject holder, Component component, string hoverEvent, string method)
+        // The object's hit target (its interactable) whose event of that name (its press, a hand's hover) calls the target's method.
+        private static CommonComponent.HoverInteractable HitTarget(GameObject holder, string hitEvent, Component target, string method)
         {
             var hit = holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
-            FieldInfo hover = typeof(CommonComponent.HoverInteractable).GetField(hoverEvent);
-            var hovered = (CommonComponent.HoverEvent)hover.GetValue(hit) ?? new CommonComponent.HoverEvent();
-            hover.SetValue(hit, hovered);
-            UnityEditor.Events.UnityEventTools.AddPersistentListener(hovered, (UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>)
-                Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>), component, method));
-            if (holder.GetComponent<Collider>() == null) holder.AddComponent<BoxCollider>();
+            FieldInfo field = typeof(CommonComponent.HoverInteractable).GetField(hitEvent);
+            var listeners = (UnityEngine.Events.UnityEvent<CommonComponent.Hand, CommonComponent.InputInfo>)(field.GetValue(hit) ?? Activator.CreateInstance(field.FieldType));
+            field.SetValue(hit, listeners);
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(listeners, (UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>)
+                Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>), target, method));
+            return hit;
         }
 
         // The toggle's change calls the method of the target: with the toggle's value, or a method without it.
