@@ -139,7 +139,7 @@ namespace Program.Tests
         }
 
         // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); the menu's
-        // palette shows its colours; a colour picked in the palette is applied to it and to another avatar picked after it, and the user's confirming saves it on the backend (its
+        // palette shows its colours (and no other swatch); a colour picked in the palette is applied to it and to another avatar picked after it, and the user's confirming saves it on the backend (its
         // record updated, then set as the avatar in use): the next start builds it with that colour, its choice shows it
         // (marked in the palette, worn by the self avatar), and a plain confirm there keeps it in the saved record.
         [Fact]
@@ -153,8 +153,8 @@ namespace Program.Tests
             Assert.Equal(AvatarType.Vrm, controller.GetComponent<AvatarBase>().Type);
 
             var menu = Menu<AvatarSelectionMenuController>("AvatarSetupState");
-            var swatches = AppSession.Part<Transform>(menu, "colorPaletteRoot").Cast<Transform>().Select(button => button.GetComponent<Image>());
-            Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors.Select(ColorUtility.ToHtmlStringRGB), swatches.Select(image => image == null ? "none" : ColorUtility.ToHtmlStringRGB(image.color)));
+            var swatches = menu.GetComponentsInChildren<Image>();
+            Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors.Select(ColorUtility.ToHtmlStringRGB), swatches.Select(image => ColorUtility.ToHtmlStringRGB(image.color)));
             AppSession.Part<Transform>(menu, "colorPaletteRoot").GetChild(5).GetComponent<Button>().onClick.Invoke();
             Assert.Equal(new AvatarSelectionMenuModel().AvatarClothColors[5], controller.ClothColor);
             Press(menu, "AvatarSelected5");

@@ -104,7 +104,8 @@ namespace Program.Tests
         }
 
         // Job 39: the host opens the roles panel from the control bar, opens Bob's lock dialog and presses its mic lock: Bob's
-        // client gets the mute message and the backend keeps it; the room's mic lock mutes everyone and is kept as the room's.
+        // client gets the mute message and the backend keeps it, and Bob's row shows its lock icon alone (none before, none once
+        // pressed again); the room's mic lock mutes everyone and is kept as the room's.
         [Fact]
         public void HostLocksAParticipantsMicAndMutesTheRoomFromTheRolesPanel()
         {
@@ -112,6 +113,9 @@ namespace Program.Tests
             BobJoins();
             int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
             var panel = OpenRolesPanel(2);
+            Func<string[]> icons = () => AppSession.Part<IndividualLockStateCtrl>(Row(panel, "bob-id"), "lockStateCtrl").GetComponentsInChildren<Transform>()
+                .Where(part => part.name.EndsWith("Icon")).Select(part => part.name).ToArray();
+            Assert.Empty(icons());
 
             var dialog = OpenLockDialog(panel, "bob-id");
             Assert.True(dialog.IsOpened);
@@ -119,6 +123,12 @@ namespace Program.Tests
             session.RunUntil(() => backend.GetUserLock(RoomToken, "bob-id", "mute"), "Bob's mic lock is not kept");
             Assert.False(backend.GetUserLock(RoomToken, "bob-id", "lockTeleport"));
             Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => m.Contains("bob-id"));
+            session.RunUntil(() => icons().Length > 0, "Bob's row shows no lock");
+            Assert.Equal(new[] { "muteIcon" }, icons());
+            LockSwitch(dialog, HostControlCommand.LockUseMic).onClick.Invoke();
+            session.RunUntil(() => !backend.GetUserLock(RoomToken, "bob-id", "mute"), "Bob's mic lock is not taken off");
+            EngineHost.RunFrames(5);
+            Assert.Empty(icons());
 
             LockSwitch(AppSession.Part<Transform>(panel, "lockBtnRoot"), HostControlCommand.LockUseMic).onClick.Invoke();
             session.RunUntil(() => backend.GetHostControlData(RoomToken) != null

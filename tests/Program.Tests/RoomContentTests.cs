@@ -324,7 +324,8 @@ namespace Program.Tests
         // Job 34: a board made from the whiteboard panel keeps two strokes drawn in a row with the window's pen (pressed once), on
         // the backend, and each finished stroke is sent to the room; the board holds the line being drawn from its start. With the
         // pen, the window's option menu button opens the pen's options (a colour sets the pen's, the eraser puts it in erase
-        // mode); the window's clear asks first: cancelled, the strokes stay; confirmed, the backend's are gone and the room is told.
+        // mode); the window's clear asks first (its dialog's buttons show only then): cancelled, the strokes stay; confirmed, the
+        // backend's are gone and the room is told.
         [Fact]
         public void WhiteboardMadeFromThePanelKeepsTwoStrokesDrawnWithThePen()
         {
@@ -333,7 +334,9 @@ namespace Program.Tests
             var window = CreateWhiteboard();
             var dialog = AppSession.Part<GameObject>(window, "ClearWhiteboardCanvasDialog");
             var blocker = AppSession.Part<GameObject>(window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardDialogController>(true), "blocker");
+            var buttons = new[] { "ConfirmBtnClick", "CancelBtnClick" }.Select(button => AppSession.Part<GameObject>(window, button)).ToArray();
             Assert.Equal((false, false), (dialog.activeSelf, blocker.activeSelf));
+            Assert.DoesNotContain(buttons, button => button.activeInHierarchy);
             DrawStroke(window);
             DrawStroke(window, -0.2f);
             long boardId = Assert.Single(backend.GetWhiteboards(RoomToken)).Key;
@@ -353,6 +356,7 @@ namespace Program.Tests
 
             MeetingPlatformTests.Click(window, "OpenClearCanvasDialogClick");
             Assert.Equal((true, true), (dialog.activeSelf, blocker.activeSelf));
+            Assert.All(buttons, button => Assert.True(button.activeInHierarchy));
             MeetingPlatformTests.Click(window, "CancelBtnClick");
             EngineHost.RunFrames(60);
             Assert.Equal((false, false), (dialog.activeSelf, blocker.activeSelf));

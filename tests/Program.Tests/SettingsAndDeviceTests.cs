@@ -119,26 +119,30 @@ namespace Program.Tests
         }
 
         // Job 50: in a viewer room the guided tutorial opens at the entry and leads through its sections (welcome, menu, tools,
-        // map, calendar, complete), each page's button pressed as it shows (a page gone shows neither its OK nor its cancel); it
+        // map, calendar, complete), each page's button pressed as it shows (its skip and its text show only on a page that offers
+        // it; a page gone shows neither its OK nor its cancel); it
         // is kept as taught only once the last is done; the settings help page's Tutorial button starts it again.
         [Fact]
         public void ViewerTutorialLeadsThroughItsSectionsInAViewerRoom()
         {
             Boot();
             IntoRoom();
-            int pages = 0;
+            int pages = 0, skips = 0;
             ViewerVfbTutorialPanelGeneralController page;
             while ((page = UnityEngine.Object.FindObjectsOfType<ViewerVfbTutorialPanelGeneralController>().SingleOrDefault(p => p.IsUiVisible)) != null)
             {
                 Assert.False(VRMeetingDataManager.instance.PersonalSavedData.CurrentData.setting.viewerModeActionTutorial);
                 Assert.True(AppSession.Part<GameObject>(page, "ConfirmButtonClick").activeInHierarchy);
+                bool skip = AppSession.Part<GameObject>(page, "cancelButtonRoot").activeSelf;
+                Assert.Equal((skip, skip), (AppSession.Part<GameObject>(page, "CancelButtonClick").activeInHierarchy, AppSession.Part<GameObject>(page, "cancelButtonText").activeInHierarchy));
+                skips += skip ? 1 : 0;
                 MeetingPlatformTests.Click(page, "ConfirmButtonClick");
                 pages++;
                 session.RunUntil(() => !page.IsUiVisible, "the page stayed");
                 Assert.False(AppSession.Part<GameObject>(page, "ConfirmButtonClick").activeInHierarchy || AppSession.Part<GameObject>(page, "CancelButtonClick").activeInHierarchy);
                 EngineHost.RunFrames(40);
             }
-            Assert.Equal(21, pages);
+            Assert.Equal((21, 5), (pages, skips));
             Assert.True(session.Logged("[ViewerVfbTutorial::Complete_Start] Confirm click"), session.Trace());
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"viewerModeActionTutorial\":true"), "the tutorial was not kept as taught");
 

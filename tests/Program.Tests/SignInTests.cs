@@ -96,7 +96,7 @@ namespace Program.Tests
         }
 
         // Job 3: the sign-out button of the viewer's lobby asks in the message dialog, whose cancel closes it with its buttons and
-        // texts; asked again and confirmed, the account is signed out (its device taken off the backend) and the app goes back to the sign-in.
+        // texts (none show while it is closed); asked again and confirmed, the account is signed out (its device taken off the backend) and the app goes back to the sign-in.
         [Fact]
         public void SignOutFromTheLobbyGoesBackToTheSignIn()
         {
@@ -108,13 +108,17 @@ namespace Program.Tests
             System.Func<VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController> dialog = () => VRMeeting2DMenuManager.instance.GetViewerCommonDialog();
             System.Func<bool[]> shown = () => new[] { dialog().IsDialogDisplaying, dialog().confirmBtn.activeInHierarchy, dialog().cancelBtn.activeInHierarchy,
                 dialog().message.gameObject.activeInHierarchy, dialog().title.gameObject.activeInHierarchy };
+            System.Func<string[]> texts = () => dialog().GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(text => text.text).Where(text => text != "").ToArray();
 
             Assert.Equal(new[] { false, false, false, false, false }, shown());
+            Assert.Empty(texts());
             quit.onClick.Invoke();
             Assert.Equal(new[] { true, true, true, true, true }, shown());
+            Assert.Subset(new HashSet<string>(texts()), new HashSet<string> { "Sign out", "Cancel", "Don't show this again" });
             RoomContentTests.Press(dialog(), "cancelBtn");
             session.RunUntil(() => !dialog().IsDialogDisplaying, "the dialog stayed");
             Assert.Equal(new[] { false, false, false, false, false }, shown());
+            Assert.Empty(texts());
 
             quit.onClick.Invoke();
             RoomContentTests.Press(dialog(), "confirmBtn");
@@ -124,8 +128,8 @@ namespace Program.Tests
             Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
         }
 
-        // Job 3: the viewer lobby's options menu is closed until the user's selfie is pressed, which opens it; pressing the
-        // selfie again closes it, and so does its close option.
+        // Job 3: the viewer lobby's options menu is closed until the user's selfie is pressed, which opens it with each button
+        // labelled with its option's name; pressing the selfie again closes it, and so does its close option.
         [Fact]
         public void TheLobbysSelfieOpensAndClosesTheOptionsMenu()
         {
@@ -138,6 +142,8 @@ namespace Program.Tests
 
             selfie.onClick.Invoke();
             Assert.True(close.gameObject.activeInHierarchy);
+            Assert.Equal(new[] { "Close", "Avatar", "Settings", "Sign out", "Send log" }, Enumerable.Range(0, 5)
+                .Select(option => AppSession.Part<UnityEngine.UI.Button>(menu, "ButtonClick" + option).GetComponentInChildren<TMPro.TextMeshProUGUI>()?.text));
             selfie.onClick.Invoke();
             Assert.False(close.gameObject.activeInHierarchy);
             selfie.onClick.Invoke();

@@ -205,6 +205,8 @@ namespace VRMeeting
             { "PDSPanelFileBrowserSingleFileGoPoolController.singleFileTemplate", new[] { "PDSPanelFileBrowserSingleFileController", "PDSPanelFileBrowserSingleFileView" } },
             // the shared image is shown on the renderer's own mesh, which the renderer finds (its serialized one left empty)
             { "SyncImageRenderer.meshRenderer", null },
+            // the avatar palette's colour button, a prefab of its own that the menu's template holds (avatarSelectionMenuPrefab)
+            { "AvatarSelectionMenuView.colorButtonPrefab", null },
         };
 
         // The units that a prefab holds each with its own serialized value, by "ComponentType.fieldName" (a list field: the list of
@@ -449,7 +451,9 @@ namespace VRMeeting
         // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
         // buttons inside controlDialogRoot, which the more button shows and hides; the sync menu's wedges that the language tables
         // name no key for hold their labels' text; the viewer's content window item holds an icon for each content type (blank, named
-        // after its type), which it shows by its window's type.
+        // after its type), which it shows by its window's type. By a component's type (in each prefab holding it, set after its
+        // buttons): the viewer lobby's options menu holds a label in each button, which names its option (OptionsMenuButtons) by a
+        // text of the language tables.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -469,17 +473,27 @@ namespace VRMeeting
                 .GetField("contentIconTextures", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item.GetComponent<NoneVR.UICanvas.ViewerContentWindowItemView>(),
                     Enumerable.Range(0, (int)NoneVR.UICanvas.ContentItemType.Size).Select(type => Sprite.Create(new Texture2D(1, 1) { name = ((NoneVR.UICanvas.ContentItemType)type).ToString() },
                         new Rect(0, 0, 1, 1), Vector2.zero)).ToArray()) },
+            { "LoginOptionsMenuController", menu =>
+                {
+                    var options = menu.GetComponent<NoneVR.LoginOptionsMenuController>();
+                    string[] keys = { "STRING_MessageMenu_Btn_Close", "STRING_SettingsMenu_General_Avatar", "STRING_SettingsMenu_Title",
+                        "STRING_MessageMenu_Btn_SignOut", "STRING_Viewer_SettingMenu_Btn_SendLog" };
+                    typeof(NoneVR.LoginOptionsMenuController).GetField("buttonTextKeys", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(options, keys);
+                    typeof(NoneVR.LoginOptionsMenuController).GetField("buttonTexts", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(options,
+                        PartsHolder(options).Cast<Transform>().Select(button => Child(button, "label").AddComponent<TMPro.TextMeshProUGUI>()).ToArray());
+                    options.OnLanguageChange();
+                } },
         };
 
         // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
         // code shows and hides as a whole, which holds the component's other parts and its buttons (PressedMethods, ClickedMethods,
-        // ValueUnits). Only these: an object of such a name is often shared by several components of a template (the lobby canvas's,
-        // the agenda's and the room canvas's uiRoot), whose parts it would hide with any one of them; the viewer lobby's options menu
-        // sits on its own object.
+        // ValueUnits; of a list of dialogs, its dialog holds them). Only these: an object of such a name is often shared by several
+        // components of a template (the lobby canvas's, the agenda's and the room canvas's uiRoot), whose parts it would hide with any
+        // one of them; the viewer lobby's options menu sits on its own object.
         private static readonly HashSet<string> RootObjectFields = new HashSet<string>
         {
             "CommonMessageDlgCanvasController.UIRoot", "ViewerVfbTutorialPanelGeneralController.uiRoot", "CommonDialogCtrl.dialogRoot",
-            "LoginOptionsMenuController.uiRoot",
+            "LoginOptionsMenuController.uiRoot", "IndividualLockStateCtrl.dialogRoot", "PDSContentWindowWhiteboardDialogController.dialogs",
         };
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own;
@@ -616,11 +630,12 @@ namespace VRMeeting
                     {
                         // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's
                         if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, parts, method); continue; }
-                        GameObject holder = Child(parts, method.Substring(2));
+                        GameObject holder = Child(PartHolder(component, parts, method.Substring(2)), method.Substring(2));
                         if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
                         else ClickButton(holder, component, method, root);
                     }
                 }
+                if (AssetValues.TryGetValue(type.Name, out Action<GameObject> values)) values(component.gameObject);
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (field.IsInitOnly || field.IsNotSerialized || !field.IsPublic && !field.IsDefined(typeof(SerializeField), true)
@@ -682,7 +697,7 @@ namespace VRMeeting
                         Array list = Array.CreateInstance(elementType, prefabComponents.Length);
                         for (int i = 0; i < list.Length; i++)
                         {
-                            GameObject child = Child(root, prefabComponents[i]);
+                            GameObject child = (component.transform.Find(prefabComponents[i]) ?? Child(root, prefabComponents[i]).transform).gameObject;
                             if (Hidden(type, component, field)) child.SetActive(false);
                             list.SetValue(elementType == typeof(GameObject) ? child : (object)(child.GetComponent(elementType) ?? child.AddComponent(elementType)), i);
                         }
@@ -716,7 +731,7 @@ namespace VRMeeting
                         if (own.Length == 0 && elementType.Assembly != typeof(Component).Assembly) own = component.GetComponentsInChildren(elementType, true);
                         Array list = Array.CreateInstance(elementType, elementType == typeof(MonoBehaviour) ? 0 : Math.Max(1, own.Length));
                         if (own.Length > 0) Array.Copy(own, list, own.Length);
-                        else if (list.Length > 0) list.SetValue(Made(elementType, field.Name, root, component.transform == root ? null : component.gameObject, made), 0);
+                        else if (list.Length > 0) list.SetValue(Made(elementType, field.Name, root, parts == root ? null : parts.gameObject, made), 0);
                         field.SetValue(component, list);
                     }
                     else if (field.FieldType == typeof(Material))
@@ -738,7 +753,7 @@ namespace VRMeeting
                         // A part named after an object of the prefab and its type (moviePlaneRenderer) is that object's own.
                         string owner = field.Name.EndsWith(field.FieldType.Name) ? field.Name.Substring(0, field.Name.Length - field.FieldType.Name.Length) : "";
                         Transform namedChild = parts.Find(field.Name) ?? component.transform.Find(field.Name) ?? root.Find(field.Name) ?? (owner.Length > 0 ? root.Find(owner) : null);
-                        GameObject child = namedChild != null ? namedChild.gameObject : Child(parts, field.Name);
+                        GameObject child = namedChild != null ? namedChild.gameObject : Child(PartHolder(component, parts, field.Name), field.Name);
                         Type partType = field.FieldType.IsAbstract ? EnginePart(field.FieldType) : field.FieldType;
                         Component part = field.FieldType == typeof(Transform) ? child.transform : child.GetComponent(partType) ?? child.AddComponent(partType);
                         if (part is Renderer renderer && renderer.sharedMaterial == null)
@@ -764,18 +779,32 @@ namespace VRMeeting
             return HiddenObjectFields.Contains(declaring.Name + "." + field.Name) || HiddenObjectFields.Contains(component.GetType().Name + "." + field.Name);
         }
 
-        // Where a component's parts sit: inside its root object (RootObjectFields), its own child of that name; else on its own object.
+        // Where a component's parts sit (a view's: its controller's): inside its root object (RootObjectFields), its own child of that
+        // name (of a list of dialogs: its dialog, which PrefabFields names); else on its own object.
         private static Transform PartsHolder(Component component)
         {
-            for (Type type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+            Component owner = component is Menu.MenuView ? component.GetComponent<Menu.MenuController>() ?? component : component;
+            for (Type type = owner.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
             {
                 string field = RootObjectFields.FirstOrDefault(name => name.StartsWith(type.Name + "."));
                 if (field != null)
                 {
-                    return Child(component.transform, field.Substring(type.Name.Length + 1)).transform;
+                    return Child(component.transform, PrefabFields.TryGetValue(field, out string[] dialogs) ? dialogs[0] : field.Substring(type.Name.Length + 1)).transform;
                 }
             }
             return component.transform;
+        }
+
+        // Where a dialog's part (a text, a toggle, a button) sits: inside the object of its component or of the one beside it that the
+        // code shows and hides with it, the one whose name begins with the part's first word (confirmBtnText in confirmBtn,
+        // extendCheckToggle in extendFieldRoot); else in the dialog's root.
+        private static Transform PartHolder(Component component, Transform parts, string part)
+        {
+            string word = new string(part.TakeWhile((letter, i) => i == 0 || char.IsLower(letter)).ToArray());
+            string owner = parts == component.transform ? null : component.GetComponents<Component>().SelectMany(c => c.GetType().GetFields(BindingFlags.Instance
+                | BindingFlags.Public | BindingFlags.NonPublic)).Select(f => f.FieldType == typeof(GameObject) ? f.Name : null)
+                .FirstOrDefault(name => name != null && name != part && name != parts.name && name.StartsWith(word, StringComparison.OrdinalIgnoreCase));
+            return owner == null ? parts : Child(parts, owner).transform;
         }
 
         // A unit of the prefab that the code clones: a child with the components named, its references filled within it.
@@ -966,8 +995,9 @@ namespace VRMeeting
         private static Component Made(Type fieldType, string name, Transform root, GameObject holder, Parts made)
         {
             Type type = fieldType.IsAbstract ? Concrete(fieldType, name) : fieldType;
-            // A plain widget behind an I-named base, and a button, is a part of its own for each field, as an engine part is.
-            bool ownPart = type != null && (fieldType.IsAbstract && fieldType.Name == "I" + type.Name || typeof(CommonComponent.IVRButton).IsAssignableFrom(type));
+            // A plain widget behind an I-named base, a button and an engine part (a list's text) is a part of its own for each field.
+            bool ownPart = type != null && (fieldType.IsAbstract && fieldType.Name == "I" + type.Name || typeof(CommonComponent.IVRButton).IsAssignableFrom(type)
+                || type.Assembly == typeof(Component).Assembly);
             Component component;
             if (!ownPart)
             {

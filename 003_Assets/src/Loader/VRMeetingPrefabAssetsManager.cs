@@ -141,10 +141,10 @@ namespace VRMeeting
                     {
                         GameObject template = MenuButtons.Wire(Get(nameof(avatarSelectionMenuPrefab), "AvatarSelectionMenuController", "AvatarSelectionMenuView"),
                             "OnAvatarSelected/8", "OnGenderSelected", "OnConfirmButtonClicked", "OnRecalibrateButtonClicked");
-                        // the palette's colour button, cloned for each colour, with its image (which shows the colour) and its selected mark, hidden
-                        Transform colorButton = template.transform.Find("colorButtonPrefab");
-                        if (colorButton.GetComponent<UnityEngine.UI.Image>() == null) colorButton.gameObject.AddComponent<UnityEngine.UI.Image>();
-                        PrefabTemplates.Child(colorButton, "Selected").SetActive(false);
+                        // the palette's colour button, a prefab of its own cloned for each colour, with its image (which shows the colour) and its selected mark, hidden
+                        GameObject colorButton = Get("colorButtonPrefab", "UnityEngine.UI.Button", "UnityEngine.UI.Image");
+                        PrefabTemplates.Child(colorButton.transform, "Selected").SetActive(false);
+                        SetSerialized(template.GetComponent<Menu.AvatarSelectionMenuView>(), "colorButtonPrefab", colorButton.GetComponent<UnityEngine.UI.Button>());
                         return template;
                     }
                 }
