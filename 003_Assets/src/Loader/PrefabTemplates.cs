@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace VRMeeting
@@ -349,8 +350,10 @@ namespace VRMeeting
             { "InviteToJoinMenuView.acceptButton", new[] { "OnAcceptButtonClicked" } },
         };
 
-        // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
-        // by component type (or a base type): one button a method, each on the component's child named after the method without "On".
+        // The buttons of a prefab that its inspector wires to the component's methods, by component type (or a base type): one button a
+        // method, the object of the field that holds it (of the component or of the view or controller beside it, named after the
+        // method: Holds), else the component's child named after the method without "On"; a hover method ("On...HoverEnter", "Exit")
+        // on that object, or the child named without "On" and its hover word, as a pointer or a hand enters or leaves it.
         public static readonly Dictionary<string, string[]> ClickedMethods = new Dictionary<string, string[]>
         {
             { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick", "OnSeparateGroupBtnClick", "OnClearObjectBtnClick" } },
@@ -400,6 +403,14 @@ namespace VRMeeting
             { "HeightInformationMenuController", new[] { "OnConfirmButtonClicked" } },
             { "NewLobbyAvatarCreatorMenuController", new[] { "OnSaveBtnClick" } },
             { "NewLobbyCalendarController", new[] { "OnPreviousMonthBtnPressed", "OnNextMonthBtnPressed", "OnGoBackTodayBtbPressed" } },
+            // the room's content windows: their status bars, the transform bar, the web, movie, PPT, 360 and whiteboard windows
+            // the room's notes and captures, the speech to text notes and the model's adjusters
+            // the room's panels and tools: placed objects, saved contents, the virtual desktop, host control, the sync menu's centre
+            // the room's places: the minimap, the portals, the bulletin and the signage
+            // the settings menus and the viewer's settings panel
+            // the viewer's canvases: the control bar's hovers, the private talk list, the lobby's login, settings and avatar canvases
+            // the sign-in screens, the legal pages, the profile panel, the keyboards, the height and posture menus, the roles panel
+            // the dashboard, the send-log canvas, the survival guide, the building switch and the public spaces
         };
 
         // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (a GameObject
@@ -608,16 +619,22 @@ namespace VRMeeting
             {
                 AddMenuView(component, root, made);
             }
+            // the press handlers of ClickedMethods (its own and those beside it) whose button one of its fields holds
+            string[] besideClicked = component.GetComponents<Component>().SelectMany(ClickedOf).Where(method => !method.Contains("Hover") && !method.Contains("/")).ToArray();
             for (Type type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
             {
                 if (ClickedMethods.TryGetValue(type.Name, out string[] clicked))
                 {
                     foreach (string method in clicked)
                     {
-                        // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's
+                        // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's; a button that a
+                        // field holds is wired as the field is filled, a hover on its object
                         if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, parts, method); continue; }
-                        GameObject holder = Child(parts, method.Substring(2));
-                        if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
+                        FieldInfo buttonField = ButtonFields(component).FirstOrDefault(field => Holds(field, method));
+                        if (buttonField != null && !method.Contains("Hover")) continue;
+                        GameObject holder = Child(parts, buttonField?.Name ?? Regex.Replace(method.Substring(2), "Hover(Enter|Exit)$", ""));
+                        if (method.Contains("Hover")) Hovered(holder, component, method, root);
+                        else if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
                         else ClickButton(holder, component, method, root);
                     }
                 }
@@ -628,10 +645,10 @@ namespace VRMeeting
                     {
                         continue;
                     }
-                    string[] pressedMethods;
-                    if (PressedMethods.TryGetValue(type.Name + "." + field.Name, out pressedMethods))
+                    string[] pressedMethods = IsButtonField(field) ? besideClicked.Where(method => Holds(field, method)).ToArray() : new string[0];
+                    if (PressedMethods.TryGetValue(type.Name + "." + field.Name, out string[] fieldMethods) || pressedMethods.Length > 0)
                     {
-                        field.SetValue(component, WiredButtons(component, field, pressedMethods, root, made));
+                        field.SetValue(component, WiredButtons(component, field, fieldMethods ?? pressedMethods, root, made));
                         continue;
                     }
                     string[] prefabComponents;
@@ -756,6 +773,56 @@ namespace VRMeeting
                 }
             }
             made.Filling.Remove(component);
+        }
+
+        // The ClickedMethods handlers of the component's type and its bases.
+        private static IEnumerable<string> ClickedOf(Component component)
+        {
+            for (Type type = component?.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+                if (ClickedMethods.TryGetValue(type.Name, out string[] clicked)) foreach (string method in clicked) yield return method;
+        }
+
+        // The unset button fields (an object, a button, a toggle, an interact button) of the component and of those beside it (a view's, its controller's).
+        private static IEnumerable<FieldInfo> ButtonFields(Component component)
+        {
+            foreach (Component beside in component.GetComponents<Component>())
+                for (Type type = beside?.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
+                    foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (IsButtonField(field) && field.GetValue(beside) as UnityEngine.Object == null)
+                            yield return field;
+        }
+
+        private static bool IsButtonField(FieldInfo field)
+        {
+            return field.FieldType == typeof(GameObject) || field.FieldType == typeof(UnityEngine.UI.Button) || field.FieldType == typeof(UnityEngine.UI.Toggle)
+                || field.FieldType.IsAssignableFrom(typeof(Menu.InteractionMenu.InteractButton)) && field.FieldType != typeof(MonoBehaviour);
+        }
+
+        // Whether the field holds the handler's button: named after the handler without "On" and its press or hover word, with or
+        // without "Btn", "Button" or "ButtonObject" (any case; a button's pressed twin with "Pressed").
+        private static bool Holds(FieldInfo field, string method)
+        {
+            string button = Regex.Replace(method.Substring(2), "(Clicked|Click|Pressed|Press|Changed|HoverEnter|HoverExit)$", "");
+            return new[] { "", "Btn", "Button", "ButtonObject" }.Any(suffix => string.Equals(Regex.Replace(field.Name, "(?<=.)Pressed$", ""),
+                button + suffix, StringComparison.OrdinalIgnoreCase));
+        }
+
+        // A hover handler on the object: its pointer's enter or exit on a 2D canvas, else the first hand's enter or the last's exit.
+        private static void Hovered(GameObject holder, Component component, string method, Transform root)
+        {
+            Component target = Target(component, method, root);
+            bool enter = method.EndsWith("Enter");
+            if (root.GetComponent<Canvas>() != null || root is RectTransform || component.GetComponent<NoneVR.UICanvas.ViewerModeCanvasController>() != null)
+            {
+                var trigger = holder.GetComponent<UnityEngine.EventSystems.EventTrigger>() ?? holder.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+                var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = enter ? UnityEngine.EventSystems.EventTriggerType.PointerEnter : UnityEngine.EventSystems.EventTriggerType.PointerExit };
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(entry.callback,
+                    (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+                trigger.triggers.Add(entry);
+                return;
+            }
+            HitTarget(holder, enter ? "firstHandHoverEnterEvents" : "lastHandHoverExitEvents", target, method);
+            if (holder.GetComponent<Collider>() == null) holder.AddComponent<BoxCollider>();
         }
 
         // Whether the prefab holds the field's object (or objects) hidden until the code shows it (HiddenObjectFields).
@@ -890,8 +957,11 @@ namespace VRMeeting
             FieldInfo field = typeof(CommonComponent.HoverInteractable).GetField(hitEvent);
             var listeners = (UnityEngine.Events.UnityEvent<CommonComponent.Hand, CommonComponent.InputInfo>)(field.GetValue(hit) ?? Activator.CreateInstance(field.FieldType));
             field.SetValue(hit, listeners);
-            UnityEditor.Events.UnityEventTools.AddPersistentListener(listeners, (UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>)
-                Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>), target, method));
+            if (target.GetType().GetMethod(method, Type.EmptyTypes) != null)
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(listeners, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+            else
+                UnityEditor.Events.UnityEventTools.AddPersistentListener(listeners, (UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>)
+                    Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<CommonComponent.Hand, CommonComponent.InputInfo>), target, method));
             return hit;
         }
 
