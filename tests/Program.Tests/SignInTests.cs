@@ -95,8 +95,9 @@ namespace Program.Tests
             Assert.DoesNotContain(session.LogLines(logged), l => l.StartsWith("Exception") && l.Contains("WebView"));
         }
 
-        // Job 3: the sign-out button of the viewer's lobby asks in the message dialog, whose cancel closes it with its buttons and
-        // texts (none show while it is closed); asked again and confirmed, the account is signed out (its device taken off the backend) and the app goes back to the sign-in.
+        // Job 3: the sign-out button of the viewer's lobby asks in the message dialog (the PC's, not the phone's portrait one), whose
+        // cancel closes it with its buttons and texts (none show while it is closed); asked again and confirmed, the account is signed
+        // out (its device taken off the backend) and the app goes back to the sign-in.
         [Fact]
         public void SignOutFromTheLobbyGoesBackToTheSignIn()
         {
@@ -112,7 +113,9 @@ namespace Program.Tests
 
             Assert.Equal(new[] { false, false, false, false, false }, shown());
             Assert.Empty(texts());
+            var landscape = dialog();
             quit.onClick.Invoke();
+            Assert.Same(landscape, dialog());
             Assert.Equal(new[] { true, true, true, true, true }, shown());
             Assert.Subset(new HashSet<string>(texts()), new HashSet<string> { "Sign out", "Cancel", "Don't show this again" });
             RoomContentTests.Press(dialog(), "cancelBtn");
