@@ -345,7 +345,8 @@ namespace Program.Tests
 
         // Job 41: in the org's space that the admin console lists me as the owner of, the roles panel's option menu opens the
         // assemble-group panel, which lists Bob by his admin-console name; "select all" picks him and "assemble" asks to go on (the
-        // empty scene has no floor to place him on), and once confirmed the panel opened again shows him being assembled.
+        // empty scene has no floor to place him on), and once confirmed the panel opened again shows him being assembled. Before,
+        // "deselect" and "clear all" each take the pick off again.
         [Fact]
         public void HostAssemblesAGroupFromTheRolesPanel()
         {
@@ -362,6 +363,12 @@ namespace Program.Tests
 
             Click(assemble, "SelectAllBtnClick");
             Assert.True(bob.IsSelected);
+            Click(assemble, "DeselectBtnClick");
+            Assert.False(bob.IsSelected);
+            Click(assemble, "SelectAllBtnClick");
+            Click(assemble, "ClearAllBtnClick");
+            Assert.False(bob.IsSelected);
+            Click(assemble, "SelectAllBtnClick");
             Click(assemble, "AssembleBtnClick");
             var limitedSpace = AppSession.Part<AssembleGroupPopupDialogController>(assemble, "limitedSpaceDialogController");
             Click(limitedSpace, "ConfirmBtnClick");

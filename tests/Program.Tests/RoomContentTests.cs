@@ -45,7 +45,8 @@ namespace Program.Tests
         private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
         // Job 27: the room owner picks a visible group in the placed objects panel: the room's display group is saved on the
-        // backend and sent to the room; another user's change that comes in is applied to the room.
+        // backend and sent to the room; another user's change that comes in is applied to the room. The panel's performance
+        // switch shows the frame-rate info on the room's canvas, and hides it again.
         [Fact]
         public void DisplayGroupPickedInThePlacedObjectsPanelIsSavedAndOthersChangesApplied()
         {
@@ -63,10 +64,19 @@ namespace Program.Tests
                 (int)NetworkTargets.OTHERS, (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageChangeRoomDisplayGroupEvent,
                 SerializationHelper<VRMeetingMultiplayerChangeRoomDisplayGroupMessage>.SerializeToBytes(new VRMeetingMultiplayerChangeRoomDisplayGroupMessage("bob-id", 1, "Group2")));
             session.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group2", "Bob's display group");
+
+            var placed = UnityEngine.Object.FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
+            var fps = AppSession.Part<GameObject>(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.OnlineRoomStateCanvasView>(), "fpsInfoGo");
+            Assert.False(fps.activeSelf);
+            Press(placed, "switchShowingPerfInfoOffBtn");
+            Assert.True(fps.activeSelf);
+            Press(placed, "switchShowingPerfInfoOnBtn");
+            Assert.False(fps.activeSelf);
         }
 
         // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage, each in the list of its
-        // category: the documents first, the pictures under their tab.
+        // category: the documents first, the pictures under their tab. Its upload hint, which the user has not closed yet, opens
+        // the web page window (where files are uploaded) and closes for good: the account's saved data keeps it closed.
         [Fact]
         public void FileBrowserListsTheAccountsFiles()
         {
@@ -78,6 +88,12 @@ namespace Program.Tests
             Assert.Equal(new[] { "spec.pdf" }, Listed(panel));
             ShowCategory(session, panel, "image");
             Assert.Equal(new[] { "photo.jpg" }, Listed(panel));
+
+            var hint = panel.GetComponentInChildren<PDSPanelFileBrowserHintController>();
+            MeetingPlatformTests.Click(hint, "HintTextClick");
+            session.RunUntil(() => !hint.gameObject.activeSelf, "the hint closed", 20000);
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>());
+            session.RunUntil(() => (backend.GetPersonalData("alice-id") ?? "").Contains("\"ClosedUploadFileHint\":true"), "the closed hint was not saved");
         }
 
         // Job 26: a file picked in the file browser opens in its content window: a PDF shows its first page (its pages as the file
@@ -275,7 +291,8 @@ namespace Program.Tests
         }
 
         // Job 32: the sync menu's file browser lists the model under the models tab (not among the documents shown first); placed
-        // on the floor where the hand points, the room keeps it on the backend and loads it from the file there.
+        // on the floor where the hand points, the room keeps it on the backend and loads it from the file there. Its auto-rotate
+        // switch sets it rotating, kept on the backend too.
         [Fact]
         public void ModelPickedInTheFileBrowserIsPlacedOnTheFloorKeptAndLoaded()
         {
@@ -293,6 +310,11 @@ namespace Program.Tests
             // on the floor where the hand points (the loading board's height above it)
             Assert.Equal(0.6f, (float)kept["position"]["y"], 3);
             Assert.True((float)kept["position"]["z"] > 0.5f);
+
+            var duck = VRMeeting.Gizmo3D.ModelControl.modelControls.Single(model => model != null && model.modelName == "duck.glb");
+            MeetingPlatformTests.Click(duck, "ToggleAutoRot");
+            session.RunUntil(() => backend.GetModels(RoomToken).Single().Contains("utoRotating\":true"), "the auto-rotation kept", 20000);
+            Assert.True(duck.IsAutoRotating);
         }
 
         // The sync menu's whiteboard button opens the whiteboard panel, whose create button makes a board and opens its window.

@@ -280,6 +280,14 @@ namespace Program.Tests
             var placed = FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
             Assert.Equal("すべての公開オブジェクト (0)", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "panelListGroupTitleText_Public").text);
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP"), "the language was not saved to the server");
+
+            // the keyboard's Zhuyin switch adds its layout (checked), the Pinyin switch its own
+            var language = FindObjectOfType<PDSLanguageSettingsMenuController>();
+            MeetingPlatformTests.Click(language, "KeyboardZhuyinPressed");
+            MeetingPlatformTests.Click(language, "KeyboardPinyinPressed");
+            int layouts = (int)VRMeeting.SavedData.KeyboardLanguageType.ChineseZhuyin | (int)VRMeeting.SavedData.KeyboardLanguageType.ChinesePinyin;
+            Assert.Equal(layouts, PDSSettingsUtils.GetKeyboardLanguage() & layouts);
+            Assert.True(AppSession.Part<GameObject>(language, "ZhuyinCheckboxChecked").activeSelf);
         }
 
         // Job 49: the settings menu's input page: its buttons of the settings that are on (asking on a different height, facial

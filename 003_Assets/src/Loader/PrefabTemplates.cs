@@ -348,6 +348,9 @@ namespace VRMeeting
             { "CalibrationMenuView.cancelButton", new[] { "OnCancelButtonPressed" } },
             // the invitation's accept button (which a full room turns off)
             { "InviteToJoinMenuView.acceptButton", new[] { "OnAcceptButtonClicked" } },
+            // the placed objects panel's performance info switches (its presenter's: on hides the info, off shows it)
+            { "PlacedObjectsPanelView.switchShowingPerfInfoOnBtn", new[] { "OnPerformanceToggleOnClick" } },
+            { "PlacedObjectsPanelView.switchShowingPerfInfoOffBtn", new[] { "OnPerformanceToggleOffClick" } },
         };
 
         // The buttons of a prefab that its inspector wires to the component's methods, by component type (or a base type): one button a
@@ -358,7 +361,7 @@ namespace VRMeeting
         {
             { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick", "OnSeparateGroupBtnClick", "OnClearObjectBtnClick" } },
             { "CommonDialogCtrl", new[] { "OnConfirmBtnClick", "OnCancelBtnClick" } },
-            { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick" } },
+            { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick", "OnClearAllBtnClick", "OnDeselectBtnClick", "OnSearchTextFieldPress" } },
             { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
             { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked" } },
             { "InviteToJoinMenuController", new[] { "OnDenyButtonClicked" } },
@@ -405,7 +408,13 @@ namespace VRMeeting
             { "NewLobbyCalendarController", new[] { "OnPreviousMonthBtnPressed", "OnNextMonthBtnPressed", "OnGoBackTodayBtbPressed" } },
             // the room's content windows: their status bars, the transform bar, the web, movie, PPT, 360 and whiteboard windows
             // the room's notes and captures, the speech to text notes and the model's adjusters
+            // a placed model's auto-rotate switch
+            { "ModelControl", new[] { "OnToggleAutoRot" } },
             // the room's panels and tools: placed objects, saved contents, the virtual desktop, host control, the sync menu's centre
+            // the file browser's upload hint: open the web page, close
+            { "PDSPanelFileBrowserHintController", new[] { "OnHintTextClick", "OnCloseHintBtnClick" } },
+            // the settings' language page: the keyboard's Zhuyin and Pinyin switches
+            { "PDSLanguageSettingsMenuController", new[] { "OnKeyboardZhuyinPressed", "OnKeyboardPinyinPressed" } },
             // the room's places: the minimap, the portals, the bulletin and the signage
             // the settings menus and the viewer's settings panel
             // the viewer's canvases: the control bar's hovers, the private talk list, the lobby's login, settings and avatar canvases
