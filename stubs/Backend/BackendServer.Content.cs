@@ -132,7 +132,7 @@ public partial class BackendServer
         "contentroom/syncdraw3ddata", "contentroom/adddraw3ddata", "contentroom/cleardraw3ddata", "contentroom/deletedraw3ddata", "contentroom/clearallcontentdata",
         "meetingroom/getfilelistuseraccstorage", "meetingroom/uploadwithtokenuseraccstorage", "meetingarea/updatedisplaygroupofroom",
         "meetingminutes/setmeetingminutesstatus", "meetingminutes/getmeetingminutesstatus",
-        "annotation/getannotationdata", "annotation/updateannotationdata",
+        "annotation/getannotationdata", "annotation/updateannotationdata", "annotation/setannotationeditinguser", "annotation/uploadastxtfile",
         "meetingroom/getcontentroommultiplemodeldata", "meetingroom/addcontentroommultiplemodeldata", "meetingroom/updatecontentroommultiplemodeldata",
         "meetingroom/removecontentroommultiplemodeldata", "meetingroom/forceremovecontentroommultiplemodeldata",
         "whiteboard/createselfwhiteboard", "whiteboard/getselfwhiteboardlist", "whiteboard/getwhiteboarddatabyid", "whiteboard/updateselfwhiteboard",
@@ -147,7 +147,7 @@ public partial class BackendServer
     private static readonly HashSet<string> FileApis = new HashSet<string>
     {
         "vfborgdeeplink/retrievedeeplinkimageurlbys3key", "s3/retrieveurlbys3key", "personalbookmark/getbookmarkdata", "personalbookmark/addbookmarkdata", "personalbookmark/removebookmarkdata", "useraccstorageproxy/recorduserfilepublishtime", "useraccstorageproxy/removeuserfilepublishtime",
-        "cloudstorage/checkcloudstorageaccess",
+        "cloudstorage/checkcloudstorageaccess", "meetingarea/getuploadedsizev2",
     };
 
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
@@ -197,6 +197,10 @@ public partial class BackendServer
             case "cloudstorage/checkcloudstorageaccess":
                 // a signed-in account has its cloud storage here (CLOUD_STORAGE_ACCESS_GRANTED)
                 return Ok(new JObject { ["statusCode"] = 1 });
+            case "meetingarea/getuploadedsizev2":
+                // the sizes of the account's stored files, against a 1 GB limit (the answer itself, which the client reads whole)
+                storedFiles.TryGetValue(account.Id, out var sized);
+                return Raw(new JObject { ["UploadedSize"] = (sized ?? new List<JObject>()).Sum(f => (long)f["size"]), ["SizeLimit"] = 1L << 30 });
         }
         string token = (string)q.Json["token"] ?? (string)q.Json["roomToken"] ?? (string)q.Json["belongRoomToken"]
             ?? (q.IsText ? null : q.Form.GetValueOrDefault("token") ?? q.Form.GetValueOrDefault("roomToken"));
@@ -321,6 +325,28 @@ public partial class BackendServer
                 }
                 annotation["belongRoomToken"] = token;
                 return Ok(annotation);
+            }
+
+            case "annotation/setannotationeditinguser":
+            case "annotation/uploadastxtfile":
+            {
+                // the annotation's editing user is set; or its text is kept as a text file in the account's storage
+                var annotation = annotations.FirstOrDefault(a => (string)a["guid"] == (string)q.Json["guid"] && (string)a["belongRoomToken"] == token);
+                if (annotation == null) return Fail("No such annotation");
+                if (key == "annotation/setannotationeditinguser")
+                {
+                    annotation["editingUserId"] = (string)q.Json["editingUserId"] ?? "";
+                    return Ok(annotation);
+                }
+                string name = annotation["guid"] + ".txt";
+                if (!storedFiles.TryGetValue(account.Id, out var stored)) storedFiles[account.Id] = stored = new List<JObject>();
+                stored.Add(new JObject
+                {
+                    ["name"] = name, ["underFolder"] = "", ["category"] = "document", ["s3Key"] = account.Id + "/" + name, ["thumbnailS3Key"] = "",
+                    ["size"] = ((string)annotation["content"] ?? "").Length, ["lastWriteTimeStamp"] = now, ["createTimeStamp"] = now, ["isAzureMedia"] = false, ["is360Video"] = false,
+                });
+                fileContents[account.Id + "/" + name] = new[] { System.Text.Encoding.UTF8.GetBytes((string)annotation["content"] ?? "") };
+                return Ok(new JValue(name));
             }
 
             case "contentroom/syncdraw3ddata":

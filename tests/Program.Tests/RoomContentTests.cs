@@ -467,7 +467,8 @@ namespace Program.Tests
         }
 
         // Job 33: with the sync menu's comment tool in the right hand, the trigger held makes a note that records what the user
-        // says (the speech service recognises the line); let go, it stops; the next press publishes the note for the room.
+        // says (the speech service recognises the line); let go, it stops; the next press publishes the note for the room. The
+        // note's upload keeps its text as a file of the account; its edit opens the note's editor.
         [Fact]
         public void CommentToolRecordsWhatTheUserSaysAndPublishesIt()
         {
@@ -483,6 +484,12 @@ namespace Program.Tests
             Press(ButtonId.TRIGGER);
             session.RunUntil(() => backend.GetAnnotations(RoomToken).Count == 1, "the note published", 20000);
             Assert.Equal("check the budget", backend.GetAnnotations(RoomToken)[0]);
+
+            var note = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.Tool.Annotation.PDSNewAnnotationMenuController>();
+            MeetingPlatformTests.Click(note, "UploadBtnClick");
+            session.RunUntil(() => backend.GetFiles("alice-id").Any(name => name.EndsWith(".txt")), "the note uploaded as a text file", 20000);
+            MeetingPlatformTests.Click(note, "EditBtnClick");
+            session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.Tool.Annotation.PDSNewAnnotationEditorUiController>() != null, "the note's editor", 20000);
         }
 
         // The trigger held without a word said: the note gets no text and nothing is published.

@@ -408,6 +408,8 @@ namespace VRMeeting
             { "NewLobbyCalendarController", new[] { "OnPreviousMonthBtnPressed", "OnNextMonthBtnPressed", "OnGoBackTodayBtbPressed" } },
             // the room's content windows: their status bars, the transform bar, the web, movie, PPT, 360 and whiteboard windows
             // the room's notes and captures, the speech to text notes and the model's adjusters
+            // a note's edit and upload (as a text file of the account)
+            { "PDSNewAnnotationMenuController", new[] { "OnEditBtnClick", "OnUploadBtnClick" } },
             // a placed model's auto-rotate switch
             { "ModelControl", new[] { "OnToggleAutoRot" } },
             // the room's panels and tools: placed objects, saved contents, the virtual desktop, host control, the sync menu's centre
