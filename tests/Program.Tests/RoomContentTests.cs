@@ -488,6 +488,8 @@ namespace Program.Tests
             var note = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.Tool.Annotation.PDSNewAnnotationMenuController>();
             MeetingPlatformTests.Click(note, "UploadBtnClick");
             session.RunUntil(() => backend.GetFiles("alice-id").Any(name => name.EndsWith(".txt")), "the note uploaded as a text file", 20000);
+            session.RunUntil(() => PhotonNetwork.NetworkingClient.SentRpcs.Any(rpc => rpc.Value.Length > 2
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageEndUploadingAnnotationAsTxtFile)), "the room told the upload ended", 20000);
             MeetingPlatformTests.Click(note, "EditBtnClick");
             session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.Tool.Annotation.PDSNewAnnotationEditorUiController>() != null, "the note's editor", 20000);
         }
