@@ -65,11 +65,11 @@ public partial class BackendServer
         return list;
     }
 
-    /// <summary>The windows published in the room: each one's content type and generic data.</summary>
-    public IReadOnlyList<(string Type, string Data)> GetPublishedWindows(string roomToken)
+    /// <summary>The windows published in the room: each one's content type, generic data and whether it is locked in place.</summary>
+    public IReadOnlyList<(string Type, string Data, bool LockTransform)> GetPublishedWindows(string roomToken)
     {
         lock (gate) return publishedWindows.Where(w => (string)w["belongRoomToken"] == roomToken)
-            .Select(w => ((string)w["contentType"], (string)w["genericData"])).ToList();
+            .Select(w => ((string)w["contentType"], (string)w["genericData"], (bool?)w["isLockTransform"] ?? false)).ToList();
     }
 
     /// <summary>Keeps a window that a player's client published in the room (its owner, content type and generic data), with the
@@ -143,11 +143,12 @@ public partial class BackendServer
         "publishedcontentwindow/updatecontentwindowdata", "publishedcontentwindow/deletecontentwindowdata",
     };
 
-    // The routes that name no room: a stored file's address and its download, the publish times of the account's files.
+    // The routes that name no room: a stored file's address and its download, the publish times of the account's files, a
+    // published window's lock (by its guid).
     private static readonly HashSet<string> FileApis = new HashSet<string>
     {
         "vfborgdeeplink/retrievedeeplinkimageurlbys3key", "s3/retrieveurlbys3key", "personalbookmark/getbookmarkdata", "personalbookmark/addbookmarkdata", "personalbookmark/removebookmarkdata", "useraccstorageproxy/recorduserfilepublishtime", "useraccstorageproxy/removeuserfilepublishtime",
-        "cloudstorage/checkcloudstorageaccess",
+        "cloudstorage/checkcloudstorageaccess", "publishedcontentwindow/updatecontentwindowlocktransform",
     };
 
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
@@ -197,6 +198,14 @@ public partial class BackendServer
             case "cloudstorage/checkcloudstorageaccess":
                 // a signed-in account has its cloud storage here (CLOUD_STORAGE_ACCESS_GRANTED)
                 return Ok(new JObject { ["statusCode"] = 1 });
+            case "publishedcontentwindow/updatecontentwindowlocktransform":
+            {
+                // a published window (by its guid) locked in place or unlocked: the window's data
+                var window = publishedWindows.FirstOrDefault(w => (string)w["guid"] == (string)q.Json["guid"]);
+                if (window == null) return Fail("Content window not found");
+                window["isLockTransform"] = (bool?)q.Json["lockTransform"] ?? false;
+                return Ok(window);
+            }
         }
         string token = (string)q.Json["token"] ?? (string)q.Json["roomToken"] ?? (string)q.Json["belongRoomToken"]
             ?? (q.IsText ? null : q.Form.GetValueOrDefault("token") ?? q.Form.GetValueOrDefault("roomToken"));

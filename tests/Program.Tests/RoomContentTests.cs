@@ -117,6 +117,30 @@ namespace Program.Tests
             session.RunUntil(() => fileErrors > 0, "the file request error", 20000);
         }
 
+        // Job 26: a PDF window's status bar: its zoom-in button zooms the page in, the scale menu's 2x button doubles the
+        // window; published, its lock button locks the window's place on the backend.
+        [Fact]
+        public void PdfWindowsStatusBarZoomsThePageScalesAndLocksTheWindow()
+        {
+            EnterRoom();
+            backend.AddFile("alice-id", "spec.pdf", "document", 1000, Picture(40, 60));
+            var pdf = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "spec.pdf", "document", d => Press(d, "openBtn"));
+            session.RunUntil(() => pdf.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf>(true).CurrentTexture != null, "the first page", 20000);
+            var zoom = AppSession.Part<VRMeeting.PDS.UI.PDSUiTwoHandsZoomHelper>(pdf, "uiZoomHelper");
+            Press(pdf, "zoomInBtn");
+            Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
+
+            Press(pdf, "openScaleMenuBtn");
+            MeetingPlatformTests.Click(pdf, "2XBtnClick");
+            Assert.Equal(2f, pdf.transform.localScale.x, 3);
+
+            Press(pdf, "publishBtn");
+            session.RunUntil(() => pdf.IsPublished, "the window published", 20000);
+            Press(pdf, "lockTransformBtn");
+            session.RunUntil(() => pdf.MyPublishedContentWindowData.isLockTransform, "the window locked", 20000);
+            Assert.True(Assert.Single(backend.GetPublishedWindows(RoomToken)).LockTransform);
+        }
+
         // Opens the file browser with the control bar's file button (unless it is open), picks the file in its category's list and presses the open button of its
         // preview once it is enabled; the new content window.
         internal static TWindow Open<TDisplayer, TWindow>(AppSession session, string name, string category, Action<TDisplayer> open) where TDisplayer : Component where TWindow : Component
@@ -181,8 +205,9 @@ namespace Program.Tests
 
         // Job 28 (on a PC, whose web view plugin the app's web view sets up): the sync menu's web button opens the web panel
         // with the account's bookmarks from the backend; a bookmark opens its page in a web page window; the bookmark button
-        // keeps a page typed into the window as a bookmark on the backend; a YouTube, a Vimeo link and the QQ player page
-        // typed into the window load and go to their handlers.
+        // keeps a page typed into the window as a bookmark on the backend; the bookmarks menu's own button hides it, and the
+        // zoom-in button (no longer held off by the menu) zooms the page in; a YouTube, a Vimeo
+        // link and the QQ player page typed into the window load and go to their handlers, and the playlist button keeps the YouTube one in the account's playlist.
         [Fact]
         public void WebPanelOpensABookmarkedPageABookmarkIsKeptAndVideoLinksGoToTheirHandlers()
         {
@@ -201,6 +226,12 @@ namespace Program.Tests
             window.OnBookmarkClick();
             session.RunUntil(() => backend.GetBookmarks("alice-id").Count == 2, "the bookmark kept", 20000);
             Assert.Equal("https://news.example.com/", backend.GetBookmarks("alice-id")[1]);
+            var zoom = window.GetComponentInChildren<VRMeeting.PDS.UI.PDSUiTwoHandsZoomHelper>(true);
+            var bookmarks = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageBookmarksController>(true);
+            MeetingPlatformTests.Click(bookmarks, "ShowHideBookmarkMenuClicked");
+            Assert.False(bookmarks.gameObject.activeInHierarchy);
+            Press(window, "zoomInBtn");
+            Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
 
             var links = new Dictionary<string, Type>
             {
@@ -213,6 +244,12 @@ namespace Program.Tests
                 window.SetURL(link.Key);
                 session.RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
                 Assert.IsType(link.Value, webView.GetActionHandler());
+                if (link.Value == typeof(SelteRen.YoutubeWebViewActionHandler))
+                {
+                    session.RunUntil(() => webView.GetNowUrl() == link.Key, "the video page", 2000);
+                    Press(window, "playlistBtn");
+                    session.RunUntil(() => backend.GetPlaylist("alice-id").Count == 1, "the track kept", 20000);
+                }
             }
 
         }
@@ -367,7 +404,7 @@ namespace Program.Tests
         }
 
         // A board's window closed keeps its picture on the backend; the panel's open button for that board opens it again with
-        // its stroke. The panel makes three boards at most: a fourth is not made.
+        // its stroke (the window's scale button brings the big board to its plain size, pressed again it doubles it). The panel makes three boards at most: a fourth is not made.
         [Fact]
         public void ClosedWhiteboardOpensAgainWithItsStrokeAndAFourthIsNotMade()
         {
@@ -383,6 +420,10 @@ namespace Program.Tests
             MeetingPlatformTests.Click(panel, "OpenBoardBtn1");
             session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWhiteboardController>()) != null, "the board opened", 20000);
             session.RunUntil(() => window.GetComponentInChildren<VRMeeting.Whiteboard.WhiteboardBoardHelper>().GetAllLines().Count == 1, "its stroke", 20000);
+            MeetingPlatformTests.Click(window, "ScaleBoardBtnClick");
+            Assert.Equal(1f, window.transform.localScale.x, 3);
+            MeetingPlatformTests.Click(window, "ScaleBoardBtnClick");
+            Assert.Equal(2f, window.transform.localScale.x, 3);
 
             for (int boards = 2; boards <= 3; boards++)
             {

@@ -209,7 +209,8 @@ namespace Program.Tests
         }
 
         // Job 31: a 360 video (one with spherical metadata) picked in the file browser offers its "open as 360" button; opened so,
-        // the video surrounds the user on the room's 360 sphere, paused, and the 360 panel's play button plays it there.
+        // the video surrounds the user on the room's 360 sphere, paused, and the 360 panel's play button plays it there; the play
+        // mode menu's top-bottom button shows it so, and the exit button leaves the sphere.
         [Fact]
         public void VideoOpenedAs360PlaysOnTheSphere()
         {
@@ -230,6 +231,15 @@ namespace Program.Tests
             session.RunUntil(() => sphere.Player.IsPlaying(), "the 360 video playing");
             Assert.Same(PlayerOf("dive.mp4"), sphere.Player);
             Assert.True(window.IsPlay && window.Is360Video);
+
+            var panel = AppSession.Part<JalveVik.Control360PanelController>(spheres, "controlPanel");
+            session.RunUntil(() => session.Logged("[SyncPublishedData] Published a content window"), "the playing kept on the backend");
+            RoomContentTests.Press(panel, "openPlayModeMenuBtn");
+            Assert.True(AppSession.Part<GameObject>(panel, "playModeMenu").activeSelf);
+            MeetingPlatformTests.Click(panel, "PlayModeUpDownBtnClick");
+            Assert.Equal(JalveVik.Control360PanelController.PlayMode.UpDown, panel.GetPlayMode());
+            MeetingPlatformTests.Click(panel, "ExitClicked");
+            session.RunUntil(() => !spheres.IsShow, "the sphere left");
         }
 
         // Job 26's rules: a file that the file service can't read gives the file request error and nothing plays; the error

@@ -62,12 +62,14 @@ namespace VRMeeting
             return method.Substring(2).Replace("Clicked", "").Replace("Changed", "");
         }
 
-        // The object's button calls the method of the target (an item's button: with its index).
+        // The object's button calls the method of the target (an item's button: with its index), once; a button that the
+        // inspector wires to two components' methods of one name (a status bar's view and controller) calls each.
         public static void Press(GameObject holder, Component target, string method, int? index = null)
         {
-            if (holder.GetComponent<Button>() != null)
-                return;
-            Button button = holder.AddComponent<Button>();
+            Button button = holder.GetComponent<Button>() ?? holder.AddComponent<Button>();
+            for (int i = 0; i < button.onClick.GetPersistentEventCount(); i++)
+                if (button.onClick.GetPersistentTarget(i) == target && button.onClick.GetPersistentMethodName(i) == method)
+                    return;
             if (index.HasValue)
                 UnityEventTools.AddIntPersistentListener(button.onClick,
                     (UnityAction<int>)Delegate.CreateDelegate(typeof(UnityAction<int>), target, method), index.Value);

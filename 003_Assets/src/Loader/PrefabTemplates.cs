@@ -328,6 +328,18 @@ namespace VRMeeting
             { "PDSStatusBarForPdfWindowView.nextPageBtn", new[] { "OnNextPageBtnClick" } },
             { "PDSStatusBarForPdfWindowView.prevPageBtn", new[] { "OnPreviousPageBtnClick" } },
             { "PDSStatusBarBaseView.publishBtn", new[] { "OnPublishBtnClick", "PDSStatusBarBaseController.OnPublishBtnClick" } },
+            // a status bar's cast menu button, a PDF window's reset button, the web window's bookmarks' edit button
+            { "PDSStatusBarBaseView.openCastToScreenMenuBtn", new[] { "OnOpenCastToBigScreenSubMenuClick" } },
+            { "PDSStatusBarForPdfWindowView.resetMoveBtn", new[] { "OnResetMoveAndZoomBtnClick" } },
+            { "PDSContentWebpageBookmarksController.editBookmarkBotton", new[] { "OnEditBtnClicked" } },
+            // the web window's menu: zoom, keyboard, mobile view, the playlist's add and a video's play and pause (its controller's)
+            { "PDSContentWindowWebPageMenuView.zoomInBtn", new[] { "OnZoomInBtnClicked" } },
+            { "PDSContentWindowWebPageMenuView.zoomOutBtn", new[] { "OnZoomOutBtnClicked" } },
+            { "PDSContentWindowWebPageMenuView.keyboardBtn", new[] { "OnKeyboardBtnClicked" } },
+            { "PDSContentWindowWebPageMenuView.mobileViewBtn", new[] { "OnMobileViewClick" } },
+            { "PDSContentWindowWebPageMenuView.playlistBtn", new[] { "OnPlaylistBtnClick" } },
+            { "PDSContentWindowWebPageMenuView.playBtn", new[] { "OnPlayClicked" } },
+            { "PDSContentWindowWebPageMenuView.pauseBtn", new[] { "OnPauseClicked" } },
             { "PDSContentWindowWebPageMenuView.bookmarkBtn", new[] { "OnBookmarkClick" } },
             { "PDSPanelWebBrowserBookmarkBtnController.hoverInteractable", new[] { "OnBtnClick" } },
             { "PDSContentWindowWhiteboardView.penBtn", new[] { "OnDrawingPenBtnClick" } },
@@ -386,7 +398,7 @@ namespace VRMeeting
             // the room's content and media: the whiteboard panel's create, the whiteboard window's close, save as a picture and clear
             // (its dialog's confirm and cancel), a PC and a screen of it in the desktop panel, the pin code dialog's access
             { "PDSPanelWhiteboardController", new[] { "OnCreateBtnClick" } },
-            { "PDSContentWindowWhiteboardController", new[] { "OnCloseBoardBtnClick", "OnSaveAsScreenshotBtnClick", "OnOpenClearCanvasDialogClick" } },
+            { "PDSContentWindowWhiteboardController", new[] { "OnCloseBoardBtnClick", "OnSaveAsScreenshotBtnClick", "OnOpenClearCanvasDialogClick", "OnScaleBoardBtnClick" } },
             { "PDSContentWindowWhiteboardDialogController", new[] { "OnConfirmBtnClick", "OnCancelBtnClick" } },
             { "PDSContentWindowRemoteDesktopDeviceController", new[] { "OnDeviceClick" } },
             { "PDSContentWindowRemoteDesktopScreenController", new[] { "OnScreenClick" } },
@@ -404,6 +416,25 @@ namespace VRMeeting
             { "NewLobbyAvatarCreatorMenuController", new[] { "OnSaveBtnClick" } },
             { "NewLobbyCalendarController", new[] { "OnPreviousMonthBtnPressed", "OnNextMonthBtnPressed", "OnGoBackTodayBtbPressed" } },
             // the room's content windows: their status bars, the transform bar, the web, movie, PPT, 360 and whiteboard windows
+            { "PDSStatusBarBaseController", new[] { "On05XBtnClick", "On2XBtnClick", "On4XBtnClick", "On8XBtnClick", "OnLockTransformBtnClick",
+                "OnUnlockTransformBtnClick", "OnLockedBtnClick", "OnUnLockedBtnClick", "OnOpenTutorialCardBtnClick", "OnRequestControlBtnClick" } },
+            { "PDSStatusBarBaseView", new[] { "On05XBtnClick", "On2XBtnClick", "On4XBtnClick", "On8XBtnClick", "OnLockTransformBtnClick",
+                "OnUnLockTransformBtnClick", "OnOpenScaleMenuBtnClick", "OnCloseTransformBarBtnClick", "OnRequestControlBtnClick", "OnUnRequestControlBtnClick" } },
+            { "PDSStatusBarForPdfWindowController", new[] { "OnFitScreenBtnClick", "OnFitWidthBtnClick", "OnZoomInBtnClick", "OnZoomOutBtnClick", "OnOpenPresentationWindowBtnClick" } },
+            { "PDSStatusBarForPdfWindowView", new[] { "OnOpenPresentationWindowBtnClick" } },
+            { "PDSStatusBarForPicWindowController", new[] { "OnZoomInBtnClick", "OnZoomOutBtnClick", "OnResetMoveAndZoomBtnClick", "OnMake360ModeBtnClick", "OnRestore360ModeBtnClick" } },
+            { "PDSStatusBarForPptWindowController", new[] { "OnOpenPresentationWindowBtnClick" } },
+            { "PDSStatusBarForPptWindowView", new[] { "OnOpenPresentationWindowBtnClick", "OnOpenPresentationNoteBtnClick", "OnClosePresentationNoteBtnClick" } },
+            { "PDSStatusBarForVirtualDesktopController", new[] { "OnEnableAudioBtnClick", "OnDisableAudioBtnClick" } },
+            { "PDSContentWindowMovMenuController", new[] { "OnReloadBtnClicked" } },
+            { "PDSContentWindowPptMenuController", new[] { "OnReloadBtnClicked" } },
+            // the web window's status bar's zoom (its menu view, on a part of its own, takes PressedMethods lines)
+            { "PDSContentWindowWebPageMenuController", new[] { "OnZoomInBtnClicked", "OnZoomOutBtnClicked", "OnWebViewStreamingModeClicked" } },
+            { "PDSContentWindowWebPageActiveWebViewHandler", new[] { "OnMoveleftBtnClicked", "OnMoveRightBtnClicked" } },
+            { "PDSContentWindowWabpageSearchController", new[] { "OnEditUrlClick", "OnKeywordClick" } },
+            { "PDSContentWebpageBookmarksController", new[] { "OnHitBtnClicked", "OnShowHideBookmarkMenuClicked" } },
+            { "Control360PanelView", new[] { "OnOpenPlayModeMenuBtnClick", "OnClosePlayModeMenuBtnClick" } },
+            { "Control360PanelController", new[] { "OnExitClicked", "OnPlayModeNormalBtnClick", "OnPlayModeUpDownBtnClick", "OnPlayModeLeftRightBtnClick" } },
             // the room's notes and captures, the speech to text notes and the model's adjusters
             // the room's panels and tools: placed objects, saved contents, the virtual desktop, host control, the sync menu's centre
             // the room's places: the minimap, the portals, the bulletin and the signage
@@ -415,13 +446,14 @@ namespace VRMeeting
 
         // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (a GameObject
         // field): the event of the object's interactable and the method of the component that it calls. The sync menu's wedges open as
-        // the first hand's laser enters a wedge and close as the last leaves the wedge's expansion area.
+        // the first hand's laser enters a wedge and close as the last leaves the wedge's expansion area; the 360 panel stays as a hand hovers on it.
         public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
         {
             { "PDSWedgeHandler.leftWedgeCollider", new[] { "firstHandHoverEnterEvents", "OpenLeftExpansionArea" } },
             { "PDSWedgeHandler.rightWedgeCollider", new[] { "firstHandHoverEnterEvents", "OpenRightExpansionArea" } },
             { "PDSWedgeHandler.leftExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseLeftExpansionArea" } },
             { "PDSWedgeHandler.rightExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseRightExpansionArea" } },
+            { "Control360PanelController.panelObj", new[] { "everySingleHandHoverStayEvents", "OnHoverPanel" } },
         };
 
         // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler; the
@@ -619,8 +651,9 @@ namespace VRMeeting
             {
                 AddMenuView(component, root, made);
             }
-            // the press handlers of ClickedMethods (its own and those beside it) whose button one of its fields holds
-            string[] besideClicked = component.GetComponents<Component>().SelectMany(ClickedOf).Where(method => !method.Contains("Hover") && !method.Contains("/")).ToArray();
+            // the press handlers of ClickedMethods (its own and those beside it, each of the component listing it) whose button one of its fields holds
+            string[] besideClicked = component.GetComponents<Component>().SelectMany(c => ClickedOf(c).Select(method => c.GetType().Name + "." + method))
+                .Where(method => !method.Contains("Hover") && !method.Contains("/")).Distinct().ToArray();
             for (Type type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
             {
                 if (ClickedMethods.TryGetValue(type.Name, out string[] clicked))
@@ -671,7 +704,8 @@ namespace VRMeeting
                         inner.SetActive(false);
                         foreach (string name in prefabComponents)
                         {
-                            inner.AddComponent(FindComponentType(name));
+                            // a renderer with a blank material in place of the art
+                            if (inner.AddComponent(FindComponentType(name)) is Renderer renderer) renderer.sharedMaterial = new Material(Shader.Find("Standard"));
                         }
                         FillSerializedReferences(inner);
                         field.SetValue(component, inner);
@@ -802,7 +836,7 @@ namespace VRMeeting
         // without "Btn", "Button" or "ButtonObject" (any case; a button's pressed twin with "Pressed").
         private static bool Holds(FieldInfo field, string method)
         {
-            string button = Regex.Replace(method.Substring(2), "(Clicked|Click|Pressed|Press|Changed|HoverEnter|HoverExit)$", "");
+            string button = Regex.Replace(method.Substring(method.IndexOf('.') + 3), "(Clicked|Click|Pressed|Press|Changed|HoverEnter|HoverExit)$", "");
             return new[] { "", "Btn", "Button", "ButtonObject" }.Any(suffix => string.Equals(Regex.Replace(field.Name, "(?<=.)Pressed$", ""),
                 button + suffix, StringComparison.OrdinalIgnoreCase));
         }
@@ -890,10 +924,11 @@ namespace VRMeeting
         {
             GameObject holder = Child(PartsHolder(component), field.Name);
             Component target = Target(component, methods[0], root);
-            if (target != null && target.GetType().GetMethod(methods[0], new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
+            string first = methods[0].Substring(methods[0].IndexOf('.') + 1);
+            if (target != null && target.GetType().GetMethod(first, new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
             {
                 // a hit target: the collider that the laser pointer hits, whose interactable's press calls the method
-                var hit = HitTarget(holder, nameof(CommonComponent.HoverInteractable.buttonPressDownEvents), target, methods[0]);
+                var hit = HitTarget(holder, nameof(CommonComponent.HoverInteractable.buttonPressDownEvents), target, first);
                 // the field's part on it: its collider, its interactable, or a button that it is (filled as the prefab's)
                 Component collider = holder.GetComponent<Collider>() ?? holder.AddComponent(field.FieldType == typeof(GameObject) || field.FieldType == hit.GetType() ? typeof(BoxCollider) : field.FieldType);
                 if (!(collider is Collider)) Fill(collider, root, made);
@@ -902,14 +937,14 @@ namespace VRMeeting
             if (field.FieldType == typeof(UnityEngine.UI.Toggle))
             {
                 var toggle = holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>();
-                Toggled(toggle, target, methods[0]);
+                Toggled(toggle, target, first);
                 return toggle;
             }
             if (field.FieldType == typeof(UnityEngine.UI.Button) || field.FieldType == typeof(GameObject)
                 && (root.GetComponent<Canvas>() != null || component.GetComponent<NoneVR.UICanvas.ViewerModeCanvasController>() != null))
             {
                 // a button of a viewer's 2D canvas is a UI button
-                UnityEngine.UI.Button button = ClickButton(holder, component, methods[0], root);
+                UnityEngine.UI.Button button = methods.Select(method => ClickButton(holder, component, method, root)).Last();
                 return field.FieldType == typeof(GameObject) ? (object)holder : button;
             }
             if (methods.Length == 1 || field.FieldType != typeof(GameObject))
@@ -939,13 +974,14 @@ namespace VRMeeting
         private static UnityEngine.UI.Button ClickButton(GameObject holder, Component component, string method, Transform root)
         {
             Component target = Target(component, method, root);
-            if (target != null && target.GetType().GetMethod(method, Type.EmptyTypes) == null && holder.GetComponent<UnityEngine.UI.Button>() == null)
+            string name = method.Substring(method.IndexOf('.') + 1);
+            if (target != null && target.GetType().GetMethod(name, Type.EmptyTypes) == null && holder.GetComponent<UnityEngine.UI.Button>() == null)
             {
                 Listen(holder.AddComponent<UnityEngine.UI.Button>().onClick, component, method, root);
             }
             else if (target != null)
             {
-                MenuButtons.Press(holder, target, method);
+                MenuButtons.Press(holder, target, name);
             }
             return holder.GetComponent<UnityEngine.UI.Button>() ?? holder.AddComponent<UnityEngine.UI.Button>();
         }
