@@ -364,8 +364,9 @@ namespace VRMeeting
 
         // The buttons of a prefab that its inspector wires to the component's methods, by component type (or a base type): one button a
         // method, the object of the field that holds it (of the component or of the view or controller beside it, named after the
-        // method: Holds), else the component's child named after the method without "On"; a hover method ("On...HoverEnter", "Exit")
-        // on that object, or the child named without "On" and its hover word, as a pointer or a hand enters or leaves it.
+        // method: Holds), else the component's child named after the method without "On" (one that a view and its controller both list
+        // calls each one's); a hover method ("On...HoverEnter", "Exit") on that object, or the child named without "On" and its hover
+        // word, as a pointer or a hand enters or leaves it.
         public static readonly Dictionary<string, string[]> ClickedMethods = new Dictionary<string, string[]>
         {
             { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick", "OnSeparateGroupBtnClick", "OnClearObjectBtnClick" } },
