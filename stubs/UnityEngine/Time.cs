@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.Time: advances a fixed 1/60 s per frame.
+// Stand-in for Unity's UnityEngine.Time: advances a fixed 1/60 s per frame; real time also moves during a frame, as Unity's does.
 namespace UnityEngine
 {
     public static class Time
@@ -10,8 +10,10 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static double unscaledTimeAsDouble => unscaledTime;
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static double realtimeSinceStartupAsDouble => unscaledTime;
+        // the frame clock at the frame's start, plus the real time that the frame has taken since
+        public static float realtimeSinceStartup => (float)realtimeSinceStartupAsDouble;
+        public static double realtimeSinceStartupAsDouble => unscaledTime + s_FrameClock.Elapsed.TotalSeconds;
+        static readonly System.Diagnostics.Stopwatch s_FrameClock = System.Diagnostics.Stopwatch.StartNew();
         public static float smoothDeltaTime => deltaTime;
         public static float timeSinceLevelLoad => time - s_LevelLoadTime;
         public static float fixedTime => time;
@@ -33,6 +35,7 @@ namespace UnityEngine
         internal static void Advance()
         {
             frameCount++;
+            s_FrameClock.Restart();
             unscaledDeltaTime = EngineHost.FrameTime;
             unscaledTime += EngineHost.FrameTime;
             deltaTime = EngineHost.FrameTime * s_TimeScale;
@@ -42,6 +45,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_TimeScale = 1f; time = 0f; deltaTime = 0f; unscaledTime = 0f; unscaledDeltaTime = 0f; frameCount = 0; s_LevelLoadTime = 0f;
+            s_FrameClock.Restart();
             fixedDeltaTime = 0.02f; maximumDeltaTime = 0.3333333f; captureFramerate = 0;
         }
     }

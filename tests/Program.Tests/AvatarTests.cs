@@ -400,7 +400,8 @@ namespace Program.Tests
 
         // Job 12, from my profile in my office on a headset: the dashboard's avatar icon opens the profile panel, whose calibrate
         // button starts a calibration; its cancel ends it unsaved; started again and the standing height measured at 1.85 m,
-        // the skip of the sitting height ends it, saving the standing height.
+        // the skip of the sitting height ends it, saving the standing height; started again, standing at 1.66 m then sitting at
+        // 1.17 m, both heights are saved.
         [Fact]
         public void ProfileCalibrationIsCanceledOrItsSittingHeightSkipped()
         {
@@ -431,6 +432,13 @@ namespace Program.Tests
             skip.pressedEvent.Invoke();
             session.RunUntil(() => menu == null, "the sitting height was not skipped");
             session.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")), "the standing height was not saved", 600);
+
+            calibrate.pressedEvent.Invoke();
+            menu = session.Find<CalibrationMenuController>();
+            MeasureHeight(menu, 1.66f);
+            MeasureHeight(menu, 1.17f);
+            session.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.66") && r.Body.Contains("1.17")),
+                "the heights were not saved", 600);
         }
 
         // Job 12: from the avatar setup the user recalibrates: looking at the menu's target with the head at 1.85 m, the

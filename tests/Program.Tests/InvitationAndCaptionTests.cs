@@ -43,8 +43,9 @@ namespace Program.Tests
             session.JoinRoom("room-1", "pw");
         }
 
-        // Bob's RTM client invites Alice to his office; the invitation shows in Alice's room. Bob's client hears her answer.
-        private (agora_rtm.RtmClient bob, InviteToJoinMenuController menu) BobInvites(agora_rtm.RtmCallEventHandler calls)
+        // Bob's RTM client invites Alice to his office; the invitation shows in Alice's room. Bob's client hears her answer. invite:
+        // Bob invites her again (with others too: multipleInvitation 1).
+        private (agora_rtm.RtmClient bob, InviteToJoinMenuController menu, Func<int, InviteToJoinMenuController> invite) BobInvites(agora_rtm.RtmCallEventHandler calls)
         {
             EnterRoom();
             var bobsRoom = backend.AddRoom("room-2", "pw2", Bob, isPersonalOffice: true);
@@ -52,26 +53,30 @@ namespace Program.Tests
             var bob = new agora_rtm.RtmClient(backend.AgoraAppId, new agora_rtm.RtmClientEventHandler());
             bob.Login("rtm-bob", Bob.Substring(0, 30) + "-client");
             var callManager = bob.GetRtmCallManager(calls);
-            var request = new JObject
+            InviteToJoinMenuController Invite(int multipleInvitation)
             {
-                ["invitationType"] = 2,
-                ["requestData"] = new JObject
+                var request = new JObject
                 {
-                    ["initiatorRtmClientId"] = Bob.Substring(0, 30) + "-client", ["initiatorDisplayName"] = "Bob",
-                    ["initiatorPublicId"] = Bob, ["initiatorAvatarIndex"] = "0", ["initiatorAvatarId"] = "",
-                    ["roomId"] = "room-2", ["roomToken"] = bobsRoom.Token, ["roomCode"] = "pw2",
-                    ["roomMaxCapacity"] = 8, ["roomCurrentCapacity"] = 1,
-                },
-            };
-            var sent = callManager.CreateLocalCallInvitation(SyncRTMManager.instance.GetClientId());
-            sent.SetContent(request.ToString());
-            callManager.SendLocalInvitation(sent);
+                    ["invitationType"] = 2,
+                    ["requestData"] = new JObject
+                    {
+                        ["initiatorRtmClientId"] = Bob.Substring(0, 30) + "-client", ["initiatorDisplayName"] = "Bob",
+                        ["initiatorPublicId"] = Bob, ["initiatorAvatarIndex"] = "0", ["initiatorAvatarId"] = "",
+                        ["roomId"] = "room-2", ["roomToken"] = bobsRoom.Token, ["roomCode"] = "pw2",
+                        ["roomMaxCapacity"] = 8, ["roomCurrentCapacity"] = 1, ["multipleInvitation"] = multipleInvitation,
+                    },
+                };
+                var sent = callManager.CreateLocalCallInvitation(SyncRTMManager.instance.GetClientId());
+                sent.SetContent(request.ToString());
+                callManager.SendLocalInvitation(sent);
 
-            InviteToJoinMenuController menu = null;
-            session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<InviteToJoinMenuController>()) != null
-                && menu.gameObject.activeInHierarchy, "the invitation did not show");
-            Assert.Equal("Bob", menu.GetRequesterName());
-            return (bob, menu);
+                InviteToJoinMenuController menu = null;
+                session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<InviteToJoinMenuController>()) != null
+                    && menu.gameObject.activeInHierarchy, "the invitation did not show");
+                Assert.Equal("Bob", menu.GetRequesterName());
+                return menu;
+            }
+            return (bob, Invite(0), Invite);
         }
 
         // Job 22: Alice accepts Bob's invitation (its title and accept button in her language, the button on as Bob's room has
@@ -82,7 +87,7 @@ namespace Program.Tests
             string response = null;
             var calls = new agora_rtm.RtmCallEventHandler();
             calls.OnLocalInvitationAccepted = (invitation, answer) => response = answer;
-            var (bob, menu) = BobInvites(calls);
+            var (bob, menu, _) = BobInvites(calls);
             Assert.Equal("Invited you to join.", AppSession.Part<TextMeshProUGUI>(menu, "titleText").text);
             Assert.Equal("Accept", AppSession.Part<TextMeshProUGUI>(menu, "acceptButtonText").text);
             Assert.True(AppSession.Part<UnityEngine.UI.Button>(menu, "acceptButton").interactable);
@@ -95,20 +100,21 @@ namespace Program.Tests
         }
 
         // Job 22: Alice denies Bob's invitation: Bob's client gets her refusal, she stays in her room and her notifications
-        // say she declined.
+        // say she declined. Bob invites her again, and others too: the invitation says so.
         [Fact]
         public void DeniedInvitationReachesTheInvitersClientAsARefusal()
         {
             string refusal = null;
             var calls = new agora_rtm.RtmCallEventHandler();
             calls.OnLocalInvitationRefused = (invitation, answer) => refusal = answer ?? "";
-            var (bob, menu) = BobInvites(calls);
+            var (bob, menu, invite) = BobInvites(calls);
             MeetingPlatformTests.Click(menu, "DenyButtonClicked");
             session.RunUntil(() => refusal != null, "Bob got no refusal");
             EngineHost.RunFrames(30);
             Assert.Equal("room-1", ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData.roomId);
             session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.Notification.ParticipantInfoNotificationView>()
                 .Any(v => AppSession.Part<TextMeshProUGUI>(v, "messageText").text == "You declined Bob's request."), "no notification of the decline");
+            Assert.Equal("This invitation was also sent to others.", AppSession.Part<TextMeshProUGUI>(invite(1), "multipleInvitationText").text);
             bob.Dispose();
         }
 

@@ -227,7 +227,7 @@ namespace Program.Tests
         // Jobs 26 and 39 in the viewer: the room holds my picture, published on an earlier visit; I publish a PDF with its
         // window's publish button, and Bob publishes his picture (his client tells the room). The control bar's content window
         // button lists each window with its type's icon, its owner and its title, and neither the list nor the room's window
-        // data throws.
+        // data throws. An item's view button shows Bob's picture in the list's content view; its close button unshares mine.
         [Fact]
         public void ContentWindowListShowsEachPublishedWindowsTypeOwnerAndTitle()
         {
@@ -256,6 +256,15 @@ namespace Program.Tests
                 && items.All(item => !item.EndsWith(" | ")), "the list has no item of each window", 2000);
             Assert.Equal(new[] { "Pdf | alice (me) | spec.pdf", "Picture | alice (me) | photo.jpg", "Picture | Bob | beach.jpg" }, items);
             Assert.DoesNotContain(session.LogLines(mark), line => line.StartsWith("Exception") && line.Contains("ViewerContentWindow") || line.Contains("getcontentwindowsdata, exception"));
+
+            var list = UnityEngine.Object.FindObjectOfType<ViewerContentWindowPanelController>();
+            ViewerContentWindowItemController Item(string title) => UnityEngine.Object.FindObjectsOfType<ViewerContentWindowItemController>()
+                .Single(item => AppSession.Part<TMPro.TextMeshProUGUI>(item, "contentWindowDescriptionText").text == title);
+            Click(Item("beach.jpg"), "viewShareButtonObject");
+            Assert.True(list.IsContentViewUiVisible);
+            Assert.Equal(Item("beach.jpg").ItemId, list.SelectedItemId);
+            Click(Item("photo.jpg"), "closeShareButtonObject");
+            session.RunUntil(() => !backend.GetPublishedWindows(RoomToken).Any(w => w.Data.Contains("photo.jpg")), "my picture is still shared", 2000);
         }
 
         // A lock pressed twice by mistake is taken off again: the participant is unmuted on the backend.

@@ -32,11 +32,13 @@ namespace Program.Tests
         }
 
         // Into the room: the app started with the account signed in on the platform, the lobby reached, and the room's ID and
-        // password typed into the lobby's login menu; the app runs until the online room has created its devices.
-        private void EnterRoom(string accountId = "alice-id", RuntimePlatform platform = RuntimePlatform.LinuxPlayer, string headset = null)
+        // password typed into the lobby's login menu; the app runs until the online room has created its devices. given: what the
+        // room holds before.
+        private void EnterRoom(string accountId = "alice-id", RuntimePlatform platform = RuntimePlatform.LinuxPlayer, string headset = null, Action<BackendServer> given = null)
         {
             session = AppSession.Boot(backend, accountId, "Alice", platform: platform, headset: headset);
             backend.AddRoom("room-1", "pw", accountId);
+            given?.Invoke(backend);
             session.EnterLobby();
             session.JoinRoom("room-1", "pw");
             EngineHost.RunFrames(30);
@@ -44,12 +46,16 @@ namespace Program.Tests
 
         private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-        // Job 27: the room owner picks a visible group in the placed objects panel: the room's display group is saved on the
-        // backend and sent to the room; another user's change that comes in is applied to the room.
+        // Job 27: the placed objects panel lists my picture, published on an earlier visit, with its type's icon (a document's); the
+        // room owner picks a visible group in the panel: the room's display group is saved on the backend and sent to the room;
+        // another user's change that comes in is applied to the room.
         [Fact]
         public void DisplayGroupPickedInThePlacedObjectsPanelIsSavedAndOthersChangesApplied()
         {
-            EnterRoom();
+            EnterRoom(given: b => b.AddPublishedWindow(b.GetRoom("room-1").Token, "alice-id", "pic",
+                new Newtonsoft.Json.Linq.JObject { ["name"] = "photo.jpg", ["s3Key"] = "alice-id/photo.jpg" }.ToString()));
+            session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>()
+                .Any(unit => unit.GetInfo()?.type == VRMeeting.PlacedObjects.PlacedObjectType.Document && AppSession.Part<UnityEngine.UI.Image>(unit, "iconImage").sprite?.name == "Document"), "the panel does not list the picture");
             var group1 = UnityEngine.Object.FindObjectsOfType<VRMeeting.PlacedObjects.GroupDropDownItem>()
                 .Single(item => AppSession.Part<TMPro.TextMeshProUGUI>(item, "itemText").text == "Group1");
 

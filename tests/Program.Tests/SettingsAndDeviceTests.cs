@@ -172,7 +172,8 @@ namespace Program.Tests
 
         // Job 54: with an MR headset the user's room of an AR scene is an MR room with all its devices, whose MR guide runs:
         // its explore dialog's button pressed, the next step attaches samples to the room's wall and desk, asking the AR
-        // manager for the room's planes (the headset found none here, so it places nothing and the guide waits there).
+        // manager for the room's planes (the headset found none here, so it places nothing and the guide waits there); the dialog
+        // that the step shows beside a placed sample (its prefab's) confirms with its button.
         [Fact]
         public void MRHeadsetMakesTheUsersARRoomAnMRRoomWhoseGuideRuns()
         {
@@ -194,6 +195,12 @@ namespace Program.Tests
             Assert.Contains(session.LogLines(logged), l => l.Contains("[TutorialDevice::StartCurrentTutorial] MR - MR Attach Object Tutorial"));
             Assert.True(VRMeetingDataManager.instance.PersonalSavedData.TotalData.MRTutorialPassed);
             Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
+
+            var attach = UnityEngine.Object.Instantiate(PrefabTemplates.Get("MixedRealityAttachObjectTutorial.dialogPrefab")).GetComponent<VRMeeting.Tutorial.MixedReality.MRDialogController>();
+            bool confirmed = false;
+            attach.ConfirmButtonClickedCallback = () => confirmed = true;
+            AppSession.Part<UnityEngine.UI.Button>(attach, "ConfirmButtonClicked").onClick.Invoke();
+            Assert.True(confirmed);
         }
 
         // A headset without mixed reality in the user's AR room: the room has no guide (nothing made of no prefab) but all

@@ -20,10 +20,13 @@ namespace Program.Tests
     {
         // Each state the app enters brings its canvas into the 2D menu, and the previous one goes; in the lobby the login
         // canvas takes the room ID and password the user types, and its join button hands them on and the app joins that room;
-        // a mistake before (the room ID left empty, a wrong password) shows its message on the canvas.
+        // a mistake before (the room ID left empty, a wrong password) shows its message on the canvas. Closing the window in the
+        // room (the engine's quit) ends the app, the community service told that the user is offline.
         [Fact]
         public void EachStateShowsItsCanvasAndTheLoginCanvasTakesARoom()
         {
+            // the business community, as a fresh process has it (a headset's run turns it off)
+            AddressBookUtils.IsSupportBusinessCommunity = true;
             using (var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice"))
             {
                 var room = session.Backend.AddRoom("123456", "secret");
@@ -65,6 +68,10 @@ namespace Program.Tests
                 Assert.Equal(new[] { "123456/secret" }, joined);
                 session.RunUntil("OnlineRoomState");
                 Assert.Contains("alice-id", room.Present);
+
+                int logged = session.LogLines().Count;
+                EngineHost.Quit();
+                Assert.Contains(session.LogLines(logged), l => l.Contains("[VRMeetingVFBCommunityManager][DoWebRequestWait] res code: 200"));
             }
         }
 

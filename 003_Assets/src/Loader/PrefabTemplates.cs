@@ -156,7 +156,10 @@ namespace VRMeeting
             { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
             { "Video360SphereManager.sphereObj", new[] { "MeshRenderer", "UpdateMultiPassStereo", "ApplyToMesh" } },
-            { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "ViewerContentWindowItemController" } },
+            { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "UnityEngine.RectTransform", "ViewerContentWindowItemController" } },
+            // a list's icons: a blank one for each type it shows (the viewer's content window item's, the placed objects panel's)
+            { "ViewerContentWindowItemView.contentIconTextures", Enum.GetNames(typeof(NoneVR.UICanvas.ContentItemType)).Where(type => type != "Size").ToArray() },
+            { "PlacedObjectsPanelView.icons", Enum.GetNames(typeof(PlacedObjects.PlacedObjectType)) },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
             // the viewer tutorial's two dialogs, each with its own parts, and the menu lessons' overlay
             { "ViewerVfbTutorialMenuSection.overlayRectTrans", new[] { "menuLessonOverlay" } },
@@ -347,6 +350,11 @@ namespace VRMeeting
             { "CalibrationMenuView.cancelButton", new[] { "OnCancelButtonPressed" } },
             // the invitation's accept button (which a full room turns off)
             { "InviteToJoinMenuView.acceptButton", new[] { "OnAcceptButtonClicked" } },
+            // the viewer's content window list: an item's view (its window, flat, in 360) and close (unshare) buttons
+            { "ViewerContentWindowItemView.viewShareButtonObject", new[] { "OnViewShareButtonClick" } },
+            { "ViewerContentWindowItemView.viewFlatButtonObject", new[] { "OnViewFlatModeClick" } },
+            { "ViewerContentWindowItemView.view360ButtonObject", new[] { "OnView360ModeClick" } },
+            { "ViewerContentWindowItemView.closeShareButtonObject", new[] { "OnCloseShareButtonClick" } },
         };
 
         // The buttons of a prefab whose component names no field for them, which its inspector wires to the component's methods,
@@ -378,8 +386,9 @@ namespace VRMeeting
             { "OmniUsageTrackingController", new[] { "OnAgreeToggleChanged", "OnContinueButtonClicked" } },
             // the VR confirm dialogue (a sign-out's, the survival guide's opening)
             { "CommonConfirmMessageMenuController", new[] { "OnConfirmButtonClicked", "OnCancelButtonClicked" } },
-            // the mixed reality guide's explore dialog
+            // the mixed reality guide's explore dialog and its attach step's dialog
             { "MRExploreDialogController", new[] { "OnButtonClicked" } },
+            { "MRDialogController", new[] { "OnConfirmButtonClicked" } },
             // the room's content and media: the whiteboard panel's create, the whiteboard window's close, save as a picture and clear
             // (its dialog's confirm and cancel), a PC and a screen of it in the desktop panel, the pin code dialog's access
             { "PDSPanelWhiteboardController", new[] { "OnCreateBtnClick" } },
@@ -448,8 +457,7 @@ namespace VRMeeting
         // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first; the roles panel's user row
         // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
         // buttons inside controlDialogRoot, which the more button shows and hides; the sync menu's wedges that the language tables
-        // name no key for hold their labels' text; the viewer's content window item holds an icon for each content type (blank, named
-        // after its type), which it shows by its window's type.
+        // name no key for hold their labels' text.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -465,10 +473,6 @@ namespace VRMeeting
                     foreach (string wedge in new[] { "Web", "Whiteboard", "Comment" })
                         menu.transform.Find(wedge).GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).First(label => label.name == "panelLabel" || label.name == "toolLabel").text = wedge;
                 } },
-            { "ViewerContentWindowPanelController.contentWindowItemPrefab", item => typeof(NoneVR.UICanvas.ViewerContentWindowItemView)
-                .GetField("contentIconTextures", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item.GetComponent<NoneVR.UICanvas.ViewerContentWindowItemView>(),
-                    Enumerable.Range(0, (int)NoneVR.UICanvas.ContentItemType.Size).Select(type => Sprite.Create(new Texture2D(1, 1) { name = ((NoneVR.UICanvas.ContentItemType)type).ToString() },
-                        new Rect(0, 0, 1, 1), Vector2.zero)).ToArray()) },
         };
 
         // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
@@ -677,11 +681,12 @@ namespace VRMeeting
                     else if (named && field.FieldType.IsArray)
                     {
                         // a list of objects inside the prefab (its icons, a menu's overlays, a window's dialogs): a blank child of each name (its
-                        // part of the list's type), hidden where the prefab holds them hidden
+                        // part of the list's type), hidden where the prefab holds them hidden; a list of sprites (icons): a blank one of each name
                         Type elementType = field.FieldType.GetElementType();
                         Array list = Array.CreateInstance(elementType, prefabComponents.Length);
                         for (int i = 0; i < list.Length; i++)
                         {
+                            if (elementType == typeof(Sprite)) { list.SetValue(Sprite.Create(new Texture2D(1, 1) { name = prefabComponents[i] }, new Rect(0, 0, 1, 1), Vector2.zero), i); continue; }
                             GameObject child = Child(root, prefabComponents[i]);
                             if (Hidden(type, component, field)) child.SetActive(false);
                             list.SetValue(elementType == typeof(GameObject) ? child : (object)(child.GetComponent(elementType) ?? child.AddComponent(elementType)), i);
@@ -839,9 +844,9 @@ namespace VRMeeting
                 return toggle;
             }
             if (field.FieldType == typeof(UnityEngine.UI.Button) || field.FieldType == typeof(GameObject)
-                && (root.GetComponent<Canvas>() != null || component.GetComponent<NoneVR.UICanvas.ViewerModeCanvasController>() != null))
+                && (root is RectTransform || root.GetComponent<Canvas>() != null || component.GetComponent<NoneVR.UICanvas.ViewerModeCanvasController>() != null))
             {
-                // a button of a viewer's 2D canvas is a UI button
+                // a button of a viewer's 2D canvas (of a UI object) is a UI button
                 UnityEngine.UI.Button button = ClickButton(holder, component, methods[0], root);
                 return field.FieldType == typeof(GameObject) ? (object)holder : button;
             }

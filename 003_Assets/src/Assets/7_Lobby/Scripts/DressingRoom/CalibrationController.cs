@@ -42,8 +42,8 @@ namespace VRMeeting.NewLobby.DressingRoom
 
         private void OnMeasuringStandingHeight()
         {
-            VRMeetingAvatarManager.instance.HMDHeightAdjuster.SetHMDHeight(VRMeetingAvatarManager.instance.UnscaledStandPoseHmdHeight);
             float hmdHeight = VRMeetingAvatarManager.instance.RecordStandPoseHeight();
+            VRMeetingAvatarManager.instance.HMDHeightAdjuster.SetHMDHeight(VRMeetingAvatarManager.instance.UnscaledStandPoseHmdHeight);
             VRMeetingDataManager.instance.PersonalSavedData.CurrentData.personalData.standingHeight = hmdHeight;
         }
 

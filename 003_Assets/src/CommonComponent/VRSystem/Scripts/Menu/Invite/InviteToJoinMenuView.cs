@@ -16,10 +16,10 @@ namespace VRMeeting.Menu.UserRole
         [SerializeField] private string titleTextKey = "STRING_Viverse_ContentWindow_Invitation_Content";
         [SerializeField] private TextMeshProUGUI userNameText = null;
         [SerializeField] private TextMeshProUGUI multipleInvitationText = null;
-        [SerializeField] private string multipleInvitationTextKey = "";
+        [SerializeField] private string multipleInvitationTextKey = "STRING_Viverse_ContentWindow_Invitation_Multiple";
         [SerializeField] private TextMeshProUGUI acceptButtonText = null;
         [SerializeField] private string acceptButtonTextKey = "STRING_MessageMenu_Btn_Accept";
-        [SerializeField] private string cancelInvitationsButtonTextKey = "";
+        [SerializeField] private string cancelInvitationsButtonTextKey = "STRING_Viverse_ContentWindow_Invitation_Btn_CancelMyInvitations";
         [SerializeField] private Button acceptButton = null;
         [SerializeField] private GameObject roomFullHint = null;
 
