@@ -196,7 +196,8 @@ namespace Program.Tests
             Assert.True(VRMeetingDataManager.instance.PersonalSavedData.TotalData.MRTutorialPassed);
             Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
 
-            var attach = UnityEngine.Object.Instantiate(PrefabTemplates.Get("MixedRealityAttachObjectTutorial.dialogPrefab")).GetComponent<VRMeeting.Tutorial.MixedReality.MRDialogController>();
+            var attach = UnityEngine.Object.Instantiate(PrefabTemplates.Get("MixedRealityAttachObjectTutorial.dialogPrefab"))
+                .GetComponent<VRMeeting.Tutorial.MixedReality.MRDialogController>();
             bool confirmed = false;
             attach.ConfirmButtonClickedCallback = () => confirmed = true;
             AppSession.Part<UnityEngine.UI.Button>(attach, "ConfirmButtonClicked").onClick.Invoke();
