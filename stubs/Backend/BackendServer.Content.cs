@@ -44,6 +44,8 @@ public partial class BackendServer
                 ["size"] = size, ["lastWriteTimeStamp"] = now, ["createTimeStamp"] = now, ["isAzureMedia"] = false, ["is360Video"] = content.Length > 0 && IsSphericalVideo(content[0]),
             });
             if (content.Length > 0) fileContents[accountId + "/" + name] = content;
+            // a file that can be read is at the content service's address too (its blob data, which the space signage shows)
+            if (content.Length > 0) files.Last()["blobData"] = new JObject { ["filename"] = name, ["cdnServiceURL"] = BaseUrl + "files/" + Uri.EscapeDataString(accountId + "/" + name) };
         }
     }
 

@@ -41,7 +41,8 @@ namespace Program.Tests
 
         // The room holds the assistant with its Inworld adapter; Space starts the voice command conversation (the adapter's
         // session connects to the character, which gets its greeting trigger, and the chat panel shows), what the user says
-        // into the microphone reaches the character and its answer comes back and plays, and Space again ends it.
+        // into the microphone reaches the character and its answer comes back and plays, and Space again ends it; started
+        // again, the chat panel's close button ends it.
         [Fact]
         public void SpaceStartsTheVoiceCommandConversationWithTheInworldAdapterAndItsChatPanel()
         {
@@ -65,10 +66,15 @@ namespace Program.Tests
 
             Assert.False(AssistantManager.instance.IsStartConversation);
             Assert.Equal(Inworld.ControllerStates.Disconnected, Inworld.InworldController.Instance.State);
+
+            PressSpace();
+            Assert.True(AssistantManager.instance.IsStartConversation, session.Trace());
+            MeetingPlatformTests.Click(chat, "ClickCloseChatUIButton");
+            Assert.False(AssistantManager.instance.IsStartConversation);
         }
 
         // F12 opens the AI chat panel; a line typed into it and submitted goes to the AI NPC service that the server setting
-        // names, and its answer shows under the question in the panel's list.
+        // names, and its answer shows under the question in the panel's list; its input box, pressed, opens the keyboard.
         [Fact]
         public void LineTypedInTheAIChatPanelIsAnsweredInThePanel()
         {
@@ -90,6 +96,9 @@ namespace Program.Tests
             Assert.Equal("Where is the whiteboard?", AppSession.Part<TMPro.TextMeshProUGUI>(item, "_question").text);
             Assert.Equal("Where is the whiteboard?", AppSession.Part<TMPro.TextMeshProUGUI>(item, "_answer").text);
             Assert.Contains(backend.Requests, r => r.Path.EndsWith("chat/completions") && r.Body.Contains("Where is the whiteboard?"));
+
+            MeetingPlatformTests.Click(panel, "InputEditBoxClick");
+            Assert.True(CommonComponent.ManagerComponent<MultiLanguageKeyboardManager>.Instance.IsCurrentKeyboardVisible(), session.Trace());
         }
     }
 }

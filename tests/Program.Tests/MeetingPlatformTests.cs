@@ -326,6 +326,23 @@ namespace Program.Tests
             Assert.Equal("viverse://room/atrium", atrium.Uri);
         }
 
+        // Job 46: the room's space signage: its button opens the file panel, which lists the user's pictures; the one picked
+        // shows on the signage and is saved for the room on the backend.
+        [Fact]
+        public void SignageButtonPutsAPickedPictureOnTheSignage()
+        {
+            EnterRoom("room-1", "host-1", b => b.AddFile("alice-id", "photo.jpg", "image", 2000, RoomContentTests.Picture(40, 60)));
+            VRMeeting.SpaceSignage.SpaceSignageController signage = null;
+            session.RunUntil(() => (signage = UnityEngine.Object.FindObjectOfType<VRMeeting.SpaceSignage.SpaceSignageController>()) != null, "no signage in the room");
+
+            Click(signage, "ClickSpaceSignageBtn");
+            Button photo = null;
+            session.RunUntil(() => (photo = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.GetComponentInChildren<Text>()?.text == "photo.jpg")) != null, "the file panel lists no picture");
+            photo.onClick.Invoke();
+            session.RunUntil(() => AppSession.Part<GameObject>(signage, "preViewImageObj").activeSelf, "the picture does not show on the signage");
+            Assert.Contains(backend.Requests, r => r.Path.EndsWith("spacesignage/addsignageobject") && r.Body.Contains("photo.jpg"));
+        }
+
         // Job 48: the room's org meeting (its org and type) is read for the room's token as the room opens, and a notification
         // tells the user the space's name.
         [Fact]

@@ -60,7 +60,8 @@ namespace Program.Tests
 
         // Jobs 10 and 19: on a PC in the room the control bar's text chat button (its first press shows the text chat's tip,
         // whose OK goes on) opens the address book panel; there the friend graph is off in viewer mode, so its search reaches
-        // no friend graph session.
+        // no friend graph session; the contact list's sort button opens its menu, whose "Name" sorts by name and closes it, and
+        // the panel's close button hides the panel.
         [Fact]
         public void ViewersTextChatButtonOpensTheAddressBookPanel()
         {
@@ -73,6 +74,16 @@ namespace Program.Tests
             app.Session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<PDSPanelAddressBookController>()) != null, "the address book panel did not open");
             Assert.False(AddressBookUtils.IsSupportFriendGraph);
             Assert.False(VRMeetingAddressBookDataManager.instance.IsCurrentFriendGraphAccountValid());
+
+            var contacts = panel.GetComponentInChildren<AddressBookContactListController>(true);
+            var sortMenu = AppSession.Part<GameObject>(contacts, "statusOptionsMenu");
+            RoomContentTests.Press(contacts, "statusOptionsButton");
+            Assert.True(sortMenu.activeSelf);
+            RoomContentTests.Press(contacts, "statusOptionsMenuNameButton");
+            Assert.False(sortMenu.activeSelf);
+            Assert.Equal("Name", AppSession.Part<TMPro.TextMeshProUGUI>(contacts, "statusOptionsMenuText").text);
+            C(panel, "CloseButtonPress");
+            Assert.False(panel.gameObject.activeSelf);
         }
 
         // Job 23: in the room on a headset, a friend request that another account sends through the community service is

@@ -174,7 +174,7 @@ namespace Program.Tests
         }
 
         // A picture of the given size, as the file service serves a picture or a PDF page.
-        private static byte[] Picture(int width, int height)
+        internal static byte[] Picture(int width, int height)
         {
             return new Texture2D(width, height).EncodeToPNG();
         }

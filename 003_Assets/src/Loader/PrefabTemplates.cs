@@ -129,6 +129,7 @@ namespace VRMeeting
             { "SelectOrgDialogCtrl.orgItemPrefab", new[] { "InteractButton", "SwitchBuildingItemController", "VRMeeting.UsersProfile.RoleTypeLocalizationHelper" } },
             { "SocialManager.specialOfferDialoguePrefab", new[] { "ViverseHomeDialog" } },
             { "SpaceSignageController.fileBrowserPanelPrefab", new[] { "SpaceSignageFileBrowserController" } },
+            { "SpaceSignageFileBrowserController.fileObjPrefab", new[] { "UnityEngine.UI.Button", "UnityEngine.UI.Text" } },
             { "SpeakerCamDevice.camPrefab", new[] { "Camera" } },
             { "SpeakerCamDevice.camUIPrefab", new[] { "RectTransform" } },
             { "SpeakerCamDevice.camUIRootPrefab", new[] { "HorizontalLayoutGroup" } },
@@ -259,6 +260,9 @@ namespace VRMeeting
             { "PDSFileDisplayerForMov.openAs360VideoBtn", new[] { "OnOpenAs360BtnClick" } },
             // a contact's buttons: reject (or cancel the sent request), accept, add friend
             { "AddressBookContactItemView.buttonsRoot", new[] { "OnRejectButtonPress", "OnAcceptButtonPress", "OnAddFriendButtonPress" } },
+            // the address book's contact list: its sort menu's options (by status, by name)
+            { "AddressBookContactListView.statusOptionsMenuStatusButton", new[] { "OnOptionMenuStatusPress" } },
+            { "AddressBookContactListView.statusOptionsMenuNameButton", new[] { "OnOptionMenuNamePress" } },
             // the new lobby's menu buttons, its office list's refresh button, the height menu's arrows
             { "NewlobbyMenuBtnController.avatarCreatorBtn", new[] { "OnAvatarCreatorBtnClicked" } },
             { "NewlobbyMenuBtnController.recalibrationBtn", new[] { "OnReCalibrationBtnClicked" } },
@@ -407,6 +411,17 @@ namespace VRMeeting
             // the room's notes and captures, the speech to text notes and the model's adjusters
             // the room's panels and tools: placed objects, saved contents, the virtual desktop, host control, the sync menu's centre
             // the room's places: the minimap, the portals, the bulletin and the signage
+            { "SpaceSignageController", new[] { "OnClickSpaceSignageBtn" } },
+            // the address book panel: its close and back buttons, the contact list's tabs, sort button and request lists, the chat
+            // list's create group (the buttons that a list's view holds under the view, which is made after its controller), the AI
+            // chat panel's input box and the voice command chat's close
+            { "PDSPanelAddressBookController", new[] { "OnCloseButtonPress", "OnAddFriendBackButtonPress", "OnNewGroupChatBackButtonPress" } },
+            { "AddressBookContactListView", new[] { "OnFriendListTabPress", "OnTagTabPress", "OnRequestTabPress", "OnStatusOptionsButtonPress" } },
+            { "AddressBookContactListController", new[] { "OnReceiveRequestCollapsePress", "OnSentRequestCollapsePress",
+                "OnReceivedRequestToggleValueChanged", "OnSentRequestToggleValueChanged" } },
+            { "AddressBookChatListView", new[] { "OnCreateGroupPress" } },
+            { "AIChatPanelController", new[] { "OnInputEditBoxClick" } },
+            { "ChatUIPCViewerController", new[] { "OnClickCloseChatUIButton" } },
             // the settings menus and the viewer's settings panel
             // the viewer's canvases: the control bar's hovers, the private talk list, the lobby's login, settings and avatar canvases
             // the sign-in screens, the legal pages, the profile panel, the keyboards, the height and posture menus, the roles panel
@@ -460,7 +475,8 @@ namespace VRMeeting
         // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
         // buttons inside controlDialogRoot, which the more button shows and hides; the sync menu's wedges that the language tables
         // name no key for hold their labels' text; the viewer's content window item holds an icon for each content type (blank, named
-        // after its type), which it shows by its window's type.
+        // after its type), which it shows by its window's type; the space signage takes pictures and videos, and holds the ID that
+        // its editor gave it (which names it to the backend).
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -480,6 +496,13 @@ namespace VRMeeting
                 .GetField("contentIconTextures", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item.GetComponent<NoneVR.UICanvas.ViewerContentWindowItemView>(),
                     Enumerable.Range(0, (int)NoneVR.UICanvas.ContentItemType.Size).Select(type => Sprite.Create(new Texture2D(1, 1) { name = ((NoneVR.UICanvas.ContentItemType)type).ToString() },
                         new Rect(0, 0, 1, 1), Vector2.zero)).ToArray()) },
+            { "DevicePrefabs.spaceSignageDevice", device =>
+                {
+                    typeof(SpaceSignage.SpaceSignageController).GetField("listFileCategory", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(
+                        device.GetComponent<SpaceSignage.SpaceSignageController>(), new List<SpaceSignage.FileCategory> { SpaceSignage.FileCategory.Image, SpaceSignage.FileCategory.Video });
+                    typeof(SpaceSignage.PeresistentUniqueID).GetField("id", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(
+                        device.GetComponentInChildren<SpaceSignage.PeresistentUniqueID>(true), "spaceSignage");
+                } },
         };
 
         // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
@@ -511,6 +534,8 @@ namespace VRMeeting
             "PDSWedgeHandler.leftExpansionHitTarget", "PDSWedgeHandler.rightExpansionHitTarget",
             // the viewer's mute lock, shown as a lock arrives, and the lobby's options menu, which the selfie's button opens
             "ViewerInRoomControlBarView.lockMicIconObject", "LoginOptionsMenuController.uiRoot",
+            // the address book contact list's sort menu, which its options button opens
+            "AddressBookContactListView.statusOptionsMenu",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -799,10 +824,10 @@ namespace VRMeeting
         }
 
         // Whether the field holds the handler's button: named after the handler without "On" and its press or hover word, with or
-        // without "Btn", "Button" or "ButtonObject" (any case; a button's pressed twin with "Pressed").
+        // without "Btn", "Button" or "ButtonObject" (any case; a button's pressed twin with "Pressed"; a toggle's "...ValueChanged": the toggle).
         private static bool Holds(FieldInfo field, string method)
         {
-            string button = Regex.Replace(method.Substring(2), "(Clicked|Click|Pressed|Press|Changed|HoverEnter|HoverExit)$", "");
+            string button = Regex.Replace(method.Substring(2), "(ValueChanged|Clicked|Click|Pressed|Press|Changed|HoverEnter|HoverExit)$", "");
             return new[] { "", "Btn", "Button", "ButtonObject" }.Any(suffix => string.Equals(Regex.Replace(field.Name, "(?<=.)Pressed$", ""),
                 button + suffix, StringComparison.OrdinalIgnoreCase));
         }
