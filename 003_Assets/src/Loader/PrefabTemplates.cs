@@ -707,7 +707,7 @@ namespace VRMeeting
                 AddMenuView(component, root, made);
             }
             // the press handlers of ClickedMethods (its own and those beside it, each of the component listing it) whose button one of its fields holds
-            string[] besideClicked = component.GetComponents<Component>().SelectMany(c => ClickedOf(c).Select(method => c.GetType().Name + "." + method))
+            string[] besideClicked = component.GetComponents<Component>().SelectMany(c => ClickedOf(c).Select(method => c.GetType().GetMethods().Any(m => m.Name == method) ? c.GetType().Name + "." + method : method))
                 .Where(method => !method.Contains("Hover") && !method.Contains("/")).Distinct().ToArray();
             for (Type type = component.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
             {
