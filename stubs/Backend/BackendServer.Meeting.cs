@@ -343,6 +343,12 @@ public partial class BackendServer
     private Reply DynamicSession(Req q, string key, Account account)
     {
         var json = q.Json ?? new JObject();
+        if (key == "vfbdynamicsession/validatesessionidandcode")
+        {
+            // the session of that ID and code, else "invalid"
+            var found = dynamicSessions.FirstOrDefault(s => !(bool)s["removed"] && (string)s["sessionId"] == (string)json["sessionId"] && (string)s["sessionCode"] == (string)json["sessionCode"]);
+            return Ok(found?.DeepClone() ?? new JValue("invalid"));
+        }
         long id = (long?)json["id"] ?? (long?)json["sessionId"] ?? -1;
         var session = dynamicSessions.FirstOrDefault(s => (long)s["id"] == id && !(bool)s["removed"]);
         switch (key)
@@ -366,6 +372,13 @@ public partial class BackendServer
                 var found = dynamicSessions.Where(s => !(bool)s["removed"] && (long)s["sessionStartTime"] <= end && start <= (long)s["sessionEndTime"]
                     && (token != null ? (string)s["dynamicRoomToken"] == token : sessionUsers[(long)s["id"]].Contains(account.Id)));
                 return Ok(new JObject { ["sessions"] = new JArray(found.Select(s => s.DeepClone())) });
+            }
+            case "vfbdynamicsession/checkuservalidationofcurrentsession":
+            {
+                // "valid" when the user is registered to the room's session that runs now
+                long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                return Ok(new JValue(dynamicSessions.Any(s => !(bool)s["removed"] && (string)s["dynamicRoomToken"] == (string)json["token"]
+                    && (long)s["sessionStartTime"] <= now && now <= (long)s["sessionEndTime"] && sessionUsers[(long)s["id"]].Contains(account.Id)) ? "valid" : "invalid"));
             }
             case "vfbdynamicsession/removedynamicsession":
                 if (session == null || (string)session["creatorAccountId"] != account.Id)

@@ -41,6 +41,12 @@ namespace UnityEditor.Events
             unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument);
         }
 
+        // A persistent listener with the object argument set in the inspector (an object of the prefab, its instance's own).
+        public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : UnityEngine.Object
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument);
+        }
+
         // A persistent listener with the bool argument set in the inspector.
         public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument)
         {

@@ -446,6 +446,25 @@ namespace Program.Tests
             var titles = OpenCalendar();
             Assert.Contains(titles, title => title.Contains("Design review"));
             Assert.Contains(titles, title => title.Contains("Offsite"));
+
+            // its own buttons: next shows the next week's days, the day view today's with my session, previous the day before
+            var calendar = UnityEngine.Object.FindObjectOfType<AltatroCalendarController>();
+            var firstDay = AppSession.Part<TMPro.TMP_Text>(calendar, "dateDay1");
+            DateTime week = calendar.NowStartDate;
+            Assert.Empty(ShowDates(calendar, () => Click(calendar, "ClickChangeDateNextBtn")).Where(title => title.Contains("Design review")));
+            Assert.Equal(week.AddDays(7).Day.ToString(), firstDay.text);
+            Assert.Contains(ShowDates(calendar, () => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(calendar, "typeTodayBtn").pressedEvent.Invoke()), title => title.Contains("Design review"));
+            Assert.Equal(DateTime.Today.Day.ToString(), firstDay.text);
+            ShowDates(calendar, () => Click(calendar, "ClickChangeDatePreBtn"));
+            Assert.Equal(DateTime.Today.AddDays(-1).Day.ToString(), firstDay.text);
+        }
+
+        // The calendar's button pressed: the titles of the sessions it shows once it has loaded its dates.
+        private List<string> ShowDates(AltatroCalendarController calendar, Action press)
+        {
+            press();
+            session.RunUntil(() => !AppSession.Part<GameObject>(calendar, "loadingCycle").activeSelf, "the calendar does not load");
+            return calendar.GetComponentsInChildren<CalendarItemData>().Select(item => AppSession.Part<TMPro.TMP_Text>(item, "Title").text).ToList();
         }
 
         // The calendar opened with the control bar's calendar button: the titles of the sessions it shows once it has loaded them.
@@ -512,6 +531,45 @@ namespace Program.Tests
 
             Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("registeruservalidation")), 3000), session.Trace());
             Assert.Contains(OpenCalendar(), title => title.Contains("design review"));
+        }
+
+        // Job 47: in the calendar, my session running in the org's other room pressed opens its info, whose join takes me into
+        // that room; there my session of later today pressed, its info's edit, the edit ui's delete and the delete dialog's delete
+        // take it off the backend.
+        [Fact]
+        public void ASessionPressedInTheCalendarOpensItsInfoToJoinOrDeleteIt()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            EnterRoom("room-1", "host-1", b =>
+            {
+                GivenSession(b, "Design review", now + 600, now + 1200);
+                string atrium = b.AddRoom("room-2", "pw2", creator: "alice-id", hostCode: "host-2").Token;
+                b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2");
+                b.AddDynamicSession("alice-id", new JObject
+                {
+                    ["token"] = atrium, ["roomId"] = "room-2", ["partCode"] = "pw2", ["topic"] = "Standup", ["startTimestamp"] = now - 60, ["endTimestamp"] = now + 300,
+                });
+            });
+            OpenCalendar();
+            var info = PressSession("Standup");
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(info, "joinSessionBtn").pressedEvent.Invoke();
+            session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2", "the session's room is not joined");
+
+            OpenCalendar();
+            info = PressSession("Design review");
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(info, "editSessionBtn").pressedEvent.Invoke();
+            EngineHost.RunFrames(5);
+            Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>(), "DeleteBtnClick");
+            Click(session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionDeleteUiDialog>(), "DeleteBtnClick");
+            session.RunUntil(() => backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["removed"].Value<bool>(), "the session is not removed");
+        }
+
+        // The calendar's session of that topic pressed: the session's info that it opens.
+        private VRMeeting.Altatro.VFB.UI.VfbDynamicSessionInfoUiController PressSession(string topic)
+        {
+            var item = UnityEngine.Object.FindObjectOfType<AltatroCalendarController>().GetComponentsInChildren<CalendarItemData>().First(i => i.dynamicSessionData.topic == topic);
+            item.GetComponent<VRMeeting.Menu.InteractionMenu.InteractButton>().pressedEvent.Invoke();
+            return session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionInfoUiController>();
         }
 
         // The button of that name that the owner's prefab wires, pressed (a control bar's, or one named after its handler); two

@@ -153,6 +153,7 @@ namespace VRMeeting
             { "VfbSelectUiView.itemPrefab", new[] { "VfbSingleSelectItemController" } },
             { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController" } },
             { "VfbUiHandler.inviteParticipantUiPrefab", new[] { "VfbInviteParticipantPanelController" } },
+            { "VfbUiHandler.dynamicSessionInfoUiPrefab", new[] { "VfbDynamicSessionInfoUiController", "VfbDynamicSessionInfoUiView", "copySessionInfoIcon/UnityEngine.UI.Image" } },
             { "VfbInviteParticipantPanelView.orgMemberTagListItemPrefab", new[] { "VfbOrgMemberTagController" } },
             { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
@@ -348,6 +349,22 @@ namespace VRMeeting
             { "CalibrationMenuView.cancelButton", new[] { "OnCancelButtonPressed" } },
             // the invitation's accept button (which a full room turns off)
             { "InviteToJoinMenuView.acceptButton", new[] { "OnAcceptButtonClicked" } },
+            // the calendar's view buttons, close and multi-day row's expand and collapse; a session item's press (with the item itself),
+            // a multi-day one's and the small agenda's item's
+            { "AltatroCalendarController.typeTodayBtn", new[] { "OnClickOneDayView" } },
+            { "AltatroCalendarController.typeThreeDayBtn", new[] { "OnClickThreeDaysView" } },
+            { "AltatroCalendarController.typeWeeklyBtn", new[] { "OnClickWeeklyWorkView" } },
+            { "AltatroCalendarController.typeMonthlyBtn", new[] { "OnClickMonthlyView" } },
+            { "AltatroCalendarController.closeBtnVR", new[] { "OnClickCloseCalendar" } },
+            { "AltatroCalendarController.multiDayExpandBtn", new[] { "OnClickMultiDaySessionExpandBtn" } },
+            { "AltatroCalendarController.multiDayCollapseBtn", new[] { "OnClickMultiDaySessionCollapseBtn" } },
+            { "AltatroCalendarController.sessionItem", new[] { "OnClickSession" } },
+            { "AltatroCalendarController.multiDaySessionItem", new[] { "OnClickMultiDaySession" } },
+            { "AltatroCalendarSmallAgendaController.itemTemplate", new[] { "OnClickSessionItem" } },
+            // a session's info: join, edit and remove (the controller beside the view)
+            { "VfbDynamicSessionInfoUiView.joinSessionBtn", new[] { "OnJoinSessoinBtnClick" } },
+            { "VfbDynamicSessionInfoUiView.editSessionBtn", new[] { "OnEditBtnClick" } },
+            { "VfbDynamicSessionInfoUiView.removeSessionBtn", new[] { "OnRemoveBtnClick" } },
         };
 
         // The buttons of a prefab that its inspector wires to the component's methods, by component type (or a base type): one button a
@@ -367,12 +384,27 @@ namespace VRMeeting
             { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick", "OnCancelButtonClick" } },
             { "VfbSingleSelectItemController", new[] { "OnItemClick" } },
             { "AltatroDashboardController", new[] { "OnClickRefresh", "OnClickAvatarIcon" } },
-            { "AltatroCalendarController", new[] { "OnClickCreateSession" } },
-            { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnGoToSelectUsersUiBtnClick" } },
+            { "AltatroCalendarController", new[] { "OnClickCreateSession", "OnClickChangeDateNextBtn", "OnClickChangeDatePreBtn", "OnClickTodayBtn",
+                "OnClickRefreshCalendar", "OnClickOpenMonthlyCalendarBtn", "OnClickFilterTypeDropDown", "OnClickJoinSessionInputBtn" } },
+            { "AltatroCalendarMonthlySmallController", new[] { "OnClickChangeDateNextBtn", "OnClickChangeDatePreBtn" } },
+            { "AltatroCalendarInputJoinSessionController", new[] { "OnClickSessionIDInput", "OnClickSessionCodeInput", "OnClickShowSessionCodeBtn",
+                "OnClickHideSessionCodeBtn", "OnClickJoinSessionBtn", "OnClickCancelBtn" } },
+            { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnGoToSelectUsersUiBtnClick", "OnDateBarClick",
+                "OnStartTimeBtnClick", "OnEndTimeBtnClick", "OnReminderTimeBtnClick", "OnMultiDayStartDateBarClick", "OnMultiDayEndDateBarClick",
+                "OnMultiDayStartTimeBtnClick", "OnMultiDayEndTimeBtnClick", "OnBackToSelectTimeBtnClick", "OnChooseVersionBtnClick", "OnDeleteBtnClick" } },
+            { "VfbDynamicSessionUiView", new[] { "OnSingleDayTabClick", "OnMultiDayTabClick", "OnGenerateSessionIdCodeBtnClick", "OnAllowGuestToContainerBtnClick" } },
+            { "VfbDynamicSessionDeleteUiDialog", new[] { "OnDeleteBtnClick" } },
+            { "VfbDynamicSessionInfoUiController", new[] { "OnCopySessionInfoBtnClick", "OnCloseBtnClick" } },
+            { "VfbDynamicSessionInfoUiView", new[] { "OnViewMoreBtnClick", "OnViewLessBtnClick" } },
+            { "VfbSingleCalendarDayController", new[] { "OnDayBtnClick" } },
+            { "VfbDropDownItemListController", new[] { "OnDropDownListClick" } },
             { "VfbChooseDynamicSpaceUiController", new[] { "OnDropDownListForContainerClick" } },
             { "VfbDropDownItemView", new[] { "OnDropDownItemBtnClick" } },
             { "VfbSingleSpaceItemController", new[] { "OnSingleSpaceItemClick" } },
-            { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress" } },
+            { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress", "OnBackButtonPress", "OnCloseButtonPress", "OnSearchTextFieldPress",
+                "OnSelectAllButtonPress" } },
+            { "VfbOrgMemberItemController", new[] { "OnCheckBoxClick" } },
+            { "VfbOrgMemberTagController", new[] { "OnCancelSelectBtnClick" } },
             { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed", "OnTutorialClick" } },
             { "UploadLogMenuController", new[] { "OnSendButtonClicked" } },
             // the legal and usage tracking canvas's disagree and continue, and the VR legal and usage tracking dialogues
@@ -931,7 +963,7 @@ namespace VRMeeting
         {
             var button = holder.GetComponent<Menu.InteractionMenu.InteractButton>() ?? holder.AddComponent<Menu.InteractionMenu.InteractButton>();
             Fill(button, root, made);
-            Listen(button.pressedEvent, component, method, root);
+            Listen(button.pressedEvent, component, method, root, holder);
             return button;
         }
 
@@ -941,7 +973,7 @@ namespace VRMeeting
             Component target = Target(component, method, root);
             if (target != null && target.GetType().GetMethod(method, Type.EmptyTypes) == null && holder.GetComponent<UnityEngine.UI.Button>() == null)
             {
-                Listen(holder.AddComponent<UnityEngine.UI.Button>().onClick, component, method, root);
+                Listen(holder.AddComponent<UnityEngine.UI.Button>().onClick, component, method, root, holder);
             }
             else if (target != null)
             {
@@ -977,15 +1009,22 @@ namespace VRMeeting
         }
 
         // The event's persistent listener: the method of the component, or else of the template's component that has it; a
-        // method that takes a bool gets the inspector's default argument, false.
-        private static void Listen(UnityEngine.Events.UnityEventBase pressed, Component component, string method, Transform root)
+        // method that takes a bool gets the inspector's default argument, false; one that takes an object, the pressed object.
+        private static void Listen(UnityEngine.Events.UnityEventBase pressed, Component component, string method, Transform root, GameObject pressedObject = null)
         {
             Component target = Target(component, method, root);
             method = method.Substring(method.IndexOf('.') + 1);
+            Type item = target?.GetType().GetMethods().FirstOrDefault(m => m.Name == method && m.GetParameters().Length == 1)?.GetParameters()[0].ParameterType;
             if (target != null && target.GetType().GetMethod(method, Type.EmptyTypes) != null)
             {
                 UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(pressed,
                     (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+            }
+            else if (pressedObject != null && item != null && typeof(UnityEngine.Object).IsAssignableFrom(item))
+            {
+                // an item's press: the method gets the pressed object itself (or its component of the method's type)
+                typeof(UnityEditor.Events.UnityEventTools).GetMethod(nameof(UnityEditor.Events.UnityEventTools.AddObjectPersistentListener)).MakeGenericMethod(item).Invoke(null, new object[] { pressed,
+                    Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<>).MakeGenericType(item), target, method), item == typeof(GameObject) ? pressedObject : (object)pressedObject.GetComponent(item) });
             }
             else if (target != null)
             {

@@ -468,6 +468,8 @@ namespace VRMeeting
                     "lineDay3/Line/UnityEngine.RectTransform", "lineDay4/UnityEngine.RectTransform", "lineDay4/Line/UnityEngine.RectTransform",
                     "lineDay5/UnityEngine.RectTransform", "lineDay5/Line/UnityEngine.RectTransform",
                     "sessionItem/UnityEngine.RectTransform", "sessionItem/BoxCollider", "sessionItem/Title/TMPro.TextMeshProUGUI",
+                    "sessionItem/HoverInteractable", "sessionItem/FakeHover/UnityEngine.RectTransform", "smallAgendaController/scrollContent/UnityEngine.RectTransform",
+                    "smallAgendaController/itemTemplate/Title/TMPro.TextMeshProUGUI", "smallAgendaController/itemTemplate/Time/TMPro.TextMeshProUGUI",
                     "multiDaySessionItem/UnityEngine.RectTransform", "multiDaySessionItem/BoxCollider", "multiDaySessionItem/Title/TMPro.TextMeshProUGUI",
                     "multiDaySessionItem/HeadMark/UnityEngine.RectTransform", "multiSessionScrollContent/UnityEngine.RectTransform",
                     "multiDayRoot/UnityEngine.UI.LayoutElement", "tutorialSessionItem/Image/UnityEngine.UI.Image");
