@@ -345,8 +345,9 @@ public partial class BackendServer
         var json = q.Json ?? new JObject();
         if (key == "vfbdynamicsession/validatesessionidandcode")
         {
-            // the session of that ID and code, else "invalid"
-            var found = dynamicSessions.FirstOrDefault(s => !(bool)s["removed"] && (string)s["sessionId"] == (string)json["sessionId"] && (string)s["sessionCode"] == (string)json["sessionCode"]);
+            // the session of that ID (as typed, in any case) and code, else "invalid"
+            var found = dynamicSessions.FirstOrDefault(s => !(bool)s["removed"] && string.Equals((string)s["sessionId"], (string)json["sessionId"], System.StringComparison.OrdinalIgnoreCase)
+                && (string)s["sessionCode"] == (string)json["sessionCode"]);
             return Ok(found?.DeepClone() ?? new JValue("invalid"));
         }
         long id = (long?)json["id"] ?? (long?)json["sessionId"] ?? -1;

@@ -564,6 +564,47 @@ namespace Program.Tests
             session.RunUntil(() => backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["removed"].Value<bool>(), "the session is not removed");
         }
 
+        // Job 47: the calendar's join button opens the join-by-code panel; my session's ID typed with a wrong code is refused,
+        // with its code it takes me into the session's room.
+        [Fact]
+        public void JoiningBySessionCodeRefusesAWrongCodeAndJoinsWithTheRightOne()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            EnterRoom("room-1", "host-1", b =>
+            {
+                b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "dynamic", "Hall");
+                string atrium = b.AddRoom("room-2", "pw2", creator: "alice-id", hostCode: "host-2").Token;
+                b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2");
+                b.AddDynamicSession("alice-id", new JObject
+                {
+                    ["token"] = atrium, ["roomId"] = "room-2", ["hostCode"] = "host-2", ["partCode"] = "pw2", ["customScene"] = "Atrium",
+                    ["topic"] = "Standup", ["startTimestamp"] = now - 60, ["endTimestamp"] = now + 300,
+                });
+            });
+            var standup = backend.GetDynamicSessions().Single();
+            OpenCalendar();
+            Click(UnityEngine.Object.FindObjectOfType<AltatroCalendarController>(), "ClickJoinSessionInputBtn");
+            var panel = session.Find<AltatroCalendarInputJoinSessionController>();
+            Type(panel, "ClickSessionIDInput", (string)standup["sessionId"]);
+            Type(panel, "ClickSessionCodeInput", "0000");
+            Click(panel, "ClickJoinSessionBtn");
+            session.RunUntil(() => AppSession.Part<GameObject>(panel, "errorText").activeSelf, "the wrong code is not refused");
+
+            Type(panel, "ClickSessionCodeInput", (string)standup["sessionCode"]);
+            Click(panel, "ClickJoinSessionBtn");
+            session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2", "the session's room is not joined");
+        }
+
+        // The panel's field pressed, what it holds taken back on the viewer's keyboard and the text typed.
+        private static void Type(Component panel, string field, string text)
+        {
+            Click(panel, field);
+            var keyboard = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.MultiLanguageKeyboardBaseController>();
+            for (int i = 0; i < 8; i++) keyboard.OnBackEnter();
+            foreach (char c in text) keyboard.OnKeyEnter(c.ToString());
+            keyboard.OnEnterKeyPressed();
+        }
+
         // The calendar's session of that topic pressed: the session's info that it opens.
         private VRMeeting.Altatro.VFB.UI.VfbDynamicSessionInfoUiController PressSession(string topic)
         {
