@@ -477,8 +477,9 @@ namespace Program.Tests
         }
 
         // Job 47: in my office the dashboard's refresh reads my org and its spaces; in the calendar that the control bar opens the
-        // create button opens the create-session ui with the calendar's slot, I type its topic, pick the org's dynamic space in my
-        // building and create it: the backend adds the session with me in it and the calendar opened again shows it.
+        // create button opens the create-session ui with the calendar's slot, I type its topic, pick tomorrow on its date bar's
+        // calendar, 10:00 to 11:00 in its time lists, the org's dynamic space in my building and two members of my org, and create
+        // it: the backend adds the session at that time with them and me in it, and the calendar opened again shows it.
         [Fact]
         public void SessionCreatedInTheCalendarIsAddedOnTheBackendAndListed()
         {
@@ -486,7 +487,12 @@ namespace Program.Tests
             {
                 b.GetRoom("office-alice").CustomScene = "PersonalOffice";
                 b.AddOmcBuilding(new JObject { ["building_id"] = "bldg-1", ["name"] = "Head office" });
-                b.AddOmcMember("alice-id", "org-1", "Acme", "bldg-1");
+                foreach (string member in new[] { "alice", "bob", "carol" })
+                {
+                    if (member != "alice") b.AddAccount(member + "-id", member + "-token", member);
+                    b.AddOmcMember(member + "-id", "org-1", "Acme", "bldg-1");
+                    b.SetOrg(member + "-id", "org-1");
+                }
                 string atrium = b.AddRoom("room-2", "pw2").Token;
                 b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2", "", "bldg-1");
                 b.AddOmcSpace(new JObject { ["space_id"] = atrium, ["name"] = "Atrium", ["photon_ccu"] = 20 });
@@ -511,6 +517,13 @@ namespace Program.Tests
             foreach (char c in view.GetTopicText()) keyboard.OnBackEnter();
             foreach (char c in "design review") keyboard.OnKeyEnter(c.ToString());
             keyboard.OnEnterKeyPressed();
+            Click(view, "SingleDayTabClick");
+            Click(ui, "DateBarClick");
+            DateTime tomorrow = DateTime.Today.AddDays(1);
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleCalendarDayController>()
+                .First(day => day.TheDateTime == tomorrow), "button").pressedEvent.Invoke();
+            PickTime(ui, "StartTimeBtnClick", "10:00");
+            PickTime(ui, "EndTimeBtnClick", "11:00");
             Click(ui, "ChooseSpaceBtnClick");
             var spaces = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbChooseDynamicSpaceUiController>();
             VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController atrium = null;
@@ -525,12 +538,36 @@ namespace Program.Tests
             Assert.True(atrium.gameObject.activeInHierarchy);
             Click(atrium, "SingleSpaceItemClick");
             Click(ui, "GoToSelectUsersUiBtnClick");
+            foreach (string member in new[] { "bob-id", "carol-id" })
+            {
+                VRMeeting.Altatro.VFB.UI.VfbOrgMemberItemController item = null;
+                session.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbOrgMemberItemController>()
+                    .FirstOrDefault(i => i.GetOrgMemberData()?.acc_id == member)) != null, "no member " + member);
+                AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(item, "checkBoxBtn").pressedEvent.Invoke();
+            }
             Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.VfbInviteParticipantPanelController>(), "CreateSessionButtonPress");
             Assert.True(EngineHost.RunUntil(() => backend.GetDynamicSessions().Length == 1, 3000), session.Trace());
-            Assert.Equal("design review", (string)backend.GetDynamicSessions()[0]["topic"]);
+            var added = backend.GetDynamicSessions()[0];
+            Assert.Equal("design review", (string)added["topic"]);
+            Assert.Equal(new DateTimeOffset(tomorrow.AddHours(10)).ToUnixTimeSeconds(), (long)added["sessionStartTime"]);
+            Assert.Equal(new DateTimeOffset(tomorrow.AddHours(11)).ToUnixTimeSeconds(), (long)added["sessionEndTime"]);
 
-            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("registeruservalidation")), 3000), session.Trace());
-            Assert.Contains(OpenCalendar(), title => title.Contains("design review"));
+            RequestRecord registered = null;
+            session.RunUntil(() => (registered = backend.Requests.FirstOrDefault(r => r.Path.EndsWith("/registeruservalidation"))) != null, "no one is registered");
+            Assert.Contains("bob-id", registered.Body);
+            Assert.Contains("carol-id", registered.Body);
+            // the calendar opened again, on its day view and the next day
+            OpenCalendar();
+            ShowDates(calendar, () => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(calendar, "typeTodayBtn").pressedEvent.Invoke());
+            Assert.Contains(ShowDates(calendar, () => Click(calendar, "ClickChangeDateNextBtn")), title => title.Contains("design review"));
+        }
+
+        // The create-session ui's time button pressed and the time of that name picked in its list.
+        private static void PickTime(Component ui, string button, string time)
+        {
+            Click(ui, button);
+            Click(UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbDropDownItemView>().First(item => item.GetData() is DateTime t && t.ToString("HH:mm") == time),
+                "DropDownItemBtnClick");
         }
 
         // Job 47: in the calendar, my session running in the org's other room pressed opens its info, whose join takes me into

@@ -151,11 +151,14 @@ namespace VRMeeting
             { "VRMeetingUpsellDialogHandler.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "VRPetDevice.petPrefab", new[] { "MalbersPetController" } },
             { "VfbSelectUiView.itemPrefab", new[] { "VfbSingleSelectItemController" } },
-            { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController" } },
+            // the create-session ui, its date bar's calendar (held hidden) holding a day for each of six weeks
+            { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController", "calendarRoot/VfbCalendarController", "calendarRoot/VfbCalendarView" }
+                .Concat(Enumerable.Range(0, 42).Select(day => "calendarRoot/day" + day + "/VfbSingleCalendarDayController")).ToArray() },
             { "VfbUiHandler.inviteParticipantUiPrefab", new[] { "VfbInviteParticipantPanelController" } },
             { "VfbUiHandler.dynamicSessionInfoUiPrefab", new[] { "VfbDynamicSessionInfoUiController", "VfbDynamicSessionInfoUiView", "copySessionInfoIcon/UnityEngine.UI.Image" } },
             { "VfbInviteParticipantPanelView.orgMemberTagListItemPrefab", new[] { "VfbOrgMemberTagController" } },
             { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
+            { "VfbDropDownItemListController.dropDownItemTemplete", new[] { "VfbDropDownItemView" } },
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
             { "Video360SphereManager.sphereObj", new[] { "MeshRenderer", "UpdateMultiPassStereo", "ApplyToMesh" } },
             { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "ViewerContentWindowItemController" } },
@@ -361,6 +364,8 @@ namespace VRMeeting
             { "AltatroCalendarController.sessionItem", new[] { "OnClickSession" } },
             { "AltatroCalendarController.multiDaySessionItem", new[] { "OnClickMultiDaySession" } },
             { "AltatroCalendarSmallAgendaController.itemTemplate", new[] { "OnClickSessionItem" } },
+            // a calendar's day button
+            { "VfbSingleCalendarDayController.button", new[] { "OnDayBtnClick" } },
             // a session's info: join, edit and remove (the controller beside the view)
             { "VfbDynamicSessionInfoUiView.joinSessionBtn", new[] { "OnJoinSessoinBtnClick" } },
             { "VfbDynamicSessionInfoUiView.editSessionBtn", new[] { "OnEditBtnClick" } },
@@ -396,7 +401,6 @@ namespace VRMeeting
             { "VfbDynamicSessionDeleteUiDialog", new[] { "OnDeleteBtnClick" } },
             { "VfbDynamicSessionInfoUiController", new[] { "OnCopySessionInfoBtnClick", "OnCloseBtnClick" } },
             { "VfbDynamicSessionInfoUiView", new[] { "OnViewMoreBtnClick", "OnViewLessBtnClick" } },
-            { "VfbSingleCalendarDayController", new[] { "OnDayBtnClick" } },
             { "VfbDropDownItemListController", new[] { "OnDropDownListClick" } },
             { "VfbChooseDynamicSpaceUiController", new[] { "OnDropDownListForContainerClick" } },
             { "VfbDropDownItemView", new[] { "OnDropDownItemBtnClick" } },
@@ -543,6 +547,8 @@ namespace VRMeeting
             "PDSWedgeHandler.leftExpansionHitTarget", "PDSWedgeHandler.rightExpansionHitTarget",
             // the viewer's mute lock, shown as a lock arrives, and the lobby's options menu, which the selfie's button opens
             "ViewerInRoomControlBarView.lockMicIconObject", "LoginOptionsMenuController.uiRoot",
+            // the create-session ui's calendar, shown by its date bars
+            "VfbDynamicSessionUiView.calendarRoot",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -877,13 +883,14 @@ namespace VRMeeting
             return component.transform;
         }
 
-        // A unit of the prefab that the code clones: a child with the components named, its references filled within it.
+        // A unit of the prefab that the code clones: a child with the components named (one of a kind: the lists of a template that
+        // name the same unit share it), its references filled within it.
         private static GameObject Unit(Transform root, string name, string[] componentTypeNames)
         {
             GameObject unit = Child(root, name);
             foreach (string typeName in componentTypeNames)
             {
-                unit.AddComponent(FindComponentType(typeName));
+                if (unit.GetComponent(FindComponentType(typeName)) == null) unit.AddComponent(FindComponentType(typeName));
             }
             FillSerializedReferences(unit);
             return unit;
