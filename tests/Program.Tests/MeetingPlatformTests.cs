@@ -447,7 +447,8 @@ namespace Program.Tests
             Assert.Contains(titles, title => title.Contains("Design review"));
             Assert.Contains(titles, title => title.Contains("Offsite"));
 
-            // its own buttons: next shows the next week's days, the day view today's with my session, previous the day before
+            // its own buttons: next shows the next week's days, the day view today's with my session, previous the day before, the
+            // month view this month's days
             var calendar = UnityEngine.Object.FindObjectOfType<AltatroCalendarController>();
             var firstDay = AppSession.Part<TMPro.TMP_Text>(calendar, "dateDay1");
             DateTime week = calendar.NowStartDate;
@@ -457,6 +458,8 @@ namespace Program.Tests
             Assert.Equal(DateTime.Today.Day.ToString(), firstDay.text);
             ShowDates(calendar, () => Click(calendar, "ClickChangeDatePreBtn"));
             Assert.Equal(DateTime.Today.AddDays(-1).Day.ToString(), firstDay.text);
+            ShowDates(calendar, () => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(calendar, "typeMonthlyBtn").pressedEvent.Invoke());
+            Assert.Contains(calendar.GetComponentsInChildren<AltatroCalendarMonthlyItemView>(), day => day.dateTime == DateTime.Today);
         }
 
         // The calendar's button pressed: the titles of the sessions it shows once it has loaded its dates.

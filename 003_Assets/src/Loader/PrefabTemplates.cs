@@ -80,6 +80,7 @@ namespace VRMeeting
             { "ModelControlHelper.laserPointerReticlePrefab", new[] { "LaserPointerReticle" } },
             { "ModelControlHelper.modelControlPrefab", new[] { "ModelControl" } },
             { "NewLobbyCalendarController.dayTimeControllers", new[] { "CalendarDayTimeController" } },
+            { "AltatroCalendarController.listMonthlyItem", new[] { "AltatroCalendarMonthlyItemView" } },
             { "NewlobbyPersonalSpaceSelectController.customScenePrefab", new[] { "SceneItemController" } },
             { "PDSAboutSettingsMenuController.regulatoryPrefab", new[] { "PDSSettingsRegulatoryInfoMenuController" } },
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
@@ -240,6 +241,7 @@ namespace VRMeeting
         private static readonly Dictionary<string, int> ListUnitCounts = new Dictionary<string, int>
         {
             { "NewLobbyCalendarController.dayTimeControllers", 42 },
+            { "AltatroCalendarController.listMonthlyItem", 42 },
         };
 
         // The buttons that a prefab's inspector wires to a method, by "ComponentType.fieldName": the method that a press calls (a

@@ -470,6 +470,8 @@ namespace VRMeeting
                     "sessionItem/UnityEngine.RectTransform", "sessionItem/BoxCollider", "sessionItem/Title/TMPro.TextMeshProUGUI",
                     "sessionItem/HoverInteractable", "sessionItem/FakeHover/UnityEngine.RectTransform", "smallAgendaController/scrollContent/UnityEngine.RectTransform",
                     "smallAgendaController/itemTemplate/Title/TMPro.TextMeshProUGUI", "smallAgendaController/itemTemplate/Time/TMPro.TextMeshProUGUI",
+                    "listMonthlyItem/UnityEngine.RectTransform", "listMonthlyItem/meetingItem1/Mark/UnityEngine.RectTransform", "listMonthlyItem/meetingItem2/Mark/UnityEngine.RectTransform",
+                    "listMonthlyItem/meetingItem3/Mark/UnityEngine.RectTransform",
                     "multiDaySessionItem/UnityEngine.RectTransform", "multiDaySessionItem/BoxCollider", "multiDaySessionItem/Title/TMPro.TextMeshProUGUI",
                     "multiDaySessionItem/HeadMark/UnityEngine.RectTransform", "multiSessionScrollContent/UnityEngine.RectTransform",
                     "multiDayRoot/UnityEngine.UI.LayoutElement", "tutorialSessionItem/Image/UnityEngine.UI.Image");
