@@ -489,6 +489,28 @@ namespace Program.Tests
             var titles = OpenCalendar();
             Assert.Contains(titles, title => title.Contains("Design review"));
             Assert.Contains(titles, title => title.Contains("Offsite"));
+
+            // its own buttons: next shows the next week's days, the day view today's with my session, previous the day before, the
+            // month view this month's days
+            var calendar = UnityEngine.Object.FindObjectOfType<AltatroCalendarController>();
+            var firstDay = AppSession.Part<TMPro.TMP_Text>(calendar, "dateDay1");
+            DateTime week = calendar.NowStartDate;
+            Assert.Empty(ShowDates(calendar, () => Click(calendar, "ClickChangeDateNextBtn")).Where(title => title.Contains("Design review")));
+            Assert.Equal(week.AddDays(7).Day.ToString(), firstDay.text);
+            Assert.Contains(ShowDates(calendar, () => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(calendar, "typeTodayBtn").pressedEvent.Invoke()), title => title.Contains("Design review"));
+            Assert.Equal(DateTime.Today.Day.ToString(), firstDay.text);
+            ShowDates(calendar, () => Click(calendar, "ClickChangeDatePreBtn"));
+            Assert.Equal(DateTime.Today.AddDays(-1).Day.ToString(), firstDay.text);
+            ShowDates(calendar, () => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(calendar, "typeMonthlyBtn").pressedEvent.Invoke());
+            Assert.Contains(calendar.GetComponentsInChildren<AltatroCalendarMonthlyItemView>(), day => day.dateTime == DateTime.Today);
+        }
+
+        // The calendar's button pressed: the titles of the sessions it shows once it has loaded its dates.
+        private List<string> ShowDates(AltatroCalendarController calendar, Action press)
+        {
+            press();
+            session.RunUntil(() => !AppSession.Part<GameObject>(calendar, "loadingCycle").activeSelf, "the calendar does not load");
+            return calendar.GetComponentsInChildren<CalendarItemData>().Select(item => AppSession.Part<TMPro.TMP_Text>(item, "Title").text).ToList();
         }
 
         // The calendar opened with the control bar's calendar button: the titles of the sessions it shows once it has loaded them.
@@ -501,8 +523,9 @@ namespace Program.Tests
         }
 
         // Job 47: in my office the dashboard's refresh reads my org and its spaces; in the calendar that the control bar opens the
-        // create button opens the create-session ui with the calendar's slot, I type its topic, pick the org's dynamic space in my
-        // building and create it: the backend adds the session with me in it and the calendar opened again shows it.
+        // create button opens the create-session ui with the calendar's slot, I type its topic, pick tomorrow on its date bar's
+        // calendar, 10:00 to 11:00 in its time lists, the org's dynamic space in my building and two members of my org, and create
+        // it: the backend adds the session at that time with them and me in it, and the calendar opened again shows it.
         [Fact]
         public void SessionCreatedInTheCalendarIsAddedOnTheBackendAndListed()
         {
@@ -510,7 +533,12 @@ namespace Program.Tests
             {
                 b.GetRoom("office-alice").CustomScene = "PersonalOffice";
                 b.AddOmcBuilding(new JObject { ["building_id"] = "bldg-1", ["name"] = "Head office" });
-                b.AddOmcMember("alice-id", "org-1", "Acme", "bldg-1");
+                foreach (string member in new[] { "alice", "bob", "carol" })
+                {
+                    if (member != "alice") b.AddAccount(member + "-id", member + "-token", member);
+                    b.AddOmcMember(member + "-id", "org-1", "Acme", "bldg-1");
+                    b.SetOrg(member + "-id", "org-1");
+                }
                 string atrium = b.AddRoom("room-2", "pw2").Token;
                 b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2", "", "bldg-1");
                 b.AddOmcSpace(new JObject { ["space_id"] = atrium, ["name"] = "Atrium", ["photon_ccu"] = 20 });
@@ -535,6 +563,13 @@ namespace Program.Tests
             foreach (char c in view.GetTopicText()) keyboard.OnBackEnter();
             foreach (char c in "design review") keyboard.OnKeyEnter(c.ToString());
             keyboard.OnEnterKeyPressed();
+            Click(view, "SingleDayTabClick");
+            Click(ui, "DateBarClick");
+            DateTime tomorrow = DateTime.Today.AddDays(1);
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleCalendarDayController>()
+                .First(day => day.TheDateTime == tomorrow), "button").pressedEvent.Invoke();
+            PickTime(ui, "StartTimeBtnClick", "10:00");
+            PickTime(ui, "EndTimeBtnClick", "11:00");
             Click(ui, "ChooseSpaceBtnClick");
             var spaces = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbChooseDynamicSpaceUiController>();
             VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController atrium = null;
@@ -549,12 +584,116 @@ namespace Program.Tests
             Assert.True(atrium.gameObject.activeInHierarchy);
             Click(atrium, "SingleSpaceItemClick");
             Click(ui, "GoToSelectUsersUiBtnClick");
+            foreach (string member in new[] { "bob-id", "carol-id" })
+            {
+                VRMeeting.Altatro.VFB.UI.VfbOrgMemberItemController item = null;
+                session.RunUntil(() => (item = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbOrgMemberItemController>()
+                    .FirstOrDefault(i => i.GetOrgMemberData()?.acc_id == member)) != null, "no member " + member);
+                AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(item, "checkBoxBtn").pressedEvent.Invoke();
+            }
             Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.VfbInviteParticipantPanelController>(), "CreateSessionButtonPress");
             Assert.True(EngineHost.RunUntil(() => backend.GetDynamicSessions().Length == 1, 3000), session.Trace());
-            Assert.Equal("design review", (string)backend.GetDynamicSessions()[0]["topic"]);
+            var added = backend.GetDynamicSessions()[0];
+            Assert.Equal("design review", (string)added["topic"]);
+            Assert.Equal(new DateTimeOffset(tomorrow.AddHours(10)).ToUnixTimeSeconds(), (long)added["sessionStartTime"]);
+            Assert.Equal(new DateTimeOffset(tomorrow.AddHours(11)).ToUnixTimeSeconds(), (long)added["sessionEndTime"]);
 
-            Assert.True(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("registeruservalidation")), 3000), session.Trace());
-            Assert.Contains(OpenCalendar(), title => title.Contains("design review"));
+            RequestRecord registered = null;
+            session.RunUntil(() => (registered = backend.Requests.FirstOrDefault(r => r.Path.EndsWith("/registeruservalidation"))) != null, "no one is registered");
+            Assert.Contains("bob-id", registered.Body);
+            Assert.Contains("carol-id", registered.Body);
+            // the calendar opened again, on its day view and the next day
+            OpenCalendar();
+            ShowDates(calendar, () => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(calendar, "typeTodayBtn").pressedEvent.Invoke());
+            Assert.Contains(ShowDates(calendar, () => Click(calendar, "ClickChangeDateNextBtn")), title => title.Contains("design review"));
+        }
+
+        // The create-session ui's time button pressed and the time of that name picked in its list.
+        private static void PickTime(Component ui, string button, string time)
+        {
+            Click(ui, button);
+            Click(UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbDropDownItemView>().First(item => item.GetData() is DateTime t && t.ToString("HH:mm") == time),
+                "DropDownItemBtnClick");
+        }
+
+        // Job 47: in the calendar, my session running in the org's other room pressed opens its info, whose join takes me into
+        // that room; there my session of later today pressed, its info's edit, the edit ui's delete and the delete dialog's delete
+        // take it off the backend.
+        [Fact]
+        public void ASessionPressedInTheCalendarOpensItsInfoToJoinOrDeleteIt()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            EnterRoom("room-1", "host-1", b =>
+            {
+                GivenSession(b, "Design review", now + 600, now + 1200);
+                string atrium = b.AddRoom("room-2", "pw2", creator: "alice-id", hostCode: "host-2").Token;
+                b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2");
+                b.AddDynamicSession("alice-id", new JObject
+                {
+                    ["token"] = atrium, ["roomId"] = "room-2", ["partCode"] = "pw2", ["topic"] = "Standup", ["startTimestamp"] = now - 60, ["endTimestamp"] = now + 300,
+                });
+            });
+            OpenCalendar();
+            var info = PressSession("Standup");
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(info, "joinSessionBtn").pressedEvent.Invoke();
+            session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2", "the session's room is not joined");
+
+            OpenCalendar();
+            info = PressSession("Design review");
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(info, "editSessionBtn").pressedEvent.Invoke();
+            EngineHost.RunFrames(5);
+            Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>(), "DeleteBtnClick");
+            Click(session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionDeleteUiDialog>(), "DeleteBtnClick");
+            session.RunUntil(() => backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["removed"].Value<bool>(), "the session is not removed");
+        }
+
+        // Job 47: the calendar's join button opens the join-by-code panel; my session's ID typed with a wrong code is refused,
+        // with its code it takes me into the session's room.
+        [Fact]
+        public void JoiningBySessionCodeRefusesAWrongCodeAndJoinsWithTheRightOne()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            EnterRoom("room-1", "host-1", b =>
+            {
+                b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "dynamic", "Hall");
+                string atrium = b.AddRoom("room-2", "pw2", creator: "alice-id", hostCode: "host-2").Token;
+                b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2");
+                b.AddDynamicSession("alice-id", new JObject
+                {
+                    ["token"] = atrium, ["roomId"] = "room-2", ["hostCode"] = "host-2", ["partCode"] = "pw2", ["customScene"] = "Atrium",
+                    ["topic"] = "Standup", ["startTimestamp"] = now - 60, ["endTimestamp"] = now + 300,
+                });
+            });
+            var standup = backend.GetDynamicSessions().Single();
+            OpenCalendar();
+            Click(UnityEngine.Object.FindObjectOfType<AltatroCalendarController>(), "ClickJoinSessionInputBtn");
+            var panel = session.Find<AltatroCalendarInputJoinSessionController>();
+            Type(panel, "ClickSessionIDInput", (string)standup["sessionId"]);
+            Type(panel, "ClickSessionCodeInput", "0000");
+            Click(panel, "ClickJoinSessionBtn");
+            session.RunUntil(() => AppSession.Part<GameObject>(panel, "errorText").activeSelf, "the wrong code is not refused");
+
+            Type(panel, "ClickSessionCodeInput", (string)standup["sessionCode"]);
+            Click(panel, "ClickJoinSessionBtn");
+            session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2", "the session's room is not joined");
+        }
+
+        // The panel's field pressed, what it holds taken back on the viewer's keyboard and the text typed.
+        private static void Type(Component panel, string field, string text)
+        {
+            Click(panel, field);
+            var keyboard = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.MultiLanguageKeyboardBaseController>();
+            for (int i = 0; i < 8; i++) keyboard.OnBackEnter();
+            foreach (char c in text) keyboard.OnKeyEnter(c.ToString());
+            keyboard.OnEnterKeyPressed();
+        }
+
+        // The calendar's session of that topic pressed: the session's info that it opens.
+        private VRMeeting.Altatro.VFB.UI.VfbDynamicSessionInfoUiController PressSession(string topic)
+        {
+            var item = UnityEngine.Object.FindObjectOfType<AltatroCalendarController>().GetComponentsInChildren<CalendarItemData>().First(i => i.dynamicSessionData.topic == topic);
+            item.GetComponent<VRMeeting.Menu.InteractionMenu.InteractButton>().pressedEvent.Invoke();
+            return session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionInfoUiController>();
         }
 
         // The button of that name that the owner's prefab wires, pressed (a control bar's, or one named after its handler); two

@@ -80,6 +80,7 @@ namespace VRMeeting
             { "ModelControlHelper.laserPointerReticlePrefab", new[] { "LaserPointerReticle" } },
             { "ModelControlHelper.modelControlPrefab", new[] { "ModelControl" } },
             { "NewLobbyCalendarController.dayTimeControllers", new[] { "CalendarDayTimeController" } },
+            { "AltatroCalendarController.listMonthlyItem", new[] { "AltatroCalendarMonthlyItemView" } },
             { "NewlobbyPersonalSpaceSelectController.customScenePrefab", new[] { "SceneItemController" } },
             { "PDSAboutSettingsMenuController.regulatoryPrefab", new[] { "PDSSettingsRegulatoryInfoMenuController" } },
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
@@ -152,10 +153,14 @@ namespace VRMeeting
             { "VRMeetingUpsellDialogHandler.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "VRPetDevice.petPrefab", new[] { "MalbersPetController" } },
             { "VfbSelectUiView.itemPrefab", new[] { "VfbSingleSelectItemController" } },
-            { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController" } },
+            // the create-session ui, its date bar's calendar (held hidden) holding a day for each of six weeks
+            { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController", "calendarRoot/VfbCalendarController", "calendarRoot/VfbCalendarView" }
+                .Concat(Enumerable.Range(0, 42).Select(day => "calendarRoot/day" + day + "/VfbSingleCalendarDayController")).ToArray() },
             { "VfbUiHandler.inviteParticipantUiPrefab", new[] { "VfbInviteParticipantPanelController" } },
+            { "VfbUiHandler.dynamicSessionInfoUiPrefab", new[] { "VfbDynamicSessionInfoUiController", "VfbDynamicSessionInfoUiView", "copySessionInfoIcon/UnityEngine.UI.Image" } },
             { "VfbInviteParticipantPanelView.orgMemberTagListItemPrefab", new[] { "VfbOrgMemberTagController" } },
             { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
+            { "VfbDropDownItemListController.dropDownItemTemplete", new[] { "VfbDropDownItemView" } },
             { "ViewerCommonSceneDownloadController.progressUiPrefab", new[] { "ViewerProgressUiController" } },
             { "Video360SphereManager.sphereObj", new[] { "MeshRenderer", "UpdateMultiPassStereo", "ApplyToMesh" } },
             { "ViewerContentWindowPanelController.contentWindowItemPrefab", new[] { "UnityEngine.RectTransform", "ViewerContentWindowItemController" } },
@@ -242,6 +247,7 @@ namespace VRMeeting
         private static readonly Dictionary<string, int> ListUnitCounts = new Dictionary<string, int>
         {
             { "NewLobbyCalendarController.dayTimeControllers", 42 },
+            { "AltatroCalendarController.listMonthlyItem", 42 },
         };
 
         // The buttons that a prefab's inspector wires to a method, by "ComponentType.fieldName": the method that a press calls (a
@@ -377,6 +383,24 @@ namespace VRMeeting
             // the placed objects panel's performance info switches (its presenter's: on hides the info, off shows it)
             { "PlacedObjectsPanelView.switchShowingPerfInfoOnBtn", new[] { "OnPerformanceToggleOnClick" } },
             { "PlacedObjectsPanelView.switchShowingPerfInfoOffBtn", new[] { "OnPerformanceToggleOffClick" } },
+            // the calendar's view buttons, close and multi-day row's expand and collapse; a session item's press (with the item itself),
+            // a multi-day one's and the small agenda's item's
+            { "AltatroCalendarController.typeTodayBtn", new[] { "OnClickOneDayView" } },
+            { "AltatroCalendarController.typeThreeDayBtn", new[] { "OnClickThreeDaysView" } },
+            { "AltatroCalendarController.typeWeeklyBtn", new[] { "OnClickWeeklyWorkView" } },
+            { "AltatroCalendarController.typeMonthlyBtn", new[] { "OnClickMonthlyView" } },
+            { "AltatroCalendarController.closeBtnVR", new[] { "OnClickCloseCalendar" } },
+            { "AltatroCalendarController.multiDayExpandBtn", new[] { "OnClickMultiDaySessionExpandBtn" } },
+            { "AltatroCalendarController.multiDayCollapseBtn", new[] { "OnClickMultiDaySessionCollapseBtn" } },
+            { "AltatroCalendarController.sessionItem", new[] { "OnClickSession" } },
+            { "AltatroCalendarController.multiDaySessionItem", new[] { "OnClickMultiDaySession" } },
+            { "AltatroCalendarSmallAgendaController.itemTemplate", new[] { "OnClickSessionItem" } },
+            // a calendar's day button
+            { "VfbSingleCalendarDayController.button", new[] { "OnDayBtnClick" } },
+            // a session's info: join, edit and remove (the controller beside the view)
+            { "VfbDynamicSessionInfoUiView.joinSessionBtn", new[] { "OnJoinSessoinBtnClick" } },
+            { "VfbDynamicSessionInfoUiView.editSessionBtn", new[] { "OnEditBtnClick" } },
+            { "VfbDynamicSessionInfoUiView.removeSessionBtn", new[] { "OnRemoveBtnClick" } },
         };
 
         // The buttons of a prefab that its inspector wires to the component's methods, by component type (or a base type): one button a
@@ -397,12 +421,26 @@ namespace VRMeeting
             { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick", "OnCancelButtonClick" } },
             { "VfbSingleSelectItemController", new[] { "OnItemClick" } },
             { "AltatroDashboardController", new[] { "OnClickRefresh", "OnClickAvatarIcon" } },
-            { "AltatroCalendarController", new[] { "OnClickCreateSession" } },
-            { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnGoToSelectUsersUiBtnClick" } },
+            { "AltatroCalendarController", new[] { "OnClickCreateSession", "OnClickChangeDateNextBtn", "OnClickChangeDatePreBtn", "OnClickTodayBtn",
+                "OnClickRefreshCalendar", "OnClickOpenMonthlyCalendarBtn", "OnClickFilterTypeDropDown", "OnClickJoinSessionInputBtn" } },
+            { "AltatroCalendarMonthlySmallController", new[] { "OnClickChangeDateNextBtn", "OnClickChangeDatePreBtn" } },
+            { "AltatroCalendarInputJoinSessionController", new[] { "OnClickSessionIDInput", "OnClickSessionCodeInput", "OnClickShowSessionCodeBtn",
+                "OnClickHideSessionCodeBtn", "OnClickJoinSessionBtn", "OnClickCancelBtn" } },
+            { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnGoToSelectUsersUiBtnClick", "OnDateBarClick",
+                "OnStartTimeBtnClick", "OnEndTimeBtnClick", "OnReminderTimeBtnClick", "OnMultiDayStartDateBarClick", "OnMultiDayEndDateBarClick",
+                "OnMultiDayStartTimeBtnClick", "OnMultiDayEndTimeBtnClick", "OnBackToSelectTimeBtnClick", "OnChooseVersionBtnClick", "OnDeleteBtnClick" } },
+            { "VfbDynamicSessionUiView", new[] { "OnSingleDayTabClick", "OnMultiDayTabClick", "OnGenerateSessionIdCodeBtnClick", "OnAllowGuestToContainerBtnClick" } },
+            { "VfbDynamicSessionDeleteUiDialog", new[] { "OnDeleteBtnClick" } },
+            { "VfbDynamicSessionInfoUiController", new[] { "OnCopySessionInfoBtnClick", "OnCloseBtnClick" } },
+            { "VfbDynamicSessionInfoUiView", new[] { "OnViewMoreBtnClick", "OnViewLessBtnClick" } },
+            { "VfbDropDownItemListController", new[] { "OnDropDownListClick" } },
             { "VfbChooseDynamicSpaceUiController", new[] { "OnDropDownListForContainerClick" } },
             { "VfbDropDownItemView", new[] { "OnDropDownItemBtnClick" } },
             { "VfbSingleSpaceItemController", new[] { "OnSingleSpaceItemClick" } },
-            { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress" } },
+            { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress", "OnBackButtonPress", "OnCloseButtonPress", "OnSearchTextFieldPress",
+                "OnSelectAllButtonPress" } },
+            { "VfbOrgMemberItemController", new[] { "OnCheckBoxClick" } },
+            { "VfbOrgMemberTagController", new[] { "OnCancelSelectBtnClick" } },
             { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed", "OnTutorialClick" } },
             { "UploadLogMenuController", new[] { "OnSendButtonClicked" } },
             // the legal and usage tracking canvas's disagree and continue, and the VR legal and usage tracking dialogues
@@ -598,6 +636,8 @@ namespace VRMeeting
             "ViewerInRoomControlBarView.lockMicIconObject", "LoginOptionsMenuController.uiRoot",
             // the address book contact list's sort menu, which its options button opens
             "AddressBookContactListView.statusOptionsMenu",
+            // the create-session ui's calendar, shown by its date bars
+            "VfbDynamicSessionUiView.calendarRoot",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
@@ -951,13 +991,14 @@ namespace VRMeeting
             return owner == null ? parts : Child(parts, owner).transform;
         }
 
-        // A unit of the prefab that the code clones: a child with the components named, its references filled within it.
+        // A unit of the prefab that the code clones: a child with the components named (one of a kind: the lists of a template that
+        // name the same unit share it), its references filled within it.
         private static GameObject Unit(Transform root, string name, string[] componentTypeNames)
         {
             GameObject unit = Child(root, name);
             foreach (string typeName in componentTypeNames)
             {
-                unit.AddComponent(FindComponentType(typeName));
+                if (unit.GetComponent(FindComponentType(typeName)) == null) unit.AddComponent(FindComponentType(typeName));
             }
             FillSerializedReferences(unit);
             return unit;
@@ -1038,7 +1079,7 @@ namespace VRMeeting
         {
             var button = holder.GetComponent<Menu.InteractionMenu.InteractButton>() ?? holder.AddComponent<Menu.InteractionMenu.InteractButton>();
             Fill(button, root, made);
-            Listen(button.pressedEvent, component, method, root);
+            Listen(button.pressedEvent, component, method, root, holder);
             return button;
         }
 
@@ -1049,7 +1090,7 @@ namespace VRMeeting
             string name = method.Substring(method.IndexOf('.') + 1);
             if (target != null && target.GetType().GetMethod(name, Type.EmptyTypes) == null && holder.GetComponent<UnityEngine.UI.Button>() == null)
             {
-                Listen(holder.AddComponent<UnityEngine.UI.Button>().onClick, component, method, root);
+                Listen(holder.AddComponent<UnityEngine.UI.Button>().onClick, component, method, root, holder);
             }
             else if (target != null)
             {
@@ -1085,15 +1126,22 @@ namespace VRMeeting
         }
 
         // The event's persistent listener: the method of the component, or else of the template's component that has it; a
-        // method that takes a bool gets the inspector's default argument, false.
-        private static void Listen(UnityEngine.Events.UnityEventBase pressed, Component component, string method, Transform root)
+        // method that takes a bool gets the inspector's default argument, false; one that takes an object, the pressed object.
+        private static void Listen(UnityEngine.Events.UnityEventBase pressed, Component component, string method, Transform root, GameObject pressedObject = null)
         {
             Component target = Target(component, method, root);
             method = method.Substring(method.IndexOf('.') + 1);
+            Type item = target?.GetType().GetMethods().FirstOrDefault(m => m.Name == method && m.GetParameters().Length == 1)?.GetParameters()[0].ParameterType;
             if (target != null && target.GetType().GetMethod(method, Type.EmptyTypes) != null)
             {
                 UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(pressed,
                     (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+            }
+            else if (pressedObject != null && item != null && typeof(UnityEngine.Object).IsAssignableFrom(item))
+            {
+                // an item's press: the method gets the pressed object itself (or its component of the method's type)
+                typeof(UnityEditor.Events.UnityEventTools).GetMethod(nameof(UnityEditor.Events.UnityEventTools.AddObjectPersistentListener)).MakeGenericMethod(item).Invoke(null, new object[] { pressed,
+                    Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<>).MakeGenericType(item), target, method), item == typeof(GameObject) ? pressedObject : (object)pressedObject.GetComponent(item) });
             }
             else if (target != null)
             {
