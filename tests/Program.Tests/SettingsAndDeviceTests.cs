@@ -304,7 +304,9 @@ namespace Program.Tests
         }
 
         // Job 49: the settings menu's general page picks the high visual quality in its drop-down: the engine's quality level
-        // is set and the choice is saved with the account's data; so is hiding the name cards, picked in theirs.
+        // is set and the choice is saved with the account's data; so is hiding the name cards, picked in theirs. Its switches:
+        // asking before leaving (on) and the chair reminder each turn off by their pressed buttons, the name card's "always"
+        // button shows the cards again.
         [Fact]
         public void RoomSettingsGeneralPagePicksAVisualQualityAndSetsIt()
         {
@@ -322,6 +324,16 @@ namespace Program.Tests
             Assert.Equal(NameCardController.VisibilityMode.AlwaysHide, PDSSettingsUtils.GetNameplateCard());
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"visualQuality\":2")
                 && backend.GetPersonalData("mia-id").Contains("\"nameplateCard\":2"), "the visual quality and name card were not saved");
+
+            foreach (string button in new[] { "alwaysAskWhenLeaveMeetingButtonPressed", "virtualChairSafetyReminderButtonPressed", "nameplateCardAlwaysDisplayButton" })
+                AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(general, button).OnPressDown(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(2);
+
+            Assert.False(PDSSettingsUtils.GetAlwaysAskWhenLeaveMeeting());
+            Assert.False(PDSSettingsUtils.GetAlwaysAskChairDisclaimer());
+            Assert.True(AppSession.Part<GameObject>(general, "alwaysAskWhenLeaveMeetingButton").activeSelf);
+            Assert.Equal(NameCardController.VisibilityMode.AlwaysShow, PDSSettingsUtils.GetNameplateCard());
+            session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"nameplateCard\":0"), "the name card was not saved");
         }
 
         // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume

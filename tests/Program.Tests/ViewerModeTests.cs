@@ -115,6 +115,7 @@ namespace Program.Tests
 
         // Jobs 16, 42 and 28: in the room the control bar's mute button (its lock hidden, as nothing locks the mic) mutes my mic
         // and unmutes it again, its map button asks for the minimap (which the room scene's floor data would show), and the web view button of the tools panel (its tools toggle) opens a web page window.
+        // Job 38: a button's hint shows while the pointer is on it (the mute's, the calendar's).
         [Fact]
         public void TheControlBarsMuteMapAndWebViewButtonsReachTheirFunctions()
         {
@@ -128,6 +129,14 @@ namespace Program.Tests
                 Assert.True(voice.IsLocalPlayerMute());
                 MeetingPlatformTests.Click(controlBar, "muteButton");
                 Assert.False(voice.IsLocalPlayerMute());
+                foreach (string button in new[] { "muteButton", "calendarButton" })
+                {
+                    var pointer = AppSession.Part<UnityEngine.EventSystems.EventTrigger>(controlBar, button);
+                    pointer.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(null));
+                    Assert.True(AppSession.Part<GameObject>(controlBar, button + "Text").activeSelf, button);
+                    pointer.OnPointerExit(new UnityEngine.EventSystems.PointerEventData(null));
+                    Assert.False(AppSession.Part<GameObject>(controlBar, button + "Text").activeSelf, button);
+                }
 
                 bool mapAsked = false;
                 session.Listen<VRMeeting.Events.Minimap.OpenMinimapEvent>(e => mapAsked = true);

@@ -348,6 +348,19 @@ namespace VRMeeting
             { "CalibrationMenuView.cancelButton", new[] { "OnCancelButtonPressed" } },
             // the invitation's accept button (which a full room turns off)
             { "InviteToJoinMenuView.acceptButton", new[] { "OnAcceptButtonClicked" } },
+            // the settings pages' buttons named otherwise than their handlers: the general page's chair reminder and always shown
+            // name card, the audio page's mute status (pressed muted, it unmutes), AGC and voice test, the help page's tutorial card
+            { "PDSGeneralSettingsMenuView.virtualChairSafetyReminderButton", new[] { "OnFakeChairReminderPressed" } },
+            { "PDSGeneralSettingsMenuView.virtualChairSafetyReminderButtonPressed", new[] { "OnFakeChairReminderPressed" } },
+            { "PDSGeneralSettingsMenuView.nameplateCardAlwaysDisplayButton", new[] { "OnNameplateCardAlwaysShowPressed" } },
+            { "PDSGeneralSettingsMenuView.nameplateCardAlwaysDisplayPressedButton", new[] { "OnNameplateCardAlwaysShowPressed" } },
+            { "PDSAudioSettingsMenuView.muteStatusButton", new[] { "OnEnvironmentSoundMutePressed" } },
+            { "PDSAudioSettingsMenuView.unmuteStatusButton", new[] { "OnEnvironmentSoundUnmutePressed" } },
+            { "PDSAudioSettingsMenuView.agc", new[] { "OnAGCToggled" } },
+            { "PDSAudioSettingsMenuView.agcPressed", new[] { "OnAGCToggled" } },
+            { "PDSAudioSettingsMenuView.enabledStartStopButton", new[] { "OnTestVoiceQualityButtonPressed" } },
+            { "PDSHelpSettingsMenuView.firstTimeTutorialcardButton", new[] { "OnEnableFirstTimeTutorialCardPressed" } },
+            { "PDSGlobalSettingsMenuView.chinaICPLicenseTextObject", new[] { "OnChinaICPLicensePressed" } },
         };
 
         // The buttons of a prefab that its inspector wires to the component's methods, by component type (or a base type): one button a
@@ -373,7 +386,9 @@ namespace VRMeeting
             { "VfbDropDownItemView", new[] { "OnDropDownItemBtnClick" } },
             { "VfbSingleSpaceItemController", new[] { "OnSingleSpaceItemClick" } },
             { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress" } },
-            { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed", "OnTutorialClick" } },
+            { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed", "OnTutorialClick", "OnFaqPressed", "OnReleaseNotePressed", "OnControllerHintPressed",
+                "OnGuidedTutorialPressed", "OnThirdPartyPressed", "OnPrivacyPolicyPressed", "OnViverseTermsOfUsePressed", "OnEulaPressed",
+                "OnServiceAgreementPressed", "OnResetPressed", "OnViewerContactSupportClick" } },
             { "UploadLogMenuController", new[] { "OnSendButtonClicked" } },
             // the legal and usage tracking canvas's disagree and continue, and the VR legal and usage tracking dialogues
             { "LoadPersonalResourceStateCanvasController", new[] { "OnDisagreeClick", "OnAppUsageDialogContinueButtonClick" } },
@@ -408,7 +423,35 @@ namespace VRMeeting
             // the room's panels and tools: placed objects, saved contents, the virtual desktop, host control, the sync menu's centre
             // the room's places: the minimap, the portals, the bulletin and the signage
             // the settings menus and the viewer's settings panel
+            // (a page's switch and its pressed twin each toggle it; the help page's web pages, legal texts and reset)
+            { "PDSGeneralSettingsMenuController", new[] { "OnNotificationPressed", "OnFriendRequestReceivedNotificationPressed",
+                "OnFriendRequestAcceptedNotificationPressed", "OnNewChatMsgNotificationPressed", "OnMeetingStartedNotificationPressed",
+                "OnParticipantActivityNotificationPressed", "OnAlwaysAskStaySigninPressed", "OnAlwaysAskWhenLeaveMeetingPressed",
+                "OnAlwaysAskWhenQuittingAppPressed", "OnAlwaysAskVersionCheckPressed", "OnAlwaysAskWhenClearWhiteboardCanvasPressed",
+                "OnAlwaysAskWhenDeleteWhiteboardPressed", "OnAskTurnOnLiveCaptionsWhenSwitchSpacePressed", "OnTransitionAnimationPressed",
+                "OnAutoClosePortalsPressed", "OnAutoLockRemoveVisitorsPressed", "OnResumeBackToViversePressed", "OnUiAlwaysOnPressed",
+                "OnDynamicFrameRatePressed", "OnNameplateCardAutoPressed", "OnNameplateCardAlwaysHidePressed", "OnUpdateVersionButtonPressed" } },
+            { "PDSPrivacySettingsMenuController", new[] { "OnDoNotDisturbPressed", "OnAllowPrivateTalkPressed", "OnLocationAllowPressed",
+                "OnLocationNeverPressed", "OnAgoraProxyPressed", "OnSafeZonePressed", "OnSafeZoneSizePersonalPressed", "OnSafeZoneSizeSocialPressed",
+                "OnSafeZoneMutePressed", "OnSafeZoneNameplateCardPressed", "OnEncryptWhileSharingPressed", "OnGlobalSearchPressed",
+                "OnShowOnlineStatusPressed", "OnShowVRLocationPressed", "OnAllowFriendSeeMyFriendPressed", "OnApplicationUsageTrackingPressed" } },
+            { "PDSAudioSettingsMenuController", new[] { "OnNoiseCancellingPressed" } },
+            { "PDSAboutSettingsMenuController", new[] { "OnPrivacyPolicyPressed", "OnRegulatoryInfoPressed", "OnThirdPartyPressed", "OnViverseTermsOfUsePressed" } },
+            { "PDSGlobalSettingsMenuController", new[] { "OnDeviceSettingsButtonPressed" } },
             // the viewer's canvases: the control bar's hovers, the private talk list, the lobby's login, settings and avatar canvases
+            // (a control bar button's hint text shows while the pointer is on it)
+            { "ViewerInRoomControlBarController", new[] {
+                "OnSelfProfileButtonHoverEnter", "OnSelfProfileButtonHoverExit", "OnInRoomUsersButtonHoverEnter",
+                "OnInRoomUsersButtonHoverExit", "OnPerspectiveSwitchButtonHoverEnter", "OnPerspectiveSwitchButtonHoverExit",
+                "OnMapButtonHoverEnter", "OnMapButtonHoverExit", "OnCalendarButtonHoverEnter", "OnCalendarButtonHoverExit",
+                "OnContentWindowButtonHoverEnter", "OnContentWindowButtonHoverExit", "OnTextChatButtonHoverEnter",
+                "OnTextChatButtonHoverExit", "OnMuteButtonHoverEnter", "OnMuteButtonHoverExit", "OnReactStandButtonHoverEnter",
+                "OnReactStandButtonHoverExit", "OnReactSitButtonHoverEnter", "OnReactSitButtonHoverExit", "OnReactToggleHoverEnter",
+                "OnReactToggleHoverExit", "OnToolsToggleHoverEnter", "OnToolsToggleHoverExit", "OnSettingButtonHoverEnter",
+                "OnSettingButtonHoverExit", "OnFileBrowserButtonHoverEnter", "OnFileBrowserButtonHoverExit", "OnWebViewButtonHoverEnter",
+                "OnWebViewButtonHoverExit", "OnRemoteDesktopButtonHoverEnter", "OnRemoteDesktopButtonHoverExit",
+                "OnSharedItemButtonHoverEnter", "OnSharedItemButtonHoverExit", "OnLiveCaptionButtonHoverEnter",
+                "OnLiveCaptionButtonHoverExit", "OnQuitButtonHoverEnter", "OnQuitButtonHoverExit" } },
             // the sign-in screens, the legal pages, the profile panel, the keyboards, the height and posture menus, the roles panel
             // the dashboard, the send-log canvas, the survival guide, the building switch and the public spaces
         };
@@ -424,18 +467,10 @@ namespace VRMeeting
             { "PDSWedgeHandler.rightExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseRightExpansionArea" } },
         };
 
-        // The privacy page's switches: a setting's button and its pressed twin each toggle it through the page's handler; the
-        // settings menu's page tabs.
+        // The input page's switches: a setting's button and its pressed twin each toggle it through the page's handler (the hand
+        // tracking's handler is OnHandTrackingressed); the settings menu's page tabs.
         static PrefabTemplates()
         {
-            foreach (string setting in new[] { "DoNotDisturb", "AllowPrivateTalk", "LocationAllow", "LocationNever", "AgoraProxy", "SafeZone",
-                "SafeZoneSizePersonal", "SafeZoneSizeSocial", "SafeZoneMute", "SafeZoneNameplateCard", "EncryptWhileSharing", "GlobalSearch",
-                "ShowOnlineStatus", "ApplicationUsageTracking" })
-            {
-                string field = "PDSPrivacySettingsMenuView." + char.ToLower(setting[0]) + setting.Substring(1) + "Button";
-                PressedMethods[field] = PressedMethods[field + "Pressed"] = new[] { "On" + setting + "Pressed" };
-            }
-            // the input page's switches, the same way (the hand tracking's handler is OnHandTrackingressed)
             foreach (string setting in new[] { "alwaysAskWhenDetectDifferentHeight/OnAlwaysAskWhenDetectDifferentHeightPressed",
                 "facialTracking/OnFacialTrackingPressed", "handTracking/OnHandTrackingressed" })
             {
@@ -630,9 +665,11 @@ namespace VRMeeting
                         // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's; a button that a
                         // field holds is wired as the field is filled, a hover on its object
                         if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, parts, method); continue; }
-                        FieldInfo buttonField = ButtonFields(component).FirstOrDefault(field => Holds(field, method));
+                        FieldInfo buttonField = ButtonFields(component, method.Contains("Hover")).FirstOrDefault(field => Holds(field, method));
                         if (buttonField != null && !method.Contains("Hover")) continue;
-                        GameObject holder = Child(parts, buttonField?.Name ?? Regex.Replace(method.Substring(2), "Hover(Enter|Exit)$", ""));
+                        // (a hover: on the object that the field holds already, where a view beside was filled first)
+                        var held = buttonField?.GetValue(component.GetComponent(buttonField.DeclaringType)) as UnityEngine.Object;
+                        GameObject holder = (held as Component)?.gameObject ?? held as GameObject ?? Child(parts, buttonField?.Name ?? Regex.Replace(method.Substring(2), "Hover(Enter|Exit)$", ""));
                         if (method.Contains("Hover")) Hovered(holder, component, method, root);
                         else if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
                         else ClickButton(holder, component, method, root);
@@ -782,13 +819,13 @@ namespace VRMeeting
                 if (ClickedMethods.TryGetValue(type.Name, out string[] clicked)) foreach (string method in clicked) yield return method;
         }
 
-        // The unset button fields (an object, a button, a toggle, an interact button) of the component and of those beside it (a view's, its controller's).
-        private static IEnumerable<FieldInfo> ButtonFields(Component component)
+        // The unset (or all) button fields (an object, a button, a toggle, an interact button) of the component and of those beside it (a view's, its controller's).
+        private static IEnumerable<FieldInfo> ButtonFields(Component component, bool filled = false)
         {
             foreach (Component beside in component.GetComponents<Component>())
                 for (Type type = beside?.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (IsButtonField(field) && field.GetValue(beside) as UnityEngine.Object == null)
+                        if (IsButtonField(field) && (filled || field.GetValue(beside) as UnityEngine.Object == null))
                             yield return field;
         }
 
@@ -798,13 +835,13 @@ namespace VRMeeting
                 || field.FieldType.IsAssignableFrom(typeof(Menu.InteractionMenu.InteractButton)) && field.FieldType != typeof(MonoBehaviour);
         }
 
-        // Whether the field holds the handler's button: named after the handler without "On" and its press or hover word, with or
-        // without "Btn", "Button" or "ButtonObject" (any case; a button's pressed twin with "Pressed").
+        // Whether the field holds the handler's button: named after the handler without "On" and its press or hover word (or its
+        // plural), with or without "Btn", "Button" or "ButtonObject" (any case; a button's pressed twin with "Pressed").
         private static bool Holds(FieldInfo field, string method)
         {
             string button = Regex.Replace(method.Substring(2), "(Clicked|Click|Pressed|Press|Changed|HoverEnter|HoverExit)$", "");
-            return new[] { "", "Btn", "Button", "ButtonObject" }.Any(suffix => string.Equals(Regex.Replace(field.Name, "(?<=.)Pressed$", ""),
-                button + suffix, StringComparison.OrdinalIgnoreCase));
+            string plural = Regex.Escape(Regex.Replace(button, "(Button|Btn)$", "")) + "s?" + Regex.Match(button, "(Button|Btn)$").Value;
+            return Regex.IsMatch(Regex.Replace(field.Name, "(?<=.)Pressed$", ""), "^" + plural + "(Btn|Button|ButtonObject)?$", RegexOptions.IgnoreCase);
         }
 
         // A hover handler on the object: its pointer's enter or exit on a 2D canvas, else the first hand's enter or the last's exit.
