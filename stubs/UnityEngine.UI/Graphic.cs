@@ -12,7 +12,9 @@ namespace UnityEngine.UI
         [SerializeField] private bool m_RaycastTarget = true;
         [SerializeField] private Vector4 m_RaycastPadding;
 
-        public static Material defaultGraphicMaterial { get; set; }
+        // the canvas's default material (as Canvas.GetDefaultCanvasMaterial gives it), which a graphic without its own shows
+        private static Material s_DefaultGraphicMaterial;
+        public static Material defaultGraphicMaterial { get => s_DefaultGraphicMaterial ??= new Material((Shader)null) { name = "Default UI Material" }; set => s_DefaultGraphicMaterial = value; }
         public virtual Material defaultMaterial => defaultGraphicMaterial;
 
         public virtual Color color { get => m_Color; set { if (m_Color != value) { m_Color = value; SetVerticesDirty(); } } }

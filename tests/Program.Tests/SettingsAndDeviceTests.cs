@@ -336,6 +336,28 @@ namespace Program.Tests
             session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"nameplateCard\":0"), "the name card was not saved");
         }
 
+        // Job 49 in a viewer room: the room canvas's settings button opens its settings panel, whose help tab shows the help
+        // page; the page's reset asks in the panel's dialog, which cancel closes.
+        [Fact]
+        public void ViewerRoomSettingsPanelHelpPageResetAsksAndCancelCloses()
+        {
+            Boot();
+            IntoRoom();
+            var canvas = FindObjectOfType<OnlineRoomStateCanvasController>();
+            var panel = FindObjectOfType<ViewerSettingsPanelController>();
+            Assert.False(AppSession.Part<GameObject>(panel, "uiRoot").activeInHierarchy);
+
+            AppSession.Part<UnityEngine.UI.Button>(canvas, "settingsButton").onClick.Invoke();
+            AppSession.Part<UnityEngine.UI.Button>(panel, "CategoryClick" + (int)ViewerSettingCategory.Help).onClick.Invoke();
+            Assert.True(AppSession.Part<GameObject>(panel, "helpPage").activeInHierarchy);
+            AppSession.Part<UnityEngine.UI.Button>(FindObjectOfType<ViewerSettingsHelpPageController>(), "ResetButtonClick").onClick.Invoke();
+            Assert.True(AppSession.Part<GameObject>(panel, "commonDialogObject").activeInHierarchy);
+            AppSession.Part<UnityEngine.UI.Button>(panel, "CommonCancelButtonClick").onClick.Invoke();
+
+            Assert.False(AppSession.Part<GameObject>(panel, "commonDialogObject").activeInHierarchy);
+            Assert.True(AppSession.Part<GameObject>(panel, "uiRoot").activeInHierarchy);
+        }
+
         // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume
         // dragged on its audio page reaches the mixer and is saved with the account's data, so a restart applies it again.
         [Fact]

@@ -438,6 +438,11 @@ namespace VRMeeting
             { "PDSAudioSettingsMenuController", new[] { "OnNoiseCancellingPressed" } },
             { "PDSAboutSettingsMenuController", new[] { "OnPrivacyPolicyPressed", "OnRegulatoryInfoPressed", "OnThirdPartyPressed", "OnViverseTermsOfUsePressed" } },
             { "PDSGlobalSettingsMenuController", new[] { "OnDeviceSettingsButtonPressed" } },
+            // the viewer room canvas's settings button, its settings panel (a tab a category, its dialog's confirm and cancel), its help page
+            { "OnlineRoomStateCanvasController", new[] { "OnSettingsButtonClick" } },
+            { "ViewerSettingsPanelController", new[] { "OnCategoryClick/5", "OnCommonConfirmButtonClick", "OnCommonCancelButtonClick", "OnVersionWarningButtonClick" } },
+            { "ViewerSettingsHelpPageController", new[] { "OnFAQClick", "OnContactUsClick", "OnUserGuideClick", "OnSendLogButtonClick", "OnThirdInfoClick",
+                "OnPrivacyPolicyClick", "OnServiceAgreementClick", "OnResetButtonClick" } },
             // the viewer's canvases: the control bar's hovers, the private talk list, the lobby's login, settings and avatar canvases
             // (a control bar button's hint text shows while the pointer is on it)
             { "ViewerInRoomControlBarController", new[] {
@@ -546,6 +551,8 @@ namespace VRMeeting
             "PDSWedgeHandler.leftExpansionHitTarget", "PDSWedgeHandler.rightExpansionHitTarget",
             // the viewer's mute lock, shown as a lock arrives, and the lobby's options menu, which the selfie's button opens
             "ViewerInRoomControlBarView.lockMicIconObject", "LoginOptionsMenuController.uiRoot",
+            // the viewer settings panel, which the room canvas's settings button opens, and its dialog, shown as a page asks (a reset)
+            "ViewerSettingsPanelController.uiRoot", "ViewerSettingsPanelView.commonDialogObject",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)

@@ -315,7 +315,9 @@ namespace VRMeeting
                             "audioSettingsMenuController/PDSAudioSettingsMenuController", "audioSettingsMenuController/PDSAudioSettingsMenuView",
                             "helpSettingsMenuController/PDSHelpSettingsMenuController", "helpSettingsMenuController/PDSHelpSettingsMenuView",
                             "aboutSettingsMenuController/PDSAboutSettingsMenuController", "aboutSettingsMenuController/PDSAboutSettingsMenuView",
-                            "updateVersionButton/InteractButton");
+                            "updateVersionButton/InteractButton",
+                            // the audio page's voice test animations
+                            "audioSettingsMenuController/animationStartObj/UnityEngine.Animator", "audioSettingsMenuController/animationStopObj/UnityEngine.Animator");
                         // The general page's dropdown holds its four power-save choices (three times and "never") and its
                         // caption text; the audio page's environment sound slider goes from 0 to 100 (%); the language page's
                         // drop-down picks the app's language.
