@@ -38,6 +38,13 @@ namespace Program.Tests
                 var login = VRMeeting2DMenuManager.instance.GetComponentInChildren<WaitLoginStateCanvasController>()
                     .GetComponentInChildren<WaitLoginStateLoginCanvasController>();
 
+                // The code view opens and its close goes back to the agenda (job 6).
+                AppSession.Part<UnityEngine.UI.Button>(login, "switchToCodeViewBtn").onClick.Invoke();
+                Assert.True(AppSession.Part<GameObject>(login, "codeViewRoot").activeSelf);
+                AppSession.Part<UnityEngine.UI.Button>(login, "PcCloseCodeViewUiButtonClick").onClick.Invoke();
+                Assert.False(AppSession.Part<GameObject>(login, "codeViewRoot").activeSelf);
+                Assert.Contains(session.LogLines(), l => l.Contains("[WaitLoginStateLoginCanvasController::SetMode] mode:Agenda_SelfOffice_PersonalOffice"));
+
                 // A mistake shows its message on the canvas and turns its join button back on: the room ID left empty, then a
                 // wrong password.
                 AppSession.Part<UnityEngine.UI.Button>(login, "switchToCodeViewBtn").onClick.Invoke();
