@@ -433,6 +433,34 @@ namespace Program.Tests
             session.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")), "the standing height was not saved", 600);
         }
 
+        // Job 12, my profile in my office on a headset: its edit name button opens the name dialog, whose saved name becomes my
+        // name; its zoom out and zoom in buttons move the avatar's camera; its change avatar button opens the avatar creator.
+        [Fact]
+        public void ProfilePanelEditsTheNameZoomsAndOpensTheAvatarCreator()
+        {
+            BootToAvatarSetup("Valve Index");
+            backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).CustomScene = "PersonalOffice";
+            session.EnterLobby();
+            session.JoinRoom("office-alice", "pw");
+            AppSession.Part<Button>(session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>(), "ClickAvatarIcon").onClick.Invoke();
+            var profile = session.Find<VRMeeting.UsersProfile.UserProfilePanelController>();
+
+            profile.GetComponentsInChildren<VRMeeting.Menu.InteractionMenu.InteractButton>().First(b => b.name.EndsWith("EditNameBtn")).pressedEvent.Invoke();
+            var dialog = session.Find<VRMeeting.UsersProfile.EditNameDialogController>();
+            Assert.True(AppSession.Part<GameObject>(dialog, "dialogRoot").activeSelf);
+            AppSession.Part<TMPro.TMP_InputField>(dialog, "nameInputField").text = "Alicia";
+            AppSession.Part<Button>(dialog, "saveButton").onClick.Invoke();
+            Assert.Equal("Alicia", VRMeetingDataManager.instance.UsersData.Me.Profile.Name);
+
+            var camera = AppSession.Part<Camera>(profile, "avatarCamera");
+            AppSession.Part<Button>(profile, "ZoomOutAvatarBtnClick").onClick.Invoke();
+            Assert.Equal(1.2f, camera.orthographicSize, 3);
+            AppSession.Part<Button>(profile, "ZoomInAvatarBtnClick").onClick.Invoke();
+            Assert.Equal(0.72f, camera.orthographicSize, 3);
+            AppSession.Part<Button>(profile, "ChangeAvatarBtnClick").onClick.Invoke();
+            Assert.NotNull(session.Find<VRMeeting.UsersProfile.AvatarWebPanelController>());
+        }
+
         // Job 12: from the avatar setup the user recalibrates: looking at the menu's target with the head at 1.85 m, the
         // trigger measures the standing height, then seated at 1.3 m the sitting height; both are saved to the backend.
         [Fact]

@@ -307,6 +307,36 @@ namespace Program.Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UsersProfile.UserProfilePanelController>());
         }
 
+        // Jobs 39 and 40 on a headset: the sync menu's host control wedge opens the roles panel, whose search field opens the VR
+        // keyboard: its caps lock shows the upper case keys, its symbols key the symbols keyboard, whose go back returns to the
+        // letters; the name typed (its cursor arrow back before the last letter) and searched leaves only Bob's row; the placed
+        // objects button closes the panel.
+        [Fact]
+        public void RolesPanelsSearchFieldTypesOnTheVrKeyboard()
+        {
+            session = SyncMenuAndDialogTests.EnterRoom(backend = new BackendServer(), "VIVE Focus 3");
+            BobJoins();
+            SyncMenuAndDialogTests.PressWedge(SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Panel.PDSHostControlPanelButtonMenuController>());
+            var panel = session.Find<RolesAndPermissionsPanelController>();
+            Click(panel, "SearchTextFieldPress");
+            var letters = session.Find<VRMeeting.Menu.ENKeyboardController>();
+            Click(letters, "CaplocksBtnClicked");
+            Assert.True(AppSession.Part<GameObject>(letters, "upperCaseKeysRoot").activeSelf);
+            Click(letters, "SymbolBtnClicked");
+            var symbols = session.Find<VRMeeting.Menu.SymbolsKeyboardController>();
+            Assert.False(letters.gameObject.activeSelf);
+            Click(symbols, "GoBackBtnClicked");
+            Assert.True(letters.gameObject.activeInHierarchy);
+            foreach (char c in "Bb") letters.OnKeyEnter(c.ToString());
+            RoomContentTests.Press(letters, "leftArrowBtnObj");
+            letters.OnKeyEnter("o");
+            RoomContentTests.Press(panel, "searchBtn");
+            session.RunUntil(() => panel.GetComponentsInChildren<RolesAndPermissionsUserItemCtrl>().Select(r => r.CurrentUserId).SequenceEqual(new[] { "bob-id" }), "Bob not found");
+
+            Click(panel, "PlacedObjectBtnClick");
+            session.RunUntil(() => panel == null || !panel.gameObject.activeInHierarchy, "the roles panel stays open");
+        }
+
         // Job 46: the room's portal device reads the portal destinations (deep links by UI tag) from the backend and
         // hands them to the room's portal posters.
         [Fact]
@@ -455,6 +485,25 @@ namespace Program.Tests
             Click(ControlBar, "calendarButton");
             session.RunUntil(() => !AppSession.Part<GameObject>(calendar, "loadingCycle").activeSelf, "the calendar does not load");
             return calendar.GetComponentsInChildren<CalendarItemData>(true).Select(item => AppSession.Part<TMPro.TMP_Text>(item, "Title").text).ToList();
+        }
+
+        // Job 47 on a headset: in my office the dashboard's join button opens the dialog for a session's ID and code; its settings
+        // button opens the settings menu.
+        [Fact]
+        public void DashboardOpensTheJoinSessionDialogAndTheSettings()
+        {
+            session = AppSession.Boot(backend = new BackendServer(), "alice-id", "Alice", headset: "VIVE Focus 3");
+            backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).CustomScene = "PersonalOffice";
+            session.EnterLobby();
+            session.JoinRoom("office-alice", "pw");
+            var dashboard = session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>();
+
+            Click(dashboard, "ClickJoinSessionInputBtn");
+            var join = AppSession.Part<AltatroCalendarInputJoinSessionController>(dashboard, "inputJoinDialogue");
+            Assert.True(join.gameObject.activeInHierarchy);
+            Assert.Equal("Join a session", AppSession.Part<TMPro.TextMeshProUGUI>(join, "titleText").text);
+            RoomContentTests.Press(dashboard, "settingBtnVR");
+            Assert.NotNull(session.Find<VRMeeting.Menu.PDSGlobalSettingsMenuController>());
         }
 
         // Job 47: in my office the dashboard's refresh reads my org and its spaces; in the calendar that the control bar opens the

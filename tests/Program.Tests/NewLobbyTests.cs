@@ -39,7 +39,7 @@ namespace Program.Tests
             session.RunUntil(() => session.States.Count(s => s == "NewLobbyLandingState") == 2, "not back at the landing");
         }
 
-        // Jobs 1 and 3: the landing follows the avatar choice, in the lobby scene; its sign-out button asks, and once confirmed
+        // Jobs 1 and 3: the landing follows the avatar choice, in the lobby scene; its sign-out button asks (its box ticks), and once confirmed
         // the account is signed out (its device taken off the backend) and the app quits.
         [Fact]
         public void AvatarChoiceLeadsToTheLandingWhoseSignOutSignsOutAndQuits()
@@ -50,7 +50,10 @@ namespace Program.Tests
             Assert.NotNull(menu.GetComponentInParent<NewLobbyLandingController>());
 
             Press(menu, "signOutBtn");
-            AppSession.Part<UnityEngine.UI.Button>(session.Find<CommonConfirmMessageMenuController>(), "ConfirmButtonClicked").onClick.Invoke();
+            var confirm = session.Find<CommonConfirmMessageMenuController>();
+            AppSession.Part<UnityEngine.UI.Button>(confirm, "CheckBoxClicked").onClick.Invoke();
+            Assert.True(AppSession.Part<GameObject>(confirm, "checkedBoxObj").activeSelf);
+            AppSession.Part<UnityEngine.UI.Button>(confirm, "ConfirmButtonClicked").onClick.Invoke();
             session.RunUntil(() => EngineHost.HasQuit, "the app did not quit");
             Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
         }
@@ -63,15 +66,23 @@ namespace Program.Tests
             Assert.NotNull(session.Find<PDSGlobalSettingsMenuController>());
         }
 
-        // Job 12: the height typed in the height menu (one centimetre up from the default 1.70 m) is kept as the standing
-        // height on the backend, and the app goes back to the landing; its recalibrate button opens the calibration.
+        // Job 12: the height typed in the height menu (one centimetre up from the default 1.70 m, after its unit button showed
+        // feet and back and its default button undid two centimetres) is kept as the standing height on the backend, and the
+        // app goes back to the landing; its recalibrate button opens the calibration.
         [Fact]
         public void EditedHeightIsKeptAndRecalibrateOpensTheCalibration()
         {
             var menu = EnterLanding();
             Press(menu, "editHeightBtn");
             var height = session.Find<HeightInformationMenuController>();
-            Press(session.Find<HeightInformationMenuView>(), "digit2UpButton");
+            var view = session.Find<HeightInformationMenuView>();
+            AppSession.Part<UnityEngine.UI.Button>(height, "UnitButtonClicked").onClick.Invoke();
+            Assert.True(AppSession.Part<GameObject>(view, "imperialUnitSelected").activeSelf);
+            AppSession.Part<UnityEngine.UI.Button>(height, "UnitButtonClicked").onClick.Invoke();
+            Press(view, "digit2UpButton");
+            Press(view, "digit2UpButton");
+            AppSession.Part<UnityEngine.UI.Button>(height, "DefaultHeightButtonClicked").onClick.Invoke();
+            Press(view, "digit2UpButton");
             AppSession.Part<UnityEngine.UI.Button>(height, "ConfirmButtonClicked").onClick.Invoke();
             RunUntilBackAtTheLanding();
 

@@ -109,9 +109,10 @@ namespace Program.Tests
             app.Session.RunUntil(() => NotificationTexts().Contains("Carol left the space."), "no notification of the guest's leaving");
         }
 
-        // Job 23: on a PC, in my office the dashboard's refresh offers my org's buildings and the one I pick takes me in through its
-        // door; there my profile's switch-building button lists the org's buildings, and the one I pick, whose room its host has
-        // locked, shows the locked room's notification (its door checks the room on the backend).
+        // Job 23: on a PC, in my office the dashboard's refresh offers my org's buildings (its list's refresh reads them again) and
+        // the one I pick, its "don't show again" ticked, takes me in through its door; there my profile's switch-building button lists the org's buildings (its refresh reads them again, its org button
+        // opens the org choice), and the one I pick, whose room its host has locked, shows the locked room's notification (its
+        // door checks the room on the backend).
         [Fact]
         public void ABuildingPickedWhoseRoomIsLockedShowsItsNotification()
         {
@@ -131,6 +132,7 @@ namespace Program.Tests
             app.Session.JoinRoom("office-alice", "pw");
 
             C(app.Session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>(), "ClickRefresh");
+            C(app.Session.Find<VRMeeting.Altatro.VFB.UI.VfbNewSelectContainerUiController>(), "RefreshBtnClick");
             VRMeeting.Altatro.VFB.UI.VfbSingleSelectItemController building = null;
             app.Session.RunUntil(() => (building = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleSelectItemController>()
                 .FirstOrDefault(i => (i.GetData() as VRMeeting.Data.OrgMeetingAndTypeModel)?.name == "Head office")) != null, "my buildings are not offered");
@@ -138,15 +140,26 @@ namespace Program.Tests
             VerseHomeUI.ViverseHomeDialog enter = null;
             app.Session.RunUntil(() => (enter = UnityEngine.Object.FindObjectsOfType<VerseHomeUI.ViverseHomeDialog>()
                 .FirstOrDefault(d => d.contentKey == "STRING_Map_EnterRoomConfirmDialog_Content")) != null, "no dialog to enter the building");
+            C(enter, "CheckBoxClicked");
             RoomContentTests.Press(enter, "nextBtn");
+            Assert.True(VRMeeting.Dialog.VRMeetingDialogManager.instance.GetDontShowAgain("SelectAndEnterContainerVFB", out _));
             // online in the building with its devices
             app.Session.RunUntil(() => CommonComponent.ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.token == head, "not in the building");
 
             C(app.Session.Find<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "selfProfileButton");
             C(app.Session.Find<VRMeeting.UsersProfile.UserProfilePanelController>(), "SwitchBuildBtnClick");
             VRMeeting.Altatro.VFB.OMC.SwitchBuildingItemController hq = null;
-            app.Session.RunUntil(() => (hq = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.OMC.SwitchBuildingItemController>()
+            void Listed() => app.Session.RunUntil(() => (hq = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.OMC.SwitchBuildingItemController>()
                 .FirstOrDefault(i => i.DisplayName == "HQ")) != null, "the org's buildings are not listed");
+            Listed();
+            // the panel's refresh reads the org's buildings again, its org button opens the org choice
+            var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.UsersProfile.SwitchBuildingPanelController>();
+            int asked = app.Backend.Requests.Count;
+            C(panel, "RefreshBtnClick");
+            app.Session.RunUntil(() => !AppSession.Part<GameObject>(panel, "loadingObj").activeSelf && app.Backend.Requests.Count > asked, "the buildings were not read again");
+            Listed();
+            C(panel, "OpenSelectOrgBtnClick");
+            Assert.True(AppSession.Part<VRMeeting.UsersProfile.UI.SelectOrgDialogCtrl>(panel, "selectOrgDialogCtrl").IsOpen);
             hq.GetComponent<VRMeeting.Menu.InteractionMenu.InteractButton>().OnPressedUpEvent.Invoke();
             C(AppSession.Part<VRMeeting.UsersProfile.UI.SwitchBuildingDialogCtrl>(hq, "switchBuildingDialogCtrl"), "ConfirmBtnClick");
             app.Session.RunUntil(() => NotificationTexts().Contains("<b></b>Locked"), "no locked room notification");

@@ -446,7 +446,8 @@ namespace Program.Tests
             Assert.Contains(lines, l => l.Contains("[SendLogCanvasController::OnEnable]"));
         }
 
-        // Job 53 in the room: the settings' help page's Send log opens the upload-log menu, whose send button uploads the log.
+        // Job 53 in the room: the settings' help page's Send log opens the upload-log menu, whose record and stop buttons record
+        // a voice log (its cancel drops the first), and whose send button uploads the log with the voice log beside it.
         [Fact]
         public void RoomHelpPageSendLogUploadsTheLog()
         {
@@ -455,10 +456,24 @@ namespace Program.Tests
             var help = OpenRoomSettingsPage<PDSHelpSettingsMenuController>("helpSettingsButton");
             AppSession.Part<UnityEngine.UI.Button>(help, "SendLogPressed").onClick.Invoke();
             EngineHost.RunFrames(2);
-            AppSession.Part<UnityEngine.UI.Button>(FindObjectOfType<UploadLogMenuController>(), "SendButtonClicked").onClick.Invoke();
+            var menu = FindObjectOfType<UploadLogMenuController>();
+            void Record()
+            {
+                AppSession.Part<UnityEngine.UI.Button>(menu, "StartRecordingButtonClicked").onClick.Invoke();
+                Assert.True(AppSession.Part<GameObject>(menu, "duringRecordingRoot").activeSelf);
+                EngineHost.RunFrames(30);
+                AppSession.Part<UnityEngine.UI.Button>(menu, "StopRecordingButtonClicked").onClick.Invoke();
+                session.RunUntil(() => AppSession.Part<GameObject>(menu, "afterRecordingRoot").activeSelf, "no voice log recorded");
+            }
+            Record();
+            AppSession.Part<UnityEngine.UI.Button>(menu, "CancelVoiceLogButtonClicked").onClick.Invoke();
+            Assert.True(AppSession.Part<GameObject>(menu, "beforeRecordingRoot").activeSelf);
+            Record();
+            AppSession.Part<UnityEngine.UI.Button>(menu, "SendButtonClicked").onClick.Invoke();
             // (the last run's log, kept when its app quit, may be uploaded beside it)
             session.RunUntil(() => backend.UploadedLogs.Any(upload => upload.Files.SelectMany(file => ZippedLines(file.Content, upload.Fields["DestPath"]))
                 .Any(l => l.Contains("[PDSHelpSettingsMenuController::OnSendLogPressed]"))), "the log was not sent", 20000);
+            Assert.Contains(backend.UploadedLogs.SelectMany(upload => upload.Files), file => file.FileName.Contains("voice_"));
         }
 
         // The log shipper can't be reached: the send-log page shows the network error.

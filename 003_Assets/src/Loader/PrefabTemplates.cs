@@ -42,6 +42,7 @@ namespace VRMeeting
             { "AssembleGroupPanelController.tagItemPrefab", new[] { "AssembleGroupTagItemController" } },
             { "AssembleGroupPanelController.userItemPrefab", new[] { "AssembleGroupUserItemController" } },
             { "AIChatPanelController._aiChatItem", new[] { "AIChatItemController" } },
+            { "AltatroDashboardController.inputJoinDialogue", new[] { "AltatroCalendarInputJoinSessionController" } },
             { "AssistantManager.aiChatPanelPrefab", new[] { "AIChatPanelController" } },
             { "AssistantManager.assistantUIControllerPrefab", new[] { "AssistantUIController" } },
             { "AssistantManager.inworldAssistant", new[] { "InworldAssistantController" } },
@@ -344,6 +345,14 @@ namespace VRMeeting
             { "HeightInformationMenuView.backButton", new[] { "OnBackButtonClicked" } },
             // the profile panel's calibrate button, and the calibration menu's skip (of the sitting height) and cancel
             { "UserProfilePanelView.calibrateBtn", new[] { "OnCalibrationBtnClick" } },
+            // the profile panel's edit name buttons (an org member's and a user's), the VR keyboards' cursor arrows
+            { "UserProfilePanelView.vfbEditNameBtn", new[] { "OnEditNameBtnClick" } },
+            { "UserProfilePanelView.vvhEditNameBtn", new[] { "OnEditNameBtnClick" } },
+            { "MultiLanguageKeyboardBaseView.leftArrowBtnObj", new[] { "OnMoveCursorPreviousPressed" } },
+            { "MultiLanguageKeyboardBaseView.rightArrowBtnObj", new[] { "OnMoveCursorNextPressed" } },
+            // the dashboard's settings button (the VR one shown, the viewer's kept hidden)
+            { "AltatroDashboardController.settingBtnVR", new[] { "OnClickSettingBtn" } },
+            { "AltatroDashboardController.settingBtnVM", new[] { "OnClickSettingBtn" } },
             { "CalibrationMenuView.skipButton", new[] { "OnSkipButtonPressed" } },
             { "CalibrationMenuView.cancelButton", new[] { "OnCancelButtonPressed" } },
             // the invitation's accept button (which a full room turns off)
@@ -356,17 +365,18 @@ namespace VRMeeting
         // on that object, or the child named without "On" and its hover word, as a pointer or a hand enters or leaves it.
         public static readonly Dictionary<string, string[]> ClickedMethods = new Dictionary<string, string[]>
         {
-            { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick", "OnSeparateGroupBtnClick", "OnClearObjectBtnClick" } },
+            { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick", "OnSeparateGroupBtnClick", "OnClearObjectBtnClick",
+                "OnPlacedObjectBtnClick", "OnSearchTextFieldPress" } },
             { "CommonDialogCtrl", new[] { "OnConfirmBtnClick", "OnCancelBtnClick" } },
             { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick" } },
             { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
             { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked" } },
             { "InviteToJoinMenuController", new[] { "OnDenyButtonClicked" } },
-            { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick" } },
+            { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick", "OnChangeAvatarBtnClick", "OnZoomInAvatarBtnClick", "OnZoomOutAvatarBtnClick" } },
             { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
             { "ViewerVfbTutorialPanelGeneralController", new[] { "OnConfirmButtonClick", "OnCancelButtonClick" } },
             { "VfbSingleSelectItemController", new[] { "OnItemClick" } },
-            { "AltatroDashboardController", new[] { "OnClickRefresh", "OnClickAvatarIcon" } },
+            { "AltatroDashboardController", new[] { "OnClickRefresh", "OnClickAvatarIcon", "OnClickJoinSessionInputBtn" } },
             { "AltatroCalendarController", new[] { "OnClickCreateSession" } },
             { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnGoToSelectUsersUiBtnClick" } },
             { "VfbChooseDynamicSpaceUiController", new[] { "OnDropDownListForContainerClick" } },
@@ -374,13 +384,14 @@ namespace VRMeeting
             { "VfbSingleSpaceItemController", new[] { "OnSingleSpaceItemClick" } },
             { "VfbInviteParticipantPanelController", new[] { "OnCreateSessionButtonPress" } },
             { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed", "OnTutorialClick" } },
-            { "UploadLogMenuController", new[] { "OnSendButtonClicked" } },
+            { "UploadLogMenuController", new[] { "OnSendButtonClicked", "OnCancelSendButtonClicked", "OnStartRecordingButtonClicked", "OnStopRecordingButtonClicked",
+                "OnStartPlayingVoiceLogButtonClicked", "OnStopPlayingVoiceLogButtonClicked", "OnCancelVoiceLogButtonClicked", "OnPrivacyPolicyBtnClicked", "OnFeedbackFormBtnClicked" } },
             // the legal and usage tracking canvas's disagree and continue, and the VR legal and usage tracking dialogues
             { "LoadPersonalResourceStateCanvasController", new[] { "OnDisagreeClick", "OnAppUsageDialogContinueButtonClick" } },
             { "OmniLegalDialogueController", new[] { "OnAgreeButtonClicked", "OnDisagreeButtonClicked" } },
             { "OmniUsageTrackingController", new[] { "OnAgreeToggleChanged", "OnContinueButtonClicked" } },
             // the VR confirm dialogue (a sign-out's, the survival guide's opening)
-            { "CommonConfirmMessageMenuController", new[] { "OnConfirmButtonClicked", "OnCancelButtonClicked" } },
+            { "CommonConfirmMessageMenuController", new[] { "OnConfirmButtonClicked", "OnCancelButtonClicked", "OnCheckBoxClicked", "OnClickHyperLink" } },
             // the mixed reality guide's explore dialog
             { "MRExploreDialogController", new[] { "OnButtonClicked" } },
             // the room's content and media: the whiteboard panel's create, the whiteboard window's close, save as a picture and clear
@@ -400,7 +411,7 @@ namespace VRMeeting
             { "LanguageSelectionStateCanvasController", new[] { "OnEnglishSelected", "OnZhTwSelected", "OnZhCNSelected", "OnFrFrSelected",
                 "OnDeDeSelected", "OnJaJpSelected", "OnKoKRSelected", "OnRuRUSelected", "OnCsCzSelected", "OnDaDkSelected", "OnNlNlSelected",
                 "OnFiFiSelected", "OnItItSelected", "OnNoSelected", "OnPlPlSelected", "OnEsEsSelected", "OnEsLatinoSelected", "OnSvSeSelected" } },
-            { "HeightInformationMenuController", new[] { "OnConfirmButtonClicked" } },
+            { "HeightInformationMenuController", new[] { "OnConfirmButtonClicked", "OnDefaultHeightButtonClicked", "OnUnitButtonClicked" } },
             { "NewLobbyAvatarCreatorMenuController", new[] { "OnSaveBtnClick" } },
             { "NewLobbyCalendarController", new[] { "OnPreviousMonthBtnPressed", "OnNextMonthBtnPressed", "OnGoBackTodayBtbPressed" } },
             // the room's content windows: their status bars, the transform bar, the web, movie, PPT, 360 and whiteboard windows
@@ -410,7 +421,15 @@ namespace VRMeeting
             // the settings menus and the viewer's settings panel
             // the viewer's canvases: the control bar's hovers, the private talk list, the lobby's login, settings and avatar canvases
             // the sign-in screens, the legal pages, the profile panel, the keyboards, the height and posture menus, the roles panel
+            { "ENKeyboardController", new[] { "OnCaplocksBtnClicked", "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
+            { "SymbolsKeyboardController", new[] { "OnGoBackBtnClicked" } },
+            { "UmlautKeyboardController", new[] { "OnCaplocksBtnClicked", "OnGoBackBtnClicked" } },
+            { "CHTKeyboardController", new[] { "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
+            { "CHSKeyboardController", new[] { "OnCaplocksBtnClicked", "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
+            { "ViverseHomeDialog", new[] { "OnCheckBoxClicked", "OnClickURL" } },
             // the dashboard, the send-log canvas, the survival guide, the building switch and the public spaces
+            { "SwitchBuildingPanelController", new[] { "OnRefreshBtnClick", "OnOpenSelectOrgBtnClick" } },
+            { "VfbNewSelectContainerUiController", new[] { "OnRefreshBtnClick", "OnSettingsBtnClick", "OnSelectOrgConfirmClick" } },
         };
 
         // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (a GameObject
