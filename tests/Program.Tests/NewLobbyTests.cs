@@ -95,13 +95,17 @@ namespace Program.Tests
             Assert.Equal("CalibrationState", session.States.Last());
         }
 
-        // Job 11: the avatar creator button opens the avatar creator; its save button uploads the avatar in use and sets it as
+        // Job 11: the avatar creator button opens the avatar creator (its refresh reads the avatars again); its save button uploads the avatar in use and sets it as
         // the account's active one; the save menu's message closes and the app goes back to the landing.
         [Fact]
         public void AvatarCreatorSavesTheAvatarAndGoesBackToTheLanding()
         {
             Press(EnterLanding(), "avatarCreatorBtn");
             var creator = session.Find<NewLobbyAvatarCreatorMenuController>();
+            var mask = AppSession.Part<GameObject>(creator, "maskObj");
+            AppSession.Part<UnityEngine.UI.Button>(creator, "RefreshBtnClick").onClick.Invoke();
+            Assert.True(mask.activeSelf);
+            session.RunUntil(() => !mask.activeSelf, "the avatars were not read again");
 
             AppSession.Part<UnityEngine.UI.Button>(creator, "SaveBtnClick").onClick.Invoke();
             RunUntilBackAtTheLanding();
@@ -111,7 +115,7 @@ namespace Program.Tests
             Assert.Equal(account.CurrentAvatarId.ToString(), VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarId);
         }
 
-        // Job 45: the office list's refresh button lists the personal offices the user was invited to.
+        // Job 45: the office list's refresh button lists the personal offices the user was invited to; its edit mode deletes one picked.
         [Fact]
         public void OfficeListRefreshListsTheOfficesIWasInvitedTo()
         {
@@ -125,6 +129,13 @@ namespace Program.Tests
 
             var item = session.Find<OfficeItemController>();
             Assert.Equal(("555000111", "Bob"), (item.MeetingId, item.OwnerName));
+            // in the list's edit mode the office picked is deleted from the list
+            var list = session.Find<NewLobbyOfficeListController>();
+            Press(list, "editButton");
+            AppSession.Part<UnityEngine.UI.Button>(item, "OfficeClicked").onClick.Invoke();
+            Assert.True(item.IsToggle);
+            AppSession.Part<UnityEngine.UI.Button>(list, "DeleteButtonClicked").onClick.Invoke();
+            Assert.False(item.gameObject.activeSelf);
         }
     }
 }

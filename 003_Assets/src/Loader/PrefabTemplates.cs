@@ -412,7 +412,7 @@ namespace VRMeeting
                 "OnDeDeSelected", "OnJaJpSelected", "OnKoKRSelected", "OnRuRUSelected", "OnCsCzSelected", "OnDaDkSelected", "OnNlNlSelected",
                 "OnFiFiSelected", "OnItItSelected", "OnNoSelected", "OnPlPlSelected", "OnEsEsSelected", "OnEsLatinoSelected", "OnSvSeSelected" } },
             { "HeightInformationMenuController", new[] { "OnConfirmButtonClicked", "OnDefaultHeightButtonClicked", "OnUnitButtonClicked" } },
-            { "NewLobbyAvatarCreatorMenuController", new[] { "OnSaveBtnClick" } },
+            { "NewLobbyAvatarCreatorMenuController", new[] { "OnSaveBtnClick", "OnRefreshBtnClick" } },
             { "NewLobbyCalendarController", new[] { "OnPreviousMonthBtnPressed", "OnNextMonthBtnPressed", "OnGoBackTodayBtbPressed" } },
             // the room's content windows: their status bars, the transform bar, the web, movie, PPT, 360 and whiteboard windows
             // the room's notes and captures, the speech to text notes and the model's adjusters
@@ -430,6 +430,9 @@ namespace VRMeeting
             // the dashboard, the send-log canvas, the survival guide, the building switch and the public spaces
             { "SwitchBuildingPanelController", new[] { "OnRefreshBtnClick", "OnOpenSelectOrgBtnClick" } },
             { "VfbNewSelectContainerUiController", new[] { "OnRefreshBtnClick", "OnSettingsBtnClick", "OnSelectOrgConfirmClick" } },
+            // the new lobby's office list: its edit and delete, an office's own button
+            { "NewLobbyOfficeListController", new[] { "OnEditButtonClicked", "OnDeleteButtonClicked" } },
+            { "OfficeItemController", new[] { "OnOfficeClicked" } },
         };
 
         // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (a GameObject
