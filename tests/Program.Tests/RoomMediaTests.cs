@@ -76,7 +76,7 @@ namespace Program.Tests
         // channel with its name and screens; the sync menu's desktop button opens the panel, which lists the PC; the user picks
         // it, types its pin code, picks the second screen of the list, and a virtual desktop window opens and asks the PC to
         // share that screen; the PC answers with the screen's size and sends the screen to the share channel of the video
-        // service, and the window shows it.
+        // service, and the window shows it; its keyboard button opens the keyboard.
         [Fact]
         public void VirtualDesktopWindowShowsThePcsScreen()
         {
@@ -92,6 +92,10 @@ namespace Program.Tests
             session.RunUntil(() => image.texture != null && image.texture.width == 4, "the PC's screen in the window");
             Assert.Equal((4, 2, new Color32(200, 10, 30, 255)), (image.texture.width, image.texture.height, (Color32)((Texture2D)image.texture).GetPixel(3, 1)));
             Assert.Equal(2560f / 1440f, window.aspectRatioFitter.aspectRatio);
+            EngineHost.RunFrames(30);
+            Assert.Null(UnityEngine.Object.FindObjectsOfType<MultiLanguageKeyboardBaseController>().FirstOrDefault(k => k.gameObject.activeInHierarchy));
+            RoomContentTests.Press(window.virtualDesktopKeyboardControl, "keyboardBtn");
+            Assert.NotNull(session.Find<MultiLanguageKeyboardBaseController>());
             Agora.Rtc.RtcChannels.LeaveRemoteUser(share.ChannelName, Pc.Uid);
             pc.Dispose();
         }

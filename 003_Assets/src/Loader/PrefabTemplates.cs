@@ -426,6 +426,7 @@ namespace VRMeeting
             { "UmlautKeyboardController", new[] { "OnCaplocksBtnClicked", "OnGoBackBtnClicked" } },
             { "CHTKeyboardController", new[] { "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
             { "CHSKeyboardController", new[] { "OnCaplocksBtnClicked", "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
+            { "VirtualDesktopKeyboardControl", new[] { "OnKeyBoardBtnClicked" } },
             { "ViverseHomeDialog", new[] { "OnCheckBoxClicked", "OnClickURL" } },
             // the dashboard, the send-log canvas, the survival guide, the building switch and the public spaces
             { "SwitchBuildingPanelController", new[] { "OnRefreshBtnClick", "OnOpenSelectOrgBtnClick" } },
