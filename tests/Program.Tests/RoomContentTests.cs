@@ -543,7 +543,7 @@ namespace Program.Tests
             session.RunUntil(() => PhotonNetwork.NetworkingClient.SentRpcs.Any(rpc => rpc.Value.Length > 2
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageEndUploadingAnnotationAsTxtFile)), "the room told the upload ended", 20000);
             MeetingPlatformTests.Click(note, "EditBtnClick");
-            session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.Tool.Annotation.PDSNewAnnotationEditorUiController>() != null, "the note's editor", 20000);
+            session.RunUntil(() => session.Logged("[PDSNewAnnotationEditorUiController][SetParentAnnotation][Leave]"), "the note's editor", 20000);
         }
 
         // The trigger held without a word said: the note gets no text and nothing is published.
