@@ -381,6 +381,10 @@ public partial class BackendServer
                 return Ok(new JValue(dynamicSessions.Any(s => !(bool)s["removed"] && (string)s["dynamicRoomToken"] == (string)json["token"]
                     && (long)s["sessionStartTime"] <= now && now <= (long)s["sessionEndTime"] && sessionUsers[(long)s["id"]].Contains(account.Id)) ? "valid" : "invalid"));
             }
+            case "vfbdynamicsession/retrievevalidateuser":
+                // the users registered to the session
+                return session == null ? Fail("ERROR_DYNAMIC_SESSION_NOT_FOUND")
+                    : Ok(new JObject { ["validAccounts"] = new JArray(sessionUsers[id].Select(user => new JObject { ["accountId"] = user })) });
             case "vfbdynamicsession/removedynamicsession":
                 if (session == null || (string)session["creatorAccountId"] != account.Id)
                 {
@@ -493,6 +497,10 @@ public partial class BackendServer
             {
                 case "space/info":
                     return Raw(omcSpaces.TryGetValue((string)q.Json["space_id"] ?? "", out var space) ? new JObject { ["space"] = OwnedBy(space, FindAccount(q.AuthKey).Id) } : new JObject());
+                case "space/get_space_current_ccu":
+                    // the players in the space's room now (the space is named by its room's token)
+                    return Raw(new JObject { ["space_id"] = (string)q.Json["space_id"], ["current_ccu"] = rooms.Where(r => r.Token == (string)q.Json["space_id"]).Sum(r => r.Present.Count),
+                        ["current_ccu_timestamp"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
                 case "space/set_guest_entry_time":
                     guestEntries.Add((string)q.Json["room_token"] + "/" + FindAccount(q.AuthKey).Id);
                     return Raw(new JObject { ["message"] = "ok" });
