@@ -246,7 +246,8 @@ namespace Program.Tests
 
         // Job 24: in the room the user invites another player to private talk from the roles panel (the control bar's users
         // button, the player's row and the dialog's confirm, whose buttons show only while it is open); the other player's client
-        // accepts through the room, which starts the talk, and the private talk menu's cancel button ends it.
+        // accepts through the room, which starts the talk; the private talk menu's hold and resume buttons hold it and take it up
+        // again, its minimum button shows its small view, and its cancel button ends it.
         [Fact]
         public void PrivateTalkInviteAcceptedStartsTheTalkAndClosingEndsIt()
         {
@@ -275,7 +276,16 @@ namespace Program.Tests
             app.Session.RunUntil(() => privateTalk.IsPrivateTalking(), "the private talk did not start");
             Assert.Contains("bob-id", privateTalk.PrivateTalkUserList);
 
-            C(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPrivateTalkMenuController>(), "CancelButtonClicked");
+            // the menu's hold and resume buttons hold the talk and take it up again; its minimum button shows its small view
+            var menu = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPrivateTalkMenuController>();
+            C(menu, "HoldButtonClicked");
+            Assert.True(menu.IsHolding);
+            Assert.Equal("HoldPrivateTalk", menu.Status.ToString());
+            C(menu, "ResumeButtonClicked");
+            Assert.Equal("StartPrivateTalk", menu.Status.ToString());
+            C(menu, "MinimumButtonClick");
+            Assert.True(AppSession.Part<GameObject>(menu, "minimumViewRoot").activeSelf);
+            C(menu, "CancelButtonClicked");
             EngineHost.RunFrames(1);
             Assert.False(privateTalk.IsPrivateTalking());
         }

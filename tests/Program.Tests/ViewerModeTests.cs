@@ -93,7 +93,7 @@ namespace Program.Tests
         }
 
         // In the room the viewer canvas holds the avatar move controller, which turns the view while E is held and takes the
-        // walk while W is held (the control bar's file button: RoomContentTests).
+        // walk while W is held; its agenda button and its buttons' hints (the control bar's file button: RoomContentTests).
         [Fact]
         public void InTheRoomTheKeysTurnAndWalkTheAvatar()
         {
@@ -104,6 +104,19 @@ namespace Program.Tests
                 Assert.NotNull(canvas);
 
                 Assert.NotNull(canvas.GetComponentInChildren<NoneVRAvatarMoveController>());
+                // the canvas's agenda button asks for the agenda; a button's hint shows while the pointer is on it
+                bool agendaAsked = false;
+                session.Listen<VRMeeting.Events.ViewerMode.ViewerModeControlVRAgendaVisibleEvent>(e => agendaAsked = e.isVisible);
+                MeetingPlatformTests.Click(canvas, "agendaButton");
+                Assert.True(agendaAsked);
+                foreach (string button in new[] { "standSit", "sendLog" })
+                {
+                    var pointer = AppSession.Part<UnityEngine.EventSystems.EventTrigger>(canvas, button + "Button");
+                    pointer.OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(null));
+                    Assert.True(AppSession.Part<GameObject>(canvas, button + "TextUGUI").activeSelf, button);
+                    pointer.OnPointerExit(new UnityEngine.EventSystems.PointerEventData(null));
+                    Assert.False(AppSession.Part<GameObject>(canvas, button + "TextUGUI").activeSelf, button);
+                }
                 Transform head = VRSystem.instance.HmdManager.CameraHeadObj.transform;
                 float yaw = head.eulerAngles.y;
                 Input.SetKey(KeyCode.E, true);

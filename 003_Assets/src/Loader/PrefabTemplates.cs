@@ -306,6 +306,10 @@ namespace VRMeeting
             { "ViewerInRoomControlBarView.reactStandButton", new[] { "OnReactStandButtonClick" } },
             { "ViewerInRoomControlBarView.reactSitButton", new[] { "OnReactSitButtonClick" } },
             { "ViewerInRoomControlBarView.quitButton", new[] { "OnQuitButtonClick" } },
+            // the viewer room canvas's buttons named otherwise than their handlers (the controller beside the view)
+            { "OnlineRoomStateCanvasView.switchCameraButton", new[] { "OnCameraButtonClick" } },
+            { "OnlineRoomStateCanvasView.contentWindowsButton", new[] { "OnContentWindowIconClick" } },
+            { "OnlineRoomStateCanvasView.dressingRoomButton", new[] { "OnEnterExitDressingRoomButtonClick" } },
             // the viewer's message dialog (the control bar's leave asks in it)
             { "CommonMessageDlgCanvasController.confirmBtn", new[] { "OnConfirmClick" } },
             { "CommonMessageDlgCanvasController.cancelBtn", new[] { "OnCancelClick" } },
@@ -437,7 +441,7 @@ namespace VRMeeting
             { "CommonDialogCtrl", new[] { "OnConfirmBtnClick", "OnCancelBtnClick" } },
             { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick", "OnClearAllBtnClick", "OnDeselectBtnClick", "OnSearchTextFieldPress" } },
             { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
-            { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked" } },
+            { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked", "OnHoldButtonClicked", "OnResumeButtonClicked", "OnMinimumButtonClick" } },
             { "InviteToJoinMenuController", new[] { "OnDenyButtonClicked" } },
             { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick", "OnChangeAvatarBtnClick", "OnZoomInAvatarBtnClick", "OnZoomOutAvatarBtnClick" } },
             { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
@@ -556,8 +560,15 @@ namespace VRMeeting
             { "PDSAudioSettingsMenuController", new[] { "OnNoiseCancellingPressed" } },
             { "PDSAboutSettingsMenuController", new[] { "OnPrivacyPolicyPressed", "OnRegulatoryInfoPressed", "OnThirdPartyPressed", "OnViverseTermsOfUsePressed" } },
             { "PDSGlobalSettingsMenuController", new[] { "OnDeviceSettingsButtonPressed" } },
-            // the viewer room canvas's settings button, its settings panel (a tab a category, its dialog's confirm and cancel), its help page
-            { "OnlineRoomStateCanvasController", new[] { "OnSettingsButtonClick" } },
+            // the viewer room canvas's buttons and hovers, its settings panel (a tab a category, its dialog's confirm and cancel), its help page
+            { "OnlineRoomStateCanvasController", new[] { "OnSettingsButtonClick", "OnCameraButtonClick", "OnStandSitButtonClick", "OnAgendaButtonClick",
+                "OnContainerButtonClick", "OnContentWindowIconClick", "OnEnterExitDressingRoomButtonClick", "OnGroupTeleportButtonClick/2",
+                "OnMinimizeUnshareButtonClick", "OnActionTutorialCancelBtnClicked", "OnCommonAgendaClick", "OnCommonUserProfileClick",
+                "OnOpenSelfPersonalSpaceUiClick", "OnCloseSelfPersonalSpaceUiClick", "OnSwitchCameraButtonHoverEnter", "OnSwitchCameraButtonHoverExit",
+                "OnSendLogButtonHoverEnter", "OnSendLogButtonHoverExit", "OnStandSitButtonHoverEnter", "OnStandSitButtonHoverExit",
+                "OnActionTutorialButtonHoverEnter", "OnActionTutorialButtonHoverExit", "OnAgendaButtonHoverEnter", "OnAgendaButtonHoverExit",
+                "OnContainerButtonHoverEnter", "OnContainerButtonHoverExit", "OnDressingRoomButtonHoverEnter", "OnDressingRoomButtonHoverExit",
+                "OnGroupTeleportButtonHoverEnter", "OnGroupTeleportButtonHoverExit", "OnSettingsButtonHoverEnter", "OnSettingsButtonHoverExit" } },
             { "ViewerSettingsPanelController", new[] { "OnCategoryClick/5", "OnCommonConfirmButtonClick", "OnCommonCancelButtonClick", "OnVersionWarningButtonClick" } },
             { "ViewerSettingsHelpPageController", new[] { "OnFAQClick", "OnContactUsClick", "OnUserGuideClick", "OnSendLogButtonClick", "OnThirdInfoClick",
                 "OnPrivacyPolicyClick", "OnServiceAgreementClick", "OnResetButtonClick" } },
