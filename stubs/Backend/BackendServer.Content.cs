@@ -151,6 +151,7 @@ public partial class BackendServer
     {
         "vfborgdeeplink/retrievedeeplinkimageurlbys3key", "s3/retrieveurlbys3key", "personalbookmark/getbookmarkdata", "personalbookmark/addbookmarkdata", "personalbookmark/removebookmarkdata", "useraccstorageproxy/recorduserfilepublishtime", "useraccstorageproxy/removeuserfilepublishtime",
         "cloudstorage/checkcloudstorageaccess", "meetingarea/getuploadedsizev2", "publishedcontentwindow/updatecontentwindowlocktransform",
+        "publishedcontentwindow/updatecontentwindowflat", "publishedcontentwindow/updatecontentwindowlocked",
     };
 
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
@@ -205,11 +206,14 @@ public partial class BackendServer
                 storedFiles.TryGetValue(account.Id, out var sized);
                 return Raw(new JObject { ["UploadedSize"] = (sized ?? new List<JObject>()).Sum(f => (long)f["size"]), ["SizeLimit"] = 1L << 30 });
             case "publishedcontentwindow/updatecontentwindowlocktransform":
+            case "publishedcontentwindow/updatecontentwindowflat":
+            case "publishedcontentwindow/updatecontentwindowlocked":
             {
-                // a published window (by its guid) locked in place or unlocked: the window's data
+                // a published window (by its guid) locked in place or unlocked, set flat or back, its flat form locked: the window's data
                 var window = publishedWindows.FirstOrDefault(w => (string)w["guid"] == (string)q.Json["guid"]);
                 if (window == null) return Fail("Content window not found");
-                window["isLockTransform"] = (bool?)q.Json["lockTransform"] ?? false;
+                if (key.EndsWith("locktransform")) window["isLockTransform"] = (bool?)q.Json["lockTransform"] ?? false;
+                else foreach (var field in q.Json.Properties().Where(f => f.Name != "guid")) window[field.Name] = field.Value.DeepClone();
                 return Ok(window);
             }
         }

@@ -105,7 +105,8 @@ namespace Program.Tests
 
         // Job 26: a file picked in the file browser opens in its content window: a PDF shows its first page (its pages as the file
         // service made them), a picture its own window; the next page button shows the second page; the publish
-        // button shares the window with the room on the backend; a PDF the file service couldn't read gives the file request error.
+        // button shares the window with the room on the backend; a published picture locked and set flat unlocks and unflats from
+        // its flat form's buttons; a PDF the file service couldn't read gives the file request error.
         [Fact]
         public void FilesOpenInContentWindowsAPageTurnsAndAPublishSharesTheWindow()
         {
@@ -134,6 +135,18 @@ namespace Program.Tests
             var shown = picture.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic>(true);
             session.RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
             Assert.Equal(30, shown.CurrentTexture.width);
+            // published, locked and set flat on a wall, the picture's flat form unlocks and is set back to its window
+            Press(picture, "publishBtn");
+            session.RunUntil(() => picture.IsPublished, "the picture published", 20000);
+            MeetingPlatformTests.Click(picture, "LockedBtnClick");
+            session.RunUntil(() => picture.MyPublishedContentWindowData.isLocked, "the picture locked", 20000);
+            Press(picture, "setFlatBtn");
+            VRMeeting.PDS.UI.ContentWindow.PdsFlatUiContentWindowPicController flat = null;
+            session.RunUntil(() => (flat = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PdsFlatUiContentWindowPicController>()) != null && !picture.gameObject.activeSelf, "the flat picture", 20000);
+            Press(flat, "unlockBtn");
+            session.RunUntil(() => !picture.MyPublishedContentWindowData.isLocked, "the flat picture unlocked", 20000);
+            Press(flat, "unflatBtn");
+            session.RunUntil(() => !picture.MyPublishedContentWindowData.isFlat && picture.gameObject.activeSelf, "the picture's window back", 20000);
 
             Assert.Equal(0, fileErrors);
             Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "broken.pdf", "document", d => Press(d, "openBtn"));

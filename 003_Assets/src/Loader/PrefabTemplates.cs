@@ -505,7 +505,8 @@ namespace VRMeeting
                 "OnUnLockTransformBtnClick", "OnOpenScaleMenuBtnClick", "OnCloseTransformBarBtnClick", "OnRequestControlBtnClick", "OnUnRequestControlBtnClick" } },
             { "PDSStatusBarForPdfWindowController", new[] { "OnFitScreenBtnClick", "OnFitWidthBtnClick", "OnZoomInBtnClick", "OnZoomOutBtnClick", "OnOpenPresentationWindowBtnClick" } },
             { "PDSStatusBarForPdfWindowView", new[] { "OnOpenPresentationWindowBtnClick" } },
-            { "PDSStatusBarForPicWindowController", new[] { "OnZoomInBtnClick", "OnZoomOutBtnClick", "OnResetMoveAndZoomBtnClick", "OnMake360ModeBtnClick", "OnRestore360ModeBtnClick" } },
+            { "PDSStatusBarForPicWindowController", new[] { "OnZoomInBtnClick", "OnZoomOutBtnClick", "OnResetMoveAndZoomBtnClick", "OnMake360ModeBtnClick", "OnRestore360ModeBtnClick",
+                "OnSetFlatBtnClick" } },
             { "PDSStatusBarForPptWindowController", new[] { "OnOpenPresentationWindowBtnClick" } },
             { "PDSStatusBarForPptWindowView", new[] { "OnOpenPresentationWindowBtnClick", "OnOpenPresentationNoteBtnClick", "OnClosePresentationNoteBtnClick" } },
             { "PDSStatusBarForVirtualDesktopController", new[] { "OnEnableAudioBtnClick", "OnDisableAudioBtnClick" } },
@@ -518,6 +519,8 @@ namespace VRMeeting
             { "PDSContentWebpageBookmarksController", new[] { "OnHitBtnClicked", "OnShowHideBookmarkMenuClicked" } },
             { "Control360PanelView", new[] { "OnOpenPlayModeMenuBtnClick", "OnClosePlayModeMenuBtnClick" } },
             { "Control360PanelController", new[] { "OnExitClicked", "OnPlayModeNormalBtnClick", "OnPlayModeUpDownBtnClick", "OnPlayModeLeftRightBtnClick" } },
+            // a flat picture's unlock and unflat
+            { "PdsFlatUiContentWindowPicController", new[] { "OnUnlockBtnClick", "OnUnFlatBtnClick" } },
             // the room's notes and captures, the speech to text notes and the model's adjusters
             // a note's edit and upload (as a text file of the account)
             { "PDSNewAnnotationMenuController", new[] { "OnEditBtnClick", "OnUploadBtnClick" } },

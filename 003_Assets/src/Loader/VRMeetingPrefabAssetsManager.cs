@@ -242,7 +242,7 @@ namespace VRMeeting
             {
                 public GameObject gizmoForNonVrWindow => Get(nameof(gizmoForNonVrWindow), "GizmoManager", "GizmoManagerForNonVrWindow");
                 public GameObject pdsAddressBook => Get(nameof(pdsAddressBook), "PDSPanelAddressBookController", "peopleAroundYouListRoot/GridLayoutGroup", "searchUsersListRoot/GridLayoutGroup");
-                public GameObject pdsFlatPicUiTemplate => Get(nameof(pdsFlatPicUiTemplate), "PdsFlatUiContentWindowPicController");
+                public GameObject pdsFlatPicUiTemplate => Get(nameof(pdsFlatPicUiTemplate), "PdsFlatUiContentWindowPicController", "PdsFlatUiContentWindowPicView");
                 public GameObject pdsGenericOperationTutorialCard => Get(nameof(pdsGenericOperationTutorialCard));
                 public GameObject pdsInnerContentTutorialCard => Get(nameof(pdsInnerContentTutorialCard));
                 public GameObject pdsStackUiCntWinModelTemplate => Get(nameof(pdsStackUiCntWinModelTemplate), "PDSContentWindowModelMenuController", "PDSStatusBarBaseController", "PDSStatusBarForTransformWindowView");
