@@ -237,6 +237,10 @@ namespace Program.Tests
 
             AppSession.Part<UnityEngine.UI.Button>(language, "JaJpSelected").onClick.Invoke();
             AppSession.Part<UnityEngine.UI.Button>(settings, "VQBtnLow").onClick.Invoke();
+            // a dialog's "don't show again", kept earlier, is forgotten by the clear dialogs button
+            PDSSettingsUtils.SaveDialogSettings("LeaveRoom", false);
+            AppSession.Part<UnityEngine.UI.Button>(settings, "ClearDialogsButtonClick").onClick.Invoke();
+            Assert.True(PDSSettingsUtils.GetDialogSettings("LeaveRoom", out _));
             EngineHost.RunFrames(5);
 
             Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
@@ -245,6 +249,10 @@ namespace Program.Tests
             // each change saves the account's whole settings: the last save holds both
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP") && backend.GetPersonalData("mia-id").Contains("\"visualQuality\":0"),
                 "the settings were not saved to the server");
+            // its send log button opens the send-log page in its place
+            AppSession.Part<UnityEngine.UI.Button>(FindObjectOfType<WaitLoginStateCanvasController>(), "SendLogUIBtnClick").onClick.Invoke();
+            Assert.True(FindObjectOfType<SendLogCanvasController>().gameObject.activeInHierarchy, session.Trace());
+            Assert.False(settings.gameObject.activeInHierarchy);
 
             Boot();
             Assert.Equal("ja-JP", PDSSettingsUtils.GetLanguage());

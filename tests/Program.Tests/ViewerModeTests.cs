@@ -47,6 +47,12 @@ namespace Program.Tests
                 AppSession.Part<UnityEngine.UI.Button>(login, "PcCloseCodeViewUiButtonClick").onClick.Invoke();
                 Assert.False(AppSession.Part<GameObject>(login, "codeViewRoot").activeSelf);
                 Assert.Contains(session.LogLines(), l => l.Contains("[WaitLoginStateLoginCanvasController::SetMode] mode:Agenda_SelfOffice_PersonalOffice"));
+                // its switch goes between the agenda and the special rooms
+                int switched = session.LogLines().Count;
+                AppSession.Part<UnityEngine.UI.Button>(login, "ToggleSwitchAgendaSpecialRoomModeButtonClick").onClick.Invoke();
+                AppSession.Part<UnityEngine.UI.Button>(login, "ToggleSwitchAgendaSpecialRoomModeButtonClick").onClick.Invoke();
+                Assert.Equal(new[] { "Agenda", "SpecialRoom" }, session.LogLines(switched).Where(l => l.Contains("::SetMode] mode:"))
+                    .Select(l => l.Substring(l.IndexOf("mode:") + 5)).ToArray());
 
                 // A mistake shows its message on the canvas and turns its join button back on: the room ID left empty, then a
                 // wrong password.

@@ -562,9 +562,12 @@ namespace VRMeeting
             { "ViewerSettingsHelpPageController", new[] { "OnFAQClick", "OnContactUsClick", "OnUserGuideClick", "OnSendLogButtonClick", "OnThirdInfoClick",
                 "OnPrivacyPolicyClick", "OnServiceAgreementClick", "OnResetButtonClick" } },
             // the viewer's canvases: the control bar's hovers, the private talk list, the lobby's login, settings and avatar canvases
-            // (the lobby login canvas's modes: the code view's close, the agenda, the agenda with the special rooms, the special rooms)
+            // (the lobby login canvas's modes: the code view's close, the agenda, the agenda with the special rooms, the special rooms, their switch)
             { "WaitLoginStateLoginCanvasController", new[] { "OnPcCloseCodeViewUiButtonClick", "OnSwitchToAgendaModeButtonClick",
-                "OnSwitchToAgendaAndSpecialRoomModeButtonClick", "OnSwitchToSpecialRoomModeButtonClick" } },
+                "OnSwitchToAgendaAndSpecialRoomModeButtonClick", "OnSwitchToSpecialRoomModeButtonClick", "OnToggleSwitchAgendaSpecialRoomModeButtonClick" } },
+            // (the lobby settings canvas's send log, clear dialogs and terms of use)
+            { "WaitLoginStateCanvasController", new[] { "OnSendLogUIBtnClick" } },
+            { "WaitLoginStateSettingCanvasController", new[] { "OnClearDialogsButtonClick", "OnServiceAgreementTextClick" } },
             // (a control bar button's hint text shows while the pointer is on it)
             { "ViewerInRoomControlBarController", new[] {
                 "OnSelfProfileButtonHoverEnter", "OnSelfProfileButtonHoverExit", "OnInRoomUsersButtonHoverEnter",
