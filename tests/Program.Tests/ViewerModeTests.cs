@@ -58,6 +58,12 @@ namespace Program.Tests
                 // wrong password.
                 AppSession.Part<UnityEngine.UI.Button>(login, "switchToCodeViewBtn").onClick.Invoke();
                 var loginBtn = AppSession.Part<GameObject>(login, "loginBtn");
+                // (the agenda's join button, beside the code view, takes its fields too)
+                var agendaJoin = AppSession.Part<UnityEngine.UI.Button>(login.GetComponentInChildren<ViewerAgendaController>(true), "joinButton");
+                Assert.True(agendaJoin.interactable);
+                agendaJoin.onClick.Invoke();
+                Assert.Contains(session.LogLines(), l => l.Contains("[WaitLoginStateLoginCanvasController::OnJoinRoomClick] Join by agenda:True"));
+                session.RunUntil(() => loginBtn.activeSelf, "the join button stayed off");
                 login.passwordField.text = "secret";
                 AppSession.Part<UnityEngine.UI.Button>(login, "loginBtn").onClick.Invoke();
                 session.RunUntil(() => loginBtn.activeSelf, "the join button stayed off");

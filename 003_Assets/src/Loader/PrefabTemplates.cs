@@ -332,6 +332,7 @@ namespace VRMeeting
             { "WaitLoginStateLoginCanvasController.quitBtn", new[] { "OnQuitBtnClick" } },
             { "WaitLoginStateLoginCanvasController.versionWarningBtn", new[] { "OnVersionWarningBtnClick" } },
             { "WaitLoginStateLoginCanvasController.upSellBtn", new[] { "OnUpSellButtonClick" } },
+            { "ViewerAgendaController.joinButton", new[] { "OnJoinRoomByAgendaView" } },
             { "LoadPersonalResourceStateCanvasView.altatroBusinessReadedToggle", new[] { "OnAltatroBusinessReadedToggleChange" } },
             { "LoadPersonalResourceStateCanvasView.altatroBusinessAgreeButton", new[] { "OnAgreeClick" } },
             { "LoadPersonalResourceStateCanvasView.appUsageTrackingTurnOnToggle", new[] { "OnAltatroBusinessAppUsageTrackingToggleChange" } },
