@@ -336,6 +336,7 @@ namespace VRMeeting
             { "WaitLoginStateLoginCanvasController.quitBtn", new[] { "OnQuitBtnClick" } },
             { "WaitLoginStateLoginCanvasController.versionWarningBtn", new[] { "OnVersionWarningBtnClick" } },
             { "WaitLoginStateLoginCanvasController.upSellBtn", new[] { "OnUpSellButtonClick" } },
+            { "ViewerAgendaController.joinButton", new[] { "OnJoinRoomByAgendaView" } },
             { "LoadPersonalResourceStateCanvasView.altatroBusinessReadedToggle", new[] { "OnAltatroBusinessReadedToggleChange" } },
             { "LoadPersonalResourceStateCanvasView.altatroBusinessAgreeButton", new[] { "OnAgreeClick" } },
             { "LoadPersonalResourceStateCanvasView.appUsageTrackingTurnOnToggle", new[] { "OnAltatroBusinessAppUsageTrackingToggleChange" } },
@@ -576,9 +577,12 @@ namespace VRMeeting
             { "ViewerSettingsHelpPageController", new[] { "OnFAQClick", "OnContactUsClick", "OnUserGuideClick", "OnSendLogButtonClick", "OnThirdInfoClick",
                 "OnPrivacyPolicyClick", "OnServiceAgreementClick", "OnResetButtonClick" } },
             // the viewer's canvases: the control bar's hovers, the private talk list, the lobby's login, settings and avatar canvases
-            // (the lobby login canvas's modes: the code view's close, the agenda, the agenda with the special rooms, the special rooms)
+            // (the lobby login canvas's modes: the code view's close, the agenda, the agenda with the special rooms, the special rooms, their switch)
             { "WaitLoginStateLoginCanvasController", new[] { "OnPcCloseCodeViewUiButtonClick", "OnSwitchToAgendaModeButtonClick",
-                "OnSwitchToAgendaAndSpecialRoomModeButtonClick", "OnSwitchToSpecialRoomModeButtonClick" } },
+                "OnSwitchToAgendaAndSpecialRoomModeButtonClick", "OnSwitchToSpecialRoomModeButtonClick", "OnToggleSwitchAgendaSpecialRoomModeButtonClick" } },
+            // (the lobby settings canvas's send log, clear dialogs and terms of use)
+            { "WaitLoginStateCanvasController", new[] { "OnSendLogUIBtnClick" } },
+            { "WaitLoginStateSettingCanvasController", new[] { "OnClearDialogsButtonClick", "OnServiceAgreementTextClick" } },
             // (a control bar button's hint text shows while the pointer is on it)
             { "ViewerInRoomControlBarController", new[] {
                 "OnSelfProfileButtonHoverEnter", "OnSelfProfileButtonHoverExit", "OnInRoomUsersButtonHoverEnter",
