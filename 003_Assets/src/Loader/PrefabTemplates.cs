@@ -903,11 +903,7 @@ namespace VRMeeting
                     {
                         GameObject child = (parts.Find(field.Name) ?? component.transform.Find(field.Name) ?? root.Find(field.Name))?.gameObject ?? Child(parts, field.Name);
                         child.SetActive(!Hidden(type, component, field));
-                        if (HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered))
-                        {
-                            HitTarget(child, hovered[0], component, hovered[1]);
-                            if (child.GetComponent<Collider>() == null) child.AddComponent<BoxCollider>();
-                        }
+                        if (HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered)) HandTarget(child, hovered[0], component, hovered[1]);
                         field.SetValue(component, child);
                     }
                     else if (named && field.FieldType.IsArray)
@@ -1033,7 +1029,7 @@ namespace VRMeeting
         {
             Component target = Target(component, method, root);
             bool enter = method.EndsWith("Enter");
-            if (root.GetComponent<Canvas>() != null || root is RectTransform || component.GetComponent<NoneVR.UICanvas.ViewerModeCanvasController>() != null)
+            if (IsUI(root, component))
             {
                 var trigger = holder.GetComponent<UnityEngine.EventSystems.EventTrigger>() ?? holder.AddComponent<UnityEngine.EventSystems.EventTrigger>();
                 var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = enter ? UnityEngine.EventSystems.EventTriggerType.PointerEnter : UnityEngine.EventSystems.EventTriggerType.PointerExit };
@@ -1042,8 +1038,20 @@ namespace VRMeeting
                 trigger.triggers.Add(entry);
                 return;
             }
-            HitTarget(holder, enter ? "firstHandHoverEnterEvents" : "lastHandHoverExitEvents", target, method);
+            HandTarget(holder, enter ? "firstHandHoverEnterEvents" : "lastHandHoverExitEvents", target, method);
+        }
+
+        // A hand's hit target on the object: its collider, and its interactable's event of that name calling the target's method.
+        private static void HandTarget(GameObject holder, string hitEvent, Component target, string method)
+        {
+            HitTarget(holder, hitEvent, target, method);
             if (holder.GetComponent<Collider>() == null) holder.AddComponent<BoxCollider>();
+        }
+
+        // Whether the template is a 2D UI (a canvas, a UI object, a viewer's canvas), whose buttons are UI buttons and hovers the pointer's.
+        private static bool IsUI(Transform root, Component component)
+        {
+            return root is RectTransform || root.GetComponent<Canvas>() != null || component.GetComponent<NoneVR.UICanvas.ViewerModeCanvasController>() != null;
         }
 
         // Whether the prefab holds the field's object (or objects) hidden until the code shows it (HiddenObjectFields).
@@ -1143,7 +1151,7 @@ namespace VRMeeting
                 return toggle;
             }
             if (field.FieldType == typeof(UnityEngine.UI.Button) || field.FieldType == typeof(GameObject)
-                && (root is RectTransform || root.GetComponent<Canvas>() != null || component.GetComponent<NoneVR.UICanvas.ViewerModeCanvasController>() != null))
+                && IsUI(root, component))
             {
                 // a button of a viewer's 2D canvas (of a UI object) is a UI button
                 UnityEngine.UI.Button button = methods.Select(method => ClickButton(holder, component, method, root)).Last();
