@@ -320,6 +320,12 @@ public partial class BackendServer
             case "lastjoinedspace/setlastjoinedspace":
                 lastJoinedSpaces[account.Id] = new JObject { ["roomToken"] = q.Json["roomToken"], ["password"] = q.Json["password"] };
                 return Ok(lastJoinedSpaces[account.Id].DeepClone());
+            case "lastjoinedspace/removelastjoinedspace":
+            case "lastjoinedspace/removeselflastjoinedspace":
+                // the room's record: everyone's, or only the caller's
+                foreach (var id in lastJoinedSpaces.Where(s => (string)s.Value["roomToken"] == (string)q.Json["roomToken"]
+                    && (key.EndsWith("/removelastjoinedspace") || s.Key == account.Id)).Select(s => s.Key).ToList()) lastJoinedSpaces.Remove(id);
+                return Ok(null);
             case "vfborgmeeting/retrieveorgmeetingtypebyroomtoken":
             {
                 var meeting = orgMeetings.FirstOrDefault(m => (string)m["roomToken"] == (string)q.Json["roomToken"]);
@@ -497,6 +503,10 @@ public partial class BackendServer
             {
                 case "space/info":
                     return Raw(omcSpaces.TryGetValue((string)q.Json["space_id"] ?? "", out var space) ? new JObject { ["space"] = OwnedBy(space, FindAccount(q.AuthKey).Id) } : new JObject());
+                case "space/get_space_current_ccu":
+                    // the players in the space's room now (the space is named by its room's token)
+                    return Raw(new JObject { ["space_id"] = (string)q.Json["space_id"], ["current_ccu"] = rooms.Where(r => r.Token == (string)q.Json["space_id"]).Sum(r => r.Present.Count),
+                        ["current_ccu_timestamp"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
                 case "space/set_guest_entry_time":
                     guestEntries.Add((string)q.Json["room_token"] + "/" + FindAccount(q.AuthKey).Id);
                     return Raw(new JObject { ["message"] = "ok" });

@@ -677,6 +677,7 @@ namespace Program.Tests
                 GivenSession(b, "Design review", now + 600, now + 1200);
                 string atrium = b.AddRoom("room-2", "pw2", creator: "alice-id", hostCode: "host-2").Token;
                 b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2");
+                b.AddOmcSpace(new JObject { ["space_id"] = atrium, ["name"] = "Atrium", ["photon_ccu"] = 20 });
                 b.AddDynamicSession("alice-id", new JObject
                 {
                     ["token"] = atrium, ["roomId"] = "room-2", ["partCode"] = "pw2", ["topic"] = "Standup", ["startTimestamp"] = now - 60, ["endTimestamp"] = now + 300,
@@ -707,6 +708,7 @@ namespace Program.Tests
                 b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "dynamic", "Hall");
                 string atrium = b.AddRoom("room-2", "pw2", creator: "alice-id", hostCode: "host-2").Token;
                 b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2");
+                b.AddOmcSpace(new JObject { ["space_id"] = atrium, ["name"] = "Atrium", ["photon_ccu"] = 20 });
                 b.AddDynamicSession("alice-id", new JObject
                 {
                     ["token"] = atrium, ["roomId"] = "room-2", ["hostCode"] = "host-2", ["partCode"] = "pw2", ["customScene"] = "Atrium",

@@ -137,6 +137,7 @@ namespace Program.Tests
             {
                 backend.AddOrgMeeting(token, "org-1", "container", name, id);
                 backend.AddOmcBuilding(new Newtonsoft.Json.Linq.JObject { ["building_id"] = token, ["name"] = name });
+                backend.AddOmcSpace(new Newtonsoft.Json.Linq.JObject { ["space_id"] = token, ["name"] = name, ["photon_ccu"] = 20 });
             }
             backend.AddOmcMember("alice-id", "org-1", "Acme", head, locked);
             app.Session.EnterLobby();
