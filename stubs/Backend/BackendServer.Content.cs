@@ -405,7 +405,7 @@ public partial class BackendServer
             {
                 var model = new JObject
                 {
-                    ["id"] = nextId++, ["roomToken"] = token, ["data"] = (string)q.Json["data"] ?? "", ["coOwnerIds"] = account.Id,
+                    ["id"] = nextId++, ["roomToken"] = token, ["data"] = (string)q.Json["data"] ?? "", ["coOwnerIds"] = (string)q.Json["coOwnerIds"] ?? "",
                     ["isPublishedByRoomCreator"] = false, ["displayGroup"] = "",
                 };
                 models.Add(model);
@@ -417,7 +417,8 @@ public partial class BackendServer
             {
                 var model = models.FirstOrDefault(m => (long)m["id"] == ((long?)q.Json["id"] ?? 0) && (string)m["roomToken"] == token);
                 if (model == null) return Fail("Model not found");
-                if (key.StartsWith("meetingroom/update")) model["data"] = (string)q.Json["data"] ?? "";
+                // an update takes the model's data and its co-owners as the client sends them
+                if (key.StartsWith("meetingroom/update")) { model["data"] = (string)q.Json["data"] ?? ""; model["coOwnerIds"] = (string)q.Json["coOwnerIds"] ?? ""; }
                 else models.Remove(model);
                 return Ok(RoomData(new[] { model }, now));
             }

@@ -237,7 +237,8 @@ namespace Program.Tests
         // Jobs 26 and 39 in the viewer: the room holds my picture, published on an earlier visit; I publish a PDF with its
         // window's publish button, and Bob publishes his picture (his client tells the room). The control bar's content window
         // button lists each window with its type's icon, its owner and its title, and neither the list nor the room's window
-        // data throws. An item's view button shows Bob's picture in the list's content view; its close button unshares mine.
+        // data throws. An item's view button shows Bob's picture in the list's content view (the panel's arrow the next one,
+        // its minimize none); its close button unshares mine.
         [Fact]
         public void ContentWindowListShowsEachPublishedWindowsTypeOwnerAndTitle()
         {
@@ -273,6 +274,12 @@ namespace Program.Tests
             Click(Item("beach.jpg"), "viewShareButtonObject");
             Assert.True(list.IsContentViewUiVisible);
             Assert.Equal(Item("beach.jpg").ItemId, list.SelectedItemId);
+            // the panel's arrow shows the next window in place of Bob's; its minimize hides the panel's content view
+            Click(list, "rightArrowButton");
+            Assert.NotEqual(Item("beach.jpg").ItemId, list.SelectedItemId);
+            Click(Item("beach.jpg"), "viewShareButtonObject");
+            Click(list, "minimizeButton");
+            Assert.False(list.IsContentViewUiVisible);
             Click(Item("photo.jpg"), "closeShareButtonObject");
             session.RunUntil(() => !backend.GetPublishedWindows(RoomToken).Any(w => w.Data.Contains("photo.jpg")), "my picture is still shared", 2000);
         }

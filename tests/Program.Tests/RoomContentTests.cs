@@ -154,7 +154,8 @@ namespace Program.Tests
         }
 
         // Job 26: a PDF window's status bar: its zoom-in button zooms the page in, the scale menu's 2x button doubles the
-        // window; published, its lock button locks the window's place on the backend.
+        // window; published, its lock button locks the window's place on the backend. Bob's request for its control, accepted,
+        // makes him its co-owner.
         [Fact]
         public void PdfWindowsStatusBarZoomsThePageScalesAndLocksTheWindow()
         {
@@ -175,6 +176,17 @@ namespace Program.Tests
             Press(pdf, "lockTransformBtn");
             session.RunUntil(() => pdf.MyPublishedContentWindowData.isLockTransform, "the window locked", 20000);
             Assert.True(Assert.Single(backend.GetPublishedWindows(RoomToken)).LockTransform);
+
+            // Bob asks for the control of the window (his client tells me); its request's accept makes him a co-owner
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            PhotonNetwork.NetworkingClient.RpcFrom(bob, UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().photonView.ViewID, "RpcSynMessage",
+                (int)NetworkTargets.OTHERS, (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePDSRequestControlContentWindow,
+                SerializationHelper<VRMeetingMultiplayerPDSRequestControlContentWindowMessage>.SerializeToBytes(
+                    new VRMeetingMultiplayerPDSRequestControlContentWindowMessage("bob-id", 1, pdf.MyPublishedContentWindowData.guid, "bob-id")));
+            var request = session.Find<VRMeeting.PDS.UI.PDSRequestWindowControlUiController>();
+            Press(request, "acceptBtn");
+            session.RunUntil(() => !request.gameObject.activeSelf, "the request answered", 20000);
+            Assert.True(pdf.MyPublishedContentWindowData.HasCoOwnerId("bob-id"), session.Trace());
         }
 
         // Opens the file browser with the control bar's file button (unless it is open), picks the file in its category's list and presses the open button of its
@@ -349,7 +361,7 @@ namespace Program.Tests
 
         // Job 32: the sync menu's file browser lists the model under the models tab (not among the documents shown first); placed
         // on the floor where the hand points, the room keeps it on the backend and loads it from the file there. Its auto-rotate
-        // switch sets it rotating, kept on the backend too.
+        // switch sets it rotating, kept on the backend too. Bob's request for its control, accepted, makes him a co-owner.
         [Fact]
         public void ModelPickedInTheFileBrowserIsPlacedOnTheFloorKeptAndLoaded()
         {
@@ -372,6 +384,16 @@ namespace Program.Tests
             MeetingPlatformTests.Click(duck, "ToggleAutoRot");
             session.RunUntil(() => backend.GetModels(RoomToken).Single().Contains("utoRotating\":true"), "the auto-rotation kept", 20000);
             Assert.True(duck.IsAutoRotating);
+
+            // Bob asks for the control of the model (his client tells me); its request's accept makes him a co-owner
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            PhotonNetwork.NetworkingClient.RpcFrom(bob, UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().photonView.ViewID, "RpcSynMessage",
+                (int)NetworkTargets.OTHERS, (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessage3DModelRequestControl,
+                SerializationHelper<VRMeetingMultiplayer3DModelRequestControlMessage>.SerializeToBytes(new VRMeetingMultiplayer3DModelRequestControlMessage("bob-id", 1, duck.ObjectId, "bob-id")));
+            var request = session.Find<VRMeeting.ModelInteraction.Request3DModelControlUiController>();
+            Press(request, "acceptBtn");
+            session.RunUntil(() => !request.gameObject.activeSelf, "the request answered", 20000);
+            Assert.True(duck.modelCoOwnerData.HasCoOwnerId("bob-id"), session.Trace());
         }
 
         // The sync menu's whiteboard button opens the whiteboard panel, whose create button makes a board and opens its window.

@@ -285,6 +285,7 @@ namespace Program.Tests
 
         // Job 49: in the room the settings menu's language page picks Japanese in its drop-down: the room shows its texts in
         // Japanese (the settings menu's title, the placed-objects panel's group title), and the choice is saved with the account.
+        // Its headset settings button opens the system's language settings; its live caption position edit closes the menu.
         [Fact]
         public void RoomSettingsLanguagePagePicksJapaneseAndTheRoomShowsItsTextsInIt()
         {
@@ -308,6 +309,12 @@ namespace Program.Tests
             int layouts = (int)VRMeeting.SavedData.KeyboardLanguageType.ChineseZhuyin | (int)VRMeeting.SavedData.KeyboardLanguageType.ChinesePinyin;
             Assert.Equal(layouts, PDSSettingsUtils.GetKeyboardLanguage() & layouts);
             Assert.True(AppSession.Part<GameObject>(language, "ZhuyinCheckboxChecked").activeSelf);
+            // the headset's language settings open in the system's launcher; the live caption's position edit closes the menu
+            MeetingPlatformTests.Click(language, "DeviceLanguageSettingButtonPress");
+            Assert.True(session.Logged("[AndroidIntentUtils][LaunchLauncherScene] DeepLink.LanguageSettings"));
+            RoomContentTests.Press(language, "liveCaptionsEditPositionButton");
+            EngineHost.RunFrames(2);
+            Assert.True(language == null || !language.gameObject.activeInHierarchy, session.Trace());
         }
 
         // Job 49: the settings menu's input page: its buttons of the settings that are on (asking on a different height, facial

@@ -394,6 +394,9 @@ namespace VRMeeting
             { "ViewerContentWindowItemView.viewFlatButtonObject", new[] { "OnViewFlatModeClick" } },
             { "ViewerContentWindowItemView.view360ButtonObject", new[] { "OnView360ModeClick" } },
             { "ViewerContentWindowItemView.closeShareButtonObject", new[] { "OnCloseShareButtonClick" } },
+            // (the panel's refresh of the shown window and share of the picked screen, the controller beside the view)
+            { "ViewerContentWindowPanelView.refreshButton", new[] { "OnRefreshContentWindowButtonClick" } },
+            { "ViewerContentWindowPanelView.browseViewShareButton", new[] { "OnBrowserViewShareButtonClick" } },
             // the placed objects panel's performance info switches (its presenter's: on hides the info, off shows it)
             { "PlacedObjectsPanelView.switchShowingPerfInfoOnBtn", new[] { "OnPerformanceToggleOnClick" } },
             { "PlacedObjectsPanelView.switchShowingPerfInfoOffBtn", new[] { "OnPerformanceToggleOffClick" } },
@@ -427,6 +430,8 @@ namespace VRMeeting
             { "PDSAudioSettingsMenuView.agcPressed", new[] { "OnAGCToggled" } },
             { "PDSAudioSettingsMenuView.enabledStartStopButton", new[] { "OnTestVoiceQualityButtonPressed" } },
             { "PDSHelpSettingsMenuView.firstTimeTutorialcardButton", new[] { "OnEnableFirstTimeTutorialCardPressed" } },
+            // (the language page's live caption position edit)
+            { "PDSLanguageSettingsMenuView.liveCaptionsEditPositionButton", new[] { "OnEditLiveCaptionPositionCardPressed" } },
             { "PDSGlobalSettingsMenuView.chinaICPLicenseTextObject", new[] { "OnChinaICPLicensePressed" } },
         };
 
@@ -532,10 +537,16 @@ namespace VRMeeting
             // a placed model's auto-rotate switch
             { "ModelControl", new[] { "OnToggleAutoRot" } },
             // the room's panels and tools: placed objects, saved contents, the virtual desktop, host control, the sync menu's centre
+            // (another player's request for the control of my window or my model: its accept; the viewer's content window panel: its
+            // arrows, minimize, unshare and hint close)
+            { "PDSRequestWindowControlUiController", new[] { "OnAcceptBtnClick" } },
+            { "Request3DModelControlUiController", new[] { "OnAcceptBtnClick" } },
+            { "ViewerContentWindowPanelController", new[] { "OnRightArrowButtonClick", "OnLeftArrowButtonClick", "OnMinimizeButtonClick", "OnUnshareButtonClick",
+                "OnHintViewCloseButtonClick" } },
             // the file browser's upload hint: open the web page, close
             { "PDSPanelFileBrowserHintController", new[] { "OnHintTextClick", "OnCloseHintBtnClick" } },
-            // the settings' language page: the keyboard's Zhuyin and Pinyin switches
-            { "PDSLanguageSettingsMenuController", new[] { "OnKeyboardZhuyinPressed", "OnKeyboardPinyinPressed" } },
+            // the settings' language page: the keyboard's Zhuyin and Pinyin switches, the headset's own language settings
+            { "PDSLanguageSettingsMenuController", new[] { "OnKeyboardZhuyinPressed", "OnKeyboardPinyinPressed", "OnDeviceLanguageSettingButtonPress" } },
             // the room's places: the minimap, the portals, the bulletin and the signage
             { "SpaceSignageController", new[] { "OnClickSpaceSignageBtn" } },
             // the address book panel: its close and back buttons, the contact list's tabs, sort button and request lists, the chat

@@ -180,8 +180,8 @@ namespace VRMeeting
                 public GameObject portalMenuPrefab => Get(nameof(portalMenuPrefab));
                 public GameObject poseSelectionMenuPrefab => Get(nameof(poseSelectionMenuPrefab), "PoseSelectionMenuController");
                 public GameObject postureMenuPrefab => Get(nameof(postureMenuPrefab), "PostureMenuController");
-                public GameObject request3DModelControlUiPrefab => Get(nameof(request3DModelControlUiPrefab), "Request3DModelControlUiController");
-                public GameObject requestWindowControlUiPrefab => Get(nameof(requestWindowControlUiPrefab), "PDSRequestWindowControlUiController");
+                public GameObject request3DModelControlUiPrefab => Get(nameof(request3DModelControlUiPrefab), "Request3DModelControlUiController", "Request3DModelControlUiView");
+                public GameObject requestWindowControlUiPrefab => Get(nameof(requestWindowControlUiPrefab), "PDSRequestWindowControlUiController", "PDSRequestWindowControlUiView");
                 public GameObject screenControlMenuPrefab => Get(nameof(screenControlMenuPrefab), "ScreenControlMenuController");
                 public GameObject sranipalConfirmMessageMenuPrefab => Get(nameof(sranipalConfirmMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
                 public GameObject sranipalConfirmOrCancelMessageMenuPrefab => Get(nameof(sranipalConfirmOrCancelMessageMenuPrefab), "SRanipalConfirmMessageMenuController");
