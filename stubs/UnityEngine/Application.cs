@@ -91,7 +91,8 @@ namespace UnityEngine
             if (w != null) foreach (Func<bool> f in w.GetInvocationList()) if (!f()) return;
             EngineHost.RequestQuit();
         }
-        public static void OpenURL(string url) { }
+        // The system browser opening the page: the log says which.
+        public static void OpenURL(string url) => Debug.Log("Application.OpenURL " + url);
         public static bool CanStreamedLevelBeLoaded(string levelName) => true;
         public static bool CanStreamedLevelBeLoaded(int levelIndex) => true;
         public static bool HasUserAuthorization(UserAuthorization mode) => true;

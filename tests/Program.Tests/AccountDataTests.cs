@@ -55,12 +55,16 @@ namespace Program.Tests
             return canvas;
         }
 
-        // A new account: the viewer's canvas shows the legal terms, then the usage tracking agreement; the user ticks
-        // "read" and agrees, turns tracking on and continues; the answers reach the backend before the app moves on.
+        // A new account: the viewer's canvas shows the legal terms (whose privacy policy texts open its page), then the usage
+        // tracking agreement; the user ticks "read" and agrees, turns tracking on and continues; the answers reach the backend before the app moves on.
         [Fact]
         public void NewAccountAgreesToTheLegalTermsAndUsageTrackingAndMovesOn()
         {
             var canvas = LegalTerms("bob-id", "Bob");
+            // the privacy policy's texts open its page
+            AppSession.Part<Button>(canvas, "PrivacyPolicyTextClick").onClick.Invoke();
+            AppSession.Part<Button>(canvas, "BraribexPrivacyPolicyTextClick").onClick.Invoke();
+            Assert.Equal(2, session.LogLines().Count(l => l == "Log: Application.OpenURL " + UrlUtils.PrivacyEN));
             var agree = AppSession.Part<Button>(canvas, "altatroBusinessAgreeButton");
             Assert.False(agree.interactable);
             AppSession.Part<Toggle>(canvas, "altatroBusinessReadedToggle").isOn = true;

@@ -95,17 +95,35 @@ namespace Program.Tests
             Assert.Equal("CalibrationState", session.States.Last());
         }
 
-        // Job 11: the avatar creator button opens the avatar creator (its refresh reads the avatars again); its save button uploads the avatar in use and sets it as
-        // the account's active one; the save menu's message closes and the app goes back to the landing.
+        // Job 11: the avatar creator button opens the avatar creator (its avatar app page's "created" and its refresh read the avatars again; its name
+        // editor keeps the name typed); its save button uploads the avatar in use and sets it as the account's active one; the save menu's message
+        // closes and the app goes back to the landing.
         [Fact]
         public void AvatarCreatorSavesTheAvatarAndGoesBackToTheLanding()
         {
             Press(EnterLanding(), "avatarCreatorBtn");
             var creator = session.Find<NewLobbyAvatarCreatorMenuController>();
             var mask = AppSession.Part<GameObject>(creator, "maskObj");
+            // no avatar of my own yet: the avatar app page, whose "created" reads the avatars and goes on to the creator
+            var view = session.Find<NewLobbyAvatarCreatorMenuView>();
+            Assert.True(AppSession.Part<GameObject>(view, "avatarAppPage").activeSelf);
+            session.RunUntil(() => !mask.activeSelf, "the avatars were not read");
+            int read = session.Backend.Requests.Count(r => r.Method == "GET" && r.Path.EndsWith("v1/avatars"));
+            AppSession.Part<UnityEngine.UI.Button>(session.Find<NewLobbyAvatarAppMenuController>(), "AvatarCreatedBtnClick").onClick.Invoke();
+            Assert.True(AppSession.Part<GameObject>(view, "avatarCreatorPage").activeSelf);
+            session.RunUntil(() => session.Backend.Requests.Count(r => r.Method == "GET" && r.Path.EndsWith("v1/avatars")) > read, "the avatars were not read again");
             AppSession.Part<UnityEngine.UI.Button>(creator, "RefreshBtnClick").onClick.Invoke();
             Assert.True(mask.activeSelf);
             session.RunUntil(() => !mask.activeSelf, "the avatars were not read again");
+            // its name editor: the name typed on its keyboard and checked is kept
+            AppSession.Part<UnityEngine.UI.Button>(creator, "EditNameClick").onClick.Invoke();
+            var keyboard = session.Find<MultiLanguageKeyboardController>().GetComponentInChildren<MultiLanguageKeyboardBaseController>();
+            for (int i = 0; i < 16; i++) keyboard.OnBackEnter();
+            foreach (char c in "alicia") keyboard.OnKeyEnter(c.ToString());
+            keyboard.OnEnterKeyPressed();
+            Press(session.Find<NewLobbyNameEditorMenuController>(), "checkBtn");
+            session.RunUntil(() => VRMeetingDataManager.instance.UsersData.Me.Profile.Name == "alicia", "the name was not kept");
+            Assert.Contains("\"userName\":\"alicia\"", session.Backend.GetPersonalData("alice-id"));
 
             AppSession.Part<UnityEngine.UI.Button>(creator, "SaveBtnClick").onClick.Invoke();
             RunUntilBackAtTheLanding();

@@ -169,6 +169,13 @@ namespace Program.Tests
             C(panel, "RefreshBtnClick");
             app.Session.RunUntil(() => !AppSession.Part<GameObject>(panel, "loadingObj").activeSelf && app.Backend.Requests.Count > asked, "the buildings were not read again");
             Listed();
+            // its list's scroll bar, at its end as the list is made: up twice and down once leave it a step from the end
+            var bar = panel.GetComponentInChildren<VRMeeting.NewLobby.SingleContentRectScrollBarHelper>();
+            Assert.Equal(1f, bar.GetScrollValue());
+            C(bar, "ScrollUpBtnClick");
+            C(bar, "ScrollUpBtnClick");
+            C(bar, "ScrollDownBtnClick");
+            Assert.Equal(0.9f, bar.GetScrollValue(), 3);
             C(panel, "OpenSelectOrgBtnClick");
             Assert.True(AppSession.Part<VRMeeting.UsersProfile.UI.SelectOrgDialogCtrl>(panel, "selectOrgDialogCtrl").IsOpen);
             hq.GetComponent<VRMeeting.Menu.InteractionMenu.InteractButton>().OnPressedUpEvent.Invoke();

@@ -46,7 +46,7 @@ namespace Program.Tests
         }
 
         // Job 5: a lowest allowed version above the app's: the viewer's lobby shows its version warning, whose button opens the
-        // update overlay.
+        // update overlay, whose link opens the download page.
         [Fact]
         public void RequiredNewerVersionShowsTheLobbysWarningWhoseButtonOpensTheUpdateOverlay()
         {
@@ -60,6 +60,9 @@ namespace Program.Tests
 
             Assert.True(Overlay().activeSelf);
             Assert.False(VRMeetingVersionControlManager.instance.IsMajorVersionValid);
+            // its download link opens the download page
+            AppSession.Part<UnityEngine.UI.Button>(UnityEngine.Object.FindObjectOfType<VersionCheckCavnasController>(), "LinkClick").onClick.Invoke();
+            Assert.Contains("Log: Application.OpenURL " + UrlUtils.VersionCheckDownloadGeneralLinkVFB, session.LogLines());
         }
 
         // A newer recommended version: in the room the settings menu's version warning button opens the overlay; "not now"

@@ -475,7 +475,8 @@ namespace VRMeeting
             { "UploadLogMenuController", new[] { "OnSendButtonClicked", "OnCancelSendButtonClicked", "OnStartRecordingButtonClicked", "OnStopRecordingButtonClicked",
                 "OnStartPlayingVoiceLogButtonClicked", "OnStopPlayingVoiceLogButtonClicked", "OnCancelVoiceLogButtonClicked", "OnPrivacyPolicyBtnClicked", "OnFeedbackFormBtnClicked" } },
             // the legal and usage tracking canvas's disagree and continue, and the VR legal and usage tracking dialogues
-            { "LoadPersonalResourceStateCanvasController", new[] { "OnDisagreeClick", "OnAppUsageDialogContinueButtonClick" } },
+            { "LoadPersonalResourceStateCanvasController", new[] { "OnDisagreeClick", "OnAppUsageDialogContinueButtonClick", "OnPrivacyPolicyTextClick",
+                "OnBraribexPrivacyPolicyTextClick" } },
             { "OmniLegalDialogueController", new[] { "OnAgreeButtonClicked", "OnDisagreeButtonClicked" } },
             { "OmniUsageTrackingController", new[] { "OnAgreeToggleChanged", "OnContinueButtonClicked" } },
             // the VR confirm dialogue (a sign-out's, the survival guide's opening)
@@ -501,8 +502,14 @@ namespace VRMeeting
                 "OnDeDeSelected", "OnJaJpSelected", "OnKoKRSelected", "OnRuRUSelected", "OnCsCzSelected", "OnDaDkSelected", "OnNlNlSelected",
                 "OnFiFiSelected", "OnItItSelected", "OnNoSelected", "OnPlPlSelected", "OnEsEsSelected", "OnEsLatinoSelected", "OnSvSeSelected" } },
             { "HeightInformationMenuController", new[] { "OnConfirmButtonClicked", "OnDefaultHeightButtonClicked", "OnUnitButtonClicked" } },
-            { "NewLobbyAvatarCreatorMenuController", new[] { "OnSaveBtnClick", "OnRefreshBtnClick" } },
+            { "NewLobbyAvatarCreatorMenuController", new[] { "OnSaveBtnClick", "OnRefreshBtnClick", "OnEditNameClick" } },
             { "NewLobbyCalendarController", new[] { "OnPreviousMonthBtnPressed", "OnNextMonthBtnPressed", "OnGoBackTodayBtbPressed" } },
+            // the avatar creator's name editor's check and its avatar app page's "created"
+            { "NewLobbyNameEditorMenuController", new[] { "OnCheckBtnClick" } },
+            { "NewLobbyAvatarAppMenuController", new[] { "OnAvatarCreatedBtnClick" } },
+            // the viewer's version check overlay's download link; a list's scroll bar's up and down (the building switch's)
+            { "VersionCheckCavnasController", new[] { "OnLinkClick" } },
+            { "SingleContentRectScrollBarHelper", new[] { "OnScrollUpBtnClick", "OnScrollDownBtnClick" } },
             // the room's content windows: their status bars, the transform bar, the web, movie, PPT, 360 and whiteboard windows
             { "PDSStatusBarBaseController", new[] { "On05XBtnClick", "On2XBtnClick", "On4XBtnClick", "On8XBtnClick", "OnLockTransformBtnClick",
                 "OnUnlockTransformBtnClick", "OnLockedBtnClick", "OnUnLockedBtnClick", "OnOpenTutorialCardBtnClick", "OnRequestControlBtnClick" } },
