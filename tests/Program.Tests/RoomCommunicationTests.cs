@@ -60,8 +60,8 @@ namespace Program.Tests
 
         // Jobs 10 and 19: on a PC in the room the control bar's text chat button (its first press shows the text chat's tip,
         // whose OK goes on) opens the address book panel; there the friend graph is off in viewer mode, so its search reaches
-        // no friend graph session; the contact list's sort button opens its menu, whose "Name" sorts by name and closes it, and
-        // the panel's close button hides the panel.
+        // no friend graph session; the contact list's sort button opens its menu, whose "Name" sorts by name and closes it, a
+        // hand on the request tab lights its mark and leaving it marks it read, and the panel's close button hides the panel.
         [Fact]
         public void ViewersTextChatButtonOpensTheAddressBookPanel()
         {
@@ -82,6 +82,12 @@ namespace Program.Tests
             RoomContentTests.Press(contacts, "statusOptionsMenuNameButton");
             Assert.False(sortMenu.activeSelf);
             Assert.Equal("Name", AppSession.Part<TMPro.TextMeshProUGUI>(contacts, "statusOptionsMenuText").text);
+            var requestTab = AppSession.Part<CommonComponent.HoverInteractable>(contacts, "requestTabButton");
+            var requestMark = AppSession.Part<UnityEngine.UI.Image>(contacts, "requestTabInformationIcon");
+            requestTab.firstHandHoverEnterEvents.Invoke(CommonComponent.Hand.RIGHT, new CommonComponent.InputInfo());
+            Assert.Equal(new Color32(73, 200, 232, 255), (Color32)requestMark.color);
+            requestTab.lastHandHoverExitEvents.Invoke(CommonComponent.Hand.RIGHT, new CommonComponent.InputInfo());
+            Assert.Equal(new Color32(147, 147, 147, 255), (Color32)requestMark.color);
             C(panel, "CloseButtonPress");
             Assert.False(panel.gameObject.activeSelf);
         }

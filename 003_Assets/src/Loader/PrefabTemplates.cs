@@ -433,7 +433,7 @@ namespace VRMeeting
         // The buttons of a prefab that its inspector wires to the component's methods, by component type (or a base type): one button a
         // method, the object of the field that holds it (of the component or of the view or controller beside it, named after the
         // method: Holds), else the component's child named after the method without "On" (one that a view and its controller both list
-        // calls each one's); a hover method ("On...HoverEnter", "Exit") on that object, or the child named without "On" and its hover
+        // calls each one's); a hover method ("On...HoverEnter", "Exit", or "In", "Out") on that object, or the child named without "On" and its hover
         // word, as a pointer or a hand enters or leaves it.
         public static readonly Dictionary<string, string[]> ClickedMethods = new Dictionary<string, string[]>
         {
@@ -542,7 +542,8 @@ namespace VRMeeting
             // list's create group (the buttons that a list's view holds under the view, which is made after its controller), the AI
             // chat panel's input box and the voice command chat's close
             { "PDSPanelAddressBookController", new[] { "OnCloseButtonPress", "OnAddFriendBackButtonPress", "OnNewGroupChatBackButtonPress" } },
-            { "AddressBookContactListView", new[] { "OnFriendListTabPress", "OnTagTabPress", "OnRequestTabPress", "OnStatusOptionsButtonPress" } },
+            { "AddressBookContactListView", new[] { "OnFriendListTabPress", "OnTagTabPress", "OnRequestTabPress", "OnStatusOptionsButtonPress",
+                "OnRequestTabHoverIn", "OnRequestTabHoverOut" } },
             { "AddressBookContactListController", new[] { "OnReceiveRequestCollapsePress", "OnSentRequestCollapsePress",
                 "OnReceivedRequestToggleValueChanged", "OnSentRequestToggleValueChanged" } },
             { "AddressBookChatListView", new[] { "OnCreateGroupPress" } },
@@ -846,7 +847,7 @@ namespace VRMeeting
                         if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, parts, method); continue; }
                         FieldInfo buttonField = ButtonFields(component, method.Contains("Hover")).FirstOrDefault(field => Holds(field, method));
                         if (buttonField != null && !method.Contains("Hover")) continue;
-                        string name = buttonField?.Name ?? Regex.Replace(method.Substring(2), "Hover(Enter|Exit)$", "");
+                        string name = buttonField?.Name ?? Regex.Replace(method.Substring(2), "Hover(Enter|Exit|In|Out)$", "");
                         // (a hover: on the object that the field holds already, where a view beside was filled first)
                         var held = buttonField?.GetValue(component.GetComponent(buttonField.DeclaringType)) as UnityEngine.Object;
                         GameObject holder = (held as Component)?.gameObject ?? held as GameObject ?? Child(PartHolder(component, parts, name), name);
@@ -1019,7 +1020,7 @@ namespace VRMeeting
         // "...ValueChanged": the toggle).
         private static bool Holds(FieldInfo field, string method)
         {
-            string button = Regex.Replace(method.Substring(method.IndexOf('.') + 3), "(ValueChanged|Clicked|Click|Pressed|Press|Changed|HoverEnter|HoverExit)$", "");
+            string button = Regex.Replace(method.Substring(method.IndexOf('.') + 3), "(ValueChanged|Clicked|Click|Pressed|Press|Changed|HoverEnter|HoverExit|HoverIn|HoverOut)$", "");
             string plural = Regex.Escape(Regex.Replace(button, "(Button|Btn)$", "")) + "s?" + Regex.Match(button, "(Button|Btn)$").Value;
             return Regex.IsMatch(Regex.Replace(field.Name, "(?<=.)Pressed$", ""), "^" + plural + "(Btn|Button|ButtonObject)?$", RegexOptions.IgnoreCase);
         }
@@ -1028,7 +1029,7 @@ namespace VRMeeting
         private static void Hovered(GameObject holder, Component component, string method, Transform root)
         {
             Component target = Target(component, method, root);
-            bool enter = method.EndsWith("Enter");
+            bool enter = Regex.IsMatch(method, "(Enter|In)$");
             if (IsUI(root, component))
             {
                 var trigger = holder.GetComponent<UnityEngine.EventSystems.EventTrigger>() ?? holder.AddComponent<UnityEngine.EventSystems.EventTrigger>();
