@@ -123,7 +123,7 @@ public partial class BackendServer
     }
 
     // avatarsetting/registeravatarkeyjson ({AvatarKey, TellemexId}): the code's avatar becomes the account's avatar in use;
-    // avatarsetting/downloadavatarsnapshottexture: the snapshot of the avatar in use.
+    // avatarsetting/downloadavatarsnapshottexture: the snapshot of the avatar in use (an error when it has none).
     private Reply AvatarSetting(Req q, string key)
     {
         var account = FindAccount(q.AuthKey);
@@ -138,9 +138,9 @@ public partial class BackendServer
             account.CurrentAvatarId = id;
             return Ok(new JValue(true));
         }
-        if (key == "avatarsetting/downloadavatarsnapshottexture" && avatarFiles.TryGetValue(account.CurrentAvatarId + "_snapshot", out var snapshot))
+        if (key == "avatarsetting/downloadavatarsnapshottexture")
         {
-            return new Reply(200, null) { Bytes = snapshot };
+            return avatarFiles.TryGetValue(account.CurrentAvatarId + "_snapshot", out var snapshot) ? new Reply(200, null) { Bytes = snapshot } : Fail("No snapshot");
         }
         return new Reply(404, Fail("Not found: " + q.Path).Body);
     }

@@ -16,7 +16,7 @@ public partial class BackendServer
 
     private readonly List<JObject> aiUsages = new List<JObject>();
 
-    /// <summary>An AI service (0 caption, 1 meeting) that the org's admin console switched on (1) or off (0).</summary>
+    /// <summary>An AI service (0 caption, 1 meeting, 2 sharing in 1080p, 3 sharing several screens) that the org's admin console switched on (1) or off (0).</summary>
     public void SetAIUsage(string orgId, int type, int @switch)
     {
         lock (aiUsages) aiUsages.Add(new JObject { ["org_id"] = orgId, ["type"] = type, ["switch"] = @switch });
@@ -52,6 +52,10 @@ public partial class BackendServer
             case "omc/org/ai_usage":
                 lock (aiUsages) return Raw(new JArray(aiUsages.Where(u => (string)u["org_id"] == (string)q.Json["org_id"])
                     .Select(u => new JObject { ["type"] = u["type"], ["switch"] = u["switch"] })));
+            // the org's switch of one AI service: as the admin console set it last, off when never set
+            case "omc/org/ai_switch":
+                lock (aiUsages) return Raw(new JObject { ["type"] = q.Json["ai_type"], ["switch"] = aiUsages.LastOrDefault(u => (string)u["org_id"] == (string)q.Json["org_id"]
+                    && (int)u["type"] == (int?)q.Json["ai_type"])?["switch"] ?? 0 });
         }
         return null;
     }

@@ -140,7 +140,7 @@ public partial class BackendServer
         "whiteboard/createselfwhiteboard", "whiteboard/getselfwhiteboardlist", "whiteboard/getwhiteboarddatabyid", "whiteboard/updateselfwhiteboard",
         "whiteboard/removewhiteboarddatabyid", "whiteboard/forceremovewhiteboarddatabyid", "whiteboard/addlinesonwhiteboard", "whiteboard/removelinesonwhiteboard",
         "whiteboard/uploadwhiteboardsnapshotbywhiteboardid",
-        "meetingroom/downloadwithtoken", "fileoperation/pdftotalpages", "fileoperation/showpdfpageindexuid", "contentroom/getpresenterdatascreens",
+        "meetingroom/downloadwithtoken", "meetingroom/downloadlogofile", "fileoperation/pdftotalpages", "fileoperation/showpdfpageindexuid", "contentroom/getpresenterdatascreens",
         "publishedcontentwindow/getcontentwindowsdata", "publishedcontentwindow/getspecificcontentwindowsdata",
         "publishedcontentwindow/updatecontentwindowdata", "publishedcontentwindow/deletecontentwindowdata",
     };
@@ -152,6 +152,7 @@ public partial class BackendServer
         "vfborgdeeplink/retrievedeeplinkimageurlbys3key", "s3/retrieveurlbys3key", "personalbookmark/getbookmarkdata", "personalbookmark/addbookmarkdata", "personalbookmark/removebookmarkdata", "useraccstorageproxy/recorduserfilepublishtime", "useraccstorageproxy/removeuserfilepublishtime",
         "cloudstorage/checkcloudstorageaccess", "meetingarea/getuploadedsizev2", "publishedcontentwindow/updatecontentwindowlocktransform",
         "publishedcontentwindow/updatecontentwindowflat", "publishedcontentwindow/updatecontentwindowlocked",
+        "publishedcontentwindow/updateselfcontentwindowsownername",
     };
 
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
@@ -216,6 +217,10 @@ public partial class BackendServer
                 else foreach (var field in q.Json.Properties().Where(f => f.Name != "guid")) window[field.Name] = field.Value.DeepClone();
                 return Ok(window);
             }
+            case "publishedcontentwindow/updateselfcontentwindowsownername":
+                // the owner name on every window the account published
+                foreach (var mine in publishedWindows.Where(w => (string)w["ownerId"] == account.Id)) mine["ownerName"] = (string)q.Json["ownerName"] ?? "";
+                return Ok(new JValue(true));
         }
         string token = (string)q.Json["token"] ?? (string)q.Json["roomToken"] ?? (string)q.Json["belongRoomToken"]
             ?? (q.IsText ? null : q.Form.GetValueOrDefault("token") ?? q.Form.GetValueOrDefault("roomToken"));
@@ -233,6 +238,9 @@ public partial class BackendServer
                 string path = account.Id + "/" + ((string)q.Json["filepath"] ?? "").Replace("_tmbnl", "");
                 return fileContents.TryGetValue(path, out var stored) ? new Reply(200, null) { Bytes = stored[0] } : Fail("Unable to read the file");
             }
+            case "meetingroom/downloadlogofile":
+                // no route gives a room a logo
+                return Fail("The room has no logo");
             case "fileoperation/pdftotalpages":
             case "fileoperation/showpdfpageindexuid":
             {

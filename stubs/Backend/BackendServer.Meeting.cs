@@ -33,6 +33,10 @@ public partial class BackendServer
     // The admin console's record of guests entering its spaces: "room token/account id".
     private readonly HashSet<string> guestEntries = new HashSet<string>();
     private readonly Dictionary<string, string> orgOfAccount = new Dictionary<string, string>();
+    // The admin console's mails about dynamic sessions (send_mail_template's input).
+    private readonly List<JObject> sentMails = new List<JObject>();
+    // By account id: the org and container (building) the user chose last.
+    private readonly Dictionary<string, JObject> selectedOrgs = new Dictionary<string, JObject>();
     private readonly HashSet<string> lockedRooms = new HashSet<string>();
 
     // The lock names of the individual user lock requests, by their api.
@@ -132,6 +136,12 @@ public partial class BackendServer
         lock (gate) return dynamicSessions.Select(t => (JObject)t.DeepClone()).ToArray();
     }
 
+    /// <summary>The mails the admin console sent about dynamic sessions: each one's session_id, action_type and emails.</summary>
+    public JObject[] GetSentMails()
+    {
+        lock (gate) return sentMails.Select(m => (JObject)m.DeepClone()).ToArray();
+    }
+
     /// <summary>The room's host control data as the host last saved it (null when none).</summary>
     public string GetHostControlData(string roomToken)
     {
@@ -165,7 +175,8 @@ public partial class BackendServer
     {
         if (!key.StartsWith("hostcontrol/") && !key.StartsWith("meetingtable/") && !key.StartsWith("vfborgmeeting/")
             && !key.StartsWith("btntagvscustomscene/") && !key.StartsWith("altatroportal/") && !key.StartsWith("publicspace/")
-            && !key.StartsWith("vfbdynamicsession") && !key.StartsWith("lastjoinedspace/") && !key.StartsWith("lockstatus/"))
+            && !key.StartsWith("vfbdynamicsession") && !key.StartsWith("lastjoinedspace/") && !key.StartsWith("lockstatus/")
+            && !key.StartsWith("vfbuserselectedorg/"))
         {
             return null;
         }
@@ -303,10 +314,25 @@ public partial class BackendServer
         switch (key)
         {
             case "vfborgmeeting/retrieveallorgmeetings":
-                return Ok(new JObject { ["meetings"] = new JArray(orgMeetings.Where(m => (string)m["orgId"] == (string)q.Json["orgId"]).Select(m => m.DeepClone())) });
             case "vfborgmeeting/retrieveorgmeetingsbyorgtype":
-                return Ok(new JObject { ["meetings"] = new JArray(orgMeetings.Where(m => (string)m["orgId"] == (string)q.Json["orgId"]
-                    && (string)m["orgMeetingType"] == (string)q.Json["orgMeetingType"]).Select(m => m.DeepClone())) });
+            case "vfborgmeeting/retrieveorgmeetingsbyorgtypeandbelong":
+            case "vfborgmeeting/retrievemultipleorgmeetings":
+            {
+                // the meetings of the org (or orgs), of the type and the container that the request names
+                var orgs = (q.Json["orgIds"] as JArray)?.Select(t => (string)t).ToList() ?? new List<string> { (string)q.Json["orgId"] };
+                return Ok(new JObject { ["meetings"] = new JArray(orgMeetings.Where(m => orgs.Contains((string)m["orgId"])
+                    && new[] { "orgMeetingType", "belongToContainer" }.All(f => q.Json[f] == null || (string)q.Json[f] == (string)m[f])).Select(m => m.DeepClone())) });
+            }
+            case "vfbuserselectedorg/setuserselectedorgandcontainer":
+                // the org and container (building) the user chose; read back as the user's choice, none before one is set
+                selectedOrgs[account.Id] = new JObject { ["id"] = nextId++, ["accountId"] = account.Id, ["orgId"] = q.Json["orgId"], ["containerToken"] = q.Json["containerToken"] };
+                return Ok(selectedOrgs[account.Id].DeepClone());
+            case "vfbuserselectedorg/retrieveuserselectedorgandcontainer":
+                return Ok(selectedOrgs.TryGetValue(account.Id, out var selected) ? selected.DeepClone() : null);
+            case "publicspace/retrievepublicspacebytime":
+                // the public spaces open at some time of the period
+                return Ok(new JObject { ["publicMeetingRooms"] = new JArray(publicSpaces.Where(s => ((long?)s["openStartTime"] ?? 0) <= ((long?)q.Json["endTime"] ?? long.MaxValue)
+                    && ((long?)q.Json["startTime"] ?? 0) <= ((long?)s["openEndTime"] ?? long.MaxValue)).Select(s => s.DeepClone())) });
             case "publicspace/adduservisitedpublicspace":
                 if (!visitedSpaces.TryGetValue(account.Id, out var visited))
                 {
@@ -387,6 +413,9 @@ public partial class BackendServer
                 return Ok(new JValue(dynamicSessions.Any(s => !(bool)s["removed"] && (string)s["dynamicRoomToken"] == (string)json["token"]
                     && (long)s["sessionStartTime"] <= now && now <= (long)s["sessionEndTime"] && sessionUsers[(long)s["id"]].Contains(account.Id)) ? "valid" : "invalid"));
             }
+            case "vfbdynamicsession/retrieveuservalidationstatus":
+                // "valid" when the user is registered to the session
+                return Ok(new JValue(session != null && sessionUsers[id].Contains(account.Id) ? "valid" : "invalid"));
             case "vfbdynamicsession/retrievevalidateuser":
                 // the users registered to the session
                 return session == null ? Fail("ERROR_DYNAMIC_SESSION_NOT_FOUND")
@@ -504,9 +533,17 @@ public partial class BackendServer
                 case "space/info":
                     return Raw(omcSpaces.TryGetValue((string)q.Json["space_id"] ?? "", out var space) ? new JObject { ["space"] = OwnedBy(space, FindAccount(q.AuthKey).Id) } : new JObject());
                 case "space/get_space_current_ccu":
-                    // the players in the space's room now (the space is named by its room's token)
-                    return Raw(new JObject { ["space_id"] = (string)q.Json["space_id"], ["current_ccu"] = rooms.Where(r => r.Token == (string)q.Json["space_id"]).Sum(r => r.Present.Count),
-                        ["current_ccu_timestamp"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+                    return Raw(SpaceCcu((string)q.Json["space_id"]));
+                case "building/get_building_current_ccu":
+                    return Raw(BuildingCcu((string)q.Json["building_id"]));
+                case "org/get_current_ccu":
+                    // each building of the org (its container meetings)
+                    return Raw(new JArray(orgMeetings.Where(m => (string)m["orgId"] == (string)q.Json["org_id"] && (string)m["orgMeetingType"] == "container")
+                        .Select(m => BuildingCcu((string)m["roomToken"]))));
+                case "building/spaces":
+                    // the admin console's records of the building's spaces (the org meetings that belong to it)
+                    return Raw(new JObject { ["spaceList"] = new JArray(orgMeetings.Where(m => (string)m["belongToContainer"] == (string)q.Json["building_id"]
+                        && omcSpaces.ContainsKey((string)m["roomToken"])).Select(m => OwnedBy(omcSpaces[(string)m["roomToken"]], FindAccount(q.AuthKey).Id))) });
                 case "space/set_guest_entry_time":
                     guestEntries.Add((string)q.Json["room_token"] + "/" + FindAccount(q.AuthKey).Id);
                     return Raw(new JObject { ["message"] = "ok" });
@@ -520,6 +557,14 @@ public partial class BackendServer
                         {
                             ["acc_id"] = a.Id, ["name"] = a.Name, ["email"] = "", ["job_title"] = "", ["org"] = new JArray(),
                         }).FirstOrDefault()).Where(m => m != null)) });
+                case "user/send_mail_template":
+                    // a mail to the addresses about a dynamic session (its "add", "update" or "remove"), kept as sent
+                    if (!dynamicSessions.Any(s => s["id"].ToString() == (string)q.Json["session_id"]))
+                    {
+                        return new Reply(400, new JObject { ["Code"] = "400", ["Msg"] = "Session not found" }.ToString(Formatting.None));
+                    }
+                    sentMails.Add((JObject)q.Json.DeepClone());
+                    return Raw(new JObject { ["message"] = "ok" });
                 case "user/buildings":
                     return Raw(new JObject { ["buildings"] = MemberBuildings((string)q.Json["account_id"] ?? "") });
                 case "org/member":
@@ -564,6 +609,17 @@ public partial class BackendServer
             }
         }
         return null;
+    }
+
+    // The players in the space's room now (the space is named by its room's token).
+    private JObject SpaceCcu(string spaceId) => new JObject { ["space_id"] = spaceId, ["current_ccu"] = rooms.Where(r => r.Token == spaceId).Sum(r => r.Present.Count),
+        ["current_ccu_timestamp"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
+
+    // The players in the building now: in its own room (named by the building id) and in its spaces' rooms, each space's count with it.
+    private JObject BuildingCcu(string buildingId)
+    {
+        var spaces = new JArray(orgMeetings.Where(m => (string)m["belongToContainer"] == buildingId).Select(m => SpaceCcu((string)m["roomToken"])));
+        return new JObject { ["building_id"] = buildingId, ["current_ccu"] = (int)SpaceCcu(buildingId)["current_ccu"] + spaces.Sum(s => (int)s["current_ccu"]), ["spaces"] = spaces };
     }
 
     // The admin console's buildings that the account is a member of, each with whether it owns it.

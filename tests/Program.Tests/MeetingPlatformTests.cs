@@ -573,7 +573,7 @@ namespace Program.Tests
 
         // Job 47: in my office the dashboard's refresh reads my org and its spaces; in the calendar that the control bar opens the
         // create button opens the create-session ui with the calendar's slot, I type its topic, pick tomorrow on its date bar's
-        // calendar, 10:00 to 11:00 in its time lists, the org's dynamic space in my building and two members of my org, and create
+        // calendar, 10:00 to 11:00 in its time lists, the org's dynamic space in my building (with its capacity) and two members of my org, and create
         // it: the backend adds the session at that time with them and me in it, and the calendar opened again shows it.
         [Fact]
         public void SessionCreatedInTheCalendarIsAddedOnTheBackendAndListed()
@@ -624,6 +624,7 @@ namespace Program.Tests
             VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController atrium = null;
             Assert.True(EngineHost.RunUntil(() => (atrium = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController>(true)
                 .FirstOrDefault(item => item.Data?.name == "Atrium")) != null, 3000), session.Trace());
+            Assert.EndsWith(": 20", AppSession.Part<TMPro.TextMeshProUGUI>(atrium, "capacity").text);
             // the building picked in the spaces' drop-down shows its spaces
             Click(spaces, "DropDownListForContainerClick");
             var building = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbDropDownItemView>()
@@ -667,7 +668,7 @@ namespace Program.Tests
 
         // Job 47: in the calendar, my session running in the org's other room pressed opens its info, whose join takes me into
         // that room; there my session of later today pressed, its info's edit, the edit ui's delete and the delete dialog's delete
-        // take it off the backend.
+        // take it off the backend and mail its invitees of it.
         [Fact]
         public void ASessionPressedInTheCalendarOpensItsInfoToJoinOrDeleteIt()
         {
@@ -695,10 +696,12 @@ namespace Program.Tests
             Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>(), "DeleteBtnClick");
             Click(session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionDeleteUiDialog>(), "DeleteBtnClick");
             session.RunUntil(() => backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["removed"].Value<bool>(), "the session is not removed");
+            string removed = backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["id"].ToString();
+            session.RunUntil(() => backend.GetSentMails().Any(m => (string)m["action_type"] == "remove" && (string)m["session_id"] == removed), "its invitees are not mailed of its removal");
         }
 
         // Job 47: the calendar's join button opens the join-by-code panel; my session's ID typed with a wrong code is refused,
-        // with its code it takes me into the session's room.
+        // with its code it takes me into the session's room, where I am found registered to it.
         [Fact]
         public void JoiningBySessionCodeRefusesAWrongCodeAndJoinsWithTheRightOne()
         {
@@ -727,6 +730,9 @@ namespace Program.Tests
             Type(panel, "ClickSessionCodeInput", (string)standup["sessionCode"]);
             Click(panel, "ClickJoinSessionBtn");
             session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2", "the session's room is not joined");
+            // there I am found registered to the running session, which stays the one I am in
+            session.RunUntil(() => session.Logged("RetrieveUserValidationOfDynamicSessionComplete] User is invited"), "my registration to the session is not confirmed");
+            Assert.Equal((long)standup["id"], VRMeetingDataManager.instance.SessionData.CurrentVfbDynamicSessionData?.id);
         }
 
         // The panel's field pressed, what it holds taken back on the viewer's keyboard and the text typed.

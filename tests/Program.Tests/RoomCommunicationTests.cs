@@ -121,7 +121,7 @@ namespace Program.Tests
         }
 
         // Job 23: on a PC, in my office the dashboard's refresh offers my org's buildings (its list's refresh reads them again) and
-        // the one I pick, its "don't show again" ticked, takes me in through its door; there my profile's switch-building button lists the org's buildings (its refresh reads them again, its org button
+        // the one I pick, its "don't show again" ticked, takes me in through its door; there my profile's switch-building button lists the org's buildings with their players now (its refresh reads them again, its org button
         // opens the org choice), and the one I pick, whose room its host has locked, shows the locked room's notification (its
         // door checks the room on the backend).
         [Fact]
@@ -136,10 +136,11 @@ namespace Program.Tests
             foreach (var (token, name, id) in new[] { (head, "Head office", "head-1"), (locked, "HQ", "hq-1") })
             {
                 backend.AddOrgMeeting(token, "org-1", "container", name, id);
-                backend.AddOmcBuilding(new Newtonsoft.Json.Linq.JObject { ["building_id"] = token, ["name"] = name });
+                backend.AddOmcBuilding(new Newtonsoft.Json.Linq.JObject { ["building_id"] = token, ["name"] = name, ["building_ccu"] = 20 });
                 backend.AddOmcSpace(new Newtonsoft.Json.Linq.JObject { ["space_id"] = token, ["name"] = name, ["photon_ccu"] = 20 });
             }
             backend.AddOmcMember("alice-id", "org-1", "Acme", head, locked);
+            backend.GetRoom("hq-1").Present.Add("bob-id");
             app.Session.EnterLobby();
             app.Session.JoinRoom("office-alice", "pw");
 
@@ -157,6 +158,7 @@ namespace Program.Tests
             Assert.True(VRMeeting.Dialog.VRMeetingDialogManager.instance.GetDontShowAgain("SelectAndEnterContainerVFB", out _));
             // online in the building with its devices
             app.Session.RunUntil(() => CommonComponent.ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.token == head, "not in the building");
+            Assert.True(app.Session.Logged("OnRetrieveMultipleOrgMeetingsRequestComplete] GetUserBuildings complete"), "the list's refresh did not read my orgs' buildings");
 
             C(app.Session.Find<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "selfProfileButton");
             C(app.Session.Find<VRMeeting.UsersProfile.UserProfilePanelController>(), "SwitchBuildBtnClick");
@@ -164,6 +166,7 @@ namespace Program.Tests
             void Listed() => app.Session.RunUntil(() => (hq = UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.OMC.SwitchBuildingItemController>()
                 .FirstOrDefault(i => i.DisplayName == "HQ")) != null, "the org's buildings are not listed");
             Listed();
+            Assert.Equal("1/20", AppSession.Part<TMPro.TextMeshProUGUI>(hq, "ccuText").text);
             // the panel's refresh reads the org's buildings again, its org button opens the org choice
             var panel = UnityEngine.Object.FindObjectOfType<VRMeeting.UsersProfile.SwitchBuildingPanelController>();
             int asked = app.Backend.Requests.Count;
