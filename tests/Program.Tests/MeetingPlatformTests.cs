@@ -553,12 +553,19 @@ namespace Program.Tests
         }
 
         // Job 47 on a headset: in my office the dashboard's join button opens the dialog for a session's ID and code; its settings
-        // button opens the settings menu.
+        // button opens the settings menu; my session listed on it opens the session's info, whose join takes me into its room.
         [Fact]
         public void DashboardOpensTheJoinSessionDialogAndTheSettings()
         {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
             session = AppSession.Boot(backend = new BackendServer(), "alice-id", "Alice", headset: "VIVE Focus 3");
             backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).CustomScene = "PersonalOffice";
+            string atrium = backend.AddRoom("room-2", "pw2", creator: "alice-id", hostCode: "host-2").Token;
+            backend.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2");
+            backend.AddDynamicSession("alice-id", new JObject
+            {
+                ["token"] = atrium, ["roomId"] = "room-2", ["partCode"] = "pw2", ["topic"] = "Standup", ["startTimestamp"] = now - 60, ["endTimestamp"] = now + 300,
+            });
             session.EnterLobby();
             session.JoinRoom("office-alice", "pw");
             var dashboard = session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>();
@@ -569,6 +576,13 @@ namespace Program.Tests
             Assert.Equal("Join a session", AppSession.Part<TMPro.TextMeshProUGUI>(join, "titleText").text);
             RoomContentTests.Press(dashboard, "settingBtnVR");
             Assert.NotNull(session.Find<VRMeeting.Menu.PDSGlobalSettingsMenuController>());
+
+            CalendarItemData item = null;
+            session.RunUntil(() => (item = dashboard.GetComponentsInChildren<CalendarItemData>().FirstOrDefault(i => i.dynamicSessionData.topic == "Standup")) != null, "the session is not listed");
+            item.GetComponent<VRMeeting.Menu.InteractionMenu.InteractButton>().pressedEvent.Invoke();
+            var info = session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionInfoUiController>();
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(info, "joinSessionBtn").pressedEvent.Invoke();
+            session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2", "the session's room is not joined");
         }
 
         // Job 47: in my office the dashboard's refresh reads my org and its spaces; in the calendar that the control bar opens the
@@ -614,6 +628,12 @@ namespace Program.Tests
             keyboard.OnEnterKeyPressed();
             Click(view, "SingleDayTabClick");
             Click(ui, "DateBarClick");
+            // its calendar's next month shows that month's days, its previous month this month's again
+            var dates = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbCalendarController>();
+            DateTime nextMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(1).AddDays(20);
+            Click(dates, "NextMonthBtnClick");
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleCalendarDayController>(), day => day.TheDateTime == nextMonth);
+            Click(dates, "PrevMonthBtnClick");
             DateTime tomorrow = DateTime.Today.AddDays(1);
             AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleCalendarDayController>()
                 .First(day => day.TheDateTime == tomorrow), "button").pressedEvent.Invoke();

@@ -331,7 +331,8 @@ namespace Program.Tests
                 && backend.GetPersonalData("mia-id").Contains("\"facialTracking\":false"), "the input settings were not saved");
         }
 
-        // Job 49: the settings menu's general page picks the high visual quality in its drop-down: the engine's quality level
+        // Job 49: the settings menu's general page picks the high visual quality in its drop-down (whose button opens and closes
+        // its list): the engine's quality level
         // is set and the choice is saved with the account's data; so is hiding the name cards, picked in theirs. Its switches:
         // asking before leaving (on) and the chair reminder each turn off by their pressed buttons, the name card's "always"
         // button shows the cards again.
@@ -342,6 +343,11 @@ namespace Program.Tests
             IntoRoom();
             var general = OpenRoomSettingsPage<PDSGeneralSettingsMenuController>("generalSettingsButton");
             var dropDown = general.visualQualityDropDown.dropDown;
+            // the drop-down's button opens its list and closes it again
+            RoomContentTests.Press(general.visualQualityDropDown, "effectButton");
+            Assert.True(dropDown.IsExpanded);
+            RoomContentTests.Press(general.visualQualityDropDown, "effectButton");
+            Assert.False(dropDown.IsExpanded);
 
             dropDown.value = dropDown.options.FindIndex(o => o.text == "High");
             general.nameCardDropDown.dropDown.value = general.nameCardDropDown.dropDown.options.FindIndex(o => o.text == "Hide");

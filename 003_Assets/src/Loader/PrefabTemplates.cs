@@ -385,6 +385,8 @@ namespace VRMeeting
             // the dashboard's settings button (the VR one shown, the viewer's kept hidden)
             { "AltatroDashboardController.settingBtnVR", new[] { "OnClickSettingBtn" } },
             { "AltatroDashboardController.settingBtnVM", new[] { "OnClickSettingBtn" } },
+            // a dashboard's session item (with the item itself), which opens the session's info
+            { "AltatroDashboardController.meetingItemTemplate", new[] { "OnClickJoinItemSession" } },
             { "CalibrationMenuView.skipButton", new[] { "OnSkipButtonPressed" } },
             { "CalibrationMenuView.cancelButton", new[] { "OnCancelButtonPressed" } },
             // the invitation's accept button (which a full room turns off)
@@ -428,6 +430,8 @@ namespace VRMeeting
             { "PDSAudioSettingsMenuView.enabledStartStopButton", new[] { "OnTestVoiceQualityButtonPressed" } },
             { "PDSHelpSettingsMenuView.firstTimeTutorialcardButton", new[] { "OnEnableFirstTimeTutorialCardPressed" } },
             { "PDSGlobalSettingsMenuView.chinaICPLicenseTextObject", new[] { "OnChinaICPLicensePressed" } },
+            // a settings page's drop-down: its button opens and closes the list
+            { "PDSUGUIDropDownHelper.effectButton", new[] { "OnDropDownPressed" } },
         };
 
         // The buttons of a prefab that its inspector wires to the component's methods, by component type (or a base type): one button a
@@ -607,6 +611,8 @@ namespace VRMeeting
             // the dashboard, the send-log canvas, the survival guide, the building switch and the public spaces
             { "SwitchBuildingPanelController", new[] { "OnRefreshBtnClick", "OnOpenSelectOrgBtnClick" } },
             { "VfbNewSelectContainerUiController", new[] { "OnRefreshBtnClick", "OnSettingsBtnClick", "OnSelectOrgConfirmClick" } },
+            // the create-session ui's date bar calendar: the next and previous month
+            { "VfbCalendarController", new[] { "OnNextMonthBtnClick", "OnPrevMonthBtnClick" } },
             // the new lobby's office list: its edit and delete, an office's own button
             { "NewLobbyOfficeListController", new[] { "OnEditButtonClicked", "OnDeleteButtonClicked" } },
             { "OfficeItemController", new[] { "OnOfficeClicked" } },
