@@ -531,6 +531,11 @@ namespace Program.Tests
             Assert.Equal(DateTime.Today.Day.ToString(), firstDay.text);
             ShowDates(calendar, () => Click(calendar, "ClickChangeDatePreBtn"));
             Assert.Equal(DateTime.Today.AddDays(-1).Day.ToString(), firstDay.text);
+            // the small month calendar that its month button opens: a day pressed there shows that day
+            Click(calendar, "ClickOpenMonthlyCalendarBtn");
+            var today = calendar.GetComponentsInChildren<VRMeeting.Altatro.VFB.UI.VfbSingleCalendarDayController>().First(day => day.TheDateTime == DateTime.Today);
+            ShowDates(calendar, () => today.Button.pressedEvent.Invoke());
+            Assert.Equal(DateTime.Today.Day.ToString(), firstDay.text);
             ShowDates(calendar, () => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(calendar, "typeMonthlyBtn").pressedEvent.Invoke());
             Assert.Contains(calendar.GetComponentsInChildren<AltatroCalendarMonthlyItemView>(), day => day.dateTime == DateTime.Today);
         }

@@ -82,6 +82,7 @@ namespace VRMeeting
             { "ModelControlHelper.modelControlPrefab", new[] { "ModelControl" } },
             { "NewLobbyCalendarController.dayTimeControllers", new[] { "CalendarDayTimeController" } },
             { "AltatroCalendarController.listMonthlyItem", new[] { "AltatroCalendarMonthlyItemView" } },
+            { "AltatroCalendarMonthlySmallController.listDay", new[] { "VfbSingleCalendarDayController" } },
             { "NewlobbyPersonalSpaceSelectController.customScenePrefab", new[] { "SceneItemController" } },
             { "PDSAboutSettingsMenuController.regulatoryPrefab", new[] { "PDSSettingsRegulatoryInfoMenuController" } },
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
@@ -249,6 +250,7 @@ namespace VRMeeting
         {
             { "NewLobbyCalendarController.dayTimeControllers", 42 },
             { "AltatroCalendarController.listMonthlyItem", 42 },
+            { "AltatroCalendarMonthlySmallController.listDay", 42 },
         };
 
         // The buttons that a prefab's inspector wires to a method, by "ComponentType.fieldName": the method that a press calls (a
@@ -413,6 +415,8 @@ namespace VRMeeting
             { "AltatroCalendarSmallAgendaController.itemTemplate", new[] { "OnClickSessionItem" } },
             // a calendar's day button
             { "VfbSingleCalendarDayController.button", new[] { "OnDayBtnClick" } },
+            // a list's unit (a field of PrefabFields too): its own button calls the method with the unit (the small calendar's day)
+            { "AltatroCalendarMonthlySmallController.listDay", new[] { "OnClickDayObject" } },
             // a session's info: join, edit and remove (the controller beside the view)
             { "VfbDynamicSessionInfoUiView.joinSessionBtn", new[] { "OnJoinSessoinBtnClick" } },
             { "VfbDynamicSessionInfoUiView.editSessionBtn", new[] { "OnEditBtnClick" } },
@@ -707,7 +711,7 @@ namespace VRMeeting
         };
 
         // The objects inside a prefab that it holds hidden until the code shows them (by the type declaring the field or the component's own;
-        // a list field: each of its objects).
+        // a list field: each of its objects; a component field: its object).
         private static readonly HashSet<string> HiddenObjectFields = new HashSet<string>
         {
             "PDSUiStackObjView.blocker", "PDSContentWindowWhiteboardDialogController.blocker", "PDSContentWindowWhiteboardDialogController.dialogs",
@@ -717,6 +721,8 @@ namespace VRMeeting
             "VersionCheckCavnasController.uiRootObject",
             "LoadPersonalResourceStateCanvasView.altatroBusinessLegalUiRoot", "LoadPersonalResourceStateCanvasView.appUsageUiRoot",
             "ViewerVfbTutorialPanelGeneralController.uiRoot", "CommonMessageDlgCanvasController.UIRoot",
+            // the calendar's small month calendar, which its month button opens
+            "AltatroCalendarController.smallMonthlyCalendarController",
             // the sync menu's wedges: a panel's or a tool's selected board and prohibited mark
             "PDSIPanelButtonMenuView.selectedBoard", "PDSIPanelButtonMenuView.prohibitedMark",
             "PDSIToolButtonMenuView.selectedBoard", "PDSIToolButtonMenuView.prohibitedMark",
@@ -870,7 +876,8 @@ namespace VRMeeting
                         continue;
                     }
                     string[] pressedMethods = IsButtonField(field) ? besideClicked.Where(method => Holds(field, method)).ToArray() : new string[0];
-                    if (PressedMethods.TryGetValue(type.Name + "." + field.Name, out string[] fieldMethods) || pressedMethods.Length > 0)
+                    if (PressedMethods.TryGetValue(type.Name + "." + field.Name, out string[] fieldMethods) && !PrefabFields.ContainsKey(type.Name + "." + field.Name)
+                        || pressedMethods.Length > 0)
                     {
                         field.SetValue(component, WiredButtons(component, field, fieldMethods ?? pressedMethods, root, made));
                         continue;
@@ -933,6 +940,7 @@ namespace VRMeeting
                         var units = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
                         GameObject unit = Unit(root, field.Name, prefabComponents);
                         units.Add(unit.GetComponent(field.FieldType.GetGenericArguments()[0]));
+                        if (fieldMethods != null) Listen(unit.GetComponentInChildren<Menu.InteractionMenu.InteractButton>(true).pressedEvent, component, fieldMethods[0], root, unit);
                         ListUnitCounts.TryGetValue(type.Name + "." + field.Name, out int count);
                         for (int i = 1; i < count; i++)
                         {
@@ -966,8 +974,9 @@ namespace VRMeeting
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && field.FieldType.Assembly != typeof(Component).Assembly
                         && !IsSceneSingleton(field.FieldType))
                     {
-                        field.SetValue(component, Inherited(component, type, field.FieldType)
-                            ?? Made(field.FieldType, field.Name, root, component.transform == root ? null : component.gameObject, made));
+                        var part = Inherited(component, type, field.FieldType) ?? Made(field.FieldType, field.Name, root, component.transform == root ? null : component.gameObject, made);
+                        if (Hidden(type, component, field)) part.gameObject.SetActive(false);
+                        field.SetValue(component, part);
                     }
                     else if (typeof(Component).IsAssignableFrom(field.FieldType) && (!field.FieldType.IsAbstract || EnginePart(field.FieldType) != null)
                         && field.FieldType != typeof(Component) && field.FieldType != typeof(Behaviour) && field.FieldType != typeof(MonoBehaviour))
