@@ -135,9 +135,21 @@ namespace Program.Tests
             var shown = picture.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic>(true);
             session.RunUntil(() => shown.CurrentTexture != null, "the picture", 20000);
             Assert.Equal(30, shown.CurrentTexture.width);
-            // published, locked and set flat on a wall, the picture's flat form unlocks and is set back to its window
-            Press(picture, "publishBtn");
+            // shown on the 360 sphere, the picture's bar stays while the hand is on it and hides a while after it leaves; the
+            // bar's publish shares the window, its exit sets the picture back in its window
+            Press(picture, "make360ModeBtn");
+            var sphere = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDS360ImageSphereObjController>();
+            var bar = AppSession.Part<GameObject>(sphere, "statusBarGo");
+            AppSession.Part<HoverInteractable>(sphere, "barMesh").firstHandHoverEnterEvents.Invoke(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(400);
+            Assert.True(bar.activeSelf);
+            AppSession.Part<HoverInteractable>(sphere, "barMesh").lastHandHoverExitEvents.Invoke(Hand.RIGHT, new InputInfo());
+            session.RunUntil(() => !bar.activeSelf, "the bar hidden", 400);
+            Press(sphere, "publishBtn");
             session.RunUntil(() => picture.IsPublished, "the picture published", 20000);
+            MeetingPlatformTests.Click(sphere, "Exit360ModeBtnClick");
+            Assert.True(sphere == null && picture.transform.localScale.x > 0.001f);
+            // locked and set flat on a wall, the picture's flat form unlocks and is set back to its window
             MeetingPlatformTests.Click(picture, "LockedBtnClick");
             session.RunUntil(() => picture.MyPublishedContentWindowData.isLocked, "the picture locked", 20000);
             Press(picture, "setFlatBtn");
@@ -145,12 +157,48 @@ namespace Program.Tests
             session.RunUntil(() => (flat = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PdsFlatUiContentWindowPicController>()) != null && !picture.gameObject.activeSelf, "the flat picture", 20000);
             Press(flat, "unlockBtn");
             session.RunUntil(() => !picture.MyPublishedContentWindowData.isLocked, "the flat picture unlocked", 20000);
+            // the hand leaving the flat picture for its lock button keeps its buttons; leaving the button, they hide a while later
+            var unflat = AppSession.Part<GameObject>(flat, "unflatBtn");
+            AppSession.Part<HoverInteractable>(flat, "hoverCollider").lastHandHoverExitEvents.Invoke(Hand.RIGHT, new InputInfo());
+            AppSession.Part<HoverInteractable>(flat, "lockBtn").firstHandHoverEnterEvents.Invoke(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(400);
+            Assert.True(unflat.activeSelf);
+            AppSession.Part<HoverInteractable>(flat, "lockBtn").lastHandHoverExitEvents.Invoke(Hand.RIGHT, new InputInfo());
+            session.RunUntil(() => !unflat.activeSelf, "the flat picture's buttons hidden", 400);
+            AppSession.Part<HoverInteractable>(flat, "hoverCollider").firstHandHoverEnterEvents.Invoke(Hand.RIGHT, new InputInfo());
+            Assert.True(unflat.activeSelf);
             Press(flat, "unflatBtn");
             session.RunUntil(() => !picture.MyPublishedContentWindowData.isFlat && picture.gameObject.activeSelf, "the picture's window back", 20000);
 
             Assert.Equal(0, fileErrors);
             Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPdf, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPdfMenuController>(session, "broken.pdf", "document", d => Press(d, "openBtn"));
             session.RunUntil(() => fileErrors > 0, "the file request error", 20000);
+        }
+
+        // Job 26: on a headset, my picture set flat on a wall is dragged with its manipulator's move handle, pressed with the
+        // laser, until the trigger is let go; the others in the room are told of the drag.
+        [Fact]
+        public void FlatPictureIsDraggedWithItsManipulatorsMoveHandleUntilTheTriggerIsLetGo()
+        {
+            EnterRoomWithHeadset();
+            backend.AddFile("alice-id", "photo.jpg", "image", 2000, Picture(30, 20));
+            OpenFileBrowser();
+            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => Press(d, "openBtn"));
+            Press(picture, "publishBtn");
+            session.RunUntil(() => picture.IsPublished, "the picture published", 20000);
+            Press(picture, "setFlatBtn");
+            VRMeeting.PDS.UI.ContentWindow.PdsFlatUiContentWindowPicController flat = null;
+            session.RunUntil(() => (flat = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PdsFlatUiContentWindowPicController>())?.TransformManipulater != null, "the flat picture", 20000);
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+
+            PressHit(flat.TransformManipulater, "MoveFrontXYPlaneBtnPressDown");
+            Assert.True(flat.IsDragging && flat.transform.parent == flat.TransformManipulater.transform);
+            session.RunUntil(() => PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark).Any(rpc => rpc.Value.Length > 2
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageStartDragContentWindow)), "the room not told of the drag");
+            RightController.SetButtonPressed(ButtonId.TRIGGER, true);
+            EngineHost.RunFrames(2);
+            RightController.SetButtonPressed(ButtonId.TRIGGER, false);
+            session.RunUntil(() => !flat.IsDragging && flat.transform.parent == null, "the flat picture let go", 60);
         }
 
         // Job 26: a PDF window's status bar: its zoom-in button zooms the page in, the scale menu's 2x button doubles the

@@ -168,6 +168,8 @@ namespace VRMeeting
             // a list's icons: a blank one for each type it shows (the viewer's content window item's, the placed objects panel's)
             { "ViewerContentWindowItemView.contentIconTextures", Enum.GetNames(typeof(NoneVR.UICanvas.ContentItemType)).Where(type => type != "Size").ToArray() },
             { "PlacedObjectsPanelView.icons", Enum.GetNames(typeof(PlacedObjects.PlacedObjectType)) },
+            // a transform manipulator's move planes, one for each (MovePlane)
+            { "PDSTransformManipulater.movePlaneTransforms", Enum.GetNames(typeof(PDS.UI.MovePlane)) },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
             // the viewer tutorial's two dialogs, each with its own parts, and the menu lessons' overlay
             { "ViewerVfbTutorialMenuSection.overlayRectTrans", new[] { "menuLessonOverlay" } },
@@ -434,7 +436,7 @@ namespace VRMeeting
         // method, the object of the field that holds it (of the component or of the view or controller beside it, named after the
         // method: Holds), else the component's child named after the method without "On" (one that a view and its controller both list
         // calls each one's); a hover method ("On...HoverEnter", "Exit") on that object, or the child named without "On" and its hover
-        // word, as a pointer or a hand enters or leaves it.
+        // word, as a pointer or a hand enters or leaves it; a method that takes the hand's input, the laser's press on that object.
         public static readonly Dictionary<string, string[]> ClickedMethods = new Dictionary<string, string[]>
         {
             { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick", "OnSeparateGroupBtnClick", "OnClearObjectBtnClick",
@@ -526,6 +528,12 @@ namespace VRMeeting
             { "Control360PanelController", new[] { "OnExitClicked", "OnPlayModeNormalBtnClick", "OnPlayModeUpDownBtnClick", "OnPlayModeLeftRightBtnClick" } },
             // a flat picture's unlock and unflat
             { "PdsFlatUiContentWindowPicController", new[] { "OnUnlockBtnClick", "OnUnFlatBtnClick" } },
+            // a picture shown on the 360 sphere: its bar's exit, publish and unpublish
+            { "PDS360ImageSphereObjController", new[] { "OnExit360ModeBtnClick", "OnPublishBtnClick", "OnUnPublishBtnClick" } },
+            // a window's transform manipulator: its handles, each dragged from the laser's press on it
+            { "PDSTransformManipulater", new[] { "OnMoveFrontXYPlaneBtnPressDown", "OnMoveBackXYPlaneBtnPressDown", "OnMoveRightYZPlaneBtnPressDown",
+                "OnMoveLeftYZPlaneBtnPressDown", "OnMoveUpperZXPlaneBtnPressDown", "OnMoveBottomZXPlaneBtnPressDown", "OnRotateXBtnPressDown",
+                "OnRotateYBtnPressDown", "OnRotateZBtnPressDown", "OnScaleBtnPressDown" } },
             // the room's notes and captures, the speech to text notes and the model's adjusters
             // a note's edit and upload (as a text file of the account)
             { "PDSNewAnnotationMenuController", new[] { "OnEditBtnClick", "OnUploadBtnClick" } },
@@ -612,11 +620,13 @@ namespace VRMeeting
             { "OfficeItemController", new[] { "OnOfficeClicked" } },
         };
 
-        // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (a GameObject
-        // field): the event of the object's interactable and the method of the component that it calls. The sync menu's wedges open as
-        // the first hand's laser enters a wedge and close as the last leaves the wedge's expansion area; the 360 panel stays as a hand hovers on it.
+        // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (the field's
+        // object): the event of the object's interactable and the method of the component that it calls (an event and a method
+        // each). The sync menu's wedges open as the first hand's laser enters a wedge and close as the last leaves the wedge's
+        // expansion area; the 360 panel stays as a hand hovers on it, the 360 picture's bar while a hand is on it.
         public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
         {
+            { "PDS360ImageSphereObjController.barMesh", new[] { "firstHandHoverEnterEvents", "OnFirstHandHoverEnterBar", "lastHandHoverExitEvents", "OnLastHandHoverExitBar" } },
             { "PDSWedgeHandler.leftWedgeCollider", new[] { "firstHandHoverEnterEvents", "OpenLeftExpansionArea" } },
             { "PDSWedgeHandler.rightWedgeCollider", new[] { "firstHandHoverEnterEvents", "OpenRightExpansionArea" } },
             { "PDSWedgeHandler.leftExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseLeftExpansionArea" } },
@@ -639,6 +649,10 @@ namespace VRMeeting
             {
                 PressedMethods["PDSGlobalSettingsMenuController." + page.ToLower() + "SettingsButton"] = new[] { "On" + page + "SettingPressed" };
             }
+            // a flat window shows its buttons and manipulator as a hand enters it or one of its buttons, and hides them a while after the last leaves
+            foreach (string part in new[] { "hoverCollider/", "unflatBtn/OnBtn", "lockBtn/OnBtn", "removeBtn/OnBtn", "unlockBtn/OnBtn" })
+                HoveredMethods["PdsFlatUiContentWindowBaseView." + part.Split('/')[0]] = new[] { "firstHandHoverEnterEvents", "OnFirstHandHover" + part.Split('/')[1] + "Enter",
+                    "lastHandHoverExitEvents", "OnLastHandHover" + part.Split('/')[1] + "Exit" };
         }
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
@@ -852,6 +866,8 @@ namespace VRMeeting
                         GameObject holder = (held as Component)?.gameObject ?? held as GameObject ?? Child(PartHolder(component, parts, name), name);
                         if (method.Contains("Hover")) Hovered(holder, component, method, root);
                         else if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
+                        else if (Target(component, method, root)?.GetType().GetMethod(method, new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
+                            HandTarget(holder, nameof(CommonComponent.HoverInteractable.buttonPressDownEvents), Target(component, method, root), method);
                         else ClickButton(holder, component, method, root);
                     }
                 }
@@ -903,7 +919,6 @@ namespace VRMeeting
                     {
                         GameObject child = (parts.Find(field.Name) ?? component.transform.Find(field.Name) ?? root.Find(field.Name))?.gameObject ?? Child(parts, field.Name);
                         child.SetActive(!Hidden(type, component, field));
-                        if (HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered)) HandTarget(child, hovered[0], component, hovered[1]);
                         field.SetValue(component, child);
                     }
                     else if (named && field.FieldType.IsArray)
@@ -987,6 +1002,9 @@ namespace VRMeeting
                         field.SetValue(component, new TextAsset(""));
                     }
                 }
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    for (int i = 0; HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered) && i < hovered.Length; i += 2)
+                        HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], component, hovered[i + 1]);
             }
             made.Filling.Remove(component);
         }
