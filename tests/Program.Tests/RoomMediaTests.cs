@@ -212,14 +212,16 @@ namespace Program.Tests
             Assert.IsType<RenderTexture>(AppSession.Part<MeshRenderer>(window, "moviePlane").material.mainTexture);
         }
 
-        // Job 31: a 360 video (one with spherical metadata) picked in the file browser offers its "open as 360" button; opened so,
-        // the video surrounds the user on the room's 360 sphere, paused, and the 360 panel's play button plays it there; the play
+        // Job 31: on a headset, a 360 video (one with spherical metadata) picked in the file browser offers its "open as 360" button;
+        // opened so, the video surrounds the user on the room's 360 sphere, paused (the laser's press on the sphere hides the 360
+        // panel, the trigger shows it again), and the 360 panel's play button plays it there; the play
         // mode menu's top-bottom button shows it so, and the exit button leaves the sphere.
         [Fact]
         public void VideoOpenedAs360PlaysOnTheSphere()
         {
-            session = SyncMenuAndDialogTests.EnterRoom(backend);
+            session = SyncMenuAndDialogTests.EnterRoom(backend, "VIVE Focus 3");
             backend.AddFile("alice-id", "dive.mp4", "video", 100, Movie(120, spherical: true));
+            SyncMenuAndDialogTests.PressWedge(AppSession.Part<PDSFilePanelButtonMenuController>(SyncMenuAndDialogTests.OpenSyncMenu(session), "File"));
             var window = RoomContentTests.Open<PDSFileDisplayerForMov, PDSContentWindowMovMenuController>(session, "dive.mp4", "video", d =>
             {
                 Assert.True(Offers360(d));
@@ -230,6 +232,16 @@ namespace Program.Tests
             session.RunUntil(() => spheres.IsShow && sphere.Player != null, "the 360 sphere");
             EngineHost.RunFrames(5);
             Assert.False(sphere.Player.IsPlaying() || window.IsPlay);
+            // the laser's press on the sphere hides the 360 panel, the trigger let go shows it again
+            var panelObj = AppSession.Part<GameObject>(AppSession.Part<JalveVik.Control360PanelController>(spheres, "controlPanel"), "panelObj");
+            AppSession.Part<HoverInteractable>(spheres, "sphereObj").buttonPressDownEvents.Invoke(Hand.RIGHT, new InputInfo());
+            Assert.False(panelObj.activeSelf);
+            EngineHost.RunFrames(40);
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TRIGGER, true);
+            EngineHost.RunFrames(2);
+            VRSystem.instance.RightControllerManager.SetButtonPressed(ButtonId.TRIGGER, false);
+            EngineHost.RunFrames(2);
+            Assert.True(panelObj.activeSelf);
 
             RoomContentTests.Press(AppSession.Part<JalveVik.Control360PanelController>(spheres, "controlPanel"), "playBtn");
             session.RunUntil(() => sphere.Player.IsPlaying(), "the 360 video playing");

@@ -623,7 +623,8 @@ namespace VRMeeting
         // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (the field's
         // object): the event of the object's interactable and the method of the component that it calls (an event and a method
         // each). The sync menu's wedges open as the first hand's laser enters a wedge and close as the last leaves the wedge's
-        // expansion area; the 360 panel stays as a hand hovers on it, the 360 picture's bar while a hand is on it.
+        // expansion area; the 360 panel stays as a hand hovers on it, the 360 picture's bar while a hand is on it; the laser's press
+        // on the 360 video's sphere hides the panel.
         public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
         {
             { "PDS360ImageSphereObjController.barMesh", new[] { "firstHandHoverEnterEvents", "OnFirstHandHoverEnterBar", "lastHandHoverExitEvents", "OnLastHandHoverExitBar" } },
@@ -632,6 +633,7 @@ namespace VRMeeting
             { "PDSWedgeHandler.leftExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseLeftExpansionArea" } },
             { "PDSWedgeHandler.rightExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseRightExpansionArea" } },
             { "Control360PanelController.panelObj", new[] { "everySingleHandHoverStayEvents", "OnHoverPanel" } },
+            { "Control360PanelController.sphereObj", new[] { "buttonPressDownEvents", "OnVRSystemSphereClicked" } },
         };
 
         // The input page's switches: a setting's button and its pressed twin each toggle it through the page's handler (the hand
