@@ -41,7 +41,7 @@ namespace UnityEngine
         public float distance { get; set; }
         public Vector3 barycentricCoordinate { get; set; }
         public int triangleIndex => -1;
-        public Vector2 textureCoord => Vector2.zero;
+        public Vector2 textureCoord { get; set; }
         public Vector2 textureCoord2 => Vector2.zero;
         public Vector2 lightmapCoord => Vector2.zero;
         public Collider collider { get; set; }

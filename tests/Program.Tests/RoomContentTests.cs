@@ -288,7 +288,8 @@ namespace Program.Tests
         }
 
         // Job 28 (on a PC, whose web view plugin the app's web view sets up): the sync menu's web button opens the web panel
-        // with the account's bookmarks from the backend; a bookmark opens its page in a web page window; the bookmark button
+        // with the account's bookmarks from the backend; a bookmark opens its page in a web page window (where the hand points on
+        // it, the trigger clicks it); the bookmark button
         // keeps a page typed into the window as a bookmark on the backend; the bookmarks menu's own button hides it, and the
         // zoom-in button (no longer held off by the menu) zooms the page in; a YouTube, a Vimeo
         // link and the QQ player page typed into the window load and go to their handlers, and the playlist button keeps the YouTube one in the account's playlist.
@@ -305,6 +306,15 @@ namespace Program.Tests
             var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>();
             var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
             session.RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
+            // the right hand on the (curved) page's upper right quarter: the trigger clicks the page there
+            var screen = AppSession.Part<HoverInteractable>(window, "meshCollider");
+            var onPage = new InputInfo();
+            onPage.RightControl.raycastHit = new RaycastHit { textureCoord = new Vector2(0.75f, 0.75f) };
+            screen.everySingleHandHoverEnterEvents.Invoke(Hand.RIGHT, onPage);
+            screen.everySingleHandHoverStayEvents.Invoke(Hand.RIGHT, onPage);
+            Press(ButtonId.TRIGGER);
+            Assert.True(session.Logged("VuplexWebView:Click mousePos: (0.75, 0.75)"), session.Trace());
+            screen.everySingleHandHoverExitEvents.Invoke(Hand.RIGHT, onPage);
             window.SetURL("https://news.example.com/");
             session.RunUntil(() => webView.GetNowUrl() == "https://news.example.com/", "the typed page", 2000);
             window.OnBookmarkClick();

@@ -90,7 +90,7 @@ namespace VRMeeting
             { "PDSContentWebpageMusicEditController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWindowWebPageActiveWebViewHandler.tabPrefab", new[] { "PDSContentWebpageTabBtnController" } },
             { "PDSContentWindowWebPageMenuController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
-            { "PDSContentWindowWebPageMenuController.webviewPrefab", new[] { "WebViewActionsController", "WebView", "HoverInteractable", "MeshFilter", "CursorPresenter", "ScreenContentDraggable", "YoutubeWebViewActionHandler", "VimeoWebViewActionHandler", "QQVideoWebViewActionHandler" } },
+            { "PDSContentWindowWebPageMenuController.webviewPrefab", new[] { "WebViewActionsController", "WebView", "HoverInteractable", "MeshFilter", "CursorPresenter", "fakeCursorObj/VRCursorWebViewOmni3", "ScreenContentDraggable", "YoutubeWebViewActionHandler", "VimeoWebViewActionHandler", "QQVideoWebViewActionHandler" } },
             { "PDSContentWindowWebPageMenuView.bookmarkMenuPrefab", new[] { "RectTransform", "PDSContentWebpageBookmarksController" } },
             { "PDSContentWindowWhiteboardDialogController.dialogs", new[] { "ClearWhiteboardCanvasDialog" } },
             { "PDSDesktopViewerMultiDevicesController.deviceUIPrefab", new[] { "PDSContentWindowRemoteDesktopDeviceController" } },
@@ -621,10 +621,11 @@ namespace VRMeeting
         };
 
         // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (the field's
-        // object): the event of the object's interactable and the method of the component that it calls (an event and a method
+        // object): the event of the object's interactable and the method of the component (or of one beside it) that it calls (an event and a method
         // each). The sync menu's wedges open as the first hand's laser enters a wedge and close as the last leaves the wedge's
         // expansion area; the 360 panel stays as a hand hovers on it, the 360 picture's bar while a hand is on it; the laser's press
-        // on the 360 video's sphere hides the panel.
+        // on the 360 video's sphere hides the panel; a hand on a web page window's (curved) screen moves its cursor there and takes
+        // the trigger's clicks (the cursor presenter beside it shows the hand's cursor).
         public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
         {
             { "PDS360ImageSphereObjController.barMesh", new[] { "firstHandHoverEnterEvents", "OnFirstHandHoverEnterBar", "lastHandHoverExitEvents", "OnLastHandHoverExitBar" } },
@@ -634,6 +635,9 @@ namespace VRMeeting
             { "PDSWedgeHandler.rightExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseRightExpansionArea" } },
             { "Control360PanelController.panelObj", new[] { "everySingleHandHoverStayEvents", "OnHoverPanel" } },
             { "Control360PanelController.sphereObj", new[] { "buttonPressDownEvents", "OnVRSystemSphereClicked" } },
+            { "WebViewActionsController.meshCollider", new[] { "everySingleHandHoverEnterEvents", "OnScreenEverySingleHoverEnter", "everySingleHandHoverEnterEvents",
+                "OnEverySingleHandHoverEnterSpecial", "everySingleHandHoverStayEvents", "OnCursorMove", "everySingleHandHoverExitEvents", "OnScreenEverySingleHoverExit",
+                "lastHandHoverExitEvents", "OnLastHandHoverExitForFakeCursor" } },
         };
 
         // The input page's switches: a setting's button and its pressed twin each toggle it through the page's handler (the hand
@@ -1006,7 +1010,7 @@ namespace VRMeeting
                 }
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     for (int i = 0; HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered) && i < hovered.Length; i += 2)
-                        HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], component, hovered[i + 1]);
+                        HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], Target(component, hovered[i + 1], root), hovered[i + 1]);
             }
             made.Filling.Remove(component);
         }
