@@ -1010,7 +1010,8 @@ namespace VRMeeting
                 }
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     for (int i = 0; HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered) && i < hovered.Length; i += 2)
-                        HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], Target(component, hovered[i + 1], root), hovered[i + 1]);
+                        if (Target(component, hovered[i + 1], root) is Component target) // (where the template holds the method's component)
+                            HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], target, hovered[i + 1]);
             }
             made.Filling.Remove(component);
         }
