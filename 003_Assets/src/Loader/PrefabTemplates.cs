@@ -620,12 +620,12 @@ namespace VRMeeting
             { "OfficeItemController", new[] { "OnOfficeClicked" } },
         };
 
-        // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (the field's
-        // object): the event of the object's interactable and the method of the component (or of one beside it) that it calls (an event and a method
-        // each). The sync menu's wedges open as the first hand's laser enters a wedge and close as the last leaves the wedge's
-        // expansion area; the 360 panel stays as a hand hovers on it, the 360 picture's bar while a hand is on it; the laser's press
-        // on the 360 video's sphere hides the panel; a hand on a web page window's (curved) screen moves its cursor there and takes
-        // the trigger's clicks (the cursor presenter beside it shows the hand's cursor).
+        // The hit targets that a prefab's inspector wires to a method on a hand's hover or the laser's press, by "ComponentType.fieldName"
+        // (the field's object): the event of the object's interactable and the method of the component (or of one beside it) that it
+        // calls (an event and a method each). The sync menu's wedges open as the first hand's laser enters a wedge and close as the
+        // last leaves the wedge's expansion area; the 360 panel stays as a hand hovers on it, the 360 picture's bar while a hand is on
+        // it; the laser's press on the 360 video's sphere hides the panel; a hand on a web page window's (curved) screen moves its
+        // cursor there and takes the trigger's clicks (the cursor presenter beside it shows the hand's cursor).
         public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
         {
             { "PDS360ImageSphereObjController.barMesh", new[] { "firstHandHoverEnterEvents", "OnFirstHandHoverEnterBar", "lastHandHoverExitEvents", "OnLastHandHoverExitBar" } },
