@@ -203,7 +203,7 @@ namespace Program.Tests
 
         // Job 26: a PDF window's status bar: its zoom-in button zooms the page in, the scale menu's 2x button doubles the
         // window; published, its lock button locks the window's place on the backend. Bob's request for its control, accepted,
-        // makes him its co-owner.
+        // makes him its co-owner (rejected first, he is not).
         [Fact]
         public void PdfWindowsStatusBarZoomsThePageScalesAndLocksTheWindow()
         {
@@ -227,12 +227,19 @@ namespace Program.Tests
 
             // Bob asks for the control of the window (his client tells me); its request's accept makes him a co-owner
             var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
-            PhotonNetwork.NetworkingClient.RpcFrom(bob, UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().photonView.ViewID, "RpcSynMessage",
-                (int)NetworkTargets.OTHERS, (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePDSRequestControlContentWindow,
-                SerializationHelper<VRMeetingMultiplayerPDSRequestControlContentWindowMessage>.SerializeToBytes(
-                    new VRMeetingMultiplayerPDSRequestControlContentWindowMessage("bob-id", 1, pdf.MyPublishedContentWindowData.guid, "bob-id")));
-            var request = session.Find<VRMeeting.PDS.UI.PDSRequestWindowControlUiController>();
-            Press(request, "acceptBtn");
+            VRMeeting.PDS.UI.PDSRequestWindowControlUiController Asked()
+            {
+                PhotonNetwork.NetworkingClient.RpcFrom(bob, UnityEngine.Object.FindObjectOfType<PhotonNetworkManager>().photonView.ViewID, "RpcSynMessage",
+                    (int)NetworkTargets.OTHERS, (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePDSRequestControlContentWindow,
+                    SerializationHelper<VRMeetingMultiplayerPDSRequestControlContentWindowMessage>.SerializeToBytes(
+                        new VRMeetingMultiplayerPDSRequestControlContentWindowMessage("bob-id", 1, pdf.MyPublishedContentWindowData.guid, "bob-id")));
+                return session.Find<VRMeeting.PDS.UI.PDSRequestWindowControlUiController>();
+            }
+            var request = Asked();
+            Press(request, "cancelBtn");
+            session.RunUntil(() => !request.gameObject.activeSelf, "the request rejected", 20000);
+            Assert.False(pdf.MyPublishedContentWindowData.HasCoOwnerId("bob-id"));
+            Press(request = Asked(), "acceptBtn");
             session.RunUntil(() => !request.gameObject.activeSelf, "the request answered", 20000);
             Assert.True(pdf.MyPublishedContentWindowData.HasCoOwnerId("bob-id"), session.Trace());
         }

@@ -403,6 +403,9 @@ namespace VRMeeting
             // (the panel's refresh of the shown window and share of the picked screen, the controller beside the view)
             { "ViewerContentWindowPanelView.refreshButton", new[] { "OnRefreshContentWindowButtonClick" } },
             { "ViewerContentWindowPanelView.browseViewShareButton", new[] { "OnBrowserViewShareButtonClick" } },
+            // (another player's request for the control of my window or model: its cancel rejects it)
+            { "PDSRequestWindowControlUiView.cancelBtn", new[] { "OnRejectBtnClick" } },
+            { "Request3DModelControlUiView.cancelBtn", new[] { "OnRejectBtnClick" } },
             // the placed objects panel's performance info switches (its presenter's: on hides the info, off shows it)
             { "PlacedObjectsPanelView.switchShowingPerfInfoOnBtn", new[] { "OnPerformanceToggleOnClick" } },
             { "PlacedObjectsPanelView.switchShowingPerfInfoOffBtn", new[] { "OnPerformanceToggleOffClick" } },
