@@ -121,6 +121,7 @@ namespace Program.Tests
                 session.Listen<VRMeeting.Events.ViewerMode.ViewerModeControlVRAgendaVisibleEvent>(e => agendaAsked = e.isVisible);
                 MeetingPlatformTests.Click(canvas, "agendaButton");
                 Assert.True(agendaAsked);
+                Assert.Empty(canvas.GetComponentsInChildren<Transform>(true).Where(t => t.name == "AgendaButtonClick"));
                 foreach (string button in new[] { "standSit", "sendLog" })
                 {
                     var pointer = AppSession.Part<UnityEngine.EventSystems.EventTrigger>(canvas, button + "Button");

@@ -844,7 +844,7 @@ namespace VRMeeting
                         // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's; a button that a
                         // field holds is wired as the field is filled, a hover on its object
                         if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, parts, method); continue; }
-                        FieldInfo buttonField = ButtonFields(component, method.Contains("Hover")).FirstOrDefault(field => Holds(field, method));
+                        FieldInfo buttonField = ButtonFields(component, true).FirstOrDefault(field => Holds(field, method));
                         if (buttonField != null && !method.Contains("Hover")) continue;
                         string name = buttonField?.Name ?? Regex.Replace(method.Substring(2), "Hover(Enter|Exit)$", "");
                         // (a hover: on the object that the field holds already, where a view beside was filled first)
