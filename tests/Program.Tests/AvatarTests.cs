@@ -441,6 +441,31 @@ namespace Program.Tests
                 "the heights were not saved", 600);
         }
 
+        // Job 12 on a VIVE Focus 3, my heights measured in my profile (standing 1.66 m, sitting 1.17 m): the app coming back from
+        // the background asks my posture, whose sit button takes my sitting height wherever my head is and closes the menu.
+        [Fact]
+        public void ResumedOnAFocusTheAppAsksThePostureWhoseSitTakesTheSittingHeight()
+        {
+            BootToAvatarSetup("VIVE Focus 3");
+            backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).CustomScene = "PersonalOffice";
+            session.EnterLobby();
+            session.JoinRoom("office-alice", "pw");
+            AppSession.Part<Button>(session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>(), "ClickAvatarIcon").onClick.Invoke();
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(session.Find<VRMeeting.UsersProfile.UserProfilePanelController>(), "calibrateBtn").pressedEvent.Invoke();
+            var menu = session.Find<CalibrationMenuController>();
+            MeasureHeight(menu, 1.66f);
+            MeasureHeight(menu, 1.17f);
+            session.RunUntil(() => menu == null, "the calibration did not end");
+
+            EngineHost.Pause(true);
+            EngineHost.Pause(false);
+            var posture = session.Find<VRMeeting.Menu.PostureMenuController>();
+            VRSystem.instance.HmdManager.CameraHeadObj.transform.localPosition = new Vector3(0f, 1.5f, 0f);
+            AppSession.Part<Button>(posture, "sitButton").onClick.Invoke();
+            Assert.Equal(1.17f, 1.5f + VRSystem.instance.HeightAdjuster.transform.localPosition.y, 2);
+            session.RunUntil(() => posture == null, "the posture menu stayed");
+        }
+
         // Job 12, my profile in my office on a headset: its edit name button opens the name dialog, whose saved name becomes my
         // name; its zoom out and zoom in buttons move the avatar's camera; its change avatar button opens the avatar creator.
         [Fact]

@@ -253,6 +253,12 @@ namespace Program.Tests
             AppSession.Part<UnityEngine.UI.Button>(FindObjectOfType<WaitLoginStateCanvasController>(), "SendLogUIBtnClick").onClick.Invoke();
             Assert.True(FindObjectOfType<SendLogCanvasController>().gameObject.activeInHierarchy, session.Trace());
             Assert.False(settings.gameObject.activeInHierarchy);
+            // whose send, canceled while sending, goes back to the settings
+            var sendLog = FindObjectOfType<SendLogCanvasController>();
+            AppSession.Part<UnityEngine.UI.Button>(sendLog, "SendLogSendBtnClick").onClick.Invoke();
+            AppSession.Part<UnityEngine.UI.Button>(sendLog, "CancelSendingLogButtonClick").onClick.Invoke();
+            Assert.False(sendLog.gameObject.activeInHierarchy);
+            Assert.True(settings.gameObject.activeInHierarchy);
 
             Boot();
             Assert.Equal("ja-JP", PDSSettingsUtils.GetLanguage());
@@ -506,6 +512,10 @@ namespace Program.Tests
             Assert.Contains(lines, l => l.EndsWith("Trace [VRMeetingStateManager::OnEnteringState] InitAppState"));
             Assert.Contains(lines, l => l.EndsWith("Trace [VRMeetingStateManager::OnEnteringState] WaitLoginState"));
             Assert.Contains(lines, l => l.Contains("[SendLogCanvasController::OnEnable]"));
+            // its done goes back to the settings
+            AppSession.Part<UnityEngine.UI.Button>(sendLog, "SendLogDoneButtonClick").onClick.Invoke();
+            Assert.False(sendLog.gameObject.activeInHierarchy);
+            Assert.True(FindObjectOfType<WaitLoginStateSettingCanvasController>().gameObject.activeInHierarchy);
         }
 
         // Job 53 in the room: the settings' help page's Send log opens the upload-log menu, whose record and stop buttons record

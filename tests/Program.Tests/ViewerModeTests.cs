@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Backend;
 using CommonComponent;
 using UnityEngine;
@@ -149,7 +150,18 @@ namespace Program.Tests
                 Assert.Equal(10, moves);
                 Assert.Equal(before, head.position);
 
-                SyncMenuAndDialogTests.LeaveRoom(session);
+                // the leave dialog's overlay cancels it; its "don't show again", ticked, is saved as the leave is confirmed
+                var quit = UnityEngine.Object.FindObjectOfType<ViewerInRoomControlBarController>();
+                System.Func<CommonMessageDlgCanvasController> dialog = () => UnityEngine.Object.FindObjectsOfType<CommonMessageDlgCanvasController>()
+                    .First(d => d.DialogGoal == CommonMessageDlgCanvasController.DlgGoal.NonVrInRoomQuit && d.IsDialogDisplaying);
+                MeetingPlatformTests.Click(quit, "quitButton");
+                MeetingPlatformTests.Click(dialog(), "BlackCanvasClick");
+                Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<CommonMessageDlgCanvasController>(), d => d.IsDialogDisplaying);
+                MeetingPlatformTests.Click(quit, "quitButton");
+                AppSession.Part<UnityEngine.UI.Toggle>(dialog(), "extendCheckToggle").isOn = true;
+                RoomContentTests.Press(dialog(), "confirmBtn");
+                session.RunUntil("DetermineNextRoomState");
+                Assert.Contains(session.Backend.Requests, r => r.Path.EndsWith("setpersonaldata") && Regex.IsMatch(r.Body, "LeaveMeetingDialog\\W+dontShowAgain\\W+true"));
             }
         }
 

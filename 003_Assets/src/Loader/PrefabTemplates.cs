@@ -310,9 +310,10 @@ namespace VRMeeting
             { "OnlineRoomStateCanvasView.switchCameraButton", new[] { "OnCameraButtonClick" } },
             { "OnlineRoomStateCanvasView.contentWindowsButton", new[] { "OnContentWindowIconClick" } },
             { "OnlineRoomStateCanvasView.dressingRoomButton", new[] { "OnEnterExitDressingRoomButtonClick" } },
-            // the viewer's message dialog (the control bar's leave asks in it)
+            // the viewer's message dialog (the control bar's leave asks in it) and its check box
             { "CommonMessageDlgCanvasController.confirmBtn", new[] { "OnConfirmClick" } },
             { "CommonMessageDlgCanvasController.cancelBtn", new[] { "OnCancelClick" } },
+            { "CommonMessageDlgCanvasController.extendCheckToggle", new[] { "OnCheckBoxSelect" } },
             // the roles panel that the users button opens: its close, remove-all-guests and search buttons, and a user's row (private
             // talk, its more menu and the menu's lock dialog, co-owner and kick buttons)
             { "RolesAndPermissionsPanelView.closeBtn", new[] { "OnCloseBtnClick" } },
@@ -492,11 +493,11 @@ namespace VRMeeting
             { "PDSContentWindowRemoteDesktopScreenController", new[] { "OnScreenClick" } },
             { "PDSDesktopViewerPinCodeDlgController", new[] { "OnAccessBtnClick" } },
             // the viewer lobby's options menu (a button an OptionsMenuButtons value, which it passes) and its selfie item, which
-            // opens it, the send-log page's send, the language page's buttons (a headset's), the new lobby's height confirm, avatar
-            // creator's save and calendar's month and today buttons
+            // opens it, the send-log page's send, cancel, done and sending's cancel, the language page's buttons (a headset's), the
+            // new lobby's height confirm, avatar creator's save and calendar's month and today buttons
             { "LoginOptionsMenuController", new[] { "OnButtonClick/5" } },
             { "ViewerSelfieController", new[] { "OnItemClick" } },
-            { "SendLogCanvasController", new[] { "OnSendLogSendBtnClick" } },
+            { "SendLogCanvasController", new[] { "OnSendLogSendBtnClick", "OnSendLogCancelButtonClick", "OnSendLogDoneButtonClick", "OnCancelSendingLogButtonClick" } },
             { "LanguageSelectionStateCanvasController", new[] { "OnEnglishSelected", "OnZhTwSelected", "OnZhCNSelected", "OnFrFrSelected",
                 "OnDeDeSelected", "OnJaJpSelected", "OnKoKRSelected", "OnRuRUSelected", "OnCsCzSelected", "OnDaDkSelected", "OnNlNlSelected",
                 "OnFiFiSelected", "OnItItSelected", "OnNoSelected", "OnPlPlSelected", "OnEsEsSelected", "OnEsLatinoSelected", "OnSvSeSelected" } },
@@ -583,6 +584,8 @@ namespace VRMeeting
             // (the lobby settings canvas's send log, clear dialogs and terms of use)
             { "WaitLoginStateCanvasController", new[] { "OnSendLogUIBtnClick" } },
             { "WaitLoginStateSettingCanvasController", new[] { "OnClearDialogsButtonClick", "OnServiceAgreementTextClick" } },
+            // (the message dialog's overlay behind it, whose click cancels it)
+            { "CommonMessageDlgCanvasController", new[] { "OnBlackCanvasClick" } },
             // (a control bar button's hint text shows while the pointer is on it)
             { "ViewerInRoomControlBarController", new[] {
                 "OnSelfProfileButtonHoverEnter", "OnSelfProfileButtonHoverExit", "OnInRoomUsersButtonHoverEnter",
@@ -604,6 +607,8 @@ namespace VRMeeting
             { "CHSKeyboardController", new[] { "OnCaplocksBtnClicked", "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
             { "VirtualDesktopKeyboardControl", new[] { "OnKeyBoardBtnClicked" } },
             { "ViverseHomeDialog", new[] { "OnCheckBoxClicked", "OnClickURL" } },
+            // (the posture menu, which a headset's coming back asks once the heights are measured: stand or sit)
+            { "PostureMenuController", new[] { "OnStandButtonClicked", "OnSitButtonClicked" } },
             // the dashboard, the send-log canvas, the survival guide, the building switch and the public spaces
             { "SwitchBuildingPanelController", new[] { "OnRefreshBtnClick", "OnOpenSelectOrgBtnClick" } },
             { "VfbNewSelectContainerUiController", new[] { "OnRefreshBtnClick", "OnSettingsBtnClick", "OnSelectOrgConfirmClick" } },
@@ -1129,10 +1134,11 @@ namespace VRMeeting
             return field.FieldType == typeof(Transform) ? (object)holder : list;
         }
 
-        // The field's button (or its object holding a button for each method) on the component's child named after the field.
+        // The field's button (or its object holding a button for each method) on the component's child named after the field (a
+        // dialog's: where its parts sit, PartHolder).
         private static object WiredButtons(Component component, FieldInfo field, string[] methods, Transform root, Parts made)
         {
-            GameObject holder = Child(PartsHolder(component), field.Name);
+            GameObject holder = Child(PartHolder(component, PartsHolder(component), field.Name), field.Name);
             Component target = Target(component, methods[0], root);
             string first = methods[0].Substring(methods[0].IndexOf('.') + 1);
             if (target != null && target.GetType().GetMethod(first, new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
