@@ -429,6 +429,12 @@ namespace Program.Tests
             MeasureHeight(menu, 1.85f);
             var skip = AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(menu, "skipButton");
             Assert.True(skip.gameObject.activeInHierarchy);
+            // while a hand is on the skip button the trigger measures no height
+            var hand = skip.GetComponent<HoverInteractable>();
+            hand.firstHandHoverEnterEvents.Invoke(Hand.RIGHT, new InputInfo());
+            MeasureHeight(menu, 1.17f);
+            Assert.True(skip.gameObject.activeInHierarchy);
+            hand.lastHandHoverExitEvents.Invoke(Hand.RIGHT, new InputInfo());
             skip.pressedEvent.Invoke();
             session.RunUntil(() => menu == null, "the sitting height was not skipped");
             session.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("setpersonaldata") && r.Body.Contains("1.85")), "the standing height was not saved", 600);

@@ -346,6 +346,13 @@ namespace Program.Tests
             Assert.False(letters.gameObject.activeSelf);
             Click(symbols, "GoBackBtnClicked");
             Assert.True(letters.gameObject.activeInHierarchy);
+            // the voice button shows the voice keyboard in its place, and pressed again the letters
+            var keyboard = session.Find<VRMeeting.Menu.KeyboardControlBtnController>();
+            RoomContentTests.Press(keyboard, "voiceBtn");
+            Assert.True(session.Find<VRMeeting.Menu.VOTKeyboardController>().gameObject.activeInHierarchy);
+            Assert.False(letters.gameObject.activeInHierarchy);
+            RoomContentTests.Press(keyboard, "voiceBtn");
+            Assert.True(letters.gameObject.activeInHierarchy);
             foreach (char c in "Bb") letters.OnKeyEnter(c.ToString());
             RoomContentTests.Press(letters, "leftArrowBtnObj");
             letters.OnKeyEnter("o");

@@ -383,6 +383,8 @@ namespace VRMeeting
             { "UserProfilePanelView.vvhEditNameBtn", new[] { "OnEditNameBtnClick" } },
             { "MultiLanguageKeyboardBaseView.leftArrowBtnObj", new[] { "OnMoveCursorPreviousPressed" } },
             { "MultiLanguageKeyboardBaseView.rightArrowBtnObj", new[] { "OnMoveCursorNextPressed" } },
+            // the VR keyboard's voice button: the voice keyboard, and back
+            { "KeyboardControlBtnController.voiceBtn", new[] { "OnVOTBtnClicked" } },
             // the dashboard's settings button (the VR one shown, the viewer's kept hidden)
             { "AltatroDashboardController.settingBtnVR", new[] { "OnClickSettingBtn" } },
             { "AltatroDashboardController.settingBtnVM", new[] { "OnClickSettingBtn" } },
@@ -618,8 +620,10 @@ namespace VRMeeting
         };
 
         // The hit targets that a prefab's inspector wires to a method on a hand's hover, by "ComponentType.fieldName" (a GameObject
-        // field): the event of the object's interactable and the method of the component that it calls. The sync menu's wedges open as
-        // the first hand's laser enters a wedge and close as the last leaves the wedge's expansion area; the 360 panel stays as a hand hovers on it.
+        // field, or a button that PressedMethods wires): each event of the object's interactable and the method that it calls (the
+        // component's, or of the one beside it that has it). The sync menu's wedges open as the first hand's laser enters a wedge
+        // and close as the last leaves the wedge's expansion area; the 360 panel stays as a hand hovers on it; the calibration menu
+        // counts the hands on its buttons (its trigger measures no height while one is on a button).
         public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
         {
             { "PDSWedgeHandler.leftWedgeCollider", new[] { "firstHandHoverEnterEvents", "OpenLeftExpansionArea" } },
@@ -627,6 +631,8 @@ namespace VRMeeting
             { "PDSWedgeHandler.leftExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseLeftExpansionArea" } },
             { "PDSWedgeHandler.rightExpansionHitTarget", new[] { "lastHandHoverExitEvents", "CloseRightExpansionArea" } },
             { "Control360PanelController.panelObj", new[] { "everySingleHandHoverStayEvents", "OnHoverPanel" } },
+            { "CalibrationMenuView.skipButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
+            { "CalibrationMenuView.cancelButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
         };
 
         // The input page's switches: a setting's button and its pressed twin each toggle it through the page's handler (the hand
@@ -872,6 +878,7 @@ namespace VRMeeting
                     if (PressedMethods.TryGetValue(type.Name + "." + field.Name, out string[] fieldMethods) || pressedMethods.Length > 0)
                     {
                         field.SetValue(component, WiredButtons(component, field, fieldMethods ?? pressedMethods, root, made));
+                        Hovers(field.GetValue(component) as GameObject ?? (field.GetValue(component) as Component)?.gameObject, type.Name + "." + field.Name, component, root);
                         continue;
                     }
                     string[] prefabComponents;
@@ -908,7 +915,7 @@ namespace VRMeeting
                     {
                         GameObject child = (parts.Find(field.Name) ?? component.transform.Find(field.Name) ?? root.Find(field.Name))?.gameObject ?? Child(parts, field.Name);
                         child.SetActive(!Hidden(type, component, field));
-                        if (HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered)) HandTarget(child, hovered[0], component, hovered[1]);
+                        Hovers(child, type.Name + "." + field.Name, component, root);
                         field.SetValue(component, child);
                     }
                     else if (named && field.FieldType.IsArray)
@@ -1044,6 +1051,13 @@ namespace VRMeeting
                 return;
             }
             HandTarget(holder, enter ? "firstHandHoverEnterEvents" : "lastHandHoverExitEvents", target, method);
+        }
+
+        // The hand's hovers that HoveredMethods names for the field ("Type.field") on its object.
+        private static void Hovers(GameObject holder, string field, Component component, Transform root)
+        {
+            if (HoveredMethods.TryGetValue(field, out string[] hovered))
+                for (int i = 0; i < hovered.Length; i += 2) HandTarget(holder, hovered[i], Target(component, hovered[i + 1], root), hovered[i + 1]);
         }
 
         // A hand's hit target on the object: its collider, and its interactable's event of that name calling the target's method.
