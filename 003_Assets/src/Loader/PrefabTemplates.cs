@@ -855,7 +855,7 @@ namespace VRMeeting
                         // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's; a button that a
                         // field holds is wired as the field is filled, a hover on its object
                         if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, parts, method); continue; }
-                        FieldInfo buttonField = ButtonFields(component, true).FirstOrDefault(field => Holds(field, method));
+                        FieldInfo buttonField = ButtonFields(component).FirstOrDefault(field => Holds(field, method));
                         if (buttonField != null && !method.Contains("Hover")) continue;
                         string name = buttonField?.Name ?? Regex.Replace(method.Substring(2), "Hover(Enter|Exit)$", "");
                         // (a hover: on the object that the field holds already, where a view beside was filled first)
@@ -1010,13 +1010,13 @@ namespace VRMeeting
                 if (ClickedMethods.TryGetValue(type.Name, out string[] clicked)) foreach (string method in clicked) yield return method;
         }
 
-        // The unset (or all) button fields (an object, a button, a toggle, an interact button) of the component and of those beside it (a view's, its controller's).
-        private static IEnumerable<FieldInfo> ButtonFields(Component component, bool filled = false)
+        // The button fields, set or not (an object, a button, a toggle, an interact button), of the component and of those beside it (a view's, its controller's).
+        private static IEnumerable<FieldInfo> ButtonFields(Component component)
         {
             foreach (Component beside in component.GetComponents<Component>())
                 for (Type type = beside?.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (IsButtonField(field) && (filled || field.GetValue(beside) as UnityEngine.Object == null))
+                        if (IsButtonField(field))
                             yield return field;
         }
 
