@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Backend;
 using CommonComponent;
 using UnityEngine;
@@ -121,6 +122,7 @@ namespace Program.Tests
                 session.Listen<VRMeeting.Events.ViewerMode.ViewerModeControlVRAgendaVisibleEvent>(e => agendaAsked = e.isVisible);
                 MeetingPlatformTests.Click(canvas, "agendaButton");
                 Assert.True(agendaAsked);
+                Assert.Empty(canvas.GetComponentsInChildren<Transform>(true).Where(t => t.name == "AgendaButtonClick"));
                 foreach (string button in new[] { "standSit", "sendLog" })
                 {
                     var pointer = AppSession.Part<UnityEngine.EventSystems.EventTrigger>(canvas, button + "Button");
@@ -148,7 +150,18 @@ namespace Program.Tests
                 Assert.Equal(10, moves);
                 Assert.Equal(before, head.position);
 
-                SyncMenuAndDialogTests.LeaveRoom(session);
+                // the leave dialog's overlay cancels it; its "don't show again", ticked, is saved as the leave is confirmed
+                var quit = UnityEngine.Object.FindObjectOfType<ViewerInRoomControlBarController>();
+                System.Func<CommonMessageDlgCanvasController> dialog = () => UnityEngine.Object.FindObjectsOfType<CommonMessageDlgCanvasController>()
+                    .First(d => d.DialogGoal == CommonMessageDlgCanvasController.DlgGoal.NonVrInRoomQuit && d.IsDialogDisplaying);
+                MeetingPlatformTests.Click(quit, "quitButton");
+                MeetingPlatformTests.Click(dialog(), "BlackCanvasClick");
+                Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<CommonMessageDlgCanvasController>(), d => d.IsDialogDisplaying);
+                MeetingPlatformTests.Click(quit, "quitButton");
+                AppSession.Part<UnityEngine.UI.Toggle>(dialog(), "extendCheckToggle").isOn = true;
+                RoomContentTests.Press(dialog(), "confirmBtn");
+                session.RunUntil("DetermineNextRoomState");
+                Assert.Contains(session.Backend.Requests, r => r.Path.EndsWith("setpersonaldata") && Regex.IsMatch(r.Body, "LeaveMeetingDialog\\W+dontShowAgain\\W+true"));
             }
         }
 

@@ -314,9 +314,10 @@ namespace VRMeeting
             { "OnlineRoomStateCanvasView.switchCameraButton", new[] { "OnCameraButtonClick" } },
             { "OnlineRoomStateCanvasView.contentWindowsButton", new[] { "OnContentWindowIconClick" } },
             { "OnlineRoomStateCanvasView.dressingRoomButton", new[] { "OnEnterExitDressingRoomButtonClick" } },
-            // the viewer's message dialog (the control bar's leave asks in it)
+            // the viewer's message dialog (the control bar's leave asks in it) and its check box
             { "CommonMessageDlgCanvasController.confirmBtn", new[] { "OnConfirmClick" } },
             { "CommonMessageDlgCanvasController.cancelBtn", new[] { "OnCancelClick" } },
+            { "CommonMessageDlgCanvasController.extendCheckToggle", new[] { "OnCheckBoxSelect" } },
             // the roles panel that the users button opens: its close, remove-all-guests and search buttons, and a user's row (private
             // talk, its more menu and the menu's lock dialog, co-owner and kick buttons)
             { "RolesAndPermissionsPanelView.closeBtn", new[] { "OnCloseBtnClick" } },
@@ -386,6 +387,8 @@ namespace VRMeeting
             { "UserProfilePanelView.vvhEditNameBtn", new[] { "OnEditNameBtnClick" } },
             { "MultiLanguageKeyboardBaseView.leftArrowBtnObj", new[] { "OnMoveCursorPreviousPressed" } },
             { "MultiLanguageKeyboardBaseView.rightArrowBtnObj", new[] { "OnMoveCursorNextPressed" } },
+            // the VR keyboard's voice button: the voice keyboard, and back
+            { "KeyboardControlBtnController.voiceBtn", new[] { "OnVOTBtnClicked" } },
             // the dashboard's settings button (the VR one shown, the viewer's kept hidden)
             { "AltatroDashboardController.settingBtnVR", new[] { "OnClickSettingBtn" } },
             { "AltatroDashboardController.settingBtnVM", new[] { "OnClickSettingBtn" } },
@@ -511,11 +514,11 @@ namespace VRMeeting
             { "PDSContentWindowRemoteDesktopScreenController", new[] { "OnScreenClick" } },
             { "PDSDesktopViewerPinCodeDlgController", new[] { "OnAccessBtnClick" } },
             // the viewer lobby's options menu (a button an OptionsMenuButtons value, which it passes) and its selfie item, which
-            // opens it, the send-log page's send, the language page's buttons (a headset's), the new lobby's height confirm, avatar
-            // creator's save and calendar's month and today buttons
+            // opens it, the send-log page's send, cancel, done and sending's cancel, the language page's buttons (a headset's), the
+            // new lobby's height confirm, avatar creator's save and calendar's month and today buttons
             { "LoginOptionsMenuController", new[] { "OnButtonClick/5" } },
             { "ViewerSelfieController", new[] { "OnItemClick" } },
-            { "SendLogCanvasController", new[] { "OnSendLogSendBtnClick" } },
+            { "SendLogCanvasController", new[] { "OnSendLogSendBtnClick", "OnSendLogCancelButtonClick", "OnSendLogDoneButtonClick", "OnCancelSendingLogButtonClick" } },
             { "LanguageSelectionStateCanvasController", new[] { "OnEnglishSelected", "OnZhTwSelected", "OnZhCNSelected", "OnFrFrSelected",
                 "OnDeDeSelected", "OnJaJpSelected", "OnKoKRSelected", "OnRuRUSelected", "OnCsCzSelected", "OnDaDkSelected", "OnNlNlSelected",
                 "OnFiFiSelected", "OnItItSelected", "OnNoSelected", "OnPlPlSelected", "OnEsEsSelected", "OnEsLatinoSelected", "OnSvSeSelected" } },
@@ -621,6 +624,8 @@ namespace VRMeeting
             // (the lobby settings canvas's send log, clear dialogs and terms of use)
             { "WaitLoginStateCanvasController", new[] { "OnSendLogUIBtnClick" } },
             { "WaitLoginStateSettingCanvasController", new[] { "OnClearDialogsButtonClick", "OnServiceAgreementTextClick" } },
+            // (the message dialog's overlay behind it, whose click cancels it)
+            { "CommonMessageDlgCanvasController", new[] { "OnBlackCanvasClick" } },
             // (a control bar button's hint text shows while the pointer is on it)
             { "ViewerInRoomControlBarController", new[] {
                 "OnSelfProfileButtonHoverEnter", "OnSelfProfileButtonHoverExit", "OnInRoomUsersButtonHoverEnter",
@@ -642,6 +647,8 @@ namespace VRMeeting
             { "CHSKeyboardController", new[] { "OnCaplocksBtnClicked", "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
             { "VirtualDesktopKeyboardControl", new[] { "OnKeyBoardBtnClicked" } },
             { "ViverseHomeDialog", new[] { "OnCheckBoxClicked", "OnClickURL" } },
+            // (the posture menu, which a headset's coming back asks once the heights are measured: stand or sit)
+            { "PostureMenuController", new[] { "OnStandButtonClicked", "OnSitButtonClicked" } },
             // the dashboard, the send-log canvas, the survival guide, the building switch and the public spaces
             { "SwitchBuildingPanelController", new[] { "OnRefreshBtnClick", "OnOpenSelectOrgBtnClick" } },
             { "VfbNewSelectContainerUiController", new[] { "OnRefreshBtnClick", "OnSettingsBtnClick", "OnSelectOrgConfirmClick" } },
@@ -653,11 +660,12 @@ namespace VRMeeting
         };
 
         // The hit targets that a prefab's inspector wires to a method on a hand's hover or the laser's press, by "ComponentType.fieldName"
-        // (the field's object): the event of the object's interactable and the method of the component (or of one beside it) that it
+        // (the field's object): each event of the object's interactable and the method of the component (or of one beside it) that it
         // calls (an event and a method each). The sync menu's wedges open as the first hand's laser enters a wedge and close as the
         // last leaves the wedge's expansion area; the 360 panel stays as a hand hovers on it, the 360 picture's bar while a hand is on
         // it; the laser's press on the 360 video's sphere hides the panel; a hand on a web page window's (curved) screen moves its
-        // cursor there and takes the trigger's clicks (the cursor presenter beside it shows the hand's cursor).
+        // cursor there and takes the trigger's clicks (the cursor presenter beside it shows the hand's cursor); the calibration menu
+        // counts the hands on its buttons (its trigger measures no height while one is on a button).
         public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
         {
             { "PDS360ImageSphereObjController.barMesh", new[] { "firstHandHoverEnterEvents", "OnFirstHandHoverEnterBar", "lastHandHoverExitEvents", "OnLastHandHoverExitBar" } },
@@ -670,6 +678,8 @@ namespace VRMeeting
             { "WebViewActionsController.meshCollider", new[] { "everySingleHandHoverEnterEvents", "OnScreenEverySingleHoverEnter", "everySingleHandHoverEnterEvents",
                 "OnEverySingleHandHoverEnterSpecial", "everySingleHandHoverStayEvents", "OnCursorMove", "everySingleHandHoverExitEvents", "OnScreenEverySingleHoverExit",
                 "lastHandHoverExitEvents", "OnLastHandHoverExitForFakeCursor" } },
+            { "CalibrationMenuView.skipButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
+            { "CalibrationMenuView.cancelButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
         };
 
         // The input page's switches: a setting's button and its pressed twin each toggle it through the page's handler (the hand
@@ -898,7 +908,7 @@ namespace VRMeeting
                         // "Method/N": one button an item, with its index; a method named "...Changed" is a toggle's; a button that a
                         // field holds is wired as the field is filled, a hover on its object
                         if (method.Contains("/")) { MenuButtons.Wire(component.gameObject, parts, method); continue; }
-                        FieldInfo buttonField = ButtonFields(component, method.Contains("Hover")).FirstOrDefault(field => Holds(field, method));
+                        FieldInfo buttonField = ButtonFields(component).FirstOrDefault(field => Holds(field, method));
                         if (buttonField != null && !method.Contains("Hover")) continue;
                         string name = buttonField?.Name ?? Regex.Replace(method.Substring(2), "Hover(Enter|Exit|In|Out)$", "");
                         // (a hover: on the object that the field holds already, where a view beside was filled first)
@@ -1060,13 +1070,13 @@ namespace VRMeeting
                 if (ClickedMethods.TryGetValue(type.Name, out string[] clicked)) foreach (string method in clicked) yield return method;
         }
 
-        // The unset (or all) button fields (an object, a button, a toggle, an interact button) of the component and of those beside it (a view's, its controller's).
-        private static IEnumerable<FieldInfo> ButtonFields(Component component, bool filled = false)
+        // The button fields, set or not (an object, a button, a toggle, an interact button), of the component and of those beside it (a view's, its controller's).
+        private static IEnumerable<FieldInfo> ButtonFields(Component component)
         {
             foreach (Component beside in component.GetComponents<Component>())
                 for (Type type = beside?.GetType(); type != null && type.Assembly != typeof(Component).Assembly; type = type.BaseType)
                     foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                        if (IsButtonField(field) && (filled || field.GetValue(beside) as UnityEngine.Object == null))
+                        if (IsButtonField(field))
                             yield return field;
         }
 
@@ -1191,10 +1201,11 @@ namespace VRMeeting
             return field.FieldType == typeof(Transform) ? (object)holder : list;
         }
 
-        // The field's button (or its object holding a button for each method) on the component's child named after the field.
+        // The field's button (or its object holding a button for each method) on the component's child named after the field (a
+        // dialog's: where its parts sit, PartHolder).
         private static object WiredButtons(Component component, FieldInfo field, string[] methods, Transform root, Parts made)
         {
-            GameObject holder = Child(PartsHolder(component), field.Name);
+            GameObject holder = Child(PartHolder(component, PartsHolder(component), field.Name), field.Name);
             Component target = Target(component, methods[0], root);
             string first = methods[0].Substring(methods[0].IndexOf('.') + 1);
             if (target != null && target.GetType().GetMethod(first, new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
