@@ -581,6 +581,7 @@ namespace Program.Tests
             backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).CustomScene = "PersonalOffice";
             string atrium = backend.AddRoom("room-2", "pw2", creator: "alice-id", hostCode: "host-2").Token;
             backend.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2");
+            backend.AddOmcSpace(new JObject { ["space_id"] = atrium, ["name"] = "Atrium", ["photon_ccu"] = 20 });
             backend.AddDynamicSession("alice-id", new JObject
             {
                 ["token"] = atrium, ["roomId"] = "room-2", ["partCode"] = "pw2", ["topic"] = "Standup", ["startTimestamp"] = now - 60, ["endTimestamp"] = now + 300,
