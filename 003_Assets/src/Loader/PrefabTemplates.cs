@@ -495,7 +495,7 @@ namespace VRMeeting
                 "OnServiceAgreementPressed", "OnResetPressed", "OnViewerContactSupportClick" } },
             { "UploadLogMenuController", new[] { "OnSendButtonClicked", "OnCancelSendButtonClicked", "OnStartRecordingButtonClicked", "OnStopRecordingButtonClicked",
                 "OnStartPlayingVoiceLogButtonClicked", "OnStopPlayingVoiceLogButtonClicked", "OnCancelVoiceLogButtonClicked", "OnPrivacyPolicyBtnClicked", "OnFeedbackFormBtnClicked" } },
-            // the legal and usage tracking canvas's disagree and continue, and the VR legal and usage tracking dialogues
+            // the legal and usage tracking canvas's disagree, continue and privacy policy texts, and the VR legal and usage tracking dialogues
             { "LoadPersonalResourceStateCanvasController", new[] { "OnDisagreeClick", "OnAppUsageDialogContinueButtonClick", "OnPrivacyPolicyTextClick",
                 "OnBraribexPrivacyPolicyTextClick" } },
             { "OmniLegalDialogueController", new[] { "OnAgreeButtonClicked", "OnDisagreeButtonClicked" } },
