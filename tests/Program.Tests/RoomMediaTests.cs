@@ -76,7 +76,8 @@ namespace Program.Tests
         // channel with its name and screens; the sync menu's desktop button opens the panel, which lists the PC; the user picks
         // it, types its pin code, picks the second screen of the list, and a virtual desktop window opens and asks the PC to
         // share that screen; the PC answers with the screen's size and sends the screen to the share channel of the video
-        // service, and the window shows it; its keyboard button opens the keyboard.
+        // service, and the window shows it; its keyboard button opens the keyboard; the trigger on its screen clicks the PC's
+        // mouse there (the hand's leaving lets it go).
         [Fact]
         public void VirtualDesktopWindowShowsThePcsScreen()
         {
@@ -96,6 +97,21 @@ namespace Program.Tests
             Assert.Null(UnityEngine.Object.FindObjectsOfType<MultiLanguageKeyboardBaseController>().FirstOrDefault(k => k.gameObject.activeInHierarchy));
             RoomContentTests.Press(window.virtualDesktopKeyboardControl, "keyboardBtn");
             Assert.NotNull(session.Find<MultiLanguageKeyboardBaseController>());
+            // the right hand on the screen's upper left quarter: its trigger takes the PC's mouse, the next one clicks there
+            session.RunUntil(() => session.Logged("[SetUseRemoteDesktop] True"), "the PC's mouse");
+            var screenHit = AppSession.Part<HoverInteractable>(window.virtualDesktopMouseControl, "targetCollider");
+            var onScreen = new InputInfo();
+            onScreen.RightControl.raycastHit = new RaycastHit { textureCoord = new Vector2(0.25f, 0.75f) };
+            screenHit.everySingleHandHoverEnterEvents.Invoke(Hand.RIGHT, onScreen);
+            screenHit.buttonPressEvents.Invoke(Hand.RIGHT, onScreen);
+            session.RunUntil(() => { screenHit.everySingleHandHoverStayEvents.Invoke(Hand.RIGHT, onScreen); return pc.Asked.Contains("MousePos"); }, "the mouse at the PC");
+            VRSystem.instance.RightControllerManager.SetTriggerValue(1f);
+            session.RunUntil(() => { screenHit.everySingleHandHoverStayEvents.Invoke(Hand.RIGHT, onScreen); return pc.Asked.Contains("MouseAction"); }, "the click at the PC");
+            var click = JsonUtility.FromJson<VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.MouseActionMessage>(pc.Asked);
+            Assert.Equal(("Left", "Down", 0.25f, 0.25f), (click.Button, click.Action, click.X, click.Y));
+            screenHit.everySingleHandHoverExitEvents.Invoke(Hand.RIGHT, onScreen);
+            session.RunUntil(() => pc.Asked.Contains("\"Action\":\"Up\""), "the mouse let go at the PC");
+            VRSystem.instance.RightControllerManager.SetTriggerValue(0f);
             Agora.Rtc.RtcChannels.LeaveRemoteUser(share.ChannelName, Pc.Uid);
             pc.Dispose();
         }

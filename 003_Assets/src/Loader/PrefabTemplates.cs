@@ -680,6 +680,10 @@ namespace VRMeeting
                 "lastHandHoverExitEvents", "OnLastHandHoverExitForFakeCursor" } },
             { "CalibrationMenuView.skipButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
             { "CalibrationMenuView.cancelButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
+            // the virtual desktop window's screen: a hand on it moves the PC's mouse there, its trigger takes the mouse and clicks
+            { "VirtualDesktopMouseControl.targetCollider", new[] { "buttonPressDownEvents", "OnTriggerPressDown", "buttonPressEvents", "OnTriggerPressed",
+                "buttonPressUpEvents", "OnTriggerPresseUp", "everySingleHandHoverEnterEvents", "OnLaserPointerEnter", "everySingleHandHoverStayEvents",
+                "OnLaserPointerStay", "everySingleHandHoverExitEvents", "OnLaserPointerLeave" } },
         };
 
         // The input page's switches: a setting's button and its pressed twin each toggle it through the page's handler (the hand
