@@ -336,12 +336,16 @@ namespace Program.Tests
         // Jobs 39 and 40 on a headset: the sync menu's host control wedge opens the roles panel, whose search field opens the VR
         // keyboard: its caps lock shows the upper case keys, its symbols key the symbols keyboard, whose go back returns to the
         // letters; the name typed (its cursor arrow back before the last letter) and searched leaves only Bob's row; the placed
-        // objects button closes the panel.
+        // objects button closes the panel. With Pinyin turned on in the settings' language page, the search field opened again,
+        // the keyboard's language button shows the Pinyin keyboard: the Pinyin typed is a candidate (its word list is blank), pressed it is typed.
         [Fact]
         public void RolesPanelsSearchFieldTypesOnTheVrKeyboard()
         {
             session = SyncMenuAndDialogTests.EnterRoom(backend = new BackendServer(), "VIVE Focus 3");
             BobJoins();
+            SyncMenuAndDialogTests.Press(SyncMenuAndDialogTests.OpenSyncMenu(session), "settingButton");
+            RoomContentTests.Press(session.Find<VRMeeting.Menu.PDSGlobalSettingsMenuController>(), "languageSettingsButton");
+            Click(session.Find<VRMeeting.Menu.PDSLanguageSettingsMenuController>(), "KeyboardPinyinPressed");
             SyncMenuAndDialogTests.PressWedge(SyncMenuAndDialogTests.OpenSyncMenu(session).GetComponentInChildren<VRMeeting.SyncMenu.Panel.PDSHostControlPanelButtonMenuController>());
             var panel = session.Find<RolesAndPermissionsPanelController>();
             Click(panel, "SearchTextFieldPress");
@@ -365,6 +369,15 @@ namespace Program.Tests
             letters.OnKeyEnter("o");
             RoomContentTests.Press(panel, "searchBtn");
             session.RunUntil(() => panel.GetComponentsInChildren<RolesAndPermissionsUserItemCtrl>().Select(r => r.CurrentUserId).SequenceEqual(new[] { "bob-id" }), "Bob not found");
+            Click(panel, "SearchTextFieldPress");
+            RoomContentTests.Press(keyboard, "changeLanguageBtn");
+            var pinyin = session.Find<VRMeeting.Menu.CHSKeyboardController>();
+            foreach (char c in "ni") pinyin.OnPhoneticSymbolKeyEnter(c.ToString());
+            var candidate = AppSession.Part<TMPro.TextMeshProUGUI>(pinyin, "SelectText0");
+            Assert.Equal("ni", candidate.text);
+            Click(pinyin, "SelectText0");
+            Assert.Equal("bobni", pinyin.GetCurrentText());
+            Assert.False(candidate.gameObject.activeSelf);
 
             Click(panel, "PlacedObjectBtnClick");
             session.RunUntil(() => panel == null || !panel.gameObject.activeInHierarchy, "the roles panel stays open");

@@ -638,6 +638,14 @@ namespace Program.Tests
             Assert.Equal("check the budget", backend.GetAnnotations(RoomToken)[0]);
 
             var note = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.Tool.Annotation.PDSNewAnnotationMenuController>();
+            // a hand on the published note's background shows its buttons; the hand gone, they hide a while later
+            var background = AppSession.Part<HoverInteractable>(note.MenuView, "backgroundGo");
+            var buttons = AppSession.Part<GameObject>(note.MenuView, "buttonsRoot");
+            background.everySingleHandHoverEnterEvents.Invoke(Hand.RIGHT, new InputInfo());
+            background.everySingleHandHoverStayEvents.Invoke(Hand.RIGHT, new InputInfo());
+            Assert.True(buttons.activeSelf);
+            background.everySingleHandHoverExitEvents.Invoke(Hand.RIGHT, new InputInfo());
+            session.RunUntil(() => !buttons.activeSelf, "the note's buttons stay", 1000);
             MeetingPlatformTests.Click(note, "UploadBtnClick");
             session.RunUntil(() => backend.GetFiles("alice-id").Any(name => name.EndsWith(".txt")), "the note uploaded as a text file", 20000);
             session.RunUntil(() => PhotonNetwork.NetworkingClient.SentRpcs.Any(rpc => rpc.Value.Length > 2

@@ -169,6 +169,8 @@ namespace VRMeeting
             // a list's icons: a blank one for each type it shows (the viewer's content window item's, the placed objects panel's)
             { "ViewerContentWindowItemView.contentIconTextures", Enum.GetNames(typeof(NoneVR.UICanvas.ContentItemType)).Where(type => type != "Size").ToArray() },
             { "PlacedObjectsPanelView.icons", Enum.GetNames(typeof(PlacedObjects.PlacedObjectType)) },
+            // the Chinese keyboards' candidate bar: its candidates' labels, each on its own button (ClickedMethods)
+            { "SelectTextBoxController.selectTexts", Enumerable.Range(0, 11).Select(i => "SelectText" + i).ToArray() },
             // a transform manipulator's move planes, one for each (MovePlane)
             { "PDSTransformManipulater.movePlaneTransforms", Enum.GetNames(typeof(PDS.UI.MovePlane)) },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
@@ -389,6 +391,8 @@ namespace VRMeeting
             { "MultiLanguageKeyboardBaseView.rightArrowBtnObj", new[] { "OnMoveCursorNextPressed" } },
             // the VR keyboard's voice button: the voice keyboard, and back
             { "KeyboardControlBtnController.voiceBtn", new[] { "OnVOTBtnClicked" } },
+            // (its language button: the next keyboard language that the settings' language page turned on)
+            { "KeyboardControlBtnController.changeLanguageBtn", new[] { "OnLanguageSelectIconClicked" } },
             // the dashboard's settings button (the VR one shown, the viewer's kept hidden)
             { "AltatroDashboardController.settingBtnVR", new[] { "OnClickSettingBtn" } },
             { "AltatroDashboardController.settingBtnVM", new[] { "OnClickSettingBtn" } },
@@ -645,6 +649,8 @@ namespace VRMeeting
             { "UmlautKeyboardController", new[] { "OnCaplocksBtnClicked", "OnGoBackBtnClicked" } },
             { "CHTKeyboardController", new[] { "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
             { "CHSKeyboardController", new[] { "OnCaplocksBtnClicked", "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
+            // (the Chinese keyboards' candidate bar: a candidate's button types it)
+            { "SelectTextBoxController", new[] { "OnSelectTextClicked/11" } },
             { "VirtualDesktopKeyboardControl", new[] { "OnKeyBoardBtnClicked" } },
             { "ViverseHomeDialog", new[] { "OnCheckBoxClicked", "OnClickURL" } },
             // (the posture menu, which a headset's coming back asks once the heights are measured: stand or sit)
@@ -680,6 +686,9 @@ namespace VRMeeting
                 "lastHandHoverExitEvents", "OnLastHandHoverExitForFakeCursor" } },
             { "CalibrationMenuView.skipButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
             { "CalibrationMenuView.cancelButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
+            // a note's background: each hand on it shows the published note's buttons (and moves the dragging cursor), the last leaving hides them a while later
+            { "NORVATECNewAnnotationMenuView.backgroundGo", new[] { "everySingleHandHoverEnterEvents", "OnSingleHandHoverEnter", "everySingleHandHoverStayEvents",
+                "OnSingleHandHoverStay", "everySingleHandHoverStayEvents", "OnSingleHandHoverStayForDraggingCursor", "everySingleHandHoverExitEvents", "OnSingleHandHoverExit" } },
         };
 
         // The input page's switches: a setting's button and its pressed twin each toggle it through the page's handler (the hand
