@@ -374,7 +374,7 @@ namespace Program.Tests
             var pinyin = session.Find<VRMeeting.Menu.CHSKeyboardController>();
             foreach (char c in "ni") pinyin.OnPhoneticSymbolKeyEnter(c.ToString());
             var candidate = AppSession.Part<TMPro.TextMeshProUGUI>(pinyin, "SelectText0");
-            Assert.Equal("ni", candidate.text);
+            Assert.True(candidate.text == "ni" && candidate.gameObject.activeInHierarchy);
             Click(pinyin, "SelectText0");
             Assert.Equal("bobni", pinyin.GetCurrentText());
             Assert.False(candidate.gameObject.activeSelf);

@@ -511,7 +511,8 @@ namespace VRMeeting
 
             public class KeyboardPrefabs : PrefabsBase
             {
-                public GameObject uiKeyboardV3Prefab => Get(nameof(uiKeyboardV3Prefab), "MultiLanguageKeyboardController");
+                // (the Chinese keyboards' candidate bar on a part of its own, shown with either keyboard)
+                public GameObject uiKeyboardV3Prefab => Get(nameof(uiKeyboardV3Prefab), "MultiLanguageKeyboardController", "selectTextBox/SelectTextBoxController");
             }
 
             public class IndicatorPrefabs : PrefabsBase
