@@ -47,6 +47,9 @@ namespace Program.Tests
             // Viewer mode turns the controllers' input off for the whole app (a static switch, also as the last run's objects
             // go); a fresh start has it on.
             IInputManager.DisableInput(false);
+            // A 360 picture sets the viewer's camera zoom for the whole app (a static; at 0 the view turns back as the keys
+            // turn it); a fresh start has none.
+            NoneVRPlayerUtils.ResetViewerCameraZoomDeltaRatio();
             // The arguments the app is started with (-NewLobby, a room's -roomid=… -guestcode=…), and its flow as a new process has it.
             ExtendArgumentUtils.LoadArguments(args);
             VRMeetingAppFlowSupportingData.IsDirectlyPersonalOffice = VRMeetingAppFlowSupportingData.IsErrorBackToLobby = false;

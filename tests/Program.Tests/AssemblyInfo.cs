@@ -9,6 +9,19 @@ using Xunit.Abstractions;
 
 namespace Program.Tests
 {
+    // A test run keeps the app's saved data (its settings, the backend addresses each boot writes) in a fresh folder of its
+    // own, as a new device has it: a run beside it (the start, another test run) writes its own backend's addresses.
+    internal static class DataFolder
+    {
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Fresh()
+        {
+            string folder = System.IO.Directory.CreateTempSubdirectory("pdata-").FullName;
+            System.Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", folder);
+            System.AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { System.IO.Directory.Delete(folder, true); } catch (System.IO.IOException) { } };
+        }
+    }
+
     // The tests that boot the whole app leave its singletons' static state behind (input switched off in viewer
     // mode, listeners of the boot scene), so they run after the others, each class in name order.
     public class BootingTestsLast : ITestCollectionOrderer
