@@ -929,8 +929,8 @@ namespace VRMeeting
                         GameObject holder = (held as Component)?.gameObject ?? held as GameObject ?? Child(PartHolder(component, parts, name), name);
                         if (method.Contains("Hover")) Hovered(holder, component, method, root);
                         else if (method.EndsWith("Changed")) Toggled(holder.GetComponent<UnityEngine.UI.Toggle>() ?? holder.AddComponent<UnityEngine.UI.Toggle>(), component, method);
-                        else if (Target(component, method, root)?.GetType().GetMethod(method, new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
-                            HandTarget(holder, nameof(CommonComponent.HoverInteractable.buttonPressDownEvents), Target(component, method, root), method);
+                        else if (Target(component, method, root) is Component pressed && TakesHand(pressed, method))
+                            HandTarget(holder, nameof(CommonComponent.HoverInteractable.buttonPressDownEvents), pressed, method);
                         else ClickButton(holder, component, method, root);
                     }
                 }
@@ -1133,6 +1133,12 @@ namespace VRMeeting
             if (holder.GetComponent<Collider>() == null) holder.AddComponent<BoxCollider>();
         }
 
+        // Whether the target's method takes the hand's input: the laser's press on a hit target calls it.
+        private static bool TakesHand(Component target, string method)
+        {
+            return target?.GetType().GetMethod(method, new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null;
+        }
+
         // Whether the template is a 2D UI (a canvas, a UI object, a viewer's canvas), whose buttons are UI buttons and hovers the pointer's.
         private static bool IsUI(Transform root, Component component)
         {
@@ -1221,7 +1227,7 @@ namespace VRMeeting
             GameObject holder = Child(PartHolder(component, PartsHolder(component), field.Name), field.Name);
             Component target = Target(component, methods[0], root);
             string first = methods[0].Substring(methods[0].IndexOf('.') + 1);
-            if (target != null && target.GetType().GetMethod(first, new[] { typeof(CommonComponent.Hand), typeof(CommonComponent.InputInfo) }) != null)
+            if (TakesHand(target, first))
             {
                 // a hit target: the collider that the laser pointer hits, whose interactable's press calls the method
                 var hit = HitTarget(holder, nameof(CommonComponent.HoverInteractable.buttonPressDownEvents), target, first);
