@@ -347,8 +347,8 @@ namespace Program.Tests
         // Job 49: the settings menu's general page picks the high visual quality in its drop-down (whose button opens and closes
         // its list): the engine's quality level
         // is set and the choice is saved with the account's data; so is hiding the name cards, picked in theirs. Its switches:
-        // asking before leaving (on) and the chair reminder each turn off by their pressed buttons, the name card's "always"
-        // button shows the cards again.
+        // asking before leaving (on), the chair reminder, hand tracking and the Pod each turn off by their pressed buttons, the
+        // name card's "always" button shows the cards again.
         [Fact]
         public void RoomSettingsGeneralPagePicksAVisualQualityAndSetsIt()
         {
@@ -372,15 +372,18 @@ namespace Program.Tests
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"visualQuality\":2")
                 && backend.GetPersonalData("mia-id").Contains("\"nameplateCard\":2"), "the visual quality and name card were not saved");
 
-            foreach (string button in new[] { "alwaysAskWhenLeaveMeetingButtonPressed", "virtualChairSafetyReminderButtonPressed", "nameplateCardAlwaysDisplayButton" })
+            foreach (string button in new[] { "alwaysAskWhenLeaveMeetingButtonPressed", "virtualChairSafetyReminderButtonPressed", "nameplateCardAlwaysDisplayButton",
+                "handTrackingButtonPressed", "podButtonPressed" })
                 AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(general, button).OnPressDown(Hand.RIGHT, new InputInfo());
             EngineHost.RunFrames(2);
 
             Assert.False(PDSSettingsUtils.GetAlwaysAskWhenLeaveMeeting());
             Assert.False(PDSSettingsUtils.GetAlwaysAskChairDisclaimer());
             Assert.True(AppSession.Part<GameObject>(general, "alwaysAskWhenLeaveMeetingButton").activeSelf);
+            Assert.True(AppSession.Part<GameObject>(general, "handTrackingButton").activeSelf && AppSession.Part<GameObject>(general, "podButton").activeSelf);
             Assert.Equal(NameCardController.VisibilityMode.AlwaysShow, PDSSettingsUtils.GetNameplateCard());
-            session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"nameplateCard\":0"), "the name card was not saved");
+            session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("\"nameplateCard\":0") && backend.GetPersonalData("mia-id").Contains("\"handTracking\":false")
+                && backend.GetPersonalData("mia-id").Contains("\"pod\":false"), "the name card, hand tracking and Pod were not saved");
         }
 
         // Job 49 in a viewer room: the room canvas's settings button opens its settings panel, whose help tab shows the help

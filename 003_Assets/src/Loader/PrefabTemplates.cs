@@ -442,6 +442,11 @@ namespace VRMeeting
             { "PDSGeneralSettingsMenuView.virtualChairSafetyReminderButtonPressed", new[] { "OnFakeChairReminderPressed" } },
             { "PDSGeneralSettingsMenuView.nameplateCardAlwaysDisplayButton", new[] { "OnNameplateCardAlwaysShowPressed" } },
             { "PDSGeneralSettingsMenuView.nameplateCardAlwaysDisplayPressedButton", new[] { "OnNameplateCardAlwaysShowPressed" } },
+            // (the hand tracking's and the Pod's, whose handlers are spelt OnHandTrackingressed and OnPodressed)
+            { "PDSGeneralSettingsMenuView.handTrackingButton", new[] { "OnHandTrackingressed" } },
+            { "PDSGeneralSettingsMenuView.handTrackingButtonPressed", new[] { "OnHandTrackingressed" } },
+            { "PDSGeneralSettingsMenuView.podButton", new[] { "OnPodressed" } },
+            { "PDSGeneralSettingsMenuView.podButtonPressed", new[] { "OnPodressed" } },
             { "PDSAudioSettingsMenuView.muteStatusButton", new[] { "OnEnvironmentSoundMutePressed" } },
             { "PDSAudioSettingsMenuView.unmuteStatusButton", new[] { "OnEnvironmentSoundUnmutePressed" } },
             { "PDSAudioSettingsMenuView.agc", new[] { "OnAGCToggled" } },
