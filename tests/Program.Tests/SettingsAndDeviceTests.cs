@@ -152,7 +152,8 @@ namespace Program.Tests
 
         // Job 50: in a VR room the survival guide runs to its end as the user takes its steps: its opening dialog confirmed,
         // the sync menu opened with the controller's menu button (its wedges highlighted), a tool and a panel picked there;
-        // the guide is then kept as passed in the account's saved data on the server.
+        // the guide is then kept as passed in the account's saved data on the server. The settings help page's guided tutorial
+        // button (the sync menu's settings) sets it to run again and turns itself off.
         [Fact]
         public void SurvivalGuideRunsToItsEndInAVRRoom()
         {
@@ -172,6 +173,16 @@ namespace Program.Tests
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("\"SurvivalGuideTutorialPassed\":true"), "the guide was not kept as passed");
             Assert.Contains(session.LogLines(logged), l => l.Contains("[TutorialDevice::StopCurrentTutorial] Survival Guide - Sync Menu Tutorial"));
             Assert.False(session.LogLines(logged).Any(l => l.StartsWith("Exception")), session.Trace());
+
+            SyncMenuAndDialogTests.Press(SyncMenuAndDialogTests.OpenSyncMenu(session), "settingButton");
+            session.RunUntil(() => FindObjectOfType<PDSGlobalSettingsMenuController>() != null, "the settings did not open");
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(FindObjectOfType<PDSGlobalSettingsMenuController>(), "helpSettingsButton").OnPressDown(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(2);
+            var guided = AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(FindObjectOfType<PDSHelpSettingsMenuController>(), "guidedTutorialButton");
+            Assert.True(guided.IsEnable);
+            guided.OnPressDown(Hand.RIGHT, new InputInfo());
+            Assert.False(guided.IsEnable);
+            Assert.False(PDSSettingsUtils.GetSurvivalGuideTutorialPassed());
         }
 
         // Job 54: with an MR headset the user's room of an AR scene is an MR room with all its devices, whose MR guide runs:

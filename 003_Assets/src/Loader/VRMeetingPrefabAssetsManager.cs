@@ -341,6 +341,9 @@ namespace VRMeeting
                             var caption = new GameObject("Label");
                             caption.transform.SetParent(powerSave.transform, false);
                             powerSave.captionText = caption.AddComponent<TMPro.TextMeshProUGUI>();
+                            // the help page's guided tutorial button, which the page turns on and off, is its wired button's own
+                            var help = template.GetComponentInChildren<Menu.PDSHelpSettingsMenuView>(true);
+                            SetSerialized(help, "guidedTutorialInteractButton", help.transform.Find("guidedTutorialButton").GetComponent<Menu.InteractionMenu.InteractButton>());
                         }
                         return template;
                     }
