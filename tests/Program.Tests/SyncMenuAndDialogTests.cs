@@ -250,6 +250,29 @@ namespace Program.Tests
             }
         }
 
+        // On a headset (where the friend graph is on) the sync menu's user status button shows my status, its hint text and its
+        // icon; pressing it opens the status menu, which closes the wedges, and pressing it again closes the menu.
+        [Fact]
+        public void SyncMenuUserStatusButtonShowsMyStatusAndOpensAndClosesTheStatusMenu()
+        {
+            AddressBookUtils.IsSupportFriendGraph = true;
+            using (var session = EnterRoom(new BackendServer(), "VIVE Focus 3"))
+            {
+                var menu = OpenSyncMenu(session);
+                var status = AppSession.Part<VRMeeting.SyncMenu.CentralFunction.PDSUserStatusFunction>(menu, "userStatusWedgeButton");
+                Assert.True(status.gameObject.activeInHierarchy);
+                Assert.Equal("Online", AppSession.Part<TMPro.TextMeshProUGUI>(status, "hintText").text);
+                Assert.Equal(new[] { true, false, false, false, false }, new[] { "onlineIcon", "beRightBackIcon", "busyIcon", "doNotDisturbIcon", "offlineIcon" }
+                    .Select(icon => AppSession.Part<GameObject>(status, icon).activeSelf));
+                var statusMenu = AppSession.Part<GameObject>(status, "statusMenuRoot");
+                Press(menu, "userStatusWedgeButton");
+                Assert.True(statusMenu.activeSelf);
+                Assert.True(session.Logged("[PDSWedgeHandler::OnStatusMenuOpenedEvent][Leave]"));
+                Press(menu, "userStatusWedgeButton");
+                Assert.False(statusMenu.activeSelf);
+            }
+        }
+
         // When the platform has no signed-in account the sign-in fails and its dialog opens with its texts; "Got it" signs
         // out and takes the app on to choosing the next room.
         [Fact]

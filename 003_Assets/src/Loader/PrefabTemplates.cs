@@ -101,6 +101,8 @@ namespace VRMeeting
             { "PDSGlobalSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
             { "PDSHelpSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
             { "PDSSyncMenuPocDevice.optionButtonPrefab", new[] { "PDSFloatingOptionButtonController" } },
+            // (the user status wedge's indicator icons, one a status)
+            { "PDSUserStatusFunction.statusIndicatorIcons", new[] { "onlineIcon", "beRightBackIcon", "busyIcon", "doNotDisturbIcon", "offlineIcon" } },
             // The sync menu: the panel and tool buttons of its wings, each with its own view.
             { "PDSSyncMenuPocDevice.syncMenuPrefab", new[] { "PDSSyncMenuController",
                 "File/PDSFilePanelButtonMenuController",
@@ -125,6 +127,8 @@ namespace VRMeeting
                 "imageClick/UnityEngine.RectTransform", "imageDisabled/UnityEngine.RectTransform",
                 "Signout/PDSSignoutFunction",
                 "Leave/PDSLeaveMeetingFunction",
+                // the user status wedge's button (shown where the friend graph is on)
+                "userStatusWedgeButton/PDSUserStatusFunction",
                 // the wedges' opening and closing
                 "PDSWedgeHandler" } },
             { "ParticipantInfoDevice.keyboardNotificationPrefab", new[] { "KeyboardInfoNotificationController" } },
@@ -271,6 +275,7 @@ namespace VRMeeting
             { "PDSUserGuideFunction.userGuideButton", new[] { "ShowUserGuide" } },
             { "PDSSignoutFunction.signout", new[] { "Signout" } },
             { "PDSLeaveMeetingFunction.leaveBtn", new[] { "LeaveCurrentMeeting" } },
+            { "PDSWedgeHandler.userStatusWedgeButton", new[] { "OpenUserStatusMenu" } },
             // a visible group's item in the placed objects panel's drop-down list
             { "GroupDropDownItem.interactButton", new[] { "OnVisibleGroupItemClicked" } },
             // a file's preview in the file browser: open, and for a 360 movie open as 360
@@ -796,8 +801,8 @@ namespace VRMeeting
             // the sync menu's wedges: a panel's or a tool's selected board and prohibited mark
             "PDSIPanelButtonMenuView.selectedBoard", "PDSIPanelButtonMenuView.prohibitedMark",
             "PDSIToolButtonMenuView.selectedBoard", "PDSIToolButtonMenuView.prohibitedMark",
-            // the sync menu's expansion areas, shown as their wedge opens
-            "PDSWedgeHandler.leftExpansionHitTarget", "PDSWedgeHandler.rightExpansionHitTarget",
+            // the sync menu's expansion areas, shown as their wedge opens, and its user status menu, which the status wedge's button opens
+            "PDSWedgeHandler.leftExpansionHitTarget", "PDSWedgeHandler.rightExpansionHitTarget", "PDSUserStatusFunction.statusMenuRoot",
             // the viewer's mute lock, shown as a lock arrives, and the lobby's options menu, which the selfie's button opens
             "ViewerInRoomControlBarView.lockMicIconObject", "LoginOptionsMenuController.uiRoot",
             // the address book contact list's sort menu, which its options button opens
