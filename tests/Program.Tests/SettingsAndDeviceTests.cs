@@ -543,6 +543,11 @@ namespace Program.Tests
             AppSession.Part<UnityEngine.UI.Button>(sendLog, "SendLogDoneButtonClick").onClick.Invoke();
             Assert.False(sendLog.gameObject.activeInHierarchy);
             Assert.True(FindObjectOfType<WaitLoginStateSettingCanvasController>().gameObject.activeInHierarchy);
+            // sent again from there, the sending page's cancel pressed at once goes back to the settings
+            AppSession.Part<UnityEngine.UI.Button>(FindObjectOfType<WaitLoginStateCanvasController>(), "SendLogUIBtnClick").onClick.Invoke();
+            AppSession.Part<UnityEngine.UI.Button>(sendLog, "SendLogSendBtnClick").onClick.Invoke();
+            AppSession.Part<UnityEngine.UI.Button>(sendLog, "CancelSendingLogButtonClick").onClick.Invoke();
+            Assert.True(FindObjectOfType<WaitLoginStateSettingCanvasController>().gameObject.activeInHierarchy);
         }
 
         // Job 53 in the room: the settings' help page's Send log opens the upload-log menu, whose record and stop buttons record

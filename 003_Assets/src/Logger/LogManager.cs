@@ -514,6 +514,7 @@ namespace CommonComponent.LogManager
                         finally
                         {
                             uploadLogCancellationTokenSource.Dispose();
+                            uploadLogCancellationTokenSource = null;
                         }
                     });
                 }
