@@ -263,8 +263,8 @@ namespace Program.Tests
 
         // Job 24: in the room the user invites another player to private talk from the roles panel (the control bar's users
         // button, the player's row and the dialog's confirm, whose buttons show only while it is open); the other player's client
-        // accepts through the room, which starts the talk; the private talk menu's hold and resume buttons hold it and take it up
-        // again, its minimum button shows its small view, and its cancel button ends it.
+        // accepts through the room, which starts the talk; the private talk menu sits on the room canvas, its hold and resume
+        // buttons hold it and take it up again, its minimum button shows its small view, and its cancel button ends it.
         [Fact]
         public void PrivateTalkInviteAcceptedStartsTheTalkAndClosingEndsIt()
         {
@@ -295,6 +295,7 @@ namespace Program.Tests
 
             // the menu's hold and resume buttons hold the talk and take it up again; its minimum button shows its small view
             var menu = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPrivateTalkMenuController>();
+            Assert.NotNull(menu.GetComponentInParent<VRMeeting.NoneVR.UICanvas.OnlineRoomStateCanvasController>());
             C(menu, "HoldButtonClicked");
             Assert.True(menu.IsHolding);
             Assert.Equal("HoldPrivateTalk", menu.Status.ToString());

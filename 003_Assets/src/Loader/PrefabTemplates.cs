@@ -84,6 +84,7 @@ namespace VRMeeting
             { "AltatroCalendarController.listMonthlyItem", new[] { "AltatroCalendarMonthlyItemView" } },
             { "AltatroCalendarMonthlySmallController.listDay", new[] { "VfbSingleCalendarDayController" } },
             { "NewlobbyPersonalSpaceSelectController.customScenePrefab", new[] { "SceneItemController" } },
+            { "OnlineRoomStateCanvasController.viewerPrivateTalkMenuPrefab", new[] { "ViewerPrivateTalkMenuView", "ViewerPrivateTalkMenuController" } },
             { "PDSAboutSettingsMenuController.regulatoryPrefab", new[] { "PDSSettingsRegulatoryInfoMenuController" } },
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
             { "PDSContentWebpageBookmarksController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
