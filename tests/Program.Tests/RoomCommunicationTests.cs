@@ -68,12 +68,14 @@ namespace Program.Tests
             using var app = new CommunicateApp(null);
             app.IntoRoom();
             ViewerModeTests.SkipTutorial(app.Session);
+            int logged = app.Session.LogLines().Count;
             C(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "textChatButton");
             C(UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.Tutorial.ViewerVfbTutorialPanelGeneralController>().Single(d => d.IsUiVisible), "ConfirmButtonClick");
             PDSPanelAddressBookController panel = null;
             app.Session.RunUntil(() => (panel = UnityEngine.Object.FindObjectOfType<PDSPanelAddressBookController>()) != null, "the address book panel did not open");
             Assert.False(AddressBookUtils.IsSupportFriendGraph);
             Assert.False(VRMeetingAddressBookDataManager.instance.IsCurrentFriendGraphAccountValid());
+            Assert.DoesNotContain(app.Session.LogLines(logged), l => l.StartsWith("Exception"));
 
             var contacts = panel.GetComponentInChildren<AddressBookContactListController>(true);
             var sortMenu = AppSession.Part<GameObject>(contacts, "statusOptionsMenu");

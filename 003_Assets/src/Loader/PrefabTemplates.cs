@@ -35,6 +35,11 @@ namespace VRMeeting
             { "AddressBookDetailAreaView.rsrVerticalListItemPrefab", new[] { "AddressBookExampleListItemView" } },
             { "AddressBookDetailAreaView.timeLinePrefab", new[] { "TextMeshProUGUI" } },
             { "AddressBookDetailAreaView.userLabelItemPrefab", new[] { "AddressBookUserContactFriendItemLController" } },
+            // the address book's dialogs, each on its own object with its own view (the wait dialog's with and without its button)
+            { "AddressBookDialogManager.addressBookWaitDialogController", new[] { "AddressBookWaitDialogController" } },
+            { "AddressBookDialogManager.addressBookWaitDialogControllerNoButton", new[] { "AddressBookWaitDialogController" } },
+            { "AddressBookDialogManager.addressBookEditChatNameDialogController", new[] { "VRMeeting.PDS.UI.Panel.VFB.AddressBookEditChatNameDialogController" } },
+            { "AddressBookDialogManager.addressBookChatPrivateTalkDialogController", new[] { "AddressBookChatPrivateTalkDialogController" } },
             { "AddressBookGlobalSearchListView.contactItemPrefab", new[] { "VRMeeting.PDS.UI.Panel.AddressBookContactItemController", "VRMeeting.PDS.UI.Panel.AddressBookContactItemView" } },
             { "AddressBookGlobalSearchListView.contactItemPrefabW", new[] { "VRMeeting.PDS.UI.Panel.AddressBookContactItemController", "VRMeeting.PDS.UI.Panel.AddressBookContactItemView" } },
             { "AddressBookPendingRequestListView.contactItemPrefab", new[] { "AddressBookContactItemView" } },
@@ -806,8 +811,10 @@ namespace VRMeeting
             "PDSWedgeHandler.leftExpansionHitTarget", "PDSWedgeHandler.rightExpansionHitTarget", "PDSUserStatusFunction.statusMenuRoot",
             // the viewer's mute lock, shown as a lock arrives, and the lobby's options menu, which the selfie's button opens
             "ViewerInRoomControlBarView.lockMicIconObject", "LoginOptionsMenuController.uiRoot",
-            // the address book contact list's sort menu, which its options button opens
-            "AddressBookContactListView.statusOptionsMenu",
+            // the address book contact list's sort menu, which its options button opens, and the address book's dialogs
+            "AddressBookContactListView.statusOptionsMenu", "AddressBookDialogManager.addressBookWaitDialogController",
+            "AddressBookDialogManager.addressBookWaitDialogControllerNoButton", "AddressBookDialogManager.addressBookEditChatNameDialogController",
+            "AddressBookDialogManager.addressBookChatPrivateTalkDialogController",
             // the create-session ui's calendar, shown by its date bars
             "VfbDynamicSessionUiView.calendarRoot",
             // the viewer settings panel, which the room canvas's settings button opens, and its dialog, shown as a page asks (a reset)
@@ -1027,8 +1034,9 @@ namespace VRMeeting
                     }
                     else if (named && typeof(Component).IsAssignableFrom(field.FieldType))
                     {
-                        // a unit inside the prefab that the code clones (a list's item), with parts of its own
+                        // a unit inside the prefab that the code clones (a list's item), with parts of its own (a dialog: hidden until shown)
                         field.SetValue(component, Unit(root, field.Name, prefabComponents).GetComponent(field.FieldType));
+                        if (Hidden(type, component, field)) ((Component)field.GetValue(component)).gameObject.SetActive(false);
                     }
                     else if (field.FieldType.IsArray && ((field.GetValue(component) as Array)?.Length ?? 0) == 0 && (IsFillable(field.FieldType.GetElementType())
                         || typeof(MonoBehaviour).IsAssignableFrom(field.FieldType.GetElementType()) && component.GetComponents(field.FieldType.GetElementType()).Length > 0))
