@@ -60,7 +60,8 @@ namespace Program.Tests
 
         // Jobs 10 and 19: on a PC in the room the control bar's text chat button (its first press shows the text chat's tip,
         // whose OK goes on) opens the address book panel; there the friend graph is off in viewer mode, so its search reaches
-        // no friend graph session; the contact list's sort button opens its menu, whose "Name" sorts by name and closes it, a
+        // no friend graph session; the panel opens with no throw (its dialogs' own views set), its chat and search tabs show their
+        // lists' titles, the contact list's sort button opens its menu, whose "Name" sorts by name and closes it, a
         // hand on the request tab lights its mark and leaving it marks it read, and the panel's close button hides the panel.
         [Fact]
         public void ViewersTextChatButtonOpensTheAddressBookPanel()
@@ -76,6 +77,11 @@ namespace Program.Tests
             Assert.False(AddressBookUtils.IsSupportFriendGraph);
             Assert.False(VRMeetingAddressBookDataManager.instance.IsCurrentFriendGraphAccountValid());
             Assert.DoesNotContain(app.Session.LogLines(logged), l => l.StartsWith("Exception"));
+            var title = AppSession.Part<TMPro.TextMeshProUGUI>(panel, "listViewTitleText");
+            RoomContentTests.Press(panel, "chatTabButton");
+            Assert.Equal((true, "Chats"), (AppSession.Part<GameObject>(panel, "chatActiveTabButton").activeSelf, title.text));
+            RoomContentTests.Press(panel, "searchTabButton");
+            Assert.Equal((true, "Search users"), (AppSession.Part<GameObject>(panel, "searchActiveTabButton").activeSelf, title.text));
 
             var contacts = panel.GetComponentInChildren<AddressBookContactListController>(true);
             var sortMenu = AppSession.Part<GameObject>(contacts, "statusOptionsMenu");

@@ -292,6 +292,10 @@ namespace VRMeeting
             // the address book's contact list: its sort menu's options (by status, by name)
             { "AddressBookContactListView.statusOptionsMenuStatusButton", new[] { "OnOptionMenuStatusPress" } },
             { "AddressBookContactListView.statusOptionsMenuNameButton", new[] { "OnOptionMenuNamePress" } },
+            // the address book panel's chat and search tabs (the chat tab's active twin, which its view reads as a button, too)
+            { "PDSPanelAddressBookView.chatTabButton", new[] { "OnChatTabPress" } },
+            { "PDSPanelAddressBookView.chatActiveTabButton", new[] { "OnChatTabPress" } },
+            { "PDSPanelAddressBookView.searchTabButton", new[] { "OnGlobalSearchTabPress" } },
             // the new lobby's menu buttons, its office list's refresh button, the height menu's arrows
             { "NewlobbyMenuBtnController.avatarCreatorBtn", new[] { "OnAvatarCreatorBtnClicked" } },
             { "NewlobbyMenuBtnController.recalibrationBtn", new[] { "OnReCalibrationBtnClicked" } },
