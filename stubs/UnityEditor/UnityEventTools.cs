@@ -47,6 +47,12 @@ namespace UnityEditor.Events
             unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument);
         }
 
+        // A persistent listener with the string argument set in the inspector (a key's character).
+        public static void AddStringPersistentListener(UnityEventBase unityEvent, UnityAction<string> call, string argument)
+        {
+            unityEvent.AddPersistentCall((UnityEngine.Object)call.Target, call.Method.Name, argument);
+        }
+
         // A persistent listener with the bool argument set in the inspector.
         public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument)
         {

@@ -31,6 +31,8 @@ namespace UnityEngine.Events
             public bool m_BoolArgument;
             public bool m_HasObjectArgument;
             public Object m_ObjectArgument;
+            public bool m_HasStringArgument;
+            public string m_StringArgument;
         }
 
         [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
@@ -56,6 +58,11 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_HasObjectArgument = true, m_ObjectArgument = argument });
         }
 
+        internal void AddPersistentCall(Object target, string methodName, string argument)
+        {
+            m_PersistentCalls.Add(new PersistentCall { m_Target = target, m_MethodName = methodName, m_HasStringArgument = true, m_StringArgument = argument });
+        }
+
         // Calls each persistent listener's method on its target: with the event's arguments, or none (a void listener).
         protected void InvokePersistent(params object[] args)
         {
@@ -63,7 +70,7 @@ namespace UnityEngine.Events
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
             {
                 if (!Object.IsAlive(call.m_Target)) continue;
-                args = call.m_HasIntArgument ? new object[] { call.m_IntArgument } : call.m_HasObjectArgument ? new object[] { call.m_ObjectArgument } : call.m_HasBoolArgument ? new object[] { call.m_BoolArgument } : eventArgs;
+                args = call.m_HasIntArgument ? new object[] { call.m_IntArgument } : call.m_HasObjectArgument ? new object[] { call.m_ObjectArgument } : call.m_HasBoolArgument ? new object[] { call.m_BoolArgument } : call.m_HasStringArgument ? new object[] { call.m_StringArgument } : eventArgs;
                 MethodInfo method = null;
                 foreach (MethodInfo m in call.m_Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {

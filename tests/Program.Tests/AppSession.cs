@@ -188,6 +188,18 @@ namespace Program.Tests
             throw new InvalidOperationException(owner.name + " has no part " + name);
         }
 
+        // The text typed on the keys of the VR keyboard that the user sees (of its shown case): a character's key, " " its space key,
+        // "\b" its back key, "\n" its enter key.
+        internal static void TypeOnKeys(Component keyboard, string text)
+        {
+            foreach (char c in text)
+            {
+                if (c == '\b') Part<UnityEngine.UI.Button>(keyboard, "BackEnter").onClick.Invoke();
+                else keyboard.GetComponentsInChildren<VRMeeting.Menu.InteractionMenu.InteractButton>().First(key => key.name == (c == ' ' ? "whiteSpaceBtnObj"
+                    : c == '\n' ? "enterKeyObj" : c.ToString())).OnPressDown(Hand.RIGHT, new InputInfo());
+            }
+        }
+
         // Another client's player joins the room through the Photon server (the room's callbacks hear of it on the next frame).
         public static Photon.Realtime.Player OtherPlayerJoins(string playerId, string playerName)
         {

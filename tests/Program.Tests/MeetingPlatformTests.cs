@@ -364,15 +364,15 @@ namespace Program.Tests
             Assert.False(letters.gameObject.activeInHierarchy);
             RoomContentTests.Press(keyboard, "voiceBtn");
             Assert.True(letters.gameObject.activeInHierarchy);
-            foreach (char c in "Bb") letters.OnKeyEnter(c.ToString());
+            AppSession.TypeOnKeys(letters, "bb");
             RoomContentTests.Press(letters, "leftArrowBtnObj");
-            letters.OnKeyEnter("o");
+            AppSession.TypeOnKeys(letters, "o");
             RoomContentTests.Press(panel, "searchBtn");
             session.RunUntil(() => panel.GetComponentsInChildren<RolesAndPermissionsUserItemCtrl>().Select(r => r.CurrentUserId).SequenceEqual(new[] { "bob-id" }), "Bob not found");
             Click(panel, "SearchTextFieldPress");
             RoomContentTests.Press(keyboard, "changeLanguageBtn");
             var pinyin = session.Find<VRMeeting.Menu.CHSKeyboardController>();
-            foreach (char c in "ni") pinyin.OnPhoneticSymbolKeyEnter(c.ToString());
+            AppSession.TypeOnKeys(pinyin, "ni");
             var candidate = AppSession.Part<TMPro.TextMeshProUGUI>(pinyin, "SelectText0");
             Assert.True(candidate.text == "ni" && candidate.gameObject.activeInHierarchy);
             Click(pinyin, "SelectText0");
@@ -656,9 +656,7 @@ namespace Program.Tests
             // the viewer's keyboard: the default topic taken back key by key, the new one typed and entered
             Click(ui, "SessionTopicInputBarClick");
             var keyboard = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.MultiLanguageKeyboardBaseController>();
-            foreach (char c in view.GetTopicText()) keyboard.OnBackEnter();
-            foreach (char c in "design review") keyboard.OnKeyEnter(c.ToString());
-            keyboard.OnEnterKeyPressed();
+            AppSession.TypeOnKeys(keyboard, new string('\b', view.GetTopicText().Length) + "design review\n");
             Click(view, "SingleDayTabClick");
             Click(ui, "DateBarClick");
             // its calendar's next month shows that month's days, its previous month this month's again
@@ -788,14 +786,12 @@ namespace Program.Tests
             Assert.Equal((long)standup["id"], VRMeetingDataManager.instance.SessionData.CurrentVfbDynamicSessionData?.id);
         }
 
-        // The panel's field pressed, what it holds taken back on the viewer's keyboard and the text typed.
+        // The panel's field pressed, what it holds taken back on the viewer's keyboard and the text typed on its keys (its lower case ones, which it shows).
         private static void Type(Component panel, string field, string text)
         {
             Click(panel, field);
             var keyboard = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.MultiLanguageKeyboardBaseController>();
-            for (int i = 0; i < 8; i++) keyboard.OnBackEnter();
-            foreach (char c in text) keyboard.OnKeyEnter(c.ToString());
-            keyboard.OnEnterKeyPressed();
+            AppSession.TypeOnKeys(keyboard, new string('\b', 8) + text.ToLower() + "\n");
         }
 
         // The calendar's session of that topic pressed: the session's info that it opens.

@@ -118,9 +118,7 @@ namespace Program.Tests
             // its name editor: the name typed on its keyboard and checked is kept
             AppSession.Part<UnityEngine.UI.Button>(creator, "EditNameClick").onClick.Invoke();
             var keyboard = session.Find<MultiLanguageKeyboardController>().GetComponentInChildren<MultiLanguageKeyboardBaseController>();
-            for (int i = 0; i < 16; i++) keyboard.OnBackEnter();
-            foreach (char c in "alicia") keyboard.OnKeyEnter(c.ToString());
-            keyboard.OnEnterKeyPressed();
+            AppSession.TypeOnKeys(keyboard, new string('\b', 16) + "alicia\n");
             Press(session.Find<NewLobbyNameEditorMenuController>(), "checkBtn");
             session.RunUntil(() => VRMeetingDataManager.instance.UsersData.Me.Profile.Name == "alicia", "the name was not kept");
             Assert.Contains("\"userName\":\"alicia\"", session.Backend.GetPersonalData("alice-id"));

@@ -192,8 +192,7 @@ namespace Program.Tests
             EngineHost.RunFrames(5);
             var keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>();
             Assert.True(keyboard != null, session.Trace());
-            foreach (char c in "ab12") keyboard.OnKeyEnter(c.ToString());
-            keyboard.OnEnterKeyPressed();
+            AppSession.TypeOnKeys(keyboard, "ab12\n");
             MeetingPlatformTests.Click(UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSDesktopViewerPinCodeDlgController>(), "AccessBtnClick");
             var screens = Array.Empty<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>();
             session.RunUntil(() => (screens = UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>()).Length == 2, "the PC's screens");

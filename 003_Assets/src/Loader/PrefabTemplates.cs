@@ -243,6 +243,17 @@ namespace VRMeeting
             { "PDSWhiteboardOptionMenuController.colorButtons", new[] { "ColorButton.color", "black", "red", "blue", "green" } },
         };
 
+        // The VR keyboards' character keys, by keyboard type: each handler and the characters of the keys that call it (KeyboardKeys).
+        public static readonly Dictionary<string, string[]> KeyboardKeys = new Dictionary<string, string[]>
+        {
+            { "ENKeyboardController", new[] { "OnKeyEnter", "0123456789abcdefghijklmnopqrstuvwxyz" } },
+            { "ViewerCanvasKeyboardController", new[] { "OnKeyEnter", "0123456789abcdefghijklmnopqrstuvwxyz" } },
+            { "CHSKeyboardController", new[] { "OnKeyEnter", "0123456789", "OnPhoneticSymbolKeyEnter", "abcdefghijklmnopqrstuvwxyz" } },
+            { "SymbolsKeyboardController", new[] { "OnKeyEnter", "!@#$%^&*()-_=+[]{}\\|;:'\",.<>/?`~" } },
+            { "UmlautKeyboardController", new[] { "OnKeyEnter", "àáâäæãåçèéêëìíîïñòóôöœøßùúûüÿ" } },
+            { "CHTKeyboardController", new[] { "OnPhoneticSymbolKeyEnter", "ㄅㄆㄇㄈㄉㄊㄋㄌㄍㄎㄏㄐㄑㄒㄓㄔㄕㄖㄗㄘㄙㄧㄨㄩㄚㄛㄜㄝㄞㄟㄠㄡㄢㄣㄤㄥㄦˊˇˋ˙" } },
+        };
+
         // The units of a list of emoji: the unit's value field, then each emoji type (its None left out).
         private static string[] EachEmoji(string valueField)
         {
@@ -389,6 +400,9 @@ namespace VRMeeting
             { "UserProfilePanelView.vvhEditNameBtn", new[] { "OnEditNameBtnClick" } },
             { "MultiLanguageKeyboardBaseView.leftArrowBtnObj", new[] { "OnMoveCursorPreviousPressed" } },
             { "MultiLanguageKeyboardBaseView.rightArrowBtnObj", new[] { "OnMoveCursorNextPressed" } },
+            // (their space and enter keys)
+            { "MultiLanguageKeyboardBaseView.whiteSpaceBtnObj", new[] { "OnSpaceEnter" } },
+            { "MultiLanguageKeyboardBaseView.enterKeyObj", new[] { "OnEnterKeyPressed" } },
             // the VR keyboard's voice button: the voice keyboard, and back
             { "KeyboardControlBtnController.voiceBtn", new[] { "OnVOTBtnClicked" } },
             // (its language button: the next keyboard language that the settings' language page turned on)
@@ -649,6 +663,8 @@ namespace VRMeeting
             { "UmlautKeyboardController", new[] { "OnCaplocksBtnClicked", "OnGoBackBtnClicked" } },
             { "CHTKeyboardController", new[] { "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
             { "CHSKeyboardController", new[] { "OnCaplocksBtnClicked", "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
+            // (every keyboard's back key)
+            { "MultiLanguageKeyboardBaseController", new[] { "OnBackEnter" } },
             // (the Chinese keyboards' candidate bar: a candidate's button types it)
             { "SelectTextBoxController", new[] { "OnSelectTextClicked/11" } },
             { "VirtualDesktopKeyboardControl", new[] { "OnKeyBoardBtnClicked" } },
@@ -935,6 +951,7 @@ namespace VRMeeting
                     }
                 }
                 if (AssetValues.TryGetValue(type.Name, out Action<GameObject> values)) values(component.gameObject);
+                if (KeyboardKeys.TryGetValue(type.Name, out string[] keys)) Keys(component, keys, root, made);
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (field.IsInitOnly || field.IsNotSerialized || !field.IsPublic && !field.IsDefined(typeof(SerializeField), true)
@@ -1074,6 +1091,23 @@ namespace VRMeeting
                             HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], target, hovered[i + 1]);
             }
             made.Filling.Remove(component);
+        }
+
+        // A keyboard's character keys (KeyboardKeys): in the roots of its lower and upper case keys, which its view shows and hides,
+        // a key for each character (in the upper case root, in upper case), named after it, whose press calls the handler with it.
+        private static void Keys(Component keyboard, string[] keys, Transform root, Parts made)
+        {
+            foreach (string keysRoot in new[] { "lowerCaseKeysRoot", "upperCaseKeysRoot" })
+                for (int i = 0; i < keys.Length; i += 2)
+                    foreach (char character in keys[i + 1])
+                    {
+                        var key = new GameObject((keysRoot == "upperCaseKeysRoot" ? char.ToUpper(character) : character).ToString());
+                        key.transform.SetParent(Child(keyboard.transform, keysRoot).transform, false);
+                        var button = key.AddComponent<Menu.InteractionMenu.InteractButton>();
+                        Fill(button, root, made);
+                        UnityEditor.Events.UnityEventTools.AddStringPersistentListener(button.pressedEvent, (UnityEngine.Events.UnityAction<string>)
+                            Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<string>), keyboard, keys[i]), key.name);
+                    }
         }
 
         // The ClickedMethods handlers of the component's type and its bases.
