@@ -12,21 +12,22 @@ namespace Program.Tests
     public class AppFlowTests
     {
         // Job 1: from the start on a headset, signed in with the platform's account, through the account data and the avatar
-        // choice to the lobby; a room joined by ID and password from the lobby's login menu, through the server connection and
-        // the room states to the online room with its devices; the sync menu's leave button takes the app back to the lobby.
+        // choice to the lobby; a room joined by ID and password from the lobby's login menu (typed on the VR keyboard's keys),
+        // through the server connection and the room states to the online room with its devices; the sync menu's leave button
+        // takes the app back to the lobby.
         [Fact]
         public void FromTheStartIntoARoomAndBackToTheLobby()
         {
             using var session = AppSession.Boot(new BackendServer(), "alice-id", "Alice", headset: "VIVE Focus 3");
-            var room = session.Backend.AddRoom("123456789", "4321", creator: "bob-id", description: "Design review");
+            var room = session.Backend.AddRoom("222333444", "abcd", creator: "bob-id", description: "Design review");
             session.EnterLobby();
 
-            session.JoinRoom("123456789", "4321");
+            session.JoinRoom("222333444", "abcd", onKeys: true);
 
             Assert.Equal(new[] { "WaitState", "ServerConnectionState", "OnlineLobbyState", "LoadRoomResourceState", "LoadRoomSceneState",
                 "PostLoadRoomSceneState", "RoomConnectionState", "OnlineRoomState" }, session.States.SkipWhile(s => s != "WaitState"));
             Assert.True(PhotonNetwork.InRoom, session.Trace());
-            Assert.StartsWith("123456789_", PhotonNetwork.CurrentRoom.Name);
+            Assert.StartsWith("222333444_", PhotonNetwork.CurrentRoom.Name);
             Assert.Contains("alice-id", room.Present);
             Assert.Equal("RoomScene", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<LocalMicDevice>());

@@ -25,7 +25,8 @@ namespace Program.Tests
     //   session.EnterLobby();                          // from the start to the lobby (WaitLogin, or with -NewLobby
     //                                                  // EnterLobby("NewLobbyLandingState")): signs in, confirms the avatar
     //   session.JoinRoom("123456789", "4321");         // types the room ID and password into the lobby's login menu and
-    //                                                  // confirms; runs until the app is online in the room
+    //                                                  // confirms; runs until the app is online in the room (onKeys: true,
+    //                                                  // on a headset: typed on the VR keyboard's keys)
     // session.States lists the states entered, session.Trace() the backend's requests and the last log lines,
     // session.Logged(text) whether a log line holds the text, session.LogLines(mark) the log lines since a count of them;
     // session.Listen<T>(handler) listens to an app event until Dispose; session.Find<T>() is the menu of that type the app
@@ -152,13 +153,24 @@ namespace Program.Tests
 
         // In the lobby the user types the room ID and password into the login menu and confirms; the app joins the room and
         // runs on until it is online in it with its devices.
-        public void JoinRoom(string roomId, string password)
+        public void JoinRoom(string roomId, string password, bool onKeys = false)
         {
             LoginMenuController menu = null;
             RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<LoginMenuController>()) != null, "no login menu");
             EngineHost.RunFrames(2);
-            Part<TMP_InputField>(menu, "roomIdInputField").text = roomId;
-            Part<TMP_InputField>(menu, "passwordInputField").text = password;
+            if (onKeys)
+            {
+                // (on a headset: each field pressed opens the VR keyboard, on whose keys its text is typed and entered)
+                Part<UnityEngine.UI.Button>(menu, "RoomIdTextboxClicked").onClick.Invoke();
+                TypeOnKeys(Find<MultiLanguageKeyboardBaseController>(), roomId + "\n");
+                Part<UnityEngine.UI.Button>(menu, "PasswordTextboxClicked").onClick.Invoke();
+                TypeOnKeys(Find<MultiLanguageKeyboardBaseController>(), password + "\n");
+            }
+            else
+            {
+                Part<TMP_InputField>(menu, "roomIdInputField").text = roomId;
+                Part<TMP_InputField>(menu, "passwordInputField").text = password;
+            }
             ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData = null;
             EngineHost.Context.Post(_ => Part<UnityEngine.UI.Button>(menu, "confirmButton").onClick.Invoke(), null);
             RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData != null, "not online in the room with its devices");

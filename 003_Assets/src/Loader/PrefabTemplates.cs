@@ -479,6 +479,8 @@ namespace VRMeeting
             { "RolesAndPermissionsPanelController", new[] { "OnOptionMenuClick", "OnAssembleGroupBtnClick", "OnSeparateGroupBtnClick", "OnClearObjectBtnClick",
                 "OnPlacedObjectBtnClick", "OnSearchTextFieldPress" } },
             { "CommonDialogCtrl", new[] { "OnConfirmBtnClick", "OnCancelBtnClick" } },
+            // the lobby's login menu: its room ID and password fields, which open the VR keyboard
+            { "LoginMenuController", new[] { "OnRoomIdTextboxClicked", "OnPasswordTextboxClicked" } },
             { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick", "OnClearAllBtnClick", "OnDeselectBtnClick", "OnSearchTextFieldPress" } },
             { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
             { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked", "OnHoldButtonClicked", "OnResumeButtonClicked", "OnMinimumButtonClick" } },

@@ -132,6 +132,29 @@ namespace VRMeeting.Menu
             }
         }
 
+        // On a headset a field is typed on the VR keyboard: the field pressed opens it, and the text entered there is the field's.
+        public void OnRoomIdTextboxClicked()
+        {
+            OpenKeyboard(roomIdInputField);
+        }
+
+        public void OnPasswordTextboxClicked()
+        {
+            OpenKeyboard(passwordInputField);
+        }
+
+        private void OpenKeyboard(TMP_InputField field)
+        {
+            var keyboards = ManagerComponent<MultiLanguageKeyboardManager>.Instance;
+            keyboards.CreateOrReOpenKeyboard(field.GetInstanceID(), field.transform.position, Vector3.one * 0.0005f, transform.eulerAngles, CurrentKeyboardPlace.Lobby, true,
+                () => keyboards.CloseKeyboard(field.GetInstanceID()), (type, text) =>
+                {
+                    if (type == MultiLanguageKeyboardBaseController.KeyType.OUTPUT) field.text = text;
+                    if (type == MultiLanguageKeyboardBaseController.KeyType.OUTPUT || type == MultiLanguageKeyboardBaseController.KeyType.ENTER) keyboards.CloseKeyboard(field.GetInstanceID());
+                });
+            keyboards.SetKeyboardLanguage(KeyboardLanguageType.ENG);
+        }
+
         public void OnPortraitClicked()
         {
             if (null != PortraitClickedCallback)
