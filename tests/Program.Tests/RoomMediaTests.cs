@@ -167,10 +167,39 @@ namespace Program.Tests
             public void Dispose() => Client.Dispose();
         }
 
+        // Job 29: a pin code without a letter typed on the keys is refused: the pin code dialog shows its error, and its access
+        // lists no screen.
+        [Fact]
+        public void PinCodeWithoutALetterIsRefused()
+        {
+            TypeThePcsPinCode("0000");
+            var dialog = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSDesktopViewerPinCodeDlgController>();
+            Assert.True(AppSession.Part<GameObject>(dialog, "errorPinCodeMsgObj").activeSelf);
+            MeetingPlatformTests.Click(dialog, "AccessBtnClick");
+            EngineHost.RunFrames(10);
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>());
+        }
+
         // From the start into the room with a headset's account (whose id is as long as the RTM client id that the app cuts from
         // it); the user opens the desktop panel from the sync menu, picks the PC, types its pin code on the keyboard and picks its
         // second screen: the window that opens and the share request that the PC got.
         private (Pc, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowVirtualDesktopMenuController, VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.StartShareMessage) OpenAScreenOfThePc()
+        {
+            var pc = TypeThePcsPinCode("ab12");
+            MeetingPlatformTests.Click(UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSDesktopViewerPinCodeDlgController>(), "AccessBtnClick");
+            var screens = Array.Empty<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>();
+            session.RunUntil(() => (screens = UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>()).Length == 2, "the PC's screens");
+
+            MeetingPlatformTests.Click(screens.Single(s => AppSession.Part<TMPro.TextMeshProUGUI>(s, "screenNameText").text.EndsWith("2")), "ScreenClick");
+            session.RunUntil(() => pc.Asked != null, "the share request at the PC");
+            var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowVirtualDesktopMenuController>();
+            Assert.True(window != null && window.IsRemoteDesktop(), session.Trace());
+            return (pc, window, JsonUtility.FromJson<VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.StartShareMessage>(pc.Asked));
+        }
+
+        // Into the room on a headset, the desktop panel opened from the sync menu and the PC picked there: the pin code typed on the
+        // keyboard's keys and entered.
+        private Pc TypeThePcsPinCode(string pinCode)
         {
             // a headset's account, whose id is as long as the RTM client id that the app cuts from it
             AddressBookUtils.IsSupportFriendGraph = true;
@@ -192,16 +221,8 @@ namespace Program.Tests
             EngineHost.RunFrames(5);
             var keyboard = UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>();
             Assert.True(keyboard != null, session.Trace());
-            AppSession.TypeOnKeys(keyboard, "ab12\n");
-            MeetingPlatformTests.Click(UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSDesktopViewerPinCodeDlgController>(), "AccessBtnClick");
-            var screens = Array.Empty<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>();
-            session.RunUntil(() => (screens = UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>()).Length == 2, "the PC's screens");
-
-            MeetingPlatformTests.Click(screens.Single(s => AppSession.Part<TMPro.TextMeshProUGUI>(s, "screenNameText").text.EndsWith("2")), "ScreenClick");
-            session.RunUntil(() => pc.Asked != null, "the share request at the PC");
-            var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowVirtualDesktopMenuController>();
-            Assert.True(window != null && window.IsRemoteDesktop(), session.Trace());
-            return (pc, window, JsonUtility.FromJson<VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.StartShareMessage>(pc.Asked));
+            AppSession.TypeOnKeys(keyboard, pinCode + "\n");
+            return pc;
         }
 
         // Job 26: a movie of the account's storage, picked in the file browser (without spherical metadata it offers no 360 button)
