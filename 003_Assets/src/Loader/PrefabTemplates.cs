@@ -243,7 +243,8 @@ namespace VRMeeting
             { "PDSWhiteboardOptionMenuController.colorButtons", new[] { "ColorButton.color", "black", "red", "blue", "green" } },
         };
 
-        // The VR keyboards' character keys, by keyboard type: each handler and the characters of the keys that call it (KeyboardKeys).
+        // The VR keyboards' character keys, by keyboard type: each handler and the characters of the keys that call it, each with its
+        // own character (the keys are made by Keys).
         public static readonly Dictionary<string, string[]> KeyboardKeys = new Dictionary<string, string[]>
         {
             { "ENKeyboardController", new[] { "OnKeyEnter", "0123456789abcdefghijklmnopqrstuvwxyz" } },
