@@ -259,6 +259,10 @@ namespace Program.Tests
             AppSession.Part<UnityEngine.UI.Button>(sendLog, "CancelSendingLogButtonClick").onClick.Invoke();
             Assert.False(sendLog.gameObject.activeInHierarchy);
             Assert.True(settings.gameObject.activeInHierarchy);
+            // whose back button goes back to the login canvas, from which a room is joined
+            AppSession.Part<UnityEngine.UI.Button>(settings, "SettingUiBackButtonClick").onClick.Invoke();
+            Assert.True(FindObjectOfType<WaitLoginStateLoginCanvasController>().gameObject.activeInHierarchy);
+            IntoRoom();
 
             Boot();
             Assert.Equal("ja-JP", PDSSettingsUtils.GetLanguage());

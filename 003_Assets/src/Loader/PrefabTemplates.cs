@@ -625,9 +625,9 @@ namespace VRMeeting
             // (the lobby login canvas's modes: the code view's close, the agenda, the agenda with the special rooms, the special rooms, their switch)
             { "WaitLoginStateLoginCanvasController", new[] { "OnPcCloseCodeViewUiButtonClick", "OnSwitchToAgendaModeButtonClick",
                 "OnSwitchToAgendaAndSpecialRoomModeButtonClick", "OnSwitchToSpecialRoomModeButtonClick", "OnToggleSwitchAgendaSpecialRoomModeButtonClick" } },
-            // (the lobby settings canvas's send log, clear dialogs and terms of use)
+            // (the lobby settings canvas's send log, clear dialogs, terms of use and back)
             { "WaitLoginStateCanvasController", new[] { "OnSendLogUIBtnClick" } },
-            { "WaitLoginStateSettingCanvasController", new[] { "OnClearDialogsButtonClick", "OnServiceAgreementTextClick" } },
+            { "WaitLoginStateSettingCanvasController", new[] { "OnClearDialogsButtonClick", "OnServiceAgreementTextClick", "OnSettingUiBackButtonClick" } },
             // (the message dialog's overlay behind it, whose click cancels it)
             { "CommonMessageDlgCanvasController", new[] { "OnBlackCanvasClick" } },
             // (a control bar button's hint text shows while the pointer is on it)
