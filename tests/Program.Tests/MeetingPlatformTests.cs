@@ -882,5 +882,23 @@ namespace Program.Tests
             Assert.False(AppFlowUtils.IsLastOfficeOwner);
             Assert.Equal(backend.GetRoom("office-alice").Token, AppFlowUtils.LastOfficeToken);
         }
+
+        // Job 45 in the viewer lobby: its personal office list lists the offices I was invited to; picking one fills its room ID
+        // and password, and the join enters that office.
+        [Fact]
+        public void TheViewerLobbysOfficeListJoinsAnOfficeIWasInvitedTo()
+        {
+            session = AppSession.Boot(new BackendServer(), "bob-id", "Bob");
+            session.Backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).Invited.Add("bob-id");
+            session.EnterLobby();
+
+            var office = session.Find<VRMeeting.NoneVR.ViewerPersonalOfficeRoomItemController>();
+            AppSession.Part<Toggle>(office, "itemToggle").isOn = true;
+            var login = session.Find<WaitLoginStateLoginCanvasController>();
+            Assert.Equal(("office-alice", "pw"), (login.roomIdInputField.text, login.passwordField.text));
+            AppSession.Part<Button>(login, "loginBtn").onClick.Invoke();
+            session.RunUntil("OnlineRoomState");
+            Assert.Contains("bob-id", session.Backend.GetRoom("office-alice").Present);
+        }
     }
 }

@@ -17,6 +17,7 @@ namespace VRMeeting.NoneVR
         [SerializeField] private RectTransform listRoot;
         [SerializeField] private float listTopPortrait = 0f;
         [SerializeField] private float listTopLandscape = 0f;
+        [SerializeField] private GameObject roomItemPrefab;
 
         private class OfficeRoomInfo
         {
@@ -30,6 +31,11 @@ namespace VRMeeting.NoneVR
         // roomId, roomCode, roomToken
         public Action<string, string, string> clickCallback;
         public Action refreshCallback;
+
+        private void OnEnable()
+        {
+            RefreshRooms();
+        }
 
         public void SetUiVisible(bool value)
         {
@@ -57,7 +63,30 @@ namespace VRMeeting.NoneVR
         {
             Debug.Log("[ViewerPersonalOfficeController::OnRefreshPersonalOfficeButtonClick]");
             ResetItemsDisplayMode();
-            refreshCallback?.Invoke();
+            RefreshRooms();
+        }
+
+        // The offices the user was invited to, from the backend, each listed as an item whose press picks it.
+        private void RefreshRooms()
+        {
+            new WebServiceRoomManagementHelper().GetInvitedPersonalOfficeList(result =>
+            {
+                if (result.nResultCode != 1)
+                    return;
+
+                rooms.Clear();
+                foreach (Transform item in listRoot)
+                    Destroy(item.gameObject);
+                foreach (MeetingRoomInfo info in (List<MeetingRoomInfo>)result.GetResultObject())
+                {
+                    int index = rooms.Count;
+                    rooms.Add(new OfficeRoomInfo { RoomId = info.roomId, RoomCode = info.partCode, RoomToken = info.token });
+                    var item = Instantiate(roomItemPrefab, listRoot).GetComponent<ViewerPersonalOfficeRoomItemController>();
+                    item.SetRoomItemInfo(new PersonalOfficeRoomInfo { roomId = info.roomId, ownerName = info.ownerName, guestCode = info.partCode, token = info.token });
+                    item.callback = (roomId, roomCode, roomToken) => OnRoomItemClick(index);
+                }
+                refreshCallback?.Invoke();
+            });
         }
 
         public void ResetItemsDisplayMode()
