@@ -95,7 +95,7 @@ namespace Program.Tests
             Assert.DoesNotContain(session.LogLines(logged), l => l.StartsWith("Exception") && l.Contains("WebView"));
         }
 
-        // Job 3: the sign-out button of the viewer's lobby asks in the message dialog (the PC's, not the phone's portrait one), whose
+        // Job 3: the sign-out button of the viewer's lobby asks in one message dialog (the PC's, not the phone's portrait one too), whose
         // cancel closes it with its buttons and texts (none show while it is closed); asked again and confirmed, the account is signed
         // out (its device taken off the backend) and the app goes back to the sign-in.
         [Fact]
@@ -117,6 +117,7 @@ namespace Program.Tests
             quit.onClick.Invoke();
             Assert.Same(landscape, dialog());
             Assert.Equal(new[] { true, true, true, true, true }, shown());
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.UICanvas.CommonMessageDlgCanvasController>(), d => d.IsDialogDisplaying);
             Assert.Subset(new HashSet<string>(texts()), new HashSet<string> { "Sign out", "Cancel", "Don't show this again" });
             RoomContentTests.Press(dialog(), "cancelBtn");
             session.RunUntil(() => !dialog().IsDialogDisplaying, "the dialog stayed");

@@ -802,6 +802,8 @@ namespace VRMeeting
             "VfbDynamicSessionUiView.calendarRoot",
             // the viewer settings panel, which the room canvas's settings button opens, and its dialog, shown as a page asks (a reset)
             "ViewerSettingsPanelController.uiRoot", "ViewerSettingsPanelView.commonDialogObject",
+            // the viewer's message dialog for a phone held upright, which the code shows in place of the other only there
+            "DesktopViewer2DMenuController.mobilePortraitCommonMsgDlgController",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
