@@ -473,15 +473,21 @@ namespace Program.Tests
         }
 
         // Job 12, my profile in my office on a headset: its edit name button opens the name dialog, whose saved name becomes my
-        // name; its zoom out and zoom in buttons move the avatar's camera; its change avatar button opens the avatar creator.
+        // name, kept on the server and in my org; its zoom out and zoom in buttons move the avatar's camera; its change avatar button opens the avatar creator.
         [Fact]
         public void ProfilePanelEditsTheNameZoomsAndOpensTheAvatarCreator()
         {
             BootToAvatarSetup("Valve Index");
+            backend.AddOmcBuilding(new Newtonsoft.Json.Linq.JObject { ["building_id"] = "bldg-1", ["name"] = "Head office" });
+            backend.AddOmcMember("alice-id", "org-1", "Acme", "bldg-1");
             backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).CustomScene = "PersonalOffice";
             session.EnterLobby();
             session.JoinRoom("office-alice", "pw");
-            AppSession.Part<Button>(session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>(), "ClickAvatarIcon").onClick.Invoke();
+            // the dashboard's refresh finds me a member of my org
+            var dashboard = session.Find<VRMeeting.Altatro.Dashboard.AltatroDashboardController>();
+            AppSession.Part<Button>(dashboard, "ClickRefresh").onClick.Invoke();
+            session.RunUntil(() => VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo != null, "no org member");
+            AppSession.Part<Button>(dashboard, "ClickAvatarIcon").onClick.Invoke();
             var profile = session.Find<VRMeeting.UsersProfile.UserProfilePanelController>();
 
             profile.GetComponentsInChildren<VRMeeting.Menu.InteractionMenu.InteractButton>().First(b => b.name.EndsWith("EditNameBtn")).pressedEvent.Invoke();
@@ -490,6 +496,9 @@ namespace Program.Tests
             AppSession.Part<TMPro.TMP_InputField>(dialog, "nameInputField").text = "Alicia";
             AppSession.Part<Button>(dialog, "saveButton").onClick.Invoke();
             Assert.Equal("Alicia", VRMeetingDataManager.instance.UsersData.Me.Profile.Name);
+            // kept in my personal data on the server, and in my org, whose member I am
+            session.RunUntil(() => (backend.GetPersonalData("alice-id") ?? "").Contains("\"userName\":\"Alicia\"") && backend.GetAccount("alice-id").Name == "Alicia",
+                "the name was not saved");
 
             var camera = AppSession.Part<Camera>(profile, "avatarCamera");
             AppSession.Part<Button>(profile, "ZoomOutAvatarBtnClick").onClick.Invoke();

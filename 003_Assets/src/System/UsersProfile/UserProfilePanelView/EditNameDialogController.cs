@@ -4,6 +4,7 @@ using CommonComponent;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using VRMeeting.Altatro.VFB.OMC;
 using VRMeeting.Events.UserName;
 
 namespace VRMeeting.UsersProfile
@@ -102,6 +103,16 @@ namespace VRMeeting.UsersProfile
             if (VRMeetingDataManager.instance != null && VRMeetingDataManager.instance.UsersData != null)
             {
                 VRMeetingDataManager.instance.UsersData.SetMyName(newName);
+            }
+            // saved as the lobby's name editor saves it (the personal data's user name, then the server), an org member's also in the org
+            foreach (var userData in VRMeetingDataManager.instance.PersonalSavedData.TotalData.data)
+            {
+                userData.Value.personalData.userName = newName;
+            }
+            VRMeetingDataManager.instance.PersonalSavedData.SaveDataToServer();
+            if (VRMeetingDataManager.instance.UsersData.Me.MyVfbUserInfo != null)
+            {
+                ManagerComponent<VRMeetingVFBOMCManager>.Instance.UpdateSelfName(newName, null, null);
             }
             currentName = newName;
             EventBus.TriggerEvent(new UpdateUserNameEvent(newName));
