@@ -21,6 +21,8 @@ namespace Start
             typeof(VRMeeting.AgoraRtm.SyncRTMManager),
             typeof(VRMeeting.AgoraRtm.SyncRTMUserManager),
             typeof(VRMeeting.VRMeetingVoiceChatManager),
+            // the device's audio routing, which the viewer settings' audio page reads
+            typeof(CommonComponent.NativeAudioManager),
             typeof(VRMeeting.VRMeetingStatisticManager),
             typeof(VRMeeting.VRMeetingMicrophoneManager),
             typeof(VRMeeting.VRMeetingWebProtectManager),

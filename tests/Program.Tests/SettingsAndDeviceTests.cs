@@ -388,7 +388,7 @@ namespace Program.Tests
         }
 
         // Job 49 in a viewer room: the room canvas's settings button opens its settings panel, whose help tab shows the help
-        // page; the page's reset asks in the panel's dialog, which cancel closes.
+        // page; the page's reset asks in the panel's dialog, which cancel closes; its audio tab shows the audio page.
         [Fact]
         public void ViewerRoomSettingsPanelHelpPageResetAsksAndCancelCloses()
         {
@@ -407,6 +407,14 @@ namespace Program.Tests
 
             Assert.False(AppSession.Part<GameObject>(panel, "commonDialogObject").activeInHierarchy);
             Assert.True(AppSession.Part<GameObject>(panel, "uiRoot").activeInHierarchy);
+            // its audio tab shows the audio page: the microphone list and the AGC switch, whose turning off reaches the voice chat
+            AppSession.Part<UnityEngine.UI.Button>(panel, "CategoryClick" + (int)ViewerSettingCategory.Audio).onClick.Invoke();
+            var audio = FindObjectOfType<ViewerSettingsAudioPageController>();
+            Assert.Equal(Microphone.devices, AppSession.Part<TMPro.TMP_Dropdown>(audio, "micListDropDown").options.Select(o => o.text));
+            var agc = AppSession.Part<UnityEngine.UI.Toggle>(audio, "enableAgcToggle");
+            Assert.True(agc.isOn);
+            agc.isOn = false;
+            Assert.False(VRMeetingVoiceChatManager.instance.IsAGCEnabled());
         }
 
         // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume

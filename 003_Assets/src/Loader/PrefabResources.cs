@@ -38,11 +38,12 @@ namespace VRMeeting
         };
 
         // The room canvas: its controller, the control bar's react panel with its emoji controller (which the react toggle shows and
-        // hides), the settings panel's help page, and the viewer tutorial's service with its sections in the order they teach.
+        // hides), the settings panel's help and audio pages, and the viewer tutorial's service with its sections in the order they teach.
         private static string[] OnlineRoomCanvas(string name)
         {
             return new[] { name, "OnlineRoomStateCanvasController", "rawImage/DragableUGUI", "functionIconLayoutRoot/UnityEngine.UI.HorizontalLayoutGroup",
                 "reactPanelObject/ViewerReactEmojiController", "settingsPanel/helpPage/ViewerSettingsHelpPageController",
+                "settingsPanel/audioPage/ViewerSettingsAudioPageController",
                 "vfbTutorialService/ViewerVfbTutorialService", "vfbTutorialService/ViewerVfbTutorialWelcomeSection", "vfbTutorialService/ViewerVfbTutorialMenuSection",
                 "vfbTutorialService/ViewerVfbTutorialToolsSection", "vfbTutorialService/ViewerVfbTutorialMapSection",
                 "vfbTutorialService/ViewerVfbTutorialCalendarSection", "vfbTutorialService/ViewerVfbTutorialCompleteSection" };
