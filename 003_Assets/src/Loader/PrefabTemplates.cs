@@ -165,6 +165,7 @@ namespace VRMeeting
             { "VRMeetingUpsellDialogHandler.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "VRPetDevice.petPrefab", new[] { "MalbersPetController" } },
             { "VfbSelectUiView.itemPrefab", new[] { "VfbSingleSelectItemController" } },
+            { "ViewerPersonalOfficeController.roomItemPrefab", new[] { "ViewerPersonalOfficeRoomItemController" } },
             // the create-session ui, its date bar's calendar (held hidden) holding a day for each of six weeks
             { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController", "calendarRoot/VfbCalendarController", "calendarRoot/VfbCalendarView" }
                 .Concat(Enumerable.Range(0, 42).Select(day => "calendarRoot/day" + day + "/VfbSingleCalendarDayController")).ToArray() },
@@ -662,9 +663,9 @@ namespace VRMeeting
             // (the lobby login canvas's modes: the code view's close, the agenda, the agenda with the special rooms, the special rooms, their switch)
             { "WaitLoginStateLoginCanvasController", new[] { "OnPcCloseCodeViewUiButtonClick", "OnSwitchToAgendaModeButtonClick",
                 "OnSwitchToAgendaAndSpecialRoomModeButtonClick", "OnSwitchToSpecialRoomModeButtonClick", "OnToggleSwitchAgendaSpecialRoomModeButtonClick" } },
-            // (the lobby settings canvas's send log, clear dialogs and terms of use)
+            // (the lobby settings canvas's send log, clear dialogs, terms of use and back)
             { "WaitLoginStateCanvasController", new[] { "OnSendLogUIBtnClick" } },
-            { "WaitLoginStateSettingCanvasController", new[] { "OnClearDialogsButtonClick", "OnServiceAgreementTextClick" } },
+            { "WaitLoginStateSettingCanvasController", new[] { "OnClearDialogsButtonClick", "OnServiceAgreementTextClick", "OnSettingUiBackButtonClick" } },
             // (the message dialog's overlay behind it, whose click cancels it)
             { "CommonMessageDlgCanvasController", new[] { "OnBlackCanvasClick" } },
             // (a control bar button's hint text shows while the pointer is on it)
@@ -842,6 +843,8 @@ namespace VRMeeting
             "VfbDynamicSessionUiView.calendarRoot",
             // the viewer settings panel, which the room canvas's settings button opens, and its dialog, shown as a page asks (a reset)
             "ViewerSettingsPanelController.uiRoot", "ViewerSettingsPanelView.commonDialogObject",
+            // the viewer's message dialog for a phone held upright, which the code shows in place of the other only there
+            "DesktopViewer2DMenuController.mobilePortraitCommonMsgDlgController",
         };
 
         public static GameObject Get(string prefabKey, params string[] componentTypeNames)
