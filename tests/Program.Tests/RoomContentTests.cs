@@ -195,10 +195,15 @@ namespace Program.Tests
             Assert.True(flat.IsDragging && flat.transform.parent == flat.TransformManipulater.transform);
             session.RunUntil(() => PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark).Any(rpc => rpc.Value.Length > 2
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageStartDragContentWindow)), "the room not told of the drag");
+            // the hand points 30 cm aside in the handle's plane: the picture follows it there and stays as the trigger lets it go
+            Transform handle = flat.TransformManipulater.transform;
+            Vector3 to = flat.transform.position + handle.right * 0.3f;
+            RightController.ControllerObj.transform.SetPositionAndRotation(handle.position + handle.right * 0.3f - handle.forward, handle.rotation);
             RightController.SetButtonPressed(ButtonId.TRIGGER, true);
             EngineHost.RunFrames(2);
             RightController.SetButtonPressed(ButtonId.TRIGGER, false);
             session.RunUntil(() => !flat.IsDragging && flat.transform.parent == null, "the flat picture let go", 60);
+            Assert.True(Vector3.Distance(to, flat.transform.position) < 0.01f, "moved " + Vector3.Distance(to, flat.transform.position));
         }
 
         // Job 26: a PDF window's status bar: its zoom-in button zooms the page in, the scale menu's 2x button doubles the

@@ -727,7 +727,8 @@ namespace VRMeeting
         // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
         // buttons inside controlDialogRoot, which the more button shows and hides; the sync menu's wedges that the language tables
         // name no key for hold their labels' text; the space signage takes pictures and videos, and holds the ID that its editor gave
-        // it (which names it to the backend). By a component's type (in each prefab holding it, set after its buttons): the
+        // it (which names it to the backend); a transform manipulator's move planes sit off its centre, each on its own side (the
+        // side its normal points to). By a component's type (in each prefab holding it, set after its buttons): the
         // viewer lobby's options menu holds a label in each button, which names its option (OptionsMenuButtons) by a text of the
         // language tables.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
@@ -751,6 +752,12 @@ namespace VRMeeting
                         device.GetComponent<SpaceSignage.SpaceSignageController>(), new List<SpaceSignage.FileCategory> { SpaceSignage.FileCategory.Image, SpaceSignage.FileCategory.Video });
                     typeof(SpaceSignage.PeresistentUniqueID).GetField("id", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(
                         device.GetComponentInChildren<SpaceSignage.PeresistentUniqueID>(true), "spaceSignage");
+                } },
+            { "PDSStackUiPrefabs.pdsTransformManipulater", manipulator =>
+                {
+                    Vector3[] sides = { Vector3.forward, Vector3.back, Vector3.right, Vector3.left, Vector3.up, Vector3.down };
+                    foreach (PDS.UI.MovePlane plane in Enum.GetValues(typeof(PDS.UI.MovePlane)))
+                        manipulator.transform.Find(plane.ToString()).localPosition = sides[(int)plane] * 0.1f;
                 } },
             { "LoginOptionsMenuController", menu =>
                 {
