@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Input (no devices: only the keys that SetKey holds, down in the frame after it) and KeyCode, Touch.
+// Stand-in for Unity's UnityEngine.Input (no devices: only the keys and mouse buttons that SetKey holds, down in the frame after it;
+// a mouse button up in the frame after it is let go) and KeyCode, Touch.
 using System;
 using System.Collections.Generic;
 
@@ -32,6 +33,7 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         static readonly List<Touch> s_Touches = new List<Touch>();
         static readonly Dictionary<KeyCode, int> s_DownFrame = new Dictionary<KeyCode, int>();
+        static readonly Dictionary<KeyCode, int> s_UpFrame = new Dictionary<KeyCode, int>();
 
         public static bool anyKey => s_Held.Count > 0;
         public static bool anyKeyDown => false;
@@ -61,8 +63,8 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetKeyUp(string name) => false;
         public static bool GetMouseButton(int button) => s_Held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => false;
-        public static bool GetMouseButtonUp(int button) => false;
+        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+        public static bool GetMouseButtonUp(int button) => s_UpFrame.TryGetValue(KeyCode.Mouse0 + button, out var frame) && frame == Time.frameCount;
         public static float GetAxis(string axisName) => 0f;
         public static float GetAxisRaw(string axisName) => 0f;
         public static bool GetButton(string buttonName) => false;
@@ -72,7 +74,7 @@ namespace UnityEngine
         public static void ResetInputAxes() { }
 
         /// <summary>Holds a key down or lets it go, as the user does on the keyboard (host and tests; not a Unity API).</summary>
-        public static void SetKey(KeyCode key, bool held) { if (held && s_Held.Add(key)) s_DownFrame[key] = Time.frameCount + 1; else if (!held) s_Held.Remove(key); }
-        internal static void ResetState() { s_Held.Clear(); s_DownFrame.Clear(); s_Touches.Clear(); mousePosition = Vector3.zero; imeCompositionMode = IMECompositionMode.Auto; }
+        public static void SetKey(KeyCode key, bool held) { if (held && s_Held.Add(key)) s_DownFrame[key] = Time.frameCount + 1; else if (!held && s_Held.Remove(key)) s_UpFrame[key] = Time.frameCount + 1; }
+        internal static void ResetState() { s_Held.Clear(); s_DownFrame.Clear(); s_UpFrame.Clear(); s_Touches.Clear(); mousePosition = Vector3.zero; imeCompositionMode = IMECompositionMode.Auto; }
     }
 }

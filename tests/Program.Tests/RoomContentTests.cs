@@ -155,6 +155,14 @@ namespace Program.Tests
             Press(picture, "setFlatBtn");
             VRMeeting.PDS.UI.ContentWindow.PdsFlatUiContentWindowPicController flat = null;
             session.RunUntil(() => (flat = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PdsFlatUiContentWindowPicController>()) != null && !picture.gameObject.activeSelf, "the flat picture", 20000);
+            // the pointer on the view, the mouse button held on its manipulator's move handle drags it until the button is let go
+            AppSession.Part<UnityEngine.EventSystems.EventTrigger>(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.NoneVRAvatarMoveController>(), "imageRectTrans")
+                .OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(null));
+            Input.SetKey(KeyCode.Mouse0, true);
+            PressHit(flat.TransformManipulater, "MoveFrontXYPlaneBtnPressDown");
+            Assert.True(flat.IsDragging);
+            Input.SetKey(KeyCode.Mouse0, false);
+            session.RunUntil(() => !flat.IsDragging && flat.transform.parent == null, "the flat picture let go", 60);
             Press(flat, "unlockBtn");
             session.RunUntil(() => !picture.MyPublishedContentWindowData.isLocked, "the flat picture unlocked", 20000);
             // the hand leaving the flat picture for its lock button keeps its buttons; leaving the button, they hide a while later

@@ -671,7 +671,8 @@ namespace VRMeeting
         // last leaves the wedge's expansion area; the 360 panel stays as a hand hovers on it, the 360 picture's bar while a hand is on
         // it; the laser's press on the 360 video's sphere hides the panel; a hand on a web page window's (curved) screen moves its
         // cursor there and takes the trigger's clicks (the cursor presenter beside it shows the hand's cursor); the calibration menu
-        // counts the hands on its buttons (its trigger measures no height while one is on a button).
+        // counts the hands on its buttons (its trigger measures no height while one is on a button). On a 2D view the event is its
+        // pointer's (PointerEnter, PointerExit), whose event trigger hands the method the event's data.
         public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
         {
             { "PDS360ImageSphereObjController.barMesh", new[] { "firstHandHoverEnterEvents", "OnFirstHandHoverEnterBar", "lastHandHoverExitEvents", "OnLastHandHoverExitBar" } },
@@ -686,6 +687,8 @@ namespace VRMeeting
                 "lastHandHoverExitEvents", "OnLastHandHoverExitForFakeCursor" } },
             { "CalibrationMenuView.skipButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
             { "CalibrationMenuView.cancelButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
+            // the viewer's view of the room (its avatar move controller's image): the pointer on it lets the mouse act on the room's objects
+            { "NoneVRAvatarMoveController.imageRectTrans", new[] { "PointerEnter", "OnPointerEnter", "PointerExit", "OnPointerExit" } },
             // the virtual desktop window's screen: a hand on it moves the PC's mouse there, its trigger takes the mouse and clicks
             { "VirtualDesktopMouseControl.targetCollider", new[] { "buttonPressDownEvents", "OnTriggerPressDown", "buttonPressEvents", "OnTriggerPressed",
                 "buttonPressUpEvents", "OnTriggerPresseUp", "everySingleHandHoverEnterEvents", "OnLaserPointerEnter", "everySingleHandHoverStayEvents",
@@ -714,6 +717,10 @@ namespace VRMeeting
             foreach (string part in new[] { "hoverCollider/", "unflatBtn/OnBtn", "lockBtn/OnBtn", "removeBtn/OnBtn", "unlockBtn/OnBtn" })
                 HoveredMethods["PdsFlatUiContentWindowBaseView." + part.Split('/')[0]] = new[] { "firstHandHoverEnterEvents", "OnFirstHandHover" + part.Split('/')[1] + "Enter",
                     "lastHandHoverExitEvents", "OnLastHandHover" + part.Split('/')[1] + "Exit" };
+            // the viewer's room canvases: their avatar move controller's joystick background is off until a phone's joystick moves
+            foreach (string canvas in new[] { "OnlineRoomStateCanvas", "MobileOnlineRoomStateCanvas" })
+                AssetValues["UIPrefab." + canvas] = template => ((UnityEngine.UI.Image)typeof(NoneVR.NoneVRAvatarMoveController).GetField("joyStickBackgroundImage",
+                    BindingFlags.Instance | BindingFlags.NonPublic).GetValue(template.GetComponentInChildren<NoneVR.NoneVRAvatarMoveController>(true))).enabled = false;
         }
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
@@ -1078,7 +1085,10 @@ namespace VRMeeting
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     for (int i = 0; HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered) && i < hovered.Length; i += 2)
                         if (Target(component, hovered[i + 1], root) is Component target) // (where the template holds the method's component)
-                            HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], target, hovered[i + 1]);
+                            if (Enum.TryParse(hovered[i], out UnityEngine.EventSystems.EventTriggerType pointer)) // (a 2D view's pointer event, with its data)
+                                Pointed(((Component)field.GetValue(component)).gameObject, pointer, target, hovered[i + 1]);
+                            else
+                                HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], target, hovered[i + 1]);
             }
             made.Filling.Remove(component);
         }
@@ -1131,6 +1141,16 @@ namespace VRMeeting
                 return;
             }
             HandTarget(holder, enter ? "firstHandHoverEnterEvents" : "lastHandHoverExitEvents", target, method);
+        }
+
+        // A pointer's event on the 2D object: its event trigger's entry calling the target's method with the event's data.
+        private static void Pointed(GameObject holder, UnityEngine.EventSystems.EventTriggerType pointer, Component target, string method)
+        {
+            var trigger = holder.GetComponent<UnityEngine.EventSystems.EventTrigger>() ?? holder.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = pointer };
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(entry.callback, (UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>)
+                Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>), target, method));
+            trigger.triggers.Add(entry);
         }
 
         // A hand's hit target on the object: its collider, and its interactable's event of that name calling the target's method.

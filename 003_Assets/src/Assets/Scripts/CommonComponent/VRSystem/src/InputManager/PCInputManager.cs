@@ -51,15 +51,16 @@ namespace CommonComponent
             return manager;
         }
 
-        // Hand.BOTH reads either controller.
-        bool Read(ButtonId buttonId, Hand handId, System.Func<IControllerManager, bool> read)
+        // Hand.BOTH reads either controller. In viewer mode the left mouse button is the right hand's trigger (as on macOS).
+        bool Read(ButtonId buttonId, Hand handId, System.Func<IControllerManager, bool> read, System.Func<int, bool> mouse = null)
         {
             if (handId == Hand.BOTH)
             {
-                return Read(buttonId, Hand.LEFT, read) || Read(buttonId, Hand.RIGHT, read);
+                return Read(buttonId, Hand.LEFT, read, mouse) || Read(buttonId, Hand.RIGHT, read, mouse);
             }
             IControllerManager manager = ControllerOf(handId, buttonId);
-            return manager != null && read(manager);
+            return manager != null && (read(manager)
+                || VRSystem.instance.IsNonVRMode && handId == Hand.RIGHT && buttonId == ButtonId.TRIGGER && mouse != null && mouse(0));
         }
 
         #region Override Methods
@@ -81,17 +82,17 @@ namespace CommonComponent
 
         public override bool GetPressDown(ButtonId buttonId, Hand handId)
         {
-            return Read(buttonId, handId, m => m.GetButtonPressDown(buttonId));
+            return Read(buttonId, handId, m => m.GetButtonPressDown(buttonId), Input.GetMouseButtonDown);
         }
 
         public override bool GetPress(ButtonId buttonId, Hand handId)
         {
-            return Read(buttonId, handId, m => m.GetButtonPress(buttonId));
+            return Read(buttonId, handId, m => m.GetButtonPress(buttonId), Input.GetMouseButton);
         }
 
         public override bool GetPressUp(ButtonId buttonId, Hand handId)
         {
-            return Read(buttonId, handId, m => m.GetButtonPressUp(buttonId));
+            return Read(buttonId, handId, m => m.GetButtonPressUp(buttonId), Input.GetMouseButtonUp);
         }
 
         public override bool GetTouchDown(ButtonId buttonId, Hand handId)
