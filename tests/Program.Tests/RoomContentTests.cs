@@ -639,14 +639,7 @@ namespace Program.Tests
         {
             EnterRoomWithHeadset();
             SyncMenuAndDialogTests.PressWedge(AppSession.Part<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(OpenSyncMenu(), "Comment"));
-            backend.RecogniseSpeech("check the budget");
-            RightController.SetButtonPressed(ButtonId.TRIGGER, true);
-            EngineHost.RunFrames(5);
-            Microphone.Speak(1f);
-            session.RunUntil(() => session.Logged("result : check the budget"), "the words recognised", 20000);
-            RightController.SetButtonPressed(ButtonId.TRIGGER, false);
-            EngineHost.RunFrames(10);
-            Press(ButtonId.TRIGGER);
+            RecordNote("check the budget");
             session.RunUntil(() => backend.GetAnnotations(RoomToken).Count == 1, "the note published", 20000);
             Assert.Equal("check the budget", backend.GetAnnotations(RoomToken)[0]);
 
@@ -680,6 +673,26 @@ namespace Program.Tests
             Press(ButtonId.TRIGGER);
             EngineHost.RunFrames(60);
             Assert.Empty(backend.GetAnnotations(RoomToken));
+
+            // the next note's words are published on that note alone
+            RecordNote("ask finance for the numbers");
+            session.RunUntil(() => backend.GetAnnotations(RoomToken).Count > 0, "the note published", 20000);
+            EngineHost.RunFrames(300);
+            Assert.Equal(new[] { "ask finance for the numbers" }, backend.GetAnnotations(RoomToken));
+        }
+
+        // The trigger held records a note of what the user says (the speech service recognises the line); let go, it stops; the
+        // next press publishes it.
+        private void RecordNote(string words)
+        {
+            backend.RecogniseSpeech(words);
+            RightController.SetButtonPressed(ButtonId.TRIGGER, true);
+            EngineHost.RunFrames(5);
+            Microphone.Speak(1f);
+            session.RunUntil(() => session.Logged("result : " + words), "the words recognised", 20000);
+            RightController.SetButtonPressed(ButtonId.TRIGGER, false);
+            EngineHost.RunFrames(10);
+            Press(ButtonId.TRIGGER);
         }
     }
 }

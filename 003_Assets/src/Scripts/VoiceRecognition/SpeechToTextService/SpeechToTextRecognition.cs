@@ -12,6 +12,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
     {
         private SpeechToTextHandler recognitionHandler;
         private Action<SpeechToTextRecognizeResult> onRecognizeCallback;
+        private Action<SpeechToTextRecognizeResult> startedResultCallback;
         private Action<SpeechToTextHandlerProcessingResponse> onProcessingNotifyCallback;
         private Action<SpeechToTextHandlerStopResponse> onHandlerStoppedCallback;
         private bool isCallbackRegistered;
@@ -43,6 +44,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
         {
             onRecognizeCallback -= resultCallback;
             onRecognizeCallback += resultCallback;
+            startedResultCallback = resultCallback;
             onProcessingNotifyCallback -= notifyCallback;
             onProcessingNotifyCallback += notifyCallback;
             if (recognitionHandler.StartRecognizingEx(OnRecognition, OnProcessingNotify))
@@ -59,6 +61,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             {
                 Debug.Log("[SpeechToTextRecognition] stop recognizing success");
                 isCallbackRegistered = false;
+                onRecognizeCallback -= startedResultCallback;
                 onProcessingNotifyCallback = null;
                 return true;
             }
@@ -74,6 +77,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             if (recognitionHandler.StopRecognizing(OnRecognition, lastResultCallback, lastNotifyCallback))
             {
                 isCallbackRegistered = false;
+                onRecognizeCallback -= startedResultCallback;
                 onProcessingNotifyCallback = null;
                 return true;
             }
