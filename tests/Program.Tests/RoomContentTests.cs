@@ -358,6 +358,12 @@ namespace Program.Tests
             Assert.False(bookmarks.gameObject.activeInHierarchy);
             Press(window, "zoomInBtn");
             Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
+            // the playlist menu button opens the playlist editor, whose add track takes the window to YouTube and closes it
+            Press(window, "playlistMenuBtn");
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageMusicEditController editor = null;
+            session.RunUntil(() => (editor = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageMusicEditController>()) != null, "the playlist editor", 60);
+            MeetingPlatformTests.Click(editor, "AddTrackBtnClicked");
+            session.RunUntil(() => webView.GetNowUrl() == "https://www.youtube.com" && !editor.gameObject.activeSelf, "YouTube", 2000);
 
             var links = new Dictionary<string, Type>
             {

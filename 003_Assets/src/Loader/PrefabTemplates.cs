@@ -93,6 +93,7 @@ namespace VRMeeting
             { "PDSContentWindowWebPageMenuController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWindowWebPageMenuController.webviewPrefab", new[] { "WebViewActionsController", "WebView", "HoverInteractable", "MeshFilter", "CursorPresenter", "fakeCursorObj/VRCursorWebViewOmni3", "ScreenContentDraggable", "YoutubeWebViewActionHandler", "VimeoWebViewActionHandler", "QQVideoWebViewActionHandler" } },
             { "PDSContentWindowWebPageMenuView.bookmarkMenuPrefab", new[] { "RectTransform", "PDSContentWebpageBookmarksController" } },
+            { "PDSContentWindowWebPageMenuView.playlistMenuPrefab", new[] { "RectTransform", "PDSContentWebpageMusicEditController" } },
             { "PDSContentWindowWhiteboardDialogController.dialogs", new[] { "ClearWhiteboardCanvasDialog" } },
             { "PDSDesktopViewerMultiDevicesController.deviceUIPrefab", new[] { "PDSContentWindowRemoteDesktopDeviceController" } },
             { "PDSDesktopViewerMultiRDScreensController.screenUIPrefab", new[] { "PDSContentWindowRemoteDesktopScreenController" } },
@@ -360,12 +361,13 @@ namespace VRMeeting
             { "PDSStatusBarBaseView.openCastToScreenMenuBtn", new[] { "OnOpenCastToBigScreenSubMenuClick" } },
             { "PDSStatusBarForPdfWindowView.resetMoveBtn", new[] { "OnResetMoveAndZoomBtnClick" } },
             { "PDSContentWebpageBookmarksController.editBookmarkBotton", new[] { "OnEditBtnClicked" } },
-            // the web window's menu: zoom, keyboard, mobile view, the playlist's add and a video's play and pause (its controller's)
+            // the web window's menu: zoom, keyboard, mobile view, the playlist's add and editor and a video's play and pause (its controller's)
             { "PDSContentWindowWebPageMenuView.zoomInBtn", new[] { "OnZoomInBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.zoomOutBtn", new[] { "OnZoomOutBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.keyboardBtn", new[] { "OnKeyboardBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.mobileViewBtn", new[] { "OnMobileViewClick" } },
             { "PDSContentWindowWebPageMenuView.playlistBtn", new[] { "OnPlaylistBtnClick" } },
+            { "PDSContentWindowWebPageMenuView.playlistMenuBtn", new[] { "OnPlaylistMenuShowHideBtnClick" } },
             { "PDSContentWindowWebPageMenuView.playBtn", new[] { "OnPlayClicked" } },
             { "PDSContentWindowWebPageMenuView.pauseBtn", new[] { "OnPauseClicked" } },
             { "PDSContentWindowWebPageMenuView.bookmarkBtn", new[] { "OnBookmarkClick" } },
@@ -554,6 +556,7 @@ namespace VRMeeting
             { "PDSContentWindowWebPageActiveWebViewHandler", new[] { "OnMoveleftBtnClicked", "OnMoveRightBtnClicked" } },
             { "PDSContentWindowWabpageSearchController", new[] { "OnEditUrlClick", "OnKeywordClick" } },
             { "PDSContentWebpageBookmarksController", new[] { "OnHitBtnClicked", "OnShowHideBookmarkMenuClicked" } },
+            { "PDSContentWebpageMusicEditController", new[] { "OnAddTrackBtnClicked", "OnShowHidePlaylistMenuClicked" } },
             { "Control360PanelView", new[] { "OnOpenPlayModeMenuBtnClick", "OnClosePlayModeMenuBtnClick" } },
             { "Control360PanelController", new[] { "OnExitClicked", "OnPlayModeNormalBtnClick", "OnPlayModeUpDownBtnClick", "OnPlayModeLeftRightBtnClick" } },
             // a flat picture's unlock and unflat
@@ -1027,6 +1030,12 @@ namespace VRMeeting
                             units.Add(UnityEngine.Object.Instantiate(unit, unit.transform.parent).GetComponent(field.FieldType.GetGenericArguments()[0]));
                         }
                         field.SetValue(component, units);
+                    }
+                    else if (named && field.FieldType == typeof(UnityEngine.AddressableAssets.AssetReference))
+                    {
+                        // an addressable asset: the template, registered under its key where an Addressables load finds it
+                        Resources.Register(type.Name + "." + field.Name, Get(type.Name + "." + field.Name, prefabComponents));
+                        field.SetValue(component, new UnityEngine.AddressableAssets.AssetReference(type.Name + "." + field.Name));
                     }
                     else if (named && typeof(Component).IsAssignableFrom(field.FieldType))
                     {
