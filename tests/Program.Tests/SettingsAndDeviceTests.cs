@@ -561,6 +561,19 @@ namespace Program.Tests
             Assert.Contains(backend.UploadedLogs.SelectMany(upload => upload.Files), file => file.FileName.Contains("voice_"));
         }
 
+        // Job 49: in the room the settings' help page's release notes open in the web view dialog, whose close button closes it.
+        [Fact]
+        public void HelpPagesReleaseNotesOpenInTheWebViewDialogThatItsCloseButtonCloses()
+        {
+            Boot();
+            IntoRoom();
+            MeetingPlatformTests.Click(OpenRoomSettingsPage<PDSHelpSettingsMenuController>("helpSettingsButton"), "ReleaseNotePressed");
+            var dialog = FindObjectOfType<VRMeetingWebViewDialogController>();
+            Assert.True(dialog.gameObject.activeInHierarchy);
+            MeetingPlatformTests.Click(dialog, "CloseBtnClicked");
+            Assert.False(dialog.gameObject.activeSelf);
+        }
+
         // The log shipper can't be reached: the send-log page shows the network error.
         [Fact]
         public void LobbySendLogToAnUnreachableShipperShowsTheNetworkError()

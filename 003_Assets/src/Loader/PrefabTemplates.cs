@@ -499,6 +499,8 @@ namespace VRMeeting
             { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed", "OnTutorialClick", "OnFaqPressed", "OnReleaseNotePressed", "OnControllerHintPressed",
                 "OnGuidedTutorialPressed", "OnThirdPartyPressed", "OnPrivacyPolicyPressed", "OnViverseTermsOfUsePressed", "OnEulaPressed",
                 "OnServiceAgreementPressed", "OnResetPressed", "OnViewerContactSupportClick" } },
+            // the web view dialog that the help page's web pages open: its close
+            { "VRMeetingWebViewDialogController", new[] { "OnCloseBtnClicked" } },
             { "UploadLogMenuController", new[] { "OnSendButtonClicked", "OnCancelSendButtonClicked", "OnStartRecordingButtonClicked", "OnStopRecordingButtonClicked",
                 "OnStartPlayingVoiceLogButtonClicked", "OnStopPlayingVoiceLogButtonClicked", "OnCancelVoiceLogButtonClicked", "OnPrivacyPolicyBtnClicked", "OnFeedbackFormBtnClicked" } },
             // the legal and usage tracking canvas's disagree, continue and privacy policy texts, and the VR legal and usage tracking dialogues
