@@ -109,6 +109,12 @@ namespace Program.Tests
             session.RunUntil(() => { screenHit.everySingleHandHoverStayEvents.Invoke(Hand.RIGHT, onScreen); return pc.Asked.Contains("MouseAction"); }, "the click at the PC");
             var click = JsonUtility.FromJson<VRMeeting.RemoteDesktop.RemoteDesktopMessageUtils.MouseActionMessage>(pc.Asked);
             Assert.Equal(("Left", "Down", 0.25f, 0.25f), (click.Button, click.Action, click.X, click.Y));
+            // its grip (the screen's hit target of the grip) right-clicks there
+            var grip = screenHit.GetComponents<HoverInteractable>().Single(target => target.rightInfo.useGrip);
+            grip.buttonPressDownEvents.Invoke(Hand.RIGHT, onScreen);
+            session.RunUntil(() => pc.Asked.Contains("\"Button\":\"Right\",\"Action\":\"Down\""), "the right click at the PC");
+            grip.buttonPressUpEvents.Invoke(Hand.RIGHT, onScreen);
+            session.RunUntil(() => pc.Asked.Contains("\"Button\":\"Right\",\"Action\":\"Up\""), "the right button let go at the PC");
             screenHit.everySingleHandHoverExitEvents.Invoke(Hand.RIGHT, onScreen);
             session.RunUntil(() => pc.Asked.Contains("\"Action\":\"Up\""), "the mouse let go at the PC");
             VRSystem.instance.RightControllerManager.SetTriggerValue(0f);

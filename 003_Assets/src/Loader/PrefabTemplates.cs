@@ -740,7 +740,8 @@ namespace VRMeeting
         // buttons inside controlDialogRoot, which the more button shows and hides; the sync menu's wedges that the language tables
         // name no key for hold their labels' text; the space signage takes pictures and videos, and holds the ID that its editor gave
         // it (which names it to the backend); a transform manipulator's move planes sit off its centre, each on its own side (the
-        // side its normal points to). By a component's type (in each prefab holding it, set after its buttons): the
+        // side its normal points to); the virtual desktop window's screen holds a second hit target, of the grip, which right-clicks
+        // on the PC. By a component's type (in each prefab holding it, set after its buttons): the
         // viewer lobby's options menu holds a label in each button, which names its option (OptionsMenuButtons) by a text of the
         // language tables.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
@@ -770,6 +771,15 @@ namespace VRMeeting
                     Vector3[] sides = { Vector3.forward, Vector3.back, Vector3.right, Vector3.left, Vector3.up, Vector3.down };
                     foreach (PDS.UI.MovePlane plane in Enum.GetValues(typeof(PDS.UI.MovePlane)))
                         manipulator.transform.Find(plane.ToString()).localPosition = sides[(int)plane] * 0.1f;
+                } },
+            { "PDSStackUiPrefabs.pdsStackUiCntWinVirtualDesktopTemplate", window =>
+                {
+                    var mouse = window.GetComponentInChildren<VirtualDesktopMouseControl>(true);
+                    var screen = (Collider)typeof(VirtualDesktopMouseControl).GetField("targetCollider", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mouse);
+                    var grip = screen.gameObject.AddComponent<CommonComponent.HoverInteractable>();
+                    grip.leftInfo.useGrip = grip.rightInfo.useGrip = true;
+                    HitTarget(screen.gameObject, nameof(grip.buttonPressDownEvents), mouse, nameof(mouse.OnGripPressDown), grip);
+                    HitTarget(screen.gameObject, nameof(grip.buttonPressUpEvents), mouse, nameof(mouse.OnGripPresseUp), grip);
                 } },
             { "LoginOptionsMenuController", menu =>
                 {
@@ -1327,9 +1337,9 @@ namespace VRMeeting
         }
 
         // The object's hit target (its interactable) whose event of that name (its press, a hand's hover) calls the target's method.
-        private static CommonComponent.HoverInteractable HitTarget(GameObject holder, string hitEvent, Component target, string method)
+        private static CommonComponent.HoverInteractable HitTarget(GameObject holder, string hitEvent, Component target, string method, CommonComponent.HoverInteractable onto = null)
         {
-            var hit = holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
+            var hit = onto ?? holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
             FieldInfo field = typeof(CommonComponent.HoverInteractable).GetField(hitEvent);
             var listeners = (UnityEngine.Events.UnityEvent<CommonComponent.Hand, CommonComponent.InputInfo>)(field.GetValue(hit) ?? Activator.CreateInstance(field.FieldType));
             field.SetValue(hit, listeners);
