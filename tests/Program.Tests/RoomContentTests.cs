@@ -383,6 +383,12 @@ namespace Program.Tests
                     session.RunUntil(() => backend.GetPlaylist("alice-id").Count == 1, "the track kept", 20000);
                 }
             }
+            // the editor opened again lists the kept video, whose row takes the window back to it
+            Press(window, "playlistMenuBtn");
+            VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserPlaylistBtnController row = null;
+            session.RunUntil(() => (row = editor.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserPlaylistBtnController>()) != null, "the kept video listed", 60);
+            PressHit(row, "hoverInteractable");
+            session.RunUntil(() => webView.GetNowUrl() == "https://www.youtube.com/watch?v=dQw4w9WgXcQ", "the kept video", 2000);
 
         }
 

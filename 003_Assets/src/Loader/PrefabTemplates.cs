@@ -88,6 +88,7 @@ namespace VRMeeting
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
             { "PDSContentWebpageBookmarksController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWebpageBookmarksView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
+            { "PDSContentWebpageMusicEditView.playlistBtnPrefab", new[] { "PDSPanelWebBrowserPlaylistBtnController" } },
             { "PDSContentWebpageMusicEditController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWindowWebPageActiveWebViewHandler.tabPrefab", new[] { "PDSContentWebpageTabBtnController" } },
             { "PDSContentWindowWebPageMenuController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
@@ -372,6 +373,8 @@ namespace VRMeeting
             { "PDSContentWindowWebPageMenuView.pauseBtn", new[] { "OnPauseClicked" } },
             { "PDSContentWindowWebPageMenuView.bookmarkBtn", new[] { "OnBookmarkClick" } },
             { "PDSPanelWebBrowserBookmarkBtnController.hoverInteractable", new[] { "OnBtnClick" } },
+            // (a track's hit target in the web window's playlist editor)
+            { "PDSPanelWebBrowserPlaylistBtnController.hoverInteractable", new[] { "OnBtnClick" } },
             { "PDSContentWindowWhiteboardView.penBtn", new[] { "OnDrawingPenBtnClick" } },
             { "PDSContentWindowWhiteboardView.menuBtn", new[] { "OnOptionMenuBtnClick" } },
             { "Control360PanelView.playBtn", new[] { "OnPlayPauseClicked" } },
