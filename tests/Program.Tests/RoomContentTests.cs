@@ -155,6 +155,14 @@ namespace Program.Tests
             Press(picture, "setFlatBtn");
             VRMeeting.PDS.UI.ContentWindow.PdsFlatUiContentWindowPicController flat = null;
             session.RunUntil(() => (flat = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PdsFlatUiContentWindowPicController>()) != null && !picture.gameObject.activeSelf, "the flat picture", 20000);
+            // the pointer on the view, the mouse button held on its manipulator's move handle drags it until the button is let go
+            AppSession.Part<UnityEngine.EventSystems.EventTrigger>(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.NoneVRAvatarMoveController>(), "imageRectTrans")
+                .OnPointerEnter(new UnityEngine.EventSystems.PointerEventData(null));
+            Input.SetKey(KeyCode.Mouse0, true);
+            PressHit(flat.TransformManipulater, "MoveFrontXYPlaneBtnPressDown");
+            Assert.True(flat.IsDragging);
+            Input.SetKey(KeyCode.Mouse0, false);
+            session.RunUntil(() => !flat.IsDragging && flat.transform.parent == null, "the flat picture let go", 60);
             Press(flat, "unlockBtn");
             session.RunUntil(() => !picture.MyPublishedContentWindowData.isLocked, "the flat picture unlocked", 20000);
             // the hand leaving the flat picture for its lock button keeps its buttons; leaving the button, they hide a while later
@@ -195,10 +203,15 @@ namespace Program.Tests
             Assert.True(flat.IsDragging && flat.transform.parent == flat.TransformManipulater.transform);
             session.RunUntil(() => PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark).Any(rpc => rpc.Value.Length > 2
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageStartDragContentWindow)), "the room not told of the drag");
+            // the hand points 30 cm aside in the handle's plane: the picture follows it there and stays as the trigger lets it go
+            Transform handle = flat.TransformManipulater.transform;
+            Vector3 to = flat.transform.position + handle.right * 0.3f;
+            RightController.ControllerObj.transform.SetPositionAndRotation(handle.position + handle.right * 0.3f - handle.forward, handle.rotation);
             RightController.SetButtonPressed(ButtonId.TRIGGER, true);
             EngineHost.RunFrames(2);
             RightController.SetButtonPressed(ButtonId.TRIGGER, false);
             session.RunUntil(() => !flat.IsDragging && flat.transform.parent == null, "the flat picture let go", 60);
+            Assert.True(Vector3.Distance(to, flat.transform.position) < 0.01f, "moved " + Vector3.Distance(to, flat.transform.position));
         }
 
         // Job 26: a PDF window's status bar: its zoom-in button zooms the page in, the scale menu's 2x button doubles the
@@ -345,6 +358,12 @@ namespace Program.Tests
             Assert.False(bookmarks.gameObject.activeInHierarchy);
             Press(window, "zoomInBtn");
             Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
+            // the playlist menu button opens the playlist editor, whose add track takes the window to YouTube and closes it
+            Press(window, "playlistMenuBtn");
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageMusicEditController editor = null;
+            session.RunUntil(() => (editor = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageMusicEditController>()) != null, "the playlist editor", 60);
+            MeetingPlatformTests.Click(editor, "AddTrackBtnClicked");
+            session.RunUntil(() => webView.GetNowUrl() == "https://www.youtube.com" && !editor.gameObject.activeSelf, "YouTube", 2000);
 
             var links = new Dictionary<string, Type>
             {
@@ -364,6 +383,12 @@ namespace Program.Tests
                     session.RunUntil(() => backend.GetPlaylist("alice-id").Count == 1, "the track kept", 20000);
                 }
             }
+            // the editor opened again lists the kept video, whose row takes the window back to it
+            Press(window, "playlistMenuBtn");
+            VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserPlaylistBtnController row = null;
+            session.RunUntil(() => (row = editor.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserPlaylistBtnController>()) != null, "the kept video listed", 60);
+            PressHit(row, "hoverInteractable");
+            session.RunUntil(() => webView.GetNowUrl() == "https://www.youtube.com/watch?v=dQw4w9WgXcQ", "the kept video", 2000);
 
         }
 
@@ -626,14 +651,7 @@ namespace Program.Tests
         {
             EnterRoomWithHeadset();
             SyncMenuAndDialogTests.PressWedge(AppSession.Part<VRMeeting.SyncMenu.Tool.PDSCommentButtonMenuController>(OpenSyncMenu(), "Comment"));
-            backend.RecogniseSpeech("check the budget");
-            RightController.SetButtonPressed(ButtonId.TRIGGER, true);
-            EngineHost.RunFrames(5);
-            Microphone.Speak(1f);
-            session.RunUntil(() => session.Logged("result : check the budget"), "the words recognised", 20000);
-            RightController.SetButtonPressed(ButtonId.TRIGGER, false);
-            EngineHost.RunFrames(10);
-            Press(ButtonId.TRIGGER);
+            RecordNote("check the budget");
             session.RunUntil(() => backend.GetAnnotations(RoomToken).Count == 1, "the note published", 20000);
             Assert.Equal("check the budget", backend.GetAnnotations(RoomToken)[0]);
 
@@ -667,6 +685,26 @@ namespace Program.Tests
             Press(ButtonId.TRIGGER);
             EngineHost.RunFrames(60);
             Assert.Empty(backend.GetAnnotations(RoomToken));
+
+            // the next note's words are published on that note alone
+            RecordNote("ask finance for the numbers");
+            session.RunUntil(() => backend.GetAnnotations(RoomToken).Count > 0, "the note published", 20000);
+            EngineHost.RunFrames(300);
+            Assert.Equal(new[] { "ask finance for the numbers" }, backend.GetAnnotations(RoomToken));
+        }
+
+        // The trigger held records a note of what the user says (the speech service recognises the line); let go, it stops; the
+        // next press publishes it.
+        private void RecordNote(string words)
+        {
+            backend.RecogniseSpeech(words);
+            RightController.SetButtonPressed(ButtonId.TRIGGER, true);
+            EngineHost.RunFrames(5);
+            Microphone.Speak(1f);
+            session.RunUntil(() => session.Logged("result : " + words), "the words recognised", 20000);
+            RightController.SetButtonPressed(ButtonId.TRIGGER, false);
+            EngineHost.RunFrames(10);
+            Press(ButtonId.TRIGGER);
         }
     }
 }

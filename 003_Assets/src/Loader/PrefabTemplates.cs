@@ -94,11 +94,13 @@ namespace VRMeeting
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
             { "PDSContentWebpageBookmarksController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWebpageBookmarksView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
+            { "PDSContentWebpageMusicEditView.playlistBtnPrefab", new[] { "PDSPanelWebBrowserPlaylistBtnController" } },
             { "PDSContentWebpageMusicEditController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWindowWebPageActiveWebViewHandler.tabPrefab", new[] { "PDSContentWebpageTabBtnController" } },
             { "PDSContentWindowWebPageMenuController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWindowWebPageMenuController.webviewPrefab", new[] { "WebViewActionsController", "WebView", "HoverInteractable", "MeshFilter", "CursorPresenter", "fakeCursorObj/VRCursorWebViewOmni3", "ScreenContentDraggable", "YoutubeWebViewActionHandler", "VimeoWebViewActionHandler", "QQVideoWebViewActionHandler" } },
             { "PDSContentWindowWebPageMenuView.bookmarkMenuPrefab", new[] { "RectTransform", "PDSContentWebpageBookmarksController" } },
+            { "PDSContentWindowWebPageMenuView.playlistMenuPrefab", new[] { "RectTransform", "PDSContentWebpageMusicEditController" } },
             { "PDSContentWindowWhiteboardDialogController.dialogs", new[] { "ClearWhiteboardCanvasDialog" } },
             { "PDSDesktopViewerMultiDevicesController.deviceUIPrefab", new[] { "PDSContentWindowRemoteDesktopDeviceController" } },
             { "PDSDesktopViewerMultiRDScreensController.screenUIPrefab", new[] { "PDSContentWindowRemoteDesktopScreenController" } },
@@ -388,16 +390,19 @@ namespace VRMeeting
             { "PDSStatusBarBaseView.openCastToScreenMenuBtn", new[] { "OnOpenCastToBigScreenSubMenuClick" } },
             { "PDSStatusBarForPdfWindowView.resetMoveBtn", new[] { "OnResetMoveAndZoomBtnClick" } },
             { "PDSContentWebpageBookmarksController.editBookmarkBotton", new[] { "OnEditBtnClicked" } },
-            // the web window's menu: zoom, keyboard, mobile view, the playlist's add and a video's play and pause (its controller's)
+            // the web window's menu: zoom, keyboard, mobile view, the playlist's add and editor and a video's play and pause (its controller's)
             { "PDSContentWindowWebPageMenuView.zoomInBtn", new[] { "OnZoomInBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.zoomOutBtn", new[] { "OnZoomOutBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.keyboardBtn", new[] { "OnKeyboardBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.mobileViewBtn", new[] { "OnMobileViewClick" } },
             { "PDSContentWindowWebPageMenuView.playlistBtn", new[] { "OnPlaylistBtnClick" } },
+            { "PDSContentWindowWebPageMenuView.playlistMenuBtn", new[] { "OnPlaylistMenuShowHideBtnClick" } },
             { "PDSContentWindowWebPageMenuView.playBtn", new[] { "OnPlayClicked" } },
             { "PDSContentWindowWebPageMenuView.pauseBtn", new[] { "OnPauseClicked" } },
             { "PDSContentWindowWebPageMenuView.bookmarkBtn", new[] { "OnBookmarkClick" } },
             { "PDSPanelWebBrowserBookmarkBtnController.hoverInteractable", new[] { "OnBtnClick" } },
+            // (a track's hit target in the web window's playlist editor)
+            { "PDSPanelWebBrowserPlaylistBtnController.hoverInteractable", new[] { "OnBtnClick" } },
             { "PDSContentWindowWhiteboardView.penBtn", new[] { "OnDrawingPenBtnClick" } },
             { "PDSContentWindowWhiteboardView.menuBtn", new[] { "OnOptionMenuBtnClick" } },
             { "Control360PanelView.playBtn", new[] { "OnPlayPauseClicked" } },
@@ -535,6 +540,8 @@ namespace VRMeeting
             { "PDSHelpSettingsMenuController", new[] { "OnSendLogPressed", "OnTutorialClick", "OnFaqPressed", "OnReleaseNotePressed", "OnControllerHintPressed",
                 "OnGuidedTutorialPressed", "OnThirdPartyPressed", "OnPrivacyPolicyPressed", "OnViverseTermsOfUsePressed", "OnEulaPressed",
                 "OnServiceAgreementPressed", "OnResetPressed", "OnViewerContactSupportClick" } },
+            // the web view dialog that the help page's web pages open: its close
+            { "VRMeetingWebViewDialogController", new[] { "OnCloseBtnClicked" } },
             { "UploadLogMenuController", new[] { "OnSendButtonClicked", "OnCancelSendButtonClicked", "OnStartRecordingButtonClicked", "OnStopRecordingButtonClicked",
                 "OnStartPlayingVoiceLogButtonClicked", "OnStopPlayingVoiceLogButtonClicked", "OnCancelVoiceLogButtonClicked", "OnPrivacyPolicyBtnClicked", "OnFeedbackFormBtnClicked" } },
             // the legal and usage tracking canvas's disagree, continue and privacy policy texts, and the VR legal and usage tracking dialogues
@@ -592,6 +599,7 @@ namespace VRMeeting
             { "PDSContentWindowWebPageActiveWebViewHandler", new[] { "OnMoveleftBtnClicked", "OnMoveRightBtnClicked" } },
             { "PDSContentWindowWabpageSearchController", new[] { "OnEditUrlClick", "OnKeywordClick" } },
             { "PDSContentWebpageBookmarksController", new[] { "OnHitBtnClicked", "OnShowHideBookmarkMenuClicked" } },
+            { "PDSContentWebpageMusicEditController", new[] { "OnAddTrackBtnClicked", "OnShowHidePlaylistMenuClicked" } },
             { "Control360PanelView", new[] { "OnOpenPlayModeMenuBtnClick", "OnClosePlayModeMenuBtnClick" } },
             { "Control360PanelController", new[] { "OnExitClicked", "OnPlayModeNormalBtnClick", "OnPlayModeUpDownBtnClick", "OnPlayModeLeftRightBtnClick" } },
             // a flat picture's unlock and unflat
@@ -711,7 +719,8 @@ namespace VRMeeting
         // last leaves the wedge's expansion area; the 360 panel stays as a hand hovers on it, the 360 picture's bar while a hand is on
         // it; the laser's press on the 360 video's sphere hides the panel; a hand on a web page window's (curved) screen moves its
         // cursor there and takes the trigger's clicks (the cursor presenter beside it shows the hand's cursor); the calibration menu
-        // counts the hands on its buttons (its trigger measures no height while one is on a button).
+        // counts the hands on its buttons (its trigger measures no height while one is on a button). On a 2D view the event is its
+        // pointer's (PointerEnter, PointerExit), whose event trigger hands the method the event's data.
         public static readonly Dictionary<string, string[]> HoveredMethods = new Dictionary<string, string[]>
         {
             { "PDS360ImageSphereObjController.barMesh", new[] { "firstHandHoverEnterEvents", "OnFirstHandHoverEnterBar", "lastHandHoverExitEvents", "OnLastHandHoverExitBar" } },
@@ -726,6 +735,8 @@ namespace VRMeeting
                 "lastHandHoverExitEvents", "OnLastHandHoverExitForFakeCursor" } },
             { "CalibrationMenuView.skipButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
             { "CalibrationMenuView.cancelButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
+            // the viewer's view of the room (its avatar move controller's image): the pointer on it lets the mouse act on the room's objects
+            { "NoneVRAvatarMoveController.imageRectTrans", new[] { "PointerEnter", "OnPointerEnter", "PointerExit", "OnPointerExit" } },
             // the virtual desktop window's screen: a hand on it moves the PC's mouse there, its trigger takes the mouse and clicks
             { "VirtualDesktopMouseControl.targetCollider", new[] { "buttonPressDownEvents", "OnTriggerPressDown", "buttonPressEvents", "OnTriggerPressed",
                 "buttonPressUpEvents", "OnTriggerPresseUp", "everySingleHandHoverEnterEvents", "OnLaserPointerEnter", "everySingleHandHoverStayEvents",
@@ -754,6 +765,10 @@ namespace VRMeeting
             foreach (string part in new[] { "hoverCollider/", "unflatBtn/OnBtn", "lockBtn/OnBtn", "removeBtn/OnBtn", "unlockBtn/OnBtn" })
                 HoveredMethods["PdsFlatUiContentWindowBaseView." + part.Split('/')[0]] = new[] { "firstHandHoverEnterEvents", "OnFirstHandHover" + part.Split('/')[1] + "Enter",
                     "lastHandHoverExitEvents", "OnLastHandHover" + part.Split('/')[1] + "Exit" };
+            // the viewer's room canvases: their avatar move controller's joystick background is off until a phone's joystick moves
+            foreach (string canvas in new[] { "OnlineRoomStateCanvas", "MobileOnlineRoomStateCanvas" })
+                AssetValues["UIPrefab." + canvas] = template => ((UnityEngine.UI.Image)typeof(NoneVR.NoneVRAvatarMoveController).GetField("joyStickBackgroundImage",
+                    BindingFlags.Instance | BindingFlags.NonPublic).GetValue(template.GetComponentInChildren<NoneVR.NoneVRAvatarMoveController>(true))).enabled = false;
         }
 
         // The GameObject fields named without "prefab" that hold a prefab asset of their own, not an object inside the prefab.
@@ -767,7 +782,9 @@ namespace VRMeeting
         // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
         // buttons inside controlDialogRoot, which the more button shows and hides; the sync menu's wedges that the language tables
         // name no key for hold their labels' text; the space signage takes pictures and videos, and holds the ID that its editor gave
-        // it (which names it to the backend). By a component's type (in each prefab holding it, set after its buttons): the
+        // it (which names it to the backend); a transform manipulator's move planes sit off its centre, each on its own side (the
+        // side its normal points to); the virtual desktop window's screen holds a second hit target, of the grip, which right-clicks
+        // on the PC. By a component's type (in each prefab holding it, set after its buttons): the
         // viewer lobby's options menu holds a label in each button, which names its option (OptionsMenuButtons) by a text of the
         // language tables.
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
@@ -791,6 +808,21 @@ namespace VRMeeting
                         device.GetComponent<SpaceSignage.SpaceSignageController>(), new List<SpaceSignage.FileCategory> { SpaceSignage.FileCategory.Image, SpaceSignage.FileCategory.Video });
                     typeof(SpaceSignage.PeresistentUniqueID).GetField("id", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(
                         device.GetComponentInChildren<SpaceSignage.PeresistentUniqueID>(true), "spaceSignage");
+                } },
+            { "PDSStackUiPrefabs.pdsTransformManipulater", manipulator =>
+                {
+                    Vector3[] sides = { Vector3.forward, Vector3.back, Vector3.right, Vector3.left, Vector3.up, Vector3.down };
+                    foreach (PDS.UI.MovePlane plane in Enum.GetValues(typeof(PDS.UI.MovePlane)))
+                        manipulator.transform.Find(plane.ToString()).localPosition = sides[(int)plane] * 0.1f;
+                } },
+            { "PDSStackUiPrefabs.pdsStackUiCntWinVirtualDesktopTemplate", window =>
+                {
+                    var mouse = window.GetComponentInChildren<VirtualDesktopMouseControl>(true);
+                    var screen = (Collider)typeof(VirtualDesktopMouseControl).GetField("targetCollider", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mouse);
+                    var grip = screen.gameObject.AddComponent<CommonComponent.HoverInteractable>();
+                    grip.leftInfo.useGrip = grip.rightInfo.useGrip = true;
+                    HitTarget(screen.gameObject, nameof(grip.buttonPressDownEvents), mouse, nameof(mouse.OnGripPressDown), grip);
+                    HitTarget(screen.gameObject, nameof(grip.buttonPressUpEvents), mouse, nameof(mouse.OnGripPresseUp), grip);
                 } },
             { "LoginOptionsMenuController", menu =>
                 {
@@ -1059,6 +1091,12 @@ namespace VRMeeting
                         }
                         field.SetValue(component, units);
                     }
+                    else if (named && field.FieldType == typeof(UnityEngine.AddressableAssets.AssetReference))
+                    {
+                        // an addressable asset: the template, registered under its key where an Addressables load finds it
+                        Resources.Register(type.Name + "." + field.Name, Get(type.Name + "." + field.Name, prefabComponents));
+                        field.SetValue(component, new UnityEngine.AddressableAssets.AssetReference(type.Name + "." + field.Name));
+                    }
                     else if (named && typeof(Component).IsAssignableFrom(field.FieldType))
                     {
                         // a unit inside the prefab that the code clones (a list's item), with parts of its own (a dialog: hidden until shown)
@@ -1117,7 +1155,10 @@ namespace VRMeeting
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     for (int i = 0; HoveredMethods.TryGetValue(type.Name + "." + field.Name, out string[] hovered) && i < hovered.Length; i += 2)
                         if (Target(component, hovered[i + 1], root) is Component target) // (where the template holds the method's component)
-                            HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], target, hovered[i + 1]);
+                            if (Enum.TryParse(hovered[i], out UnityEngine.EventSystems.EventTriggerType pointer)) // (a 2D view's pointer event, with its data)
+                                Pointed(((Component)field.GetValue(component)).gameObject, pointer, target, hovered[i + 1]);
+                            else
+                                HandTarget((field.GetValue(component) as Component)?.gameObject ?? (GameObject)field.GetValue(component), hovered[i], target, hovered[i + 1]);
             }
             made.Filling.Remove(component);
         }
@@ -1187,6 +1228,16 @@ namespace VRMeeting
                 return;
             }
             HandTarget(holder, enter ? "firstHandHoverEnterEvents" : "lastHandHoverExitEvents", target, method);
+        }
+
+        // A pointer's event on the 2D object: its event trigger's entry calling the target's method with the event's data.
+        private static void Pointed(GameObject holder, UnityEngine.EventSystems.EventTriggerType pointer, Component target, string method)
+        {
+            var trigger = holder.GetComponent<UnityEngine.EventSystems.EventTrigger>() ?? holder.AddComponent<UnityEngine.EventSystems.EventTrigger>();
+            var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = pointer };
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(entry.callback, (UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>)
+                Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>), target, method));
+            trigger.triggers.Add(entry);
         }
 
         // A hand's hit target on the object: its collider, and its interactable's event of that name calling the target's method.
@@ -1352,9 +1403,9 @@ namespace VRMeeting
         }
 
         // The object's hit target (its interactable) whose event of that name (its press, a hand's hover) calls the target's method.
-        private static CommonComponent.HoverInteractable HitTarget(GameObject holder, string hitEvent, Component target, string method)
+        private static CommonComponent.HoverInteractable HitTarget(GameObject holder, string hitEvent, Component target, string method, CommonComponent.HoverInteractable onto = null)
         {
-            var hit = holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
+            var hit = onto ?? holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
             FieldInfo field = typeof(CommonComponent.HoverInteractable).GetField(hitEvent);
             var listeners = (UnityEngine.Events.UnityEvent<CommonComponent.Hand, CommonComponent.InputInfo>)(field.GetValue(hit) ?? Activator.CreateInstance(field.FieldType));
             field.SetValue(hit, listeners);
