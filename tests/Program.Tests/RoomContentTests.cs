@@ -46,15 +46,16 @@ namespace Program.Tests
 
         private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-        // Job 27: the placed objects panel lists my picture, published on an earlier visit, with its type's icon (a document's); the
-        // room owner picks a visible group in the panel: the room's display group is saved on the backend and sent to the room;
-        // another user's change that comes in is applied to the room. The panel's performance switch shows the frame-rate info on
-        // the room's canvas, and hides it again.
+        // Job 27: the placed objects panel (the roles panel's button opens it) lists my picture, published on an earlier visit, with
+        // its type's icon (a document's); the room owner picks a visible group in the panel: the room's display group is saved on the
+        // backend and sent to the room; another user's change that comes in is applied to the room. The panel's performance switch
+        // shows the frame-rate info on the room's canvas and closes the panel; opened again, it hides the info.
         [Fact]
         public void DisplayGroupPickedInThePlacedObjectsPanelIsSavedAndOthersChangesApplied()
         {
             EnterRoom(given: b => b.AddPublishedWindow(b.GetRoom("room-1").Token, "alice-id", "pic",
                 new Newtonsoft.Json.Linq.JObject { ["name"] = "photo.jpg", ["s3Key"] = "alice-id/photo.jpg" }.ToString()));
+            var placed = OpenPlacedObjectsPanel(session);
             session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Any(unit =>
                 unit.GetInfo()?.type == VRMeeting.PlacedObjects.PlacedObjectType.Document
                 && AppSession.Part<UnityEngine.UI.Image>(unit, "iconImage").sprite?.name == "Document"), "the panel does not list the picture");
@@ -72,13 +73,21 @@ namespace Program.Tests
                 SerializationHelper<VRMeetingMultiplayerChangeRoomDisplayGroupMessage>.SerializeToBytes(new VRMeetingMultiplayerChangeRoomDisplayGroupMessage("bob-id", 1, "Group2")));
             session.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group2", "Bob's display group");
 
-            var placed = UnityEngine.Object.FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
             var fps = AppSession.Part<GameObject>(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.OnlineRoomStateCanvasView>(), "fpsInfoGo");
             Assert.False(fps.activeSelf);
             Press(placed, "switchShowingPerfInfoOffBtn");
-            Assert.True(fps.activeSelf);
-            Press(placed, "switchShowingPerfInfoOnBtn");
+            EngineHost.RunFrame();
+            Assert.True(fps.activeSelf && placed == null);
+            Press(OpenPlacedObjectsPanel(session), "switchShowingPerfInfoOnBtn");
             Assert.False(fps.activeSelf);
+        }
+
+        // In viewer mode the control bar's users button opens the roles panel, whose placed objects button opens the placed objects panel.
+        internal static VRMeeting.PlacedObjects.PlacedObjectsPanelView OpenPlacedObjectsPanel(AppSession session)
+        {
+            MeetingPlatformTests.Click(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "inRoomUsersButton");
+            MeetingPlatformTests.Click(session.Find<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>(), "PlacedObjectBtnClick");
+            return session.Find<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
         }
 
         // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage, each in the list of its

@@ -304,7 +304,7 @@ namespace Program.Tests
 
             Assert.Equal("ja-JP", LanguageManager.Instance.LoadedLanguage);
             Assert.Equal("設定", AppSession.Part<TMPro.TextMeshProUGUI>(FindObjectOfType<PDSGlobalSettingsMenuController>(), "titleGlobalSettingsText").text);
-            var placed = FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
+            var placed = RoomContentTests.OpenPlacedObjectsPanel(session);
             Assert.Equal("すべての公開オブジェクト (0)", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "panelListGroupTitleText_Public").text);
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP"), "the language was not saved to the server");
 

@@ -215,6 +215,7 @@ namespace VRMeeting
             { "SafeZoneDevice.safeZoneVisualizationPrefab", new string[0] },
             // shared content in the room
             { "VisibleGroupDropDownList.dropDownItemObjTemplate", new[] { "GroupDropDownItem" } },
+            { "PlacedObjectsPanelDevice.placedObjectsPanelPrefab", new[] { "UnityEngine.RectTransform", "PlacedObjectsPanelModel", "PlacedObjectsPanelView", "PlacedObjectsPanelPresenter" } },
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Private", new[] { "PlacedObjectsPanelListUnit" } },
             { "PlacedObjectsPanelView.placedObjectPanelListUnits_Public", new[] { "PlacedObjectsPanelListUnit" } },
             { "PDSPanelWebBrowserView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },

@@ -416,7 +416,7 @@ namespace VRMeeting
                 public GameObject noteDevicePrefab => Get(nameof(noteDevicePrefab), "NoteUploadHelper", "NoteDeviceControllerModelHelper");
                 public GameObject participantInfoDevicePrefab => Get(nameof(participantInfoDevicePrefab), "ParticipantInfoDevice");
                 public GameObject pdsStackUiDevicePrefab => Get(nameof(pdsStackUiDevicePrefab), "PDSStackUiDevice");
-                public GameObject placedObjectsPanelDevicePrefab => Get(nameof(placedObjectsPanelDevicePrefab), "UnityEngine.RectTransform", "PlacedObjectsPanelModel", "PlacedObjectsPanelView", "PlacedObjectsPanelPresenter");
+                public GameObject placedObjectsPanelDevicePrefab => Get(nameof(placedObjectsPanelDevicePrefab), "PlacedObjectsPanelDevice");
                 public GameObject resourceCapacityDevicePrefab => Get(nameof(resourceCapacityDevicePrefab), "ResourceCapacityDevice");
                 public GameObject safeZoneDevicePrefab => Get(nameof(safeZoneDevicePrefab), "SafeZoneDevice");
                 public GameObject screenCaptureNetworkDevice => Get(nameof(screenCaptureNetworkDevice), "ScreenCaptureNetworkViewingDevice");
