@@ -68,7 +68,7 @@ namespace VRMeeting.PlacedObjects
                 return;
             }
             string tempOwnerName = (null != info && !string.IsNullOrEmpty(info.ownerName)) ? info.ownerName : "-";
-            ownerNameText.text = LanguageManager.Instance.GetTextValue("STRING_PlacedObjects_Label_Owner") + ": " + tempOwnerName;
+            ownerNameText.text = LanguageManager.Instance.GetTextValue("STRING_PlacedObjects_Label_Owner") + " " + tempOwnerName;
         }
 
         private void OnToggleValueChanged(bool inIsOn)

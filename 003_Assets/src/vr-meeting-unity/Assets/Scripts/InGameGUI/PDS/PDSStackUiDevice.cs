@@ -143,7 +143,7 @@ namespace VRMeeting.PDS
 
 			contentWindows.ForEach((window) =>
 			{
-				var info = new PlacedObjectInfo();
+				var info = new ContentWindowPlacedInfo(window);
 				info.guid = window.MyPublishedContentWindowData.guid;
 				info.fileId = window.MyPublishedContentWindowData.fileId;
 				switch (window.MyPublishedContentWindowData.fileType)
