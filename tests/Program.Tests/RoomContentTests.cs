@@ -377,9 +377,9 @@ namespace Program.Tests
         }
 
         // With a headset (VR mode, the controllers' input on) into the room.
-        private void EnterRoomWithHeadset(RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
+        private void EnterRoomWithHeadset(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, Action<BackendServer> given = null)
         {
-            EnterRoom(platform: platform, headset: "VIVE Focus 3");
+            EnterRoom(platform: platform, headset: "VIVE Focus 3", given: given);
             session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuPocDevice>() != null, "no sync menu device");
             EngineHost.RunFrames(150);
         }
@@ -468,6 +468,46 @@ namespace Program.Tests
             Press(request, "acceptBtn");
             session.RunUntil(() => !request.gameObject.activeSelf, "the request answered", 20000);
             Assert.True(duck.modelCoOwnerData.HasCoOwnerId("bob-id"), session.Trace());
+        }
+
+        // Jobs 27 and 32: on a headset, in a room where I am host (its host code), with my picture published and my model placed,
+        // the roles panel's placed objects button opens the placed objects panel, which lists both by name and owner and gives the
+        // host its public objects' remove-all; the picture picked, its remove asks first and, confirmed, closes the picture's
+        // window and takes it off the backend.
+        [Fact]
+        public void PlacedObjectsPanelOpenedFromTheRolesPanelListsTheRoomsObjectsAndRemovesOne()
+        {
+            EnterRoomWithHeadset(given: b => b.GetRoom("room-1").HostCode = "pw");
+            backend.AddFile("alice-id", "photo.jpg", "image", 2000, Picture(30, 20));
+            backend.AddFile("alice-id", "duck.glb", "model", 4096, new byte[64]);
+            PlaceModel(OpenFileBrowser(), "duck.glb");
+            session.RunUntil(() => VRMeeting.Gizmo3D.ModelControl.modelControls.Any(model => model != null && model.modelName == "duck.glb"), "the model loaded", 20000);
+            OpenFileBrowser();
+            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => Press(d, "openBtn"));
+            Press(picture, "publishBtn");
+            session.RunUntil(() => picture.IsPublished, "the picture published", 20000);
+
+            SyncMenuAndDialogTests.PressWedge(OpenSyncMenu().GetComponentInChildren<VRMeeting.SyncMenu.Panel.PDSHostControlPanelButtonMenuController>());
+            MeetingPlatformTests.Click(session.Find<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>(), "PlacedObjectBtnClick");
+            var placed = session.Find<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
+            VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit[] rows = null;
+            session.RunUntil(() => (rows = placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Where(row => row.GetInfo() != null).ToArray()).Length == 2, "the panel lists no two objects");
+            Assert.Equal(new[] { "duck.glb, Owner: Alice", "photo.jpg, Owner: Alice" }, rows.Select(row => AppSession.Part<TMPro.TextMeshProUGUI>(row, "objectNameText").text
+                + ", " + AppSession.Part<TMPro.TextMeshProUGUI>(row, "ownerNameText").text).OrderBy(text => text));
+            Assert.True(AppSession.Part<GameObject>(placed, "removeAllBtn_Public").activeSelf);
+
+            void Click(string button)
+            {
+                var pressed = AppSession.Part<IVRButton>(placed, button);
+                pressed.OnPressDown(Hand.RIGHT, new InputInfo());
+                pressed.OnPressUp(Hand.RIGHT, new InputInfo());
+                EngineHost.RunFrames(2);
+            }
+            AppSession.Part<UnityEngine.UI.Toggle>(rows.Single(row => row.GetInfo().objectName == "photo.jpg"), "toggle").isOn = true;
+            Click("removePreviewingObjectBtn");
+            Assert.Equal("Remove object", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "dialogTitle").text);
+            Click("dialogPostiveBtn");
+            session.RunUntil(() => picture == null && backend.GetPublishedWindows(RoomToken).Count == 0, "the picture stays", 20000);
         }
 
         // The sync menu's whiteboard button opens the whiteboard panel, whose create button makes a board and opens its window.

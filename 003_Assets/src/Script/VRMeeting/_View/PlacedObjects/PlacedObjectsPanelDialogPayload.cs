@@ -1,4 +1,5 @@
 using System;
+using SmartLocalization;
 
 namespace VRMeeting.PlacedObjects
 {
@@ -15,12 +16,18 @@ namespace VRMeeting.PlacedObjects
         public PlacedObjectsPanelDialogPayload(string inTitleText, string inContentText, string inPositiveButtonText, string inNegativeButtonText,
             Action inPositiveAction, Action inNegativeAction)
         {
-            titleText = inTitleText;
-            contentText = inContentText;
-            positiveButtonText = inPositiveButtonText;
-            negativeButtonText = inNegativeButtonText;
+            titleText = Localized(inTitleText);
+            contentText = Localized(inContentText);
+            positiveButtonText = Localized(inPositiveButtonText);
+            negativeButtonText = Localized(inNegativeButtonText);
             positiveAction = inPositiveAction;
             negativeAction = inNegativeAction;
+        }
+
+        // The text of a key of the language tables; a text already localized (the remove dialog's content, with its object's name) as it is.
+        private static string Localized(string inText)
+        {
+            return LanguageManager.Instance.HasKey(inText) ? LanguageManager.Instance.GetTextValue(inText) : inText;
         }
     }
 }
