@@ -46,15 +46,16 @@ namespace Program.Tests
 
         private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-        // Job 27: the placed objects panel lists my picture, published on an earlier visit, with its type's icon (a document's); the
-        // room owner picks a visible group in the panel: the room's display group is saved on the backend and sent to the room;
-        // another user's change that comes in is applied to the room. The panel's performance switch shows the frame-rate info on
-        // the room's canvas, and hides it again.
+        // Job 27: the placed objects panel (the roles panel's button opens it) lists my picture, published on an earlier visit, with
+        // its type's icon (a document's); the room owner picks a visible group in the panel: the room's display group is saved on the
+        // backend and sent to the room; another user's change that comes in is applied to the room. The panel's performance switch
+        // shows the frame-rate info on the room's canvas and closes the panel; opened again, it hides the info.
         [Fact]
         public void DisplayGroupPickedInThePlacedObjectsPanelIsSavedAndOthersChangesApplied()
         {
             EnterRoom(given: b => b.AddPublishedWindow(b.GetRoom("room-1").Token, "alice-id", "pic",
                 new Newtonsoft.Json.Linq.JObject { ["name"] = "photo.jpg", ["s3Key"] = "alice-id/photo.jpg" }.ToString()));
+            var placed = OpenPlacedObjectsPanel(session);
             session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Any(unit =>
                 unit.GetInfo()?.type == VRMeeting.PlacedObjects.PlacedObjectType.Document
                 && AppSession.Part<UnityEngine.UI.Image>(unit, "iconImage").sprite?.name == "Document"), "the panel does not list the picture");
@@ -72,13 +73,21 @@ namespace Program.Tests
                 SerializationHelper<VRMeetingMultiplayerChangeRoomDisplayGroupMessage>.SerializeToBytes(new VRMeetingMultiplayerChangeRoomDisplayGroupMessage("bob-id", 1, "Group2")));
             session.RunUntil(() => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.displayGroup == "Group2", "Bob's display group");
 
-            var placed = UnityEngine.Object.FindObjectOfType<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
             var fps = AppSession.Part<GameObject>(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.OnlineRoomStateCanvasView>(), "fpsInfoGo");
             Assert.False(fps.activeSelf);
             Press(placed, "switchShowingPerfInfoOffBtn");
-            Assert.True(fps.activeSelf);
-            Press(placed, "switchShowingPerfInfoOnBtn");
+            EngineHost.RunFrame();
+            Assert.True(fps.activeSelf && placed == null);
+            Press(OpenPlacedObjectsPanel(session), "switchShowingPerfInfoOnBtn");
             Assert.False(fps.activeSelf);
+        }
+
+        // In viewer mode the control bar's users button opens the roles panel, whose placed objects button opens the placed objects panel.
+        internal static VRMeeting.PlacedObjects.PlacedObjectsPanelView OpenPlacedObjectsPanel(AppSession session)
+        {
+            MeetingPlatformTests.Click(UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>(), "inRoomUsersButton");
+            MeetingPlatformTests.Click(session.Find<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>(), "PlacedObjectBtnClick");
+            return session.Find<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
         }
 
         // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage, each in the list of its
@@ -393,9 +402,9 @@ namespace Program.Tests
         }
 
         // With a headset (VR mode, the controllers' input on) into the room.
-        private void EnterRoomWithHeadset(RuntimePlatform platform = RuntimePlatform.LinuxPlayer)
+        private void EnterRoomWithHeadset(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, Action<BackendServer> given = null)
         {
-            EnterRoom(platform: platform, headset: "VIVE Focus 3");
+            EnterRoom(platform: platform, headset: "VIVE Focus 3", given: given);
             session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.SyncMenu.PDSSyncMenuPocDevice>() != null, "no sync menu device");
             EngineHost.RunFrames(150);
         }
@@ -484,6 +493,46 @@ namespace Program.Tests
             Press(request, "acceptBtn");
             session.RunUntil(() => !request.gameObject.activeSelf, "the request answered", 20000);
             Assert.True(duck.modelCoOwnerData.HasCoOwnerId("bob-id"), session.Trace());
+        }
+
+        // Jobs 27 and 32: on a headset, in a room where I am host (its host code), with my picture published and my model placed,
+        // the roles panel's placed objects button opens the placed objects panel, which lists both by name and owner and gives the
+        // host its public objects' remove-all; the picture picked, its remove asks first and, confirmed, closes the picture's
+        // window and takes it off the backend.
+        [Fact]
+        public void PlacedObjectsPanelOpenedFromTheRolesPanelListsTheRoomsObjectsAndRemovesOne()
+        {
+            EnterRoomWithHeadset(given: b => b.GetRoom("room-1").HostCode = "pw");
+            backend.AddFile("alice-id", "photo.jpg", "image", 2000, Picture(30, 20));
+            backend.AddFile("alice-id", "duck.glb", "model", 4096, new byte[64]);
+            PlaceModel(OpenFileBrowser(), "duck.glb");
+            session.RunUntil(() => VRMeeting.Gizmo3D.ModelControl.modelControls.Any(model => model != null && model.modelName == "duck.glb"), "the model loaded", 20000);
+            OpenFileBrowser();
+            var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => Press(d, "openBtn"));
+            Press(picture, "publishBtn");
+            session.RunUntil(() => picture.IsPublished, "the picture published", 20000);
+
+            SyncMenuAndDialogTests.PressWedge(OpenSyncMenu().GetComponentInChildren<VRMeeting.SyncMenu.Panel.PDSHostControlPanelButtonMenuController>());
+            MeetingPlatformTests.Click(session.Find<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>(), "PlacedObjectBtnClick");
+            var placed = session.Find<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
+            VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit[] rows = null;
+            session.RunUntil(() => (rows = placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Where(row => row.GetInfo() != null).ToArray()).Length == 2, "the panel lists no two objects");
+            Assert.Equal(new[] { "duck.glb, Owner: Alice", "photo.jpg, Owner: Alice" }, rows.Select(row => AppSession.Part<TMPro.TextMeshProUGUI>(row, "objectNameText").text
+                + ", " + AppSession.Part<TMPro.TextMeshProUGUI>(row, "ownerNameText").text).OrderBy(text => text));
+            Assert.True(AppSession.Part<GameObject>(placed, "removeAllBtn_Public").activeSelf);
+
+            void Click(string button)
+            {
+                var pressed = AppSession.Part<IVRButton>(placed, button);
+                pressed.OnPressDown(Hand.RIGHT, new InputInfo());
+                pressed.OnPressUp(Hand.RIGHT, new InputInfo());
+                EngineHost.RunFrames(2);
+            }
+            AppSession.Part<UnityEngine.UI.Toggle>(rows.Single(row => row.GetInfo().objectName == "photo.jpg"), "toggle").isOn = true;
+            Click("removePreviewingObjectBtn");
+            Assert.Equal("Remove object", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "dialogTitle").text);
+            Click("dialogPostiveBtn");
+            session.RunUntil(() => picture == null && backend.GetPublishedWindows(RoomToken).Count == 0, "the picture stays", 20000);
         }
 
         // The sync menu's whiteboard button opens the whiteboard panel, whose create button makes a board and opens its window.
