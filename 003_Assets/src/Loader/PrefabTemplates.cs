@@ -436,6 +436,8 @@ namespace VRMeeting
             { "VfbDynamicSessionInfoUiView.joinSessionBtn", new[] { "OnJoinSessoinBtnClick" } },
             { "VfbDynamicSessionInfoUiView.editSessionBtn", new[] { "OnEditBtnClick" } },
             { "VfbDynamicSessionInfoUiView.removeSessionBtn", new[] { "OnRemoveBtnClick" } },
+            // the create-session ui's next, to the participants (the controller beside the view)
+            { "VfbDynamicSessionUiView.nextBtn", new[] { "OnGoToSelectUsersUiBtnClick" } },
             // the settings pages' buttons named otherwise than their handlers: the general page's chair reminder and always shown
             // name card, the audio page's mute status (pressed muted, it unmutes), AGC and voice test, the help page's tutorial card
             { "PDSGeneralSettingsMenuView.virtualChairSafetyReminderButton", new[] { "OnFakeChairReminderPressed" } },
@@ -479,7 +481,7 @@ namespace VRMeeting
             { "AltatroCalendarMonthlySmallController", new[] { "OnClickChangeDateNextBtn", "OnClickChangeDatePreBtn" } },
             { "AltatroCalendarInputJoinSessionController", new[] { "OnClickSessionIDInput", "OnClickSessionCodeInput", "OnClickShowSessionCodeBtn",
                 "OnClickHideSessionCodeBtn", "OnClickJoinSessionBtn", "OnClickCancelBtn" } },
-            { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnGoToSelectUsersUiBtnClick", "OnDateBarClick",
+            { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnDateBarClick",
                 "OnStartTimeBtnClick", "OnEndTimeBtnClick", "OnReminderTimeBtnClick", "OnMultiDayStartDateBarClick", "OnMultiDayEndDateBarClick",
                 "OnMultiDayStartTimeBtnClick", "OnMultiDayEndTimeBtnClick", "OnBackToSelectTimeBtnClick", "OnChooseVersionBtnClick", "OnDeleteBtnClick" } },
             { "VfbDynamicSessionUiView", new[] { "OnSingleDayTabClick", "OnMultiDayTabClick", "OnGenerateSessionIdCodeBtnClick", "OnAllowGuestToContainerBtnClick" } },
