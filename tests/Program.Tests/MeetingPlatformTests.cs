@@ -745,6 +745,8 @@ namespace Program.Tests
 
             OpenCalendar();
             info = PressSession("Design review");
+            // its participants: a row with my name
+            session.RunUntil(() => info.GetComponentsInChildren<VRMeeting.Altatro.VFB.UI.VfbOrgMemberItemController>().Any(row => AppSession.Part<TMPro.TMP_Text>(row, "nameText").text == "alice"), "no participant row");
             AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(info, "editSessionBtn").pressedEvent.Invoke();
             EngineHost.RunFrames(5);
             Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>(), "DeleteBtnClick");

@@ -160,6 +160,7 @@ namespace VRMeeting
                 .Concat(Enumerable.Range(0, 42).Select(day => "calendarRoot/day" + day + "/VfbSingleCalendarDayController")).ToArray() },
             { "VfbUiHandler.inviteParticipantUiPrefab", new[] { "VfbInviteParticipantPanelController" } },
             { "VfbUiHandler.dynamicSessionInfoUiPrefab", new[] { "VfbDynamicSessionInfoUiController", "VfbDynamicSessionInfoUiView", "copySessionInfoIcon/UnityEngine.UI.Image" } },
+            { "VfbDynamicSessionInfoUiView.participantListItemPrefab", new[] { "VfbOrgMemberItemController" } },
             { "VfbInviteParticipantPanelView.orgMemberTagListItemPrefab", new[] { "VfbOrgMemberTagController" } },
             { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
             { "VfbDropDownItemListController.dropDownItemTemplete", new[] { "VfbDropDownItemView" } },
