@@ -749,7 +749,14 @@ namespace Program.Tests
             session.RunUntil(() => info.GetComponentsInChildren<VRMeeting.Altatro.VFB.UI.VfbOrgMemberItemController>().Any(row => AppSession.Part<TMPro.TMP_Text>(row, "nameText").text == "alice"), "no participant row");
             AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(info, "editSessionBtn").pressedEvent.Invoke();
             EngineHost.RunFrames(5);
-            Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>(), "DeleteBtnClick");
+            var ui = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>();
+            Click(ui, "DeleteBtnClick");
+            // the delete dialog's cancel closes it, and the session stays
+            var delete = session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionDeleteUiDialog>();
+            Click(delete, "CancelBtnClick");
+            Assert.False(delete.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("/removedynamicsession"));
+            Click(ui, "DeleteBtnClick");
             Click(session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionDeleteUiDialog>(), "DeleteBtnClick");
             session.RunUntil(() => backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["removed"].Value<bool>(), "the session is not removed");
             string removed = backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["id"].ToString();

@@ -486,7 +486,7 @@ namespace VRMeeting
                 "OnStartTimeBtnClick", "OnEndTimeBtnClick", "OnReminderTimeBtnClick", "OnMultiDayStartDateBarClick", "OnMultiDayEndDateBarClick",
                 "OnMultiDayStartTimeBtnClick", "OnMultiDayEndTimeBtnClick", "OnBackToSelectTimeBtnClick", "OnChooseVersionBtnClick", "OnDeleteBtnClick" } },
             { "VfbDynamicSessionUiView", new[] { "OnSingleDayTabClick", "OnMultiDayTabClick", "OnGenerateSessionIdCodeBtnClick", "OnAllowGuestToContainerBtnClick" } },
-            { "VfbDynamicSessionDeleteUiDialog", new[] { "OnDeleteBtnClick" } },
+            { "VfbDynamicSessionDeleteUiDialog", new[] { "OnDeleteBtnClick", "OnCancelBtnClick" } },
             { "VfbDynamicSessionInfoUiController", new[] { "OnCopySessionInfoBtnClick", "OnCloseBtnClick" } },
             { "VfbDynamicSessionInfoUiView", new[] { "OnViewMoreBtnClick", "OnViewLessBtnClick" } },
             { "VfbDropDownItemListController", new[] { "OnDropDownListClick" } },
