@@ -431,7 +431,8 @@ public partial class BackendServer
             case "vfbdynamicsession/registeruservalidation":
             case "vfbdynamicsession/unregisteruservalidation":
             {
-                if (session == null)
+                // (the unregister finds a removed session too: the removal's own unregister follows it)
+                if (session == null && (key == "vfbdynamicsession/registeruservalidation" || !sessionUsers.ContainsKey(id)))
                 {
                     return Fail("ERROR_DYNAMIC_SESSION_NOT_FOUND");
                 }

@@ -761,6 +761,7 @@ namespace Program.Tests
             session.RunUntil(() => backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["removed"].Value<bool>(), "the session is not removed");
             string removed = backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["id"].ToString();
             session.RunUntil(() => backend.GetSentMails().Any(m => (string)m["action_type"] == "remove" && (string)m["session_id"] == removed), "its invitees are not mailed of its removal");
+            session.RunUntil(() => session.Logged("[OnDeleteBtnClick] UnRegisterUserValidation complete"), "I am not unregistered from the removed session");
         }
 
         // Job 47: the calendar's join button opens the join-by-code panel; my session's ID typed with a wrong code is refused,
