@@ -147,6 +147,9 @@ namespace Program.Tests
 
             var item = session.Find<OfficeItemController>();
             Assert.Equal(("555000111", "Bob"), (item.MeetingId, item.OwnerName));
+            // the offices only, and the list sized to them (no throw)
+            Assert.Equal(new[] { "555000111" }, UnityEngine.Object.FindObjectsOfType<OfficeItemController>().Select(office => office.MeetingId));
+            Assert.False(session.Logged("NewLobbyOfficeListController.RefreshRoomListView"));
             // in the list's edit mode the office picked is deleted from the list
             var list = session.Find<NewLobbyOfficeListController>();
             Press(list, "editButton");

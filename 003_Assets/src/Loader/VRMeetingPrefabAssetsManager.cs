@@ -61,7 +61,8 @@ namespace VRMeeting
                 // The landing menu: its menu buttons, room login, meeting list, calendar, office list and version info panels.
                 public GameObject landingPrefab => Get(nameof(landingPrefab), "NewLobbyLandingController", "menuBtn/NewlobbyMenuBtnController",
                     "loginRoom/NewLobbyLoginRoomController", "meetingList/NewLobbyMeetingListController", "calendar/NewLobbyCalendarController",
-                    "officeList/NewLobbyOfficeListController", "otherInfo/NewLobbyOtherInfoController");
+                    "officeList/NewLobbyOfficeListController", "officeList/officeListRoot/UnityEngine.RectTransform",
+                    "officeList/officeListRoot/UnityEngine.UI.VerticalLayoutGroup", "otherInfo/NewLobbyOtherInfoController");
                 public GameObject avatarCreatorMenuPrefab => Get(nameof(avatarCreatorMenuPrefab), "NewLobbyAvatarCreatorMenuController");
                 public GameObject meetingPrefab => Get(nameof(meetingPrefab), "MeetingsController");
                 public GameObject officeItemPrefab => Get(nameof(officeItemPrefab), "OfficeItemController", "UnityEngine.UI.LayoutElement");
