@@ -560,9 +560,13 @@ namespace Program.Tests
             Assert.Equal(DateTime.Today.AddDays(-1).Day.ToString(), firstDay.text);
             // the small month calendar that its month button opens: a day pressed there shows that day
             Click(calendar, "ClickOpenMonthlyCalendarBtn");
-            var today = calendar.GetComponentsInChildren<VRMeeting.Altatro.VFB.UI.VfbSingleCalendarDayController>().First(day => day.TheDateTime == DateTime.Today);
+            var small = calendar.GetComponentInChildren<AltatroCalendarMonthlySmallController>();
+            // (its month title, the calendar's, and its days inside it, which close with it)
+            Assert.Contains(small.GetComponentsInChildren<TMPro.TMP_Text>(), title => title.text == AppSession.Part<TMPro.TMP_Text>(calendar, "yearMonth").text);
+            var today = small.GetComponentsInChildren<VRMeeting.Altatro.VFB.UI.VfbSingleCalendarDayController>().First(day => day.TheDateTime == DateTime.Today);
             ShowDates(calendar, () => today.Button.pressedEvent.Invoke());
             Assert.Equal(DateTime.Today.Day.ToString(), firstDay.text);
+            Assert.False(today.gameObject.activeInHierarchy);
             ShowDates(calendar, () => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(calendar, "typeMonthlyBtn").pressedEvent.Invoke());
             Assert.Contains(calendar.GetComponentsInChildren<AltatroCalendarMonthlyItemView>(), day => day.dateTime == DateTime.Today);
         }

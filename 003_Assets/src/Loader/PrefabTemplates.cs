@@ -732,7 +732,7 @@ namespace VRMeeting
         // name no key for hold their labels' text; the space signage takes pictures and videos, and holds the ID that its editor gave
         // it (which names it to the backend). By a component's type (in each prefab holding it, set after its buttons): the
         // viewer lobby's options menu holds a label in each button, which names its option (OptionsMenuButtons) by a text of the
-        // language tables.
+        // language tables; the small month calendar holds its own month title (the calendar device's root holds the calendar's).
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -765,6 +765,7 @@ namespace VRMeeting
                         PartsHolder(options).Cast<Transform>().Select(button => Child(button, "label").AddComponent<TMPro.TextMeshProUGUI>()).ToArray());
                     options.OnLanguageChange();
                 } },
+            { "AltatroCalendarMonthlySmallController", small => Child(small.transform, "yearMonth").AddComponent<TMPro.TextMeshProUGUI>() },
         };
 
         // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
@@ -1005,9 +1006,9 @@ namespace VRMeeting
                     }
                     else if (named && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
                     {
-                        // a list of units inside the prefab that the code clones beside the first: its first unit on a child
+                        // a list of units inside the prefab that the code clones beside the first: its first unit on a child (among the component's parts)
                         var units = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
-                        GameObject unit = Unit(root, field.Name, prefabComponents);
+                        GameObject unit = Unit(parts, field.Name, prefabComponents);
                         units.Add(unit.GetComponent(field.FieldType.GetGenericArguments()[0]));
                         if (fieldMethods != null) Listen(unit.GetComponentInChildren<Menu.InteractionMenu.InteractButton>(true).pressedEvent, component, fieldMethods[0], root, unit);
                         ListUnitCounts.TryGetValue(type.Name + "." + field.Name, out int count);
