@@ -560,9 +560,13 @@ namespace Program.Tests
             Assert.Equal(DateTime.Today.AddDays(-1).Day.ToString(), firstDay.text);
             // the small month calendar that its month button opens: a day pressed there shows that day
             Click(calendar, "ClickOpenMonthlyCalendarBtn");
-            var today = calendar.GetComponentsInChildren<VRMeeting.Altatro.VFB.UI.VfbSingleCalendarDayController>().First(day => day.TheDateTime == DateTime.Today);
+            var small = calendar.GetComponentInChildren<AltatroCalendarMonthlySmallController>();
+            // (its month title, the calendar's, and its days inside it, which close with it)
+            Assert.Contains(small.GetComponentsInChildren<TMPro.TMP_Text>(), title => title.text == AppSession.Part<TMPro.TMP_Text>(calendar, "yearMonth").text);
+            var today = small.GetComponentsInChildren<VRMeeting.Altatro.VFB.UI.VfbSingleCalendarDayController>().First(day => day.TheDateTime == DateTime.Today);
             ShowDates(calendar, () => today.Button.pressedEvent.Invoke());
             Assert.Equal(DateTime.Today.Day.ToString(), firstDay.text);
+            Assert.False(today.gameObject.activeInHierarchy);
             ShowDates(calendar, () => AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(calendar, "typeMonthlyBtn").pressedEvent.Invoke());
             Assert.Contains(calendar.GetComponentsInChildren<AltatroCalendarMonthlyItemView>(), day => day.dateTime == DateTime.Today);
         }
@@ -684,7 +688,8 @@ namespace Program.Tests
             Click(building, "DropDownItemBtnClick");
             Assert.True(atrium.gameObject.activeInHierarchy);
             Click(atrium, "SingleSpaceItemClick");
-            Click(ui, "GoToSelectUsersUiBtnClick");
+            // the view's own next (the space items, clones of the view's object, hold one each)
+            view.transform.Find("nextBtn").GetComponent<VRMeeting.Menu.InteractionMenu.InteractButton>().OnPressDown(Hand.RIGHT, new InputInfo());
             foreach (string member in new[] { "bob-id", "carol-id" })
             {
                 VRMeeting.Altatro.VFB.UI.VfbOrgMemberItemController item = null;
@@ -742,13 +747,23 @@ namespace Program.Tests
 
             OpenCalendar();
             info = PressSession("Design review");
+            // its participants: a row with my name
+            session.RunUntil(() => info.GetComponentsInChildren<VRMeeting.Altatro.VFB.UI.VfbOrgMemberItemController>().Any(row => AppSession.Part<TMPro.TMP_Text>(row, "nameText").text == "alice"), "no participant row");
             AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(info, "editSessionBtn").pressedEvent.Invoke();
             EngineHost.RunFrames(5);
-            Click(UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>(), "DeleteBtnClick");
+            var ui = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionUiController>();
+            Click(ui, "DeleteBtnClick");
+            // the delete dialog's cancel closes it, and the session stays
+            var delete = session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionDeleteUiDialog>();
+            Click(delete, "CancelBtnClick");
+            Assert.False(delete.gameObject.activeInHierarchy);
+            Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("/removedynamicsession"));
+            Click(ui, "DeleteBtnClick");
             Click(session.Find<VRMeeting.Altatro.VFB.UI.VfbDynamicSessionDeleteUiDialog>(), "DeleteBtnClick");
             session.RunUntil(() => backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["removed"].Value<bool>(), "the session is not removed");
             string removed = backend.GetDynamicSessions().Single(s => (string)s["topic"] == "Design review")["id"].ToString();
             session.RunUntil(() => backend.GetSentMails().Any(m => (string)m["action_type"] == "remove" && (string)m["session_id"] == removed), "its invitees are not mailed of its removal");
+            session.RunUntil(() => session.Logged("[OnDeleteBtnClick] UnRegisterUserValidation complete"), "I am not unregistered from the removed session");
         }
 
         // Job 47: the calendar's join button opens the join-by-code panel; my session's ID typed with a wrong code is refused,

@@ -173,6 +173,7 @@ namespace VRMeeting
                 .Concat(Enumerable.Range(0, 42).Select(day => "calendarRoot/day" + day + "/VfbSingleCalendarDayController")).ToArray() },
             { "VfbUiHandler.inviteParticipantUiPrefab", new[] { "VfbInviteParticipantPanelController" } },
             { "VfbUiHandler.dynamicSessionInfoUiPrefab", new[] { "VfbDynamicSessionInfoUiController", "VfbDynamicSessionInfoUiView", "copySessionInfoIcon/UnityEngine.UI.Image" } },
+            { "VfbDynamicSessionInfoUiView.participantListItemPrefab", new[] { "VfbOrgMemberItemController" } },
             { "VfbInviteParticipantPanelView.orgMemberTagListItemPrefab", new[] { "VfbOrgMemberTagController" } },
             { "VfbDropDownItemListController.dropDownMenuGo", new string[0] },
             { "VfbDropDownItemListController.dropDownItemTemplete", new[] { "VfbDropDownItemView" } },
@@ -473,6 +474,8 @@ namespace VRMeeting
             { "VfbDynamicSessionInfoUiView.joinSessionBtn", new[] { "OnJoinSessoinBtnClick" } },
             { "VfbDynamicSessionInfoUiView.editSessionBtn", new[] { "OnEditBtnClick" } },
             { "VfbDynamicSessionInfoUiView.removeSessionBtn", new[] { "OnRemoveBtnClick" } },
+            // the create-session ui's next, to the participants (the controller beside the view)
+            { "VfbDynamicSessionUiView.nextBtn", new[] { "OnGoToSelectUsersUiBtnClick" } },
             // the settings pages' buttons named otherwise than their handlers: the general page's chair reminder and always shown
             // name card, the audio page's mute status (pressed muted, it unmutes), AGC and voice test, the help page's tutorial card
             { "PDSGeneralSettingsMenuView.virtualChairSafetyReminderButton", new[] { "OnFakeChairReminderPressed" } },
@@ -523,11 +526,11 @@ namespace VRMeeting
             { "AltatroCalendarMonthlySmallController", new[] { "OnClickChangeDateNextBtn", "OnClickChangeDatePreBtn" } },
             { "AltatroCalendarInputJoinSessionController", new[] { "OnClickSessionIDInput", "OnClickSessionCodeInput", "OnClickShowSessionCodeBtn",
                 "OnClickHideSessionCodeBtn", "OnClickJoinSessionBtn", "OnClickCancelBtn" } },
-            { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnGoToSelectUsersUiBtnClick", "OnDateBarClick",
+            { "VfbDynamicSessionUiController", new[] { "OnSessionTopicInputBarClick", "OnChooseSpaceBtnClick", "OnDateBarClick",
                 "OnStartTimeBtnClick", "OnEndTimeBtnClick", "OnReminderTimeBtnClick", "OnMultiDayStartDateBarClick", "OnMultiDayEndDateBarClick",
                 "OnMultiDayStartTimeBtnClick", "OnMultiDayEndTimeBtnClick", "OnBackToSelectTimeBtnClick", "OnChooseVersionBtnClick", "OnDeleteBtnClick" } },
             { "VfbDynamicSessionUiView", new[] { "OnSingleDayTabClick", "OnMultiDayTabClick", "OnGenerateSessionIdCodeBtnClick", "OnAllowGuestToContainerBtnClick" } },
-            { "VfbDynamicSessionDeleteUiDialog", new[] { "OnDeleteBtnClick" } },
+            { "VfbDynamicSessionDeleteUiDialog", new[] { "OnDeleteBtnClick", "OnCancelBtnClick" } },
             { "VfbDynamicSessionInfoUiController", new[] { "OnCopySessionInfoBtnClick", "OnCloseBtnClick" } },
             { "VfbDynamicSessionInfoUiView", new[] { "OnViewMoreBtnClick", "OnViewLessBtnClick" } },
             { "VfbDropDownItemListController", new[] { "OnDropDownListClick" } },
@@ -787,7 +790,7 @@ namespace VRMeeting
         // side its normal points to); the virtual desktop window's screen holds a second hit target, of the grip, which right-clicks
         // on the PC. By a component's type (in each prefab holding it, set after its buttons): the
         // viewer lobby's options menu holds a label in each button, which names its option (OptionsMenuButtons) by a text of the
-        // language tables.
+        // language tables; the small month calendar holds its own month title (the calendar device's root holds the calendar's).
         private static readonly Dictionary<string, Action<GameObject>> AssetValues = new Dictionary<string, Action<GameObject>>
         {
             { "InworldAssistantController.voiceCommandCharacterObj", character => character.GetComponent<Inworld.InworldCharacter>().Data.triggers.Add("request_greet") },
@@ -835,6 +838,7 @@ namespace VRMeeting
                         PartsHolder(options).Cast<Transform>().Select(button => Child(button, "label").AddComponent<TMPro.TextMeshProUGUI>()).ToArray());
                     options.OnLanguageChange();
                 } },
+            { "AltatroCalendarMonthlySmallController", small => Child(small.transform, "yearMonth").AddComponent<TMPro.TextMeshProUGUI>() },
         };
 
         // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
@@ -1080,9 +1084,9 @@ namespace VRMeeting
                     }
                     else if (named && field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>))
                     {
-                        // a list of units inside the prefab that the code clones beside the first: its first unit on a child
+                        // a list of units inside the prefab that the code clones beside the first: its first unit on a child (among the component's parts)
                         var units = (System.Collections.IList)Activator.CreateInstance(field.FieldType);
-                        GameObject unit = Unit(root, field.Name, prefabComponents);
+                        GameObject unit = Unit(parts, field.Name, prefabComponents);
                         units.Add(unit.GetComponent(field.FieldType.GetGenericArguments()[0]));
                         if (fieldMethods != null) Listen(unit.GetComponentInChildren<Menu.InteractionMenu.InteractButton>(true).pressedEvent, component, fieldMethods[0], root, unit);
                         ListUnitCounts.TryGetValue(type.Name + "." + field.Name, out int count);
