@@ -688,8 +688,8 @@ namespace Program.Tests
             Click(building, "DropDownItemBtnClick");
             Assert.True(atrium.gameObject.activeInHierarchy);
             Click(atrium, "SingleSpaceItemClick");
-            // the view's own next (the space items, clones of the view's object, hold one each)
-            view.transform.Find("nextBtn").GetComponent<VRMeeting.Menu.InteractionMenu.InteractButton>().OnPressDown(Hand.RIGHT, new InputInfo());
+            // the view's own next
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(view, "nextBtn").OnPressDown(Hand.RIGHT, new InputInfo());
             foreach (string member in new[] { "bob-id", "carol-id" })
             {
                 VRMeeting.Altatro.VFB.UI.VfbOrgMemberItemController item = null;

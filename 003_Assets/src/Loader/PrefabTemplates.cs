@@ -167,6 +167,7 @@ namespace VRMeeting
             { "VRMeetingUpsellDialogHandler.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "VRPetDevice.petPrefab", new[] { "MalbersPetController" } },
             { "VfbSelectUiView.itemPrefab", new[] { "VfbSingleSelectItemController" } },
+            { "VfbChooseDynamicSpaceUiView.spaceItemTemplate", new[] { "VfbSingleSpaceItemController" } },
             { "ViewerPersonalOfficeController.roomItemPrefab", new[] { "ViewerPersonalOfficeRoomItemController" } },
             // the create-session ui, its date bar's calendar (held hidden) holding a day for each of six weeks
             { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController", "calendarRoot/VfbCalendarController", "calendarRoot/VfbCalendarView" }
