@@ -174,9 +174,9 @@ namespace Program.Tests
         }
 
         // Job 29: a pin code without a letter typed on the keys is refused: the pin code dialog shows its error, and its access
-        // lists no screen.
+        // lists no screen; its pin field pressed opens the keyboard again, and the right code typed there lists the PC's screens.
         [Fact]
-        public void PinCodeWithoutALetterIsRefused()
+        public void PinCodeWithoutALetterIsRefusedAndTheRightOneTypedAgainListsTheScreens()
         {
             TypeThePcsPinCode("0000");
             var dialog = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSDesktopViewerPinCodeDlgController>();
@@ -184,6 +184,11 @@ namespace Program.Tests
             MeetingPlatformTests.Click(dialog, "AccessBtnClick");
             EngineHost.RunFrames(10);
             Assert.Empty(UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>());
+
+            MeetingPlatformTests.Click(dialog, "PinCodeInputClick");
+            AppSession.TypeOnKeys(UnityEngine.Object.FindObjectOfType<MultiLanguageKeyboardBaseController>(), "ab12\n");
+            MeetingPlatformTests.Click(dialog, "AccessBtnClick");
+            session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowRemoteDesktopScreenController>().Length == 2, "the PC's screens");
         }
 
         // From the start into the room with a headset's account (whose id is as long as the RTM client id that the app cuts from

@@ -560,13 +560,13 @@ namespace VRMeeting
             { "MRExploreDialogController", new[] { "OnButtonClicked" } },
             { "MRDialogController", new[] { "OnConfirmButtonClicked" } },
             // the room's content and media: the whiteboard panel's create, the whiteboard window's close, save as a picture and clear
-            // (its dialog's confirm and cancel), a PC and a screen of it in the desktop panel, the pin code dialog's access
+            // (its dialog's confirm and cancel), a PC and a screen of it in the desktop panel, the pin code dialog's access, its pin field (the keyboard again)
             { "PDSPanelWhiteboardController", new[] { "OnCreateBtnClick" } },
             { "PDSContentWindowWhiteboardController", new[] { "OnCloseBoardBtnClick", "OnSaveAsScreenshotBtnClick", "OnOpenClearCanvasDialogClick", "OnScaleBoardBtnClick" } },
             { "PDSContentWindowWhiteboardDialogController", new[] { "OnConfirmBtnClick", "OnCancelBtnClick" } },
             { "PDSContentWindowRemoteDesktopDeviceController", new[] { "OnDeviceClick" } },
             { "PDSContentWindowRemoteDesktopScreenController", new[] { "OnScreenClick" } },
-            { "PDSDesktopViewerPinCodeDlgController", new[] { "OnAccessBtnClick" } },
+            { "PDSDesktopViewerPinCodeDlgController", new[] { "OnAccessBtnClick", "OnPinCodeInputClick" } },
             // the viewer lobby's options menu (a button an OptionsMenuButtons value, which it passes) and its selfie item, which
             // opens it, the send-log page's send, cancel, done and sending's cancel, the language page's buttons (a headset's), the
             // new lobby's height confirm, avatar creator's save and calendar's month and today buttons
