@@ -686,7 +686,7 @@ namespace Program.Tests
                 .FirstOrDefault(item => (item.GetData() as VRMeeting.Altatro.VFB.UI.OrgMeetingTokenAndName)?.token == "bldg-1");
             Assert.True(building != null, session.Trace());
             Click(building, "DropDownItemBtnClick");
-            Assert.True(atrium.gameObject.activeInHierarchy);
+            Assert.Same(atrium, Assert.Single(UnityEngine.Object.FindObjectsOfType<VRMeeting.Altatro.VFB.UI.VfbSingleSpaceItemController>()));
             Click(atrium, "SingleSpaceItemClick");
             // the view's own next
             AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(view, "nextBtn").OnPressDown(Hand.RIGHT, new InputInfo());

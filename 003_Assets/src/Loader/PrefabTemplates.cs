@@ -879,6 +879,8 @@ namespace VRMeeting
             "AddressBookDialogManager.addressBookChatPrivateTalkDialogController",
             // the create-session ui's calendar, shown by its date bars
             "VfbDynamicSessionUiView.calendarRoot",
+            // its space list's item, which the view clones for each space
+            "VfbChooseDynamicSpaceUiView.spaceItemTemplate",
             // the viewer settings panel, which the room canvas's settings button opens, and its dialog, shown as a page asks (a reset)
             "ViewerSettingsPanelController.uiRoot", "ViewerSettingsPanelView.commonDialogObject",
             // the viewer's message dialog for a phone held upright, which the code shows in place of the other only there
