@@ -2,6 +2,7 @@
 // the microphone records the voice that the host has the user speak.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -149,10 +150,12 @@ namespace UnityEngine
         static int s_Recorded;
         static float s_VoiceUntil;
 
-        public static string[] devices => new[] { Device };
+        static readonly List<string> s_Plugged = new List<string>();
+
+        public static string[] devices => new[] { Device }.Concat(s_Plugged).ToArray();
         public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
         {
-            if (!string.IsNullOrEmpty(deviceName) && deviceName != Device) return null;
+            if (!string.IsNullOrEmpty(deviceName) && Array.IndexOf(devices, deviceName) < 0) return null;
             s_Clip = AudioClip.Create(Device, lengthSec * frequency, 1, frequency, false);
             s_Loop = loop;
             s_StartTime = Time.realtimeSinceStartup;
@@ -163,6 +166,9 @@ namespace UnityEngine
         public static bool IsRecording(string deviceName) => s_Clip != null && (s_Loop || Record() < s_Clip.samples);
         public static int GetPosition(string deviceName) => s_Clip == null ? 0 : Record() % s_Clip.samples;
         public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
+
+        /// <summary>The host's side: a second microphone of that name is plugged in (a headset's), which hears what the machine's one hears.</summary>
+        public static void Plug(string deviceName) => s_Plugged.Add(deviceName);
 
         /// <summary>The host's side: the user speaks into the microphone for the seconds from now (a voice at speaking level).</summary>
         public static void Speak(float seconds)
@@ -191,7 +197,7 @@ namespace UnityEngine
             return s_Recorded;
         }
 
-        internal static void ResetState() { s_Clip = null; s_VoiceUntil = 0f; }
+        internal static void ResetState() { s_Clip = null; s_VoiceUntil = 0f; s_Plugged.Clear(); }
     }
 
     public struct AudioConfiguration

@@ -421,10 +421,14 @@ namespace Program.Tests
 
             Assert.False(AppSession.Part<GameObject>(panel, "commonDialogObject").activeInHierarchy);
             Assert.True(AppSession.Part<GameObject>(panel, "uiRoot").activeInHierarchy);
-            // its audio tab shows the audio page: the microphone list and the AGC switch, whose turning off reaches the voice chat
+            // its audio tab shows the audio page: the microphone list (with a headset's plugged in, which the user picks: the voice
+            // chat records from it) and the AGC switch, whose turning off reaches the voice chat
+            Microphone.Plug("Headset Microphone");
             AppSession.Part<UnityEngine.UI.Button>(panel, "CategoryClick" + (int)ViewerSettingCategory.Audio).onClick.Invoke();
             var audio = FindObjectOfType<ViewerSettingsAudioPageController>();
             Assert.Equal(Microphone.devices, AppSession.Part<TMPro.TMP_Dropdown>(audio, "micListDropDown").options.Select(o => o.text));
+            AppSession.Part<TMPro.TMP_Dropdown>(audio, "micListDropDown").value = 1;
+            Assert.Equal("Headset Microphone", Photon.Voice.PUN.PunVoiceClient.Instance.PrimaryRecorder.MicrophoneDevice.Name);
             var agc = AppSession.Part<UnityEngine.UI.Toggle>(audio, "enableAgcToggle");
             Assert.True(agc.isOn);
             agc.isOn = false;

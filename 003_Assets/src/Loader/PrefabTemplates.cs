@@ -829,6 +829,9 @@ namespace VRMeeting
                     HitTarget(screen.gameObject, nameof(grip.buttonPressDownEvents), mouse, nameof(mouse.OnGripPressDown), grip);
                     HitTarget(screen.gameObject, nameof(grip.buttonPressUpEvents), mouse, nameof(mouse.OnGripPresseUp), grip);
                 } },
+            // (the viewer settings' audio page: its microphone drop-down's change picks the microphone)
+            { "ViewerSettingsAudioPageController", page => UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(page.GetComponentInChildren<TMPro.TMP_Dropdown>(true).onValueChanged,
+                page.GetComponent<NoneVR.UICanvas.ViewerSettingsAudioPageController>().OnMicDropDownChange) },
             { "LoginOptionsMenuController", menu =>
                 {
                     var options = menu.GetComponent<NoneVR.LoginOptionsMenuController>();
