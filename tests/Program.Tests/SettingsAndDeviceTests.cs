@@ -447,7 +447,7 @@ namespace Program.Tests
 
             // the user drags the page's volume slider to 20 and lets it go
             AppSession.Part<UnityEngine.UI.Slider>(audio, "environmentSoundVolumeSlider").value = 20f;
-            audio.OnSliderValueStopChange();
+            AppSession.Part<UnityEngine.EventSystems.EventTrigger>(audio, "environmentSoundVolumeSlider").OnPointerUp(new UnityEngine.EventSystems.PointerEventData(null));
             EngineHost.RunFrames(2);
 
             float db = EnvironmentSoundVolumeDb();

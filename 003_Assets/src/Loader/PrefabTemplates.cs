@@ -742,6 +742,8 @@ namespace VRMeeting
             { "CalibrationMenuView.cancelButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
             // the viewer's view of the room (its avatar move controller's image): the pointer on it lets the mouse act on the room's objects
             { "NoneVRAvatarMoveController.imageRectTrans", new[] { "PointerEnter", "OnPointerEnter", "PointerExit", "OnPointerExit" } },
+            // the settings' audio page: the pointer's release of its environment sound slider saves the volume
+            { "PDSAudioSettingsMenuController.environmentSoundVolumeSlider", new[] { "PointerUp", "OnSliderValueStopChange" } },
             // the virtual desktop window's screen: a hand on it moves the PC's mouse there, its trigger takes the mouse and clicks
             { "VirtualDesktopMouseControl.targetCollider", new[] { "buttonPressDownEvents", "OnTriggerPressDown", "buttonPressEvents", "OnTriggerPressed",
                 "buttonPressUpEvents", "OnTriggerPresseUp", "everySingleHandHoverEnterEvents", "OnLaserPointerEnter", "everySingleHandHoverStayEvents",
@@ -1244,7 +1246,9 @@ namespace VRMeeting
         {
             var trigger = holder.GetComponent<UnityEngine.EventSystems.EventTrigger>() ?? holder.AddComponent<UnityEngine.EventSystems.EventTrigger>();
             var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = pointer };
-            UnityEditor.Events.UnityEventTools.AddPersistentListener(entry.callback, (UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>)
+            if (target.GetType().GetMethod(method, Type.EmptyTypes) != null) // (a method that takes no data: a slider's release)
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(entry.callback, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+            else UnityEditor.Events.UnityEventTools.AddPersistentListener(entry.callback, (UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>)
                 Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>), target, method));
             trigger.triggers.Add(entry);
         }
