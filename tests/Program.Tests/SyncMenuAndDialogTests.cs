@@ -270,6 +270,17 @@ namespace Program.Tests
                 Assert.True(session.Logged("[PDSWedgeHandler::OnStatusMenuOpenedEvent][Leave]"));
                 Press(menu, "userStatusWedgeButton");
                 Assert.False(statusMenu.activeSelf);
+                // opened again, a hand on the button and then on the menu keeps it open; the last hand leaving closes it
+                Press(menu, "userStatusWedgeButton");
+                var onButton = AppSession.Part<HoverInteractable>(menu, "userStatusWedgeButton");
+                onButton.firstHandHoverEnterEvents.Invoke(Hand.RIGHT, new InputInfo());
+                statusMenu.GetComponent<HoverInteractable>().firstHandHoverEnterEvents.Invoke(Hand.RIGHT, new InputInfo());
+                onButton.lastHandHoverExitEvents.Invoke(Hand.RIGHT, new InputInfo());
+                EngineHost.RunFrames(2);
+                Assert.True(statusMenu.activeSelf);
+                statusMenu.GetComponent<HoverInteractable>().lastHandHoverExitEvents.Invoke(Hand.RIGHT, new InputInfo());
+                EngineHost.RunFrames(2);
+                Assert.False(statusMenu.activeSelf);
             }
         }
 

@@ -740,6 +740,10 @@ namespace VRMeeting
                 "lastHandHoverExitEvents", "OnLastHandHoverExitForFakeCursor" } },
             { "CalibrationMenuView.skipButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
             { "CalibrationMenuView.cancelButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
+            // the user status wedge: a hand on its button or on its status menu keeps the menu open, the last leaving both closes it
+            { "PDSWedgeHandler.userStatusWedgeButton", new[] { "firstHandHoverEnterEvents", "PDSUserStatusFunction.OnFirstHandHoverEnterButton",
+                "lastHandHoverExitEvents", "PDSUserStatusFunction.OnLastHandHoverExitButton" } },
+            { "PDSUserStatusFunction.statusMenuRoot", new[] { "firstHandHoverEnterEvents", "OnFirstHandHoverEnterMenu", "lastHandHoverExitEvents", "OnLastHandHoverExitMenu" } },
             // the viewer's view of the room (its avatar move controller's image): the pointer on it lets the mouse act on the room's objects
             { "NoneVRAvatarMoveController.imageRectTrans", new[] { "PointerEnter", "OnPointerEnter", "PointerExit", "OnPointerExit" } },
             // the settings' audio page: the pointer's release of its environment sound slider saves the volume
@@ -1419,6 +1423,7 @@ namespace VRMeeting
         private static CommonComponent.HoverInteractable HitTarget(GameObject holder, string hitEvent, Component target, string method, CommonComponent.HoverInteractable onto = null)
         {
             var hit = onto ?? holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
+            method = method.Substring(method.IndexOf('.') + 1);
             FieldInfo field = typeof(CommonComponent.HoverInteractable).GetField(hitEvent);
             var listeners = (UnityEngine.Events.UnityEvent<CommonComponent.Hand, CommonComponent.InputInfo>)(field.GetValue(hit) ?? Activator.CreateInstance(field.FieldType));
             field.SetValue(hit, listeners);
