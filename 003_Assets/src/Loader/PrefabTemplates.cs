@@ -740,8 +740,14 @@ namespace VRMeeting
                 "lastHandHoverExitEvents", "OnLastHandHoverExitForFakeCursor" } },
             { "CalibrationMenuView.skipButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
             { "CalibrationMenuView.cancelButton", new[] { "firstHandHoverEnterEvents", "OnButtonHoverEnter", "lastHandHoverExitEvents", "OnButtonHoverExit" } },
+            // the user status wedge: a hand on its button or on its status menu keeps the menu open, the last leaving both closes it
+            { "PDSWedgeHandler.userStatusWedgeButton", new[] { "firstHandHoverEnterEvents", "PDSUserStatusFunction.OnFirstHandHoverEnterButton",
+                "lastHandHoverExitEvents", "PDSUserStatusFunction.OnLastHandHoverExitButton" } },
+            { "PDSUserStatusFunction.statusMenuRoot", new[] { "firstHandHoverEnterEvents", "OnFirstHandHoverEnterMenu", "lastHandHoverExitEvents", "OnLastHandHoverExitMenu" } },
             // the viewer's view of the room (its avatar move controller's image): the pointer on it lets the mouse act on the room's objects
             { "NoneVRAvatarMoveController.imageRectTrans", new[] { "PointerEnter", "OnPointerEnter", "PointerExit", "OnPointerExit" } },
+            // the settings' audio page: the pointer's release of its environment sound slider saves the volume
+            { "PDSAudioSettingsMenuController.environmentSoundVolumeSlider", new[] { "PointerUp", "OnSliderValueStopChange" } },
             // the virtual desktop window's screen: a hand on it moves the PC's mouse there, its trigger takes the mouse and clicks
             { "VirtualDesktopMouseControl.targetCollider", new[] { "buttonPressDownEvents", "OnTriggerPressDown", "buttonPressEvents", "OnTriggerPressed",
                 "buttonPressUpEvents", "OnTriggerPresseUp", "everySingleHandHoverEnterEvents", "OnLaserPointerEnter", "everySingleHandHoverStayEvents",
@@ -829,6 +835,9 @@ namespace VRMeeting
                     HitTarget(screen.gameObject, nameof(grip.buttonPressDownEvents), mouse, nameof(mouse.OnGripPressDown), grip);
                     HitTarget(screen.gameObject, nameof(grip.buttonPressUpEvents), mouse, nameof(mouse.OnGripPresseUp), grip);
                 } },
+            // (the viewer settings' audio page: its microphone drop-down's change picks the microphone)
+            { "ViewerSettingsAudioPageController", page => UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(page.GetComponentInChildren<TMPro.TMP_Dropdown>(true).onValueChanged,
+                page.GetComponent<NoneVR.UICanvas.ViewerSettingsAudioPageController>().OnMicDropDownChange) },
             { "LoginOptionsMenuController", menu =>
                 {
                     var options = menu.GetComponent<NoneVR.LoginOptionsMenuController>();
@@ -1243,7 +1252,9 @@ namespace VRMeeting
         {
             var trigger = holder.GetComponent<UnityEngine.EventSystems.EventTrigger>() ?? holder.AddComponent<UnityEngine.EventSystems.EventTrigger>();
             var entry = new UnityEngine.EventSystems.EventTrigger.Entry { eventID = pointer };
-            UnityEditor.Events.UnityEventTools.AddPersistentListener(entry.callback, (UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>)
+            if (target.GetType().GetMethod(method, Type.EmptyTypes) != null) // (a method that takes no data: a slider's release)
+                UnityEditor.Events.UnityEventTools.AddVoidPersistentListener(entry.callback, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), target, method));
+            else UnityEditor.Events.UnityEventTools.AddPersistentListener(entry.callback, (UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>)
                 Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<UnityEngine.EventSystems.BaseEventData>), target, method));
             trigger.triggers.Add(entry);
         }
@@ -1414,6 +1425,7 @@ namespace VRMeeting
         private static CommonComponent.HoverInteractable HitTarget(GameObject holder, string hitEvent, Component target, string method, CommonComponent.HoverInteractable onto = null)
         {
             var hit = onto ?? holder.GetComponent<CommonComponent.HoverInteractable>() ?? holder.AddComponent<CommonComponent.HoverInteractable>();
+            method = method.Substring(method.IndexOf('.') + 1);
             FieldInfo field = typeof(CommonComponent.HoverInteractable).GetField(hitEvent);
             var listeners = (UnityEngine.Events.UnityEvent<CommonComponent.Hand, CommonComponent.InputInfo>)(field.GetValue(hit) ?? Activator.CreateInstance(field.FieldType));
             field.SetValue(hit, listeners);
