@@ -262,8 +262,8 @@ namespace Program.Tests
         }
 
         // Job 11, avatar code: from the head menu the user goes to the avatar app's code, makes avatar 8 in the app, types
-        // the code the app gives for it and confirms; the code is registered on the backend, avatar 8 becomes the account's
-        // avatar in use and the self avatar in the lobby.
+        // the code the app gives for it on the VR keyboard that the menu opens and confirms; the code is registered on the
+        // backend, avatar 8 becomes the account's avatar in use and the self avatar in the lobby.
         [Fact]
         public void TypedAvatarCodeMakesItsAvatarTheSelfAvatar()
         {
@@ -274,7 +274,7 @@ namespace Program.Tests
             backend.AddAvatarCode("482913", 8);
 
             var code = Menu<WaitForEnterAvatarCodeMenuController>("WaitForEnterAvatarCodeState");
-            AppSession.Part<InputField>(code, "codeInputField").text = "482913";
+            AppSession.TypeOnKeys(session.Find<MultiLanguageKeyboardBaseController>(), "482913");
             AppSession.Part<Button>(code, "confirmButton").onClick.Invoke();
 
             session.RunUntil("WaitLoginState");

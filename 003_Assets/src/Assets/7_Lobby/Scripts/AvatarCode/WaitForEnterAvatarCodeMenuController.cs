@@ -43,7 +43,20 @@ namespace VRMeeting.Menu
             {
                 codeInputField.text = string.Empty;
             }
+            if (!VRSystem.instance.IsNonVRMode)
+            {
+                OpenKeyboard();
+            }
             onOpened?.Invoke();
+        }
+
+        // On a headset the code is typed on the VR keyboard, which opens in the menu and whose text is the field's.
+        private void OpenKeyboard()
+        {
+            var keyboardGo = Instantiate(VRMeetingPrefabManager.instance.CommonPrefab.KeyboardPrefabsCategory.uiKeyboardV3Prefab, transform, false);
+            var keyboardMenuController = keyboardGo.GetComponent<MultiLanguageKeyboardController>();
+            keyboardMenuController.SetInputStringChangedCallback(text => codeInputField.text = text);
+            keyboardMenuController.OpenKeyboard(KeyboardLanguageType.ENG);
         }
 
         public void EnableLoading()
