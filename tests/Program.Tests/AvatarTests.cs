@@ -472,8 +472,8 @@ namespace Program.Tests
             session.RunUntil(() => posture == null, "the posture menu stayed");
         }
 
-        // Job 12, my profile in my office on a headset: its edit name button opens the name dialog, whose saved name becomes my
-        // name, kept on the server and in my org; its zoom out and zoom in buttons move the avatar's camera; its change avatar button opens the avatar creator.
+        // Job 12, my profile in my office on a headset: its edit name button opens the name dialog with the VR keyboard, on which
+        // my name is changed and whose saved name becomes my name (the keyboard closing with it), kept on the server and in my org; its zoom out and zoom in buttons move the avatar's camera; its change avatar button opens the avatar creator.
         [Fact]
         public void ProfilePanelEditsTheNameZoomsAndOpensTheAvatarCreator()
         {
@@ -493,9 +493,11 @@ namespace Program.Tests
             profile.GetComponentsInChildren<VRMeeting.Menu.InteractionMenu.InteractButton>().First(b => b.name.EndsWith("EditNameBtn")).pressedEvent.Invoke();
             var dialog = session.Find<VRMeeting.UsersProfile.EditNameDialogController>();
             Assert.True(AppSession.Part<GameObject>(dialog, "dialogRoot").activeSelf);
-            AppSession.Part<TMPro.TMP_InputField>(dialog, "nameInputField").text = "Alicia";
+            var keyboard = session.Find<MultiLanguageKeyboardBaseController>();
+            AppSession.TypeOnKeys(keyboard, "\bia");
             AppSession.Part<Button>(dialog, "saveButton").onClick.Invoke();
             Assert.Equal("Alicia", VRMeetingDataManager.instance.UsersData.Me.Profile.Name);
+            Assert.False(keyboard.gameObject.activeInHierarchy);
             // kept in my personal data on the server, and in my org, whose member I am
             session.RunUntil(() => (backend.GetPersonalData("alice-id") ?? "").Contains("\"userName\":\"Alicia\"") && backend.GetAccount("alice-id").Name == "Alicia",
                 "the name was not saved");

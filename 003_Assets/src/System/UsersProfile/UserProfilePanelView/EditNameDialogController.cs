@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using VRMeeting.Altatro.VFB.OMC;
 using VRMeeting.Events.UserName;
+using VRMeeting.Menu;
 
 namespace VRMeeting.UsersProfile
 {
@@ -33,6 +34,7 @@ namespace VRMeeting.UsersProfile
         public Action<bool> SaveUserNameCallback;
 
         private string currentName = string.Empty;
+        private MultiLanguageKeyboardController keyboardMenuController;
 
         private void Awake()
         {
@@ -76,6 +78,23 @@ namespace VRMeeting.UsersProfile
             }
             SetInvalidHintActive(false);
             SetRootActive(true);
+            if (!VRSystem.instance.IsNonVRMode)
+            {
+                OpenKeyboard();
+            }
+        }
+
+        // On a headset the name is typed on the VR keyboard, which opens in the dialog (closing with it) and whose text is the field's.
+        private void OpenKeyboard()
+        {
+            if (keyboardMenuController == null)
+            {
+                var keyboardGo = Instantiate(VRMeetingPrefabManager.instance.CommonPrefab.KeyboardPrefabsCategory.uiKeyboardV3Prefab, (dialogRoot != null ? dialogRoot : gameObject).transform, false);
+                keyboardMenuController = keyboardGo.GetComponent<MultiLanguageKeyboardController>();
+                keyboardMenuController.SetInputStringChangedCallback(text => nameInputField.text = text);
+            }
+            keyboardMenuController.OpenKeyboard(KeyboardLanguageType.ENG);
+            keyboardMenuController.SetText(currentName);
         }
 
         public void Close()
