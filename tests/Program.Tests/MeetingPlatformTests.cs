@@ -801,12 +801,19 @@ namespace Program.Tests
             Assert.Equal((long)standup["id"], VRMeetingDataManager.instance.SessionData.CurrentVfbDynamicSessionData?.id);
         }
 
-        // The panel's field pressed, what it holds taken back on the viewer's keyboard and the text typed on its keys (its lower case ones, which it shows).
+        // The panel's field pressed, what it holds taken back on the viewer's keyboard and the text typed on its keys (its caps lock
+        // pressed where a letter's case is not the one it shows).
         private static void Type(Component panel, string field, string text)
         {
             Click(panel, field);
             var keyboard = UnityEngine.Object.FindObjectOfType<VRMeeting.Menu.MultiLanguageKeyboardBaseController>();
-            AppSession.TypeOnKeys(keyboard, new string('\b', 8) + text.ToLower() + "\n");
+            AppSession.TypeOnKeys(keyboard, new string('\b', 8));
+            foreach (char c in text)
+            {
+                if (char.IsLetter(c) && char.IsUpper(c) != AppSession.Part<GameObject>(keyboard, "upperCaseKeysRoot").activeSelf) Click(keyboard, "CaplocksBtnClicked");
+                AppSession.TypeOnKeys(keyboard, c.ToString());
+            }
+            AppSession.TypeOnKeys(keyboard, "\n");
         }
 
         // The calendar's session of that topic pressed: the session's info that it opens.

@@ -700,6 +700,7 @@ namespace VRMeeting
             { "UmlautKeyboardController", new[] { "OnCaplocksBtnClicked", "OnGoBackBtnClicked" } },
             { "CHTKeyboardController", new[] { "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
             { "CHSKeyboardController", new[] { "OnCaplocksBtnClicked", "OnSymbolBtnClicked", "OnUmlautBtnClicked" } },
+            { "ViewerCanvasKeyboardController", new[] { "OnCaplocksBtnClicked" } },
             // (every keyboard's back key)
             { "MultiLanguageKeyboardBaseController", new[] { "OnBackEnter" } },
             // (the Chinese keyboards' candidate bar: a candidate's button types it)
