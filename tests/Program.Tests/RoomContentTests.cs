@@ -496,7 +496,8 @@ namespace Program.Tests
         }
 
         // Jobs 27 and 32: on a headset, in a room where I am host (its host code), with my picture published and my model placed,
-        // the roles panel's placed objects button opens the placed objects panel, which lists both by name and owner and gives the
+        // the roles panel's placed objects button opens the placed objects panel, which lists both by name and owner (and my other
+        // picture, open but not published, as mine and private) and gives the
         // host its public objects' remove-all; the picture picked, its remove asks first and, confirmed, closes the picture's
         // window and takes it off the backend.
         [Fact]
@@ -505,10 +506,13 @@ namespace Program.Tests
             EnterRoomWithHeadset(given: b => b.GetRoom("room-1").HostCode = "pw");
             backend.AddFile("alice-id", "photo.jpg", "image", 2000, Picture(30, 20));
             backend.AddFile("alice-id", "duck.glb", "model", 4096, new byte[64]);
+            backend.AddFile("alice-id", "note.jpg", "image", 1000, Picture(20, 30));
             PlaceModel(OpenFileBrowser(), "duck.glb");
             session.RunUntil(() => VRMeeting.Gizmo3D.ModelControl.modelControls.Any(model => model != null && model.modelName == "duck.glb"), "the model loaded", 20000);
             OpenFileBrowser();
             var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => Press(d, "openBtn"));
+            OpenFileBrowser();
+            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "note.jpg", "image", d => Press(d, "openBtn"));
             Press(picture, "publishBtn");
             session.RunUntil(() => picture.IsPublished, "the picture published", 20000);
 
@@ -516,10 +520,11 @@ namespace Program.Tests
             MeetingPlatformTests.Click(session.Find<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>(), "PlacedObjectBtnClick");
             var placed = session.Find<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
             VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit[] rows = null;
-            session.RunUntil(() => (rows = placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Where(row => row.GetInfo() != null).ToArray()).Length == 2, "the panel lists no two objects");
-            Assert.Equal(new[] { "duck.glb, Owner: Alice", "photo.jpg, Owner: Alice" }, rows.Select(row => AppSession.Part<TMPro.TextMeshProUGUI>(row, "objectNameText").text
+            session.RunUntil(() => (rows = placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Where(row => row.GetInfo() != null).ToArray()).Length == 3, "the panel lists no three objects");
+            Assert.Equal(new[] { "duck.glb, Owner: Alice", "note.jpg, Owner: Alice", "photo.jpg, Owner: Alice" }, rows.Select(row => AppSession.Part<TMPro.TextMeshProUGUI>(row, "objectNameText").text
                 + ", " + AppSession.Part<TMPro.TextMeshProUGUI>(row, "ownerNameText").text).OrderBy(text => text));
             Assert.True(AppSession.Part<GameObject>(placed, "removeAllBtn_Public").activeSelf);
+            Assert.True(rows.Single(row => row.GetInfo().objectName == "note.jpg").GetInfo() is { isMine: true, isPublic: false });
 
             void Click(string button)
             {

@@ -11,11 +11,13 @@ namespace VRMeeting.PlacedObjects
         public ContentWindowPlacedInfo(PDSContentWindowBaseController inWindow)
         {
             objectName = inWindow.StatusBar.StatusBarView.GetTitleText();
-            ownerId = inWindow.MyPublishedContentWindowData.ownerId;
-            ownerName = inWindow.MyPublishedContentWindowData.ownerName;
+            // a window not published yet has no published data: it is mine
+            bool canAccessWindowData = inWindow.MyPublishedContentWindowData != null;
+            ownerId = canAccessWindowData ? inWindow.MyPublishedContentWindowData.ownerId : VRMeetingDataManager.instance.UsersData.Me.Profile.Id;
+            ownerName = canAccessWindowData ? inWindow.MyPublishedContentWindowData.ownerName : VRMeetingDataManager.instance.UsersData.Me.Profile.Name;
             isPublic = inWindow.IsPublished;
             isMine = ownerId == VRMeetingDataManager.instance.UsersData.Me.Profile.Id;
-            displayGroup = inWindow.MyPublishedContentWindowData.displayGroup;
+            displayGroup = canAccessWindowData ? inWindow.MyPublishedContentWindowData.displayGroup : string.Empty;
             gameObject = inWindow.gameObject;
         }
 

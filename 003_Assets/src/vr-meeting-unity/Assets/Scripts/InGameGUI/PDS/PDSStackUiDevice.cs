@@ -144,6 +144,13 @@ namespace VRMeeting.PDS
 			contentWindows.ForEach((window) =>
 			{
 				var info = new ContentWindowPlacedInfo(window);
+				if (window.MyPublishedContentWindowData == null)
+				{
+					// not published yet: no file type to read, listed as the other files are
+					info.type = ContentWindowType.document;
+					documentInfos.Add(info);
+					return;
+				}
 				info.guid = window.MyPublishedContentWindowData.guid;
 				info.fileId = window.MyPublishedContentWindowData.fileId;
 				switch (window.MyPublishedContentWindowData.fileType)
