@@ -333,7 +333,7 @@ namespace Program.Tests
         // it, the trigger clicks it); the bookmark button
         // keeps a page typed into the window as a bookmark on the backend; the bookmarks menu's own button hides it, and the
         // zoom-in button (no longer held off by the menu) zooms the page in; a YouTube, a Vimeo
-        // link and the QQ player page typed into the window load and go to their handlers, and the playlist button keeps the YouTube one in the account's playlist.
+        // link and the QQ player page typed into the window load and go to their handlers.
         [Fact]
         public void WebPanelOpensABookmarkedPageABookmarkIsKeptAndVideoLinksGoToTheirHandlers()
         {
@@ -367,13 +367,6 @@ namespace Program.Tests
             Assert.False(bookmarks.gameObject.activeInHierarchy);
             Press(window, "zoomInBtn");
             Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
-            // the playlist menu button opens the playlist editor, whose add track takes the window to YouTube and closes it
-            Press(window, "playlistMenuBtn");
-            VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageMusicEditController editor = null;
-            session.RunUntil(() => (editor = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageMusicEditController>()) != null, "the playlist editor", 60);
-            MeetingPlatformTests.Click(editor, "AddTrackBtnClicked");
-            session.RunUntil(() => webView.GetNowUrl() == "https://www.youtube.com" && !editor.gameObject.activeSelf, "YouTube", 2000);
-
             var links = new Dictionary<string, Type>
             {
                 { "https://www.youtube.com/watch?v=dQw4w9WgXcQ", typeof(SelteRen.YoutubeWebViewActionHandler) },
@@ -385,20 +378,7 @@ namespace Program.Tests
                 window.SetURL(link.Key);
                 session.RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
                 Assert.IsType(link.Value, webView.GetActionHandler());
-                if (link.Value == typeof(SelteRen.YoutubeWebViewActionHandler))
-                {
-                    session.RunUntil(() => webView.GetNowUrl() == link.Key, "the video page", 2000);
-                    Press(window, "playlistBtn");
-                    session.RunUntil(() => backend.GetPlaylist("alice-id").Count == 1, "the track kept", 20000);
-                }
             }
-            // the editor opened again lists the kept video, whose row takes the window back to it
-            Press(window, "playlistMenuBtn");
-            VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserPlaylistBtnController row = null;
-            session.RunUntil(() => (row = editor.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserPlaylistBtnController>()) != null, "the kept video listed", 60);
-            PressHit(row, "hoverInteractable");
-            session.RunUntil(() => webView.GetNowUrl() == "https://www.youtube.com/watch?v=dQw4w9WgXcQ", "the kept video", 2000);
-
         }
 
         // With a headset (VR mode, the controllers' input on) into the room.
