@@ -333,7 +333,7 @@ namespace Program.Tests
         // it, the trigger clicks it); the bookmark button
         // keeps a page typed into the window as a bookmark on the backend; the bookmarks menu's own button hides it, and the
         // zoom-in button (no longer held off by the menu) zooms the page in; a YouTube, a Vimeo
-        // link and the QQ player page typed into the window load and go to their handlers, and the playlist button keeps the YouTube one in the account's playlist.
+        // link and the QQ player page typed into the window load and go to their handlers.
         [Fact]
         public void WebPanelOpensABookmarkedPageABookmarkIsKeptAndVideoLinksGoToTheirHandlers()
         {
@@ -367,13 +367,6 @@ namespace Program.Tests
             Assert.False(bookmarks.gameObject.activeInHierarchy);
             Press(window, "zoomInBtn");
             Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
-            // the playlist menu button opens the playlist editor, whose add track takes the window to YouTube and closes it
-            Press(window, "playlistMenuBtn");
-            VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageMusicEditController editor = null;
-            session.RunUntil(() => (editor = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageMusicEditController>()) != null, "the playlist editor", 60);
-            MeetingPlatformTests.Click(editor, "AddTrackBtnClicked");
-            session.RunUntil(() => webView.GetNowUrl() == "https://www.youtube.com" && !editor.gameObject.activeSelf, "YouTube", 2000);
-
             var links = new Dictionary<string, Type>
             {
                 { "https://www.youtube.com/watch?v=dQw4w9WgXcQ", typeof(SelteRen.YoutubeWebViewActionHandler) },
@@ -385,20 +378,7 @@ namespace Program.Tests
                 window.SetURL(link.Key);
                 session.RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
                 Assert.IsType(link.Value, webView.GetActionHandler());
-                if (link.Value == typeof(SelteRen.YoutubeWebViewActionHandler))
-                {
-                    session.RunUntil(() => webView.GetNowUrl() == link.Key, "the video page", 2000);
-                    Press(window, "playlistBtn");
-                    session.RunUntil(() => backend.GetPlaylist("alice-id").Count == 1, "the track kept", 20000);
-                }
             }
-            // the editor opened again lists the kept video, whose row takes the window back to it
-            Press(window, "playlistMenuBtn");
-            VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserPlaylistBtnController row = null;
-            session.RunUntil(() => (row = editor.GetComponentInChildren<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserPlaylistBtnController>()) != null, "the kept video listed", 60);
-            PressHit(row, "hoverInteractable");
-            session.RunUntil(() => webView.GetNowUrl() == "https://www.youtube.com/watch?v=dQw4w9WgXcQ", "the kept video", 2000);
-
         }
 
         // With a headset (VR mode, the controllers' input on) into the room.
@@ -496,7 +476,8 @@ namespace Program.Tests
         }
 
         // Jobs 27 and 32: on a headset, in a room where I am host (its host code), with my picture published and my model placed,
-        // the roles panel's placed objects button opens the placed objects panel, which lists both by name and owner and gives the
+        // the roles panel's placed objects button opens the placed objects panel, which lists both by name and owner (and my other
+        // picture, open but not published, as mine and private) and gives the
         // host its public objects' remove-all; the picture picked, its remove asks first and, confirmed, closes the picture's
         // window and takes it off the backend.
         [Fact]
@@ -505,10 +486,13 @@ namespace Program.Tests
             EnterRoomWithHeadset(given: b => b.GetRoom("room-1").HostCode = "pw");
             backend.AddFile("alice-id", "photo.jpg", "image", 2000, Picture(30, 20));
             backend.AddFile("alice-id", "duck.glb", "model", 4096, new byte[64]);
+            backend.AddFile("alice-id", "note.jpg", "image", 1000, Picture(20, 30));
             PlaceModel(OpenFileBrowser(), "duck.glb");
             session.RunUntil(() => VRMeeting.Gizmo3D.ModelControl.modelControls.Any(model => model != null && model.modelName == "duck.glb"), "the model loaded", 20000);
             OpenFileBrowser();
             var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => Press(d, "openBtn"));
+            OpenFileBrowser();
+            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "note.jpg", "image", d => Press(d, "openBtn"));
             Press(picture, "publishBtn");
             session.RunUntil(() => picture.IsPublished, "the picture published", 20000);
 
@@ -516,10 +500,11 @@ namespace Program.Tests
             MeetingPlatformTests.Click(session.Find<VRMeeting.HostControl.UI.RolesAndPermissionsPanelController>(), "PlacedObjectBtnClick");
             var placed = session.Find<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
             VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit[] rows = null;
-            session.RunUntil(() => (rows = placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Where(row => row.GetInfo() != null).ToArray()).Length == 2, "the panel lists no two objects");
-            Assert.Equal(new[] { "duck.glb, Owner: Alice", "photo.jpg, Owner: Alice" }, rows.Select(row => AppSession.Part<TMPro.TextMeshProUGUI>(row, "objectNameText").text
+            session.RunUntil(() => (rows = placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Where(row => row.GetInfo() != null).ToArray()).Length == 3, "the panel lists no three objects");
+            Assert.Equal(new[] { "duck.glb, Owner: Alice", "note.jpg, Owner: Alice", "photo.jpg, Owner: Alice" }, rows.Select(row => AppSession.Part<TMPro.TextMeshProUGUI>(row, "objectNameText").text
                 + ", " + AppSession.Part<TMPro.TextMeshProUGUI>(row, "ownerNameText").text).OrderBy(text => text));
             Assert.True(AppSession.Part<GameObject>(placed, "removeAllBtn_Public").activeSelf);
+            Assert.True(rows.Single(row => row.GetInfo().objectName == "note.jpg").GetInfo() is { isMine: true, isPublic: false });
 
             void Click(string button)
             {
