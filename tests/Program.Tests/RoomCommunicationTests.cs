@@ -316,6 +316,30 @@ namespace Program.Tests
             Assert.False(privateTalk.IsPrivateTalking());
         }
 
+        // Job 24: another player's invite to private talk shows the menu with its accept button only (the hold button is the
+        // talk's); the accept answers the other player's client, whose establishing starts the talk, which shows the hold button.
+        [Fact]
+        public void PrivateTalkInviteReceivedIsAcceptedWithTheMenusAcceptButton()
+        {
+            using var app = new CommunicateApp(null);
+            app.IntoRoom();
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkInvite, new VRMeeting.PrivateTalk.VRMeetingPrivateTalkInviteMessage("bob-id", 1));
+            VRMeeting.NoneVR.ViewerPrivateTalkMenuController menu = null;
+            app.Session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPrivateTalkMenuController>()) != null, "no private talk menu");
+            Func<string, bool> shown = button => AppSession.Part<GameObject>(menu, button).activeInHierarchy;
+            Assert.Equal(("ReceivedInvite", true, false), (menu.Status.ToString(), shown("ConfirmButtonClicked"), shown("HoldButtonClicked")));
+
+            var sent = Photon.Pun.PhotonNetwork.NetworkingClient.SentRpcs;
+            int mark = sent.Count;
+            C(menu, "ConfirmButtonClicked");
+            Assert.Contains(sent.Skip(mark), rpc => rpc.Key == bob.ActorNumber
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkResponse));
+            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkEstablish, new VRMeeting.PrivateTalk.VRMeetingPrivateTalkEstablishMessage("bob-id", 2, 1));
+            app.Session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager>().IsPrivateTalking(), "the private talk did not start");
+            Assert.Equal(("StartPrivateTalk", false, true), (menu.Status.ToString(), shown("ConfirmButtonClicked"), shown("HoldButtonClicked")));
+        }
+
         // Job 25: in the room joined from the lobby my avatar is built; another player joins and its client sends where its
         // head and hands are, which builds its avatar. Physics is plain here, so the hands never touch: the high five goes
         // on from the other player's side (its hand touched mine, it asks my hand's speed) and my client answers it.

@@ -188,6 +188,7 @@ namespace VRMeeting
             { "SelectTextBoxController.selectTexts", Enumerable.Range(0, 11).Select(i => "SelectText" + i).ToArray() },
             // a transform manipulator's move planes, one for each (MovePlane)
             { "PDSTransformManipulater.movePlaneTransforms", Enum.GetNames(typeof(PDS.UI.MovePlane)) },
+            { "ViewerPrivateTalkMenuView.statusRoots", Enum.GetNames(typeof(PrivateTalk.PrivateTalkStatus)) },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
             // the viewer tutorial's two dialogs, each with its own parts, and the menu lessons' overlay
             { "ViewerVfbTutorialMenuSection.overlayRectTrans", new[] { "menuLessonOverlay" } },
@@ -515,7 +516,7 @@ namespace VRMeeting
             { "LoginMenuController", new[] { "OnRoomIdTextboxClicked", "OnPasswordTextboxClicked" } },
             { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick", "OnClearAllBtnClick", "OnDeselectBtnClick", "OnSearchTextFieldPress" } },
             { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
-            { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked", "OnHoldButtonClicked", "OnResumeButtonClicked", "OnMinimumButtonClick" } },
+            { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked", "OnHoldButtonClicked", "OnResumeButtonClicked", "OnMinimumButtonClick", "OnConfirmButtonClicked" } },
             { "InviteToJoinMenuController", new[] { "OnDenyButtonClicked" } },
             { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick", "OnChangeAvatarBtnClick", "OnZoomInAvatarBtnClick", "OnZoomOutAvatarBtnClick" } },
             { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
@@ -840,6 +841,12 @@ namespace VRMeeting
                     options.OnLanguageChange();
                 } },
             { "AltatroCalendarMonthlySmallController", small => Child(small.transform, "yearMonth").AddComponent<TMPro.TextMeshProUGUI>() },
+            // the private talk menu's accept, hold and resume buttons, each inside the root of the status that offers it (statusRoots)
+            { "ViewerPrivateTalkMenuController", menu =>
+                {
+                    foreach (string button in new[] { "ReceivedInvite/ConfirmButtonClicked", "StartPrivateTalk/HoldButtonClicked", "HoldPrivateTalk/ResumeButtonClicked" })
+                        menu.transform.Find(button.Split('/')[1]).SetParent(Child(menu.transform, button.Split('/')[0]).transform, false);
+                } },
         };
 
         // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
