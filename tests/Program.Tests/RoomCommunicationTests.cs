@@ -61,7 +61,8 @@ namespace Program.Tests
         // Jobs 10 and 19: on a PC in the room the control bar's text chat button (its first press shows the text chat's tip,
         // whose OK goes on) opens the address book panel; there the friend graph is off in viewer mode, so its search reaches
         // no friend graph session; the panel opens with no throw (its dialogs' own views set), its chat and search tabs show their
-        // lists' titles, the contact list's sort button opens its menu, whose "Name" sorts by name and closes it, a
+        // lists' titles (the chat tab first shows its chat terms, whose agree button shows the chat list; the search bar opens
+        // the keyboard, whose typed name is searched), the contact list's sort button opens its menu, whose "Name" sorts by name and closes it, a
         // hand on the request tab lights its mark and leaving it marks it read, and the panel's close button hides the panel.
         [Fact]
         public void ViewersTextChatButtonOpensTheAddressBookPanel()
@@ -80,8 +81,15 @@ namespace Program.Tests
             var title = AppSession.Part<TMPro.TextMeshProUGUI>(panel, "listViewTitleText");
             RoomContentTests.Press(panel, "chatTabButton");
             Assert.Equal((true, "Chats"), (AppSession.Part<GameObject>(panel, "chatActiveTabButton").activeSelf, title.text));
+            var legal = AppSession.Part<GameObject>(panel, "chatLegalObject");
+            Assert.Equal((true, false), (legal.activeSelf, AppSession.Part<GameObject>(panel, "contentObject").activeSelf));
+            C(legal.GetComponent<AddressBookChatAgreementController>(), "AgreeBtnClick");
+            Assert.Equal((false, true), (legal.activeSelf, AppSession.Part<GameObject>(panel, "contentObject").activeSelf));
             RoomContentTests.Press(panel, "searchTabButton");
             Assert.Equal((true, "Search users"), (AppSession.Part<GameObject>(panel, "searchActiveTabButton").activeSelf, title.text));
+            RoomContentTests.Press(panel, "searchBar");
+            AppSession.TypeOnKeys(app.Session.Find<MultiLanguageKeyboardBaseController>(), "bob\n");
+            Assert.True(AppSession.Part<TMPro.TextMeshProUGUI>(panel, "searchText").text == "bob" && app.Session.Logged("[AddressBookGlobalSearchListController][Search] Search."));
 
             var contacts = panel.GetComponentInChildren<AddressBookContactListController>(true);
             var sortMenu = AppSession.Part<GameObject>(contacts, "statusOptionsMenu");

@@ -48,6 +48,7 @@ namespace VRMeeting
             { "AssembleGroupPanelController.userItemPrefab", new[] { "AssembleGroupUserItemController" } },
             { "AIChatPanelController._aiChatItem", new[] { "AIChatItemController" } },
             { "AltatroDashboardController.inputJoinDialogue", new[] { "AltatroCalendarInputJoinSessionController" } },
+            { "PDSPanelAddressBookController.chatLegalObject", new[] { "AddressBookChatAgreementController" } },
             { "AssistantManager.aiChatPanelPrefab", new[] { "AIChatPanelController" } },
             { "AssistantManager.assistantUIControllerPrefab", new[] { "AssistantUIController" } },
             { "AssistantManager.inworldAssistant", new[] { "InworldAssistantController" } },
@@ -315,6 +316,7 @@ namespace VRMeeting
             { "PDSPanelAddressBookView.chatTabButton", new[] { "OnChatTabPress" } },
             { "PDSPanelAddressBookView.chatActiveTabButton", new[] { "OnChatTabPress" } },
             { "PDSPanelAddressBookView.searchTabButton", new[] { "OnGlobalSearchTabPress" } },
+            { "PDSPanelAddressBookView.searchBar", new[] { "OnContactListSearchPress" } },
             // the new lobby's menu buttons, its office list's refresh button, the height menu's arrows
             { "NewlobbyMenuBtnController.avatarCreatorBtn", new[] { "OnAvatarCreatorBtnClicked" } },
             { "NewlobbyMenuBtnController.recalibrationBtn", new[] { "OnReCalibrationBtnClicked" } },
@@ -638,6 +640,7 @@ namespace VRMeeting
             // list's create group (the buttons that a list's view holds under the view, which is made after its controller), the AI
             // chat panel's input box and the voice command chat's close
             { "PDSPanelAddressBookController", new[] { "OnCloseButtonPress", "OnAddFriendBackButtonPress", "OnNewGroupChatBackButtonPress" } },
+            { "AddressBookChatAgreementController", new[] { "OnAgreeBtnClick" } },
             { "AddressBookContactListView", new[] { "OnFriendListTabPress", "OnTagTabPress", "OnRequestTabPress", "OnStatusOptionsButtonPress",
                 "OnRequestTabHoverIn", "OnRequestTabHoverOut" } },
             { "AddressBookContactListController", new[] { "OnReceiveRequestCollapsePress", "OnSentRequestCollapsePress",
