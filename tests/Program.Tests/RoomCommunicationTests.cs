@@ -61,7 +61,8 @@ namespace Program.Tests
         // Jobs 10 and 19: on a PC in the room the control bar's text chat button (its first press shows the text chat's tip,
         // whose OK goes on) opens the address book panel; there the friend graph is off in viewer mode, so its search reaches
         // no friend graph session; the panel opens with no throw (its dialogs' own views set), its chat and search tabs show their
-        // lists' titles, the contact list's sort button opens its menu, whose "Name" sorts by name and closes it, a
+        // lists' titles (the chat tab first shows its chat terms, whose agree button shows the chat list; the search bar opens
+        // the keyboard, whose typed name is searched), the contact list's sort button opens its menu, whose "Name" sorts by name and closes it, a
         // hand on the request tab lights its mark and leaving it marks it read, and the panel's close button hides the panel.
         [Fact]
         public void ViewersTextChatButtonOpensTheAddressBookPanel()
@@ -80,8 +81,15 @@ namespace Program.Tests
             var title = AppSession.Part<TMPro.TextMeshProUGUI>(panel, "listViewTitleText");
             RoomContentTests.Press(panel, "chatTabButton");
             Assert.Equal((true, "Chats"), (AppSession.Part<GameObject>(panel, "chatActiveTabButton").activeSelf, title.text));
+            var legal = AppSession.Part<GameObject>(panel, "chatLegalObject");
+            Assert.Equal((true, false), (legal.activeSelf, AppSession.Part<GameObject>(panel, "contentObject").activeSelf));
+            C(legal.GetComponent<AddressBookChatAgreementController>(), "AgreeBtnClick");
+            Assert.Equal((false, true), (legal.activeSelf, AppSession.Part<GameObject>(panel, "contentObject").activeSelf));
             RoomContentTests.Press(panel, "searchTabButton");
             Assert.Equal((true, "Search users"), (AppSession.Part<GameObject>(panel, "searchActiveTabButton").activeSelf, title.text));
+            RoomContentTests.Press(panel, "searchBar");
+            AppSession.TypeOnKeys(app.Session.Find<MultiLanguageKeyboardBaseController>(), "bob\n");
+            Assert.True(AppSession.Part<TMPro.TextMeshProUGUI>(panel, "searchText").text == "bob" && app.Session.Logged("[AddressBookGlobalSearchListController][Search] Search."));
 
             var contacts = panel.GetComponentInChildren<AddressBookContactListController>(true);
             var sortMenu = AppSession.Part<GameObject>(contacts, "statusOptionsMenu");
@@ -314,6 +322,30 @@ namespace Program.Tests
             C(menu, "CancelButtonClicked");
             EngineHost.RunFrames(1);
             Assert.False(privateTalk.IsPrivateTalking());
+        }
+
+        // Job 24: another player's invite to private talk shows the menu with its accept button only (the hold button is the
+        // talk's); the accept answers the other player's client, whose establishing starts the talk, which shows the hold button.
+        [Fact]
+        public void PrivateTalkInviteReceivedIsAcceptedWithTheMenusAcceptButton()
+        {
+            using var app = new CommunicateApp(null);
+            app.IntoRoom();
+            var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
+            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkInvite, new VRMeeting.PrivateTalk.VRMeetingPrivateTalkInviteMessage("bob-id", 1));
+            VRMeeting.NoneVR.ViewerPrivateTalkMenuController menu = null;
+            app.Session.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPrivateTalkMenuController>()) != null, "no private talk menu");
+            Func<string, bool> shown = button => AppSession.Part<GameObject>(menu, button).activeInHierarchy;
+            Assert.Equal(("ReceivedInvite", true, false), (menu.Status.ToString(), shown("ConfirmButtonClicked"), shown("HoldButtonClicked")));
+
+            var sent = Photon.Pun.PhotonNetwork.NetworkingClient.SentRpcs;
+            int mark = sent.Count;
+            C(menu, "ConfirmButtonClicked");
+            Assert.Contains(sent.Skip(mark), rpc => rpc.Key == bob.ActorNumber
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkResponse));
+            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePrivateTalkEstablish, new VRMeeting.PrivateTalk.VRMeetingPrivateTalkEstablishMessage("bob-id", 2, 1));
+            app.Session.RunUntil(() => UnityEngine.Object.FindObjectOfType<VRMeeting.PrivateTalk.VRMeetingPrivateTalkManager>().IsPrivateTalking(), "the private talk did not start");
+            Assert.Equal(("StartPrivateTalk", false, true), (menu.Status.ToString(), shown("ConfirmButtonClicked"), shown("HoldButtonClicked")));
         }
 
         // Job 25: in the room joined from the lobby my avatar is built; another player joins and its client sends where its

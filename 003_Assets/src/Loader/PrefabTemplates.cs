@@ -48,6 +48,7 @@ namespace VRMeeting
             { "AssembleGroupPanelController.userItemPrefab", new[] { "AssembleGroupUserItemController" } },
             { "AIChatPanelController._aiChatItem", new[] { "AIChatItemController" } },
             { "AltatroDashboardController.inputJoinDialogue", new[] { "AltatroCalendarInputJoinSessionController" } },
+            { "PDSPanelAddressBookController.chatLegalObject", new[] { "AddressBookChatAgreementController" } },
             { "AssistantManager.aiChatPanelPrefab", new[] { "AIChatPanelController" } },
             { "AssistantManager.assistantUIControllerPrefab", new[] { "AssistantUIController" } },
             { "AssistantManager.inworldAssistant", new[] { "InworldAssistantController" } },
@@ -188,6 +189,7 @@ namespace VRMeeting
             { "SelectTextBoxController.selectTexts", Enumerable.Range(0, 11).Select(i => "SelectText" + i).ToArray() },
             // a transform manipulator's move planes, one for each (MovePlane)
             { "PDSTransformManipulater.movePlaneTransforms", Enum.GetNames(typeof(PDS.UI.MovePlane)) },
+            { "ViewerPrivateTalkMenuView.statusRoots", Enum.GetNames(typeof(PrivateTalk.PrivateTalkStatus)) },
             { "ViewerInRoomControlBarController.tutorialDialogPrefab", new[] { "ViewerVfbTutorialPanelGeneralController" } },
             // the viewer tutorial's two dialogs, each with its own parts, and the menu lessons' overlay
             { "ViewerVfbTutorialMenuSection.overlayRectTrans", new[] { "menuLessonOverlay" } },
@@ -314,6 +316,7 @@ namespace VRMeeting
             { "PDSPanelAddressBookView.chatTabButton", new[] { "OnChatTabPress" } },
             { "PDSPanelAddressBookView.chatActiveTabButton", new[] { "OnChatTabPress" } },
             { "PDSPanelAddressBookView.searchTabButton", new[] { "OnGlobalSearchTabPress" } },
+            { "PDSPanelAddressBookView.searchBar", new[] { "OnContactListSearchPress" } },
             // the new lobby's menu buttons, its office list's refresh button, the height menu's arrows
             { "NewlobbyMenuBtnController.avatarCreatorBtn", new[] { "OnAvatarCreatorBtnClicked" } },
             { "NewlobbyMenuBtnController.recalibrationBtn", new[] { "OnReCalibrationBtnClicked" } },
@@ -515,7 +518,7 @@ namespace VRMeeting
             { "LoginMenuController", new[] { "OnRoomIdTextboxClicked", "OnPasswordTextboxClicked" } },
             { "AssembleGroupPanelController", new[] { "OnSelectAllBtnClick", "OnAssembleBtnClick", "OnClearAllBtnClick", "OnDeselectBtnClick", "OnSearchTextFieldPress" } },
             { "AssembleGroupPopupDialogController", new[] { "OnConfirmBtnClick" } },
-            { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked", "OnHoldButtonClicked", "OnResumeButtonClicked", "OnMinimumButtonClick" } },
+            { "ViewerPrivateTalkMenuController", new[] { "OnCancelButtonClicked", "OnHoldButtonClicked", "OnResumeButtonClicked", "OnMinimumButtonClick", "OnConfirmButtonClicked" } },
             { "InviteToJoinMenuController", new[] { "OnDenyButtonClicked" } },
             { "UserProfilePanelController", new[] { "OnSwitchBuildBtnClick", "OnChangeAvatarBtnClick", "OnZoomInAvatarBtnClick", "OnZoomOutAvatarBtnClick" } },
             { "SwitchBuildingDialogCtrl", new[] { "OnConfirmBtnClick" } },
@@ -637,6 +640,7 @@ namespace VRMeeting
             // list's create group (the buttons that a list's view holds under the view, which is made after its controller), the AI
             // chat panel's input box and the voice command chat's close
             { "PDSPanelAddressBookController", new[] { "OnCloseButtonPress", "OnAddFriendBackButtonPress", "OnNewGroupChatBackButtonPress" } },
+            { "AddressBookChatAgreementController", new[] { "OnAgreeBtnClick" } },
             { "AddressBookContactListView", new[] { "OnFriendListTabPress", "OnTagTabPress", "OnRequestTabPress", "OnStatusOptionsButtonPress",
                 "OnRequestTabHoverIn", "OnRequestTabHoverOut" } },
             { "AddressBookContactListController", new[] { "OnReceiveRequestCollapsePress", "OnSentRequestCollapsePress",
@@ -850,6 +854,12 @@ namespace VRMeeting
                     options.OnLanguageChange();
                 } },
             { "AltatroCalendarMonthlySmallController", small => Child(small.transform, "yearMonth").AddComponent<TMPro.TextMeshProUGUI>() },
+            // the private talk menu's accept, hold and resume buttons, each inside the root of the status that offers it (statusRoots)
+            { "ViewerPrivateTalkMenuController", menu =>
+                {
+                    foreach (string button in new[] { "ReceivedInvite/ConfirmButtonClicked", "StartPrivateTalk/HoldButtonClicked", "HoldPrivateTalk/ResumeButtonClicked" })
+                        menu.transform.Find(button.Split('/')[1]).SetParent(Child(menu.transform, button.Split('/')[0]).transform, false);
+                } },
         };
 
         // The root objects of dialogs, by "ComponentType.fieldName" (the type declaring the field): the object that the component's
