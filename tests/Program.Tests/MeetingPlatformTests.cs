@@ -895,21 +895,25 @@ namespace Program.Tests
         }
 
         // Job 45 in the viewer lobby: its personal office list lists the offices I was invited to; picking one fills its room ID
-        // and password, and the join enters that office.
+        // and password, picking another unticks the first, and the agenda's join (the one shown beside the list) enters that office.
         [Fact]
         public void TheViewerLobbysOfficeListJoinsAnOfficeIWasInvitedTo()
         {
             session = AppSession.Boot(new BackendServer(), "bob-id", "Bob");
             session.Backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).Invited.Add("bob-id");
+            session.Backend.AddRoom("office-carol", "pw2", creator: "carol-id", isPersonalOffice: true).Invited.Add("bob-id");
             session.EnterLobby();
 
-            var office = session.Find<VRMeeting.NoneVR.ViewerPersonalOfficeRoomItemController>();
-            AppSession.Part<Toggle>(office, "itemToggle").isOn = true;
+            VRMeeting.NoneVR.ViewerPersonalOfficeRoomItemController[] offices = null;
+            session.RunUntil(() => (offices = UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.ViewerPersonalOfficeRoomItemController>().OrderBy(o => o.RoomId).ToArray()).Length == 2, "the offices are not listed");
+            AppSession.Part<Toggle>(offices[0], "itemToggle").isOn = true;
+            AppSession.Part<Toggle>(offices[1], "itemToggle").isOn = true;
+            Assert.False(offices[0].IsToggleOn);
             var login = session.Find<WaitLoginStateLoginCanvasController>();
-            Assert.Equal(("office-alice", "pw"), (login.roomIdInputField.text, login.passwordField.text));
-            AppSession.Part<Button>(login, "loginBtn").onClick.Invoke();
+            Assert.Equal(("office-carol", "pw2"), (login.roomIdInputField.text, login.passwordField.text));
+            AppSession.Part<Button>(session.Find<VRMeeting.NoneVR.ViewerAgendaController>(), "joinButton").onClick.Invoke();
             session.RunUntil("OnlineRoomState");
-            Assert.Contains("bob-id", session.Backend.GetRoom("office-alice").Present);
+            Assert.Contains("bob-id", session.Backend.GetRoom("office-carol").Present);
         }
     }
 }

@@ -30,6 +30,7 @@ namespace VRMeeting.States.AppStates
             EventBus.StartListeningEvent<LobbyUploadLogMenuOpenEvent>(OnUploadLogMenuOpen);
             EventBus.StartListeningEvent<UploadLogMenuDisableEvent>(OnUploadLogMenuDisabled);
             EventBus.StartListeningEvent<UI2DRoomIdPasswordConfirmClickEvent>(On2DUIConfirmClicked);
+            EventBus.StartListeningEvent<RecurrentMeetingClickedConfirmEvent>(OnRecurrentMeetingConfirmClicked);
             EventBus.StartListeningEvent<NewLobbyBtnClickedEvent>(OnSignOutBtnClicked);
             EnableTeleportIfNeed();
 
@@ -66,6 +67,7 @@ namespace VRMeeting.States.AppStates
             EventBus.StopListeningEvent<LobbyUploadLogMenuOpenEvent>(OnUploadLogMenuOpen);
             EventBus.StopListeningEvent<UploadLogMenuDisableEvent>(OnUploadLogMenuDisabled);
             EventBus.StopListeningEvent<UI2DRoomIdPasswordConfirmClickEvent>(On2DUIConfirmClicked);
+            EventBus.StopListeningEvent<RecurrentMeetingClickedConfirmEvent>(OnRecurrentMeetingConfirmClicked);
             EventBus.StopListeningEvent<NewLobbyBtnClickedEvent>(OnSignOutBtnClicked);
         }
 
@@ -175,6 +177,12 @@ namespace VRMeeting.States.AppStates
             loginMenuController.SetRoomId(theEvent.roomId);
             loginMenuController.SetPassword(theEvent.password);
             loginMenuController.OnConfirmClicked();
+        }
+
+        // The viewer's lobby canvas joins a picked office or agenda meeting (its room ID and code) as its room ID join does.
+        private void OnRecurrentMeetingConfirmClicked(RecurrentMeetingClickedConfirmEvent theEvent)
+        {
+            On2DUIConfirmClicked(new UI2DRoomIdPasswordConfirmClickEvent(theEvent.id, theEvent.pwd));
         }
 
         // The viewer's lobby canvas signs out as the new lobby's landing does: the login manager asks, signs out, then the sign-in.

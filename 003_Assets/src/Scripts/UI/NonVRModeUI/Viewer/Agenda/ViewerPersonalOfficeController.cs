@@ -83,6 +83,7 @@ namespace VRMeeting.NoneVR
                     rooms.Add(new OfficeRoomInfo { RoomId = info.roomId, RoomCode = info.partCode, RoomToken = info.token });
                     var item = Instantiate(roomItemPrefab, listRoot).GetComponent<ViewerPersonalOfficeRoomItemController>();
                     item.SetRoomItemInfo(new PersonalOfficeRoomInfo { roomId = info.roomId, ownerName = info.ownerName, guestCode = info.partCode, token = info.token });
+                    item.GetComponentInChildren<Toggle>().group = itemToggleGroup;
                     item.callback = (roomId, roomCode, roomToken) => OnRoomItemClick(index);
                 }
                 refreshCallback?.Invoke();
