@@ -915,5 +915,21 @@ namespace Program.Tests
             session.RunUntil("OnlineRoomState");
             Assert.Contains("bob-id", session.Backend.GetRoom("office-carol").Present);
         }
+
+        // Job 45 in the viewer lobby: picking my own office and the join enters it, as its owner.
+        [Fact]
+        public void TheViewerLobbysSelfOfficeEntersMyOffice()
+        {
+            session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
+            session.Backend.AddRoom("office-alice", "pw", creator: "alice-id", hostCode: "host-1", isPersonalOffice: true);
+            session.EnterLobby();
+
+            var self = session.Find<VRMeeting.NoneVR.ViewerSelfOfficeController>();
+            AppSession.Part<Toggle>(self, "itemToggle").isOn = true;
+            AppSession.Part<Button>(session.Find<VRMeeting.NoneVR.ViewerAgendaController>(), "joinButton").onClick.Invoke();
+            session.RunUntil("OnlineRoomState");
+            Assert.Contains("alice-id", session.Backend.GetRoom("office-alice").Present);
+            Assert.True(VRMeetingDataManager.instance.UsersData.Me.IsRoomOwner);
+        }
     }
 }

@@ -377,6 +377,7 @@ namespace VRMeeting
             { "WaitLoginStateLoginCanvasController.versionWarningBtn", new[] { "OnVersionWarningBtnClick" } },
             { "WaitLoginStateLoginCanvasController.upSellBtn", new[] { "OnUpSellButtonClick" } },
             { "ViewerAgendaController.joinButton", new[] { "OnJoinRoomByAgendaView" } },
+            { "ViewerSelfOfficeController.itemToggle", new[] { "OnSelfOfficeClick" } },
             { "LoadPersonalResourceStateCanvasView.altatroBusinessReadedToggle", new[] { "OnAltatroBusinessReadedToggleChange" } },
             { "LoadPersonalResourceStateCanvasView.altatroBusinessAgreeButton", new[] { "OnAgreeClick" } },
             { "LoadPersonalResourceStateCanvasView.appUsageTrackingTurnOnToggle", new[] { "OnAltatroBusinessAppUsageTrackingToggleChange" } },

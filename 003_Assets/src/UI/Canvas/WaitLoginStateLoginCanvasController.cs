@@ -130,6 +130,7 @@ namespace VRMeeting.NoneVR.UICanvas
             EventBus.StartListeningEvent<NewLobbyBtnClickedEvent>(OnNewLobbyBtnClickedEvent);
             EventBus.StartListeningEvent<NewLobbyJoinRoomCompleteEvent>(OnNewLobbyJoinRoomCompleteEvent);
             EventBus.StartListeningEvent<ViewerModeUiOrientationChangeEvent>(OnViewerModeUiOrientationChangeEvent);
+            EventBus.StartListeningEvent<ViewerModeJoinPersonalSpaceEvent>(OnViewerModeJoinPersonalSpace);
 
             RegisterDeepLinkListener();
             VRMeetingAppLifeCycleManager.instance.RegisterApplicationPauseCallback(VRMeetingAppLifeCyclePriority.ViewerLoginRoomController, OnAppPause);
@@ -155,6 +156,7 @@ namespace VRMeeting.NoneVR.UICanvas
             EventBus.StopListeningEvent<NewLobbyBtnClickedEvent>(OnNewLobbyBtnClickedEvent);
             EventBus.StopListeningEvent<NewLobbyJoinRoomCompleteEvent>(OnNewLobbyJoinRoomCompleteEvent);
             EventBus.StopListeningEvent<ViewerModeUiOrientationChangeEvent>(OnViewerModeUiOrientationChangeEvent);
+            EventBus.StopListeningEvent<ViewerModeJoinPersonalSpaceEvent>(OnViewerModeJoinPersonalSpace);
 
             UnregisterDeepLinkListener();
             VRMeetingAppLifeCycleManager.instance.UnregisterApplicationPauseCallback(VRMeetingAppLifeCyclePriority.ViewerLoginRoomController, OnAppPause);
@@ -887,6 +889,12 @@ namespace VRMeeting.NoneVR.UICanvas
                 Debug.Log("[WaitLoginStateLoginCanvasController::OnPersonalOfficeRefreshCallback] Find target room, reset join button");
                 SetLoginButtonInteractable(false);
             }
+        }
+
+        // The self office's join asks the backend for the user's offices, whose answer joins the office.
+        private void OnViewerModeJoinPersonalSpace(ViewerModeJoinPersonalSpaceEvent theEvent)
+        {
+            new WebServiceRoomManagementHelper().GetPersonalOfficeList(VRMeetingDataManager.instance.IPData.CountryCode, OnGetSelfPersonalOffice);
         }
 
         private void OnGetSelfPersonalOffice(AccountBaseResult accountBaseResult)
