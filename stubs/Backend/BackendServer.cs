@@ -519,9 +519,10 @@ public partial class BackendServer : IDisposable
                 });
             case "meetingarea/getpersonalofficelist":
             {
+                // the user's own office first (the viewer lobby's self office join takes the first)
                 string area = (string)q.Json["areaKey"];
                 return Raw(new JArray(rooms.Where(r => r.IsPersonalOffice && (r.Creator == account.Id || r.Invited.Contains(account.Id))
-                    && (string.IsNullOrEmpty(area) || r.AreaKey == area)).Select(MeetingJson)));
+                    && (string.IsNullOrEmpty(area) || r.AreaKey == area)).OrderBy(r => r.Creator != account.Id).Select(MeetingJson)));
             }
             case "meetingarea/addselfasinviteduserofmeetingroom":
             {

@@ -923,11 +923,12 @@ namespace Program.Tests
             Assert.Contains("bob-id", session.Backend.GetRoom("office-carol").Present);
         }
 
-        // Job 45 in the viewer lobby: picking my own office and the join enters it, as its owner.
+        // Job 45 in the viewer lobby: picking my own office and the join enters it, as its owner (not an office I was invited to).
         [Fact]
         public void TheViewerLobbysSelfOfficeEntersMyOffice()
         {
             session = AppSession.Boot(new BackendServer(), "alice-id", "Alice");
+            session.Backend.AddRoom("office-bob", "pw0", creator: "bob-id", isPersonalOffice: true).Invited.Add("alice-id");
             session.Backend.AddRoom("office-alice", "pw", creator: "alice-id", hostCode: "host-1", isPersonalOffice: true);
             session.EnterLobby();
 
