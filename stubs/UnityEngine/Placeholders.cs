@@ -38,16 +38,16 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     public enum AsyncOperationStatus { None = 0, Succeeded = 1, Failed = 2 }
 
-    // An Addressables operation completes at once: succeeded with the asset that Resources holds under its key, else failed with a null result.
+    // Addressables are not available here: every operation completes at once as failed, with a null result.
     public struct AsyncOperationHandle<TObject> : System.Collections.IEnumerator
     {
         internal TObject m_Result;
         internal bool m_Valid;
         public TObject Result => m_Result;
-        public AsyncOperationStatus Status => m_Result != null ? AsyncOperationStatus.Succeeded : AsyncOperationStatus.Failed;
+        public AsyncOperationStatus Status => AsyncOperationStatus.Failed;
         public bool IsDone => true;
         public float PercentComplete => 1f;
-        public Exception OperationException => m_Result != null ? null : new Exception("no asset of that key");
+        public Exception OperationException => new Exception("Addressables are not available");
         public bool IsValid() => m_Valid;
         public System.Threading.Tasks.Task<TObject> Task => System.Threading.Tasks.Task.FromResult(m_Result);
         public event Action<AsyncOperationHandle<TObject>> Completed
@@ -74,10 +74,9 @@ namespace UnityEngine.AddressableAssets
         public string AssetGUID => m_AssetGUID;
         public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
         public object RuntimeKey => m_AssetGUID;
-        public Object Asset => Resources.Load(m_AssetGUID);
-        public AsyncOperationHandle<TObject> LoadAssetAsync<TObject>() => new AsyncOperationHandle<TObject> { m_Valid = true, m_Result = Asset is TObject asset ? asset : default };
-        public AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false) => new AsyncOperationHandle<GameObject>
-            { m_Valid = true, m_Result = Asset is GameObject prefab ? (GameObject)Object.Instantiate(prefab, parent, instantiateInWorldSpace) : null };
+        public Object Asset => null;
+        public AsyncOperationHandle<TObject> LoadAssetAsync<TObject>() => new AsyncOperationHandle<TObject> { m_Valid = true };
+        public AsyncOperationHandle<GameObject> InstantiateAsync(Transform parent = null, bool instantiateInWorldSpace = false) => new AsyncOperationHandle<GameObject> { m_Valid = true };
         public AsyncOperationHandle<GameObject> InstantiateAsync(Vector3 position, Quaternion rotation, Transform parent = null) => new AsyncOperationHandle<GameObject> { m_Valid = true };
         public void ReleaseAsset() { }
         public void ReleaseInstance(GameObject obj) { }

@@ -95,13 +95,11 @@ namespace VRMeeting
             { "PDSAboutSettingsMenuController.webBrowsePrefab", new[] { "VRMeetingWebViewDialogController" } },
             { "PDSContentWebpageBookmarksController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWebpageBookmarksView.bookmarkBtnPrefab", new[] { "PDSPanelWebBrowserBookmarkBtnController" } },
-            { "PDSContentWebpageMusicEditView.playlistBtnPrefab", new[] { "PDSPanelWebBrowserPlaylistBtnController" } },
             { "PDSContentWebpageMusicEditController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWindowWebPageActiveWebViewHandler.tabPrefab", new[] { "PDSContentWebpageTabBtnController" } },
             { "PDSContentWindowWebPageMenuController.UGUIConfirmCancelDialogPrefab", new[] { "PDSDialogOverlayView" } },
             { "PDSContentWindowWebPageMenuController.webviewPrefab", new[] { "WebViewActionsController", "WebView", "HoverInteractable", "MeshFilter", "CursorPresenter", "fakeCursorObj/VRCursorWebViewOmni3", "ScreenContentDraggable", "YoutubeWebViewActionHandler", "VimeoWebViewActionHandler", "QQVideoWebViewActionHandler" } },
             { "PDSContentWindowWebPageMenuView.bookmarkMenuPrefab", new[] { "RectTransform", "PDSContentWebpageBookmarksController" } },
-            { "PDSContentWindowWebPageMenuView.playlistMenuPrefab", new[] { "RectTransform", "PDSContentWebpageMusicEditController" } },
             { "PDSContentWindowWhiteboardDialogController.dialogs", new[] { "ClearWhiteboardCanvasDialog" } },
             { "PDSDesktopViewerMultiDevicesController.deviceUIPrefab", new[] { "PDSContentWindowRemoteDesktopDeviceController" } },
             { "PDSDesktopViewerMultiRDScreensController.screenUIPrefab", new[] { "PDSContentWindowRemoteDesktopScreenController" } },
@@ -397,19 +395,16 @@ namespace VRMeeting
             { "PDSStatusBarBaseView.openCastToScreenMenuBtn", new[] { "OnOpenCastToBigScreenSubMenuClick" } },
             { "PDSStatusBarForPdfWindowView.resetMoveBtn", new[] { "OnResetMoveAndZoomBtnClick" } },
             { "PDSContentWebpageBookmarksController.editBookmarkBotton", new[] { "OnEditBtnClicked" } },
-            // the web window's menu: zoom, keyboard, mobile view, the playlist's add and editor and a video's play and pause (its controller's)
+            // the web window's menu: zoom, keyboard, mobile view, the playlist's add and a video's play and pause (its controller's)
             { "PDSContentWindowWebPageMenuView.zoomInBtn", new[] { "OnZoomInBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.zoomOutBtn", new[] { "OnZoomOutBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.keyboardBtn", new[] { "OnKeyboardBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.mobileViewBtn", new[] { "OnMobileViewClick" } },
             { "PDSContentWindowWebPageMenuView.playlistBtn", new[] { "OnPlaylistBtnClick" } },
-            { "PDSContentWindowWebPageMenuView.playlistMenuBtn", new[] { "OnPlaylistMenuShowHideBtnClick" } },
             { "PDSContentWindowWebPageMenuView.playBtn", new[] { "OnPlayClicked" } },
             { "PDSContentWindowWebPageMenuView.pauseBtn", new[] { "OnPauseClicked" } },
             { "PDSContentWindowWebPageMenuView.bookmarkBtn", new[] { "OnBookmarkClick" } },
             { "PDSPanelWebBrowserBookmarkBtnController.hoverInteractable", new[] { "OnBtnClick" } },
-            // (a track's hit target in the web window's playlist editor)
-            { "PDSPanelWebBrowserPlaylistBtnController.hoverInteractable", new[] { "OnBtnClick" } },
             { "PDSContentWindowWhiteboardView.penBtn", new[] { "OnDrawingPenBtnClick" } },
             { "PDSContentWindowWhiteboardView.menuBtn", new[] { "OnOptionMenuBtnClick" } },
             { "Control360PanelView.playBtn", new[] { "OnPlayPauseClicked" } },
@@ -608,7 +603,6 @@ namespace VRMeeting
             { "PDSContentWindowWebPageActiveWebViewHandler", new[] { "OnMoveleftBtnClicked", "OnMoveRightBtnClicked" } },
             { "PDSContentWindowWabpageSearchController", new[] { "OnEditUrlClick", "OnKeywordClick" } },
             { "PDSContentWebpageBookmarksController", new[] { "OnHitBtnClicked", "OnShowHideBookmarkMenuClicked" } },
-            { "PDSContentWebpageMusicEditController", new[] { "OnAddTrackBtnClicked", "OnShowHidePlaylistMenuClicked" } },
             { "Control360PanelView", new[] { "OnOpenPlayModeMenuBtnClick", "OnClosePlayModeMenuBtnClick" } },
             { "Control360PanelController", new[] { "OnExitClicked", "OnPlayModeNormalBtnClick", "OnPlayModeUpDownBtnClick", "OnPlayModeLeftRightBtnClick" } },
             // a flat picture's unlock and unflat
@@ -1119,12 +1113,6 @@ namespace VRMeeting
                             units.Add(UnityEngine.Object.Instantiate(unit, unit.transform.parent).GetComponent(field.FieldType.GetGenericArguments()[0]));
                         }
                         field.SetValue(component, units);
-                    }
-                    else if (named && field.FieldType == typeof(UnityEngine.AddressableAssets.AssetReference))
-                    {
-                        // an addressable asset: the template, registered under its key where an Addressables load finds it
-                        Resources.Register(type.Name + "." + field.Name, Get(type.Name + "." + field.Name, prefabComponents));
-                        field.SetValue(component, new UnityEngine.AddressableAssets.AssetReference(type.Name + "." + field.Name));
                     }
                     else if (named && typeof(Component).IsAssignableFrom(field.FieldType))
                     {
