@@ -96,7 +96,7 @@ namespace Program.Tests
         }
 
         // Job 11: the avatar creator button opens the avatar creator (its avatar app page's "created" and its refresh read the avatars again; its name
-        // editor keeps the name typed); its save button uploads the avatar in use and sets it as the account's active one; the save menu's message
+        // editor's keyboard closes on its close key, and the editor keeps the name typed); its save button uploads the avatar in use and sets it as the account's active one; the save menu's message
         // closes and the app goes back to the landing.
         [Fact]
         public void AvatarCreatorSavesTheAvatarAndGoesBackToTheLanding()
@@ -115,9 +115,13 @@ namespace Program.Tests
             AppSession.Part<UnityEngine.UI.Button>(creator, "RefreshBtnClick").onClick.Invoke();
             Assert.True(mask.activeSelf);
             session.RunUntil(() => !mask.activeSelf, "the avatars were not read again");
-            // its name editor: the name typed on its keyboard and checked is kept
+            // its name editor: its keyboard's close key closes the keyboard; the name typed on it and checked is kept
             AppSession.Part<UnityEngine.UI.Button>(creator, "EditNameClick").onClick.Invoke();
-            var keyboard = session.Find<MultiLanguageKeyboardController>().GetComponentInChildren<MultiLanguageKeyboardBaseController>();
+            var keys = session.Find<MultiLanguageKeyboardController>();
+            Press(keys.GetComponentInChildren<KeyboardControlBtnController>(), "closeBtn");
+            Assert.False(keys.gameObject.activeSelf);
+            AppSession.Part<UnityEngine.UI.Button>(creator, "EditNameClick").onClick.Invoke();
+            var keyboard = keys.GetComponentInChildren<MultiLanguageKeyboardBaseController>();
             AppSession.TypeOnKeys(keyboard, new string('\b', 16) + "alicia\n");
             Press(session.Find<NewLobbyNameEditorMenuController>(), "checkBtn");
             session.RunUntil(() => VRMeetingDataManager.instance.UsersData.Me.Profile.Name == "alicia", "the name was not kept");

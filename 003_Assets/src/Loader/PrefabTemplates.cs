@@ -431,6 +431,8 @@ namespace VRMeeting
             { "KeyboardControlBtnController.voiceBtn", new[] { "OnVOTBtnClicked" } },
             // (its language button: the next keyboard language that the settings' language page turned on)
             { "KeyboardControlBtnController.changeLanguageBtn", new[] { "OnLanguageSelectIconClicked" } },
+            // (its close button: the callbacks of the menu that opened it close it)
+            { "KeyboardControlBtnController.closeBtn", new[] { "OnCloseBtnClicked" } },
             // the dashboard's settings button (the VR one shown, the viewer's kept hidden)
             { "AltatroDashboardController.settingBtnVR", new[] { "OnClickSettingBtn" } },
             { "AltatroDashboardController.settingBtnVM", new[] { "OnClickSettingBtn" } },
