@@ -436,14 +436,18 @@ namespace Program.Tests
         }
 
         // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume
-        // dragged on its audio page reaches the mixer and is saved with the account's data, so a restart applies it again.
+        // dragged on its audio page reaches the mixer and is saved with the account's data, so a restart applies it again;
+        // the page's microphone list has the host's second microphone, which the user picks: the voice recorder records from it.
         [Fact]
         public void RoomSettingsAudioPageSetsTheEnvironmentSoundVolumeOnTheMixerAndARestartKeepsIt()
         {
             Boot();
             IntoRoom();
             int logged = session.LogLines().Count;
+            Microphone.Plug("Headset Microphone");
             var audio = OpenRoomSettingsPage<PDSAudioSettingsMenuController>("audioSettingsButton");
+            audio.microphoneListDropDown.dropDown.value = 1;
+            Assert.Equal("Headset Microphone", Photon.Voice.PUN.PunVoiceClient.Instance.PrimaryRecorder.MicrophoneDevice.Name);
 
             // the user drags the page's volume slider to 20 and lets it go
             AppSession.Part<UnityEngine.UI.Slider>(audio, "environmentSoundVolumeSlider").value = 20f;

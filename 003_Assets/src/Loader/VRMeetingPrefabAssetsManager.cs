@@ -329,6 +329,8 @@ namespace VRMeeting
                             volume.maxValue = 100;
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(volume.onValueChanged,
                                 template.GetComponentInChildren<Menu.PDSAudioSettingsMenuController>(true).OnSliderValueChanged);
+                            var audio = template.GetComponentInChildren<Menu.PDSAudioSettingsMenuController>(true);
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(audio.microphoneListDropDown.dropDown.onValueChanged, audio.OnMicrophoneDropDownValueChanged);
                             var language = template.GetComponentInChildren<Menu.PDSLanguageSettingsMenuController>(true);
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(language.languageDropDown.dropDown.onValueChanged,
                                 language.OnLanguageDropDownValueChanged);
