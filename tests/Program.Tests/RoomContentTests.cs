@@ -479,7 +479,7 @@ namespace Program.Tests
         // the roles panel's placed objects button opens the placed objects panel, which lists both by name and owner (and my other
         // picture, open but not published, as mine and private) and gives the
         // host its public objects' remove-all; the picture picked, its remove asks first and, confirmed, closes the picture's
-        // window and takes it off the backend.
+        // window and takes it off the backend; the other picture, the last of its list, removed so, its row goes with it.
         [Fact]
         public void PlacedObjectsPanelOpenedFromTheRolesPanelListsTheRoomsObjectsAndRemovesOne()
         {
@@ -492,7 +492,7 @@ namespace Program.Tests
             OpenFileBrowser();
             var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => Press(d, "openBtn"));
             OpenFileBrowser();
-            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "note.jpg", "image", d => Press(d, "openBtn"));
+            var note = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "note.jpg", "image", d => Press(d, "openBtn"));
             Press(picture, "publishBtn");
             session.RunUntil(() => picture.IsPublished, "the picture published", 20000);
 
@@ -518,6 +518,12 @@ namespace Program.Tests
             Assert.Equal("Remove object", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "dialogTitle").text);
             Click("dialogPostiveBtn");
             session.RunUntil(() => picture == null && backend.GetPublishedWindows(RoomToken).Count == 0, "the picture stays", 20000);
+            // the unpublished picture, the last of its list, removed: its window closes and its row goes with the list
+            AppSession.Part<UnityEngine.UI.Toggle>(placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Single(row => row.GetInfo()?.objectName == "note.jpg"), "toggle").isOn = true;
+            Click("removePreviewingObjectBtn");
+            Click("dialogPostiveBtn");
+            session.RunUntil(() => note == null, "the note's window stays", 20000);
+            Assert.DoesNotContain(placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>(), row => row.GetInfo()?.objectName == "note.jpg");
         }
 
         // The sync menu's whiteboard button opens the whiteboard panel, whose create button makes a board and opens its window.

@@ -791,7 +791,8 @@ namespace VRMeeting
         // The values that a prefab asset's components hold, by prefab key: the voice command's Inworld character holds its greeting
         // trigger (InworldAssistantController's GREETING_TRIGGER), which the assistant sends it first; the roles panel's user row
         // holds its host buttons (the more button and its menu) inside btnRoot, which the row hides from a participant, and its menu's
-        // buttons inside controlDialogRoot, which the more button shows and hides; the sync menu's wedges that the language tables
+        // buttons inside controlDialogRoot, which the more button shows and hides; the placed objects panel's rows sit inside their
+        // list's group (panelListGroup_Public, _Private), which the panel hides when the list is empty; the sync menu's wedges that the language tables
         // name no key for hold their labels' text; the space signage takes pictures and videos, and holds the ID that its editor gave
         // it (which names it to the backend); a transform manipulator's move planes sit off its centre, each on its own side (the
         // side its normal points to); the virtual desktop window's screen holds a second hit target, of the grip, which right-clicks
@@ -807,6 +808,11 @@ namespace VRMeeting
                     foreach (string button in new[] { "btnRoot/moreBtn", "btnRoot/controlDialogRoot", "controlDialogRoot/openDialogBtn",
                         "controlDialogRoot/assignCoOwnerBtn", "controlDialogRoot/removeCoOwnerBtn", "controlDialogRoot/kickUserBtn" })
                         parts.First(part => part.name == button.Split('/')[1]).SetParent(parts.First(part => part.name == button.Split('/')[0]), false);
+                } },
+            { "PlacedObjectsPanelDevice.placedObjectsPanelPrefab", panel =>
+                {
+                    foreach (string list in new[] { "Public", "Private" })
+                        panel.transform.Find("placedObjectPanelListUnits_" + list).SetParent(panel.transform.Find("panelListGroup_" + list), false);
                 } },
             { "PDSSyncMenuPocDevice.syncMenuPrefab", menu =>
                 {
