@@ -330,9 +330,7 @@ namespace Program.Tests
 
         // Job 28 (on a PC, whose web view plugin the app's web view sets up): the sync menu's web button opens the web panel
         // with the account's bookmarks from the backend; a bookmark opens its page in a web page window (where the hand points on
-        // it, the trigger clicks it); the bookmark button
-        // keeps a page typed into the window as a bookmark on the backend; the bookmarks menu's own button hides it, and the
-        // zoom-in button (no longer held off by the menu) zooms the page in; a YouTube, a Vimeo
+        // it, the trigger clicks it); the zoom-in button zooms the page in; a YouTube, a Vimeo
         // link and the QQ player page typed into the window load and go to their handlers.
         [Fact]
         public void WebPanelOpensABookmarkedPageABookmarkIsKeptAndVideoLinksGoToTheirHandlers()
@@ -356,15 +354,7 @@ namespace Program.Tests
             Press(ButtonId.TRIGGER);
             Assert.True(session.Logged("VuplexWebView:Click mousePos: (0.75, 0.75)"), session.Trace());
             screen.everySingleHandHoverExitEvents.Invoke(Hand.RIGHT, onPage);
-            window.SetURL("https://news.example.com/");
-            session.RunUntil(() => webView.GetNowUrl() == "https://news.example.com/", "the typed page", 2000);
-            window.OnBookmarkClick();
-            session.RunUntil(() => backend.GetBookmarks("alice-id").Count == 2, "the bookmark kept", 20000);
-            Assert.Equal("https://news.example.com/", backend.GetBookmarks("alice-id")[1]);
             var zoom = window.GetComponentInChildren<VRMeeting.PDS.UI.PDSUiTwoHandsZoomHelper>(true);
-            var bookmarks = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageBookmarksController>(true);
-            MeetingPlatformTests.Click(bookmarks, "ShowHideBookmarkMenuClicked");
-            Assert.False(bookmarks.gameObject.activeInHierarchy);
             Press(window, "zoomInBtn");
             Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
             var links = new Dictionary<string, Type>
@@ -436,6 +426,33 @@ namespace Program.Tests
             RightController.ControllerObj.transform.SetPositionAndRotation(new Vector3(0f, 1.2f, 0f), Quaternion.Euler(30f, 0f, 0f));
             EngineHost.RunFrames(5);
             Press(ButtonId.TRIGGER);
+        }
+
+        // Job 28 in viewer mode: the control bar's web button opens a web page window with its bookmark list shown; the list's
+        // own button hides it (the window shows the search page), the window's bookmark button keeps that page as a bookmark on
+        // the backend, its bookmark list button shows the list again, and the list's row of a bookmark opens its page.
+        [Fact]
+        public void ViewerWebWindowKeepsItsPageAndItsBookmarkListOpensABookmark()
+        {
+            backend.AddBookmark("alice-id", "Docs", "https://docs.example.com/");
+            EnterRoom(platform: RuntimePlatform.WindowsPlayer);
+            var controlBar = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>();
+            AppSession.Part<UnityEngine.UI.Toggle>(controlBar, "toolsToggle").isOn = true;
+            MeetingPlatformTests.Click(controlBar, "webViewButton");
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController window = null;
+            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>()) != null, "no web page window", 20000);
+            var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
+            var bookmarks = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageBookmarksController>(true);
+            MeetingPlatformTests.Click(bookmarks, "ShowHideBookmarkMenuClicked");
+            Assert.False(bookmarks.gameObject.activeInHierarchy);
+            session.RunUntil(() => webView.GetNowUrl() == SelteRen.WebViewSettings.GetDefaultSearchUrl(), "the search page", 2000);
+            Press(window, "bookmarkBtn");
+            session.RunUntil(() => backend.GetBookmarks("alice-id").Count == 2, "the bookmark kept", 20000);
+            Assert.Equal(SelteRen.WebViewSettings.GetDefaultSearchUrl(), backend.GetBookmarks("alice-id")[1]);
+            Press(window, "bookmarkMenuBtn");
+            Assert.True(bookmarks.gameObject.activeInHierarchy);
+            PressHit(bookmarks.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>().First(row => row.BookmarkData?.Url == "https://docs.example.com/"), "hoverInteractable");
+            session.RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
         }
 
         // Job 32: the sync menu's file browser lists the model under the models tab (not among the documents shown first); placed

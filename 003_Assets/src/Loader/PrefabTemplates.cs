@@ -395,7 +395,7 @@ namespace VRMeeting
             { "PDSStatusBarBaseView.openCastToScreenMenuBtn", new[] { "OnOpenCastToBigScreenSubMenuClick" } },
             { "PDSStatusBarForPdfWindowView.resetMoveBtn", new[] { "OnResetMoveAndZoomBtnClick" } },
             { "PDSContentWebpageBookmarksController.editBookmarkBotton", new[] { "OnEditBtnClicked" } },
-            // the web window's menu: zoom, keyboard, mobile view, the playlist's add and a video's play and pause (its controller's)
+            // the web window's menu: zoom, keyboard, mobile view, the playlist's add, a video's play and pause, the bookmark's add and the bookmark list's show and hide (its controller's)
             { "PDSContentWindowWebPageMenuView.zoomInBtn", new[] { "OnZoomInBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.zoomOutBtn", new[] { "OnZoomOutBtnClicked" } },
             { "PDSContentWindowWebPageMenuView.keyboardBtn", new[] { "OnKeyboardBtnClicked" } },
@@ -404,6 +404,7 @@ namespace VRMeeting
             { "PDSContentWindowWebPageMenuView.playBtn", new[] { "OnPlayClicked" } },
             { "PDSContentWindowWebPageMenuView.pauseBtn", new[] { "OnPauseClicked" } },
             { "PDSContentWindowWebPageMenuView.bookmarkBtn", new[] { "OnBookmarkClick" } },
+            { "PDSContentWindowWebPageMenuView.bookmarkMenuBtn", new[] { "OnBookmarkMenuShowHideBtnClick" } },
             { "PDSPanelWebBrowserBookmarkBtnController.hoverInteractable", new[] { "OnBtnClick" } },
             { "PDSContentWindowWhiteboardView.penBtn", new[] { "OnDrawingPenBtnClick" } },
             { "PDSContentWindowWhiteboardView.menuBtn", new[] { "OnOptionMenuBtnClick" } },
