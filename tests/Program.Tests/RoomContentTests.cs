@@ -330,9 +330,7 @@ namespace Program.Tests
 
         // Job 28 (on a PC, whose web view plugin the app's web view sets up): the sync menu's web button opens the web panel
         // with the account's bookmarks from the backend; a bookmark opens its page in a web page window (where the hand points on
-        // it, the trigger clicks it); the bookmark button
-        // keeps a page typed into the window as a bookmark on the backend; the bookmarks menu's own button hides it, and the
-        // zoom-in button (no longer held off by the menu) zooms the page in; a YouTube, a Vimeo
+        // it, the trigger clicks it); the zoom-in button zooms the page in; a YouTube, a Vimeo
         // link and the QQ player page typed into the window load and go to their handlers.
         [Fact]
         public void WebPanelOpensABookmarkedPageABookmarkIsKeptAndVideoLinksGoToTheirHandlers()
@@ -356,15 +354,7 @@ namespace Program.Tests
             Press(ButtonId.TRIGGER);
             Assert.True(session.Logged("VuplexWebView:Click mousePos: (0.75, 0.75)"), session.Trace());
             screen.everySingleHandHoverExitEvents.Invoke(Hand.RIGHT, onPage);
-            window.SetURL("https://news.example.com/");
-            session.RunUntil(() => webView.GetNowUrl() == "https://news.example.com/", "the typed page", 2000);
-            window.OnBookmarkClick();
-            session.RunUntil(() => backend.GetBookmarks("alice-id").Count == 2, "the bookmark kept", 20000);
-            Assert.Equal("https://news.example.com/", backend.GetBookmarks("alice-id")[1]);
             var zoom = window.GetComponentInChildren<VRMeeting.PDS.UI.PDSUiTwoHandsZoomHelper>(true);
-            var bookmarks = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageBookmarksController>(true);
-            MeetingPlatformTests.Click(bookmarks, "ShowHideBookmarkMenuClicked");
-            Assert.False(bookmarks.gameObject.activeInHierarchy);
             Press(window, "zoomInBtn");
             Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
             var links = new Dictionary<string, Type>
@@ -438,6 +428,33 @@ namespace Program.Tests
             Press(ButtonId.TRIGGER);
         }
 
+        // Job 28 in viewer mode: the control bar's web button opens a web page window with its bookmark list shown; the list's
+        // own button hides it (the window shows the search page), the window's bookmark button keeps that page as a bookmark on
+        // the backend, its bookmark list button shows the list again, and the list's row of a bookmark opens its page.
+        [Fact]
+        public void ViewerWebWindowKeepsItsPageAndItsBookmarkListOpensABookmark()
+        {
+            backend.AddBookmark("alice-id", "Docs", "https://docs.example.com/");
+            EnterRoom(platform: RuntimePlatform.WindowsPlayer);
+            var controlBar = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>();
+            AppSession.Part<UnityEngine.UI.Toggle>(controlBar, "toolsToggle").isOn = true;
+            MeetingPlatformTests.Click(controlBar, "webViewButton");
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController window = null;
+            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>()) != null, "no web page window", 20000);
+            var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
+            var bookmarks = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageBookmarksController>(true);
+            MeetingPlatformTests.Click(bookmarks, "ShowHideBookmarkMenuClicked");
+            Assert.False(bookmarks.gameObject.activeInHierarchy);
+            session.RunUntil(() => webView.GetNowUrl() == SelteRen.WebViewSettings.GetDefaultSearchUrl(), "the search page", 2000);
+            Press(window, "bookmarkBtn");
+            session.RunUntil(() => backend.GetBookmarks("alice-id").Count == 2, "the bookmark kept", 20000);
+            Assert.Equal(SelteRen.WebViewSettings.GetDefaultSearchUrl(), backend.GetBookmarks("alice-id")[1]);
+            Press(window, "bookmarkMenuBtn");
+            Assert.True(bookmarks.gameObject.activeInHierarchy);
+            PressHit(bookmarks.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>().First(row => row.BookmarkData?.Url == "https://docs.example.com/"), "hoverInteractable");
+            session.RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
+        }
+
         // Job 32: the sync menu's file browser lists the model under the models tab (not among the documents shown first); placed
         // on the floor where the hand points, the room keeps it on the backend and loads it from the file there. Its auto-rotate
         // switch sets it rotating, kept on the backend too. Bob's request for its control, accepted, makes him a co-owner.
@@ -479,7 +496,7 @@ namespace Program.Tests
         // the roles panel's placed objects button opens the placed objects panel, which lists both by name and owner (and my other
         // picture, open but not published, as mine and private) and gives the
         // host its public objects' remove-all; the picture picked, its remove asks first and, confirmed, closes the picture's
-        // window and takes it off the backend.
+        // window and takes it off the backend; the other picture, the last of its list, removed so, its row goes with it.
         [Fact]
         public void PlacedObjectsPanelOpenedFromTheRolesPanelListsTheRoomsObjectsAndRemovesOne()
         {
@@ -492,7 +509,7 @@ namespace Program.Tests
             OpenFileBrowser();
             var picture = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "photo.jpg", "image", d => Press(d, "openBtn"));
             OpenFileBrowser();
-            Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "note.jpg", "image", d => Press(d, "openBtn"));
+            var note = Open<VRMeeting.PDS.UI.Panel.PDSFileDisplayerForPic, VRMeeting.PDS.UI.ContentWindow.PDSContentWindowPicMenuController>(session, "note.jpg", "image", d => Press(d, "openBtn"));
             Press(picture, "publishBtn");
             session.RunUntil(() => picture.IsPublished, "the picture published", 20000);
 
@@ -518,6 +535,12 @@ namespace Program.Tests
             Assert.Equal("Remove object", AppSession.Part<TMPro.TextMeshProUGUI>(placed, "dialogTitle").text);
             Click("dialogPostiveBtn");
             session.RunUntil(() => picture == null && backend.GetPublishedWindows(RoomToken).Count == 0, "the picture stays", 20000);
+            // the unpublished picture, the last of its list, removed: its window closes and its row goes with the list
+            AppSession.Part<UnityEngine.UI.Toggle>(placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>().Single(row => row.GetInfo()?.objectName == "note.jpg"), "toggle").isOn = true;
+            Click("removePreviewingObjectBtn");
+            Click("dialogPostiveBtn");
+            session.RunUntil(() => note == null, "the note's window stays", 20000);
+            Assert.DoesNotContain(placed.GetComponentsInChildren<VRMeeting.PlacedObjects.PlacedObjectsPanelListUnit>(), row => row.GetInfo()?.objectName == "note.jpg");
         }
 
         // The sync menu's whiteboard button opens the whiteboard panel, whose create button makes a board and opens its window.
