@@ -97,7 +97,7 @@ public partial class BackendServer
         lock (gate) lockedRooms.Add(roomToken);
     }
 
-    /// <summary>The account as the admin console's member of the org and of the buildings (omc/user/info_byaccid, omc/user/buildings).</summary>
+    /// <summary>The account as the admin console's member of the org and of the buildings (omc/user/info_byaccid, omc/user/buildings, omc/building/members).</summary>
     public void AddOmcMember(string accountId, string orgId, string orgName, params string[] buildingIds)
     {
         lock (gate)
@@ -568,6 +568,10 @@ public partial class BackendServer
                     return Raw(new JObject { ["message"] = "ok" });
                 case "user/buildings":
                     return Raw(new JObject { ["buildings"] = MemberBuildings((string)q.Json["account_id"] ?? "") });
+                case "building/members":
+                    // the admin console's members of the building
+                    return Raw(new JObject { ["building_members"] = new JArray(omcMembers.Where(m => omcMemberBuildings[m.Key].Contains((string)q.Json["building_id"]))
+                        .Select(m => m.Value.DeepClone())) });
                 case "org/member":
                 {
                     // the member's record with the buildings it belongs to

@@ -801,6 +801,49 @@ namespace Program.Tests
             Assert.Equal((long)standup["id"], VRMeetingDataManager.instance.SessionData.CurrentVfbDynamicSessionData?.id);
         }
 
+        // Job 48: in my office, my org's meetings read by the dashboard's refresh, Bob's session in a space of the org's head office starts
+        // in 40 minutes; joined by its ID and code on the dashboard I am told it hasn't started while I am a member of the branch only, and
+        // once the admin console holds me as the head office's member too the same join takes me into its room.
+        [Fact]
+        public void JoiningBySessionCodeBeforeItsStartLetsTheBuildingsMembersIn()
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            EnterRoom("office-alice", "pw", b =>
+            {
+                b.GetRoom("office-alice").CustomScene = "PersonalOffice";
+                b.AddAccount("bob-id", "bob-token", "Bob");
+                b.AddOmcBuilding(new JObject { ["building_id"] = "bldg-1", ["name"] = "Head office" });
+                b.AddOmcBuilding(new JObject { ["building_id"] = "bldg-2", ["name"] = "Branch" });
+                b.AddOmcMember("alice-id", "org-1", "Acme", "bldg-2");
+                b.SetOrg("alice-id", "org-1");
+                string atrium = b.AddRoom("room-2", "pw2", creator: "bob-id", hostCode: "host-2").Token;
+                b.AddOrgMeeting(atrium, "org-1", "dynamic", "Atrium", "room-2", "", "bldg-1");
+                b.AddOmcSpace(new JObject { ["space_id"] = atrium, ["name"] = "Atrium", ["photon_ccu"] = 20 });
+                b.AddDynamicSession("bob-id", new JObject
+                {
+                    ["token"] = atrium, ["roomId"] = "room-2", ["hostCode"] = "host-2", ["partCode"] = "pw2", ["customScene"] = "Atrium",
+                    ["topic"] = "Planning", ["startTimestamp"] = now + 2400, ["endTimestamp"] = now + 4800,
+                });
+            });
+            var planning = backend.GetDynamicSessions().Single();
+            VRMeeting.Altatro.Dashboard.AltatroDashboardController dashboard = null;
+            session.RunUntil(() => (dashboard = UnityEngine.Object.FindObjectOfType<VRMeeting.Altatro.Dashboard.AltatroDashboardController>()) != null, "no dashboard");
+            Click(dashboard, "ClickRefresh");
+            session.RunUntil(() => ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.DynamicMeetings.Count == 1, "the org's meetings are not read");
+            foreach (bool member in new[] { false, true })
+            {
+                if (member) backend.AddOmcMember("alice-id", "org-1", "Acme", "bldg-2", "bldg-1");
+                Click(dashboard, "ClickJoinSessionInputBtn");
+                var panel = AppSession.Part<AltatroCalendarInputJoinSessionController>(dashboard, "inputJoinDialogue");
+                Type(panel, "ClickSessionIDInput", (string)planning["sessionId"]);
+                Type(panel, "ClickSessionCodeInput", (string)planning["sessionCode"]);
+                Click(panel, "ClickJoinSessionBtn");
+                if (!member) session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<VRMeeting.Notification.ViewerOmniCommonNotificationView>()
+                    .Any(v => AppSession.Part<TMPro.TextMeshProUGUI>(v, "messageText").text == "This session hasn't started yet."), "I am not told it hasn't started");
+            }
+            session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2", "the session's room is not joined");
+        }
+
         // The panel's field pressed, what it holds taken back on the viewer's keyboard and the text typed on its keys (its caps lock
         // pressed where a letter's case is not the one it shows).
         private static void Type(Component panel, string field, string text)
