@@ -916,6 +916,7 @@ namespace Program.Tests
             AppSession.Part<Toggle>(offices[0], "itemToggle").isOn = true;
             AppSession.Part<Toggle>(offices[1], "itemToggle").isOn = true;
             Assert.False(offices[0].IsToggleOn);
+            Assert.True(offices[1].IsToggleOn);
             var login = session.Find<WaitLoginStateLoginCanvasController>();
             Assert.Equal(("office-carol", "pw2"), (login.roomIdInputField.text, login.passwordField.text));
             AppSession.Part<Button>(session.Find<VRMeeting.NoneVR.ViewerAgendaController>(), "joinButton").onClick.Invoke();
@@ -939,5 +940,26 @@ namespace Program.Tests
             Assert.Contains("alice-id", session.Backend.GetRoom("office-alice").Present);
             Assert.True(VRMeetingDataManager.instance.UsersData.Me.IsRoomOwner);
         }
+
+        // Job 45 in the viewer lobby: picking my own office, then an office I was invited to, and the join enters the invited one.
+        [Fact]
+        public void TheViewerLobbysOfficeListJoinsAnInvitedOfficePickedAfterMyOwn()
+        {
+            session = AppSession.Boot(new BackendServer(), "bob-id", "Bob");
+            session.Backend.AddRoom("office-bob", "pw0", creator: "bob-id", hostCode: "host-0", isPersonalOffice: true);
+            session.Backend.AddRoom("office-alice", "pw", creator: "alice-id", isPersonalOffice: true).Invited.Add("bob-id");
+            session.EnterLobby();
+
+            VRMeeting.NoneVR.ViewerPersonalOfficeRoomItemController office = null;
+            session.RunUntil(() => (office = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPersonalOfficeRoomItemController>()) != null, "the office is not listed");
+            AppSession.Part<Toggle>(session.Find<VRMeeting.NoneVR.ViewerSelfOfficeController>(), "itemToggle").isOn = true;
+            AppSession.Part<Toggle>(office, "itemToggle").isOn = true;
+            Assert.True(office.IsToggleOn);
+            AppSession.Part<Button>(session.Find<VRMeeting.NoneVR.ViewerAgendaController>(), "joinButton").onClick.Invoke();
+            session.RunUntil("OnlineRoomState");
+            Assert.Contains("bob-id", session.Backend.GetRoom("office-alice").Present);
+            Assert.DoesNotContain("bob-id", session.Backend.GetRoom("office-bob").Present);
+        }
+
     }
 }

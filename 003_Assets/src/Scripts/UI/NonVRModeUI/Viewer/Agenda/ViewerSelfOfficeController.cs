@@ -37,7 +37,7 @@ namespace VRMeeting.NoneVR
         {
             if (itemToggle != null)
             {
-                itemToggle.isOn = false;
+                itemToggle.SetIsOnWithoutNotify(false);
             }
         }
 
