@@ -519,10 +519,10 @@ public partial class BackendServer : IDisposable
                 });
             case "meetingarea/getpersonalofficelist":
             {
-                // the user's own office first (the viewer lobby's self office join takes the first)
+                // the user's own offices (the offices he was invited to are getmeetingbyinvitedtellemexid's)
                 string area = (string)q.Json["areaKey"];
-                return Raw(new JArray(rooms.Where(r => r.IsPersonalOffice && (r.Creator == account.Id || r.Invited.Contains(account.Id))
-                    && (string.IsNullOrEmpty(area) || r.AreaKey == area)).OrderBy(r => r.Creator != account.Id).Select(MeetingJson)));
+                return Raw(new JArray(rooms.Where(r => r.IsPersonalOffice && r.Creator == account.Id
+                    && (string.IsNullOrEmpty(area) || r.AreaKey == area)).Select(MeetingJson)));
             }
             case "meetingarea/addselfasinviteduserofmeetingroom":
             {

@@ -961,5 +961,23 @@ namespace Program.Tests
             Assert.DoesNotContain("bob-id", session.Backend.GetRoom("office-bob").Present);
         }
 
+        // Job 45 in the viewer lobby: a user with no office of his own, invited to another's, picks his own office and the join:
+        // the backend lists him no office, so he enters none.
+        [Fact]
+        public void TheViewerLobbysSelfOfficeEntersNoOfficeForAUserWithoutOne()
+        {
+            session = AppSession.Boot(new BackendServer(), "dave-id", "Dave");
+            session.Backend.AddRoom("office-bob", "pw", creator: "bob-id", hostCode: "host-1", isPersonalOffice: true).Invited.Add("dave-id");
+            session.EnterLobby();
+
+            AppSession.Part<Toggle>(session.Find<VRMeeting.NoneVR.ViewerSelfOfficeController>(), "itemToggle").isOn = true;
+            var join = AppSession.Part<Button>(session.Find<VRMeeting.NoneVR.ViewerAgendaController>(), "joinButton");
+            join.onClick.Invoke();
+            session.RunUntil(() => session.Logged("OnGetSelfPersonalOffice] Fail. List is empty."), "the empty list is not logged");
+            EngineHost.RunFrames(100);
+            Assert.False(join.interactable);
+            Assert.DoesNotContain("dave-id", session.Backend.GetRoom("office-bob").Present);
+            Assert.DoesNotContain("OnlineRoomState", session.States);
+        }
     }
 }
