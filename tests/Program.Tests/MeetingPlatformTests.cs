@@ -967,7 +967,7 @@ namespace Program.Tests
             Assert.Contains("bob-id", session.Backend.GetRoom("office-carol").Present);
         }
 
-        // Job 45 in the viewer lobby: picking my own office and the join enters it, as its owner (not an office I was invited to).
+        // Job 45 in the viewer lobby: picking an office I was invited to, then my own office, and the join enters mine, as its owner.
         [Fact]
         public void TheViewerLobbysSelfOfficeEntersMyOffice()
         {
@@ -976,8 +976,12 @@ namespace Program.Tests
             session.Backend.AddRoom("office-alice", "pw", creator: "alice-id", hostCode: "host-1", isPersonalOffice: true);
             session.EnterLobby();
 
+            VRMeeting.NoneVR.ViewerPersonalOfficeRoomItemController office = null;
+            session.RunUntil(() => (office = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.ViewerPersonalOfficeRoomItemController>()) != null, "the office is not listed");
+            AppSession.Part<Toggle>(office, "itemToggle").isOn = true;
             var self = session.Find<VRMeeting.NoneVR.ViewerSelfOfficeController>();
             AppSession.Part<Toggle>(self, "itemToggle").isOn = true;
+            Assert.True(AppSession.Part<Toggle>(self, "itemToggle").isOn);
             AppSession.Part<Button>(session.Find<VRMeeting.NoneVR.ViewerAgendaController>(), "joinButton").onClick.Invoke();
             session.RunUntil("OnlineRoomState");
             Assert.Contains("alice-id", session.Backend.GetRoom("office-alice").Present);

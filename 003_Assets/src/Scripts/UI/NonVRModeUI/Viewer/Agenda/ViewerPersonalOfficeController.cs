@@ -93,7 +93,7 @@ namespace VRMeeting.NoneVR
         public void ResetItemsDisplayMode()
         {
             if (itemToggleGroup != null)
-                itemToggleGroup.SetAllTogglesOff();
+                itemToggleGroup.SetAllTogglesOff(false);
         }
 
         public void HandleUiOrientationChange()
