@@ -320,16 +320,15 @@ namespace VRMeeting
                             // the audio page's voice test animations
                             "audioSettingsMenuController/animationStartObj/UnityEngine.Animator", "audioSettingsMenuController/animationStopObj/UnityEngine.Animator");
                         // The general page's dropdown holds its four power-save choices (three times and "never") and its
-                        // caption text; the audio page's environment sound slider goes from 0 to 100 (%); the language page's
-                        // drop-down picks the app's language.
+                        // caption text; the audio page's environment sound slider goes from 0 to 100 (%) and its microphone drop-down picks the
+                        // microphone; the language page's drop-down picks the app's language.
                         var powerSave = template.transform.Find("generalSettingsMenuController/powerSaveDropDown").GetComponent<TMPro.TMP_Dropdown>();
                         if (powerSave.options.Count == 0)
                         {
                             var volume = template.transform.Find("audioSettingsMenuController/environmentSoundVolumeSlider").GetComponent<UnityEngine.UI.Slider>();
                             volume.maxValue = 100;
-                            UnityEditor.Events.UnityEventTools.AddPersistentListener(volume.onValueChanged,
-                                template.GetComponentInChildren<Menu.PDSAudioSettingsMenuController>(true).OnSliderValueChanged);
                             var audio = template.GetComponentInChildren<Menu.PDSAudioSettingsMenuController>(true);
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(volume.onValueChanged, audio.OnSliderValueChanged);
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(audio.microphoneListDropDown.dropDown.onValueChanged, audio.OnMicrophoneDropDownValueChanged);
                             var language = template.GetComponentInChildren<Menu.PDSLanguageSettingsMenuController>(true);
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(language.languageDropDown.dropDown.onValueChanged,
