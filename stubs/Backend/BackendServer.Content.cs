@@ -49,6 +49,12 @@ public partial class BackendServer
         }
     }
 
+    /// <summary>The preview picture of a custom scene, at the address that proxyservice/getugcdatadownloadurl answers for the scene.</summary>
+    public void SetScenePreview(string customScene, byte[] picture)
+    {
+        lock (gate) fileContents["scenes/" + customScene] = new[] { picture };
+    }
+
     /// <summary>Keeps a web bookmark for the account.</summary>
     public void AddBookmark(string accountId, string title, string url)
     {
@@ -153,6 +159,7 @@ public partial class BackendServer
         "cloudstorage/checkcloudstorageaccess", "meetingarea/getuploadedsizev2", "publishedcontentwindow/updatecontentwindowlocktransform",
         "publishedcontentwindow/updatecontentwindowflat", "publishedcontentwindow/updatecontentwindowlocked",
         "publishedcontentwindow/updateselfcontentwindowsownername",
+        "proxyservice/getugcdatadownloadurl",
     };
 
     // Answers the request when it is one of these routes (key: the api path in lower case); null otherwise.
@@ -183,6 +190,12 @@ public partial class BackendServer
                 string s3Key = (string)q.Json["s3Key"] ?? "";
                 if (!fileContents.ContainsKey(s3Key)) return Fail("No such file");
                 return Ok(new JObject { ["Urls"] = new JArray(new JObject { ["Key"] = s3Key, ["Url"] = BaseUrl + "files/" + Uri.EscapeDataString(s3Key) }), ["StatusCode"] = 200 });
+            }
+            case "proxyservice/getugcdatadownloadurl":
+            {
+                // the address of the custom scene's preview picture
+                string scene = "scenes/" + (string)q.Json["sceneNameOrUgcId"];
+                return fileContents.ContainsKey(scene) ? Ok(new JObject { ["url"] = BaseUrl + "files/" + Uri.EscapeDataString(scene), ["StatusCode"] = 200 }) : Fail("No preview picture");
             }
             case "personalbookmark/getbookmarkdata":
                 return Ok(new JObject { ["bookmarks"] = new JArray(Bookmarks(account.Id)) });

@@ -737,11 +737,14 @@ namespace Program.Tests
                 b.AddOmcSpace(new JObject { ["space_id"] = atrium, ["name"] = "Atrium", ["photon_ccu"] = 20 });
                 b.AddDynamicSession("alice-id", new JObject
                 {
-                    ["token"] = atrium, ["roomId"] = "room-2", ["partCode"] = "pw2", ["topic"] = "Standup", ["startTimestamp"] = now - 60, ["endTimestamp"] = now + 300,
+                    ["token"] = atrium, ["roomId"] = "room-2", ["partCode"] = "pw2", ["customScene"] = "Atrium", ["topic"] = "Standup", ["startTimestamp"] = now - 60, ["endTimestamp"] = now + 300,
                 });
+                b.SetScenePreview("Atrium", RoomContentTests.Picture(64, 36));
             });
             OpenCalendar();
             var info = PressSession("Standup");
+            // the space's picture, as the backend holds it for the session's scene
+            session.RunUntil(() => AppSession.Part<RawImage>(info, "img").texture?.width == 64, "the space's picture is not shown");
             AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(info, "joinSessionBtn").pressedEvent.Invoke();
             session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2", "the session's room is not joined");
 
