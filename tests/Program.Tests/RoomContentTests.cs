@@ -330,10 +330,9 @@ namespace Program.Tests
 
         // Job 28 (on a PC, whose web view plugin the app's web view sets up): the sync menu's web button opens the web panel
         // with the account's bookmarks from the backend; a bookmark opens its page in a web page window (where the hand points on
-        // it, the trigger clicks it); the zoom-in button zooms the page in; a YouTube, a Vimeo
-        // link and the QQ player page typed into the window load and go to their handlers.
+        // it, the trigger clicks it); the zoom-in button zooms the page in.
         [Fact]
-        public void WebPanelOpensABookmarkedPageABookmarkIsKeptAndVideoLinksGoToTheirHandlers()
+        public void WebPanelsBookmarkOpensItsPageWhichTheTriggerClicksAndTheZoomInZooms()
         {
             backend.AddBookmark("alice-id", "Docs", "https://docs.example.com/");
             EnterRoomWithHeadset(RuntimePlatform.WindowsPlayer);
@@ -357,18 +356,6 @@ namespace Program.Tests
             var zoom = window.GetComponentInChildren<VRMeeting.PDS.UI.PDSUiTwoHandsZoomHelper>(true);
             Press(window, "zoomInBtn");
             Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
-            var links = new Dictionary<string, Type>
-            {
-                { "https://www.youtube.com/watch?v=dQw4w9WgXcQ", typeof(SelteRen.YoutubeWebViewActionHandler) },
-                { "https://vimeo.com/76979871", typeof(SelteRen.VimeoWebViewActionHandler) },
-                { "https://player.example.com/file/qqV2.html?vid=x0033", typeof(SelteRen.QQVideoWebViewActionHandler) },
-            };
-            foreach (var link in links)
-            {
-                window.SetURL(link.Key);
-                session.RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
-                Assert.IsType(link.Value, webView.GetActionHandler());
-            }
         }
 
         // With a headset (VR mode, the controllers' input on) into the room.
@@ -435,12 +422,7 @@ namespace Program.Tests
         public void ViewerWebWindowKeepsItsPageAndItsBookmarkListOpensABookmark()
         {
             backend.AddBookmark("alice-id", "Docs", "https://docs.example.com/");
-            EnterRoom(platform: RuntimePlatform.WindowsPlayer);
-            var controlBar = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>();
-            AppSession.Part<UnityEngine.UI.Toggle>(controlBar, "toolsToggle").isOn = true;
-            MeetingPlatformTests.Click(controlBar, "webViewButton");
-            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController window = null;
-            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>()) != null, "no web page window", 20000);
+            var window = OpenViewerWebWindow();
             var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
             var bookmarks = window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageBookmarksController>(true);
             MeetingPlatformTests.Click(bookmarks, "ShowHideBookmarkMenuClicked");
@@ -453,6 +435,63 @@ namespace Program.Tests
             Assert.True(bookmarks.gameObject.activeInHierarchy);
             PressHit(bookmarks.GetComponentsInChildren<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>().First(row => row.BookmarkData?.Url == "https://docs.example.com/"), "hoverInteractable");
             session.RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
+        }
+
+        // Job 28 in viewer mode: a YouTube, a Vimeo link and the QQ player page typed in the address bar of the web page window
+        // that the control bar's web button opens load in the window and go to their handlers.
+        [Fact]
+        public void ViewerWebWindowLoadsVideoLinksTypedInItsAddressBarWithTheirHandlers()
+        {
+            var window = OpenViewerWebWindow();
+            var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
+            var links = new Dictionary<string, Type>
+            {
+                { "https://www.youtube.com/watch?v=dQw4w9WgXcQ", typeof(SelteRen.YoutubeWebViewActionHandler) },
+                { "https://vimeo.com/76979871", typeof(SelteRen.VimeoWebViewActionHandler) },
+                { "https://player.example.com/file/qqV2.html?vid=x0033", typeof(SelteRen.QQVideoWebViewActionHandler) },
+            };
+            foreach (var link in links)
+            {
+                TypeAddress(window, link.Key);
+                session.RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
+                Assert.IsType(link.Value, webView.GetActionHandler());
+            }
+        }
+
+        // In viewer mode on a PC (whose web view plugin the app's web view sets up) into the room: the control bar's web button
+        // (under its tools) opens a web page window.
+        private VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController OpenViewerWebWindow()
+        {
+            EnterRoom(platform: RuntimePlatform.WindowsPlayer);
+            var controlBar = UnityEngine.Object.FindObjectOfType<VRMeeting.NoneVR.UICanvas.ViewerInRoomControlBarController>();
+            AppSession.Part<UnityEngine.UI.Toggle>(controlBar, "toolsToggle").isOn = true;
+            MeetingPlatformTests.Click(controlBar, "webViewButton");
+            VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController window = null;
+            session.RunUntil(() => (window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>()) != null, "no web page window", 20000);
+            return window;
+        }
+
+        // An address typed in the web page window's address bar: its edit button opens the keyboard, whose back key clears the
+        // address shown, whose letter keys (caps lock for the upper case) and symbols keyboard type the new one, and whose enter goes.
+        private void TypeAddress(VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController window, string address)
+        {
+            MeetingPlatformTests.Click(window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWabpageSearchController>(true), "EditUrlClick");
+            var letters = session.Find<VRMeeting.Menu.ENKeyboardController>();
+            AppSession.TypeOnKeys(letters, new string('\b', letters.GetCurrentText().Length));
+            foreach (char c in address)
+            {
+                if (char.IsLetterOrDigit(c))
+                {
+                    if (char.IsLetter(c) && char.IsUpper(c) != AppSession.Part<GameObject>(letters, "upperCaseKeysRoot").activeSelf) MeetingPlatformTests.Click(letters, "CaplocksBtnClicked");
+                    AppSession.TypeOnKeys(letters, c.ToString());
+                    continue;
+                }
+                MeetingPlatformTests.Click(letters, "SymbolBtnClicked");
+                var symbols = session.Find<VRMeeting.Menu.SymbolsKeyboardController>();
+                AppSession.TypeOnKeys(symbols, c.ToString());
+                MeetingPlatformTests.Click(symbols, "GoBackBtnClicked");
+            }
+            AppSession.TypeOnKeys(letters, "\n");
         }
 
         // Job 32: the sync menu's file browser lists the model under the models tab (not among the documents shown first); placed
