@@ -182,7 +182,18 @@ namespace Photon.Voice.Unity
         public InputSourceType SourceType = InputSourceType.Microphone;
         public MicType MicrophoneType = MicType.Unity;
         public DeviceInfo MicrophoneDevice = DeviceInfo.Default;
-        public Func<IAudioDesc> InputFactory;
+        private Func<IAudioDesc> inputFactory;
+
+        /// <summary>The factory of the voice's input; a new one takes over a running recording from the factory, which starts again on its input.</summary>
+        public Func<IAudioDesc> InputFactory
+        {
+            get { return inputFactory; }
+            set
+            {
+                inputFactory = value;
+                if (SourceType == InputSourceType.Factory) RestartRecording();
+            }
+        }
         public AudioClip AudioClip;
         public bool LoopAudioClip = true;
         public bool TransmitEnabled = true;

@@ -435,19 +435,29 @@ namespace Program.Tests
             Assert.False(VRMeetingVoiceChatManager.instance.IsAGCEnabled());
         }
 
-        // Job 49: in the room the control bar's settings button opens the settings menu; the environment sound's volume
+        // Job 49: in a VR room the sync menu's settings button opens the settings menu; the environment sound's volume
         // dragged on its audio page reaches the mixer and is saved with the account's data, so a restart applies it again;
-        // the page's microphone list has the host's second microphone, which the user picks: the voice recorder records from it.
+        // the headset's page's microphone list has the host's second microphone, which the user picks from its drop-down (its button
+        // let go after the pick): the voice is recorded from it.
         [Fact]
         public void RoomSettingsAudioPageSetsTheEnvironmentSoundVolumeOnTheMixerAndARestartKeepsIt()
         {
-            Boot();
+            Boot("VIVE Focus 3");
             IntoRoom();
             int logged = session.LogLines().Count;
             Microphone.Plug("Headset Microphone");
-            var audio = OpenRoomSettingsPage<PDSAudioSettingsMenuController>("audioSettingsButton");
+            SyncMenuAndDialogTests.Press(SyncMenuAndDialogTests.OpenSyncMenu(session), "settingButton");
+            session.RunUntil(() => FindObjectOfType<PDSGlobalSettingsMenuController>() != null, "the settings did not open");
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(FindObjectOfType<PDSGlobalSettingsMenuController>(), "audioSettingsButton").OnPressDown(Hand.RIGHT, new InputInfo());
+            EngineHost.RunFrames(2);
+            var audio = FindObjectOfType<PDSAudioSettingsMenuController>();
+            Assert.True(Photon.Voice.PUN.PunVoiceClient.Instance.PrimaryRecorder.IsRecording);
+            audio.microphoneListDropDown.effectButton.OnPressDown(Hand.RIGHT, new InputInfo());
+            Assert.True(audio.microphoneListDropDown.effectButton.IsForcePressed);
             audio.microphoneListDropDown.dropDown.value = 1;
-            Assert.Equal("Headset Microphone", Photon.Voice.PUN.PunVoiceClient.Instance.PrimaryRecorder.MicrophoneDevice.Name);
+            Assert.False(audio.microphoneListDropDown.effectButton.IsForcePressed);
+            Assert.Equal("Headset Microphone", CommonComponent.MicrophoneRecording.MicrophoneRecordingManager.MicrophoneDeviceName);
+            Assert.True(CommonComponent.MicrophoneRecording.MicrophoneRecordingManager.IsRecording(), session.Trace());
 
             // the user drags the page's volume slider to 20 and lets it go
             AppSession.Part<UnityEngine.UI.Slider>(audio, "environmentSoundVolumeSlider").value = 20f;

@@ -339,6 +339,9 @@ namespace VRMeeting
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(general.nameCardDropDown.dropDown.onValueChanged, general.OnNameplateCardSettingChanged);
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(general.whiteboardSensitivityDropDown.dropDown.onValueChanged, general.OnWhiteboardSensitivityChanged);
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(general.screenshotResolutionDropDown.dropDown.onValueChanged, general.OnScreenshotResolutionChanged);
+                            // each drop-down's pick lets its button go
+                            foreach (var helper in template.GetComponentsInChildren<SyncUiObj.PDSUGUIDropDownHelper>(true))
+                                UnityEditor.Events.UnityEventTools.AddPersistentListener(helper.dropDown.onValueChanged, helper.OnDropDownValueChanged);
                             powerSave.AddOptions(new System.Collections.Generic.List<string> { "", "", "", "" });
                             var caption = new GameObject("Label");
                             caption.transform.SetParent(powerSave.transform, false);
