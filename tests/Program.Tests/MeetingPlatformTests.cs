@@ -1008,6 +1008,35 @@ namespace Program.Tests
             Assert.DoesNotContain("bob-id", session.Backend.GetRoom("office-bob").Present);
         }
 
+        // Jobs 6, 47 in the viewer lobby: the agenda lists today's meetings I hold or was invited to, not another's; one I am invited to
+        // after it opened shows on its refresh; picking my own, then the invited one, fills its room ID and password, and the agenda's join enters it.
+        [Fact]
+        public void TheViewerLobbysAgendaJoinsAMeetingIWasInvitedTo()
+        {
+            session = AppSession.Boot(new BackendServer(), "bob-id", "Bob");
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            session.Backend.AddRoom("meeting-bob", "pw0", creator: "bob-id", hostCode: "host-0", startTime: now - 600, endTime: now + 3600);
+            session.Backend.AddRoom("meeting-carol", "pw2", creator: "carol-id", startTime: now - 600, endTime: now + 3600);
+            session.EnterLobby();
+
+            Func<VRMeeting.NoneVR.ViewerAgendaRoomItemController[]> listed = () => UnityEngine.Object.FindObjectsOfType<VRMeeting.NoneVR.ViewerAgendaRoomItemController>().OrderBy(m => m.RoomId).ToArray();
+            session.RunUntil(() => listed().Length > 0, "the meetings are not listed");
+            session.Backend.AddRoom("meeting-alice", "pw", creator: "alice-id", hostCode: "host-1", startTime: now - 600, endTime: now + 3600).Invited.Add("bob-id");
+            var agenda = session.Find<VRMeeting.NoneVR.ViewerAgendaController>();
+            AppSession.Part<Button>(agenda, "refreshButton").onClick.Invoke();
+            session.RunUntil(() => listed().Length > 1, "the refresh lists no new meeting");
+            var meetings = listed();
+            Assert.Equal(new[] { "meeting-alice", "meeting-bob" }, meetings.Select(m => m.RoomId));
+            AppSession.Part<Toggle>(meetings[1], "itemToggle").isOn = true;
+            AppSession.Part<Toggle>(meetings[0], "itemToggle").isOn = true;
+            Assert.False(meetings[1].IsToggleOn);
+            var login = session.Find<WaitLoginStateLoginCanvasController>();
+            Assert.Equal(("meeting-alice", "pw"), (login.roomIdInputField.text, login.passwordField.text));
+            AppSession.Part<Button>(agenda, "joinButton").onClick.Invoke();
+            session.RunUntil("OnlineRoomState");
+            Assert.Contains("bob-id", session.Backend.GetRoom("meeting-alice").Present);
+        }
+
         // Job 45 in the viewer lobby: a user with no office of his own, invited to another's, picks his own office and the join:
         // the backend lists him no office, so he enters none.
         [Fact]

@@ -167,6 +167,7 @@ namespace VRMeeting
             { "VRPetDevice.petPrefab", new[] { "MalbersPetController" } },
             { "VfbSelectUiView.itemPrefab", new[] { "VfbSingleSelectItemController" } },
             { "VfbChooseDynamicSpaceUiView.spaceItemTemplate", new[] { "VfbSingleSpaceItemController" } },
+            { "ViewerAgendaController.roomItemPrefab", new[] { "ViewerAgendaRoomItemController" } },
             { "ViewerPersonalOfficeController.roomItemPrefab", new[] { "ViewerPersonalOfficeRoomItemController" } },
             // the create-session ui, its date bar's calendar (held hidden) holding a day for each of six weeks
             { "VfbUiHandler.dynamicSessionUiPrefab", new[] { "VfbDynamicSessionUiController", "calendarRoot/VfbCalendarController", "calendarRoot/VfbCalendarView" }
@@ -378,6 +379,7 @@ namespace VRMeeting
             { "WaitLoginStateLoginCanvasController.versionWarningBtn", new[] { "OnVersionWarningBtnClick" } },
             { "WaitLoginStateLoginCanvasController.upSellBtn", new[] { "OnUpSellButtonClick" } },
             { "ViewerAgendaController.joinButton", new[] { "OnJoinRoomByAgendaView" } },
+            { "ViewerAgendaController.refreshButton", new[] { "OnRefreshAgendaButtonClick" } },
             { "ViewerSelfOfficeController.itemToggle", new[] { "OnSelfOfficeClick" } },
             { "LoadPersonalResourceStateCanvasView.altatroBusinessReadedToggle", new[] { "OnAltatroBusinessReadedToggleChange" } },
             { "LoadPersonalResourceStateCanvasView.altatroBusinessAgreeButton", new[] { "OnAgreeClick" } },

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using CommonComponent;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -17,6 +19,8 @@ namespace VRMeeting.NoneVR
         [SerializeField] private TextMeshProUGUI errorMessageText;
         [SerializeField] private GameObject loadingIcon;
         [SerializeField] private ToggleGroup itemToggleGroup;
+        [SerializeField] private RectTransform listRoot;
+        [SerializeField] private GameObject roomItemPrefab;
 
         // roomId, roomCode, roomTitle, roomToken, sceneKey
         public Action<string, string, string, string, string> clickCallback;
@@ -26,6 +30,11 @@ namespace VRMeeting.NoneVR
         private bool isAgendaRetrieved = false;
 
         public bool IsAgendaRetrieved => isAgendaRetrieved;
+
+        private void OnEnable()
+        {
+            RetrieveAgendaDataAndDisplay();
+        }
 
         public void SetUiVisible(bool value)
         {
@@ -42,9 +51,37 @@ namespace VRMeeting.NoneVR
             Debug.Log("[ViewerAgendaController::RetrieveAgendaDataAndDisplay]");
             DisplayErrorMessage("");
             ResetItemsDisplayMode();
-            isAgendaRetrieved = true;
-            SetGameObjectActive(loadingIcon, false);
-            refreshCallback?.Invoke();
+            // The day's meetings the user holds or was invited to, from the backend, each listed as an item whose press picks it
+            // (as the new lobby's meeting list builds them: no special room, none ended before the day).
+            long dayStart = new DateTimeOffset(DateTime.Today).ToUnixTimeSeconds();
+            new WebServiceRoomManagementHelper().GetMeetingRoomList(dayStart, dayStart + 86399, result =>
+            {
+                isAgendaRetrieved = true;
+                SetGameObjectActive(loadingIcon, false);
+                if (result.nResultCode != 1)
+                    return;
+
+                foreach (Transform item in listRoot)
+                    Destroy(item.gameObject);
+                foreach (MeetingRoomInfo meeting in (List<MeetingRoomInfo>)result.GetResultObject())
+                {
+                    if (meeting.endTime - meeting.startTime > 28800 || meeting.endTime <= dayStart)
+                        continue;
+                    DateTime start = DateTimeOffset.FromUnixTimeSeconds(meeting.startTime).LocalDateTime;
+                    DateTime end = DateTimeOffset.FromUnixTimeSeconds(meeting.endTime).LocalDateTime;
+                    var item = Instantiate(roomItemPrefab, listRoot).GetComponent<ViewerAgendaRoomItemController>();
+                    item.SetRoomItemInfo(new AgendaRoomInfo
+                    {
+                        roomId = meeting.roomId, title = meeting.description, date = start.ToString("HH:mm") + " - " + end.ToString("HH:mm"),
+                        startTime = meeting.startTime, hostCode = meeting.hostCode, guestCode = meeting.partCode, token = meeting.token,
+                        agendaRoomStatus = DateTime.Now > end ? AgendaRoomStatus.Expire : AgendaRoomStatus.InProgress,
+                        isRecurrent = meeting.isRecurring, isHost = SocialManager.instance.IsSignInAccount(meeting.creator), customScene = meeting.customScene,
+                    });
+                    item.GetComponentInChildren<Toggle>().group = itemToggleGroup;
+                    item.callback = (roomId, roomCode, startTime, roomTitle, roomToken, sceneKey) => OnRoomItemClick(roomId, roomCode, roomTitle, roomToken, sceneKey);
+                }
+                refreshCallback?.Invoke();
+            });
         }
 
         public void ReloadAgendaRoomInfo()
@@ -86,7 +123,7 @@ namespace VRMeeting.NoneVR
         {
             isDetailMode = false;
             if (itemToggleGroup != null)
-                itemToggleGroup.SetAllTogglesOff();
+                itemToggleGroup.SetAllTogglesOff(false);
         }
 
         public void OnLanguageChange()
