@@ -337,7 +337,8 @@ namespace Program.Tests
         // keyboard: its caps lock shows the upper case keys, its symbols key the symbols keyboard, whose go back returns to the
         // letters; the name typed (its cursor arrow back before the last letter) and searched leaves only Bob's row; the placed
         // objects button closes the panel. With Pinyin turned on in the settings' language page, the search field opened again,
-        // the keyboard's language button shows the Pinyin keyboard: the Pinyin typed is a candidate (its word list is blank), pressed it is typed.
+        // the keyboard's language button shows the Pinyin keyboard: the Pinyin typed is a candidate (its word list is blank), pressed it is typed;
+        // the keyboard's close key hides the keyboard.
         [Fact]
         public void RolesPanelsSearchFieldTypesOnTheVrKeyboard()
         {
@@ -378,6 +379,8 @@ namespace Program.Tests
             Click(pinyin, "SelectText0");
             Assert.Equal("bobni", pinyin.GetCurrentText());
             Assert.False(candidate.gameObject.activeSelf);
+            RoomContentTests.Press(keyboard, "closeBtn");
+            Assert.False(keyboard.gameObject.activeInHierarchy);
 
             Click(panel, "PlacedObjectBtnClick");
             session.RunUntil(() => panel == null || !panel.gameObject.activeInHierarchy, "the roles panel stays open");

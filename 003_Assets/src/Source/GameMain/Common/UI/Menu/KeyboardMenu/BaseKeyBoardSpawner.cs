@@ -91,6 +91,7 @@ namespace VRMeeting.Menu
 
         private void OnCloseBtnClicked()
         {
+            CloseInRoomKeyboard();
             if (null != onCloseBtnClickedCallback)
             {
                 onCloseBtnClickedCallback();
