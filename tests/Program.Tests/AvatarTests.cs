@@ -262,7 +262,8 @@ namespace Program.Tests
         }
 
         // Job 11, avatar code: from the head menu the user goes to the avatar app's code, makes avatar 8 in the app, types
-        // the code the app gives for it on the VR keyboard that the menu opens and confirms; the code is registered on the
+        // the code the app gives for it on the VR keyboard that the menu opens (closed on its close key and opened again from the
+        // code field) and confirms; the code is registered on the
         // backend, avatar 8 becomes the account's avatar in use and the self avatar in the lobby.
         [Fact]
         public void TypedAvatarCodeMakesItsAvatarTheSelfAvatar()
@@ -274,7 +275,14 @@ namespace Program.Tests
             backend.AddAvatarCode("482913", 8);
 
             var code = Menu<WaitForEnterAvatarCodeMenuController>("WaitForEnterAvatarCodeState");
-            AppSession.TypeOnKeys(session.Find<MultiLanguageKeyboardBaseController>(), "482913");
+            // no cancel button in the plain start; the keyboard's close key closes the keyboard, the code field pressed gets it back
+            Assert.False(AppSession.Part<Button>(code, "cancelButton").gameObject.activeInHierarchy);
+            var keyboard = session.Find<MultiLanguageKeyboardBaseController>();
+            RoomContentTests.Press(code.GetComponentInChildren<KeyboardControlBtnController>(), "closeBtn");
+            Assert.False(keyboard.gameObject.activeInHierarchy);
+            Press(code, "CodeInputClick");
+            Assert.True(keyboard.gameObject.activeInHierarchy);
+            AppSession.TypeOnKeys(keyboard, "482913");
             AppSession.Part<Button>(code, "confirmButton").onClick.Invoke();
 
             session.RunUntil("WaitLoginState");
@@ -473,7 +481,7 @@ namespace Program.Tests
         }
 
         // Job 12, my profile in my office on a headset: its edit name button opens the name dialog with the VR keyboard, on which
-        // my name is changed and whose saved name becomes my name (the keyboard closing with it), kept on the server and in my org; its zoom out and zoom in buttons move the avatar's camera; its change avatar button opens the avatar creator.
+        // my name is changed (after its close key closed it and the button opened it again) and whose saved name becomes my name (the keyboard closing with it), kept on the server and in my org; its zoom out and zoom in buttons move the avatar's camera; its change avatar button opens the avatar creator.
         [Fact]
         public void ProfilePanelEditsTheNameZoomsAndOpensTheAvatarCreator()
         {
@@ -490,10 +498,16 @@ namespace Program.Tests
             AppSession.Part<Button>(dashboard, "ClickAvatarIcon").onClick.Invoke();
             var profile = session.Find<VRMeeting.UsersProfile.UserProfilePanelController>();
 
-            profile.GetComponentsInChildren<VRMeeting.Menu.InteractionMenu.InteractButton>().First(b => b.name.EndsWith("EditNameBtn")).pressedEvent.Invoke();
+            var editName = profile.GetComponentsInChildren<VRMeeting.Menu.InteractionMenu.InteractButton>().First(b => b.name.EndsWith("EditNameBtn"));
+            editName.pressedEvent.Invoke();
             var dialog = session.Find<VRMeeting.UsersProfile.EditNameDialogController>();
             Assert.True(AppSession.Part<GameObject>(dialog, "dialogRoot").activeSelf);
             var keyboard = session.Find<MultiLanguageKeyboardBaseController>();
+            // the keyboard's close key closes it; the edit name button pressed again gets it back
+            RoomContentTests.Press(dialog.GetComponentInChildren<KeyboardControlBtnController>(), "closeBtn");
+            Assert.False(keyboard.gameObject.activeInHierarchy);
+            editName.pressedEvent.Invoke();
+            Assert.True(keyboard.gameObject.activeInHierarchy);
             AppSession.TypeOnKeys(keyboard, "\bia");
             AppSession.Part<Button>(dialog, "saveButton").onClick.Invoke();
             Assert.Equal("Alicia", VRMeetingDataManager.instance.UsersData.Me.Profile.Name);

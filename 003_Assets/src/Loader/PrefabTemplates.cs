@@ -569,6 +569,8 @@ namespace VRMeeting
             { "PDSContentWindowRemoteDesktopDeviceController", new[] { "OnDeviceClick" } },
             { "PDSContentWindowRemoteDesktopScreenController", new[] { "OnScreenClick" } },
             { "PDSDesktopViewerPinCodeDlgController", new[] { "OnAccessBtnClick", "OnPinCodeInputClick" } },
+            // the avatar code menu's code field, which opens the VR keyboard again
+            { "WaitForEnterAvatarCodeMenuController", new[] { "OnCodeInputClick" } },
             // the viewer lobby's options menu (a button an OptionsMenuButtons value, which it passes) and its selfie item, which
             // opens it, the send-log page's send, cancel, done and sending's cancel, the language page's buttons (a headset's), the
             // new lobby's height confirm, avatar creator's save and calendar's month and today buttons

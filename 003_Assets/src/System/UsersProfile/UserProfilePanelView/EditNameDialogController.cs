@@ -84,7 +84,7 @@ namespace VRMeeting.UsersProfile
             }
         }
 
-        // On a headset the name is typed on the VR keyboard, which opens in the dialog (closing with it) and whose text is the field's.
+        // On a headset the name is typed on the VR keyboard, which opens in the dialog (closing with it or on its close key) and whose text is the field's.
         private void OpenKeyboard()
         {
             if (keyboardMenuController == null)
@@ -92,7 +92,9 @@ namespace VRMeeting.UsersProfile
                 var keyboardGo = Instantiate(VRMeetingPrefabManager.instance.CommonPrefab.KeyboardPrefabsCategory.uiKeyboardV3Prefab, (dialogRoot != null ? dialogRoot : gameObject).transform, false);
                 keyboardMenuController = keyboardGo.GetComponent<MultiLanguageKeyboardController>();
                 keyboardMenuController.SetInputStringChangedCallback(text => nameInputField.text = text);
+                keyboardMenuController.AddOnCloseBtnClickedCallback(() => keyboardMenuController.gameObject.SetActive(false));
             }
+            keyboardMenuController.gameObject.SetActive(true);
             keyboardMenuController.OpenKeyboard(KeyboardLanguageType.ENG);
             keyboardMenuController.SetText(currentName);
         }

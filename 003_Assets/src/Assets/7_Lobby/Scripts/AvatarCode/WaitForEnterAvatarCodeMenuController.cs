@@ -33,6 +33,8 @@ namespace VRMeeting.Menu
 
         private Action onOpened;
 
+        private MultiLanguageKeyboardController keyboardMenuController;
+
         public void Open(Action openedCallback = null)
         {
             onOpened = openedCallback;
@@ -50,13 +52,27 @@ namespace VRMeeting.Menu
             onOpened?.Invoke();
         }
 
-        // On a headset the code is typed on the VR keyboard, which opens in the menu and whose text is the field's.
+        // On a headset the code is typed on the VR keyboard, which opens in the menu (again as the code field is pressed), closes on
+        // its close key and whose text is the field's.
         private void OpenKeyboard()
         {
-            var keyboardGo = Instantiate(VRMeetingPrefabManager.instance.CommonPrefab.KeyboardPrefabsCategory.uiKeyboardV3Prefab, transform, false);
-            var keyboardMenuController = keyboardGo.GetComponent<MultiLanguageKeyboardController>();
-            keyboardMenuController.SetInputStringChangedCallback(text => codeInputField.text = text);
+            if (keyboardMenuController == null)
+            {
+                var keyboardGo = Instantiate(VRMeetingPrefabManager.instance.CommonPrefab.KeyboardPrefabsCategory.uiKeyboardV3Prefab, transform, false);
+                keyboardMenuController = keyboardGo.GetComponent<MultiLanguageKeyboardController>();
+                keyboardMenuController.SetInputStringChangedCallback(text => codeInputField.text = text);
+                keyboardMenuController.AddOnCloseBtnClickedCallback(() => keyboardMenuController.gameObject.SetActive(false));
+            }
+            keyboardMenuController.gameObject.SetActive(true);
             keyboardMenuController.OpenKeyboard(KeyboardLanguageType.ENG);
+        }
+
+        public void OnCodeInputClick()
+        {
+            if (!VRSystem.instance.IsNonVRMode)
+            {
+                OpenKeyboard();
+            }
         }
 
         public void EnableLoading()
@@ -100,6 +116,8 @@ namespace VRMeeting.Menu
             {
                 cancelButton.onClick.AddListener(OnCancelClicked);
             }
+            // hidden until a state that handles the cancel shows it
+            SetCancelButtonActive(false);
         }
 
         private void OnDestroy()
