@@ -263,7 +263,7 @@ namespace Program.Tests
 
         // Job 11, avatar code: from the head menu the user goes to the avatar app's code, makes avatar 8 in the app, types
         // the code the app gives for it on the VR keyboard that the menu opens (closed on its close key and opened again from the
-        // code field) and confirms; the code is registered on the
+        // code field, which gives it the digits typed before) and confirms; the code is registered on the
         // backend, avatar 8 becomes the account's avatar in use and the self avatar in the lobby.
         [Fact]
         public void TypedAvatarCodeMakesItsAvatarTheSelfAvatar()
@@ -278,12 +278,20 @@ namespace Program.Tests
             // no cancel button in the plain start; the keyboard's close key closes the keyboard, the code field pressed gets it back
             Assert.False(AppSession.Part<Button>(code, "cancelButton").gameObject.activeInHierarchy);
             var keyboard = session.Find<MultiLanguageKeyboardBaseController>();
+            var confirm = AppSession.Part<Button>(code, "confirmButton");
+            AppSession.TypeOnKeys(keyboard, "48");
             RoomContentTests.Press(code.GetComponentInChildren<KeyboardControlBtnController>(), "closeBtn");
             Assert.False(keyboard.gameObject.activeInHierarchy);
             Press(code, "CodeInputClick");
             Assert.True(keyboard.gameObject.activeInHierarchy);
+            // the keyboard shows the digits the field holds; erased on its back key, a confirm sends nothing
+            Assert.Equal("48", keyboard.GetCurrentText());
+            AppSession.TypeOnKeys(keyboard, "\b\b");
+            confirm.onClick.Invoke();
+            EngineHost.RunFrames(30);
+            Assert.DoesNotContain(backend.Requests, r => r.Path.EndsWith("registeravatarkeyjson"));
             AppSession.TypeOnKeys(keyboard, "482913");
-            AppSession.Part<Button>(code, "confirmButton").onClick.Invoke();
+            confirm.onClick.Invoke();
 
             session.RunUntil("WaitLoginState");
             Assert.Equal(8, backend.GetAccount("alice-id").CurrentAvatarId);

@@ -65,6 +65,7 @@ namespace VRMeeting.Menu
             }
             keyboardMenuController.gameObject.SetActive(true);
             keyboardMenuController.OpenKeyboard(KeyboardLanguageType.ENG);
+            keyboardMenuController.SetText(codeInputField.text);
         }
 
         public void OnCodeInputClick()
