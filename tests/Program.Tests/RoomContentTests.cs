@@ -437,13 +437,15 @@ namespace Program.Tests
             session.RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
         }
 
-        // Job 28 in viewer mode: a YouTube, a Vimeo link and the QQ player page typed in the address bar of the web page window
-        // that the control bar's web button opens load in the window and go to their handlers.
+        // Job 28 in viewer mode: in the web page window that the control bar's web button opens (its bookmark list hidden), a
+        // YouTube, a Vimeo link and the QQ player page typed on the viewer keyboard in its address bar load and go to their handlers.
         [Fact]
         public void ViewerWebWindowLoadsVideoLinksTypedInItsAddressBarWithTheirHandlers()
         {
             var window = OpenViewerWebWindow();
             var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
+            MeetingPlatformTests.Click(window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWebpageBookmarksController>(true), "ShowHideBookmarkMenuClicked");
+            session.RunUntil(() => webView.GetNowUrl() == SelteRen.WebViewSettings.GetDefaultSearchUrl(), "the search page", 2000);
             var links = new Dictionary<string, Type>
             {
                 { "https://www.youtube.com/watch?v=dQw4w9WgXcQ", typeof(SelteRen.YoutubeWebViewActionHandler) },
@@ -453,7 +455,7 @@ namespace Program.Tests
             foreach (var link in links)
             {
                 TypeAddress(window, link.Key);
-                session.RunUntil(() => webView.CurrentSetUrl == link.Key, link.Key, 2000);
+                session.RunUntil(() => webView.CurrentSetUrl == link.Key && webView.CurrentTitle == link.Key, link.Key, 2000);
                 Assert.IsType(link.Value, webView.GetActionHandler());
             }
         }
@@ -471,27 +473,22 @@ namespace Program.Tests
             return window;
         }
 
-        // An address typed in the web page window's address bar: its edit button opens the keyboard, whose back key clears the
-        // address shown, whose letter keys (caps lock for the upper case) and symbols keyboard type the new one, and whose enter goes.
+        // An address typed in the web page window's address bar as a viewer does: the pointer on the address bar shows the view's
+        // search button, which opens the viewer keyboard; its keys (caps lock for the upper case) type the address, and its enter,
+        // pressed twice, goes (the first hands the typed text over and empties the keyboard, the second loads the address).
         private void TypeAddress(VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController window, string address)
         {
-            MeetingPlatformTests.Click(window.GetComponentInChildren<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWabpageSearchController>(true), "EditUrlClick");
-            var letters = session.Find<VRMeeting.Menu.ENKeyboardController>();
-            AppSession.TypeOnKeys(letters, new string('\b', letters.GetCurrentText().Length));
+            var view = window.GetComponent<VRMeeting.PDS.UI.PDSStatusBarForWebPageWindowView>();
+            AppSession.Part<HoverInteractable>(view, "searchGroupOnHoverInteractable").everySingleHandHoverEnterEvents.Invoke(Hand.RIGHT, new InputInfo());
+            Assert.True(AppSession.Part<GameObject>(view, "searchKeywordBtn").activeSelf && !AppSession.Part<GameObject>(view, "editUrlBtn").activeSelf, session.Trace());
+            AppSession.Part<VRMeeting.Menu.InteractionMenu.InteractButton>(view, "searchKeywordBtn").OnPressDown(Hand.RIGHT, new InputInfo());
+            var keys = session.Find<VRMeeting.Menu.ViewerCanvasKeyboardController>();
             foreach (char c in address)
             {
-                if (char.IsLetterOrDigit(c))
-                {
-                    if (char.IsLetter(c) && char.IsUpper(c) != AppSession.Part<GameObject>(letters, "upperCaseKeysRoot").activeSelf) MeetingPlatformTests.Click(letters, "CaplocksBtnClicked");
-                    AppSession.TypeOnKeys(letters, c.ToString());
-                    continue;
-                }
-                MeetingPlatformTests.Click(letters, "SymbolBtnClicked");
-                var symbols = session.Find<VRMeeting.Menu.SymbolsKeyboardController>();
-                AppSession.TypeOnKeys(symbols, c.ToString());
-                MeetingPlatformTests.Click(symbols, "GoBackBtnClicked");
+                if (char.IsLetter(c) && char.IsUpper(c) != AppSession.Part<GameObject>(keys, "upperCaseKeysRoot").activeSelf) MeetingPlatformTests.Click(keys, "CaplocksBtnClicked");
+                AppSession.TypeOnKeys(keys, c.ToString());
             }
-            AppSession.TypeOnKeys(letters, "\n");
+            AppSession.TypeOnKeys(keys, "\n\n");
         }
 
         // Job 32: the sync menu's file browser lists the model under the models tab (not among the documents shown first); placed

@@ -265,7 +265,7 @@ namespace VRMeeting
         public static readonly Dictionary<string, string[]> KeyboardKeys = new Dictionary<string, string[]>
         {
             { "ENKeyboardController", new[] { "OnKeyEnter", "0123456789abcdefghijklmnopqrstuvwxyz" } },
-            { "ViewerCanvasKeyboardController", new[] { "OnKeyEnter", "0123456789abcdefghijklmnopqrstuvwxyz" } },
+            { "ViewerCanvasKeyboardController", new[] { "OnKeyEnter", "0123456789abcdefghijklmnopqrstuvwxyz.:/-_?=&%#@" } },
             { "CHSKeyboardController", new[] { "OnKeyEnter", "0123456789", "OnPhoneticSymbolKeyEnter", "abcdefghijklmnopqrstuvwxyz" } },
             { "SymbolsKeyboardController", new[] { "OnKeyEnter", "!@#$%^&*()-_=+[]{}\\|;:'\",.<>/?`~" } },
             { "UmlautKeyboardController", new[] { "OnKeyEnter", "àáâäæãåçèéêëìíîïñòóôöœøßùúûüÿ" } },
@@ -408,6 +408,9 @@ namespace VRMeeting
             { "PDSContentWindowWebPageMenuView.bookmarkBtn", new[] { "OnBookmarkClick" } },
             { "PDSContentWindowWebPageMenuView.bookmarkMenuBtn", new[] { "OnBookmarkMenuShowHideBtnClick" } },
             { "PDSPanelWebBrowserBookmarkBtnController.hoverInteractable", new[] { "OnBtnClick" } },
+            // the web window's address bar: its edit and search buttons, which its view shows on the pointer's hover (its search controller's)
+            { "PDSStatusBarForWebPageWindowView.editUrlBtn", new[] { "OnEditUrlClick" } },
+            { "PDSStatusBarForWebPageWindowView.searchKeywordBtn", new[] { "OnKeywordClick" } },
             { "PDSContentWindowWhiteboardView.penBtn", new[] { "OnDrawingPenBtnClick" } },
             { "PDSContentWindowWhiteboardView.menuBtn", new[] { "OnOptionMenuBtnClick" } },
             { "Control360PanelView.playBtn", new[] { "OnPlayPauseClicked" } },
@@ -608,7 +611,6 @@ namespace VRMeeting
             // the web window's status bar's zoom (its menu view, on a part of its own, takes PressedMethods lines)
             { "PDSContentWindowWebPageMenuController", new[] { "OnZoomInBtnClicked", "OnZoomOutBtnClicked", "OnWebViewStreamingModeClicked" } },
             { "PDSContentWindowWebPageActiveWebViewHandler", new[] { "OnMoveleftBtnClicked", "OnMoveRightBtnClicked" } },
-            { "PDSContentWindowWabpageSearchController", new[] { "OnEditUrlClick", "OnKeywordClick" } },
             { "PDSContentWebpageBookmarksController", new[] { "OnHitBtnClicked", "OnShowHideBookmarkMenuClicked" } },
             { "Control360PanelView", new[] { "OnOpenPlayModeMenuBtnClick", "OnClosePlayModeMenuBtnClick" } },
             { "Control360PanelController", new[] { "OnExitClicked", "OnPlayModeNormalBtnClick", "OnPlayModeUpDownBtnClick", "OnPlayModeLeftRightBtnClick" } },
