@@ -35,8 +35,8 @@ namespace Program.Tests
         }
 
         // The app started with the account signed in on the platform (with the headset that it reports, the device's
-        // language given), run to the lobby.
-        private void Boot(string headset = null, string accountId = "mia-id", SystemLanguage deviceLanguage = SystemLanguage.English)
+        // language given, and what the backend is given before the sign-in), run to the lobby.
+        private void Boot(string headset = null, string accountId = "mia-id", SystemLanguage deviceLanguage = SystemLanguage.English, Action<BackendServer> given = null)
         {
             // A fresh start reads the language tables that ship with the app (an earlier test may have set its own).
             LanguageManager.ResetInstance();
@@ -45,6 +45,7 @@ namespace Program.Tests
             backend ??= new BackendServer();
             session = AppSession.Boot(backend, accountId, "Mia", agreed: previous == null, headset: headset);
             Application.systemLanguage = deviceLanguage;
+            given?.Invoke(backend);
             if (accountId != null)
             {
                 session.EnterLobby();
@@ -307,11 +308,19 @@ namespace Program.Tests
         // Job 49: in the room the settings menu's language page picks Japanese in its drop-down: the room shows its texts in
         // Japanese (the settings menu's title, the placed-objects panel's group title), and the choice is saved with the account.
         // Its headset settings button opens the system's language settings; its live caption position edit closes the menu.
+        // In a room of the user's org, whose admin console has captions on, its other drop-downs each take their pick (the sticky
+        // note's language kept on the backend), which the page shown again reads.
         [Fact]
         public void RoomSettingsLanguagePagePicksJapaneseAndTheRoomShowsItsTextsInIt()
         {
-            Boot();
-            IntoRoom();
+            Boot(given: b =>
+            {
+                b.SetOrg("mia-id", "org-1");
+                b.AddOrgMeeting(b.AddRoom("room-1", "pw", "mia-id").Token, "org-1", "persistent", "Atrium");
+                b.SetAIUsage("org-1", 0, 1);
+            });
+            session.JoinRoom("room-1", "pw");
+            session.RunUntil(() => CaptionManager.instance.IsCaptionAvailable(), "captions are not available");
             var dropDown = OpenRoomSettingsPage<PDSLanguageSettingsMenuController>("languageSettingsButton").languageDropDown.dropDown;
 
             dropDown.value = dropDown.options.FindIndex(o => o.text == "日本語");
@@ -333,9 +342,40 @@ namespace Program.Tests
             // the headset's language settings open in the system's launcher; the live caption's position edit closes the menu
             MeetingPlatformTests.Click(language, "DeviceLanguageSettingButtonPress");
             Assert.True(session.Logged("[AndroidIntentUtils][LaunchLauncherScene] DeepLink.LanguageSettings"));
+            // the speaking, sticky note and caption languages, the caption mode and font size (their last: detailed, extra large),
+            // each picked in its drop-down
+            VRMeeting.SyncUiObj.PDSUGUIDropDownHelper[] DropDowns() => new[] { language.speakingLanguageDropDown, language.stickyNoteLanguageDropDown,
+                language.captionLanguageDropDown, language.captionModeDropDown, language.captionFontSizeDropDown };
+            string[] picks = { "Deutsch", "한국어", "Español", null, null };
+            string Picked(int i) => picks[i] ?? DropDowns()[i].dropDown.options[^1].text;
+            for (int i = 0; i < picks.Length; i++)
+            {
+                Assert.True(DropDowns()[i].gameObject.activeInHierarchy, session.Trace());
+                DropDowns()[i].dropDown.value = DropDowns()[i].dropDown.options.FindIndex(o => o.text == Picked(i));
+            }
+            EngineHost.RunFrames(2);
+            session.RunUntil(() => backend.GetPersonalData("mia-id").Contains("ko_KR"), "the sticky note language was not saved to the server");
             RoomContentTests.Press(language, "liveCaptionsEditPositionButton");
             EngineHost.RunFrames(2);
             Assert.True(language == null || !language.gameObject.activeInHierarchy, session.Trace());
+            // the page shown again reads each pick
+            language = OpenRoomSettingsPage<PDSLanguageSettingsMenuController>("languageSettingsButton");
+            Assert.Equal(Enumerable.Range(0, picks.Length).Select(Picked), DropDowns().Select(d => d.dropDown.options[d.dropDown.value].text));
+        }
+
+        // Job 49: in a room without captions the language page hides its caption options (the caption language, mode and font
+        // size) and shows the speaking and sticky note languages.
+        [Fact]
+        public void RoomSettingsLanguagePageHidesTheCaptionOptionsInARoomWithoutCaptions()
+        {
+            Boot();
+            IntoRoom();
+            var language = OpenRoomSettingsPage<PDSLanguageSettingsMenuController>("languageSettingsButton");
+
+            Assert.False(CaptionManager.instance.IsCaptionAvailable());
+            Assert.All(new[] { language.captionLanguageDropDown, language.captionModeDropDown, language.captionFontSizeDropDown },
+                helper => Assert.False(helper.gameObject.activeInHierarchy));
+            Assert.True(language.speakingLanguageDropDown.gameObject.activeInHierarchy && language.stickyNoteLanguageDropDown.gameObject.activeInHierarchy);
         }
 
         // Job 49: the settings menu's input page: its buttons of the settings that are on (asking on a different height, facial

@@ -333,6 +333,14 @@ namespace VRMeeting
                             var language = template.GetComponentInChildren<Menu.PDSLanguageSettingsMenuController>(true);
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(language.languageDropDown.dropDown.onValueChanged,
                                 language.OnLanguageDropDownValueChanged);
+                            // its other drop-downs, each calling its handler; the caption ones sit under the live captions' root, which the page hides without captions
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(language.speakingLanguageDropDown.dropDown.onValueChanged, language.OnSpeakingLanguageDropDownValueChanged);
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(language.stickyNoteLanguageDropDown.dropDown.onValueChanged, language.OnStickyNoteLanguageDropDownValueChanged);
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(language.captionLanguageDropDown.dropDown.onValueChanged, language.OnCaptionLanguageDropDownValueChanged);
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(language.captionModeDropDown.dropDown.onValueChanged, language.OnCaptionModeDropDownValueChanged);
+                            UnityEditor.Events.UnityEventTools.AddPersistentListener(language.captionFontSizeDropDown.dropDown.onValueChanged, language.OnCaptionFontSizeDropDownValueChanged);
+                            foreach (var captionDropDown in new[] { language.captionLanguageDropDown, language.captionModeDropDown, language.captionFontSizeDropDown })
+                                captionDropDown.transform.SetParent(language.transform.Find("liveCaptionsRoot"), false);
                             // the general page's drop-downs, each calling its handler (the visual quality's sets the quality)
                             var general = template.GetComponentInChildren<Menu.PDSGeneralSettingsMenuController>(true);
                             UnityEditor.Events.UnityEventTools.AddPersistentListener(general.visualQualityDropDown.dropDown.onValueChanged, general.OnVisualQualityChanged);
