@@ -321,7 +321,9 @@ namespace Program.Tests
             });
             session.JoinRoom("room-1", "pw");
             session.RunUntil(() => CaptionManager.instance.IsCaptionAvailable(), "captions are not available");
-            var dropDown = OpenRoomSettingsPage<PDSLanguageSettingsMenuController>("languageSettingsButton").languageDropDown.dropDown;
+            var page = OpenRoomSettingsPage<PDSLanguageSettingsMenuController>("languageSettingsButton");
+            Assert.Equal(new[] { "Simple", "Detail" }, page.captionModeDropDown.dropDown.options.Select(o => o.text));
+            var dropDown = page.languageDropDown.dropDown;
 
             dropDown.value = dropDown.options.FindIndex(o => o.text == "日本語");
             EngineHost.RunFrames(2);
@@ -358,9 +360,10 @@ namespace Program.Tests
             RoomContentTests.Press(language, "liveCaptionsEditPositionButton");
             EngineHost.RunFrames(2);
             Assert.True(language == null || !language.gameObject.activeInHierarchy, session.Trace());
-            // the page shown again reads each pick
+            // the page shown again reads each pick, the caption modes named in Japanese
             language = OpenRoomSettingsPage<PDSLanguageSettingsMenuController>("languageSettingsButton");
             Assert.Equal(Enumerable.Range(0, picks.Length).Select(Picked), DropDowns().Select(d => d.dropDown.options[d.dropDown.value].text));
+            Assert.Equal(new[] { "シンプル", "詳細" }, language.captionModeDropDown.dropDown.options.Select(o => o.text));
         }
 
         // Job 49: in a room without captions the language page hides its caption options (the caption language, mode and font
