@@ -321,9 +321,9 @@ namespace Program.Tests
             });
             session.JoinRoom("room-1", "pw");
             session.RunUntil(() => CaptionManager.instance.IsCaptionAvailable(), "captions are not available");
-            var page = OpenRoomSettingsPage<PDSLanguageSettingsMenuController>("languageSettingsButton");
-            Assert.Equal(new[] { "Simple", "Detail" }, page.captionModeDropDown.dropDown.options.Select(o => o.text));
-            var dropDown = page.languageDropDown.dropDown;
+            var language = OpenRoomSettingsPage<PDSLanguageSettingsMenuController>("languageSettingsButton");
+            Assert.Equal(new[] { "Simple", "Detail" }, language.captionModeDropDown.dropDown.options.Select(o => o.text));
+            var dropDown = language.languageDropDown.dropDown;
 
             dropDown.value = dropDown.options.FindIndex(o => o.text == "日本語");
             EngineHost.RunFrames(2);
@@ -335,7 +335,6 @@ namespace Program.Tests
             session.RunUntil(() => (backend.GetPersonalData("mia-id") ?? "").Contains("ja-JP"), "the language was not saved to the server");
 
             // the keyboard's Zhuyin switch adds its layout (checked), the Pinyin switch its own
-            var language = FindObjectOfType<PDSLanguageSettingsMenuController>();
             MeetingPlatformTests.Click(language, "KeyboardZhuyinPressed");
             MeetingPlatformTests.Click(language, "KeyboardPinyinPressed");
             int layouts = (int)VRMeeting.SavedData.KeyboardLanguageType.ChineseZhuyin | (int)VRMeeting.SavedData.KeyboardLanguageType.ChinesePinyin;
