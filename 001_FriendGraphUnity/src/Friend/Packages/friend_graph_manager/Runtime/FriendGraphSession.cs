@@ -473,6 +473,7 @@ namespace FriendGraph
             bool isSended = false;
             bool isReceived = false;
             FriendSendReceiveRequests friendSendReceiveRequests = new FriendSendReceiveRequests();
+            ErrorResponse? failedResponse = null;
 
             GetReceivedFriendRequests(fromReceive, sizeReceive, requestTime, (session, requestTime, response) =>
             {
@@ -480,6 +481,7 @@ namespace FriendGraph
                 isReceived = true;
             }, (session, requestTime, errorResponse) =>
             {
+                failedResponse = errorResponse;
                 isReceived = true;
             });
 
@@ -490,6 +492,7 @@ namespace FriendGraph
                 },
                 (session, requestTime, errorResponse) =>
                 {
+                    failedResponse = errorResponse;
                     isSended = true;
                 });
 
@@ -497,6 +500,12 @@ namespace FriendGraph
             StartAsyncTask(async () =>
             {
                 await UniTask.WaitUntil(() => isSended && isReceived);
+
+                if (failedResponse != null)
+                {
+                    onFailed?.Invoke(this, requestTime, failedResponse);
+                    return;
+                }
 
                 _logger.Log(_tag, nameof(GetFriendRequests) + "::onCompleted");
                 onCompleted?.Invoke(this, requestTime, friendSendReceiveRequests);
