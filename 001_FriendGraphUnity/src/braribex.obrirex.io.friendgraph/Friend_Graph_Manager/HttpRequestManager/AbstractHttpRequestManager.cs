@@ -147,7 +147,7 @@ namespace FriendGraph
             {
                 await req.SendWebRequest();
                 var res = req.downloadHandler;
-                if (req.responseCode > Constants.HTTPStatusCodeOK)
+                if (req.responseCode >= 300)
                 {
                     throw HandleUnityWebRequestException(new UnityWebRequestException(req));
                 }
