@@ -161,6 +161,7 @@ namespace FriendGraph
                             }
                         default:
                             {
+                                StopKeepAlive(connection);
                                 if (connection.ReconnectCount < WebSocketConnection.MAX_RECONNECT)
                                 {
                                     HandleReconnect(args, connection.Session);
