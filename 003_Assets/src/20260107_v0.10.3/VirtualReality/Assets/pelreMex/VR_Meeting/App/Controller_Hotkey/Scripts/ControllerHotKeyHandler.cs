@@ -233,7 +233,7 @@ namespace VRMeeting.ControllerHotKey
             ExecuteHandGestureCommand(handGestureFiveCommand, GestureType.Five);
             ExecuteHandGestureCommand(handGestureVictoryCommand, GestureType.Victory);
             ExecuteHandGestureCommand(handGestureGunCommand, GestureType.Gun);
-            ExecuteHandGestureCommand(handGesturePinchGunCommand, GestureType.Gun);
+            ExecuteHandGestureCommand(handGesturePinchGunCommand, GestureType.PinchGun);
             ExecuteHandGestureCommand(handGesturePalmPinchCommand, GestureType.Palm_Pinch);
 
             UpdatePreviousGesture();
