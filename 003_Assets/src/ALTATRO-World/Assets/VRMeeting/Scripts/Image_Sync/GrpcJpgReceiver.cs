@@ -101,6 +101,9 @@ namespace SyncImage
                 UnityEngine.Debug.Log("[GrpcJpgReceiver::StopGetTexture]");
                 StopCoroutine(getTextureCoroutine);
                 getTextureCoroutine = null;
+            }
+            if (textureChannel != null && textureChannel.State != ChannelState.Shutdown)
+            {
                 DestroyNetworkTexClient();
             }
             nowRoom = String.Empty;
@@ -254,6 +257,10 @@ namespace SyncImage
                 {
                     SendDownloadImage(nowRoom, nowToken, textureClient);
                 }
+                else
+                {
+                    this.notAckCount++;
+                }
 
                 //check if connection is fail
                 if (this.notAckCount > TIMEOUT_SEC * (1.0f / getTextureTime))
@@ -299,7 +306,20 @@ namespace SyncImage
                 Idx = this.previousImgIdx
             };
 
-            var reply = await client.DownloadImageAsync(request).ResponseAsync;
+            var responseTask = client.DownloadImageAsync(request).ResponseAsync;
+            try
+            {
+                await responseTask;
+            }
+            catch (Exception ex)
+            {
+                this.stDownload.Stop();
+                UnityEngine.Debug.LogWarning("[GrpcJpgReceiver:sendDownloadImage] download exception -- " + ex.Message);
+                this.notAckCount++;
+                this.isGetAck = true;
+                return;
+            }
+            var reply = responseTask.Result;
             this.stDownload.Stop();
             if (reply.Msg == "fail") {
 
