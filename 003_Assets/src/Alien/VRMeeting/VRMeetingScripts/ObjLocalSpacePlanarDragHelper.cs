@@ -144,7 +144,7 @@ namespace VRMeeting
                 if (!calculatedOffsetForRightHand)
                 {
                     RaycastHit[] rayHits = new RaycastHit[1];
-                    if (Physics.RaycastNonAlloc(rayOrigin, rayDir, rayHits) > 0)
+                    if (Physics.Raycast(rayOrigin, rayDir, out rayHits[0]))
                     {
                         Vector3 projectOnTargetPlane;
                         if (!IsRayIntersectWithPlane(rayHits[0].point, -targetNormalOnStartDragging, targetTransform.position, targetNormalOnStartDragging, out projectOnTargetPlane))
@@ -169,12 +169,18 @@ namespace VRMeeting
                 if(!calculatedOffsetForLeftHand)
                 {
                     RaycastHit[] rayHits = new RaycastHit[1];
-                    if (Physics.RaycastNonAlloc(rayOrigin, rayDir, rayHits) > 0)
+                    if (Physics.Raycast(rayOrigin, rayDir, out rayHits[0]))
                     {
                         Vector3 projectOnTargetPlane;
                         if (!IsRayIntersectWithPlane(rayHits[0].point, -targetNormalOnStartDragging, targetTransform.position, targetNormalOnStartDragging, out projectOnTargetPlane))
                         {
                             Debug.LogError("[ObjLocalSpacePlanarDragHelper][StartDraggingWithHand] Didn't find the projected point of the start dragging raycast hitpoint on the UI's plane");
+
+                            if(!IsRayIntersectWithPlane(rayHits[0].point + targetNormalOnStartDragging, -targetNormalOnStartDragging, targetTransform.position, targetNormalOnStartDragging, out projectOnTargetPlane))
+                            {
+                                Debug.LogError("[ObjLocalSpacePlanarDragHelper][StartDraggingWithHand] Re-calc the projected point again but didn't hit");
+                                projectOnTargetPlane = targetTransform.position;
+                            }
                         }
 
                         startDragPointToTargetOffsetForLeftHand = targetTransform.position - projectOnTargetPlane;
@@ -220,7 +226,21 @@ namespace VRMeeting
             }
             else if(Hand.LEFT == inHand)
             {
-                isDraggingByLeftHand = true;
+                if (!isDraggingByLeftHand)
+                {
+                    for (int i = 0; i < startDraggingWithHandCbs.Count; i++)
+                    {
+                        if (startDraggingWithHandCbs[i] != null)
+                        {
+                            startDraggingWithHandCbs[i](Hand.LEFT);
+                        }
+                    }
+
+                    isDraggingByLeftHand = true;
+
+                    // Move toward the normal direction
+                    targetTransform.position = targetTransform.position + targetNormalOnStartDragging.normalized * moveTowardDistanceWhenStartDragging;
+                }
 
                 if (!isDepthAndRotateCommandForLeftHandRegistered)
                 {
@@ -346,6 +366,13 @@ namespace VRMeeting
 
             if (isDraggingByLeftHand)
             {
+                for (int i = 0; i < endDraggingWithHandCbs.Count; i++)
+                {
+                    if (endDraggingWithHandCbs[i] != null)
+                    {
+                        endDraggingWithHandCbs[i](Hand.LEFT);
+                    }
+                }
                 isDraggingByLeftHand = false;
                 if (!isLeftHandPointToDragger && isStartDraggingCmdForLeftHandRegistered)
                 {
