@@ -31,6 +31,7 @@ namespace VRMeeting.Altatro
         private System.Action callback;
         private Dictionary<DataType, object> dataTable = new Dictionary<DataType, object>();
         private List<DataType> requestDataList = new List<DataType>();
+        private bool isIssuing = false;
 
         public void RequestSpaceOwnerData(OrgMeetingAndTypeModel meetingData,
                                           System.Action<Dictionary<string, VfbOwnerInfoBasic>,
@@ -52,19 +53,24 @@ namespace VRMeeting.Altatro
 
             if (meetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER) {
                 string buildingId = meetingData.roomToken;
+                isIssuing = true;
                 RetrieveBuildingOwnerData(buildingId);
                 RetrievePublicSpaceData(buildingId);
+                EndIssuing();
             }
             else if (meetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT) {
                 string spaceId = meetingData.roomToken;
+                isIssuing = true;
                 RetrieveSpaceOwnerData(spaceId);
                 RetrievePublicSpaceData(spaceId);
+                EndIssuing();
             }
             else if (meetingData.orgMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC) {
                 string spaceId = meetingData.roomToken;
                 string buildingId = meetingData.belongToContainer;
                 new DynamicSessionChecker(spaceId, (sessionData) =>
                 {
+                    isIssuing = true;
                     if (sessionData != null) {
                         RetrieveSessionOwnerData(sessionData);
                         RetrieveSessionInvitedList(sessionData);
@@ -73,6 +79,7 @@ namespace VRMeeting.Altatro
                     else {
                         RetrieveBuildingOwnerData(buildingId);
                     }
+                    EndIssuing();
                 });
             }
             else {
@@ -114,9 +121,11 @@ namespace VRMeeting.Altatro
             dummySessionData.id = sessionId;
             dummySessionData.creatorAccountId = creatorId;
             
+            isIssuing = true;
             RetrieveSessionOwnerData(dummySessionData);
             RetrieveSessionInvitedList(dummySessionData);
             RetrieveBuildingMemberList(buildingId);
+            EndIssuing();
         }
 
         #region [Data Request]
@@ -227,10 +236,12 @@ namespace VRMeeting.Altatro
                 dataCallback(buildingModels, locatedBuilding, orgBuildings, buildingCcu);
             };
             
+            isIssuing = true;
             RetrieveUserOrgInfoData(orgId);
             RetrieveLocatedBuilding();
             RetrieveOrgBuildingInfo(orgId);
             RetrieveOrgBuildingCcuInfo(orgId);
+            EndIssuing();
         }
         
         private void RetrieveLocatedBuilding()
@@ -279,9 +290,11 @@ namespace VRMeeting.Altatro
                 dataCallback(buildingModels, orgBuildings, buildingCcu);
             };
             
+            isIssuing = true;
             RetrieveUserOrgInfoData(orgId);
             RetrieveOrgBuildingInfo(orgId);
             RetrieveOrgBuildingCcuInfo(orgId);
+            EndIssuing();
         }
 
         #endregion
@@ -296,7 +309,13 @@ namespace VRMeeting.Altatro
         
         private void UpdateRequest()
         {
-            if (callback != null && requestDataList.Count <= 0) callback();
+            if (callback != null && isIssuing == false && requestDataList.Count <= 0) callback();
+        }
+
+        private void EndIssuing()
+        {
+            isIssuing = false;
+            UpdateRequest();
         }
     }
 
