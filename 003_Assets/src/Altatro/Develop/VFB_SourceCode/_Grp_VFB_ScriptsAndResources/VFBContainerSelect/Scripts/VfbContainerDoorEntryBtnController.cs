@@ -348,6 +348,7 @@ namespace VRMeeting.Altatro.VFB
             }
             else
             {
+                SetCanClick(false);
                 VRMeetingNotificationManager.instance.ShowRoomLockedNotification();
                 return;
             }
@@ -480,11 +481,11 @@ namespace VRMeeting.Altatro.VFB
                     // Otherwise load room directly
                     else 
                     {
-                        string sceneName = VRMeetingSceneManager.instance.GetNameOfScene(VRMeetingScene.RoomScene, VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.customScene);
+                        string sceneName = VRMeetingSceneManager.instance.GetNameOfScene(VRMeetingScene.RoomScene, nextRoomData.customScene);
                         if (CommonComponent.ManagerComponent<VRMeetingScenesAssetBundleManager>.Instance.IsAssetBundleScene(sceneName))
                         {
                             CommonComponent.ManagerComponent<VRMeetingScenesAssetBundleManager>.Instance.WaitingForAssetReady(
-                                VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.customScene, OnWaitingForAssetReady);
+                                nextRoomData.customScene, OnWaitingForAssetReady);
                         }
                         else
                         {
@@ -544,7 +545,7 @@ namespace VRMeeting.Altatro.VFB
             Debug.Log("[VfbContainerDoorEntryBtnController][OnWaitingForAssetReady][Enter] bResult : " + bResult.ToString());
             if (bResult)
             {
-                string sceneName = VRMeetingSceneManager.instance.GetNameOfScene(VRMeetingScene.RoomScene, VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.customScene);
+                string sceneName = VRMeetingSceneManager.instance.GetNameOfScene(VRMeetingScene.RoomScene, nextRoomData.customScene);
                 CommonComponent.ManagerComponent<VRMeetingScenesAssetBundleManager>.Instance.LoadScene(sceneName, true);
 
                 VRMeetingVoiceChatManager.instance.SetJoinMeetingByMuted(isMute);
