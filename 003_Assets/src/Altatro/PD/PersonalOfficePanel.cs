@@ -200,7 +200,10 @@ namespace VRMeeting.Altatro.PublicSpaceDashboard
         public void HidePanel()
         {
             Debug.Log("[PersonalOfficePanelController]:[HidePanel]");
-            tempY = transform.position.y;
+            if (transform.position.y != -99999f)
+            {
+                tempY = transform.position.y;
+            }
             transform.position = new Vector3(transform.position.x, -99999f, transform.position.z);
             if (VRSystem.instance.IsNonVRMode)
             {
@@ -869,7 +872,8 @@ namespace VRMeeting.Altatro.PublicSpaceDashboard
             }
             Debug.Log("[PersonalOfficePanelController]:[SetPublicSpaceTime]");
             int utcOffsetHours = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalHours;
-            string timeText = TimeUtility.GetDateTimeFromTimeStamp(startTime, utcOffsetHours).ToString("yyyy/MM/dd HH:mm tt") + " - \n" + TimeUtility.GetDateTimeFromTimeStamp(endTime, utcOffsetHours).ToString("yyyy/MM/dd HH:mm tt");
+            double utcOffsetRemainMinutes = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMinutes - utcOffsetHours * 60;
+            string timeText = TimeUtility.GetDateTimeFromTimeStamp(startTime, utcOffsetHours).AddMinutes(utcOffsetRemainMinutes).ToString("yyyy/MM/dd HH:mm tt") + " - \n" + TimeUtility.GetDateTimeFromTimeStamp(endTime, utcOffsetHours).AddMinutes(utcOffsetRemainMinutes).ToString("yyyy/MM/dd HH:mm tt");
             text.text = timeText;
             if (TimeUtility.GetCurTimeStamp() >= startTime && TimeUtility.GetCurTimeStamp() < endTime)
             {
