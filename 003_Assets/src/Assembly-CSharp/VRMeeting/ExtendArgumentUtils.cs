@@ -90,6 +90,10 @@ namespace VRMeeting
                 return;
             }
 
+            foreach (string roomKey in new[] { ARG_ROOM_ID, ARG_GUEST_CODE, ARG_HOST_CODE, ARG_ROOM_TOKEN, ARG_RECURRENT })
+            {
+                arguments.Remove(roomKey);
+            }
             string[] pairs = url.Substring(queryIndex + 1).Split('&');
             for (int i = 0; i < pairs.Length; i++)
             {
