@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.IO;
 using CommonComponent;
 using UnityEngine;
+using UnityEngine.Networking;
 using VRMeeting.SavedData;
 using VRMeeting.Users;
 
@@ -194,6 +196,11 @@ namespace VRMeeting
                 }
 
                 string path = Path.Combine(folders[i], inFileName);
+                if (path.Contains("://"))
+                {
+                    StartCoroutine(LoadTextFromUrl(path, inFileName, inCallback));
+                    return;
+                }
                 try
                 {
                     if (File.Exists(path))
@@ -214,6 +221,25 @@ namespace VRMeeting
                 Debug.Log("[VRMeetingDataManager][LoadStreamingAssetsTextConfig] No config: " + inFileName);
             }
 
+            inCallback?.Invoke(text);
+        }
+
+        private IEnumerator LoadTextFromUrl(string inPath, string inFileName, Action<string> inCallback)
+        {
+            string text = string.Empty;
+            using (UnityWebRequest request = UnityWebRequest.Get(inPath))
+            {
+                yield return request.SendWebRequest();
+                if (string.IsNullOrEmpty(request.error))
+                {
+                    text = request.downloadHandler.text;
+                    Debug.Log("[VRMeetingDataManager][LoadStreamingAssetsTextConfig] Loaded " + inPath);
+                }
+                else
+                {
+                    Debug.Log("[VRMeetingDataManager][LoadStreamingAssetsTextConfig] No config: " + inFileName);
+                }
+            }
             inCallback?.Invoke(text);
         }
 
