@@ -309,6 +309,7 @@ namespace VRMeeting
             tempWebRequest.SendWebRequest().completed += (tempAsyncObj) =>
             {
                 Debug.Log("[WebRequestManager][ExecuteAsyncWebRequest] Send request complete, time : " + Time.realtimeSinceStartup.ToString());
+                tempTimer = Time.realtimeSinceStartup - tempTimer;
                 if (tempWebRequest.result == UnityWebRequest.Result.Success)
                 {
                     if (p_data.m_Cb != null)
@@ -1245,6 +1246,10 @@ namespace VRMeeting
                     if (jsonObj != null && jsonObj.HasField("error"))
                     {
                         temp_error = jsonObj.GetField("error").ToString();
+                        if ("null" == temp_error)
+                        {
+                            temp_error = string.Empty;
+                        }
                     }
 
                     if (string.IsNullOrEmpty(temp_error))
