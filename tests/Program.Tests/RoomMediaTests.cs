@@ -318,6 +318,7 @@ namespace Program.Tests
             session.RunUntil(() => fileErrors > 0, "the file request error");
             Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<RenderHeads.Media.AVProVideo.MediaPlayer>(), p => p.MediaPath.Path?.EndsWith("broken.mp4") == true);
             Assert.False(VRMeeting.Dialog.VRMeetingDialogManager.instance.IsDialogOpened("FileRequestErrorDialog"));
+            Assert.False(session.Logged("openmoviefilewithtokenandUid_hls, exception"), "the movie window threw on the file error");
         }
 
         // Whether the file browser's preview of a movie offers to open it as a 360 video, once the file service has told.

@@ -214,6 +214,11 @@ namespace VRMeeting.PDS.UI.ContentWindow
             idx++;
             nowMovieTextureIdx = idx;
             GetMovieFileHlsData(dataPackage.fileData.name, dataPackage.fileData.underFolder, (MovieHlsData data) => {
+                if (data == null)
+                {
+                    Debug.LogError("[PDSContentWindowMovMenuController][Open] movie hls data is null");
+                    return;
+                }
                 movieHlsData = data;
                 movMenuView.SetDuration(movieHlsData.totalVideoDuration);
                 statusBarMovCtrlView.SetTitleText(data.filename);
