@@ -76,7 +76,7 @@ namespace VRMeeting.Altatro.VFB.UI
         {
             Debug.Log("[VfbChooseDynamicSpaceUiView][OnGetUserBuildingsComplete][Enter]");
 
-            if (null != inVfbUserBuildingInfos)
+            if (null != inVfbUserBuildingInfos && null != inVfbUserBuildingInfos.buildings)
             {
                 omcSpaceInfoList.Clear();
 
@@ -206,7 +206,10 @@ namespace VRMeeting.Altatro.VFB.UI
                                     else
                                     {
                                         Dictionary<string, int> temp = new Dictionary<string, int>();
-                                        temp.Add(tempData.customScene, 1);
+                                        if (!string.IsNullOrEmpty(tempData.customScene))
+                                        {
+                                            temp.Add(tempData.customScene, 1);
+                                        }
                                         roomVersionCountMap.Add(tempData.belongToContainer, temp);
                                     }
                                 }
@@ -251,7 +254,7 @@ namespace VRMeeting.Altatro.VFB.UI
                 if (roomVersionCountMap.ContainsKey(spaceItems[i].Data.belongToContainer))
                 {
                     //B Token有customScene
-                    if (roomVersionCountMap[spaceItems[i].Data.belongToContainer].ContainsKey(spaceItems[i].Data.customScene))
+                    if (null != spaceItems[i].Data.customScene && roomVersionCountMap[spaceItems[i].Data.belongToContainer].ContainsKey(spaceItems[i].Data.customScene))
                     {
                         if (roomVersionCountMap[spaceItems[i].Data.belongToContainer][spaceItems[i].Data.customScene] > 1)
                         {
