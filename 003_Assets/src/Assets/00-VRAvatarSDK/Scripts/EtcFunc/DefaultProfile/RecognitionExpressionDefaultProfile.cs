@@ -5,7 +5,7 @@ namespace VRAvatar
 {
     public static class RecognitionExpressionDefaultProfile
     {
-        private static string defaultProfilePath = "AvatarEmotion\\DefaultAvatarProfile";
+        private static string defaultProfilePath = "AvatarEmotion/DefaultAvatarProfile";
         private static AvatarEmotionProfile defaultProfile = null;
         public static AvatarEmotionProfile DefaultAvatarEmotionProfile
         {
