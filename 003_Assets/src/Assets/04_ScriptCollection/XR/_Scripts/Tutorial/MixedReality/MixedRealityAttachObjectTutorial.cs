@@ -52,8 +52,8 @@ namespace VRMeeting.Tutorial.MixedReality
         {
             return isFileBrowserHovered && 
                    isAnnotationHovered && 
-                   !isFileBrowserInstructionClosed && 
-                   !isAnnotationInstructionClosed;
+                   isFileBrowserInstructionClosed && 
+                   isAnnotationInstructionClosed;
         }
 
         public override void StartTutorial()
