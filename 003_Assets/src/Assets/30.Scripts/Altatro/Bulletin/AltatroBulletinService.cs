@@ -88,6 +88,8 @@ namespace VRMeeting.Altatro.Bulletin
                 long currentTimestamp = TimeUtility.GetCurTimeStamp();
                 Debug.Log("[AltatroBulletinService][GetDynamicBulletinsByMeetingDataAsync][GetDynamicSession-Succeed] currentTimestamp: " + currentTimestamp.ToString());
 
+                try
+                {
                 DynamicSessionDataArray sessionArray = JsonUtility.FromJson<DynamicSessionDataArray>(result);
                 if (sessionArray.sessions == null || sessionArray.sessions.Length == 0)
                 {
@@ -121,6 +123,11 @@ namespace VRMeeting.Altatro.Bulletin
                         };
                         bulletinList.Add(altatroData);
                     }
+                }
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError("[AltatroBulletinService][GetDynamicBulletinsByMeetingDataAsync][GetDynamicSession-Failed] " + e.Message);
                 }
 
                 taskCompletionSource.SetResult(bulletinList);
