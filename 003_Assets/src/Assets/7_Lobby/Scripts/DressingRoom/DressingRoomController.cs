@@ -395,7 +395,6 @@ namespace VRMeeting.NewLobby.DressingRoom
                     "STRING_Viverse_Btn_ExploreHome");
                 exitDialogController.OnBtnClickCallback = OnFinishFTUEBtnClick;
                 exitDialogController.Open(true);
-                OnFinishFTUEBtnClick();
             }
         }
 
