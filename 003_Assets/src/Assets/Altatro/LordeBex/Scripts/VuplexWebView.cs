@@ -236,7 +236,7 @@ namespace SelteRen
 
         void DestroyWebViewPrefab()
         {
-            Destroy(_webViewPrefab);
+            Destroy(_webViewPrefab.gameObject);
             _webViewPrefab = null;
         }
 
@@ -953,7 +953,7 @@ function isPasswordElement()
                 isInitializedParms = false;
                 return;
             }
-            Web.SetUserAgent(userAgent);
+            Web.SetUserAgent(nowUA);
         }
 
         // UnityEngine/IWebView.cs 的介面
