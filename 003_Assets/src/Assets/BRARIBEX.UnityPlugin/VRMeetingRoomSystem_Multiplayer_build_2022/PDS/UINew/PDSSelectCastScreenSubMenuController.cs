@@ -18,6 +18,7 @@ namespace VRMeeting.PDS.UI
 		[SerializeField]
 		private PDSSelectCastScreenSubMenuView menuView;
 		public PDSSelectCastScreenSubMenuView MenuView { get { return menuView; } }
+		private bool isWaitingScreens = false;
 
 		#region Monobehaviour
 		private void OnEnable()
@@ -30,6 +31,11 @@ namespace VRMeeting.PDS.UI
 		{
 			EventBus.StopListeningEvent<PDSShowingCastToBigScreenMenuEvent>(OnPDSShowingCastToBigScreenMenuEvent);
 			EventBus.StopListeningEvent<GetContentRoomPresenterDataScreensCompleteEvent>(OnGetContentRoomPresenterDataScreensCompleteEvent);
+			if (isWaitingScreens && null != parentContenWindow)
+			{
+				isWaitingScreens = false;
+				parentContenWindow.SetBlockerActive(false);
+			}
 		}
 		#endregion
 
@@ -69,6 +75,7 @@ namespace VRMeeting.PDS.UI
 				if (null != parentContenWindow)
 				{
 					parentContenWindow.SetBlockerActive(true);
+					isWaitingScreens = true;
 				}
 				// Rquest current occupied screens info
 				Debug.Log("[PDSSelectCastScreenSubMenuController][Show] When open the big screen sub menu, get the information from server again");
@@ -133,6 +140,7 @@ namespace VRMeeting.PDS.UI
 		public void OnGetContentRoomPresenterDataScreensCompleteEvent(GetContentRoomPresenterDataScreensCompleteEvent inEvent)
         {
             Debug.Log("[PDSSelectCastScreenSubMenuController][OnGetContentRoomPresenterDataScreensCompleteEvent][Enter]");
+            isWaitingScreens = false;
             if (null != parentContenWindow)
             {
                 parentContenWindow.SetBlockerActive(false);
