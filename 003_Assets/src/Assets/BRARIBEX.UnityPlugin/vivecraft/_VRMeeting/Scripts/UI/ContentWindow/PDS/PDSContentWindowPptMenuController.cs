@@ -504,7 +504,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
                     }
                     break;
                 case PageAct.PageNext:
-                    if (pptHlsDetailData != null && pptHlsDetailData.pageIndex < displayer.TotalPageNum)
+                    if (pptHlsDetailData != null && pptHlsDetailData.pageIndex <= displayer.TotalPageNum)
                     {
                         pptHlsDetailData.playerSeekPosition = pptHlsDetailData.pageInfos[pptHlsDetailData.pageIndex - 1].transitionStartTime;
                     }
