@@ -319,24 +319,24 @@ namespace CommonComponent.Multiplayer
                         case eSyncPacketKey.tdRightHand:
                         case eSyncPacketKey.tdLeftHand:
                         case eSyncPacketKey.tdGeneric:
-                            bFinish = ReadTransformData(ref tdTemp);
+                            bSuccess = bFinish = ReadTransformData(ref tdTemp);
                             TransformDataProcess(ePkKey, tdTemp);
                             break;
 
                         case eSyncPacketKey.v3Left:
                         case eSyncPacketKey.v3Right:
                         case eSyncPacketKey.v3Vec:
-                            bFinish = ReadVec3(ref v3Temp);
+                            bSuccess = bFinish = ReadVec3(ref v3Temp);
                             Vector3Process(ePkKey, v3Temp);
                             break;
 
                         case eSyncPacketKey.qtRotate:
-                            bFinish = ReadQuat(ref qtTemp);
+                            bSuccess = bFinish = ReadQuat(ref qtTemp);
                             QuaternionProcess(ePkKey, qtTemp);
                             break;
 
                         case eSyncPacketKey.CustomValueBegin:
-                            bFinish = ReadObjectData();
+                            bSuccess = bFinish = ReadObjectData();
                             break;
 
                         case eSyncPacketKey.ObjBegin:
@@ -347,6 +347,7 @@ namespace CommonComponent.Multiplayer
                             break;
                         default:
                             bFinish = false;
+                            bSuccess = false;
                             Debug.Log("MultiplayerSyncMessagePacker:StartUnPack(): Unknow Key: " + ePkKey.ToString());
                             break;
                     }
@@ -355,6 +356,7 @@ namespace CommonComponent.Multiplayer
             }
             catch (System.Exception ex)
             {
+                bSuccess = false;
                 Debug.Log("MultiplayerSyncMessagePacker:StartUnPack(), failed.");
                 Debug.Log("ex: " + ex.StackTrace);
             }
