@@ -316,8 +316,9 @@ namespace VRMeeting.AgoraRtm
         protected virtual void OnQueryPeersOnlineStatusResultHandler(int id, long requestId, PeerOnlineStatus[] peersStatus,
             int peerCount, QUERY_PEERS_ONLINE_STATUS_ERR errorCode)
         {
-            if (peersStatus.Length == 0)
+            if (peersStatus == null || peersStatus.Length == 0)
             {
+                if (getQueryPeersOnlineStatusCallback != null) getQueryPeersOnlineStatusCallback(new QueryPeersOnlineStatusEventArgs(id, requestId, peersStatus, peerCount, errorCode));
                 return;
             }
             Debug.Log("[SyncRTMCore] OnQueryPeersOnlineStatusResultHandler requestId = " + requestId.ToString()
