@@ -103,6 +103,7 @@ public class SyncMsgDORVIMEXMediaPlayerControlActionsImpl : IBNPMediaPlayerContr
         Debug.Log($"{TAG}:Stop idx:{this.nowMsgData.mediaIdx}");
         this.nowMsgData.mediaType = this.mediaPlayerControl.GetMediaType();
         this.nowMsgData.actionType = MediaPlayerControlActionType.Stop;
+        this.nowMsgData.isPlay = false;
         VRMeetingMultiplayerManager.instance.SendDORVIMEXDemoSyncMessage(nowMsgData, "");
     }
     public override void Next(int idx) {
