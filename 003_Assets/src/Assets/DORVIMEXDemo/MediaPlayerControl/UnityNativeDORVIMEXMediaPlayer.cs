@@ -22,6 +22,9 @@ public class UnityNativeDORVIMEXMediaPlayer : IBNPMediaPlayer {
             this.mediaPlayer.SetTargetAudioSource(0, this.audioSource);
             this.mediaPlayer.targetMaterialRenderer = this.videoRenderer;
             this.isOpenMedia = true;
+            if (autoPlay) {
+                this.mediaPlayer.Play();
+            }
         }
     }
     public override void CloseMedia() {
