@@ -523,6 +523,7 @@ namespace VRMeeting
         void OnDestroy()
         {
             Debug.LogFormat("[VRMeetingLegalInfoManager::OnDestory]");
+            Destroy();
             if (thirdPartyLegalConfirmMenuController != null)
             {
                 thirdPartyLegalConfirmMenuController.IAgreeCallback -= OnIAgreeCallback;
