@@ -393,7 +393,10 @@ namespace VRMeeting
             data.m_WebRequestDownloadComplete = inDownloadCb;
             data.m_TimeOut = inTimeout;
             data.m_ProgressCb = inProgressCb;
-            data.m_DownloadFilePath = inPath;      
+            if (!string.IsNullOrEmpty(inPath))
+            {
+                data.m_DownloadFilePath = inPath;
+            }
             Debug.Log("[VrMeetingWebServiceHelper][DownloadFromUrl] Download from URL, length : " + data.m_Url.Length);
             return ManagerComponent<WebRequestManager>.Instance.DownloadFileImmediately(data, saveToFile);
         }
