@@ -4,6 +4,7 @@ namespace VRMeeting.PDS.UI.Panel
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Globalization;
     using UnityEngine;
     using VRMeeting.AddressBook;
     using VRMeeting.NORVATEC.UI.Model;
@@ -87,7 +88,7 @@ namespace VRMeeting.PDS.UI.Panel
             string lastMessageTime = "";
 
 
-            if (existedChatNote != null && existedChatNote.CreateTime == 0L)
+            if (existedChatNote == null || existedChatNote.CreateTime == 0L)
             {
                 VRMeetingAddressBookDataManager.instance.GetChatNotes(iri, delegate (long requestTime, List<FriendGraph.INote> theNotesList)
                 {
@@ -116,21 +117,21 @@ namespace VRMeeting.PDS.UI.Panel
             }
             else
             {
-                var date = DateTimeOffset.FromUnixTimeMilliseconds(existedChatNote.CreateTime).Date;
+                var date = DateTimeOffset.FromUnixTimeMilliseconds(existedChatNote.CreateTime).LocalDateTime.Date;
                 // 比较年份
                 if (date.Year == DateTime.Now.Year)
                 {
                     // 今天之前,比较天数
-                    if (DateTimeOffset.FromUnixTimeMilliseconds(existedChatNote.CreateTime).Date.DayOfYear != DateTime.Now.DayOfYear)
+                    if (date.DayOfYear != DateTime.Now.DayOfYear)
                     {
                         // 昨天
-                        if (DateTimeOffset.FromUnixTimeMilliseconds(existedChatNote.CreateTime).Date.DayOfYear + 1 == DateTime.Now.DayOfYear)
+                        if (date.DayOfYear + 1 == DateTime.Now.DayOfYear)
                         {
                             lastMessageTime = SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_AddressBook_Chat_Yesterday");
                         }
                         else
                         {
-                            lastMessageTime = DateTimeOffset.FromUnixTimeMilliseconds(existedChatNote.CreateTime).Date.Date.ToString().Substring(0, 5);
+                            lastMessageTime = date.ToString("MM'/'dd", CultureInfo.InvariantCulture);
                         }
                         completedCallback(chatName, lastMessageTime);
                         yield break;
