@@ -1883,7 +1883,8 @@ namespace VRMeeting.PDS.UI.Panel
                 {
                     IChat privateChat = VRMeetingAddressBookDataManager.instance.GetChatByIri(target.Iri);
                     // Check private chat exist in chat list
-                    if (!iriAndChatItemDictionary.ContainsKey(target.Iri))
+                    if (!iriAndChatItemDictionary.ContainsKey(target.Iri)
+                        && !iriAndChatItemDictionary.ContainsKey(FAKE_PRIVATE_CHAT + (privateChat != null ? privateChat.TargetIri : target.Iri)))
                     {
                         Debug.Log("[AddressBookChatListController][OnStartAChatNextButtonPress] Can't find the private chat in chat list.");
                         if (privateChat == null)
@@ -1969,7 +1970,7 @@ namespace VRMeeting.PDS.UI.Panel
                 else
                 {
                     Debug.Log("[AddressBookChatListController][createNewChatGroup] chat group: " + targetGroupChatName + ", add: " + selectedUserList[i].Name);
-                    int exceedCharCount = targetGroupChatName.Length + selectedUserList[i].Name.Length - MAX_TAG_NAME_LENGTH;
+                    int exceedCharCount = Math.Max(0, targetGroupChatName.Length + selectedUserList[i].Name.Length - MAX_TAG_NAME_LENGTH);
                     Debug.Log(string.Format("[AddressBookChatListController][createNewChatGroup] exceed char count: {0}", exceedCharCount));
                     string addMemberName = selectedUserList[i].Name.Substring(0, selectedUserList[i].Name.Length - exceedCharCount);
                     targetGroupChatName = targetGroupChatName + addMemberName;
