@@ -1068,7 +1068,7 @@ namespace VRMeeting.sceneAssetBundle
                 if (string.IsNullOrEmpty(theHandler.SceneKey))
                 {
                     Debug.LogError("[VRMeetingScenesAssetBundleManager]:[DownloadCustomAssetInfo]:[DownloadCustomJsonForV2]: theHandler.SceneKey is null or empty");
-                    DownloadCustomSceneJsonByDefaultUrl();
+                    DownloadCustomSceneJsonByDefaultUrl(theHandler);
                     return;
                 }
 
@@ -1250,12 +1250,16 @@ namespace VRMeeting.sceneAssetBundle
                 {
                     string key = "ugcscene/personal/" + customSceneS3versionID.ToString() + "/" + jsonName;
                     Debug.Log("[VRMeetingScenesAssetBundleManager]:[DownloadCustomAssetInfo]:[DownloadCustomJsonForV1]: RetrieveUrlByS3Key: " + key);
-                    RetrieveUrlByS3Key(key, OnRetrieveCustomJsonUrlByS3KeyComplete, OnRetrieveCustomJsonUrlByS3KeyFailed);
+                    RetrieveUrlByS3Key(key, OnRetrieveCustomJsonUrlByS3KeyComplete, inErr =>
+                    {
+                        Debug.LogError("[VRMeetingScenesAssetBundleManager][OnRetrieveCustomJsonUrlByS3KeyFailed] inErr : " + inErr);
+                        DownloadCustomSceneJsonByDefaultUrl(theHandler);
+                    });
                     return;
                 }
 
                 Debug.LogError("[VRMeetingScenesAssetBundleManager]:[DownloadCustomAssetInfo]:[DownloadCustomJsonForV1]: jsonName null or empty");
-                DownloadCustomSceneJsonByDefaultUrl();
+                DownloadCustomSceneJsonByDefaultUrl(theHandler);
             }
         }
 
@@ -1272,9 +1276,13 @@ namespace VRMeeting.sceneAssetBundle
 
         private void DownloadCustomSceneJsonByDefaultUrl()
         {
+            DownloadCustomSceneJsonByDefaultUrl(listSceneAssetDownloadHandler[listSceneAssetDownloadHandler.Count - 1]);
+        }
+
+        private void DownloadCustomSceneJsonByDefaultUrl(SceneAssetDownloadHandler theHandler)
+        {
             Debug.Log("[VRMeetingScenesAssetBundleManager]:[DownloadCustomSceneJsonByDefaultUrl]");
 
-            var theHandler = listSceneAssetDownloadHandler[listSceneAssetDownloadHandler.Count - 1];
             theHandler.isDownloadingAssetInfo = true;
             theHandler.infoURL = customAssetDefaultPath + "CustomSceneInfo_" + theHandler.SceneKey + ".json?test=" + System.DateTime.Now.ToString("yyyyMMddHHmmssfff");
 
@@ -1358,7 +1366,7 @@ namespace VRMeeting.sceneAssetBundle
             if (!bSuccess || string.IsNullOrEmpty(sJson))
             {
                 Debug.LogError("[VRMeetingScenesAssetBundleManager]:[DownloadCustomAssetInfoByApiCallback]: Error: To get the json by default url");
-                DownloadCustomSceneJsonByDefaultUrl();
+                DownloadCustomSceneJsonByDefaultUrl(theHandler);
                 return;
             }
             BundleData[] theBD = JsonHelper.FromJson<BundleData>(sJson);
@@ -1366,7 +1374,7 @@ namespace VRMeeting.sceneAssetBundle
             if (theBD == null || theBD.Length == 0)
             {
                 Debug.LogError("[VRMeetingScenesAssetBundleManager]:[DownloadCustomAssetInfoByApiCallback]: Bundle data is error, to get the json by default url");
-                DownloadCustomSceneJsonByDefaultUrl();
+                DownloadCustomSceneJsonByDefaultUrl(theHandler);
                 return;
             }
 
@@ -1397,7 +1405,11 @@ namespace VRMeeting.sceneAssetBundle
                     }
                     string key = "ugcscene/personal/" + customSceneS3versionID.ToString() + "/" + mySceneName;
                     Debug.Log("[VRMeetingScenesAssetBundleManager]:[DownloadCustomAssetInfo]: RetrieveUrlByS3Key: " + key);
-                    RetrieveUrlByS3Key(key, OnRetrieveCustomSceneUrlByS3KeyComplete, OnRetrieveCustomSceneUrlByS3KeyFailed);
+                    RetrieveUrlByS3Key(key, OnRetrieveCustomSceneUrlByS3KeyComplete, inErr =>
+                    {
+                        Debug.LogError("[VRMeetingScenesAssetBundleManager][OnRetrieveCustomSceneUrlByS3KeyFailed] inErr : " + inErr);
+                        DownloadCustomSceneJsonByDefaultUrl(theHandler);
+                    });
                 }
             }
             else
