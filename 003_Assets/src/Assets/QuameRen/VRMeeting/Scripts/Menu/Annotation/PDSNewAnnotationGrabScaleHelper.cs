@@ -43,7 +43,14 @@ namespace VRMeeting.Menu.Annotation
             {
                 if (allowScaleForRightHand && !value)
                 {
-                    EventBus.TriggerEvent(new PDSNewAnnotationEndGrabScaleEvent(Hand.RIGHT));
+                    if (isRightPressDown)
+                    {
+                        RightHandReleaseTrigger();
+                    }
+                    else
+                    {
+                        EventBus.TriggerEvent(new PDSNewAnnotationEndGrabScaleEvent(Hand.RIGHT));
+                    }
                 }
                 allowScaleForRightHand = value;
             }
@@ -61,7 +68,14 @@ namespace VRMeeting.Menu.Annotation
             {
                 if (allowScaleForLeftHand && !value)
                 {
-                    EventBus.TriggerEvent(new PDSNewAnnotationEndGrabScaleEvent(Hand.LEFT));
+                    if (isLeftPressDown)
+                    {
+                        LeftHandReleaseTrigger();
+                    }
+                    else
+                    {
+                        EventBus.TriggerEvent(new PDSNewAnnotationEndGrabScaleEvent(Hand.LEFT));
+                    }
                 }
                 allowScaleForLeftHand = value;
             }
