@@ -1633,7 +1633,7 @@ namespace VRMeeting.PDS.UI.Panel
 					string locationPlaceText = String.Format(LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Someone_Space"), meetingName);
 					profileLocationText.text = locationPlaceText;
                 }
-				else if (locationInfo.StartsWith("athome_") && !meetingName.IsNullOrEmpty())
+				else if (locationInfo.StartsWith("athome_"))
 				{
 					string locationHomeText = LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Home");
 					profileLocationText.text = locationHomeText;
@@ -1992,8 +1992,8 @@ namespace VRMeeting.PDS.UI.Panel
 
 		public bool IsRsrRecycleScrollRect()
 		{
-			return _recyclableScrollRect != null &&
-				_recycleDatasetHelper != null;
+			return _rsrScrollRect != null &&
+				_rsrDatasetHelper != null;
 		}
 
 		public PolyAndCode.UI.RecyclableScrollRect GetRsrRecycleScrollRect()
@@ -2106,7 +2106,7 @@ namespace VRMeeting.PDS.UI.Panel
 		{
 			SetGameObjectActive(rsrChatPeopleOptionsDropdown, chatType == ChatType.Private_Chat);
 			SetGameObjectActive(rsrChatGroupOptionsDropdown, chatType == ChatType.Group_Chat);
-			ChangeChatViewMuteOptionLanguage();
+			ChangeRsrChatViewMuteOptionLanguage();
 		}
 		public void DisableRsrChatOptionsMenu()
 		{
