@@ -579,7 +579,7 @@ namespace SelteRen
                 if (pressedCount == actionController.reachLongPressedCount - 1)
                 {
                     Debug.Log("[WebViewActionTriggerCommand::isLongPressDown]");
-                    webView.PressDown(preMousePos);
+                    actionController.webView.PressDown(preMousePos);
                     pressedCount += 1;
                 }  
             }
@@ -597,9 +597,9 @@ namespace SelteRen
                 if (onPressUp != null)
                     onPressUp.Invoke(handId);
                 if (isLongPressDown)
-                    webView.PressUp(actionController.GetMousePos());
+                    actionController.webView.PressUp(actionController.GetMousePos());
                 if (totalDistance <= 0.05f && isLongPressDown == false)
-                    webView.Click(actionController.GetMousePos());
+                    actionController.webView.Click(actionController.GetMousePos());
                 justPressedDown = false;
                 pressedCount = 0;
             }
@@ -628,7 +628,7 @@ namespace SelteRen
             {
 				if (!string.IsNullOrEmpty(data.Url))
 				{
-                    webView.SetUrl(data.Url, false, null);
+                    webView.SetUrl(data.Url, false, onLoaded);
                     webView.Zoom(1);
                 }
             }
