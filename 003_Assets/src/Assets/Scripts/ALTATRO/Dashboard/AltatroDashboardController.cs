@@ -65,6 +65,7 @@ namespace VRMeeting.Altatro.Dashboard
 		private AltatroSuperAppPortalModel tempJoinPortalData = null;
 		private DynamicSessionData joinDynamicSessionData = null;
 		private float tempY = 0;
+		private bool isHidden = false;
 		private bool isDontShowAgain = false;
 		private bool isRefreshing = false;
 
@@ -135,7 +136,11 @@ namespace VRMeeting.Altatro.Dashboard
 		private void HideDashboard()
 		{
             Debug.Log("[AltatroDashboardController]:[HideDashboar]");
-            tempY = transform.position.y;
+            if (!isHidden)
+            {
+                tempY = transform.position.y;
+            }
+            isHidden = true;
 			transform.position = new Vector3(transform.position.x, -99999, transform.position.z);
 			if (VRSystem.instance.IsNonVRMode)
 			{
@@ -160,6 +165,7 @@ namespace VRMeeting.Altatro.Dashboard
 		{
             Debug.Log("[AltatroDashboardController]:[ReboundDashboard]");
             transform.position = new Vector3(transform.position.x, tempY, transform.position.z);
+            isHidden = false;
 			joinSessionDialogue.SetActive(false);
 			enterSpaceDialogue.SetActive(false);
 			inputJoinDialogue.SetActive(false);
