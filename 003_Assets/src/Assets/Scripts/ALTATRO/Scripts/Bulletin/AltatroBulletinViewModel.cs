@@ -125,7 +125,7 @@ namespace VRMeeting.Altatro.Bulletin
         public bool GetFirstBulletinHasDynamicSessions()
         {
             AltatroBulletinDynamicData data = bulletins[index] as AltatroBulletinDynamicData;
-            if (data.sessionName == null && data.sessionOwnerName == null)
+            if (data == null || (data.sessionName == null && data.sessionOwnerName == null))
             {
                 return false;
             }
@@ -186,7 +186,7 @@ namespace VRMeeting.Altatro.Bulletin
 
         public bool IsPrevBtnEnable()
         {
-            if (bulletins.Count > 1)
+            if (bulletins.Count > 1 && index > 0)
             {
                 return true;
             }
