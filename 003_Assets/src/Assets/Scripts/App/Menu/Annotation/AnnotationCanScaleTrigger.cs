@@ -319,6 +319,10 @@ namespace VRMeeting.Menu.Annotation
                 if (!IsRayIntersectWithPlane(controllerPos, controllerPointerDir, planeTrans.position, -planeTrans.up, out desPos))
                 {
                     Debug.LogError("[AnnotationCanScaleTrigger][Update] The controller does not point to the plane");
+                    if (VRSystem.instance.Input.GetPressUp(ButtonId.TRIGGER, Hand.LEFT))
+                    {
+                        LeftHandReleaseTrigger();
+                    }
                     return;
                 }
 
@@ -417,6 +421,10 @@ namespace VRMeeting.Menu.Annotation
                 if (!IsRayIntersectWithPlane(controllerPos, controllerPointerDir, planeTrans.position, -planeTrans.up, out desPos))
                 {
                     Debug.LogError("[AnnotationCanScaleTrigger][Update] The controller does not point to the plane");
+                    if (VRSystem.instance.Input.GetPressUp(ButtonId.TRIGGER, Hand.RIGHT))
+                    {
+                        RightHandReleaseTrigger();
+                    }
                     return;
                 }
 
