@@ -426,11 +426,11 @@ namespace VRMeeting.PDS.UI
             }
             if (null != closeCastToScreenMenuBtn)
             {
-                closeCastToScreenMenuBtn.gameObject.SetActive(inShow);
+                closeCastToScreenMenuBtn.gameObject.SetActive(false);
             }
             if (null != castToScreenBtnLock)
             {
-                castToScreenBtnLock.gameObject.SetActive(inShow);
+                castToScreenBtnLock.gameObject.SetActive(false);
             }
             Debug.Log("[PDSStatusBarBaseView][ShowCastToBigScreenBtn][Leave]");
         }
