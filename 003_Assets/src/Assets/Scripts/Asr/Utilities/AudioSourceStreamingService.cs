@@ -166,7 +166,7 @@ namespace VRPrototype.VoiceRecognition.Utilities
 
         private AudioClip GetClipByPos(int fromPos, int length)
         {
-            float[] source = new float[length];
+            float[] source = new float[length * streamingSource.clip.channels];
             streamingSource.clip.GetData(source, fromPos);
             AudioClip chunk = AudioClip.Create("Recording", length, streamingSource.clip.channels, streamingSource.clip.frequency, false);
             chunk.SetData(source, 0);
