@@ -66,7 +66,7 @@ namespace SelteRen
                 return;
             }
 
-            Destroy(canvasWebView);
+            Destroy(canvasWebView.gameObject);
             canvasWebView = null;
             isInitialize = false;
         }
