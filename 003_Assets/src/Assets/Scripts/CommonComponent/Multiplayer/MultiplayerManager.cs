@@ -454,7 +454,7 @@ namespace CommonComponent.Multiplayer
 							} 
 							else if (matchInfo.matchType == MatchType.JoinRoom)
 							{
-								JoinRoom(matchInfo.matchName);
+								JoinRoom(matchInfo.matchName, currentConnectOptions);
 							}
 							else
 							{
@@ -1165,7 +1165,14 @@ namespace CommonComponent.Multiplayer
 		private void LeaveLobbyForNewRoom()
 		{
 			connectionStatus = ConnectionStatus.LeavingLobbyToRoom;
-			NetworkManager.instance.LeaveGame();
+			if (joinNativeLobby)
+			{
+				NetworkManager.instance.LeaveLobby(string.Empty);
+			}
+			else
+			{
+				NetworkManager.instance.LeaveGame();
+			}
 		}
 		
 		/// <summary>
@@ -1391,6 +1398,10 @@ namespace CommonComponent.Multiplayer
 			{
 				connectionStatus = ConnectionStatus.Connected; 
 				OnPlayerLeftLobby();
+			}
+			else if (connectionStatus == ConnectionStatus.LeavingLobbyToRoom)
+			{
+				PlayerLeftRoomCallback();
 			}
 			else
 			{
