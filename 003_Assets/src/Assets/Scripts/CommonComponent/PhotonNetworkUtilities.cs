@@ -324,7 +324,8 @@ namespace CommonComponent
                 case NetworkTargets.SPECIFIC_PLAYER:
                     foreach (Player player in PhotonNetwork.PlayerList)
                     {
-                        if (GetPlayerInfoFromPhotonPlayer(player).playerId == messageInfo.targetPlayerId)
+                        PlayerInfo playerInfo = GetPlayerInfoFromPhotonPlayer(player);
+                        if (playerInfo != null && playerInfo.playerId == messageInfo.targetPlayerId)
                         {
                             actorIdList.Add(player.ActorNumber);
                         }
