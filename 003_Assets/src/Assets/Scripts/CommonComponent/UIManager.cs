@@ -118,6 +118,8 @@ namespace CommonComponent
                 {
                     return go.GetComponent<T>();
                 }
+
+                this.m_uiMap.Remove(p_uiPrefabName);
             }
 
             // UI 프리팹을 에셋 번들에서 가져와요.
