@@ -317,8 +317,10 @@ namespace VRMeeting.PDS.UI.Panel.VFB
 
         private void OnKeyboardInputChange(string inStr)
         {
+            editingMessage = inStr;
             addressBookEditChatNameDialogView.SetInputEditBoxText(inStr);
             addressBookEditChatNameDialogView.EnableInputEditBoxCursor();
+            CheckGroupName(inStr);
         }
 
         private void OnInputDirty(bool isDirty)
