@@ -282,6 +282,11 @@ namespace CommonComponent
         // ----------------------------------------------------
         public override TouchPadDirection GetTouchPadDirection(Hand handId)
         {
+            if (IsDisableInput || handId == Hand.LEFT && !macOSLeftControllerManager.InputEnabled || handId == Hand.RIGHT && !macOSRightControllerManager.InputEnabled)
+            {
+                return TouchPadDirection.NONE;
+            }
+
             float axis = ScrollAxisY;
             if (axis > 0)
             {
