@@ -345,6 +345,14 @@ namespace VRMeeting.Gizmo3D
             {
                 return;
             }
+            if (CommonComponent.Hand.LEFT == _hand && DraggingWay.None == leftHoveringBy)
+            {
+                leftHoveringBy = DraggingWay.Hand;
+            }
+            if (CommonComponent.Hand.RIGHT == _hand && DraggingWay.None == rightHoveringBy)
+            {
+                rightHoveringBy = DraggingWay.Hand;
+            }
             RegisterCommand(_hand);
             lastInputInfo = _inputInfo;
         }
