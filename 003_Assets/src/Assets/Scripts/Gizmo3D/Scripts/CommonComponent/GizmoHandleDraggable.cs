@@ -76,7 +76,7 @@ namespace VRMeeting.Gizmo3D
             tc.IsDraggingByPointer = true;
             tc.StartMove(dragHand);
             GetDragPos(out startGrabPos);
-            OnGrab.Invoke(tc);
+            OnGrab?.Invoke(tc);
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace VRMeeting.Gizmo3D
                 return;
             }
             tc.StopMove();
-            OnRelease.Invoke(tc);
+            OnRelease?.Invoke(tc);
         }
         /// <summary>
         /// Grabone.
