@@ -68,7 +68,7 @@ namespace VRMeeting
         bool isOnLeftHand = false;
         private void Awake()
         {
-            laserPenVfxPrefabs = Resources.Load<LaserPenVfxPrefabSettings>("LaserPen\\LaserPenVfxPrefabSettings");
+            laserPenVfxPrefabs = Resources.Load<LaserPenVfxPrefabSettings>("LaserPen/LaserPenVfxPrefabSettings");
         }
         private void OnEnable()
         {
