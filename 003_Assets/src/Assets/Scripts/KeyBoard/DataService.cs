@@ -37,7 +37,7 @@ public class DataService
 	/// <param name="phoneticSymbol">Phonetic symbol.</param>
 	public List<CHTData> CHTQueryResult(string phoneticSymbol){
         string param = phoneticSymbol + "%";
-        return _connection.Query<CHTData>("select * from BPMFBase where code like ? group by cnt order by cnt desc", param);
+        return _connection.Query<CHTData>("select * from BPMFBase where code like ? order by cnt desc", param);
 	}
 	/// <summary>
 	/// Use CHSQuery to get query result
