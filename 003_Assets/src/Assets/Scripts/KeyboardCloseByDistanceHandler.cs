@@ -59,7 +59,7 @@ public class KeyboardCloseByDistanceHandler : MonoBehaviour
         {
             return;
         }
-        if (inEvent.DragGo.GetInstanceID() == ManagerComponent<MultiLanguageKeyboardManager>.Instance.GetCurrentKeyboardID())
+        if (inEvent.DragGo.GetInstanceID() != ManagerComponent<MultiLanguageKeyboardManager>.Instance.GetCurrentKeyboardID())
         {
             return;
         }
