@@ -61,6 +61,8 @@ namespace CommonComponent.LogManager
         private void Awake()
         {
             mainThread = Thread.CurrentThread;
+            uploadCoroutine = UploadCoroutine();
+            StartCoroutine(uploadCoroutine);
         }
 #endregion
 
