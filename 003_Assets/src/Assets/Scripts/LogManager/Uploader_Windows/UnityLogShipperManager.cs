@@ -400,6 +400,7 @@ namespace CommonComponent.LogManager
                 catch (Exception e)
                 {
                     Debug.LogError("[UnityLogShipperManager][ZipFile] Failed to zip folder: " + e.Message);
+                    zippedFilePath = "";
                 }
             }
             else
@@ -461,6 +462,7 @@ namespace CommonComponent.LogManager
                 catch (Exception e)
                 {
                     Debug.LogError("[UnityLogShipperManager][ZipFile] Failed to zip file: " + e.Message);
+                    zippedFilePath = "";
                 }
             }
 
