@@ -391,6 +391,8 @@ namespace VRMeeting.Menu
             {
                 Debug.Log("[CommonConfirmMessageMenuCheckBoxController][OnCancelButtonClicked] Save dialog setting to server. Dialog id: " +
                     confirmMessageMenuModel.DialogId + ", option: DialogOptionCancel");
+                VRMeetingDialogManager.instance.SaveDontShowAgain(confirmMessageMenuModel.DialogId,
+                    confirmMessageMenuModel.IsChcekBoxChecked, "DialogOptionCancel", null);
             }
 
             // Callback CancelButtonClicked
@@ -526,17 +528,21 @@ namespace VRMeeting.Menu
         {
             originControllerRenderQueues.Clear();
             Renderer[] renderers;
+            Renderer[] leftRenderers = null;
             if (VRSystem.instance.LeftControllerManager.ControllerObj != null)
             {
-                renderers = VRSystem.instance.LeftControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
-                StoreOriginalRenderQueue(renderers, originControllerRenderQueues);
-                UpdateRenderQueue(renderers, ForegroundRenderQueue);
+                leftRenderers = VRSystem.instance.LeftControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
+                StoreOriginalRenderQueue(leftRenderers, originControllerRenderQueues);
             }
             if (VRSystem.instance.RightControllerManager.ControllerObj != null)
             {
                 renderers = VRSystem.instance.RightControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
                 StoreOriginalRenderQueue(renderers, originControllerRenderQueues);
                 UpdateRenderQueue(renderers, ForegroundRenderQueue);
+            }
+            if (leftRenderers != null)
+            {
+                UpdateRenderQueue(leftRenderers, ForegroundRenderQueue);
             }
         }
 
