@@ -10,6 +10,10 @@ namespace VRMeeting.Minimap
         [SerializeField] GameObject portalVisPrefab;
 
         private Camera minimapCamera;
+
+        // Clip planes of the camera when all floors are shown
+        private float defaultNearClipPlane;
+        private float defaultFarClipPlane;
         
         private MinimapFloorData minimapFloorData;
         
@@ -75,6 +79,11 @@ namespace VRMeeting.Minimap
                 minimapCamera.farClipPlane = minimapCamera.transform.position.y - minimapFloorData.Floors[visualizeFloor].MinY;
 
             }
+            else
+            {
+                minimapCamera.nearClipPlane = defaultNearClipPlane;
+                minimapCamera.farClipPlane = defaultFarClipPlane;
+            }
 
             preVisualizeFloor = visualizeFloor;
         }
@@ -111,6 +120,8 @@ namespace VRMeeting.Minimap
             minimapCamera.clearFlags = CameraClearFlags.SolidColor;
             minimapCamera.backgroundColor = new Color(19f / 255f, 27f / 255f, 38f / 255f);
             minimapCamera.stereoTargetEye = StereoTargetEyeMask.None;
+            defaultNearClipPlane = minimapCamera.nearClipPlane;
+            defaultFarClipPlane = minimapCamera.farClipPlane;
 
             minimapCameraGo.AddComponent<MinimapCameraPostProcessing>();
         }
