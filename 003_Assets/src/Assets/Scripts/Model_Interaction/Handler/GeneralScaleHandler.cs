@@ -71,7 +71,9 @@ namespace ModelInteraction
 
         private void UpdateScale(float deltaVal)
         {
-            currentInteractionObject.transform.localScale += Vector3.one * deltaVal;
+            Vector3 newScale = currentInteractionObject.transform.localScale + Vector3.one * deltaVal;
+            if (deltaVal < 0 && (newScale.x <= 0 || newScale.y <= 0 || newScale.z <= 0)) return;
+            currentInteractionObject.transform.localScale = newScale;
         }
 
         protected override void CreateInteractionPlane()
