@@ -348,7 +348,7 @@ namespace VRMeeting.Menu
 
             if (hitTargetCount > 0)
             {
-                RaycastHit nearestHit = GetNearestHits(inOrigPoint, raycastHits);
+                RaycastHit nearestHit = GetNearestHits(inOrigPoint, raycastHits.Take(hitTargetCount).ToArray());
 
                 outHitPoint = nearestHit.point;
 
