@@ -1079,7 +1079,11 @@ namespace CommonComponent
 
                 foreach (System.Collections.DictionaryEntry entry in propertiesThatChanged)
                 {
-                    properties.Add((string)entry.Key, entry.Value);
+                    string key = entry.Key as string;
+                    if (key != null)
+                    {
+                        properties.Add(key, entry.Value);
+                    }
                 }
 
                 Callback(NetworkCallbackId.ON_ROOM_PROPERTY_CHANGED, (object)properties);
