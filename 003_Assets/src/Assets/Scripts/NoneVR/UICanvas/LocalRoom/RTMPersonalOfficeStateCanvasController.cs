@@ -88,6 +88,8 @@ namespace VRMeeting.NoneVR.UICanvas
         private void OnDisable()
         {
             EventBus.StopListeningEvent<ReturnOfficeRTMGhostHandlerEvent>(OnReturnOfficeRTMGhostHandlerEvent);
+            UnsubscribeRtmHandler();
+            rtmHandler = null;
 
             if (checkRTMCoroutine != null)
             {
@@ -166,12 +168,26 @@ namespace VRMeeting.NoneVR.UICanvas
         private void OnReturnOfficeRTMGhostHandlerEvent(ReturnOfficeRTMGhostHandlerEvent theEvent)
         {
             Debug.Log("[RTMPersonalOfficeStateCanvasController::OnReturnOfficeRTMGhostHandlerEvent]");
+            UnsubscribeRtmHandler();
             rtmHandler = theEvent.rtmHandler;
             rtmHandler.PropertyChanged += OnPropertyChanged;
             rtmHandler.OnJoinedChannelSuccess += OnJoinChannelSuccess;
             rtmHandler.OnJoinedChannelFail += OnJoinChannelFail;
             rtmHandler.OnOwnerAccepted += OnOwnerAccepted;
             rtmHandler.OnOwnerCanceledOrFail += OnOwnerCanceled;
+        }
+
+        private void UnsubscribeRtmHandler()
+        {
+            if (rtmHandler == null)
+            {
+                return;
+            }
+            rtmHandler.PropertyChanged -= OnPropertyChanged;
+            rtmHandler.OnJoinedChannelSuccess -= OnJoinChannelSuccess;
+            rtmHandler.OnJoinedChannelFail -= OnJoinChannelFail;
+            rtmHandler.OnOwnerAccepted -= OnOwnerAccepted;
+            rtmHandler.OnOwnerCanceledOrFail -= OnOwnerCanceled;
         }
 
         void OnPropertyChanged(object sender, PropertyChangedEventArgs evt)
