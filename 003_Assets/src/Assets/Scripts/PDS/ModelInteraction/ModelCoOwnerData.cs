@@ -10,7 +10,7 @@ namespace VRMeeting.ModelInteraction
             if (string.IsNullOrEmpty(inCoOwnerId))
                 return false;
 
-            return coOwnerIds.Contains(inCoOwnerId);
+            return Array.IndexOf(coOwnerIds.Split(','), inCoOwnerId) >= 0;
         }
 
 
