@@ -240,7 +240,7 @@ namespace VRMeeting.PDS
             Debug.Log("[PDSStackUiDevice][CreateContentWindows] isFirstTimeGetWindowData : " + isFirstTimeGetWindowData);
 
             string tempUiTypeOpenedWithNewGuid = "";
-            for (int i = 0; i < inData.contentWindows.Length; i++)
+            for (int i = 0; null != inData.contentWindows && i < inData.contentWindows.Length; i++)
             {
                 if (null != inData.contentWindows[i])
                 {
