@@ -2692,12 +2692,13 @@ namespace VRMeeting.PDS.UI.ContentWindow
 
             if (null != rootWebView)
             {
-                while (rootWebView.HasPopup())
+                SelteRen.WebView popupParentWebView = rootWebView;
+                while (null != popupParentWebView && popupParentWebView.HasPopup())
                 {
                     SelteRen.INewWebViewUISpawner tempNewBrowserUISpawner = null;
-                    if (null != rootWebView)
+                    if (null != popupParentWebView)
                     {
-                        tempNewBrowserUISpawner = rootWebView.GetNewBrowserUISpawner();
+                        tempNewBrowserUISpawner = popupParentWebView.GetNewBrowserUISpawner();
                     }
 
                     if (null != tempNewBrowserUISpawner)
@@ -2707,10 +2708,12 @@ namespace VRMeeting.PDS.UI.ContentWindow
                         {
                             tempWebView.SetMeshLayer(customWebViewLayer);
                         }
+                        popupParentWebView = tempWebView;
                     }
                     else
                     {
                         Debug.LogError("[PDSContentWindowWebPageMenuController][SetWebMeshLayer] tempNewBrowserUISpawner is null");
+                        break;
                     }
                 }
             }
@@ -2723,11 +2726,12 @@ namespace VRMeeting.PDS.UI.ContentWindow
             rootActionsController.SetColliderLayer(customWebViewColliderLayer);
             if (null != rootWebView)
             {
-                while (rootWebView.HasPopup())
+                SelteRen.WebView popupParentWebView = rootWebView;
+                while (null != popupParentWebView && popupParentWebView.HasPopup())
                 {
-                    if (null != rootWebView && null != rootWebView.GetNewBrowserUISpawner())
+                    if (null != popupParentWebView && null != popupParentWebView.GetNewBrowserUISpawner())
                     {
-                        SelteRen.WebView tempWebView = rootWebView.GetNewBrowserUISpawner().GetFirstChildWebView();
+                        SelteRen.WebView tempWebView = popupParentWebView.GetNewBrowserUISpawner().GetFirstChildWebView();
                         if (null != tempWebView)
                         {
                             SelteRen.WebViewActionsController tempRootActionsController = tempWebView.GetComponent<SelteRen.WebViewActionsController>();
@@ -2736,6 +2740,11 @@ namespace VRMeeting.PDS.UI.ContentWindow
                                 tempRootActionsController.SetColliderLayer(customWebViewColliderLayer);
                             }
                         }
+                        popupParentWebView = tempWebView;
+                    }
+                    else
+                    {
+                        break;
                     }
                 }
             }
@@ -3082,17 +3091,18 @@ namespace VRMeeting.PDS.UI.ContentWindow
             SetWebViewVolumeToZero(rootWebView);
             rootWebView.SetUrl(SelteRen.WebView.blankURL, true);
             rootWebView.Pause();
-            while (rootWebView.HasPopup())
+            SelteRen.WebView popupParentWebView = rootWebView;
+            while (null != popupParentWebView && popupParentWebView.HasPopup())
             {
-                if (null == rootWebView)
+                if (null == popupParentWebView)
                 {
                     break;
                 }
 
                 SelteRen.INewWebViewUISpawner tempNewBrowserUISpawner = null;
-                if (null != rootWebView)
+                if (null != popupParentWebView)
                 {
-                    tempNewBrowserUISpawner = rootWebView.GetNewBrowserUISpawner();
+                    tempNewBrowserUISpawner = popupParentWebView.GetNewBrowserUISpawner();
                 }
 
                 if (null != tempNewBrowserUISpawner)
@@ -3104,6 +3114,11 @@ namespace VRMeeting.PDS.UI.ContentWindow
                         tempWebView.SetUrl(SelteRen.WebView.blankURL, true);
                         tempWebView.Pause();
                     }
+                    popupParentWebView = tempWebView;
+                }
+                else
+                {
+                    break;
                 }
             }
         }
@@ -3122,20 +3137,26 @@ namespace VRMeeting.PDS.UI.ContentWindow
             }
 
             ResumeWebViewAndSetUrlWhenInitilaized(rootWebView, true);
-            while (rootWebView.HasPopup())
+            SelteRen.WebView popupParentWebView = rootWebView;
+            while (null != popupParentWebView && popupParentWebView.HasPopup())
             {
-                if (null == rootWebView)
+                if (null == popupParentWebView)
                 {
                     break;
                 }
 
-                if (rootWebView.GetNewBrowserUISpawner() != null)
+                if (popupParentWebView.GetNewBrowserUISpawner() != null)
                 {
-                    SelteRen.WebView tempWebView = rootWebView.GetNewBrowserUISpawner().GetFirstChildWebView();
+                    SelteRen.WebView tempWebView = popupParentWebView.GetNewBrowserUISpawner().GetFirstChildWebView();
                     if (tempWebView != null)
                     {
                         ResumeWebViewAndSetUrlWhenInitilaized(tempWebView);
                     }
+                    popupParentWebView = tempWebView;
+                }
+                else
+                {
+                    break;
                 }
             }
         }
