@@ -246,6 +246,11 @@ namespace VRMeeting.PDS.UI
             Debug.Log($"[{TAG}::OnStopTeleporting] dragMode: {dragMode} draggingHand: {draggingHand}");
             if (dragMode == DragMode.Idle)
             {
+                if (isTeleporting)
+                {
+                    targetTransform.SetParent(null);
+                    isTeleporting = false;
+                }
                 return;
             }
             StartCoroutine(DelayToStartDrag());
@@ -350,6 +355,13 @@ namespace VRMeeting.PDS.UI
                 if (isEnable)
                 {
                     StartCoroutine(DelaySetColliderEnable(true));
+                }
+                else
+                {
+                    foreach (Collider c in statusBarColliderList)
+                    {
+                        c.enabled = true;
+                    }
                 }
                 EventBus.TriggerEvent(new PDSEndDragUiEvent(inHand));
                 EventBus.TriggerEvent(new UiStopDragEvent(targetTransform.gameObject, inHand));
