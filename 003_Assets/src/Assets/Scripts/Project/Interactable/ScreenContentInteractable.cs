@@ -480,12 +480,12 @@ namespace VRMeeting
 
         private void Awake()
         {
-            if(IsControllerPAC() && (screenContentImpl is WebviewScreenContentImpl || screenContentImpl is PDSSettingsMenuScreenContentImpl))
+            if(screenContentImpl is WebviewScreenContentImpl || screenContentImpl is PDSSettingsMenuScreenContentImpl)
             {
                 BuildPACCommand(Hand.RIGHT);
                 BuildPACCommand(Hand.LEFT);
             }
-            else
+
             {
                 BuildCommand(Hand.RIGHT);
                 BuildCommand(Hand.LEFT);
