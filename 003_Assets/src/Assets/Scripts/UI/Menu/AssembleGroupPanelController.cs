@@ -205,7 +205,7 @@ namespace VRMeeting.AssembleGroup.UI
                 bool isMatched = false;
                 foreach (User user in onlineUserArr)
                 {
-                    if (user.Profile.Id == pair.Key)
+                    if (user != null && user.Profile.Id == pair.Key)
                     {
                         isMatched = true;
                         break;
