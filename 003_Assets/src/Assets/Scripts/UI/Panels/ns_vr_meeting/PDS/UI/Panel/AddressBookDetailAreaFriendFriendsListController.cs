@@ -152,7 +152,7 @@ namespace VRMeeting.PDS.UI.Panel
                 }
 
                 int aUserIdx = 0;
-                foreach (var aFriend in sUserFriends)
+                foreach (var aFriend in userFriends)
                 {
                     this.generateAUserFriendMutualItemCoroutine = this.DoGenerateAUserFriendMutualItemCoroutine(aFriend, mutualCounts[aUserIdx], null);
                     aUserIdx++;
