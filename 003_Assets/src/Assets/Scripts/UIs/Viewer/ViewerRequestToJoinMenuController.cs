@@ -45,6 +45,7 @@ namespace VRMeeting.NoneVR
         {
             Debug.Log($"[ViewerRequestToJoinMenuController][ShowMenu] Show request for {SyncStringUtils.GetHideString(userId, 3)} {SyncStringUtils.GetHideString(userName, 3)}");
             this.userId = userId;
+            requestUser = new User(new UserProfile(userId, userName), new UserAvatarInfo());
 
             menuView.SetUserName(userName);
             SetGameObjectActive(gameObject, true);
