@@ -54,6 +54,10 @@ namespace VRAvatarDevelop.Wolf3D
         public void OnDisable()
         {
             EventBus.StopListeningEvent<AvatarBodyCombineEvent>(OnRequestBodyCombine);
+        }
+
+        private void OnDestroy()
+        {
             combiner?.Release();
         }
 
