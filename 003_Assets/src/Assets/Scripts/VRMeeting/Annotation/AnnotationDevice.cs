@@ -900,7 +900,7 @@ namespace VRMeeting.Annotation
 
                 if (null != annotationPdsRecordingHint)
                 {
-                    GameObject.Destroy(annotationPdsRecordingHint);
+                    GameObject.Destroy(annotationPdsRecordingHint.gameObject);
                     annotationPdsRecordingHint = null;
                 }
 
@@ -1669,7 +1669,7 @@ namespace VRMeeting.Annotation
                 VRMeetingDataManager.instance.SessionData.CurrentFileRoomData != null)
             {
                 Debug.Log("[AnnotationDevice][GetAnnotationDataFromServer]");
-                getAnnotationDataExtraCb = inCb;
+                getAnnotationDataExtraCb += inCb;
 
                 VrMeetingWebServiceHelperForAnnotation tempWebRequestHelper = new VrMeetingWebServiceHelperForAnnotation();
 
