@@ -88,7 +88,7 @@ namespace VRMeeting
 
         public void OnChangeLocalization(System.Action reloadCompleteCallback)
         {
-            StartCoroutine(loaderPolicy.OnChangeLocalizationCoroutine(reloadCompleteCallback));
+            StartCoroutine(LoaderPolicy.OnChangeLocalizationCoroutine(reloadCompleteCallback));
         }
 
         public void UnloadInMeetingAudio()
