@@ -148,7 +148,7 @@ namespace VRMeeting
                     string audioComponentAssetPrefabName = audioObject.audioComponentAssetPrefabName;
                     if (audioObject.localized)
                     {
-                        audioComponentAssetPrefabName += "-" + SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode;
+                        audioComponentAssetPrefabName += "-" + GetSupportedLanguageCode(SmartLocalization.LanguageManager.Instance.CurrentlyLoadedCulture.languageCode);
                     }
 
                     if (assetBundle != null)
@@ -156,13 +156,14 @@ namespace VRMeeting
                         GameObject loadedAudioComponentsPrefab = assetBundle.LoadAsset<GameObject>(audioComponentAssetPrefabName);
 
                         audioComponetsGo = UnityEngine.Object.Instantiate(loadedAudioComponentsPrefab);
+
+                        assetBundle.Unload(false);
                     }
                     else
                     {
                         Debug.LogError("[VRMeetingAudioLoaderPolicy::LoadAudioSourceCoroutine] Load audio asset bundle fail: " + type.ToString());
+                        yield break;
                     }
-
-                    assetBundle.Unload(false);
                 }
 
                 UnityEngine.Object.DontDestroyOnLoad(audioComponetsGo);
