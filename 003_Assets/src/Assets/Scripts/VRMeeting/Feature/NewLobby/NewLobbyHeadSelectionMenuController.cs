@@ -136,7 +136,7 @@ namespace VRMeeting.NewLobby
         public void AddCustomAvatar(VRAvatar.AvatarData.VRAvatarData avatarData, bool isEditable)
         {
             var cellSize = menuView.GetCellSize();
-            var avatarIdx = this.avatarIconControllerList.Count + customHeadIconDataList.Count;
+            var avatarIdx = avatarDataArray.Length + customHeadIconDataList.Count;
 
             GameObject iconItem = GameObject.Instantiate(iconItemPrefab, iconItemRoot);
             iconItem.transform.localScale = Vector3.one;
