@@ -208,7 +208,7 @@ namespace VRMeeting.ViverseHome.Tutorial
                 //update hint rotation
                 if (Hint != null && Hint.activeSelf)
                 {
-                    Hint.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+                    Hint.transform.localRotation = Quaternion.identity;
                 }
             }
             else
@@ -822,6 +822,7 @@ namespace VRMeeting.ViverseHome.Tutorial
             TutorialPersonalOffice.SetActive(false);
             TutorialSyncButton.SetActive(false);
             TutorialSyncMenu.SetActive(false);
+            TutorialAddressBook.SetActive(false);
             TutorialCloseSyncMenu.SetActive(false);
             TutorialHandTrackingTeleportStart.SetActive(false);
             TutorialTurn.SetActive(false);
