@@ -58,7 +58,7 @@ namespace VRMeeting
             if (resourcePrefabs[prefabName] == null)
             {
                 Debug.Log("[WebViewUIResourceManager::GetPrefabCoroutine] LoadAsync");
-                ResourceRequest request = Resources.LoadAsync("WebBrowser\\" + prefabName);
+                ResourceRequest request = Resources.LoadAsync("WebBrowser/" + prefabName);
                 while (!request.isDone)
                 {
                     Debug.Log(string.Format("[WebViewUIResourceManager::GetPrefabCoroutine] LoadAsync progress: {0}", request.progress));
