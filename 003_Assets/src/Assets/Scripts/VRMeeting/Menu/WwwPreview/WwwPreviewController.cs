@@ -299,7 +299,7 @@ namespace VRMeeting.Menu
         {
             bool bResult = false;
 
-            if (nowCastShareBookmarkData != null)
+            if (nowCastShareBookmarkData != null && nowShareBookmarkData != null)
             {
                 bResult = nowCastShareBookmarkData.Url.Equals(nowShareBookmarkData.Url);
             }
