@@ -744,6 +744,8 @@ namespace VRMeeting.PDS.UI.Panel
                 {
                     Debug.LogError("[AddressBookGroupListController][OnGroupNamingOkButtonPress] Fail. GroupName: " + SyncStringUtils.GetHideString(targetGroupName, 3));
                     Debug.LogError("[AddressBookGroupListController][OnGroupNamingOkButtonPress] Fail : " + errorResponse.errorType + ", " + errorResponse.Code + ", " + errorResponse.Msg);
+                    addressBookDetailAreaView.EnableEmptyGroupUI();
+                    UpdateGroupList();
                 });          
         }
 
@@ -1213,6 +1215,8 @@ namespace VRMeeting.PDS.UI.Panel
                 void OnSearchFriendGroupFail(FriendGraphSession session, long requestTime, ErrorResponse errorResponse)
                 {
                     Debug.LogError("[AddressBookGroupListController][SearchGroups][OnSearchFriendGroupFail]  Msg=" + errorResponse.Msg);
+                    currentSearchKeyword = "";
+                    addressBookGroupListView.EnableGroupListUI();
                 }
             }
         }
