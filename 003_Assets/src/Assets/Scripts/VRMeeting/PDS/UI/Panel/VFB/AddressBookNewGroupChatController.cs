@@ -217,6 +217,8 @@ namespace VRMeeting.PDS.UI.Panel.VFB
                                 Debug.Log(string.Format("[AddressBookNewGroupChatController][OnGetGroupChatAllMembersComplete] Does not get the chat members. It has {0}", theChat.Member.Total));
                                 List<IBusinessUser> tempOrgMembers = new List<IBusinessUser>();
                                 tempOrgMembers.AddRange(theChat.Member.Data);
+                                storedGroupOriginalMembers.Clear();
+                                storedGroupOriginalMembers.AddRange(tempOrgMembers);
                                 this.ShowEditOrgMembersList(members, tempOrgMembers);
                             }
                             else
