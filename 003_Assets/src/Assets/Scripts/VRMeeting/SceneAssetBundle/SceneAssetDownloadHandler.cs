@@ -153,7 +153,7 @@ namespace VRMeeting.sceneAssetBundle
                             InvokeResult(false, "CustomToolScene abS3KeyMac is null or empty");
                             return;
                         }
-                        if (tempConfigData.assetBundleInfoForMac[0] == null)
+                        if (tempConfigData.assetBundleInfoForMac == null || !System.Linq.Enumerable.Any(tempConfigData.assetBundleInfoForMac) || tempConfigData.assetBundleInfoForMac[0] == null)
                         {
                             InvokeResult(false, "CustomToolScene assetBundleInfoForMac[0] is null");
                             return;
@@ -173,7 +173,7 @@ namespace VRMeeting.sceneAssetBundle
                             InvokeResult(false, "CustomToolScene abS3KeyIos is null or empty");
                             return;
                         }
-                        if (tempConfigData.assetBundleInfoForIos[0] == null)
+                        if (tempConfigData.assetBundleInfoForIos == null || !System.Linq.Enumerable.Any(tempConfigData.assetBundleInfoForIos) || tempConfigData.assetBundleInfoForIos[0] == null)
                         {
                             InvokeResult(false, "CustomToolScene assetBundleInfoForIos[0] is null");
                             return;
@@ -195,7 +195,7 @@ namespace VRMeeting.sceneAssetBundle
                             InvokeResult(false, "CustomToolScene abS3KeyAndroid is null or empty");
                             return;
                         }
-                        if (tempConfigData.assetBundleInfoForAndroid[0] == null)
+                        if (tempConfigData.assetBundleInfoForAndroid == null || !System.Linq.Enumerable.Any(tempConfigData.assetBundleInfoForAndroid) || tempConfigData.assetBundleInfoForAndroid[0] == null)
                         {
                             InvokeResult(false, "CustomToolScene assetBundleInfoForAndroid[0] is null");
                             return;
@@ -215,7 +215,7 @@ namespace VRMeeting.sceneAssetBundle
                             InvokeResult(false, "CustomToolScene abS3KeyPc is null or empty");
                             return;
                         }
-                        if (tempConfigData.assetBundleInfoForPc[0] == null)
+                        if (tempConfigData.assetBundleInfoForPc == null || !System.Linq.Enumerable.Any(tempConfigData.assetBundleInfoForPc) || tempConfigData.assetBundleInfoForPc[0] == null)
                         {
                             InvokeResult(false, "CustomToolScene assetBundleInfoForPc[0] is null");
                             return;
@@ -287,6 +287,11 @@ namespace VRMeeting.sceneAssetBundle
             }
             if (tempData != null)
             {
+                if (tempData.Urls == null || !System.Linq.Enumerable.Any(tempData.Urls))
+                {
+                    InvokeResult(false, "Get URL fail");
+                    return;
+                }
                 string sceneKey = tempData.Urls[0].Key;
                 string sceneUrl = tempData.Urls[0].Url;
                 Debug.Log("[VRMeetingScenesAssetBundleManager]:[OnRetrieveUrlByS3KeyRequestComplete]: SceneKey: " + sceneKey);
