@@ -65,6 +65,14 @@ namespace Program.Tests
             tool.GetComponentInChildren<VRMeeting.ScreenCapture.ScreenCaptureView>(true).CaptureBtn.OnPressedUpEvent.Invoke();
             session.RunUntil(() => taken != null, "no picture taken");
             Assert.Equal((1920, 1080), (taken.width, taken.height));
+            // 4K picked in the tool's menu: the next picture is taken at 4K
+            var view = tool.GetComponentInChildren<VRMeeting.ScreenCapture.ScreenCaptureView>(true);
+            view.SetResolution4KBtn.OnPressedUpEvent.Invoke();
+            EngineHost.RunFrames(120);
+            taken = null;
+            view.CaptureBtn.OnPressedUpEvent.Invoke();
+            session.RunUntil(() => taken != null, "no second picture taken");
+            Assert.Equal((3840, 2160), (taken.width, taken.height));
 
             var bob = AppSession.OtherPlayerJoins("bob-id", "Bob");
             RoomCommunicationTests.FromPlayer(bob, VRMeeting.Multiplayer.VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlLockSnapshot,

@@ -156,6 +156,12 @@ namespace VRMeeting.ScreenCapture
 
         public void Capture()
         {
+            // Recreate render target when the requested size has changed
+            if (camRT != null && (camRT.width != renderTextureWidth || camRT.height != renderTextureHeight))
+            {
+                GameObject.Destroy(camRT);
+                camRT = null;
+            }
             // Create render target if not exists
             if (camRT == null)
             {
