@@ -116,7 +116,7 @@ namespace VRMeeting
         //*** Add speaker to speakingUser list ***
         private void OnOtherPlayerStartedSpeaking(VoiceChatOtherPlayerStartedSpeakingEvent theEvent)
         {
-            if (!otherUserVolumeStatistic)
+            if (!otherUserVolumeStatistic && !audioListenerVolumeStatistic)
             {
                 return;
             }
@@ -133,7 +133,7 @@ namespace VRMeeting
 
         private void OnOtherPlayerStoppedSpeaking(VoiceChatOtherPlayerStoppedSpeakingEvent theEvent)
         {
-            if (!otherUserVolumeStatistic)
+            if (!otherUserVolumeStatistic && !audioListenerVolumeStatistic)
             {
                 return;
             }
@@ -146,7 +146,7 @@ namespace VRMeeting
 
         private void OnOtherPlayerLeftVoiceChatSession(VoiceChatOtherPlayerLeftSessionEvent theEvent)
         {
-            if (!otherUserVolumeStatistic)
+            if (!otherUserVolumeStatistic && !audioListenerVolumeStatistic)
             {
                 return;
             }
