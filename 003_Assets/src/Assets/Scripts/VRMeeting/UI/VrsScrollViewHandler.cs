@@ -154,10 +154,8 @@ namespace VRMeeting.UI
 
         void OnDisable()
         {
-            UnregisterScrollCommand(Hand.RIGHT);
-            UnregisterScrollCommand(Hand.LEFT);
-            UnregisterPacCommand(Hand.RIGHT);
-            UnregisterPacCommand(Hand.LEFT);
+            UnregisterAllCommand(Hand.RIGHT);
+            UnregisterAllCommand(Hand.LEFT);
             OnStopDragScroll();
         }
 
@@ -432,7 +430,7 @@ namespace VRMeeting.UI
 
                 else if (currentPoint.y < 0)
                 {
-                    scrollRect.content.anchoredPosition -= Vector2.down * pacTouchPadMovepeed * Time.deltaTime * (currentPoint.y / 0.1f);
+                    scrollRect.content.anchoredPosition -= Vector2.up * pacTouchPadMovepeed * Time.deltaTime * (currentPoint.y / 0.1f);
                 }
             }
             else
@@ -444,7 +442,7 @@ namespace VRMeeting.UI
 
                 else if (currentPoint.x < 0)
                 {
-                    scrollRect.content.anchoredPosition -= Vector2.left * pacTouchPadMovepeed * Time.deltaTime * (currentPoint.x / 0.1f);
+                    scrollRect.content.anchoredPosition -= Vector2.right * pacTouchPadMovepeed * Time.deltaTime * (currentPoint.x / 0.1f);
                 }
             }
         }
