@@ -311,6 +311,10 @@ namespace VRMeeting
                 ControllerModel oldModel = GetUserControllerModel(isRight);
                 if (oldModel != null)
                 {
+                    oldModel.onDestroy.RemoveListener(OnControllerModelDestroy);
+                    if (cm.coroutineCheckControllerBatteryStatus != null)
+                        StopCoroutine(cm.coroutineCheckControllerBatteryStatus);
+                    cm.coroutineCheckControllerBatteryStatus = null;
                     Destroy(oldModel.gameObject);
                 }
 
@@ -418,7 +422,7 @@ namespace VRMeeting
 
         public bool SwitchModelMode(ControllerModel.Mode mode, bool isOn)
         {
-            return (SwitchModelModeStatus(true, mode, isOn) && SwitchModelModeStatus(false, mode, isOn));
+            return (SwitchModelModeStatus(true, mode, isOn) & SwitchModelModeStatus(false, mode, isOn));
         }
 
         private void OnControllerModelStartComplete(bool isRight)
