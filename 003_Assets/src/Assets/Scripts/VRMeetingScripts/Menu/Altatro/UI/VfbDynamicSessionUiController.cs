@@ -507,7 +507,7 @@ namespace VRMeeting.Altatro.VFB.UI {
                           "with end date");
                 // Get day diff
                 TimeSpan tempDiff =
-                    selectedTimeAndSpaceData.MultiDaySelectedEndDate - originalMultiDaySelectedDate;
+                    selectedTimeAndSpaceData.MultiDaySelectedEndDate.Date - originalMultiDaySelectedDate.Date;
                 selectedTimeAndSpaceData.MultiDaySelectedEndDate =
                     selectedTimeAndSpaceData.MultiDaySelectedDate.AddDays(tempDiff.Days);
 
