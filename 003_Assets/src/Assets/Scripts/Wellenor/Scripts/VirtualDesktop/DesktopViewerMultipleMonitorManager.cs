@@ -172,7 +172,7 @@ public class DesktopViewerMultipleMonitorManager : MonoBehaviour
 
 	public bool IsSharing()
 	{
-		return string.IsNullOrEmpty(presenterId);
+		return !string.IsNullOrEmpty(presenterId);
 	}
 	
 	public void SharedDesktopViewer()
