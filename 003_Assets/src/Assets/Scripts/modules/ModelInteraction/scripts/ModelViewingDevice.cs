@@ -428,6 +428,10 @@ namespace VRMeeting.Menu
                     targetSharedModel.AssignRawModel(pooldata.modelMetadata, pooldata.rawModel);
                     targetSharedModel.RemoveDownloader();
                 }
+                else
+                {
+                    pooldata.Destroy();
+                }
                 modelPoolDataList.Remove(pooldata);
                 UnityEngine.Debug.Log("[ModelViewingDevice][ModelPool][GetFromPool][Leave] targetSharedModel: " + targetSharedModel + " poolDataUpToDate: " + poolDataUpToDate + " pool count: " + modelPoolDataList.Count);
                 return poolDataUpToDate;
