@@ -2,6 +2,7 @@ using System;
 using CommonComponent;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
@@ -503,7 +504,7 @@ namespace VRMeeting.NoneVR
         {
             if (ids != null)
             {
-                if (currentCastingPresenterIdList.Count != ids.Length)
+                if (!currentCastingPresenterIdList.SequenceEqual(ids))
                 {
                     currentCastingPresenterIdList.Clear();
                     for (int i = 0; i < ids.Length; i++)
@@ -544,7 +545,7 @@ namespace VRMeeting.NoneVR
         {
             if (ids != null)
             {
-                if (currentModelOwnerIdList.Count != ids.Length)
+                if (!currentModelOwnerIdList.SequenceEqual(ids))
                 {
                     currentModelOwnerIdList.Clear();
                     for (int i = 0; i < ids.Length; i++)
