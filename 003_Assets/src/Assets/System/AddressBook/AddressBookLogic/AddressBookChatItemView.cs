@@ -266,12 +266,12 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             Debug.Log($"[AddressBookChatItemView][SetLastMessageTime] the note create time:{chatNote.CreateTime}");
             string timeString = "Unknown";
 
-            if (DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).Date.Year == DateTime.Now.Year)
+            if (DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).LocalDateTime.Year == DateTime.Now.Year || DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).LocalDateTime.Date == DateTime.Today.AddDays(-1))
             {
-                if (DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).Date.DayOfYear != DateTime.Now.DayOfYear)
+                if (DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).LocalDateTime.Date != DateTime.Today)
                 {
                     //Show Yesterday
-                    if (DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).Date.DayOfYear + 1 == DateTime.Now.DayOfYear)
+                    if (DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).LocalDateTime.Date == DateTime.Today.AddDays(-1))
                     {
                         //This Lined couldn't be put in the Write because SmartLocalization.LanguageManager.Instance.GetTextValue is not working in a thread,
                         //and async function cannot return referenced object like UnityEngine.GameObject
@@ -279,7 +279,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
                     }
                     else
                     {
-                        timeString = (DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).Date).ToString().Substring(0, 5);
+                        timeString = DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).LocalDateTime.ToString("MM/dd");
                     }
                 }
                 else
@@ -289,7 +289,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             }
             else
             {
-                timeString = (DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).UtcDateTime.ToLocalTime()).ToString("hh:mm tt");
+                timeString = DateTimeOffset.FromUnixTimeMilliseconds(chatNote.CreateTime).LocalDateTime.ToString("yyyy/MM/dd");
             }
             SetText(messageTimeText, timeString);
         }
@@ -312,7 +312,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
                     }
                     else
                     {
-                        timeString = (DateTimeOffset.FromUnixTimeMilliseconds(updatedTime).Date).ToString().Substring(0, 5);
+                        timeString = DateTimeOffset.FromUnixTimeMilliseconds(updatedTime).LocalDateTime.ToString("MM/dd");
                     }
                 }
                 else
@@ -322,7 +322,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             }
             else
             {
-                timeString = (DateTimeOffset.FromUnixTimeMilliseconds(updatedTime).UtcDateTime.ToLocalTime()).ToString("hh:mm tt");
+                timeString = DateTimeOffset.FromUnixTimeMilliseconds(updatedTime).LocalDateTime.ToString("yyyy/MM/dd");
             }
             SetText(messageTimeText, timeString);
         }
