@@ -525,6 +525,7 @@ namespace VRMeeting.PDS.UI.Panel
                 return;
             }
             string targetNoteIri = GetCurrentLatestNoteIri(currentChat.TargetIri);
+            string requestChatIri = currentChat.TargetIri;
             Debug.Log("[AddressBookDetailAreaRsrChatController][GetNotesBeforeLatestNote] targetNote:" + targetNoteIri);
             Debug.Log("[AddressBookDetailAreaRsrChatController][GetNotesBeforeLatestNote] StopListenRecyclingStateChange ++ STOP");
             addressBookDetailAreaView.GetRsrRecycleScrollRect().StopListenRecyclingStateChange();
@@ -556,8 +557,11 @@ namespace VRMeeting.PDS.UI.Panel
                         if (response.Data.Count > 0)
                         {
                             Debug.Log(string.Format("[AddressBookDetailAreaRsrChatController][GetNotesBeforeLatestNote][OnGetNotesCompleted] response count:{0}", response.Data.Count));
-                            AddNotesToCache(currentChatIri, response.Data);
-                            AddOlderChatMessages(chatNotesDict[currentChatIri].notes, delegate () { Debug.Log(string.Format("[AddressBookDetailAreaRsrChatController][GetNotesBeforeLatestNote] PPPPP GetNotesTime={0}sec", Time.realtimeSinceStartup - startGetNotesTime)); }, true);
+                            AddNotesToCache(requestChatIri, response.Data);
+                            if (requestChatIri == currentChatIri)
+                            {
+                                AddOlderChatMessages(chatNotesDict[currentChatIri].notes, delegate () { Debug.Log(string.Format("[AddressBookDetailAreaRsrChatController][GetNotesBeforeLatestNote] PPPPP GetNotesTime={0}sec", Time.realtimeSinceStartup - startGetNotesTime)); }, true);
+                            }
                         }
                     }
                 },
@@ -769,6 +773,7 @@ namespace VRMeeting.PDS.UI.Panel
                             notes.Insert(index + offset, timeNote);
                             offset ++;
                         }
+                        previousDate = currentDate;
                     }
                 }
 
