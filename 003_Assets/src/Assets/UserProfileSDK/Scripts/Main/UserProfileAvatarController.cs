@@ -96,6 +96,10 @@ namespace VRMeeting.UsersProfile
 
         private IEnumerator OnAvatarLoaded(GameObject avatarObj)
         {
+            if (this.avatarObj != null && this.avatarObj != avatarObj)
+            {
+                Destroy(this.avatarObj);
+            }
             this.avatarObj = avatarObj;
 
             var c = avatarObj.GetComponent<VRAvatar.VRAvatarController>();
