@@ -153,10 +153,16 @@ namespace VRMeeting.Menu
 
         private void OnDisable()
         {
-            UnregisterScrollCommand(Hand.RIGHT);
-            UnregisterScrollCommand(Hand.LEFT);
-            UnregisterPacCommand(Hand.RIGHT);
-            UnregisterPacCommand(Hand.LEFT);
+            if (IsControllerPAC())
+            {
+                UnregisterPacCommand(Hand.RIGHT);
+                UnregisterPacCommand(Hand.LEFT);
+            }
+            else
+            {
+                UnregisterScrollCommand(Hand.RIGHT);
+                UnregisterScrollCommand(Hand.LEFT);
+            }
         }
 
         private void Update()
