@@ -281,7 +281,7 @@ namespace VRMeeting.Menu.Annotation
             EventBus.StartListeningEvent<SetAnnotationUiVisibleEvent>(OnSetVisible);
             EventBus.StartListeningEvent<StartTeleportingEvent>(OnStartTeleport);
 
-            if (("cn" == VRMeeting.VRMeetingDataManager.instance.IPData.CountryCode.ToLower()))
+            if (("cn" == VRMeeting.VRMeetingDataManager.instance.IPData.CountryCode?.ToLower()))
             {
                 Debug.Log("[AnnotationMenuView][OnEnable] User is from china");
                 langSelectionUiGo = langSelectionUiBaidu;
