@@ -115,6 +115,7 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
             Debug.Log(
                 "[VRMeetingAddressBookDataManager][RetrieveFriendMutualFriendsWithHeadIconUrl][OnRetrieveFriendMutualFriendsFailed] " +
                 errorResponse.Msg + " " + errorResponse.Code);
+            onFailed?.Invoke(errorResponse);
         }
     }
 
@@ -160,8 +161,6 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
 
                 lastRetrieveSentFriendRequestDataTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
 
-                var removedCount = sentFriendRequestList.RemoveAll(a => ((IIri)a).Iri != null);
-
                 var oldIriList = new List<string>();
                 var tmpIriList = new List<string>();
                 foreach (var sentFriendRequest in sentFriendRequestList)
@@ -175,6 +174,8 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
 
                 List<string> addedIriList = tmpIriList.Except(oldIriList).ToList();
                 List<string> removedIriList = oldIriList.Except(tmpIriList).ToList();
+
+                var removedCount = sentFriendRequestList.RemoveAll(a => ((IIri)a).Iri != null);
 
                 sentFriendRequestList = new List<IUserRelationship>(tmpSentFriendRequestList);
 
@@ -232,8 +233,6 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
 
                 lastRetrieveReceivedFriendRequestDataTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
 
-                var removedCount = receivedFriendRequestList.RemoveAll(a => ((IIri) a).Iri != null);
-
                 var oldIriList = new List<string>();
                 var tmpIriList = new List<string>();
                 foreach (var receivedFriendRequest in receivedFriendRequestList)
@@ -247,6 +246,8 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
 
                 List<string> addedIriList = tmpIriList.Except(oldIriList).ToList();
                 List<string> removedIriList = oldIriList.Except(tmpIriList).ToList();
+
+                var removedCount = receivedFriendRequestList.RemoveAll(a => ((IIri) a).Iri != null);
 
                 receivedFriendRequestList = new List<IUserRelationship>(tmpReceivedFriendRequestList);
 
@@ -310,6 +311,7 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
             Debug.Log("[VRMeetingAddressBookDataManager][SearchFriends][OnSearchFriendsFailed] " + errorResponse.Msg);
             
             isRetrievedFriendList = true;
+            completedCallback?.Invoke(searchFriendList);
         }
     }
     public void SearchSentFriendRequests(string keyword, Action<List<IUserRelationship>> completedCallback)
