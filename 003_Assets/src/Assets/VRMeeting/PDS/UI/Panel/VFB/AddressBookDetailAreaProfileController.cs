@@ -362,7 +362,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
       
                     Debug.Log($"[AddressBookDetailAreaProfileController][GetUserProfile][OnGetUserProfileSuccess] {SyncStringUtils.GetHideString(user.PreferredUsername, 3)}");
 
-                    if (user.Iri == response.Iri)
+                    if (user.Iri == response.Iri && currentUser != null && currentUser.Iri == user.Iri)
                     {
                         if (string.IsNullOrEmpty(response.SnapshotDataUrl))
                         {
