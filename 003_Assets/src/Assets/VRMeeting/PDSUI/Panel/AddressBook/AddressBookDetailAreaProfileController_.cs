@@ -545,7 +545,7 @@ namespace VRMeeting.PDS.UI.Panel
 
                         UpdatePrivateTalkButton(user, info.OnlineStatus);
 
-                        addressBookDetailAreaView.EnableInviteButton(!info.OnlineStatus.Equals("offline"), LanguageManager.Instance.GetTextValue("STRING_AddressBook_Invite_Btn"));
+                        addressBookDetailAreaView.EnableInviteButton(info.OnlineStatus != null && !info.OnlineStatus.Equals("offline"), LanguageManager.Instance.GetTextValue("STRING_AddressBook_Invite_Btn"));
                         UpdateJoinFriendSpaceUI(user, info.OnlineStatus, info.OnlineLocation, info.OnlineLocationUrl);
 
                         CommonComponent.EventBus.TriggerEvent(new VRMeeting.Events.FriendGraph.FriendGraphFriendListUpdateItem(VRMeeting.Events.FriendGraph.TargetUI.LOCATION_AND_STATUS, user, info));
