@@ -232,6 +232,7 @@ namespace VRMeeting.Altatro.BusinessCommunity
             EventBus.StartListeningEvent<PlayerJoinedRoomEvent>(OnPlayerJoinedRoom);
             EventBus.StartListeningEvent<BusinessCommunityOpenNoteListViewEvent>(OnBusinessCommunityOpenNoteListView);
             EventBus.StartListeningEvent<BusinessCommunityCloseNoteListViewEvent>(OnBusinessCommunityCloseNoteListView);
+            EventBus.StartListeningEvent<AddressbookReadNoteCompleteEvent>(OnAddressbookReadNoteCompleteEvent);
         }
 
         private void OnDisable()
@@ -239,6 +240,7 @@ namespace VRMeeting.Altatro.BusinessCommunity
             EventBus.StopListeningEvent<PlayerJoinedRoomEvent>(OnPlayerJoinedRoom);
             EventBus.StopListeningEvent<BusinessCommunityOpenNoteListViewEvent>(OnBusinessCommunityOpenNoteListView);
             EventBus.StopListeningEvent<BusinessCommunityCloseNoteListViewEvent>(OnBusinessCommunityCloseNoteListView);
+            EventBus.StopListeningEvent<AddressbookReadNoteCompleteEvent>(OnAddressbookReadNoteCompleteEvent);
         }
 
         private void Update()
