@@ -175,7 +175,7 @@ namespace VRMeeting.AvatarCollider
                     {
                         avatarCollider.RemoveEventListener(OnTouchOthersEvent);
 
-                        GameObject.Destroy(avatarCollider);
+                        GameObject.Destroy(avatarCollider.gameObject);
                     }
                 }
             }
