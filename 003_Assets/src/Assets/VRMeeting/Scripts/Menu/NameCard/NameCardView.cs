@@ -509,6 +509,8 @@ namespace VRMeeting.Menu
 
             float newRightXPos = -newLeftXPos;
             cardRight.localPosition = new Vector3(newRightXPos, 0, 0);
+
+            cardMiddle.localScale = new Vector3(newRightXPos - newLeftXPos, cardMiddle.localScale.y, cardMiddle.localScale.z);
         }
 
         private void UpdateTextPosition()
