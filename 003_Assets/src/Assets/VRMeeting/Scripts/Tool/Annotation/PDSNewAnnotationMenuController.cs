@@ -743,10 +743,8 @@ namespace VRMeeting.PDS.Tool.Annotation
                 (tempErr) =>
                 {
                     this.OnUpdateAnnotationDataError(tempErr);
-                    if (null != inCb)
-                    {
-                        inCb();
-                    }
+                    this.isPublishing = false;
+                    this.SetEnableDragAndScale(true);
                 });
         }
         public void ForceStopRecording()
@@ -926,6 +924,7 @@ namespace VRMeeting.PDS.Tool.Annotation
                 Debug.Log("[PDSNewAnnotationMenuController][OnStartDragByRay] This note is dragging by other, GUID : " + this.GetGuid()
                     + ", GOID : " + this.gameObjectId.ToString());
                 this.ForceCancelDrag();
+                this.IsDraggingBySelf = false;
                 this.SetEnableDragAndScale(false);
                 Debug.Log("[PDSNewAnnotationMenuController][OnStartDragByRay][Leave] GOID : " + this.gameObjectId.ToString());
                 return;
@@ -935,6 +934,7 @@ namespace VRMeeting.PDS.Tool.Annotation
                 Debug.Log("[PDSNewAnnotationMenuController][OnStartDragByRay] This note is scaling by other, GUID : " + this.GetGuid()
                     + ", GOID : " + this.gameObjectId.ToString());
                 this.ForceCancelDrag();
+                this.IsDraggingBySelf = false;
                 this.SetEnableDragAndScale(false);
                 Debug.Log("[PDSNewAnnotationMenuController][OnStartDragByRay][Leave] GOID : " + this.gameObjectId.ToString());
                 return;
@@ -974,6 +974,7 @@ namespace VRMeeting.PDS.Tool.Annotation
                 Debug.Log("[PDSNewAnnotationMenuController][OnStartDragByGrab] This note is dragging by other, GUID : " + this.GetGuid()
                     + ", GOID : " + this.gameObjectId.ToString());
                 this.ForceCancelDrag();
+                this.IsDraggingBySelf = false;
                 this.SetEnableDragAndScale(false);
                 Debug.Log("[PDSNewAnnotationMenuController][OnStartDragByGrab][Leave] GOID : " + this.gameObjectId.ToString());
                 return;
@@ -983,6 +984,7 @@ namespace VRMeeting.PDS.Tool.Annotation
                 Debug.Log("[PDSNewAnnotationMenuController][OnStartDragByGrab] This note is scaling by other, GUID : " + this.GetGuid()
                     + ", GOID : " + this.gameObjectId.ToString());
                 this.ForceCancelDrag();
+                this.IsDraggingBySelf = false;
                 this.SetEnableDragAndScale(false);
                 Debug.Log("[PDSNewAnnotationMenuController][OnStartDragByGrab][Leave] GOID : " + this.gameObjectId.ToString());
                 return;
@@ -1347,6 +1349,7 @@ namespace VRMeeting.PDS.Tool.Annotation
             this.menuView.ReplaceContentText(inContent);
 
             SingleAnnotationData tempData = dataModel.GetData();
+            tempData.content = inContent;
             tempData.version = Version.GetFullVersion();
 
             Debug.Log("[PDSNewAnnotationMenuController][UpdateAnnotationContentsDataToServer] Try to update data : " +
@@ -1625,9 +1628,10 @@ namespace VRMeeting.PDS.Tool.Annotation
             menuView.ShowCircleGo(false);
             menuView.ShowCheckGo(false);
             menuView.ShowBlackBlockers(false);
-            this.SetCanDrag(true);
+            this.SetEnableDragAndScale(true);
             menuView.SetOperationBtnsActivate(true);
             this.isUploading = false;
+            VRMeetingMultiplayerManager.instance.SendEndUploadingAnnotationAsTxtFileMessage(dataModel.GetData().guid, this.GetTimeStampInMiliSec());
             Debug.Log("[PDSNewAnnotationMenuController][UploadAsTxtFileRequestError][Leave]");
         }
         #endregion
