@@ -593,6 +593,9 @@ namespace VRMeeting.NewLobby
                 nameof(NewLobbyOfficeListController),
                 System.Reflection.MethodBase.GetCurrentMethod().Name,
                 "Get office list fail.");
+
+                loadingCycle.SetActive(false);
+                noOfficeInvitation.SetActive(true);
             }
         }
         #endregion
