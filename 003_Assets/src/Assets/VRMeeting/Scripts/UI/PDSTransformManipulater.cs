@@ -110,6 +110,7 @@ namespace VRMeeting.PDS.UI {
             UnRegThenDestroyOperateDepthCommands(Hand.LEFT);
             UnRegOnFirstHandHoverEnter();
             UnRegOnLastHandHoverExit();
+            UnRegAllGuideLines();
         }
         #endregion
 
@@ -1100,11 +1101,15 @@ namespace VRMeeting.PDS.UI {
 
             UnRegThenDestroyOperateDepthCommands(Hand.RIGHT);
             UnRegThenDestroyOperateDepthCommands(Hand.LEFT);
+            UnRegAllGuideLines();
             Debug.Log("[PDSTransformManipulater][ForceStopDragging][Leave]");
         }
 
         public void ForceStopDraggingWithoutExecCb() {
             Debug.Log("[PDSTransformManipulater][ForceStopDraggingWithoutExecCb][Enter]");
+            var wasRotating = isRotateRightHandPressed || isRotateLeftHandPressed;
+            var wasDragging = wasRotating || isScaleRightHandPressed || isScaleLeftHandPressed
+                || isMoveRightHandPressed || isMoveLeftHandPressed;
             if (isRotateRightHandPressed) {
                 isRotateRightHandPressed = false;
             } if (isRotateLeftHandPressed) {
@@ -1121,7 +1126,27 @@ namespace VRMeeting.PDS.UI {
 
             UnRegThenDestroyOperateDepthCommands(Hand.RIGHT);
             UnRegThenDestroyOperateDepthCommands(Hand.LEFT);
+            UnRegAllGuideLines();
+            if (wasDragging) {
+                isUseHandTracking = false;
+                targetTransform.SetParent(null);
+                if (wasRotating) {
+                    lookAtUserGo.transform.SetParent(transform);
+                    lookAtUserGo.transform.localRotation = Quaternion.identity;
+                    pivotTransform.transform.localRotation = Quaternion.identity;
+                    transform.position = targetTransform.position;
+                    transform.rotation = targetTransform.rotation;
+                }
+                ShowVisual(true);
+                ShowLines(true);
+            }
             Debug.Log("[PDSTransformManipulater][ForceStopDraggingWithoutExecCb][Leave]");
+        }
+
+        private void UnRegAllGuideLines() {
+            DrawLineManager.Instance.OnDrawLines -= DrawGuideLinesForMoving;
+            DrawLineManager.Instance.OnDrawLines -= DrawGuideLinesForScaling;
+            DrawLineManager.Instance.OnDrawLines -= DrawGuideLinesForRotating;
         }
         #endregion
 
