@@ -127,6 +127,8 @@ namespace VRMeeting
             
             private void Awake()
             {
+                if (!Application.isPlaying)
+                    return;
                 GameObject.Instantiate(hologramPrefab, transform, false);
                 GameObject.Instantiate(topPanelPrefab, topPanelRoot, false);
             }
