@@ -304,6 +304,12 @@ namespace VRMeeting
                     Texture2D removeColorAlphaLessThanHalfTexture = new Texture2D(2, 2);
                     removeColorAlphaLessThanHalfTexture.LoadImage(bytes);
                     mTexture = removeColorAlphaLessThanHalfTexture;
+                    User cachedUser = VRMeetingDataManager.instance.UsersData.GetOnlineUser(userId);
+                    if(cachedUser != null)
+                    {
+                        avatarHeight = cachedUser.StandPoseHmdHeight + 0.15f;
+                    }
+                    ApplySnapshotLayout(mTexture);
                     mRenderer.material.mainTexture = mTexture;
                     mRenderer.enabled = state != State.None;
                     onFinish(ResultState.SUCCESS);
@@ -400,6 +406,46 @@ namespace VRMeeting
                     }
                 }
             });
+        }
+
+        private void ApplySnapshotLayout(Texture2D texture2D)
+        {
+            Color[] colorData = texture2D.GetPixels();
+            int firstPixelIndex = 0;
+            for(int i = 0 ; i < colorData.Length ; i++)
+            {
+                if(colorData[i].a > 0.1f)
+                {
+                    firstPixelIndex = i;
+                    break;
+                }
+            }
+            int lastPixelIndex = colorData.Length - 1;
+            for(int i = colorData.Length - 1 ; i >= 0 ; i--)
+            {
+                if(colorData[i].a > 0.1f)
+                {
+                    lastPixelIndex = i;
+                    break;
+                }
+            }
+
+            float yScale = 1 - (((colorData.Length - lastPixelIndex - 1) / texture2D.width) + (firstPixelIndex / texture2D.width)) / (float)texture2D.height;
+            float yOffset = (float)(firstPixelIndex / texture2D.width) / (float)texture2D.height;
+
+            mRenderer.transform.localScale = new Vector3(mRenderer.transform.localScale.x, mRenderer.transform.localScale.y, avatarHeight / 10);
+            mRenderer.transform.localPosition = new Vector3(mRenderer.transform.localPosition.x, avatarHeight / 2, mRenderer.transform.localPosition.z);
+
+            if (texture2D.width == 1312 && texture2D.height == 1320)
+            {
+                mRenderer.material.SetTextureScale("_MainTex", new Vector2(0.44f, yScale));
+                mRenderer.material.SetTextureOffset("_MainTex", new Vector2(0.28f, yOffset));
+            }
+            else
+            {
+                mRenderer.material.SetTextureScale("_MainTex", new Vector2(0.6f, yScale));
+                mRenderer.material.SetTextureOffset("_MainTex", new Vector2(0.2f, yOffset));
+            }
         }
 
         private void GetSnapshotUrl(Action<string> onGetUrl)
