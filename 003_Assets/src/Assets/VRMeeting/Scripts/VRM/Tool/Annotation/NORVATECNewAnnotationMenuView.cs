@@ -207,7 +207,7 @@ namespace VRMeeting.NORVATEC.Tool.Annotation {
         }
 
         public void AppendContentText(string inStr) {
-            if(string.IsNullOrEmpty(contentText.text)) {
+            if(string.IsNullOrEmpty(latestWholeResultStr)) {
                 contentText.text = latestWholeResultStr + inStr;
             } else {
                 contentText.text = latestWholeResultStr + " " + inStr;
@@ -230,6 +230,7 @@ namespace VRMeeting.NORVATEC.Tool.Annotation {
 
         public void ReplaceContentText(string inStr) {
             contentText.text = inStr;
+            latestWholeResultStr = contentText.text;
 
             SingleAnnotationData tempData = menuModel.GetData();
             tempData.content = contentText.text;
@@ -261,6 +262,7 @@ namespace VRMeeting.NORVATEC.Tool.Annotation {
             }
 
             statusText.text = SmartLocalization.LanguageManager.Instance.GetTextValue(tempStatusStr);
+            statusText.gameObject.SetActive(true);
 
             Debug.Log("[NORVATECNewAnnotationMenuView][ShowRecordingStatus][Leave]");
 
@@ -302,6 +304,7 @@ namespace VRMeeting.NORVATEC.Tool.Annotation {
             cachedTrans.localScale = new Vector3(inData.scaleX, inData.scaleY, inData.scaleZ);
 
             contentText.text = inData.content;
+            latestWholeResultStr = contentText.text;
             ownerNameText.text = inData.ownerName;
 
             ShowRecordingEffect(false);
