@@ -118,12 +118,12 @@ namespace VRMeeting.Whiteboard
                 captureCamera.farClipPlane = camFarPlane;
                 captureCamera.targetTexture = camRT;
                 captureCamera.orthographic = true;
-                captureCamera.orthographicSize = orthographicSize * scale;
                 captureCamera.rect = new Rect(0f, 0f, 1f, 1f);
                 captureCamera.clearFlags = CameraClearFlags.SolidColor;
                 captureCamera.backgroundColor = snapshotBGColor;
                 captureCamera.cullingMask = cullingMaskLayer.value;
             }
+            captureCamera.orthographicSize = orthographicSize * scale;
 
             cameraObject.transform.parent = this.transform;
             cameraObject.transform.localPosition = camLocalPos;
@@ -194,6 +194,7 @@ namespace VRMeeting.Whiteboard
             else
             {
                 UploadWhiteboardSnapshot(texture);
+                Destroy(texture);
             }
 
             texture = null;
