@@ -1082,6 +1082,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
             Debug.Log("[PDSContentWindowVirtualDesktopMenuController][ShowNumberLimitWarningMsg] inShow : " + inShow.ToString());
             string strMsg = SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_ContentWin_NumberLimit_Warning_Msg");
             numberLimitWarningMsg.text = strMsg;
+            numberLimitWarningMsgGo.SetActive(inShow);
         }
 
         private void OnSwitchToConCallWindow(PDSSwitchToConCallWindowEvent inEvent) {
