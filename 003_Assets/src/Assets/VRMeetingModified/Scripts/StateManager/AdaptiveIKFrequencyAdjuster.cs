@@ -123,7 +123,7 @@ namespace VRMeeting
                 List<int> subList = new List<int>();
                 int subListSize = Mathf.Max(1, m);
 
-                for (int n = 0; n <= subListSize; n++)
+                for (int n = 0; n < subListSize; n++)
                 {
                     subList.Add(0);
                 }
