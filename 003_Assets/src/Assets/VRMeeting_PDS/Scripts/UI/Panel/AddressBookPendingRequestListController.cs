@@ -721,6 +721,11 @@ namespace VRMeeting.PDS.UI.Panel
 
         public void GenerateSentInvitationsList(List<InvitationData> sentInvitationsList, System.Action completedCallback)
         {
+            if (generateSentInvitationsCoroutine != null)
+            {
+                StopCoroutine(generateSentInvitationsCoroutine);
+            }
+
             foreach (var o in invitationItemDictionary)
             {
                 var value = o.Value;
