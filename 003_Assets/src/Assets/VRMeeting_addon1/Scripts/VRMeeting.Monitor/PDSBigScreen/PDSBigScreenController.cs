@@ -269,7 +269,7 @@ namespace VRMeeting.PDSBigScreen
 				Debug.Log("[PDSBigScreenController::CleanIfPresenterOffLineAndNoWindowOccupied] Permanent is on, and this big screen is occupied by room creator");
 				return true;
 			}
-			VRMeetingDataManager.instance.UsersData.GetOnlineUser ( bsModel.PresenterId );
+			var tempIsPresenterOnline = null != VRMeetingDataManager.instance.UsersData.GetOnlineUser ( bsModel.PresenterId );
 
 			var tempIsThereWindowOnBigScreen = false ;
 			sameOwnerIdWinsTransforms = null;
@@ -289,6 +289,12 @@ namespace VRMeeting.PDSBigScreen
 				sameOwnerIdWinsTransforms = null;
 			}
 			Debug.Log("[PDSBigScreenController::CleanIfPresenterOffLineAndNoWindowOccupied] tempIsThereWindowOnBigScreen : " + tempIsThereWindowOnBigScreen );
+			if ( !tempIsPresenterOnline && !tempIsThereWindowOnBigScreen )
+			{
+				Debug.Log("[PDSBigScreenController::CleanIfPresenterOffLineAndNoWindowOccupied] Presenter is offline and no window occupied. Clean the presenter. Screen index: " + screenIndex);
+				SetPresenter( null, false );
+				return false ;
+			}
 			Debug.Log("[PDSBigScreenController::CleanIfPresenterOffLineAndNoWindowOccupied] Presenter is online or a published window occupied.");
 			return true ;
 		}
