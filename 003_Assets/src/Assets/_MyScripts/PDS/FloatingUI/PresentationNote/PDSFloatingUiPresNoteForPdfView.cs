@@ -49,6 +49,16 @@ namespace VRMeeting.PDS.UI.FloatingUi
             return selfRenderTexture;
         }
 
+        private void OnDestroy()
+        {
+            if (null != selfRenderTexture)
+            {
+                selfRenderTexture.Release();
+                Destroy(selfRenderTexture);
+                selfRenderTexture = null;
+            }
+        }
+
         public override void SetupPrevNextBtnByPageIndex(int inCurPage, int inTotalPage)
         {
             prevBtn.SetBtnEnable(true);
