@@ -68,6 +68,16 @@ namespace VRMeeting.PDS.UI.FloatingUi
             return selfRenderTexture;
         }
 
+        private void OnDestroy()
+        {
+            if (null != selfRenderTexture)
+            {
+                selfRenderTexture.Release();
+                Destroy(selfRenderTexture);
+                selfRenderTexture = null;
+            }
+        }
+
         public void SetCommentsText(string inStr)
         {
             commentsText.text = inStr.Replace("\r", "");
