@@ -26,7 +26,7 @@ namespace VRMeeting.PDS.UI.Panel
         public string SenderIri { get { return senderIri; } }
 
         protected IUserRelationship member = null;
-        public IUserRelationship Member;
+        public IUserRelationship Member { get { return member; } }
 
         public virtual void SetNoteIri(string iri)
         {
