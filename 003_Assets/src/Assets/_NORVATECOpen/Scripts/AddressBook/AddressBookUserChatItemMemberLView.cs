@@ -187,6 +187,7 @@ namespace VRMeeting.PDS.UI.Panel
         public void OnEverySingleHandItemButtonExit(Hand hand, InputInfo info)
         {
             itemButtonHover = false;
+            SetGameObjectActive(backGround, false);
             if (disableChildBtnRootCourtine != null)
             {
                 StopCoroutine(disableChildBtnRootCourtine);
