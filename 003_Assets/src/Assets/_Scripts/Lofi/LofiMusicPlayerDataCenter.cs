@@ -287,7 +287,7 @@ namespace VRMeeting.Lofi
 
         private void OnGetPlaylistDataError(string str)
         {
-            Debug.LogError(string.Format("[{0}::OnGetPlaylistDataError] Error:" + str, this.GetType().Name));
+            Debug.LogError(string.Format("[{0}::OnGetPlaylistDataError] Error:{1}", this.GetType().Name, str));
             isGettingPlaylist = false;
             getPlaylistFailCallback?.Invoke();
         }
@@ -545,7 +545,7 @@ namespace VRMeeting.Lofi
 
         private void OnAddPlaylistDataError(string str)
         {
-            Debug.Log(string.Format("[{0}][OnAddPlaylistDataError] result: " + str, this.GetType().Name));
+            Debug.Log(string.Format("[{0}][OnAddPlaylistDataError] result: {1}", this.GetType().Name, str));
             isGettingPlaylist = false;
             addPlaylistFailCallback?.Invoke();
         }
@@ -593,14 +593,14 @@ namespace VRMeeting.Lofi
 
         private void OnRemovePlaylistRequestComplete(string str)
         {
-            Debug.Log(string.Format("[{0}][OnRemovePlaylistRequestComplete] result: " + str, this.GetType().Name));
+            Debug.Log(string.Format("[{0}][OnRemovePlaylistRequestComplete] result: {1}", this.GetType().Name, str));
             isGettingPlaylist = false;
             removePlaylistCallback?.Invoke();
         }
 
         private void OnRemovePlaylistDataError(string str)
         {
-            Debug.Log(string.Format("[{0}][OnAddPlaylistDataError] result: " + str, this.GetType().Name));
+            Debug.Log(string.Format("[{0}][OnAddPlaylistDataError] result: {1}", this.GetType().Name, str));
             isGettingPlaylist = false;
             removePlaylistFailCallback?.Invoke();
         }
