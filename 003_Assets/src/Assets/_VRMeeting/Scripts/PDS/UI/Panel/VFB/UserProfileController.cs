@@ -61,7 +61,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
 
         private void OnBusinessFriendGraphOtherUserOnlineStatusChanged(BusinessFriendGraphOtherUserOnlineStatusChanged businessFriendGraphOtherUserOnlineStatusChanged)
         {
-            if (businessFriendGraphOtherUserOnlineStatusChanged.userIri== businessUser.Iri)
+            if (businessUser != null && businessFriendGraphOtherUserOnlineStatusChanged.userIri== businessUser.Iri)
             {
                 switch (businessFriendGraphOtherUserOnlineStatusChanged.onlineStatusType)
                 {
