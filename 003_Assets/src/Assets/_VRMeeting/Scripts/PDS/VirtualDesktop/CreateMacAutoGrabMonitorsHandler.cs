@@ -70,6 +70,7 @@ namespace VRMeeting.PDS.VirtualDesktopManager {
             displayDataList.Clear();
 
             List<GrabMonitorClass> grabMonitors = new List<GrabMonitorClass>();
+            bool anyTextureMissing = false;
 
             for (int i = 0; i < displays.Length; i++)
             {
@@ -84,6 +85,7 @@ namespace VRMeeting.PDS.VirtualDesktopManager {
                 if (t2d == null)
                 {
                     Debug.Log($"[CreateMacAutoGrabMonitorsHandler] forloop display{i} t2d NULL, continue");
+                    anyTextureMissing = true;
                     continue;
                 }
                 
@@ -102,6 +104,7 @@ namespace VRMeeting.PDS.VirtualDesktopManager {
             }
 
             // 儲存資料進入資料包之中
+            if (!anyTextureMissing)
             foreach (var display in displays)
             {
                 displayDataList.Add(display);
