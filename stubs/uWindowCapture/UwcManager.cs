@@ -32,6 +32,7 @@ namespace uWindowCapture
         public string title { get; internal set; } = "";
         public CaptureMode captureMode = CaptureMode.Auto;
         public CapturePriority LastRequestedPriority { get; private set; } = CapturePriority.Middle;
+        public Texture2D texture { get; internal set; }
 
         public UwcWindow(int id) { this.id = id; }
 

@@ -35,7 +35,8 @@ namespace VRMeeting.PDS.VirtualDesktopManager
                 {
                     texture = new Texture2D(width, height, TextureFormat.BGRA32, false);
                 }
-                return texture;
+                window.RequestCapture(capturePriority);
+                return window.texture != null ? window.texture : texture;
             }
         }
 
