@@ -494,6 +494,11 @@ namespace VRMeeting.States.AppStates
                     string tempTransName = tempBigScreens[i].transformName;
                     var sourceTrans = tempBigScreenTrans.Find(tempTransName);
                     Debug.Log("[VRMeetingPostLoadRoomSceneState][AssignBigScreens] big screen transform name : " + tempTransName);
+                    if (null == sourceTrans)
+                    {
+                        Debug.LogWarning($"[VRMeetingPostLoadRoomSceneState][AssignBigScreens] {tempTransName} not found");
+                        continue;
+                    }
 
                     UnityEngine.Object tempBigScreen = Resources.Load("BigScreen/BigScreenRoot");
                     if (null != tempBigScreen)
@@ -552,6 +557,11 @@ namespace VRMeeting.States.AppStates
                     string tempTransName = tempOpenPortalBtnDatas[i].transformName;
                     var sourceTrans = tempOpenPortalBtnTrans.Find(tempTransName);
                     Debug.Log("[VRMeetingPostLoadRoomSceneState][AssignOpenPortalBtns] transform name : " + tempTransName);
+                    if (null == sourceTrans)
+                    {
+                        Debug.LogWarning($"[VRMeetingPostLoadRoomSceneState][AssignOpenPortalBtns] {tempTransName} not found");
+                        continue;
+                    }
 
                     var tempOpenPortalBtnObject = Resources.Load("CustomScenePrefabs/CustomSceneOpenPortalSwitcherObj");
                     if (null != tempOpenPortalBtnObject)
@@ -689,6 +699,11 @@ namespace VRMeeting.States.AppStates
                     {
                         Debug.Log("[VRMeetingPostLoadRoomSceneState][AssignOpenPortalBtns] transform name : " + btnData.transformName);
                         var sourceTrans = tempTransferBtnTrans.Find(btnData.transformName);
+                        if (null == sourceTrans)
+                        {
+                            Debug.LogWarning($"[VRMeetingPostLoadRoomSceneState][AssignTransferBtns] {btnData.transformName} not found");
+                            continue;
+                        }
                         var transferBtnGo = UnityEngine.Object.Instantiate(tempTransferBtnObject) as GameObject;
                         if (null != transferBtnGo)
                         {
@@ -781,6 +796,11 @@ namespace VRMeeting.States.AppStates
                     {
                         Debug.Log("[VRMeetingPostLoadRoomSceneState][AssignDirectPortals] transform name : " + btnData.transformName);
                         var sourceTrans = tempDirectLinkBtnTrans.Find(btnData.transformName);
+                        if (null == sourceTrans)
+                        {
+                            Debug.LogWarning($"[VRMeetingPostLoadRoomSceneState][AssignDirectPortals] {btnData.transformName} not found");
+                            continue;
+                        }
                         var directLinkBtnGo = UnityEngine.Object.Instantiate(tempTransferBtnObject) as GameObject;
                         if (null != directLinkBtnGo)
                         {
