@@ -153,10 +153,8 @@ namespace VRMeeting.UI
 
         private void OnDisable()
         {
-            UnregisterScrollCommand(Hand.RIGHT);
-            UnregisterScrollCommand(Hand.LEFT);
-            UnregisterPacCommand(Hand.RIGHT);
-            UnregisterPacCommand(Hand.LEFT);
+            UnregisterAllCommand(Hand.RIGHT);
+            UnregisterAllCommand(Hand.LEFT);
 
             OnStopDragScroll();
         }
@@ -437,7 +435,7 @@ namespace VRMeeting.UI
                 }
                 else if (0 > direction.y)
                 {
-                    scrollRect.content.anchoredPosition -= Vector2.down * pacTouchPadMovepeed * Time.deltaTime * (direction.y / 0.1f);
+                    scrollRect.content.anchoredPosition -= Vector2.up * pacTouchPadMovepeed * Time.deltaTime * (direction.y / 0.1f);
                 }
             }
             else
@@ -448,7 +446,7 @@ namespace VRMeeting.UI
                 }
                 else if (0 > direction.x)
                 {
-                    scrollRect.content.anchoredPosition -= Vector2.left * pacTouchPadMovepeed * Time.deltaTime * (direction.x / 0.1f);
+                    scrollRect.content.anchoredPosition -= Vector2.right * pacTouchPadMovepeed * Time.deltaTime * (direction.x / 0.1f);
                 }
             }
         }
