@@ -1011,6 +1011,10 @@ namespace VRMeeting.Teleport.States
             {
                 Vector3 laserFarPoint = Vector3.zero;
                 laserFarPoint.y = teleporter.ParabolaGravity;
+                if (null == parabolaLine)
+                {
+                    InitializeLaserPointer(this.triggeredHandId);
+                }
                 parabolaLine.positionCount = teleporter.ParabolaLinePosCount;
                 float yPoint_min = rayPoint.y;
                 float yPoint_max = rayPoint.y;
