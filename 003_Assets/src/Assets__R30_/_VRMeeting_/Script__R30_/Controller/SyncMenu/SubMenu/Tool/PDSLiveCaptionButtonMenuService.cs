@@ -91,6 +91,11 @@ namespace VRMeeting.SyncMenu.Tool
                     tcs.SetResult(ActiveState.unchanged);
                 });
             }
+            else
+            {
+                Debug.Log($"[PDSLiveCaptionButtonMenuService][GetLiveCaptionActiveState][ERROR] VRMeetingVFBOMCManager.Instance == null");
+                tcs.SetResult(ActiveState.unchanged);
+            }
 
             return await tcs.Task;
         }
