@@ -160,7 +160,7 @@ namespace SelteRen
         public virtual void SetPlayTime(float playTime)
         {
             this.playTime = playTime;
-            string evalJS = string.Format("seekTo({0});", playTime);
+            string evalJS = string.Format(System.Globalization.CultureInfo.InvariantCulture, "seekTo({0});", playTime);
             Debug.Log("[IVVideoWebViewActionHandler::SetPlayTime] SetPlayTime, evalJS: " + evalJS);
             webView.EvalJS(evalJS);
         }
