@@ -993,6 +993,11 @@ namespace Braribex.Magnet.Apis.Event
                 int processId = System.Diagnostics.Process.GetCurrentProcess().Id;
                 int threadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
                 string dataFilePath = GetDataFilePath(currentTimeInMilli, processId, threadId);
+                while (!string.IsNullOrWhiteSpace(dataFilePath) && Files.Exists(dataFilePath))
+                {
+                    dataFilePath = GetDataFilePath(++currentTimeInMilli, processId, threadId);
+                }
+
                 string sha1FilePath = GetSha1ChecksumFilePath(dataFilePath);
                 if (string.IsNullOrWhiteSpace(dataFilePath) || string.IsNullOrWhiteSpace(sha1FilePath))
                 {
