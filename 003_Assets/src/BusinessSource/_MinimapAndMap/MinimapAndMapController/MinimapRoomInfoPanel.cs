@@ -585,6 +585,7 @@ namespace VRMeeting.Minimap
             List<OrgMeetingAndTypeModel> sortedPortalVersionMeetingDataList =
                 portalVersionDataList.
                 Select(portalVersionData => VRMeetingViverseForBusinessManager.Instance.GetOrgMeetingData(portalVersionData.RoomToken))
+                .Where(data => data != null)
                 .OrderBy(data => data.versionInfo).ToList();
 
             portalVersionDataList = portalVersionDataList.OrderBy(portalVersionData =>
