@@ -794,6 +794,13 @@ namespace VRMeeting.ViverseBusiness.Tutorial
             TutorialTurn.SetActive(false);
             TutorialTeleport.SetActive(false);
             TutorialHandTrackingTeleportEnd.SetActive(false);
+            TutorialOpenMap.SetActive(false);
+            TutorialMapInfo.SetActive(false);
+            TutorialMapGridView.SetActive(false);
+            TutorialOpenCalendar.SetActive(false);
+            TutorialCalendarViewSession.SetActive(false);
+            TutorialCalendarJoinSession.SetActive(false);
+            TutorialCalendarCreateSession.SetActive(false);
             TutorialCongratulationEnd.SetActive(false);
             Hint.SetActive(false);
             DisableTutorialMode();
