@@ -1003,7 +1003,7 @@ namespace VRMeeting
             {
                 tempText = "STRING_Notification_OfflineMode_ConnectFail";
             }
-            tempOmniCommonNotificationController.SetNotificationInfo(OmniCommonNotificationView.NotificationIcon.Notice, tempText, DisplayDuration, null);
+            tempOmniCommonNotificationController.SetNotificationInfo(OmniCommonNotificationView.NotificationIcon.Notice, tempText, DisplayDuration, () => { RemoveAndDestroyNotification(tempGo); });
 
             Debug.Log(DebugMessageHeader + "[OnWebRequestCheckWebRequestFailedEvent][Leave]");
         }
