@@ -331,7 +331,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
                         param2 = "";
                         ParseMembersNameFromObjectUserListNewFormat(messageData.objectUserList, out param1, out param2);
 
-                        if (messageData.objectUserList.Count == 1 || messageData.objectUserList.Count == 2)//Add
+                        if (messageData.objectUserList.Count == 1 || (messageData.objectUserList.Count == 2 && string.IsNullOrEmpty(param2)))//Add
                         {
                             if (currentChat.Type == ChatType.Group_Chat)
                             {
