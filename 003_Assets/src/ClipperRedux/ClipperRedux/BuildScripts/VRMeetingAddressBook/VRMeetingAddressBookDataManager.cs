@@ -253,6 +253,10 @@ namespace VRMeeting.AddressBook
 
                             foreach (KeyValuePair<string, UserFriendInfos> userFriendInfo in friendFriendsInfo)
                             {
+                                if (userFriendInfo.Value.Data == null)
+                                {
+                                    continue;
+                                }
                                 foreach (UserRelationship userRelationship in userFriendInfo.Value.Data)
                                 {
                                     userRelationship.HeadIconDataUrl = VRMeetingAddressBookAvatarUrlManager.instance.GetUserAvatarHeadIconUrlByIri(userRelationship.Iri);
@@ -391,6 +395,10 @@ namespace VRMeeting.AddressBook
                             CommonComponent.EventBus.TriggerEvent(new FriendGraphSentFriendRequestRefresh());
                         });
                     }
+                    else
+                    {
+                        CommonComponent.EventBus.TriggerEvent(new FriendGraphSentFriendRequestRefresh());
+                    }
                 }
             }
         }
@@ -478,6 +486,10 @@ namespace VRMeeting.AddressBook
 
                             CommonComponent.EventBus.TriggerEvent(new FriendGraphReceivedFriendRequestRefresh());
                         });
+                    }
+                    else
+                    {
+                        CommonComponent.EventBus.TriggerEvent(new FriendGraphReceivedFriendRequestRefresh());
                     }
                 }
             }
