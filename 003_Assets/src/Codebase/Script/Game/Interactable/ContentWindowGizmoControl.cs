@@ -81,11 +81,11 @@ namespace VRMeeting.Gizmo3D
             {
                 GameObject gizmoObject = Instantiate(VRMeetingPrefabManager.instance.InMeetingPrefab.PDSStackUiPrefabsCategory.gizmoForNonVrWindow);
                 gizmoObject.GetComponent<GizmoManager>().OnDragging += OnDragging;
+                gizmoManagerForNonVrWindow = gizmoObject.GetComponent<GizmoManagerForNonVrWindow>();
                 if (null != targetTransform)
                 {
                     SetGizmoPosRot(targetTransform);
                 }
-                gizmoManagerForNonVrWindow = gizmoObject.GetComponent<GizmoManagerForNonVrWindow>();
                 if (null == gizmoManagerForNonVrWindow)
                 {
                     Debug.LogError("[ContentWindowGizmoControl][CreateGizmo] gizmoManagerForNonVrWindow not found");
@@ -93,6 +93,10 @@ namespace VRMeeting.Gizmo3D
                 else
                 {
                     this.gizmoManagerForNonVrWindow.SetGizmoMode(ContentWindowGizmoMode.None);
+                    if (null != targetTransform)
+                    {
+                        this.gizmoManagerForNonVrWindow.TargetTransform = targetTransform;
+                    }
                 }
             }
             Debug.Log("[ContentWindowGizmoControl][CreateGizmo][Leave]");
