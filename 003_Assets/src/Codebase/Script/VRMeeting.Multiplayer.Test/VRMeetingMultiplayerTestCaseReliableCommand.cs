@@ -27,6 +27,7 @@ namespace VRMeeting.Multiplayer.Test
             this.testResult = TestResult.Unknown;
             this.aliveSerial = 0;
             this.countOfAck = 0;
+            this.currentTestCount = 0;
             this.resultCallback += callback;
 
             StartListeningTestMessageEvent();
