@@ -82,9 +82,9 @@ namespace CommonComponent.Multiplayer
 					this.PackTransformData(messageData.leftHandTransformData, eSyncPacketKey.tdLeftHand, pakcer);
 				}
 
-                if (this.customTransformData != null)
+                if (messageData.customTransformData != null)
                 {
-                    this.PackCustomData(this.customTransformData, pakcer);
+                    this.PackCustomData(messageData.customTransformData, pakcer);
                 }
             }
 
