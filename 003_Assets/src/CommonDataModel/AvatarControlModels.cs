@@ -159,6 +159,12 @@ namespace VRMeeting.Data
             {
                 Debug.Log($"[AvatarFacialData][UnPack] Failed. Ex: {ex.StackTrace}");
             }
+            if (null != m_bwReader)
+            {
+                m_bwReader.Close();
+                m_bwReader = null;
+            }
+            m_msStream = null;
         }
 
         private enum ShapeType
@@ -328,6 +334,12 @@ namespace VRMeeting.Data
             {
                 Debug.LogError($"[AvatarFullBodyBoneData][UnPack] Failed. Ex: {ex.StackTrace}");
             }
+            if (null != binaryReader)
+            {
+                binaryReader.Close();
+                binaryReader = null;
+            }
+            memoryStream = null;
         }
 
         /// <summary>
@@ -444,6 +456,12 @@ namespace VRMeeting.Data
             {
                 Debug.Log($"[AvatarHandPoseData][UnPack] Failed. Ex: {ex.StackTrace}");
             }
+            if (null != binaryReader)
+            {
+                binaryReader.Close();
+                binaryReader = null;
+            }
+            memoryStream = null;
         }
 
         /// <summary>
