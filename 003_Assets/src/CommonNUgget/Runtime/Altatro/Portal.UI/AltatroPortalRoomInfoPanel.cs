@@ -147,6 +147,7 @@ namespace VRMeeting.Altatro.Portal
                     return CommonComponent.ManagerComponent<VRMeetingViverseForBusinessManager>.Instance
                         .GetOrgMeetingData(portalVersionData.RoomToken);
                 })
+                .Where(data => data != null)
                 .OrderBy(data => data.versionInfo)
                 .ToList();
             // 2. reorder portalVersionDataList  
