@@ -48,6 +48,10 @@ namespace CommonComponent.Vad
 
         public void StopVAD()
         {
+            if (isRunning)
+            {
+                MicrophoneRecordingManager.StopRecording();
+            }
             isRunning = false;
             if (wasSpeaking)
             {
