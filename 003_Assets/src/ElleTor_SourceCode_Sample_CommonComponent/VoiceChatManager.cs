@@ -89,12 +89,20 @@ namespace CommonComponent
             {
                 case VoiceChatSolution.Photon:
                 {
-                    if (this.photonVoiceChatMobileMacOSPrefab != null)
+                    GameObject platformPrefab = this.photonVoiceChatPrefab;
+#if UNITY_IOS
+                    platformPrefab = this.photonVoiceChatMobileIOSPrefab;
+#elif UNITY_ANDROID
+                    platformPrefab = this.photonVoiceChatMobileAndroidPrefab;
+#elif UNITY_STANDALONE_OSX
+                    platformPrefab = this.photonVoiceChatMobileMacOSPrefab;
+#endif
+                    if (platformPrefab != null)
                     {
-                        GameObject voiceChatInstanceGameObj =  Instantiate(this.photonVoiceChatMobileMacOSPrefab, transform);
+                        GameObject voiceChatInstanceGameObj =  Instantiate(platformPrefab, transform);
                         currentVoiceChatInstance = voiceChatInstanceGameObj.GetComponent<IVoiceChat>();
                         Photon.Voice.PUN.PunVoiceClient.Instance.AutoConnectAndJoin = false;
-                        Debug.Log("[VoiceChatManager][Start] Instantiate Photon voice chat on MacOS !!!");
+                        Debug.Log("[VoiceChatManager][Start] Instantiate Photon voice chat prefab: " + platformPrefab.name);
                     }
 
                     break;

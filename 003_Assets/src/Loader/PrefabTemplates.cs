@@ -210,7 +210,7 @@ namespace VRMeeting
             { "VRMeetingAvatarManager.nonTeleportableAreaPrefab", new string[0] },
             { "VRMeetingHighFiveManager.effectSmallPrefab", new string[0] },
             { "VRMeetingHighFiveManager.effectLargePrefab", new string[0] },
-            { "VoiceChatManager.photonVoiceChatMobileMacOSPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
+            { "VoiceChatManager.photonVoiceChatPrefab", new[] { "CommonComponent.PhotonVoiceChat" } },
             { "VRMeetingPrivateTalkManager.privateTalkViewPrefab", new[] { "ViewerPrivateTalkMenuView", "ViewerPrivateTalkMenuController" } },
             { "ParticipantInfoDevice.notificationPrefab", new[] { "ParticipantInfoNotificationController", "ParticipantInfoNotificationView" } },
             { "ParticipantInfoDevice.vfbCommonNotificationPrefab", new[] { "OmniCommonNotificationController" } },
