@@ -451,6 +451,10 @@ namespace VRMeeting.PDS.UI.Panel
 
             void OnSearch(FriendGraphSession session, long requestTime, IUsers response)
             {
+                if (requestTime != currentSearchUsersRequestTime)
+                {
+                    return;
+                }
                 Debug.Log($"[AddressBookGlobalSearchListController][SearchUsers][OnSearchUsersCompleted] Total {response.Total}, From {response.From}, Size {response.Size}");
                 if (response.Data != null)
                 {
@@ -511,7 +515,7 @@ namespace VRMeeting.PDS.UI.Panel
                     {
                         if (tmpOnlineUsers.Count > size)
                         {
-                            int listLastCount = tmpOnlineUsers.Count - size;
+                            int listLastCount = response.Size - response.Data.IndexOf(tmpOnlineUsers[size]);
                             tmpOnlineUsers.RemoveRange(size, tmpOnlineUsers.Count - size);
                             currentSearchUsersIndex -= listLastCount;
                         }
