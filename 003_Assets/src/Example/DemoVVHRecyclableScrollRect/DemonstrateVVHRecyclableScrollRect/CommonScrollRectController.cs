@@ -151,15 +151,15 @@ namespace DemoVVHRecyclableScrollRect
 
         void OnClickItem(CommonScrollRectCell cell)
         {
-            clickedIndex = cell.Index;
+            clickedIndex = cell.Index + startIndex;
 
-            _recyclableScrollRect.ResetCell(clickedIndex);
-            for (int i = clickedIndex - 1; i >=0; i--)
+            _recyclableScrollRect.ResetCell(cell.Index);
+            for (int i = cell.Index - 1; i >=0; i--)
             {
                 bool resetResult = _recyclableScrollRect.ResetCell(i);
                 if (resetResult == false) break;
             }
-            for (int i = clickedIndex + 1; i >= 0; i++)
+            for (int i = cell.Index + 1; i >= 0; i++)
             {
                 bool resetResult = _recyclableScrollRect.ResetCell(i);
                 if (resetResult == false) break;
