@@ -261,6 +261,11 @@ namespace VRMeeting.PDS.UI.Panel
         private void OnRetrieveImageUrlByS3KeyFailed(string inErr)
         {
             Debug.Log("[PDSFileDisplayerForPdf][OnRetrieveImageUrlByS3KeyFailed] inErr : " + inErr);
+            if (cbForRequestPageError != null)
+            {
+                cbForRequestPageError(inErr);
+                cbForRequestPageError = null;
+            }
         }
 
         public void GetPdfTotalPageNumWebRequest(CallbackDefs.StringDelegate inCb)
@@ -398,6 +403,10 @@ namespace VRMeeting.PDS.UI.Panel
                     {
                         Debug.Log("[PDSFileDisplayerForPdf][OnPdfPageIndexImageComplete] Previous page existed, release it");
                         loadPageCounter = 0;
+                        if (null != tempBufferTex && tempBufferTex != currentTexture)
+                        {
+                            Destroy(tempBufferTex);
+                        }
                         Destroy(currentTexture);
                         currentTexture = null;
                         tempBufferTex = null;
