@@ -164,7 +164,7 @@ namespace JalveVik
             }
             if (blackTexture != null)
             {
-                GameObject.DestroyImmediate(blackTexture, true);
+                Resources.UnloadAsset(blackTexture);
                 blackTexture = null;
             }
             Debug.Log($"AVProMediaPlayer Uninit finish");
@@ -447,6 +447,7 @@ namespace JalveVik
             }
             Debug.Log($"AVProMediaPlayer Resume");
             Debug.Log($"AVProMediaPlayer OpenMedia Resume");                      
+            StopRelateCoroutine(PlayerAction.Resume);
             delayResumeCoroutine = StartCoroutine(delayResume());
         }
         
@@ -549,7 +550,7 @@ namespace JalveVik
             {
                 return 0;
             }
-            return (int) mediaPlayer.Control.GetBufferedTimes().MaxTime;
+            return (long) (mediaPlayer.Control.GetBufferedTimes().MaxTime * 1000d);
         }
 
         public override string DebugString()
