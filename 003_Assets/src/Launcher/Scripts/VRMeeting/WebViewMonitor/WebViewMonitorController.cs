@@ -168,7 +168,7 @@ namespace VRMeeting
                 StopCoroutine(currentCoroutine);
             }
 
-            if (curStatus == Status.Arm_Raise)
+            if (curStatus == Status.Arm_Raise || curStatus == Status.Arm_Raise_Progress)
             {
                 curStatus = Status.Arm_Down_Progress;
                 nowAnimState = animations[animStateName[0]];
