@@ -42,19 +42,19 @@ namespace VRMeeting  {
             switch (culture.languageCode)
             {
                 case "en-US":
-                    currentFontSettings = Resources.Load("FontSettings\\FontSettings_en-US") as FontSettings;
+                    currentFontSettings = Resources.Load("FontSettings/FontSettings_en-US") as FontSettings;
                     break;
                 case "zh-TW":
-                    currentFontSettings = Resources.Load("FontSettings\\FontSettings_zh_TW") as FontSettings;
+                    currentFontSettings = Resources.Load("FontSettings/FontSettings_zh_TW") as FontSettings;
                     break;
                 case "ja-JP":
-                    currentFontSettings = Resources.Load("FontSettings\\FontSettings_ja-JP") as FontSettings;
+                    currentFontSettings = Resources.Load("FontSettings/FontSettings_ja-JP") as FontSettings;
                     break;
                 case "ko-KR":
-                    currentFontSettings = Resources.Load("FontSettings\\FontSettings_ko-KR") as FontSettings;
+                    currentFontSettings = Resources.Load("FontSettings/FontSettings_ko-KR") as FontSettings;
                     break;
                 default:
-                    currentFontSettings = Resources.Load("FontSettings\\FontSettings_en-US") as FontSettings;
+                    currentFontSettings = Resources.Load("FontSettings/FontSettings_en-US") as FontSettings;
                     break;
             }
         }
