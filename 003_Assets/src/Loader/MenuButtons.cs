@@ -66,7 +66,9 @@ namespace VRMeeting
         // inspector wires to two components' methods of one name (a status bar's view and controller) calls each.
         public static void Press(GameObject holder, Component target, string method, int? index = null)
         {
-            Button button = holder.GetComponent<Button>() ?? holder.AddComponent<Button>();
+            Button button = holder.GetComponent<Button>();
+            if (button == null)
+                button = holder.AddComponent<Button>();
             for (int i = 0; i < button.onClick.GetPersistentEventCount(); i++)
                 if (button.onClick.GetPersistentTarget(i) == target && button.onClick.GetPersistentMethodName(i) == method)
                     return;
