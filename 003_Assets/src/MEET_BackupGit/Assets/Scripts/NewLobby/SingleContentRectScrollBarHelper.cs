@@ -336,7 +336,9 @@ namespace VRMeeting.NewLobby
             if (scrollBarButtonHelper != null)
             {
                 scrollBarButtonHelper.RefreshScrollButton();
-                scrollBarEnable = ContentRectHeight > scrollAreaRect.sizeDelta.y;
+                scrollBarEnable = direction == ScrollBarDirection.Horizontal
+                    ? contentRect.sizeDelta.x > scrollAreaRect.sizeDelta.x
+                    : ContentRectHeight > scrollAreaRect.sizeDelta.y;
                 scrollBarButtonHelper.SetActive(scrollBarEnable);
 
                 //As newly created content is not in the interactive layer, it won't pass UI.BaseWidget.GetRaycastTargetObject check for now. Update to make sure the collider is enabled/disabled accordingly for now.
