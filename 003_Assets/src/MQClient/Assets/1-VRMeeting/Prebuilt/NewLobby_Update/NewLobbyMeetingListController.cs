@@ -677,7 +677,7 @@ namespace VRMeeting.NewLobby
                             Debug.Log("[NewLobbyMeetingListController]:[checkMeetingAvailableTime]: Not Expire");
 
                             currentUsedMeetingRoomPool.ElementAt(i).meetingController.SetButtonForcePressed(true);
-                            currentUsedMeetingRoomPool.ElementAt(i).meetingController.SetButtonEnabled(true);
+                            currentUsedMeetingRoomPool.ElementAt(i).meetingController.SetButtonEnabled(meetingListCanvasGroup.alpha != 0.5f);
                             currentUsedMeetingRoomPool.ElementAt(i).meetingController.IsExpire = false;
                             agendaRoomInfo[i].agendaRoomStatus = AgendaRoomStatus.InProgress;
 
@@ -700,6 +700,15 @@ namespace VRMeeting.NewLobby
         IEnumerator GenerateAgendaMeeting(List<MeetingRoomInfo> rt)
         {
             bool isAnyAvailableMeeting = false;
+
+            foreach (MeetingRoomObj usedObj in currentUsedMeetingRoomPool)
+            {
+                usedObj.meetingRoom.SetActive(false);
+                usedObj.meetingRoom.transform.SetParent(meetingRoomPoolRoot.transform);
+                meetingRoomPool.Enqueue(usedObj);
+            }
+            currentUsedMeetingRoomPool.Clear();
+            agendaRoomInfo.Clear();
             var rtFilter =
               (from roomInfo in rt
                where ((roomInfo.endTime - roomInfo.startTime) <= specialRoomLimitSecond)
