@@ -128,6 +128,11 @@ namespace VRMeeting.HostControl
                             tempIndUserData.lockAnnotation = lockEvent.isLock;
                             break;
                     }
+
+                    if (lockEvent.targetUserId == All)
+                    {
+                        UpdateAllIndividualUsersData(lockEvent.command, lockEvent.isLock);
+                    }
                 }
                 else if (lockEvent.targetUserId == All)
                 {
@@ -215,7 +220,7 @@ namespace VRMeeting.HostControl
 
             if (tempTargetRegion != null)
             {
-                Debug.Log("[" + TAG + "::OnHostControlRequestGroupTeleportToSpecificRegionEvent] The host spot of target region is at " + tempTargetRegion.GetHostSpot().transform.position.ToString());
+                Debug.Log("[" + TAG + "::OnHostControlRequestGroupTeleportToSpecificRegionEvent] The host spot of target region is at " + (tempTargetRegion.GetHostSpot() != null ? tempTargetRegion.GetHostSpot().transform.position.ToString() : "null"));
 
                 // Teleport users 
                 HostControlGroupTeleportLocation[] tempTargetSpots = tempTargetRegion.GetSpots();
@@ -238,7 +243,7 @@ namespace VRMeeting.HostControl
                                 int tempSpotIdx = specifySpotData.Spots[userName];
                                 if(tempSpotIdx >= 0 && tempSpotIdx < tempTargetSpots.Length)
                                 {
-                                    occupySpotsDic.Add(tempSpotIdx, 0);
+                                    occupySpotsDic[tempSpotIdx] = 0;
                                     Debug.Log("[" + TAG + "::OnHostControlRequestGroupTeleportToSpecificRegionEvent] Name is specified a spot: " + userName.GetHideString(1) + " - " + tempSpotIdx);
 
                                     // Send message to target user
