@@ -443,12 +443,14 @@ namespace VRMeeting {
 
             if (showCameraScreenFader == true && screenFaderCount  > 0)
             {
+                Action pendingCallbacks = null;
                 if(addScreenFaderCoroutine != null)
                 {
+                    pendingCallbacks = onScreenFaderAddedCallbacks;
                     StopCoroutine(addScreenFaderCoroutine);
                 }
                 
-                addScreenFaderCoroutine = WaitCamerasAndAddScreenFaderCoroutine(0, fadeInDuration);
+                addScreenFaderCoroutine = WaitCamerasAndAddScreenFaderCoroutine(0, fadeInDuration, false, pendingCallbacks);
                 StartCoroutine(addScreenFaderCoroutine);
             }
 
