@@ -425,6 +425,7 @@ namespace VRMeeting.Altatro.Portal.Menu
 
             if (isRightHandPressed || isLeftHandPressed)
             {
+                lastReleaseDragScrollRadOnEllipse = scrollRadOnEllipse;
                 if (IsRayIntersectWithPlane(pressedHandPosition, pressedHandDir, planePivot.position, -planePivot.forward, out startPressToDragPoint))
                 {
                     startPressToDragPoint = planePivot.InverseTransformPoint(startPressToDragPoint);
