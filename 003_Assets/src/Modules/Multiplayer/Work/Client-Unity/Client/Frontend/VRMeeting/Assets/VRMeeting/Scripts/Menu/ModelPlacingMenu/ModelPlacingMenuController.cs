@@ -12,6 +12,7 @@ namespace VRMeeting.Menu
         private CommonComponent.Hand handID = CommonComponent.Hand.RIGHT;
         private Events.UI.FileOpUiEvents.SingleFileData fileData;
         private bool isGripCommandRegistered = false;
+        private bool isPinchCommandRegistered = false;
         private bool isPaused = false;
         public bool IsPaused { get { return isPaused; } }
 
@@ -69,6 +70,7 @@ namespace VRMeeting.Menu
                     if (CommonComponent.HandTracking.HandTrackingSystem.instance.LeftHandManager.IsHandDetected)
                     {
                         VRMeetingControllerHotKeyManager.instance.RegisterHandPinchCommand(placeCommand, Commands.Command.TriggerHand.LeftOnly);
+                        isPinchCommandRegistered = true;
                     }
                     else if (null != CommonComponent.VRSystem.instance.LeftControllerManager)
                     {
@@ -80,6 +82,7 @@ namespace VRMeeting.Menu
                     if (CommonComponent.HandTracking.HandTrackingSystem.instance.RightHandManager.IsHandDetected)
                     {
                         VRMeetingControllerHotKeyManager.instance.RegisterHandPinchCommand(placeCommand, Commands.Command.TriggerHand.RightOnly);
+                        isPinchCommandRegistered = true;
                     }
                     else if (null != CommonComponent.VRSystem.instance.RightControllerManager)
                     {
@@ -100,7 +103,7 @@ namespace VRMeeting.Menu
             {
                 if (CommonComponent.Hand.LEFT == handID)
                 {
-                    if (CommonComponent.HandTracking.HandTrackingSystem.instance.LeftHandManager.IsHandDetected)
+                    if (isPinchCommandRegistered)
                     {
                         VRMeetingControllerHotKeyManager.instance.UnregisterHandPinchCommand(placeCommand, Commands.Command.TriggerHand.LeftOnly);
                     }
@@ -111,7 +114,7 @@ namespace VRMeeting.Menu
                 }
                 else if (CommonComponent.Hand.RIGHT == handID)
                 {
-                    if (CommonComponent.HandTracking.HandTrackingSystem.instance.RightHandManager.IsHandDetected)
+                    if (isPinchCommandRegistered)
                     {
                         VRMeetingControllerHotKeyManager.instance.UnregisterHandPinchCommand(placeCommand, Commands.Command.TriggerHand.RightOnly);
                     }
@@ -122,6 +125,7 @@ namespace VRMeeting.Menu
                 }
 
                 isGripCommandRegistered = false;
+                isPinchCommandRegistered = false;
             }
 
             Debug.Log("[ModelPlacingMenuController][UnregisterPlaceCommand][Leave]");
@@ -160,7 +164,7 @@ namespace VRMeeting.Menu
 
         public void ForceClose()
         {
-            CommonComponent.EventBus.TriggerEvent(new Events.ModelPlacing.ModelPlacingMenuEnabledEvent(handID));
+            CommonComponent.EventBus.TriggerEvent(new Events.ModelPlacing.ModelPlacingMenuDisabledEvent(handID));
 
             isPaused = false;
 
