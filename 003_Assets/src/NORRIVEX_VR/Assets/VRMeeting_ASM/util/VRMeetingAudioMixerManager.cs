@@ -395,6 +395,10 @@ namespace VRMeeting{
                 return currentDB;
             }
             AudioMxr.GetFloat(groupName + VolumePostFix, out currentDB);
+            if (currentDB == EnvironmentSoundMinimumVolume)
+            {
+                return 0;
+            }
             if (groupName == Sound2DGroupName || groupName == Sound3DGroupName || groupName == Sound3DSPGroupName)
             {
                 currentDB = (currentDB - MinimumVolume) / VolumeRange;
