@@ -362,6 +362,10 @@ namespace VRMeeting.Menu.Annotation
                     planeTrans.position, -planeTrans.forward, out controllerInterPoint))
                 {
                     Debug.LogError("[PDSNewAnnotationCanScaleTrigger][Update] The controller does not point to the plane");
+                    if (isHandPinched ? HandTracking.HandTrackingSystem.instance.Input.GetPinchUp(Hand.LEFT) : VRSystem.instance.Input.GetPressUp(ButtonId.TRIGGER, Hand.LEFT))
+                    {
+                        LeftHandReleaseTrigger();
+                    }
                     return;
                 }
                 var diffPos = controllerInterPoint - leftControllerStartToScalePos;
@@ -476,6 +480,10 @@ namespace VRMeeting.Menu.Annotation
                     planeTrans.position, -planeTrans.forward, out controllerInterPoint))
                 {
                     Debug.Log("[PDSNewAnnotationCanScaleTrigger][Update] The controller does not point to the plane");
+                    if (isHandPinched ? HandTracking.HandTrackingSystem.instance.Input.GetPinchUp(Hand.RIGHT) : VRSystem.instance.Input.GetPressUp(ButtonId.TRIGGER, Hand.RIGHT))
+                    {
+                        RightHandReleaseTrigger();
+                    }
                     return;
                 }
                 var diffPos = controllerInterPoint - rightControllerStartToScalePos;
