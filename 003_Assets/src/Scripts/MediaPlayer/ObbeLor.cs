@@ -580,7 +580,7 @@ namespace JalveVik
                 return 0;
             }
 
-            return (int)this.mediaPlayer.Control.GetBufferedTimes().MaxTime;
+            return (long)(this.mediaPlayer.Control.GetBufferedTimes().MaxTime * 1000d);
         }
 
         public override string DebugString() {
