@@ -87,10 +87,16 @@ namespace VRMeeting.Menu
 
         void OnDisable()
         {
-            UnregisterScrollCommand(Hand.RIGHT);
-            UnregisterScrollCommand(Hand.LEFT);
-            UnregisterPacCommand(Hand.RIGHT);
-            UnregisterPacCommand(Hand.LEFT);
+            if (IsControllerPAC())
+            {
+                UnregisterPacCommand(Hand.RIGHT);
+                UnregisterPacCommand(Hand.LEFT);
+            }
+            else
+            {
+                UnregisterScrollCommand(Hand.RIGHT);
+                UnregisterScrollCommand(Hand.LEFT);
+            }
         }
 
         void Update()
