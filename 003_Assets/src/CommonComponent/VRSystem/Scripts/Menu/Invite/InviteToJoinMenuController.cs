@@ -152,6 +152,7 @@ namespace VRMeeting.Menu.UserRole
             Debug.Log("[InviteToJoinMenuController][ShowMenu] Show request for " + SyncStringUtils.GetHideString(userId, 3) + " " + SyncStringUtils.GetHideString(userName, 3));
             this.userId = userId;
             this.userName = userName;
+            requestUser = new User(new UserProfile(userId, userName), new UserAvatarInfo());
             menuView.SetUserName(userName);
 
             MoveInFrontOfPlayer(distance, heightOffset);
