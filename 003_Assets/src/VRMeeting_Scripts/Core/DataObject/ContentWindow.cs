@@ -53,7 +53,7 @@ namespace VRMeeting.Data
 
             if (coOwnerIds == null)
                 return false;
-            return coOwnerIds.Contains(inCoOwnerId);
+            return System.Array.IndexOf(coOwnerIds.Split(','), inCoOwnerId) >= 0;
         }
 
         public void RemoveCoOwnerId(string inCoOwnerId)
