@@ -1249,7 +1249,7 @@ namespace VRMeeting.PDS.UI
             bool tempIsCoOwner = false;
             if(!string.IsNullOrEmpty(parentUiStackObj.MyPublishedContentWindowData.coOwnerIds))
             {
-                tempIsCoOwner = parentUiStackObj.MyPublishedContentWindowData.coOwnerIds.Contains(VRMeetingDataManager.instance.UsersData.Me.Profile.Id);
+                tempIsCoOwner = parentUiStackObj.MyPublishedContentWindowData.HasCoOwnerId(VRMeetingDataManager.instance.UsersData.Me.Profile.Id);
             }
             Debug.Log(string.Format("[PDSStatusBarBaseController][OnVRMeetingMultiplayerUpdateMeetingRoomPermanentStatusEvent] tempWinType : {0}, tempIsPermanent : {1}, tempIsPersonalOffice : {2}, tempIsCoOwner : {3}", tempWinType, tempIsPermanent, tempIsPersonalOffice, tempIsCoOwner));
             if (tempIsCoOwner) // this local player is co-owner
