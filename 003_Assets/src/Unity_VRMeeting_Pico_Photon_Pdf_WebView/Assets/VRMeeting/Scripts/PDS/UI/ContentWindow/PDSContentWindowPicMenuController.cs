@@ -1014,7 +1014,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
             if (null != myPublishedContentWindowData)
             {
                 if (myPublishedContentWindowData.ownerId == VRMeetingDataManager.instance.UsersData.Me.Profile.Id
-                    || myPublishedContentWindowData.coOwnerIds.Contains(VRMeetingDataManager.instance.UsersData.Me.Profile.Id))
+                    || myPublishedContentWindowData.HasCoOwnerId(VRMeetingDataManager.instance.UsersData.Me.Profile.Id))
                 {
                     Debug.Log("[PDSContentWindowPicMenuController][SwitchToDecoLock] Use is owner or co-owner");
 
@@ -1041,7 +1041,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
             if (null != myPublishedContentWindowData)
             {
                 if (myPublishedContentWindowData.ownerId == VRMeetingDataManager.instance.UsersData.Me.Profile.Id
-                    || myPublishedContentWindowData.coOwnerIds.Contains(VRMeetingDataManager.instance.UsersData.Me.Profile.Id))
+                    || myPublishedContentWindowData.HasCoOwnerId(VRMeetingDataManager.instance.UsersData.Me.Profile.Id))
                 {
                     Debug.Log("[PDSContentWindowPicMenuController][SwitchToDecoUnlock] Use is owner or co-owner");
                     if (null != flatUi)
