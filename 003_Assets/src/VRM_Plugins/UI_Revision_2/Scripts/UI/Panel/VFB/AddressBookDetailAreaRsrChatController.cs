@@ -910,6 +910,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             }
 
             string targetNote = GetCurrentLatestNoteIri(currentChat.TargetIri);
+            string requestChatIri = currentChat.TargetIri;
             Debug.Log("[AddressBookDetailAreaRsrChatController][GetNotesBeforeLatestNote] targetNote:" + targetNote);
 
             Debug.Log("[AddressBookDetailAreaRsrChatController][GetNotesBeforeLatestNote] StopListenRecyclingStateChange ++ STOP");
@@ -949,7 +950,11 @@ namespace VRMeeting.PDS.UI.Panel.VFB
                     {
                         Debug.Log(string.Format("[AddressBookDetailAreaRsrChatController][GetNotesBeforeLatestNote][OnGetNotesCompleted] response count:{0}", response.Data.Count));
 
-                        AddNotesToCache(currentChatIri, response.Data);
+                        AddNotesToCache(requestChatIri, response.Data);
+                        if (requestChatIri != currentChatIri)
+                        {
+                            return;
+                        }
                         AddOlderChatMessages(chatNotesDict[currentChatIri].notes, () =>
                         {                            
                             Debug.Log(string.Format("[AddressBookDetailAreaRsrChatController][GetNotesBeforeLatestNote] GetNotesTime={0}sec", Time.realtimeSinceStartup - startGetNotesTime));
@@ -1071,6 +1076,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
                             insertedData.Insert((i + addCount), note);
                             addCount++;
                         }
+                        timeLineMessageDT = compareTimeLineMessageDT;
                     }
                 }
 
