@@ -24,7 +24,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
 
         protected IBusinessUser member;
 
-        public IBusinessUser Member;
+        public IBusinessUser Member { get => member; }
 
         public string Iri { get => noteIri; }
 
