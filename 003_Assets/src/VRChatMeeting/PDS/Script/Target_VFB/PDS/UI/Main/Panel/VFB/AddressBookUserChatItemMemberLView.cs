@@ -192,6 +192,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
         public void OnEverySingleHandItemButtonExit(CommonComponent.Hand hand, CommonComponent.InputInfo info )
         {
             itemButtonHover = false;
+            SetGameObjectActive(backGround, false);
             if (disableChildBtnRootCourtine != null)
             {
                 StopCoroutine(disableChildBtnRootCourtine);
