@@ -884,7 +884,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
                 {
                     profileLocationText.text = string.Format(LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Someone_Space"), spaceName);
 
-                }else if(locationInfo.StartsWith("athome_") && !spaceName.IsNullOrEmpty())
+                }else if(locationInfo.StartsWith("athome_"))
                 {
                     profileLocationText.text = LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Home");
                 }
