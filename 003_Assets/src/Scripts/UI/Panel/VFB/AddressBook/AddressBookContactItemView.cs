@@ -193,7 +193,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             {
                 locationText.text = string.Format(LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Someone_Space"), vfbSessionNameToShow);
             }
-            else if (locationInfo.StartsWith("athome_") && !vfbSessionNameToShow.IsNullOrEmpty())
+            else if (locationInfo.StartsWith("athome_"))
             {
                 locationText.text = LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Home");
             }
