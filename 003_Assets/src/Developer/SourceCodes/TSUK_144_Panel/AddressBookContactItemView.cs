@@ -154,7 +154,7 @@ namespace VRMeeting.PDS.UI.Panel
             {
                 locationText.text = string.Format(SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Someone_Space"), spaceName);
             }
-            else if (locationInfo.StartsWith("athome_") && !spaceName.IsNullOrEmpty())
+            else if (locationInfo.StartsWith("athome_"))
             {
                 locationText.text = SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Home");
             }
