@@ -238,7 +238,7 @@ namespace VRMeeting.PDS.UI.Panel
             {
                 locationText.text = string.Format(LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Someone_Space"), spaceName);
             }
-            else if (locationInfo.StartsWith("athome_") && !spaceName.IsNullOrEmpty())
+            else if (locationInfo.StartsWith("athome_"))
             {
                 locationText.text = LanguageManager.Instance.GetTextValue("STRING_AddressBook_Location_Info_At_Home");
             }
