@@ -17,6 +17,9 @@ public class UnityNativeAudioClipDORVIMEXMediaPlayer : IBNPMediaPlayer {
         {
             this.audioSource.clip = this.sourceClips[path];
             this.isOpenMedia = true;
+            if (autoPlay) {
+                this.audioSource.Play();
+            }
         }
     }
     public override void CloseMedia() {
