@@ -136,7 +136,7 @@ namespace VRMeeting.Table
 
         private void LoadTablePrefab()
         {
-            ResourceRequest tablePrefabsRequest = Resources.LoadAsync<TablePrefabs>("Table\\TablePrefabs");
+            ResourceRequest tablePrefabsRequest = Resources.LoadAsync<TablePrefabs>("Table/TablePrefabs");
             tablePrefabsRequest.completed += (AsyncOperation o) =>
             {
                 tablePrefabs = (TablePrefabs)tablePrefabsRequest.asset;
