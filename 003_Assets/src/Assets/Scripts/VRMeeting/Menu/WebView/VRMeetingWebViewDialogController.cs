@@ -140,11 +140,11 @@ namespace VRMeeting
         {
             originControllerRenderQueues.Clear();
             Renderer[] controllerMats = null;
+            Renderer[] leftControllerMats = null;
             if (VRSystem.instance.LeftControllerManager.ControllerObj != null)
             {
-                controllerMats = VRSystem.instance.LeftControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
-                StoreOriginalRenderQueue(controllerMats, originControllerRenderQueues);
-                UpdateRenderQueue(controllerMats, WebViewRenderQueue);
+                leftControllerMats = VRSystem.instance.LeftControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
+                StoreOriginalRenderQueue(leftControllerMats, originControllerRenderQueues);
             }
 
             if (VRSystem.instance.RightControllerManager.ControllerObj != null)
@@ -152,6 +152,11 @@ namespace VRMeeting
                 controllerMats = VRSystem.instance.RightControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
                 StoreOriginalRenderQueue(controllerMats, originControllerRenderQueues);
                 UpdateRenderQueue(controllerMats, WebViewRenderQueue);
+            }
+
+            if (leftControllerMats != null)
+            {
+                UpdateRenderQueue(leftControllerMats, WebViewRenderQueue);
             }
         }
 
