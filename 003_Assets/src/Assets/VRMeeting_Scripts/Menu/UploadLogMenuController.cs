@@ -399,11 +399,11 @@ namespace VRMeeting.Menu
         {
             originControllerRenderQueues.Clear();
             Renderer[] renderers;
+            Renderer[] leftRenderers = null;
             if (VRSystem.instance.LeftControllerManager.ControllerObj != null)
             {
-                renderers = VRSystem.instance.LeftControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
-                StoreOriginalRenderQueue(renderers, originControllerRenderQueues);
-                UpdateRenderQueue(renderers, ForegroundRenderQueue);
+                leftRenderers = VRSystem.instance.LeftControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
+                StoreOriginalRenderQueue(leftRenderers, originControllerRenderQueues);
             }
 
             if (VRSystem.instance.RightControllerManager.ControllerObj != null)
@@ -411,6 +411,11 @@ namespace VRMeeting.Menu
                 renderers = VRSystem.instance.RightControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
                 StoreOriginalRenderQueue(renderers, originControllerRenderQueues);
                 UpdateRenderQueue(renderers, ForegroundRenderQueue);
+            }
+
+            if (leftRenderers != null)
+            {
+                UpdateRenderQueue(leftRenderers, ForegroundRenderQueue);
             }
         }
 
