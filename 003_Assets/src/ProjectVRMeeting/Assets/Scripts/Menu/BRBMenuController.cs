@@ -115,12 +115,11 @@ namespace VRMeeting.Menu
         {
             // Store origin controller render queue.
             originControllerRenderQueues.Clear();
+            Renderer[] leftControllerRenderer = null;
             if (VRSystem.instance.LeftControllerManager.ControllerObj != null)
             {
-                Renderer[] controllerRenderer = VRSystem.instance.LeftControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
-                StoreOriginalRenderQueue(controllerRenderer, originControllerRenderQueues);
-
-                UpdateRenderQueue(controllerRenderer, ForegroundRenderQueue);
+                leftControllerRenderer = VRSystem.instance.LeftControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
+                StoreOriginalRenderQueue(leftControllerRenderer, originControllerRenderQueues);
             }
             if (VRSystem.instance.RightControllerManager.ControllerObj != null)
             {
@@ -128,6 +127,10 @@ namespace VRMeeting.Menu
                 StoreOriginalRenderQueue(controllerRenderer, originControllerRenderQueues);
 
                 UpdateRenderQueue(controllerRenderer, ForegroundRenderQueue);
+            }
+            if (leftControllerRenderer != null)
+            {
+                UpdateRenderQueue(leftControllerRenderer, ForegroundRenderQueue);
             }
         }
         
