@@ -782,13 +782,13 @@ namespace VRMeeting.Menu
         private void StoreAndUpdateControllerRenderQueue()
         {
             originControllerRenderQueues.Clear();
+            Renderer[] leftControllerRenderers = null;
             if (VRSystem.instance.LeftControllerManager.ControllerObj != null)
             {
-                var leftControllerRenderers =
+                leftControllerRenderers =
                     VRSystem.instance.LeftControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
 
                 StoreOriginalRenderQueue(leftControllerRenderers, originControllerRenderQueues);
-                UpdateRenderQueue(leftControllerRenderers, ForegroundRenderQueue);
             }
 
             if (VRSystem.instance.RightControllerManager.ControllerObj != null)
@@ -797,6 +797,11 @@ namespace VRMeeting.Menu
                     VRSystem.instance.RightControllerManager.ControllerObj.GetComponentsInChildren<Renderer>(true);
                 StoreOriginalRenderQueue(rightControllerRenderers, originControllerRenderQueues);
                 UpdateRenderQueue(rightControllerRenderers, ForegroundRenderQueue);
+            }
+
+            if (leftControllerRenderers != null)
+            {
+                UpdateRenderQueue(leftControllerRenderers, ForegroundRenderQueue);
             }
         }
 
