@@ -583,15 +583,16 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
 
             int iTimeZone = 0;
             iTimeZone = (int)TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalHours;
+            double remainMinutes = TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalMinutes - iTimeZone * 60;
             string sTime = "";
             if (endTime == unlimitedTime)
             {
-                sTime = TimeUtility.GetDateTimeFromTimeStamp(startTime, iTimeZone).ToString("yyyy/MM/dd HH:mm tt");
+                sTime = TimeUtility.GetDateTimeFromTimeStamp(startTime, iTimeZone).AddMinutes(remainMinutes).ToString("yyyy/MM/dd HH:mm tt");
             }
             else
             {
-                sTime = TimeUtility.GetDateTimeFromTimeStamp(startTime, iTimeZone).ToString("yyyy/MM/dd HH:mm tt") + " - \n" +
-                    TimeUtility.GetDateTimeFromTimeStamp(endTime, iTimeZone).ToString("yyyy/MM/dd HH:mm tt");
+                sTime = TimeUtility.GetDateTimeFromTimeStamp(startTime, iTimeZone).AddMinutes(remainMinutes).ToString("yyyy/MM/dd HH:mm tt") + " - \n" +
+                    TimeUtility.GetDateTimeFromTimeStamp(endTime, iTimeZone).AddMinutes(remainMinutes).ToString("yyyy/MM/dd HH:mm tt");
             }
             publicSpaceTime.text = sTime;
         }
