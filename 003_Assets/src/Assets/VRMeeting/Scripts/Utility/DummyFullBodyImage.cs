@@ -338,52 +338,7 @@ namespace VRMeeting
                         {
                             Debug.Log("[DummyAnimateClip::GetTextureRequest][" + userId + "] texture2D=" + texture2D.width + "x" + texture2D.height);
                             
-                            Color[] colorData = texture2D.GetPixels();
-                            int firstPixelIndex = 0;
-                            for(int i = 0 ; i < colorData.Length ; i++)
-                            {
-                                if(colorData[i].a > 0.1f)
-                                {
-                                    firstPixelIndex = i;
-                                    break;
-                                }
-                            }
-                            int lastPixelIndex = colorData.Length - 1;
-                            for(int i = colorData.Length - 1 ; i >= 0 ; i--)
-                            {
-                                if(colorData[i].a > 0.1f)
-                                {
-                                    lastPixelIndex = i;
-                                    break;
-                                }
-                            }
-
-                            Debug.Log("[DummyAnimateClip::GetTextureRequest][" + userId + "] firstPixel=" + firstPixelIndex + ", lastPixel=" + lastPixelIndex);
-
-                            float yScale = 1 - (((colorData.Length - lastPixelIndex - 1) / texture2D.width) + (firstPixelIndex / texture2D.width)) / (float)texture2D.height;
-                            float yOffset = (float)(firstPixelIndex / texture2D.width) / (float)texture2D.height;
-                            Debug.Log("[DummyAnimateClip::GetTextureRequest][" + userId + "] yScale=" + yScale);
-                            Debug.Log("[DummyAnimateClip::GetTextureRequest][" + userId + "] yOffset=" + yOffset);
-
-                            mRenderer.transform.localScale = new Vector3(mRenderer.transform.localScale.x, mRenderer.transform.localScale.y, avatarHeight / 10);
-
-                            mRenderer.transform.localPosition = new Vector3(mRenderer.transform.localPosition.x, avatarHeight / 2, mRenderer.transform.localPosition.z);
-
-                            if (texture2D.width == 512 && texture2D.height == 1024)
-                            {
-                                mRenderer.material.SetTextureScale("_MainTex", new Vector2(0.6f, yScale));
-                                mRenderer.material.SetTextureOffset("_MainTex", new Vector2(0.2f, yOffset));
-                            }
-                            else if (texture2D.width == 1312 && texture2D.height == 1320)
-                            {
-                                mRenderer.material.SetTextureScale("_MainTex", new Vector2(0.44f, yScale));
-                                mRenderer.material.SetTextureOffset("_MainTex", new Vector2(0.28f, yOffset));
-                            }
-                            else
-                            {
-                                mRenderer.material.SetTextureScale("_MainTex", new Vector2(0.6f, yScale));
-                                mRenderer.material.SetTextureOffset("_MainTex", new Vector2(0.2f, yOffset));
-                            }
+                            ApplySnapshotLayout(texture2D);
 
                             mTexture = texture2D;
                             File.WriteAllBytes(GetTextureDataFileName(), mTexture.EncodeToPNG());
@@ -430,8 +385,12 @@ namespace VRMeeting
                 }
             }
 
+            Debug.Log("[DummyAnimateClip::ApplySnapshotLayout][" + userId + "] firstPixel=" + firstPixelIndex + ", lastPixel=" + lastPixelIndex);
+
             float yScale = 1 - (((colorData.Length - lastPixelIndex - 1) / texture2D.width) + (firstPixelIndex / texture2D.width)) / (float)texture2D.height;
             float yOffset = (float)(firstPixelIndex / texture2D.width) / (float)texture2D.height;
+            Debug.Log("[DummyAnimateClip::ApplySnapshotLayout][" + userId + "] yScale=" + yScale);
+            Debug.Log("[DummyAnimateClip::ApplySnapshotLayout][" + userId + "] yOffset=" + yOffset);
 
             mRenderer.transform.localScale = new Vector3(mRenderer.transform.localScale.x, mRenderer.transform.localScale.y, avatarHeight / 10);
             mRenderer.transform.localPosition = new Vector3(mRenderer.transform.localPosition.x, avatarHeight / 2, mRenderer.transform.localPosition.z);
