@@ -1250,11 +1250,7 @@ namespace VRMeeting.sceneAssetBundle
                 {
                     string key = "ugcscene/personal/" + customSceneS3versionID.ToString() + "/" + jsonName;
                     Debug.Log("[VRMeetingScenesAssetBundleManager]:[DownloadCustomAssetInfo]:[DownloadCustomJsonForV1]: RetrieveUrlByS3Key: " + key);
-                    RetrieveUrlByS3Key(key, OnRetrieveCustomJsonUrlByS3KeyComplete, inErr =>
-                    {
-                        Debug.LogError("[VRMeetingScenesAssetBundleManager][OnRetrieveCustomJsonUrlByS3KeyFailed] inErr : " + inErr);
-                        DownloadCustomSceneJsonByDefaultUrl(theHandler);
-                    });
+                    RetrieveUrlByS3Key(key, OnRetrieveCustomJsonUrlByS3KeyComplete, inErr => OnRetrieveCustomJsonUrlByS3KeyFailed(inErr, theHandler));
                     return;
                 }
 
@@ -1290,10 +1286,10 @@ namespace VRMeeting.sceneAssetBundle
             StartCoroutine(DownloadCustomAssetInfoCoroutine(theHandler, DownloadCustomAssetInfoByDefaultUrlCallback));
         }
 
-        private void OnRetrieveCustomJsonUrlByS3KeyFailed(string inErr)
+        private void OnRetrieveCustomJsonUrlByS3KeyFailed(string inErr, SceneAssetDownloadHandler theHandler)
         {
             Debug.LogError("[VRMeetingScenesAssetBundleManager][OnRetrieveCustomJsonUrlByS3KeyFailed] inErr : " + inErr);
-            DownloadCustomSceneJsonByDefaultUrl();
+            DownloadCustomSceneJsonByDefaultUrl(theHandler);
         }
 
         private void OnRetrieveCustomJsonUrlByS3KeyComplete(string inStr)
@@ -1405,11 +1401,7 @@ namespace VRMeeting.sceneAssetBundle
                     }
                     string key = "ugcscene/personal/" + customSceneS3versionID.ToString() + "/" + mySceneName;
                     Debug.Log("[VRMeetingScenesAssetBundleManager]:[DownloadCustomAssetInfo]: RetrieveUrlByS3Key: " + key);
-                    RetrieveUrlByS3Key(key, OnRetrieveCustomSceneUrlByS3KeyComplete, inErr =>
-                    {
-                        Debug.LogError("[VRMeetingScenesAssetBundleManager][OnRetrieveCustomSceneUrlByS3KeyFailed] inErr : " + inErr);
-                        DownloadCustomSceneJsonByDefaultUrl(theHandler);
-                    });
+                    RetrieveUrlByS3Key(key, OnRetrieveCustomSceneUrlByS3KeyComplete, inErr => OnRetrieveCustomSceneUrlByS3KeyFailed(inErr, theHandler));
                 }
             }
             else
@@ -1418,10 +1410,10 @@ namespace VRMeeting.sceneAssetBundle
             }
         }
 
-        private void OnRetrieveCustomSceneUrlByS3KeyFailed(string inErr)
+        private void OnRetrieveCustomSceneUrlByS3KeyFailed(string inErr, SceneAssetDownloadHandler theHandler)
         {
             Debug.LogError("[VRMeetingScenesAssetBundleManager][OnRetrieveCustomSceneUrlByS3KeyFailed] inErr : " + inErr);
-            DownloadCustomSceneJsonByDefaultUrl();
+            DownloadCustomSceneJsonByDefaultUrl(theHandler);
         }
 
         private void OnRetrieveCustomSceneUrlByS3KeyComplete(string inStr)
