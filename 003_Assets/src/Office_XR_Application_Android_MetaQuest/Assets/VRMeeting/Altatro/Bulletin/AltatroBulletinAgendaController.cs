@@ -551,6 +551,7 @@ namespace VRMeeting.Altatro.Bulletin
         {
             Debug.Log("[AltatroBulletinAgendaController]:[SetupView]");
 
+            isRefreshing = false;
             InitView();
             CheckRoomLocked();
             CheckUserVaildForCreatingSession();
@@ -706,6 +707,7 @@ namespace VRMeeting.Altatro.Bulletin
             else
             {
                 Debug.LogError("[AltatroBulletinAgendaController]:[OnClickRefresh]: controller == null");
+                isRefreshing = false;
             }
         }
 
