@@ -513,6 +513,14 @@ namespace VRMeeting.PDS.UI.Panel
             if (currentActiveTab != ActiveTab.GroupList)
             {
                 Debug.Log("[PDSPanelAddressBookController][OnGroupListTabPress] ++");
+                if (contentObject != null && !contentObject.activeInHierarchy)
+                {
+                    contentObject.SetActive(true);
+                }
+                if (chatLegalObject != null && chatLegalObject.activeSelf)
+                {
+                    chatLegalObject.SetActive(false);
+                }
                 currentActiveTab = ActiveTab.GroupList;
                 addressBookView.EnableGroupListTab();
                 addressBookView.SetGroupListTitle();
