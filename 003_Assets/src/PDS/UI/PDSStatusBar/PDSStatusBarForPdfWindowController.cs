@@ -156,6 +156,8 @@ namespace VRMeeting.PDS.UI
                 {
                     Debug.LogError("[PDSStatusBarForPdfWindowController][OnPublishBtnClick] Error : " + inErr);
 
+                    pdfMenuController.MenuView.SetBlockerActive(false, true);
+
                     bool isCasting = false;
                     int index = -1;
                     var indice = pdfMenuController.GetCastingToBigScreenIndice();
@@ -201,6 +203,8 @@ namespace VRMeeting.PDS.UI
             if (ManagerComponent<VRMeetingPDSContentWindowNumManager>.Instance.IsOverPrivatePdfNumberLimit())
             {
                 Debug.Log("[PDSStatusBarForPdfWindowController][OnUnPublishBtnClick] Private pdf is over limit, unable to unpublish this pdf window");
+
+                parentUiStackObj.SetLaserPenColliderActive(true);
             }
             else
             {
@@ -232,7 +236,12 @@ namespace VRMeeting.PDS.UI
                     parentUiStackObj.SetupPublishedContentWindowData(null);
 
                     EventBus.TriggerEvent(new PDSContentWindowNumChangedEvent(parentUiStackObj.gameObject.GetInstanceID()));
-                }, null);
+                }, () =>
+                {
+                    Debug.LogError("[PDSStatusBarForPdfWindowController][OnUnPublishBtnClick] Error");
+
+                    pdfMenuController.MenuView.SetBlockerActive(false, true);
+                });
             }
 
             EventBus.TriggerEvent(new ClickEvent());
