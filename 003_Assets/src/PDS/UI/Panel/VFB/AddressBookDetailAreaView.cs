@@ -1422,6 +1422,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             switch (tab)
             {
                 case PDSPanelAddressBookController.ActiveTab.ContactList:
+                    EnableEmptyProfileUI(true);
                     break;
                 case PDSPanelAddressBookController.ActiveTab.Search:
                     EnableEmptyProfileUI(false);
