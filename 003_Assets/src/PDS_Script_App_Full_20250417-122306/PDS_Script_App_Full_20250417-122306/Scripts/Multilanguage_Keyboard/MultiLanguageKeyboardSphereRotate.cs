@@ -1315,6 +1315,7 @@ namespace VRMeeting
 
         private IEnumerator DelayUnregRightHandMakeFistCmd(float inDelay)
         {
+            GestureChecker tempChecker = pdsUiContentGestureCheckerForRightHand;
             float tempTimer = 0f;
             while (tempTimer < inDelay)
             {
@@ -1327,7 +1328,7 @@ namespace VRMeeting
             }
 
             Debug.Log($"[ObjUserSphereDragHelper][DelayUnregRightHandMakeFistCmd] isRightHandMakeFist : {isRightHandMakeFist}");
-            if (false == isRightHandMakeFist)
+            if (false == isRightHandMakeFist && null != tempChecker && tempChecker == pdsUiContentGestureCheckerForRightHand)
             {
                 VRMeetingHandTrackingManager.instance.UnregisterGestureChecker(pdsUiContentGestureCheckerForRightHand);
                 pdsUiContentGestureCheckerForRightHand = null;
@@ -1355,6 +1356,7 @@ namespace VRMeeting
 
         private IEnumerator DelayUnregLeftHandMakeFistCmd(float inDelay)
         {
+            GestureChecker tempChecker = pdsUiContentGestureCheckerForLeftHand;
             float tempTimer = 0f;
             while (tempTimer < inDelay)
             {
@@ -1367,7 +1369,7 @@ namespace VRMeeting
             }
 
             Debug.Log($"[ObjUserSphereDragHelper][DelayUnregLeftHandMakeFistCmd] isLeftHandMakeFist : {isLeftHandMakeFist}");
-            if (false == isLeftHandMakeFist)
+            if (false == isLeftHandMakeFist && null != tempChecker && tempChecker == pdsUiContentGestureCheckerForLeftHand)
             {
                 VRMeetingHandTrackingManager.instance.UnregisterGestureChecker(pdsUiContentGestureCheckerForLeftHand);
                 pdsUiContentGestureCheckerForLeftHand = null;
