@@ -217,6 +217,7 @@ namespace VRMeeting.PDS.UI.Panel
 				}
 			}
 
+			filenameTextSubMeshes = null;
 			filenameText.gameObject.SetActive(true);
 		}
 
