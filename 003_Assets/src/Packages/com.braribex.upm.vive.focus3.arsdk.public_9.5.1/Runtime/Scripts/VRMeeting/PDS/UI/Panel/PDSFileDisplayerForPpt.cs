@@ -422,6 +422,7 @@ namespace VRMeeting.PDS.UI.Panel
             else
             {
                 Debug.LogError("[PDSContentWindowPptMenuController][OnGetPptHlsComplete] Parse PPT HLS data failed, raw string : " + inStr);
+                return;
             }
 
             if (pptHlsDetailData.Pages.ContainsKey(displayParam.pageIndex))
