@@ -300,11 +300,13 @@ namespace SelteRen
             if (!webViewImpl.IsShow() && !immediaytelySet)
             {
                 setUrlAction = OnLoaded;
+                pendingSetUrl = nowUrl;
             }
 
             if (webViewImpl.IsShow() || immediaytelySet)
             {
                 setUrlAction = null;
+                pendingSetUrl = null;
                 webViewImpl.SetUrl(nowUrl, OnLoaded);
             }
         }
@@ -537,6 +539,14 @@ namespace SelteRen
             }
             Debug.Log("[WebView::Show] bShow:" + bShow);
             webViewImpl.Show(bShow);
+            if (bShow && pendingSetUrl != null)
+            {
+                var pendingAction = setUrlAction;
+                var pendingUrl = pendingSetUrl;
+                setUrlAction = null;
+                pendingSetUrl = null;
+                webViewImpl.SetUrl(pendingUrl, pendingAction);
+            }
         }
 
         public void CursorMove(Vector2 pos)
@@ -1223,6 +1233,7 @@ namespace SelteRen
         }
 
         Action<bool> setUrlAction;
+        string pendingSetUrl;
         bool isInteractiveBeforePause = false;
         public enum ProgressChangeType
         {
