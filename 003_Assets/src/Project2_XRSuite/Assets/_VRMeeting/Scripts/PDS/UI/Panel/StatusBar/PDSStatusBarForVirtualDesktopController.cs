@@ -32,7 +32,6 @@ public class PDSStatusBarForVirtualDesktopController : PDSStatusBarBaseControlle
 			StopCoroutine(countDownForPreventIdleCoroutine);
 			countDownForPreventIdleCoroutine = null;
 		}
-		countDownForPreventIdleCoroutine = StartCoroutine(CountDownForPreventIdle());
 
 		// Start check is there is other virtual desktop published
 		bool isMyWindowPublish = false;
@@ -66,6 +65,10 @@ public class PDSStatusBarForVirtualDesktopController : PDSStatusBarBaseControlle
 								VRMeetingMultiplayerManager.instance.SendPublishNewContentWindowMessage(this.parentUiStackObj.MyPublishedContentWindowData.guid);
 							}
 							this.parentUiStackObj.IsPublished = true;
+							if(countDownForPreventIdleCoroutine != null) {
+								StopCoroutine(countDownForPreventIdleCoroutine);
+							}
+							countDownForPreventIdleCoroutine = StartCoroutine(CountDownForPreventIdle());
 							this.virtualDesktopMenuController.SetLoadingBlockerActive(false, true);
 							this.statusBarView.SetLockTransformBtnEnable(true);
 							this.statusBarView.ShowLockTransformBtn(true);
