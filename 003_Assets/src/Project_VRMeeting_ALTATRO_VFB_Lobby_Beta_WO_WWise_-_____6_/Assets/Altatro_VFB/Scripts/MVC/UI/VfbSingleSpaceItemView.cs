@@ -233,6 +233,7 @@ namespace VRMeeting.Altatro.VFB.UI
             if (Mathf.Abs(this.pressAndScrollDiffValue) > 0.05f)
             {
                 Debug.Log("[VfbSingleSpaceItemView][OnPressUp] User srolled, so no need to select");
+                this.isPressedDown = false;
                 return;
             }
 
@@ -242,6 +243,7 @@ namespace VRMeeting.Altatro.VFB.UI
                 return;
             }
             
+            this.isPressedDown = false;
             this.controller?.OnSingleSpaceItemClick();
         }
 
