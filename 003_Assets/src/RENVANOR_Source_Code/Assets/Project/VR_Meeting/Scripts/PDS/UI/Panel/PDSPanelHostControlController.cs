@@ -43,6 +43,7 @@ namespace VRMeeting.PDS.UI.Panel
         private bool isOpened = false;
         private bool meIsHost = false;
         private bool isPersonalOffice = false;
+        private bool hasControlRight = false;
         private int roomCapacityNum = 0;
         private bool isSettingLock = false;//設定鎖會議室的網路請求中,等待lock掉按鈕來避免重複送出後端
 
@@ -134,7 +135,8 @@ namespace VRMeeting.PDS.UI.Panel
                         $"isPersonalOffice: {isPersonalOffice} " +
                         $"isInMyHome: {isInMyHome}");
 
-            hostControlView.Initialize(me, meIsHost || isInMyHome, isPersonalOffice, OnLockBtnClick);
+            hasControlRight = meIsHost || isInMyHome;
+            hostControlView.Initialize(me, hasControlRight, isPersonalOffice, OnLockBtnClick);
 
             hostControlView.SetHostCodeBtnActive(!meIsHost && isEnterpriseUser && !isPersonalOffice); // 一般企業會議室成員才有
             hostControlView.SetKickAllBtnActive(meIsHost || isInMyHome);    //room host & 個人會議室
@@ -215,7 +217,7 @@ namespace VRMeeting.PDS.UI.Panel
             roomSettingController.SetBtnEnable(isEnable);
             meetingMinutesMenuController.SetBtnEnable(isEnable);
             hostControlView.SetScrollEnable(isEnable);
-            hostControlView.SetLockButtonEnable(isEnable && meIsHost);
+            hostControlView.SetLockButtonEnable(isEnable && hasControlRight);
             hostControlView.SetHostCodeBtnEnable(isEnable);
         }
 
