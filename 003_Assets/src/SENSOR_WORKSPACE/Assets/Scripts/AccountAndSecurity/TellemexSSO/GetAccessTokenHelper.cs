@@ -137,7 +137,7 @@ namespace CommonComponent
                 Debug.LogFormat(" {0} LoginStatus: {1}", szFunc, loginStatus);
 
                 if (loginStatus != UserLoginStatus.LoggingIn)
-                    break;
+                    return loginStatus == UserLoginStatus.LoginSuccess ? nResultCode : 1;
             }
 
             nResultCode = 1;
@@ -294,6 +294,7 @@ namespace CommonComponent
         protected void GetMagnetUserProcess()
         {
             int nLoop = 0;
+            m_bExtraInfoComplete = false;
             GetMagnetUsersBasicInfo();            
             Task.Run(() => { return GetMagnetUsersExtraInfo(); } );
             while (m_bExtraInfoComplete == false && nLoop < 10)
