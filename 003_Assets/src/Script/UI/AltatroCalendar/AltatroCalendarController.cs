@@ -736,6 +736,10 @@ namespace VRMeeting.Altatro.Calendar
             }
             nowEndDate = new DateTime(nowMonthStartDate.Year, nowMonthStartDate.Month, DateTime.DaysInMonth(nowMonthStartDate.Year, nowMonthStartDate.Month), 23, 59, 59);
             int nAddEndDays = 35 - (nAddDays + nowEndDate.Day);
+            if (nAddEndDays < 0)
+            {
+                nAddEndDays = 6 - (int)nowEndDate.DayOfWeek;
+            }
             nowEndDate = nowEndDate.AddDays(nAddEndDays);
             Debug.Log("[AltatroCalendarController]:[SetMonthlyStartDateAndEndDate]: Start Date: " + nowStartDate.ToString("yyyy/MM/dd HH:mm:ss"));
             Debug.Log("[AltatroCalendarController]:[SetMonthlyStartDateAndEndDate]: End Date: " + nowEndDate.ToString("yyyy/MM/dd HH:mm:ss"));
