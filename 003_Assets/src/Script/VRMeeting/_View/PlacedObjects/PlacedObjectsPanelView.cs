@@ -262,7 +262,7 @@ namespace VRMeeting.PlacedObjects
             var focusedModelInfo = Observable.CombineLatest(
                 focusedPlacedObjectInfo,
                 isOwnerObservable,
-                (info, isOwner) => (info?.type == VRMeeting.PlacedObjects.PlacedObjectType.SharedModel));
+                (info, isOwner) => (info?.type == VRMeeting.PlacedObjects.PlacedObjectType.SharedModel && (info.isMine || isOwner)));
             focusedModelInfo.Subscribe(modelTransformBtn.gameObject.SetActive);
         }
 
