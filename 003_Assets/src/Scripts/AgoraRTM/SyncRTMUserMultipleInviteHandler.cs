@@ -411,6 +411,10 @@ namespace VRMeeting.AgoraRtm
 				if(channelIdAndAccountDictionary.ContainsKey(syncRTMUserInviteHandler.JoinedChannel))
 				{
 					string account = channelIdAndAccountDictionary[syncRTMUserInviteHandler.JoinedChannel];
+					if (!invitationDataDictionary.ContainsKey(account))
+					{
+						return;
+					}
                     if (invitationDataDictionary[account].invitationState == InvitationData.InvitationState.idle)
                     {
 						if (invitationDataDictionary[account].invitationResult == InvitationData.InvitationResult.cancelled
