@@ -77,6 +77,12 @@ namespace VRMeeting
 
         private void Update()
         {
+            if (isCheckVersionTimerElapsed)
+            {
+                isCheckVersionTimerElapsed = false;
+                OnCheckVersionPeriodically(null, null);
+            }
+
             if (waitToShowCheckVersionDialog)
             {
                 if (VRMeetingJoinRoomManager.CurrentRoomType == JoinRoomType.MyHome && !DressingRoomController.IsUserInDressingRoom)
@@ -366,6 +372,7 @@ namespace VRMeeting
         #region Check Viverse Home Version
         private bool isMajorVersionValid = false;
         private Timer timerCheckVersion = null;
+        private volatile bool isCheckVersionTimerElapsed = false;
         private float updateProgress = 0.0f;
 
 
@@ -946,7 +953,7 @@ namespace VRMeeting
             timerCheckVersion.Enabled = true;
             timerCheckVersion.Interval = timeInterval; // 60000 ms = 1 min
             timerCheckVersion.Start();
-            timerCheckVersion.Elapsed += new ElapsedEventHandler(OnCheckVersionPeriodically);
+            timerCheckVersion.Elapsed += (source, e) => { isCheckVersionTimerElapsed = true; };
         }
 
 
