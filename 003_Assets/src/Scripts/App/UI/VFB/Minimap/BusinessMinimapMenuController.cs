@@ -184,6 +184,7 @@ namespace VRMeeting.Minimap
                 yield return null;
             }
 
+            publicSpaceDict.Clear();
             PublicMeetingRoomsData pmrWrapperData = vfbDevice.PublicMeetingRoomsData;
             if (pmrWrapperData != null)
             {
