@@ -3,9 +3,9 @@ namespace CommonComponent
     // Result codes the web service helpers put in AccountBaseResult.nResultCode.
     public enum AccountHelperResultCode
     {
-        Success = AccountHelperRetCode.TASK_SUCCESS,
-        Failure = AccountHelperRetCode.TASK_FAIL,
-        NetworkException = AccountHelperRetCode.NETWORK_ERROR,
+        Success = (int)AccountHelperRetCode.TASK_SUCCESS,
+        Failure = (int)AccountHelperRetCode.TASK_FAIL,
+        NetworkException = (int)AccountHelperRetCode.NETWORK_ERROR,
         // The room can't take the request (e.g. closed or full).
         TheRoomNotAcceptable = 100,
         // The item isn't there or the user has no access to it.
