@@ -12,6 +12,7 @@ namespace CommonComponent
         protected IState curState;
         protected IState[] states;
         private bool executeEnterState = false;
+        private Coroutine enterStateRoutine;
 
         public int GetCurStateId()
         {
@@ -38,7 +39,7 @@ namespace CommonComponent
                 return;
             }
 
-            if (curState != null)
+            if (curState != null && executeEnterState)
             {
                 Debug.Log(curState.GetType() + " Exit");
                 curState.ExitState();
@@ -48,8 +49,14 @@ namespace CommonComponent
                 executeEnterState = false;
             }
 
+            if (enterStateRoutine != null)
+            {
+                StopCoroutine(enterStateRoutine);
+                enterStateRoutine = null;
+            }
+
             curState = states[stateId];
-            StartCoroutine(DelayEnterState(stateId));
+            enterStateRoutine = StartCoroutine(DelayEnterState(stateId));
         }
 
         private IEnumerator DelayEnterState(int stateId)
