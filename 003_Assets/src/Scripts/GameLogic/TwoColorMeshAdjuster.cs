@@ -34,7 +34,7 @@ namespace VRMeeting
             InitializeAppearance();
             CommonComponent.EventBus.StartListeningEvent<Events.ChangeRoomAppearanceEvent>(ChangeAppearance);
 
-            var objTransparentmat = GetComponent<MeshRenderer>().material;
+            var objTransparentmat = useSharedMaterial ? GetComponent<MeshRenderer>().sharedMaterial : GetComponent<MeshRenderer>().material;
             if (objTransparentmat != null && objTransparentmat.name == "MAT_treeBilboard 3 (Instance)")
             {
                 if (this.transform.parent.gameObject.GetComponent<TwoColorMatResetComponent>() == null)
@@ -45,7 +45,7 @@ namespace VRMeeting
                 }
             }
 
-            var objSkyMat = GetComponent<MeshRenderer>().material;
+            var objSkyMat = useSharedMaterial ? GetComponent<MeshRenderer>().sharedMaterial : GetComponent<MeshRenderer>().material;
             if (objSkyMat != null && objSkyMat.name == "SkyAndWaveMat (Instance)" && this.gameObject.name == "Sky")
             {
                 if (this.transform.parent.gameObject.GetComponent<TwoColorMatResetComponent>() == null)
