@@ -215,7 +215,7 @@ namespace VRMeeting.HostControl
         {
             Debug.Log($"[{TAG}::OnGetTableStatusFromServerComplete] Return code : {inCode}");
 
-            if ((inTablesData is not null) && (inTablesData[0] is not null) && (inCode == Table.TableRequestCallbackDef.TableSharingControlCode.tableInfo_succ))
+            if ((inTablesData is not null) && (inTablesData.Length > 0) && (inTablesData[0] is not null) && (inCode == Table.TableRequestCallbackDef.TableSharingControlCode.tableInfo_succ))
             {
                 List<string> assignedIds = new List<string>();
                 List<int> candidateEmptySeatIndex = new List<int>();
