@@ -13,7 +13,7 @@ namespace JalveVik
     {
         public int videoWidth = 1920;
         public int videoHeight = 1080;
-        private float currentVolume = 1f;
+        private float currentVolume = 100f;
         private int port = 8889;
         private const string TAG = "ObbeLor";
 
@@ -355,7 +355,7 @@ namespace JalveVik
             mediaPlayer.Control.Play();
 
             Debug.Log($"{TAG} delay seek {msec}");
-            var totalTime = GetDuration() * 1000f;
+            var totalTime = GetDuration();
             if (totalTime < 3000)
             {
                 msec = 0;
@@ -572,7 +572,7 @@ namespace JalveVik
                 return 0;
             }
 
-            return (int)(this.mediaPlayer.Control.GetBufferedTimes().Duration / this.GetDuration() * 100);
+            return (int)(this.mediaPlayer.Control.GetBufferedTimes().Duration * 1000f / this.GetDuration() * 100);
         }
 
         public override long GetBufferedPos() {
