@@ -59,6 +59,19 @@ namespace VRMeeting.Menu
             if (cursor != null)
             {
                 cursor.gameObject.SetActive(!isProtectedMode);
+                if (currentText != null)
+                {
+                    currentText.ForceMeshUpdate();
+                    TMP_TextInfo info = currentText.textInfo;
+                    if (info.characterCount > 0)
+                    {
+                        int index = Mathf.Min((int)cursorPosition, info.characterCount);
+                        float x = index == 0 ? info.characterInfo[0].origin : info.characterInfo[index - 1].xAdvance;
+                        Vector3 world = currentText.transform.TransformPoint(new Vector3(x, 0f, 0f));
+                        Vector3 local = cursor.parent != null ? cursor.parent.InverseTransformPoint(world) : world;
+                        cursor.localPosition = new Vector3(local.x, cursor.localPosition.y, cursor.localPosition.z);
+                    }
+                }
             }
         }
 
