@@ -719,20 +719,26 @@ namespace VRMeeting
 
             UnityEngine.Debug.Log($"[{TAG}::CheckAccountToken] Input is login Approval url:" + SyncStringUtils.GetHideString(url, 40));
 
-            // Hide webview backbround
-            HideUIAndWebViewWhileRetrieveToken();
-
             var query = new NameValueCollection();
             ParseQueryString(url.Substring(url.IndexOf("?") + 1), Encoding.UTF8, query);
             bool isLoginAuth = IsLoginAuth(query);
             if (isLoginAuth)
             {
                 UnityEngine.Debug.Log($"[{TAG}::CheckAccountToken] login Approval isLoginAuth true");
+
+                // Hide webview backbround
+                HideUIAndWebViewWhileRetrieveToken();
+
                 viverseHomeAuthCode = query.Get("code");
                 UnityEngine.Debug.Log(
                     $"[{TAG}::CheckAccountToken] type:{nowLoginWebViewType}, get app's auth code {SyncStringUtils.GetHideString(viverseHomeAuthCode, 3)}");
                 isGetAppAutoCode = true;
                 NowLoginWebViewType = webViewType;
+            }
+            else
+            {
+                UnityEngine.Debug.Log($"[{TAG}::CheckAccountToken] not login Approval state, return");
+                return;
             }
 
             #endregion
