@@ -18,6 +18,7 @@ namespace VRMeeting.PlacedObjects
             isPublic = inWindow.IsPublished;
             isMine = ownerId == VRMeetingDataManager.instance.UsersData.Me.Profile.Id;
             displayGroup = canAccessWindowData ? inWindow.MyPublishedContentWindowData.displayGroup : string.Empty;
+            if (canAccessWindowData) guid = inWindow.MyPublishedContentWindowData.guid;
             gameObject = inWindow.gameObject;
         }
 
