@@ -93,11 +93,14 @@ namespace VRMeeting.Lofi
                 if (string.IsNullOrEmpty(strDuration))
                 {
                     Debug.Log("[WebViewMusicHandler][OnVideoStatusChanged][GetWebViewVideoDuration] strDuration is null");
+                    WebViewActionsUtil.SetWebViewVideoVolume(webView, volume);
                     return;
                 }
                 if (!float.TryParse(strDuration, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out duration))
                 {
                     Debug.LogError("[WebViewMusicHandler][OnVideoStatusChanged][GetWebViewVideoDuration] TryParse faill strDuration:" + strDuration);
+                    WebViewActionsUtil.SetWebViewVideoVolume(webView, volume);
+                    return;
                 }
                 WebViewActionsUtil.SetWebViewVideoPlayTime(webView, Random.Range(0, duration));
             }, null);
