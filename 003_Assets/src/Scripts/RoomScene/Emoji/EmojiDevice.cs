@@ -1241,6 +1241,10 @@ namespace VRMeeting.Emoji
         private void DisableEmojiController(Hand handId)
         {
             emojiControllerEnabled[handId] = false;
+            if (isSpawningEmoji[handId])
+            {
+                StopSpawningSelfEmoji(handId);
+            }
             isSpawningEmoji[handId] = false;
             selfAllowSpawnEmoji[handId] = false;
 
