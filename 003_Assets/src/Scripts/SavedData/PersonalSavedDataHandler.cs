@@ -67,6 +67,8 @@ namespace VRMeeting.SavedData
             catch (Exception ex)
             {
                 Debug.LogError("[PersonalSavedDataHandler][OnGetPersonalData] Parse saved data failed: " + ex.Message);
+                OnGetPersonalDataError(ex.Message);
+                return;
             }
 
             if (loadedData == null)
