@@ -254,6 +254,7 @@ namespace VRMeeting.PDS.UI.Panel
         private void GetNotesBeforeLatestNote()
         {
             if (currentChat == null) { return; }
+            string requestChatIri = currentChat.TargetIri;
             string targetNote = GetCurrentLatestNoteIri(currentChat.TargetIri);
             Debug.Log("[AddressBookDetailAreaChatController][GetNotesBeforeLatestNote] targetNote:" + targetNote);
             long noteRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
@@ -283,8 +284,11 @@ namespace VRMeeting.PDS.UI.Panel
                 if (response.Data.Count > 0)
                 {
                     Debug.Log(string.Format("[AddressBookDetailAreaChatController][GetNotesBeforeLatestNote][OnGetNotesCompleted] response count:{0}", response.Data.Count));
-                    AddNotesToCache(currentChatIri, response.Data);
-                    AddOlderChatMessages(response.Data);
+                    AddNotesToCache(requestChatIri, response.Data);
+                    if (requestChatIri == currentChatIri)
+                    {
+                        AddOlderChatMessages(response.Data);
+                    }
                 }
             }
 
@@ -1169,7 +1173,7 @@ namespace VRMeeting.PDS.UI.Panel
         public void OnGroupMuteOrUnmutePress()
         {
             addressBookDetailAreaView.DisableChatOptionsMenu();
-            pressMuteOrUnmuteCallback?.Invoke(currentChat);
+            pressGroupMuteOrUnmuteCallback?.Invoke(currentChat);
         }
 
         public void OnGroupInvitePress()
