@@ -30,6 +30,10 @@ namespace VRMeeting.PDS.UI.ContentWindow
                 {
                     ManagerComponent<MultiLanguageKeyboardManager>.Instance.SetText(" ");
                 }
+                else
+                {
+                    ManagerComponent<MultiLanguageKeyboardManager>.Instance.SetText(text);
+                }
                 keyboardSpawner.keyboardClosed += OnInnerKeyboardClosed;
             }
         }
