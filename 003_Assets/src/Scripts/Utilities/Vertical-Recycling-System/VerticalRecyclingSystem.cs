@@ -1033,7 +1033,7 @@ namespace PolyAndCode.UI
                     }
                     else
                     {
-                        i = count;
+                        i = count / _columns;
                     }
                     _dataSize = DataSource.GetItemCount();
                 }
@@ -1167,6 +1167,10 @@ namespace PolyAndCode.UI
                         while (j < _dataSize)
                         {
                             rowLayout = GameObject.Instantiate(_rowLayoutGroup.gameObject).GetComponent<RectTransform>();
+                            foreach (Transform child in rowLayout)
+                            {
+                                GameObject.Destroy(child.gameObject);
+                            }
                             rowLayout.SetParent(Content, false);
                             tmpRowPool.Add(rowLayout);
                             for (int i = 0; i < _columns && j < _dataSize; i++, j++)
@@ -1204,6 +1208,10 @@ namespace PolyAndCode.UI
                     if (IsGrid)
                     {
                         rowLayout = GameObject.Instantiate(_rowLayoutGroup.gameObject).GetComponent<RectTransform>();
+                        foreach (Transform child in rowLayout)
+                        {
+                            GameObject.Destroy(child.gameObject);
+                        }
                         rowLayout.SetParent(Content, false);
                         tmpRowPool.Add(rowLayout);
                     }
@@ -1819,7 +1827,10 @@ namespace PolyAndCode.UI
                 {
                     yield return new WaitForEndOfFrame();
                 }
-                UpdateContentPadding(currentItemCount - _cellPool.Count, firstCellIndex);
+                if (_isLayoutGroup)
+                {
+                    UpdateContentPadding((currentItemCount - _cellPool.Count) / _columns, firstCellIndex);
+                }
             }
 
             if (currentItemCount == DataSource.GetItemCount() && inRecycleRow)
@@ -2005,7 +2016,10 @@ namespace PolyAndCode.UI
                 firstCellIndex = lastCellIndex;
                 lastCellIndex = (lastCellIndex - 1 + _cellPool.Count) % _cellPool.Count;
                 yield return new WaitForEndOfFrame();
-                UpdateContentPadding(currentItemCount - _cellPool.Count, firstCellIndex);
+                if (_isLayoutGroup)
+                {
+                    UpdateContentPadding((currentItemCount - _cellPool.Count) / _columns, firstCellIndex);
+                }
             }
             _recycling = false;
             yield return null;
@@ -2059,7 +2073,14 @@ namespace PolyAndCode.UI
         {
             if (_cellPool != null)
             {
-                _cellPool.ForEach((item) => { GameObject.Destroy(item.gameObject); });
+                _cellPool.ForEach((item) =>
+                {
+                    if (item.parent != Content)
+                    {
+                        GameObject.Destroy(item.parent.gameObject);
+                    }
+                    GameObject.Destroy(item.gameObject);
+                });
                 _cellPool.Clear();
                 _cachedCells.Clear();
                 currentItemCount = 0;
@@ -2071,8 +2092,11 @@ namespace PolyAndCode.UI
                 _dataSize = 0;
                 _rowFirstPaddings = new float[0];
                 _lastRowHeight = 0;
-                _contentPadding.top = _contentOriginTopPadding;
-                _contentPadding.bottom = _contentOriginBottomPadding;
+                if (_contentPadding != null)
+                {
+                    _contentPadding.top = _contentOriginTopPadding;
+                    _contentPadding.bottom = _contentOriginBottomPadding;
+                }
                 OnRecyclingStateChanged(RecyclingState.NO_RECYCLE);
             }
         }
