@@ -27,7 +27,7 @@ namespace VRMeeting.Altatro.OmniInputCursor
                 StopCoroutine(blinkCoroutine);
             }
             tempCursor.SetActive(true);
-            if (gameObject.activeInHierarchy)
+            if (gameObject.activeInHierarchy && tempCursor != gameObject)
             {
                 blinkCoroutine = StartCoroutine(Blink(tempCursor));
             }
