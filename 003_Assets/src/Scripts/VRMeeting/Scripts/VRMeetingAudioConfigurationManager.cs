@@ -126,6 +126,8 @@ namespace VRMeeting
             else
             {
                 Debug.Log("[VRMeetingAudioConfigurationManager][UpdateNativeAudioMode] Do not start voip mode.");
+                CommonComponent.NativeAudioManager.instance.StopVoipMode(true);
+                CommonComponent.NativeAudioManager.instance.SetForceVoIPParameter(false);
             }
 
             if (isBluetoothHeadsetConnected || isBluetoothOutputDeviceConnected)
