@@ -221,6 +221,9 @@ public class VRMeetingWebViewController : IWebViewController
         GameObject curWebViewObj = webViewObj;
         webViewObj = oriWebViewObj;
         webViewObj.SetActive(true);
+        webViewActionsController = webViewObj.GetComponent<WebViewActionsController>();
+        webView = webViewObj.GetComponent<WebView>();
+        WebViewActionsController.SetActiveWebView(webView);
 
         return curWebViewObj;
     }
