@@ -35,6 +35,7 @@ namespace VRMeeting.SpaceSignage
 
         private GameObject  fileBrowserPanel = null;
         private Texture2D tempTexture = null;
+        private Sprite tempSprite = null;
 
         private JalveVik.MovieTexture movieTexture = null;
 
@@ -184,11 +185,22 @@ namespace VRMeeting.SpaceSignage
             if (tempImage != null)
             {
                 Debug.Log("[SpaceSignageController]:[SetImage]: from Image");
+                if (tempSprite != null)
+                {
+                    Texture2D oldTexture = tempSprite.texture;
+                    Destroy(tempSprite);
+                    if (oldTexture != null && oldTexture != theTexture)
+                    {
+                        Destroy(oldTexture);
+                    }
+                    tempSprite = null;
+                }
                 tempTexture = new Texture2D(theTexture.width, theTexture.height, theTexture.format, false);
                 tempTexture.LoadRawTextureData(theTexture.GetRawTextureData());
                 tempTexture.Apply();
 
-                tempImage.sprite = Sprite.Create(tempTexture, new Rect(0, 0, theTexture.width, theTexture.height), new Vector2(0.5f, 0.5f), 100.0f);
+                tempSprite = Sprite.Create(tempTexture, new Rect(0, 0, theTexture.width, theTexture.height), new Vector2(0.5f, 0.5f), 100.0f);
+                tempImage.sprite = tempSprite;
                 tempImage.rectTransform.sizeDelta = initImageBoardSize;
                 preViewImageObj.SetActive(true);
                 return;
