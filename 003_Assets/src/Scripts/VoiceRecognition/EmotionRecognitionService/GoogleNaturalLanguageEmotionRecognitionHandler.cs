@@ -37,7 +37,7 @@ namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
         {
             var request = new JObject
             {
-                ["document"] = new JObject { ["type"] = "PLAIN_TEXT", ["content"] = text, ["language"] = language.ToString().Replace('_', '-') },
+                ["document"] = new JObject { ["type"] = "PLAIN_TEXT", ["content"] = text, ["language"] = language == LanguageCode.en_US ? "en-US" : language.ToString().Replace('_', '-') },
                 ["encodingType"] = "UTF8",
             };
             using (var www = new UnityWebRequest(serviceUrl, "POST"))
