@@ -34,6 +34,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
                 CommonComponent.EventBus.TriggerEvent(theLocalMicMuteEvent);
 
                 recognizer.StartListening();
+                isRunning = true;
             }
             else
             {
@@ -57,6 +58,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             if (null != recognizer)
             {
                 recognizer.StopListening();
+                isRunning = false;
 
                 // Unmute local until recognize done
                 LocalMicUnmuteEvent theLocalMicUnmuteEvent = new LocalMicUnmuteEvent(LocalMicMuteSource.LOCAL_MIC_MUTE_SOURCE_VOICE_INPUT);
@@ -227,6 +229,8 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
 
         public void OnStopListening()
         {
+            isRunning = false;
+
             if (false == isFinalResultExecuted)
             {
                 OnFinalResult(lastRecognizedResult);
