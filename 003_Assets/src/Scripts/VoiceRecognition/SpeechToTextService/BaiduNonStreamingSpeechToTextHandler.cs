@@ -162,6 +162,11 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
 
         IEnumerator WaitProcessing()
         {
+            // wait a frame: a run that ends at once would clear waitProcessCoroutine before the caller sets it
+            yield return null;
+
+            do
+            {
             while (isProcessing)
             {
                 yield return null;
@@ -178,6 +183,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             {
                 Debug.Log("[BaiduNonStreamingSpeechToTextHandler][WaitProcessing] no task in queue");
             }
+            } while (needToProcessQueue.Count > 0);
 
             waitProcessCoroutine = null;
         }
