@@ -23,6 +23,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
         private AudioResourceStreamingService streamingQueueServices;
         private bool isSetup = false;
         private bool isStreaming = false;
+        private Coroutine streamingCoroutine = null;
 
         public abstract void Init();
 
@@ -200,7 +201,11 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
         private void StartStreaming()
         {
             isStreaming = true;
-            StartCoroutine(StreamingAudioAndWaitForResponse());
+            if (streamingCoroutine != null)
+            {
+                StopCoroutine(streamingCoroutine);
+            }
+            streamingCoroutine = StartCoroutine(StreamingAudioAndWaitForResponse());
         }
 
         private void StopStreaming()
