@@ -13,6 +13,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
         private SpeechToTextHandler recognitionHandler;
         private Action<SpeechToTextRecognizeResult> onRecognizeCallback;
         private Action<SpeechToTextRecognizeResult> startedResultCallback;
+        private Action<SpeechToTextHandlerProcessingResponse> startedNotifyCallback;
         private Action<SpeechToTextHandlerProcessingResponse> onProcessingNotifyCallback;
         private Action<SpeechToTextHandlerStopResponse> onHandlerStoppedCallback;
         private bool isCallbackRegistered;
@@ -47,6 +48,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             startedResultCallback = resultCallback;
             onProcessingNotifyCallback -= notifyCallback;
             onProcessingNotifyCallback += notifyCallback;
+            startedNotifyCallback = notifyCallback;
             if (recognitionHandler.StartRecognizingEx(OnRecognition, OnProcessingNotify))
             {
                 isCallbackRegistered = true;
@@ -62,7 +64,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
                 Debug.Log("[SpeechToTextRecognition] stop recognizing success");
                 isCallbackRegistered = false;
                 onRecognizeCallback -= startedResultCallback;
-                onProcessingNotifyCallback = null;
+                onProcessingNotifyCallback -= startedNotifyCallback;
                 return true;
             }
             Debug.Log("[SpeechToTextRecognition] stop recognizing fail");
@@ -78,7 +80,7 @@ namespace VRPrototype.VoiceRecognition.SpeechToTextService
             {
                 isCallbackRegistered = false;
                 onRecognizeCallback -= startedResultCallback;
-                onProcessingNotifyCallback = null;
+                onProcessingNotifyCallback -= startedNotifyCallback;
                 return true;
             }
             return false;
