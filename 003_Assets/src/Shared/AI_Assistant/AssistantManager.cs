@@ -300,7 +300,8 @@ public class AssistantManager : MonoBehaviour
 
         if (theEvent.isVoiceCommand)
         {
-            currentAssistantController = inworldAssistantController;
+            currentAssistantController = voiceCommandAssistantType == AssistantType.SolveRel ? solveRelAssistantController
+                : voiceCommandAssistantType == AssistantType.InHouse ? inHouseAssistantController : inworldAssistantController;
         }
         else
         {
