@@ -1132,7 +1132,8 @@ namespace CommonComponent
             {
                 bTellemexUserChanged = !m_TellemexLoginUser.PublicId.Equals(m_SavedTellemexUser.PublicId);
             }
-            bTellemexUserChanged = true;
+            else
+                bTellemexUserChanged = true;
 
             if (m_bLocalEnvironment)
                 return false;
@@ -2216,7 +2217,7 @@ namespace CommonComponent
                     abResult.SetResultObj(true);
                 }
                 abResult.szMsg = msg;
-                abResult.SetResultObj(deviceData);
+                abResult.SetResultObj(deviceData != null);
             }
             if (ahCallBack != null)
                 ahCallBack(abResult);
