@@ -78,8 +78,7 @@ namespace SyncImage
         void OnDestroy()
         {
             Debug.Log("AgoraDecodeReceiver OnDestroy");
-            if (isReady)
-                Leave();
+            Leave();
 
             Destroy(videoSurface);
         }
@@ -150,9 +149,9 @@ namespace SyncImage
             var engine = AgoraEngineInstance.Instance.GetEngine();
             EncryptionConfig config;
 
-            byte[] saltBuf = Encoding.ASCII.GetBytes(salt);
+            byte[] saltBuf = Encoding.ASCII.GetBytes(salt ?? string.Empty);
             var saltResult = new byte[32];
-            Array.Copy(saltBuf, saltResult, 32);
+            Array.Copy(saltBuf, saltResult, Math.Min(saltBuf.Length, 32));
             config = new EncryptionConfig
             {
                 encryptionMode = ENCRYPTION_MODE.AES_256_GCM2,
@@ -263,6 +262,27 @@ namespace SyncImage
             if (!isReady)
             {
                 Debug.Log("AgoraDecodeReceiver-leave, but isReady is false, return");
+                var pendingInstance = AgoraEngineInstance.Instance;
+                if (pendingInstance == null)
+                {
+                    return;
+                }
+                var pendingEngine = pendingInstance.GetEngine();
+                if (pendingEngine != null)
+                {
+                    if (AgoraEngineInstance.UseMultiChannel)
+                    {
+                        if (rtcConnection != null)
+                        {
+                            pendingEngine.LeaveChannelEx(rtcConnection);
+                            rtcConnection = null;
+                        }
+                    }
+                    else
+                    {
+                        pendingEngine.LeaveChannel();
+                    }
+                }
                 AgoraEngineInstance.Instance.OnJoinChannelSuccess -= onJoinChannelSuccess;
                 AgoraEngineInstance.Instance.OnUserJoined -= onUserJoined;
                 AgoraEngineInstance.Instance.OnUserOffline -= onUserOffline;
