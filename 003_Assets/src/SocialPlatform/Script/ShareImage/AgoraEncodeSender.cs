@@ -143,6 +143,9 @@ namespace SyncImage
                 if (string.IsNullOrEmpty(result.secretKey) || string.IsNullOrEmpty(result.salt))
                 {
                     Debug.LogError("[AgoraEncodeSender] encryption fail -- key or salt is empty");
+                    rtcConnection = null;
+                    isSending = false;
+                    return;
                 }
                 else
                 {
