@@ -126,6 +126,7 @@ namespace VRMeeting.ScreenCapture
 				}
 				flipJobHandle.Complete();
 				tex.SetPixels32(pixelsData.ToArray());
+				pixelsData.Dispose();
 				print("[ScreenCaptureReviewHelper] SelfieMode to flip horizontal done");
 			}
 			else
