@@ -286,6 +286,7 @@ namespace VRMeeting
                             int newHeight_256 = (int)(256.0f / (float)texture.width * (float)texture.height);
                             Debug.Log($"[VRMeetingImageDownloadManager][GetTextureRequest] Texture resolution is big ({texture.width}x{texture.height}). Resize to 256x{newHeight_256}.");
                             Texture2D newTex_256 = ResizeTexture(texture, 256, newHeight_256, textureName);
+                            Destroy(texture);
                             texture = null;
                             successCallback?.Invoke(url, newTex_256);
                             break;
@@ -294,6 +295,7 @@ namespace VRMeeting
                             int newHeight_512 = (int)(512.0f / (float)texture.width * (float)texture.height);
                             Debug.Log($"[VRMeetingImageDownloadManager][GetTextureRequest] Texture resolution is big ({texture.width}x{texture.height}). Resize to 512x{newHeight_512}.");
                             Texture2D newTex_512 = ResizeTexture(texture, 512, newHeight_512, textureName);
+                            Destroy(texture);
                             texture = null;
                             successCallback?.Invoke(url, newTex_512);
                             break;
