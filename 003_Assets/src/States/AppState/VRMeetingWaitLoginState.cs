@@ -196,6 +196,7 @@ namespace VRMeeting.States.AppStates
             VRMeetingUserLoginManager.instance.ConfirmedLogoutCallback = () =>
             {
                 VRMeetingUserLoginManager.instance.ConfirmedLogoutCallback = null;
+                DestroyMenu();
                 EventBus.TriggerEvent(new StateToChangeEvent(VRMeetingStateEnum.CheckSSOState));
             };
             VRMeetingUserLoginManager.instance.OpenLogoutMenu();
@@ -229,6 +230,7 @@ namespace VRMeeting.States.AppStates
             if (string.IsNullOrEmpty(fileRoomInfo.roomId) || string.IsNullOrEmpty(fileRoomInfo.password))
             {
                 Debug.LogError("File room ID or password is null.");
+                isJoiningFileRoom = false;
                 return;
             }
 
