@@ -400,8 +400,8 @@ namespace CommonComponent.HandTracking
 			bool rightColliderHoverEnter = false;
 			bool rightColliderHoverExit = false;
 
-			UpdateHoverEvents(Hand.LEFT, leftColliderHovered, ref leftColliderPreviousHovered, colliderHoveredNumber, ref leftColliderHoverEnter, ref leftColliderHoverExit, rightColliderHoverEnter, rightColliderHoverExit);
-			UpdateHoverEvents(Hand.RIGHT, rightColliderHovered, ref rightColliderPreviousHovered, colliderHoveredNumber, ref rightColliderHoverEnter, ref rightColliderHoverExit, leftColliderHoverEnter, leftColliderHoverExit);
+			UpdateHoverEvents(Hand.LEFT, leftColliderHovered, ref leftColliderPreviousHovered, colliderHoveredNumber, ref leftColliderHoverEnter, ref leftColliderHoverExit, !rightColliderPreviousHovered, rightColliderPreviousHovered);
+			UpdateHoverEvents(Hand.RIGHT, rightColliderHovered, ref rightColliderPreviousHovered, colliderHoveredNumber, ref rightColliderHoverEnter, ref rightColliderHoverExit, !leftColliderPreviousHovered, leftColliderPreviousHovered);
 			if (leftColliderHovered && rightColliderHovered)
 			{
 				OnBothHandHoverStay(inputInfo);
@@ -424,8 +424,8 @@ namespace CommonComponent.HandTracking
 			bool rightRaycastHoverEnter = false;
 			bool rightRaycastHoverExit = false;
 
-			UpdateHoverEvents(Hand.LEFT, leftRaycastHovered, ref leftRaycastPreviousHovered, raycastHoveredNumber, ref leftRaycastHoverEnter, ref leftRaycastHoverExit, rightRaycastHoverEnter, rightRaycastHoverExit);
-			UpdateHoverEvents(Hand.RIGHT, rightRaycastHovered, ref rightRayCastPreviousHovered, raycastHoveredNumber, ref rightRaycastHoverEnter, ref rightRaycastHoverExit, leftRaycastHoverEnter, leftRaycastHoverExit);
+			UpdateHoverEvents(Hand.LEFT, leftRaycastHovered, ref leftRaycastPreviousHovered, raycastHoveredNumber, ref leftRaycastHoverEnter, ref leftRaycastHoverExit, !rightRayCastPreviousHovered, rightRayCastPreviousHovered);
+			UpdateHoverEvents(Hand.RIGHT, rightRaycastHovered, ref rightRayCastPreviousHovered, raycastHoveredNumber, ref rightRaycastHoverEnter, ref rightRaycastHoverExit, !leftRaycastPreviousHovered, leftRaycastPreviousHovered);
 
 			if (leftRaycastHovered && rightRaycastHovered)
 			{
