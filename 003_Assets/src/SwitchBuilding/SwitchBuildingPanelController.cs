@@ -212,9 +212,12 @@ namespace VRMeeting.UsersProfile
                 
                 buildingModelsTable.Add(inEvent.orgId, inEvent.orgBuildingModels);
                 
-                foreach (var building in inEvent.orgBuildingInfos.buildingList)
+                if (inEvent.orgBuildingInfos != null)
                 {
-                    buildingInfoTable.Add(building.building_id, building);
+                    foreach (var building in inEvent.orgBuildingInfos.buildingList)
+                    {
+                        buildingInfoTable.Add(building.building_id, building);
+                    }
                 }
                 if (inEvent.currentCCUResponse != null)
                 {
@@ -468,7 +471,8 @@ namespace VRMeeting.UsersProfile
             Debug.Log($"[{TAG}::DoEnterBuilding] buildingRoomId: {buildingRoomId.GetHideString()}");
 
             OrgMeetingAndTypeModel meetingInfo = null;
-            foreach (OrgMeetingAndTypeModel info in buildingModelsTable[selectedOrg.org_id].meetings)
+            string orgId = selectedOrg != null ? selectedOrg.org_id : initSelectedOrgId;
+            foreach (OrgMeetingAndTypeModel info in buildingModelsTable[orgId].meetings)
             {
                 if (info.roomId == buildingRoomId)
                 {
