@@ -75,6 +75,7 @@ namespace VRMeeting.UsersProfile
             EventBus.StopListeningEvent<CreateAvatarEvent>(OnAvatarCreateEvent);
             EventBus.StopListeningEvent<LoadAvatarFailedEvent>(OnLoadAvatarFailedEvent);
             EventBus.StopListeningEvent<ShowHideUserProfilePanelEvent>(OnShowHideUserProfilePanel);
+            EventBus.StopListeningEvent<ResponseUserOrgInfoDataEvent>(OnResponseUserOrgInfoData);
             EventBus.TriggerEvent(new MenuLeaveFocusEvent(gameObject.name));
         }
 
