@@ -313,6 +313,7 @@ namespace VRMeeting
                         }
                     case HandshakeState.WaitForResponse:
                         {
+                            VRMeetingMultiplayerManager.instance.SendAvatarHandshakeMessage(this.handshakeMatchData, TouchState.TouchEnd);
                             this.handshakeState = HandshakeState.Idle;
                             this.handshakeMatchData.isMaster = false;
                             HideHandshakeTip(this.handshakeMatchData.colliderType);
@@ -558,6 +559,7 @@ namespace VRMeeting
                     switch (this.handshakeState)
                     {
                         case HandshakeState.WaitForResponse:
+                        case HandshakeState.WaitForPressButton:
                             this.handshakeState = HandshakeState.Idle;
                             this.handshakeMatchData.isMaster = false;
                             HideHandshakeTip(this.handshakeMatchData.colliderType);
