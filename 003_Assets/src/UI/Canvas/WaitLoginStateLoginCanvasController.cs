@@ -949,6 +949,8 @@ namespace VRMeeting.NoneVR.UICanvas
             {
                 string errMsg = LanguageManager.Instance.GetTextValue("STRING_FTUE_LoginMenuErr_EmptyField");
                 SetErrorMessage(errMsg);
+                SetLoginButtonInteractable(true);
+                SetLoadingIconVisible(false);
                 return;
             }
             VRMeetingDataManager.instance.SessionData.CreateMeetingRoomData(roomIdInputField.text, passwordField.text, MultiplayerServer.OfficialServer);
