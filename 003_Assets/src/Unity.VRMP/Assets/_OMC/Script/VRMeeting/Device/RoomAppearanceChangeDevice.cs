@@ -73,6 +73,7 @@ namespace VRMeeting
                 case RoomAppearanceState.Modified:
                     {
                         currentRoomAppearanceValue = 1f;
+                        isOn = true;
                     }
                     break;
             }
@@ -173,6 +174,10 @@ namespace VRMeeting
         {
             if (changeInstantly)
             {
+                if (valueChangeCoroutine != null)
+                {
+                    StopCoroutine(valueChangeCoroutine);
+                }
                 currentRoomAppearanceValue = forward ? 1f : 0f;
 
                 return;
