@@ -781,6 +781,7 @@ namespace CommonComponent
                             helper.OnStartedSpeaking += OnOtherPlayerStartedSpeaking;
                             helper.OnStoppedSpeaking += OnOtherPlayerStoppedSpeaking;
                             Debug.Log($"[PhotonVoiceChat][OnSpeakerCreated] Register start/stop speaking event of player: {playerInfo.playerId}");
+                            speaker.OnRemoteVoiceRemoveAction += OnRemoteVoiceRemoveActionHandler;
                             return;
                         }
                     }
