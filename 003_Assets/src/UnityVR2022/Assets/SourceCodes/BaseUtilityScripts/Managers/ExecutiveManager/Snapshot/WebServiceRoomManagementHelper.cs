@@ -1029,7 +1029,7 @@ namespace VRMeeting
 				svAreaData.description = "US";
 				sbResult.nResultCode = 1; 
 				sbResult.szMsg = "Success";
-				sbResult.SetResultObj( svAreaData );
+				sbResult.SetResultObj( new List<string>() { svAreaData.area } );
 			}
 			else
 			{
