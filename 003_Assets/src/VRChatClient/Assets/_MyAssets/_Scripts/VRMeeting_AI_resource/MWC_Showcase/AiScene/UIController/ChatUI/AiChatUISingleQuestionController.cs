@@ -35,6 +35,15 @@ namespace VRMeeting.MWC.ChatUI
         void OnDisable()
         {
             EventBus.StopListeningEvent<DisableAiChatDefaultQForAWhileEvent>(OnDisableAiChatDefaultQForAWhileEvent);
+
+            if (null != disableBtnForAWhileCoroutine)
+            {
+                disableBtnForAWhileCoroutine = null;
+                if (null != button)
+                {
+                    button.SetBtnEnable(true);
+                }
+            }
         }
 
         void OnDestroy()
