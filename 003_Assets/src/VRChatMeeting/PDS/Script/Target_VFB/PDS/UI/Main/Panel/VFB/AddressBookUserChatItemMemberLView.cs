@@ -184,7 +184,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
 
         public void OnEverySingleHandItemButtonEnter(CommonComponent.Hand hand, CommonComponent.InputInfo info)
         {
-            SetGameObjectActive(removeButton, true);
+            SetGameObjectActive(removeButton, removeButtonAllowed);
             SetGameObjectActive(backGround, true);
             itemButtonHover = true;
         }
@@ -215,8 +215,11 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             }
         }
 
+        private bool removeButtonAllowed = true;
+
         public void hideRemoveButton(bool value)
         {
+            removeButtonAllowed = value;
             SetGameObjectActive(removeButton,  value);
         }
 
