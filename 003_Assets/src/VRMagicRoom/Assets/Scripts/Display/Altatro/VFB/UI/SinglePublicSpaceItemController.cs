@@ -107,6 +107,7 @@ namespace VRMeeting.Altatro.VFB.UI {
                 (Texture2D inTex, string inSceneName) => {
                   Debug.Log("[SinglePublicSpaceItemController][SetData] Download org meeting room image complete");
                   view.SetCoverImg(inTex);
+                  view.ShowDefaultImg(false);
                 }
               );
             } else {
