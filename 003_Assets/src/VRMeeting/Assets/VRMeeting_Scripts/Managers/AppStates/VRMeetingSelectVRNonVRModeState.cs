@@ -41,6 +41,7 @@ namespace VRMeeting.States.AppStates
                     EventBus.TriggerEvent(new ViewerModeCanvasDisplayEvent(ViewerModeCanvasDisplayEvent.CanvasType.BasicInfoCanvas, false));                                   
                     VRSystem.instance.SetNonVRMode(false);                    
                     readyGotoNextState = true;
+                    return;
                 }
             }
             EventBus.TriggerEvent(new ViewerModeCanvasDisplayEvent(ViewerModeCanvasDisplayEvent.CanvasType.BasicInfoCanvas, true));
