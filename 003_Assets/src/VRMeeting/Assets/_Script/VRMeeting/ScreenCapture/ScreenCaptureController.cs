@@ -509,7 +509,10 @@ namespace VRMeeting.ScreenCapture
             overlayMenuCount++;
             Debug.Log(
                 "[ScreenCaptureController::OnOverlayMenuFocus] " + theEvent.menuName + " (Overlay Menu Count: " + overlayMenuCount + ")");
-            isEnableWhenOverlayMenuFocused = IsEnable;
+            if (overlayMenuCount <= 1)
+            {
+                isEnableWhenOverlayMenuFocused = IsEnable;
+            }
             if (overlayMenuCount > 0 && IsEnable)
             {
                 Disable();
