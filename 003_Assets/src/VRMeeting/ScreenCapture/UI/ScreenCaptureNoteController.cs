@@ -87,6 +87,7 @@ namespace VRMeeting.Menu
 
 				tempTexture2D.SetPixels(pixels);
 				tempTexture2D.Apply();
+				Destroy(texture2D);
 				Texture2D = tempTexture2D;
 			}
 			else
