@@ -91,7 +91,7 @@ namespace VRMeeting.AddressBook
                 {
                     Debug.Log(string.Format("[VRMeetingAddressBookDataManager][RetrieveReceivedRequests][onCompleted] Get more data. From {0} size {1}",
                         response.From + response.Size, response.Size));
-                    GetReceivedFriendRequests(response.From + response.Size, response.Size, requestTime, onRetrieveCompleted, (session, requestTime, errorResponse) => { });
+                    GetReceivedFriendRequests(response.From + response.Size, response.Size, requestTime, onRetrieveCompleted, (session, requestTime, errorResponse) => { onComplete(); });
                 }
                 else
                 {
@@ -112,6 +112,7 @@ namespace VRMeeting.AddressBook
                             }
                             lastRetrieveReceivedFriendRequestDataTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
                             EventBus.TriggerEvent(new FriendGraphReceivedFriendRequestRefresh());
+                            onComplete();
                         },
                         (string errString) =>
                         {
@@ -128,7 +129,11 @@ namespace VRMeeting.AddressBook
                     }
                 }
             };
-            GetReceivedFriendRequests(0, UserAddressBookManager.instance.friendReceiveNotificationPageSize, lastRetrieveReceivedFriendRequestDataTime, onRetrieveCompleted, (session, requestTime, errorResponse) => { });
+            GetReceivedFriendRequests(0, UserAddressBookManager.instance.friendReceiveNotificationPageSize, lastRetrieveReceivedFriendRequestDataTime, onRetrieveCompleted, (session, requestTime, errorResponse) =>
+            {
+                Debug.LogError("[VRMeetingAddressBookDataManager][RetrieveReceivedRequests][onFailed] Code: " + errorResponse?.Code + ", Message: " + errorResponse?.Msg);
+                onComplete();
+            });
         }
 
         public void GetChatNotesWithIri(string targetChatIri, long from, long size, string targetNoteIri, Action<long, List<INote>> onComplete, FailedCallback onFailed)
@@ -329,6 +334,7 @@ namespace VRMeeting.AddressBook
 
         public void GetFriendList(string serviceName, Action<List<IUserRelationship>> completedCallback)
         {
+            searchFriendList.Clear();
             long currentRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
             CompletedCallback<IUsers> onGetCompleted = null;
             FailedCallback onGetFailed = (session, requestTime, errorResponse) =>
@@ -353,7 +359,7 @@ namespace VRMeeting.AddressBook
                 {
                     Debug.Log(string.Format("[VRMeetingAddressBookDataManager][SearchFriends][onCompleted] Get more data. From {0} size {1}",
                         response.From + response.Size, response.Size));
-                    GetFriendList(VRMeetingAddressBookDataManager.serviceName, response.From + response.Size, response.Size, requestTime, onGetCompleted, onGetFailed);
+                    GetFriendList(serviceName, response.From + response.Size, response.Size, requestTime, onGetCompleted, onGetFailed);
                 }
                 else
                 {
@@ -418,6 +424,7 @@ namespace VRMeeting.AddressBook
 
         public void SearchSendedFriendRequests(string keyword, Action<List<IUserRelationship>> completedCallback)
         {
+            searchSentFriendRequestList.Clear();
             long currentRequestTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
             CompletedCallback<IUsers> onSearchCompleted = null;
             FailedCallback onSearchFailed = (session, requestTime, errorResponse) =>
