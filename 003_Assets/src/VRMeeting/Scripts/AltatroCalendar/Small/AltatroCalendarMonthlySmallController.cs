@@ -289,7 +289,7 @@ namespace VRMeeting.Altatro.Calendar
                 }
                 
                 tmpEnd = new DateTime(monthDate.Year, monthDate.Month, DateTime.DaysInMonth(monthDate.Year, monthDate.Month), 23, 59, 59);
-                int addDateCount = 35 - (tmpIndex + tmpEnd.Day);
+                int addDateCount = (tmpIndex + tmpEnd.Day > 35 ? 42 : 35) - (tmpIndex + tmpEnd.Day);
                 tmpEnd = tmpEnd.AddDays(addDateCount);
             }
             
