@@ -1552,14 +1552,15 @@ namespace VRMeeting
             Vector3 tempResDirection = (VRSystem.instance.HmdManager.CameraHeadObj.transform.position - rightHandMakeFistInitPos).normalized;
             Plane tempPlane = new Plane(tempResDirection, rightHandMakeFistInitPos);
             Vector3 tempCurProjectPoint = tempPlane.ClosestPointOnPlane(HandTrackingSystem.instance.RightHandManager.HandRayObj.transform.position) - rightHandMakeFistInitPos;
+            float tempHorizontal = Vector3.Dot(tempCurProjectPoint, VRSystem.instance.HmdManager.CameraHeadObj.transform.right);
 
-            if (tempCurProjectPoint.x > 0.001f)
+            if (tempHorizontal > 0.001f)
             {
-                RotateLocalYCounterClockwiseForRightHand(5.0f * Mathf.Abs(tempCurProjectPoint.x));
+                RotateLocalYCounterClockwiseForRightHand(5.0f * Mathf.Abs(tempHorizontal));
             }
-            else if(tempCurProjectPoint.x < -0.001f)
+            else if(tempHorizontal < -0.001f)
             {
-                RotateLocalYClockwiseForRightHand(5.0f * Mathf.Abs(tempCurProjectPoint.x));
+                RotateLocalYClockwiseForRightHand(5.0f * Mathf.Abs(tempHorizontal));
             }
             else
             {
@@ -1596,14 +1597,15 @@ namespace VRMeeting
             Vector3 tempResDirection = (VRSystem.instance.HmdManager.CameraHeadObj.transform.position - leftHandMakeFistInitPos).normalized;
             Plane tempPlane = new Plane(tempResDirection, leftHandMakeFistInitPos);
             Vector3 tempCurProjectPoint = tempPlane.ClosestPointOnPlane(HandTrackingSystem.instance.LeftHandManager.HandRayObj.transform.position) - leftHandMakeFistInitPos;
+            float tempHorizontal = Vector3.Dot(tempCurProjectPoint, VRSystem.instance.HmdManager.CameraHeadObj.transform.right);
 
-            if (tempCurProjectPoint.x > 0.001f)
+            if (tempHorizontal > 0.001f)
             {
-                RotateLocalYCounterClockwiseForLeftHand(5.0f * Mathf.Abs(tempCurProjectPoint.x));
+                RotateLocalYCounterClockwiseForLeftHand(5.0f * Mathf.Abs(tempHorizontal));
             }
-            else if (tempCurProjectPoint.x < -0.001f)
+            else if (tempHorizontal < -0.001f)
             {
-                RotateLocalYClockwiseForLeftHand(5.0f * Mathf.Abs(tempCurProjectPoint.x));
+                RotateLocalYClockwiseForLeftHand(5.0f * Mathf.Abs(tempHorizontal));
             }
             else
             {
