@@ -167,7 +167,7 @@ namespace VRMeeting.SyncUiObj
             else
             {
                 //finger distance / Height of all of the content
-                float scrollPreHeight = scrollbarRectTrans.rect.height - helper.Height;//scroll 可以移動的距離
+                float scrollPreHeight = scrollbarRectTrans.rect.height - (helper == null ? 0f : helper.Height);//scroll 可以移動的距離
                 if (scrollPreHeight != 0)
                 {
                     if (reverseScrolling)
