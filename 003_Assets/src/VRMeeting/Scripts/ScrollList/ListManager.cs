@@ -64,6 +64,7 @@ namespace VRMeeting.ScrollList
 
         public void Clear()
         {
+            CheckInit();
             itemDatas.Clear();
             itemSizes.Clear();
             itemRanges.Clear();
@@ -77,6 +78,8 @@ namespace VRMeeting.ScrollList
                 }
             }
             listItems.Clear();
+            currentShowingIndexRange.Start = -1;
+            currentShowingIndexRange.End = -1;
         }
 
         public void UpdateData(int index, T data)
