@@ -553,9 +553,11 @@ namespace VRMeeting.PDS
                     {
                         stackUiHandler.AddUiToOtherStackOfUi(null, createdWin);
                     }
-
-                    createdWin.transform.position = inEvent.TargetPosition;
-                    createdWin.transform.rotation = inEvent.TargetRotation;
+                    else
+                    {
+                        createdWin.transform.position = inEvent.TargetPosition;
+                        createdWin.transform.rotation = inEvent.TargetRotation;
+                    }
                 }
 
                 createdWin.IsHostControlLockedSharing = hostControlLockSharing;
