@@ -131,6 +131,7 @@ public class ScanQrCodeTask: CommonComponent.GameTaskBase
     {
         Debug.Log("[ScanQrCodeTask][ScaningCoroutine]");
         bool tempIsScaning = true;
+        emptyCamTextureCounter = 0;
         Texture tempCamTex = null;
         float tempTimer = 0;
         VRMeeting.Events.UI.ScannedQrCodeEvents.RoomIdAndHostPartCodeEvent tempMeetingData = null;
