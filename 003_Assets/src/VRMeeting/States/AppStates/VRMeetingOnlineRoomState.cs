@@ -131,7 +131,7 @@ namespace VRMeeting.States.AppStates
             VRMeetingControllerHintManager.instance.EnableDefaultHint = true;
 
             // Create devices after FBW is loaded.
-            StartCoroutine(CreateDevicesCoroutine(OnCreateDevicesComplete));
+            createDevicesCoroutine = StartCoroutine(CreateDevicesCoroutine(OnCreateDevicesComplete));
 
             // Determine the room type.
             if (VRMeetingDataManager.instance.SessionData != null)
@@ -264,6 +264,11 @@ namespace VRMeeting.States.AppStates
         public override void ExitState()
         {
             Debug.Log("[VRMeetingOnlineRoomState::ExitState] Add screen fader.");
+            if (createDevicesCoroutine != null)
+            {
+                StopCoroutine(createDevicesCoroutine);
+                createDevicesCoroutine = null;
+            }
             VRMeetingErrorHandlingManager.instance.StopInRoomErrorHandling();
 
             // For telemetry of Fps and Memory usage (Stop)
@@ -289,6 +294,7 @@ namespace VRMeeting.States.AppStates
             DestroyWebAndVirtualDesktopDevice();
             DestroyNoteDevice();
             Destroy(meetingMinutesDevice);
+            Destroy(hostControlDevice);
             DestroyAnnotationDevice();
             DestroyControllerStatusDevice();
             if(!VRSystem.instance.IsNonVRMode)
@@ -356,6 +362,7 @@ namespace VRMeeting.States.AppStates
 
         private Coroutine enableLeftTouchColliderWhenReadyCoroutine;
         private Coroutine enableRightTouchColliderWhenReadyCoroutine;
+        private Coroutine createDevicesCoroutine;
 
         private IEnumerator CreateDevicesCoroutine(CreateDevicesCompleteCb inCb = null)
         {
@@ -382,7 +389,7 @@ namespace VRMeeting.States.AppStates
             }
             else
             {
-                Debug.Log("[VRMeetingOnlineRoomState::CreateDevicesCoroutine] The room is not a container, Ignore. Room token: " + VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token);
+                Debug.Log("[VRMeetingOnlineRoomState::CreateDevicesCoroutine] The room is not a container, Ignore. Room token: " + VRMeetingDataManager.instance.SessionData.CurrentFileRoomData?.token);
             }
 
             yield return null;
@@ -661,8 +668,10 @@ namespace VRMeeting.States.AppStates
                 StopCoroutine(enableRightTouchColliderWhenReadyCoroutine);
 
 
-            VRSystem.instance.LeftControllerManager.DisableTouchCollider();
-            VRSystem.instance.RightControllerManager.DisableTouchCollider();
+            if (VRSystem.instance.LeftControllerManager != null)
+                VRSystem.instance.LeftControllerManager.DisableTouchCollider();
+            if (VRSystem.instance.RightControllerManager != null)
+                VRSystem.instance.RightControllerManager.DisableTouchCollider();
         }
         #endregion
 
