@@ -133,7 +133,7 @@ namespace VRMeeting
         {
             //(byte ret, string message)
             // ret==0 result success, ret==1 webview null, ret==2 runtime error
-            if (!isInitialize)
+            if (!isInitialize && canvasWebView != null)
             {
                 canvasWebView.Initialized += (sender, args) =>
                 {
@@ -224,7 +224,8 @@ namespace VRMeeting
                     web.UrlChanged += OnCanvasWebUrlChanged;
 
 					RawImage[] rawImages = canvasWebView.GetComponentsInChildren<RawImage>();
-                    canvasWebView.Material.renderQueue = 3000;
+                    if (canvasWebView.Material != null)
+                        canvasWebView.Material.renderQueue = 3000;
 
                     if (IsNeedInitilizeKeyboardConstraintOnWebView())
                     {
@@ -244,7 +245,7 @@ namespace VRMeeting
             if (canvasWebView != null)
             {
                 Debug.Log($"[TellemexUserLoginCanvasWebViewMenuControllerImpl::UnInitCanvasWebView] Destroy canvas webview.");
-                UnityEngine.Object.Destroy(canvasWebView);
+                UnityEngine.Object.Destroy(canvasWebView.gameObject);
                 canvasWebView = null;
             }
             if (!isInitialize)
