@@ -434,6 +434,7 @@ namespace VRMeeting.Menu
             }
 
             combinedMesh = new Mesh();
+            combinedMesh.indexFormat = UnityEngine.Rendering.IndexFormat.UInt32;
             combinedMesh.CombineMeshes(combine);
             
             return true;
