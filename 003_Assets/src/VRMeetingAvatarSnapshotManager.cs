@@ -500,6 +500,11 @@ namespace VRMeeting
                         Destroy(texture);
                         texture = null;
                         retryCount++;
+                        if (retryCount >= MaxRetryCount)
+                        {
+                            OnGetAvatarSnapshotFailed("Load invalid texture data!");
+                            return;
+                        }
                         isRetry = true;
                     }
                     else
