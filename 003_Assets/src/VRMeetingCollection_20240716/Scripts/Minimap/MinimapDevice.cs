@@ -182,7 +182,7 @@ namespace VRMeeting.Minimap
 
                             if (portalList[i].transform.position.y < floorData.MaxY && portalList[i].transform.position.y >= floorData.MinY)
                             {
-                                PortalToFloorDict.Add(roomToken, floorName);
+                                PortalToFloorDict[roomToken] = floorName;
                                 Debug.Log($"[MinimapDevice::InitializeDictionary] Add portal data for room roomName({roomName}) - version({versionInfo}): roomToken({roomToken}) - floor({floorName})");
                             }
                         }
