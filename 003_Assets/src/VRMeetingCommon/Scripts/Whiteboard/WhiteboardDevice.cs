@@ -513,6 +513,8 @@ namespace VRMeeting.Whiteboard
 
         private void CheckWindowOpenState(WhiteboardDataSet whiteboardDataSet)
         {
+            if (whiteboardDataSet == null || whiteboardDataSet.whiteboards == null)
+                return;
             foreach (SingleWhiteboardData itemData in whiteboardDataSet.whiteboards)
             {
                 if (whiteboardTable.ContainsKey(itemData.id))
@@ -667,6 +669,7 @@ namespace VRMeeting.Whiteboard
             List<PlacedObjectInfo> boardInfoList = new List<PlacedObjectInfo>();
             string myUserId = VRMeetingDataManager.instance.UsersData.Me.Profile.Id;
             string myUserName = VRMeetingDataManager.instance.UsersData.Me.Profile.Name;
+            if (whiteboardDataSet != null && whiteboardDataSet.whiteboards != null)
             foreach (SingleWhiteboardData itemData in whiteboardDataSet.whiteboards)
             {
                 if (itemData.IsOpened)
