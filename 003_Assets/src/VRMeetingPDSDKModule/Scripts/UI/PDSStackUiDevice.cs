@@ -432,7 +432,7 @@ namespace VRMeeting.PDS
                     {
                         Debug.LogFormat("[PDSStackUiDevice][CheckAndClearNoWindowBigScreenPresenter] win : {0}, win pos : {1}, rot : {2}, scl : {3}", pair.Key, pair.Value.transform.position, pair.Value.transform.eulerAngles, pair.Value.transform.localScale);
                         if (((pair.Value.transform.position - PDSBigScreen.VRMeetingPDSBigScreenManager.instance.GetBigScreenSlotTransform(i).position).sqrMagnitude < 0.1f) &&
-                            ((pair.Value.transform.eulerAngles - PDSBigScreen.VRMeetingPDSBigScreenManager.instance.GetBigScreenSlotTransform(i).eulerAngles).sqrMagnitude < 0.1f) &&
+                            (EulerAngleSqrDiff(pair.Value.transform.eulerAngles, PDSBigScreen.VRMeetingPDSBigScreenManager.instance.GetBigScreenSlotTransform(i).eulerAngles) < 0.1f) &&
                             ((pair.Value.transform.localScale - PDSBigScreen.VRMeetingPDSBigScreenManager.instance.GetBigScreenSlotTransform(i).localScale).sqrMagnitude < 0.1f))
                         {
                             Debug.LogFormat("[PDSStackUiDevice][CheckAndClearNoWindowBigScreenPresenter] window : {0} is on big screen : {1}", pair.Value.MyPublishedContentWindowData.guid, i);
@@ -468,6 +468,11 @@ namespace VRMeeting.PDS
                     Debug.LogFormat("[PDSStackUiDevice][CheckAndClearNoWindowBigScreenPresenter] Big screen : {0} is not sharing", i);
                 }
             }
+        }
+
+        private static float EulerAngleSqrDiff(Vector3 inA, Vector3 inB)
+        {
+            return new Vector3(Mathf.DeltaAngle(inB.x, inA.x), Mathf.DeltaAngle(inB.y, inA.y), Mathf.DeltaAngle(inB.z, inA.z)).sqrMagnitude;
         }
 
         private bool IsPublishedWindowOwnerOnline(string inWinGuid)
