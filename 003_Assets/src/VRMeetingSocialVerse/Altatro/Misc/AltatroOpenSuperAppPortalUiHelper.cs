@@ -239,6 +239,7 @@ namespace VRMeeting.Altatro.Portal
                 tempData.IntentExtraKey = inData.IntentExtraKey;
                 tempData.IntentExtraMsg = inData.IntentExtraMsg;
                 tempData.Uri = inData.Uri;
+                tempData.OpenByUi = inData.OpenByUi;
 
                 if(inData.OpenOnPosition != Vector3.zero)
                 {
