@@ -179,7 +179,7 @@ namespace VRMeeting.PDS.Tool.Annotation
                 isCloseAndUpdating = false;
 
                 //// Send message to tell others stop editing and update current content properly.
-                Multiplayer.VRMeetingMultiplayerManager.instance.SendEndEditingAnnotationMessage(parentAnnotation.DataModel.GetData().guid, GetTimeStampInMiliSec());
+                Multiplayer.VRMeetingMultiplayerManager.instance.SendEndEditingAnnotationMessage(input.guid, GetTimeStampInMiliSec());
                 CloseWithoutUpdateContentToServer();
             }, (string inErr) =>
             {
@@ -187,7 +187,7 @@ namespace VRMeeting.PDS.Tool.Annotation
                 isCloseAndUpdating = false;
 
                 //// Send message to tell others stop editing and update current content properly.
-                Multiplayer.VRMeetingMultiplayerManager.instance.SendEndEditingAnnotationMessage(parentAnnotation.DataModel.GetData().guid, GetTimeStampInMiliSec());
+                Multiplayer.VRMeetingMultiplayerManager.instance.SendEndEditingAnnotationMessage(input.guid, GetTimeStampInMiliSec());
                 CloseWithoutUpdateContentToServer();
             });
 
