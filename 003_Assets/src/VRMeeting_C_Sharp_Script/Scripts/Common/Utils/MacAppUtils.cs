@@ -19,6 +19,7 @@ namespace VRMeeting
 
             using (Process process = Process.Start(processStartInfo))
             {
+                var errorTask = process.StandardError.ReadToEndAsync();
                 using (System.IO.StreamReader reader = process.StandardOutput)
                 {
                     string output = reader.ReadToEnd();
@@ -27,7 +28,7 @@ namespace VRMeeting
 
                 using (System.IO.StreamReader reader = process.StandardError)
                 {
-                    string error = reader.ReadToEnd();
+                    string error = errorTask.Result;
                     if (!string.IsNullOrEmpty(error))
                         errorCb?.Invoke(error);
                 }
