@@ -153,5 +153,20 @@ namespace Program.Tests
             SyncMenuAndDialogTests.PressWedge(button);
             Assert.False(panel.IsUIOpen());
         }
+
+        // Job 17: the org's admin console has captions off (meeting notes on): captions are not available in the room.
+        [Fact]
+        public void CaptionsSwitchedOffByTheOrgAdminAreNotAvailable()
+        {
+            backend.SetAIUsage("org-1", 0, 0);
+            backend.SetAIUsage("org-1", 1, 1);
+            EnterRoom(b =>
+            {
+                b.SetOrg(Alice, "org-1");
+                b.AddOrgMeeting(b.GetRoom("room-1").Token, "org-1", "persistent", "Atrium");
+            });
+            session.RunUntil(() => CaptionManager.instance.IsMeetingAvailable(), "meeting notes are not available");
+            Assert.False(CaptionManager.instance.IsCaptionAvailable());
+        }
     }
 }

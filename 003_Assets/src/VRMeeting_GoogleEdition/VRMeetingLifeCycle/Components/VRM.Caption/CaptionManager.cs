@@ -1436,10 +1436,10 @@ namespace VRMeeting
                 switch (queryAIUsageResponse.type)
                 {
                     case 0: // caption
-                        SetCaptionSwitchState(1);
+                        SetCaptionSwitchState((int)queryAIUsageResponse.@switch);
                         break;
                     case 1: // meeting
-                        SetMeetingSwitchState(1);
+                        SetMeetingSwitchState((int)queryAIUsageResponse.@switch);
                         break;
                     default:
                         Debug.Log($"{TAG}, UpdateSwitchFromServer QueryAIUsages, ignore unhandled type={queryAIUsageResponse.type}");
