@@ -237,7 +237,7 @@ namespace VRMeeting.SyncMenu
 
         public void CloseRightExpansionArea(Hand hand, InputInfo inputInfo)
         {
-            if (this.rightWedgeOpenHand != hand)
+            if (this.rightWedgeOpenHand != hand || !this.isRightWedgeOpened)
             {
                 return;
             }
