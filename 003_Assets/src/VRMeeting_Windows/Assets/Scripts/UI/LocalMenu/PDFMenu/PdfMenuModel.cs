@@ -359,6 +359,7 @@ namespace VRMeeting.Menu
         private void OnDownloadPdfPageFromUrlError(string inErr)
         {
             Debug.LogError($"[PdfMenuModel][OnDownloadPdfPageFromUrlError] Error : {inErr}");
+            EventBus.TriggerEvent(new FileRequestErrorEvent());
         }
 
         private string PathProcess(string p_path)
