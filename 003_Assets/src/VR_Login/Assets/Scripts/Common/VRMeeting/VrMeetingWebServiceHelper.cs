@@ -366,6 +366,7 @@ namespace VRMeeting
             UpdateForm.AddBinaryData("binarydata", inData.BinaryData, WWW.EscapeURL(inData.filename), "application/octet-stream");
 
             WebRequestData reqData = new WebRequestData();            
+            reqData.m_Url = CommonComponent.ManagerComponent<WebRequestManager>.Instance.AccessAvatarDataUrl;
             reqData.m_Api = VRMeetingApiDef.UPDATE_AVATAR_BINARY_DATA_WEB_API;
             reqData.m_Method = WEB_REQUEST_METHOD.Post;
            
