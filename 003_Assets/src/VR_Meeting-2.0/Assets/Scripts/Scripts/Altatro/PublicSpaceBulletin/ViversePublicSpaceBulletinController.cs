@@ -1169,13 +1169,14 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
 
         private void AddEvtToViewButton(UnityEngine.Events.UnityAction call)
         {
-            if(!isViewButtonAddedEvent)
+            viewButton.GetComponent<InteractButton>().SetColliderEnable(true);
+            viewButton.GetComponent<InteractButton>().SetBtnEnable(true);
+            if(isViewButtonAddedEvent)
             {
-                viewButton.GetComponent<InteractButton>().SetColliderEnable(true);
-                viewButton.GetComponent<InteractButton>().SetBtnEnable(true);
-                viewButton.GetComponent<InteractButton>().OnPressedUpEvent.AddListener(call);
-                isViewButtonAddedEvent = true;
+                viewButton.GetComponent<InteractButton>().OnPressedUpEvent.RemoveAllListeners();
             }
+            viewButton.GetComponent<InteractButton>().OnPressedUpEvent.AddListener(call);
+            isViewButtonAddedEvent = true;
         }
 
         private void OnViewPublicSpaceDetail()
