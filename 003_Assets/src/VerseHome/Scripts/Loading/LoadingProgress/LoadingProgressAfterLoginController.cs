@@ -48,6 +48,7 @@ namespace VRMeeting.VerseHome.LoadingProgress
         [SerializeField] private List<string> listProgressText;
         private float progressSpeed;
         private bool readyFinish;
+        private Coroutine runingProgressCoroutine;
 
         private const float progressSpeedVerySlow = 0.00004f;
         private const float progressSpeedSlow = 0.0002f;
@@ -79,7 +80,7 @@ namespace VRMeeting.VerseHome.LoadingProgress
             CommonComponent.EventBus.TriggerEvent(new LoadingProgressUiVisibleEvent(objProgress, true));
 
             this.textProgress.text = SmartLocalization.LanguageManager.Instance.GetTextValue(this.listProgressText[0]);
-            StartCoroutine(this.RuningProgress());
+            this.runingProgressCoroutine = StartCoroutine(this.RuningProgress());
         }
         private void OnAvatarLoadedEvent(AvatarLoadedEvent theEvent)
         {
@@ -96,7 +97,11 @@ namespace VRMeeting.VerseHome.LoadingProgress
         private void OnStopLoadingProgressEvent(StopLoadingProgressEvent theEvent)
         {
             Debug.Log("[LoadingProgressAfterLoginController]:[OnStopLoadingProgressEvent]");
-            StopCoroutine(this.RuningProgress());
+            if (this.runingProgressCoroutine != null)
+            {
+                StopCoroutine(this.runingProgressCoroutine);
+                this.runingProgressCoroutine = null;
+            }
             this.readyFinish = true;
             this.progressSpeed = 0.021f;
             StartCoroutine(this.FinishProgress());
