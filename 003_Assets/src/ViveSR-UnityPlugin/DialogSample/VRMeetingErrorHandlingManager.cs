@@ -1016,7 +1016,8 @@ namespace VRMeeting
                 }
 
                 // Clear current file data before leave session.
-                if (VRMeetingDataManager.instance.SessionData.CurrentFileRoomData != null)
+                if (null != VRMeetingDataManager.instance.SessionData &&
+                    VRMeetingDataManager.instance.SessionData.CurrentFileRoomData != null)
                 {
                     VRMeetingDataManager.instance.SessionData.ClearSessionData();
                 }
