@@ -59,7 +59,7 @@ namespace VRMeeting.Note
         private async void OnScreenCaptureNoteSave(ScreenCaptureNoteSaveEvent captureNoteShareEvent)
         {
             Debug.Log("[NoteUploadHelper::OnScreenCaptureNoteSave] maxImageFileIndex: " + (maxImageFileIndex + 1));
-            maxImageFileIndex++;
+            var tempImageIndex = ++maxImageFileIndex;
 
             // Prepare the thumbnail before encryption to reduce the memory footprint
             var tempResizedImgData = ResizeToThumbnail(captureNoteShareEvent.pngData);
@@ -72,6 +72,8 @@ namespace VRMeeting.Note
                 VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.key,
                 VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.iv);
             var verticalResolution = captureNoteShareEvent.pngHeight;
+            var tempLatestIndex = maxImageFileIndex;
+            maxImageFileIndex = tempImageIndex;
             UploadImage(tempEncData, 
                     "screenshot", 
                     "Image", 
@@ -83,8 +85,12 @@ namespace VRMeeting.Note
                     () =>
                     {
                         Debug.Log("[NoteUploadHelper::OnScreenCaptureNoteSave] Screen capture uploaded, try to upload thumbnail");
+                        var tempCbLatestIndex = maxImageFileIndex;
+                        maxImageFileIndex = tempImageIndex;
                         UploadThumbnailImage(tempEncResizedImgData, verticalResolution);
+                        maxImageFileIndex = tempCbLatestIndex;
                     });
+            maxImageFileIndex = tempLatestIndex;
 
             Debug.Log("[NoteUploadHelper::OnScreenCaptureNoteSave] Original screen capture size : " + tempEncData.Length + ", thumbnail size : " + tempEncResizedImgData.Length);
         }
@@ -355,6 +361,7 @@ namespace VRMeeting.Note
             }
 
             // Get filename in list
+            prefixStr = prefixStr.ToLower();
             var imageFileNameList = new List<string>();
             for (int i = 0; i < inFiles.Length; i++)
             {
@@ -515,12 +522,16 @@ namespace VRMeeting.Note
 
                 Debug.Log("[NoteUploadHelper::ResizeToThumbnail] Resized image width : " + tempNewWidth + ", height : " + tempNewHeight);
                 var tempResizedTex2D = ResizeTexture(tempOrgTex2D, tempNewWidth, tempNewHeight);
+                Destroy(tempOrgTex2D);
 
                 Debug.Log("[NoteUploadHelper::ResizeToThumbnail][Leave]");
-                return tempResizedTex2D.EncodeToPNG();
+                var tempResizedData = tempResizedTex2D.EncodeToPNG();
+                Destroy(tempResizedTex2D);
+                return tempResizedData;
             }
             else
             {
+                Destroy(tempOrgTex2D);
                 Debug.LogError("[NoteUploadHelper::ResizeToThumbnail][Leave] Return null");
                 return null;
             }
