@@ -119,6 +119,7 @@ public class CampusClockCard : MonoBehaviour
                     }
                     else
                     {
+                        DespawnSubCard(myPlayerInfo.playerId);
                         playerInfo = myPlayerInfo;
                     }
                 }
@@ -320,14 +321,14 @@ public class CampusClockCard : MonoBehaviour
 
             Transform clockCardRoot = clockCardInfo.clockCardText.transform;
 
-            if (timeTextTransform[i] != null)
+            if (i < timeTextTransform.Length && timeTextTransform[i] != null)
             {
                 clockCardRoot.localPosition = timeTextTransform[i].localPosition;
                 clockCardRoot.localRotation = timeTextTransform[i].localRotation;
             }
 
             TimeZone localTimeZone = TimeZone.CurrentTimeZone;
-            tmpString = localTimeZone.ToLocalTime(DateTime.Now.AddHours(clockCardInfo.utcOffset - localTimeZone.GetUtcOffset(DateTime.Now).Hours)).ToString("hh:mm tt");
+            tmpString = localTimeZone.ToLocalTime(DateTime.Now.AddHours(clockCardInfo.utcOffset - localTimeZone.GetUtcOffset(DateTime.Now).TotalHours)).ToString("hh:mm tt");
             if (!String.Equals(clockCardInfo.timeText.text, tmpString))
             {
                 clockCardInfo.timeText.text = tmpString;
