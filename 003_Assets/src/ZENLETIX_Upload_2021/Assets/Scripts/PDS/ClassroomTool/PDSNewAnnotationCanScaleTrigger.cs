@@ -223,7 +223,7 @@ namespace VRMeeting.Menu.Annotation
                     if(HandTracking.HandTrackingSystem.instance.Input.GetPinchUp(Hand.LEFT))
                     {
                         isHandPinched = false;
-                        isLeftPress = !isLeftPress;
+                        LeftHandReleaseTrigger();
                     }
                         
                 }
@@ -286,7 +286,7 @@ namespace VRMeeting.Menu.Annotation
                     if(HandTracking.HandTrackingSystem.instance.Input.GetPinchUp(Hand.RIGHT))
                     {
                         isHandPinched = false;
-                        isRightPress = !isRightPress;
+                        RightHandReleaseTrigger();
                     }
                 }
             }
