@@ -113,10 +113,12 @@ namespace VRMeeting.Menu
                 }
 
                 // Hit belongs to another display group: turn off the existing cursor on this view
-                if (theEvent.mirrorCursorGroup != displayGroupTag
-                    && MirrorCursors.TryGetValue(theEvent.laserPenInstanceId, out outMirrorCursor))
+                if (theEvent.mirrorCursorGroup != displayGroupTag)
                 {
-                    outMirrorCursor.SetActive(false);
+                    if (MirrorCursors.TryGetValue(theEvent.laserPenInstanceId, out outMirrorCursor))
+                    {
+                        outMirrorCursor.SetActive(false);
+                    }
                     return;
                 }
 
