@@ -288,7 +288,10 @@ namespace VRMeeting.PDS.UI.Panel
                 SetGameObjectActive(addUserItemObject, false);
             }
 
-            AddFriendItem(currentChat.Member.Data);
+            if (currentChat != null)
+            {
+                AddFriendItem(currentChat.Member.Data);
+            }
         }
 
         public void UpdateChat(FriendGraph.IChat theChat)
@@ -480,6 +483,7 @@ namespace VRMeeting.PDS.UI.Panel
             {
                 if (userItemList[i].UserRelationship.Iri == targetIri)
                 {
+                    Destroy(userItemList[i].gameObject);
                     userItemList.RemoveAt(i);
                     break;
                 }
