@@ -119,7 +119,8 @@ namespace VRMeeting.SpaceInteract
             }
 
             animator.speed = this.speed;
-            animator.Play(stateName, -1, (float)dTime);
+            float startTime = (dTime == 0.0 && !float.IsNegativeInfinity(this.normalizedTime)) ? this.normalizedTime : (float)dTime;
+            animator.Play(stateName, -1, startTime);
             isExecuting = true;
         }
 
@@ -132,6 +133,7 @@ namespace VRMeeting.SpaceInteract
                 return;
             }
             animator.StopPlayback();
+            animator.speed = 0.0f;
         }
     }
 }
