@@ -231,7 +231,7 @@ namespace VRMeeting.NoneVR
                 return;
             }
             Debug.Log(string.Format("[ViewerCommonLoginAccountController::OnViewerModeVersionCheckCanvasUiVisibleEvent] is visible:{0}", theEvent.isVisible));
-            if (theEvent.isVisible)
+            if (theEvent.isVisible && vrLoadingProgressPanelObject != null)
             {
                 lastViewerVersionCheckUiVisibleTime = Time.time;
             }
