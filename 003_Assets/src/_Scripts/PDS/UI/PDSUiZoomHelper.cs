@@ -100,6 +100,7 @@ namespace VRMeeting.PDS.UI
         //--- PAC controller's touch input
         private Vector2 previousPoint = Vector2.zero;
         private float swipeMoveMag = -60f;
+        private bool isMoveStepEnlarged = false;
 
         public bool Allow
         {
@@ -128,10 +129,11 @@ namespace VRMeeting.PDS.UI
             {
                 tempControllerManager = VRSystem.instance.LeftControllerManager;
             }
-            if (null != tempControllerManager && VRControllerRenderModelType.Phone == tempControllerManager.GetRenderModelType())
+            if (!isMoveStepEnlarged && null != tempControllerManager && VRControllerRenderModelType.Phone == tempControllerManager.GetRenderModelType())
             {
                 Debug.Log("[PDSUiZoomHelper][OnEnable] it's PAC controller, enlarge the move step");
                 moveStep *= 5f;
+                isMoveStepEnlarged = true;
             }
         }
 
@@ -1177,6 +1179,7 @@ namespace VRMeeting.PDS.UI
                 }
 
                 cachedTransform.localScale = new Vector3(tempNewScale, tempNewScale, cachedTransform.localScale.z);
+                CalcMoveLimit();
 
                 if (null != zoomUpdateCbs)
                 {
@@ -1226,6 +1229,7 @@ namespace VRMeeting.PDS.UI
                 }
 
                 cachedTransform.localScale = new Vector3(tempNewScale, tempNewScale, cachedTransform.localScale.z);
+                CalcMoveLimit();
 
                 if (null != zoomUpdateCbs)
                 {
