@@ -511,6 +511,10 @@ public class InHouseAssistantController : IAssistantController
                 }
 
                 byte[] part = fullBuffer.GetRange(boundaryIndex, partLength).ToArray();
+                if (nextBoundaryIndex == -1 && Encoding.UTF8.GetString(part).Contains("Content-Type: application/json"))
+                {
+                    break;
+                }
                 if (!ParsePart(part))
                 {
                     break;
@@ -615,7 +619,7 @@ public class InHouseAssistantController : IAssistantController
                     }
             
                     float targetSecond = 1f;
-                    if (audioClip == null && Time.time - this.clipStartTime < 1f) return;
+                    if (!final && audioClip == null && Time.time - this.clipStartTime < 1f) return;
                     if (!final && totalTime != default && (totalTime - (Time.time - this.clipStartTime)) > 0.05) return;
                     #endregion
             
