@@ -614,6 +614,7 @@ namespace VRMeeting.PDS.UI
                 }
                 cachedTransform.localPosition = Vector3.zero;
                 cachedTransform.localScale = new Vector3(tmpScale, tmpScale, cachedTransform.localScale.z);
+                CalcMoveLimit();
                 // execute only zoomUpdate callback
                 ExecuteZoomUpdateCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             }
@@ -631,6 +632,7 @@ namespace VRMeeting.PDS.UI
 
                 cachedTransform.localPosition = Vector3.zero;
                 cachedTransform.localScale = new Vector3(tmpScale, tmpScale, cachedTransform.localScale.z);
+                CalcMoveLimit();
 
                 // execute only zoomUpdate callback
                 ExecuteZoomUpdateCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
