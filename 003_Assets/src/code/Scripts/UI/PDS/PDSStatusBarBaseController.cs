@@ -1243,6 +1243,11 @@ namespace VRMeeting.PDS.UI
         private void OnVRMeetingMultiplayerUpdateMeetingRoomPermanentStatusEvent(VRMeetingMultiplayerUpdateMeetingRoomPermanentStatusEvent inEvent)
         {
             Debug.Log(string.Format("[PDSStatusBarBaseController][OnVRMeetingMultiplayerUpdateMeetingRoomPermanentStatusEvent][Enter]"));
+            if (null == parentUiStackObj || null == parentUiStackObj.MyPublishedContentWindowData)
+            {
+                Debug.Log(string.Format("[PDSStatusBarBaseController][OnVRMeetingMultiplayerUpdateMeetingRoomPermanentStatusEvent][Leave] no published window data"));
+                return;
+            }
             string tempWinType = parentUiStackObj.MyPublishedContentWindowData.contentType.ToLower();
             bool tempIsPermanent = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.permanentPublicWindows; // isPermanent defines whether public windows & second monitors stay after everyone leaves
             bool tempIsPersonalOffice = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.isPersonalOffice; // isPersonalOffice defines the permission to manage room host
