@@ -19,6 +19,8 @@ namespace VRMeeting.Menu
             set
             {
                 presenterId = value;
+                isPresenterMe = !string.IsNullOrEmpty(value) &&
+                    string.Equals(presenterId, VRMeetingDataManager.instance.UsersData.Me.Profile.Id);
                 UpdatePresenterNameById();
             }
         }
