@@ -232,7 +232,7 @@ namespace Braribex.Magnet.Apis.Util
             using (var baseKey = Key.OpenBaseKey(hive, View.Default))
             using (var subKey = baseKey.OpenSubKey(keyPath, KeyPermissionCheck.ReadSubTree))
             {
-                if (subKey == null || subKey.GetValueKind(valueName) != ValueKind.String)
+                if (subKey == null || subKey.GetValue(valueName) == null || subKey.GetValueKind(valueName) != ValueKind.String)
                 {
                     return null;
                 }
