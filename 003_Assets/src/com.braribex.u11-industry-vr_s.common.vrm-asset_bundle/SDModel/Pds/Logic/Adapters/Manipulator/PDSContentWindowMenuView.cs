@@ -114,7 +114,8 @@ namespace VRMeeting.PDS.UI.ContentWindow
 
         public void SetDurationText(System.TimeSpan currentTime, System.TimeSpan duration)
         {
-            durationText.text = currentTime.ToString(@"mm\:ss") + "/" + duration.ToString(@"mm\:ss");
+            textCurrentTime.text = currentTime.ToString(@"mm\:ss");
+            textDuration.text = duration.ToString(@"mm\:ss");
         }
 
         public void SetDuration(float durationInSec)
