@@ -258,6 +258,12 @@ namespace Program.Tests
                 return session.Find<VRMeeting.PDS.UI.PDSRequestWindowControlUiController>();
             }
             var request = Asked();
+            // asked again while the request shows, I tell him the window (by its guid) is under a request
+            int mark = PhotonNetwork.NetworkingClient.SentRpcs.Count;
+            Asked();
+            session.RunUntil(() => PhotonNetwork.NetworkingClient.SentRpcs.Skip(mark).Any(rpc => rpc.Key == bob.ActorNumber && rpc.Value.Length > 2
+                && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessagePDSUnderRequestingControlContentWindow)
+                && SerializationHelper<VRMeetingMultiplayerPDSUnderRequestingControlContentWindowMessage>.DeserializeFromBytes((byte[])rpc.Value[2]).guid == pdf.MyPublishedContentWindowData.guid), "the window's guid not sent", 2000);
             Press(request, "cancelBtn");
             session.RunUntil(() => !request.gameObject.activeSelf, "the request rejected", 20000);
             Assert.False(pdf.MyPublishedContentWindowData.HasCoOwnerId("bob-id"));

@@ -106,7 +106,7 @@ namespace VRMeeting.PDS.UI
                                                    "[OnVRMeetingMultiplayerRequestControlContentWindowEvent] " +
                                                    "Already showing the request control UI, igore the following request");
                                     VRMeetingMultiplayerManager.instance.SendPDSUnderRequestingControlContentWindowMessage(
-                                        tempWindow.MyPublishedContentWindowData.ownerId, inEvent.requesterId);
+                                        tempWindow.MyPublishedContentWindowData.guid, inEvent.requesterId);
                                 }
                                 else
                                 {
