@@ -935,14 +935,17 @@ namespace VRMeeting.Altatro
                 Debug.Log("[ViverseForBusinessDevice][RetrieveMeetingType] No Org");
                 if (inMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_CONTAINER)
                 {
+                    isRetrievingContainer = false;
                     EventBus.TriggerEvent<VfbInformContainerMeetingsEvent>(new VfbInformContainerMeetingsEvent(null));
                 }
                 else if (inMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_PERSISTENT)
                 {
+                    isRetrievingPersistent = false;
                     EventBus.TriggerEvent(new VfbInformPersistentMeetingsEvent(null));
                 }
                 else if (inMeetingType == ManagerComponent<VRMeetingViverseForBusinessManager>.Instance.ORG_MEETING_DYNAMIC)
                 {
+                    isRetrievingDynamic = false;
                     EventBus.TriggerEvent<VfbInformDynamicMeetingsEvent>(new VfbInformDynamicMeetingsEvent(null));
                 }
                 else
