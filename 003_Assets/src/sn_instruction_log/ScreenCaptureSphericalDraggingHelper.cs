@@ -1341,7 +1341,9 @@ namespace VRMeeting.ScreenCapture{
                 return;
             }
 
-            if (inImmediate) {
+            if (inImmediate && !isActiveAndEnabled) {
+                DelayUnregRightHandMakeFistCmd(0).MoveNext();
+            } else if (inImmediate) {
                 StartCoroutine(DelayUnregRightHandMakeFistCmd(0));
             } else {
                 StartCoroutine(DelayUnregRightHandMakeFistCmd(0.5f));
@@ -1350,6 +1352,7 @@ namespace VRMeeting.ScreenCapture{
 
         IEnumerator DelayUnregRightHandMakeFistCmd(float inDelay) {
             float tempTimer = 0;
+            GestureChecker tempChecker = pdsUiContentGestureCheckerForRightHand;
             while(tempTimer < inDelay){
                 tempTimer += Time.unscaledDeltaTime;
                 if(isRightHandMakeFist){
@@ -1358,7 +1361,7 @@ namespace VRMeeting.ScreenCapture{
                 yield return null;
             }
             Debug.Log("[ScreenCaptureSphericalDraggingHelper][DelayUnregRightHandMakeFistCmd] isRightHandMakeFist : " + isRightHandMakeFist);
-            if(!isRightHandMakeFist){
+            if(!isRightHandMakeFist && null != tempChecker && tempChecker == pdsUiContentGestureCheckerForRightHand){
                 VRMeetingHandTrackingManager.instance.UnregisterGestureChecker(pdsUiContentGestureCheckerForRightHand);
                 pdsUiContentGestureCheckerForRightHand = null;
                 rightHandGestureCmd.ClearAllCbs();
@@ -1372,7 +1375,9 @@ namespace VRMeeting.ScreenCapture{
                 return;
             }
 
-            if (inImmediate) {
+            if (inImmediate && !isActiveAndEnabled) {
+                DelayUnregLeftHandMakeFistCmd(0).MoveNext();
+            } else if (inImmediate) {
                 StartCoroutine(DelayUnregLeftHandMakeFistCmd(0));
             } else {
                 StartCoroutine(DelayUnregLeftHandMakeFistCmd(0.5f));
@@ -1381,6 +1386,7 @@ namespace VRMeeting.ScreenCapture{
 
         IEnumerator DelayUnregLeftHandMakeFistCmd(float inDelay) {
             float tempTimer = 0;
+            GestureChecker tempChecker = pdsUiContentGestureCheckerForLeftHand;
             while (tempTimer < inDelay) {
                 tempTimer += Time.unscaledDeltaTime;
                 if (isLeftHandMakeFist) {
@@ -1389,7 +1395,7 @@ namespace VRMeeting.ScreenCapture{
                 yield return null;
             }
             Debug.Log("[ScreenCaptureSphericalDraggingHelper][DelayUnregLeftHandMakeFistCmd] isLeftHandMakeFist : " + isLeftHandMakeFist);
-            if (!isLeftHandMakeFist) {
+            if (!isLeftHandMakeFist && null != tempChecker && tempChecker == pdsUiContentGestureCheckerForLeftHand) {
                 VRMeetingHandTrackingManager.instance.UnregisterGestureChecker(pdsUiContentGestureCheckerForLeftHand);
                 pdsUiContentGestureCheckerForLeftHand = null;
                 leftHandGestureCmd.ClearAllCbs();
@@ -1414,7 +1420,7 @@ namespace VRMeeting.ScreenCapture{
             Vector3 up = (VRSystem.instance.HmdManager.CameraHeadObj.transform.position - rightHandMakeFistInitPos).normalized;
             Plane plane = new Plane(up, rightHandMakeFistInitPos);
 
-            Vector3 totalMove = plane.ClosestPointOnPlane(HandTrackingSystem.instance.RightHandManager.HandRayObj.transform.position) - rightHandMakeFistInitPos;
+            Vector3 totalMove = VRSystem.instance.HmdManager.CameraHeadObj.transform.InverseTransformDirection(plane.ClosestPointOnPlane(HandTrackingSystem.instance.RightHandManager.HandRayObj.transform.position) - rightHandMakeFistInitPos);
 
             if(totalMove.x > 0.001f){
                 RotateLocalYCounterClockwiseForRightHand(5 * Mathf.Abs (totalMove.x));
@@ -1451,7 +1457,7 @@ namespace VRMeeting.ScreenCapture{
         void OnUserLeftHandMakeFistUpdate() {
             Vector3 up = (VRSystem.instance.HmdManager.CameraHeadObj.transform.position - leftHandMakeFistInitPos).normalized;
             Plane plane = new Plane(up, leftHandMakeFistInitPos);
-            Vector3 totalMove = plane.ClosestPointOnPlane(HandTrackingSystem.instance.LeftHandManager.HandRayObj.transform.position) - leftHandMakeFistInitPos;
+            Vector3 totalMove = VRSystem.instance.HmdManager.CameraHeadObj.transform.InverseTransformDirection(plane.ClosestPointOnPlane(HandTrackingSystem.instance.LeftHandManager.HandRayObj.transform.position) - leftHandMakeFistInitPos);
 
             if (totalMove.x > 0.001f) {
                 RotateLocalYCounterClockwiseForLeftHand(5 * Mathf.Abs(totalMove.x));
