@@ -33,6 +33,8 @@ namespace VRMeeting.PDS.UI.ContentWindow {
         private Dictionary<string, PDSPanelWebBrowserPlaylistBtnController> playlistBtns =
             new Dictionary<string, PDSPanelWebBrowserPlaylistBtnController>();
 
+        private Coroutine addPlaylistsCoroutine;
+
         protected void Start() {
             this.SetupL10nHintTexts();
         }
@@ -109,8 +111,11 @@ namespace VRMeeting.PDS.UI.ContentWindow {
 
         public void ShowPlaylist(List<Music> nowMusics, Action<Music> onClickedCallback,
             Action<Music> onDeleteClickedCallback) {
+            if (this.addPlaylistsCoroutine != null) {
+                StopCoroutine(this.addPlaylistsCoroutine);
+            }
             RemoveAllPlaylist();
-            StartCoroutine(AddPlaylistsCourtine(nowMusics, onClickedCallback, onDeleteClickedCallback));
+            this.addPlaylistsCoroutine = StartCoroutine(AddPlaylistsCourtine(nowMusics, onClickedCallback, onDeleteClickedCallback));
         }
 
         private IEnumerator AddPlaylistsCourtine(List<Music> nowMusics, Action<Music> onClickedCallback,
