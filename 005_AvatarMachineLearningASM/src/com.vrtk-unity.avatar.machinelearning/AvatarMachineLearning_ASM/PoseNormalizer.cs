@@ -132,9 +132,9 @@ namespace VRAvatar.MachineLearning
             if (isHeightInvariant)
             {
                 float hmdY = H.y;
-                NormalizedHmd.transform.Translate(0.0f, -hmdY, 0.0f);
-                NormalizedLeftHand.transform.Translate(0.0f, -hmdY, 0.0f);
-                NormalizedRightHand.transform.Translate(0.0f, -hmdY, 0.0f);
+                NormalizedHmd.transform.Translate(0.0f, -hmdY, 0.0f, Space.World);
+                NormalizedLeftHand.transform.Translate(0.0f, -hmdY, 0.0f, Space.World);
+                NormalizedRightHand.transform.Translate(0.0f, -hmdY, 0.0f, Space.World);
             }
 
             float changeInYaw = normalizedHmd.transform.rotation.eulerAngles.y;
@@ -172,11 +172,11 @@ namespace VRAvatar.MachineLearning
             if (isHeightInvariant)
             {
                 float hmdY = H.y;
-                NormalizedHmd.transform.Translate(0.0f, -hmdY, 0.0f);
-                NormalizedLeftHand.transform.Translate(0.0f, -hmdY, 0.0f);
-                NormalizedRightHand.transform.Translate(0.0f, -hmdY, 0.0f);
-                NormalizedLeftElbow.transform.Translate(0.0f, -hmdY, 0.0f);
-                NormalizedRightElbow.transform.Translate(0.0f, -hmdY, 0.0f);
+                NormalizedHmd.transform.Translate(0.0f, -hmdY, 0.0f, Space.World);
+                NormalizedLeftHand.transform.Translate(0.0f, -hmdY, 0.0f, Space.World);
+                NormalizedRightHand.transform.Translate(0.0f, -hmdY, 0.0f, Space.World);
+                NormalizedLeftElbow.transform.Translate(0.0f, -hmdY, 0.0f, Space.World);
+                NormalizedRightElbow.transform.Translate(0.0f, -hmdY, 0.0f, Space.World);
             }
 
             float changeInYaw = normalizedHmd.transform.rotation.eulerAngles.y;
@@ -218,11 +218,11 @@ namespace VRAvatar.MachineLearning
 
             if (isHeightInvariant)
             {
-                NormalizedHmd.transform.Translate(0.0f, currentHmdY, 0.0f);
-                NormalizedLeftHand.transform.Translate(0.0f, currentHmdY, 0.0f);
-                NormalizedRightHand.transform.Translate(0.0f, currentHmdY, 0.0f);
-                NormalizedLeftElbow.transform.Translate(0.0f, currentHmdY, 0.0f);
-                NormalizedRightElbow.transform.Translate(0.0f, currentHmdY, 0.0f);
+                NormalizedHmd.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
+                NormalizedLeftHand.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
+                NormalizedRightHand.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
+                NormalizedLeftElbow.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
+                NormalizedRightElbow.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
             }
 
             NormalizedHmd.transform.rotation = Quaternion.Euler(new Vector3(normalizedHmd.transform.rotation.eulerAngles.x, rotationDeltaY, normalizedHmd.transform.rotation.eulerAngles.z));
@@ -253,9 +253,9 @@ namespace VRAvatar.MachineLearning
 
             if (isHeightInvariant)
             {
-                NormalizedHmd.transform.Translate(0.0f, currentHmdY, 0.0f);
-                NormalizedLeftHand.transform.Translate(0.0f, currentHmdY, 0.0f);
-                NormalizedLeftElbow.transform.Translate(0.0f, currentHmdY, 0.0f);
+                NormalizedHmd.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
+                NormalizedLeftHand.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
+                NormalizedLeftElbow.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
             }
 
             NormalizedHmd.transform.rotation = Quaternion.Euler(new Vector3(normalizedHmd.transform.rotation.eulerAngles.x, rotationDeltaY, normalizedHmd.transform.rotation.eulerAngles.z));
@@ -283,9 +283,9 @@ namespace VRAvatar.MachineLearning
 
             if (isHeightInvariant)
             {
-                NormalizedHmd.transform.Translate(0.0f, currentHmdY, 0.0f);
-                NormalizedLeftHand.transform.Translate(0.0f, currentHmdY, 0.0f);
-                NormalizedLeftElbow.transform.Translate(0.0f, currentHmdY, 0.0f);
+                NormalizedHmd.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
+                NormalizedLeftHand.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
+                NormalizedLeftElbow.transform.Translate(0.0f, currentHmdY, 0.0f, Space.World);
             }
 
             NormalizedHmd.transform.rotation = Quaternion.Euler(new Vector3(normalizedHmd.transform.rotation.eulerAngles.x, rotationDeltaY, normalizedHmd.transform.rotation.eulerAngles.z));
