@@ -79,6 +79,10 @@ namespace Tellemex.Data
 
         internal AppStatus(JsonClass s)
         {
+            if (s == null)
+            {
+                return;
+            }
             state = state.Parse(s.state);
             if (!string.IsNullOrWhiteSpace(s.updatable))
             {
@@ -120,7 +124,10 @@ namespace Tellemex.Data
         static JsonClass ToJsonObj(string json)
         {
             if (string.IsNullOrWhiteSpace(json))
+            {
                 Util.Log_e("xxx", "empty json str!");
+                return null;
+            }
             return UnityEngine.JsonUtility.FromJson<JsonClass>(json);
         }
     }
