@@ -320,7 +320,7 @@ namespace Tellemex.Utility
         {
             // note. Unix time is limited to mili-second precision(when DateTime has nanosecond ticks, be truncated).
             //        need to add 0.5 to convert from truncate to round, ex if nanosecond ticks is equal to 3/8 ms, then convert to 1 by round, not 0 by truncate.
-            return (long) ((dt - epoch).TotalMilliseconds + 0.5);
+            return (long) (((dt.Kind == DateTimeKind.Local ? dt.ToUniversalTime() : dt) - epoch).TotalMilliseconds + 0.5);
         }
 
         public static DateTime FromUnixTime(this long unixTime)
