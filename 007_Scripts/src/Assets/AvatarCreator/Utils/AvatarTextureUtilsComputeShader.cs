@@ -45,6 +45,7 @@ namespace VRAvatar.AvatarCreator
             float scale = AvatarCreatorUtils.BodyPartTextureScale;
             RenderTexture resultTexture = RenderTexture.GetTemporary((int)(srcAlbedoMap.width * scale), (int)(srcAlbedoMap.height * scale), 0, RenderTextureFormat.Default);
             resultTexture.name = "FaceTextureOralColorModificationRT";
+            resultTexture.Release();
             resultTexture.enableRandomWrite = true;
             resultTexture.Create();
 
@@ -97,6 +98,7 @@ namespace VRAvatar.AvatarCreator
             float scale = AvatarCreatorUtils.BodyPartTextureScale;
             RenderTexture resultTexture = RenderTexture.GetTemporary((int)(srcFaceTexture.width * scale), (int)(srcFaceTexture.height * scale), 0, RenderTextureFormat.Default);
             resultTexture.name = "FaceTextureCreationRT";
+            resultTexture.Release();
             resultTexture.enableRandomWrite = true;
             resultTexture.Create();
             
@@ -172,6 +174,7 @@ namespace VRAvatar.AvatarCreator
             float scale = AvatarCreatorUtils.BodyPartTextureScale;
             RenderTexture resultTexture = RenderTexture.GetTemporary((int)(srcAlbedoMap.width * scale), (int)(srcAlbedoMap.height * scale), 0, RenderTextureFormat.Default);
             resultTexture.name = "BodyPartTextureCreationRT";
+            resultTexture.Release();
             resultTexture.enableRandomWrite = true;
             resultTexture.Create();
 
