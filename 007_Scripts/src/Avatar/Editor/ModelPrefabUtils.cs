@@ -83,6 +83,7 @@ public static class ModelPrefabUtils
                 if (match == null)
                 {
                     Debug.LogError("can't find " + bone);
+                    bones.Add(null);
                 }
                 else
                 {
