@@ -128,6 +128,7 @@ namespace VRAvatar
                 AvatarController.HeadSkinnedMesh.SetBlendShapeWeight(salsa3D.sayMediumIndex, 0);
                 AvatarController.HeadSkinnedMesh.SetBlendShapeWeight(salsa3D.sayLargeIndex, 0);
                 Destroy(salsa3D);
+                isAudioInitialized = false;
             }
         }
 
@@ -139,7 +140,9 @@ namespace VRAvatar
                 PlayAudio();
             }
 
-            if (AvatarController.EyeTrackingType != EyeTrackingType.SRanipal)
+            if (AvatarController.EyeTrackingType != EyeTrackingType.SRanipal
+                && AvatarController.EyeTrackingType != EyeTrackingType.SRanipalForVRM
+                && AvatarController.EyeTrackingType != EyeTrackingType.FacialTrackingMediaPipe)
             {
                 AddRandomEyes3DComponents();
             }
