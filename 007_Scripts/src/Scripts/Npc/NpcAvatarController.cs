@@ -150,6 +150,7 @@ namespace VRAvatar.Npc
 
                 if (bone == null || bone.childCount <= 0) 
                 { 
+                    storePositionList.Add(Vector3.zero);
                     continue; 
                 }
 
