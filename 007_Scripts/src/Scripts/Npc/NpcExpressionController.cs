@@ -73,6 +73,10 @@ namespace VRAvatar.Npc
 
             // NOTE: Lerp will enlarge smile value with ResetExpression. Therefore we wil give target
             // value to BlendShape.
+            if(this.smRenderer == null)
+            {
+                return;
+            }
             int index = this.smRenderer.sharedMesh.GetBlendShapeIndex("FacialExpression.Detect_Mouth_Smile");
             float oMSValue = Mathf.Lerp(this.smRenderer.GetBlendShapeWeight(index), this.targetMouthSmileValue, 0.3f);
             this.smRenderer.SetBlendShapeWeight(index, oMSValue);
