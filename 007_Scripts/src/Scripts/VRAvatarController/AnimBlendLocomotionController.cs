@@ -55,7 +55,7 @@ namespace VRAvatar
             root.position = platformPivot + deltaRotation * (root.position - platformPivot) + deltaPosition;
             root.rotation = deltaRotation * root.rotation;
             // platform motion is not walking
-            lastPosition = root.position;
+            lastPosition = transform.position;
         }
     }
 }
