@@ -217,7 +217,10 @@ namespace VRAvatar.Networking
                         Debug.LogError("[WebRequestManager][ExecutingWebRequestCoroutine] Request failed, error return : " + tempWww.error + ", API : " + tempData.m_Api);
 
                         // Use callback to let main thread know the request is failed.
-                        tempData.m_ErrorCb(tempWww.error);
+                        if (null != tempData.m_ErrorCb)
+                        {
+                            tempData.m_ErrorCb(tempWww.error);
+                        }
                     }
                     else
                     {
@@ -458,7 +461,10 @@ namespace VRAvatar.Networking
                         {
                             Debug.LogError("[WebRequestManager][SetupRetryForHttpError] Request failed, API : " + tempData.m_Api);
                             // Use callback to let main thread know the request is failed.
-                            tempData.m_ErrorCb(tempWww.error);
+                            if (null != tempData.m_ErrorCb)
+                            {
+                                tempData.m_ErrorCb(tempWww.error);
+                            }
                         }
                     }
                 }
@@ -943,6 +949,7 @@ namespace VRAvatar.Networking
                 {
                     // Pass json string to data string.
                     tempData = inData.GetJsonStr();
+                    tempRequest.uploadHandler = (UploadHandler)new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(tempData));
                 }
 
                 // Setup downloadHandler
