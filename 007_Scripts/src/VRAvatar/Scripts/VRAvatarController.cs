@@ -114,7 +114,7 @@ namespace VRAvatar
                     onIkTypeChangedListeners?.Invoke(value);
                 }
 
-                if (ikController != null)
+                if (ikController != null || initializationState == InitializationState.Initialized)
                 {
                     InitIK(value);
                 }
@@ -1392,7 +1392,7 @@ namespace VRAvatar
                     eyeTrackingController.Initialize();
                     break;
                 case EyeTrackingType.FacialTrackingMediaPipe:
-                    EyeTrackingType = EyeTrackingType.FacialTrackingMediaPipe;
+                    eyeTrackingType = EyeTrackingType.FacialTrackingMediaPipe;
                     eyeTrackingController = gameObject.AddComponent<FacialTrackingEyeTrackingController>();
                     eyeTrackingController.AvatarController = this;
                     (eyeTrackingController as FacialTrackingEyeTrackingController).GetARkitFacialTrackingDataCallback = getARkitFacialTrackingDataCallback;
@@ -2602,8 +2602,25 @@ namespace VRAvatar
             {
                 if (leftControllerAnchor != null && rightControllerAnchor != null)
                 {
-                    leftControllerAnchor.transform.position = ReflectPosition(rightControllerAnchor.transform.position);
-                    leftControllerAnchor.transform.rotation = ReflectRotation(rightControllerAnchor.transform.rotation);
+                    Vector3 position = rightControllerAnchor.transform.position;
+                    Quaternion rotation = rightControllerAnchor.transform.rotation;
+                    if (root != null)
+                    {
+                        position = root.InverseTransformPoint(position);
+                        rotation = Quaternion.Inverse(root.rotation) * rotation;
+                    }
+
+                    position = ReflectPosition(position);
+                    rotation = ReflectRotation(rotation);
+
+                    if (root != null)
+                    {
+                        position = root.TransformPoint(position);
+                        rotation = root.rotation * rotation;
+                    }
+
+                    leftControllerAnchor.transform.position = position;
+                    leftControllerAnchor.transform.rotation = rotation;
                 }
             }
 
