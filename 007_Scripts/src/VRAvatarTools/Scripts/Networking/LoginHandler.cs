@@ -144,9 +144,10 @@ public class LoginHandler : MonoBehaviour
 
         void FirstLoginCallBack(AccountBaseResult abResult)
         {
-            if (onAccountProfileLoaded != null)
+            System.Action<AccountProfile> callback = onAccountProfileLoaded ?? this.onAccountProfileLoaded;
+            if (callback != null)
             {
-                onAccountProfileLoaded(abResult.GetResultObject() as AccountProfile);
+                callback(abResult.GetResultObject() as AccountProfile);
             }
         }
     }
