@@ -169,9 +169,7 @@ namespace VRAvatar.Networking
                     {
                         if (m_AccountProfile.IsEnterpriseUser)
                         {
-                            await Task.Factory.StartNew(() => {
-                                return GetUserAppsAsync();
-                            });
+                            await GetUserAppsAsync();
                         }
                     }
                 }
