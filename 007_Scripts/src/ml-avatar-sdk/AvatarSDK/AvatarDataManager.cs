@@ -255,18 +255,19 @@ namespace VRAvatar.AvatarData
                 return;
             }
 
-            serverAvatarService.UpdateAvatarCustomData(accessToken, CurrentAvatarData, (dataString) =>
+            VRAvatarData uploadingAvatarData = CurrentAvatarData;
+            serverAvatarService.UpdateAvatarCustomData(accessToken, uploadingAvatarData, (dataString) =>
             {
                 Debug.Log("[AvatarDataManager::UploadAvatarData::OnSuccess] " + dataString);
                 ServerAvatarData serverAvatarData = JsonConvert.DeserializeObject<ServerAvatarData>(dataString);
-                CurrentAvatarData.Id = serverAvatarData.id;
-                CurrentAvatarData.UpdateTime = serverAvatarData.updateTime;
+                uploadingAvatarData.Id = serverAvatarData.id;
+                uploadingAvatarData.UpdateTime = serverAvatarData.updateTime;
 
                 // Update self avatar data list.
                 List<VRAvatarData> avatarDataList = selfAvatarProfile.AvatarDataList;
                 if (avatarDataList == null)
                 {
-                    VRAvatarData newAvatarData = new VRAvatarData(CurrentAvatarData);
+                    VRAvatarData newAvatarData = new VRAvatarData(uploadingAvatarData);
                     selfAvatarProfile.AvatarDataList = new List<VRAvatarData>();
                     selfAvatarProfile.AvatarDataList.Add(newAvatarData);
                 }
@@ -276,9 +277,9 @@ namespace VRAvatar.AvatarData
                     for (int i = 0; i < avatarDataList.Count; ++i)
                     {
                         VRAvatarData avatarData = avatarDataList[i];
-                        if (avatarData != null && avatarData.Id != null && avatarData.Id.Value == CurrentAvatarData.Id.Value)
+                        if (avatarData != null && avatarData.Id != null && avatarData.Id.Value == uploadingAvatarData.Id.Value)
                         {
-                            avatarDataList[i] = new VRAvatarData(CurrentAvatarData);
+                            avatarDataList[i] = new VRAvatarData(uploadingAvatarData);
                             isNewData = false;
                             break;
                         }
@@ -287,7 +288,7 @@ namespace VRAvatar.AvatarData
                     // If this is a new AvatarData.
                     if (isNewData)
                     {
-                        VRAvatarData newAvatarData = new VRAvatarData(CurrentAvatarData);
+                        VRAvatarData newAvatarData = new VRAvatarData(uploadingAvatarData);
                         avatarDataList.Add(newAvatarData);
                     }
                 }
