@@ -262,7 +262,7 @@ namespace VRAvatar.AvatarCreator.Decorator
             if (upperbodyRendersRoot != null)
             {
                 Renderer[] upperbodyRenderers = upperbodyRendersRoot.GetComponentsInChildren<Renderer>();
-                SetUpperbodyColor(avatarBase, modelData, upperbodyRenderers);
+                SetUpperbodyColor(avatarBase, modelData, upperbodyRenderers, assetSource);
             }
         }
 
@@ -374,7 +374,7 @@ namespace VRAvatar.AvatarCreator.Decorator
             {
                 Renderer[] lowerbodyRenderers = lowerbodyRendersRoot.GetComponentsInChildren<Renderer>();
 
-                SetLowerbodyColor(avatarBase, modelData, lowerbodyRenderers);
+                SetLowerbodyColor(avatarBase, modelData, lowerbodyRenderers, assetSource);
             }
         }
 
@@ -480,7 +480,7 @@ namespace VRAvatar.AvatarCreator.Decorator
             {
                 Renderer[] customHandRenderers = handRendersRoot.GetComponentsInChildren<Renderer>();
 
-                SetHandColor(avatarBase, modelData, customHandRenderers);
+                SetHandColor(avatarBase, modelData, customHandRenderers, assetSource);
             }
         }
 
@@ -556,7 +556,7 @@ namespace VRAvatar.AvatarCreator.Decorator
             if (feetRendersRoot != null)
             {
                 Renderer[] feetRenderers = feetRendersRoot.GetComponentsInChildren<Renderer>();
-                SetFeetColor(avatarBase, modelData, feetRenderers);
+                SetFeetColor(avatarBase, modelData, feetRenderers, assetSource);
             }
         }
 
@@ -666,7 +666,7 @@ namespace VRAvatar.AvatarCreator.Decorator
 
                 Renderer[] hairRenderers = hairRendersRoot.GetComponentsInChildren<Renderer>();
 
-                SetHairColor(avatarBase, modelData, hairRenderers);
+                SetHairColor(avatarBase, modelData, hairRenderers, assetSource);
 
                 AddRenderersToLODGroup(avatarBase, AvatarPartsType.Hair, hairRendersRoot);
             }
