@@ -239,6 +239,7 @@ namespace VRMeeting.PDS.UI.Panel
 			if (numManager.IsOverPrivatePicNumberLimit())
 			{
 				Debug.Log("[PDSStatusBarForPicWindowController][OnUnPublishBtnClick] Private pic is over limit, unable to unpublish this pic window");
+				parentUiStackObj.SetLaserPenColliderActive(true);
 				Debug.Log("[PDSStatusBarForPicWindowController][OnUnPublishBtnClick][Leave]");
 				return;
 			}
