@@ -1457,7 +1457,11 @@ namespace VRMeeting
                 return;
             }
 
-            if (inImmediate)
+            if (inImmediate && !isActiveAndEnabled)
+            {
+                DelayUnregRightHandMakeFistCmd(0.0f).MoveNext();
+            }
+            else if (inImmediate)
             {
                 StartCoroutine(DelayUnregRightHandMakeFistCmd(0.0f));
             }
@@ -1470,6 +1474,7 @@ namespace VRMeeting
         private IEnumerator DelayUnregRightHandMakeFistCmd(float inDelay)
         {
             float tempTimer = 0.0f;
+            GestureChecker tempChecker = pdsUiContentGestureCheckerForRightHand;
             while (tempTimer < inDelay)
             {
                 tempTimer += Time.unscaledDeltaTime;
@@ -1481,7 +1486,7 @@ namespace VRMeeting
             }
 
             Debug.Log("[ObjUserSphereDragHelper][DelayUnregRightHandMakeFistCmd] isRightHandMakeFist : " + isRightHandMakeFist);
-            if (!isRightHandMakeFist)
+            if (!isRightHandMakeFist && null != tempChecker && tempChecker == pdsUiContentGestureCheckerForRightHand)
             {
                 VRMeetingHandTrackingManager.instance.UnregisterGestureChecker(pdsUiContentGestureCheckerForRightHand);
                 pdsUiContentGestureCheckerForRightHand = null;
@@ -1498,7 +1503,11 @@ namespace VRMeeting
                 return;
             }
 
-            if (inImmediate)
+            if (inImmediate && !isActiveAndEnabled)
+            {
+                DelayUnregLeftHandMakeFistCmd(0.0f).MoveNext();
+            }
+            else if (inImmediate)
             {
                 StartCoroutine(DelayUnregLeftHandMakeFistCmd(0.0f));
             }
@@ -1511,6 +1520,7 @@ namespace VRMeeting
         private IEnumerator DelayUnregLeftHandMakeFistCmd(float inDelay)
         {
             float tempTimer = 0.0f;
+            GestureChecker tempChecker = pdsUiContentGestureCheckerForLeftHand;
             while (tempTimer < inDelay)
             {
                 tempTimer += Time.unscaledDeltaTime;
@@ -1522,7 +1532,7 @@ namespace VRMeeting
             }
 
             Debug.Log("[ObjUserSphereDragHelper][DelayUnregLeftHandMakeFistCmd] isLeftHandMakeFist : " + isLeftHandMakeFist);
-            if (!isLeftHandMakeFist)
+            if (!isLeftHandMakeFist && null != tempChecker && tempChecker == pdsUiContentGestureCheckerForLeftHand)
             {
                 VRMeetingHandTrackingManager.instance.UnregisterGestureChecker(pdsUiContentGestureCheckerForLeftHand);
                 pdsUiContentGestureCheckerForLeftHand = null;
