@@ -226,6 +226,7 @@ namespace VRMeeting.Altatro.VFB.UI
             if (Mathf.Abs(pressAndScrollDiffValue) > 0.05f)
             {
                 Debug.Log("[VfbDropDownItemView][OnPressUp] User srolled, so no need to select");
+                isPressedDown = false;
                 return;
             }
 
@@ -234,6 +235,7 @@ namespace VRMeeting.Altatro.VFB.UI
                 Debug.Log("[VfbDropDownItemView][OnPressUp] Not press down but got press up");
                 return;
             }
+            isPressedDown = false;
             OnDropDownItemBtnClick();
         }
 
