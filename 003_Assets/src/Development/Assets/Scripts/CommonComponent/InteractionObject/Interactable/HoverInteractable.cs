@@ -300,9 +300,9 @@ namespace CommonComponent
             bool rightHoverExit       = false;
 
             UpdateHoverEvents(Hand.LEFT, leftColliderHovered, ref leftColliderPreviousHovered, colliderHoveredNumber,
-                              ref leftHoverEnter, ref leftHoverExit, rightHoverEnter, rightHoverExit);
+                              ref leftHoverEnter, ref leftHoverExit, !rightColliderPreviousHovered, rightColliderPreviousHovered);
             UpdateHoverEvents(Hand.RIGHT, rightColliderHovered, ref rightColliderPreviousHovered, colliderHoveredNumber,
-                              ref rightHoverEnter, ref rightHoverExit, leftHoverEnter, leftHoverExit);
+                              ref rightHoverEnter, ref rightHoverExit, !leftColliderPreviousHovered, leftColliderPreviousHovered);
 
             if (leftColliderHovered && rightColliderHovered)
             {
@@ -322,10 +322,10 @@ namespace CommonComponent
             bool rightHoverExit       = false;
 
             UpdateHoverEvents(Hand.LEFT, leftRaycastHovered, ref leftRaycastPreviousHovered, raycastHoveredNumber,
-                              ref leftHoverEnter, ref leftHoverExit, rightHoverEnter, rightHoverExit);
+                              ref leftHoverEnter, ref leftHoverExit, !rightRayCastPreviousHovered, rightRayCastPreviousHovered);
 
             UpdateHoverEvents(Hand.RIGHT, rightRaycastHovered, ref rightRayCastPreviousHovered, raycastHoveredNumber,
-                              ref rightHoverEnter, ref rightHoverExit, leftHoverEnter, leftHoverExit);
+                              ref rightHoverEnter, ref rightHoverExit, !leftRaycastPreviousHovered, leftRaycastPreviousHovered);
 
             if (leftRaycastHovered && rightRaycastHovered)
             {
