@@ -17,6 +17,7 @@ namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
 
         private AudioResourceStreamingService streamingQueueServices;
         private bool isStreaming;
+        private Coroutine streamingCoroutine;
 
         protected abstract void ProcessAudioToEmotion(AudioClip audioClip);
         
@@ -117,7 +118,11 @@ namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
         private void StartStreaming()
         {
             this.isStreaming = true;
-            this.StartCoroutine(this.StreamingAudioAndWaitForResponse());
+            if (this.streamingCoroutine != null)
+            {
+                this.StopCoroutine(this.streamingCoroutine);
+            }
+            this.streamingCoroutine = this.StartCoroutine(this.StreamingAudioAndWaitForResponse());
         }
 
         private void StopStreaming()
