@@ -26,6 +26,7 @@ namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
         private AudioResourceStreamingService streamingQueueServices = null;
 
         private bool isStreaming = false;
+        private Coroutine streamingCoroutine = null;
 
         // abstract method
 
@@ -210,7 +211,11 @@ namespace VRPrototype.VoiceRecognition.EmotionRecognitionService
         {
             isStreaming = true;
 
-            this.StartCoroutine(StreamingAudioAndWaitForResponse());
+            if (streamingCoroutine != null)
+            {
+                this.StopCoroutine(streamingCoroutine);
+            }
+            streamingCoroutine = this.StartCoroutine(StreamingAudioAndWaitForResponse());
         } // end StartStreaming method
 
 
