@@ -880,6 +880,7 @@ namespace VRMeeting.Table
 				if(!ownerIsBack && curTableData.tableShape != TableShape.Custom) {
 					Debug.LogError("[TableDevice::WaitToHandleFetchedTableData] The unknown owner is not back. Force to close table.");
 					RequestForceCloseTableToServer();
+					isRetrievingTableStatus = false;
 					if(inCb != null) {
 						inCb.Invoke();
 					}
