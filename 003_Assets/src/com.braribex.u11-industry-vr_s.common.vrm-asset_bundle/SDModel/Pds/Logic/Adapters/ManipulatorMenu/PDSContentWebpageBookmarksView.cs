@@ -30,6 +30,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
 
         [SerializeField]
         private Dictionary<string, PDSPanelWebBrowserBookmarkBtnController> bookmarkBtns = new Dictionary<string, PDSPanelWebBrowserBookmarkBtnController>();
+        private Coroutine addBookmarksCoroutine;
         protected void Start()
         {
             SetupL10nHintTexts();
@@ -119,8 +120,12 @@ namespace VRMeeting.PDS.UI.ContentWindow
 
         public void ShowBookmartList(List<SelteRen.WebViewContentHandler.WebViewData> bookmarkList, Action<SelteRen.WebViewContentHandler.WebViewData> onClickedCallback)
         {
+            if (addBookmarksCoroutine != null)
+            {
+                StopCoroutine(addBookmarksCoroutine);
+            }
             RemoveAllBookmarks();
-            StartCoroutine(AddBookmarksCourtine(bookmarkList, onClickedCallback));
+            addBookmarksCoroutine = StartCoroutine(AddBookmarksCourtine(bookmarkList, onClickedCallback));
         }
 
         private IEnumerator AddBookmarksCourtine(List<SelteRen.WebViewContentHandler.WebViewData> bookmarkList, Action<SelteRen.WebViewContentHandler.WebViewData> onClickedCallback)
