@@ -63,6 +63,7 @@ namespace VRAvatarDevelop.Wolf3D
 
             var resultTexture =
                 RenderTexture.GetTemporary(resolution, resolution, 0, RenderTextureFormat.ARGB32);
+            resultTexture.Release();
             resultTexture.enableRandomWrite = true;
             resultTexture.Create();
             var kernelIndex = combineShader.FindKernel("CSMain");
