@@ -694,6 +694,7 @@ namespace VRMeeting
                     Transform boneTransform = animator.GetBoneTransform(storeBoneArray[i]);
                     if (boneTransform == null || boneTransform.childCount <= 0)
                     {
+                        storePositionList.Add(Vector3.zero);
                         continue;
                     }
                     Transform child = boneTransform.GetChild(0);
