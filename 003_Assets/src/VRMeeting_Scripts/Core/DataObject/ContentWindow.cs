@@ -58,6 +58,8 @@ namespace VRMeeting.Data
 
         public void RemoveCoOwnerId(string inCoOwnerId)
         {
+            if (coOwnerIds == null)
+                return;
             string[] coOwnerIdArray = coOwnerIds.Split(',');
             coOwnerIds = "";
             for (int i = 0; i < coOwnerIdArray.Length; i++)
@@ -77,7 +79,7 @@ namespace VRMeeting.Data
 
         public bool IsCoOwnerEmpty()
         {
-            return string.IsNullOrEmpty(coOwnerIds.Replace(",", ""));
+            return string.IsNullOrEmpty(coOwnerIds?.Replace(",", ""));
         }
     }
 
