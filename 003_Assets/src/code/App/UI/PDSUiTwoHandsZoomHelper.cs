@@ -18,6 +18,7 @@ namespace VRMeeting.PDS.UI
         private Transform parentTransform;
         [SerializeField]
         private float moveStep = 2;
+        private bool isMoveStepEnlarged = false;
         [SerializeField]
         private bool isSupportDragMove = true;
         [SerializeField]
@@ -94,10 +95,11 @@ namespace VRMeeting.PDS.UI
             {
                 tmpController = VRSystem.instance.LeftControllerManager;
             }
-            if (null != tmpController && VRControllerRenderModelType.Phone == tmpController.GetRenderModelType())
+            if (!isMoveStepEnlarged && null != tmpController && VRControllerRenderModelType.Phone == tmpController.GetRenderModelType())
             {
                 Debug.Log("[PDSUiTwoHandsZoomHelper][OnEnable] it's PAC controller, enlarge the move step");
                 moveStep *= 5;
+                isMoveStepEnlarged = true;
             }
         }
 
