@@ -1303,7 +1303,11 @@ namespace VRMeeting
             {
                 return;
             }
-            if (inImmediate)
+            if (inImmediate && !isActiveAndEnabled)
+            {
+                DelayUnregRightHandMakeFistCmd(0f).MoveNext();
+            }
+            else if (inImmediate)
             {
                 StartCoroutine(DelayUnregRightHandMakeFistCmd(0f));
             }
@@ -1344,7 +1348,11 @@ namespace VRMeeting
             {
                 return;
             }
-            if (inImmediate)
+            if (inImmediate && !isActiveAndEnabled)
+            {
+                DelayUnregLeftHandMakeFistCmd(0f).MoveNext();
+            }
+            else if (inImmediate)
             {
                 StartCoroutine(DelayUnregLeftHandMakeFistCmd(0f));
             }
@@ -1399,7 +1407,7 @@ namespace VRMeeting
         {
             Vector3 tempToTargetDir = (VRSystem.instance.HmdManager.CameraHeadObj.transform.position - rightHandMakeFistInitPos).normalized;
             Plane tempPlane = new Plane(tempToTargetDir, rightHandMakeFistInitPos);
-            Vector3 tempHandPos = tempPlane.ClosestPointOnPlane(CommonComponent.HandTracking.HandTrackingSystem.instance.RightHandManager.HandRayObj.transform.position) - rightHandMakeFistInitPos;
+            Vector3 tempHandPos = VRSystem.instance.HmdManager.CameraHeadObj.transform.InverseTransformDirection(tempPlane.ClosestPointOnPlane(CommonComponent.HandTracking.HandTrackingSystem.instance.RightHandManager.HandRayObj.transform.position) - rightHandMakeFistInitPos);
             if (tempHandPos.x > 0.001f)
             {
                 RotateLocalYCounterClockwiseForRightHand(5f * Mathf.Abs(tempHandPos.x));
@@ -1448,7 +1456,7 @@ namespace VRMeeting
         {
             Vector3 tempToTargetDir = (VRSystem.instance.HmdManager.CameraHeadObj.transform.position - leftHandMakeFistInitPos).normalized;
             Plane tempPlane = new Plane(tempToTargetDir, leftHandMakeFistInitPos);
-            Vector3 tempHandPos = tempPlane.ClosestPointOnPlane(CommonComponent.HandTracking.HandTrackingSystem.instance.LeftHandManager.HandRayObj.transform.position) - leftHandMakeFistInitPos;
+            Vector3 tempHandPos = VRSystem.instance.HmdManager.CameraHeadObj.transform.InverseTransformDirection(tempPlane.ClosestPointOnPlane(CommonComponent.HandTracking.HandTrackingSystem.instance.LeftHandManager.HandRayObj.transform.position) - leftHandMakeFistInitPos);
             if (tempHandPos.x > 0.001f)
             {
                 RotateLocalYCounterClockwiseForLeftHand(5f * Mathf.Abs(tempHandPos.x));
