@@ -119,6 +119,7 @@ public class CampusWorldMapClockCard : MonoBehaviour
 						Debug.Log("ClockCard info: Find an existed clock card with the same utcOffset. playerId: " + playerInfo.playerId + " countryName: " + playerInfo.countryName + " utcOffset: " + utcOffset);
 						return;
 					}
+					DespawnSubCard(playerInfo2.playerId);
 					playerInfo = playerInfo2;
 				}
 				else
@@ -319,7 +320,7 @@ public class CampusWorldMapClockCard : MonoBehaviour
 		{
 			ClockCardInfo clockCardInfo = clockCardInfos[i];
 			Transform transform = clockCardInfo.clockCardText.transform;
-			if (timeTextTransform[i] != null)
+			if (i < timeTextTransform.Length && timeTextTransform[i] != null)
 			{
 				transform.localPosition = timeTextTransform[i].localPosition;
 				transform.localRotation = timeTextTransform[i].localRotation;
@@ -327,7 +328,7 @@ public class CampusWorldMapClockCard : MonoBehaviour
 			Vector3 position = ComputeLocalLocation(clockCardInfo.longitude, clockCardInfo.latitude);
 			clockCardInfo.mark.transform.localPosition = position;
 			TimeZone currentTimeZone = TimeZone.CurrentTimeZone;
-			DateTime localTime = currentTimeZone.ToLocalTime(DateTime.Now.AddHours(clockCardInfo.utcOffset - currentTimeZone.GetUtcOffset(DateTime.Now).Hours));
+			DateTime localTime = currentTimeZone.ToLocalTime(DateTime.Now.AddHours(clockCardInfo.utcOffset - currentTimeZone.GetUtcOffset(DateTime.Now).TotalHours));
 			tmpString = localTime.ToString("HH");
 			if (!string.Equals(clockCardInfo.hourText.text, tmpString))
 			{
