@@ -294,7 +294,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             AddressBookRsrRecycleListDatasetHelper datasetHelper = addressBookDetailAreaRsrChatView.GetRsrRecycleDatasetHelper();
             RecyclableScrollRect scrollRect = addressBookDetailAreaRsrChatView.GetRsrRecycleScrollRect();
 
-            if (currentChat.TargetIri == theEvent.targetActorIri)
+            if (currentChat != null && currentChat.TargetIri == theEvent.targetActorIri)
             {
                 foreach (INoteReadNotification.INoteRead item in theEvent.notes)
                 {
@@ -1149,7 +1149,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
             {
                 if (groupNumber >= 1)
                 {
-                    titleText = string.Format(title+"({0})", groupNumber.ToString());
+                    titleText = title + string.Format("({0})", groupNumber.ToString());
                 }
                 else
                 {
@@ -1574,9 +1574,9 @@ namespace VRMeeting.PDS.UI.Panel.VFB
         public void OnGroupMuteOrUnmutePress()
         {
             addressBookDetailAreaRsrChatView.DisableRsrChatOptionsMenu();
-            if (pressMuteOrUnmuteCallback != null)
+            if (pressGroupMuteOrUnmuteCallback != null)
             {
-                pressMuteOrUnmuteCallback(currentChat);
+                pressGroupMuteOrUnmuteCallback(currentChat);
             }
         }
 
@@ -1912,7 +1912,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB
                 addressBookDetailAreaRsrChatView.EnableRsrChatMessageEditBoxCursor();
                 addressBookDetailAreaRsrChatView.SetRsrChatMessageSendButtonInteractable(true);
             }
-            else if (keyType == MultiLanguageKeyboardBaseController.KeyType.ENTER)
+            else if (keyType == MultiLanguageKeyboardBaseController.KeyType.ENTER && isMessageSendByEnter)
             {
                 editingChatMessage = addressBookDetailAreaRsrChatView.GetRsrChatMessageEditBoxText();
                 SendChatMessagePress(editingChatMessage);
