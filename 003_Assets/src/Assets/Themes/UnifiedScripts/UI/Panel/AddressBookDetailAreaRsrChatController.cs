@@ -841,7 +841,7 @@ namespace VRMeeting.PDS.UI.Panel
                 }
                 else
                 {
-                    theTitle = string.Format(title + "({0})", groupNumber.ToString());
+                    theTitle = title + string.Format("({0})", groupNumber.ToString());
                 }
             }
             addressBookDetailAreaView.SetRsrChatContentViewTitle(theTitle);
@@ -1215,7 +1215,7 @@ namespace VRMeeting.PDS.UI.Panel
         {
             addressBookDetailAreaView.DisableRsrChatOptionsMenu();
             //-- fire nav to caller to handle select
-            pressMuteOrUnmuteCallback?.Invoke(currentChat);
+            pressGroupMuteOrUnmuteCallback?.Invoke(currentChat);
         }
 
         public void OnGroupInvitePress()
