@@ -564,7 +564,7 @@ namespace VRMeeting.PDS.UI.Panel
             string result = title;
             if (chatType == ChatType.Group_Chat)
             {
-                result = (groupNumber >= 1) ? string.Format(title + "({0})", groupNumber.ToString()) : title;
+                result = (groupNumber >= 1) ? title + string.Format("({0})", groupNumber.ToString()) : title;
             }
             addressBookDetailAreaView.SetChatContentViewTitle(result);
         }
