@@ -6,7 +6,7 @@
 namespace VRMeeting.Events.SurvivalGuide
 {
     #region Classes
-    public class SurvivalGuidePanelAppearEvent : MonoBehaviour
+    public class SurvivalGuidePanelAppearEvent
     {
         #region Constructors
         public SurvivalGuidePanelAppearEvent()
