@@ -379,11 +379,12 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
             // check public room clock is ok
             int iTimeZone = 0;
             iTimeZone = (int)TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalHours;
+            double remainMinutes = TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalMinutes - iTimeZone * 60;
             foreach (PublicMeetingRoomData room in allPublicRooms)
             {
                 // check open time
-                System.DateTime start = TimeUtility.GetDateTimeFromTimeStamp(room.openStartTime, iTimeZone);
-                System.DateTime end = TimeUtility.GetDateTimeFromTimeStamp(room.openEndTime, iTimeZone);
+                System.DateTime start = TimeUtility.GetDateTimeFromTimeStamp(room.openStartTime, iTimeZone).AddMinutes(remainMinutes);
+                System.DateTime end = TimeUtility.GetDateTimeFromTimeStamp(room.openEndTime, iTimeZone).AddMinutes(remainMinutes);
                 if (DateTime.Now >= start && DateTime.Now < end)
                 {
                     thePublicMeetingRoomData = room;
