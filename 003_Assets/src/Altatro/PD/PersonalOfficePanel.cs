@@ -871,9 +871,8 @@ namespace VRMeeting.Altatro.PublicSpaceDashboard
                 return;
             }
             Debug.Log("[PersonalOfficePanelController]:[SetPublicSpaceTime]");
-            int utcOffsetHours = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalHours;
-            double utcOffsetRemainMinutes = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMinutes - utcOffsetHours * 60;
-            string timeText = TimeUtility.GetDateTimeFromTimeStamp(startTime, utcOffsetHours).AddMinutes(utcOffsetRemainMinutes).ToString("yyyy/MM/dd HH:mm tt") + " - \n" + TimeUtility.GetDateTimeFromTimeStamp(endTime, utcOffsetHours).AddMinutes(utcOffsetRemainMinutes).ToString("yyyy/MM/dd HH:mm tt");
+            double utcOffsetHours = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalHours;
+            string timeText = TimeUtility.GetDateTimeFromTimeStamp(startTime, utcOffsetHours).ToString("yyyy/MM/dd HH:mm tt") + " - \n" + TimeUtility.GetDateTimeFromTimeStamp(endTime, utcOffsetHours).ToString("yyyy/MM/dd HH:mm tt");
             text.text = timeText;
             if (TimeUtility.GetCurTimeStamp() >= startTime && TimeUtility.GetCurTimeStamp() < endTime)
             {

@@ -12,7 +12,7 @@ namespace VRMeeting.TimeUtils
 
         }
 
-        public static DateTime GetDateTimeFromTimeStamp(long inTimeStamp, int utcTimeZone = 0)
+        public static DateTime GetDateTimeFromTimeStamp(long inTimeStamp, double utcTimeZone = 0)
         {
             DateTime EpochStart = new DateTime(1970, 1, 1);
             return EpochStart.AddSeconds(inTimeStamp).AddHours(utcTimeZone); 

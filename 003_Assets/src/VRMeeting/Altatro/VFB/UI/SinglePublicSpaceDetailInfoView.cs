@@ -470,21 +470,20 @@ namespace VRMeeting.Altatro.VFB.UI
 
         private void ShowStartEndTime()
         {
-            int tempTimeZoneOffset = (int)System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalHours;
-            double tempTimeZoneRemainMinutes = System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalMinutes - tempTimeZoneOffset * 60;
+            double tempTimeZoneOffset = System.TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalHours;
 
             string tempContent = "";
             if (data.openEndTime >= PERMANENT_TIME)
             {
-                tempContent = TimeUtility.GetDateTimeFromTimeStamp(data.openStartTime, tempTimeZoneOffset).AddMinutes(tempTimeZoneRemainMinutes).ToString("yyyy/MM/dd HH:mm tt");
+                tempContent = TimeUtility.GetDateTimeFromTimeStamp(data.openStartTime, tempTimeZoneOffset).ToString("yyyy/MM/dd HH:mm tt");
 
                 publicTimeCaptionText.text = LanguageManager.Instance.GetTextValue("STRING_PublicSpace_Access_Starts");
             }
             else
             {
-                tempContent = TimeUtility.GetDateTimeFromTimeStamp(data.openStartTime, tempTimeZoneOffset).AddMinutes(tempTimeZoneRemainMinutes).ToString("yyyy/MM/dd HH:mm tt")
+                tempContent = TimeUtility.GetDateTimeFromTimeStamp(data.openStartTime, tempTimeZoneOffset).ToString("yyyy/MM/dd HH:mm tt")
                               + " - "
-                              + TimeUtility.GetDateTimeFromTimeStamp(data.openEndTime, tempTimeZoneOffset).AddMinutes(tempTimeZoneRemainMinutes).ToString("yyyy/MM/dd HH:mm tt");
+                              + TimeUtility.GetDateTimeFromTimeStamp(data.openEndTime, tempTimeZoneOffset).ToString("yyyy/MM/dd HH:mm tt");
 
                 publicTimeCaptionText.text = LanguageManager.Instance.GetTextValue("STRING_PublicSpace_Access_Period");
             }

@@ -377,14 +377,13 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
             thePublicMeetingRoomData = null;
 
             // check public room clock is ok
-            int iTimeZone = 0;
-            iTimeZone = (int)TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalHours;
-            double remainMinutes = TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalMinutes - iTimeZone * 60;
+            double iTimeZone = 0;
+            iTimeZone = TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalHours;
             foreach (PublicMeetingRoomData room in allPublicRooms)
             {
                 // check open time
-                System.DateTime start = TimeUtility.GetDateTimeFromTimeStamp(room.openStartTime, iTimeZone).AddMinutes(remainMinutes);
-                System.DateTime end = TimeUtility.GetDateTimeFromTimeStamp(room.openEndTime, iTimeZone).AddMinutes(remainMinutes);
+                System.DateTime start = TimeUtility.GetDateTimeFromTimeStamp(room.openStartTime, iTimeZone);
+                System.DateTime end = TimeUtility.GetDateTimeFromTimeStamp(room.openEndTime, iTimeZone);
                 if (DateTime.Now >= start && DateTime.Now < end)
                 {
                     thePublicMeetingRoomData = room;
@@ -582,18 +581,17 @@ namespace VRMeeting.Altatro.PublicSpaceBulletin
                 return;
             }
 
-            int iTimeZone = 0;
-            iTimeZone = (int)TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalHours;
-            double remainMinutes = TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalMinutes - iTimeZone * 60;
+            double iTimeZone = 0;
+            iTimeZone = TimeZoneInfo.Local.GetUtcOffset(System.DateTime.UtcNow).TotalHours;
             string sTime = "";
             if (endTime == unlimitedTime)
             {
-                sTime = TimeUtility.GetDateTimeFromTimeStamp(startTime, iTimeZone).AddMinutes(remainMinutes).ToString("yyyy/MM/dd HH:mm tt");
+                sTime = TimeUtility.GetDateTimeFromTimeStamp(startTime, iTimeZone).ToString("yyyy/MM/dd HH:mm tt");
             }
             else
             {
-                sTime = TimeUtility.GetDateTimeFromTimeStamp(startTime, iTimeZone).AddMinutes(remainMinutes).ToString("yyyy/MM/dd HH:mm tt") + " - \n" +
-                    TimeUtility.GetDateTimeFromTimeStamp(endTime, iTimeZone).AddMinutes(remainMinutes).ToString("yyyy/MM/dd HH:mm tt");
+                sTime = TimeUtility.GetDateTimeFromTimeStamp(startTime, iTimeZone).ToString("yyyy/MM/dd HH:mm tt") + " - \n" +
+                    TimeUtility.GetDateTimeFromTimeStamp(endTime, iTimeZone).ToString("yyyy/MM/dd HH:mm tt");
             }
             publicSpaceTime.text = sTime;
         }

@@ -260,14 +260,13 @@ namespace VRMeeting.Altatro.VFB.UI {
     #endregion
 
     private void ShowStartEndTime() {
-      int tempTimeZone = (int)TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalHours;
-      double tempTimeZoneRemainMinutes = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalMinutes - tempTimeZone * 60;
+      double tempTimeZone = TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalHours;
       string tempTimeStr = "";
       if (PERMANENT_TIME <= data.openEndTime) {
         // if endless, only show start time 
-        tempTimeStr = TimeUtility.GetDateTimeFromTimeStamp(data.openStartTime, tempTimeZone).AddMinutes(tempTimeZoneRemainMinutes).ToString("yyyy/MM/dd HH:mm tt") + " - " + LanguageManager.Instance.GetTextValue("STRING_PublicSpaceShareUi_Permanently");
+        tempTimeStr = TimeUtility.GetDateTimeFromTimeStamp(data.openStartTime, tempTimeZone).ToString("yyyy/MM/dd HH:mm tt") + " - " + LanguageManager.Instance.GetTextValue("STRING_PublicSpaceShareUi_Permanently");
       } else {
-        tempTimeStr = TimeUtility.GetDateTimeFromTimeStamp(data.openStartTime, tempTimeZone).AddMinutes(tempTimeZoneRemainMinutes).ToString("yyyy/MM/dd HH:mm tt") + " - " + TimeUtility.GetDateTimeFromTimeStamp(data.openEndTime, tempTimeZone).AddMinutes(tempTimeZoneRemainMinutes).ToString("yyyy/MM/dd HH:mm tt");
+        tempTimeStr = TimeUtility.GetDateTimeFromTimeStamp(data.openStartTime, tempTimeZone).ToString("yyyy/MM/dd HH:mm tt") + " - " + TimeUtility.GetDateTimeFromTimeStamp(data.openEndTime, tempTimeZone).ToString("yyyy/MM/dd HH:mm tt");
       }
 
       view.SetOpenAndEndTime(tempTimeStr);
