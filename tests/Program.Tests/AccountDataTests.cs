@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Job 4 (the account's data after sign-in, its consents) and job 53 (BI), from the start in viewer mode.
+    // The account's data after sign-in (its consents) and BI, from the start in viewer mode.
     public class AccountDataTests : IDisposable
     {
         private AppSession session;
@@ -23,7 +23,7 @@ namespace Program.Tests
             session?.Dispose();
         }
 
-        // Job 4: after sign-in the app loads the account's data: device registration, maintenance, saved data, the consents
+        // After sign-in the app loads the account's data: device registration, maintenance, saved data, the consents
         // the account gave before (saved legal agreement, usage tracking answer on the admin console), avatar profile and
         // business community; then it moves on to CheckAndWaitTellemex.
         [Fact]
@@ -96,7 +96,7 @@ namespace Program.Tests
             Assert.False(session.Backend.GetAccount("carol-id").AgreeLegal);
         }
 
-        // Job 4 on a headset: a new account's legal dialogue and usage tracking dialogue; the user agrees (the agreement to the
+        // On a headset: a new account's legal dialogue and usage tracking dialogue; the user agrees (the agreement to the
         // terms of use is recorded on the backend), leaves the tracking switch off as it shows and continues; the answers reach
         // the backend and the app moves on.
         [Fact]
@@ -122,7 +122,7 @@ namespace Program.Tests
             Assert.Equal(1, session.Backend.GetAccount(accountId).DataCollect["application_usage_tracking"]);
         }
 
-        // Job 53: the boot scene's BI manager records the app's going to the background (the host pauses it); the record
+        // The boot scene's BI manager records the app's going to the background (the host pauses it); the record
         // carries the account only when the account's usage tracking answer on the admin console is yes.
         [Fact]
         public void BIDataPointsCarryTheAccountOnlyWithUsageTrackingConsent()

@@ -9,7 +9,7 @@ namespace Program.Tests
 {
     public class AccountRoomJoinAndBookingTests
     {
-        // Job 7: in the new lobby the calendar's "today" button asks the backend for the month's meetings and marks the days
+        // In the new lobby the calendar's "today" button asks the backend for the month's meetings and marks the days
         // of the user's own meetings (today's and one three days later), not those of a meeting she has no part in.
         [Fact]
         public void CalendarMarksTheDaysOfMyMeetings()

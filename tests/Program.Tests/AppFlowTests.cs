@@ -11,7 +11,7 @@ namespace Program.Tests
 {
     public class AppFlowTests
     {
-        // Job 1: from the start on a headset, signed in with the platform's account, through the account data and the avatar
+        // From the start on a headset, signed in with the platform's account, through the account data and the avatar
         // choice to the lobby; a room joined by ID and password from the lobby's login menu (typed on the VR keyboard's keys),
         // through the server connection and the room states to the online room with its devices; the sync menu's leave button
         // takes the app back to the lobby.
@@ -46,7 +46,7 @@ namespace Program.Tests
         }
     
 
-        // Job 6 in the new lobby: started with a room's ID and guest code (as a meeting's link starts the app), the app goes
+        // In the new lobby: started with a room's ID and guest code (as a meeting's link starts the app), the app goes
         // from the new lobby's landing into that room.
         [Fact]
         public void StartedWithARoomTheNewLobbyJoinsIt()

@@ -32,7 +32,7 @@ namespace Program.Tests
             }
         }
 
-        // Job 1: the start creates the boot scene and the backend stand-in, the platform signs in the account it is given,
+        // The start creates the boot scene and the backend stand-in, the platform signs in the account it is given,
         // and the app signs it in and runs by itself through the account data to the avatar choice, where it waits.
         [Fact]
         public void StartSignsInThePlatformAccountAndRunsToTheAvatarChoice()

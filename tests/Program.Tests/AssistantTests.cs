@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // The AI assistant in the room (job 15): the user enters the room as the app does, then talks to the assistant.
+    // The AI assistant in the room: the user enters the room as the app does, then talks to the assistant.
     public class AssistantTests : IDisposable
     {
         private readonly BackendServer backend = new BackendServer();

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Jobs 11-14: the app started with the account signed in on the platform; the account's avatar is listed and generated
+    // The app started with the account signed in on the platform; the account's avatar is listed and generated
     // from its VRM file; the user picks, customises or enters the code of an avatar and confirms it, which saves it as the
     // account's avatar in use; the user calibrates; the self avatar follows the tracked head and hands; the generated avatar
     // is exported to VRM and imported back.
@@ -138,7 +138,7 @@ namespace Program.Tests
             Assert.NotNull(avatar.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head));
         }
 
-        // Job 11: the account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); the menu's
+        // The account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); the menu's
         // palette shows its colours (and no other swatch); a colour picked in the palette is applied to it and to another avatar picked after it, and the user's confirming saves it on the backend (its
         // record updated, then set as the avatar in use): the next start builds it with that colour, its choice shows it
         // (marked in the palette, worn by the self avatar), and a plain confirm there keeps it in the saved record.
@@ -177,7 +177,7 @@ namespace Program.Tests
             Assert.Equal(chosen, (string)Newtonsoft.Json.Linq.JObject.Parse(saved.Data)["upperBodyColor"]);
         }
 
-        // Job 11: the avatar the user picks in the avatar setup becomes the self avatar (generated anew for it), and the
+        // The avatar the user picks in the avatar setup becomes the self avatar (generated anew for it), and the
         // confirm saves the pick with the account's avatar in use: the next start builds that avatar with the picked index.
         [Fact]
         public void PickedAvatarIsSavedAndTheNextStartBuildsIt()
@@ -196,7 +196,7 @@ namespace Program.Tests
             Assert.Equal(5, VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarIndex);
         }
 
-        // Job 11, customising on a headset: after recalibrating, the user picks a head, a blazer without a tie (among the male
+        // Customising on a headset: after recalibrating, the user picks a head, a blazer without a tie (among the male
         // outfits, the female ones hidden), each marked alone in its menu, its third
         // colour, a shirt colour and a thinner body, and confirms the avatar; the choices are applied and saved with the avatar,
         // which is the account's avatar in use, and the app moves on to the lobby; the next start builds it so.
@@ -261,7 +261,7 @@ namespace Program.Tests
             Assert.Equal(("upperbody_male_id_3", "lowerbody_male_id_1"), (avatarInfo.CurrentUsedAvatarData.upperBodyStyle, avatarInfo.CurrentUsedAvatarData.lowerBodyStyle));
         }
 
-        // Job 11, avatar code: from the head menu the user goes to the avatar app's code, makes avatar 8 in the app, types
+        // Avatar code: from the head menu the user goes to the avatar app's code, makes avatar 8 in the app, types
         // the code the app gives for it on the VR keyboard that the menu opens (closed on its close key and opened again from the
         // code field, which gives it the digits typed before) and confirms; the code is registered on the
         // backend, avatar 8 becomes the account's avatar in use and the self avatar in the lobby.
@@ -326,7 +326,7 @@ namespace Program.Tests
             Assert.Equal(0, VRMeetingAvatarCreatorManager.instance.CurrentAvatarData.ModelData.AvatarIndex);
         }
 
-        // Job 13: the self avatar's controller runs the machine-learning elbow IK each frame: the elbows come from the
+        // The self avatar's controller runs the machine-learning elbow IK each frame: the elbows come from the
         // tracked head and hands through the pose normalizer and the model, left of the head on the left and right on
         // the right, below the head.
         [Fact]
@@ -345,7 +345,7 @@ namespace Program.Tests
             Assert.True(left.y < head.y && right.y < head.y, left + " " + right + " " + head);
         }
 
-        // Job 13, tracked hands: on a VIVE Focus 3 (6DoF controllers) the avatar's left hand follows the left controller
+        // Tracked hands: on a VIVE Focus 3 (6DoF controllers) the avatar's left hand follows the left controller
         // as it moves up and across.
         [Fact]
         public void LeftHandFollowsTheLeftControllerOnAFocus3()
@@ -365,7 +365,7 @@ namespace Program.Tests
             Assert.True(moved.x > 0.1f && moved.y > 0.2f, "the left hand moved " + moved + " in " + controller.AvatarPoseState);
         }
 
-        // Job 14: in the VRM test scene the export test binds the generated avatar, exports it to a VRM file and
+        // In the VRM test scene the export test binds the generated avatar, exports it to a VRM file and
         // imports the file again: the imported model has the avatar's humanoid bones. A VRM file that can't be read
         // gives the importer's error.
         [Fact]
@@ -392,7 +392,7 @@ namespace Program.Tests
             session.RunUntil(() => session.Logged("Import VRM file failed!"), "no import error", 600);
         }
 
-        // Job 14: the VRM test scene's avatar loader loads avatar 123 from the file the app keeps of it once downloaded (VRM
+        // The VRM test scene's avatar loader loads avatar 123 from the file the app keeps of it once downloaded (VRM
         // caching on): Alice's avatar 123, updated at time 0, is downloaded and kept, and the loader generates a humanoid of it.
         [Fact]
         public void TestLoaderGeneratesTheAvatarTheAppKept()
@@ -414,7 +414,7 @@ namespace Program.Tests
             }
         }
 
-        // Job 12, from my profile in my office on a headset: the dashboard's avatar icon opens the profile panel, whose calibrate
+        // From my profile in my office on a headset: the dashboard's avatar icon opens the profile panel, whose calibrate
         // button starts a calibration; its cancel ends it unsaved; started again and the standing height measured at 1.85 m,
         // the skip of the sitting height ends it, saving the standing height; started again, standing at 1.66 m then sitting at
         // 1.17 m, both heights are saved.
@@ -463,7 +463,7 @@ namespace Program.Tests
                 "the heights were not saved", 600);
         }
 
-        // Job 12 on a VIVE Focus 3, my heights measured in my profile (standing 1.66 m, sitting 1.17 m): the app coming back from
+        // On a VIVE Focus 3, my heights measured in my profile (standing 1.66 m, sitting 1.17 m): the app coming back from
         // the background asks my posture, whose sit button takes my sitting height wherever my head is and closes the menu.
         [Fact]
         public void ResumedOnAFocusTheAppAsksThePostureWhoseSitTakesTheSittingHeight()
@@ -488,7 +488,7 @@ namespace Program.Tests
             session.RunUntil(() => posture == null, "the posture menu stayed");
         }
 
-        // Job 12, my profile in my office on a headset: its edit name button opens the name dialog with the VR keyboard, on which
+        // My profile in my office on a headset: its edit name button opens the name dialog with the VR keyboard, on which
         // my name is changed (after its close key closed it and the button opened it again) and whose saved name becomes my name (the keyboard closing with it), kept on the server and in my org; its zoom out and zoom in buttons move the avatar's camera; its change avatar button opens the avatar creator.
         [Fact]
         public void ProfilePanelEditsTheNameZoomsAndOpensTheAvatarCreator()
@@ -533,7 +533,7 @@ namespace Program.Tests
             Assert.NotNull(session.Find<VRMeeting.UsersProfile.AvatarWebPanelController>());
         }
 
-        // Job 12: from the avatar setup the user recalibrates: looking at the menu's target with the head at 1.85 m, the
+        // From the avatar setup the user recalibrates: looking at the menu's target with the head at 1.85 m, the
         // trigger measures the standing height, then seated at 1.3 m the sitting height; both are saved to the backend.
         [Fact]
         public void StandingHeightFollowsTheHead()

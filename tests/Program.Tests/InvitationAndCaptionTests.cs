@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Invitations (job 22) and captions (job 17): the app goes into a room on a headset as its user does; the other
+    // Invitations and captions: the app goes into a room on a headset as its user does; the other
     // user is a second RTM client of the same message service.
     public class InvitationAndCaptionTests : IDisposable
     {
@@ -79,7 +79,7 @@ namespace Program.Tests
             return (bob, Invite(0), Invite);
         }
 
-        // Job 22: Alice accepts Bob's invitation (its title and accept button in her language, the button on as Bob's room has
+        // Alice accepts Bob's invitation (its title and accept button in her language, the button on as Bob's room has
         // room): Bob's client gets her answer and her app goes into Bob's room.
         [Fact]
         public void InvitationOverRtmShowsAndItsAcceptJoinsTheInvitersRoom()
@@ -99,7 +99,7 @@ namespace Program.Tests
             bob.Dispose();
         }
 
-        // Job 22: Alice denies Bob's invitation: Bob's client gets her refusal, she stays in her room and her notifications
+        // Alice denies Bob's invitation: Bob's client gets her refusal, she stays in her room and her notifications
         // say she declined. Bob invites her again, and others too: the invitation says so.
         [Fact]
         public void DeniedInvitationReachesTheInvitersClientAsARefusal()
@@ -118,7 +118,7 @@ namespace Program.Tests
             bob.Dispose();
         }
 
-        // Job 17: in a space of the user's org, whose admin console has captions on, Live caption asks the speaking and caption
+        // In a space of the user's org, whose admin console has captions on, Live caption asks the speaking and caption
         // languages; once they are picked the caption panel opens, the caption engine is in the room's space and the line that
         // the speech service recognises from the user shows on the panel; pressing Live caption again closes it.
         [Fact]
@@ -154,7 +154,7 @@ namespace Program.Tests
             Assert.False(panel.IsUIOpen());
         }
 
-        // Job 17: the org's admin console has captions off (meeting notes on): captions are not available in the room.
+        // The org's admin console has captions off (meeting notes on): captions are not available in the room.
         [Fact]
         public void CaptionsSwitchedOffByTheOrgAdminAreNotAvailable()
         {

@@ -103,7 +103,7 @@ namespace Program.Tests
             AppSession.OtherPlayerJoins("bob-id", "Bob");
         }
 
-        // Job 39: the host opens the roles panel from the control bar, opens Bob's lock dialog and presses its mic lock: Bob's
+        // The host opens the roles panel from the control bar, opens Bob's lock dialog and presses its mic lock: Bob's
         // client gets the mute message and the backend keeps it, and Bob's row shows its lock icon alone (none before, none once
         // pressed again); the room's mic lock mutes everyone and is kept as the room's.
         [Fact]
@@ -136,7 +136,7 @@ namespace Program.Tests
             Assert.Contains(SentSince(mark, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlMute), m => m.Contains("\"all\""));
         }
 
-        // Job 39: the host opens the roles panel from the control bar, whose participant's row shows its menu only while its
+        // The host opens the roles panel from the control bar, whose participant's row shows its menu only while its
         // more button has it open (for a member: lock dialog, assign co-owner and kick), picks "assign co-owner" there and confirms
         // in that dialog: the participant is asked to become co-owner (a Photon message to that player). Once the participant's
         // client takes it (its player info, now a host's), the row's menu offers "remove co-owner" (and kick) alone, which asks the
@@ -176,7 +176,7 @@ namespace Program.Tests
                 && Equals(rpc.Value[1], (int)VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlUnAssignCoHost));
         }
 
-        // Job 39: a player who is a co-owner as they join (their player info carries their host state) shows as co-owner in the
+        // A player who is a co-owner as they join (their player info carries their host state) shows as co-owner in the
         // host's roles panel, whose row menu offers "remove co-owner".
         [Fact]
         public void APlayerWhoJoinsAsCoOwnerShowsAsCoOwnerInTheRolesPanel()
@@ -193,10 +193,10 @@ namespace Program.Tests
             Assert.True(AppSession.Part<GameObject>(Row(panel, "bob-id"), "removeCoOwnerBtn").activeInHierarchy);
         }
 
-        // Job 39: the host picks "kick" in a participant's row menu and confirms: that player is told to leave; the panel's
+        // The host picks "kick" in a participant's row menu and confirms: that player is told to leave; the panel's
         // remove-all button, confirmed, tells the room's guests to leave; its clear-objects button, confirmed, clears the room's
         // contents on the backend and tells the room, and both pictures leave the host's screen: the host's own, published with its
-        // window's publish button (jobs 26 and 39), and Bob's, which shows once Bob's client tells the room he published it.
+        // window's publish button, and Bob's, which shows once Bob's client tells the room he published it.
         [Fact]
         public void HostKicksRemovesGuestsAndClearsObjectsFromTheRolesPanel()
         {
@@ -234,7 +234,7 @@ namespace Program.Tests
             session.RunUntil(() => mine == null && bobs == null, "the pictures stay on my screen");
         }
 
-        // Jobs 26 and 39 in the viewer: the room holds my picture, published on an earlier visit; I publish a PDF with its
+        // In the viewer: the room holds my picture, published on an earlier visit; I publish a PDF with its
         // window's publish button, and Bob publishes his picture (his client tells the room). The control bar's content window
         // button lists each window with its type's icon, its owner and its title, and neither the list nor the room's window
         // data throws. An item's view button shows Bob's picture in the list's content view (the panel's arrow the next one,
@@ -313,7 +313,7 @@ namespace Program.Tests
             Assert.False(AppSession.Part<Transform>(AppSession.Part<Transform>(panel, "lockBtnRoot"), "LockUseMic").gameObject.activeSelf);
         }
 
-        // Job 40: in a plain room (no org meeting) the viewer's control bar's users button opens the roles panel, which lists me
+        // In a plain room (no org meeting) the viewer's control bar's users button opens the roles panel, which lists me
         // as the host and a joining player as a member; the player's leaving takes their row and their open lock dialog away;
         // the control bar's profile button opens my profile.
         [Fact]
@@ -333,7 +333,7 @@ namespace Program.Tests
             Assert.NotNull(UnityEngine.Object.FindObjectOfType<VRMeeting.UsersProfile.UserProfilePanelController>());
         }
 
-        // Jobs 39 and 40 on a headset: the sync menu's host control wedge opens the roles panel, whose search field opens the VR
+        // On a headset: the sync menu's host control wedge opens the roles panel, whose search field opens the VR
         // keyboard: its caps lock shows the upper case keys, its symbols key the symbols keyboard, whose go back returns to the
         // letters; the name typed (its cursor arrow back before the last letter) and searched leaves only Bob's row; the placed
         // objects button closes the panel. With Pinyin turned on in the settings' language page, the search field opened again,
@@ -386,7 +386,7 @@ namespace Program.Tests
             session.RunUntil(() => panel == null || !panel.gameObject.activeInHierarchy, "the roles panel stays open");
         }
 
-        // Job 46: the room's portal device reads the portal destinations (deep links by UI tag) from the backend and
+        // The room's portal device reads the portal destinations (deep links by UI tag) from the backend and
         // hands them to the room's portal posters.
         [Fact]
         public void PortalDestinationsAreReadAndHandedToThePosters()
@@ -405,7 +405,7 @@ namespace Program.Tests
             Assert.Equal("viverse://room/atrium", atrium.Uri);
         }
 
-        // Job 46: the room's space signage: its button opens the file panel, which lists the user's pictures; the one picked
+        // The room's space signage: its button opens the file panel, which lists the user's pictures; the one picked
         // shows on the signage and is saved for the room on the backend.
         [Fact]
         public void SignageButtonPutsAPickedPictureOnTheSignage()
@@ -422,7 +422,7 @@ namespace Program.Tests
             Assert.Contains(backend.Requests, r => r.Path.EndsWith("spacesignage/addsignageobject") && r.Body.Contains("photo.jpg"));
         }
 
-        // Job 48: the room's org meeting (its org and type) is read for the room's token as the room opens, and a notification
+        // The room's org meeting (its org and type) is read for the room's token as the room opens, and a notification
         // tells the user the space's name.
         [Fact]
         public void OrgMeetingTypeIsReadForTheRoomsToken()
@@ -439,7 +439,7 @@ namespace Program.Tests
                 .Any(v => AppSession.Part<TMPro.TextMeshProUGUI>(v, "messageText").text == "You are now in Atrium."), 600), session.Trace());
         }
 
-        // Job 41: in the org's space that the admin console lists me as the owner of, the roles panel's option menu opens the
+        // In the org's space that the admin console lists me as the owner of, the roles panel's option menu opens the
         // assemble-group panel, which lists Bob by his admin-console name; "select all" picks him and "assemble" asks to go on (the
         // empty scene has no floor to place him on), and once confirmed the panel opened again shows him being assembled. Before,
         // "deselect" and "clear all" each take the pick off again.
@@ -487,7 +487,7 @@ namespace Program.Tests
             return panel;
         }
 
-        // Job 41: the host Bob summons me through the room: after the summon's count-down my avatar stands at the place it names.
+        // The host Bob summons me through the room: after the summon's count-down my avatar stands at the place it names.
         [Fact]
         public void HostsSummonMovesMeToThePlaceItNames()
         {
@@ -530,7 +530,7 @@ namespace Program.Tests
             });
         }
 
-        // Job 47: in the org's room, my session that starts in five minutes fires its reminder with its topic and its minutes,
+        // In the org's room, my session that starts in five minutes fires its reminder with its topic and its minutes,
         // and the control bar's calendar button opens the calendar, which shows it and my session that runs into the next day.
         [Fact]
         public void SessionReminderFiresAndTheCalendarShowsIt()
@@ -591,7 +591,7 @@ namespace Program.Tests
             return calendar.GetComponentsInChildren<CalendarItemData>(true).Select(item => AppSession.Part<TMPro.TMP_Text>(item, "Title").text).ToList();
         }
 
-        // Job 47 on a headset: in my office the dashboard's join button opens the dialog for a session's ID and code; its settings
+        // On a headset: in my office the dashboard's join button opens the dialog for a session's ID and code; its settings
         // button opens the settings menu; my session listed on it opens the session's info, whose join takes me into its room.
         [Fact]
         public void DashboardOpensTheJoinSessionDialogAndTheSettings()
@@ -625,7 +625,7 @@ namespace Program.Tests
             session.RunUntil(() => ManagerComponent<VRMeetingJoinRoomManager>.Instance.LastJoinedFileRoomData?.roomId == "room-2", "the session's room is not joined");
         }
 
-        // Job 47: in my office the dashboard's refresh reads my org and its spaces; in the calendar that the control bar opens the
+        // In my office the dashboard's refresh reads my org and its spaces; in the calendar that the control bar opens the
         // create button opens the create-session ui with the calendar's slot, I type its topic, pick tomorrow on its date bar's
         // calendar, 10:00 to 11:00 in its time lists, the org's dynamic space in my building (with its capacity) and two members of my org, and create
         // it: the backend adds the session at that time with them and me in it, and the calendar opened again shows it.
@@ -725,7 +725,7 @@ namespace Program.Tests
                 "DropDownItemBtnClick");
         }
 
-        // Job 47: in the calendar, my session running in the org's other room pressed opens its info, whose join takes me into
+        // In the calendar, my session running in the org's other room pressed opens its info, whose join takes me into
         // that room; there my session of later today pressed, its info's edit, the edit ui's delete and the delete dialog's delete
         // take it off the backend and mail its invitees of it.
         [Fact]
@@ -772,7 +772,7 @@ namespace Program.Tests
             session.RunUntil(() => session.Logged("[OnDeleteBtnClick] UnRegisterUserValidation complete"), "I am not unregistered from the removed session");
         }
 
-        // Job 47: the calendar's join button opens the join-by-code panel; my session's ID typed with a wrong code is refused,
+        // The calendar's join button opens the join-by-code panel; my session's ID typed with a wrong code is refused,
         // with its code it takes me into the session's room, where I am found registered to it.
         [Fact]
         public void JoiningBySessionCodeRefusesAWrongCodeAndJoinsWithTheRightOne()
@@ -807,7 +807,7 @@ namespace Program.Tests
             Assert.Equal((long)standup["id"], VRMeetingDataManager.instance.SessionData.CurrentVfbDynamicSessionData?.id);
         }
 
-        // Job 48: in my office, my org's meetings read by the dashboard's refresh, Bob's session in a space of the org's head office starts
+        // In my office, my org's meetings read by the dashboard's refresh, Bob's session in a space of the org's head office starts
         // in 40 minutes; joined by its ID and code on the dashboard I am told it hasn't started while I am a member of the branch only, and
         // once the admin console holds me as the head office's member too the same join takes me into its room.
         [Fact]
@@ -906,7 +906,7 @@ namespace Program.Tests
             Assert.False(EngineHost.RunUntil(() => backend.Requests.Any(r => r.Path.EndsWith("vfbdynamicsessionreminder/retrievemyreminders")), 3000));
         }
 
-        // Job 45: entering my own personal office makes me its owner; the viewer walks there on the keys (job 48), and the roles
+        // Entering my own personal office makes me its owner; the viewer walks there on the keys, and the roles
         // panel lists me.
         [Fact]
         public void EnteringMyOwnOfficeMakesMeItsOwner()
@@ -925,7 +925,7 @@ namespace Program.Tests
             Assert.NotNull(Row(OpenRolesPanel(1), "alice-id"));
         }
 
-        // Job 48: Bob, who is no member of the org's building, enters its room as a guest: the admin console records his entry
+        // Bob, who is no member of the org's building, enters its room as a guest: the admin console records his entry
         // once.
         [Fact]
         public void AGuestEnteringAnOrgsBuildingIsRecordedOnce()
@@ -938,7 +938,7 @@ namespace Program.Tests
             Assert.Single(backend.Requests, r => r.Path.Contains("set_guest_entry_time"));
         }
 
-        // Job 45: another user enters my office as a guest; the app keeps it as the last office they were a guest in.
+        // Another user enters my office as a guest; the app keeps it as the last office they were a guest in.
         [Fact]
         public void AnotherUserEntersMyOfficeAsAGuest()
         {
@@ -950,7 +950,7 @@ namespace Program.Tests
             Assert.Equal(backend.GetRoom("office-alice").Token, AppFlowUtils.LastOfficeToken);
         }
 
-        // Job 45 in the viewer lobby: its personal office list lists the offices I was invited to; picking one fills its room ID
+        // In the viewer lobby: its personal office list lists the offices I was invited to; picking one fills its room ID
         // and password, picking another unticks the first, and the agenda's join (the one shown beside the list) enters that office.
         [Fact]
         public void TheViewerLobbysOfficeListJoinsAnOfficeIWasInvitedTo()
@@ -973,7 +973,7 @@ namespace Program.Tests
             Assert.Contains("bob-id", session.Backend.GetRoom("office-carol").Present);
         }
 
-        // Job 45 in the viewer lobby: picking an office I was invited to, then my own office, and the join enters mine, as its owner.
+        // In the viewer lobby: picking an office I was invited to, then my own office, and the join enters mine, as its owner.
         [Fact]
         public void TheViewerLobbysSelfOfficeEntersMyOffice()
         {
@@ -994,7 +994,7 @@ namespace Program.Tests
             Assert.True(VRMeetingDataManager.instance.UsersData.Me.IsRoomOwner);
         }
 
-        // Job 45 in the viewer lobby: picking my own office, then an office I was invited to, and the join enters the invited one.
+        // In the viewer lobby: picking my own office, then an office I was invited to, and the join enters the invited one.
         [Fact]
         public void TheViewerLobbysOfficeListJoinsAnInvitedOfficePickedAfterMyOwn()
         {
@@ -1014,7 +1014,7 @@ namespace Program.Tests
             Assert.DoesNotContain("bob-id", session.Backend.GetRoom("office-bob").Present);
         }
 
-        // Jobs 6, 47 in the viewer lobby: the agenda lists today's meetings I hold or was invited to, not another's; one I am invited to
+        // In the viewer lobby: the agenda lists today's meetings I hold or was invited to, not another's; one I am invited to
         // after it opened shows on its refresh; picking my own, then the invited one, fills its room ID and password, and the agenda's join enters it.
         [Fact]
         public void TheViewerLobbysAgendaJoinsAMeetingIWasInvitedTo()
@@ -1043,7 +1043,7 @@ namespace Program.Tests
             Assert.Contains("bob-id", session.Backend.GetRoom("meeting-alice").Present);
         }
 
-        // Job 45 in the viewer lobby: a user with no office of his own, invited to another's, picks his own office and the join:
+        // In the viewer lobby: a user with no office of his own, invited to another's, picks his own office and the join:
         // the backend lists him no office, so he enters none.
         [Fact]
         public void TheViewerLobbysSelfOfficeEntersNoOfficeForAUserWithoutOne()

@@ -14,7 +14,7 @@ namespace Program.Tests
 {
     public class MultiplayerRoomTests
     {
-        // Job 8: the room joined from the lobby: the server connection state connects to the room's server and joins its
+        // The room joined from the lobby: the server connection state connects to the room's server and joins its
         // lobby; the lobby hands over to the room states, which join the room on the same server; another player's joining
         // and leaving raise their events.
         [Fact]

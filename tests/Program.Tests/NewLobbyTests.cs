@@ -39,7 +39,7 @@ namespace Program.Tests
             session.RunUntil(() => session.States.Count(s => s == "NewLobbyLandingState") == 2, "not back at the landing");
         }
 
-        // Jobs 1 and 3: the landing follows the avatar choice, in the lobby scene; its sign-out button asks (its box ticks), and once confirmed
+        // The landing follows the avatar choice, in the lobby scene; its sign-out button asks (its box ticks), and once confirmed
         // the account is signed out (its device taken off the backend) and the app quits.
         [Fact]
         public void AvatarChoiceLeadsToTheLandingWhoseSignOutSignsOutAndQuits()
@@ -58,7 +58,7 @@ namespace Program.Tests
             Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
         }
 
-        // Job 49: the settings button opens the settings menu.
+        // The settings button opens the settings menu.
         [Fact]
         public void SettingsButtonOpensTheSettingsMenu()
         {
@@ -66,7 +66,7 @@ namespace Program.Tests
             Assert.NotNull(session.Find<PDSGlobalSettingsMenuController>());
         }
 
-        // Job 12: the height typed in the height menu (one centimetre up from the default 1.70 m, after its unit button showed
+        // The height typed in the height menu (one centimetre up from the default 1.70 m, after its unit button showed
         // feet and back and its default button undid two centimetres) is kept as the standing height on the backend, and the
         // app goes back to the landing; its recalibrate button opens the calibration.
         [Fact]
@@ -95,7 +95,7 @@ namespace Program.Tests
             Assert.Equal("CalibrationState", session.States.Last());
         }
 
-        // Job 11: the avatar creator button opens the avatar creator (its avatar app page's "created" and its refresh read the avatars again; its name
+        // The avatar creator button opens the avatar creator (its avatar app page's "created" and its refresh read the avatars again; its name
         // editor's keyboard closes on its close key, and the editor keeps the name typed); its save button uploads the avatar in use and sets it as the account's active one; the save menu's message
         // closes and the app goes back to the landing.
         [Fact]
@@ -135,7 +135,7 @@ namespace Program.Tests
             Assert.Equal(account.CurrentAvatarId.ToString(), VRMeetingDataManager.instance.UsersData.Me.AvatarInfo.AvatarId);
         }
 
-        // Job 45: the office list's refresh button lists the personal offices the user was invited to; its edit mode deletes one picked.
+        // The office list's refresh button lists the personal offices the user was invited to; its edit mode deletes one picked.
         [Fact]
         public void OfficeListRefreshListsTheOfficesIWasInvitedTo()
         {

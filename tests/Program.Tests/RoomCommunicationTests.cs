@@ -58,7 +58,7 @@ namespace Program.Tests
             }
         }
 
-        // Jobs 10 and 19: on a PC in the room the control bar's text chat button (its first press shows the text chat's tip,
+        // On a PC in the room the control bar's text chat button (its first press shows the text chat's tip,
         // whose OK goes on) opens the address book panel; there the friend graph is off in viewer mode, so its search reaches
         // no friend graph session; the panel opens with no throw (its dialogs' own views set), its chat and search tabs show their
         // lists' titles (the chat tab first shows its chat terms, whose agree button shows the chat list; the search bar opens
@@ -108,7 +108,7 @@ namespace Program.Tests
             Assert.False(panel.gameObject.activeSelf);
         }
 
-        // Job 23: in the room on a headset, a friend request that another account sends through the community service is
+        // In the room on a headset, a friend request that another account sends through the community service is
         // pushed to the app, joins the received requests and shows its notification.
         [Fact]
         public void PushedFriendRequestShowsItsNotificationInTheRoom()
@@ -124,7 +124,7 @@ namespace Program.Tests
             FriendGraphManager.Instance.DestorySession("bob-id");
         }
 
-        // Job 23: as a guest in Bob's office on a headset, the owner's coming back and another guest's leaving each show their
+        // As a guest in Bob's office on a headset, the owner's coming back and another guest's leaving each show their
         // notification.
         [Fact]
         public void ParticipantsComingAndGoingShowTheirNotifications()
@@ -142,7 +142,7 @@ namespace Program.Tests
             app.Session.RunUntil(() => NotificationTexts().Contains("Carol left the space."), "no notification of the guest's leaving");
         }
 
-        // Job 23: on a PC, in my office the dashboard's refresh offers my org's buildings (its list's refresh reads them again) and
+        // On a PC, in my office the dashboard's refresh offers my org's buildings (its list's refresh reads them again) and
         // the one I pick, its "don't show again" ticked, takes me in through its door; there my profile's switch-building button lists the org's buildings with their players now (its refresh reads them again, its org button
         // opens the org choice), and the one I pick, whose room its host has locked, shows the locked room's notification (its
         // door checks the room on the backend).
@@ -214,7 +214,7 @@ namespace Program.Tests
         private static string[] NotificationTexts() =>
             VRMeeting.Notification.VRMeetingNotificationManager.instance.NotificationGroupTransform.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text).ToArray();
 
-        // Job 16: in the room on a headset the Photon voice chat starts; the sync menu's mute and unmute buttons (the menu opened
+        // In the room on a headset the Photon voice chat starts; the sync menu's mute and unmute buttons (the menu opened
         // with the controller's menu button) change the mic, and while the host Bob keeps it locked (his lock sent through the
         // room) the user's unmute leaves it muted until he releases it.
         [Fact]
@@ -246,7 +246,7 @@ namespace Program.Tests
             Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
         }
 
-        // Job 25: in the room the viewer's emoji button (in the react panel its control bar's react toggle opens) shows my emoji over me, and
+        // In the room the viewer's emoji button (in the react panel its control bar's react toggle opens) shows my emoji over me, and
         // the toggle closes the panel with its buttons; another player's emoji, sent by that player's client through the room, shows over theirs.
         [Fact]
         public void EmojiShowsOverMeAndAnotherPlayersOverTheirs()
@@ -277,7 +277,7 @@ namespace Program.Tests
             Assert.Equal((EmojiType.ThumbsUp, false), (bobs.CurrentEmojiType, bobs.IsSelf));
         }
 
-        // Job 24: in the room the user invites another player to private talk from the roles panel (the control bar's users
+        // In the room the user invites another player to private talk from the roles panel (the control bar's users
         // button, the player's row and the dialog's confirm, whose buttons show only while it is open); the other player's client
         // accepts through the room, which starts the talk; the private talk menu sits on the room canvas, its hold and resume
         // buttons hold it and take it up again, its minimum button shows its small view, and its cancel button ends it.
@@ -324,7 +324,7 @@ namespace Program.Tests
             Assert.False(privateTalk.IsPrivateTalking());
         }
 
-        // Job 24: another player's invite to private talk shows the menu with its accept button only (the hold button is the
+        // Another player's invite to private talk shows the menu with its accept button only (the hold button is the
         // talk's); the accept answers the other player's client, whose establishing starts the talk, which shows the hold button.
         [Fact]
         public void PrivateTalkInviteReceivedIsAcceptedWithTheMenusAcceptButton()
@@ -348,7 +348,7 @@ namespace Program.Tests
             Assert.Equal(("StartPrivateTalk", false, true), (menu.Status.ToString(), shown("ConfirmButtonClicked"), shown("HoldButtonClicked")));
         }
 
-        // Job 25: in the room joined from the lobby my avatar is built; another player joins and its client sends where its
+        // In the room joined from the lobby my avatar is built; another player joins and its client sends where its
         // head and hands are, which builds its avatar. Physics is plain here, so the hands never touch: the high five goes
         // on from the other player's side (its hand touched mine, it asks my hand's speed) and my client answers it.
         [Fact]
@@ -381,7 +381,7 @@ namespace Program.Tests
             return bob;
         }
 
-        // Job 18: Bob's client puts his voice in the room; each line he says reaches my client, the speech service recognises it
+        // Bob's client puts his voice in the room; each line he says reaches my client, the speech service recognises it
         // and the language service finds its sentiment, which Bob's face shows: a happy line smiles, a negative one is sad.
         [Fact]
         public void TheEmotionInAnotherPlayersVoiceShowsOnHisFace()

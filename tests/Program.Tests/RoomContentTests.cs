@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // The content shared in the room (jobs 26-38): each test enters the room as the app does, then only does what
+    // The content shared in the room: each test enters the room as the app does, then only does what
     // the user does there (the sync menu's buttons raise their events, the windows' buttons are pressed).
     public class RoomContentTests : IDisposable
     {
@@ -46,7 +46,7 @@ namespace Program.Tests
 
         private string RoomToken => VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
-        // Job 27: the placed objects panel (the roles panel's button opens it) lists my picture, published on an earlier visit, with
+        // The placed objects panel (the roles panel's button opens it) lists my picture, published on an earlier visit, with
         // its type's icon (a document's); the room owner picks a visible group in the panel: the room's display group is saved on the
         // backend and sent to the room; another user's change that comes in is applied to the room. The panel's performance switch
         // shows the frame-rate info on the room's canvas and closes the panel; opened again, it hides the info.
@@ -90,7 +90,7 @@ namespace Program.Tests
             return session.Find<VRMeeting.PlacedObjects.PlacedObjectsPanelView>();
         }
 
-        // Job 26: the file browser panel of the sync menu lists the files of the account's cloud storage, each in the list of its
+        // The file browser panel of the sync menu lists the files of the account's cloud storage, each in the list of its
         // category: the documents first, the pictures under their tab. Its upload hint, which the user has not closed yet, opens
         // the web page window (where files are uploaded) and closes for good: the account's saved data keeps it closed.
         [Fact]
@@ -112,7 +112,7 @@ namespace Program.Tests
             session.RunUntil(() => (backend.GetPersonalData("alice-id") ?? "").Contains("\"ClosedUploadFileHint\":true"), "the closed hint was not saved");
         }
 
-        // Job 26: a file picked in the file browser opens in its content window: a PDF shows its first page (its pages as the file
+        // A file picked in the file browser opens in its content window: a PDF shows its first page (its pages as the file
         // service made them), a picture its own window; the next page button shows the second page; the publish
         // button shares the window with the room on the backend; a published picture locked and set flat unlocks and unflats from
         // its flat form's buttons; a PDF the file service couldn't read gives the file request error.
@@ -192,7 +192,7 @@ namespace Program.Tests
             session.RunUntil(() => fileErrors > 0, "the file request error", 20000);
         }
 
-        // Job 26: on a headset, my picture set flat on a wall is dragged with its manipulator's move handle, pressed with the
+        // On a headset, my picture set flat on a wall is dragged with its manipulator's move handle, pressed with the
         // laser, until the trigger is let go; the others in the room are told of the drag.
         [Fact]
         public void FlatPictureIsDraggedWithItsManipulatorsMoveHandleUntilTheTriggerIsLetGo()
@@ -223,7 +223,7 @@ namespace Program.Tests
             Assert.True(Vector3.Distance(to, flat.transform.position) < 0.01f, "moved " + Vector3.Distance(to, flat.transform.position));
         }
 
-        // Job 26: a PDF window's status bar: its zoom-in button zooms the page in, the scale menu's 2x button doubles the
+        // A PDF window's status bar: its zoom-in button zooms the page in, the scale menu's 2x button doubles the
         // window; published, its lock button locks the window's place on the backend. Bob's request for its control, accepted,
         // makes him its co-owner (rejected first, he is not).
         [Fact]
@@ -334,7 +334,7 @@ namespace Program.Tests
             return new Texture2D(width, height).EncodeToPNG();
         }
 
-        // Job 28 (on a PC, whose web view plugin the app's web view sets up): the sync menu's web button opens the web panel
+        // On a PC, whose web view plugin the app's web view sets up: the sync menu's web button opens the web panel
         // with the account's bookmarks from the backend; a bookmark opens its page in a web page window (where the hand points on
         // it, the trigger clicks it); the zoom-in button zooms the page in.
         [Fact]
@@ -421,7 +421,7 @@ namespace Program.Tests
             Press(ButtonId.TRIGGER);
         }
 
-        // Job 28 in viewer mode: the control bar's web button opens a web page window with its bookmark list shown; the list's
+        // In viewer mode: the control bar's web button opens a web page window with its bookmark list shown; the list's
         // own button hides it (the window shows the search page), the window's bookmark button keeps that page as a bookmark on
         // the backend, its bookmark list button shows the list again, and the list's row of a bookmark opens its page.
         [Fact]
@@ -443,7 +443,7 @@ namespace Program.Tests
             session.RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
         }
 
-        // Job 28 in viewer mode: in the web page window that the control bar's web button opens (its bookmark list hidden), a
+        // In viewer mode: in the web page window that the control bar's web button opens (its bookmark list hidden), a
         // YouTube, a Vimeo link and the QQ player page typed on the viewer keyboard in its address bar load and go to their handlers.
         [Fact]
         public void ViewerWebWindowLoadsVideoLinksTypedInItsAddressBarWithTheirHandlers()
@@ -497,7 +497,7 @@ namespace Program.Tests
             AppSession.TypeOnKeys(keys, "\n\n");
         }
 
-        // Job 32: the sync menu's file browser lists the model under the models tab (not among the documents shown first); placed
+        // The sync menu's file browser lists the model under the models tab (not among the documents shown first); placed
         // on the floor where the hand points, the room keeps it on the backend and loads it from the file there. Its auto-rotate
         // switch sets it rotating, kept on the backend too. Bob's request for its control, accepted, makes him a co-owner.
         [Fact]
@@ -534,7 +534,7 @@ namespace Program.Tests
             Assert.True(duck.modelCoOwnerData.HasCoOwnerId("bob-id"), session.Trace());
         }
 
-        // Jobs 27 and 32: on a headset, in a room where I am host (its host code), with my picture published and my model placed,
+        // On a headset, in a room where I am host (its host code), with my picture published and my model placed,
         // the roles panel's placed objects button opens the placed objects panel, which lists both by name and owner (and my other
         // picture, open but not published, as mine and private) and gives the
         // host its public objects' remove-all; the picture picked, its remove asks first and, confirmed, closes the picture's
@@ -611,7 +611,7 @@ namespace Program.Tests
             Move(board.position + new Vector3(-0.15f, height, 0f), new Vector3(0.01f, 0.005f, 0f), 30, board.position - board.forward * 0.5f);
         }
 
-        // Job 34: a board made from the whiteboard panel keeps two strokes drawn in a row with the window's pen (pressed once), on
+        // A board made from the whiteboard panel keeps two strokes drawn in a row with the window's pen (pressed once), on
         // the backend, and each finished stroke is sent to the room; the board holds the line being drawn from its start. With the
         // pen, the window's option menu button opens the pen's options (a colour sets the pen's, the eraser puts it in erase
         // mode); the window's clear asks first (its dialog's buttons show only then): cancelled, the strokes stay; confirmed, the
@@ -695,7 +695,7 @@ namespace Program.Tests
             Assert.Equal(3, backend.GetWhiteboards(RoomToken).Count);
         }
 
-        // Job 36: the whiteboard window's save button saves the board as a picture, which the note device uploads into the
+        // The whiteboard window's save button saves the board as a picture, which the note device uploads into the
         // account's files.
         [Fact]
         public void WhiteboardSavedAsAPictureIsUploadedAsANote()
@@ -706,7 +706,7 @@ namespace Program.Tests
             Assert.Matches("^whiteboard_01.*[.]png$", Assert.Single(backend.GetFiles("alice-id")));
         }
 
-        // Job 35: the sync menu's drawing pen goes into the right hand and its option button opens the pen's options; a stroke
+        // The sync menu's drawing pen goes into the right hand and its option button opens the pen's options; a stroke
         // drawn with the trigger held is kept for the room on the backend and sent to the others; back in the room after leaving
         // it, the user's stroke is there again, and the options' button that erases my lines takes it off the room.
         [Fact]
@@ -742,7 +742,7 @@ namespace Program.Tests
             EngineHost.RunFrames(5);
         }
 
-        // Job 33: with the sync menu's comment tool in the right hand, the trigger held makes a note that records what the user
+        // With the sync menu's comment tool in the right hand, the trigger held makes a note that records what the user
         // says (the speech service recognises the line); let go, it stops; the next press publishes the note for the room. The
         // note's upload keeps its text as a file of the account; its edit opens the note's editor.
         [Fact]

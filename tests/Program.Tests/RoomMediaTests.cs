@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Media and tools in the room (jobs 26's movies, 29, 30, 31, 32, 35): each test enters the room as the app does (from the start, signed in,
+    // Media and tools in the room: each test enters the room as the app does (from the start, signed in,
     // through the lobby's login menu), then only does what the user does there.
     public class RoomMediaTests : IDisposable
     {
@@ -27,7 +27,7 @@ namespace Program.Tests
             session?.Dispose();
         }
 
-        // Job 35: on a headset the sync menu's laser pen button makes the pen in the right hand and turns it on; the button
+        // On a headset the sync menu's laser pen button makes the pen in the right hand and turns it on; the button
         // pressed again turns it off.
         [Fact]
         public void LaserPenTurnsOnAndOff()
@@ -48,7 +48,7 @@ namespace Program.Tests
             Assert.Equal(new[] { "on RIGHT", "off RIGHT" }, turned.Distinct());
         }
 
-        // Job 30: on a headset the sync menu's camera button makes the capture tool in front of the user; its capture button
+        // On a headset the sync menu's camera button makes the capture tool in front of the user; its capture button
         // takes a picture of what the tool's camera sees at the screenshot resolution of the settings; the host Bob's snapshot
         // lock, sent through the room, puts the tool away.
         [Fact]
@@ -80,7 +80,7 @@ namespace Program.Tests
             session.RunUntil(() => tool == null, "the tool stayed");
         }
 
-        // Job 29: the user's PC runs the remote desktop program, a client of the same message service in the user's discover
+        // The user's PC runs the remote desktop program, a client of the same message service in the user's discover
         // channel with its name and screens; the sync menu's desktop button opens the panel, which lists the PC; the user picks
         // it, types its pin code, picks the second screen of the list, and a virtual desktop window opens and asks the PC to
         // share that screen; the PC answers with the screen's size and sends the screen to the share channel of the video
@@ -130,7 +130,7 @@ namespace Program.Tests
             pc.Dispose();
         }
 
-        // Job 29: the remote desktop program quits while it shares: its leaving the share's control channel stops the window's
+        // The remote desktop program quits while it shares: its leaving the share's control channel stops the window's
         // image and tells the user that the device is disconnected.
         [Fact]
         public void VirtualDesktopWindowTellsOfThePcLeavingTheShare()
@@ -181,7 +181,7 @@ namespace Program.Tests
             public void Dispose() => Client.Dispose();
         }
 
-        // Job 29: a pin code without a letter typed on the keys is refused: the pin code dialog shows its error, and its access
+        // A pin code without a letter typed on the keys is refused: the pin code dialog shows its error, and its access
         // lists no screen; its pin field pressed opens the keyboard again, and the right code typed there lists the PC's screens.
         [Fact]
         public void PinCodeWithoutALetterIsRefusedAndTheRightOneTypedAgainListsTheScreens()
@@ -244,7 +244,7 @@ namespace Program.Tests
             return pc;
         }
 
-        // Job 26: a movie of the account's storage, picked in the file browser (without spherical metadata it offers no 360 button)
+        // A movie of the account's storage, picked in the file browser (without spherical metadata it offers no 360 button)
         // and opened, plays in its window: the window's player streams the file from the address the file service gives, under its
         // name and with the length of its movie header (it asks for its HD version too, which isn't there).
         [Fact]
@@ -267,7 +267,7 @@ namespace Program.Tests
             Assert.IsType<RenderTexture>(AppSession.Part<MeshRenderer>(window, "moviePlane").material.mainTexture);
         }
 
-        // Job 31: on a headset, a 360 video (one with spherical metadata) picked in the file browser offers its "open as 360" button;
+        // On a headset, a 360 video (one with spherical metadata) picked in the file browser offers its "open as 360" button;
         // opened so, the video surrounds the user on the room's 360 sphere, paused (the laser's press on the sphere hides the 360
         // panel, the trigger shows it again), and the 360 panel's play button plays it there; the play
         // mode menu's top-bottom button shows it so, and the exit button leaves the sphere.
@@ -313,7 +313,7 @@ namespace Program.Tests
             session.RunUntil(() => !spheres.IsShow, "the sphere left");
         }
 
-        // Job 26's rules: a file that the file service can't read gives the file request error and nothing plays; the error
+        // A file that the file service can't read gives the file request error and nothing plays; the error
         // carries no message, so the error handling opens no dialog for it.
         [Fact]
         public void UnreadableMovieGivesTheFileError()
@@ -336,7 +336,7 @@ namespace Program.Tests
             return AppSession.Part<GameObject>(preview, "openAs360VideoBtn").activeSelf;
         }
 
-        // Job 31: on a PC, the room's lo-fi music player starts the newest track of the account's playlist (kept on the backend, as
+        // On a PC, the room's lo-fi music player starts the newest track of the account's playlist (kept on the backend, as
         // the web window's playlist button adds them); the user presses next, then play, and the player plays the other track.
         [Fact]
         public void LofiPlayerPlaysTheTrackPickedFromTheAccountsPlaylist()
@@ -358,7 +358,7 @@ namespace Program.Tests
             Assert.True(AppSession.Part<GameObject>(player, "pauseButton").activeSelf);
         }
 
-        // Job 31's rules: the playlist is the account's own: another account's tracks are not played, and with none the player's
+        // The playlist is the account's own: another account's tracks are not played, and with none the player's
         // next and play buttons (pressed by mistake) play nothing.
         [Fact]
         public void LofiPlaylistIsTheAccountsOwn()

@@ -60,7 +60,7 @@ namespace Program.Tests
             EngineHost.RunFrames(120);
         }
 
-        // Job 55: in a VR room the controllers' hints show, the touchpad's for its teleport command, which the touchpad runs;
+        // In a VR room the controllers' hints show, the touchpad's for its teleport command, which the touchpad runs;
         // with emoji taken into the right hand (the sync menu's emoji button), the right grip runs the emoji command (its
         // option menu opens) and the opened menu turns the hand's laser pointer on with its beam; an option's button changes
         // the emoji in the hand, and only that option shows its mark.
@@ -119,7 +119,7 @@ namespace Program.Tests
             }
         }
 
-        // Job 50: in a viewer room the guided tutorial opens at the entry and leads through its sections (welcome, menu, tools,
+        // In a viewer room the guided tutorial opens at the entry and leads through its sections (welcome, menu, tools,
         // map, calendar, complete), each page's button pressed as it shows (its skip and its text show only on a page that offers
         // it; a page gone shows neither its OK nor its cancel); it
         // is kept as taught only once the last is done; the settings help page's Tutorial button starts it again.
@@ -151,7 +151,7 @@ namespace Program.Tests
             session.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ViewerVfbTutorialPanelGeneralController>().Any(p => p.IsUiVisible), "the tutorial did not start again");
         }
 
-        // Job 50: in a VR room the survival guide runs to its end as the user takes its steps: its opening dialog confirmed,
+        // In a VR room the survival guide runs to its end as the user takes its steps: its opening dialog confirmed,
         // the sync menu opened with the controller's menu button (its wedges highlighted), a tool and a panel picked there;
         // the guide is then kept as passed in the account's saved data on the server. The settings help page's guided tutorial
         // button (the sync menu's settings) sets it to run again and turns itself off.
@@ -186,7 +186,7 @@ namespace Program.Tests
             Assert.False(PDSSettingsUtils.GetSurvivalGuideTutorialPassed());
         }
 
-        // Job 54: with an MR headset the user's room of an AR scene is an MR room with all its devices, whose MR guide runs:
+        // With an MR headset the user's room of an AR scene is an MR room with all its devices, whose MR guide runs:
         // its explore dialog's button pressed, the next step attaches samples to the room's wall and desk, asking the AR
         // manager for the room's planes (the headset found none here, so it places nothing and the guide waits there); the dialog
         // that the step shows beside a placed sample (its prefab's) confirms with its button.
@@ -234,7 +234,7 @@ namespace Program.Tests
             Assert.DoesNotContain(session.LogLines(logged), l => l.Contains("The Object you want to instantiate is null"));
         }
 
-        // Job 49: in the lobby the user opens the options menu's settings and picks a language and a visual quality there:
+        // In the lobby the user opens the options menu's settings and picks a language and a visual quality there:
         // both are applied (the language's texts loaded, the engine's quality level) and saved to the server with the
         // account's data, so a restart with the same account has them again.
         [Fact]
@@ -305,7 +305,7 @@ namespace Program.Tests
             return page;
         }
 
-        // Job 49: in the room the settings menu's language page picks Japanese in its drop-down: the room shows its texts in
+        // In the room the settings menu's language page picks Japanese in its drop-down: the room shows its texts in
         // Japanese (the settings menu's title, the placed-objects panel's group title), and the choice is saved with the account.
         // Its headset settings button opens the system's language settings; its live caption position edit closes the menu.
         // In a room of the user's org, whose admin console has captions on, its other drop-downs each take their pick (the sticky
@@ -365,7 +365,7 @@ namespace Program.Tests
             Assert.Equal(new[] { "シンプル", "詳細" }, language.captionModeDropDown.dropDown.options.Select(o => o.text));
         }
 
-        // Job 49: in a room without captions the language page hides its caption options (the caption language, mode and font
+        // In a room without captions the language page hides its caption options (the caption language, mode and font
         // size) and shows the speaking and sticky note languages.
         [Fact]
         public void RoomSettingsLanguagePageHidesTheCaptionOptionsInARoomWithoutCaptions()
@@ -380,7 +380,7 @@ namespace Program.Tests
             Assert.True(language.speakingLanguageDropDown.gameObject.activeInHierarchy && language.stickyNoteLanguageDropDown.gameObject.activeInHierarchy);
         }
 
-        // Job 49: the settings menu's input page: its buttons of the settings that are on (asking on a different height, facial
+        // The settings menu's input page: its buttons of the settings that are on (asking on a different height, facial
         // and hand tracking) each turn theirs off, and the choices are saved with the account's data.
         [Fact]
         public void RoomSettingsInputPageButtonsTurnItsSettingsOffAndSaveThem()
@@ -401,7 +401,7 @@ namespace Program.Tests
                 && backend.GetPersonalData("mia-id").Contains("\"facialTracking\":false"), "the input settings were not saved");
         }
 
-        // Job 49: the settings menu's general page picks the high visual quality in its drop-down (whose button opens and closes
+        // The settings menu's general page picks the high visual quality in its drop-down (whose button opens and closes
         // its list): the engine's quality level
         // is set and the choice is saved with the account's data; so is hiding the name cards, picked in theirs. Its switches:
         // asking before leaving (on), the chair reminder, hand tracking and the Pod each turn off by their pressed buttons, the
@@ -443,7 +443,7 @@ namespace Program.Tests
                 && backend.GetPersonalData("mia-id").Contains("\"pod\":false"), "the name card, hand tracking and Pod were not saved");
         }
 
-        // Job 49 in a viewer room: the room canvas's settings button opens its settings panel, whose help tab shows the help
+        // In a viewer room: the room canvas's settings button opens its settings panel, whose help tab shows the help
         // page; the page's reset asks in the panel's dialog, which cancel closes; its audio tab shows the audio page.
         [Fact]
         public void ViewerRoomSettingsPanelHelpPageResetAsksAndCancelCloses()
@@ -477,7 +477,7 @@ namespace Program.Tests
             Assert.False(VRMeetingVoiceChatManager.instance.IsAGCEnabled());
         }
 
-        // Job 49: in a VR room the sync menu's settings button opens the settings menu; the environment sound's volume
+        // In a VR room the sync menu's settings button opens the settings menu; the environment sound's volume
         // dragged on its audio page reaches the mixer and is saved with the account's data, so a restart applies it again;
         // the headset's page's microphone list has the host's second microphone, which the user picks from its drop-down (its button
         // let go after the pick): the voice is recorded from it.
@@ -515,7 +515,7 @@ namespace Program.Tests
             Assert.Equal(db, EnvironmentSoundVolumeDb(), 3);
         }
 
-        // Job 49: the settings menu's privacy page turns do-not-disturb on and usage tracking off (the account agreed to it
+        // The settings menu's privacy page turns do-not-disturb on and usage tracking off (the account agreed to it
         // before): the one is saved with the account's data, the other on the admin console, and a restart has them so.
         [Fact]
         public void RoomSettingsPrivacyPageSavesDoNotDisturbAndUsageTrackingAndARestartKeepsThem()
@@ -541,7 +541,7 @@ namespace Program.Tests
             Assert.Equal(0, VRMeetingDataManager.instance.UsersData.Me.ApplicationUsageTrackingSetting);
         }
 
-        // Job 49, an unknown language: picked on the lobby's language page (one the app has no texts for) it is not loaded
+        // An unknown language: picked on the lobby's language page (one the app has no texts for) it is not loaded
         // but saved as picked, and the next start falls back to the device's language, saved on the server.
         [Fact]
         public void AnUnknownLanguagePickedInTheLobbyFallsBackToTheDevicesLanguageOnTheNextStart()
@@ -593,7 +593,7 @@ namespace Program.Tests
                 new StreamReader(file.GetInputStream(entry)).ReadToEnd().Split('\n')).ToList();
         }
 
-        // Job 53: the lobby's "Send log" uploads the session's log (the file the app's log configuration names): the log
+        // The lobby's "Send log" uploads the session's log (the file the app's log configuration names): the log
         // shipper that the server setting names receives it zipped, holding the lines the app logged since its start, and
         // the page shows the upload's ticket.
         [Fact]
@@ -622,7 +622,7 @@ namespace Program.Tests
             Assert.True(FindObjectOfType<WaitLoginStateSettingCanvasController>().gameObject.activeInHierarchy);
         }
 
-        // Job 53 in the room: the settings' help page's Send log opens the upload-log menu, whose record and stop buttons record
+        // In the room: the settings' help page's Send log opens the upload-log menu, whose record and stop buttons record
         // a voice log (its cancel drops the first), and whose send button uploads the log with the voice log beside it.
         [Fact]
         public void RoomHelpPageSendLogUploadsTheLog()
@@ -652,7 +652,7 @@ namespace Program.Tests
             Assert.Contains(backend.UploadedLogs.SelectMany(upload => upload.Files), file => file.FileName.Contains("voice_"));
         }
 
-        // Job 49: in the room the settings' help page's release notes open in the web view dialog, whose close button closes it.
+        // In the room the settings' help page's release notes open in the web view dialog, whose close button closes it.
         [Fact]
         public void HelpPagesReleaseNotesOpenInTheWebViewDialogThatItsCloseButtonCloses()
         {

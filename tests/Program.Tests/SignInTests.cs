@@ -14,7 +14,7 @@ namespace Program.Tests
 {
     public class SignInTests
     {
-        // Job 3: the account that the platform signed in is signed in through the app's login manager and account
+        // The account that the platform signed in is signed in through the app's login manager and account
         // handler; its profile comes from the account service and its token goes with the backend calls; the app goes
         // on to the lobby.
         [Fact]
@@ -78,7 +78,7 @@ namespace Program.Tests
         }
     
 
-        // Job 3: in viewer mode on a PC the app coming back from the background refreshes the account's token, which makes the sign-in
+        // In viewer mode on a PC the app coming back from the background refreshes the account's token, which makes the sign-in
         // menu with its canvas web view; that web view initializes (its page loaded, drawn through its material) without an error.
         [Fact]
         public void SignInCanvasWebViewInitializesAsTheAppComesBack()
@@ -95,7 +95,7 @@ namespace Program.Tests
             Assert.DoesNotContain(session.LogLines(logged), l => l.StartsWith("Exception") && l.Contains("WebView"));
         }
 
-        // Job 3: the sign-out button of the viewer's lobby asks in one message dialog (the PC's, not the phone's portrait one too), whose
+        // The sign-out button of the viewer's lobby asks in one message dialog (the PC's, not the phone's portrait one too), whose
         // cancel closes it with its buttons and texts (none show while it is closed); asked again and confirmed, the account is signed
         // out (its device taken off the backend) and the app goes back to the sign-in.
         [Fact]
@@ -132,7 +132,7 @@ namespace Program.Tests
             Assert.Contains(session.Backend.Requests, r => r.Method == "DELETE" && r.Path.Contains("user/device"));
         }
 
-        // Job 3: the viewer lobby's options menu is closed until the user's selfie is pressed, which opens it with each button
+        // The viewer lobby's options menu is closed until the user's selfie is pressed, which opens it with each button
         // labelled with its option's name; pressing the selfie again closes it, and so does its close option.
         [Fact]
         public void TheLobbysSelfieOpensAndClosesTheOptionsMenu()

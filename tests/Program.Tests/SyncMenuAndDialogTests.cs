@@ -25,7 +25,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Job 56: the in-room sync menu, the dialogs and the error pop-ups.
+    // The in-room sync menu, the dialogs and the error pop-ups.
     public class SyncMenuAndDialogTests
     {
         // From the start to the account choice, where the app waits for the platform's account.
@@ -121,7 +121,7 @@ namespace Program.Tests
             return LanguageManager.Instance.GetTextValue(key) ?? "";
         }
 
-        // Job 56: on a headset in the room the right controller's menu button opens the sync menu; each wing button raises its
+        // On a headset in the room the right controller's menu button opens the sync menu; each wing button raises its
         // panel's event and the window stack opens the panels the events name; each wedge has its own label and highlight, which
         // shows a panel's wedge selected while its panel is open and a tool's wedge prohibited while the host locks the tool.
         [Fact]
@@ -180,7 +180,7 @@ namespace Program.Tests
             }
         }
 
-        // Job 56: the laser entering the sync menu's right wedge opens the wedge, and its leaving the wedge's expansion area closes
+        // The laser entering the sync menu's right wedge opens the wedge, and its leaving the wedge's expansion area closes
         // it; a panel picked in the open wedge leaves the sync menu open until the wedge closes, then the menu hides itself.
         [Fact]
         public void SyncMenuClosesAsItsRightWedgeClosesAfterAPanelIsPicked()
@@ -204,7 +204,7 @@ namespace Program.Tests
             }
         }
 
-        // Jobs 49 and 1: on a headset the sync menu's settings button opens the settings menu (and closes the sync menu); its
+        // On a headset the sync menu's settings button opens the settings menu (and closes the sync menu); its
         // leave button takes the app out of the room and back to the lobby.
         [Fact]
         public void SyncMenuSettingsButtonOpensTheSettingsAndItsLeaveButtonGoesBackToTheLobby()

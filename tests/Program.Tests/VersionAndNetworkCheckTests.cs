@@ -16,7 +16,7 @@ using Version = VRMeeting.Version;
 
 namespace Program.Tests
 {
-    // Jobs 5 and 57, from the start in viewer mode: the version check's overlay (on the viewer's window), the maintenance
+    // From the start in viewer mode: the version check's overlay (on the viewer's window), the maintenance
     // notice, the network check and a sign-in of the same account on another device.
     public class VersionAndNetworkCheckTests : IDisposable
     {
@@ -45,7 +45,7 @@ namespace Program.Tests
             return AppSession.Part<GameObject>(UnityEngine.Object.FindObjectOfType<VersionCheckCavnasController>(), "uiRootObject");
         }
 
-        // Job 5: a lowest allowed version above the app's: the viewer's lobby shows its version warning, whose button opens the
+        // A lowest allowed version above the app's: the viewer's lobby shows its version warning, whose button opens the
         // update overlay, whose link opens the download page.
         [Fact]
         public void RequiredNewerVersionShowsTheLobbysWarningWhoseButtonOpensTheUpdateOverlay()
@@ -111,7 +111,7 @@ namespace Program.Tests
             session.RunUntil("AvatarSetupState");
         }
 
-        // Job 57: as the app starts the network check runs; a server that is not healthy (or an outside site out of reach)
+        // As the app starts the network check runs; a server that is not healthy (or an outside site out of reach)
         // gives the network warning.
         [Fact]
         public void FailedNetworkCheckGivesTheWarning()
@@ -128,7 +128,7 @@ namespace Program.Tests
             Assert.True(VRMeetingNetworkCheckingManager.instance.IsCheckedFailed());
         }
 
-        // Job 57: in a room (joined from the new lobby by the room the app was started with) the account signs in on another
+        // In a room (joined from the new lobby by the room the app was started with) the account signs in on another
         // device: the app leaves the room, the lobby shows the multiple-login error, and its sign-out button signs the
         // account out and goes back to the sign-in.
         [Fact]

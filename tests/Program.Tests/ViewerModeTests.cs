@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    // Job 10: the app without a headset (viewer mode): the 2D menu shows each state's canvas, the login canvas takes a room,
+    // The app without a headset (viewer mode): the 2D menu shows each state's canvas, the login canvas takes a room,
     // and in the room the control bar and the avatar move controller run.
     public class ViewerModeTests
     {
@@ -42,7 +42,7 @@ namespace Program.Tests
                 var login = VRMeeting2DMenuManager.instance.GetComponentInChildren<WaitLoginStateCanvasController>()
                     .GetComponentInChildren<WaitLoginStateLoginCanvasController>();
 
-                // The code view opens and its close goes back to the agenda (job 6).
+                // The code view opens and its close goes back to the agenda.
                 AppSession.Part<UnityEngine.UI.Button>(login, "switchToCodeViewBtn").onClick.Invoke();
                 Assert.True(AppSession.Part<GameObject>(login, "codeViewRoot").activeSelf);
                 AppSession.Part<UnityEngine.UI.Button>(login, "PcCloseCodeViewUiButtonClick").onClick.Invoke();
@@ -165,9 +165,9 @@ namespace Program.Tests
             }
         }
 
-        // Jobs 16, 42 and 28: in the room the control bar's mute button (its lock hidden, as nothing locks the mic) mutes my mic
+        // In the room the control bar's mute button (its lock hidden, as nothing locks the mic) mutes my mic
         // and unmutes it again, its map button asks for the minimap (which the room scene's floor data would show), and the web view button of the tools panel (its tools toggle) opens a web page window.
-        // Job 38: a button's hint shows while the pointer is on it (the mute's, the calendar's).
+        // A button's hint shows while the pointer is on it (the mute's, the calendar's).
         [Fact]
         public void TheControlBarsMuteMapAndWebViewButtonsReachTheirFunctions()
         {
