@@ -1700,7 +1700,6 @@ namespace VRMeeting
 
             SocialManager.instance.RegisterDeviceAsync(userDeviceData, (AccountBaseResult accountBaseResult) =>
             {
-                // Fix KEP-4281.
                 CommonComponent.ManagerComponent<WebRequestManager>.Instance.IsUnAuthorized = false;
 
                 Debug.Log("[VRMeetingUserLoginManager::RegisterCurrentDeviceWithCb] register device result:" + accountBaseResult.nResultCode.ToString());
@@ -1732,7 +1731,6 @@ namespace VRMeeting
 
             SocialManager.instance.RegisterDeviceAsync(userDeviceData, (AccountBaseResult accountBaseResult) =>
             {
-                // Fix KEP-4281.
                 CommonComponent.ManagerComponent<WebRequestManager>.Instance.IsUnAuthorized = false;
 
                 Debug.Log("[VRMeetingUserLoginManager::RegisterCurrentDevice] register device result:" + accountBaseResult.nResultCode.ToString());

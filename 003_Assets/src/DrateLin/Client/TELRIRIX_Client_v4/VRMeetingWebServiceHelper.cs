@@ -393,7 +393,7 @@ namespace VRMeeting
 
         #region PersonalNote
 
-        //task 270 Switch User Note Configs
+        //Switch User Note Configs
     public void GetPersonalNoteDataRequest(GetPersonalNoteContentModel inData, CallbackDefs.StringDelegate inCb,
         CallbackDefs.StringDelegate inErrorCb)
     {

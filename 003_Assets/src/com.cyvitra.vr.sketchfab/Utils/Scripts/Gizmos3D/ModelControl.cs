@@ -1055,7 +1055,7 @@ namespace VRMeeting.Gizmo3D
 
         public void SetPositionFromUi(Vector3 positionDelta, Vector3 rotationDelta)
         {
-            // VRMFB-1937. [3D Device] The position and direction of multiple models have not changed.
+            // [3D Device] The position and direction of multiple models have not changed.
             SetGizmoActive(false);
             transform.position += positionDelta;
             transform.rotation *= Quaternion.Euler(rotationDelta);

@@ -358,7 +358,7 @@ namespace VRMeeting.PDS.UI.Panel
             if (retryCounter < 2)
             {
                 Debug.Log("[PDSFileDisplayerForPic][OnDownloadPicComplete] retryCounter : " + retryCounter);
-                // Workaround for bug CM-3035
+                // Workaround for a bug
                 if (8 >= currentTexture.width ||
                     8 >= currentTexture.height)
                 {

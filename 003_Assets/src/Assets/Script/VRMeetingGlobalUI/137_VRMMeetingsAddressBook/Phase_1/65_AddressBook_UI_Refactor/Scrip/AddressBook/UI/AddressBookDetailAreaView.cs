@@ -131,7 +131,7 @@ namespace VRMeeting.PDS.UI.Panel
 		private const float normalRightViewPredefinedMinWidth = 315.0f;
 		private const float normalRightViewPredefinedPreferredWidth = 315.0f;
 		private const float selectChatMembersRightViewMinWidth = 200.0f;
-		private const float selectChatMembersRightViewPreferredWidth = 200.0f; // DG-250117 修正Select Chat Members的右側視窗最大最小範圍
+		private const float selectChatMembersRightViewPreferredWidth = 200.0f; // 修正Select Chat Members的右側視窗最大最小範圍
 		private const float chatListRightViewMinWidth = 400.0f;
 		private const float chatListRightViewPreferredWidth = 400.0f;
 		private string targetUserName = "";
@@ -178,7 +178,6 @@ namespace VRMeeting.PDS.UI.Panel
 			SetText(chatMessageOptionEnterSendText, LanguageManager.Instance.GetTextValue("STRING_AddressBook_Chat_Option_PressSend"));
 			SetText(chatContentViewEditBoxPlaceHolderText, LanguageManager.Instance.GetTextValue("STRING_AddressBook_Chat_EnterMessage_Hint"));
 
-			// UI-257
 			string targetUserNameLanguage = String.Format(LanguageManager.Instance.GetTextValue("STRING_AddressBook_Chat_TexttoStranger"),targetUserName);
 			SetText(chatMessageBlockInputText, targetUserNameLanguage); // 聊天室使用過了, 需要改成一句說明（不能發給陌生人）。
 			ChangeChatViewMuteOptionLanguage();
@@ -402,7 +401,7 @@ namespace VRMeeting.PDS.UI.Panel
 			SetGameObjectActive(chatPeopleOptionsDropdown, false);
 			SetGameObjectActive(chatGroupOptionsDropdown, false);
 		}
-		// DG-250117 "Unfriend" 是隱藏選項
+		// "Unfriend" 是隱藏選項
 		public void SetPeopleUnfriendOptionInteractable(bool value)
 		{
 			SetButtonInteractable(chatOptionPeopleUnfriendButton, value);
@@ -419,7 +418,7 @@ namespace VRMeeting.PDS.UI.Panel
 			{
 				// 只有在要顯示[解除封鎖對方]的時候，才需要去刷新名稱，使用一個 member 來管理文字與傳值問題。
 				targetUserName = theUserName;
-				// UI-257 因為是用 balde 樣版, 其中一句名子會編輯，所以在這個地方進行處理。
+				// 因為是用 balde 樣版, 其中一句名子會編輯，所以在這個地方進行處理。
 				string targetUserNameLanguage = String.Format(LanguageManager.Instance.GetTextValue("STRING_AddressBook_Chat_TexttoStranger"), targetUserName);
 				SetText(chatMessageBlockInputText, targetUserNameLanguage); // 聊天室使用過了, 需要改成一句說明（不能發給陌生人）。
 			}
@@ -734,7 +733,6 @@ namespace VRMeeting.PDS.UI.Panel
 		#endregion (AddressBookDetailAreaEditChatMemberListView)
 
 		#region AddressBookDetailAreaEditNickNameView
-		// UI-254
 		[Header("AddressBookDetailAreaEditNickNameView" )]
 		[SerializeField]
 		TextMeshProUGUI editNickNameTitleText;
@@ -2029,7 +2027,6 @@ namespace VRMeeting.PDS.UI.Panel
 			SetText(rsrChatMessageOptionEnterSendText, LanguageManager.Instance.GetTextValue("STRING_AddressBook_Chat_Option_PressSend"));
 			SetText(rsrChatContentViewEditBoxPlaceHolderText, LanguageManager.Instance.GetTextValue("STRING_AddressBook_Chat_EnterMessage_Hint"));
 
-			// UI-257
 			string rsrTargetUserNameLanguage = String.Format(LanguageManager.Instance.GetTextValue("STRING_AddressBook_Chat_TexttoStranger"), rsrTargetUserName);
 			SetText(rsrChatMessageBlockInputText, rsrTargetUserNameLanguage); // 聊天室使用過了, 需要改成一句說明（不能發給陌生人）。
 			ChangeRsrChatViewMuteOptionLanguage();
@@ -2375,7 +2372,6 @@ namespace VRMeeting.PDS.UI.Panel
 			this.isEditGroupChatName = isEditGroupChatName;
 		}
 
-		// vrmeeting-867
 		public void SetEditChatGroupNameUiMode(bool bEdit)
 		{
 			if (!bEdit)
@@ -2489,7 +2485,7 @@ namespace VRMeeting.PDS.UI.Panel
                     EnableEmptyProfileUI(false);
                     break;
                 case PDSPanelAddressBookController.ActiveTab.FavoriteList:
-                    // vrmeeting-760 Favorite List 模式下，右側的視窗要一直維持是沒有內容的 "Empty" ，而不是回到 "Profile"。
+                    // Favorite List 模式下，右側的視窗要一直維持是沒有內容的 "Empty" ，而不是回到 "Profile"。
                     EnableEmptyProfileUI(true);
                     break;
                 case PDSPanelAddressBookController.ActiveTab.GroupList:
