@@ -1,12 +1,12 @@
-namespace Tellemex.Data
+namespace Tellemex.CarVr.Data
 {
     /// <summary>
-    /// The sorting value for GetMyAppList, GetAppUpdateList.
+    /// The filter value for GetMyAppList.
     /// </summary>
-    public enum AppSortedBy
+    public enum AppFilter
     {
-        Title,
-        TitleDescending,
-        UpdateTime
+        All,
+        Installed,
+        Uninstalled
     }
 }

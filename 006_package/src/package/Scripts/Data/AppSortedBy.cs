@@ -1,12 +1,12 @@
-namespace Tellemex.CarVr.Data
+namespace Tellemex.Data
 {
     /// <summary>
-    /// The filter value for GetMyAppList.
+    /// The sorting value for GetMyAppList, GetAppUpdateList.
     /// </summary>
-    public enum AppFilter
+    public enum AppSortedBy
     {
-        All,
-        Installed,
-        Uninstalled
+        Title,
+        TitleDescending,
+        UpdateTime
     }
 }
