@@ -37,7 +37,7 @@ namespace FriendGraph
                 groupID,
                 memberIris,
             };
-            var result = await PostJsonRequestWithResponse(session, apiUrl, (object)requestBody, new GroupChatMemberResponse());
+            var result = await PostJsonRequestWithResponse(session, apiUrl, requestBody, new GroupChatMemberResponse());
             return result;
         }
 
@@ -118,7 +118,7 @@ namespace FriendGraph
                 {
                     byte[] bytes = (new UTF8Encoding()).GetBytes(jsonPost);
 #nullable disable
-                    req.uploadHandler = (UploadHandler)new UploadHandlerRaw(bytes);
+                    req.uploadHandler = new UploadHandlerRaw(bytes);
                     req.SetRequestHeader("Content-Type", "application/json");
                 }
 
