@@ -34,18 +34,18 @@ public static class MemoryStatusWrapper
 	public static long GetMemAvailableEx()
 	{
 		Debug.LogError("[MemoryStatusWrapper][GetMemAvailableEx] Failed to get available memory info." );
-		return (long)-1;
+		return -1;
 	}
 
 	public static long GetMemTotalEx()
 	{
 		Debug.LogError("[MemoryStatusWrapper][GetMemTotalEx] Failed to get total memory info." );
-		return (long)-1;
+		return -1;
 	}
 
 	public static long GetMemFreeEx()
 	{
 		Debug.LogError("[MemoryStatusWrapper][GetMemFreeEx] Failed to get free memory info." );
-		return (long)-1;
+		return -1;
 	}
 }
