@@ -475,7 +475,7 @@ public class AssistantManager : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.F12))
         {
             Debug.Log("[AssistantManager][TriggerConversation] press F12 to launch aiChatMenuPrefab");
-            var obj = Instantiate(aiChatPanelPrefab) as GameObject;
+            var obj = Instantiate(aiChatPanelPrefab);
             VRMeetingFrontMenuManager.instance.MoveInFrontOfPlayerWithDelay(obj.transform, 1f);
             EventBus.TriggerEvent(new AIChatPanelOpenEvent(obj));
             return;

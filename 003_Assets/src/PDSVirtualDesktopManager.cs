@@ -141,8 +141,8 @@ public class PDSVirtualDesktopManager : MonoBehaviour
         AgoraEngineService agoraEngineService = new AgoraEngineService();
         encodeWidth = agoraEngineService.GetEncodeSize().x;
         encodeHeight = agoraEngineService.GetEncodeSize().y;
-        var height = Mathf.FloorToInt(Mathf.Sqrt(encodeWidth * encodeHeight / ((float)customUwcWindowTexture.window.rawWidth / (float)customUwcWindowTexture.window.rawHeight)));
-        RenderTexture renderTexture = new RenderTexture(Mathf.RoundToInt((float)customUwcWindowTexture.window.rawWidth / (float)customUwcWindowTexture.window.rawHeight * height), height, 0, RenderTextureFormat.ARGB32);
+        var height = Mathf.FloorToInt(Mathf.Sqrt(encodeWidth * encodeHeight / (customUwcWindowTexture.window.rawWidth / (float)customUwcWindowTexture.window.rawHeight)));
+        RenderTexture renderTexture = new RenderTexture(Mathf.RoundToInt(customUwcWindowTexture.window.rawWidth / (float)customUwcWindowTexture.window.rawHeight * height), height, 0, RenderTextureFormat.ARGB32);
         renderTexture.name = "PDSVirtualDesktopManager-renderTex";
         renderTexture.autoGenerateMips = false;
         renderTexture.useMipMap = true;

@@ -80,7 +80,7 @@ public class TestTextureLimit : MonoBehaviour
         // texture can be resized only.
         if (texture.width > maxTextureSize)
         {
-            float ratio = maxTextureSize / (float)texture.width;
+            float ratio = maxTextureSize / texture.width;
             texture = ScaleTexture(texture, (int)(texture.width * ratio), (int)(texture.height * ratio));
 
         }

@@ -93,11 +93,11 @@ public class VirtualDesktopMouseControl : MonoBehaviour
                 Debug.LogError("[PDSVirtualDesktopMouseControl][CalculateUVOffset] RemoteDesktopManager.instance NULL, return");
                 return;
             }
-            referenceRatio = (float)rdManager.ScreenWidth / (float)rdManager.ScreenHeight;
+            referenceRatio = rdManager.ScreenWidth / (float)rdManager.ScreenHeight;
         }
         else
         {
-            referenceRatio = (float)PDSVirtualDesktopManager.instance.GetMonitorWidth(monitorId) / (float)PDSVirtualDesktopManager.instance.GetMonitorHeight(monitorId);
+            referenceRatio = PDSVirtualDesktopManager.instance.GetMonitorWidth(monitorId) / (float)PDSVirtualDesktopManager.instance.GetMonitorHeight(monitorId);
         }
 
 
@@ -394,7 +394,7 @@ public class VirtualDesktopMouseControl : MonoBehaviour
                     Debug.LogError("[PDSVirtualDesktopMouseControl][UpdateWindowsCursor] RemoteDesktopManager.instance NULL, return");
                     return;
                 }
-                RemoteDesktopManager.instance.SetMousePos((float)mouseX / (float)RemoteDesktopManager.instance.ScreenWidth, (float)mouseY / (float)RemoteDesktopManager.instance.ScreenHeight);
+                RemoteDesktopManager.instance.SetMousePos(mouseX / (float)RemoteDesktopManager.instance.ScreenWidth, mouseY / (float)RemoteDesktopManager.instance.ScreenHeight);
                 return;
             }
 
@@ -419,7 +419,7 @@ public class VirtualDesktopMouseControl : MonoBehaviour
                 Debug.LogError("[PDSVirtualDesktopMouseControl][TriggerMouseLeftDown] RemoteDesktopManager.instance NULL, return");
                 return;
             }
-            rdManager.MouseAction("Left", "Down", (float)mouseX / (float)rdManager.ScreenWidth, (float)mouseY / (float)rdManager.ScreenHeight);
+            rdManager.MouseAction("Left", "Down", mouseX / (float)rdManager.ScreenWidth, mouseY / (float)rdManager.ScreenHeight);
         }
     }
 
@@ -439,7 +439,7 @@ public class VirtualDesktopMouseControl : MonoBehaviour
                     Debug.LogError("[PDSVirtualDesktopMouseControl][TriggerMouseLeftUp] RemoteDesktopManager.instance NULL, return");
                     return;
                 }
-                rdManager.MouseAction("Left", "Up", (float)mouseX / (float)rdManager.ScreenWidth, (float)mouseY / (float)rdManager.ScreenHeight);
+                rdManager.MouseAction("Left", "Up", mouseX / (float)rdManager.ScreenWidth, mouseY / (float)rdManager.ScreenHeight);
             }
             isMouseLeftDown = false;
         }
@@ -460,7 +460,7 @@ public class VirtualDesktopMouseControl : MonoBehaviour
                 Debug.LogError("[PDSVirtualDesktopMouseControl][TriggerMouseRightDown] RemoteDesktopManager.instance NULL, return");
                 return;
             }
-            rdManager.MouseAction("Right", "Down", (float)mouseX / (float)rdManager.ScreenWidth, (float)mouseY / (float)rdManager.ScreenHeight);
+            rdManager.MouseAction("Right", "Down", mouseX / (float)rdManager.ScreenWidth, mouseY / (float)rdManager.ScreenHeight);
         }
     }
 
@@ -480,7 +480,7 @@ public class VirtualDesktopMouseControl : MonoBehaviour
                     Debug.LogError("[PDSVirtualDesktopMouseControl][TriggerMouseRightUp] RemoteDesktopManager.instance NULL, return");
                     return;
                 }
-                rdManager.MouseAction("Right", "Up", (float)mouseX / (float)rdManager.ScreenWidth, (float)mouseY / (float)rdManager.ScreenHeight);
+                rdManager.MouseAction("Right", "Up", mouseX / (float)rdManager.ScreenWidth, mouseY / (float)rdManager.ScreenHeight);
             }
             isMouserRightDown = false;
         }

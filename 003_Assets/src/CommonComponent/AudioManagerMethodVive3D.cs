@@ -61,7 +61,7 @@ namespace CommonComponent
 
             //! NOTE: The Vive3DSPAudioSource behaviour is temporarily disabled while the sync component is added and initialized, then enabled again.
 
-            Behaviour halo = (Behaviour)clipObjectInstance.AddComponent<Vive3DSPAudioSource>();
+            Behaviour halo = clipObjectInstance.AddComponent<Vive3DSPAudioSource>();
             halo.enabled = false;
             AudioComponentVive3DSync audioComponentSync = clipObjectInstance.AddComponent<AudioComponentVive3DSync>();
 

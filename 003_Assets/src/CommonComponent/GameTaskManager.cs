@@ -24,7 +24,7 @@ namespace CommonComponent
                 }
             }
 
-            return (T)null;
+            return null;
         }
 
         public void ForceStopAllGameTasks()

@@ -680,7 +680,7 @@ namespace CommonComponent
                 GameObject specialOfferDialoguePrefabInstance = Instantiate(specialOfferDialoguePrefab);
                 specialOfferDialogueController = specialOfferDialoguePrefabInstance.GetComponent<ViverseHomeDialog>();
                 string formatString = SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_Viverse_FTUE_SpecialOffer_Hi");
-                string userName = ((UserInfo)VRMeetingAddressBookDataManager.instance.Me).Name;
+                string userName = VRMeetingAddressBookDataManager.instance.Me.Name;
                 string s_content = string.Format(formatString, userName); 
                 specialOfferDialogueController.SetSTitleText(s_content);
                 specialOfferDialogueController.SetConfirmCallback(OnConfirmSpecialOfferDialogue);

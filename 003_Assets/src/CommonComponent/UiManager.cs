@@ -172,7 +172,7 @@ namespace CommonComponent
             }
 
             TBDebug.LogError("Unable to instantiate ui prefab : " + p_uiPrefabName);
-            return (T)null;
+            return null;
         }
         #endregion
 

@@ -46,7 +46,7 @@ namespace CommonComponent
         public IList<float> GetPoints(int index)
         {
             List<float> line;
-            return lines.TryGetValue(index, out line) ? line.AsReadOnly() : (IList<float>)new float[0];
+            return lines.TryGetValue(index, out line) ? line.AsReadOnly() : new float[0];
         }
     }
 }

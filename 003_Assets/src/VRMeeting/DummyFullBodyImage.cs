@@ -388,7 +388,7 @@ namespace VRMeeting
             Debug.Log("[DummyAnimateClip::ApplySnapshotLayout][" + userId + "] firstPixel=" + firstPixelIndex + ", lastPixel=" + lastPixelIndex);
 
             float yScale = 1 - (((colorData.Length - lastPixelIndex - 1) / texture2D.width) + (firstPixelIndex / texture2D.width)) / (float)texture2D.height;
-            float yOffset = (float)(firstPixelIndex / texture2D.width) / (float)texture2D.height;
+            float yOffset = firstPixelIndex / texture2D.width / (float)texture2D.height;
             Debug.Log("[DummyAnimateClip::ApplySnapshotLayout][" + userId + "] yScale=" + yScale);
             Debug.Log("[DummyAnimateClip::ApplySnapshotLayout][" + userId + "] yOffset=" + yOffset);
 

@@ -59,7 +59,7 @@ namespace VRMeeting
             long total = info.TotalAvailableMemoryBytes;
             if (total <= 0)
             {
-                total = (long)SystemInfo.systemMemorySize * BytesPerMB;
+                total = SystemInfo.systemMemorySize * BytesPerMB;
             }
             return Math.Max(0L, total - info.MemoryLoadBytes);
         }

@@ -566,7 +566,7 @@ namespace VRMeeting
                 {
                     startDraggingCmdForRightHand = new ObjDragStartDraggingCommand();
                     startDraggingCmdForRightHand.CurrentTriggerHand = Command.TriggerHand.RightOnly;
-                    ((ObjDragStartDraggingCommand)startDraggingCmdForRightHand).PressDownCallback += new UnityEngine.Events.UnityAction(StartOrReleaseDraggingForRightHand);
+                    startDraggingCmdForRightHand.PressDownCallback += new UnityEngine.Events.UnityAction(StartOrReleaseDraggingForRightHand);
                 }
             }
             else if (Hand.LEFT == inHand)
@@ -575,7 +575,7 @@ namespace VRMeeting
                 {
                     startDraggingCmdForLeftHand = new ObjDragStartDraggingCommand();
                     startDraggingCmdForLeftHand.CurrentTriggerHand = Command.TriggerHand.LeftOnly;
-                    ((ObjDragStartDraggingCommand)startDraggingCmdForLeftHand).PressDownCallback += new UnityEngine.Events.UnityAction(StartOrReleaseDraggingForLeftHand);
+                    startDraggingCmdForLeftHand.PressDownCallback += new UnityEngine.Events.UnityAction(StartOrReleaseDraggingForLeftHand);
                 }
             }
             else
@@ -596,25 +596,25 @@ namespace VRMeeting
                 {
                     incDepthCmdForRightHand = new ObjDragIncreaseDepthCommand();
                     incDepthCmdForRightHand.CurrentTriggerHand = Command.TriggerHand.RightOnly;
-                    ((ObjDragIncreaseDepthCommand)incDepthCmdForRightHand).PressCallback += new UnityEngine.Events.UnityAction(IncreaseDepthForRightHand);
+                    incDepthCmdForRightHand.PressCallback += new UnityEngine.Events.UnityAction(IncreaseDepthForRightHand);
                 }
                 if (decDepthCmdForRightHand == null)
                 {
                     decDepthCmdForRightHand = new ObjDragDecreaseDepthCommand();
                     decDepthCmdForRightHand.CurrentTriggerHand = Command.TriggerHand.RightOnly;
-                    ((ObjDragDecreaseDepthCommand)decDepthCmdForRightHand).PressCallback += new UnityEngine.Events.UnityAction(DecreaseDepthForRightHand);
+                    decDepthCmdForRightHand.PressCallback += new UnityEngine.Events.UnityAction(DecreaseDepthForRightHand);
                 }
                 if (rotateLocalYClockwiseCmdForRightHand == null)
                 {
                     rotateLocalYClockwiseCmdForRightHand = new ObjDragRotateLocalYClockwiseCommand();
                     rotateLocalYClockwiseCmdForRightHand.CurrentTriggerHand = Command.TriggerHand.RightOnly;
-                    ((ObjDragRotateLocalYClockwiseCommand)rotateLocalYClockwiseCmdForRightHand).PressCallback += new UnityEngine.Events.UnityAction(RotateLocalYClockwiseForRightHand);
+                    rotateLocalYClockwiseCmdForRightHand.PressCallback += new UnityEngine.Events.UnityAction(RotateLocalYClockwiseForRightHand);
                 }
                 if (rotateLocalYCounterClockwiseCmdForRightHand == null)
                 {
                     rotateLocalYCounterClockwiseCmdForRightHand = new ObjDragRotateLocalYCounterClockwiseCommand();
                     rotateLocalYCounterClockwiseCmdForRightHand.CurrentTriggerHand = Command.TriggerHand.RightOnly;
-                    ((ObjDragRotateLocalYCounterClockwiseCommand)rotateLocalYCounterClockwiseCmdForRightHand).PressCallback += new UnityEngine.Events.UnityAction(RotateLocalYCounterClockwiseForRightHand);
+                    rotateLocalYCounterClockwiseCmdForRightHand.PressCallback += new UnityEngine.Events.UnityAction(RotateLocalYCounterClockwiseForRightHand);
                 }
             }
             else if (Hand.LEFT == inHand)
@@ -623,25 +623,25 @@ namespace VRMeeting
                 {
                     incDepthCmdForLeftHand = new ObjDragIncreaseDepthCommand();
                     incDepthCmdForLeftHand.CurrentTriggerHand = Command.TriggerHand.LeftOnly;
-                    ((ObjDragIncreaseDepthCommand)incDepthCmdForLeftHand).PressCallback += new UnityEngine.Events.UnityAction(IncreaseDepthForLeftHand);
+                    incDepthCmdForLeftHand.PressCallback += new UnityEngine.Events.UnityAction(IncreaseDepthForLeftHand);
                 }
                 if (decDepthCmdForLeftHand == null)
                 {
                     decDepthCmdForLeftHand = new ObjDragDecreaseDepthCommand();
                     decDepthCmdForLeftHand.CurrentTriggerHand = Command.TriggerHand.LeftOnly;
-                    ((ObjDragDecreaseDepthCommand)decDepthCmdForLeftHand).PressCallback += new UnityEngine.Events.UnityAction(DecreaseDepthForLeftHand);
+                    decDepthCmdForLeftHand.PressCallback += new UnityEngine.Events.UnityAction(DecreaseDepthForLeftHand);
                 }
                 if (rotateLocalYClockwiseCmdForLeftHand == null)
                 {
                     rotateLocalYClockwiseCmdForLeftHand = new ObjDragRotateLocalYClockwiseCommand();
                     rotateLocalYClockwiseCmdForLeftHand.CurrentTriggerHand = Command.TriggerHand.LeftOnly;
-                    ((ObjDragRotateLocalYClockwiseCommand)rotateLocalYClockwiseCmdForLeftHand).PressCallback += new UnityEngine.Events.UnityAction(RotateLocalYClockwiseForLeftHand);
+                    rotateLocalYClockwiseCmdForLeftHand.PressCallback += new UnityEngine.Events.UnityAction(RotateLocalYClockwiseForLeftHand);
                 }
                 if (rotateLocalYCounterClockwiseCmdForLeftHand == null)
                 {
                     rotateLocalYCounterClockwiseCmdForLeftHand = new ObjDragRotateLocalYCounterClockwiseCommand();
                     rotateLocalYCounterClockwiseCmdForLeftHand.CurrentTriggerHand = Command.TriggerHand.LeftOnly;
-                    ((ObjDragRotateLocalYCounterClockwiseCommand)rotateLocalYCounterClockwiseCmdForLeftHand).PressCallback += new UnityEngine.Events.UnityAction(RotateLocalYCounterClockwiseForLeftHand);
+                    rotateLocalYCounterClockwiseCmdForLeftHand.PressCallback += new UnityEngine.Events.UnityAction(RotateLocalYCounterClockwiseForLeftHand);
                 }
             }
             else
@@ -660,7 +660,7 @@ namespace VRMeeting
             {
                 if (startDraggingCmdForRightHand != null)
                 {
-                    ((ObjDragStartDraggingCommand)startDraggingCmdForRightHand).PressDownCallback -= new UnityEngine.Events.UnityAction(StartOrReleaseDraggingForRightHand);
+                    startDraggingCmdForRightHand.PressDownCallback -= new UnityEngine.Events.UnityAction(StartOrReleaseDraggingForRightHand);
                     startDraggingCmdForRightHand = null;
                 }
 
@@ -671,7 +671,7 @@ namespace VRMeeting
             {
                 if (startDraggingCmdForLeftHand != null)
                 {
-                    ((ObjDragStartDraggingCommand)startDraggingCmdForLeftHand).PressDownCallback -= new UnityEngine.Events.UnityAction(StartOrReleaseDraggingForLeftHand);
+                    startDraggingCmdForLeftHand.PressDownCallback -= new UnityEngine.Events.UnityAction(StartOrReleaseDraggingForLeftHand);
                     startDraggingCmdForLeftHand = null;
                 }
 
@@ -694,22 +694,22 @@ namespace VRMeeting
             {
                 if (incDepthCmdForRightHand != null)
                 {
-                    ((ObjDragIncreaseDepthCommand)incDepthCmdForRightHand).PressCallback -= new UnityEngine.Events.UnityAction(IncreaseDepthForRightHand);
+                    incDepthCmdForRightHand.PressCallback -= new UnityEngine.Events.UnityAction(IncreaseDepthForRightHand);
                     incDepthCmdForRightHand = null;
                 }
                 if (decDepthCmdForRightHand != null)
                 {
-                    ((ObjDragDecreaseDepthCommand)decDepthCmdForRightHand).PressCallback -= new UnityEngine.Events.UnityAction(DecreaseDepthForRightHand);
+                    decDepthCmdForRightHand.PressCallback -= new UnityEngine.Events.UnityAction(DecreaseDepthForRightHand);
                     decDepthCmdForRightHand = null;
                 }
                 if (rotateLocalYClockwiseCmdForRightHand != null)
                 {
-                    ((ObjDragRotateLocalYClockwiseCommand)rotateLocalYClockwiseCmdForRightHand).PressCallback -= new UnityEngine.Events.UnityAction(RotateLocalYClockwiseForRightHand);
+                    rotateLocalYClockwiseCmdForRightHand.PressCallback -= new UnityEngine.Events.UnityAction(RotateLocalYClockwiseForRightHand);
                     rotateLocalYClockwiseCmdForRightHand = null;
                 }
                 if (rotateLocalYCounterClockwiseCmdForRightHand != null)
                 {
-                    ((ObjDragRotateLocalYCounterClockwiseCommand)rotateLocalYCounterClockwiseCmdForRightHand).PressCallback -= new UnityEngine.Events.UnityAction(RotateLocalYCounterClockwiseForRightHand);
+                    rotateLocalYCounterClockwiseCmdForRightHand.PressCallback -= new UnityEngine.Events.UnityAction(RotateLocalYCounterClockwiseForRightHand);
                     rotateLocalYCounterClockwiseCmdForRightHand = null;
                 }
 
@@ -719,22 +719,22 @@ namespace VRMeeting
             {
                 if (incDepthCmdForLeftHand != null)
                 {
-                    ((ObjDragIncreaseDepthCommand)incDepthCmdForLeftHand).PressCallback -= new UnityEngine.Events.UnityAction(IncreaseDepthForLeftHand);
+                    incDepthCmdForLeftHand.PressCallback -= new UnityEngine.Events.UnityAction(IncreaseDepthForLeftHand);
                     incDepthCmdForLeftHand = null;
                 }
                 if (decDepthCmdForLeftHand != null)
                 {
-                    ((ObjDragDecreaseDepthCommand)decDepthCmdForLeftHand).PressCallback -= new UnityEngine.Events.UnityAction(DecreaseDepthForLeftHand);
+                    decDepthCmdForLeftHand.PressCallback -= new UnityEngine.Events.UnityAction(DecreaseDepthForLeftHand);
                     decDepthCmdForLeftHand = null;
                 }
                 if (rotateLocalYClockwiseCmdForLeftHand != null)
                 {
-                    ((ObjDragRotateLocalYClockwiseCommand)rotateLocalYClockwiseCmdForLeftHand).PressCallback -= new UnityEngine.Events.UnityAction(RotateLocalYClockwiseForLeftHand);
+                    rotateLocalYClockwiseCmdForLeftHand.PressCallback -= new UnityEngine.Events.UnityAction(RotateLocalYClockwiseForLeftHand);
                     rotateLocalYClockwiseCmdForLeftHand = null;
                 }
                 if (rotateLocalYCounterClockwiseCmdForLeftHand != null)
                 {
-                    ((ObjDragRotateLocalYCounterClockwiseCommand)rotateLocalYCounterClockwiseCmdForLeftHand).PressCallback -= new UnityEngine.Events.UnityAction(RotateLocalYCounterClockwiseForLeftHand);
+                    rotateLocalYCounterClockwiseCmdForLeftHand.PressCallback -= new UnityEngine.Events.UnityAction(RotateLocalYCounterClockwiseForLeftHand);
                     rotateLocalYCounterClockwiseCmdForLeftHand = null;
                 }
 

@@ -161,7 +161,7 @@ namespace VRMeeting
 
         private void OnEnable()
         {
-            IControllerManager tempIControllerManager = VRSystem.instance.RightControllerManager.isDominantHand ? (IControllerManager)VRSystem.instance.RightControllerManager : (IControllerManager)VRSystem.instance.LeftControllerManager;
+            IControllerManager tempIControllerManager = VRSystem.instance.RightControllerManager.isDominantHand ? VRSystem.instance.RightControllerManager : VRSystem.instance.LeftControllerManager;
             if (null != tempIControllerManager && VRControllerRenderModelType.Phone == tempIControllerManager.GetRenderModelType())
             {
                 Debug.Log("[ObjUserSphereDragHelper][OnEnable] it's PAC controller, enlarge the move step");

@@ -1111,7 +1111,7 @@ namespace VRMeeting
                             if (elementType == typeof(Sprite)) { list.SetValue(Sprite.Create(new Texture2D(1, 1) { name = prefabComponents[i] }, new Rect(0, 0, 1, 1), Vector2.zero), i); continue; }
                             GameObject child = (component.transform.Find(prefabComponents[i]) ?? Child(root, prefabComponents[i]).transform).gameObject;
                             if (Hidden(type, component, field)) child.SetActive(false);
-                            list.SetValue(elementType == typeof(GameObject) ? child : (object)(child.GetComponent(elementType) ?? child.AddComponent(elementType)), i);
+                            list.SetValue(elementType == typeof(GameObject) ? child : child.GetComponent(elementType) ?? child.AddComponent(elementType), i);
                         }
                         field.SetValue(component, list);
                     }
@@ -1356,7 +1356,7 @@ namespace VRMeeting
                 value.SetValue(item, value.FieldType.IsEnum ? Enum.Parse(value.FieldType, units[i]) : value.FieldType.GetProperty(units[i]).GetValue(null));
                 if (item is Component) FillSerializedReferences(unit);
                 else foreach (FieldInfo part in unitType.GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType == typeof(GameObject)))
-                    part.SetValue(item, part.FieldType == typeof(GameObject) ? Child(unit.transform, part.Name) : (object)unit.AddComponent(part.FieldType));
+                    part.SetValue(item, part.FieldType == typeof(GameObject) ? Child(unit.transform, part.Name) : unit.AddComponent(part.FieldType));
                 list.Add(item);
             }
             if (field.FieldType.IsArray)
@@ -1365,7 +1365,7 @@ namespace VRMeeting
                 list.CopyTo(array, 0);
                 return array;
             }
-            return field.FieldType == typeof(Transform) ? (object)holder : list;
+            return field.FieldType == typeof(Transform) ? holder : list;
         }
 
         // The field's button (or its object holding a button for each method) on the component's child named after the field (a
@@ -1382,7 +1382,7 @@ namespace VRMeeting
                 // the field's part on it: its collider, its interactable, or a button that it is (filled as the prefab's)
                 Component collider = holder.GetComponent<Collider>() ?? holder.AddComponent(field.FieldType == typeof(GameObject) || field.FieldType == hit.GetType() ? typeof(BoxCollider) : field.FieldType);
                 if (!(collider is Collider)) Fill(collider, root, made);
-                return field.FieldType == typeof(GameObject) ? (object)holder : field.FieldType == hit.GetType() ? hit : collider;
+                return field.FieldType == typeof(GameObject) ? holder : field.FieldType == hit.GetType() ? hit : collider;
             }
             if (field.FieldType == typeof(UnityEngine.UI.Toggle))
             {
@@ -1395,14 +1395,14 @@ namespace VRMeeting
             {
                 // a button of a viewer's 2D canvas (of a UI object) is a UI button
                 UnityEngine.UI.Button button = methods.Select(method => ClickButton(holder, component, method, root)).Last();
-                return field.FieldType == typeof(GameObject) ? (object)holder : button;
+                return field.FieldType == typeof(GameObject) ? holder : button;
             }
             if (methods.Length == 1 || field.FieldType != typeof(GameObject))
             {
                 // a button field's press calls each of its methods
                 Menu.InteractionMenu.InteractButton button = WiredButton(holder, component, methods[0], root, made);
                 foreach (string method in methods.Skip(1)) Listen(button.pressedEvent, component, method, root);
-                return field.FieldType == typeof(GameObject) ? (object)holder : button;
+                return field.FieldType == typeof(GameObject) ? holder : button;
             }
             foreach (string method in methods)
             {
@@ -1479,7 +1479,7 @@ namespace VRMeeting
             {
                 // an item's press: the method gets the pressed object itself (or its component of the method's type)
                 typeof(UnityEditor.Events.UnityEventTools).GetMethod(nameof(UnityEditor.Events.UnityEventTools.AddObjectPersistentListener)).MakeGenericMethod(item).Invoke(null, new object[] { pressed,
-                    Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<>).MakeGenericType(item), target, method), item == typeof(GameObject) ? pressedObject : (object)pressedObject.GetComponent(item) });
+                    Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<>).MakeGenericType(item), target, method), item == typeof(GameObject) ? pressedObject : pressedObject.GetComponent(item) });
             }
             else if (target != null)
             {

@@ -771,8 +771,8 @@ namespace VRMeeting
             {
                 debugSphereTransform.localPosition = xyz;
             }
-            scaleCenterTexResolutionSpace.x = (xyz.x / -4.855f) * (float)1920 * 0.5f;
-            scaleCenterTexResolutionSpace.y = (xyz.y / 2.76f) * (float)1080 * 0.5f;
+            scaleCenterTexResolutionSpace.x = (xyz.x / -4.855f) * 1920 * 0.5f;
+            scaleCenterTexResolutionSpace.y = (xyz.y / 2.76f) * 1080 * 0.5f;
         }
 
         private void DoPressButtonUp()

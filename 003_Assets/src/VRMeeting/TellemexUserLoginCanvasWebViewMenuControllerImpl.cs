@@ -151,18 +151,18 @@ namespace VRMeeting
                     await webView.WaitForNextPageLoadToFinish();
 
                     Debug.Log($"[TellemexUserLoginCanvasWebViewMenuControllerImpl::WaitWebPageFinished] action:{actionNote} Finish, url={SyncStringUtils.GetHideString(webView.Url)}");
-                    action.Invoke( (byte)0, null);
+                    action.Invoke( 0, null);
                 }
                 catch (Exception e)
                 {
                     Debug.Log($"[TellemexUserLoginCanvasWebViewMenuControllerImpl::WaitWebPageFinished] action:{actionNote} Fail, url={SyncStringUtils.GetHideString(webView.Url)}, e:{e}");
-                    action.Invoke( (byte)2, e.ToString());
+                    action.Invoke( 2, e.ToString());
                 }
             }
             else
             {
                 Debug.Log($"[TellemexUserLoginCanvasWebViewMenuControllerImpl::WaitWebPageFinished] action:{actionNote}, Webview not found");
-                action.Invoke( (byte)1, "Webview not found");
+                action.Invoke( 1, "Webview not found");
             }
         }
 
@@ -181,7 +181,7 @@ namespace VRMeeting
             Debug.Log("[TellemexUserLoginCanvasWebViewMenuControllerImpl::InitCanvasWebView] ");
 
             canvasWebView = Vuplex.WebView.CanvasWebViewPrefab.Instantiate();
-            canvasWebView.transform.SetParent((RectTransform)VRMeeting2DMenuManager.instance.GetViewerCommonLoginAccountRootRectTrans());
+            canvasWebView.transform.SetParent(VRMeeting2DMenuManager.instance.GetViewerCommonLoginAccountRootRectTrans());
 
             CommonComponent.EventBus.TriggerEvent(new ViewerModeUpdateWebViewCanvasModeEvent(ViewerCommonLoginWebViewCanvasMode.LoginAccount, eLoginPageType.NotLoginPage));
             RectTransform canvasWebRectTransform = canvasWebView.transform as RectTransform;

@@ -206,8 +206,8 @@ namespace VRMeeting
         {
             float nowWidth = Screen.currentResolution.width;
             float nowHeight = Screen.currentResolution.height;
-            float smWidth = (float)Screen.currentResolution.width / defaultWidthRatio;
-            float smHeight = (float)Screen.currentResolution.height / defaultHeightRatio;
+            float smWidth = Screen.currentResolution.width / defaultWidthRatio;
+            float smHeight = Screen.currentResolution.height / defaultHeightRatio;
 
             if (smWidth > smHeight)
             {
@@ -787,7 +787,7 @@ namespace VRMeeting
 
         private ViewerModeUiOrientation CheckCurrentScreenOrientation()
         {
-            float widthHeightRatio = (float)Screen.width / (float)Screen.height;
+            float widthHeightRatio = Screen.width / (float)Screen.height;
             if (widthHeightRatio > 1.0f)
             {
                 return ViewerModeUiOrientation.Landscape;

@@ -677,7 +677,7 @@ namespace VRMeeting
             int gender = 0;
             if (avatarData.ModelData != null)
             {
-                gender = (int)avatarData.ModelData.CustomizationData.gender;
+                gender = avatarData.ModelData.CustomizationData.gender;
             }
 
             HumanBodyBones[] storeBoneArray = {

@@ -295,7 +295,7 @@ namespace VRMeeting
 
         public static void SetupAvatarTexture(Texture2D texture, Material material, int genderIdx, bool isDefaulAvatar)
         {
-            float textureAspectRatio = (float)texture.width / (float)texture.height;
+            float textureAspectRatio = texture.width / (float)texture.height;
 
             material.SetTexture("_TiledTex", texture);
             material.SetFloat("_RoiU", DefaultSnapshotHeadCenterUV);

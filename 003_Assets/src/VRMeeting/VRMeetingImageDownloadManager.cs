@@ -283,7 +283,7 @@ namespace VRMeeting
                     {
                         case ResizeLevel.Width_256:
                             texture.name = textureName;
-                            int newHeight_256 = (int)(256.0f / (float)texture.width * (float)texture.height);
+                            int newHeight_256 = (int)(256.0f / texture.width * texture.height);
                             Debug.Log($"[VRMeetingImageDownloadManager][GetTextureRequest] Texture resolution is big ({texture.width}x{texture.height}). Resize to 256x{newHeight_256}.");
                             Texture2D newTex_256 = ResizeTexture(texture, 256, newHeight_256, textureName);
                             Destroy(texture);
@@ -292,7 +292,7 @@ namespace VRMeeting
                             break;
                         case ResizeLevel.Width_512:
                             texture.name = textureName;
-                            int newHeight_512 = (int)(512.0f / (float)texture.width * (float)texture.height);
+                            int newHeight_512 = (int)(512.0f / texture.width * texture.height);
                             Debug.Log($"[VRMeetingImageDownloadManager][GetTextureRequest] Texture resolution is big ({texture.width}x{texture.height}). Resize to 512x{newHeight_512}.");
                             Texture2D newTex_512 = ResizeTexture(texture, 512, newHeight_512, textureName);
                             Destroy(texture);

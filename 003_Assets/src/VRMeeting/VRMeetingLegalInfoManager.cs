@@ -259,7 +259,7 @@ namespace VRMeeting
             webViewTransform = webview.transform;
             webViewController = webview.GetComponent<IWebViewController>();
             webViewActionsController = webViewController.GetWebView().GetComponent<WebViewActionsController>();
-            ((Component)webViewController).gameObject.SetActive(true);
+            webViewController.gameObject.SetActive(true);
         }
 
         public void InitWebView()

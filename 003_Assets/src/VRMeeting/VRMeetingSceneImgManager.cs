@@ -19,7 +19,7 @@ namespace VRMeeting
         {
             foreach (KeyValuePair<string, Texture2D> pair in this.previewTextures)
             {
-                UnityEngine.Object.DestroyImmediate((UnityEngine.Object) pair.Value);
+                UnityEngine.Object.DestroyImmediate(pair.Value);
             }
             this.previewTextures.Clear();
         }

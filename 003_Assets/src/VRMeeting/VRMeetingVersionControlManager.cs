@@ -837,7 +837,7 @@ namespace VRMeeting
                             null);
                     }
 
-                    updateProgress = (float)app.DownloadedSize / (float)app.FileSize;
+                    updateProgress = app.DownloadedSize / (float)app.FileSize;
 
                     if (versionConfirmDialogue != null)
                     {

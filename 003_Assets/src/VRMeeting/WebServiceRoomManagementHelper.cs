@@ -1456,7 +1456,7 @@ namespace VRMeeting
 					sbResult.szMsg = "Success";
 					sbResult.nResultCode = 1;
 					Debug.LogFormat( "{0} Is invited room: {1}", szFunc, bIsInvited );
-					sbResult.SetResultObj( (object)bIsInvited );
+					sbResult.SetResultObj( bIsInvited );
 				}
 				else
 				{
@@ -1466,7 +1466,7 @@ namespace VRMeeting
 					sbResult.szMsg = szAPIRetMsg;
 
 					// no result return
-					sbResult.SetResultObj( (object)false );
+					sbResult.SetResultObj( false );
 				}
 
 

@@ -73,28 +73,28 @@ namespace VerseHomeUI
                 this.SetCorrespondingPictureOrVideo();
             }
             CommonComponent.EventBus.StartListeningEvent<VRMeeting.Events.PDS.PDSSettingsChangedEvent>(new CommonComponent.Callback<VRMeeting.Events.PDS.PDSSettingsChangedEvent>(this.OnPDSSettingsChanged));
-            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.MenuFocusEvent>(new VRMeeting.Events.UI.MenuFocusEvent(((UnityEngine.Object)this.gameObject).name));
-            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.OverlayMenuFocusEvent>(new VRMeeting.Events.UI.OverlayMenuFocusEvent(((UnityEngine.Object)this.gameObject).name));
+            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.MenuFocusEvent>(new VRMeeting.Events.UI.MenuFocusEvent(this.gameObject.name));
+            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.OverlayMenuFocusEvent>(new VRMeeting.Events.UI.OverlayMenuFocusEvent(this.gameObject.name));
         }
         private void OnDisable()
         {
-            if ((UnityEngine.Object)this.videoController != (UnityEngine.Object)null)
+            if (this.videoController != null)
             {
                 this.videoController.Stop();
-                ((UnityEngine.Component)this.videoController).gameObject.SetActive(false);
+                this.videoController.gameObject.SetActive(false);
             }
-            if ((UnityEngine.Object)this.videoHandTracking != (UnityEngine.Object)null)
+            if (this.videoHandTracking != null)
             {
                 this.videoHandTracking.Stop();
-                ((UnityEngine.Component)this.videoHandTracking).gameObject.SetActive(false);
+                this.videoHandTracking.gameObject.SetActive(false);
             }
-            if ((UnityEngine.Object)this.handAnimatorObject != (UnityEngine.Object)null)
+            if (this.handAnimatorObject != null)
             {
                 this.handAnimatorObject.SetActive(false);
             }
             CommonComponent.EventBus.StopListeningEvent<VRMeeting.Events.PDS.PDSSettingsChangedEvent>(new CommonComponent.Callback<VRMeeting.Events.PDS.PDSSettingsChangedEvent>(this.OnPDSSettingsChanged));
-            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.MenuLeaveFocusEvent>(new VRMeeting.Events.UI.MenuLeaveFocusEvent(((UnityEngine.Object)this.gameObject).name));
-            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.OverlayMenuLeaveFocusEvent>(new VRMeeting.Events.UI.OverlayMenuLeaveFocusEvent(((UnityEngine.Object)this.gameObject).name));
+            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.MenuLeaveFocusEvent>(new VRMeeting.Events.UI.MenuLeaveFocusEvent(this.gameObject.name));
+            CommonComponent.EventBus.TriggerEvent<VRMeeting.Events.UI.OverlayMenuLeaveFocusEvent>(new VRMeeting.Events.UI.OverlayMenuLeaveFocusEvent(this.gameObject.name));
         }
         private void Update()
         {
@@ -103,10 +103,10 @@ namespace VerseHomeUI
                 return;
             }
             Vector2 vector2_1 = new Vector2(VRSystem.instance.HmdManager.CameraHeadObj.transform.position.x, VRSystem.instance.HmdManager.CameraHeadObj.transform.position.z);
-            Vector2 vector2_2 = new Vector2(((Component)this).transform.position.x, ((Component)this).transform.position.z);
+            Vector2 vector2_2 = new Vector2(this.transform.position.x, this.transform.position.z);
             Vector2 rhs = vector2_1 - vector2_2;
             float num = Vector2.Angle(new Vector2(VRSystem.instance.HmdManager.CameraHeadObj.transform.forward.x, VRSystem.instance.HmdManager.CameraHeadObj.transform.forward.z), rhs);
-            if (!this.bLerp && (double)num < 180.0 - (double)this.fovAngle)
+            if (!this.bLerp && (double)num < 180.0 - this.fovAngle)
             {
                 this.tempDir = (Vector3)rhs;
                 this.bLerp = true;
@@ -114,18 +114,18 @@ namespace VerseHomeUI
             if (this.bLerp)
             {
                 Vector3 targetPos = this.GetTargetPos(false);
-                ((Component)this).transform.position = Vector3.Lerp(((Component)this).transform.position, targetPos, this.speed);
-                ((Component)this).transform.LookAt(VRSystem.instance.HmdManager.CameraHeadObj.transform);
-                ((Component)this).transform.localEulerAngles = new Vector3(0.0f, 180f + ((Component)this).transform.localEulerAngles.y, 0.0f);
-                if ((double)Vector3.Distance(((Component)this).transform.position, targetPos) < 0.00999999977648258)
+                this.transform.position = Vector3.Lerp(this.transform.position, targetPos, this.speed);
+                this.transform.LookAt(VRSystem.instance.HmdManager.CameraHeadObj.transform);
+                this.transform.localEulerAngles = new Vector3(0.0f, 180f + this.transform.localEulerAngles.y, 0.0f);
+                if ((double)Vector3.Distance(this.transform.position, targetPos) < 0.00999999977648258)
                 {
-                    ((Component)this).transform.position = this.GetTargetPos(false);
+                    this.transform.position = this.GetTargetPos(false);
                     this.bLerp = false;
                 }
             }
-            if ((double)((Component)this).transform.eulerAngles.x == 0.0 && (double)((Component)this).transform.eulerAngles.z == 0.0)
+            if (this.transform.eulerAngles.x == 0.0 && this.transform.eulerAngles.z == 0.0)
                 return;
-            ((Component)this).transform.eulerAngles = new Vector3(0.0f, ((Component)this).transform.eulerAngles.y, 0.0f);
+            this.transform.eulerAngles = new Vector3(0.0f, this.transform.eulerAngles.y, 0.0f);
         }
         private void OnPDSSettingsChanged(VRMeeting.Events.PDS.PDSSettingsChangedEvent theEvent)
         {
@@ -139,17 +139,17 @@ namespace VerseHomeUI
             this.SetCorrespondingContent();
             if (!string.IsNullOrEmpty(this.skipKey))
             {
-                ((TMP_Text)this.textSkip).text = LanguageManager.Instance.GetTextValue(this.skipKey);
+                this.textSkip.text = LanguageManager.Instance.GetTextValue(this.skipKey);
             }
             if (string.IsNullOrEmpty(this.nextKey))
                 return;
-            ((TMP_Text)this.textNext).text = LanguageManager.Instance.GetTextValue(this.nextKey);
+            this.textNext.text = LanguageManager.Instance.GetTextValue(this.nextKey);
         }
         private void SetTextKeystring(TextMeshProUGUI theText, string sKey)
         {
             if (string.IsNullOrEmpty(sKey))
                 return;
-            ((TMP_Text)theText).text = LanguageManager.Instance.GetTextValue(sKey);
+            theText.text = LanguageManager.Instance.GetTextValue(sKey);
         }
         private void SetCorrespondingContent()
         {
@@ -186,28 +186,28 @@ namespace VerseHomeUI
         {
             if (TutorialFundation.IsStartHandTrackingTutorial)
             {
-                UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: hand tracking tutorial");
-                if ((UnityEngine.Object)this.handAnimatorObject != (UnityEngine.Object)null)
+                UnityEngine.Debug.Log("[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: hand tracking tutorial");
+                if (this.handAnimatorObject != null)
                 {
-                    UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: play hand animator");
+                    UnityEngine.Debug.Log("[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: play hand animator");
                     this.handAnimatorObject.SetActive(true);
                 }
-                if ((UnityEngine.Object)this.videoHandTracking != (UnityEngine.Object)null)
+                if (this.videoHandTracking != null)
                 {
-                    UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: play hand tracking video");
-                    ((UnityEngine.Component)this.videoHandTracking).gameObject.SetActive(true);
+                    UnityEngine.Debug.Log("[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: play hand tracking video");
+                    this.videoHandTracking.gameObject.SetActive(true);
                     this.videoHandTracking.Play();
                     return;
                 }
             }
             if (VRSystem.instance.CurrentHeadSetDevice == VRHeadSetDevice.Eyra || VRSystem.instance.CurrentHeadSetDevice == VRHeadSetDevice.Sunrise || VRSystem.instance.CurrentHeadSetDevice == VRHeadSetDevice.Sunrise15)
             {
-                UnityEngine.Debug.Log((object)("[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: " + VRSystem.instance.CurrentHeadSetDevice.ToString()));
-                if ((UnityEngine.Object)this.videoController != (UnityEngine.Object)null)
+                UnityEngine.Debug.Log("[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: " + VRSystem.instance.CurrentHeadSetDevice.ToString());
+                if (this.videoController != null)
                 {
-                    UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: Play vodie");
+                    UnityEngine.Debug.Log("[TutorialViverseHomePanelController]:[SetCorrespondingPictureOrVideo]: Play vodie");
                     this.DisableAllPictures();
-                    ((UnityEngine.Component)this.videoController).gameObject.SetActive(true);
+                    this.videoController.gameObject.SetActive(true);
                     this.videoController.Play();
                     return;
                 }
@@ -241,69 +241,69 @@ namespace VerseHomeUI
         }
         private void DisableAllPictures()
         {
-            if ((UnityEngine.Object)this.handTrackingPicObj != (UnityEngine.Object)null)
+            if (this.handTrackingPicObj != null)
                 this.handTrackingPicObj.SetActive(false);
-            if ((UnityEngine.Object)this.viveControllerPicObj != (UnityEngine.Object)null)
+            if (this.viveControllerPicObj != null)
                 this.viveControllerPicObj.SetActive(false);
-            if ((UnityEngine.Object)this.focusControllerPicObj != (UnityEngine.Object)null)
+            if (this.focusControllerPicObj != null)
                 this.focusControllerPicObj.SetActive(false);
-            if ((UnityEngine.Object)this.joystickControllerPicObj != (UnityEngine.Object)null)
+            if (this.joystickControllerPicObj != null)
                 this.joystickControllerPicObj.SetActive(false);
-            if ((UnityEngine.Object)this.finchControllerPicObj != (UnityEngine.Object)null)
+            if (this.finchControllerPicObj != null)
                 this.finchControllerPicObj.SetActive(false);
-            if ((UnityEngine.Object)this.pacControllerPicObj != (UnityEngine.Object)null)
+            if (this.pacControllerPicObj != null)
                 this.pacControllerPicObj.SetActive(false);
-            if (!((UnityEngine.Object)this.oculusQuestControllerPicObj != (UnityEngine.Object)null))
+            if (!(this.oculusQuestControllerPicObj != null))
                 return;
             this.oculusQuestControllerPicObj.SetActive(false);
         }
         private void ShowViveControllerPic()
         {
             this.DisableAllPictures();
-            if (!((UnityEngine.Object)this.viveControllerPicObj != (UnityEngine.Object)null))
+            if (!(this.viveControllerPicObj != null))
                 return;
             this.viveControllerPicObj.SetActive(true);
-            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowViveControllerPic");
+            UnityEngine.Debug.Log("[TutorialViverseHomePanelController]::ShowViveControllerPic");
         }
         private void ShowFocusControllerPic()
         {
             this.DisableAllPictures();
-            if (!((UnityEngine.Object)this.focusControllerPicObj != (UnityEngine.Object)null))
+            if (!(this.focusControllerPicObj != null))
                 return;
             this.focusControllerPicObj.SetActive(true);
-            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowFocusControllerPic");
+            UnityEngine.Debug.Log("[TutorialViverseHomePanelController]::ShowFocusControllerPic");
         }
         private void ShowJoystickControllerPic()
         {
             this.DisableAllPictures();
-            if (!((UnityEngine.Object)this.joystickControllerPicObj != (UnityEngine.Object)null))
+            if (!(this.joystickControllerPicObj != null))
                 return;
             this.joystickControllerPicObj.SetActive(true);
-            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowJoystickControllerPic");
+            UnityEngine.Debug.Log("[TutorialViverseHomePanelController]::ShowJoystickControllerPic");
         }
         private void ShowFinchControllerPic()
         {
             this.DisableAllPictures();
-            if (!((UnityEngine.Object)this.finchControllerPicObj != (UnityEngine.Object)null))
+            if (!(this.finchControllerPicObj != null))
                 return;
             this.finchControllerPicObj.SetActive(true);
-            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowFinchControllerPic");
+            UnityEngine.Debug.Log("[TutorialViverseHomePanelController]::ShowFinchControllerPic");
         }
         private void ShowPacControllerPic()
         {
             this.DisableAllPictures();
-            if (!((UnityEngine.Object)this.pacControllerPicObj != (UnityEngine.Object)null))
+            if (!(this.pacControllerPicObj != null))
                 return;
             this.pacControllerPicObj.SetActive(true);
-            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowPacControllerPic");
+            UnityEngine.Debug.Log("[TutorialViverseHomePanelController]::ShowPacControllerPic");
         }
         private void ShowOculusQuestControllerPic()
         {
             this.DisableAllPictures();
-            if (!((UnityEngine.Object)this.oculusQuestControllerPicObj != (UnityEngine.Object)null))
+            if (!(this.oculusQuestControllerPicObj != null))
                 return;
             this.oculusQuestControllerPicObj.SetActive(true);
-            UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]::ShowOculusQuestControllerPic");
+            UnityEngine.Debug.Log("[TutorialViverseHomePanelController]::ShowOculusQuestControllerPic");
         }
 
         private Vector3 GetTargetPos(bool initPos)
@@ -316,18 +316,18 @@ namespace VerseHomeUI
             {
                 position.y = VRSystem.instance.HmdManager.CameraHeadObj.transform.position.y + this.offsetY;
                 TutorialFundation.tutorualPanelHeight = position.y;
-                UnityEngine.Debug.Log((object)("[TutorialViverseHomePanelController]:[GetTargetPos]: initPos: Y: " + position.y.ToString()));
+                UnityEngine.Debug.Log("[TutorialViverseHomePanelController]:[GetTargetPos]: initPos: Y: " + position.y.ToString());
             }
             else
                 position.y = TutorialFundation.tutorualPanelHeight;
             Vector3 position1 = VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
-            position1.y = ((Component)this).transform.position.y;
-            this.orginalDir = ((Component)this).transform.position - position1;
+            position1.y = this.transform.position.y;
+            this.orginalDir = this.transform.position - position1;
             return position;
         }
         public void MoveInFrontOfPlayerWithRotation(Transform preUI)
         {
-            if ((UnityEngine.Object)this.uiRoot != (UnityEngine.Object)null)
+            if (this.uiRoot != null)
                 this.uiRoot.SetActive(false);
             this.StartCoroutine(this.MoveSetting(preUI));
         }
@@ -336,22 +336,22 @@ namespace VerseHomeUI
             TutorialViverseHomePanelController sourceHolder = this;
             while (TutorialFundation.IsPlayerInDressingRoom || TutorialFundation.IsPlayerTeleportingReset)
                 yield return null;
-            yield return (object)new WaitForSeconds(0.25f);
-            if ((UnityEngine.Object)preUI == (UnityEngine.Object)null)
+            yield return new WaitForSeconds(0.25f);
+            if (preUI == null)
             {
-                ((Component)sourceHolder).transform.position = sourceHolder.GetTargetPos(true);
-                UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[MoveInFrontOfPlayerWithRotation]: Init UI position");
+                sourceHolder.transform.position = sourceHolder.GetTargetPos(true);
+                UnityEngine.Debug.Log("[TutorialViverseHomePanelController]:[MoveInFrontOfPlayerWithRotation]: Init UI position");
             }
             else
             {
-                ((Component)sourceHolder).transform.position = preUI.position;
-                ((Component)sourceHolder).transform.rotation = preUI.rotation;
-                UnityEngine.Debug.Log((object)"[TutorialViverseHomePanelController]:[MoveInFrontOfPlayerWithRotation]: By Pre UI position");
+                sourceHolder.transform.position = preUI.position;
+                sourceHolder.transform.rotation = preUI.rotation;
+                UnityEngine.Debug.Log("[TutorialViverseHomePanelController]:[MoveInFrontOfPlayerWithRotation]: By Pre UI position");
             }
-            UnityEngine.Debug.Log((object)("[TutorialViverseHomePanelController]:[MoveInFrontOfPlayerWithRotation]: UI position: " + ((Component)sourceHolder).transform.position.x.ToString() + " " + ((Component)sourceHolder).transform.position.y.ToString() + " " + ((Component)sourceHolder).transform.position.z.ToString()));
-                ((Component)sourceHolder).transform.LookAt(VRSystem.instance.HmdManager.CameraHeadObj.transform);
-            ((Component)sourceHolder).transform.localEulerAngles = new Vector3(0.0f, 180f + ((Component)sourceHolder).transform.localEulerAngles.y, 0.0f);
-            if ((UnityEngine.Object)sourceHolder.uiRoot != (UnityEngine.Object)null)
+            UnityEngine.Debug.Log("[TutorialViverseHomePanelController]:[MoveInFrontOfPlayerWithRotation]: UI position: " + sourceHolder.transform.position.x.ToString() + " " + sourceHolder.transform.position.y.ToString() + " " + sourceHolder.transform.position.z.ToString());
+                sourceHolder.transform.LookAt(VRSystem.instance.HmdManager.CameraHeadObj.transform);
+            sourceHolder.transform.localEulerAngles = new Vector3(0.0f, 180f + sourceHolder.transform.localEulerAngles.y, 0.0f);
+            if (sourceHolder.uiRoot != null)
                 sourceHolder.uiRoot.SetActive(true);
             sourceHolder.orginalDirPre = sourceHolder.orginalDir;
             sourceHolder.moveWithPlayer = true;

@@ -81,7 +81,7 @@ namespace CommonComponent.BI
             lock (dataLock)
             {
                 Dictionary<string, string> data;
-                if (openLogs.TryGetValue((long)inLog, out data))
+                if (openLogs.TryGetValue(inLog, out data))
                 {
                     data[inKey] = inValue ?? string.Empty;
                 }
@@ -98,13 +98,13 @@ namespace CommonComponent.BI
             lock (dataLock)
             {
                 Dictionary<string, string> data;
-                if (!openLogs.TryGetValue((long)inLog, out data))
+                if (!openLogs.TryGetValue(inLog, out data))
                 {
                     Debug.LogWarning("[BIManager][SendAndFree] Unknown log: " + inLog);
                     return;
                 }
 
-                openLogs.Remove((long)inLog);
+                openLogs.Remove(inLog);
                 data["app_id"] = appId ?? string.Empty;
                 sendQueue.Add(JsonConvert.SerializeObject(data));
                 needFlush = sendQueue.Count >= flushQueueSize;

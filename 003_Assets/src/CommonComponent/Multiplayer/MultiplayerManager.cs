@@ -1038,7 +1038,7 @@ namespace CommonComponent.Multiplayer
 			connectionStatus = ConnectionStatus.JoiningLobby;
 
 			GameOptions gameOptions = new GameOptions(lobbyName, localPlayerInfo.playerId, localPlayerInfo.playerName, false, 0, 0);
-			SearchOptions searchOptions = new SearchOptions(0, 0, 0, (int)1, 0, searchGap, searchTimes);
+			SearchOptions searchOptions = new SearchOptions(0, 0, 0, 1, 0, searchGap, searchTimes);
 
 			// Adds player id attributes
 			SetLocalPlayerInfo();
@@ -1061,7 +1061,7 @@ namespace CommonComponent.Multiplayer
 			connectionStatus = ConnectionStatus.JoiningRoom;
 
 			GameOptions gameOptions = new GameOptions(matchInfo.matchName, localPlayerInfo.playerId, localPlayerInfo.playerName, false, matchInfo.maxPlayerNum, 0);
-			SearchOptions searchOptions = new SearchOptions(0, (int)matchInfo.matchType, 0, (int)1, 0, searchGap, searchTimes);
+			SearchOptions searchOptions = new SearchOptions(0, (int)matchInfo.matchType, 0, 1, 0, searchGap, searchTimes);
 
 			// Adds player id attributes
 			SetLocalPlayerInfo();

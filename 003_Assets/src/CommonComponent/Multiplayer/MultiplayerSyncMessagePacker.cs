@@ -64,7 +64,7 @@ namespace CommonComponent.Multiplayer
 
                 /// 呼叫 SetBasePackVersion修改，或 derived class 在此函數中呼叫修改
                 m_bwPacker.Write((byte)eSyncPacketKey.PacketBegin);
-                m_bwPacker.Write((byte)m_PackVersion);
+                m_bwPacker.Write(m_PackVersion);
 
                 if(null != packOption)
                 {                    
@@ -194,7 +194,7 @@ namespace CommonComponent.Multiplayer
             {
                 bwPacker.Write((byte)eSyncPacketKey.CustomValueBegin);
                 // save key
-                bwPacker.Write((byte)szKey);
+                bwPacker.Write(szKey);
                 int count = btArray.Length;
                 bwPacker.Write(count);// Save value length 
                 bwPacker.Write(btArray);// Save value 

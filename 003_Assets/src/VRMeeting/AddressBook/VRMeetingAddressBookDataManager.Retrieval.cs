@@ -165,7 +165,7 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
                 var tmpIriList = new List<string>();
                 foreach (var sentFriendRequest in sentFriendRequestList)
                 {
-                    oldIriList.Add(((IIri)sentFriendRequest).Iri);
+                    oldIriList.Add(sentFriendRequest.Iri);
                 }
                 foreach (var r in tmpSentFriendRequestList)
                 {
@@ -175,7 +175,7 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
                 List<string> addedIriList = tmpIriList.Except(oldIriList).ToList();
                 List<string> removedIriList = oldIriList.Except(tmpIriList).ToList();
 
-                var removedCount = sentFriendRequestList.RemoveAll(a => ((IIri)a).Iri != null);
+                var removedCount = sentFriendRequestList.RemoveAll(a => a.Iri != null);
 
                 sentFriendRequestList = new List<IUserRelationship>(tmpSentFriendRequestList);
 
@@ -237,7 +237,7 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
                 var tmpIriList = new List<string>();
                 foreach (var receivedFriendRequest in receivedFriendRequestList)
                 {
-                    oldIriList.Add(((IIri)receivedFriendRequest).Iri);
+                    oldIriList.Add(receivedFriendRequest.Iri);
                 }
                 foreach (var r in tmpReceivedFriendRequestList)
                 {
@@ -247,7 +247,7 @@ public partial class VRMeetingAddressBookDataManager : MonoBehaviour, IFriendLis
                 List<string> addedIriList = tmpIriList.Except(oldIriList).ToList();
                 List<string> removedIriList = oldIriList.Except(tmpIriList).ToList();
 
-                var removedCount = receivedFriendRequestList.RemoveAll(a => ((IIri) a).Iri != null);
+                var removedCount = receivedFriendRequestList.RemoveAll(a => a.Iri != null);
 
                 receivedFriendRequestList = new List<IUserRelationship>(tmpReceivedFriendRequestList);
 

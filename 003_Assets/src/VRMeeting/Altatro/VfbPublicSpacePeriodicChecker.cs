@@ -100,11 +100,11 @@ namespace VRMeeting.Altatro
 
                     isCheckedSpaceMember = true;
 
-                }, (VfbOmcFailedCallback)((ErrorResponse inErr) =>
+                }, (ErrorResponse inErr) =>
                 {
                     Debug.LogError($"[VfbPublicSpacePeriodicChecker][CheckUserIsSpaceOrBuildingMember] GetSpaceInfo failed, err : {inErr.Msg}");
 
-                }), true);
+                }, true);
 
             // check if user is building owner
             CommonComponent.ManagerComponent<VRMeetingVFBOMCManager>.Instance.GetBuildingInfo(VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token,
@@ -124,10 +124,10 @@ namespace VRMeeting.Altatro
                    }
 
                    isCheckedBuildingMember = true;
-               }, (VfbOmcFailedCallback)((ErrorResponse inErr) =>
+               }, (ErrorResponse inErr) =>
                {
                    Debug.LogError($"[VfbPublicSpacePeriodicChecker][CheckUserIsSpaceOrBuildingMember] GetBuildingInfo failed, err : {inErr.Msg}");
-               }), true);
+               }, true);
         }
 
         private void CheckPublicSpacesPeriodically()

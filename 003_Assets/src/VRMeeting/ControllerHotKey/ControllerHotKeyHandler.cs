@@ -526,7 +526,7 @@ namespace VRMeeting.ControllerHotKey
                                 singleCommandGroup.RightHandPreviousCommandGroup = touchPadCommandGroup;
                             
                             touchPadCommandGroup.Reset();
-                            touchPadCommandGroup = singleCommandGroup as TouchPadCommandGroup;
+                            touchPadCommandGroup = singleCommandGroup;
                         }
                         break;
                     case TouchPadDivision.UpDown:
@@ -545,7 +545,7 @@ namespace VRMeeting.ControllerHotKey
                                 vertical2WayCommandGroup.RightHandPreviousCommandGroup = touchPadCommandGroup;
 
                             touchPadCommandGroup.Reset();
-                            touchPadCommandGroup = vertical2WayCommandGroup as TouchPadCommandGroup;
+                            touchPadCommandGroup = vertical2WayCommandGroup;
                         }
                         break;
                     case TouchPadDivision.LeftRight:
@@ -565,7 +565,7 @@ namespace VRMeeting.ControllerHotKey
 
 
                             touchPadCommandGroup.Reset();
-                            touchPadCommandGroup = horizontal2WayCommandGroup as TouchPadCommandGroup;
+                            touchPadCommandGroup = horizontal2WayCommandGroup;
                         }
                         break;
                     case TouchPadDivision.UpDownLeftRight:
@@ -588,7 +588,7 @@ namespace VRMeeting.ControllerHotKey
                                 quadrant4WayCommandGroup.RightHandPreviousCommandGroup = touchPadCommandGroup;
 
                             touchPadCommandGroup.Reset();
-                            touchPadCommandGroup = quadrant4WayCommandGroup as TouchPadCommandGroup;
+                            touchPadCommandGroup = quadrant4WayCommandGroup;
                         }
                         break;
                 }

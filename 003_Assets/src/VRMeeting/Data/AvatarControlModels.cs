@@ -131,7 +131,7 @@ namespace VRMeeting.Data
                             boolIsEnd = true;
                             break;
                         case ShapeType.Eye:
-                            iCount = (int)m_bwReader.ReadByte();
+                            iCount = m_bwReader.ReadByte();
                             if (iCount > 0)
                             {
                                 eyeWeightings = new Dictionary<ViveSR.anipal.Eye.EyeShape_v2, float>();
@@ -142,7 +142,7 @@ namespace VRMeeting.Data
                             }
                             break;
                         case ShapeType.Lip:
-                            iCount = (int)m_bwReader.ReadByte();
+                            iCount = m_bwReader.ReadByte();
                             if (iCount > 0)
                             {
                                 lipWeightings = new Dictionary<ViveSR.anipal.Lip.LipShape_v2, float>();
@@ -444,7 +444,7 @@ namespace VRMeeting.Data
                 ReadVector3(binaryReader, ref handRayPosition);
                 ReadQuaternion(binaryReader, ref handRayRotation);
 
-                int iLen = (int)binaryReader.ReadByte();
+                int iLen = binaryReader.ReadByte();
                 fingerLocalRotations = new Quaternion[iLen];
 
                 for (int iIndex = 0; iIndex < iLen; iIndex++)

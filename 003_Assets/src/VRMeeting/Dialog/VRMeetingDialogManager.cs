@@ -462,7 +462,7 @@ namespace VRMeeting.Dialog
             {
                 DestroyViverseHomeDialogue(ref controller);
 
-                GameObject dialogue = Object.Instantiate(viverseHomeDialoguePrefab) as GameObject;
+                GameObject dialogue = Object.Instantiate(viverseHomeDialoguePrefab);
                 ViverseHomeDialog comp = dialogue.GetComponent<ViverseHomeDialog>();
                 if (string.IsNullOrEmpty(dialogueID) == false)
                 {
@@ -809,7 +809,7 @@ namespace VRMeeting.Dialog
                     new Vector3(0, 1.6f, 2.0f);
 
                 GameObject goDialog =
-                    Object.Instantiate(dialogPrefab, initPos, Quaternion.Euler(0, 180, 0)) as GameObject;
+                    Object.Instantiate(dialogPrefab, initPos, Quaternion.Euler(0, 180, 0));
                 dialogMenuControllers[dialogType] = goDialog.GetComponent<CommonConfirmMessageMenuController>();
                 dialogMenuControllers[dialogType].transform.LookAt(
                     VRMeetingFrontMenuManager.instance.GetCurrentInFrontOfPlayerLookAtPosition(
@@ -933,7 +933,7 @@ namespace VRMeeting.Dialog
                     VRMeetingFrontMenuManager.instance.GetCurrentInFrontOfPlayerPosition(2.5f) :
                     new Vector3(0, 1.6f, 2.0f);
 
-                GameObject goDialog = Object.Instantiate(dialogPrefab, initPos, Quaternion.Euler(0, 180, 0)) as GameObject;
+                GameObject goDialog = Object.Instantiate(dialogPrefab, initPos, Quaternion.Euler(0, 180, 0));
 
                 //判斷生成之物件是否有對應的MonoBehaviour可被使用
                 viverseDialogControllers[dialogType] = goDialog.GetComponent<ViverseHomeDialog>();
@@ -1096,7 +1096,7 @@ namespace VRMeeting.Dialog
                     return null;
             }
 
-            GameObject goDialog = Object.Instantiate(dialogPrefab) as GameObject;
+            GameObject goDialog = Object.Instantiate(dialogPrefab);
             goDialog.GetComponent<CameraRigTracker>().enabled = false; //關閉前方飄浮功能，不跟丟訊息盒。
             var dialogController = goDialog.GetComponent<CommonConfirmMessageMenuController>();
             dialogController.SetDialogId(dialogId);

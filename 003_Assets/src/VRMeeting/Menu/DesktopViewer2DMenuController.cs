@@ -276,7 +276,7 @@ namespace VRMeeting.Menu
             if (prefabToSpawn == null || commonViewerAgendaSpawnRoot == null)
                 return;
 
-            GameObject go = (GameObject)GameObject.Instantiate(prefabToSpawn, commonViewerAgendaSpawnRoot.transform);
+            GameObject go = GameObject.Instantiate(prefabToSpawn, commonViewerAgendaSpawnRoot.transform);
             commonViewerAgendaController = go.GetComponent<ViewerCommonAgendaController>();
 
             commonViewerAgendaController.SetCanvasRenderCamera(UICamera);
@@ -315,7 +315,7 @@ namespace VRMeeting.Menu
             if (prefabToSpawn == null || commonViewerSettingsSpawnRoot == null)
                 return;
 
-            GameObject go = (GameObject)GameObject.Instantiate(prefabToSpawn, commonViewerSettingsSpawnRoot.transform);
+            GameObject go = GameObject.Instantiate(prefabToSpawn, commonViewerSettingsSpawnRoot.transform);
             commonViewerSettingsController = go.GetComponent<ViewerCommonSettingsController>();
 
             commonViewerSettingsController.SetCanvasRenderCamera(UICamera);
@@ -352,7 +352,7 @@ namespace VRMeeting.Menu
             if (prefabToSpawn == null || commonViewerSendLogSpawnRoot == null)
                 return;
 
-            GameObject go = (GameObject)GameObject.Instantiate(prefabToSpawn, commonViewerSendLogSpawnRoot.transform);
+            GameObject go = GameObject.Instantiate(prefabToSpawn, commonViewerSendLogSpawnRoot.transform);
             commonViewerSendLogController = go.GetComponent<ViewerCommonSendLogController>();
 
             commonViewerSendLogController.SetCanvasRenderCamera(UICamera);
@@ -388,7 +388,7 @@ namespace VRMeeting.Menu
             if (prefabToSpawn == null || commonViewerAvatarSelectSpawnRoot == null)
                 return;
 
-            GameObject go = (GameObject)GameObject.Instantiate(prefabToSpawn, commonViewerAvatarSelectSpawnRoot.transform);
+            GameObject go = GameObject.Instantiate(prefabToSpawn, commonViewerAvatarSelectSpawnRoot.transform);
             commonViewerAvatarSelectController = go.GetComponent<ViewerCommonAvatarSelectController>();
 
             commonViewerAvatarSelectController.SetCanvasRenderCamera(UICamera);
@@ -413,7 +413,7 @@ namespace VRMeeting.Menu
             if (prefabToSpawn == null || commonViewerSceneAssetDownloadSpawnRoot == null)
                 return;
 
-            GameObject go = (GameObject)GameObject.Instantiate(prefabToSpawn, commonViewerSceneAssetDownloadSpawnRoot.transform);
+            GameObject go = GameObject.Instantiate(prefabToSpawn, commonViewerSceneAssetDownloadSpawnRoot.transform);
             commonViewerSceneAssetDownloadController = go.GetComponent<ViewerCommonSceneAssetDownloadController>();
 
             commonViewerSceneAssetDownloadController.SetCanvasRenderCamera(UICamera);

@@ -156,7 +156,7 @@ namespace VRMeeting.Menu
                     playEvent.senderPlayerId,
                     playEvent.fileId,
                     string.Empty,
-                    (GameObject)null,
+                    null,
                     playEvent.blobInfoData,
                     Vector3.up,
                     playEvent.lastWriteTimeStamp,

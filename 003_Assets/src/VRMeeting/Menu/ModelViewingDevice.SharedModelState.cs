@@ -311,7 +311,7 @@ namespace VRMeeting.Menu
                 // 若 modelLoadingBoardMenu 不存在，則生出來
                 if (modelLoadingBoardMenuObj == null)
                 {
-                    modelLoadingBoardMenuObj = Instantiate(VRMeetingPrefabManager.instance.MenuPrefabsCategory.modelLoadingMenuPrefab) as GameObject;
+                    modelLoadingBoardMenuObj = Instantiate(VRMeetingPrefabManager.instance.MenuPrefabsCategory.modelLoadingMenuPrefab);
                     modelLoadingBoardMenuObj.SetActive(false);
                 }
 

@@ -657,7 +657,7 @@ namespace VRMeeting.Minimap
 							this.totalUserInfoRoot.SetActive( !this.disabledMask.activeSelf );
 						}
 						this.currentUserCountText.text = this.currentCcu.ToString();
-						if ( this.maxCcu > 0 && ( float ) this.currentCcu / ( float ) this.maxCcu >= 0.85f )
+						if ( this.maxCcu > 0 && this.currentCcu / ( float ) this.maxCcu >= 0.85f )
 						{
 							this.ccuHintObject.SetActive( true );
 							var color = new Color( 1, 0.52156866f, 0.34509806f );
@@ -695,7 +695,7 @@ namespace VRMeeting.Minimap
 							this.totalUserInfoRoot.SetActive( !this.disabledMask.activeSelf );
 						}
 						this.currentUserCountText.text = this.currentCcu.ToString();
-						if ( this.maxCcu > 0 && ( float ) this.currentCcu / ( float ) this.maxCcu >= 0.85f )
+						if ( this.maxCcu > 0 && this.currentCcu / ( float ) this.maxCcu >= 0.85f )
 						{
 							this.ccuHintObject.SetActive( true );
 							var color = new Color( 1, 0.52156866f, 0.34509806f );

@@ -235,7 +235,7 @@ namespace VRMeeting.Minimap
                 Debug.LogError("[MinimapJoinInputDialog::OnCheckJoinSessionComplete] Session not started, cur time : " + TimeUtility.GetCurTimeStamp()+", session start time : "+ JObj.sessionStartTime+", session end time : "+ JObj.sessionEndTime);
                 
                 string text = SmartLocalization.LanguageManager.Instance.GetTextValue("STRING_Notification_SessionNotStartedYet");
-                CommonComponent.EventBus.TriggerEvent(new CreateOmniCommonNotificationEvent(OmniCommonNotificationView.NotificationIcon.Notice, text, false, (System.Action)null, (User)null));
+                CommonComponent.EventBus.TriggerEvent(new CreateOmniCommonNotificationEvent(OmniCommonNotificationView.NotificationIcon.Notice, text, false, null, null));
                 
                 this.gameObject.SetActive(false);
                 return;

@@ -650,7 +650,7 @@ namespace VRMeeting.Minimap
                     {
                         this.totalUserInfoRoot.SetActive(!this.disabledMaskRoot.activeSelf);
                         this.currentUserCountText.text = this.currentCcu.ToString();
-                        if (this.maxCcu > 0 && ((float)this.currentCcu / (float)this.maxCcu) >= 0.85f)
+                        if (this.maxCcu > 0 && (this.currentCcu / (float)this.maxCcu) >= 0.85f)
                         {
                             this.ccuHintObject.SetActive(true);
                             Color ccuColor = new Color(1f, 0.52156862745098f, 0.34509803921569f); // #FF8459
@@ -685,7 +685,7 @@ namespace VRMeeting.Minimap
                         this.totalUserInfoRoot.SetActive(!this.disabledMaskRoot.activeSelf);
                         this.currentUserCountText.text = this.currentCcu.ToString();
 
-                        if (this.maxCcu > 0 && ((float)this.currentCcu / (float)this.maxCcu) >= 0.85f)
+                        if (this.maxCcu > 0 && (this.currentCcu / (float)this.maxCcu) >= 0.85f)
                         {
                             this.ccuHintObject.SetActive(true);
                             Color ccuColor = new Color(1f, 0.52156862745098f, 0.34509803921569f); // #FF8459
@@ -731,13 +731,13 @@ namespace VRMeeting.Minimap
 
                 // About time
                 string startTimeString;
-                DateTime utcTime = VRMeeting.TimeUtils.TimeUtility.GetDateTimeFromTimeStamp((long)startTime);
+                DateTime utcTime = VRMeeting.TimeUtils.TimeUtility.GetDateTimeFromTimeStamp(startTime);
 
                 utcTime = utcTime.ToLocalTime();
                 startTimeString = utcTime.ToString("yyyy/MM/dd HH:mm tt");
 
                 string endTimeString;
-                utcTime = VRMeeting.TimeUtils.TimeUtility.GetDateTimeFromTimeStamp((long)endTime);
+                utcTime = VRMeeting.TimeUtils.TimeUtility.GetDateTimeFromTimeStamp(endTime);
                 utcTime = utcTime.ToLocalTime();
                 endTimeString = utcTime.ToString("yyyy/MM/dd HH:mm tt");
 

@@ -131,7 +131,7 @@ namespace VRMeeting.NewLobby
             }
 
             selectedAvatarId = selectedId;
-            SelectAvatar((int)selectedAvatarId);
+            SelectAvatar(selectedAvatarId);
             newLobbyAvatarCreatorMenuView.ShowMask(true);
         }
 
@@ -303,7 +303,7 @@ namespace VRMeeting.NewLobby
 
         public void ResetAvatarData()
         {
-            ResetAvatar((int) selectedAvatarId);
+            ResetAvatar(selectedAvatarId);
             RefreshAvatarCategoryIcon(false);
         }
         
@@ -526,7 +526,7 @@ namespace VRMeeting.NewLobby
             LoadedAvatarIcon();
             
             SetupAvatarHead();
-            OnAvatarHeadSelected((int)selectedAvatarId);
+            OnAvatarHeadSelected(selectedAvatarId);
         }
 
         void SetSelectDefaultAvatar(VRAvatarData currentAvatarData)
@@ -550,7 +550,7 @@ namespace VRMeeting.NewLobby
             LoadedAvatarIcon();
             
             SetupAvatarHead();
-            OnAvatarHeadSelected((int)selectedAvatarId);
+            OnAvatarHeadSelected(selectedAvatarId);
         }
 
  

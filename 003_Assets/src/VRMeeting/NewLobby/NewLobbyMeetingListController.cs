@@ -882,7 +882,7 @@ namespace VRMeeting.NewLobby
 
             if (meetingsContainer != null)
             {
-                float count_N_Number = (float)count / 5.0f;
+                float count_N_Number = count / 5.0f;
                 if (count_N_Number < 1.0f)
                     count_N_Number = 1.0f;
 

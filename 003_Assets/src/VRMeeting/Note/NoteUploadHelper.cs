@@ -512,12 +512,12 @@ namespace VRMeeting.Note
                 if (tempOrgTex2D.width > tempOrgTex2D.height)
                 {
                     tempNewWidth = (int)tempThumbnailAssumedSize;
-                    tempNewHeight = (int)(tempThumbnailAssumedSize / (float)tempOrgTex2D.width * (float)tempOrgTex2D.height);
+                    tempNewHeight = (int)(tempThumbnailAssumedSize / tempOrgTex2D.width * tempOrgTex2D.height);
                 }
                 else
                 {
                     tempNewHeight = (int)tempThumbnailAssumedSize;
-                    tempNewWidth = (int)(tempThumbnailAssumedSize / (float)tempOrgTex2D.height * (float)tempOrgTex2D.width);
+                    tempNewWidth = (int)(tempThumbnailAssumedSize / tempOrgTex2D.height * tempOrgTex2D.width);
                 }
 
                 Debug.Log("[NoteUploadHelper::ResizeToThumbnail] Resized image width : " + tempNewWidth + ", height : " + tempNewHeight);

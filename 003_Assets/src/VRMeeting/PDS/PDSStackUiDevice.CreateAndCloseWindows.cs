@@ -126,7 +126,7 @@ namespace VRMeeting.PDS
                         newPublishedToBigScreenWin = inData.guid;
                         Debug.Log("[PDSStackUiDevice][CreatePublishedContentWindow] newPublishedToBigScreenWin : " + newPublishedToBigScreenWin);
                     }
-                    PDSContentWindowBaseController cwBaseCtrl = ui as PDSContentWindowBaseController;
+                    PDSContentWindowBaseController cwBaseCtrl = ui;
                     if (null != cwBaseCtrl)
                     {
                         int curBigScreenNum = VRMeetingPDSBigScreenManager.instance.GetBigScreenNumber();

@@ -498,7 +498,7 @@ where T : Component
                 {
                     if (targetInfo.fileSize < 1024)
                     {
-                        previewObjectFileSizeText.text = ((long)targetInfo.fileSize).ToString() + "Bytes";
+                        previewObjectFileSizeText.text = targetInfo.fileSize.ToString() + "Bytes";
                     }
                     else if (targetInfo.fileSize < 1024 * 1024)
                     {

@@ -112,7 +112,7 @@ namespace VRMeeting.PrivateTalk
                 foreach (var kv in privateTalkMenuTable)
                 {
                     IPrivateTalkMenuController controller = kv.Value;
-                    if (null != (Object)controller)
+                    if (null != controller)
                     {
                         string userId = kv.Key;
                         GUILayout.Label("UserId:" + kv.Key);
@@ -324,7 +324,7 @@ namespace VRMeeting.PrivateTalk
             if (VRSystem.instance.IsNonVRMode)
             {
                 EventBus.TriggerEvent(new ViewerModeRetrievePrivateTalkMenuEvent());
-                if ((Object)tempMenuController != null)
+                if (tempMenuController != null)
                 {
                     resultMenuController = tempMenuController;
                     tempMenuController = null;
@@ -639,7 +639,7 @@ namespace VRMeeting.PrivateTalk
                     foreach (KeyValuePair<string, IPrivateTalkMenuController> kv in privateTalkMenuTable)
                     {
                         IPrivateTalkMenuController privateTalkController = kv.Value;
-                        if(null != (Object)privateTalkController)
+                        if(null != privateTalkController)
                         {
                             switch (privateTalkController.Status)
                             {
@@ -891,7 +891,7 @@ namespace VRMeeting.PrivateTalk
             }
             else
             {
-                if (privateTalkController.VoiceGroupId == (byte)0)
+                if (privateTalkController.VoiceGroupId == 0)
                 {
                     Debug.LogError("[VRMeetingPrivateTalkManager::EstablishVoiceChat] Invalid voice groupId! userId:" + targetUserId +
                         " groupId:" + privateTalkController.VoiceGroupId.ToString());
@@ -906,7 +906,7 @@ namespace VRMeeting.PrivateTalk
         private void StartVoiceChat(string targetUserId, byte voiceGroupId)
         {
             Debug.Log("[VRMeetingPrivateTalkManager::StartVoiceChat] userId:" + targetUserId + " voiceGroupId:" + voiceGroupId.ToString());
-            if (voiceGroupId == (byte)0)
+            if (voiceGroupId == 0)
             {
                 Debug.LogError("[VRMeetingPrivateTalkManager::StartVoiceChat] Invalid voice groupId! userId:" + targetUserId + " groupId:" + voiceGroupId.ToString());
             }
@@ -931,7 +931,7 @@ namespace VRMeeting.PrivateTalk
         private void StopVoiceChat(string targetUserId, byte voiceGroupId)
         {
             Debug.Log("[VRMeetingPrivateTalkManager::StartVoiceChat] userId:" + targetUserId + " voiceGroupId:" + voiceGroupId.ToString());
-            if (voiceGroupId == (byte)0)
+            if (voiceGroupId == 0)
             {
                 Debug.LogError("[VRMeetingPrivateTalkManager::StopVoiceChat] Invalid voice groupId! userId:" + targetUserId + " groupId:" + voiceGroupId.ToString());
             }
@@ -957,7 +957,7 @@ namespace VRMeeting.PrivateTalk
         {
             Debug.Log("[VRMeetingPrivateTalkManager::DisconnectVoiceChat] userId:" + targetUserId + " voiceGroupId:" + voiceGroupId.ToString() +
                 " isMaster:" + isMaster.ToString());
-            if (voiceGroupId == (byte)0)
+            if (voiceGroupId == 0)
             {
                 Debug.LogError("[VRMeetingPrivateTalkManager::DisconnectVoiceChat] Invalid voice groupId! userId:" + targetUserId + " voiceGroupId:" + voiceGroupId.ToString());
                 return;

@@ -353,7 +353,7 @@ namespace VRMeeting.ScreenCapture
                     if (file.name == filenameForPublic)
 					{
 						PDSPicDataPackage pic = new PDSPicDataPackage(file);
-						EventBus.TriggerEvent(new PDSCreatePicFileWindowEvent(Hand.RIGHT, (object)pic, transform.position, transform.rotation));
+						EventBus.TriggerEvent(new PDSCreatePicFileWindowEvent(Hand.RIGHT, pic, transform.position, transform.rotation));
 						isFoundFile = true;
 						break;
                     }

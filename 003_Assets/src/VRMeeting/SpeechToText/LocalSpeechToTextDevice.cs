@@ -39,7 +39,7 @@ namespace VRMeeting.SpeechToText
         private void EnableRecordingCommand()
         {
             this.recordingCommand = new VRMeeting.Commands.SpeechToTextRecordingCommand();
-            VRMeetingControllerHotKeyManager.instance.RegisterTouchPad2WayDownButtonCommand((VRMeeting.Commands.SpeechToTextRecordingCommand)recordingCommand, VRMeeting.Commands.Command.TriggerHand.Either);
+            VRMeetingControllerHotKeyManager.instance.RegisterTouchPad2WayDownButtonCommand(recordingCommand, VRMeeting.Commands.Command.TriggerHand.Either);
         }
 
         private void DisableRecordingCommand()
@@ -54,7 +54,7 @@ namespace VRMeeting.SpeechToText
         private void EnableLanguageCommand()
         {
             this.languageCommand = new VRMeeting.Commands.SpeechToTextChangeLanguageCommand();
-            VRMeetingControllerHotKeyManager.instance.RegisterTriggerButtonCommand((VRMeeting.Commands.SpeechToTextChangeLanguageCommand)this.languageCommand, VRMeeting.Commands.Command.TriggerHand.Either);
+            VRMeetingControllerHotKeyManager.instance.RegisterTriggerButtonCommand(this.languageCommand, VRMeeting.Commands.Command.TriggerHand.Either);
         }
 
         private void DisableLanguageCommand()

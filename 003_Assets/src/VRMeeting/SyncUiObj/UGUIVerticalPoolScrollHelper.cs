@@ -66,7 +66,7 @@ namespace VRMeeting.SyncUiObj
             itemCount = inItemCount;
             SetContentHeight(itemCount);
 
-            Transform tempParent = content != null ? (Transform)content : transform;
+            Transform tempParent = content != null ? content : transform;
             int tempSlotCount = Mathf.Min(itemCount, visibleItemCount + extraSlotCount);
             for (int i = 0; i < tempSlotCount; i++)
             {

@@ -672,7 +672,7 @@ namespace VRMeeting.Teleport
 
         private void SetShowRaycast(bool show)
         {
-            var handManager = currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+            var handManager = currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
             handManager.SetShowRaycast(show);
         }
 
@@ -700,7 +700,7 @@ namespace VRMeeting.Teleport
 
             protected bool OnCheckPalmStatus(Hand handId)
             {
-                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 if (!handManager.IsHandDetected) return false;
 
                 GestureType curGestureType = HandTrackingSystem.instance.Input.GetGesture(handId);
@@ -803,7 +803,7 @@ namespace VRMeeting.Teleport
             {
                 Debug.Log("HandDebug::IdleState::OnGestureMatchStart");
                 Vector3 headPos = VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
-                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager;
+                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 Vector3 handPos = handManager.HandObj.transform.position;
                 float handOffset = headPos.y - handPos.y;
                 if (handOffset >= handOffsetThreshold)
@@ -840,7 +840,7 @@ namespace VRMeeting.Teleport
             private void OnPalmMatchStart(Hand handId)
             {
                 Vector3 headPos = VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
-                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager;
+                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 Vector3 handPos = handManager.HandObj.transform.position;
                 float handOffset = headPos.y - handPos.y;
                 if (handOffset >= handOffsetThreshold)
@@ -914,7 +914,7 @@ namespace VRMeeting.Teleport
                 startTime = Time.time;
 
                 // instantiate progress bar
-                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 progressBarObj = Instantiate(VRMeetingPrefabManager.instance.HandTrackingPrefabsCategory.teleportCircularProgressBarPrefab);
                 progressBarObj.transform.parent = hand.HandObj.transform;
                 UpdateProgressBarPositionAndRotation();
@@ -1061,7 +1061,7 @@ namespace VRMeeting.Teleport
 
             private void UpdateProgressBarPositionAndRotation()
             {
-                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 progressBarObj.transform.position = hand.HandRayObj.transform.position + Vector3.up * 0.03f; // raise up a little bit to prevent the bar be hide by ray obj
                 progressBarObj.transform.forward = progressBarObj.transform.position - VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
             }
@@ -1080,7 +1080,7 @@ namespace VRMeeting.Teleport
 
             public override void StateEnter()
             {
-                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 handMenuObj = Instantiate(VRMeetingPrefabManager.instance.HandTrackingPrefabsCategory.handMenuPrefab);
                 handMenuObj.transform.position = hand.HandObj.transform.position;
                 handMenuObj.transform.rotation = hand.HandObj.transform.rotation;
@@ -1300,7 +1300,7 @@ namespace VRMeeting.Teleport
                     Debug.Log($"RayCastState::OnPinch  handId: {handId} currentTriggerHand:{teleportController.currentTriggerHand}");
                     return;
                 }
-                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 if (!hand.IsHandDetected)
                 {
                     teleportController.CancelTeleport();
@@ -1360,7 +1360,7 @@ namespace VRMeeting.Teleport
                 }
 
                 Vector3 headPos = VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
-                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager;
+                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 Vector3 handPos = handManager.HandObj.transform.position;
                 float handOffset = headPos.y - handPos.y;
                 if (handOffset >= handOffsetThreshold)
@@ -1387,7 +1387,7 @@ namespace VRMeeting.Teleport
             private void OnPalmMatchStart(Hand handId)
             {
                 Vector3 headPos = VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
-                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager;
+                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 Vector3 handPos = handManager.HandObj.transform.position;
                 float handOffset = headPos.y - handPos.y;
                 if (handOffset >= handOffsetThreshold)
@@ -1500,7 +1500,7 @@ namespace VRMeeting.Teleport
                 sweepRegion = SweepRegion.Center;
 
                 HandTrackingTeleportController handController = teleportController;
-                var handManager = handController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var handManager = handController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
 
                 initHandDir = (handManager.HandObj.transform.position - VRSystem.instance.HmdManager.CameraHeadObj.transform.position).normalized; // hand in world space
                 initHandDir = VRSystem.instance.CameraRigRoot.transform.InverseTransformDirection(initHandDir);
@@ -1573,7 +1573,7 @@ namespace VRMeeting.Teleport
             {
                 // update head and hand position here
                 Vector3 headPos = VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
-                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager;
+                var handManager = handId == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 Vector3 handPos = handManager.HandObj.transform.position;
                 float handOffset = headPos.y - handPos.y;
                 if (handOffset >= handOffsetThreshold)
@@ -1613,7 +1613,7 @@ namespace VRMeeting.Teleport
                     return;
                 }
 
-                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
 
                 Vector3 handDir = (hand.HandObj.transform.position - VRSystem.instance.HmdManager.CameraHeadObj.transform.position).normalized; // hand in world space
                 handDir = VRSystem.instance.CameraRigRoot.transform.InverseTransformDirection(handDir);
@@ -1695,7 +1695,7 @@ namespace VRMeeting.Teleport
                 teleportController.HideTeleportVisualization();
                 EventBus.TriggerEvent(new TelemetryOpenTeleportMenuEvent());
 
-                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 Vector3[] fingerPoses = hand.GetFingersPosition();
                 Vector3 pos = VRSystem.instance.HmdManager.CameraHeadObj.transform.InverseTransformPoint(fingerPoses[8]);// get tip point
                 pos.y += 0.02f;     // fix pos
@@ -1757,7 +1757,7 @@ namespace VRMeeting.Teleport
             private void onPinchDonw(Hand handId)
             {
                 Debug.Log("HandDebug::PinchRotateState::onPinchDonw");
-                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 lastHandPos = hand.HandObj.transform.position;
                 lastCameraHead = VRSystem.instance.HmdManager.CameraHeadObj.transform;
                 rotateUIView.onPinchDown();
@@ -1767,7 +1767,7 @@ namespace VRMeeting.Teleport
 
             private void onPinch(Hand handId)
             {
-                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 Vector3 currentDir = hand.HandObj.transform.position - lastHandPos;
                 currentDir = lastCameraHead.InverseTransformVector(currentDir);
                 rotateUIView.setDotPosition(currentDir.x);
@@ -1794,7 +1794,7 @@ namespace VRMeeting.Teleport
             private void OnStopTeleporting(StopTeleportingEvent eventArg)
             {
                 Debug.Log($"HandDebug::PinchRotateState::OnStopTeleporting");
-                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager as IHandTrackingHandManager : HandTrackingSystem.instance.RightHandManager as IHandTrackingHandManager;
+                var hand = teleportController.currentTriggerHand == Hand.LEFT ? HandTrackingSystem.instance.LeftHandManager : HandTrackingSystem.instance.RightHandManager;
                 rotateUIView.MoveInFrontOfPlayerImmediately();
             }
         }

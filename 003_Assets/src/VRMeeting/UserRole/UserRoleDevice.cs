@@ -841,7 +841,7 @@ namespace VRMeeting.UserRole
             Debug.Log($"[UserRoleDevice][OnAcceptUserToJoin] tellemexUserId {tellemexUserId}");
             JoinFriendHomeAcceptData responseData = new JoinFriendHomeAcceptData();
             responseData.responderBRARIBEXAccountId = SocialManager.instance.GetLoggedAccountId();
-            responseData.responderCommunityPreferredName = ((UserInfo)VRMeetingAddressBookDataManager.instance.Me).PreferredUsername;
+            responseData.responderCommunityPreferredName = VRMeetingAddressBookDataManager.instance.Me.PreferredUsername;
             if (ManagerComponent<VRMeetingJoinRoomManager>.Instance.PersonalOfficeInfo != null)
             {
                 responseData.roomId = ManagerComponent<VRMeetingJoinRoomManager>.Instance.PersonalOfficeInfo.roomId;
@@ -889,7 +889,7 @@ namespace VRMeeting.UserRole
 
             InstantInvitationAcceptData responseData = new InstantInvitationAcceptData();
             responseData.responderBRARIBEXAccountId = SocialManager.instance.GetLoggedAccountId();
-            responseData.responderCommunityPreferredName = ((UserInfo)VRMeetingAddressBookDataManager.instance.Me).PreferredUsername;
+            responseData.responderCommunityPreferredName = VRMeetingAddressBookDataManager.instance.Me.PreferredUsername;
 
             AcceptResponse response = new AcceptResponse();
             response.invitationType = 2;

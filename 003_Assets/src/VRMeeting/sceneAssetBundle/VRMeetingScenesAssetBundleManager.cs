@@ -162,7 +162,7 @@ namespace VRMeeting.sceneAssetBundle
             {
                 if (isDownloadingCommonRes && downloadCommonResRequest != null && !downloadCommonResRequest.isDone && bundleResSize != 0)
                 {
-                    return (float)downloadCommonResRequest.downloadedBytes / (float)bundleResSize;
+                    return downloadCommonResRequest.downloadedBytes / bundleResSize;
                 }
 
                 return 0.0f;
@@ -249,7 +249,7 @@ namespace VRMeeting.sceneAssetBundle
                 {
                     countResTimeout = 0;
 
-                    int getCommonDownloadProg = (int)(((float)downloadCommonResRequest.downloadedBytes / (float)bundleResSize) * 100);
+                    int getCommonDownloadProg = (int)((downloadCommonResRequest.downloadedBytes / bundleResSize) * 100);
 
                     if (tempDownloadCommonResProgress == getCommonDownloadProg)
                     {
@@ -697,12 +697,12 @@ namespace VRMeeting.sceneAssetBundle
                     {
                         ts1 = WebServiceRoomManagementHelper.GetTimestampSec();
 
-                        EventBus.TriggerEvent<AssetBundleResDownloadProgressEvent>(new AssetBundleResDownloadProgressEvent((float)downloadCommonResRequest.downloadedBytes / (float)bundleResSize));
+                        EventBus.TriggerEvent<AssetBundleResDownloadProgressEvent>(new AssetBundleResDownloadProgressEvent(downloadCommonResRequest.downloadedBytes / bundleResSize));
 
                         if (!checkingDownloadCommonRes)
                         {
                             checkingDownloadCommonRes = true;
-                            tempDownloadCommonResProgress = (int)((float)downloadCommonResRequest.downloadedBytes / (float)bundleResSize * 100);
+                            tempDownloadCommonResProgress = (int)(downloadCommonResRequest.downloadedBytes / bundleResSize * 100);
                         }
 
                         if(monitorCriteria != null && 

@@ -188,7 +188,7 @@ namespace VfbCustomSceneVisualScripting.Manager
                 var bigScreenCtrl = go.GetComponent<PDSBigScreenController>();
                 if (null != bigScreenCtrl)
                 {
-                    bigScreenCtrl.SetScreenIndex((int)theEvent.screenIndex);
+                    bigScreenCtrl.SetScreenIndex(theEvent.screenIndex);
                     Debug.Log("[ViverseCustomSceneManager]:[OnAddBigScreen]: index : " + theEvent.screenIndex.ToString());
                     ++bigScreenCount;
                 }
@@ -236,7 +236,7 @@ namespace VfbCustomSceneVisualScripting.Manager
                             }
 
                             var seatHelper = theEvent.listSeat[n].seatObj.AddComponent<ChairHelper>();
-                            seatHelper.SeatIndex = (int)theEvent.listSeat[n].index;
+                            seatHelper.SeatIndex = theEvent.listSeat[n].index;
 
                             var chairTarget = Instantiate(tempSeatTarget, tableObj.transform);
 
@@ -253,7 +253,7 @@ namespace VfbCustomSceneVisualScripting.Manager
                             }
 
                             Debug.Log("[ViverseCustomSceneManager]:[OnAddSeat]: Add Seat");
-                            seat.SeatIndex = (int)theEvent.listSeat[n].index;
+                            seat.SeatIndex = theEvent.listSeat[n].index;
                             seat.CurrentTeleportingTag = TeleportingTag.Valid;
                             listSeats.Add(seat);
                         }
@@ -438,7 +438,7 @@ namespace VfbCustomSceneVisualScripting.Manager
             }
             Debug.Log("[ViverseCustomSceneManager]:[OnAddPortalButton]: Setup Button");
 
-            portalSwtichNormalBtnHelper.SetIndex((int)portalBtnCount);
+            portalSwtichNormalBtnHelper.SetIndex(portalBtnCount);
             ++portalBtnCount;
 
             if (theEvent.normalButton != null)
@@ -490,7 +490,7 @@ namespace VfbCustomSceneVisualScripting.Manager
             }
 
             var thelinkData = new CustomSceneDirectLinkData();
-            thelinkData.index = (int)deeplinkBtnCount;
+            thelinkData.index = deeplinkBtnCount;
             ++deeplinkBtnCount;
             if (!string.IsNullOrEmpty(theEvent.packageName))
             {
@@ -1105,7 +1105,7 @@ namespace VfbCustomSceneVisualScripting.Manager
             sModel.streamController = sController;
             sModel.sourceUrl = data.sourceURL;
             sModel.normals = data.normalOption;
-            sModel.StreamingRuntimeOptionsSettings.qualityPriority = (int)data.qualityPriority;
+            sModel.StreamingRuntimeOptionsSettings.qualityPriority = data.qualityPriority;
             sModel.lightProbeUsage = data.lightProbeUsage;
 
             sController.streamControllerInitOptions.TriangleBudget = data.triangleBudget;

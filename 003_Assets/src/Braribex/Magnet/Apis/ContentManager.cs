@@ -266,7 +266,7 @@ namespace Braribex.Magnet.Apis
                 return this;
             }
 
-            var hokIdentity = (ContentManager)this;
+            var hokIdentity = this;
             try
             {
                 hokIdentity = OnSetClientIdentity(clientIdentity);

@@ -324,7 +324,7 @@ namespace Braribex.Magnet.Apis
             }
 
             var newItem = new TrackingEventInfo();
-            foreach (var key in ((NameObjectCollectionBase)oldItem).Keys)
+            foreach (var key in oldItem.Keys)
             {
                 if (!(key is string oldKey)) continue;
                 if (string.IsNullOrWhiteSpace(oldKey))

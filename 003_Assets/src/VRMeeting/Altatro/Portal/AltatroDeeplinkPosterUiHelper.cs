@@ -238,7 +238,7 @@ namespace VRMeeting.Altatro.Portal
             Debug.Log("[AltatroDeeplinkPosterUiHelper][DownloadAndAssignPosterTexture][Enter]");
 
             VrMeetingWebServiceHelper helper = new VrMeetingWebServiceHelper();
-            helper.DownloadFromUrl(inUrl, (FileOpUiEvents.DownloadFileBtnClickEvent)null, OnDownloadPosterTextureComplete
+            helper.DownloadFromUrl(inUrl, null, OnDownloadPosterTextureComplete
                 , OnDownloadPosterTextureComplete, OnDownloadPosterTextureError, 60, false, null, "");
 
             Debug.Log("[AltatroDeeplinkPosterUiHelper][DownloadAndAssignPosterTexture][Leave]");

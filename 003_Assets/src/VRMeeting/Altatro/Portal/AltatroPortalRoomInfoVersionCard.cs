@@ -259,8 +259,8 @@ namespace VRMeeting.Altatro.Portal
                                             DynamicSessionDataArray serverData = JsonUtility.FromJson<DynamicSessionDataArray>(dataMsg);
                                             foreach (DynamicSessionData session in serverData.sessions)
                                             {
-                                                long startTime = (long)session.sessionStartTime;
-                                                long endTime = (long)session.sessionEndTime;
+                                                long startTime = session.sessionStartTime;
+                                                long endTime = session.sessionEndTime;
                                                 UnityEngine.Debug.Log("[AltatroPortalRoomInfoVersionCard::UpdateRoomStateForDynamicSpace][GetDynamicSession-Succeed][" + this.roomName + "] A session: " + startTime + " - " + endTime);
                                                 if(currentTimstamp >= startTime && currentTimstamp < endTime)
                                                 {

@@ -346,7 +346,7 @@ namespace VRMeeting.Altatro.UI
                 height = 0.5f;
             for (float denominator = 0; denominator < lineResolution + 1; denominator++)
             {
-                Vector3 point = SampleParabolaPoint(inStartPoint, inEndPoint, height, (float)denominator / (float)lineResolution);
+                Vector3 point = SampleParabolaPoint(inStartPoint, inEndPoint, height, (float)denominator / lineResolution);
                 if (inIsRight)
                     linePointsForRight.Add(point);
                 else

@@ -324,7 +324,7 @@ namespace VRMeeting.AssembleGroup.UI
         {
             if (userItemTable.ContainsKey(userId))
             {
-                Component userItem = (Component)userItemTable[userId];
+                Component userItem = userItemTable[userId];
                 userItem.gameObject.transform.SetParent(null);
                 Destroy(userItem.gameObject);
                 userItemTable.Remove(userId);
@@ -418,7 +418,7 @@ namespace VRMeeting.AssembleGroup.UI
         {
             if (tagItemTable.ContainsKey(userId))
             {
-                Component tagItem = (Component)tagItemTable[userId];
+                Component tagItem = tagItemTable[userId];
                 tagItem.gameObject.transform.SetParent(null);
                 Destroy(tagItem.gameObject);
                 tagItemTable.Remove(userId);
@@ -433,7 +433,7 @@ namespace VRMeeting.AssembleGroup.UI
         {
             foreach (var pair in tagItemTable)
             {
-                Component tagItem = (Component)pair.Value;
+                Component tagItem = pair.Value;
                 tagItem.gameObject.transform.SetParent(null);
                 Destroy(tagItem.gameObject);
             }

@@ -252,7 +252,7 @@ namespace VRMeeting.NoneVR.UICanvas {
             // For VRDebugMenu
             if (vrDebugMenu == null) {
                 GameObject debugMenuPrefab_ = VRMeetingPrefabManager.instance.InMeetingPrefab.MenuPrefabsCategory.debugMenuPrefab;
-                vrDebugMenu = GameObject.Instantiate(debugMenuPrefab_) as GameObject;
+                vrDebugMenu = GameObject.Instantiate(debugMenuPrefab_);
             }
             MenuUtil.MoveInFrontOfPlayer(vrDebugMenu.transform, defaultDistanceFromCamera: 1f);
 

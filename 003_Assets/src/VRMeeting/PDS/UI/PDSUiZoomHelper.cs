@@ -203,7 +203,7 @@ namespace VRMeeting.PDS.UI
                             {
                                 if (null != dragStartCbs[i])
                                 {
-                                    dragStartCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                                    dragStartCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                                 }
                             }
                         }
@@ -266,7 +266,7 @@ namespace VRMeeting.PDS.UI
                             {
                                 if (null != dragStartCbs[i])
                                 {
-                                    dragStartCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                                    dragStartCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                                 }
                             }
                         }
@@ -678,7 +678,7 @@ namespace VRMeeting.PDS.UI
                         {
                             if (null != dragUpdateCbs[i])
                             {
-                                dragUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                                dragUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                             }
                         }
                     }
@@ -1135,7 +1135,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != zoomUpdateCbs[i])
                         {
-                            zoomUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            zoomUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1161,7 +1161,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != zoomUpdateCbs[i])
                         {
-                            zoomUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            zoomUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1187,7 +1187,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != zoomUpdateCbs[i])
                         {
-                            zoomUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            zoomUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1211,7 +1211,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != zoomUpdateCbs[i])
                         {
-                            zoomUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            zoomUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1237,7 +1237,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != zoomUpdateCbs[i])
                         {
-                            zoomUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            zoomUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1365,7 +1365,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != dragUpdateCbs[i])
                         {
-                            dragUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            dragUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1403,7 +1403,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != dragUpdateCbs[i])
                         {
-                            dragUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            dragUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1441,7 +1441,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != dragUpdateCbs[i])
                         {
-                            dragUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            dragUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1479,7 +1479,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != dragUpdateCbs[i])
                         {
-                            dragUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            dragUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1517,7 +1517,7 @@ namespace VRMeeting.PDS.UI
                     {
                         if (null != dragUpdateCbs[i])
                         {
-                            dragUpdateCbs[i]((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                            dragUpdateCbs[i](cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
                         }
                     }
                 }
@@ -1532,7 +1532,7 @@ namespace VRMeeting.PDS.UI
                 tempLimitedPos = ApplyMoveLimit(tempLimitedPos);
                 cachedTransform.localPosition = tempLimitedPos;
 
-                ExecuteDragEndCb((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+                ExecuteDragEndCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             }
         }
 
@@ -1544,7 +1544,7 @@ namespace VRMeeting.PDS.UI
         private void MoveUpPressUpForRightHand()
         {
             Debug.Log("[PDSUiZoomHelper][MoveUpPressUpForRightHand][Enter]");
-            ExecuteDragEndCb((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+            ExecuteDragEndCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             Debug.Log("[PDSUiZoomHelper][MoveUpPressUpForRightHand][Leave]");
         }
 
@@ -1556,7 +1556,7 @@ namespace VRMeeting.PDS.UI
         private void MoveUpPressUpForLeftHand()
         {
             Debug.Log("[PDSUiZoomHelper][MoveUpPressUpForLeftHand][Enter]");
-            ExecuteDragEndCb((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+            ExecuteDragEndCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             Debug.Log("[PDSUiZoomHelper][MoveUpPressUpForLeftHand][Leave]");
         }
 
@@ -1568,7 +1568,7 @@ namespace VRMeeting.PDS.UI
         private void MoveDownPressUpForRightHand()
         {
             Debug.Log("[PDSUiZoomHelper][MoveDownPressUpForRightHand][Enter]");
-            ExecuteDragEndCb((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+            ExecuteDragEndCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             Debug.Log("[PDSUiZoomHelper][MoveDownPressUpForRightHand][Leave]");
         }
 
@@ -1580,7 +1580,7 @@ namespace VRMeeting.PDS.UI
         private void MoveDownPressUpForLeftHand()
         {
             Debug.Log("[PDSUiZoomHelper][MoveDownPressUpForLeftHand][Enter]");
-            ExecuteDragEndCb((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+            ExecuteDragEndCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             Debug.Log("[PDSUiZoomHelper][MoveDownPressUpForLeftHand][Leave]");
         }
 
@@ -1592,7 +1592,7 @@ namespace VRMeeting.PDS.UI
         private void MoveRightPressUpForRightHand()
         {
             Debug.Log("[PDSUiZoomHelper][MoveRightPressUpForRightHand][Enter]");
-            ExecuteDragEndCb((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+            ExecuteDragEndCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             Debug.Log("[PDSUiZoomHelper][MoveRightPressUpForRightHand][Leave]");
         }
 
@@ -1604,7 +1604,7 @@ namespace VRMeeting.PDS.UI
         private void MoveRightPressUpForLeftHand()
         {
             Debug.Log("[PDSUiZoomHelper][MoveRightPressUpForLeftHand][Enter]");
-            ExecuteDragEndCb((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+            ExecuteDragEndCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             Debug.Log("[PDSUiZoomHelper][MoveRightPressUpForLeftHand][Leave]");
         }
 
@@ -1616,7 +1616,7 @@ namespace VRMeeting.PDS.UI
         private void MoveLeftPressUpForRightHand()
         {
             Debug.Log("[PDSUiZoomHelper][MoveLeftPressUpForRightHand][Enter]");
-            ExecuteDragEndCb((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+            ExecuteDragEndCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             Debug.Log("[PDSUiZoomHelper][MoveLeftPressUpForRightHand][Leave]");
         }
 
@@ -1628,7 +1628,7 @@ namespace VRMeeting.PDS.UI
         private void MoveLeftPressUpForLeftHand()
         {
             Debug.Log("[PDSUiZoomHelper][MoveLeftPressUpForLeftHand][Enter]");
-            ExecuteDragEndCb((float)(cachedTransform.localPosition.x), (float)(cachedTransform.localPosition.y), cachedTransform.localScale.x, cachedTransform.localScale.y);
+            ExecuteDragEndCb(cachedTransform.localPosition.x, cachedTransform.localPosition.y, cachedTransform.localScale.x, cachedTransform.localScale.y);
             Debug.Log("[PDSUiZoomHelper][MoveLeftPressUpForLeftHand][Leave]");
         }
 

@@ -115,7 +115,7 @@ namespace VRMeeting.States.AppStates
 
 		private void OnAvatarSelected(int selectedAvatarIndex)
 		{
-			Debug.LogError((object)"[VRMeetingNewLobbyAvatarHeadSelectionState::OnAvatarSelected] The function is empty!!!");
+			Debug.LogError("[VRMeetingNewLobbyAvatarHeadSelectionState::OnAvatarSelected] The function is empty!!!");
 		}
 
 		private void OnAvatarOutfitSelected()

@@ -185,7 +185,7 @@ namespace VRMeeting.States.AppStates
 			}
 			if (string.IsNullOrEmpty(upperBody) || string.IsNullOrEmpty(lowerBody))
 			{
-				Debug.LogError((object)("[VRMeetingAvatarOutfitSelectionState::OnOutfitSelected] Can't find corresponding upperbody and lowerbody IDs. currentLowerbodyId: " + lowerBodyStyle));
+				Debug.LogError("[VRMeetingAvatarOutfitSelectionState::OnOutfitSelected] Can't find corresponding upperbody and lowerbody IDs. currentLowerbodyId: " + lowerBodyStyle);
 			}
 			else
 			{

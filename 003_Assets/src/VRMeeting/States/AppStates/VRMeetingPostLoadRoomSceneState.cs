@@ -196,7 +196,7 @@ namespace VRMeeting.States.AppStates
                 result.mipMapBias = srcCubmap.mipMapBias;
             }
 
-            for (int i = 0; i <= (int)Mathf.Log((float)result.width, 2.0f); ++i)
+            for (int i = 0; i <= (int)Mathf.Log(result.width, 2.0f); ++i)
             {
                 Graphics.CopyTexture(srcCubmap, (int)CubemapFace.PositiveX, i, result, (int)CubemapFace.PositiveX, i);
                 Graphics.CopyTexture(srcCubmap, (int)CubemapFace.NegativeX, i, result, (int)CubemapFace.NegativeX, i);

@@ -90,11 +90,11 @@ namespace VRMeeting.Altatro.VFB.UI
                 {
                     if (tempTexture.width >= tempTexture.height)
                     {
-                        tempRectTransform.localScale = new Vector3(1f, (float)tempTexture.height / (float)tempTexture.width, 1f);
+                        tempRectTransform.localScale = new Vector3(1f, tempTexture.height / (float)tempTexture.width, 1f);
                     }
                     else
                     {
-                        tempRectTransform.localScale = new Vector3((float)tempTexture.width / (float)tempTexture.height, 1f, 1f);
+                        tempRectTransform.localScale = new Vector3(tempTexture.width / (float)tempTexture.height, 1f, 1f);
                     }
                 }
 

@@ -410,7 +410,7 @@ namespace VRMeeting.Altatro.VFB.UI
                 }
                 else if (selections[i] >= 60 * 60)
                 {
-                    long hour = (long)selections[i] / 60 / 60;
+                    long hour = selections[i] / 60 / 60;
                     string formattedStr = "";
                     if (hour > 1)
                     {
@@ -424,7 +424,7 @@ namespace VRMeeting.Altatro.VFB.UI
                 }
                 else
                 {
-                    long mins = (long)selections[i] / 60;
+                    long mins = selections[i] / 60;
                     string formattedStr = string.Format(LanguageManager.Instance.GetTextValue("STRING_Dynamic_Session_Reminder_Minutes"), mins.ToString());
                     reminderTimeVsDesc.Add(selections[i], formattedStr);
                 }

@@ -306,7 +306,7 @@ namespace VRMeeting.NORVATEC.Tool.Annotation
             for(int i = 0; i < annotationUis.Count; i ++)
             {
                 // Not null 
-                if (  null != annotationUis[i] && ((UnityEngine.Object)annotationUis[i].gameObject).GetInstanceID() == inEvent.targetInstanceId  )
+                if (  null != annotationUis[i] && annotationUis[i].gameObject.GetInstanceID() == inEvent.targetInstanceId  )
                 {
                     targetIndex = i;
                     targetAnnotationToDelete = annotationUis[i].gameObject;

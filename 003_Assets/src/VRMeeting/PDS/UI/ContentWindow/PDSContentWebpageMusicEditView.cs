@@ -184,8 +184,8 @@ namespace VRMeeting.PDS.UI.ContentWindow {
             var go = this.playlistBtns.Where(e => e.Key == nowMusic.YouTubeVId).Select(e => (KeyValuePair<string, PDSPanelWebBrowserPlaylistBtnController>?) e).FirstOrDefault();
             if (go != null) {
                 Debug.Log($"[PDSContentWebpageBookmarksView::RemovePlaylist] find and remove -- {nowMusic.YouTubeVId}");
-                Destroy((go.HasValue ? go.GetValueOrDefault().Value : (PDSPanelWebBrowserPlaylistBtnController) null).gameObject);
-                this.playlistBtns.Remove(go.HasValue ? go.GetValueOrDefault().Key : (string) null);
+                Destroy((go.HasValue ? go.GetValueOrDefault().Value : null).gameObject);
+                this.playlistBtns.Remove(go.HasValue ? go.GetValueOrDefault().Key : null);
             } else {
                 Debug.LogWarning($"[PDSContentWebpageBookmarksView::RemovePlaylist] not find -- {nowMusic.YouTubeVId}");
             }

@@ -652,7 +652,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
                         publishedExtraData.scaleY = controlledTransformLocalScale.y;
                         myPublishedContentWindowData.extraData = JsonUtility.ToJson(publishedExtraData);
 
-                        VRMeeting.Data.UpdatePublishedContentWindowInputData inputData = (VRMeeting.Data.UpdatePublishedContentWindowInputData)myPublishedContentWindowData;
+                        VRMeeting.Data.UpdatePublishedContentWindowInputData inputData = myPublishedContentWindowData;
                         inputData.extraData = myPublishedContentWindowData.extraData;
                         inputData.belongRoomToken = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 
@@ -703,7 +703,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
                 publishedExtraData.scaleY = controlledTransformLocalScale.y;
                 myPublishedContentWindowData.extraData = JsonUtility.ToJson(publishedExtraData);
 
-                VRMeeting.Data.UpdatePublishedContentWindowInputData inputData = (VRMeeting.Data.UpdatePublishedContentWindowInputData)myPublishedContentWindowData;
+                VRMeeting.Data.UpdatePublishedContentWindowInputData inputData = myPublishedContentWindowData;
                 inputData.extraData = myPublishedContentWindowData.extraData;
                 inputData.belongRoomToken = VRMeetingDataManager.instance.SessionData.CurrentFileRoomData.token;
 

@@ -375,7 +375,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
             RemoteDesktopManager.instance.SendStartShareToDevice(virtualDesktopData.rdData.rdId, virtualDesktopData.rdData.screenId, virtualDesktopData.rdData.pinCode, virtualDesktopData.rdData.encodeWidth, virtualDesktopData.rdData.encodeHeight, (msg) =>
             {
                 Debug.Log("[PDSContentWindowVirtualDesktopMenuController][SendStartShareToDevice] receive callback");
-                aspectRatioFitter.aspectRatio = (float)msg.ScreenWidth / (float)msg.ScreenHeight;
+                aspectRatioFitter.aspectRatio = msg.ScreenWidth / (float)msg.ScreenHeight;
 
                 string rdcChannelName = RemoteDesktopManager.instance.GetRDCChannelName();
                 StartReceivingImage(msg.ScreenWidth, msg.ScreenHeight, rdcChannelName, "", true);

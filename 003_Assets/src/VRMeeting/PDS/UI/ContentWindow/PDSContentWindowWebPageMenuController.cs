@@ -2643,7 +2643,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
 
             if (isPrivateTalkStart)
             {
-                int setVolume = (int)((float)nowVolume * 0.1f);
+                int setVolume = (int)(nowVolume * 0.1f);
                 Debug.Log(string.Format("[PDSContentWindowWebPageMenuController][AdjustVideoVolumeByPrivateTalkStatus] isMute false, isPrivateTalkStart set volume to {0}", setVolume));
                 SelteRen.WebViewActionsUtil.SetWebViewVideoVolume(nowActiveWebView, setVolume);
                 return;

@@ -368,7 +368,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
         #region Handlers of Events
         private void OnPDSStartDraggingStackUiEvent(PDSStartDraggingStackUiEvent inEvent)
         {
-            if (inEvent == null || null == inEvent.parentUiObj || inEvent.parentUiObj != (Object)this)
+            if (inEvent == null || null == inEvent.parentUiObj || inEvent.parentUiObj != this)
             {
                 // drag event from other window, ignore
                 return;
@@ -379,7 +379,7 @@ namespace VRMeeting.PDS.UI.ContentWindow
 
         private void OnPDSStopDraggingStackUiEvent(PDSStopDraggingStackUiEvent inEvent)
         {
-            if (inEvent == null || null == inEvent.uiObj || inEvent.uiObj != (Object)this)
+            if (inEvent == null || null == inEvent.uiObj || inEvent.uiObj != this)
             {
                 // drag event from other window, ignore
                 return;

@@ -524,7 +524,7 @@ namespace VRMeeting.PDS.UI.Panel
 
         private void RefreshFriendOnlineStatusAndLocation()
         {
-            RefreshFriendOnlineStatusAndLocation(currentUser as IUser);
+            RefreshFriendOnlineStatusAndLocation(currentUser);
         }
 
         private void RefreshFriendOnlineStatusAndLocation(IUser user)
@@ -554,14 +554,14 @@ namespace VRMeeting.PDS.UI.Panel
                     {
                         Debug.LogError($"[{GetType().Name}][{"RefreshFriendOnlineAndLocation"}][OnSuccess] info is null");
                         UpdateCurrentOnlineStautsAndLocationUI("", "");
-                        UpdatePrivateTalkButton(user, (string)null);
+                        UpdatePrivateTalkButton(user, null);
                     }
                 },
                 (FriendGraphSession session, long requestTime, ErrorResponse errorResponse) =>
                 {
                     Debug.LogError($"[{GetType().Name}][{"RefreshFriendOnlineAndLocation"}][OnFailed] " + errorResponse.Msg);
                     UpdateCurrentOnlineStautsAndLocationUI("", "");
-                    UpdatePrivateTalkButton(user, (string)null);
+                    UpdatePrivateTalkButton(user, null);
                 });
         }
 

@@ -791,7 +791,7 @@ namespace VRMeeting.PDS.UI.Panel
                 Debug.Log(string.Format("[AddressBookDetailAreaRsrChatController][AddOlderChatMessages] PPPPP AddChatTimeLine AddChatMsgTime={0} sec", Time.realtimeSinceStartup - startAddChatMsgTime));
 
                 recycleListDataSetHelper.UpdateList(currentChat as FriendGraph.Business.IBusinessChat, notes.ConvertAll(n => n as FriendGraph.Business.IBusinessNote));
-                recycleListDataSetHelper.selectedCallback = n => OnChatHistoryItemSelected(n as FriendGraph.INote);
+                recycleListDataSetHelper.selectedCallback = n => OnChatHistoryItemSelected(n);
 
                 //--- REFRESH DATA SET
                 startRefreshToRsrTime = Time.realtimeSinceStartup;

@@ -480,7 +480,7 @@ namespace VRMeeting.PDS.UI.Panel
                 {
                     foreach (IUserRelationship user in response.Data)
                     {
-                        if (((IOnlineStatus)user).OnlineStatus.Equals("online"))
+                        if (user.OnlineStatus.Equals("online"))
                         {
                             tmpOnlineUsers.Add(user);
                         }
@@ -855,7 +855,7 @@ namespace VRMeeting.PDS.UI.Panel
                         tempAddressBookContactItemController.hoverInCallback = OnSearchUsersContactItemHoverIn;
                         tempAddressBookContactItemController.SetUser(users[i], true, false, currentSearchKeyword, tempFriendHeadUrlList);
 
-                        if (((IOnlineStatus)users[i]).OnlineStatus.Equals("online"))
+                        if (users[i].OnlineStatus.Equals("online"))
                         {
                             tempAddressBookContactItemController.SetOnlineStatus(true);
                         }

@@ -920,7 +920,7 @@ namespace VRMeeting.PDS.UI.Panel
                         currentSelectedGroupItem.GroupId,
                         newGroupName,
                         "vvh",
-                        (long)DateTimeOffset.Now.ToUnixTimeMilliseconds(),
+                        DateTimeOffset.Now.ToUnixTimeMilliseconds(),
                         (FriendGraphSession session, long requestTime, IFriendGroupInfo response) =>
                         {
                             Debug.Log("[AddressBookGroupListController][OnEditGroupNameBtnPress][OnEditGroupNameSuccess]");

@@ -405,9 +405,9 @@ namespace VRMeeting.PDS.UI.Panel
             var listItems = syncRTMUserMultipleInviteHandler.GetInvitationDatas();
             foreach (var o in listItems)
             {
-                if ((o as InvitationData).inviteeAccount == oldIv.inviteeAccount)
+                if (o.inviteeAccount == oldIv.inviteeAccount)
                 {
-                    return (o as InvitationData);
+                    return o;
                 }
             }
             Debug.LogError("[AddressBookPendingRequestListController][SyncInvitationData] oldIv.inviteeAccount = " + oldIv.inviteeAccount);
@@ -899,12 +899,12 @@ namespace VRMeeting.PDS.UI.Panel
             {
                 yield return null;
 
-                GameObject itemGameObject = addressBookPendingRequestListView.AddSentInvitation(iv as InvitationData);
-                itemGameObject.name = AddressBookCommonUtils.GetUserRelationshipData(iv as InvitationData).Name;
+                GameObject itemGameObject = addressBookPendingRequestListView.AddSentInvitation(iv);
+                itemGameObject.name = AddressBookCommonUtils.GetUserRelationshipData(iv).Name;
 
-                invitationItemDictionary.Add((iv as InvitationData).inviteeAccount, itemGameObject.GetComponent<AddressBookInviteItemController>());
+                invitationItemDictionary.Add(iv.inviteeAccount, itemGameObject.GetComponent<AddressBookInviteItemController>());
 
-                itemGameObject.name = (iv as InvitationData).inviteeAccount;
+                itemGameObject.name = iv.inviteeAccount;
 
                 if (itemGameObject != null)
                 {
@@ -914,7 +914,7 @@ namespace VRMeeting.PDS.UI.Panel
                         inviteItemController.resendCallback = OnUserResend;
                         inviteItemController.cancelCallback = OnUserCancel;
                         inviteItemController.selectedCallback = OnUserSelected;
-                        inviteItemController.SetInvitation(iv as InvitationData);
+                        inviteItemController.SetInvitation(iv);
                     }
                 }
             }

@@ -90,7 +90,7 @@ namespace VRMeeting.PDS.UI.Panel
             // set monitor ui content
             controller.SetRawTexture(PDSVirtualDesktopManager.instance.GetMonitorRenderTexture(monitorIndex));
             controller.SetAspectRatio(
-                (float)PDSVirtualDesktopManager.instance.GetMonitorWidth(monitorIndex) /
+                PDSVirtualDesktopManager.instance.GetMonitorWidth(monitorIndex) /
                 (float)PDSVirtualDesktopManager.instance.GetMonitorHeight(monitorIndex));
             controller.parentRoot = parentTransform;
             controller.SetMonitorId(monitorIndex);
@@ -188,7 +188,7 @@ namespace VRMeeting.PDS.UI.Panel
             controller.SetRawTexture(PDSVirtualDesktopManager.instance.GetMonitorRenderTexture(monitorIndex));
 
             controller.SetAspectRatio(
-                (float)PDSVirtualDesktopManager.instance.GetMonitorWidth(monitorIndex) /
+                PDSVirtualDesktopManager.instance.GetMonitorWidth(monitorIndex) /
                 (float)PDSVirtualDesktopManager.instance.GetMonitorHeight(monitorIndex));
 
             controller.parentRoot = parentTransform;

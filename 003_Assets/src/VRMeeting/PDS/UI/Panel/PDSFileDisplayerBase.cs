@@ -149,15 +149,15 @@ namespace VRMeeting.PDS.UI.Panel
             }
             else if (inSizeInByte >= 1024 && inSizeInByte < (1024 * 1024))
             {
-                result = string.Format("{0:##.##}", (double)inSizeInByte / (double)1024.0) + "k";
+                result = string.Format("{0:##.##}", inSizeInByte / (double)1024.0) + "k";
             }
             else if (inSizeInByte >= (1024 * 1024) && inSizeInByte < (1024 * 1024 * 1024))
             {
-                result = string.Format("{0:##.##}", (double)inSizeInByte / (double)(1024 * 1024)) + "M";
+                result = string.Format("{0:##.##}", inSizeInByte / (double)(1024 * 1024)) + "M";
             }
             else
             {
-                result = string.Format("{0:##.##}", (double)inSizeInByte / (double)(1024 * 1024 * 1024)) + "G";
+                result = string.Format("{0:##.##}", inSizeInByte / (double)(1024 * 1024 * 1024)) + "G";
             }
             return result;
         }

@@ -461,8 +461,8 @@ namespace VRMeeting.PDS.UI.Panel
                 currentTexture.anisoLevel = anisotropicLevel;
                 currentTexture.mipMapBias = mipmapBias;
 
-                float imgRatio = (float)currentTexture.height / (float)currentTexture.width;
-                float origRatio = (float)origImgHeight / (float)origImgWidth;
+                float imgRatio = currentTexture.height / (float)currentTexture.width;
+                float origRatio = origImgHeight / origImgWidth;
                 if (imgRatio > origRatio)
                 {
                     float tempRatio = origImgHeight / currentTexture.height;
@@ -482,7 +482,7 @@ namespace VRMeeting.PDS.UI.Panel
                     0,
                     SpriteMeshType.FullRect,
                     new Vector4(0, 0, 0, 0));
-                Debug.Log("[PDSFileDisplayerForPdf][OnPdfPageIndexImageComplete] currentTexture w : " + currentTexture.width + ", h : " + currentTexture.height + ", ratio :  " + ((float)currentTexture.width / (float)currentTexture.height));
+                Debug.Log("[PDSFileDisplayerForPdf][OnPdfPageIndexImageComplete] currentTexture w : " + currentTexture.width + ", h : " + currentTexture.height + ", ratio :  " + (currentTexture.width / (float)currentTexture.height));
                 if (displayParam != null)
                 {
                     UpdateImagePosAndSize(displayParam.moveX, displayParam.moveY, displayParam.scaleX, displayParam.scaleY);

@@ -393,7 +393,7 @@ namespace VRMeeting.PDS.UI.Panel
                 8 < currentTexture.width && 0 < origDisplayImgWidth &&
                 0 < origDisplayImgHeight)
             {
-                float tempTexRatio = ((float) currentTexture.width) / ((float) currentTexture.height);
+                float tempTexRatio = currentTexture.width / ((float) currentTexture.height);
                 Debug.Log("[PDSFileDisplayerForPic][OnDownloadPicComplete] tempTexRatio :  " +
                           tempTexRatio);
                 if (tempTexRatio > origDisplayImgRatio)
@@ -531,7 +531,7 @@ namespace VRMeeting.PDS.UI.Panel
                 8 < currentTexture.width && 0 < origDisplayImgWidth &&
                 0 < origDisplayImgHeight)
             {
-                float tempTexRatio = ((float) currentTexture.width) / ((float) currentTexture.height);
+                float tempTexRatio = currentTexture.width / ((float) currentTexture.height);
                 Debug.Log("[PDSFileDisplayerForPic][CopyTextureAndShowOnDisplayImg] tempTexRatio :  " +
                           tempTexRatio);
                 if (tempTexRatio > origDisplayImgRatio)

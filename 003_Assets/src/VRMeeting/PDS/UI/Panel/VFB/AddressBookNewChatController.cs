@@ -109,11 +109,11 @@ namespace VRMeeting.PDS.UI.Panel.VFB {
 
             for (int i = 0; i < members.Count; i++) {
                 IBusinessUser member = members[i];
-                if (((IIri)member).Iri != ((UserInfo)VRMeetingVFBCommunityManager.instance.Me).Iri) {
+                if (member.Iri != VRMeetingVFBCommunityManager.instance.Me.Iri) {
                     // Show own org members
                     GameObject addressBookContactItem = addressBookDetailAreaNewChatView.AddOrgMember(member);
                     if (addressBookContactItem != null) {
-                        addressBookContactItem.name = "ContactItem_" + ((IUser)member).Name;
+                        addressBookContactItem.name = "ContactItem_" + member.Name;
                         AddressBookContactItemController addressBookContactItemController = addressBookContactItem.GetComponent<AddressBookContactItemController>();
                         if (addressBookContactItemController != null) {
                             addressBookContactItemController.selectedCallback = OnUserSelected;
