@@ -63,10 +63,10 @@ namespace VRAvatar.AvatarCreator
 			Color[] destTexPixels = new Color[srcEyeballTexture.width * srcEyeballTexture.height];
 			for (int y = 0; y < srcEyeballTexture.height; y++)
 			{
-				int yIdxColor = (int)((float)y / (float)srcEyeballTexture.height * colorMaskTexture.height);
+				int yIdxColor = (int)(y / (float)srcEyeballTexture.height * colorMaskTexture.height);
 				for (int x = 0; x < srcEyeballTexture.width; x++)
 				{
-					int xIdxColor = (int)((float)x / (float)srcEyeballTexture.width * colorMaskTexture.width);
+					int xIdxColor = (int)(x / (float)srcEyeballTexture.width * colorMaskTexture.width);
 
 					Color albedoColor = albedoTexPixels[srcEyeballTexture.width * y + x];
 					Color colorMask = colorMaskTexPixets[colorMaskTexture.width * yIdxColor + xIdxColor];
@@ -110,68 +110,68 @@ namespace VRAvatar.AvatarCreator
 			{
 				if (beardTexture != null)
 				{
-					yIdxCoverBeard = (int)(((float)y / (float)srcFaceTexture.height * BeardTextureSampleScaleY + BeardTextureSampleOffsetY) *
+					yIdxCoverBeard = (int)((y / (float)srcFaceTexture.height * BeardTextureSampleScaleY + BeardTextureSampleOffsetY) *
 						beardTexture.height);
 				}
 
 				if (eyebrowTexture != null)
 				{
 					yIdxCoverEyebrow =
-						(int)(((float)y / (float)srcFaceTexture.height * EyebrowTextureSampleScaleY + EyebrowTextureSampleOffsetY) *
+						(int)((y / (float)srcFaceTexture.height * EyebrowTextureSampleScaleY + EyebrowTextureSampleOffsetY) *
 							eyebrowTexture.height);
 				}
 
 				if (makeupTexture != null)
 				{
 					yIdxCoverMakeup =
-						(int)(((float)y / (float)srcFaceTexture.height * MakeupTextureSampleScaleY + MakeupTextureSampleOffsetY) *
+						(int)((y / (float)srcFaceTexture.height * MakeupTextureSampleScaleY + MakeupTextureSampleOffsetY) *
 							makeupTexture.height);
 				}
 
 				if (lipsTexture != null)
 				{
-					yIdxLips = (int)((float)y / (float)srcFaceTexture.height * lipsTexture.height);
+					yIdxLips = (int)(y / (float)srcFaceTexture.height * lipsTexture.height);
 				}
 
 				for (int x = 0; x < srcFaceTexture.width; x++)
 				{
 					if (beardTexture != null)
 					{
-						xIdxCoverBeard = (int)(((float)x / (float)srcFaceTexture.width * BeardTextureSampleScaleX + BeardTextureSampleOffsetX) *
+						xIdxCoverBeard = (int)((x / (float)srcFaceTexture.width * BeardTextureSampleScaleX + BeardTextureSampleOffsetX) *
 							beardTexture.width);
 					}
 
 					if (eyebrowTexture != null)
 					{
 						xIdxCoverEyebrowR =
-							(int)(((float)EyebrowTextureSampleLeftBrowOffsetX - ((float)x / (float)srcFaceTexture.width * EyebrowTextureSampleScaleX + EyebrowTextureSampleOffsetX)) *
+							(int)((EyebrowTextureSampleLeftBrowOffsetX - (x / (float)srcFaceTexture.width * EyebrowTextureSampleScaleX + EyebrowTextureSampleOffsetX)) *
 								eyebrowTexture.width);
 					}
 
 					if (eyebrowTexture != null)
 					{
 						xIdxCoverEyebrowL =
-							(int)(((float)x / (float)srcFaceTexture.width * EyebrowTextureSampleScaleX + EyebrowTextureSampleOffsetX) *
+							(int)((x / (float)srcFaceTexture.width * EyebrowTextureSampleScaleX + EyebrowTextureSampleOffsetX) *
 								eyebrowTexture.width);
 					}
 
 					if (makeupTexture != null)
 					{
 						xIdxCoverMakeupR =
-							(int)(((float)MakeupTextureSampleLeftBrowOffsetX - ((float)x / (float)srcFaceTexture.width * MakeupTextureSampleScaleX + MakeupTextureSampleOffsetX)) *
+							(int)((MakeupTextureSampleLeftBrowOffsetX - (x / (float)srcFaceTexture.width * MakeupTextureSampleScaleX + MakeupTextureSampleOffsetX)) *
 								makeupTexture.width);
 					}
 
 					if (makeupTexture != null)
 					{
 						xIdxCoverMakeupL =
-							(int)(((float)x / (float)srcFaceTexture.width * MakeupTextureSampleScaleX + MakeupTextureSampleOffsetX) *
+							(int)((x / (float)srcFaceTexture.width * MakeupTextureSampleScaleX + MakeupTextureSampleOffsetX) *
 								makeupTexture.width);
 					}
 
 					if (lipsTexture != null)
 					{
-						xIdxLips = (int)((float)x / (float)srcFaceTexture.width * lipsTexture.width);
+						xIdxLips = (int)(x / (float)srcFaceTexture.width * lipsTexture.width);
 					}
 
 					Color facialColor = faceTexPixels[srcFaceTexture.width * y + x];
@@ -289,34 +289,34 @@ namespace VRAvatar.AvatarCreator
 			{
 				if (skinMask != null)
 				{
-					yIdxSkin = (int)((float)y / (float)srcAlbedoMap.height * skinMask.height);
+					yIdxSkin = (int)(y / (float)srcAlbedoMap.height * skinMask.height);
 				}
 
 				if (colorMask != null)
 				{
-					yIdxColor = (int)((float)y / (float)srcAlbedoMap.height * colorMask.height);
+					yIdxColor = (int)(y / (float)srcAlbedoMap.height * colorMask.height);
 				}
 
 				if (patternMap != null)
 				{
-					yIdxPattern = (int)((float)y / (float)srcAlbedoMap.height * numPatternLight * patternMap.height);
+					yIdxPattern = (int)(y / (float)srcAlbedoMap.height * numPatternLight * patternMap.height);
 				}
 
 				for (int x = 0; x < srcAlbedoMap.width; x++)
 				{
 					if (skinMask != null)
 					{
-						xIdxSkin = (int)((float)x / (float)srcAlbedoMap.width * skinMask.width);
+						xIdxSkin = (int)(x / (float)srcAlbedoMap.width * skinMask.width);
 					}
 
 					if (colorMask != null)
 					{
-						xIdxColor = (int)((float)x / (float)srcAlbedoMap.width * colorMask.width);
+						xIdxColor = (int)(x / (float)srcAlbedoMap.width * colorMask.width);
 					}
 
 					if (patternMap != null)
 					{
-						xIdxPattern = (int)((float)x / (float)srcAlbedoMap.width * numPatternLight * patternMap.width);
+						xIdxPattern = (int)(x / (float)srcAlbedoMap.width * numPatternLight * patternMap.width);
 					}
 
 					Color originalPixel = albedoTexPixels[srcAlbedoMap.width * y + x];

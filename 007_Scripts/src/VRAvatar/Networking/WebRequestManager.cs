@@ -153,7 +153,7 @@ namespace VRAvatar.Networking
                 if (0 > this.httpErrorRetryMaxNum)
                 {
                     // Default http error retry max number is 10
-                    this.httpErrorRetryMaxNum = (int)10;
+                    this.httpErrorRetryMaxNum = 10;
                 }
 
                 this.lastErrorDetail = "";
@@ -448,7 +448,7 @@ namespace VRAvatar.Networking
                 }
 
                 // Wait several second for wait server return correct response.
-                yield return new WaitForSecondsRealtime((float)this.httpErrorRetryDelayPeriod);
+                yield return new WaitForSecondsRealtime(this.httpErrorRetryDelayPeriod);
             }
             else
             {
@@ -569,8 +569,8 @@ namespace VRAvatar.Networking
 
                         UTF8Encoding encoding = new UTF8Encoding();
                         var tempRequestBytes = encoding.GetBytes(jsonStr);
-                        tempWww.uploadHandler = (UploadHandler)new UploadHandlerRaw(tempRequestBytes);
-                        tempWww.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+                        tempWww.uploadHandler = new UploadHandlerRaw(tempRequestBytes);
+                        tempWww.downloadHandler = new DownloadHandlerBuffer();
                         tempWww.SetRequestHeader(HEADER_CONTENT_TYPE_KEY, "application/json");
                     }
                     else
@@ -597,8 +597,8 @@ namespace VRAvatar.Networking
 
                         UTF8Encoding encoding = new UTF8Encoding();
                         var tempRequestBytes = encoding.GetBytes(jsonStr);
-                        tempWww.uploadHandler = (UploadHandler)new UploadHandlerRaw(tempRequestBytes);
-                        tempWww.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+                        tempWww.uploadHandler = new UploadHandlerRaw(tempRequestBytes);
+                        tempWww.downloadHandler = new DownloadHandlerBuffer();
                         tempWww.SetRequestHeader(HEADER_CONTENT_TYPE_KEY, "application/json");
                     }
                     else
@@ -638,7 +638,7 @@ namespace VRAvatar.Networking
         #region Porting from old iOS WebRequestManager
 
         private int httpErrorRetryCounter = 0;
-        private int httpErrorRetryMaxNum = (int)10;
+        private int httpErrorRetryMaxNum = 10;
         private float httpErrorRetryDelayPeriod = 0.5f;
         private const float timeout = 30.0f;
         private int contErrorCounter = 0;
@@ -756,11 +756,11 @@ namespace VRAvatar.Networking
                 if (false == string.IsNullOrEmpty(tempData1))
                 {
                     // Passing request body to request.
-                    tempRequest.uploadHandler = (UploadHandler)new UploadHandlerRaw(tempRequestBytes);
+                    tempRequest.uploadHandler = new UploadHandlerRaw(tempRequestBytes);
                 }
 
                 // Setup downloadHandler
-                tempRequest.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+                tempRequest.downloadHandler = new DownloadHandlerBuffer();
 
                 // Check the time out parameter
                 if (0 > tempData.m_TimeOut)
@@ -949,18 +949,18 @@ namespace VRAvatar.Networking
                 {
                     // Pass json string to data string.
                     tempData = inData.GetJsonStr();
-                    tempRequest.uploadHandler = (UploadHandler)new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(tempData));
+                    tempRequest.uploadHandler = new UploadHandlerRaw(System.Text.Encoding.UTF8.GetBytes(tempData));
                 }
 
                 // Setup downloadHandler
                 if (true == saveToFile &&
                     false == string.IsNullOrEmpty(inData.m_DownloadFilePath))
                 {
-                    tempRequest.downloadHandler = (DownloadHandler)new DownloadHandlerFile(inData.m_DownloadFilePath);
+                    tempRequest.downloadHandler = new DownloadHandlerFile(inData.m_DownloadFilePath);
                 }
                 else
                 {
-                    tempRequest.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+                    tempRequest.downloadHandler = new DownloadHandlerBuffer();
                 }
 
                 // Check the time out parameter

@@ -84,45 +84,45 @@ namespace VRAvatar.AvatarCreator.Decorator
 
             SkinnedMeshRenderer hipBoneSkinnedMeshRenderer = avatarBase.HeadModelRoot.GetChild(0).GetComponent<SkinnedMeshRenderer>();
 
-            if ((generateLod & AvatarGenerateLod.Lod1) != (AvatarGenerateLod)0)
+            if ((generateLod & AvatarGenerateLod.Lod1) != 0)
             {
                 GameObject lod1Asset = assetProvider.LoadAvatarPartsModelAsset(assetId, gender, type, partsType, AvatarLod.Lod1);
                 if (lod1Asset != null)
                 {
-                    GameObject lod1 = (GameObject)UnityEngine.Object.Instantiate(lod1Asset);
+                    GameObject lod1 = UnityEngine.Object.Instantiate(lod1Asset);
                     lodModels.Add(lod1);
                     Debug.Log("[AvatarDecorator::GenerateAvatarPartsById] Load LOD1");
                 }
             }
 
-            if ((generateLod & AvatarGenerateLod.Lod2) != (AvatarGenerateLod)0)
+            if ((generateLod & AvatarGenerateLod.Lod2) != 0)
             {
                 GameObject lod2Asset = assetProvider.LoadAvatarPartsModelAsset(assetId, gender, type, partsType, AvatarLod.Lod2);
                 if (lod2Asset != null)
                 {
-                    GameObject lod2 = (GameObject)UnityEngine.Object.Instantiate(lod2Asset);
+                    GameObject lod2 = UnityEngine.Object.Instantiate(lod2Asset);
                     lodModels.Add(lod2);
                     Debug.Log("[AvatarDecorator::GenerateAvatarPartsById] Load LOD2");
                 }
             }
 
-            if ((generateLod & AvatarGenerateLod.Lod3) != (AvatarGenerateLod)0)
+            if ((generateLod & AvatarGenerateLod.Lod3) != 0)
             {
                 GameObject lod3Asset = assetProvider.LoadAvatarPartsModelAsset(assetId, gender, type, partsType, AvatarLod.Lod3);
                 if (lod3Asset != null)
                 {
-                    GameObject lod3 = (GameObject)UnityEngine.Object.Instantiate(lod3Asset);
+                    GameObject lod3 = UnityEngine.Object.Instantiate(lod3Asset);
                     lodModels.Add(lod3);
                     Debug.Log("[AvatarDecorator::GenerateAvatarPartsById] Load LOD3");
                 }
             }
 
-            if (generateLod == (AvatarGenerateLod)0)
+            if (generateLod == 0)
             {
                 GameObject noneLodAsset = assetProvider.LoadAvatarPartsModelAsset(assetId, gender, type, partsType, AvatarLod.None);
                 if (noneLodAsset != null)
                 {
-                    GameObject noneLod = (GameObject)UnityEngine.Object.Instantiate(noneLodAsset);
+                    GameObject noneLod = UnityEngine.Object.Instantiate(noneLodAsset);
                     lodModels.Add(noneLod);
                     Debug.Log("[AvatarDecorator::GenerateAvatarPartsById] Load None");
                 }
