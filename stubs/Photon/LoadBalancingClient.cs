@@ -303,7 +303,7 @@ namespace Photon.Realtime
             Enqueue(() =>
             {
                 State = inLobby ? ClientState.JoinedLobby : ClientState.ConnectedToMasterServer;
-                ForEach<IMatchmakingCallbacks>(c => c.OnJoinRoomFailed((short)ErrorCode.GameDoesNotExist, "Game does not exist"));
+                ForEach<IMatchmakingCallbacks>(c => c.OnJoinRoomFailed(ErrorCode.GameDoesNotExist, "Game does not exist"));
             });
             return true;
         }
@@ -320,7 +320,7 @@ namespace Photon.Realtime
             Enqueue(() =>
             {
                 State = inLobby ? ClientState.JoinedLobby : ClientState.ConnectedToMasterServer;
-                ForEach<IMatchmakingCallbacks>(c => c.OnJoinRandomFailed((short)ErrorCode.NoRandomMatchFound, "No match found"));
+                ForEach<IMatchmakingCallbacks>(c => c.OnJoinRandomFailed(ErrorCode.NoRandomMatchFound, "No match found"));
             });
             return true;
         }

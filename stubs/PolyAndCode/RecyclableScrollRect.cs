@@ -124,7 +124,7 @@ namespace PolyAndCode.UI
         {
             ClearData();
             if (DataSource == null || PrototypeCell == null) return;
-            var parent = content != null ? (Transform)content : PrototypeCell.parent;
+            var parent = content != null ? content : PrototypeCell.parent;
             int count = DataSource.GetItemCount();
             for (int i = 0; i < count; i++)
             {

@@ -31,7 +31,7 @@ namespace UnityEngine
                         foreach (var kv in JObject.Parse(File.ReadAllText(path)))
                             s_Values[kv.Key] = kv.Value.Type switch
                             {
-                                JTokenType.Integer => (object)kv.Value.Value<int>(),
+                                JTokenType.Integer => kv.Value.Value<int>(),
                                 JTokenType.Float => kv.Value.Value<float>(),
                                 _ => kv.Value.Value<string>()
                             };
