@@ -525,7 +525,7 @@ public sealed class CommunityServer : IDisposable
             || u.Name.IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0
             || u.PreferredUsername.IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0
             || u.Id.Equals(keyword, StringComparison.OrdinalIgnoreCase));
-        return RangedFrom(found.Select(u => UserJson(u, me)), Int(body, "from", 0), Int(body, "size", 20)).ToString();
+        return RangedFrom(found.Select(u => UserJson(u, me)), Int(body, "from", 0), Int(body, "size", DefaultPageSize)).ToString();
     }
 
     string Avatars(JObject body)
@@ -611,7 +611,7 @@ public sealed class CommunityServer : IDisposable
             notes = after.Value ? chat.Notes.Skip(index) : chat.Notes.Take(index);
         }
         // newest first
-        return RangedFrom(notes.Reverse().Select(n => NoteJson(chat, n, me)), Int(body, "from", 0), Int(body, "size", 20)).ToString();
+        return RangedFrom(notes.Reverse().Select(n => NoteJson(chat, n, me)), Int(body, "from", 0), Int(body, "size", DefaultPageSize)).ToString();
     }
 
     string CreateGroup(Account me, JObject body)
