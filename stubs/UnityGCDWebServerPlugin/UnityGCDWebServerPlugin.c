@@ -1,5 +1,5 @@
 /* Stand-in for the native UnityGCDWebServerPlugin (GCDWebServer wrapped for Unity): a small HTTP server on 127.0.0.1 that
- * serves the files of one folder on a port, so that the media player reads a local video as a URL (ObbeLor turns a path
+ * serves the files of one folder on a port, so that the media player reads a local video as a URL (AVProMediaPlayerMacOS turns a path
  * under the app's data folder into http://localhost:<port>/...). GET and HEAD, whole files or one byte range.
  * Built by stubs/Stubs.csproj with the machine's C compiler, beside the build under the name .NET probes on Linux. */
 #define _GNU_SOURCE

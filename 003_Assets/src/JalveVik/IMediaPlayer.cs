@@ -24,7 +24,7 @@ namespace JalveVik
 
         public static IMediaPlayer CreateInstance(GameObject nowObj, string objName, MovieTexture movieTexture, StreamProtocol protocol)
         {
-            ObbeLor instance = nowObj.AddComponent<ObbeLor>();
+            AVProMediaPlayerMacOS instance = nowObj.AddComponent<AVProMediaPlayerMacOS>();
             instance.SetStreamProtocol(protocol);
             instance.SetOjbectName(objName);
             instance.SetMovieTexture(movieTexture);

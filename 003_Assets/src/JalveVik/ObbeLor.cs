@@ -9,13 +9,13 @@ using VRMeeting.Events.MobileNative;
 
 namespace JalveVik
 {
-    public class ObbeLor : IMediaPlayer
+    public class AVProMediaPlayerMacOS : IMediaPlayer
     {
         public int videoWidth = 1920;
         public int videoHeight = 1080;
         private float currentVolume = 100f;
         private int port = 8889;
-        private const string TAG = "ObbeLor";
+        private const string TAG = "AVProMediaPlayerMacOS";
 
         private RenderHeads.Media.AVProVideo.MediaPlayer mediaPlayer;
         private ApplyToMaterial applyToMaterial;
@@ -82,7 +82,7 @@ namespace JalveVik
                     onRenderedFirstFrameCallback();
                     isFrameAvailable = true;
                     lastFrameMediaTime = mediaPlayer.Control.GetCurrentTime();
-                    Debug.Log("ObbeLor restore cached volume");
+                    Debug.Log("AVProMediaPlayerMacOS restore cached volume");
                     SetVolume(currentVolume);
                     break;
                 case RenderHeads.Media.AVProVideo.MediaPlayerEvent.EventType.FinishedPlaying:
@@ -113,7 +113,7 @@ namespace JalveVik
                 return;
             }
 
-            Debug.Log("ObbeLor opened media with path " + nowVideoPath);
+            Debug.Log("AVProMediaPlayerMacOS opened media with path " + nowVideoPath);
             MediaPath path = new MediaPath(nowVideoPath, RenderHeads.Media.AVProVideo.MediaPathType.AbsolutePathOrURL);
             mediaPlayer.OpenMedia(path, false);
         }
@@ -162,7 +162,7 @@ namespace JalveVik
 
         public override void Init()
         {
-            Debug.Log("ObbeLor Init begin");
+            Debug.Log("AVProMediaPlayerMacOS Init begin");
             base.Init();
 
             // native plugin for gcd web server must be init after native
@@ -193,12 +193,12 @@ namespace JalveVik
             }
 
             CommonComponent.EventBus.StartListeningEvent<MobileHeadsetPlugInOutEvent>(OnHeadsetPlugInOut);
-            Debug.Log("ObbeLor Init finish");
+            Debug.Log("AVProMediaPlayerMacOS Init finish");
         }
 
         public override void UnInit()
         {
-            Debug.Log("ObbeLor Uninit begin");
+            Debug.Log("AVProMediaPlayerMacOS Uninit begin");
             CommonComponent.EventBus.StopListeningEvent<MobileHeadsetPlugInOutEvent>(OnHeadsetPlugInOut);
             if (applyToMaterial != null)
             {
@@ -225,11 +225,11 @@ namespace JalveVik
             }
             if(isNativeGCDWebServerPluginRunning())
             {
-                Debug.Log("ObbeLor Do stopNativeGCDWebServerNativePlugin");
+                Debug.Log("AVProMediaPlayerMacOS Do stopNativeGCDWebServerNativePlugin");
                 stopNativeGCDWebServerNativePlugin();
             }
             deInitGCDWebServerNativePlugin();
-            Debug.Log("ObbeLor Uninit finish");
+            Debug.Log("AVProMediaPlayerMacOS Uninit finish");
         }
 
         public override void SetTextureToVideoTexture(GameObject obj, int idx = 0)
@@ -248,7 +248,7 @@ namespace JalveVik
             }
             else
             {
-                Debug.LogError("ObbeLor Invalid gameObject,Please Check GameObject " + obj.name);
+                Debug.LogError("AVProMediaPlayerMacOS Invalid gameObject,Please Check GameObject " + obj.name);
             }
         }
 
@@ -258,10 +258,10 @@ namespace JalveVik
 
         public override void SetVideoSource(string videoPath)
         {
-            Debug.Log("ObbeLor SetVideoSource, " + videoPath);
+            Debug.Log("AVProMediaPlayerMacOS SetVideoSource, " + videoPath);
             base.SetVideoSource(videoPath);
             this.CloseMedia();
-            Debug.Log("ObbeLor OpenMedia SetVideoSource");
+            Debug.Log("AVProMediaPlayerMacOS OpenMedia SetVideoSource");
             this.OpenMedia();
         }
 
@@ -271,10 +271,10 @@ namespace JalveVik
             {
                 videoPath = videoPath.Replace(UnityEngine.Application.persistentDataPath, string.Format("http://localhost:{0}", port));
             }
-            Debug.Log("ObbeLor SetVideoUrl, " + videoPath);
+            Debug.Log("AVProMediaPlayerMacOS SetVideoUrl, " + videoPath);
             base.SetVideoUrl(videoPath, bFileStream, onlyAudio);
             this.CloseMedia();
-            Debug.Log("ObbeLor OpenMedia SetVideoUrl");
+            Debug.Log("AVProMediaPlayerMacOS OpenMedia SetVideoUrl");
             this.OpenMedia();
         }
 
@@ -296,9 +296,9 @@ namespace JalveVik
                 return;
             }
 
-            Debug.Log("ObbeLor OpenMedia Play");
+            Debug.Log("AVProMediaPlayerMacOS OpenMedia Play");
             this.OpenMedia();
-            Debug.Log("ObbeLor Play " + nowVideoPath);
+            Debug.Log("AVProMediaPlayerMacOS Play " + nowVideoPath);
             StopRelateCoroutine(PlayerAction.Play);
             // delay if new media not available
             delayPlayCoroutine = StartCoroutine(startToPlay());
@@ -306,12 +306,12 @@ namespace JalveVik
 
         private IEnumerator startToPlay()
         {
-            Debug.Log("ObbeLor startToPlay");
+            Debug.Log("AVProMediaPlayerMacOS startToPlay");
             while (!isFrameAvailable)
             {
                 yield return null;
             }
-            Debug.Log("ObbeLor do startToPlay " + nowVideoPath);
+            Debug.Log("AVProMediaPlayerMacOS do startToPlay " + nowVideoPath);
             // check again after delay
             if (!this.mediaPlayer.Control.IsPlaying())
             {
@@ -325,7 +325,7 @@ namespace JalveVik
                 return;
             }
 
-            Debug.Log("ObbeLor Stop");
+            Debug.Log("AVProMediaPlayerMacOS Stop");
             StopRelateCoroutine(PlayerAction.Stop);
             this.mediaPlayer.Control.Stop();
         }
@@ -338,7 +338,7 @@ namespace JalveVik
 
             Debug.Log($"{TAG} Seek msec : {msec}, s: {msec / 1000f}");
             StopRelateCoroutine(PlayerAction.Seek);
-            Debug.Log("ObbeLor OpenMedia Seek");
+            Debug.Log("AVProMediaPlayerMacOS OpenMedia Seek");
             this.OpenMedia();
             // delay if new media not available
             delaySeekCoroutine = StartCoroutine(delaySeek(msec));
@@ -359,12 +359,12 @@ namespace JalveVik
             if (totalTime < 3000)
             {
                 msec = 0;
-                Debug.Log("ObbeLor Seek] totalTime < 3000 set to 0");
+                Debug.Log("AVProMediaPlayerMacOS Seek] totalTime < 3000 set to 0");
             }
             else if (totalTime - msec <= 3000)
             {
                 msec = totalTime - 3000;
-                Debug.Log("ObbeLor Seek msec near ended, set to " + msec.ToString());
+                Debug.Log("AVProMediaPlayerMacOS Seek msec near ended, set to " + msec.ToString());
             }
             this.mediaPlayer.Control.Seek(msec / 1000f);
             pauseFrameTime = msec / 1000f;
@@ -428,14 +428,14 @@ namespace JalveVik
 
         private IEnumerator delayPause()
         {
-            Debug.Log("ObbeLor delayPause");
+            Debug.Log("AVProMediaPlayerMacOS delayPause");
             while (!isFrameAvailable || mediaPlayer.Control.IsSeeking())
             {
                 pauseFrameTime = mediaPlayer.Control.GetCurrentTime();
                 yield return null;
             }
 
-            Debug.Log("ObbeLor do delayPause");
+            Debug.Log("AVProMediaPlayerMacOS do delayPause");
             this.mediaPlayer.Control.Pause();
             pauseFrameTime = mediaPlayer.Control.GetCurrentTime();
             Debug.Log($"{TAG} delayPause PauseTime {pauseFrameTime}");
@@ -443,13 +443,13 @@ namespace JalveVik
 
         private IEnumerator delayQueuePause(float msec)
         {
-            Debug.Log("ObbeLor delayQueuePause");
+            Debug.Log("AVProMediaPlayerMacOS delayQueuePause");
             while (!isFrameAvailable || mediaPlayer.Control.IsSeeking())
             {
                 yield return null;
             }
 
-            Debug.Log("ObbeLor do delayQueuePause");
+            Debug.Log("AVProMediaPlayerMacOS do delayQueuePause");
             var timeDiff = 0.0f;
             var frameTime = 0.0f;
 
@@ -457,7 +457,7 @@ namespace JalveVik
             {
                 frameTime = (float)this.mediaPlayer.Control.GetCurrentTime();
                 timeDiff = Mathf.Abs(msec - frameTime * 1000);
-                Debug.Log("ObbeLor delayQueuePause FrameTime " + frameTime.ToString() + ", TimeDiff:" + timeDiff.ToString() + ", msec:" + msec.ToString());
+                Debug.Log("AVProMediaPlayerMacOS delayQueuePause FrameTime " + frameTime.ToString() + ", TimeDiff:" + timeDiff.ToString() + ", msec:" + msec.ToString());
                 if (timeDiff <= puaseThreshold || frameTime * 1000 > msec + 100)
                 {
                     Debug.Log($"{TAG} delayQueuePause Start pause on {frameTime}");
@@ -479,9 +479,9 @@ namespace JalveVik
                 return;
             }
 
-            Debug.Log("ObbeLor Resume");
+            Debug.Log("AVProMediaPlayerMacOS Resume");
             StopRelateCoroutine(PlayerAction.Resume);
-            Debug.Log("ObbeLor OpenMedia Resume");
+            Debug.Log("AVProMediaPlayerMacOS OpenMedia Resume");
             this.OpenMedia();
             // delay if new media not available
             delayResumeCoroutine = StartCoroutine(delayResume());
