@@ -27,11 +27,11 @@ namespace CommonComponent
         [SerializeField] AudioSpatializerSetting spatializerSetting;
 
         readonly Dictionary<string, List<GameObject>> audioDictionary = new Dictionary<string, List<GameObject>>();
-        AudioManagerMethodSelrera method;
+        AudioManagerMethodDefault method;
 
         public AudioSpatializerSetting SpatializerSetting => spatializerSetting;
 
-        AudioManagerMethodSelrera Method
+        AudioManagerMethodDefault Method
         {
             get
             {
@@ -42,7 +42,7 @@ namespace CommonComponent
                     {
                         case AudioSpatializer.Resonance: method = new AudioManagerMethodResonance(); break;
                         case AudioSpatializer.ViveCustomized: method = new AudioManagerMethodVive3D(); break;
-                        default: method = new AudioManagerMethodSelrera(); break;
+                        default: method = new AudioManagerMethodDefault(); break;
                     }
                 }
                 return method;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace CommonComponent
 {
-    public class AudioManagerMethodResonance : AudioManagerMethodSelrera
+    public class AudioManagerMethodResonance : AudioManagerMethodDefault
     {
         public override void SetAudioTo2D(GameObject clipObjectInstance)
         {

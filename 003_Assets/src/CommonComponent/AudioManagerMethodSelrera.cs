@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace CommonComponent
 {
-    public class AudioManagerMethodSelrera : AudioManagerMethod
+    public class AudioManagerMethodDefault : AudioManagerMethod
     {
         public virtual void SetAudioTo2D(GameObject clipObjectInstance)
         {
@@ -34,13 +34,13 @@ namespace CommonComponent
             }
             else
             {
-                Debug.LogError("[AudioManagerMethodSelrera::SpawnClipObject] clipObject is null");
+                Debug.LogError("[AudioManagerMethodDefault::SpawnClipObject] clipObject is null");
                 return null;
             }
 
             if (audioComponentInstance == null)
             {
-                Debug.LogWarning("[AudioManagerMethodSelrera::SpawnClipObject] AudioComponentInstance is not found!");
+                Debug.LogWarning("[AudioManagerMethodDefault::SpawnClipObject] AudioComponentInstance is not found!");
                 return null;
             }
 
@@ -101,7 +101,7 @@ namespace CommonComponent
             }
             else
             {
-                Debug.LogWarning("[AudioManagerMethodSelrera::Play] AudioComponentInstance is not found *" + clipObject.name + "*!");
+                Debug.LogWarning("[AudioManagerMethodDefault::Play] AudioComponentInstance is not found *" + clipObject.name + "*!");
                 audioSource.Play();
                 return (audioSource.clip.length / (audioSource.pitch != 0 ? audioSource.pitch : 1f));
             }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace CommonComponent
 {
-    public class AudioManagerMethodVive3D : AudioManagerMethodSelrera
+    public class AudioManagerMethodVive3D : AudioManagerMethodDefault
     {
         public override void SetAudioTo2D(GameObject clipObjectInstance)
         {
