@@ -10,7 +10,7 @@ using VRMeeting;
 
 namespace VRMeeting
 {
-    public class SelreraTest : MonoBehaviour
+    public class SoundTest : MonoBehaviour
     {
         [SerializeField] private AudioSourceType sourceType;
         [SerializeField] private GameObject target;
