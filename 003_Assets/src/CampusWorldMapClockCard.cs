@@ -381,15 +381,15 @@ public class CampusWorldMapClockCard : MonoBehaviour
 			countryNameRepeatChecker.Clear();
 			for (int j = 0; j < clockCardInfo.playerInfos.Count; j++)
 			{
-				string text2 = clockCardInfo.playerInfos[j].countryName;
-				if (!countryNameRepeatChecker.ContainsKey(text2))
+				string countryName = clockCardInfo.playerInfos[j].countryName;
+				if (!countryNameRepeatChecker.ContainsKey(countryName))
 				{
 					if (j != 0)
 					{
 						tmpString += "\n";
 					}
-					countryNameRepeatChecker.Add(text2, 0);
-					tmpString += text2;
+					countryNameRepeatChecker.Add(countryName, 0);
+					tmpString += countryName;
 				}
 			}
 			if (!string.Equals(clockCardInfo.countryNameText.text, tmpString))
