@@ -310,8 +310,8 @@ namespace VerseHomeUI
         {
             Vector3 forward = VRSystem.instance.HmdManager.CameraHeadObj.transform.forward;
             forward.y = 0.0f;
-            Vector3 vector3 = Quaternion.AngleAxis(-20f, Vector3.up) * forward;
-            Vector3 position = VRSystem.instance.HmdManager.CameraHeadObj.transform.position + vector3 * this.distance;
+            Vector3 direction = Quaternion.AngleAxis(-20f, Vector3.up) * forward;
+            Vector3 position = VRSystem.instance.HmdManager.CameraHeadObj.transform.position + direction * this.distance;
             if (initPos)
             {
                 position.y = VRSystem.instance.HmdManager.CameraHeadObj.transform.position.y + this.offsetY;
@@ -320,9 +320,9 @@ namespace VerseHomeUI
             }
             else
                 position.y = TutorialFundation.tutorualPanelHeight;
-            Vector3 position1 = VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
-            position1.y = this.transform.position.y;
-            this.orginalDir = this.transform.position - position1;
+            Vector3 headPosition = VRSystem.instance.HmdManager.CameraHeadObj.transform.position;
+            headPosition.y = this.transform.position.y;
+            this.orginalDir = this.transform.position - headPosition;
             return position;
         }
         public void MoveInFrontOfPlayerWithRotation(Transform preUI)
