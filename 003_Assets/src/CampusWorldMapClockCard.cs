@@ -105,22 +105,22 @@ public class CampusWorldMapClockCard : MonoBehaviour
 		ClockCardInfo clockCardInfo = FindSubCard(playerInfo.playerId, utcOffset);
 		if (clockCardInfo != null)
 		{
-			PlayerInfo playerInfo2 = clockCardInfo.FindPlayerInfo(playerInfo.playerId);
-			if (playerInfo2 != null)
+			PlayerInfo existingPlayerInfo = clockCardInfo.FindPlayerInfo(playerInfo.playerId);
+			if (existingPlayerInfo != null)
 			{
-				playerInfo2.countryName = playerInfo.countryName;
+				existingPlayerInfo.countryName = playerInfo.countryName;
 				if (clockCardInfo.utcOffset != utcOffset)
 				{
-					ClockCardInfo clockCardInfo2 = FindSubCard(null, utcOffset);
-					if (clockCardInfo2 != null)
+					ClockCardInfo sameOffsetCardInfo = FindSubCard(null, utcOffset);
+					if (sameOffsetCardInfo != null)
 					{
-						clockCardInfo.playerInfos.Remove(playerInfo2);
-						clockCardInfo2.playerInfos.Add(playerInfo2);
+						clockCardInfo.playerInfos.Remove(existingPlayerInfo);
+						sameOffsetCardInfo.playerInfos.Add(existingPlayerInfo);
 						Debug.Log("ClockCard info: Find an existed clock card with the same utcOffset. playerId: " + playerInfo.playerId + " countryName: " + playerInfo.countryName + " utcOffset: " + utcOffset);
 						return;
 					}
-					DespawnSubCard(playerInfo2.playerId);
-					playerInfo = playerInfo2;
+					DespawnSubCard(existingPlayerInfo.playerId);
+					playerInfo = existingPlayerInfo;
 				}
 				else
 				{
@@ -139,37 +139,37 @@ public class CampusWorldMapClockCard : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject;
+		GameObject clockCardText;
 		if (recycledClockCardTexts.Count != 0)
 		{
-			gameObject = recycledClockCardTexts[0];
-			gameObject.SetActive(value: true);
+			clockCardText = recycledClockCardTexts[0];
+			clockCardText.SetActive(value: true);
 			recycledClockCardTexts.RemoveAt(0);
 		}
 		else
 		{
-			gameObject = UnityEngine.Object.Instantiate(clockCardTextPrefab);
+			clockCardText = UnityEngine.Object.Instantiate(clockCardTextPrefab);
 		}
-		gameObject.transform.parent = clockCard.transform;
-		GameObject gameObject2 = UnityEngine.Object.Instantiate(markPrefab);
-		gameObject2.transform.parent = clockCard.transform;
-		gameObject2.transform.localRotation = Quaternion.identity;
-		CampusBoardRoomClockCardText component = gameObject.GetComponent<CampusBoardRoomClockCardText>();
-		component.transform.localPosition = Vector3.zero;
-		component.transform.localRotation = Quaternion.identity;
-		component.transform.localScale = Vector3.one * 1.5f;
-		ClockCardInfo clockCardInfo3 = new ClockCardInfo();
-		clockCardInfo3.playerInfos.Add(playerInfo);
-		clockCardInfo3.clockCardText = gameObject;
-		clockCardInfo3.mark = gameObject2;
-		clockCardInfo3.hourText = component.hour;
-		clockCardInfo3.minText = component.min;
-		clockCardInfo3.dayBoard = component.dayBg;
-		clockCardInfo3.countryNameText = component.countryName;
-		clockCardInfo3.utcOffset = utcOffset;
-		clockCardInfo3.longitude = longitude;
-		clockCardInfo3.latitude = latitude;
-		clockCardInfos.Add(clockCardInfo3);
+		clockCardText.transform.parent = clockCard.transform;
+		GameObject mark = UnityEngine.Object.Instantiate(markPrefab);
+		mark.transform.parent = clockCard.transform;
+		mark.transform.localRotation = Quaternion.identity;
+		CampusBoardRoomClockCardText cardText = clockCardText.GetComponent<CampusBoardRoomClockCardText>();
+		cardText.transform.localPosition = Vector3.zero;
+		cardText.transform.localRotation = Quaternion.identity;
+		cardText.transform.localScale = Vector3.one * 1.5f;
+		ClockCardInfo newCardInfo = new ClockCardInfo();
+		newCardInfo.playerInfos.Add(playerInfo);
+		newCardInfo.clockCardText = clockCardText;
+		newCardInfo.mark = mark;
+		newCardInfo.hourText = cardText.hour;
+		newCardInfo.minText = cardText.min;
+		newCardInfo.dayBoard = cardText.dayBg;
+		newCardInfo.countryNameText = cardText.countryName;
+		newCardInfo.utcOffset = utcOffset;
+		newCardInfo.longitude = longitude;
+		newCardInfo.latitude = latitude;
+		clockCardInfos.Add(newCardInfo);
 	}
 
 	private void DespawnSubCard(string playerId)
@@ -218,10 +218,10 @@ public class CampusWorldMapClockCard : MonoBehaviour
 		{
 			for (int i = 0; i < clockCardInfos.Count; i++)
 			{
-				ClockCardInfo clockCardInfo2 = clockCardInfos[i];
-				if (clockCardInfo2.utcOffset == utcOffset)
+				ClockCardInfo cardInfo = clockCardInfos[i];
+				if (cardInfo.utcOffset == utcOffset)
 				{
-					clockCardInfo = clockCardInfo2;
+					clockCardInfo = cardInfo;
 					break;
 				}
 			}
@@ -257,16 +257,16 @@ public class CampusWorldMapClockCard : MonoBehaviour
 			selfClockCardInfo.latitude = VRMeetingDataManager.instance.IPData.Latitude;
 		}
 		LocationSettingOption location = PDSSettingsUtils.GetLocation();
-		bool flag = IsShowClockInfo(location);
-		if (flag)
+		bool isShowClockInfo = IsShowClockInfo(location);
+		if (isShowClockInfo)
 		{
 			SpawnSubCard(selfClockCardInfo.playerInfos[0], selfClockCardInfo.utcOffset, selfClockCardInfo.longitude, selfClockCardInfo.latitude);
 		}
 		if (VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance != null)
 		{
 			VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendClockCardRequestMessage();
-			VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendClockCardRespondMessage(selfClockCardInfo.playerInfos[0].countryName, selfClockCardInfo.utcOffset, flag);
-			VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendWorldMapClockCardRespondMessage(selfClockCardInfo.playerInfos[0].countryName, selfClockCardInfo.utcOffset, selfClockCardInfo.longitude, selfClockCardInfo.latitude, flag);
+			VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendClockCardRespondMessage(selfClockCardInfo.playerInfos[0].countryName, selfClockCardInfo.utcOffset, isShowClockInfo);
+			VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendWorldMapClockCardRespondMessage(selfClockCardInfo.playerInfos[0].countryName, selfClockCardInfo.utcOffset, selfClockCardInfo.longitude, selfClockCardInfo.latitude, isShowClockInfo);
 		}
 		if (VRMeetingAppLifeCycleManager.instance != null)
 		{
@@ -442,9 +442,9 @@ public class CampusWorldMapClockCard : MonoBehaviour
 			if (VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance != null && VRMeetingDataManager.instance.IPData.IsInited)
 			{
 				LocationSettingOption location = PDSSettingsUtils.GetLocation();
-				bool flag = IsShowClockInfo(location);
-				VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendClockCardRespondMessage(selfClockCardInfo.playerInfos[0].countryName, selfClockCardInfo.utcOffset, flag);
-				VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendWorldMapClockCardRespondMessage(selfClockCardInfo.playerInfos[0].countryName, selfClockCardInfo.utcOffset, selfClockCardInfo.longitude, selfClockCardInfo.latitude, flag);
+				bool isShowClockInfo = IsShowClockInfo(location);
+				VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendClockCardRespondMessage(selfClockCardInfo.playerInfos[0].countryName, selfClockCardInfo.utcOffset, isShowClockInfo);
+				VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance.SendWorldMapClockCardRespondMessage(selfClockCardInfo.playerInfos[0].countryName, selfClockCardInfo.utcOffset, selfClockCardInfo.longitude, selfClockCardInfo.latitude, isShowClockInfo);
 			}
 		}
 		else if (VRMeeting.Multiplayer.VRMeetingMultiplayerManager.instance != null)
