@@ -895,36 +895,36 @@ namespace VRMeeting.PDS.UI.Panel
 			foreach (IUserRelationship f in friends)
 			{
 				yield return null;
-				GameObject gameObject = addressBookContactListView.AddFriend(f);
-				gameObject.name = f.Name;
-				if (gameObject != null)
+				GameObject itemObject = addressBookContactListView.AddFriend(f);
+				itemObject.name = f.Name;
+				if (itemObject != null)
 				{
-					AddressBookContactItemController component = gameObject.GetComponent<AddressBookContactItemController>();
-					if (component != null)
+					AddressBookContactItemController itemController = itemObject.GetComponent<AddressBookContactItemController>();
+					if (itemController != null)
 					{
-						component.selectedCallback = OnUserSelected;
+						itemController.selectedCallback = OnUserSelected;
 						if (!isSearching)
 						{
-							component.SetUser(f, true, false, null, null);
+							itemController.SetUser(f, true, false, null, null);
 						}
 						else
 						{
 							Debug.Log($"[AddressBookContactListController][DoGenerateFriendListCoroutine] Searching : {isSearching} and hightlight the keyword.");
-							component.SetUser(f, true, false, currentSearchFriendsKeyword, null);
+							itemController.SetUser(f, true, false, currentSearchFriendsKeyword, null);
 						}
-						bool flag = false;
+						bool isReplaced = false;
 						for (int i = 0; i < friendGameObjectList.Count; i++)
 						{
 							if (friendGameObjectList[i].GetUserPreferredName() == f.PreferredUsername)
 							{
-								flag = true;
+								isReplaced = true;
 								UnityEngine.Object.Destroy(friendGameObjectList[i].gameObject);
-								friendGameObjectList[i] = component;
+								friendGameObjectList[i] = itemController;
 							}
 						}
-						if (!flag)
+						if (!isReplaced)
 						{
-							friendGameObjectList.Add(component);
+							friendGameObjectList.Add(itemController);
 						}
 					}
 				}
@@ -965,28 +965,28 @@ namespace VRMeeting.PDS.UI.Panel
 			foreach (IUserRelationship u in sentUsers)
 			{
 				yield return null;
-				GameObject gameObject = addressBookContactListView.AddSentRequestUser(u);
-				gameObject.name = u.Name;
-				if (gameObject != null)
+				GameObject itemObject = addressBookContactListView.AddSentRequestUser(u);
+				itemObject.name = u.Name;
+				if (itemObject != null)
 				{
-					AddressBookContactItemController component = gameObject.GetComponent<AddressBookContactItemController>();
-					if (component != null)
+					AddressBookContactItemController itemController = itemObject.GetComponent<AddressBookContactItemController>();
+					if (itemController != null)
 					{
-						component.selectedCallback = OnUserSelected;
-						component.SetUser(u, true, false, null, null);
-						bool flag = false;
+						itemController.selectedCallback = OnUserSelected;
+						itemController.SetUser(u, true, false, null, null);
+						bool isReplaced = false;
 						for (int i = 0; i < sentRequestGameObjectList.Count; i++)
 						{
 							if (sentRequestGameObjectList[i].GetUserPreferredName() == u.PreferredUsername)
 							{
-								flag = true;
+								isReplaced = true;
 								UnityEngine.Object.Destroy(sentRequestGameObjectList[i].gameObject);
-								sentRequestGameObjectList[i] = component;
+								sentRequestGameObjectList[i] = itemController;
 							}
 						}
-						if (!flag)
+						if (!isReplaced)
 						{
-							sentRequestGameObjectList.Add(component);
+							sentRequestGameObjectList.Add(itemController);
 						}
 					}
 				}
@@ -1027,31 +1027,31 @@ namespace VRMeeting.PDS.UI.Panel
 			foreach (IUserRelationship u in receiveUers)
 			{
 				yield return null;
-				GameObject gameObject = addressBookContactListView.AddReceivedRequestUser(u);
-				gameObject.name = u.Name;
-				if (gameObject != null)
+				GameObject itemObject = addressBookContactListView.AddReceivedRequestUser(u);
+				itemObject.name = u.Name;
+				if (itemObject != null)
 				{
-					AddressBookContactItemController component = gameObject.GetComponent<AddressBookContactItemController>();
-					if (component != null)
+					AddressBookContactItemController itemController = itemObject.GetComponent<AddressBookContactItemController>();
+					if (itemController != null)
 					{
-						component.acceptCallback = OnAcceptReceivedAddFriendRequestPress;
-						component.rejectCallback = OnRejectReceivedAddFriendRequestPress;
-						component.selectedCallback = OnUserSelected;
-						component.hoverInCallback = OnContactItemHoverIn;
-						component.SetUser(u, true, false, null, null);
-						bool flag = false;
+						itemController.acceptCallback = OnAcceptReceivedAddFriendRequestPress;
+						itemController.rejectCallback = OnRejectReceivedAddFriendRequestPress;
+						itemController.selectedCallback = OnUserSelected;
+						itemController.hoverInCallback = OnContactItemHoverIn;
+						itemController.SetUser(u, true, false, null, null);
+						bool isReplaced = false;
 						for (int i = 0; i < receivedRequestGameObjectList.Count; i++)
 						{
 							if (receivedRequestGameObjectList[i].GetUserPreferredName() == u.PreferredUsername)
 							{
-								flag = true;
+								isReplaced = true;
 								UnityEngine.Object.Destroy(receivedRequestGameObjectList[i].gameObject);
-								receivedRequestGameObjectList[i] = component;
+								receivedRequestGameObjectList[i] = itemController;
 							}
 						}
-						if (!flag)
+						if (!isReplaced)
 						{
-							receivedRequestGameObjectList.Add(component);
+							receivedRequestGameObjectList.Add(itemController);
 						}
 					}
 				}
@@ -1276,7 +1276,7 @@ namespace VRMeeting.PDS.UI.Panel
 			{
 				yield break;
 			}
-			int num = 3;
+			int itemsPerRow = 3;
 			if (!(pDSUGUIViewportHelper != null))
 			{
 				yield break;
@@ -1298,7 +1298,7 @@ namespace VRMeeting.PDS.UI.Panel
 				}
 				for (int i = 0; i < friendGameObjectList.Count; i++)
 				{
-					if (i >= num * startRow && i < num * endRow + num)
+					if (i >= itemsPerRow * startRow && i < itemsPerRow * endRow + itemsPerRow)
 					{
 						friendGameObjectList[i].DisplayHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
 						friendGameObjectList[i].EnableCollider(true);
@@ -1317,10 +1317,10 @@ namespace VRMeeting.PDS.UI.Panel
 			yield return new WaitForSeconds(0.4f);
 			for (int i = 0; i < receivedRequestGameObjectList.Count; i++)
 			{
-				RectTransform component = receivedRequestGameObjectList[i].GetComponent<RectTransform>();
-				if (!(component == null))
+				RectTransform itemRect = receivedRequestGameObjectList[i].GetComponent<RectTransform>();
+				if (!(itemRect == null))
 				{
-					if (pDSUGUIViewportHelperRequestTab.IsItemVisible(component))
+					if (pDSUGUIViewportHelperRequestTab.IsItemVisible(itemRect))
 					{
 						receivedRequestGameObjectList[i].DisplayHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
 						receivedRequestGameObjectList[i].EnableCollider(true);
@@ -1334,10 +1334,10 @@ namespace VRMeeting.PDS.UI.Panel
 			}
 			for (int j = 0; j < sentRequestGameObjectList.Count; j++)
 			{
-				RectTransform component2 = sentRequestGameObjectList[j].GetComponent<RectTransform>();
-				if (!(component2 == null))
+				RectTransform itemRect = sentRequestGameObjectList[j].GetComponent<RectTransform>();
+				if (!(itemRect == null))
 				{
-					if (pDSUGUIViewportHelperRequestTab.IsItemVisible(component2))
+					if (pDSUGUIViewportHelperRequestTab.IsItemVisible(itemRect))
 					{
 						sentRequestGameObjectList[j].DisplayHeadIcon(PDSPanelAddressBookController.showingAddFriendUI);
 						sentRequestGameObjectList[j].EnableCollider(true);
@@ -1437,23 +1437,23 @@ namespace VRMeeting.PDS.UI.Panel
 		private IEnumerator DoGenerateFriendListSortByOnlineStatusCoroutine(List<IUserRelationship> friends, Action<List<IUserRelationship>> completedCallback)
 		{
 			yield return null;
-			List<IUserRelationship> list = new List<IUserRelationship>();
-			List<IUserRelationship> list2 = new List<IUserRelationship>();
+			List<IUserRelationship> onlineFriends = new List<IUserRelationship>();
+			List<IUserRelationship> offlineFriends = new List<IUserRelationship>();
 			foreach (IUserRelationship friend in friends)
 			{
 				if (friend.OnlineStatus != null && friend.OnlineStatus.Equals(ONLINE_STATUS_ONLINE))
 				{
-					list.Add(friend);
+					onlineFriends.Add(friend);
 				}
 				else
 				{
-					list2.Add(friend);
+					offlineFriends.Add(friend);
 				}
 			}
-			list.Sort((IUserRelationship x, IUserRelationship y) => x.OnlineLocation.CompareTo(y.OnlineLocation));
+			onlineFriends.Sort((IUserRelationship x, IUserRelationship y) => x.OnlineLocation.CompareTo(y.OnlineLocation));
 			friends.Clear();
-			friends.AddRange(list);
-			friends.AddRange(list2);
+			friends.AddRange(onlineFriends);
+			friends.AddRange(offlineFriends);
 			completedCallback?.Invoke(friends);
 		}
 
@@ -1480,17 +1480,17 @@ namespace VRMeeting.PDS.UI.Panel
 		private IEnumerator DoGenerateFriendListFilterByKeywordCoroutine(string keyword, List<IUserRelationship> friends, Action<List<IUserRelationship>> completedCallback)
 		{
 			yield return null;
-			List<IUserRelationship> list = new List<IUserRelationship>();
+			List<IUserRelationship> matchedFriends = new List<IUserRelationship>();
 			foreach (IUserRelationship friend in friends)
 			{
 				if ((PDSPanelAddressBookController.ActiveTab.FavoriteList != callerTab || friend.Status.Equals(FriendshipStatus.Favorite)) && (friend.Name.ToLower().Contains(keyword.ToLower()) || friend.PreferredUsername.ToLower().Contains(keyword.ToLower())))
 				{
-					list.Add(friend);
+					matchedFriends.Add(friend);
 				}
 			}
-			list.Sort((IUserRelationship x, IUserRelationship y) => x.Name.CompareTo(y.Name));
+			matchedFriends.Sort((IUserRelationship x, IUserRelationship y) => x.Name.CompareTo(y.Name));
 			friends.Clear();
-			friends.AddRange(list);
+			friends.AddRange(matchedFriends);
 			completedCallback?.Invoke(friends);
 		}
 	}
