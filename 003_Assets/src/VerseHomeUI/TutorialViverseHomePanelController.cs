@@ -102,13 +102,13 @@ namespace VerseHomeUI
             {
                 return;
             }
-            Vector2 vector2_1 = new Vector2(VRSystem.instance.HmdManager.CameraHeadObj.transform.position.x, VRSystem.instance.HmdManager.CameraHeadObj.transform.position.z);
-            Vector2 vector2_2 = new Vector2(this.transform.position.x, this.transform.position.z);
-            Vector2 rhs = vector2_1 - vector2_2;
-            float num = Vector2.Angle(new Vector2(VRSystem.instance.HmdManager.CameraHeadObj.transform.forward.x, VRSystem.instance.HmdManager.CameraHeadObj.transform.forward.z), rhs);
-            if (!this.bLerp && (double)num < 180.0 - this.fovAngle)
+            Vector2 headPosition2D = new Vector2(VRSystem.instance.HmdManager.CameraHeadObj.transform.position.x, VRSystem.instance.HmdManager.CameraHeadObj.transform.position.z);
+            Vector2 panelPosition2D = new Vector2(this.transform.position.x, this.transform.position.z);
+            Vector2 panelToHead = headPosition2D - panelPosition2D;
+            float gazeAngle = Vector2.Angle(new Vector2(VRSystem.instance.HmdManager.CameraHeadObj.transform.forward.x, VRSystem.instance.HmdManager.CameraHeadObj.transform.forward.z), panelToHead);
+            if (!this.bLerp && (double)gazeAngle < 180.0 - this.fovAngle)
             {
-                this.tempDir = (Vector3)rhs;
+                this.tempDir = (Vector3)panelToHead;
                 this.bLerp = true;
             }
             if (this.bLerp)
