@@ -67,18 +67,18 @@ namespace VRMeeting {
         }
 
         private static int GetRandomGradientIndex() {
-            var num = int.MaxValue;
-            var list = new List<int>();
+            var lowestCount = int.MaxValue;
+            var leastUsedIndexes = new List<int>();
             for (var index = 0; index < gradientIndexCounts.Length; ++index) {
-                if (num > gradientIndexCounts[index]) {
-                    num = gradientIndexCounts[index];
-                    list.Clear();
-                    list.Add(index);
-                } else if (num == gradientIndexCounts[index])
-                    list.Add(index);
+                if (lowestCount > gradientIndexCounts[index]) {
+                    lowestCount = gradientIndexCounts[index];
+                    leastUsedIndexes.Clear();
+                    leastUsedIndexes.Add(index);
+                } else if (lowestCount == gradientIndexCounts[index])
+                    leastUsedIndexes.Add(index);
             }
 
-            return list[Random.Range(0, list.Count)];
+            return leastUsedIndexes[Random.Range(0, leastUsedIndexes.Count)];
         }
 
         private static void RemoveGradientIndex(int gIdx) {
@@ -221,14 +221,14 @@ namespace VRMeeting {
                 avatarDynamicManager.RemoveAvatarInWaitLoadedList(userId);
             } else {
                 avatarDynamicManager.OnOtherAvatarCreated(avatarObject, userId, resourceId, myMeshes, myMaterials);
-                var array = avatarObject.GetComponentsInChildren<Renderer>();
-                var list = new List<GameObject>();
-                foreach (Renderer renderer in array) {
-                    list.Add(renderer.gameObject);
+                var renderers = avatarObject.GetComponentsInChildren<Renderer>();
+                var models = new List<GameObject>();
+                foreach (Renderer renderer in renderers) {
+                    models.Add(renderer.gameObject);
                     renderer.gameObject.SetActive(false);
                 }
 
-                originModels = list.ToArray();
+                originModels = models.ToArray();
                 if (isOrigin)
                     StartCoroutine(DelayUpdateAvatarRenderers(0.7f));
                 else
@@ -248,12 +248,12 @@ namespace VRMeeting {
         }
 
         private void CreateDummyBoard() {
-            var gameObject = Instantiate(Resources.Load<GameObject>("AvatarPrefabs/DummyBoard"), transform.position,
+            var dummyBoard = Instantiate(Resources.Load<GameObject>("AvatarPrefabs/DummyBoard"), transform.position,
                 transform.rotation);
-            gameObject.transform.parent = transform;
-            dummyBoardHandler = gameObject.GetComponent<DummyBoardHandler>();
+            dummyBoard.transform.parent = transform;
+            dummyBoardHandler = dummyBoard.GetComponent<DummyBoardHandler>();
             dummyBoardHandler.gameObject.SetActive(isFullBodyImageDummy || isSilhouetteDummy);
-            CreateDummyCollider("DummyCollider", "Avatar", 0.2f, gameObject.transform);
+            CreateDummyCollider("DummyCollider", "Avatar", 0.2f, dummyBoard.transform);
             dummyBoardHandler.SetUserId(userId);
             dummyBoardHandler.SetGradientTintColor(isDummySingleColorEffect, gradientIndex);
             dummyBoardHandler.EnableSitPose(isSitPose);
