@@ -214,23 +214,23 @@ namespace VRMeeting.Menu.ContextMenu
                 return;
             }
             
-            Vector3 vector3 = curAdjustingModel.transform.position;
+            Vector3 newPosition = curAdjustingModel.transform.position;
             switch (inAxisType)
             {
                 case AxisType.X:
-                    vector3.x = tempResult;
+                    newPosition.x = tempResult;
                     break;
                     
                 case AxisType.Y:
-                    vector3.y = tempResult;
+                    newPosition.y = tempResult;
                     break;
                 
                 case AxisType.Z:
-                    vector3.z = tempResult;
+                    newPosition.z = tempResult;
                     break;
             }
-            Debug.Log("[AdvModelTransAdjUiController][UpdatePosition] Update position from : " + curAdjustingModel.transform.position + ", to : " + vector3);
-            curAdjustingModel.transform.position = vector3;
+            Debug.Log("[AdvModelTransAdjUiController][UpdatePosition] Update position from : " + curAdjustingModel.transform.position + ", to : " + newPosition);
+            curAdjustingModel.transform.position = newPosition;
 
             ModelControl tempModelControl = curAdjustingModel.GetComponent<ModelControl>();
             if (tempModelControl != null)
@@ -270,23 +270,23 @@ namespace VRMeeting.Menu.ContextMenu
                 return;
             }
             
-            Vector3 vector3 = curAdjustingModel.transform.rotation.eulerAngles;
+            Vector3 newEulerAngles = curAdjustingModel.transform.rotation.eulerAngles;
             switch (inAxisType)
             {
                 case AxisType.X:
-                    vector3.x = tempResult;
+                    newEulerAngles.x = tempResult;
                     break;
 
                 case AxisType.Y:
-                    vector3.y = tempResult;
+                    newEulerAngles.y = tempResult;
                     break;
 
                 case AxisType.Z:
-                    vector3.z = tempResult;
+                    newEulerAngles.z = tempResult;
                     break;
             }
-            Debug.Log("[AdvModelTransAdjUiController][UpdateRotation] Update rotation from : " + curAdjustingModel.transform.rotation.eulerAngles + ", to : " + vector3);
-            curAdjustingModel.transform.rotation = Quaternion.Euler(vector3);
+            Debug.Log("[AdvModelTransAdjUiController][UpdateRotation] Update rotation from : " + curAdjustingModel.transform.rotation.eulerAngles + ", to : " + newEulerAngles);
+            curAdjustingModel.transform.rotation = Quaternion.Euler(newEulerAngles);
 
             ModelControl tempModelControl = curAdjustingModel.GetComponent<ModelControl>();
             if (tempModelControl != null)
@@ -326,12 +326,12 @@ namespace VRMeeting.Menu.ContextMenu
                 return;
             }
             
-            Vector3 vector3 = curAdjustingModel.transform.localScale;
-            vector3.x = tempResult;
-            vector3.y = tempResult;
-            vector3.z = tempResult;
-            Debug.Log("[AdvModelTransAdjUiController][UpdateScale] Update scale from : " + curAdjustingModel.transform.localScale + ", to : " + vector3);
-            curAdjustingModel.transform.localScale = vector3;
+            Vector3 newScale = curAdjustingModel.transform.localScale;
+            newScale.x = tempResult;
+            newScale.y = tempResult;
+            newScale.z = tempResult;
+            Debug.Log("[AdvModelTransAdjUiController][UpdateScale] Update scale from : " + curAdjustingModel.transform.localScale + ", to : " + newScale);
+            curAdjustingModel.transform.localScale = newScale;
 
             ModelControl tempModelControl = curAdjustingModel.GetComponent<ModelControl>();
             if (tempModelControl != null)
