@@ -91,9 +91,9 @@ namespace VRMeeting.PDS.UI.ContentWindow
 
         private void OnEditBookmarkGoClicked()
         {
-            string text = ViveSyncDomain.GetWebServiceDomain(ManagerComponent<WebRequestManager>.Instance.LoginServerUrl) + this.syncBookmarkUrl;
-            Debug.Log("[PDSContentWebpageBookmarksController::OnEditBookmarkGoClicked] url: " + text);
-            WebViewData data = new WebViewData(text);
+            string url = ViveSyncDomain.GetWebServiceDomain(ManagerComponent<WebRequestManager>.Instance.LoginServerUrl) + this.syncBookmarkUrl;
+            Debug.Log("[PDSContentWebpageBookmarksController::OnEditBookmarkGoClicked] url: " + url);
+            WebViewData data = new WebViewData(url);
             this.OnEachBookmarkClicked(data);
         }
 

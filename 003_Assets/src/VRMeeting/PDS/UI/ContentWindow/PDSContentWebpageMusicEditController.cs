@@ -130,9 +130,9 @@ namespace VRMeeting.PDS.UI.ContentWindow
 
         private void OnEditPlaylistGoClicked()
         {
-            string text = ViveSyncDomain.GetWebServiceDomain(ManagerComponent<WebRequestManager>.Instance.LoginServerUrl) + this.syncPlaylistUrl;
-            Debug.Log("[PDSContentWebpagePlaylistController::OnEditPlalylistGoClicked] url: " + text);
-            new WebViewData(text);
+            string url = ViveSyncDomain.GetWebServiceDomain(ManagerComponent<WebRequestManager>.Instance.LoginServerUrl) + this.syncPlaylistUrl;
+            Debug.Log("[PDSContentWebpagePlaylistController::OnEditPlalylistGoClicked] url: " + url);
+            new WebViewData(url);
         }
 
         public void OnHitBtnClicked()

@@ -84,9 +84,9 @@ namespace VRMeeting.PDS.UI.ContentWindow
         private void OnLoadingStatusChanged(object sender, WebView.WebViewLoadProgressParm parm)
         {
             Debug.Log(string.Format("[PDSContentWebpageTabBtnController::OnLoadingStatusChanged] status:{0}, progress:{1}", parm.status, parm.progress));
-            bool flag = parm.status == WebView.ProgressChangeType.Started;
-            this.loadingCircle.SetActive(flag);
-            if (flag)
+            bool isLoading = parm.status == WebView.ProgressChangeType.Started;
+            this.loadingCircle.SetActive(isLoading);
+            if (isLoading)
             {
                 if (this.animiationFlashCoroutine != null)
                 {
