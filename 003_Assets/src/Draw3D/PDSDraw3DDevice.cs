@@ -607,8 +607,8 @@ namespace Draw3D
             DeserializedData data = linesHelper.Deserialize(inData.data);
             if (data != null)
             {
-                int num = data.serializedData.Count;
-                for (int i = 0; i < num; i++)
+                int lineCount = data.serializedData.Count;
+                for (int i = 0; i < lineCount; i++)
                 {
                     Draw3DLine line = data.serializedData[i].SerializedLine();
                     // drop other types

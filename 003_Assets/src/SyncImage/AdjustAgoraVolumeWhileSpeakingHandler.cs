@@ -70,10 +70,10 @@ namespace SyncImage
                 DebugLog("[AdjustAgoraVolumeWhileSpeakingHandler][OnVoiceChatOtherPlayerStartedSpeakingEvent] PDSContentWindowVirtualDesktopMenuController.IsEnableVirtualDesktopAudio == false, return");
                 return;
             }
-            int num = agoraEngine.AdjustLoopbackSignalVolume(volumeMin);
-            if (num != 0)
+            int result = agoraEngine.AdjustLoopbackSignalVolume(volumeMin);
+            if (result != 0)
             {
-                DebugLog($"[AdjustAgoraVolumeWhileSpeakingHandler][OnVoiceChatOtherPlayerStartedSpeakingEvent] AdjustLoopbackSignalVolume failed, result: {num}");
+                DebugLog($"[AdjustAgoraVolumeWhileSpeakingHandler][OnVoiceChatOtherPlayerStartedSpeakingEvent] AdjustLoopbackSignalVolume failed, result: {result}");
             }
         }
 
@@ -95,10 +95,10 @@ namespace SyncImage
                 DebugLog("[AdjustAgoraVolumeWhileSpeakingHandler][OnVoiceChatOtherPlayerStoppedSpeakingEvent] PDSContentWindowVirtualDesktopMenuController.IsEnableVirtualDesktopAudio == false, return");
                 return;
             }
-            int num = agoraEngine.AdjustLoopbackSignalVolume(volumeMax);
-            if (num != 0)
+            int result = agoraEngine.AdjustLoopbackSignalVolume(volumeMax);
+            if (result != 0)
             {
-                DebugLog($"[AdjustAgoraVolumeWhileSpeakingHandler][OnVoiceChatOtherPlayerStoppedSpeakingEvent] AdjustLoopbackSignalVolume failed, result: {num}");
+                DebugLog($"[AdjustAgoraVolumeWhileSpeakingHandler][OnVoiceChatOtherPlayerStoppedSpeakingEvent] AdjustLoopbackSignalVolume failed, result: {result}");
             }
         }
     }

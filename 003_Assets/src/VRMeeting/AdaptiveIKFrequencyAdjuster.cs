@@ -425,13 +425,13 @@ namespace VRMeeting
                 Transform lefthand = avatarController.VrAvatarIK.references.leftHand.parent;
                 Transform righthand = avatarController.VrAvatarIK.references.rightHand.parent;
 
-                int num = 0;
-                if (lefteye != null) num++;
-                if (righteye != null) num++;
-                if (lefthand != null) num++;
-                if (righthand != null) num++;
+                int extraBoneCount = 0;
+                if (lefteye != null) extraBoneCount++;
+                if (righteye != null) extraBoneCount++;
+                if (lefthand != null) extraBoneCount++;
+                if (righthand != null) extraBoneCount++;
 
-                allBoneTransforms = new Transform[fullBoneTransforms.Length + num - 1];
+                allBoneTransforms = new Transform[fullBoneTransforms.Length + extraBoneCount - 1];
                 for (int i = 1; i < fullBoneTransforms.Length; i++)
                 {
                     allBoneTransforms[i - 1] = fullBoneTransforms[i];

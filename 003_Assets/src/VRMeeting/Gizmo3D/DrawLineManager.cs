@@ -278,9 +278,9 @@ namespace VRMeeting.Gizmo3D{
 			upOrthoDir = upOrthoDir.normalized;
 
 			int instanceBetweenNormalTalllLine = (int)( _largeInterval / _interval + 0.5f );
-			int num = (int)( lineDir.magnitude / _interval + 0.5f );
+			int divisionCount = (int)( lineDir.magnitude / _interval + 0.5f );
 
-			for( int i = 0; i <= num; ++i )
+			for( int i = 0; i <= divisionCount; ++i )
 			{
 				Color lineCol = _color;
 				float lineLen = _divLen;

@@ -339,27 +339,27 @@ namespace VRMeeting.NoneVR
 
         private int CompareAlgorithm(UserProfile2DController userA, UserProfile2DController userB)
         {
-            int num = 0;
+            int comparison = 0;
             if (userA.LastPinnedTime == 0f && userB.LastPinnedTime == 0f)
             {
                 if (userA.BaseUpdateTime == userB.BaseUpdateTime)
                 {
-                    num = -userA.SpawnIndex.CompareTo(userB.SpawnIndex);
+                    comparison = -userA.SpawnIndex.CompareTo(userB.SpawnIndex);
                 }
                 else
                 {
-                    num = -userA.BaseUpdateTime.CompareTo(userB.BaseUpdateTime);
+                    comparison = -userA.BaseUpdateTime.CompareTo(userB.BaseUpdateTime);
                 }
             }
             else if (userA.LastPinnedTime != 0f && userB.LastPinnedTime != 0f)
             {
-                num = -userA.LastPinnedTime.CompareTo(userB.LastPinnedTime);
+                comparison = -userA.LastPinnedTime.CompareTo(userB.LastPinnedTime);
             }
             else
             {
-                num = userA.LastPinnedTime.CompareTo(userB.LastPinnedTime);
+                comparison = userA.LastPinnedTime.CompareTo(userB.LastPinnedTime);
             }
-            return num;
+            return comparison;
         }
 
         private void UpdateUiListQueue(bool forceUpdate = false)

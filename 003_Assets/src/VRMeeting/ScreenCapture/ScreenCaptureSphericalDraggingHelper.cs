@@ -809,14 +809,14 @@ namespace VRMeeting.ScreenCapture{
                 // get the intersect point
                 float outInterDistance1;
                 float outInterDistance2;
-                int num = MenuUtil.GetRaySphereCollision(centerPos, distance, curWorldRayPos, curWorldRayDir, out outInterDistance1, out outInterDistance2);
-                if (num >= 2)
+                int intersectionCount = MenuUtil.GetRaySphereCollision(centerPos, distance, curWorldRayPos, curWorldRayDir, out outInterDistance1, out outInterDistance2);
+                if (intersectionCount >= 2)
                 {
                     float dis = outInterDistance1 > outInterDistance2 ? outInterDistance1 : outInterDistance2;
                     targetPos = curWorldRayPos + curWorldRayDir * dis;
                     return true;
                 }
-                else if (num >= 1)
+                else if (intersectionCount >= 1)
                 {
                     targetPos = curWorldRayPos + curWorldRayDir * outInterDistance1;
                     return true;

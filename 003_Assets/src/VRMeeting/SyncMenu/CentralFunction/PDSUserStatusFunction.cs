@@ -127,18 +127,18 @@ namespace VRMeeting.SyncMenu.CentralFunction
             {
                 return;
             }
-            int num = (int)VRMeetingDataManager.instance.UsersData.Me.Status;
-            if (num >= statusIndicatorIcons.Length)
+            int statusIndex = (int)VRMeetingDataManager.instance.UsersData.Me.Status;
+            if (statusIndex >= statusIndicatorIcons.Length)
             {
-                Debug.LogError($"[PDSUserStatusFunction][UpdateMyStatusIndicator] Can not find indicator icon for status index {num}.");
+                Debug.LogError($"[PDSUserStatusFunction][UpdateMyStatusIndicator] Can not find indicator icon for status index {statusIndex}.");
                 return;
             }
-            Debug.Log($"[PDSUserStatusFunction][UpdateMyStatusIndicator] Enable indicator icon of index {num}.");
+            Debug.Log($"[PDSUserStatusFunction][UpdateMyStatusIndicator] Enable indicator icon of index {statusIndex}.");
             for (int i = 0; i < statusIndicatorIcons.Length; i++)
             {
                 if (statusIndicatorIcons[i] != null)
                 {
-                    statusIndicatorIcons[i].SetActive(i == num);
+                    statusIndicatorIcons[i].SetActive(i == statusIndex);
                 }
             }
         }
