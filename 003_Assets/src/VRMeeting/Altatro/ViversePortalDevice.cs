@@ -59,23 +59,23 @@ namespace VRMeeting.Altatro
             Debug.Log("[ViversePortalDevice][OnDestroy]");
 
             // Destroy devices
-            var list = goIdVsPodControllerMap.GetEnumerator();
-            while (list.MoveNext())
+            var podEnumerator = goIdVsPodControllerMap.GetEnumerator();
+            while (podEnumerator.MoveNext())
             {
-                if (null != list.Current.Value)
+                if (null != podEnumerator.Current.Value)
                 {
-                    DestroyImmediate(list.Current.Value.gameObject);
+                    DestroyImmediate(podEnumerator.Current.Value.gameObject);
                 }
             }
 
             goIdVsPodControllerMap.Clear();
 
-            var list1 = goIdVsPortalControllerMap.GetEnumerator();
-            while (list1.MoveNext())
+            var portalEnumerator = goIdVsPortalControllerMap.GetEnumerator();
+            while (portalEnumerator.MoveNext())
             {
-                if (null != list1.Current.Value)
+                if (null != portalEnumerator.Current.Value)
                 {
-                    DestroyImmediate(list1.Current.Value.gameObject);
+                    DestroyImmediate(portalEnumerator.Current.Value.gameObject);
                 }
             }
 
@@ -309,12 +309,12 @@ namespace VRMeeting.Altatro
             Debug.Log($"[ViversePortalDevice][ForceShowAllPods][Enter] inShow : {inShow}");
 
             // Show or hide pods
-            var list = goIdVsPodControllerMap.GetEnumerator();
-            while (list.MoveNext())
+            var podEnumerator = goIdVsPodControllerMap.GetEnumerator();
+            while (podEnumerator.MoveNext())
             {
-                if (null != list.Current.Value)
+                if (null != podEnumerator.Current.Value)
                 {
-                    list.Current.Value.gameObject.SetActive(inShow);
+                    podEnumerator.Current.Value.gameObject.SetActive(inShow);
                 }
             }
             Debug.Log($"[ViversePortalDevice][ForceShowAllPods][Leave]");
@@ -324,12 +324,12 @@ namespace VRMeeting.Altatro
         {
             Debug.Log($"[ViversePortalDevice][ForceShowAllPortals] inShow : {inShow}");
             // Show or hide portals
-            var list = goIdVsPortalControllerMap.GetEnumerator();
-            while (list.MoveNext())
+            var portalEnumerator = goIdVsPortalControllerMap.GetEnumerator();
+            while (portalEnumerator.MoveNext())
             {
-                if (null != list.Current.Value)
+                if (null != portalEnumerator.Current.Value)
                 {
-                    list.Current.Value.gameObject.SetActive(inShow);
+                    portalEnumerator.Current.Value.gameObject.SetActive(inShow);
                 }
             }
             Debug.Log($"[ViversePortalDevice][ForceShowAllPortals][Leave]");
