@@ -87,11 +87,11 @@ namespace VRMeeting.Minimap
 
         void ChangeLanguage()
         {
-            string str = LanguageManager.Instance.GetTextValue("STRING_PublicSpaceListUi_Title");
-            mapView.SetPublicSpacesButtonText(str);
+            string publicSpacesText = LanguageManager.Instance.GetTextValue("STRING_PublicSpaceListUi_Title");
+            mapView.SetPublicSpacesButtonText(publicSpacesText);
 
-            string str2 = LanguageManager.Instance.GetTextValue("STRING_UserProfileMenu_Btn_Switch_Build");
-            mapView.SetSwitchBuildingButtonText(str2);
+            string switchBuildingText = LanguageManager.Instance.GetTextValue("STRING_UserProfileMenu_Btn_Switch_Build");
+            mapView.SetSwitchBuildingButtonText(switchBuildingText);
         }
 
         protected override void SetMenuView(MenuView view)
