@@ -1,5 +1,5 @@
 // Stand-in for SimpleJSON (JSONNode, JSONObject, JSONArray ...) as the VRAvatar library bundles it, parsed by Newtonsoft.Json.
-// The VRAvatar library's JSON.Parse is the project's own (VRAvatarToolkit/DLL_Source/SimpleJSON.cs).
+// The VRAvatar library's JSON.Parse is the project's own (007_Scripts/src/VRAvatar/SimpleJSON/SimpleJSON.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
