@@ -435,14 +435,14 @@ namespace VRMeeting.BI {
         private const string KeyUserBehaviorIsFriendInTheSpace = "a27";
 
         /// <summary>
-        /// BI Property Key : a28 (mini game name)
+        /// BI Property Key : a47 (mini game name)
         /// </summary>
-        private const string KeyUserBehaviorMiniGameName = "a28";
+        private const string KeyUserBehaviorMiniGameName = "a47";
 
         /// <summary>
-        /// BI Property Key : a29 (play mini game time)
+        /// BI Property Key : a48 (play mini game time)
         /// </summary>
-        private const string KeyUserBehaviorPlayMiniGameTime = "a29";
+        private const string KeyUserBehaviorPlayMiniGameTime = "a48";
 
         /// <summary>
         /// BI Property Key: a3
