@@ -420,9 +420,9 @@ namespace VRMeeting.BI {
         private const string KeyUserBehaviorDeviceNumber = "a24";
 
         /// <summary>
-        /// BI Property Key : a25
+        /// BI Property Key : a46
         /// </summary>
-        private const string KeyUserBehaviorAltatroMenuItemName = "a25";
+        private const string KeyUserBehaviorAltatroMenuItemName = "a46";
 
         /// <summary>
         /// BI Property Key : a26 (is at my home)
