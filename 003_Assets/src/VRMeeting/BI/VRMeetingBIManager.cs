@@ -469,9 +469,9 @@ namespace VRMeeting.BI {
         private const string KeyMeetingRoomDataIsFriendInTheSpace = "a7";
 
         /// <summary>
-        /// BI Property key : a8 (area name)
+        /// BI Property key : a18 (area name)
         /// </summary>
-        private const string KeyMeetingRoomDataAreaName = "a8";
+        private const string KeyMeetingRoomDataAreaName = "a18";
 
         /// <summary>
         /// BI Property Key : a30 (payment type)
