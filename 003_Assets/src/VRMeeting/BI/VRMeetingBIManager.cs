@@ -539,9 +539,9 @@ namespace VRMeeting.BI {
         private const string KeyUserPreferenceDialogOption = "a11";
 
         /// <summary>
-        /// BI Property Key : a12
+        /// BI Property Key : a23
         /// </summary>
-        private const string KeyUserPreferenceEnvironmentThemeName = "a12";
+        private const string KeyUserPreferenceEnvironmentThemeName = "a23";
 
         /// <summary>
         /// BI Property Key : a13
