@@ -544,9 +544,9 @@ namespace VRMeeting.BI {
         private const string KeyUserPreferenceEnvironmentThemeName = "a23";
 
         /// <summary>
-        /// BI Property Key : a13
+        /// BI Property Key : a24
         /// </summary>
-        private const string KeyUserPreferenceSettingTabName = "a13";
+        private const string KeyUserPreferenceSettingTabName = "a24";
 
         /// <summary>
         /// BI Property Key : a2
