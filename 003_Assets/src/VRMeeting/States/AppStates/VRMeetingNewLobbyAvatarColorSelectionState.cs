@@ -95,7 +95,7 @@ namespace VRMeeting.States.AppStates
 
         void OpenAvatarColorSelectionMenu()
         {
-            GameObject avatarColorSelectionMenuPrefab = null;
+            GameObject avatarColorSelectionMenuPrefab = VRMeetingPrefabManager.instance.MenuPrefabsCategory.avatarColorSelectionMenuPrefab;
             GameObject avatarColorSelectionMenu = GameObject.Instantiate<GameObject>(avatarColorSelectionMenuPrefab, new Vector3(0.000f, 0.000f, -2.827f), Quaternion.Euler(new Vector3(0, 180f, 0)));
             avatarColorSelectionMenuController = avatarColorSelectionMenu.GetComponent<AvatarColorSelectionMenuController>();
             avatarColorSelectionMenuController.BlazerColorSelectedCallback += OnBlazerColorSelected;
