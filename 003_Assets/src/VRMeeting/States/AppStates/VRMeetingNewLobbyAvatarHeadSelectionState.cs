@@ -63,7 +63,7 @@ namespace VRMeeting.States.AppStates
 
 		private void OpenAvatarHeadSelectionMenu()
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate((GameObject)null, new Vector3(0f, 0f, -2.827f), Quaternion.Euler(new Vector3(0f, 180f, 0f)));
+			GameObject gameObject = UnityEngine.Object.Instantiate(VRMeetingPrefabManager.instance.MenuPrefabsCategory.avatarHeadSelectionMenuPrefab, new Vector3(0f, 0f, -2.827f), Quaternion.Euler(new Vector3(0f, 180f, 0f)));
 			avatarHeadSelectionMenuController = gameObject.GetComponent<AvatarHeadSelectionMenuController>();
 			avatarHeadSelectionMenuController.AvatarSelectedCallback += OnAvatarSelected;
 			avatarHeadSelectionMenuController.UseAppClickedCallback += OnUseAppClicked;
