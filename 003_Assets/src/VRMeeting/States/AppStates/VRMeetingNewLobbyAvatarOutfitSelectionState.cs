@@ -60,7 +60,7 @@ namespace VRMeeting.States.AppStates
 
 		private void OpenAvatarOutfitSelectionMenu()
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate((GameObject)null, new Vector3(0f, 0f, -2.827f), Quaternion.Euler(new Vector3(0f, 180f, 0f)));
+			GameObject gameObject = UnityEngine.Object.Instantiate(VRMeetingPrefabManager.instance.MenuPrefabsCategory.avatarOutfitSelectionMenuPrefab, new Vector3(0f, 0f, -2.827f), Quaternion.Euler(new Vector3(0f, 180f, 0f)));
 			avatarOutfitSelectionMenuController = gameObject.GetComponent<AvatarOutfitSelectionMenuController>();
 			avatarOutfitSelectionMenuController.OutfitSelectedCallback += OnOutfitSelected;
 			avatarOutfitSelectionMenuController.ConfirmClickedCallback += OnConfirmClicked;
