@@ -187,12 +187,16 @@ namespace VRMeeting.Menu.Annotation
 
         private Animation outlineFrameBottomRightAnim = null;
 
+        [SerializeField]
         private Animation outlineMoveIndicatorUpperAnim = null;
 
+        [SerializeField]
         private Animation outlineMoveIndicatorLeftAnim = null;
 
+        [SerializeField]
         private Animation outlineMoveIndicatorRightAnim = null;
 
+        [SerializeField]
         private Animation outlineMoveIndicatorBottomAnim = null;
 
         private const string outlineCornerShrinkOutAnimName = "Take 001";
