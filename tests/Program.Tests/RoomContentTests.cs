@@ -364,6 +364,22 @@ namespace Program.Tests
             Assert.True(zoom.GetControlledTransformScale().x > 1f, session.Trace());
         }
 
+        // On the headset itself (Android), whose web view takes the default plugin: a bookmark of the web panel opens its page.
+        [Fact]
+        public void WebPanelsBookmarkOpensItsPageOnTheHeadset()
+        {
+            backend.AddBookmark("alice-id", "Docs", "https://docs.example.com/");
+            EnterRoomWithHeadset(RuntimePlatform.Android);
+            SyncMenuAndDialogTests.PressWedge(AppSession.Part<VRMeeting.SyncMenu.Panel.PDSWebPanelButtonMenuController>(OpenSyncMenu(), "Web"));
+            VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController bookmark = null;
+            session.RunUntil(() => (bookmark = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.Panel.PDSPanelWebBrowserBookmarkBtnController>()) != null,
+                "the bookmarks listed", 20000);
+            PressHit(bookmark, "hoverInteractable");
+            var window = UnityEngine.Object.FindObjectOfType<VRMeeting.PDS.UI.ContentWindow.PDSContentWindowWebPageMenuController>();
+            var webView = window.GetComponentInChildren<SelteRen.WebView>(true);
+            session.RunUntil(() => webView.GetNowUrl() == "https://docs.example.com/", "the bookmarked page", 2000);
+        }
+
         // With a headset (VR mode, the controllers' input on) into the room.
         private void EnterRoomWithHeadset(RuntimePlatform platform = RuntimePlatform.LinuxPlayer, Action<BackendServer> given = null)
         {

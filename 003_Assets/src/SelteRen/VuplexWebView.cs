@@ -249,7 +249,7 @@ namespace SelteRen
             _webViewPrefab.WebView.TitleChanged += new System.EventHandler<EventArgs<string>>(OnTitleChangedFunc);
             _webViewPrefab.WebView.LoadFailed += new System.EventHandler<LoadFailedEventArgs>(OnLoadFailed);
             _webViewPrefab.WebView.Terminated += new System.EventHandler<TerminatedEventArgs>(OnTerminatedFunc);
-            if (option.preferredPlugins[0] != WebPluginType.Android)
+            if (option.preferredPlugins != null && option.preferredPlugins[0] != WebPluginType.Android)
             {
                 if (option.preferredPlugins[0] == WebPluginType.AndroidGecko
                     || option.preferredPlugins[0] == WebPluginType.Windows
