@@ -442,8 +442,8 @@ namespace VRMeeting
             {
                 Debug.Log("[VRMeetingNetworkCheckingManager]:OnEyraNoInternetConfirm");
                 VRMeetingDialogManager.instance.DestroyViverseHomeDialogue(ref MessageConfirmMenuController);
-                isCheckedFailed = false;
             }
+            isCheckedFailed = false;
 
             CheckNetworkPeriodically();
         }
