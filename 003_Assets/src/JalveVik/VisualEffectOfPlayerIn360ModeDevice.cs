@@ -38,6 +38,12 @@ namespace JalveVik
             {
                 Video360SphereManager.Instance.InitSphere(null);
             }
+
+            EventBus.StartListeningEvent<PlayerJoinedRoomEvent>(OnPlayerJoinedRoom);
+            EventBus.StartListeningEvent<OtherPlayerJoinedRoomEvent>(OnOtherPlayerJoinedRoom);
+            EventBus.StartListeningEvent<OtherPlayerLeftRoomEvent>(OnOtherPlayerLeftRoom);
+            EventBus.StartListeningEvent<VRMeetingMultiplayerOtherUserPlayerIsPlaying360VideoChangedEvent>(OnOtherUserPlayerIsPlaying360VideoChanged);
+            GetIsVideo360PlayingData();
         }
 
         private void OnDisable()
@@ -46,6 +52,11 @@ namespace JalveVik
             {
                 Video360SphereManager.Instance.UnInitSphere();
             }
+
+            EventBus.StopListeningEvent<PlayerJoinedRoomEvent>(OnPlayerJoinedRoom);
+            EventBus.StopListeningEvent<OtherPlayerJoinedRoomEvent>(OnOtherPlayerJoinedRoom);
+            EventBus.StopListeningEvent<OtherPlayerLeftRoomEvent>(OnOtherPlayerLeftRoom);
+            EventBus.StopListeningEvent<VRMeetingMultiplayerOtherUserPlayerIsPlaying360VideoChangedEvent>(OnOtherUserPlayerIsPlaying360VideoChanged);
         }
 
 
