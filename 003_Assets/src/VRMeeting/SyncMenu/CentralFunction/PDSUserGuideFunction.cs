@@ -125,6 +125,7 @@ namespace VRMeeting.SyncMenu.CentralFunction
             {
                 this.infoLayout.gameObject.SetActive(true);
                 this.infoLayout.ignoreLayout = false;
+                userGuideButton.gameObject.SetActive(true);
 
                 if (DisableButton || isDisconnected)
                 {
@@ -138,6 +139,7 @@ namespace VRMeeting.SyncMenu.CentralFunction
             {
                 this.infoLayout.gameObject.SetActive(true);
                 this.infoLayout.ignoreLayout = true;
+                userGuideButton.gameObject.SetActive(false);
             }
         }
 
