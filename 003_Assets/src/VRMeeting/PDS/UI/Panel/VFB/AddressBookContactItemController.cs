@@ -87,7 +87,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB {
                     if (response != null && response.Data != null && response.Data.Count > 0 && businessUser != null) {
                         foreach (var item in response.Data) {
                             if (item.Iri == businessUser.Iri) {
-                                UpdateCurrentOnlineStautsAndLocationUI(item.OnlineStatus, item.OnlineStatus);
+                                UpdateCurrentOnlineStautsAndLocationUI(item.OnlineStatus, item.OnlineLocation);
                                 return;
                             }
                         }
@@ -111,7 +111,7 @@ namespace VRMeeting.PDS.UI.Panel.VFB {
                 if (response != null && response.Data != null && response.Data.Count > 0) {
                     foreach (var item in response.Data) {
                         if (item.Iri == userIri) {
-                            UpdateCurrentOnlineStautsAndLocationUI(item.OnlineStatus, item.OnlineStatus);
+                            UpdateCurrentOnlineStautsAndLocationUI(item.OnlineStatus, item.OnlineLocation);
                             break;
                         }
                     }
