@@ -178,6 +178,9 @@ namespace VRMeeting.AddressBook
         public async UniTask<List<Chat>> RetrieveMutedChats(int from = 0, int size = 1, long appRequestTime = -1, bool isRetrieveAll = true, Action<List<Chat>> onCompleted = null, Action<ErrorResponse> onFailed = null)
         {
             List<Chat> muteChats = new List<Chat>();
+            var muteChatsSource = new UniTaskCompletionSource<List<Chat>>();
+            onCompleted += chats => muteChatsSource.TrySetResult(chats);
+            onFailed += errorResponse => muteChatsSource.TrySetResult(muteChats);
             CompletedCallback<IChats> onRetrieveCompleted = null;
             FailedCallback onRetrieveFailed = (session, requestTime, errorResponse) =>
             {
@@ -222,7 +225,7 @@ namespace VRMeeting.AddressBook
                 }
             };
             GetMutedChats(from, size, appRequestTime, onRetrieveCompleted, onRetrieveFailed);
-            return muteChats;
+            return await muteChatsSource.Task;
         }
 
         public void UnfriendUserFlow(IUserRelationship user, CompletedCallback onCompleted, FailedCallback onFailed)
