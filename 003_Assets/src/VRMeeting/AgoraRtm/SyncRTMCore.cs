@@ -1,5 +1,6 @@
 using agora_rtm;
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using UnityEngine;
 using SendMessageOptions = agora_rtm.SendMessageOptions;
@@ -59,9 +60,9 @@ namespace VRMeeting.AgoraRtm
 
         public EventHandler<PeerMessageEventArgs> OnPeerMessageReceived;
         public EventHandler<ConnectionStateChangedEventArgs> OnConnectionStateChanged;
-        private Action<string, RtmAttribute[], int, ATTRIBUTE_OPERATION_ERR> getUserAttributesCallback;
-        private Action<GetChannelAttributesResultEventArgs> getChannelAttributesCallback;
-        private Action<QueryPeersOnlineStatusEventArgs> getQueryPeersOnlineStatusCallback;
+        private Dictionary<long, Action<string, RtmAttribute[], int, ATTRIBUTE_OPERATION_ERR>> getUserAttributesCallbacks = new Dictionary<long, Action<string, RtmAttribute[], int, ATTRIBUTE_OPERATION_ERR>>();
+        private Dictionary<long, Action<GetChannelAttributesResultEventArgs>> getChannelAttributesCallbacks = new Dictionary<long, Action<GetChannelAttributesResultEventArgs>>();
+        private Dictionary<long, Action<QueryPeersOnlineStatusEventArgs>> getQueryPeersOnlineStatusCallbacks = new Dictionary<long, Action<QueryPeersOnlineStatusEventArgs>>();
 
         protected RtmClient rtmClient;
         protected RtmClientEventHandler clientEventHandler;
@@ -235,10 +236,9 @@ namespace VRMeeting.AgoraRtm
                 return;
             }
 
-            getUserAttributesCallback = callback;
-
-            long reqId = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            long reqId = UnityEngine.Random.Range(1, Int32.MaxValue - 1);
             rtmClient.GetUserAttributes(rtmUserId, ref reqId);
+            getUserAttributesCallbacks[reqId] = callback;
         }
 
         public virtual void GetChannelAttributes(string channelName, Action<GetChannelAttributesResultEventArgs> callback)
@@ -251,9 +251,9 @@ namespace VRMeeting.AgoraRtm
                 return;
             }
 
-            getChannelAttributesCallback = callback;
             long reqId = UnityEngine.Random.Range(1, Int32.MaxValue - 1);
             rtmClient.GetChannelAttributes(channelName, ref reqId);
+            getChannelAttributesCallbacks[reqId] = callback;
         }
 
         public virtual void QueryPeersOnlineStatus(string[] ids, Action<QueryPeersOnlineStatusEventArgs> callback)
@@ -266,9 +266,9 @@ namespace VRMeeting.AgoraRtm
                 return;
             }
 
-            getQueryPeersOnlineStatusCallback = callback;
             long reqId = UnityEngine.Random.Range(1, Int32.MaxValue - 1);
             rtmClient.QueryPeersOnlineStatus(ids, ref reqId);
+            getQueryPeersOnlineStatusCallbacks[reqId] = callback;
         }
 
         protected virtual void OnClientLoginSuccessHandler(int id)
@@ -310,12 +310,13 @@ namespace VRMeeting.AgoraRtm
             Debug.Log("[SyncRTMCore] client OnGetChannelAttributesResultHandler id = " + id.ToString() + ", numberOfAttributes:" + numberOfAttributes);
 
             GetChannelAttributesResultEventArgs args = new GetChannelAttributesResultEventArgs(id, requestId, attributes, numberOfAttributes, errorCode);
-            if (getChannelAttributesCallback != null) getChannelAttributesCallback(args);
+            if (getChannelAttributesCallbacks.Remove(requestId, out var getChannelAttributesCallback) && getChannelAttributesCallback != null) getChannelAttributesCallback(args);
         }
 
         protected virtual void OnQueryPeersOnlineStatusResultHandler(int id, long requestId, PeerOnlineStatus[] peersStatus,
             int peerCount, QUERY_PEERS_ONLINE_STATUS_ERR errorCode)
         {
+            getQueryPeersOnlineStatusCallbacks.Remove(requestId, out var getQueryPeersOnlineStatusCallback);
             if (peersStatus == null || peersStatus.Length == 0)
             {
                 if (getQueryPeersOnlineStatusCallback != null) getQueryPeersOnlineStatusCallback(new QueryPeersOnlineStatusEventArgs(id, requestId, peersStatus, peerCount, errorCode));
@@ -334,7 +335,7 @@ namespace VRMeeting.AgoraRtm
         {
             Debug.Log("[SyncRTMCore] client OnGetChannelAttributesResultHandler id = " + id.ToString() + ", numberOfAttributes:" + numberOfAttributes);
 
-            if (getUserAttributesCallback != null) getUserAttributesCallback(userId, attributes, numberOfAttributes, errorCode);
+            if (getUserAttributesCallbacks.Remove(requestId, out var getUserAttributesCallback) && getUserAttributesCallback != null) getUserAttributesCallback(userId, attributes, numberOfAttributes, errorCode);
         }
 
         public virtual bool IsConnected()
