@@ -460,11 +460,6 @@ namespace VRAvatar.Networking
                         if (3 <= this.contErrorCounter)
                         {
                             Debug.LogError("[WebRequestManager][SetupRetryForHttpError] Request failed, API : " + tempData.m_Api);
-                            // Use callback to let main thread know the request is failed.
-                            if (null != tempData.m_ErrorCb)
-                            {
-                                tempData.m_ErrorCb(tempWww.error);
-                            }
                         }
                     }
                 }
