@@ -624,8 +624,8 @@ namespace VRMeeting.NewLobby
                     if (string.IsNullOrEmpty(errorMessageText))
                     {
                         errorMessageText = LanguageManager.Instance.GetTextValue($"STRING_FTUE_LoginMenuErr_IncorrectInfo");
-                        SetErrorMessageText(errorMessageText);
                     }
+                    SetErrorMessageText(errorMessageText);
 
                     yield break;
                 }
