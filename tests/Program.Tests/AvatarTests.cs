@@ -138,6 +138,29 @@ namespace Program.Tests
             Assert.NotNull(avatar.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head));
         }
 
+        // An account whose avatar file is a plain glTF model (no VRM in it) gets the app's default avatar.
+        [Fact]
+        public void AvatarFileThatIsNoVrmGivesTheDefaultAvatar()
+        {
+            var json = System.Text.Encoding.ASCII.GetBytes("{\"asset\":{\"version\":\"2.0\"}}");
+            var glb = new MemoryStream();
+            using (var writer = new BinaryWriter(glb))
+            {
+                writer.Write("glTF"u8);
+                writer.Write(2u);
+                writer.Write(20u + (uint)json.Length);
+                writer.Write((uint)json.Length);
+                writer.Write("JSON"u8);
+                writer.Write(json);
+            }
+            backend.AddAccount("alice-id", null, "Alice");
+            backend.AddAvatar("alice-id", 9, "{\"gender\":1}", (int)AvatarType.Vrm);
+            backend.SetAvatarFile(9, "vrm", glb.ToArray());
+            BootToAvatarSetup(hasAvatar: false);
+            var avatar = SelfAvatarController().gameObject;
+            Assert.NotNull(avatar.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head));
+        }
+
         // The account's VRM avatar is listed and generated in the avatar setup (a humanoid with its bones); the menu's
         // palette shows its colours (and no other swatch); a colour picked in the palette is applied to it and to another avatar picked after it, and the user's confirming saves it on the backend (its
         // record updated, then set as the avatar in use): the next start builds it with that colour, its choice shows it

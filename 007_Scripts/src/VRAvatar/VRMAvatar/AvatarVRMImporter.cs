@@ -206,7 +206,7 @@ namespace VRAvatar.VRMAvatar
                     return parser.Parse();
                 });
 
-                Import(data, onImportVRM);
+                await Import(data, onImportVRM);
             }
             catch (Exception ex)
             {
@@ -234,7 +234,7 @@ namespace VRAvatar.VRMAvatar
                     return parser.Parse();
                 }); 
 
-                Import(data, onImportVRM);
+                await Import(data, onImportVRM);
             }
             catch (Exception ex)
             {
@@ -243,7 +243,7 @@ namespace VRAvatar.VRMAvatar
             }
         }
 
-        static async void Import(GltfData data, Action<GameObject, List<Renderer>> onImportVRM)
+        static async Task Import(GltfData data, Action<GameObject, List<Renderer>> onImportVRM)
         {
             var vrm = new VRMData(data);
             IMaterialDescriptorGenerator _materialGenerator = new VRMMaterialDescriptorGenerator(vrm.VrmExtension);
