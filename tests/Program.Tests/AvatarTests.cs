@@ -142,20 +142,10 @@ namespace Program.Tests
         [Fact]
         public void AvatarFileThatIsNoVrmGivesTheDefaultAvatar()
         {
-            var json = System.Text.Encoding.ASCII.GetBytes("{\"asset\":{\"version\":\"2.0\"}}");
-            var glb = new MemoryStream();
-            using (var writer = new BinaryWriter(glb))
-            {
-                writer.Write("glTF"u8);
-                writer.Write(2u);
-                writer.Write(20u + (uint)json.Length);
-                writer.Write((uint)json.Length);
-                writer.Write("JSON"u8);
-                writer.Write(json);
-            }
+            var glb = new UniGLTF.ExportingGltfData(Newtonsoft.Json.Linq.JObject.Parse("{\"asset\":{\"version\":\"2.0\"}}")).ToGlbBytes();
             backend.AddAccount("alice-id", null, "Alice");
             backend.AddAvatar("alice-id", 9, "{\"gender\":1}", (int)AvatarType.Vrm);
-            backend.SetAvatarFile(9, "vrm", glb.ToArray());
+            backend.SetAvatarFile(9, "vrm", glb);
             BootToAvatarSetup(hasAvatar: false);
             var avatar = SelfAvatarController().gameObject;
             Assert.NotNull(avatar.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head));
