@@ -5,7 +5,7 @@ namespace VRMeeting.HostControl
         // Why the headset mic is forced to mute, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
         public static class ForceMuteReason
         {
-            public const int HostControl = 2;
+            public const int HostControl = VRMeeting.Events.LocalMic.LocalMicRequester.HostControl;
         }
     }
 }

@@ -5,7 +5,7 @@ namespace VRMeeting.Events.LocalMic
         // Menus that mute the local mic, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
         public static class MuteEventSource
         {
-            public const int UploadLogMenuUI = 5;
+            public const int UploadLogMenuUI = VRMeeting.Events.LocalMic.LocalMicRequester.VoiceLog;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace VRMeeting.Events.LocalMic
         public enum MuteControlReason
         {
             // Muted or unmuted by a host control command.
-            passivelyReceiveCommand = 2,
+            passivelyReceiveCommand = VRMeeting.Events.LocalMic.LocalMicRequester.HostControl,
         }
     }
 }

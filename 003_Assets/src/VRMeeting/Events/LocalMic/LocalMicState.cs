@@ -5,7 +5,7 @@ namespace VRMeeting.Events.LocalMic
         // Mutes asked by the user, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
         public static class UserMuteType
         {
-            public const int VoiceQualityTest = 4;
+            public const int VoiceQualityTest = VRMeeting.Events.LocalMic.LocalMicRequester.VoiceLog;
         }
     }
 }

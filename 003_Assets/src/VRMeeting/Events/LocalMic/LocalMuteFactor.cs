@@ -3,6 +3,6 @@ namespace VRMeeting.Events.LocalMic
     // Reasons that mute the local mic, sent as the requester of LocalMicMuteEvent / LocalMicUnmuteEvent.
     public enum LocalMuteFactor
     {
-        LocalBRB = 3,
+        LocalBRB = VRMeeting.Events.LocalMic.LocalMicRequester.BRBMenu,
     }
 }

@@ -4,6 +4,6 @@ namespace VRMeeting.Events.LocalMic
     public static class MuteTypeEnum
     {
         // The host muted the whole room.
-        public const int mute_room = 2;
+        public const int mute_room = VRMeeting.Events.LocalMic.LocalMicRequester.HostControl;
     }
 }

@@ -4,6 +4,6 @@ namespace VRMeeting.Models.LocalMic
     public static class MuteRequestor
     {
         // The mic is taken by the speech to text recognition.
-        public const int SpeechToTextRecognition = 6;
+        public const int SpeechToTextRecognition = VRMeeting.Events.LocalMic.LocalMicRequester.SpeechToText;
     }
 }
