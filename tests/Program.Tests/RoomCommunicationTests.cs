@@ -216,7 +216,7 @@ namespace Program.Tests
 
         // In the room on a headset the Photon voice chat starts; the sync menu's mute and unmute buttons (the menu opened
         // with the controller's menu button) change the mic, and while the host Bob keeps it locked (his lock sent through the
-        // room) the user's unmute leaves it muted until he releases it.
+        // room) the user's unmute leaves it muted until he releases it or makes the user co-host.
         [Fact]
         public void VoiceChatStartsInTheRoomAndTheUsersMuteAndTheHostLockDriveTheMic()
         {
@@ -244,6 +244,12 @@ namespace Program.Tests
             HostLock(false);
             app.Session.RunUntil(() => !voice.IsLocalPlayerMute(), "the host's release did not unmute the mic");
             Assert.True(PunVoiceClient.Instance.PrimaryRecorder.TransmitEnabled);
+            // locked again, then made co-host by him: the user's mic is released
+            HostLock(true);
+            app.Session.RunUntil(() => voice.IsLocalPlayerMute(), "the host's lock did not mute the mic");
+            FromPlayer(bob, VRMeetingMultiplayerMessageId.VRMeetingMultiplayerMessageHostControlAssignCoHost,
+                new VRMeetingMultiplayerHostControlAssignCoHostMessage("bob-id", 1, app.Backend.GetRoom("room-1").HostCode));
+            app.Session.RunUntil(() => !voice.IsLocalPlayerMute(), "made co-host, the user's mic stays locked");
         }
 
         // In the room the viewer's emoji button (in the react panel its control bar's react toggle opens) shows my emoji over me, and
